@@ -1,0 +1,7 @@
+namespace MobileTrans
+{
+    /// <summary>
+    /// Raised when an item's state changes.
+    /// </summary>
+    public delegate void StateChangedHandler(object sender, ItemChangedEventArgs e);
+}

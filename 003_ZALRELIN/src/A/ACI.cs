@@ -1,0 +1,36 @@
+namespace A
+{
+	/// <summary>
+	/// An editable item contract that adds three settable strings to the shared item interfaces.
+	/// </summary>
+	public interface ACI : GXH, HXH, FWH, RBI, GHK, FXH
+	{
+		string DW
+		{
+			get;
+			set;
+		}
+
+		string CW
+		{
+			get;
+			set;
+		}
+
+		string BW
+		{
+			get;
+			set;
+		}
+
+		bool EW
+		{
+			get;
+		}
+
+		ZBI FBB
+		{
+			get;
+		}
+	}
+}

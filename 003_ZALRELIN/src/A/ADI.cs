@@ -1,0 +1,18 @@
+namespace A
+{
+	/// <summary>
+	/// A container contract exposing an EDI collection and an integer count-like value.
+	/// </summary>
+	public interface ADI : DBI, EHK, VXH, CHK, VGK, BHK
+	{
+		EDI MW
+		{
+			get;
+		}
+
+		int NM
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace A
+{
+	/// <summary>
+	/// A titled grouping contract with a category, an OB value and a BYH kind.
+	/// </summary>
+	public interface AYH : GXH, FXH
+	{
+		EYH Category
+		{
+			get;
+		}
+
+		QXH OB
+		{
+			get;
+		}
+
+		BYH Kind
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// A call-log entry with a direction or result (BZH) and a duration.
+	/// </summary>
+	public interface AZH : FWH, SBI, GHK
+	{
+		string JP
+		{
+			get;
+		}
+
+		DateTime OP
+		{
+			get;
+		}
+
+		TimeSpan PM
+		{
+			get;
+		}
+
+		BZH WT
+		{
+			get;
+		}
+
+		int RP
+		{
+			get;
+		}
+
+		bool UP
+		{
+			get;
+		}
+
+		string JE
+		{
+			get;
+		}
+
+		string XT
+		{
+			get;
+		}
+	}
+}

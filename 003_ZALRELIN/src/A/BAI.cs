@@ -1,0 +1,31 @@
+namespace A
+{
+	/// <summary>
+	/// An editable entry that holds a PZH array plus two more strings from GZH.
+	/// </summary>
+	public interface BAI : FWH, RBI, GZH, GHK
+	{
+		string BE
+		{
+			get;
+			set;
+		}
+
+		string RI
+		{
+			get;
+			set;
+		}
+
+		int SI
+		{
+			get;
+			set;
+		}
+
+		PZH[] QI
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Runtime.CompilerServices;
+using ZALRELIN;
+
+namespace A
+{
+	/// <summary>
+	/// A message conversation with its members, messages and sync operations.
+	/// </summary>
+	public interface BEI : FWH, RBI, GHK
+	{
+		int WP
+		{
+			get;
+		}
+
+		int YP
+		{
+			get;
+		}
+
+		bool AQ
+		{
+			get;
+		}
+
+		string ZP
+		{
+			get;
+		}
+
+		DateTime OP
+		{
+			get;
+		}
+
+		string[] BQ
+		{
+			get;
+		}
+
+		string XC
+		{
+			get;
+		}
+
+		JEI[] CQ
+		{
+			get;
+		}
+
+		ZDI HBB
+		{
+			get;
+		}
+
+		AGK Z(Device.SyncCompletedHandler I, object Z);
+
+		/// <summary>
+		/// Creates a message of the given GEI type and starts a sync. The sync handle is returned
+		/// through CB.
+		/// </summary>
+		EEI LO(string I, string Z, GEI AB, Device.SyncCompletedHandler BB, out AGK CB);
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	/// <summary>
+	/// Tells a bookmark entry from a folder.
+	/// </summary>
+	public enum BWH
+	{
+		Bookmark = 0,
+		Folder = 1
+	}
+}

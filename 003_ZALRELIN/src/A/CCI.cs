@@ -1,0 +1,24 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace A
+{
+	/// <summary>
+	/// A collection of DCI entries, addressable by index or by string.
+	/// </summary>
+	public interface CCI : ICollection, HWH, EHK, IEnumerable<DCI>, IEnumerable, CHK, VGK, BHK
+	{
+		[IndexerName("SN")]
+		DCI this[int I]
+		{
+			get;
+		}
+
+		DCI I(string I);
+
+		void RemoveAt(int index);
+
+		DCI OD(int I);
+	}
+}

@@ -1,0 +1,13 @@
+namespace A
+{
+	/// <summary>
+	/// A media group contract exposing its DDI item collection.
+	/// </summary>
+	public interface CDI : CYH, AYH, VBI, FWH, GHK, GXH, FXH
+	{
+		DDI HBB
+		{
+			get;
+		}
+	}
+}

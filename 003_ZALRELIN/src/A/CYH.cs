@@ -1,0 +1,13 @@
+namespace A
+{
+	/// <summary>
+	/// Adds a string LB to the AYH grouping contract.
+	/// </summary>
+	public interface CYH : AYH, VBI, FWH, GHK, GXH, FXH
+	{
+		string LB
+		{
+			get;
+		}
+	}
+}

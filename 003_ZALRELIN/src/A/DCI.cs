@@ -1,0 +1,18 @@
+namespace A
+{
+	/// <summary>
+	/// A grouping entry with an integer TS and a YBI payload.
+	/// </summary>
+	public interface DCI : AYH, RBI, FWH, GHK, GXH, FXH
+	{
+		int TS
+		{
+			get;
+		}
+
+		YBI HBB
+		{
+			get;
+		}
+	}
+}

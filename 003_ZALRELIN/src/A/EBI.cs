@@ -1,0 +1,13 @@
+namespace A
+{
+	/// <summary>
+	/// Exposes a GBI toggle through YB.
+	/// </summary>
+	public interface EBI
+	{
+		GBI YB
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,26 @@
+namespace A
+{
+	/// <summary>
+	/// A file-like item with two settable strings and an FFI kind.
+	/// </summary>
+	public interface EFI : MXH, GHK, LXH, OXH, VBI, JXH, IXH, FWH, KXH, GXH, HXH, FXH
+	{
+		string JP
+		{
+			get;
+			set;
+		}
+
+		string BE
+		{
+			get;
+			set;
+		}
+
+		FFI UX
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Adds a settable string BE to EAI.
+	/// </summary>
+	public interface FAI : EAI, ICloneable, RBI, FWH
+	{
+		string BE
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace A
+{
+	/// <summary>
+	/// Exposes an HBI toggle through TC.
+	/// </summary>
+	public interface FBI
+	{
+		HBI TC
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+namespace A
+{
+	/// <summary>
+	/// An album contract with two identifiers and an ICI item collection.
+	/// </summary>
+	public interface FCI : AYH, ECI, GXH, FXH, VBI, FWH, GHK, KXH
+	{
+		object PU
+		{
+			get;
+		}
+
+		GCI QU
+		{
+			get;
+		}
+
+		object RU
+		{
+			get;
+			set;
+		}
+
+		ICI HBB
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace A
+{
+	/// <summary>
+	/// A message that adds a string and a raw byte payload.
+	/// </summary>
+	public interface FEI : EEI, DEI, FWH, RBI, GHK
+	{
+		string NB
+		{
+			get;
+		}
+
+		byte[] CX
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace A
+{
+	/// <summary>
+	/// A container exposing a GYH collection and a flag.
+	/// </summary>
+	public interface FYH : DBI, VXH
+	{
+		GYH MS
+		{
+			get;
+		}
+
+		bool EC
+		{
+			get;
+		}
+	}
+}

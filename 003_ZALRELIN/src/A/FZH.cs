@@ -1,0 +1,33 @@
+namespace A
+{
+	/// <summary>
+	/// A container exposing five sub-collections.
+	/// </summary>
+	public interface FZH : DBI, VGK
+	{
+		LZH KQ
+		{
+			get;
+		}
+
+		MZH EH
+		{
+			get;
+		}
+
+		NZH YT
+		{
+			get;
+		}
+
+		HZH ZT
+		{
+			get;
+		}
+
+		OZH XF
+		{
+			get;
+		}
+	}
+}

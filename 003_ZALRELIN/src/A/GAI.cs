@@ -1,0 +1,16 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Adds a settable DateTime WH to FAI.
+	/// </summary>
+	public interface GAI : FAI, EAI, ICloneable, RBI, FWH
+	{
+		DateTime WH
+		{
+			get;
+			set;
+		}
+	}
+}

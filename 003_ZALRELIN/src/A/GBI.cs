@@ -1,0 +1,30 @@
+using System;
+using ZALRELIN;
+
+namespace A
+{
+	/// <summary>
+	/// A toggle with a synchronous setter and an asynchronous one.
+	/// </summary>
+	public interface GBI
+	{
+		bool Z
+		{
+			get;
+		}
+
+		bool BB();
+
+		bool CB(bool I);
+
+		/// <summary>
+		/// The asynchronous setter returns an AGK handle and reports completion through the
+		/// handler.
+		/// </summary>
+		AGK DB(bool I, Device.SyncCompletedHandler Z, object AB);
+
+		event EventHandler EB;
+
+		event EventHandler FB;
+	}
+}

@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// Redeclares Title with a setter over the read-only FXH.Title.
+	/// </summary>
+	public interface GXH : FXH
+	{
+		new string Title
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Adds a settable int and a read-only string to EAI.
+	/// </summary>
+	public interface HAI : EAI, ICloneable, RBI, FWH
+	{
+		int VH
+		{
+			get;
+			set;
+		}
+
+		string BE
+		{
+			get;
+		}
+	}
+}

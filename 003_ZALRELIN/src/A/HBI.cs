@@ -1,0 +1,26 @@
+using System;
+using ZALRELIN;
+
+namespace A
+{
+	/// <summary>
+	/// A toggle with a synchronous setter and an asynchronous one.
+	/// </summary>
+	public interface HBI
+	{
+		bool I
+		{
+			get;
+		}
+
+		bool Z();
+
+		bool AB(bool I);
+
+		AGK BB(bool I, Device.SyncCompletedHandler Z, object AB);
+
+		event EventHandler CB;
+
+		event EventHandler DB;
+	}
+}

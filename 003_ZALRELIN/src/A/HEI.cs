@@ -1,0 +1,12 @@
+using System.Drawing;
+
+namespace A
+{
+	/// <summary>
+	/// An item that can render an image at the requested size.
+	/// </summary>
+	public interface HEI : JXH, FWH, VBI, IXH, GHK, KXH, GXH, HXH, FXH
+	{
+		Image FQ(Size I);
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Two timestamps.
+	/// </summary>
+	public interface HXH
+	{
+		DateTime RB
+		{
+			get;
+		}
+
+		DateTime SB
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using ZALRELIN;
+
+namespace A
+{
+	/// <summary>
+	/// A storage entry with three long sizes, flags and properties.
+	/// </summary>
+	public interface HYH : JXH, FWH, RBI, GHK, IXH, KXH, GXH, HXH, FXH
+	{
+		string WC
+		{
+			get;
+		}
+
+		string XC
+		{
+			get;
+		}
+
+		string YC
+		{
+			get;
+		}
+
+		string ZC
+		{
+			get;
+		}
+
+		int AD
+		{
+			get;
+		}
+
+		long BD
+		{
+			get;
+		}
+
+		long CD
+		{
+			get;
+		}
+
+		long DD
+		{
+			get;
+		}
+
+		bool FD
+		{
+			get;
+		}
+
+		bool IsBoot
+		{
+			get;
+		}
+
+		IYH ED
+		{
+			get;
+		}
+
+		/// <summary>
+		/// Extra properties keyed by string.
+		/// </summary>
+		IDictionary<string, string> GD
+		{
+			get;
+		}
+
+		event EventHandler JD;
+
+		event EventHandler KD;
+
+		/// <summary>
+		/// Starts an operation and returns an AGK handle. Completion is reported through BB with CB
+		/// as state.
+		/// </summary>
+		AGK GB(UJL I, JYH Z, KYH AB, Device.SyncCompletedHandler BB, object CB);
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Adds a settable string and int to FAI.
+	/// </summary>
+	public interface IAI : FAI, EAI, ICloneable, RBI, FWH
+	{
+		string WH
+		{
+			get;
+			set;
+		}
+
+		int XH
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Event data carrying an item and the owner it relates to.
+	/// </summary>
+	public class LWH : EventArgs
+	{
+		private FWH item;
+
+		private IWH owner;
+
+		public IWH Owner
+		{
+			get
+			{
+				return owner;
+			}
+		}
+
+		public FWH Item
+		{
+			get
+			{
+				return item;
+			}
+		}
+
+		public LWH(FWH item, IWH owner)
+		{
+			this.item = item;
+			this.owner = owner;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Event data carrying an item and the kind of change made to it.
+	/// </summary>
+	public class NWH : EventArgs
+	{
+		private JWH change;
+
+		private FWH item;
+
+		public JWH Change
+		{
+			get
+			{
+				return change;
+			}
+		}
+
+		public FWH Item
+		{
+			get
+			{
+				return item;
+			}
+		}
+
+		public NWH(FWH item, JWH change)
+		{
+			this.item = item;
+			this.change = change;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace MobileDevice
+{
+	/// <summary>
+	/// Also exposes extensions, conversion settings and operations through IMediaCapability.
+	/// </summary>
+	public interface IApplicationManager : IMediaCapability
+	{
+		IApplicationCollection Applications { get; }
+
+		bool IsAvailable { get; }
+	}
+}

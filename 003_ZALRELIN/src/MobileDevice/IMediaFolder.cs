@@ -1,0 +1,10 @@
+namespace MobileDevice
+{
+	/// <summary>
+	/// Media container that can also be reached by a path string.
+	/// </summary>
+	public interface IMediaFolder : IMediaContainer, DNH, XVD, YJK
+	{
+		string Path { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace MobileDevice
+{
+	/// <summary>
+	/// 下载事件
+	/// </summary>
+	public delegate void DownloadProgressEventHandler(object sender, XMH e);
+}

@@ -1,0 +1,491 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.ComponentModel;
+
+namespace ZALRELIN.Device
+{
+	public class AsyncTask : BaseAsyncTask
+	{
+		#region fields
+
+		private AsyncCallback asyncCompleted = null;
+		private AsyncTaskWorkCallback workCallback = null;
+		private object workUserState = null;
+
+		//进度处理计数
+		private int stepCount = 0;
+		private int stepIndex = 0;
+		private bool isSubTask = false;
+
+		/// <summary>
+		/// Tasks currently waited on, cancelled together with this task; cleared once the wait
+		/// ends.
+		/// </summary>
+		private IAsyncTask[] childTasks = null;
+		#endregion
+
+		#region init
+		public AsyncTask()
+		{
+		}
+		public AsyncTask(Object userState)
+		{
+			this.userState = userState;
+		}
+		public AsyncTask(AsyncCallback callback, object userState)
+		{
+			this.userState = userState;
+			this.asyncCompleted = callback;
+		}
+		public AsyncTask(SyncCompletedHandler complete, object userState)
+			: base(complete, userState)
+		{		
+		}
+		public AsyncTask(AsyncTaskWorkCallback workCallback, object workUserState)
+			: this(workCallback, workUserState, (SyncCompletedHandler)null, null)
+		{
+		}
+		public AsyncTask(AsyncTaskWorkCallback workCallback, object workUserState, SyncCompletedHandler complete, object completeUserState)
+			: base(complete, completeUserState)
+		{
+			this.workCallback = workCallback;
+			this.workUserState = workUserState;
+		}
+		public AsyncTask(AsyncTaskWorkCallback workCallback, object workUserState, AsyncCallback complete, object completeUserState)
+		{
+			this.workCallback = workCallback;
+			this.workUserState = workUserState;
+			this.asyncCompleted = complete;
+			this.userState = completeUserState;
+		}
+		#endregion
+
+		#region properties
+		public int StepCount { get { return this.stepCount; } set { this.stepCount = value; } }
+		public int StepIndex { get { return this.stepIndex; } }
+		public Object WorkUserState { get { return workUserState; } }
+
+		public Boolean IsStarted { get { return this.taskState != AsyncTaskState.None; } }
+		#endregion
+
+		#region Reset
+		/// <summary>
+		/// Lets the task be started again; the wait handle is not reset, so an existing handle
+		/// stays signalled.
+		/// </summary>
+		protected void Reset()
+		{
+			this.taskState = AsyncTaskState.None;
+			this.isCompleted = false;
+		}
+		#endregion
+
+		#region Cancel
+		public override void Cancel()
+		{
+			IAsyncTask[] childTasksSnapshot = this.childTasks;
+			if(childTasksSnapshot != null)
+			{
+				foreach(IAsyncTask childTask in childTasksSnapshot)
+				{
+					childTask.Cancel();
+				}
+				this.childTasks = null;
+			}
+			base.Cancel();
+		}
+		#endregion
+
+		#region WaitTaskDone, WaitAll, WaitAny
+
+		/// <summary>
+		/// A never-started asynchronous task has no worker to complete it, so completion is pushed
+		/// to another thread to release waiters without blocking the canceller.
+		/// </summary>
+		protected override void OnCanceling(EventArgs e)
+		{
+			base.OnCanceling(e);
+			if ((this.taskState == AsyncTaskState.None) && !synchronous)
+			{
+				WaitCallback complete = new WaitCallback(Complete);
+				complete.BeginInvoke(null, null, null);
+			}
+		}
+
+		private void Complete(object state)
+		{
+			this.Complete();
+		}
+
+		public Boolean WaitTaskDone(IAsyncTask task, int millisecondsTimeout)
+		{
+			return this.WaitTaskDone(task, new IAsyncTask[] { task }, millisecondsTimeout);
+		}
+
+		public Boolean WaitTaskDone(IAsyncTask task, IAsyncTask[] childrens)
+		{
+			return this.WaitTaskDone(task, childrens, -1);
+		}
+
+		/// <param name="childrens">需要被取消的子操作线程，如果传空，则弃取task为取消任务</param>
+		public Boolean WaitTaskDone(IAsyncTask task, IAsyncTask[] childrens, int millisecondsTimeout)
+		{
+			// Only the children array given here, or task alone when null, is cancelled if this
+			// task is cancelled during the wait.
+			if (this.IsCancelled)
+				return false;
+			if (task != null)
+			{
+				if (this.stepCount > 0)
+				{
+					task.ProgressChanged -= this.OnStepProgressChanged;
+					task.ProgressChanged += this.OnStepProgressChanged;
+				}
+
+				if (childrens != null)
+				{
+					this.childTasks = childrens;
+				}
+				else
+				{
+					this.childTasks = new IAsyncTask[] { task };
+				}
+				try
+				{
+					return task.WaitDone(millisecondsTimeout);
+				}
+				finally
+				{
+					task.ProgressChanged -= this.OnStepProgressChanged;
+
+					// The child's error details are copied back only if it actually finished, so a
+					// timeout keeps this task's own error.
+					if (task.IsCompleted)
+					{
+						IAsyncTask2 childasyncTask = task as IAsyncTask2;
+						if (childasyncTask != null)
+						{
+							this.errorCode = childasyncTask.ErrorCode;
+							this.errorText = childasyncTask.ErrorText;
+							this.error = childasyncTask.Error;
+						}
+					}
+
+					this.childTasks = null;
+				}
+			}
+			return false;
+		}
+
+		public Boolean WaitTaskDone(IAsyncTask task)
+		{
+			return this.WaitTaskDone(task, -1);
+		}
+
+		public Boolean WaitAll(params IAsyncTask[] tasks)
+		{
+			return WaitAll(tasks, -1);
+		}
+		#endregion WaitTaskDone, WaitAll, WaitAny
+
+		public Boolean WaitAll(IAsyncTask[] tasks, int millisecondsTimeout)
+		{
+			if (this.IsCancelled)
+				return false;
+			this.childTasks = tasks;
+			try
+			{
+				WaitHandle[] waitHandles = new WaitHandle[tasks.Length];
+				int i = 0;
+				foreach (IAsyncTask t in tasks)
+				{
+					waitHandles[i] = t.AsyncWaitHandle;
+					i++;
+				}
+				// Throws if tasks is empty; WaitAll also rejects more than 64 handles.
+				return WaitHandle.WaitAll(waitHandles, millisecondsTimeout, true);
+			}
+			finally
+			{
+				this.childTasks = null;
+			}
+		}
+
+		public IAsyncTask WaitAny(params IAsyncTask[] tasks)
+		{
+			return this.WaitAny(tasks, -1);
+		}
+
+		public IAsyncTask WaitAny(IAsyncTask[] tasks, int millisecondsTimeout)
+		{
+			if (this.IsCancelled)
+				return null;
+			this.childTasks = tasks;
+			try
+			{
+				WaitHandle[] waitHandles = new WaitHandle[tasks.Length];
+				int i = 0;
+				foreach (IAsyncTask t in tasks)
+				{
+					waitHandles[i] = t.AsyncWaitHandle;
+					i++;
+				}
+				int n = WaitHandle.WaitAny(waitHandles, millisecondsTimeout, true);
+				// WaitTimeout is 258, so the bounds check plus that comparison rule out both
+				// timeout and abandoned-mutex codes.
+				if(n>=0 && n < tasks.Length && n!=WaitHandle.WaitTimeout)
+				{
+					return tasks[n];
+				}
+				return null;
+			}
+			finally
+			{
+				this.childTasks = null;
+			}
+		}
+
+		#region Start
+        /// <summary>
+        /// Only the first call starts work; later calls just block until the task is done and
+        /// return its success.
+        /// </summary>
+        public Boolean Start(Boolean synchronous, object workUserState)
+		{		
+            if (this.taskState == AsyncTaskState.None)
+			{
+				// Step counters reset on every start, so StepCount must be set from inside the
+				// work, not before Start.
+				this.stepCount = 0;
+                this.stepIndex = 0;
+                this.taskState = AsyncTaskState.Waiting;
+				this.synchronous = synchronous;
+                this.workUserState = workUserState;
+
+                if (synchronous)
+                {
+                    DoWork(workUserState);
+                    return IsSuccessCompleted;
+                }
+                else 
+                {
+                    // Returns true even if queuing fails, meaning "started", not "succeeded".
+                    bool re = ThreadPool.QueueUserWorkItem(DoWork, workUserState);
+                    return true;
+                }
+			}
+            return WaitDone();
+		}
+
+        public Boolean Start(Boolean synchronous) 
+        {
+            return Start(synchronous, workUserState);
+        }
+
+		public Boolean StartWithStatus(Boolean synchronous, bool isSuccess, bool isCancelled, int errorCode, string errorText, System.Exception error)
+		{
+			if (this.taskState == AsyncTaskState.None)
+			{
+				// AND keeps any failure already recorded on this task; error details are copied
+				// only when the incoming status is a failure.
+				this.isSuccess &= isSuccess;
+				this.isCancelled = isCancelled;
+				if (!isSuccess)
+				{
+					this.errorCode = errorCode;
+					this.errorText = errorText;
+					this.error = error;
+				}
+				return this.Start(synchronous);
+			}
+			return false;
+		}
+
+		public Boolean Start()
+		{
+            return Start(false);
+		}
+
+		#endregion
+
+		#region Work
+		public bool ExecuteTask(IAsyncTask task, object workUserState)
+		{
+			AsyncTask subTask = task as AsyncTask;
+			if (subTask != null && !subTask.IsStarted)
+			{
+                return ExecuteTask(subTask, workUserState);
+			}
+			return WaitTaskDone(task);
+		}
+        public bool ExecuteTask(IAsyncTask task) 
+        {
+            return ExecuteTask(task, null);
+        }
+
+		public bool ExecuteTask(AsyncTask task)
+		{
+			if (task != null)
+			{
+				return ExecuteTask(task, task.WorkUserState);
+			}
+			return false;
+		}
+		public bool ExecuteTask(AsyncTask task, Object workUserState)
+		{
+			if (task != null)
+			{
+				if (!this.IsCancelled)
+				{
+					// Marks the child so it does not raise its own 0 and 100 progress, which would
+					// overwrite the parent's step progress.
+					task.isSubTask = true;
+
+					task.ProgressChanged -= this.OnStepProgressChanged;
+					task.ProgressChanged += this.OnStepProgressChanged;
+					try
+					{
+						this.childTasks = new IAsyncTask[] { task };
+						if (workUserState != null)
+						{
+							// Sub-tasks always run inline on the caller's thread.
+							return task.Start(true, workUserState);
+						}
+						else
+						{
+							return task.Start(true);
+						}
+					}
+					finally
+					{
+						task.ProgressChanged -= this.OnStepProgressChanged;
+						this.childTasks = null;
+						this.errorCode = task.ErrorCode;
+						this.errorText = task.ErrorText;
+						this.error = task.Error;
+					}
+				}
+			}
+			return false;
+		}
+
+		private void DoWork(object workUserState)
+		{
+			this.taskState = AsyncTaskState.Working;
+			if (!this.IsCancelled)
+			{
+				if (this.LastPercent == 0 && !this.isSubTask)
+				{
+					this.OnProgress(0);
+				}
+			}
+			// Starts from the current success flag so a failure set before start survives even if
+			// the work returns true.
+			Boolean isSucceed = this.isSuccess;
+			try
+			{
+				if (this.IsCancelled)
+				{
+					isSucceed = false;
+				}
+				else
+				{
+					isSucceed &= this.OnWork(workUserState);
+				}
+			}
+			catch (Exception exception)
+			{
+				this.error = exception;
+				this.errorText = exception.Message;
+				Trace.WriteLine(exception.Message);
+				Trace.Write(exception.StackTrace);
+				isSucceed = false;
+			}
+			finally
+			{
+				if (isSucceed)
+				{
+					if (this.LastPercent < 100)
+					{
+						if (!this.IsCancelled && !this.isSubTask)
+						{
+							this.OnProgress(100);
+						}
+					}
+				}
+				// Completed during callbacks, End after, so a Cancel issued from a completion
+				// handler does not try to complete again.
+				this.taskState = AsyncTaskState.Completed;
+				this.DoComplete(isSucceed);
+				this.taskState = AsyncTaskState.End;
+			}
+		}
+
+		protected virtual Boolean OnWork(Object workUserState)
+		{
+			this.taskState = AsyncTaskState.Working;
+			if (this.workCallback != null)
+			{
+				return this.workCallback(this, workUserState);
+			}
+			return this.isSuccess;
+		}
+		#endregion
+
+		protected override void OnCompleted(SyncCompletedEventArgs e)
+		{
+			this.taskState = AsyncTaskState.Completed;
+			if (this.asyncCompleted != null)
+			{
+				asyncCompleted(this);
+			}
+			base.OnCompleted(e);
+		}
+
+		public void OnStepProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+		{
+			ReportStepProgress(e.ProgressPercentage);
+		}
+
+		public void ReportStepProgress(int percent)
+		{
+			int curStepProgress = Math.Min(100, percent);
+			int totalStepPercent;
+			if (this.stepCount > 0)
+			{
+				// Example: stepCount 4, stepIndex 1, current step at 50% gives (100 + 50) / 4 =
+				// 37%.
+				totalStepPercent = Math.Min(100, (this.stepIndex * 100 + curStepProgress) / this.stepCount);
+			}
+			else
+			{
+				totalStepPercent = curStepProgress;
+			}
+			OnProgress(totalStepPercent);
+		}
+
+		public void IncStep()
+		{
+			if (this.stepIndex < this.stepCount)
+			{
+				this.stepIndex++;
+				int percent = Math.Min(100, this.stepIndex * 100 / this.stepCount);
+				// Progress never moves backwards; with 3 steps IncStep reports 33, 66, then 100.
+				if (percent > this.LastPercent)
+				{
+					OnProgress(percent);
+				}
+			}
+		}
+
+		public void IncStepCount(int inc)
+		{
+			this.stepCount += inc;
+		}
+		public void IncStepCount()
+		{
+			this.stepCount++;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace ZALRELIN.Device
+{
+    public enum CalendarEventStatus
+    {
+        /// <summary>
+        /// Tentative is 0, so an unset status reads as Tentative.
+        /// </summary>
+        Tentative,
+        Confirmed,
+        Cancelled
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Shutdown is 0 and so is the default kind.
+    /// </summary>
+    public enum DeviceShutdownKind
+    {
+        Shutdown,
+        Reboot,
+        
+    }   
+}

@@ -1,0 +1,13 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// None (0) is the default; Create is its own mode, separate from ReadWrite.
+    /// </summary>
+    public enum FileStreamAccess
+    { 
+        None,
+        Read,
+        ReadWrite,
+        Create,
+    }
+}

@@ -1,0 +1,136 @@
+namespace A
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Threading;
+
+    internal class QKJ : WPC
+    {
+        private NLJ device = null;
+        private string backupPath;
+        private SKJ eraseTask = null;
+        private NKJ countTask = null;
+        private List<BPC> entries = new List<BPC>();
+
+        public QKJ(NLJ device)
+        {
+            this.device = device;
+        }
+
+        /// <summary>
+        /// The backup path is taken from the task before it starts, so BB holds it even while the
+        /// task is still running.
+        /// </summary>
+        public AGK I(ZALRELIN.Device.SyncCompletedHandler handler)
+        {
+            GKJ task = new GKJ(this.device, handler);
+            this.backupPath = task.I;
+            task.IB();
+            return task;
+        }
+
+        public AGK Z(System.Collections.IList categories, Dictionary<XPC, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
+        {
+            this.eraseTask = new SKJ(this.device, categories, itemCounts, options, path, handler);
+            this.eraseTask.IB();
+            return this.eraseTask;
+        }
+
+        public AGK AB(ZALRELIN.Device.SyncCompletedHandler handler)
+        {
+            this.countTask = new NKJ(this.device, handler);
+            this.countTask.IB();
+            return this.countTask;
+        }
+
+        public AGK DB(ZALRELIN.Device.SyncCompletedHandler handler)
+        {
+            EntryScanTask task = new EntryScanTask(this, this.device, handler);
+            ThreadPool.QueueUserWorkItem(state => task.GD());
+            return task;
+        }
+
+        public string BB
+        {
+            get
+            {
+                return this.backupPath;
+            }
+        }
+
+        /// <summary>
+        /// Until an erase has been started this reports the default category.
+        /// </summary>
+        public XPC CB
+        {
+            get
+            {
+                if (this.eraseTask == null)
+                {
+                    return XPC.BRW;
+                }
+                return this.eraseTask.WF;
+            }
+        }
+
+        /// <summary>
+        /// Zero until a count task has been started; after that it reads that task's count, which
+        /// is set when the task finishes.
+        /// </summary>
+        public int FB
+        {
+            get
+            {
+                if (this.countTask == null)
+                {
+                    return 0;
+                }
+                return this.countTask.VF;
+            }
+        }
+
+        public IList<BPC> EB
+        {
+            get
+            {
+                return this.entries;
+            }
+        }
+
+        private class EntryScanTask : PMJ
+        {
+            private WPC owner = null;
+            private NLJ device = null;
+
+            public EntryScanTask(WPC owner, NLJ device, ZALRELIN.Device.SyncCompletedHandler handler) : base(owner, null, handler)
+            {
+                this.owner = owner;
+                this.device = device;
+            }
+
+            /// <summary>
+            /// On success, entries are appended to the owner's list, which is never cleared here,
+            /// so repeated scans add duplicates.
+            /// </summary>
+            protected override void WC()
+            {
+                CKJ reader = new CKJ(this.device);
+                if (reader.I())
+                {
+                    reader.I.ForEach(new Action<DKJ>(this.AddEntry));
+                    base.VF = IHK.ZB;
+                }
+                else
+                {
+                    base.VF = IHK.AW;
+                }
+                this.OC();
+            }
+
+            private void AddEntry(DKJ entry)
+            {
+                this.owner.EB.Add(entry);
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal sealed class AHN
+	{
+		internal static AAN I;
+	}
+}

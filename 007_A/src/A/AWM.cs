@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum AWM
+	{
+		I,
+		Z,
+		AB
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface AZM
+	{
+		EYM IB { get; }
+	}
+}

@@ -1,0 +1,225 @@
+using System;
+
+using Ws;
+using Ws.Av;
+using Ws.Av.VfW;
+using Ws.Xs.ComTypes;
+using Av = Ws.Av;
+
+
+namespace A
+{
+	/// <summary>
+	/// Owns one source object created by SourceFactory and releases it when disposed.
+	/// </summary>
+	public class SourceReader : CVM, BZM, ZYM, AZM
+	{
+		private DWM source;
+
+		public SourceReader(string fileName, RCN mode, SBN video, SBN audio, VAN flags) {
+			this.source = SourceFactory.Create(fileName, mode, video, audio, flags);
+		}
+		public SourceReader(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, SBN video, SBN audio, VAN flags) {
+			this.source = SourceFactory.Create(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, video, audio, flags);
+		}
+		public SourceReader(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
+			this.source = SourceFactory.Create(fileName, stream, mode, video, audio, flags);
+		}
+
+		public SourceReader(string fileName, UIL stream, VAN flags) : this(fileName, stream, RCN.I, null, null, flags) { }
+		public SourceReader(string fileName, VAN flags) : this(fileName, RCN.I, (SBN)(null), (SBN)(null), flags) { }
+
+		protected override void GB(bool disposing) {
+			DWM a = this.source;
+			if (a != null) {
+				this.source = (DWM)(null);
+				int e = System.Runtime.InteropServices.Marshal.ReleaseComObject(a);
+			}
+			base.GB(disposing);
+		}
+
+		/// <summary>
+		/// Null when there is no source or the native call gives a nonzero result.
+		/// </summary>
+		public EYM VideoInput {
+			get {
+				if (source != null) {
+					EYM result;
+					int hr = source.I(out result);
+					if (hr == 0) {
+						return result;
+					}
+				}
+				return null;
+			}
+		}
+		public EYM AudioInput {
+			get {
+				if (source != null) {
+					EYM result;
+					int hr = source.Z(out result);
+					if (hr == 0) {
+						return result;
+					}
+				}
+				return null;
+			}
+		}
+		public DWM Source { get { return source; } }
+	}
+
+	public static class SourceFactory
+	{
+		/// <summary>
+		/// The factory's raw IUnknown is created on first use and kept until Release is called.
+		/// </summary>
+		static System.IntPtr factory = System.IntPtr.Zero;
+
+		static SourceFactory()
+		{
+		}
+
+		public static void Release()
+		{
+			if (factory != System.IntPtr.Zero) {
+				int rf = System.Runtime.InteropServices.Marshal.Release(factory);
+				factory = System.IntPtr.Zero;
+			}
+		}
+
+		/// <summary>
+		/// Creates the factory once; a failed create throws the matching exception for its result
+		/// code.
+		/// </summary>
+		private static EWM GetFactory()
+		{
+			if (factory == System.IntPtr.Zero)
+			{
+				int e = GWM.I(ZWM.TB, null, 1, ZWM.CC, out factory);
+				if (e != 0)
+				{
+					System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(e);
+				}
+			}
+			return (EWM)BKK.I(factory);
+		}
+
+
+		public static DWM Create(string fileName, RCN mode, SBN video, SBN audio, VAN flags) {
+			return Create(fileName, (UIL)null, mode, video, audio, flags);
+		}
+
+		/// <summary>
+		/// When video or audio is null, it is filled from the first program of the media before the
+		/// source is created. Stream info found this way is only used for the null parameters.
+		/// </summary>
+		public static DWM Create(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
+			EWM e = GetFactory();
+			System.IntPtr ip = System.IntPtr.Zero;
+			bool iscom = false;
+
+			try {
+				if (stream != null) {
+					ip = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(stream);
+					iscom = System.Runtime.InteropServices.Marshal.IsComObject(stream);
+				}
+
+				if (video == null || audio == null) {
+					OWM info = e.Z(fileName, stream, flags);
+
+					if (info != null) {
+						MediaInfo inf = new MediaInfo(info);
+						inf.GetStreamInfo(ref video, ref audio);
+						int e1000 = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(info);
+					}
+				}
+
+				return e.I(fileName, stream, video, audio, flags);
+			} finally {
+				// The extra stream reference taken above is given back on every exit. The wrapper
+				// is released as well only when this was the last reference and the stream is a
+				// COM object.
+				if (ip != System.IntPtr.Zero) {
+					int rf = System.Runtime.InteropServices.Marshal.Release(ip);
+					if (rf <= 0) {
+						if (iscom) {
+							BKK.I(stream);
+						}
+					}
+				}
+				// The factory wrapper returned by GetFactory is released on each call; the cached
+				// pointer stays.
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(e);
+			}
+		}
+
+		public static OWM GetInfo(string fileName, RCN mode, VAN flags)
+		{
+			return GetInfo(fileName, (UIL)null, mode, flags);
+		}
+		public static OWM GetInfo(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, VAN flags)
+		{
+			return GetInfo(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, flags);
+		}
+
+		public static OWM GetInfo(string fileName, UIL stream, RCN mode, VAN flags)
+		{
+			EWM e = GetFactory();
+
+			if (stream != null) {
+				if (!System.Runtime.InteropServices.Marshal.IsComObject(stream)) {
+					System.IntPtr local2 = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(stream);
+				}
+			}
+			OWM bx = e.AB(fileName, stream, flags);
+			int f10 = System.Runtime.InteropServices.Marshal.ReleaseComObject(e);
+			return bx;
+		}
+
+		public static AVM CreateReader(string fileName, SBN video, VAN flags, double rate, bool enabled)
+		{
+			return CreateReader(fileName, (UIL)null, video, flags, rate, enabled);
+		}
+		/// <summary>
+		/// Returns null when the media has no video stream. The audio value made here is thrown
+		/// away.
+		/// </summary>
+		public static AVM CreateReader(string fileName, UIL stream, SBN video, VAN flags, double rate, bool enabled)
+		{
+			EWM e = GetFactory();
+			System.IntPtr ip = System.IntPtr.Zero;
+
+			try {
+				if (stream != null) {
+					ip = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(stream);
+				}
+
+				if (video == null) {
+					OWM m = e.Z(fileName, stream, flags);
+					if (m != null) {
+						MediaInfo inf = new MediaInfo(m);
+						SBN audio = new SBN();
+						inf.GetStreamInfo(ref video, ref audio);
+						int e700 = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(m);
+						if (inf.FirstVideoStream == null) {
+							return null;
+						}
+					}
+				}
+
+				LYM a;
+				a = e.BB(fileName, stream, video, flags, rate, enabled);
+
+				return BVM.I(a);
+			} finally {
+				if (ip != System.IntPtr.Zero) {
+					int rf = System.Runtime.InteropServices.Marshal.Release(ip);
+					if (rf <= 0) {
+						BKK.I(stream);
+					}
+				}
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(e);
+			}
+		}
+	}
+}

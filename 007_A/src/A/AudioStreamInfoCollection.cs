@@ -1,0 +1,82 @@
+using System;
+using OSP.Media.Demux;
+using Helper.Interfaces;
+
+namespace A
+{
+    /// <summary>
+    /// Holds one slot per demuxer stream, so the array is indexed by the demuxer's stream index and
+    /// slots for non-audio streams stay null.
+    /// </summary>
+    public class AudioStreamInfoCollection : JZM, HZM
+    {
+        private NZM[] streams;
+
+        public AudioStreamInfoCollection(IWM source)
+        {
+            int count = 0;
+
+            if (source != null)
+                count = source.I();
+
+            // The array is sized to the total stream count, not the audio count, so callers must
+            // skip null entries.
+            this.streams = HGN.I(count);
+            for (int i = 0; i < count; i++)
+            {
+                DYM stream = source.Z(i);
+                QCN streamType = stream.I();
+
+                // Only streams of type QCN.BB get an entry; every other index keeps its default
+                // null.
+                if (streamType != QCN.BB)
+                    continue;
+
+                IntPtr infoPtr = stream.GB();
+
+                // The native audio description behind the pointer is marshalled into a managed
+                // structure before being wrapped.
+                UCN audioInfo = JGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(infoPtr, Type.GetTypeFromHandle(IGN.I())));
+                this.streams[i] = new AudioStreamInfo(stream, audioInfo);
+            }
+        }
+
+        public AudioStreamInfoCollection(JZM source)
+        {
+            int count = 0;
+
+            // No null check here, unlike the demuxer constructor; a null source throws.
+            count = source.I;
+            this.streams = HGN.I(count);
+            for (int i = 0; i < count; i++)
+                this.streams[i] = new AudioStreamInfo(source[i]);
+        }
+
+        #region JZM Members
+
+        public int I
+        {
+            get
+            {
+                return (int)GGN.I(this.streams);
+            }
+        }
+
+        LZM HZM.this[int index]
+        {
+            get
+            {
+                return this.streams[index];
+            }
+        }
+
+        public NZM this[int index]
+        {
+            get
+            {
+                return this.streams[index];
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal sealed class BHN
+	{
+		internal static VVM I;
+	}
+}

@@ -1,0 +1,455 @@
+using System;
+using System.Runtime.InteropServices;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+using Ws;
+using Ws.Av;
+using Ws.Av.VfW;
+using Ws.Xs;
+using Ws.Xs.IO;
+using Ws.Xs.ComTypes;
+using Ws.Xs.Collections;
+using Av = Ws.Av;
+
+namespace A
+{
+	/// <summary>
+	/// A snapshot of media details. Metadata tags come from the info object when it has them, or
+	/// else from the file at path through the tag codes below.
+	/// </summary>
+	public class MediaInfo : EZM, LWM
+	{
+		private ProgramCollection programs;
+		private string software;
+		private string title;
+		private string copyright;
+		private string track;
+		private string comment;
+		private string subject;
+		private string genre;
+		private JBN pictureInfo;
+		private byte[] picture;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private uint fourCC;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private string fileName;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private string description;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private int bitrate;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private double length;
+
+		public MediaInfo(OWM info) : this(info, string.Empty) { }
+		public MediaInfo(OWM info, string path)
+		{
+			// A null info leaves every field at its default, programs included, so later members
+			// that read programs would fail.
+			if (info != null)
+			{
+				FourCC = info.I();
+				FileName = info.Z();
+				Description = info.AB();
+				Bitrate = info.CB();
+
+				Length = info.BB();
+
+				programs = new ProgramCollection(info.DB());
+
+				LWM stm = info as LWM;
+				if (stm != null)
+				{
+					title = stm.Z();
+					software = stm.I();
+					copyright = stm.AB();
+					track = stm.BB();
+					comment = stm.CB();
+					subject = stm.DB();
+					genre = stm.EB();
+				}
+				else if (!string.IsNullOrEmpty(path))
+				{
+					using (JEN fs = new JEN(path))
+					{
+						title = fs.lg("INAM");
+						software = fs.lg("ISFT");
+						track = fs.lg("ITRK");
+						copyright = fs.lg("ICOP");
+						subject = fs.lg("ISBJ");
+						genre = fs.lg("IGNR");
+						comment = fs.lg("ICMT");
+
+
+						pictureInfo = new JBN();
+						string name;
+						picture = fs.Z("IPIC", out name);
+					}
+				}
+			}
+		}
+		public MediaInfo(EZM other)
+		{
+			if (other != null)
+			{
+				FourCC = other.FourCC;
+				FileName = other.FileName;
+				Description = other.Description;
+				Bitrate = other.Bitrate;
+				Length = other.Length;
+				programs = new ProgramCollection(other.GB);
+				title = other.JB;
+				software = other.KB;
+				copyright = other.MB;
+				track = other.LB;
+				comment = other.OB;
+				subject = other.NB;
+				genre = other.PB;
+			}
+		}
+
+		/// <summary>
+		/// Fills only the parameters that are still null, using the first program. Stream number
+		/// fields start at -1 and keep it when no matching stream is found; the subpicture number
+		/// goes into the video entry.
+		/// </summary>
+		public void GetStreamInfo(ref SBN video, ref SBN audio)
+		{
+			GZM qb = FirstProgram;
+			if (qb != null)
+			{
+				MZM str = FirstVideoStream;
+				if (str != null && video == null)
+				{
+					video = new SBN();
+					// The size field is set to the managed size of the struct, as the native side
+					// reads it.
+					video.I = System.Runtime.InteropServices.Marshal.SizeOf(video);
+					video.Z = qb.ID;
+					video.AB = -1;
+					video.BB = -1;
+					video.AB = str.Id;
+					OZM str2 = FirstSubPictureStream;
+					if (str2 != null)
+					{
+						video.BB = str2.Id;
+					}
+				}
+				NZM nzm = FirstAudioStream;
+				if (nzm != null && audio == null)
+				{
+					audio = new SBN();
+					audio.I = System.Runtime.InteropServices.Marshal.SizeOf(audio);
+					audio.Z = qb.ID;
+					audio.AB = -1;
+					audio.BB = -1;
+					audio.AB = nzm.Id;
+				}
+			}
+		}
+
+		public uint FourCC
+		{
+			get { return fourCC; }
+			private set { fourCC = value; }
+		}
+		public string FileName
+		{
+			get { return fileName; }
+			private set { fileName = value; }
+		}
+		public string Description
+		{
+			get { return description; }
+			private set { description = value; }
+		}
+
+		public int Bitrate
+		{
+			get { return bitrate; }
+			private set { bitrate = value; }
+		}
+		public double Length
+		{
+			get { return length; }
+			private set { length = value; }
+		}
+		public FZM GB
+		{
+			get { return programs; }
+		}
+
+		public GZM FirstProgram
+		{
+			get
+			{
+				// These first-item members return null rather than throwing when the program or
+				// stream list is empty.
+				if (programs.I > 0)
+				{
+					return programs[0];
+				}
+				return null;
+			}
+		}
+
+		public MZM FirstVideoStream
+		{
+			get
+			{
+				if (programs.I > 0)
+				{
+					if (programs[0].VideoStreams.I > 0)
+					{
+						return programs[0].VideoStreams[0];
+					}
+				}
+				return null;
+			}
+		}
+		public NZM FirstAudioStream
+		{
+			get
+			{
+				if (programs.I > 0)
+				{
+					if (programs[0].AudioStreams.I > 0)
+					{
+						return programs[0].AudioStreams[0];
+					}
+				}
+				return null;
+			}
+		}
+		public OZM FirstSubPictureStream
+		{
+			get
+			{
+				if (programs.I > 0)
+				{
+					if (programs[0].SubPicStreams != null)
+					{
+						if (programs[0].SubPicStreams.I > 0)
+						{
+							return programs[0].SubPicStreams[0];
+						}
+					}
+				}
+				return null;
+			}
+		}
+		public string JB
+		{
+			get { return title; }
+		}
+		public string KB
+		{
+			get { return software; }
+		}
+		public string LB
+		{
+			get { return track; }
+		}
+		public string MB
+		{
+			get { return copyright; }
+		}
+		public string NB
+		{
+			get { return subject; }
+		}
+		public string OB
+		{
+			get { return comment; }
+		}
+		public string PB
+		{
+			get { return genre; }
+		}
+
+		public string I() { return software; }
+		public string Z() { return title; }
+		public string AB() { return copyright; }
+		public string BB() { return track; }
+		public string CB() { return comment; }
+
+		public string DB() { return subject; }
+		public string EB() { return genre; }
+
+		public JBN FB() { return pictureInfo; }
+	}
+
+	public class ProgramCollection : FZM
+	{
+		private ProgramInfo[] programs;
+
+		/// <summary>
+		/// Copies every program at once, so the collection does not depend on the source
+		/// afterwards.
+		/// </summary>
+		public ProgramCollection(KWM source)
+		{
+			int e = source.I();
+			programs = new ProgramInfo[e];
+			for (int i = 0; i < e; i++)
+			{
+				programs[i] = new ProgramInfo(source.Z(i));
+			}
+		}
+		public ProgramCollection(FZM source)
+		{
+			int e = source.I;
+			programs = new ProgramInfo[e];
+			for (int i = 0; i < e; i++)
+			{
+				programs[i] = new ProgramInfo(source[i]);
+			}
+		}
+
+		public int I
+		{
+			get { return programs.Length; }
+		}
+
+		public GZM this[int index]
+		{
+			get { return programs[index]; }
+		}
+	}
+
+	public class ProgramInfo : GZM
+	{
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private int id;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private double length;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private int bitrate;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private IZM videoStreams;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private JZM audioStreams;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private KZM subPicStreams;
+
+		public ProgramInfo(JWM source)
+		{
+			ID = source.Z();
+			Length = source.AB();
+			Bitrate = source.BB();
+			IWM iw;
+			int e = source.DB(out iw);
+			VideoStreams = new VideoStreamCollection(iw);
+			int iz = source.EB(out iw);
+			AudioStreams = new TZM(iw);
+
+			IWM iw2;
+			int ia = source.FB(out iw2);
+			SubPicStreams = new UZM(iw2);
+		}
+		public ProgramInfo(GZM other)
+		{
+			ID = other.ID;
+			Length = other.Length;
+			Bitrate = other.Bitrate;
+			VideoStreams = new VideoStreamCollection(other.VideoStreams);
+			AudioStreams = new TZM(other.AudioStreams);
+			SubPicStreams = new UZM(other.SubPicStreams);
+		}
+
+		public int ID
+		{
+			get { return id; }
+			private set { id = value; }
+		}
+		public double Length
+		{
+			get { return length; }
+			private set { length = value; }
+		}
+		public int Bitrate
+		{
+			get { return bitrate; }
+			private set { bitrate = value; }
+		}
+		public IZM VideoStreams
+		{
+			get { return videoStreams; }
+			private set { videoStreams = value; }
+		}
+		public JZM AudioStreams
+		{
+			get { return audioStreams; }
+			private set { audioStreams = value; }
+		}
+
+		public KZM SubPicStreams
+		{
+			get { return subPicStreams; }
+			private set { subPicStreams = value; }
+		}
+	}
+
+	public class VideoStreamCollection : IZM, HZM
+	{
+		private MZM[] streams;
+
+		/// <summary>
+		/// A null source gives an empty collection. Entries whose type isn't video stay null, so
+		/// indexes match the source but some slots can be empty.
+		/// </summary>
+		public VideoStreamCollection(IWM source)
+		{
+			int e = 0;
+			if (source != null)
+			{
+				e = source.I();
+			}
+			streams = DGN.I(e);
+			for (int i = 0; i < e; i++)
+			{
+				DYM mi = source.Z(i);
+				QCN type = mi.I();
+				if (type != QCN.AB)
+				{
+					continue;
+				}
+
+				System.IntPtr p = mi.HB();
+				// The format block is read from native memory by copying it into a managed struct.
+				WCN eb1 = FGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(p, typeof(WCN)));
+				streams[i] = new WZM(mi, eb1);
+			}
+		}
+		public VideoStreamCollection(IZM other)
+		{
+			int num2 = 0;
+			if (other != null)
+			{
+				num2 = other.I;
+			}
+			streams = DGN.I(num2);
+			for (int i = 0; i < num2; i++)
+			{
+				streams[i] = new WZM(other[i]);
+			}
+		}
+
+		public int I
+		{
+			get { return (int)CGN.I(streams); }
+		}
+
+		LZM HZM.this[int index]
+		{
+			get { return streams[index]; }
+		}
+
+		public MZM this[int index]
+		{
+			get { return streams[index]; }
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal sealed class CHN
+	{
+		internal static TVM I;
+	}
+}

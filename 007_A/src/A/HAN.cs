@@ -1,0 +1,77 @@
+namespace A
+{
+	/// <summary>
+	/// Video output size, scaling and mode settings. Each access creates a property wrapper and
+	/// releases it again.
+	/// </summary>
+	public class HAN : GAN
+	{
+		public HAN(ZYM vFfilter) : 
+				base(vFfilter, A.ZWM.OB, A.ZWM.KD)
+		{
+		}
+		
+		public A.OXM Properties
+		{
+			get
+			{
+				return A.FHN.I(this.ComObject);
+			}
+		}
+		/// <summary>
+		/// Each get and set is a native round trip; nothing is cached here.
+		/// </summary>
+		public System.Drawing.Size OutputSize
+		{
+			get
+			{
+				int width;
+				int height;
+				A.OXM properties = this.Properties;
+				properties.Z(out width, out height);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return new System.Drawing.Size(width, height);
+			}
+			set
+			{
+				A.OXM properties = this.Properties;
+				properties.I(value.Width, value.Height);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+		
+		public A.YAN OutputScaling
+		{
+			get
+			{
+				A.OXM properties = this.Properties;
+				A.YAN outputScaling = properties.BB();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return outputScaling;
+			}
+			set
+			{
+				A.OXM properties = this.Properties;
+				properties.AB(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+		
+		public A.XAN OutputMode
+		{
+			get
+			{
+				A.OXM properties = this.Properties;
+				A.XAN tmpProp = properties.DB();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return tmpProp;
+			}
+			set
+			{
+				A.OXM properties = this.Properties;
+				properties.CB(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

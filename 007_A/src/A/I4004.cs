@@ -1,0 +1,122 @@
+namespace A
+{
+	internal sealed class DHN
+	{
+		internal static IYM I(object value)
+		{
+			return value as IYM;
+		}
+	}
+	
+	internal sealed class EHN
+	{
+		internal static HYM I(object value)
+		{
+			return value as HYM;
+		}
+	}
+	
+	internal sealed class FGN
+	{
+		internal static WCN I(object value)
+		{
+			return (WCN)value;
+		}
+	}
+	
+	internal sealed class FHN
+	{
+		internal static OXM I(object value)
+		{
+			return (OXM)value;
+		}
+	}
+	
+	internal sealed class GHN
+	{
+		internal static IXM I(object value)
+		{
+			return (IXM)value;
+		}
+	}
+	
+	internal sealed class HHN
+	{
+		internal static GXM I(object value)
+		{
+			return (GXM)value;
+		}
+	}
+	
+	internal sealed class HIN
+	{
+		internal static UXM I(object value)
+		{
+			return (UXM)value;
+		}
+	}
+	
+	internal sealed class IHN
+	{
+		internal static JXM I(object value)
+		{
+			return (JXM)value;
+		}
+	}
+	
+	internal sealed class JGN
+	{
+		internal static UCN I(object value)
+		{
+			return (UCN)value;
+		}
+	}
+	
+	internal sealed class JHN
+	{
+		internal static QXM I(object value)
+		{
+			return (QXM)value;
+		}
+	}
+	
+	internal sealed class KFN
+	{
+		internal static MYM I(object value)
+		{
+			return (MYM)value;
+		}
+	}
+	
+	internal sealed class KHN
+	{
+		internal static FWM I(object value)
+		{
+			return (FWM)value;
+		}
+	}
+	
+	internal sealed class KIN
+	{
+		internal static NDN I(object value)
+		{
+			return (NDN)value;
+		}
+	}
+	
+	internal sealed class LFN
+	{
+		internal static XYM I(object value)
+		{
+			return (XYM)value;
+		}
+	}
+	
+	internal sealed class LHN
+	{
+		internal static KYM I(object value)
+		{
+			return value as KYM;
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace A
+{
+	public delegate void CAN(object sender, DAN e);
+}

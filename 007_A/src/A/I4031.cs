@@ -1,0 +1,157 @@
+namespace A
+{
+	using System;
+	using System.ComponentModel;
+	
+	internal sealed class MGN
+	{
+		internal static PWM I(object value)
+		{
+			return value as PWM;
+		}
+	}
+	
+	internal sealed class MHN
+	{
+		internal static JYM I(object value)
+		{
+			return value as JYM;
+		}
+	}
+	
+	internal sealed class NFN
+	{
+		internal static DVM I(object value)
+		{
+			return (DVM)value;
+		}
+	}
+	
+	internal sealed class NGN
+	{
+		internal static UVM I(object value)
+		{
+			return (UVM)value;
+		}
+	}
+	
+	internal sealed class NHN
+	{
+		internal static AXM I(object value)
+		{
+			return (AXM)value;
+		}
+	}
+	
+	internal sealed class OGN
+	{
+		internal static EventHandler I(object value)
+		{
+			return (EventHandler)value;
+		}
+	}
+	
+	internal sealed class OHN
+	{
+		internal static FXM I(object value)
+		{
+			return (FXM)value;
+		}
+	}
+	
+	internal sealed class PGN
+	{
+		internal static ProgressChangedEventHandler I(object value)
+		{
+			return (ProgressChangedEventHandler)value;
+		}
+	}
+	
+	internal sealed class PHN
+	{
+		internal static BXM I(object value)
+		{
+			return (BXM)value;
+		}
+	}
+	
+	internal sealed class PIN
+	{
+		internal static TEN I(object value)
+		{
+			return (TEN)value;
+		}
+	}
+	
+	internal sealed class QGN
+	{
+		internal static CAN I(object value)
+		{
+			return (CAN)value;
+		}
+	}
+	
+	internal sealed class QHN
+	{
+		internal static CXM I(object value)
+		{
+			return (CXM)value;
+		}
+	}
+	
+	internal sealed class SHN
+	{
+		internal static SAN I(object value)
+		{
+			return (SAN)value;
+		}
+	}
+	
+	internal sealed class UHN
+	{
+		internal static TAN I(object value)
+		{
+			return (TAN)value;
+		}
+	}
+	
+	internal sealed class WHN
+	{
+		internal static CYM I(object value)
+		{
+			return (CYM)value;
+		}
+	}
+	
+	internal sealed class YEN
+	{
+		internal static EXM I(object value)
+		{
+			return (EXM)value;
+		}
+	}
+	
+	internal sealed class YFN
+	{
+		internal static EWM I(object value)
+		{
+			return (EWM)value;
+		}
+	}
+	
+	internal sealed class ZFN
+	{
+		internal static LWM I(object value)
+		{
+			return value as LWM;
+		}
+	}
+	
+	internal sealed class ZGN
+	{
+		internal static BAN I(object value)
+		{
+			return (BAN)value;
+		}
+	}
+}

@@ -1,0 +1,58 @@
+namespace A
+{
+	internal sealed class BIN
+	{
+		internal static void I(ref EBN value)
+		{
+			value = default(EBN);
+		}
+	}
+	
+	internal sealed class HFN
+	{
+		internal static void I(ref HDN value)
+		{
+			value = default(HDN);
+		}
+	}
+	
+	internal sealed class PFN
+	{
+		internal static void I(ref KBN value)
+		{
+			value = default(KBN);
+		}
+	}
+	
+	internal sealed class UFN
+	{
+		internal static void I(ref GCN value)
+		{
+			value = default(GCN);
+		}
+	}
+	
+	internal sealed class VFN
+	{
+		internal static void I(ref JCN value)
+		{
+			value = default(JCN);
+		}
+	}
+	
+	internal sealed class MFN
+	{
+		internal static bool I(string left, string right)
+		{
+			return left != right;
+		}
+	}
+	
+	internal sealed class MIN
+	{
+		internal static string I(string left, string right)
+		{
+			return left + right;
+		}
+	}
+}

@@ -1,0 +1,62 @@
+namespace A
+{
+	using System;
+	
+	
+	/// <summary>
+	/// Buffer time and timestamp settings for a video source, read and written through the native
+	/// property object.
+	/// </summary>
+	public class IAN : GAN
+	{
+		public IAN(ZYM vFfilter) : 
+				base(vFfilter, A.ZWM.LB, A.ZWM.FD)
+		{
+		}
+		
+		public A.IXM Properties
+		{
+			get
+			{
+				return A.GHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// Every access makes a new property wrapper and releases it afterwards.
+		/// </summary>
+		public double MaxBufferTime
+		{
+			get
+			{
+				A.IXM properties = this.Properties;
+				double maxBufferTime = properties.Z();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return maxBufferTime;
+			}
+			set
+			{
+				A.IXM properties = this.Properties;
+				properties.I(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+		
+		public bool UseDeviceTimestamp
+		{
+			get
+			{
+				A.IXM properties = this.Properties;
+				System.Boolean useDeviceTimestamp = properties.BB();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return useDeviceTimestamp;
+			}
+			set
+			{
+				A.IXM properties = this.Properties;
+				properties.AB(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

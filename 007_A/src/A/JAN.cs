@@ -1,0 +1,44 @@
+namespace A
+{
+	using System;
+	
+	
+	/// <summary>
+	/// The docking flag for a video source.
+	/// </summary>
+	public class JAN : GAN
+	{
+		public JAN(ZYM vFfilter) : 
+				base(vFfilter, A.ZWM.RB, A.ZWM.MD)
+		{
+		}
+		
+		public A.GXM Properties
+		{
+			get
+			{
+				return A.HHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// The value is not cached; each access is a native call.
+		/// </summary>
+		public bool Docked
+		{
+			get
+			{
+				A.GXM properties = this.Properties;
+				System.Boolean tmpDock = properties.Z();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return tmpDock;
+			}
+			set
+			{
+				A.GXM properties = this.Properties;
+				properties.I(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

@@ -1,0 +1,346 @@
+using System;
+using System.Security;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
+using System.Drawing;
+using System.Text;
+using System.IO;
+
+namespace A
+{
+	public class JEN : IDisposable
+	{
+		private SEN editor;
+		
+		private REN syncReader;
+		
+		private TEN headerInfo;
+		
+		private bool isOpen;
+		
+		public const string kj = "title";
+		
+		public const string kk = "author";
+		
+		public const string kl = "copyright";
+		
+		public const string BB = "WM/AlbumTitle";
+		
+		public const string CB = "WM/Track";
+		
+		public const string DB = "WM/Genre";
+		
+		public const string EB = "WM/Year";
+		
+		public const string FB = "Duration";
+		
+		public const string GB = "WM/Picture";
+		
+		public const string HB = "WM/Composer";
+		
+		public const string IB = "WM/Publisher";
+		
+		public JEN(string fileName)
+		{
+			int iResult = KEN.I(out this.editor);
+			if (this.editor != null)
+			{
+				iResult = this.editor.I(fileName);
+				this.isOpen = iResult == 0;
+				if (this.isOpen)
+				{
+					this.headerInfo = PIN.I(this.editor);
+				}
+				else
+				{
+					this.Dispose();
+				}
+			}
+		}
+		
+		public JEN(IStream stream)
+		{
+			int iResult = KEN.I(IntPtr.Zero, LEN.I, out this.syncReader);
+			if (this.syncReader != null)
+			{
+				iResult = this.syncReader.SB(stream);
+				this.isOpen = iResult == 0;
+				if (this.isOpen)
+				{
+					this.headerInfo = PIN.I(this.syncReader);
+				}
+				else
+				{
+					this.Dispose();
+				}
+			}
+		}
+		
+		~JEN()
+		{
+			this.I(false);
+		}
+		
+		public void Dispose()
+		{
+			this.I(true);
+			GC.SuppressFinalize(this);
+		}
+		
+		protected virtual void I(bool disposing)
+		{
+			if (this.editor != null)
+			{
+				if (this.isOpen)
+				{
+					if (disposing)
+					{
+						int iResult = this.editor.Z();
+					}
+				}
+				this.isOpen = false;
+				Marshal.FinalReleaseComObject(this.editor);
+				this.editor = NIN.I;
+			}
+			if (this.syncReader != null)
+			{
+				if (this.isOpen)
+				{
+					if (disposing)
+					{
+						try
+						{
+							this.syncReader.Z();
+						}
+						catch
+						{
+						}
+					}
+				}
+				this.isOpen = false;
+				Marshal.FinalReleaseComObject(this.syncReader);
+				this.syncReader = OIN.I;
+			}
+		}
+		
+		public bool Z()
+		{
+			if (this.editor != null)
+			{
+				return this.editor.AB() == 0;
+			}
+			return false;
+		}
+		
+		public byte[] Z(string name)
+		{
+			if (this.headerInfo == null)
+			{
+				return null;
+			}
+			try
+			{
+				ushort streamNumber = 0;
+				UEN dataType;
+				byte[] array = DFN.I;
+				ushort length = 0;
+				int hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
+				if (hresult == 0)
+				{
+					array = JFN.I((int)length);
+					hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
+				}
+				return array;
+			}
+			catch
+			{
+				return DFN.I;
+			}
+		}
+		
+		public Image lf(string name)
+		{
+			byte[] array = this.Z(name);
+			if (array != null)
+			{
+				if ((int)ZEN.I(array) > 17)
+				{
+					int offset = 17;
+					this.SkipString(array, ref offset);
+					this.SkipString(array, ref offset);
+					if (offset < (int)ZEN.I(array) - 1)
+					{
+						Stream loadStream = new MemoryStream(array, offset, (int)ZEN.I(array) - offset);
+						try
+						{
+							return Image.FromStream(loadStream);
+						}
+						catch (Exception)
+						{
+						}
+					}
+				}
+			}
+			return null;
+		}
+		
+		public byte[] Z(string name, out string mimeType)
+		{
+			byte[] array = this.Z(name);
+			if (array != null)
+			{
+				if ((int)ZEN.I(array) > 17)
+				{
+					int offset = 17;
+					mimeType = this.ReadString(array, ref offset);
+					this.SkipString(array, ref offset);
+					if (offset < (int)ZEN.I(array) - 1)
+					{
+						byte[] array2 = JFN.I((int)ZEN.I(array) - offset);
+						Array.Copy(array, offset, array2, 0, array2.Length);
+						return array2;
+					}
+				}
+			}
+			mimeType = string.Empty;
+			return null;
+		}
+		
+		private string ReadString(byte[] bytes, ref int offset)
+		{
+			int start = offset;
+			for (int i = offset; i < (int)ZEN.I(bytes); i += 2)
+			{
+				if (BitConverter.ToInt16(bytes, i) == 0)
+				{
+					offset = i + 2;
+					return Encoding.Unicode.GetString(bytes, start, i - start);
+				}
+			}
+			offset = (int)ZEN.I(bytes) - 1;
+			return string.Empty;
+		}
+		
+		private void SkipString(byte[] bytes, ref int offset)
+		{
+			int position = offset;
+			while (position < (int)ZEN.I(bytes))
+			{
+				if (BitConverter.ToInt16(bytes, position) == 0)
+				{
+					offset = position + 2;
+					return;
+				}
+				position += 2;
+			}
+			offset = (int)ZEN.I(bytes) - 1;
+		}
+		
+		public string lg(string name)
+		{
+			byte[] array = this.Z(name);
+			if (array != null)
+			{
+				return this.DecodeString(array, (int)ZEN.I(array));
+			}
+			return string.Empty;
+		}
+		
+		public bool AB(string name, string value)
+		{
+			if (this.headerInfo == null)
+			{
+				return false;
+			}
+			bool result;
+			try
+			{
+				ushort streamNumber = 0;
+				byte[] array = DFN.I;
+				ushort length = 0;
+				array = this.ToUnicodeBytes(value);
+				length = (ushort)ZEN.I(array);
+				int hresult = this.headerInfo.BB(streamNumber, name, UEN.Z, array, length);
+				result = (hresult == 0);
+			}
+			catch
+			{
+				result = false;
+			}
+			return result;
+		}
+		
+		public bool Z(string name, long value)
+		{
+			bool result;
+			try
+			{
+				ushort streamNumber = 0;
+				byte[] array = DFN.I;
+				ushort length = 0;
+				array = BitConverter.GetBytes(value);
+				length = (ushort)ZEN.I(array);
+				int hresult = this.headerInfo.BB(streamNumber, name, UEN.CB, array, length);
+				result = (hresult == 0);
+			}
+			catch
+			{
+				result = false;
+			}
+			return result;
+		}
+		
+		private byte[] ToUnicodeBytes(string value)
+		{
+			if (!string.IsNullOrEmpty(value))
+			{
+				byte[] bytes = Encoding.Unicode.GetBytes(value);
+				return bytes;
+			}
+			return JFN.I(0);
+		}
+		
+		private string DecodeString(byte[] bytes, int length)
+		{
+			string result = string.Empty;
+			if (length == 0)
+			{
+				result = string.Empty;
+			}
+			else if (Convert.ToInt16(bytes[0]) == 254 && Convert.ToInt16(bytes[1]) == 255)
+			{
+				result = string.Empty;
+				if (4 <= length)
+				{
+					for (int i = 0; i < (int)ZEN.I(bytes) - 2; i += 2)
+					{
+						result = result + Convert.ToString(BitConverter.ToChar(bytes, i));
+					}
+				}
+			}
+			else if (Convert.ToInt16(bytes[0]) == 255 && Convert.ToInt16(bytes[1]) == 254)
+			{
+				result = string.Empty;
+				if (4 <= length)
+				{
+					for (int i = 0; i < (int)ZEN.I(bytes) - 2; i += 2)
+					{
+						result = result + Convert.ToString(BitConverter.ToChar(bytes, i));
+					}
+				}
+			}
+			else
+			{
+				result = string.Empty;
+				if (length >= 2)
+				{
+					for (int i = 0; i < (int)ZEN.I(bytes) - 2; i += 2)
+					{
+						result = result + Convert.ToString(BitConverter.ToChar(bytes, i));
+					}
+				}
+			}
+			return result;
+		}
+	}
+}

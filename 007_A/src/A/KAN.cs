@@ -1,0 +1,43 @@
+namespace A
+{
+	/// <summary>
+	/// Border rectangle settings for a video source.
+	/// </summary>
+	public class KAN : GAN
+	{
+		public KAN(ZYM vFfilter) : 
+				base(vFfilter, A.ZWM.MB, A.ZWM.GD)
+		{
+		}
+		
+		public A.JXM Properties
+		{
+			get
+			{
+				return A.IHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// The native QDN rectangle is converted to a System.Drawing.Rectangle on each access.
+		/// </summary>
+		public System.Drawing.Rectangle Borders
+		{
+			get
+			{
+				A.JXM properties = this.Properties;
+				A.QDN rectangle = properties.Z();
+				System.Drawing.Rectangle result = rectangle.I();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return result;
+			}
+			set
+			{
+				A.JXM properties = this.Properties;
+				A.QDN rectangle = new A.QDN(value);
+				properties.I(rectangle);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Security;
+using System.Runtime.InteropServices;
+
+namespace A
+{
+	internal class KEN
+	{
+		[DllImport("WMVCore.dll", EntryPoint = "WMCreateEditor", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
+		public static extern int I([MarshalAs(UnmanagedType.Interface)] out SEN editor);
+		
+		[DllImport("WMVCore.dll", EntryPoint = "WMCreateSyncReader", SetLastError = true, ExactSpelling = true)]
+		[SuppressUnmanagedCodeSecurity]
+		public static extern int I(nint certificate, LEN rights, out REN reader);
+	}
+}

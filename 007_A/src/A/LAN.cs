@@ -1,0 +1,84 @@
+namespace A
+{
+	/// <summary>
+	/// A playlist-like collection on the native property object.
+	/// </summary>
+	public class LAN : GAN
+	{
+		public LAN(ZYM vFfilter) : 
+				base(vFfilter, A.ZWM.HB, A.ZWM.AD)
+		{
+		}
+		
+		public A.QXM Properties
+		{
+			get
+			{
+				return A.JHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// The returned element is a new COM reference that the caller owns.
+		/// </summary>
+		public A.PXM Add(A.EYM pTimeline)
+		{
+			A.QXM handler = this.Properties;
+			A.PXM pElement = handler.I(pTimeline);
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			return pElement;
+		}
+		
+		/// <summary>
+		/// The URL and file type are passed through unchecked.
+		/// </summary>
+		public A.PXM Add(string mURL, A.UIL mFileType)
+		{
+			A.QXM handler = this.Properties;
+			A.PXM pElement = handler.Z(mURL, mFileType);
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			return pElement;
+		}
+		
+		public A.PXM Add(A.LYM pBStr)
+		{
+			A.QXM handler = this.Properties;
+			A.PXM pElement = handler.AB(pBStr);
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			return pElement;
+		}
+		
+		/// <summary>
+		/// The count is read from the native side each time, so it reflects changes made elsewhere.
+		/// </summary>
+		public int GetCount()
+		{
+			A.QXM handler = this.Properties;
+			int pCount = handler.BB();
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			return pCount;
+		}
+		
+		/// <param name="mIndex">
+		/// The zero-based index of the item to retrieve.
+		/// </param>
+		public A.PXM GetItem(int mIndex)
+		{
+			A.QXM handler = this.Properties;
+			A.PXM pElement = handler.CB(mIndex);
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			return pElement;
+		}
+		
+		/// <summary>
+		/// The meaning of a value that is not found depends on the native object.
+		/// </summary>
+		public int IndexOf(A.PXM pItem)
+		{
+			A.QXM handler = this.Properties;
+			int pIndex = handler.DB(pItem);
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			return pIndex;
+		}
+	}
+}

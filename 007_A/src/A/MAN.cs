@@ -1,0 +1,32 @@
+namespace A
+{
+	/// <summary>
+	/// Title access for a video source.
+	/// </summary>
+	public class MAN : GAN
+	{
+		public MAN(ZYM vFfilter) : 
+				base(vFfilter, A.ZWM.I, A.ZWM.YD)
+		{
+		}
+		
+		public A.FWM Properties
+		{
+			get
+			{
+				return A.KHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// The returned title object belongs to the caller.
+		/// </summary>
+		public A.LYM GetTitle()
+		{
+			A.FWM properties = this.Properties;
+			A.LYM title = properties.I();
+			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			return title;
+		}
+	}
+}

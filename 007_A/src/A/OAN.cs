@@ -1,0 +1,58 @@
+namespace A
+{
+	/// <summary>
+	/// Audio and video stream index selection on the stream chain object.
+	/// </summary>
+	public class OAN : NAN
+	{
+		public OAN(AZM _FilterGraph) : 
+				base(_FilterGraph, A.ZWM.JB, A.ZWM.DD)
+		{
+		}
+		
+		public A.AXM Properties
+		{
+			get
+			{
+				return A.NHN.I(this.ComObject);
+			}
+		}
+		
+		public int AudioStream
+		{
+			get
+			{
+				A.AXM properties = this.Properties;
+				int audio = properties.Z();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return audio;
+			}
+			set
+			{
+				A.AXM properties = this.Properties;
+				properties.I(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+		
+		/// <summary>
+		/// AAN sets this to 2 each time a source is connected.
+		/// </summary>
+		public int VideoStream
+		{
+			get
+			{
+				A.AXM properties = this.Properties;
+				int video = properties.BB();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return video;
+			}
+			set
+			{
+				A.AXM properties = this.Properties;
+				properties.AB(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

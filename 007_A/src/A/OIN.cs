@@ -1,0 +1,12 @@
+namespace A {
+/// <summary>
+/// Process-wide holder for one instance; null until something assigns it.
+/// </summary>
+internal sealed class OIN {
+internal
+
+static
+REN
+I  ;
+}
+}

@@ -1,0 +1,110 @@
+namespace A {
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using EventHandler=System.EventHandler;
+/// <summary>
+/// Member order fixes the vtable slots; keep it in step with the native declaration.
+/// </summary>
+[
+ComImport,
+Guid
+(
+"10CA4A98-A525-42a5-9282-DD64406261B2"
+) ,
+
+InterfaceType
+(
+ComInterfaceType.InterfaceIsIUnknown
+)
+]
+public interface OWM
+{
+
+
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+uint
+I() ;
+
+
+ 
+/// <summary>
+/// Not PreserveSig: a failing result raises an exception instead of returning.
+/// </summary>
+string
+Z() ;
+
+
+ 
+string
+AB() ;
+
+
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+double
+BB() ;
+
+
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+int
+CB() ;
+
+
+ /// <summary>
+ /// Marshalled as an interface pointer, so the caller receives a runtime callable wrapper.
+ /// </summary>
+ [
+return: MarshalAs
+(UnmanagedType.Interface)]
+KWM
+DB() ;
+
+
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+bool
+EB() ;
+
+
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+uint
+FB() ;
+
+
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+uint
+GB() ;
+
+
+ /// <summary>
+ /// Struct returned by value; its managed layout has to match the native one.
+ /// </summary>
+ [
+MethodImpl
+(MethodImplOptions.PreserveSig)
+]
+KBN
+HB
+(
+int
+I
+) ;
+}
+}

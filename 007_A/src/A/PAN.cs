@@ -1,0 +1,44 @@
+namespace A
+{
+	using System;
+	
+	
+	/// <summary>
+	/// The server buffering setting for the audio chain.
+	/// </summary>
+	public class PAN : NAN
+	{
+		public PAN(AZM _FilterGraph) : 
+				base(_FilterGraph, A.ZWM.KB, A.ZWM.ED)
+		{
+		}
+		
+		public A.FXM Properties
+		{
+			get
+			{
+				return A.OHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// The value is read or written on the native side each time.
+		/// </summary>
+		public bool DisableServerBuffering
+		{
+			get
+			{
+				A.FXM properties = this.Properties;
+				System.Boolean disableServerBuffering = properties.Z();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return disableServerBuffering;
+			}
+			set
+			{
+				A.FXM properties = this.Properties;
+				properties.I(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+namespace A
+{
+	/// <summary>
+	/// The priority setting for the audio chain. AAN writes 0 here when priority is disabled.
+	/// </summary>
+	public class QAN : NAN
+	{
+		public QAN(AZM _FilterGraph) : 
+				base(_FilterGraph, A.ZWM.DB, A.ZWM.ZC)
+		{
+		}
+		
+		public A.BXM Properties
+		{
+			get
+			{
+				return A.PHN.I(this.ComObject);
+			}
+		}
+		
+		/// <summary>
+		/// This is not cached; each access creates and releases a property wrapper.
+		/// </summary>
+		public int Priority
+		{
+			get
+			{
+				A.BXM properties = this.Properties;
+				int priority = properties.Z();
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				return priority;
+			}
+			set
+			{
+				A.BXM properties = this.Properties;
+				properties.I(value);
+				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace A {
+/// <summary>
+/// Static holder, null until assigned.
+/// </summary>
+internal sealed
+class
+RFN
+{
+internal
+static
+DVM
+I  ;
+}
+}

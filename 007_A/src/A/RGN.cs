@@ -1,0 +1,15 @@
+namespace A {
+/// <summary>
+/// Static holder, null until assigned.
+/// </summary>
+internal
+sealed
+class
+RGN
+{
+internal
+static
+EYM
+I  ;
+}
+}

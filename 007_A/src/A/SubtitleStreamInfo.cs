@@ -1,0 +1,199 @@
+using System.Diagnostics;
+using Helper.Interfaces;
+using OSP.Media.Demux;
+
+namespace A
+{
+    /// <summary>
+    /// Stands alone rather than deriving from StreamInfo and keeps its own copy of the common
+    /// fields, so subtitle entries can be built without the base stream constructor.
+    /// </summary>
+    public class SubtitleStreamInfo : OZM, LZM
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private int id;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private uint fourCC;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string codecName;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string codecDescription;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private int bitrate;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private double length;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private SCN subPicType;
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string language;
+
+        /// <summary>
+        /// Subtitle streams carry no bitrate or length, so both are always zero; CodecDescription
+        /// is never set here and stays null.
+        /// </summary>
+        public SubtitleStreamInfo(DYM stream)
+        {
+            this.Id = stream.Z();
+            this.FourCC = (uint)stream.AB();
+            // CodecName is taken from DB(), which StreamInfo uses for the description rather than
+            // the name.
+            this.CodecName = stream.DB();
+            this.Bitrate = 0;
+            this.Length = 0.0;
+            this.Language = stream.VB();
+
+            QCN streamType = stream.I();
+            // Only QCN.DB maps to SCN.AB; QCN.CB and every other type map to SCN.Z.
+            switch (streamType)
+            {
+                case QCN.DB:
+                    this.SubPicType = SCN.AB;
+                    break;
+
+                case QCN.CB:
+                    this.SubPicType = SCN.Z;
+                    break;
+
+                default:
+                    this.SubPicType = SCN.Z;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Used when a dedicated subtitle description exists; SubPicType comes directly from it
+        /// instead of being derived from the stream type.
+        /// </summary>
+        public SubtitleStreamInfo(PWM subtitleInfo)
+        {
+            this.Id = subtitleInfo.Z();
+            this.FourCC = (uint)subtitleInfo.AB();
+            this.CodecName = subtitleInfo.CB();
+            this.Bitrate = 0;
+            this.Length = 0.0;
+            this.Language = subtitleInfo.BB();
+            this.SubPicType = subtitleInfo.I();
+        }
+
+        public SubtitleStreamInfo(OZM source)
+        {
+            this.Id = source.Id;
+            this.FourCC = source.FourCC;
+            this.CodecName = source.CodecName;
+            this.CodecDescription = source.CodecDescription;
+            // Bitrate and length are forced to zero rather than copied, keeping the rule that
+            // subtitles report neither.
+            this.Bitrate = 0;
+            this.Length = 0.0;
+            this.Language = source.Language;
+            this.SubPicType = source.SubPicType;
+        }
+
+
+        #region OZM Members
+
+        public int Id
+        {
+            get
+            {
+                return this.id;
+            }
+            private set
+            {
+                this.id = value;
+            }
+        }
+
+        public uint FourCC
+        {
+            get
+            {
+                return this.fourCC;
+            }
+            private set
+            {
+                this.fourCC = value;
+            }
+        }
+
+        public string CodecName
+        {
+            get
+            {
+                return this.codecName;
+            }
+            private set
+            {
+                this.codecName = value;
+            }
+        }
+
+        public string CodecDescription
+        {
+            get
+            {
+                return this.codecDescription;
+            }
+            private set
+            {
+                this.codecDescription = value;
+            }
+        }
+
+        public int Bitrate
+        {
+            get
+            {
+                return this.bitrate;
+            }
+            private set
+            {
+                this.bitrate = value;
+            }
+        }
+
+        public double Length
+        {
+            get
+            {
+                return this.length;
+            }
+            private set
+            {
+                this.length = value;
+            }
+        }
+
+        public SCN SubPicType
+        {
+            get
+            {
+                return this.subPicType;
+            }
+            private set
+            {
+                this.subPicType = value;
+            }
+        }
+
+        public string Language
+        {
+            get
+            {
+                return this.language;
+            }
+            private set
+            {
+                this.language = value;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,76 @@
+using OSP.Media.Demux;
+using Helper.Interfaces;
+
+namespace A
+{
+    /// <summary>
+    /// Unlike the audio collection, every demuxer stream gets an entry here, whatever its type.
+    /// </summary>
+    public class SubtitleStreamInfoCollection : KZM, HZM
+    {
+        private OZM[] streams;
+
+        public SubtitleStreamInfoCollection(IWM source)
+        {
+            int count = 0;
+
+            if (source != null)
+                count = source.I();
+
+            this.streams = LGN.I(count);
+            for (int i = 0; i < count; i++)
+            {
+                DYM stream = source.Z(i);
+                // Streams with a dedicated subtitle description use it; the rest fall back to the
+                // raw stream data.
+                PWM subtitleInfo = MGN.I(stream);
+
+                if (subtitleInfo != null)
+                    this.streams[i] = new SubtitleStreamInfo(subtitleInfo);
+
+                else
+                    this.streams[i] = new SubtitleStreamInfo(stream);
+            }
+        }
+
+        public SubtitleStreamInfoCollection(KZM source)
+        {
+            int count = 0;
+
+            // A null source throws here, since only the demuxer constructor guards against null.
+            count = source.I;
+            this.streams = LGN.I(count);
+
+            for (int i = 0; i < count; i++)
+                this.streams[i] = new SubtitleStreamInfo(source[i]);
+        }
+
+        #region KZM Members
+
+        public int I
+        {
+            get
+            {
+                return (int)KGN.I(this.streams);
+            }
+        }
+
+        LZM HZM.this[int index]
+        {
+            get
+            {
+                return this.streams[index];
+            }
+        }
+
+
+        public OZM this[int index]
+        {
+            get
+            {
+                return this.streams[index];
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,100 @@
+using System.ComponentModel;
+
+using Ws.Av;
+using Ws.Av.VfW;
+
+
+namespace A
+{
+	public partial class MediaEncoder : CVM
+	{
+		public class OutputSettings
+		{
+			private EVM writer;
+
+			private TBN limitMode;
+			private uint limitValue = 0;
+			internal OutputSettings(EVM writer)
+			{
+				this.writer = writer;
+			}
+
+			/// <summary>
+			/// The mode and value are always stored, but only the time or size mode is sent to the
+			/// writer.
+			/// </summary>
+			public void SetLimit(TBN mode, uint value)
+			{
+				limitMode = mode;
+				limitValue = value;
+				switch (mode)
+				{
+					case TBN.AB:
+						writer.HB(value);
+						break;
+					case TBN.Z:
+						writer.IB(value);
+						break;
+				}
+			}
+			public void SetTimeLimit(uint milliseconds)
+			{
+				SetLimit(TBN.Z, milliseconds);
+			}
+			/// <summary>
+			/// Seconds become milliseconds; the cast drops the fraction, so 1.9999 s gives 1999 ms.
+			/// </summary>
+			public void SetTimeLimit(double seconds)
+			{
+				uint i1 = (uint)(seconds * 1000);
+				SetLimit(TBN.Z, i1);
+			}
+			public void SetSizeLimit(uint size)
+			{
+				SetLimit(TBN.AB, size);
+			}
+
+			public TBN LimitMode
+			{
+				get { return limitMode; }
+			}
+			public uint LimitValue
+			{
+				get { return limitValue; }
+			}
+
+			public int Count
+			{
+				get { return writer.JB(); }
+			}
+			public string this[int index]
+			{
+				get { return writer.KB(index); }
+			}
+		}
+	}
+
+	/// <summary>
+	/// Setting Cancel in a handler makes the progress callback return 1 to the native graph.
+	/// </summary>
+	public class EncodeProgressEventArgs : CancelEventArgs
+	{
+		private WYM state;
+		private int percent;
+
+		public EncodeProgressEventArgs(WYM state, int percent)
+		{
+			this.state = state;
+			this.percent = percent;
+		}
+
+		public WYM State
+		{
+			get { return state; }
+		}
+		public int Percent
+		{
+			get { return percent; }
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using A;
+
+namespace ZALRELIN.Device.Android.DataItems.Messaging
+{
+	using ZALRELIN.Device;
+
+	internal partial class SM : ZALRELIN.Device.DataItemList<YM, OOH>, NOH, APH, WJK, UJK, QJK, TJK
+	{
+		private c I;
+		private RJK ny;
+
+		internal SM(c I)
+		{
+			this.I = I;
+		}
+
+		void NOH.Clear()
+		{
+			base.Clear();
+		}
+
+		bool NOH.UL(OOH I)
+		{
+			return base.Remove(I);
+		}
+
+		void NOH.RemoveAt(int I)
+		{
+			base.RemoveAt(I);
+		}
+
+		OOH NOH.get_VL(int I)
+		{
+			return base[I];
+		}
+
+		int QJK.SyncVersion
+		{
+			get { return base.HZ; }
+		}
+	}
+}

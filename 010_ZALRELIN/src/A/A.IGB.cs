@@ -1,0 +1,565 @@
+using System;
+using System.Threading;
+ 
+namespace A
+{
+    /// <summary>
+    /// Live message store for a device. It owns the thread list and forwards change events to
+    /// subscribers.
+    /// </summary>
+    internal class IGB : WDI, NBI, DBI
+    {
+		public IGB(XZ device) {
+			this.device = device;
+			this.threadList = new JGB(this);
+		}
+ 
+		internal void NHB() {
+			this.threadList.NHB();
+		}
+ 
+		public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out AGK result) { throw new NotSupportedException(); }
+ 
+		/// <summary>
+		/// Copies the delegate into a local first, so a handler removed on another thread between
+		/// the check and the call cannot cause a null call.
+		/// </summary>
+		internal void NHB(YDI args) {
+			XDI handler = this.eventHandlers;
+			if (handler != null) {
+				handler(this, args);
+			}
+		}
+ 
+		/// <summary>
+		/// A full sync only empties the list in memory and reports completion at once; it does not
+		/// reload here.
+		/// </summary>
+		public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+			threadList.ListClear();
+			return new TTK(true, handler, state);
+		}
+ 
+		public AGK YB(OBI selection, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		{
+			switch (selection)
+			{
+				case OBI.Add:
+					return new TTK(true, handler, state);
+				case OBI.Changed:
+					// When change tracking is not supported, a changed-only sync finishes with no
+					// work rather than failing.
+					if (threadList.SyncState == ZGK.NotSupported)
+						return new TTK(true, handler, state);
+					return threadList.Z(handler, state);
+				case OBI.All:
+					return XB(handler, state);
+				default:
+					throw new ArgumentOutOfRangeException("syncItem");
+			}
+		}
+ 
+		public AGK ZB(OBI selection, ZALRELIN.Device.SyncCompletedHandler handler, object state) { return null; }
+ 
+		public int PO {
+			get {
+				int cnt = 0;
+				// Without change tracking the count comes from WO.Z instead of walking every
+				// thread.
+				if (((OUB<MGB, BEI>)threadList).NHB == ZGK.NotSupported)
+				{
+					cnt = threadList.WO.Z;
+				}
+				else
+				{
+					foreach (MGB folder in threadList)
+						cnt += folder.HBB.Count;
+				}
+				return cnt;
+			}
+		}
+ 
+		public XZ PS {
+			get { return device; }
+		}
+ 
+		AEI WDI.DBB {
+			get { return this.threadList; }
+		}
+ 
+		public JGB DBB {
+			get { return this.threadList; }
+		}
+ 
+		ZDI WDI.EBB {
+			get { return null; }
+		}
+ 
+		public CEI IC {
+			get { return CEI.Messages; }
+		}
+
+		/// <summary>
+		/// Lock-free add and remove: each loop retries until no other thread changed the list in
+		/// between, so no subscription is lost.
+		/// </summary>
+		public event XDI TO {
+			add
+			{
+				XDI xHandler = this.eventHandlers;
+				XDI xHandler2;
+				do
+				{
+					xHandler2 = xHandler;
+					xHandler = Interlocked.CompareExchange<XDI>(ref this.eventHandlers, (XDI)Delegate.Combine(xHandler2, value), xHandler);
+				}
+				while (xHandler != xHandler2);
+			}
+			remove
+			{
+				XDI xHandler = eventHandlers;
+				XDI xHandler2;
+				do
+				{
+					xHandler2 = xHandler;
+					xHandler = Interlocked.CompareExchange<XDI>(ref eventHandlers, (XDI)Delegate.Remove(xHandler2, value), xHandler);
+				}
+				while (xHandler != xHandler2);
+			}
+		}
+ 
+		private XZ device;
+		private JGB threadList;
+		private XDI eventHandlers;
+ 
+		const CEI dataClass = CEI.Messages;
+    }
+ 
+ 
+    /// <summary>
+    /// All threads of the device, loaded from and saved to the backup store under one key.
+    /// </summary>
+    internal class JGB : PUB<MGB, BEI>, AEI
+    {
+        internal JGB(IGB owner)
+		{
+            this.owner = owner;
+        }
+ 
+        private void LoadThreads(ZEB data)
+        {
+            // Clears first so that loading twice never duplicates threads.
+            this.ListClear();
+ 
+			if (data != null)
+			{
+				// Threads and Items are not checked for null, so a saved thread without a message
+				// array fails here.
+				foreach (AFB thread in data.Threads)
+				{
+					MGB folder = new MGB(owner, thread);
+					base.ListAdd(folder);
+					// AU runs after ListAdd, so each folder and message is in its list before AU
+					// is called on it.
+					folder.AU();
+					foreach (BFB msg in thread.Items)
+					{
+						LGB item = new LGB(folder, msg);
+						folder.HBB.ListAdd(item);
+						item.AU();
+					}
+				}
+			}
+        }
+ 
+        protected override bool XQ(ITK operation, object state)
+        {
+            // The same key is used for save, so loading returns what the last save wrote.
+            ZEB o = owner.PS.RC.NHB<ZEB>(KHB.I(1493));
+            this.LoadThreads(o);
+            return true;
+        }
+ 
+        protected override bool IR(ITK operation, object state)
+        {
+            ZEB o = new ZEB();
+            o.Threads = base.GetRecords<AFB>();
+ 
+            foreach (MGB folder in this)
+            {
+                // Child arrays are put back into the thread records just before saving, because
+                // only the records are written.
+                AFB thread = folder.BT;
+                thread.Items = folder.HBB.GetRecords<BFB>();
+ 
+                foreach (LGB entry in folder.HBB) 
+                {
+                    BFB msg = entry.BT;
+                    msg.Attachments = entry.FBB.GetRecords<DFB>();
+                }
+ 
+                thread.MessageCount = folder.HBB.Count;
+                // YP == 0 is taken to mean no unread messages, so the thread is saved as all read.
+                thread.AllRead = (folder.YP == 0);
+            }
+ 
+            bool succeeded = owner.PS.RC.NHB(KHB.I(1493), o);
+            if (succeeded)
+            {
+                // Changes are accepted only after a successful save, so a failed save leaves them
+                // pending for retry.
+                base.AcceptChanges();
+            }
+            return succeeded;
+        }
+ 
+		BEI AEI.OD(int id)
+		{
+			return OD(id);
+		}
+		public MGB OD(int id)
+        {
+            // Linear search; returns null when no thread has that id.
+            foreach (MGB folder in this)
+            {
+                if (folder.TB == id)
+                    return folder;
+            }
+            return null;
+        }
+ 
+		BEI AEI.OD(string[] numbers)
+		{
+			return OD(numbers);
+		}
+		public MGB OD(string[] numbers)
+        {
+			foreach (MGB folder in this)
+			{
+				// Matching of number lists is left to CVK.I; the first matching thread wins.
+				if (CVK.I(folder.BQ, numbers))
+					return folder;
+			}
+            return null;
+        }
+ 
+		BEI AEI.I(int kind, string[] numbers, DateTime time)
+        {
+            MGB folder = new MGB(owner, kind, numbers, time);
+            // New ids come from a counter starting at zero for each list instance and are not
+            // compared with loaded ids, so they can repeat ids already in the list.
+            folder.TB = ++lastId;
+            this.Add(folder);
+            return folder;
+        }
+ 
+		BEI AEI.I(int kind)
+		{
+			return this.I(kind, string.Empty, 0, string.Empty, string.Empty, DateTime.Now);
+		}
+		public MGB I(int kind, string number, int count, string name, string text, DateTime time)
+        {
+            MGB folder = new MGB(owner, 
+                kind, 
+                number,
+                count,
+                name,
+                text,
+                time);
+            folder.TB = ++lastId;            
+            this.Add(folder);
+            return folder;
+        }
+ 
+		void AEI.Clear()
+		{
+			base.Clear();
+		}
+ 
+		bool AEI.RN(BEI item) {
+			return base.Remove(item);
+		}
+ 
+		void AEI.RemoveAt(int index)
+		{
+			base.RemoveAt(index);
+		}
+ 
+		BEI AEI.get_SN(int index)
+		{
+			return base[index];
+		}
+ 
+        private const string hu = "Messages.list";
+        private IGB owner;
+        private int lastId;
+    }
+ 
+ 
+ 
+	internal class KGB : PUB<LGB, EEI>, ZDI
+	{
+		internal KGB(MGB thread)
+		{
+			this.thread = thread;
+		}
+ 
+		/// <summary>
+		/// Adding or removing messages on a thread whose FAB is Device calls BAB on that thread.
+		/// </summary>
+		protected override void OL(NWH args) {
+			base.OL(args);
+			switch (args.I) {
+				case JWH.Add:
+				case JWH.AddRange:
+				case JWH.Remove:
+					if (thread.FAB == IWH.Device)
+						thread.BAB();
+					break;
+				default:
+					break;
+			}
+		}
+ 
+		/// <summary>
+		/// Messages are loaded and saved together with their thread by JGB, so this list does
+		/// nothing on its own.
+		/// </summary>
+		protected override bool XQ(ITK operation, object state) {
+			return true;
+		}
+ 
+		protected override bool IR(ITK operation, object state) {
+			return true;
+		}
+ 
+		EEI ZDI.OD(int id)
+		{
+			return OD(id);
+		}
+		public LGB OD(int id)
+		{
+			foreach (LGB entry in this)
+			{
+				if (entry.TB == id)
+					return entry;
+			}
+			return null;
+		}
+ 
+		public LGB I() {
+			LGB entry = new LGB(thread);
+			entry.TB = ++lastId;
+			this.Add(entry);
+			return entry;
+		}
+ 
+		public LGB I(GEI type, string number, string content)
+		{
+			LGB entry = this.I();
+			entry.NP = type;
+			entry.JP = number;
+			entry.MP = content;
+			// The time goes through UGB.I before it is stored, the same form the OP setter writes.
+			entry.OP = UGB.I(DateTime.Now);
+			entry.PP = KEI.Sent;
+			return entry;
+		}
+		EEI ZDI.I(GEI type, string number, string content)
+		{
+			return this.I(type, number, content);
+		}
+
+		/// <summary>
+		/// Number of unread messages in this thread.
+		/// </summary>
+		public int NHB {
+			get {
+				int cnt = 0;
+				foreach (EEI entry in this) {
+					if (!entry.UP)
+						cnt++;
+				}
+				return cnt;
+			}
+		}
+ 
+		void ZDI.Clear()
+		{
+			base.Clear();
+		}
+ 
+		bool ZDI.RN(EEI item) {
+			return this.Remove(item);
+		}
+		
+		void ZDI.RemoveAt(int index)
+		{
+			base.RemoveAt(index);
+		}
+ 
+		EEI ZDI.get_SN(int index)
+		{
+			return base[index];
+		}
+ 
+	    private MGB thread;
+		private int lastId;
+	}
+ 
+ 
+    /// <summary>
+    /// Live wrapper around one saved message record BT, with its attachment list.
+    /// </summary>
+    internal class LGB : GTB<BFB>, EEI, FEI, RBI
+    {
+        internal LGB(MGB thread)
+        {
+            this.thread = thread;
+            this.attachments = new OGB(this);
+            // The thread id is copied into the record so that a saved message keeps its link to
+            // the thread.
+            this.BT.ThreadId = thread.TB;
+        }
+ 
+		internal LGB(MGB thread, string number, string content, GEI type) : this(thread) {
+			this.BT.Number = number;
+			this.BT.Content = content;
+			this.BT.SmsType = type;
+		}
+ 
+        internal LGB(MGB thread, BFB record) : this(thread)
+        {
+            this.BT = record;
+            // The loaded time is passed through UGB.Z once here, and the OP getter applies UGB.Z
+            // again on each read.
+            this.BT.Time = UGB.Z(record.Time);
+ 
+            if (record.Attachments != null)
+            {
+                foreach (DFB att in record.Attachments)
+                {
+                    NGB entry = new NGB(this, att);
+                    attachments.ListAdd(entry);
+                    entry.AU();
+                }
+            }
+        }
+ 
+        #region Implementation of FEI
+        /// <summary>
+        /// Copies the common message fields from any EEI, and MIME type and payload only when the
+        /// source is also FEI; any other source leaves this message unchanged.
+        /// </summary>
+        public void ND(object source) { // transfer extended message properties 
+            EEI oMessage = source as EEI;
+            if(oMessage!=null) {
+                this.JP = oMessage.JP;
+                this.MP = oMessage.MP;
+                this.OP = oMessage.OP;
+                this.LP = oMessage.LP;
+                this.NP = oMessage.NP;
+                this.PP = oMessage.PP;
+                this.UP = oMessage.UP;
+                this.TP = oMessage.TP;
+            }
+            FEI o = source as FEI;
+            if(o!=null) {
+                this.NB = o.NB;
+                this.CX = o.CX;
+            }
+        }
+        #endregion
+ 
+		public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state) {
+			// Single-item sync is a no-op that reports completion with false.
+			return new TTK(false, handler, state);
+		}
+ 
+		public int TB {
+			get { return BT.Id; }
+			internal set { BT.Id = value; }
+		}
+ 
+		public MGB NHB {
+			get { return this.thread; }
+		}
+ 
+        public string JP {
+            get { return BT.Number; }
+            set { BT.Number = value; }
+		}
+
+		public string MP {
+            get { return BT.Content; }
+            set { BT.Content = value; }
+		}
+ 
+		public GEI NP {
+            get { return BT.SmsType; }
+            set { BT.SmsType = value; }
+		}
+
+		public DateTime OP {
+            get { return UGB.Z(BT.Time); }
+            set { BT.Time = UGB.I(value); }
+		}
+
+		public KEI PP {
+            get { return BT.SendState; }
+            set { BT.SendState = value; }
+		}
+
+		public string RP {
+            get { return BT.ContactId; }
+            set { BT.ContactId = value; }
+		}
+
+		public int SP {
+			get {
+				// A message with no thread reports thread id 0.
+				if (this.thread != null)
+					return this.thread.TB;
+				return 0;
+			}
+		}
+
+		public bool TP {
+            get { return BT.Locked; }
+            set { BT.Locked = value; }
+		}
+
+		public bool UP {
+            get { return BT.Read; }
+            set { BT.Read = value; }
+		}
+ 
+		IEI EEI.FBB {
+			get { return this.attachments; }
+		}
+ 
+		public OGB FBB {
+			get { return this.attachments; }
+		}
+ 
+        public string LP {
+            get { return BT.Subject; }
+            set { BT.Subject = value; }
+        }
+ 
+        #region Implementation of FEI
+        public string NB {
+            get { return BT.MimeType; }
+            set { BT.MimeType = value; }
+        }
+
+        public byte[] CX {
+            get { return BT.Payload; }
+            set { BT.Payload = value; }
+        }
+        #endregion
+ 
+        private MGB thread;
+        private OGB attachments;
+    }
+}

@@ -1,0 +1,536 @@
+using ZALRELIN;
+using System;
+using System.IO;
+using System.Collections.Generic;
+using ZALRELIN.Device;
+
+namespace A
+{
+	internal partial class AHB:RUB,WCI,NBI,OEI,DBI,EHK,CHK,VGK,BHK,VXH
+	{
+
+		private static String[] capacityNames=new string[]{KHB.I(1),KHB.I(1240),KHB.I(1247),
+				KHB.I(1254),KHB.I(1261),
+				KHB.I(1268),KHB.I(1275),
+				KHB.I(1284),
+				KHB.I(1291)};
+
+		private const string listName="Ringtones.list";
+		private XZ zza;
+		private BHB recordList;
+		private CWB autoBackupWillDo=new CWB();
+
+		public AHB(XZ xz):base()
+		{
+			this.zza=xz;
+			recordList=new BHB(this);
+		}
+
+		/// <summary>
+		/// Starts a sync pass. Before it starts, this records whether the last sync succeeded, so
+		/// WO reflects that result while the new pass runs. BX is chained after the caller's
+		/// handler.
+		/// </summary>
+		public AGK XO(ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		{
+			if(this.SyncState==ZGK.SUCCESS)
+			{
+				autoBackupWillDo.I=ZGK.SUCCESS;
+			}
+			else
+				autoBackupWillDo.I=ZGK.NONE;
+
+			// Delegate.Combine keeps the caller's handler and appends BX, so both run when the
+			// sync completes. A null handler leaves only BX.
+			return base.Z(XHB.I(Delegate.Combine(handler,new ZALRELIN.Device.SyncCompletedHandler(BX))),args);
+		}
+
+
+		/// <summary>
+		/// Rebuilds the in-memory list from device storage. The list is cleared first, so a missing
+		/// store leaves it empty and still reports success.
+		/// </summary>
+		protected override bool XQ(ITK evt, object arg)
+		{
+			recordList.ListClear();
+
+			ZFB dBS = this.zza.RC.NHB<ZFB>(KHB.I(1686));
+
+			if(dBS!=null)
+			{
+				AGB ring;
+				AGB[] rings=dBS.Ringtones;
+
+				// A null Ringtones array on a non-null store would throw here. The voicemail
+				// loader checks for that case, but this one does not.
+				for(int i=0;i<rings.Length;i++)
+				{
+					ring=rings[i];
+
+					CHB item=new CHB(this,ring);
+					recordList.ListAdd(item);
+
+					// AU runs only after ListAdd, so the item is already in the list when it is
+					// called.
+					item.AU();
+				}
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Writes the whole list back to storage. Changes are accepted before GetRecords, and again
+		/// only after a successful write, so a failed save returns false.
+		/// </summary>
+		protected override bool IR(ITK evt, object arg)
+		{
+			ZFB dBS=new ZFB();
+
+			recordList.AcceptChanges();
+
+			dBS.Ringtones=recordList.GetRecords<AGB>();
+
+			bool noError=this.zza.RC.NHB(KHB.I(1686),dBS);
+
+			if(noError)
+			{
+				recordList.AcceptChanges();
+			}
+
+			return noError;
+		}
+
+		public XZ PS
+		{
+			get
+			{
+				return zza;
+			}
+		}
+
+		public XCI FX
+		{
+			get
+			{
+				return recordList;
+			}
+		}
+
+		public string[] GC
+		{
+			get
+			{
+				return capacityNames;
+			}
+		}
+
+		public AXH HC
+		{
+			get
+			{
+				// Thumbnail options are computed on every read from the current screen size, so
+				// they follow any change in it.
+				return RQI.AB(this.zza.SC.ScreenSize,MediaType.RINGTONE,TUD.ALL);
+			}
+		}
+
+		public WXH IC
+		{
+			get
+			{
+				return WXH.TITLE|WXH.COLUMN|WXH.RESOLUTION;
+			}
+		}
+
+		public SEI WO
+		{
+			get
+			{
+				return autoBackupWillDo;
+			}
+		}
+
+		AGK NBI.XB(ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		{
+			return base.XB(handler,args);
+		}
+
+		AGK NBI.YB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		{
+			return base.YB(type,handler,args);
+		}
+
+		AGK NBI.ZB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		{
+			return base.ZB(type,handler,args);
+		}
+	}
+
+	internal class BHB:MCB<CHB,YCI>,XCI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<YCI>
+	{
+
+		private const string doName="Ringtones";
+		readonly AHB zza;
+
+		long tableIndex;
+
+		internal BHB(AHB zab)
+		{
+			this.zza=zab;
+		}
+
+		public YCI I(string obj)
+		{
+			return this.I(obj,ZALRELIN.Device.MediaCategoryType.RINGTONE);
+		}
+
+		/// <summary>
+		/// An empty result from RPK.AB on the input means the path is placed under the device's
+		/// storage root with a fixed subfolder. Otherwise the input is used as given.
+		/// </summary>
+		public YCI I(string obj,MediaCategoryType type)
+		{
+			string filename;
+			if(string.IsNullOrEmpty(RPK.AB(obj)))
+			{
+				filename=RPK.AB(zza.PS.CC.UQ.CB,RPK.AB(KHB.I(1715),ZOK.AB(obj)));
+			}
+			else
+			{
+				filename=ZOK.AB(obj);
+			}
+
+			// tableIndex is pre-incremented, so the first new entry gets id 1, the next 2, and so
+			// on. It never resets, even when the list is cleared.
+			CHB item=new CHB(this.zza,++tableIndex,filename,MediaCategoryType.RINGTONE);
+
+			this.Add(item);
+			return item;
+		}
+
+		/// <summary>
+		/// Sums QB across every entry. An empty list yields 0. The total is a long, so large
+		/// libraries do not overflow an int.
+		/// </summary>
+		public long NHB
+		{
+			get
+			{
+				long totalSize=0;
+
+				using(IEnumerator<YCI> i=((IEnumerable<YCI>)this).GetEnumerator())
+				{
+					while(i.MoveNext())
+					{
+						YCI current=i.Current;
+						totalSize+=((IXH)current).QB;
+					}
+				}
+				return totalSize;
+			}
+		}
+
+		void XCI.Clear()
+		{
+			base.Clear();
+		}
+
+		bool XCI.RN(YCI obj)
+		{
+			return base.Remove(obj);
+		}
+
+		void XCI.RemoveAt(int i)
+		{
+			base.RemoveAt(i);
+		}
+
+		YCI XCI.OD(object recordId)
+		{
+			return base.OD(recordId);
+		}
+
+		YCI XCI.get_SN(int index)
+		{
+			return base[index];
+		}
+	}
+
+	internal class CHB:ICB<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	{
+		readonly AHB zza;
+		/// <summary>
+		/// Wraps a stored ringtone record. JB is derived from LB, so BT must be assigned before
+		/// that line.
+		/// </summary>
+		public CHB(AHB zza,AGB ringtone):base()
+		{
+			this.zza=zza;
+			this.BT=ringtone;
+
+			JB=UGB.I(zza.PS.CC,LB);
+		}
+
+		public CHB(AHB zza,long id,string name,MediaCategoryType type):base(name,type)
+		{
+			this.zza=zza;
+			this.TB=id;
+			this.PB=MediaType.RINGTONE;
+			this.JB=UGB.I(zza.PS.CC,LB);
+		}
+
+
+
+		/// <summary>
+		/// After the base handling, if the argument is also a YCI, its UI type is copied onto this
+		/// record. Any other argument leaves the type unchanged.
+		/// </summary>
+		public override void ND(object recordId)
+		{
+			base.ND(recordId);
+
+			YCI ringtoneInfo=recordId as YCI;
+			if(ringtoneInfo!=null)
+			{
+				BT.Type=ringtoneInfo.UI;
+			}
+		}
+
+		public override CCB ZQ
+		{
+			get
+			{
+				return zza.PS.RC;
+			}
+		}
+
+		public ZCI UI
+		{
+			get
+			{
+				return BT.Type;
+			}
+			set
+			{
+				BT.Type=value;
+			}
+		}
+
+		double MXH.PM
+		{
+			get
+			{
+				return base.PM;
+			}
+
+		}
+
+		MediaCategoryType LXH.RM
+		{
+			get
+			{
+				return base.RM;
+			}
+
+		}
+
+		string JXH.KB
+		{
+			get
+			{
+				return base.KB;
+			}
+
+		}
+
+		string JXH.LB
+		{
+			get
+			{
+				return base.LB;
+			}
+
+		}
+
+		string JXH.MB
+		{
+			get
+			{
+				return base.MB;
+			}
+
+		}
+
+		string JXH.NB
+		{
+			get
+			{
+				return base.NB;
+			}
+
+		}
+
+		PXH JXH.JB
+		{
+			get
+			{
+				return base.JB;
+			}
+
+		}
+
+		QXH JXH.OB
+		{
+			get
+			{
+				return base.OB;
+			}
+
+		}
+
+		Stream JXH.EB(ZIL state,FileOptions options)
+		{
+			return base.EB(state,options);
+		}
+
+		AGK JXH.FB(YIL itemHandler,SyncCompletedHandler handler,object args)
+		{
+			return base.FB(itemHandler,handler,args);
+		}
+
+		AGK JXH.GB(UJL target,SyncCompletedHandler handler,object args)
+		{
+			return base.GB(target,handler,args);
+		}
+
+		MediaType IXH.PB
+		{
+			get
+			{
+				return base.PB;
+			}
+
+		}
+
+		long IXH.QB
+		{
+			get
+			{
+				return base.QB;
+			}
+
+		}
+
+		string GXH.Title
+		{
+			get
+			{
+				return base.MI;
+			}
+			set
+			{
+				base.MI=value;
+			}
+		}
+
+		string FXH.Title
+		{
+			get
+			{
+				return base.MI;
+			}
+
+		}
+
+		System.DateTime HXH.RB
+		{
+			get
+			{
+				return base.RB;
+			}
+
+		}
+
+		System.DateTime HXH.SB
+		{
+			get
+			{
+				return base.SB;
+			}
+
+		}
+
+		AGK GHK.AB(SyncItemCompletedHandler itemCompleted,object args)
+		{
+			return base.AB(itemCompleted,args);
+		}
+
+		AGK KXH.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
+		{
+			return base.HB(itemHandler,screenSize,syncCompletedHandler,args);
+		}
+
+		AGK KXH.IB(UJL target,SyncCompletedHandler handler,object args)
+		{
+			return base.IB(target,handler,args);
+		}
+
+		string OXH.SM
+		{
+			get
+			{
+				return base.SM;
+			}
+			set
+			{
+				base.SM=value;
+			}
+		}
+
+		string OXH.TM
+		{
+			get
+			{
+				return base.TM;
+			}
+			set
+			{
+				base.TM=value;
+			}
+		}
+
+		string OXH.UM
+		{
+			get
+			{
+				return base.UM;
+			}
+			set
+			{
+				base.UM=value;
+			}
+		}
+
+		int OXH.WM
+		{
+			get
+			{
+				return base.WM;
+			}
+			set
+			{
+				base.WM=value;
+			}
+		}
+
+		object VBI.TB
+		{
+			get
+			{
+				return base.TB;
+			}
+
+		}
+	}
+}

@@ -1,0 +1,89 @@
+using ZALRELIN = WUL.MobileManager;
+
+namespace A
+{
+#if ED_AS_PUBLIC
+	public
+#endif
+	class CAB:A.DCB<A.UDB>, A.NYH
+	{
+		BAB owner;
+
+		public CAB(A.BAB owner, A.UDB record)
+		{
+			this.owner = owner;
+			BT = record;
+		}
+
+		public CAB(A.BAB owner)
+		{
+			this.owner = owner;
+		}
+
+		public override void ND(object source)
+		{
+			base.ND(source);
+			A.NYH other = A.XIB.I(source);
+			if (other != null)
+			{
+				TB = other.TB;
+				Title = other.Title;
+				MG = other.MG;
+				NG = other.NG;
+			}
+		}
+
+		public string MG
+		{
+			get
+			{
+				return BT.AccountName;
+			}
+			set
+			{
+				BT.AccountName = value;
+			}
+		}
+
+		public string NG
+		{
+			get
+			{
+				return BT.AccountType;
+			}
+			set
+			{
+				BT.AccountType = value;
+			}
+		}
+
+		public string Title
+		{
+			get
+			{
+				return BT.Name;
+			}
+			set
+			{
+				BT.Name = value;
+			}
+		}
+
+		public int TB
+		{
+			get
+			{
+				return BT.Id;
+			}
+			set
+			{
+				BT.Id = value;
+			}
+		}
+
+		A.AGK A.GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+		{
+			return AB(handler, state);
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+using ZALRELIN = WUL.MobileManager;
+
+namespace A
+{
+#if ED_AS_PUBLIC
+	public
+#endif
+	class HAB:ZALRELIN.Device.DataItemList<A.GAB,A.VYH>, A.WYH
+	{
+		public HAB()
+		{
+		}
+
+		public A.VYH I(long minutes)
+		{
+			A.GAB reminder = new A.GAB(new Random(Guid.NewGuid().GetHashCode()).Next(), minutes);
+			Add(reminder);
+			return reminder;
+		}
+
+		A.VYH A.WYH.OD(int id)
+		{
+			return this.OD(id);
+		}
+
+		public A.GAB OD(int id)
+		{
+			foreach (A.VYH item in this)
+			{
+				A.GAB reminder = A.DJB.I(item);
+				if (reminder.TB == id) return reminder;
+			}
+			return null;
+		}
+
+		void A.WYH.RemoveAt(int index)
+		{
+			base.RemoveAt(index);
+		}
+
+		A.VYH A.WYH.this[int index]
+		{
+			get
+			{
+				return base[index];
+			}
+		}
+	}
+}

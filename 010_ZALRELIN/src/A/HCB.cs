@@ -1,0 +1,29 @@
+namespace A {
+    internal abstract class HCB<I> : GCB<I> where I : UEB, new() {
+        public HCB() {
+        }
+
+        public HCB(I record) : base(record) {
+        }
+
+        public HCB(string path) : base(path) {
+        }
+
+        /// <summary>
+        /// Also copies the category when source provides LXH media data.
+        /// </summary>
+        public override void ND(object source) {
+            base.ND(source);
+            LXH media = UKB.I(source);
+            if (media != null) {
+                ((UEB)this.BT).Category = media.RM;
+            }
+        }
+
+        public ZALRELIN.Device.MediaCategoryType RM {
+            get {
+                return ((UEB)this.BT).Category;
+            }
+        }
+    }
+}

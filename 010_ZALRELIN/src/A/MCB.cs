@@ -1,0 +1,23 @@
+namespace A {
+    internal class MCB<I, Z> : LCB<I, Z> where I : class, FWH, Z where Z : class, VBI, JXH {
+        public MCB() {
+        }
+
+        /// <summary>
+        /// Returns the first item whose LB matches path, ignoring case using the current culture;
+        /// returns null if none do.
+        /// </summary>
+        public Z OD(string path) {
+            foreach (Z entry in this) {
+                Z item = entry;
+                string itemPath = item.LB;
+                bool matches = string.Equals(itemPath, path, System.StringComparison.CurrentCultureIgnoreCase);
+                if (matches) {
+                    return item;
+                }
+            }
+
+            return null;
+        }
+    }
+}

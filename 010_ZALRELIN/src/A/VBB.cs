@@ -1,0 +1,51 @@
+using ZALRELIN.Device;
+
+namespace A
+{
+/// <summary>
+/// Favorite folder wrapping a stored record with its own item list.
+/// </summary>
+internal class  VBB : JCB<MFB>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
+  {
+    private XCB owner;
+    private XBB items;
+    public  VBB(XCB owner) { this.owner=owner; items=new XBB(this); }
+    public  VBB(XCB owner,MFB record) :this(owner)
+    { if(record.SubClass==0) record.SubClass=GCI.Normal;
+      BT=record;
+    }
+    /// <summary>
+    /// A null folder id is ignored so the stored value is kept; any other value must be a long.
+    /// </summary>
+    public  object PU { get{ return BT.DefaultFolderId; } set{ if(value!=null) BT.DefaultFolderId=(long)value; } }
+    public  GCI QU { get{ return BT.SubClass; } set{ BT.SubClass=value; } }
+    public  object RU { get{ return BT.CoverMediaId; } set{ BT.CoverMediaId=(long)value; } }
+    public XBB HBB { get{ return items; } }
+    ICI FCI.HBB { get{ return items; } }
+    /// <summary>
+    /// Thumbnail and media requests finish at once without doing work.
+    /// </summary>
+    public  AGK HB(YIL media,System.Drawing.Size size,SyncCompletedHandler handler,object state)
+    { return new TTK(false,handler,state);
+    }
+    public  AGK IB(UJL media,SyncCompletedHandler handler,object state)
+    { return new TTK(false,handler,state);
+    }
+    protected override bool TU(ITK task,object state) { return true; }
+    protected override CCB ZQ { get { return owner.PS.RC; } }
+    /// <summary>
+    /// Item changes are accepted together with the folder's own.
+    /// </summary>
+    public override void AU()
+    { base.AU();
+      items.AcceptChanges();
+    }
+    public  object TB { get{ return BT.Id; } set{ BT.Id=(long)value; } }
+    EYH AYH.Category { get{ return RM; } }
+    QXH AYH.OB { get{ return OB; } }
+    BYH AYH.Kind { get{ return VI; } }
+    string GXH.Title { get { return MI; } set { MI = value; } }
+    string FXH.Title { get{ return MI; } }
+    AGK GHK.AB(SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
+  }
+}

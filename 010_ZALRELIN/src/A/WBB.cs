@@ -1,0 +1,94 @@
+namespace A
+{
+/// <summary>
+/// Favorite folders and their items are saved together as one list record.
+/// </summary>
+internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+  {
+    private const string FavoritesFile="Favorites.list";
+    private XCB owner;
+    private long lastId;
+    public  WBB(XCB owner) { this.owner=owner; }
+    #region C# : FCI I(object I,string Z)
+    public  FCI I(object folderId,string title) { return this.I(folderId,GCI.Normal,title); }
+    #endregion
+    #region C# : FCI I(object I,GCI Z,string AB)
+    /// <summary>
+    /// Ids come from a counter that starts at zero each instance and is not raised by loading, so
+    /// new ids can match loaded ones.
+    /// </summary>
+    public  FCI I(object folderId,GCI subClass,string title)
+    { VBB folder=new VBB(owner);
+      folder.PU=folderId;
+      folder.MI=title;
+      folder.QU=subClass;
+      folder.TB=++lastId;
+      Add(folder);
+      return folder;
+    }
+    #endregion
+    #region C# : FCI OD(object I)
+    public  FCI OD(object id)
+    {
+      foreach(FCI folder in this)
+      {
+        if(((VBI)folder).TB.Equals(id))
+          return folder;
+      }
+
+      return null;
+    }
+    #endregion
+    /// <summary>
+    /// Each folder and item is added through ListAdd and then accepted, so loading is not seen as a
+    /// pending change.
+    /// </summary>
+    protected override bool XQ(ITK task,object state)
+    { LFB list=owner.PS.RC.NHB<LFB>(KHB.I(1038));
+      if(list!=null)
+      { MFB record=null;
+        MFB[] records=list.Folders;
+        for(int index=0; index < JKB.I(records);index+=1)
+        { record=records[index];
+          VBB folder=new VBB(owner,record);
+          ListAdd(folder);
+          folder.AU();
+          NFB itemRecord=null;
+          NFB[] itemRecords=record.Items;
+          for(int itemIndex=0; itemIndex < IKB.I(itemRecords);itemIndex+=1)
+          { itemRecord=itemRecords[itemIndex];
+            YBB item=new YBB(folder,itemRecord);
+            folder.HBB.ListAdd(item);
+            item.AU();
+          }
+
+        }
+      }
+      return true;
+    }
+
+    /// <summary>
+    /// Folder records are gathered first, then each gets its items attached before the single
+    /// write.
+    /// </summary>
+    protected override bool IR(ITK task,object state)
+    { LFB list=new LFB();
+      list.Folders=GetRecords<MFB>();
+      foreach(FCI entry in this)
+      { VBB folder=entry as VBB;
+        MFB record=folder.BT;
+        record.Items=folder.HBB.GetRecords<NFB>();
+      }
+
+      bool saved=owner.PS.RC.NHB(KHB.I(1038),(object)list);
+      // Changes are accepted only after a successful write, so a failed save can be retried.
+      if(saved) AcceptChanges();
+      return saved;
+    }
+    bool HCI.QN(FCI folder) { return Contains(folder); }
+    void HCI.Clear() { Clear(); }
+    bool HCI.RN(FCI folder) { return Remove(folder); }
+    void HCI.RemoveAt(int index) { RemoveAt(index); }
+    FCI HCI.get_SN(int index) { return this[index]; }
+  }
+}

@@ -1,0 +1,62 @@
+using ZALRELIN.Device;
+
+namespace A
+{
+/// <summary>
+/// Items of one favorite folder; new ids count up from zero in this list.
+/// </summary>
+internal class  XBB :DataItemList<YBB,JCI>, ICI, System.Collections.ICollection, System.Collections.IEnumerable
+  {
+    private  VBB folder;
+    private  long lastId;
+    public  XBB(VBB folder) { this.folder=folder; }
+    #region C# : JCI I(object I,object Z)
+    public  JCI I(object mediaId,object value)
+    { YBB item=new YBB(folder);
+      item.TB=++lastId;
+      item.HV=mediaId;
+      item.KL=value;
+      Add(item);
+      return item;
+    }
+    #endregion
+    #region C# : JCI QL(object I)
+    /// <summary>
+    /// Ids are compared with Equals, so a boxed int does not match a stored long.
+    /// </summary>
+    public  JCI QL(object id)
+    {
+      foreach(JCI item in this)
+      { if(((VBI)item).TB.Equals(id))
+        {
+          return item;
+        }
+      }
+
+      return null;
+    }
+    #endregion
+    #region C# : bool SL(object I)
+    /// <summary>
+    /// Searches from the end and removes only the last match.
+    /// </summary>
+    public  bool SL(object id)
+    {
+      for(int index=Count-1; index >= 0; index--)
+      { JCI item=this[index];
+        if(((VBI)item).TB.Equals(id))
+        { RemoveAt(index);
+          return true;
+        }
+      }
+
+      return false;
+    }
+    #endregion
+    bool ICI.QN(JCI item) { return Contains(item); }
+    void ICI.Clear() { Clear(); }
+    bool ICI.RN(JCI item) { return Remove(item); }
+    void ICI.RemoveAt(int index) { RemoveAt(index); }
+    JCI ICI.get_SN(int index) { return this[index]; }
+  }
+}

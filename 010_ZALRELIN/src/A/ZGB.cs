@@ -1,0 +1,273 @@
+namespace A
+{
+    using System;
+    
+    
+    internal class ZGB : ICB<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    {
+        
+        private XGB folder;
+        
+        public ZGB(XGB I, YFB Z)
+        {
+            folder = I;
+            BT = Z;
+        }
+        
+        /// <summary>
+        /// A new item is always marked as Video, whatever category is passed in.
+        /// </summary>
+        public ZGB(XGB I, System.Int64 Z, System.String AB, ZALRELIN.Device.MediaCategoryType BB) : 
+                base(AB, BB)
+        {
+            folder = I;
+            BT.Id = Z;
+            PB = ZALRELIN.Device.MediaType.Video;
+        }
+        
+        /// <summary>上层的实例</summary>
+        public override CCB ZQ
+        {
+            get
+            {
+                return folder.IGB.PS.RC;
+            }
+        }
+        
+        /// <summary>从指定的对象中进行更新属性</summary>
+        /// <param name="I">指定的对象</param>
+        public override void ND(System.Object I)
+        {
+            // The base copies the common properties first; then the resolution is taken when the
+            // source converts to BDI.
+            base.ND(I);
+            BDI source = LMB.I(I);
+            if ((source != null)) {
+                BT.Resolution = ((NXH)(source)).QM;
+            }
+        }
+
+        /// <summary>媒体分辨率</summary>
+        public System.Drawing.Size QM
+        {
+            get
+            {
+                return BT.Resolution;
+            }
+            set
+            {
+                BT.Resolution = value;
+            }
+        }
+
+        System.Double MXH.PM
+        {
+            get
+            {
+                return PM;
+            }
+        }
+
+        ZALRELIN.Device.MediaCategoryType LXH.RM
+        {
+            get
+            {
+                return RM;
+            }
+        }
+
+        System.String JXH.KB
+        {
+            get
+            {
+                return KB;
+            }
+        }
+
+        System.String JXH.LB
+        {
+            get
+            {
+                return LB;
+            }
+        }
+
+        System.String JXH.MB
+        {
+            get
+            {
+                return MB;
+            }
+        }
+
+        System.String JXH.NB
+        {
+            get
+            {
+                return NB;
+            }
+        }
+
+        PXH JXH.JB
+        {
+            get
+            {
+                return JB;
+            }
+        }
+
+        QXH JXH.OB
+        {
+            get
+            {
+                return OB;
+            }
+        }
+
+        System.IO.Stream JXH.EB(
+                    ZIL I, 
+                    System.IO.FileOptions Z)
+        {
+            return EB(I, Z);
+        }
+
+        AGK JXH.FB(
+                    YIL I, 
+                    ZALRELIN.Device.SyncCompletedHandler Z, 
+                    System.Object AB)
+        {
+            return FB(I, Z, AB);
+        }
+
+        AGK JXH.GB(
+                    UJL I, 
+                    ZALRELIN.Device.SyncCompletedHandler Z, 
+                    System.Object AB)
+        {
+            return GB(I, Z, AB);
+        }
+
+        ZALRELIN.Device.MediaType IXH.PB
+        {
+            get
+            {
+                return PB;
+            }
+        }
+
+        System.Int64 IXH.QB
+        {
+            get
+            {
+                return QB;
+            }
+        }
+
+        System.String GXH.Title
+        {
+            get
+            {
+                return MI;
+            }
+            set
+            {
+                MI = value;
+            }
+        }
+
+        System.String FXH.Title
+        {
+            get
+            {
+                return MI;
+            }
+        }
+
+        System.DateTime HXH.RB
+        {
+            get
+            {
+                return RB;
+            }
+        }
+
+        System.DateTime HXH.SB
+        {
+            get
+            {
+                return SB;
+            }
+        }
+
+        AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        {
+            return AB(I, Z);
+        }
+
+        AGK KXH.HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        {
+            return HB(I, Z, AB, BB);
+        }
+
+        AGK KXH.IB(UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
+        {
+            return IB(I, Z, AB);
+        }
+
+        System.String OXH.SM
+        {
+            get
+            {
+                return SM;
+            }
+            set
+            {
+                SM = value;
+            }
+        }
+
+        System.String OXH.TM
+        {
+            get
+            {
+                return TM;
+            }
+            set
+            {
+                TM = value;
+            }
+        }
+
+        System.String OXH.UM
+        {
+            get
+            {
+                return UM;
+            }
+            set
+            {
+                UM = value;
+            }
+        }
+
+        System.Int32 OXH.WM
+        {
+            get
+            {
+                return WM;
+            }
+            set
+            {
+                WM = value;
+            }
+        }
+
+        System.Object VBI.TB
+        {
+            get
+            {
+                return TB;
+            }
+        }
+    }
+}

@@ -1,0 +1,265 @@
+using System;
+using System.Xml.Serialization;
+using System.IO;
+using System.ComponentModel;
+using System.Drawing;
+
+using ZALRELIN.Device;
+
+namespace DORLAVIO.BackupDevice
+{
+	using Utilities;
+
+	/// <summary>
+	/// Object for Backup
+	/// </summary>
+	class BDB : HCB<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+	{
+		#region Fields
+		/// <summary>
+		/// The backup that owns this item; ZQ reads through it.
+		/// </summary>
+		private ZCB _backup;
+		#endregion
+        
+        #region Constructors
+
+		/// <summary>
+		/// Wraps an existing stored record, for example one loaded from a list file.
+		/// </summary>
+		public BDB(ZCB backup, KFB item)
+		{
+			_backup = backup;
+			BT = item;
+		}
+
+        /// <summary>
+        /// Creates a new record for a path. The base constructor runs first, so BT exists before
+        /// the id, type and times are set on it.
+        /// </summary>
+        public BDB(ZCB backup, long id, string xpath, MediaType type, DateTime addedTime, DateTime modifiedTime)
+            : base(xpath)
+        {
+            _backup = backup;
+            BT.Id = id;
+            PB = type;
+            RB = addedTime;
+            SB = modifiedTime;
+        }
+
+        #endregion
+
+		/// <summary>
+		/// Served from the owning backup rather than from this item.
+		/// </summary>
+		public override CCB ZQ
+		{
+			get
+			{
+				return _backup.IGB.PS.RC;
+			}
+		}
+
+        /// <summary>
+        /// After the base copy, the image metadata (orientation, position, resolution) is copied
+        /// only when the source converts to a media item. Otherwise those fields keep their current
+        /// values.
+        /// </summary>
+        public override void ND(object value)
+        {
+            base.ND(value);
+            MDI item = KLB.I(value);
+            if (item != null)
+            {
+                BT.Orientation = item.XN;
+                BT.Latitude = item.YN;
+                BT.Longitude = item.ZN;
+                BT.Resolution = item.QM;
+            }
+        }
+
+        #region Image object
+
+        #region IMetadata
+        
+        public PhotoOrientation XN
+        {
+            get
+            {
+                return BT.Orientation;
+            }
+        }
+
+        /// <summary>
+        /// Identifier of the item in the database
+        /// </summary>
+        public object TB
+        {
+            // The id is boxed, so callers must compare it with Equals, not with reference
+            // equality.
+            get { return BT.Id; }
+        }
+
+        public double YN
+        {
+            get
+            {
+                return BT.Latitude;
+            }
+            set
+            {
+                BT.Latitude = value;
+            }
+        }
+        public double ZN
+        {
+            get
+            {
+                return BT.Longitude;
+            }
+            set
+            {
+                BT.Longitude = value;
+            }
+        }
+        public Size QM
+        {
+            get
+            {
+                return BT.Resolution;
+            }
+            set
+            {
+                BT.Resolution = value;
+            }
+
+        }
+        #endregion
+
+        /// <summary>
+        /// Category of the item
+        /// </summary>
+        MediaCategoryType LXH.RM
+        {
+            get { return RM; }
+        }
+
+        string JXH.KB
+        {
+            get { return KB; }
+        }
+        string JXH.LB
+        {
+            get { return LB; }
+        }
+        string JXH.MB
+        {
+            get { return MB; }
+        }
+        string JXH.NB
+        {
+            get { return NB; }
+        }
+
+        /// <summary>
+        /// Additional device properties
+        /// </summary>
+        PXH JXH.JB
+        {
+            get { return JB; }
+        }
+
+        /// <summary>
+        /// Item format
+        /// </summary>
+        QXH JXH.OB
+        {
+            get { return OB; }
+        }
+
+        /// <summary>
+        /// open stream
+        /// </summary>
+        System.IO.Stream JXH.EB(ZIL file, System.IO.FileOptions opts)
+        {
+            return base.EB(file, opts);
+        }
+
+        AGK JXH.FB(YIL file, SyncCompletedHandler complite, object parameters)
+        {
+            return base.FB(file, complite, parameters);
+        }
+
+        AGK JXH.GB(UJL xpath, SyncCompletedHandler complite, object parameters)
+        {
+            return base.GB(xpath, complite, parameters);
+        }
+
+        #endregion
+
+        #region Music
+
+        MediaType IXH.PB
+        {
+            get
+            {
+                return PB;
+            }
+        }
+        long IXH.QB
+        {
+            get
+            {
+                return QB;
+            }
+        }
+
+        #endregion
+
+        #region Playlists
+        /// <summary>
+        /// GXH and FXH share the MI field, so the playlist title and the read-only title always
+        /// match.
+        /// </summary>
+        string GXH.Title
+        {
+            get { return MI; }
+            set { MI = value; }
+        }
+        string FXH.Title
+        {
+            get { return MI; }
+        }
+        #endregion
+
+        #region Tasks
+        /// <summary>
+        /// Task added and modified times come from the same fields as the media item's times.
+        /// </summary>
+        DateTime HXH.RB
+        {
+            get { return RB; }
+        }
+        DateTime HXH.SB
+        {
+            get { return SB; }
+        }
+        #endregion
+
+        AGK GHK.AB(SyncItemCompletedHandler complite, object parametr)
+        {
+            return AB(complite, parametr);
+        }
+
+        #region Appointments
+        AGK KXH.HB(YIL file, Size min, SyncCompletedHandler complete, object parameters)
+        {
+            return HB(file, min, complete, parameters);
+        }
+        AGK KXH.IB(UJL file, SyncCompletedHandler complite, object parameters)
+        {
+            return IB(file, complite, parameters);
+        }
+        #endregion
+    }
+}

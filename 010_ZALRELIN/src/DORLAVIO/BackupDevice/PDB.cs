@@ -1,0 +1,9 @@
+namespace DORLAVIO.BackupDevice
+{
+    /// <summary>
+    /// serialize data for music
+    /// </summary>
+    internal class PDB : VEB
+    {
+    } 
+}

@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace DORLAVIO.BackupDevice
+{
+    /// <summary>
+    /// Events database
+    /// </summary>
+    internal class TDB
+    {
+        public XDB[] Events;
+    }
+}

@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace DORLAVIO.BackupDevice
+{
+    /// <summary>
+    /// Calllog database
+    /// </summary>
+    internal class YDB
+    {
+        public ZDB[] Calllog;
+    }
+}

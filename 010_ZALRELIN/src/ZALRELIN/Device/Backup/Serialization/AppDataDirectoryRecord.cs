@@ -1,0 +1,15 @@
+using ZALRELIN.Device.Serialization;
+using System.IO;
+using ZALRELIN.Device.Apple;
+
+namespace ZALRELIN.Device.Backup.Serialization
+{
+	class AppDataDirectoryRecord : DataRecord
+	{
+		/// <summary>
+		/// Where the directory is stored, paired with its path below.
+		/// </summary>
+		public StoreMedium StoreMedium;
+		public string Directory;
+	}
+}

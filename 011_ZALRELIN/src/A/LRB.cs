@@ -1,0 +1,11 @@
+namespace A
+{
+    internal sealed class LRB
+    {
+        internal static nuint I(System.Collections.Generic.KeyValuePair<string, string>[] values)
+        {
+            // Throws on a null array. The length is never negative, so the cast never wraps.
+            return((nuint)values.Length);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Drawing;
+using System.IO;
+
+namespace A
+{
+	[TNK]
+	public static class PTB
+	{
+		/// <summary>
+		/// Wraps the stream in an XMK before handing it to HB.
+		/// </summary>
+		[TNK]
+		public static AGK I(KXH I, Stream Z, Size AB, ZALRELIN.Device.SyncCompletedHandler BB, object CB)
+		{
+            return I.HB(new XMK(Z), AB, BB, CB);
+		}
+	}
+}

@@ -1,0 +1,39 @@
+#region Using Directives
+#endregion // Using Directives
+
+namespace A
+{
+	[TNK]
+	public static class QTB
+	{
+		/// <summary>
+		/// Looks up the target through file.BE, so the target depends on the local file given as Z;
+		/// AB is not used.
+		/// </summary>
+		[TNK]
+        public static HYH I(GYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB, out AGK FB)
+		{
+            OSK file = new OSK(Z);
+			KYH flags = KYH.I;
+			// CB adds flag KYH.Z to the base flag.
+			if (CB)
+			{
+				flags |= KYH.Z;
+			}
+			HYH target = I.I(file.BE);
+            FB = target.GB(file, BB, flags, DB, EB);
+			return target;
+		}
+
+		[TNK]
+		public static AGK I(HYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB)
+		{
+			KYH flags = KYH.I;
+			if (CB)
+			{
+				flags |= KYH.Z;
+			}
+            return I.GB(new OSK(Z), BB, flags, DB, EB);
+		}
+	}
+}

@@ -1,0 +1,54 @@
+#region Using Directives
+using System;
+#endregion // Using Directives
+
+using System.Drawing;
+using System.IO;
+
+namespace A
+{
+	[TNK]
+	public static class STB
+	{
+		[TNK]
+		public static AGK I(JXH I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+		{
+			// Path overloads wrap Z as VMK for FB and OSK for GB; the stream forms use XMK and QSK
+			// instead.
+			return I.FB(new VMK(Z), AB, BB);
+		}
+
+		[TNK]
+		[Obsolete("Use Get instead.")]
+        public static AGK I(JXH I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+		{
+            return I.FB(new XMK(Z), AB, BB);
+		}
+
+		[TNK]
+        public static AGK Z(JXH I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+		{
+            return I.GB(new OSK(Z), AB, BB);
+		}
+
+		[TNK]
+		[Obsolete("Use Put instead.")]
+        public static AGK Z(JXH I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+		{
+            return I.GB(new QSK(Z), AB, BB);
+		}
+
+		[TNK]
+		[Obsolete("Use IStreamStorage instead.")]
+        public static AGK I(JXH I, Stream Z, Size AB, ZALRELIN.Device.SyncCompletedHandler BB, object CB)
+		{
+            return I.HB(new XMK(Z), AB, BB, CB);
+		}
+
+		[TNK]
+        public static AGK AB(JXH I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+		{
+            return I.IB(new QSK(Z), AB, BB);
+		}
+	}
+}

@@ -1,0 +1,36 @@
+namespace A {
+	/// <summary>
+	/// Item record built from a source with a path and an id.
+	/// </summary>
+	public class SUB: WUB {
+		public string I;
+		public string Z;
+		public int ew;
+		public int ex;
+		public string AB;
+		public string BB;
+		public string CB;
+		public SUB() {
+		}
+
+		/// <summary>
+		/// Name-derived fields are set only when KB is non-empty. Title, AB and ei are always set.
+		/// </summary>
+		public SUB(BCI source, string path, int id) {
+			base.I = id;
+			this.Z = ((JXH)source).KB;
+			this.I = path;
+			this.BB = path;
+			if (!string.IsNullOrEmpty(((JXH)source).KB)) {
+				base.AB = RPK.EB(TWB.I(22408), this.I, ((JXH)source).KB);
+				((GUB)this).I = ((JXH)source).KB;
+				base.Z = RPK.CB(((JXH)source).KB);
+				base.BB = HQK.Z(((JXH)source).MB);
+			}
+
+			((FUB)this).I = ((GXH)source).Title;
+			this.AB = HQK.CB(((JXH)source).MB);
+			this.ei = GQK.Z(((JXH)source).NB);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace A {
+	/// <summary>
+	/// Category payload fields.
+	/// </summary>
+	public class YUB: HTB {
+		public int I;
+		public string ez;
+		public EYH fa;
+		public BYH fb;
+		public int Z;
+		public YUB() {
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace BaseDevice
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+    public class KAC
+    {
+	    public int I;
+
+	    public int Z;
+	}
+}

@@ -1,0 +1,135 @@
+using System;
+using System.Collections;
+
+using ZALRELIN;
+using ZALRELIN.Device;
+
+
+namespace A
+{
+    internal class QAC : DataItemList<PAC, AZH>, ZYH, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private OAC calendar;
+
+        private ZGK syncState;
+
+        public QAC(OAC calendar)
+        {
+            this.calendar = calendar;
+        }
+
+        internal void NHB()
+        {
+            this.syncState = ZGK.I;
+            base.ListClear();
+        }
+
+        /// <summary>
+        /// Without a known device type the sync is skipped and an empty result is returned;
+        /// otherwise the load starts straight away.
+        /// </summary>
+        public AGK Z(SyncCompletedHandler handler, object state)
+        {
+            if (calendar.PS.VC != default(DZB))
+            {
+                syncState = ZGK.NHB;
+                var cal = new TAC(calendar, calendar.BackupPath, calendar.PS.VC, handler, state);
+                cal.IB();
+                return cal;
+            }
+            return new ITK();
+        }
+
+        public DHK BB
+		{
+			get
+			{
+				return DHK.YB;
+			}
+		}
+
+		public ZGK SyncState
+		{
+			get
+			{
+				return this.syncState;
+			}
+			internal set
+			{
+				this.syncState = value;
+			}
+		}
+
+        public AHK CB
+		{
+			get
+			{
+				return AHK.DB;
+			}
+		}
+
+        /// <summary>
+        /// Adds the new item to this list before returning it, so callers must not add it a second
+        /// time.
+        /// </summary>
+        public AZH I(string subject, DateTime start, TimeSpan duration, BZH repeat)
+        {
+            var ice = new PAC(calendar, subject, start, duration, repeat);
+            this.Add(ice);
+            return ice;
+        }
+
+        /// <summary>
+        /// Linear search over the items; returns null when no item matches.
+        /// </summary>
+        public PAC OD(int id)
+        {
+            foreach (PAC item in this)
+            {
+                if (item.TB == id)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        AZH ZYH.OD(int id)
+        {
+            return this.OD(id);
+        }
+
+        bool ZYH.QN(AZH item)
+        {
+            return base.Contains(item);
+        }
+
+        void ZYH.Clear()
+        {
+            base.Clear();
+        }
+
+        bool ZYH.RN(AZH item)
+        {
+            return base.Remove(item);
+        }
+
+        void ZYH.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        AZH ZYH.get_SN(int index)
+        {
+            return base[index];
+        }
+
+		int VGK.SyncVersion
+		{
+			get
+			{
+                return base.SyncVersion;
+			}
+		}
+    }
+}

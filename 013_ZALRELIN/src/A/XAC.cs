@@ -1,0 +1,142 @@
+using System.Collections;
+using System.Collections.Generic;
+
+using ZALRELIN;
+using ZALRELIN.Device;
+
+
+namespace A
+{
+    internal class XAC : DataItemList<UBC, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private VAC source;
+
+        private TZB device;
+
+        private ZGK syncState;
+
+        private Dictionary<int, UBC> attendeesById;
+
+        internal XAC(VAC source)
+        {
+            this.source = source;
+            this.device = source.PS;
+        }
+
+        public AGK Z(SyncCompletedHandler handler, object state)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The dictionary is never assigned in this class, so this lookup throws unless it is set
+        /// elsewhere.
+        /// </summary>
+        public UBC NHB(int id)
+        {
+            UBC result;
+            this.attendeesById.TryGetValue(id, out result);
+            return result;
+        }
+
+        public BAI I()
+        {
+            var edz = new UBC(this.source);
+            this.Add(edz);
+            return edz;
+        }
+
+        public BAI I(string address)
+        {
+            var edz = new UBC(this.source, address);
+            this.Add(edz);
+            return edz;
+        }
+
+        BAI MZH.OD(string address)
+        {
+            return this.OD(address);
+        }
+
+        /// <summary>
+        /// Address comparison ignores case; the first match wins.
+        /// </summary>
+        public UBC OD(string address)
+        {
+            foreach (UBC item in this)
+            {
+                if (string.Compare(item.BE, address, true) == 0)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        BAI MZH.OD(int id)
+        {
+            return this.OD(id);
+        }
+
+        /// <summary>
+        /// Linear search by id; returns null when nothing matches.
+        /// </summary>
+        public UBC OD(int id)
+        {
+            foreach (UBC item in this)
+            {
+                if (item.TB == id)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+		public DHK BB
+		{
+			get
+			{
+				return DHK.YB;
+			}
+		}
+
+		public ZGK SyncState
+		{
+			get
+			{
+				return this.syncState;
+			}
+			internal set
+			{
+				this.syncState = value;
+			}
+		}
+
+		public AHK CB
+		{
+			get
+			{
+				return AHK.DB;
+			}
+		}
+
+		void MZH.RemoveAt(int index)
+		{
+			base.RemoveAt(index);
+		}
+
+		BAI MZH.get_SN(int index)
+		{
+			return base[index];
+		}
+
+		int VGK.SyncVersion
+		{
+			get
+			{
+                return base.SyncVersion;
+			}
+		}
+    }
+}

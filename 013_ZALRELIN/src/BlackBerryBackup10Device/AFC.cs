@@ -1,0 +1,392 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using ZALRELIN.Device;
+using ZALRELIN.Device.BlackBerry;
+
+using BlackBerryBackup10Device.GKB;
+
+using BlackBerryBackupDevice;
+using BlackBerryBackupDevice.GKB;
+using BlackBerryBackupDevice.YJB;
+
+namespace BlackBerryBackup10Device
+{
+    /// <summary>
+    /// Message store with two lists: stored messages in mMessages and text messages in mSMSs.
+    /// </summary>
+    internal class BEC : WDI, DBI
+    {
+        private TZB mPackage;
+
+        internal CEC mMessages; //map to incoming folder
+        internal DEC mSMSs; //map to outbox folder
+
+        public BEC(TZB aPackage)
+        {
+            mPackage = aPackage;
+            mMessages = new CEC(this);
+            mSMSs = new DEC(this);
+        }
+
+        /// <summary>
+        /// Sending is not implemented: the method returns null and sets the operation to null.
+        /// </summary>
+        public EEI LO(string aPhoneNumber, string aContent, GEI aMessageType, ZALRELIN.Device.SyncCompletedHandler aCallback, out AGK oSyncOperation)
+        {
+            oSyncOperation = null;
+            return null;
+        }
+
+        public AGK XB(SyncCompletedHandler aComplete, object aUserState)
+        {
+            return null;
+        }
+
+        public TZB PS { get { return mPackage; } }
+
+        /// <summary>
+        /// If the messages are synced, the count is the sum of recipients across all messages.
+        /// Otherwise it is the SMS count when SMSs are synced, and 0 when neither is synced.
+        /// Messages take priority even if both lists are synced.
+        /// </summary>
+        public int PO
+        {
+            get
+            {
+                if (mMessages.SyncState == ZGK.Synced)
+                {
+                    //iterate through all the messages and add up all the recipients
+                    int count = 0;
+                    HEC message;
+                    foreach (BEI item in mMessages)
+                    {
+                        message = (HEC)item;
+                        count += ((ICollection)message.HBB).Count;
+                    }
+                    return count;
+                }
+                else if (mSMSs.SyncState == ZGK.Synced)
+                {
+                    return mSMSs.Count;
+                }
+                else
+                {
+                    return 0;
+                }
+            }
+        }
+
+        public AEI DBB { get { return mMessages; } }
+        public ZDI EBB { get { return mSMSs; } }
+
+
+        public CEI IC
+        {
+            get { return CEI.Messages | CEI.Sms; }
+        }
+
+        public event XDI TO;
+    }
+    internal class CEC : DataItemList<HEC, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private BEC mMsgDB;
+
+        private ZGK mState;
+
+        public CEC(BEC aMsgDB)
+        {
+            mMsgDB = aMsgDB;
+        }
+
+        public BEI I(int aMessageId)
+        {
+            return null;
+        }
+
+        public BEI I(int aMessageId, string[] aRecipients, DateTime aSentTime)
+        {
+            return null;
+        }
+
+        public BEI OD(int aMessageId)
+        {
+            foreach (BEI message in this)
+            {
+                if (((RBI)message).TB == aMessageId)
+                {
+                    return message;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Compares array references, not their contents, so only the same array instance will
+        /// match.
+        /// </summary>
+        public BEI OD(string[] aRecipients)
+        {
+            foreach (BEI message in this)
+            {
+                if (message.BQ == aRecipients)
+                {
+                    return message;
+                }
+            }
+            return null;
+        }
+
+        public AGK AB(SyncCompletedHandler aComplete, ZALRELIN.Device.SyncItemCompletedHandler aItemComplete, object aUserState)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Syncs only when the package reports VC. Otherwise an empty ITK is returned, so the
+        /// caller always gets an operation.
+        /// </summary>
+        public AGK Z(SyncCompletedHandler aComplete, object aUserState)
+        {
+            if (mMsgDB.PS.VC)
+            {
+                XEC op = new XEC(mMsgDB, aComplete, aUserState);
+                bool result = op.IB();
+                return op;
+            }
+            else
+            {
+                return new ITK();
+            }
+        }
+
+        public AGK AB(SyncCompletedHandler aComplete, object aUserState)
+        {
+            return null;
+        }
+
+        public BEC IGB { get { return mMsgDB; } }
+        public DHK BB { get { return DHK.MessageList; } }
+
+        public ZGK SyncState
+        {
+            get { return mState; }
+            internal set { mState = value; }
+        }
+
+        public AHK CB { get { return AHK.Messages; } }
+
+        void AEI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool AEI.RN(BEI aItem)
+        {
+            return base.Remove(aItem);
+        }
+
+        void AEI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        BEI AEI.this[int index]
+        {
+            get { return base[index]; }
+        }
+
+        int VGK.SyncVersion
+        {
+            get { return base.SyncVersion; }
+        }
+    }
+    internal class DEC : DataItemList<EEC, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private BEC mMsgDB;
+        private HEC mMess;
+
+        private ZGK mState;
+
+        /// <summary>
+        /// Text messages that belong to one conversation, which share that conversation's store.
+        /// </summary>
+        public DEC(HEC aConv)
+        {
+            mMess = aConv;
+            mMsgDB = aConv.IGB;
+            mMess = aConv;
+        }
+
+        public DEC(BEC aMsgDB)
+        {
+            mMsgDB = aMsgDB;
+        }
+
+        public EEI I(GEI smsType, string number, string text)
+        {
+            return null;
+        }
+
+        public EEI OD(int aMessageId)
+        {
+            foreach (EEI message in this)
+            {
+                if (((RBI)message).TB == aMessageId)
+                {
+                    return message;
+                }
+            }
+            return null;
+        }
+
+        public AGK Z(SyncCompletedHandler aComplete, object aUserState)
+        {
+            return null;
+        }
+
+        public AGK AB(SyncCompletedHandler aComplete, object aUserState)
+        {
+            return null;
+        }
+
+
+        public DHK BB { get { return DHK.MessageList; } }
+
+        public ZGK SyncState
+        {
+            get { return mState; }
+            set { mState = value; }
+        }
+
+        public AHK CB { get { return AHK.Messages; } }
+
+        void ZDI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool ZDI.RN(EEI aItem)
+        {
+            return base.Remove(aItem);
+        }
+
+        void ZDI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        EEI ZDI.this[int index]
+        {
+            get { return base[index]; }
+        }
+
+        int VGK.SyncVersion
+        {
+            get { return base.SyncVersion; }
+        }
+    }
+    internal class EEC : GTB<SmsRecord>, EEI, DEI, FWH, RBI, GHK
+    {
+        private HEC mMessage;
+        private GEC mFiles;
+
+        /// <summary>
+        /// This constructor leaves mFiles null, so FBB returns null for messages created here.
+        /// </summary>
+        public EEC(HEC aMessage, string aPhoneNumber, string aContent, GEI aMessageType)
+        {
+            mMessage = aMessage;
+            BT.Number = aPhoneNumber;
+            BT.Content = aContent;
+            BT.SmsType = aMessageType;
+            BT.Time = DateTime.Now;
+        }
+
+        /// <summary>
+        /// Attachments are wrapped in the same order they are stored in. The file list is then
+        /// marked Synced, since it was filled from stored data rather than by a device sync.
+        /// </summary>
+        public EEC(HEC aMessage, SmsRecord aData)
+        {
+            mMessage = aMessage;
+            BT = aData;
+
+            mFiles = new GEC(this);
+
+            foreach (BB10SmsAttachRecord attachment in aData.Attachments)
+            {
+                FEC file = new FEC(this, attachment);
+                mFiles.Add(file);
+            }
+
+            mFiles.SyncState = ZGK.Synced;
+        }
+
+        public AGK AB(SyncItemCompletedHandler aComplete, object aUserState)
+        {
+            return null;
+        }
+
+        public HEC NHB { get { return mMessage; } }
+        public IEI FBB { get { return mFiles; } }
+
+        public string JP
+        {
+            get { return BT.Number; }
+            set { BT.Number = value; }
+        }
+
+        public string LP
+        {
+            get { return BT.Subject; }
+            set { BT.Subject = value; }
+        }
+
+        public string MP
+        {
+            get { return BT.Content; }
+            set { BT.Content = value; }
+        }
+
+        public GEI NP
+        {
+            get { return BT.SmsType; }
+            set { BT.SmsType = value; }
+        }
+
+        public DateTime OP
+        {
+            get { return BT.Time; }
+            set { BT.Time = value; }
+        }
+
+        public KEI PP
+        {
+            get { return BT.SendState; }
+            set { BT.SendState = value; }
+        }
+
+        public string RP
+        {
+            get { return BT.ContactId; }
+            set { BT.ContactId = value; }
+        }
+
+        public int SP
+        {
+            get { return BT.ThreadId; }
+        }
+
+        public bool TP
+        {
+            get { return BT.Locked; }
+            set { BT.Locked = value; }
+        }
+
+        public bool UP { get { return BT.Read; } set { BT.Read = value; } }
+
+        public int TB { get { return BT.Id; } }
+    }
+}

@@ -1,0 +1,295 @@
+namespace BlackBerryBackup10Device
+{
+    using BlackBerryBackupDevice;
+    using BlackBerryBackupDevice.DataTypes;
+    using BlackBerryBackupDevice.Types;
+    using Multimedia;
+    using Multimedia.Device.MTP;
+    using Multimedia.Device.MTP.Types;
+    using Tasks;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Threading;
+    using ZALRELIN = Multimedia;
+
+    /// <summary>
+    /// Picture library for the backup device, keeping albums, folders and running id counters.
+    /// </summary>
+    internal class ODC : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
+    {
+        private static String[] extensions;
+        private TZB device;
+        private VDC albums;
+        private PDC folders;
+        private int itemCounter;
+        private int folderCounter;
+        private String name;
+        /// <summary>
+        /// Only the first seven entries of the static extension list; pictures are loaded for
+        /// these, while GC reports all eleven.
+        /// </summary>
+        private List<String> pictureExtensions = new List<String>() { LFC.I(16509), LFC.I(16516), LFC.I(16525), LFC.I(16532), LFC.I(16539), LFC.I(16546), LFC.I(16553) };
+        private object syncRoot = new object();
+
+        internal ODC(TZB device)
+        {
+            this.device = device;
+            this.albums = new VDC(this);
+            this.folders = new PDC(this);
+        }
+
+        static ODC()
+        {
+            ODC.extensions = new String[]
+            {
+                LFC.I(16509),
+                LFC.I(16516),
+                LFC.I(16525),
+                LFC.I(16532),
+                LFC.I(16539),
+                LFC.I(16546),
+                LFC.I(16553),
+                LFC.I(16562),
+                LFC.I(16569),
+                LFC.I(16576),
+                LFC.I(16583)
+            };
+        }
+
+        ~ODC()
+        {
+            this.RS(false);
+        }
+
+        public void RS()
+        {
+            this.RS(true);
+            System.GC.SuppressFinalize(this);
+        }
+
+        protected void RS(bool disposing)
+        {
+        }
+
+        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        {
+            return null;
+        }
+
+        public AGK XB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        {
+            return null;
+        }
+
+        public void NHB(bool value)
+        {
+        }
+
+        /// <summary>
+        /// Pre-increment: the first id is 1. Not synchronized.
+        /// </summary>
+        public int NHB()
+        {
+            return this.itemCounter = this.itemCounter + 1;
+        }
+
+        public int OHB()
+        {
+            return this.folderCounter = this.folderCounter + 1;
+        }
+
+        public String Name
+        {
+            get => this.name;
+            set => this.name = value;
+        }
+
+        internal AEC OD(int id)
+        {
+            foreach (QDI album in (IEnumerable<QDI>)this.albums)
+            {
+                foreach (AEC picture in (IEnumerable)album.HBB)
+                {
+                    if (picture.NHB == id)
+                    {
+                        return picture;
+                    }
+                }
+            }
+            return null;
+        }
+
+        internal AEC OD(Guid id)
+        {
+            foreach (QDI album in (IEnumerable<QDI>)this.albums)
+            {
+                foreach (AEC picture in (IEnumerable)album.HBB)
+                {
+                    // Compares by Equals, so only an NHB holding a Guid can match.
+                    if (picture.NHB.Equals(id))
+                    {
+                        return picture;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// qm and qn must be paired on the same thread, since Monitor.Exit throws if the lock is
+        /// not held.
+        /// </summary>
+        public void qm()
+        {
+            Monitor.Enter(this.syncRoot);
+        }
+
+        public void qn()
+        {
+            Monitor.Exit(this.syncRoot);
+        }
+
+        internal TZB PS => this.device;
+
+        public object SyncRoot => this.syncRoot;
+
+        public VDC MW => this.albums;
+
+        RDI LDI.MW => this.albums;
+
+        HCI TXH.TN => this.folders;
+
+        public PDC Folders => this.folders;
+
+        public int VN
+        {
+            get
+            {
+                int count = 0;
+                foreach (XDC album in (IEnumerable<QDI>)this.albums)
+                {
+                    count += album.HBB.Count;
+                }
+                return count;
+            }
+        }
+
+        public int PHB
+        {
+            get
+            {
+                int count = 0;
+                XDC album = this.albums.NHB;
+                if (album != null)
+                {
+                    count = album.HBB.Count;
+                }
+                return count;
+            }
+        }
+
+        public DHK BB => DHK.All;
+
+        public String[] GC => ODC.extensions;
+
+        public AXH HC => null;
+
+        public WXH IC => WXH.Default;
+
+        /// <summary>
+        /// Reloads the default album from scratch and returns true on success; on failure it logs
+        /// the error and a warning and returns false.
+        /// </summary>
+        protected override bool XQ(ITK task, Object state)
+        {
+            if (this.device.VC)
+            {
+                try
+                {
+                    this.albums.ListClear();
+                    this.LoadPictures();
+                    return true;
+                }
+                catch (Exception exception)
+                {
+                    VPK.I(LFC.I(16427), exception);
+                }
+                VPK.I(NFC.I(this.device.SC.DisplayName, LFC.I(16462)), UPK.Warning);
+            }
+            return false;
+        }
+
+        private void LoadPictures()
+        {
+            // Passing false leaves out the renamed copies.
+            String[] files = this.device.VC.Z(false).ToArray();
+            if (files.Length > 0)
+            {
+                XDC album = this.albums.NHB;
+                int index = 0;
+                foreach (String file in files)
+                {
+                    // The extension is compared without its dot and in lower case, e.g. "IMG.JPG"
+                    // gives "jpg".
+                    if (this.pictureExtensions.Contains(Path.GetExtension(file).Trim('.').ToLower()))
+                    {
+                        // Ids start at 1 and count only accepted files, so they are stable only
+                        // while the scan order stays the same.
+                        index++;
+                        FileInfo info = new FileInfo(file);
+                        ODC.NDC picture = new ODC.NDC(index, Path.GetFileNameWithoutExtension(info.Name), file, info.CreationTime, ZALRELIN.Device.MediaType.Photo, info.Length);
+                        AEC item = new AEC(picture, album);
+                        album.HBB.Add(item);
+                    }
+                }
+                // Changes are committed in one batch after the loop, then the album is notified.
+                album.HBB.AcceptChanges();
+                album.AU();
+            }
+        }
+
+        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
+        {
+            return null;
+        }
+
+        public AGK YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        {
+            throw new NotSupportedException();
+        }
+
+        public class NDC
+        {
+            private int id;
+            private String title;
+            private String filePath;
+            private DateTime created;
+            private ZALRELIN.Device.MediaType kind;
+            private long length;
+
+            public NDC(int id, String title, String filePath, DateTime created, ZALRELIN.Device.MediaType kind, long length)
+            {
+                this.id = id;
+                this.title = title;
+                this.filePath = filePath;
+                this.created = created;
+                this.kind = kind;
+                this.length = length;
+            }
+
+            public int Id => this.id;
+
+            public String Title => this.title;
+
+            public String FilePath => this.filePath;
+
+            public DateTime Created => this.created;
+
+            public ZALRELIN.Device.MediaType Kind => this.kind;
+
+            public long Length => this.length;
+        }
+    }
+}

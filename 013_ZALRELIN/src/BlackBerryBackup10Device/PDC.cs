@@ -1,0 +1,118 @@
+namespace BlackBerryBackup10Device
+{
+    using BlackBerryBackupDevice;
+    using BlackBerryBackupDevice.DataTypes;
+    using BlackBerryBackupDevice.Types;
+    using Multimedia.Device.MTP;
+    using Multimedia.Device.MTP.Types;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using ZALRELIN = Multimedia;
+
+    /// <summary>
+    /// Read-only folder list keyed by Guid; the sync calls return null.
+    /// </summary>
+    internal class PDC : ZALRELIN.Device.DataItemList<RDC, FCI>, HCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private ODC owner;
+        private ZGK syncState;
+
+        public PDC(ODC owner)
+        {
+            this.owner = owner;
+        }
+
+        public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        {
+            return null;
+        }
+
+        public ITK NHB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        {
+            return null;
+        }
+
+        public ITK Z(bool value)
+        {
+            return null;
+        }
+
+        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        {
+            return null;
+        }
+
+        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
+        {
+            return null;
+        }
+
+        public FCI I(Object id, String title)
+        {
+            return this.I(id, GCI.Normal, title);
+        }
+
+        /// <summary>
+        /// The id must be a boxed Guid or the cast throws; duplicate ids are not checked.
+        /// </summary>
+        public FCI I(Object id, GCI kind, String title)
+        {
+            RDC folder = new RDC(this.owner, (Guid)id, kind, title);
+            this.Add(folder);
+            return folder;
+        }
+
+        FCI HCI.OD(Object id) => this.OD((Guid)id);
+
+        public FCI OD(Guid id)
+        {
+            foreach (RDC folder in this)
+            {
+                if (folder.NHB.Equals(id))
+                {
+                    return folder;
+                }
+            }
+            return null;
+        }
+
+        public DHK BB => DHK.Read;
+
+        public ZGK SyncState => this.syncState;
+
+        public AHK CB => AHK.Both;
+
+        /// <summary>
+        /// Enumerates typed FCI items through the generic enumerator.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            return ((IEnumerable<FCI>)this).GetEnumerator();
+        }
+
+        bool HCI.QN(FCI item)
+        {
+            return base.Contains(item);
+        }
+
+        void HCI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool HCI.RN(FCI item)
+        {
+            return base.Remove(item);
+        }
+
+        void HCI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        FCI HCI.this[int index] => base[index];
+
+        int VGK.SyncVersion => base.SyncVersion;
+    }
+}

@@ -1,0 +1,31 @@
+using ZALRELIN.Device.BlackBerry.Serialization;
+using System;
+
+namespace A
+{
+    /// <summary>
+    /// Adapter that builds the serialization call-log record; trailing NUL characters are trimmed
+    /// from the number.
+    /// </summary>
+    internal class HMC : CalllogRecord
+    {
+        private ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord record;
+        public HMC( BZH callType, string number, int duration, DateTime time, string contactName )
+        {
+            this.record = new ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord();
+            this.record.Time = time;
+            this.record.Number = number.Trim( '\0' );
+            this.record.ContactName = contactName;
+            this.record.Duration = duration;
+            this.record.CallType = callType;
+        }
+
+        public ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord EB
+        {
+            get
+            {
+                return this.record;
+            }
+        }
+    }
+}

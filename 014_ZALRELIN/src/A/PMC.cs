@@ -1,0 +1,11 @@
+using ZALRELIN.Device;
+
+namespace A
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    internal class PMC
+ {
+ }
+}

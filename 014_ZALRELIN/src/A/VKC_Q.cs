@@ -1,0 +1,653 @@
+using System;
+using System.Collections.Generic;
+
+using ZALRELIN.Device;
+using ZALRELIN.Device.BlackBerry.Serialization;
+
+namespace A
+{
+    /// <summary>
+    /// Text message store for a backup; threads and their messages are loaded into memory from
+    /// backup records.
+    /// </summary>
+    internal class VKC : WDI, DBI
+    {
+        private XJC connection;
+
+        private const CEI kind = CEI.Wk;
+
+        private WKC threads;
+
+        private XDI notificationHandler;
+
+        public XJC PS
+        {
+            get
+            {
+                return this.connection;
+            }
+        }
+
+        /// <summary>
+        /// Sums the messages across all threads and counts them again on every read.
+        /// </summary>
+        public int PO
+        {
+            get
+            {
+                int count = 0;
+                System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this.threads).GetEnumerator();
+                try
+                {
+                    while (enumerator.MoveNext())
+                    {
+                        ZKC thread = UNC.I(enumerator.Current);
+                        count += thread.HBB.Count;
+                    }
+                }
+                finally
+                {
+                    if (enumerator != null)
+                    {
+                        enumerator.Dispose();
+                    }
+                }
+                return count;
+            }
+        }
+
+        AEI WDI.DBB
+        {
+            get
+            {
+                return this.threads;
+            }
+        }
+
+        public WKC DBB
+        {
+            get
+            {
+                return this.threads;
+            }
+        }
+
+        ZDI WDI.EBB
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public CEI IC
+        {
+            get
+            {
+                return CEI.Wk;
+            }
+        }
+
+        /// <summary>
+        /// Lock-free add and remove: the loop retries the compare-exchange until no other thread
+        /// has changed the handler list in between.
+        /// </summary>
+        public event XDI TO
+        {
+            add
+            {
+                XDI current = this.notificationHandler;
+                XDI previous;
+                do
+                {
+                    previous = current;
+                    current = System.Threading.Interlocked.CompareExchange<XDI>(ref this.notificationHandler, TNC.I(System.Delegate.Combine(previous, value)), current);
+                }
+                while (current != previous);
+            }
+            remove
+            {
+                XDI current = this.notificationHandler;
+                XDI previous;
+                do
+                {
+                    previous = current;
+                    current = System.Threading.Interlocked.CompareExchange<XDI>(ref this.notificationHandler, TNC.I(System.Delegate.Remove(previous, value)), current);
+                }
+                while (current != previous);
+            }
+        }
+
+        public VKC(XJC connection)
+        {
+            this.connection = connection;
+            this.threads = new WKC(this);
+        }
+
+        /// <summary>
+        /// Sending is not carried out; it always returns null and sets task to null.
+        /// </summary>
+        public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out AGK task)
+        {
+            task = null;
+            return null;
+        }
+
+        /// <summary>
+        /// Copies the handler to a local first so that a concurrent unsubscribe cannot leave it
+        /// null between the check and the call.
+        /// </summary>
+        internal void NHB(YDI args)
+        {
+            XDI handler = this.notificationHandler;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+        }
+
+        /// <summary>
+        /// Empties the threads in memory only, and reports completion with a TTK constructed with
+        /// true.
+        /// </summary>
+        public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        {
+            this.threads.ListClear();
+            return new TTK(true, handler, state);
+        }
+    }
+
+    internal class WKC : OUB<ZKC, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private VKC owner;
+
+        private int lastId;
+
+        internal WKC(VKC owner)
+        {
+            this.owner = owner;
+        }
+
+        /// <summary>
+        /// Rebuilds the list from scratch each time. A null record array leaves the list empty and
+        /// still reports success. Each thread is added before its messages, and AU is called on
+        /// each item right after it is added.
+        /// </summary>
+        protected override bool XQ(ITK task, object state)
+        {
+            this.ListClear();
+            ZALRELIN.Device.BlackBerry.Serialization.MsgThreadRecord[] threadRecords = this.owner.PS.RC.PHB<ZALRELIN.Device.BlackBerry.Serialization.MsgThreadRecord>();
+            if (threadRecords != null)
+            {
+                ZALRELIN.Device.BlackBerry.Serialization.MsgThreadRecord[] records = threadRecords;
+                for (int i = 0; i < records.Length; i++)
+                {
+                    ZALRELIN.Device.BlackBerry.Serialization.MsgThreadRecord threadRecord = records[i];
+                    ZKC thread = new ZKC(this.owner, threadRecord);
+                    this.ListAdd(thread);
+                    thread.AU();
+                    ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord[] items = threadRecord.Items;
+                    // Items of each thread must be non-null; a record without items throws here.
+                    for (int j = 0; j < items.Length; j++)
+                    {
+                        ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord itemRecord = items[j];
+                        YKC message = new YKC(thread, itemRecord);
+                        thread.HBB.ListAdd(message);
+                        message.AU();
+                    }
+                }
+            }
+            return true;
+        }
+
+        BEI AEI.OD(int id)
+        {
+            return this.OD(id);
+        }
+
+        public ZKC OD(int id)
+        {
+            System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this).GetEnumerator();
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    ZKC thread = UNC.I(enumerator.Current);
+                    if (thread.TB == id)
+                    {
+                        ZKC result = thread;
+                        return result;
+                    }
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                {
+                    enumerator.Dispose();
+                }
+            }
+            return null;
+        }
+
+        BEI AEI.OD(string[] addresses)
+        {
+            return this.OD(addresses);
+        }
+
+        /// <summary>
+        /// Returns the first thread whose addresses CVK.I matches, or null.
+        /// </summary>
+        public ZKC OD(string[] addresses)
+        {
+            System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this).GetEnumerator();
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    ZKC thread = UNC.I(enumerator.Current);
+                    if (CVK.I(thread.BQ, addresses))
+                    {
+                        ZKC result = thread;
+                        return result;
+                    }
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                {
+                    enumerator.Dispose();
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The given id is overwritten by the next counter value, so callers cannot choose the id.
+        /// </summary>
+        BEI AEI.I(int id, string[] addresses, System.DateTime date)
+        {
+            ZKC thread = new ZKC(this.owner, id, addresses, date);
+            thread.TB = this.lastId = this.lastId + 1;
+            this.Add(thread);
+            return thread;
+        }
+
+        BEI AEI.I(int id)
+        {
+            return this.I(id, System.String.Empty, 0, System.String.Empty, System.String.Empty, System.DateTime.Now);
+        }
+
+        /// <summary>
+        /// The id passed in is replaced here as well, with ids counting up from 1 within this list.
+        /// </summary>
+        public ZKC I(int id, string address, int count, string name, string snippet, System.DateTime date)
+        {
+            ZKC thread = new ZKC(this.owner, id, address, count, name, snippet, date);
+            thread.TB = this.lastId = this.lastId + 1;
+            this.Add(thread);
+            return thread;
+        }
+
+        public DHK BB
+        {
+            get
+            {
+                return DHK.CB;
+            }
+        }
+
+        void AEI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool AEI.RN(BEI item)
+        {
+            return base.Remove(item);
+        }
+
+        void AEI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        BEI AEI.get_SN(int index)
+        {
+            return base[index];
+        }
+    }
+
+    internal class XKC : PUB<YKC, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    {
+        private ZKC thread;
+
+        private int lastId;
+
+        internal XKC(ZKC thread)
+        {
+            this.thread = thread;
+        }
+
+        /// <summary>
+        /// The base handler runs first. A change of kind HV, CB or JV then calls the thread's BAB,
+        /// but only while the thread's FAB is IWH.JV.
+        /// </summary>
+        protected override void OL(NWH e)
+        {
+            base.OL(e);
+            JWH change = e.I;
+            if (change != JWH.HV && change != JWH.CB && change != JWH.JV)
+            {
+                return;
+            }
+            if (this.thread.FAB != IWH.JV)
+            {
+                return;
+            }
+            this.thread.BAB();
+        }
+
+        protected override bool XQ(ITK task, object state)
+        {
+            return true;
+        }
+
+        protected override bool IR(ITK task, object state)
+        {
+            return true;
+        }
+
+        EEI ZDI.OD(int id)
+        {
+            return this.OD(id);
+        }
+
+        public YKC OD(int id)
+        {
+            System.Collections.Generic.IEnumerator<EEI> enumerator = ((System.Collections.Generic.IEnumerable<EEI>)this).GetEnumerator();
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    YKC message = XNC.I(enumerator.Current);
+                    if (message.TB == id)
+                    {
+                        YKC result = message;
+                        return result;
+                    }
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                {
+                    enumerator.Dispose();
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Message ids count up from 1 per thread and are not checked against ids already loaded
+        /// from the backup.
+        /// </summary>
+        public YKC I()
+        {
+            YKC message = new YKC(this.thread);
+            message.TB = this.lastId = this.lastId + 1;
+            this.Add(message);
+            return message;
+        }
+
+        /// <summary>
+        /// A new message gets the current local time and send state KEI.IB.
+        /// </summary>
+        public YKC I(GEI type, string number, string content)
+        {
+            YKC message = this.I();
+            message.NP = type;
+            message.JP = number;
+            message.MP = content;
+            message.OP = RJC.I(System.DateTime.Now);
+            message.PP = KEI.IB;
+            return message;
+        }
+
+        EEI ZDI.I(GEI type, string number, string content)
+        {
+            return this.I(type, number, content);
+        }
+
+        /// <summary>
+        /// Counts the messages whose read flag is false.
+        /// </summary>
+        public int NHB
+        {
+            get
+            {
+                int count = 0;
+                System.Collections.Generic.IEnumerator<EEI> enumerator = ((System.Collections.Generic.IEnumerable<EEI>)this).GetEnumerator();
+                try
+                {
+                    while (enumerator.MoveNext())
+                    {
+                        EEI current = enumerator.Current;
+                        if (!current.UP)
+                        {
+                            count++;
+                        }
+                    }
+                }
+                finally
+                {
+                    if (enumerator != null)
+                    {
+                        enumerator.Dispose();
+                    }
+                }
+                return count;
+            }
+        }
+
+        void ZDI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool ZDI.RN(EEI item)
+        {
+            return base.Remove(item);
+        }
+
+        void ZDI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        EEI ZDI.get_SN(int index)
+        {
+            return base[index];
+        }
+    }
+
+    /// <summary>
+    /// One message, stored directly in a backup message record; its properties read and write that
+    /// record.
+    /// </summary>
+    internal class YKC : GTB<MsgItemRecord>, EEI, DEI, FWH, RBI, GHK
+    {
+        private ZKC thread;
+
+        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+        {
+            return new TTK(false, handler, state);
+        }
+
+        public int TB
+        {
+            get
+            {
+                return this.BT.Id;
+            }
+            internal set
+            {
+                this.BT.Id = value;
+            }
+        }
+
+        public string JP
+        {
+            get
+            {
+                return this.BT.Number;
+            }
+            set
+            {
+                this.BT.Number = value;
+            }
+        }
+
+        public string MP
+        {
+            get
+            {
+                return this.BT.Content;
+            }
+            set
+            {
+                this.BT.Content = value;
+            }
+        }
+
+        public GEI NP
+        {
+            get
+            {
+                return this.BT.SmsType;
+            }
+            set
+            {
+                this.BT.SmsType = value;
+            }
+        }
+
+        public System.DateTime OP
+        {
+            get
+            {
+                return RJC.Z(this.BT.Time);
+            }
+            set
+            {
+                this.BT.Time = RJC.I(value);
+            }
+        }
+
+        public KEI PP
+        {
+            get
+            {
+                return this.BT.SendState;
+            }
+            set
+            {
+                this.BT.SendState = value;
+            }
+        }
+
+        public string RP
+        {
+            get
+            {
+                return this.BT.ContactId;
+            }
+            set
+            {
+                this.BT.ContactId = value;
+            }
+        }
+
+        public int SP
+        {
+            get
+            {
+                if (this.thread != null)
+                {
+                    return this.thread.TB;
+                }
+                return 0;
+            }
+        }
+
+        public bool TP
+        {
+            get
+            {
+                return this.BT.Locked;
+            }
+            set
+            {
+                this.BT.Locked = value;
+            }
+        }
+
+        public bool UP
+        {
+            get
+            {
+                return this.BT.Read;
+            }
+            set
+            {
+                this.BT.Read = value;
+            }
+        }
+
+        public IEI FBB
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public string LP
+        {
+            get
+            {
+                return System.String.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The thread must already have its id, because it is copied into the record when the
+        /// message is created.
+        /// </summary>
+        internal YKC(ZKC thread)
+        {
+            this.thread = thread;
+            BT.ThreadId = thread.TB;
+        }
+
+        internal YKC(ZKC thread, string number, string content, GEI type)
+        {
+            this.thread = thread;
+            BT.Number = number;
+            BT.Content = content;
+            BT.SmsType = type;
+            BT.ThreadId = thread.TB;
+        }
+
+        /// <summary>
+        /// Keeps the record as given, including its own ThreadId, which is not checked against this
+        /// thread.
+        /// </summary>
+        internal YKC(ZKC thread, ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord record)
+        {
+            this.thread = thread;
+            this.BT = record;
+        }
+    }
+}

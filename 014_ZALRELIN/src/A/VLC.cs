@@ -1,0 +1,1291 @@
+using System;
+using System.Collections.Generic;
+using ZALRELIN.Device.BlackBerry.Serialization;
+using ZALRELIN.Device;
+
+namespace A
+{
+	/// <summary>
+	/// One contact held in memory over a ContactRecord. Each kind of sub-record is kept in its own
+	/// list, and edits to those lists mark the contact as changed.
+	/// </summary>
+	internal class VLC : QMC<ContactRecord>, PZH, FWH, RBI, GZH, GHK
+	{
+		#region NestedType
+
+		#region PropertyRecords
+		/// <summary>
+		/// Wraps one sub-record held in BT. TB is the record's own Id, not the contact's Id.
+		/// </summary>
+		internal class BLC<I> : GTB<I>, FWH, RBI, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
+		{
+			public BLC()
+			{
+			}
+
+			public int TB
+			{
+				get
+				{
+					return this.BT.Id;
+				}
+				set
+				{
+					this.BT.Id = value;
+				}
+			}
+
+			/// <summary>
+			/// Replaces BT with a clone of the source's record, so the copy and the source never
+			/// share one mutable record.
+			/// </summary>
+			public virtual void ND(BLC<I> A)
+			{
+				this.BT = (I)A.BT.Clone();
+			}
+
+			/// <summary>
+			/// The copy is created from the runtime type, so a subclass clones as itself. A
+			/// subclass can only be cloned this way if it has a public parameterless constructor.
+			/// </summary>
+			public virtual object Clone()
+			{
+				BLC<I> RecordItem = (BLC<I>)Activator.CreateInstance(this.GetType());
+				RecordItem.ND(this);
+				return RecordItem;
+			}
+		}
+
+		internal class CLC<Z> : BLC<Z>, FWH, RBI, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
+		{
+
+
+			public CLC()
+			{
+			}
+
+			public string BE
+			{
+				get
+				{
+					return this.BT.Name;
+				}
+				set
+				{
+					this.BT.Name = value;
+				}
+			}
+		}
+
+		internal class DLC<AB> : CLC<AB>, FWH, RBI, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
+		{
+
+			public DLC()
+			{
+			}
+
+			public string WH
+			{
+				get
+				{
+					return this.BT.Value;
+				}
+				set
+				{
+					this.BT.Value = value;
+				}
+			}
+
+			public int XH
+			{
+				get
+				{
+					return this.BT.Primary;
+				}
+				set
+				{
+					this.BT.Primary = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Messaging address. The base value and the primary flag are kept, and the service
+		/// provider is added on top.
+		/// </summary>
+		internal class HLC : DLC<ContactRecord.IMAddressPropertyRecord>, JAI
+		{
+			public HLC()
+			{
+			}
+
+			public string YH
+			{
+				get
+				{
+					return this.BT.ServiceProvider;
+				}
+				set
+				{
+					this.BT.ServiceProvider = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Group membership. Only the group id is stored here, and the name is looked up each time
+		/// through the owning contact.
+		/// </summary>
+		internal class GLC : BLC<ContactRecord.GroupPropertyRecord>, FWH, RBI, EAI, HAI
+		{
+			internal VLC I;
+
+			public GLC()
+			{
+			}
+
+			/// <summary>
+			/// Used when a group is added through the contact's group list, so that BE can reach
+			/// the owning contact.
+			/// </summary>
+			public GLC(VLC I)
+			{
+				this.I = I;
+			}
+
+			public int VH
+			{
+				get
+				{
+					return this.BT.GroupId;
+				}
+				set
+				{
+					this.BT.GroupId = value;
+				}
+			}
+
+			public string BE
+			{
+				get
+				{
+					BAI Group = this.I.I.EH.OD(VH);
+					if (Group != null)
+						return Group.BE;
+
+					return string.Empty;
+				}
+			}
+		}
+
+		internal class ELC : DLC<ContactRecord.NormalPropertyRecord>
+		{
+			public ELC()
+			{
+			}
+		}
+
+		internal class FLC : BLC<ContactRecord.StringPropertyRecord>, FWH, RBI, EAI, KAI
+		{
+
+			public FLC()
+			{
+			}
+
+			public FLC(string I)
+			{
+				this.BT.Value = I;
+			}
+
+			public string WH
+			{
+				get
+				{
+					return this.BT.Value;
+				}
+				set
+				{
+					this.BT.Value = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Postal address. BI and II are not backed by the record: they always read empty, and
+		/// anything written to them is discarded.
+		/// </summary>
+		internal class ILC : CLC<ContactRecord.AddressPropertyRecord>, FWH, RBI, EAI, FAI, LAI
+		{
+			public ILC()
+			{
+			}
+
+			public ILC(string I)
+			{
+				this.BT.Name = I;
+			}
+
+			public string AI
+			{
+				get
+				{
+					return this.BT.Country;
+				}
+				set
+				{
+					this.BT.Country = value;
+				}
+			}
+
+			public string CI
+			{
+				get
+				{
+					return this.BT.Province;
+				}
+				set
+				{
+					this.BT.Province = value;
+				}
+			}
+
+			public string DI
+			{
+				get
+				{
+					return this.BT.City;
+				}
+				set
+				{
+					this.BT.City = value;
+				}
+			}
+
+			public string BI
+			{
+				get
+				{
+					return string.Empty;
+				}
+				set
+				{
+				}
+			}
+
+			public string EI
+			{
+				get
+				{
+					return this.BT.Street;
+				}
+				set
+				{
+					this.BT.Street = value;
+				}
+			}
+
+			public string ZH
+			{
+				get
+				{
+					return this.BT.Address;
+				}
+				set
+				{
+					this.BT.Address = value;
+				}
+			}
+
+			public string FI
+			{
+				get
+				{
+					return this.BT.PostalCode;
+				}
+				set
+				{
+					this.BT.PostalCode = value;
+				}
+			}
+
+			public string GI
+			{
+				get
+				{
+					return this.BT.POBox;
+				}
+				set
+				{
+					this.BT.POBox = value;
+				}
+			}
+
+			public string HI
+			{
+				get
+				{
+					return this.BT.ExtendedData;
+				}
+				set
+				{
+					this.BT.ExtendedData = value;
+				}
+			}
+
+			public string II
+			{
+				get
+				{
+					return string.Empty;
+				}
+				set
+				{
+
+				}
+			}
+		}
+
+		internal class JLC : CLC<ContactRecord.OrganizationPropertyRecord>, FWH, RBI, EAI, FAI, MAI
+		{
+			public JLC()
+			{
+			}
+
+			public JLC(string I, string Z, string AB)
+			{
+				this.BT.Name = I;
+				this.BT.Company = Z;
+				this.BT.Title = AB;
+			}
+
+			public string KI
+			{
+				get
+				{
+					return this.BT.Company;
+				}
+				set
+				{
+					this.BT.Company = value;
+				}
+			}
+
+			public string JI
+			{
+				get
+				{
+					return this.BT.Department;
+				}
+				set
+				{
+					this.BT.Department = value;
+				}
+			}
+
+			public string LI
+			{
+				get
+				{
+					return this.BT.Job;
+				}
+				set
+				{
+					this.BT.Job = value;
+				}
+			}
+
+			public string MI
+			{
+				get
+				{
+					return this.BT.Title;
+				}
+				set
+				{
+					this.BT.Title = value;
+				}
+			}
+
+			public string NI
+			{
+				get
+				{
+					return this.BT.Symbol;
+				}
+				set
+				{
+					this.BT.Symbol = value;
+				}
+			}
+
+			public string OI
+			{
+				get
+				{
+					return this.BT.CompanyPronunciation;
+				}
+				set
+				{
+					this.BT.CompanyPronunciation = value;
+				}
+			}
+
+			public string PI
+			{
+				get
+				{
+					return this.BT.OfficeLocation;
+				}
+				set
+				{
+					this.BT.OfficeLocation = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Date entry. The stored Value is converted to and from DateTime through RJC on every
+		/// access.
+		/// </summary>
+		internal class KLC : CLC<ContactRecord.DatePropertyRecord>, FWH, RBI, EAI, FAI, GAI
+		{
+			public KLC()
+			{
+			}
+
+			public KLC(string I, DateTime Z)
+			{
+				this.BT.Name = I;
+				this.BT.Value = RJC.I(Z);
+			}
+
+			public DateTime WH
+			{
+				get
+				{
+					return RJC.Z(this.BT.Value);
+				}
+				set
+				{
+					this.BT.Value = RJC.I(value);
+				}
+			}
+		}
+		#endregion
+
+		#region ListSet
+		/// <summary>
+		/// Base list for the sub-record wrappers. Contact is set only by the constructor that takes
+		/// a VLC.
+		/// </summary>
+		internal class LLC<BB, CB> : DataItemList<BB, CB>, RZH<CB> where BB : class, CB, FWH, new() where CB : class, EAI
+		{
+			protected VLC Contact;
+
+			public LLC()
+			{
+
+			}
+
+			public LLC(VLC I) : this()
+			{
+				Contact = I;
+			}
+
+			/// <summary>
+			/// Creates an empty item and appends it. Callers fill in BT after the item has been
+			/// added.
+			/// </summary>
+			public virtual BB I()
+			{
+				BB Item = new BB();
+				this.Add(Item);
+				return Item;
+			}
+
+			#region Interface
+			CB RZH<CB>.I()
+			{
+				return this.I();
+			}
+
+			CB RZH<CB>.OD(int I)
+			{
+				return this.OD(I);
+			}
+
+			void RZH<CB>.RejectChanges()
+			{
+				this.RejectChanges();
+			} 
+			#endregion
+		}
+
+		internal class MLC : LLC<GLC, HAI>, SZH
+		{
+			public MLC(VLC I)
+				: base(I)
+			{
+
+			}
+
+			/// <summary>
+			/// Every group added, by any route, is tied to this list's contact so that its name
+			/// lookup works.
+			/// </summary>
+			public override void Add(GLC item)
+			{
+				item.I = Contact;
+				base.Add(item);
+			}
+
+			public HAI I(int I)
+			{
+				GLC Group = new GLC(Contact);
+				Group.VH = I;
+				this.Add(Group);
+				return Group;
+			}
+
+			/// <summary>
+			/// Checks by group id only. A list that holds the same group id twice still answers
+			/// true.
+			/// </summary>
+			public bool Contains(int groupid)
+			{
+				foreach (GLC Group in (IEnumerable<HAI>)this)
+				{
+					if (Group.VH == groupid)
+						return true;
+				}
+
+				return false;
+			}
+		}
+
+		internal class NLC<DB, EB> : LLC<DB, EB>, TZH<EB> where DB : class, EB, new() where EB : class, FAI
+		{
+			public NLC()
+			{
+
+			}
+
+			/// <summary>
+			/// A numeric label is stored as its decimal text. For example, 2 becomes "2".
+			/// </summary>
+			public EB I(int I)
+			{
+				return Add(I.ToString());
+			}
+
+			public EB Add(string name)
+			{
+				DB Item = I();
+				EB Element = Item;
+				Element.BE = name;
+				return Element;
+			}
+
+			/// <summary>
+			/// Returns the first item whose name matches exactly, or null if none matches.
+			/// </summary>
+			public EB NHB(string I)
+			{
+				DB Item;
+				foreach (EB Element in (IEnumerable<EB>)this)
+				{
+					Item = (DB)Element;
+					if (Item.BE == I)
+						return Item;
+				}
+
+				return null;
+			}
+
+			#region Interface
+			EB TZH<EB>.I(string I)
+			{
+				return this.Add(I);
+			}
+
+			EB TZH<EB>.I(int I)
+			{
+				return this.I(I);
+			} 
+			#endregion
+		}
+
+		internal class OLC<FB, GB> : NLC<FB, GB> where FB : class, GB, new() where GB : class, IAI
+		{
+			public OLC()
+			{
+
+			}
+
+			public GB I(string I, string Z)
+			{
+				GB Item = Add(I);
+				GB El = Item;
+				El.WH = Z;
+				return El;
+			}
+
+			public GB I(int I, string Z)
+			{
+				return this.I(I.ToString(), Z);
+			}
+		}
+
+		internal class PLC : OLC<ELC, IAI>, VZH
+		{
+			public PLC()
+			{
+
+			}
+
+			#region Interface
+			IAI UZH<IAI>.I(string I, string Z)
+			{
+				return this.I(I, Z);
+			}
+
+			IAI UZH<IAI>.I(int I, string Z)
+			{
+				return this.I(I, Z);
+			} 
+			#endregion
+		}
+
+		internal class QLC : OLC<HLC, JAI>, WZH
+		{
+			public QLC()
+			{
+
+			}
+
+			/// <summary>
+			/// Renumbers the record found by OD(I) to the id Z. If OD finds nothing, nothing
+			/// happens.
+			/// </summary>
+			public void TH(int I, int Z)
+			{
+				HLC El = OD(I);
+				if (El != null)
+					El.TB = Z;
+			}
+
+			#region Interface
+			JAI UZH<JAI>.I(string I, string Z)
+			{
+				return this.I(I, Z);
+			}
+
+			JAI UZH<JAI>.I(int I, string Z)
+			{
+				return this.I(I, Z);
+			} 
+			#endregion
+		}
+
+		internal class RLC : NLC<ILC, LAI>, AAI
+		{
+			public RLC()
+			{
+			}
+
+			public void TH(int I, int Z)
+			{
+				ILC El = OD(I);
+				if (El != null)
+					El.TB = Z;
+			}
+		}
+
+		internal class SLC : LLC<FLC, KAI>, XZH
+		{
+			public SLC()
+			{
+
+			}
+
+			public KAI I(string I)
+			{
+				FLC note = new FLC(I);
+				this.Add(note);
+
+				return note;
+			}
+
+			public void TH(int I, int Z)
+			{
+				FLC El = OD(I);
+				if (El != null)
+					El.TB = Z;
+			}
+		}
+
+		internal class TLC : NLC<JLC, MAI>, YZH
+		{
+			public TLC()
+			{
+			}
+
+			public MAI I(string I, string Z, string AB)
+			{
+				JLC El = new JLC(I, Z, AB);
+				base.Add(El);
+
+				return El;
+			}
+
+			public MAI I(int I, string Z, string AB)
+			{
+				return this.I(I.ToString(), Z, AB);
+			}
+
+			public void TH(int I, int Z)
+			{
+				JLC El = OD(I);
+				if (El != null)
+					El.TB = Z;
+			}
+		}
+
+		internal class ULC : NLC<KLC, GAI>, ZZH
+		{
+			public ULC()
+			{
+
+			}
+
+			public GAI I(string I, DateTime Z)
+			{
+				KLC El = new KLC(I, Z);
+				Add(El);
+				return El;
+			}
+
+			public GAI I(int I, DateTime Z)
+			{
+				return this.I(I.ToString(), Z);
+			}
+
+			public void TH(int I, int Z)
+			{
+				KLC El = OD(I);
+				if (El != null)
+					El.TB = Z;
+			}
+		}
+		#endregion
+
+		#endregion
+
+		#region Fields
+		private ALC I;
+		private MLC cg;
+		private PLC ch;
+		private PLC Z;
+		private RLC ci;
+		private PLC AB;
+		private QLC cj;
+		private TLC ck;
+		private ULC cl;
+		private SLC cm;
+		private SLC cn;
+		private PLC BB;
+		#endregion
+
+		#region Constructor
+
+		/// <summary>
+		/// Builds empty lists and hooks up change tracking. Fields Z, AB and BB hold lists and are
+		/// unrelated to the parameter names.
+		/// </summary>
+		public VLC(ALC I)
+		{
+			this.I = I;
+
+			this.cg = new MLC(this);
+			this.Z = new PLC();
+			this.ch = new PLC();
+			this.cj = new QLC();
+			this.BB = new PLC();
+			this.ci = new RLC();
+			this.ck = new TLC();
+			this.AB = new PLC();
+			this.cm = new SLC();
+			this.cn = new SLC();
+			this.cl = new ULC();
+
+			this.NHB();
+		}
+
+		/// <summary>
+		/// Copies each sub-record array of the record into its list. Each list must exist and be
+		/// hooked before this runs, which the chained constructor ensures.
+		/// </summary>
+		public VLC(ALC I, ContactRecord Z)
+			: this(I)
+		{
+			this.BT = Z;
+			//GroupPropertyRecord
+			foreach (var ele in Z.Groups)
+			{
+				var item = cg.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Emails)
+			{
+				var item = this.Z.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.PhoneNumbers)
+			{
+				var item = ch.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.IMAddresses)
+			{
+				var item = cj.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Sips)
+			{
+				var item = BB.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Addresses)
+			{
+				var item = ci.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Organizations)
+			{
+				var item = ck.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Websites)
+			{
+				var item = AB.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.NickNames)
+			{
+				var item = cm.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Notes)
+			{
+				var item = cn.I();
+				item.BT = ele;
+			}
+
+			foreach (var ele in Z.Dates)
+			{
+				var item = cl.I();
+				item.BT = ele;
+			}
+		}
+
+		/// <summary>
+		/// Every list reports its changes to the same handler. A list created but left out here
+		/// would not mark the contact as changed when edited.
+		/// </summary>
+		private void NHB()
+		{
+			this.cg.OHB += new MWH(this.NHB);
+			this.Z.OHB += new MWH(this.NHB);
+			this.ch.OHB += new MWH(this.NHB);
+			this.cj.OHB += new MWH(this.NHB);
+			this.BB.OHB += new MWH(this.NHB);
+			this.ci.OHB += new MWH(this.NHB);
+			this.ck.OHB += new MWH(this.NHB);
+			this.AB.OHB += new MWH(this.NHB);
+			this.cm.OHB += new MWH(this.NHB);
+			this.cn.OHB += new MWH(this.NHB);
+			this.cl.OHB += new MWH(this.NHB);
+		}
+
+		/// <summary>
+		/// Three kinds of list change move the contact out of state C by calling BAB. States other
+		/// than C are left as they are.
+		/// </summary>
+		private void NHB(object I, NWH Z)
+		{
+			JWH AB = Z.I;
+			switch (AB)
+			{
+				case JWH.A:
+				case JWH.B:
+				case JWH.C:
+					if (base.FAB == IWH.C)
+						base.BAB();
+					break;
+			}
+		} 
+		#endregion
+
+		#region Overload
+		/// <summary>
+		/// Every read rebuilds all sub-record arrays from the lists. The lists are therefore the
+		/// source of truth, and arrays set directly on the record are replaced on the next read.
+		/// </summary>
+		public override ContactRecord BT
+		{
+			get
+			{
+				var I = base.BT;
+				I.Groups = this.cg.GetRecords<ContactRecord.GroupPropertyRecord>();
+				I.Emails = this.Z.GetRecords<ContactRecord.NormalPropertyRecord>();
+				I.PhoneNumbers = this.ch.GetRecords<ContactRecord.NormalPropertyRecord>();
+				I.IMAddresses = this.cj.GetRecords<ContactRecord.IMAddressPropertyRecord>();
+				I.Sips = this.BB.GetRecords<ContactRecord.NormalPropertyRecord>();
+				I.Addresses = this.ci.GetRecords<ContactRecord.AddressPropertyRecord>();
+				I.Organizations = this.ck.GetRecords<ContactRecord.OrganizationPropertyRecord>();
+				I.Websites = this.AB.GetRecords<ContactRecord.NormalPropertyRecord>();
+				I.NickNames = this.cm.GetRecords<ContactRecord.StringPropertyRecord>();
+				I.Notes = this.cn.GetRecords<ContactRecord.StringPropertyRecord>();
+				I.Dates = this.cl.GetRecords<ContactRecord.DatePropertyRecord>();
+
+				return I;
+			}
+		}
+
+
+		/// <summary>
+		/// Accepts changes on the contact first and then on each list, so that a freshly loaded
+		/// contact starts with nothing pending.
+		/// </summary>
+		public override void AU()
+		{
+			base.AU();
+
+			this.cg.AcceptChanges();
+			this.Z.AcceptChanges();
+			this.ch.AcceptChanges();
+			this.cj.AcceptChanges();
+			this.BB.AcceptChanges();
+			this.ci.AcceptChanges();
+			this.ck.AcceptChanges();
+			this.AB.AcceptChanges();
+			this.cm.AcceptChanges();
+			this.cn.AcceptChanges();
+			this.cl.AcceptChanges();
+		}
+		#endregion
+		#region Properties
+		public string OG
+		{
+			get
+			{
+				return BT.GivenName;
+			}
+			set
+			{
+				BT.GivenName = value;
+			}
+		}
+
+		public string QG
+		{
+			get
+			{
+				return BT.MiddleName;
+			}
+			set
+			{
+				BT.MiddleName = value;
+			}
+		}
+
+		public string RG
+		{
+			get
+			{
+				return BT.FamilyName;
+			}
+			set
+			{
+				BT.FamilyName = value;
+			}
+		}
+
+		public string TG
+		{
+			get
+			{
+				return BT.FormalName;
+			}
+			set
+			{
+				BT.FormalName = value;
+			}
+		}
+
+		public byte[] VG
+		{
+			get
+			{
+				return BT.PictureData;
+			}
+			set
+			{
+				BT.PictureData = value;
+			}
+		}
+
+		public string UG
+		{
+			get
+			{
+				return BT.Picture;
+			}
+			set
+			{
+				BT.Picture = value;
+			}
+		}
+
+		public string WG
+		{
+			get
+			{
+				return BT.RingTone;
+			}
+			set
+			{
+				BT.RingTone = value;
+			}
+		}
+
+		public DateTime XG
+		{
+			get
+			{
+				return RJC.Z(BT.CreateTime);
+			}
+			set
+			{
+				BT.CreateTime = RJC.I(value);
+			}
+		}
+
+		public DateTime SB
+		{
+			get
+			{
+				return RJC.Z(BT.ModifiedTime);
+			}
+			set
+			{
+				BT.ModifiedTime = RJC.I(value);
+			}
+		}
+
+		public string YG
+		{
+			get
+			{
+				return BT.Prefix;
+			}
+			set
+			{
+				BT.Prefix = value;
+			}
+		}
+
+		public string ZG
+		{
+			get
+			{
+				return BT.Suffix;
+			}
+			set
+			{
+				BT.Suffix = value;
+			}
+		}
+
+		public string AH
+		{
+			get
+			{
+				return BT.GivenPronunciation;
+			}
+			set
+			{
+				BT.GivenPronunciation = value;
+			}
+		}
+
+		public string BH
+		{
+			get
+			{
+				return BT.FamilyPronunciation;
+			}
+			set
+			{
+				BT.FamilyPronunciation = value;
+			}
+		}
+
+		public string CH
+		{
+			get
+			{
+				return BT.MiddlePronunciation;
+			}
+			set
+			{
+				BT.MiddlePronunciation = value;
+			}
+		}
+
+		public bool DH
+		{
+			get
+			{
+				return BT.Favorited;
+			}
+			set
+			{
+				BT.Favorited = value;
+			}
+		}
+
+		public SZH EH
+		{
+			get { return cg; }
+		}
+
+
+		public VZH GH
+		{
+			get { return ch; }
+		}
+
+		public VZH FH
+		{
+			get { return Z; }
+		}
+
+		public WZH HH
+		{
+			get { return cj; }
+		}
+
+		public AAI IH
+		{
+			get { return ci; }
+		}
+
+		public YZH JH
+		{
+			get { return ck; }
+		}
+
+		public VZH KH
+		{
+			get { return AB; }
+		}
+
+		public XZH LH
+		{
+			get { return cm; }
+		}
+
+		public XZH MH
+		{
+			get { return cn; }
+		}
+
+		public ZZH NH
+		{
+			get { return cl; }
+		}
+
+
+		public VZH OH
+		{
+			get { return BB; }
+		}
+
+		#endregion
+
+		#region FWH 成员
+
+		public int TB
+		{
+			get
+			{
+				return BT.Id;
+			}
+			set
+			{
+				BT.Id = value;
+			}
+		}
+
+		public string MG
+		{
+			get
+			{
+				return BT.AccountName;
+			}
+			set
+			{
+				BT.AccountName = value;
+			}
+		}
+
+		public string NG
+		{
+			get
+			{
+				return BT.AccountType;
+			}
+			set
+			{
+				BT.AccountType = value;
+			}
+		}
+
+		/// <summary>
+		/// A name is always built from FullName and the name parts, even when FullName is null or
+		/// empty. Setting the value writes only FullName.
+		/// </summary>
+		public string SG
+		{
+			get
+			{
+				return ETB.Z(BT.FullName, OG, QG, RG, YG, ZG, true, NAI.A);
+			}
+			set
+			{
+				BT.FullName = value;
+			}
+		}
+
+		#endregion
+
+		#region GHK 成员
+
+		AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler I, object Z)
+		{
+			return this.AB(I, Z);
+		}
+
+		#endregion
+	}
+}

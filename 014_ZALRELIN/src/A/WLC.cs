@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using ZALRELIN.Device.BlackBerry.Serialization;
+using ZALRELIN.Device;
+
+namespace A
+{
+	/// <summary>
+	/// All contacts of the backup, together with their groups and category.
+	/// </summary>
+	internal sealed class WLC : PUB<VLC, PZH>, LZH, HWH, EHK, CHK, VGK, BHK
+	{
+		#region Field
+		private const string cp = "Contacts.list";
+		private ALC cq;
+		private int cr;
+		#endregion
+
+		#region Constructor
+		public WLC(ALC I)
+		{
+			cq = I;
+		}
+		#endregion
+		#region Overload
+		/// <summary>
+		/// Clears the list, then loads contacts and groups from the backup. A missing array is
+		/// skipped. Each item is accepted right after it is added, so loading alone leaves no
+		/// pending changes.
+		/// </summary>
+		protected override bool XQ(ITK I, object Z)
+		{
+			base.ListClear();
+
+			ContactRecord[] ContactRecords = cq.PS.RC.PHB<ContactRecord>();
+			if (ContactRecords != null)
+			{
+				foreach (ContactRecord ContactRecord in ContactRecords)
+				{
+					VLC Contact = new VLC(cq, ContactRecord);
+					base.ListAdd(Contact);
+					Contact.AU();
+				}
+			}
+
+			ContactGroupRecord[] GroupRecords = cq.PS.RC.PHB<ContactGroupRecord>();
+			if (GroupRecords != null)
+			{
+				foreach (var ele in GroupRecords)
+				{
+					var Group = new YLC(cq, ele);
+					Group.MG = XMC.I(173);
+					Group.NG = XMC.I(173);
+					cq.EH.Add(Group);
+					Group.AU();
+				}
+			}
+
+			// The category is added on every load, not only the first.
+			CAI Cat = new CMC(XMC.I(173), XMC.I(194), DAI.A, true);
+			cq.YT.Add(Cat);
+
+			return true;
+		}
+
+		protected override bool IR(ITK I, object Z)
+		{
+			return true;
+		}
+		#endregion
+		#region 重写方法
+		/// <summary>
+		/// New contacts get ids from a counter that starts at 1 and is never reset or compared with
+		/// loaded ids. Its first use yields 1, even if a loaded contact already has that id.
+		/// </summary>
+		public new VLC I()
+		{
+			VLC Contact = new VLC(cq);
+			Contact.TB = ++cr;
+			base.Add(Contact);
+			return Contact;
+		}
+
+		PZH LZH.I()
+		{
+			return this.I();
+		}
+
+		public PZH I(string I, string Z, string AB)
+		{
+			VLC Contact = this.I();
+			Contact.OG = I;
+			Contact.QG = Z;
+			Contact.RG = AB;
+
+			return Contact;
+		}
+
+		/// <summary>
+		/// Linear search that returns the first contact with the id, or null.
+		/// </summary>
+		public PZH OD(int I)
+		{
+			foreach (PZH ele in (IEnumerable<PZH>)this)
+			{
+				if (((RBI)ele).TB == I)
+					return ele;
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// Returns the first contact with any phone number that BPK.CB matches against I, or null
+		/// if none matches. Every item is assumed to be a VLC.
+		/// </summary>
+		public PZH CG(string I)
+		{
+			foreach (PZH ele in (IEnumerable<PZH>)this)
+			{
+				VLC Contact = ele as VLC;
+				foreach (var el in Contact.GH)
+				{
+					if (BPK.CB(el.WH, I, false))
+						return ele;
+				}
+			}
+
+			return null;
+		}
+
+		void LZH.RemoveAt(int I)
+		{
+			base.RemoveAt(I);
+		}
+
+		PZH LZH.get_SN(int I)
+		{
+			return base[I];
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+using ZALRELIN.Device;
+
+namespace BlackBerryBackupDevice
+{
+	[StructLayout(LayoutKind.Auto)]
+	internal sealed class MNC
+	{
+		/// <summary>
+		/// Direct cast: a wrong type throws, while null passes through.
+		/// </summary>
+		internal static OKC I(object value)
+		{
+			return (OKC)value;
+		}
+	}
+}

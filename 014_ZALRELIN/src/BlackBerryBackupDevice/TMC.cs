@@ -1,0 +1,52 @@
+namespace BlackBerryBackupDevice
+{
+	/// <summary>
+	/// Plain holder of one backed-up item's id, count and description, all kept as strings.
+	/// </summary>
+	class TMC
+	{
+		public TMC()
+		{
+		}
+
+		public string UID
+		{
+			get
+			{
+				return this.uid;
+			}
+			set
+			{
+				this.uid = value;
+			}
+		}
+
+		public string DataCount
+		{
+			get
+			{
+				return this.dataCount;
+			}
+			set
+			{
+				this.dataCount = value;
+			}
+		}
+
+		public string Description
+		{
+			get
+			{
+				return this.description;
+			}
+			set
+			{
+				this.description = value;
+			}
+		}
+
+		string uid;
+		string dataCount;
+		string description;
+	}
+}

@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+using ZALRELIN.Device;
+
+namespace BlackBerryBackupDevice
+{
+	[StructLayout(LayoutKind.Auto)]
+	internal sealed class UNC
+	{
+		/// <summary>
+		/// Direct cast: a wrong type throws, while null passes through.
+		/// </summary>
+		internal static ZKC I(object value)
+		{
+			return (ZKC)value;
+		}
+	}
+}

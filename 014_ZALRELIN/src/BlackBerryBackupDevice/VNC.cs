@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+using ZALRELIN.Device.BlackBerry.Serialization;
+
+namespace BlackBerryBackupDevice
+{
+	[StructLayout(LayoutKind.Auto)]
+	internal sealed class VNC
+	{
+		/// <summary>
+		/// Returns the array length as a native unsigned integer; null throws.
+		/// </summary>
+		internal static nuint I(MsgItemRecord[] records)
+		{
+			return (nuint)records.Length;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+using ZALRELIN.Device.BlackBerry.Serialization;
+
+namespace BlackBerryBackupDevice
+{
+	[StructLayout(LayoutKind.Auto)]
+	internal sealed class YNC
+	{
+		/// <summary>
+		/// Returns the array length as a native unsigned integer; a null array throws.
+		/// </summary>
+		internal static nuint I(ContactRecord.GroupPropertyRecord[] records)
+		{
+			return (nuint)records.Length;
+		}
+	}
+}

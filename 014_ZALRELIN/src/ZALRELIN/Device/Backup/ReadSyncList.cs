@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+
+namespace ZALRELIN.Device.Backup
+{
+    /// <summary>
+    /// 只读可同步的的列表
+    /// </summary>
+    /// <typeparam name="T"></typeparam>
+    abstract class ReadSyncList<T> : List<T>, IMobileReadSync
+    {
+        /// <summary>
+        /// 是否已经加载
+        /// </summary>
+        protected SyncState syncState;
+
+        #region IMobileReadSync 成员
+        /// <summary>
+        /// 获取当前的状态
+        /// </summary>
+        public SyncState SyncState
+        {
+            get { return this.syncState; }
+        }
+
+        /// <summary>
+        /// 获取当前的版本号
+        /// 当这个属性改变的时候，这个值将会递增加1
+        /// </summary>
+        public int SyncVersion
+        {
+            get { return this.syncVersion; }
+        }
+
+        protected int syncVersion;
+
+        /// <summary>
+        /// 获取当前的支持那些可同步的功能
+        /// </summary>
+        /// <see cref="ZALRELIN.Device.Backup.MobileSyncSupports"/>
+        public virtual MobileSyncSupports SyncSupports
+        {
+            get { return MobileSyncSupports.Load; }
+        }
+
+        #endregion
+
+		internal AsyncTask GetLoadTask(SyncCompletedHandler complted, object userState)
+		{
+			AsyncTask task = new AsyncTask(this.OnLoadWork, null, complted, userState);
+			return task;
+		}
+
+		/// <summary>
+		/// Records the outcome and raises the version even when the load fails.
+		/// </summary>
+		private bool OnLoadWork(AsyncTask task, object userState)
+		{
+			var result = OnLoad(task, userState);
+
+			if (result)
+			{
+				this.syncState = SyncState.Successed;
+			}
+			else
+			{
+				this.syncState = SyncState.Failed;
+			}
+			// The version rises on every completed load, so observers can tell that the contents
+			// were replaced.
+			this.syncVersion++;
+
+			return result;
+		}
+
+
+		#region IMobileReadSync 成员
+
+		/// <summary>
+		/// Syncing is set before the task starts, so callers see it right away.
+		/// </summary>
+		public IAsyncTask Load(SyncCompletedHandler callback, object userState)
+		{
+			this.syncState = SyncState.Syncing;
+			var task = this.GetLoadTask(callback, userState);
+			task.Start();
+			return task;
+		}
+
+		#endregion
+
+		protected abstract bool OnLoad(AsyncTask task, object userState);
+    }
+    
+}

@@ -1,0 +1,57 @@
+using System;
+
+namespace ZALRELIN.Device.Backup
+{
+    /// <summary>
+    /// Helpers shared by the backup managers for time conversion and for mapping a path to a
+    /// storage medium.
+    /// </summary>
+    static class Util
+    {
+        /// <summary>
+        /// DateTime.MinValue marks an unset time and is passed through unchanged, so it never
+        /// shifts by the local offset.
+        /// </summary>
+        public static DateTime LocalToUtc(DateTime value)
+        {
+            if (value != DateTime.MinValue)
+            {
+                return value.ToUniversalTime();
+            }
+            return value;
+        }
+        public static DateTime UtcToLocal(DateTime value)
+        {
+            if (value != DateTime.MinValue)
+            {
+                return value.ToLocalTime();
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Roots are tested in order Card, ExternalCard, Memory, and the first prefix match wins. A
+        /// null or empty path, or one matching no root, gives Unknown.
+        /// </summary>
+        public static StoreMedium GetStoreMedium(IStorageSpaceInfos storageInfos, string path)
+        {
+            if (!string.IsNullOrEmpty(path))
+            {
+                if (path.StartsWith(storageInfos.Card.RootPath))
+                {
+                    return StoreMedium.Card;
+                }
+                if (path.StartsWith(storageInfos.ExternalCard.RootPath))
+                {
+                    return StoreMedium.ExternalCard;
+                }
+                if (path.StartsWith(storageInfos.Memory.RootPath))
+                {
+                    return StoreMedium.Memory;
+                }
+                return StoreMedium.Unknown;
+            }
+            return StoreMedium.Unknown;
+        }
+    }
+}

@@ -1,0 +1,287 @@
+using System;
+using ZALRELIN.Device.Connection;
+using System.IO;
+using ZALRELIN.Device.Resources;
+using ZALRELIN.Device.BlackBerry.Serialization;
+
+namespace ZALRELIN.Device.BlackBerry
+{
+    /// <summary>
+    /// Read-only device backed by a backup file. Managers are created on first access and then
+    /// cached. Unsupported managers either return null or throw NotSupportedException, and callers
+    /// must handle both.
+    /// </summary>
+    class BlackBerryDevice : IMobileDevice
+    {
+        BackupConnection connection;
+        
+        FileManager fileManager;
+        CalllogManager callLogManager;
+        ContactManager contactManager;
+        SMSManager smsManager;
+        PhotoManager photoManager;
+        DeviceInfo deviceInfo;
+        StorageSpaceInfos storageSpaceInfos;
+        
+
+        public BlackBerryDevice(string filepath)
+        {
+            connection = new BackupConnection(this, filepath);
+            
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                
+            }
+        }
+
+        /// <summary>
+        /// Blocks the caller until the connect task finishes.
+        /// </summary>
+        public bool Connect()
+        {
+            IAsyncTask asyncTask = this.Connection.BeginConnect(DeviceConnectionToStatus.Ready, IntPtr.Zero, ConnectionOptions.None, null, null);
+            return asyncTask.WaitDone();
+        }
+
+        /// <summary>
+        /// Closes the file manager, creating it first if it does not exist yet.
+        /// </summary>
+        public bool DisConnect()
+        {
+            this.FileManager.Close();
+            return true;
+        }
+
+        public System.Drawing.Bitmap GetScreenshot()
+        {
+            return null;
+        }
+
+        #region IMobileDevice 成员
+
+        public BackupConnection Connection
+        {
+            get { return this.connection; }
+        }
+
+        IDeviceConnection IMobileDevice.Connection
+        {
+            get { return this.connection; }
+        }
+
+        /// <summary>
+        /// The internal getter creates the file manager lazily. The IMobileDevice.FileManager
+        /// getter below returns the field as is, so it stays null until this getter or DisConnect
+        /// has run.
+        /// </summary>
+        internal FileManager FileManager
+        {
+            get
+            {
+                if (this.fileManager == null)
+                {
+                    this.fileManager = new FileManager(this, connection.Path);
+                }
+                return fileManager;
+            }
+        }
+
+        public IAppManager AppManager
+        {
+            get { return null; }
+        }
+
+        public ICalendarManager CalendarManager
+        {
+            get { return null; }
+        }
+
+        public ICallManager CallManager
+        {
+            get 
+            {
+                if (this.callLogManager == null)
+                {
+                    this.callLogManager = new CalllogManager(this);
+                }
+                return this.callLogManager;
+            }
+        }
+
+        /// <summary>
+        /// Must match the managers that actually return data: contacts, photos, SMS and call log.
+        /// </summary>
+        public DeviceCapacitabilities Capacitabilities
+        {
+            get { return DeviceCapacitabilities.ContactView | DeviceCapacitabilities.PhotoView | DeviceCapacitabilities.SmsView | DeviceCapacitabilities.RwCallLog; }
+        }
+
+        public IContactManager ContactManager
+        {
+            get 
+            {
+                if (this.contactManager == null)
+                {
+                    this.contactManager = new ContactManager(this);
+                }
+                return this.contactManager;
+            }
+        }
+
+        public IDaemonManager DaemonManager
+        {
+            get { return null; }
+        }
+
+        IDeviceInfo IMobileDevice.DeviceInfo
+        {
+            get { return this.DeviceInfo; }
+        }
+
+        public DeviceInfo DeviceInfo
+        {
+            get 
+            {
+                if (this.deviceInfo == null)
+                {
+                    this.deviceInfo = new DeviceInfo(this);
+                }
+                return this.deviceInfo;
+            }
+        }
+
+        IFileManager IMobileDevice.FileManager
+        {
+            get { return this.fileManager; }
+        }
+
+        public bool IsStorageExists
+        {
+            get { return true; }
+        }
+
+        public IMediaLibManager MediaManager
+        {
+            get { throw new NotSupportedException(); }
+        }
+
+        public IMusicManager MusicManager
+        {
+            get { return null; }
+        }
+
+        public IPhotoManager PhotoManager
+        {
+            get 
+            {
+                if (this.photoManager == null)
+                {
+                    this.photoManager = new PhotoManager(this);
+                }
+                return this.photoManager;
+            }
+        }
+
+        public ISmsManager SmsManager
+        {
+            get 
+            {
+                if (this.smsManager == null)
+                {
+                    this.smsManager = new SMSManager(this);
+                }
+                return this.smsManager;
+            }
+        }
+
+        public IDataStatistics Statistics
+        {
+            get { return null; }
+        }
+
+        public IStorageSpaceInfos StorageInfos
+        {
+            get 
+            {
+                if (this.storageSpaceInfos == null)
+                {
+                    this.storageSpaceInfos = new StorageSpaceInfos(this);
+                }
+                return this.storageSpaceInfos;
+            }
+        }
+
+        public IVideoManager VideoManager
+        {
+            get { return null; }
+        }
+        public IDeviceSettings Settings
+        {
+            get { 
+                throw new NotSupportedException();
+            }
+        }
+
+        public IRingtoneManager RingtoneManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        public IBrowserMarkManager BrowserMarkManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        public INotesManager NotesManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        public IRecordingManager RecordingManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        public IVoicemailManager VoicemailManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        public IReminderManager ReminderManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        public IAppDocumentManager AppDocumentManager
+        {
+            get {
+                throw new NotSupportedException();
+            }
+        }
+
+        #endregion
+
+    }
+}

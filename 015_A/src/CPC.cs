@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using ZALRELIN.Device;
+
+namespace A
+{
+	/// <summary>
+	/// Loads the app list and uninstalls apps asynchronously, reporting through callbacks.
+	/// </summary>
+	public interface CPC
+	{
+		/// <summary>
+		/// The two icon callbacks let icons be shown quickly first and refined later.
+		/// </summary>
+		AGK I(int count, DPC fastUpdateAppIconCallback, DPC updateAppIconCallback, SyncCompletedHandler callback, object state);
+
+		AGK Z(List<BPC> appList, DPC fastUpdateAppIconCallback, EPC unInstallAppCallback, SyncCompletedHandler callback, object state);
+
+		List<BPC> AB
+		{
+			get;
+		}
+
+		int BB
+		{
+			get;
+		}
+
+		List<BPC> CB
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+#define TRACE
+
+namespace A
+{
+	/// <summary>
+	/// Called when an app item's icon is updated.
+	/// </summary>
+	public delegate void DPC(BPC appItem);
+}

@@ -1,0 +1,8 @@
+#define TRACE
+
+namespace A {
+	/// <summary>
+	/// Reports a per-app uninstall result through FPC.
+	/// </summary>
+	public delegate void EPC(object sender, FPC args);
+}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using ZALRELIN.Device;
+
+namespace A
+{
+	/// <summary>
+	/// Photo operations: find, delete and compress, each reporting progress.
+	/// </summary>
+	public interface GPC
+	{
+		AGK I(KPC dcb, object userdata);
+
+		AGK Z(HPC scb, IPC pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+
+		/// <summary>
+		/// The size argument of IPC reports how much each deleted photo frees.
+		/// </summary>
+		AGK AB(IList<MDI> deletedPhotos, string userName, IPC pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+
+		void BB(MDI img, JPC compressOneCallback);
+
+		SDI CB
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+#define TRACE
+
+namespace A
+{
+	/// <summary>
+	/// Called once for each photo found during a scan.
+	/// </summary>
+	public delegate void HPC(MDI photo);
+}

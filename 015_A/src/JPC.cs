@@ -1,0 +1,10 @@
+#define TRACE
+using System.Drawing;
+
+namespace A
+{
+	/// <summary>
+	/// Receives the compressed image and its new size.
+	/// </summary>
+	public delegate void JPC(long compressedSize, Image compressedImg);
+}

@@ -1,0 +1,9 @@
+#define TRACE
+
+namespace A
+{
+	/// <summary>
+	/// Called for each junk file found during a scan.
+	/// </summary>
+	public delegate void NPC(object sender, TPC fileInfo);
+}

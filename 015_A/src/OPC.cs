@@ -1,0 +1,9 @@
+#define TRACE
+
+namespace A
+{
+	/// <summary>
+	/// Reports a file together with the name of the app it belongs to.
+	/// </summary>
+	public delegate void OPC(string appName, TPC fileInfo);
+}

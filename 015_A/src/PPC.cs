@@ -1,0 +1,28 @@
+using ZALRELIN.Device;
+
+namespace A
+{
+	/// <summary>
+	/// Scans and removes junk files of a given RubbishFileType.
+	/// </summary>
+	public interface PPC
+	{
+		AGK I(RubbishFileType inRubbishFileType, OPC appScanInfoCallback, NPC fileFoundCallback, SyncCompletedHandler callback, object state);
+
+		AGK Z(RubbishFileType inRubbishFileType, OPC appScanInfoCallback, NPC fileFoundCallback, SyncCompletedHandler callback, object state);
+
+		ZGK AB(RubbishFileType inRubbishFileType);
+
+		/// <summary>
+		/// Completes through findFinishedCallback, whereas AB returns the ZGK directly.
+		/// </summary>
+		void BB(RubbishFileType inRubbishFileType, ZGK findFinishedCallback);
+
+		SPC CB(RubbishFileType inRubbishFileType);
+
+		QPC DB
+		{
+			get;
+		}
+	}
+}

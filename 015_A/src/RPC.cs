@@ -1,0 +1,38 @@
+using ZALRELIN.Device;
+
+namespace A {
+	/// <summary>
+	/// An app item extended with its rubbish sets and per-type checks.
+	/// </summary>
+	public interface RPC : BPC
+	{
+		long I
+		{
+			get;
+		}
+
+		int Z
+		{
+			get;
+		}
+
+		SPC AB
+		{
+			get;
+		}
+
+		SPC BB
+		{
+			get;
+		}
+
+		SPC CB
+		{
+			get;
+		}
+
+		bool DB(AppRubbishType type);
+
+		bool EB(AppRubbishType type);
+	}
+}

@@ -1,0 +1,25 @@
+namespace A
+{
+	/// <summary>
+	/// Data categories; the values are numbered 0 to 15 in declaration order.
+	/// </summary>
+	public enum XPC
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+		DB,
+		EB,
+		FB,
+		GB,
+		HB,
+		IB,
+		JB,
+		KB,
+		LB,
+		MB,
+		NB
+	}
+}

@@ -1,0 +1,8 @@
+#define TRACE
+
+namespace A {
+	/// <summary>
+	/// Reports wipe progress as the current and the next step.
+	/// </summary>
+	public delegate void ZPC(object sender, AQC e);
+}

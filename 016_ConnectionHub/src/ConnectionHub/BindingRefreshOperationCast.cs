@@ -1,0 +1,24 @@
+using System;
+using System.Security.Cryptography;
+using System.Timers;
+using System.Resources;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Interop;
+
+namespace ConnectionHub
+{
+    internal sealed class BindingRefreshOperationCast
+    {
+
+
+        /// <summary>
+        /// Explicit cast. It throws InvalidCastException for other types and passes null through.
+        /// </summary>
+        internal static BindingRefreshOperation From(Object value)
+        {
+            return (BindingRefreshOperation)value;
+        }
+
+    }
+
+}

@@ -1,0 +1,16 @@
+using System.Security.Cryptography;
+using System.Timers;
+using System.Resources;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Interop;
+
+namespace ConnectionHub
+{
+    internal sealed class DefaultConnection
+    {
+        /// <summary>
+        /// A static field that is null until something assigns it.
+        /// </summary>
+        internal static QVD Value;
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Security.Cryptography;
+using System.Timers;
+using System.Resources;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Interop;
+
+namespace ConnectionHub
+{
+    internal sealed class MvdCast
+    {
+
+        /// <summary>
+        /// Explicit cast. It throws InvalidCastException for other types and passes null through.
+        /// </summary>
+        internal static MVD From(Object value)
+        {
+
+            return (MVD)value;
+
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Security.Cryptography;
+using System.Timers;
+using System.Resources;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Interop;
+
+namespace ConnectionHub
+{
+    internal sealed class QvdCast
+    {
+        /// <summary>
+        /// Explicit cast. It throws InvalidCastException for other types and passes null through.
+        /// </summary>
+        internal static QVD From(Object value)
+        {
+            return (QVD)value;
+        }
+    }
+}

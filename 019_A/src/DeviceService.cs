@@ -1,0 +1,1496 @@
+namespace A
+{
+	internal static class ZBE
+	{
+		private static SXD session;
+		private static System.IntPtr listener;
+		private static BBE arrivalCallback;
+		private static BBE removalCallback;
+		private static RXD.PXD deviceHandler;
+		private static System.Threading.WaitCallback workItem;
+		private static BBE arrivalCallbackCache;
+		private static BBE removalCallbackCache;
+		private static readonly System.Object syncRoot = new System.Object();
+		private static System.Collections.Generic.Dictionary<System.String, RXD.IXD> devicesById = new System.Collections.Generic.Dictionary<System.String, RXD.IXD>();
+		private static System.Collections.Generic.Dictionary<System.IntPtr, System.String> idsByHandle = new System.Collections.Generic.Dictionary<System.IntPtr, System.String>();
+
+		public static event ACE DeviceChanged;
+
+		/// <summary>
+		/// Entry point for device watching. A non-null handler replaces the stored one; a null
+		/// handler keeps whatever was stored before, so calling this again with null does not
+		/// remove a listener.
+		/// </summary>
+		public static System.Boolean I(RXD.PXD handler)
+		{
+			if (handler != null)
+			{
+				deviceHandler = handler;
+			}
+			// Any earlier session is torn down under the lock before new work is queued, so two
+			// registrations never stay open at the same time.
+			lock (syncRoot)
+			{
+				ZBE.I();
+				if (workItem == null)
+				{
+					workItem = new System.Threading.WaitCallback(OnWorkItem);
+				}
+				// The actual registration runs on a pool thread, so this method always returns
+				// true even if registration fails later.
+				System.Threading.ThreadPool.QueueUserWorkItem(workItem, HEE.I);
+			}
+			return true;
+		}
+
+		private static void OnWorkItem(System.Object state)
+		{
+			// Registration has to finish before TSC.Z runs on the same pool thread.
+			Register();
+			TSC.Z();
+		}
+
+		/// <summary>
+		/// Closes the current session if it is valid. The same lock as registration guards this, so
+		/// it cannot run while I(handler) is queuing work.
+		/// </summary>
+		public static void I()
+		{
+			lock (syncRoot)
+			{
+				if (XNK.I(session))
+				{
+					System.IntPtr notifyHandle = XBE.Z(session);
+					if (RCE.I(notifyHandle, System.IntPtr.Zero))
+					{
+						// The notification handle is detached from the listener before the session
+						// is closed, which is the reverse of the order used in Register.
+						TSC.Z(listener, notifyHandle, NCE.I(6148));
+					}
+					XBE.I(session);
+					// session is reset so a second call finds no valid session and does nothing.
+					session = SHE.I;
+					TSC.FB(listener);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens a session on the device list, then subscribes to arrivals and removals. When the
+		/// status or list check fails, nothing is subscribed and only the status is written to the
+		/// console.
+		/// </summary>
+		private static void Register()
+		{
+			YBE status = YBE.I;
+			System.IntPtr deviceList;
+			XBE.I(0U, out deviceList);
+			if (status == 0 && RCE.I(deviceList, System.IntPtr.Zero))
+			{
+				session = XBE.I(deviceList);
+				if (XNK.I(session))
+				{
+					System.IntPtr notifyHandle = XBE.Z(session);
+					if (RCE.I(notifyHandle, System.IntPtr.Zero))
+					{
+						listener = TSC.DB();
+						TSC.I(listener, notifyHandle, NCE.I(6148));
+						// The delegates are kept in static fields so the garbage collector does
+						// not collect them while native code still holds the callback.
+						if (arrivalCallbackCache == null)
+						{
+							arrivalCallbackCache = new BBE(OnDevicesArrived);
+						}
+						arrivalCallback = arrivalCallbackCache;
+						System.IntPtr arrived;
+						status = XBE.I(session, NCE.I(6191), XBE.I(ABE.I), arrivalCallback, System.IntPtr.Zero, out arrived);
+						// Devices already present are reported here through the same path as live
+						// arrivals, so listeners see them as arrivals.
+						OnDevicesArrived(System.IntPtr.Zero, arrived);
+						if (removalCallbackCache == null)
+						{
+							removalCallbackCache = new BBE(OnDevicesRemoved);
+						}
+						removalCallback = removalCallbackCache;
+						System.IntPtr removed;
+						status = XBE.I(session, NCE.I(6230), XBE.I(ABE.I), removalCallback, System.IntPtr.Zero, out removed);
+						// The removal list is walked without doing anything with each entry, so
+						// devices removed before subscribing are not reported.
+						foreach (SXD removedDevice in new VXD(removed, false))
+						{
+						}
+					}
+				}
+				// The device list is released on every path that got past the status check, once
+				// the session has been taken from it.
+				XBE.I(XBE.I(), deviceList);
+				return;
+			}
+			System.Console.WriteLine(NCE.I(6267), status);
+		}
+
+		/// <summary>
+		/// Returns the handle of a known or freshly read device, or null when no device matches the
+		/// id.
+		/// </summary>
+		public static SXD I(System.String id)
+		{
+			RXD.IXD device = ki(id);
+			if (device != null)
+			{
+				return OCE.I(device.I);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Looks in the cache first. On a miss it tries to open the device by id and reads it,
+		/// which also adds it to the cache.
+		/// </summary>
+		public static RXD.IXD ki(System.String id)
+		{
+			RXD.IXD device;
+			if (!devicesById.TryGetValue(id, out device))
+			{
+				SXD handle = RXD.ic(id);
+				if (handle != null)
+				{
+					device = ZBE.I(handle);
+				}
+			}
+			return device;
+		}
+
+		/// <summary>
+		/// Reads a device's info, id, name and description and its matching interfaces, then caches
+		/// it. It returns null for an invalid handle or when the info read fails. The later status
+		/// values are not checked, so a failed string read leaves an empty field.
+		/// </summary>
+		public static RXD.IXD I(SXD handle)
+		{
+			if (!XNK.I(handle))
+			{
+				return null;
+			}
+			TQK info;
+			YBE status = XBE.I(handle, out info, ABE.gq, 0U);
+			if (status != 0)
+			{
+				return null;
+			}
+			// The buffers are sized at 512 characters for the id and 256 for the name and
+			// description; longer values depend on how XBE fills them.
+			System.Text.StringBuilder idBuilder = new System.Text.StringBuilder(512);
+			status = XBE.I(handle, ABE.AB, idBuilder);
+			System.String id = idBuilder.ToString();
+			System.Text.StringBuilder nameBuilder = new System.Text.StringBuilder(256);
+			status = XBE.I(handle, nameBuilder);
+			System.Text.StringBuilder descriptionBuilder = new System.Text.StringBuilder(256);
+			status = XBE.Z(handle, descriptionBuilder);
+			// A second SXD with owns-handle true wraps the same raw pointer, so the device's
+			// lifetime is tied to ownedHandle and not to the enumerated handle.
+			SXD ownedHandle = new SXD(handle.DangerousGetHandle(), true);
+			ownedHandle.I();
+			RXD.IXD device = new RXD.IXD(ownedHandle, id, nameBuilder.ToString(), info)
+			{
+				AB = descriptionBuilder.ToString()
+			};
+			System.IntPtr interfaces;
+			status = XBE.I(handle, ABE.AB, out interfaces);
+			// Interfaces are only added when listing them succeeds, so a device can be cached with
+			// an empty aj list.
+			if (status == 0)
+			{
+				foreach (SXD child in new VXD(interfaces, false))
+				{
+					TQK childInfo;
+					status = XBE.I(child, out childInfo, ABE.gq, 0U);
+					if (status == 0)
+					{
+						System.Boolean matches = XBE.I(child, ABE.Z);
+						if (matches)
+						{
+							RXD.HXD entry = new RXD.HXD(childInfo);
+							device.aj.Add(entry);
+						}
+					}
+				}
+			}
+			// Both maps are overwritten, so a device that arrives again replaces its earlier
+			// entry. The raw pointer becomes the key that removal looks up by.
+			devicesById[id] = device;
+			idsByHandle[handle.DangerousGetHandle()] = device.l;
+			return device;
+		}
+
+		/// <summary>
+		/// For vendor 1452, products below 4609 or above 32769 are ignored, and 5121, 5122 and 5376
+		/// are ignored inside that range. For example, 4608 is ignored, 4609 is kept and 5121 is
+		/// ignored. All other vendors always pass.
+		/// </summary>
+		private static System.Boolean IsIgnoredDevice(System.Int32 productId, System.Int32 vendorId)
+		{
+			if (vendorId == 1452)
+			{
+				if (4609 > productId || productId > 32769)
+				{
+					return true;
+				}
+				switch (productId)
+				{
+					case 5121:
+					case 5122:
+					case 5376:
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		private static void OnDevicesArrived(System.IntPtr context, System.IntPtr list)
+		{
+			// Each device is cached even when it is then ignored, so it can still be found by id.
+			foreach (SXD handle in new VXD(list, false))
+			{
+				RXD.IXD device = ZBE.I(handle);
+				if (device != null)
+				{
+					if (!IsIgnoredDevice(device.s, device.r))
+					{
+						RaiseArrived(device);
+					}
+				}
+			}
+		}
+
+		private static void OnDevicesRemoved(System.IntPtr context, System.IntPtr list)
+		{
+			foreach (SXD handle in new VXD(list, false))
+			{
+				System.IntPtr key = handle.DangerousGetHandle();
+				System.String id;
+				if (idsByHandle.TryGetValue(key, out id))
+				{
+					RXD.IXD device = ki(id);
+					if (device != null)
+					{
+						RaiseRemoved(device);
+						System.Runtime.InteropServices.SafeHandle deviceHandle = device.I;
+						if (deviceHandle != null)
+						{
+							deviceHandle.Close();
+							device.I = RHE.I;
+						}
+					}
+					// The handle mapping is dropped but devicesById keeps the entry, so a later
+					// lookup by id returns the device with its handle replaced.
+					idsByHandle.Remove(key);
+				}
+			}
+		}
+
+		private static void RaiseArrived(RXD.IXD device)
+		{
+			Raise(device, true);
+		}
+
+		private static void RaiseRemoved(RXD.IXD device)
+		{
+			Raise(device, false);
+		}
+
+		private static void Raise(RXD.IXD device, System.Boolean arrived)
+		{
+			// The event is copied to a local first so an unsubscribe on another thread cannot null
+			// it between the check and the call.
+			ACE handler = DeviceChanged;
+			if (handler != null)
+			{
+				handler.Invoke(device, arrived);
+			}
+			if (deviceHandler != null)
+			{
+				deviceHandler.Invoke(new RXD.DXD(device.I, device.l, device.ac, RXD.MXD.Z), arrived);
+			}
+		}
+	}
+
+	internal static class DCE
+	{
+		public enum BCE : System.Int32
+		{
+			Enable = 1,
+			Disable = 2,
+			PropChange = 3,
+			Start = 4,
+			Stop = 5
+		}
+
+		public enum CCE : System.Int32
+		{
+			Start = 1,
+			Stop = 2,
+			Pause = 3,
+			Contune = 4,
+			Disable = 5
+		}
+
+		private static USK readyCheck;
+
+		public static void I()
+		{
+		}
+
+		private static AGK Launch(System.Diagnostics.ProcessStartInfo startInfo)
+		{
+			return StartHelper(startInfo);
+		}
+
+		private static AGK StartHelper(System.Diagnostics.ProcessStartInfo startInfo)
+		{
+			// SOK.Z is read twice, so elevate is true only if its value changes between the two
+			// reads; when both reads agree, elevate is false and no Verb is set.
+			System.Boolean elevate;
+			if (SOK.Z)
+			{
+				elevate = !SOK.Z;
+			}
+			else
+			{
+				elevate = false;
+			}
+			if (elevate)
+			{
+				startInfo.Verb = NCE.I(6360);
+			}
+			// The Verb set above only has an effect when UseShellExecute is true, so this line
+			// stays even when no Verb was set.
+			startInfo.UseShellExecute = true;
+			// The helper is wrapped in a UTK task with no sync-completed handler, so the caller
+			// gets an AGK back at once and does not wait for the helper process here.
+			UTK task = new UTK(startInfo, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
+			return task;
+		}
+
+		public static AGK I(System.String deviceId, BCE action)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.Arguments = System.String.Format(NCE.I(6371), action.ToString(), deviceId);
+			return Launch(startInfo);
+		}
+
+		public static AGK I(System.IntPtr ownerHandle, System.String target, System.String[] values, System.Boolean extended)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.ErrorDialogParentHandle = ownerHandle;
+			startInfo.CreateNoWindow = true;
+			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+			System.String joined = System.String.Join(NCE.I(6410), values);
+			System.String command = NCE.I(6413);
+			if (extended)
+			{
+				command = DDE.I(command, NCE.I(6422));
+			}
+			startInfo.Arguments = UHE.I(new System.String[] { command, ownerHandle.ToString(), NCE.I(6437), target, NCE.I(6442), joined });
+			return Launch(startInfo);
+		}
+
+		public static AGK I(System.IntPtr ownerHandle, System.String target, System.Guid classId)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.ErrorDialogParentHandle = ownerHandle;
+			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+			startInfo.CreateNoWindow = true;
+			if (THE.I(classId, System.Guid.Empty))
+			{
+				startInfo.Arguments = System.String.Format(System.Globalization.NumberFormatInfo.InvariantInfo, NCE.I(6447), ownerHandle, target, classId.ToString(NCE.I(6496)));
+			}
+			else
+			{
+				startInfo.Arguments = System.String.Format(System.Globalization.NumberFormatInfo.InvariantInfo, NCE.I(6499), ownerHandle, target);
+			}
+			return Launch(startInfo);
+		}
+
+		public static AGK I(System.IntPtr ownerHandle, System.String path, System.String arguments)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.ErrorDialogParentHandle = ownerHandle;
+			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+			startInfo.CreateNoWindow = true;
+			System.String directory = System.IO.Path.GetDirectoryName(path);
+			startInfo.Arguments = System.String.Format(System.Globalization.NumberFormatInfo.InvariantInfo, NCE.I(6540), path, arguments, ownerHandle, directory);
+			return Launch(startInfo);
+		}
+
+		public static AGK Z(System.IntPtr ownerHandle, System.String path, System.String arguments)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(path, arguments);
+			startInfo.ErrorDialogParentHandle = ownerHandle;
+			startInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(path);
+			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+			startInfo.CreateNoWindow = true;
+			return Launch(startInfo);
+		}
+
+		public static AGK I(System.IntPtr ownerHandle, System.String target)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.ErrorDialogParentHandle = ownerHandle;
+			startInfo.UseShellExecute = true;
+			startInfo.CreateNoWindow = true;
+			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+			startInfo.Arguments = System.String.Format(NCE.I(6591), target);
+			return Launch(startInfo);
+		}
+
+		public static AGK I(System.String target)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.Arguments = System.String.Format(NCE.I(6616), target);
+			return Launch(startInfo);
+		}
+
+		/// <summary>
+		/// Brings a service to Running. A paused service is continued and a stopped one is started,
+		/// then it waits up to 30 seconds. changed is true only when an action was asked for. Any
+		/// exception is logged and the result is null.
+		/// </summary>
+		public static AGK I(System.String serviceName, out System.Boolean changed)
+		{
+			changed = false;
+			try
+			{
+				System.Boolean elevate;
+				if (SOK.Z)
+				{
+					elevate = !SOK.Z;
+				}
+				else
+				{
+					elevate = false;
+				}
+				using (System.ServiceProcess.ServiceController controller = new System.ServiceProcess.ServiceController(serviceName))
+				{
+					switch (controller.Status)
+					{
+						case System.ServiceProcess.ServiceControllerStatus.Paused:
+						{
+							changed = true;
+							if (elevate)
+							{
+								return RequestServiceChange(controller, CCE.Contune);
+							}
+							controller.Continue();
+							// After Continue or Start, control falls into the wait shared with the
+							// pending states.
+							goto case System.ServiceProcess.ServiceControllerStatus.StartPending;
+						}
+						case System.ServiceProcess.ServiceControllerStatus.Stopped:
+						{
+							changed = true;
+							if (elevate)
+							{
+								return RequestServiceChange(controller, CCE.Start);
+							}
+							controller.Start();
+							goto case System.ServiceProcess.ServiceControllerStatus.StartPending;
+						}
+						case System.ServiceProcess.ServiceControllerStatus.StartPending:
+						case System.ServiceProcess.ServiceControllerStatus.ContinuePending:
+						{
+							controller.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, System.TimeSpan.FromSeconds(30));
+							break;
+						}
+					}
+					// A service already Running is reported as success without waiting; other
+					// states report whether it is running now.
+					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Running, HEE.I);
+				}
+			}
+			catch (System.Exception exception)
+			{
+				VPK.I(NCE.I(6637), exception);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Brings a service to Stopped. Running, paused and pending-start states are stopped and
+		/// then waited on for up to 30 seconds. A service already stopped returns success with
+		/// changed left false.
+		/// </summary>
+		public static AGK Z(System.String serviceName, out System.Boolean changed)
+		{
+			changed = false;
+			try
+			{
+				System.Boolean elevate;
+				if (SOK.Z)
+				{
+					elevate = !SOK.Z;
+				}
+				else
+				{
+					elevate = false;
+				}
+				using (System.ServiceProcess.ServiceController controller = new System.ServiceProcess.ServiceController(serviceName))
+				{
+					switch (controller.Status)
+					{
+						case System.ServiceProcess.ServiceControllerStatus.StartPending:
+						case System.ServiceProcess.ServiceControllerStatus.Running:
+						case System.ServiceProcess.ServiceControllerStatus.ContinuePending:
+						case System.ServiceProcess.ServiceControllerStatus.PausePending:
+						case System.ServiceProcess.ServiceControllerStatus.Paused:
+						{
+							changed = true;
+							if (elevate)
+							{
+								return RequestServiceChange(controller, CCE.Stop);
+							}
+							controller.Stop();
+							goto case System.ServiceProcess.ServiceControllerStatus.StopPending;
+						}
+						case System.ServiceProcess.ServiceControllerStatus.StopPending:
+						{
+							controller.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, System.TimeSpan.FromSeconds(30));
+							break;
+						}
+					}
+					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Stopped, HEE.I);
+				}
+			}
+			catch (System.Exception exception)
+			{
+				VPK.I(NCE.I(6637), exception);
+			}
+			return null;
+		}
+
+		private static AGK RequestServiceChange(System.ServiceProcess.ServiceController controller, CCE action)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			startInfo.Arguments = System.String.Format(NCE.I(6678), controller.ServiceName, action);
+			return Launch(startInfo);
+		}
+
+		/// <summary>
+		/// Launches the helper only when SOK.Z is true; otherwise it returns a finished false
+		/// result without starting anything.
+		/// </summary>
+		public static AGK kj()
+		{
+			if (SOK.Z)
+			{
+				System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+				startInfo.Arguments = NCE.I(6721);
+				return Launch(startInfo);
+			}
+			return new TTK(false, HEE.I);
+		}
+
+		public static AGK Z(System.String target)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			if (!System.String.IsNullOrEmpty(target))
+			{
+				startInfo.Arguments = System.String.Format(NCE.I(6736), target);
+			}
+			else
+			{
+				startInfo.Arguments = NCE.I(6761);
+			}
+			return Launch(startInfo);
+		}
+
+		/// <summary>
+		/// When no elevation is needed, readiness is checked in process through RXD.it on an ITK
+		/// task instead of launching the helper.
+		/// </summary>
+		public static AGK AB(System.String deviceId)
+		{
+			System.Boolean elevate;
+			if (SOK.Z)
+			{
+				elevate = !SOK.Z;
+			}
+			else
+			{
+				elevate = false;
+			}
+			if (elevate)
+			{
+				return Z(deviceId);
+			}
+			if (readyCheck == null)
+			{
+				readyCheck = new USK(IsDeviceReady);
+			}
+			ITK task = new ITK(readyCheck, (System.Object)deviceId);
+			task.IB(true);
+			return task;
+		}
+
+		/// <summary>
+		/// An empty or null target returns null and starts nothing.
+		/// </summary>
+		public static AGK BB(System.String target)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			if (!System.String.IsNullOrEmpty(target))
+			{
+				startInfo.Arguments = System.String.Format(NCE.I(6774), target);
+			}
+			else
+			{
+				return null;
+			}
+			return Launch(startInfo);
+		}
+
+		public static AGK CB(System.String target)
+		{
+			return BB(target);
+		}
+
+		/// <summary>
+		/// Empty or null arguments return null; the window is hidden only when there are arguments
+		/// to run.
+		/// </summary>
+		public static AGK Z(System.String arguments, System.String fileName)
+		{
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(fileName);
+			if (!System.String.IsNullOrEmpty(arguments))
+			{
+				startInfo.Arguments = arguments;
+				startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+			}
+			else
+			{
+				return null;
+			}
+			return Launch(startInfo);
+		}
+
+		private static System.Boolean IsDeviceReady(ITK task, System.Object state)
+		{
+			System.String deviceId = UCE.I(state);
+			return RXD.it(deviceId);
+		}
+
+		public static void I(System.Int32 processId)
+		{
+			System.Diagnostics.Process.GetProcessById(processId).Kill();
+		}
+
+		/// <summary>
+		/// The incoming name is always overwritten with an empty string, so the log message uses
+		/// the process name only if it was read before the failure.
+		/// </summary>
+		public static void I(System.Diagnostics.Process process, System.String name)
+		{
+			name = System.String.Empty;
+			try
+			{
+				if (SOK.Z)
+				{
+					if (!process.HasExited)
+					{
+						if (System.String.IsNullOrEmpty(name))
+						{
+							name = process.ProcessName;
+						}
+						process.Kill();
+						process.Dispose();
+					}
+				}
+				else
+				{
+					I(process.Id);
+				}
+			}
+			catch (System.Exception exception)
+			{
+				VPK.I(System.String.Format(NCE.I(6817), name), exception);
+			}
+		}
+	}
+
+	[TNK]
+	public static class ECE
+	{
+		public static AGK I(System.String serviceName, out System.Boolean changed)
+		{
+			return DCE.I(serviceName, out changed);
+		}
+
+		public static AGK Z(System.String serviceName, out System.Boolean changed)
+		{
+			return DCE.Z(serviceName, out changed);
+		}
+
+		[TNK]
+		public static FCE I(System.ServiceProcess.ServiceController controller)
+		{
+			return I(controller.ServiceName);
+		}
+
+		/// <summary>
+		/// Reads the service's start value from the registry and casts it to FCE. A missing key or
+		/// value, or any exception, gives FCE.I; exceptions are logged through VPK.Z.
+		/// </summary>
+		public static FCE I(System.String serviceName)
+		{
+			try
+			{
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(System.String.Format(NCE.I(6872), serviceName)))
+				{
+					if (key != null)
+					{
+						System.Object value = key.GetValue(NCE.I(6947));
+						if (value != null)
+						{
+							return (FCE) value;
+						}
+					}
+				}
+			}
+			catch (System.Exception exception)
+			{
+				VPK.Z(NCE.I(6958), exception);
+			}
+			return FCE.I;
+		}
+	}
+
+	internal sealed class AEE
+	{
+		internal static System.UIntPtr I(System.IntPtr[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class AFE
+	{
+		internal static System.UIntPtr I(System.Double[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class AGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.Int64>).TypeHandle;
+		}
+	}
+
+	internal sealed class AHE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.DateTime[]).TypeHandle;
+		}
+	}
+
+	internal sealed class BDE
+	{
+		internal static System.Int32[] I(System.Int32 length)
+		{
+			return new System.Int32[length];
+		}
+	}
+
+	internal sealed class BFE
+	{
+		internal static System.UIntPtr I(System.UInt64[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class BHE
+	{
+		internal static System.DateTime[] I(System.Object value)
+		{
+			return value as System.DateTime[];
+		}
+	}
+
+	internal sealed class CDE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(OYD).TypeHandle;
+		}
+	}
+
+	internal sealed class CEE
+	{
+		internal static LZD I(System.Object value)
+		{
+			return (LZD)value;
+		}
+	}
+
+	internal sealed class CFE
+	{
+		internal static System.UIntPtr I(System.Int64[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class CGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.UInt64>).TypeHandle;
+		}
+	}
+
+	internal sealed class CHE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Boolean[]).TypeHandle;
+		}
+	}
+
+	internal sealed class DDE
+	{
+		internal static System.String I(System.String first, System.String second)
+		{
+			return first + second;
+		}
+	}
+
+	internal sealed class DFE
+	{
+		internal static System.UIntPtr I(System.Int32[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class DHE
+	{
+		internal static System.Boolean[] I(System.Object value)
+		{
+			return value as System.Boolean[];
+		}
+	}
+
+	internal sealed class EDE
+	{
+		internal static System.String I(System.String first, System.String second, System.String third)
+		{
+			return first + second + third;
+		}
+	}
+
+	internal sealed class EEE
+	{
+		internal static System.Boolean I(System.String left, System.String right)
+		{
+			return left == right;
+		}
+	}
+
+	internal sealed class EFE
+	{
+		internal static System.UIntPtr I(System.UInt16[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class EGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.Double>).TypeHandle;
+		}
+	}
+
+	internal sealed class EHE
+	{
+		internal static void I(ref System.Nullable<System.Guid> value)
+		{
+			value = null;
+		}
+	}
+
+	internal sealed class FEE
+	{
+		internal static UZD I(System.Object value)
+		{
+			return (UZD)value;
+		}
+	}
+
+	internal sealed class FFE
+	{
+		internal static System.UIntPtr I(System.Int16[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class GDE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(JYD).TypeHandle;
+		}
+	}
+
+	internal sealed class GEE
+	{
+		internal static MZD I(System.Object value)
+		{
+			return (MZD)value;
+		}
+	}
+
+	internal sealed class GFE
+	{
+		internal static System.UIntPtr I(System.Boolean[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class GGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.Decimal>).TypeHandle;
+		}
+	}
+
+	internal sealed class HDE
+	{
+		internal static System.Boolean I(System.IntPtr left, System.IntPtr right)
+		{
+			return left == right;
+		}
+	}
+
+	internal sealed class HFE
+	{
+		internal static System.UIntPtr I(System.UInt32[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class HHE
+	{
+		internal static SAE I(System.Object value)
+		{
+			return (SAE)value;
+		}
+	}
+
+	internal sealed class IDE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(NYD).TypeHandle;
+		}
+	}
+
+	internal sealed class IEE
+	{
+		internal static System.Object[] I(System.Int32 length)
+		{
+			return new System.Object[length];
+		}
+	}
+
+	internal sealed class IFE
+	{
+		internal static System.IntPtr I(System.Int32 value)
+		{
+			return new System.IntPtr(value);
+		}
+	}
+
+	internal sealed class IGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Decimal).TypeHandle;
+		}
+	}
+
+	internal sealed class JDE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(MYD).TypeHandle;
+		}
+	}
+
+	internal sealed class JEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Int16).TypeHandle;
+		}
+	}
+
+	internal sealed class JFE
+	{
+		internal static void I(ref FAE value)
+		{
+			value = default(FAE);
+		}
+	}
+
+	internal sealed class JGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.DateTime>).TypeHandle;
+		}
+	}
+
+	internal sealed class JHE
+	{
+		internal static QAE I(System.Object value)
+		{
+			return (QAE)value;
+		}
+	}
+
+	internal sealed class KDE
+	{
+		internal static System.Char[] I(System.Int32 length)
+		{
+			return new System.Char[length];
+		}
+	}
+
+	internal sealed class KEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.UInt16).TypeHandle;
+		}
+	}
+
+	internal sealed class KFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.Boolean>).TypeHandle;
+		}
+	}
+
+	internal sealed class KHE
+	{
+		internal static JAE[] I(System.Int32 length)
+		{
+			return new JAE[length];
+		}
+	}
+
+	internal sealed class LDE
+	{
+		internal static System.UIntPtr I(System.String[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class LEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Int32).TypeHandle;
+		}
+	}
+
+	internal sealed class LHE
+	{
+		internal static YAE[] I(System.Int32 length)
+		{
+			return new YAE[length];
+		}
+	}
+
+	internal sealed class MDE
+	{
+		internal static void I(ref HYD value)
+		{
+			value = default(HYD);
+		}
+	}
+
+	internal sealed class MEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.UInt32).TypeHandle;
+		}
+	}
+
+	internal sealed class MFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.Byte>).TypeHandle;
+		}
+	}
+
+	internal sealed class MGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.String[]).TypeHandle;
+		}
+	}
+
+	internal sealed class MHE
+	{
+		internal static ZAE[] I(System.Int32 length)
+		{
+			return new ZAE[length];
+		}
+	}
+
+	internal sealed class NDE
+	{
+		internal static void I(ref KYD value)
+		{
+			value = default(KYD);
+		}
+	}
+
+	internal sealed class NEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Int64).TypeHandle;
+		}
+	}
+
+	internal sealed class NGE
+	{
+		internal static System.String[] I(System.Object value)
+		{
+			return value as System.String[];
+		}
+	}
+
+	internal sealed class NHE
+	{
+		internal static System.UIntPtr I(YAE[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class OCE
+	{
+		internal static SXD I(System.Object value)
+		{
+			return (SXD)value;
+		}
+	}
+
+	internal sealed class ODE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(KYD).TypeHandle;
+		}
+	}
+
+	internal sealed class OEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.UInt64).TypeHandle;
+		}
+	}
+
+	internal sealed class OFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Byte).TypeHandle;
+		}
+	}
+
+	internal sealed class OGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Int16[]).TypeHandle;
+		}
+	}
+
+	internal sealed class OHE
+	{
+		internal static VAE I(System.Object value)
+		{
+			return value as VAE;
+		}
+	}
+
+	internal sealed class PCE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(ZALRELIN.Device.Interop.AndroidVenderIds).TypeHandle;
+		}
+	}
+
+	internal sealed class PDE
+	{
+		internal static System.Int32 I(System.IntPtr value)
+		{
+			return (System.Int32)value;
+		}
+	}
+
+	internal sealed class PEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.DateTime).TypeHandle;
+		}
+	}
+
+	internal sealed class PFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.SByte>).TypeHandle;
+		}
+	}
+
+	internal sealed class PGE
+	{
+		internal static System.Int16[] I(System.Object value)
+		{
+			return value as System.Int16[];
+		}
+	}
+
+	internal sealed class QDE
+	{
+		internal static System.IntPtr I(System.Int64 value)
+		{
+			return new System.IntPtr(value);
+		}
+	}
+
+	internal sealed class QEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Boolean).TypeHandle;
+		}
+	}
+
+	internal sealed class QGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.UInt16[]).TypeHandle;
+		}
+	}
+
+	internal sealed class QHE
+	{
+		internal static ACE I(System.Object value)
+		{
+			return (ACE)value;
+		}
+	}
+
+	internal sealed class RCE
+	{
+		internal static System.Boolean I(System.IntPtr left, System.IntPtr right)
+		{
+			return left != right;
+		}
+	}
+
+	internal sealed class RDE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(HYD).TypeHandle;
+		}
+	}
+
+	internal sealed class REE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Double).TypeHandle;
+		}
+	}
+
+	internal sealed class RFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.SByte).TypeHandle;
+		}
+	}
+
+	internal sealed class RGE
+	{
+		internal static System.UInt16[] I(System.Object value)
+		{
+			return value as System.UInt16[];
+		}
+	}
+
+	internal sealed class SCE
+	{
+		internal static System.UIntPtr I(System.Byte[] values)
+		{
+			return new System.UIntPtr((System.UInt32)values.Length);
+		}
+	}
+
+	internal sealed class SDE
+	{
+		internal static void I(ref MYD value)
+		{
+			value = default(MYD);
+		}
+	}
+
+	internal sealed class SEE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.String).TypeHandle;
+		}
+	}
+
+	internal sealed class SFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.Int16>).TypeHandle;
+		}
+	}
+
+	internal sealed class SGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Int32[]).TypeHandle;
+		}
+	}
+
+	internal sealed class TCE
+	{
+		internal static unsafe System.IntPtr I(void* pointer)
+		{
+			return new System.IntPtr(pointer);
+		}
+	}
+
+	internal sealed class TDE
+	{
+		internal static System.Byte[] I(System.Int32 length)
+		{
+			return new System.Byte[length];
+		}
+	}
+
+	internal sealed class TEE
+	{
+		internal static void I(ref System.Runtime.InteropServices.ComTypes.FILETIME value)
+		{
+			value = default(System.Runtime.InteropServices.ComTypes.FILETIME);
+		}
+	}
+
+	internal sealed class TGE
+	{
+		internal static System.Int32[] I(System.Object value)
+		{
+			return value as System.Int32[];
+		}
+	}
+
+	internal sealed class THE
+	{
+		internal static System.Boolean I(System.Guid left, System.Guid right)
+		{
+			return left != right;
+		}
+	}
+
+	internal sealed class UCE
+	{
+		internal static System.String I(System.Object value)
+		{
+			return value as System.String;
+		}
+	}
+
+	internal sealed class UEE
+	{
+		internal static System.Double[] I(System.Int32 length)
+		{
+			return new System.Double[length];
+		}
+	}
+
+	internal sealed class UFE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.Nullable<System.UInt16>).TypeHandle;
+		}
+	}
+
+	internal sealed class UGE
+	{
+		internal static System.RuntimeTypeHandle I()
+		{
+			return typeof(System.UInt32[]).TypeHandle;
+		}
+	}
+
+	internal sealed class UHE
+	{
+		internal static System.String I(System.String[] parts)
+		{
+			return System.String.Concat(parts);
+		}
+	}
+
+	internal sealed class VCE
+	{
+		internal static System.Text.StringBuilder I(System.Object value)
+		{
+			return value as System.Text.StringBuilder;
+		}
+	}
+
+	internal sealed class VEE
+	{
+		internal static System.UInt64[] I(System.Int32 length)
+		{
+			return new System.UInt64[length];
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+using System.Security;
+
+namespace A {
+    public interface HCE {
+		/// <summary>
+		/// Each call takes a boolean success flag.
+		/// </summary>
+		bool I();
+		/// <summary>
+		/// Control transfer: the buffer must hold at least length bytes.
+		/// </summary>
+		bool Z(int port, byte requestType, byte request, ushort value, ushort index, byte[] buffer, int length, int timeout);
+		void AB();
+	}
+}

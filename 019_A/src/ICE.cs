@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+using System.Security;
+
+namespace A {
+	public enum ICE {
+		/// <summary>
+		/// Numeric USB vendor identifier; the value is compared, so it must not change.
+		/// </summary>
+		Apple = 1452
+	}
+}

@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+namespace A
+{
+    /// <summary>
+    /// Holds one process-wide handle in a static field; it stays null until assigned elsewhere.
+    /// </summary>
+    internal sealed class RHE
+    {
+        internal static SafeHandle I;
+    }
+}

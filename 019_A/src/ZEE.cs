@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices.ComTypes;
+
+namespace A {
+	internal sealed class ZEE {
+		/// <summary>
+		/// Length as a native unsigned size; a null array throws.
+		/// </summary>
+		internal static nuint I(FILETIME[] array) {
+			return (nuint)array.Length;
+		}
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+namespace A
+{
+    using System;
+    using System.Collections;
+    using System.Data.SQLite;
+
+    using MediaTagLib;
+    using WUL.Multimedia;
+    using WUL.Utilities;
+    using ZALRELIN;
+    using ZALRELIN.Device;
+    /// <summary>
+    /// Track list for the device; lookups scan linearly.
+    /// </summary>
+    internal class KPG : DataItemList<OPG, MXH>, XXH, ICollection, IEnumerable, HWH
+    {
+        private IPG owner;
+        public KPG(IPG owner)
+        {
+            this.owner = owner;
+        }
+        MXH XXH.OD(object id)
+        {
+            return OD((long)id);
+        }
+        public MXH OD(long id)
+        {
+            OPG track;
+            using (IEnumerator<MXH> enumerator = ((IEnumerable<MXH>)this).GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    track = (OPG)enumerator.Current;
+                    if (track.TB == id)
+                    {
+                        return track;
+                    }
+                }
+            }
+            return null;
+        }
+        public MXH OD(string name)
+        {
+            OPG track;
+            using (IEnumerator<MXH> enumerator = ((IEnumerable<MXH>)this).GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    track = (OPG)enumerator.Current;
+                    // Ordinal, case-sensitive match on LB; the first match wins.
+                    if (string.Compare(track.LB, name) == 0)
+                    {
+                        return track;
+                    }
+                }
+            }
+            return null;
+        }
+        /// <summary>
+        /// The id comes from the database for the category's kind before the track is added.
+        /// </summary>
+        public MXH I(string name, MediaCategoryType category)
+        {
+            OPG track = new OPG(name, category);
+            long id;
+            owner.Database.NB(out id, IPG.NHB(category));
+            track.ND(id);
+            Add(track);
+            return track;
+        }
+        protected override void OL(NWH args)
+        {
+            base.OL(args);
+            // For the event kinds BB and Z, the list sets itself as the track's IAB.
+            if (args.I == JWH.BB || args.I == JWH.Z)
+            {
+                OPG track = (OPG)args.I;
+                track.IAB = this;
+            }
+        }
+        public IPG NHB
+        {
+            get
+            {
+                return owner;
+            }
+        }
+        bool XXH.QN(MXH item)
+        {
+            return base.Contains(item);
+        }
+        void XXH.Clear()
+        {
+            base.Clear();
+        }
+        bool XXH.RN(MXH item)
+        {
+            return base.Remove(item);
+        }
+        void XXH.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+        MXH XXH.get_SN(int index)
+        {
+            return base[index];
+        }
+    }
+} 

@@ -1,0 +1,54 @@
+using System;
+using System.Text;
+
+namespace ZALRELIN.Device.iTunesBackupDevice.COM
+{
+    public sealed class CFString : CFType
+    {
+        public CFString()
+        {
+        }
+
+        public CFString(string str)
+        {
+            // A null str throws ArgumentNullException from GetBytes. The text is passed as UTF-8
+            // bytes with the matching UTF8 encoding.
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
+            typeRef = CFLibrary.CFStringCreateWithCString(IntPtr.Zero, bytes, CFStringEncoding.UTF8);
+        }
+
+        public CFString(IntPtr myHandle)
+            : base(myHandle)
+        {
+        }
+
+        public bool isString()
+        {
+            return CFLibrary.CFGetTypeID(typeRef) == 7;
+        }
+
+        public static implicit operator CFString(IntPtr value)
+        {
+            return new CFString(value);
+        }
+
+        public static implicit operator IntPtr(CFString value)
+        {
+            return value.typeRef;
+        }
+
+        public static implicit operator string(CFString value)
+        {
+            return value.ToString();
+        }
+
+        /// <summary>
+        /// Every implicit conversion from string creates a new CF string, for example on each
+        /// dictionary lookup by name.
+        /// </summary>
+        public static implicit operator CFString(string value)
+        {
+            return new CFString(value);
+        }        
+    }
+}

@@ -1,0 +1,12 @@
+using dn = Syromex.Multimedia.MetaTags.Mpeg4;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class AppleTagHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static dn.AppleTag Value;
+	}
+}

@@ -1,0 +1,12 @@
+using dn = Syromex.Multimedia.MetaTags.Ogg;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class BitstreamHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static dn.Bitstream Value;
+	}
+}

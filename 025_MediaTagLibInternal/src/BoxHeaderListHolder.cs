@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using dn = Syromex.Multimedia.MetaTags.Mpeg4;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class BoxHeaderListHolder
+	{
+		/// <summary>
+		/// Shared static list, null until assigned.
+		/// </summary>
+		internal static List<dn.BoxHeader> Value;
+	}
+}

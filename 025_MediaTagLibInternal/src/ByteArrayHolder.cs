@@ -1,0 +1,10 @@
+namespace MediaTagLib.Internal
+{
+	internal sealed class ByteArrayHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static byte[] Value;
+	}
+}

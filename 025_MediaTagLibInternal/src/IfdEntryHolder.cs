@@ -1,0 +1,12 @@
+using dn = Syromex.Multimedia.MetaTags.IFD;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class IfdEntryHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static dn.IFDEntry Value;
+	}
+}

@@ -1,0 +1,12 @@
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class IfdTagHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static dn.IFD.IFDTag Value;
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using dn = Syromex.Multimedia.MetaTags.Image;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class ImageTagListHolder
+	{
+		/// <summary>
+		/// Shared static list, null until assigned.
+		/// </summary>
+		internal static List<dn.ImageTag> Value;
+	}
+}

@@ -1,0 +1,12 @@
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class MetaTagHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static dn.MetaTag Value;
+	}
+}

@@ -1,0 +1,12 @@
+using dn = Syromex.Multimedia.MetaTags.Riff;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class MovieIdTagHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static dn.MovieIdTag Value;
+	}
+}

@@ -1,0 +1,16 @@
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	/// <summary>
+	/// Returns null when the value is not a PopularimeterFrame, so callers must check the result
+	/// instead of catching an exception.
+	/// </summary>
+	internal sealed class PopularimeterFrameCast
+	{
+		internal static dn.Id3v2.PopularimeterFrame From(object value)
+		{
+			return value as dn.Id3v2.PopularimeterFrame;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace MediaTagLib.Internal
+{
+	internal sealed class StringArrayHolder
+	{
+		/// <summary>
+		/// Shared static slot, null until assigned.
+		/// </summary>
+		internal static string[] Value;
+	}
+}

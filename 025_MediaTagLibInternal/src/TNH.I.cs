@@ -1,0 +1,17 @@
+using System;
+using @as = Syromex.Multimedia.MetaTags.Gif;
+
+namespace MediaTagLib.Internal
+{
+	/// <summary>
+	/// Gives the runtime handle of the GIF file type, so it can be compared with other type handles
+	/// without creating an instance.
+	/// </summary>
+	internal sealed class GifFileType
+	{
+		internal static RuntimeTypeHandle Handle()
+		{
+			return typeof(@as.File).TypeHandle;
+		}
+	}
+}

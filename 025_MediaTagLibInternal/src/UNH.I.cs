@@ -1,0 +1,16 @@
+using System;
+using @as = Syromex.Multimedia.MetaTags.Image.NoMetadata;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class NoMetadataFileType
+	{
+		/// <summary>
+		/// Gives the runtime handle of the image file type that carries no metadata.
+		/// </summary>
+		internal static RuntimeTypeHandle Handle()
+		{
+			return typeof(@as.File).TypeHandle;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class PictureInterfaceArrayLength
+	{
+		/// <summary>
+		/// Length as an unsigned native integer; an empty array gives 0.
+		/// </summary>
+		internal static UIntPtr Of(dn.IPicture[] array)
+		{
+			return (UIntPtr)(uint)array.Length;
+		}
+	}
+}

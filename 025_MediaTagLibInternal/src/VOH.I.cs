@@ -1,0 +1,15 @@
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class PictureArrayFactory
+	{
+		/// <summary>
+		/// Slots start as null.
+		/// </summary>
+		internal static dn.Picture[] Create(int length)
+		{
+			return new dn.Picture[length];
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using @as = Syromex.Multimedia.MetaTags.Flac;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class BlockTypeArrayFactory
+	{
+		/// <summary>
+		/// Slots start at the enum's zero value.
+		/// </summary>
+		internal static @as.BlockType[] Create(int length)
+		{
+			return new @as.BlockType[length];
+		}
+	}
+}

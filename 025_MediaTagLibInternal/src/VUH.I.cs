@@ -1,0 +1,15 @@
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class SubIfdArrayEntryCast
+	{
+		/// <summary>
+		/// Null when the entry is not a SubIFDArrayEntry.
+		/// </summary>
+		internal static dn.IFD.Entries.SubIFDArrayEntry From(object value)
+		{
+			return value as dn.IFD.Entries.SubIFDArrayEntry;
+		}
+	}
+}

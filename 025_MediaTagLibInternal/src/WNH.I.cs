@@ -1,0 +1,16 @@
+using System;
+using @as = Syromex.Multimedia.MetaTags.Mpeg4;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class Mpeg4FileType
+	{
+		/// <summary>
+		/// Gives the runtime handle of the MPEG-4 file type.
+		/// </summary>
+		internal static RuntimeTypeHandle Handle()
+		{
+			return typeof(@as.File).TypeHandle;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using @as = Syromex.Multimedia.MetaTags.Mpeg;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class MpegAudioFileType
+	{
+		/// <summary>
+		/// Gives the handle of the MPEG AudioFile type, distinct from the MPEG File handle.
+		/// </summary>
+		internal static RuntimeTypeHandle Handle()
+		{
+			return typeof(@as.AudioFile).TypeHandle;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using @as = Syromex.Multimedia.MetaTags.Mpeg;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class MpegFileType
+	{
+		internal static RuntimeTypeHandle Handle()
+		{
+			// Gives the runtime handle of the MPEG File type.
+			return typeof(@as.File).TypeHandle;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using dn = Syromex.Multimedia.MetaTags;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class SynchronisedLyricsFrameCast
+	{
+		/// <summary>
+		/// Null when the object is not a SynchronisedLyricsFrame.
+		/// </summary>
+		internal static dn.Id3v2.SynchronisedLyricsFrame From(object value)
+		{
+			return value as dn.Id3v2.SynchronisedLyricsFrame;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using dn = Syromex.Multimedia.MetaTags.Image;
+
+namespace MediaTagLib.Internal
+{
+	internal sealed class ImageTagCast
+	{
+		internal static dn.ImageTag From(object value)
+		{
+			// Null when the object is not an ImageTag.
+			return value as dn.ImageTag;
+		}
+	}
+}

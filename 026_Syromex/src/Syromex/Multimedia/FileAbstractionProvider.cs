@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Syromex.Multimedia.MetaTags;
+using ZALRELIN.Device;
+
+namespace Syromex.Multimedia
+{
+    /// <summary>
+    /// Read-only file abstraction over a device file provider.
+    /// </summary>
+    public class FileAbstractionProvider : AbstractMetaFile.IFileAbstraction
+    {
+        private IFileProvider fileSource;
+
+        public FileAbstractionProvider(IFileProvider fileSource)
+        {
+            this.fileSource = fileSource;
+        }
+
+        #region IFileAbstraction 成员
+
+        /// <summary>
+        /// Assumes the provider also implements IFileSystemInfoName; otherwise the cast throws
+        /// InvalidCastException.
+        /// </summary>
+        public string Name
+        {
+            get { return ((IFileSystemInfoName)fileSource).Name; }
+        }
+
+        /// <summary>
+        /// Each access opens a fresh random-access stream, which CloseStream must later close.
+        /// </summary>
+        public System.IO.Stream ReadStream
+        {
+            get { return fileSource.OpenRead(FileOptions.RandomAccess); }
+        }
+
+        public System.IO.Stream WriteStream
+        {
+            get { throw new NotSupportedException(); }
+        }
+
+        /// <summary>
+        /// Closes whatever stream it is handed; a null stream is ignored.
+        /// </summary>
+        public void CloseStream(System.IO.Stream stream)
+        {
+            if (stream != null)
+                stream.Close();        
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+using System.Security;
+
+
+namespace ZALRELIN.ThirdParty.Nokia
+{
+}

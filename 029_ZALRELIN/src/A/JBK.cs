@@ -1,0 +1,29 @@
+namespace A
+{
+    /// <summary>
+    /// Item of the phone file system.
+    /// </summary>
+    public class JBK
+    {
+        public JBK()
+        {
+            // Name starts empty rather than null, so it can be used without a null check.
+            Name = string.Empty;
+        }
+
+        public JBK(int id, string name, int parentId)
+        {
+            Id = id;
+            Name = name;
+            ParentId = parentId;
+        }
+
+        public string Name { get; set; }
+
+        public int Id { get; set; }
+
+        public int ParentId { get; set; }
+
+        public int AccessAuthority { get; set; }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+
+namespace VelvaVel.DeviceSymbian
+{
+    /// <summary>
+    /// A folder's files; each file gets an id unique within that folder.
+    /// </summary>
+    internal class BCK : ZALRELIN.Device.DataItemList<DCK, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    {
+        private ACK folder;
+        private int lastId;
+
+        public BCK(ACK folder)
+        {
+            this.folder = folder;
+        }
+
+        public MDI OD(object id)
+        {
+            // == here compares object references, so a boxed int equal in value to an id still
+            // does not match.
+            foreach (MDI media in this)
+                if (((VBI)media).TB == id)
+                    return media;
+            return null;
+        }
+
+        public MDI NHB(ABI info, PBK store)
+        {
+            DCK media = new DCK(this.folder, store, info);
+            // Ids begin at 1 and go up; they are never given out again, even after a removal.
+            media.TB = ++lastId;
+            this.Add(media);
+            return media;
+        }
+
+        public MDI I(string name)
+        {
+            throw new NotSupportedException();
+        }
+
+        public MDI I(string name, ZALRELIN.Device.MediaType type, DateTime created, DateTime modified)
+        {
+            throw new NotSupportedException();
+        }
+
+        void SDI.Clear()
+        {
+            this.Clear();
+        }
+
+        bool SDI.RN(MDI item)
+        {
+            return this.Remove(item);
+        }
+
+        void SDI.RemoveAt(int index)
+        {
+            this.RemoveAt(index);
+        }
+
+        MDI SDI.get_SN(int index)
+        {
+            return this[index];
+        }
+    }
+}

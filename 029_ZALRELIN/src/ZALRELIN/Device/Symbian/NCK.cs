@@ -1,0 +1,265 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using ZALRELIN.Device;
+
+namespace ZALRELIN.Device.Symbian
+{
+    /// <summary>
+    /// Holds the messages of one log, or of the root log when the parent is the root data set.
+    /// </summary>
+    internal class NCK : DataItemList<PCK, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH // LogItemList
+    {
+        public class MCK : IComparer<PCK>
+        {
+            /// <summary>
+            /// Sorts in ascending order by timestamp, oldest first.
+            /// </summary>
+            public int Compare(PCK a, PCK b)
+            {
+                return a.OP.CompareTo(b.OP);
+            }
+        }
+
+        private RCK parentLog;
+        private ZGK dataSetState;
+
+        internal NCK(RCK parentLog)
+        {
+            this.parentLog = parentLog;
+        }
+
+        #region Internal Methods
+        EEI ZDI.I(GEI logType, string remoteKey, string parentId)
+        {
+            return I(logType, remoteKey, parentId);
+        }
+
+        /// <summary>
+        /// A new item starts as UnRead and stamped with the current local time; NHB(PCK) then
+        /// overwrites both when it copies a message.
+        /// </summary>
+        public PCK I(GEI logType, string remoteKey, string parentId) // AddItem
+        {
+            PCK newItem = new PCK(parentLog);
+            newItem.NP = logType;
+            newItem.JP = remoteKey;
+            newItem.MP = parentId;
+            newItem.OP = DateTime.Now;
+            newItem.PP = KEI.UnRead;
+            Add(newItem);
+            return newItem;
+        }
+
+        /// <summary>
+        /// Copies a message read from the device into this list. The status is taken from the raw
+        /// HV value through PCK.NHB(int), and the owner is set to this list's parent log.
+        /// </summary>
+        internal PCK NHB(PCK source) // AddCopy
+        {
+            PCK newItem = I(source.NP, source.JP, source.MP);
+            newItem.UP = source.UP;
+            newItem.PP = PCK.NHB(source.HV);
+            newItem.OP = source.OP;
+            newItem.BT.fo = parentLog.TB;
+            newItem.AU();
+            return newItem;
+        }
+
+        internal void NHB() // SortByTimestamp
+        {
+            base.ListSort(new MCK());
+        }
+
+        public EEI OD(int id) // GetItemById
+        {
+            foreach (var x in this)
+            {
+                PCK item = (PCK)x;
+                if (item.TB == id)
+                    return item;
+            }
+            return null;
+        }
+
+        EEI ZDI.OD(int id)
+        {
+            return OD(id);
+        }
+
+        public AGK Z(SyncCompletedHandler completedHandler, object state) // BeginPopulate
+        {
+            dataSetState = ZGK.Active;
+            ITK operation = new ITK(new USK(NHB), null, completedHandler, state);
+            operation.IB();
+            return operation;
+        }
+
+        private bool NHB(ITK operation, object state)
+        {
+            // The root log keeps every message; any other log keeps only its own contact's
+            // messages.
+            if (parentLog.IsRootDataSet)
+                return OHB(operation, state);
+            return PHB(operation, state);
+        }
+
+        internal bool OHB(ITK operation, object state) // PopulateAll
+        {
+            base.ListClear();
+            try
+            {
+                IBK reader = new IBK(parentLog.IGB, 0);
+                ((GBK)reader).AB = new DBK(operation.JC);
+                // The first read fills progress up to 25, then the Chat-type read goes from 25 to
+                // 50. Only the second list is copied into this set.
+                List<PCK> firstList = reader.AB(0, 25);
+                reader.AB(GEI.Chat);
+                List<PCK> list = reader.AB(25, 50);
+                ((KTK)operation).JC(50);
+
+                int index = 1;
+                int listCount = list.Count;
+                int progressValue = 0;
+                foreach (PCK le in list)
+                {
+                    NHB(le);
+
+                    // Maps message index to 50..100. For example, with 10 messages, message 3
+                    // gives 50 + 150/10 = 65.
+                    int percent = 50 + (index * 50) / listCount;
+                    if (percent != progressValue)
+                    {
+                        ((KTK)operation).JC(percent);
+                        progressValue = percent;
+                    }
+                    index++;
+                }
+                dataSetState = ZGK.Complete;
+            }
+            catch
+            {
+                dataSetState = ZGK.Error;
+            }
+            return dataSetState == ZGK.Complete;
+        }
+
+        internal bool PHB(ITK operation, object state) // PopulateForLog
+        {
+            base.ListClear();
+            try
+            {
+                IBK reader = new IBK(parentLog.IGB, 0);
+                ((GBK)reader).AB = new DBK(operation.JC);
+                List<PCK> firstList = reader.AB(0, 25);
+                reader.AB(GEI.Chat);
+                List<PCK> list = reader.AB(25, 50);
+                ((KTK)operation).JC(50);
+
+                int index = 1;
+                int listCount = list.Count;
+                int progressValue = 0;
+                foreach (PCK le in list)
+                {
+                    // Messages with no remote key belong only to the log with id 0.
+                    if (string.IsNullOrEmpty(le.JP))
+                    {
+                        if (parentLog.TB == 0)
+                        {
+                            PCK newLe = NHB(le);
+                        }
+                    }
+                    else if (string.Equals(le.JP, parentLog.JP, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        NHB(le);
+                    }
+
+                    int percent = 50 + (index * 50) / listCount;
+                    if (percent != progressValue)
+                    {
+                        ((KTK)operation).JC(percent);
+                        progressValue = percent;
+                    }
+                    index++;
+                }
+
+                parentLog.XZ();
+                // BT.Z is set to this list's count. BT.AB is only ever added to, so it keeps
+                // growing across repeated populates.
+                parentLog.BT.Z = base.Count;
+                foreach (var x in this)
+                {
+                    PCK item = (PCK)x;
+                    if (!item.UP)
+                        parentLog.BT.AB++;
+                }
+                parentLog.YZ();
+                parentLog.AU();
+                dataSetState = ZGK.Complete;
+            }
+            catch
+            {
+                dataSetState = ZGK.Error;
+            }
+            return dataSetState == ZGK.Complete;
+        }
+
+        public AGK AB(SyncCompletedHandler completedHandler, object state) // BeginSave
+        {
+            return null;
+        }
+
+        public AGK AB(SyncCompletedHandler completedHandler, SyncItemCompletedHandler itemCompletedHandler, object state) // BeginSaveAndNotify
+        {
+            return null;
+        }
+        #endregion
+
+        #region IDataSet Members
+        public DHK BB // LogType
+        {
+            get { return DHK.Synchronous; }
+        }
+
+        public ZGK SyncState // DataSetState
+        {
+            get { return dataSetState; }
+            internal set { dataSetState = value; }
+        }
+
+        public AHK CB // DataChangeType
+        {
+            get { return AHK.Changeable; }
+        }
+        #endregion
+
+        #region ZDI Members
+        void ZDI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool ZDI.RN(EEI item) // Remove
+        {
+            return base.Remove(item);
+        }
+
+        void ZDI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        EEI ZDI.get_SN(int index) // get_Item
+        {
+            return base[index];
+        }
+        #endregion
+
+        #region VGK Members
+        int VGK.SyncVersion
+        {
+            get { return base.SyncVersion; }
+        }
+        #endregion
+    }
+}

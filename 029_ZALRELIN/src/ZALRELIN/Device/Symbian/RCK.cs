@@ -1,0 +1,29 @@
+using System;
+using ZALRELIN.Device;
+
+namespace ZALRELIN.Device.Symbian
+{
+    internal partial class RCK : GTB<RCK.QCK>, BEI, FWH, RBI, GHK
+    {
+        #region Internal Methods
+        public class QCK : HTB // data
+        {
+            public int I;
+            public int Z;
+            public int AB;
+            public string fv;
+            public DateTime fw;
+            public bool fx;
+            public string[] fy;
+            public JEI[] fz;
+
+            public QCK()
+            {
+                // fy starts as ten null entries, so JP returns null, not empty, until a name is
+                // assigned.
+                this.fy = new string[10];
+            }
+        }
+        #endregion
+    }
+}

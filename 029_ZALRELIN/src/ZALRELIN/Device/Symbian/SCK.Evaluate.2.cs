@@ -1,0 +1,163 @@
+using System;
+using System.Threading;
+using ZALRELIN.Device;
+
+namespace ZALRELIN.Device.Symbian
+{
+    /// <summary>
+    /// Message data source for a device. It owns the per-contact log set and a root log, with id 0
+    /// and an empty name, that holds every message.
+    /// </summary>
+    internal class SCK : WDI, DBI
+    {
+        #region Private Fields
+        private LBK device;
+        private LCK logSet;
+        private RCK rootLog;
+        private XDI changed;
+        #endregion
+
+        #region Constants
+        private const CEI DefaultExpectedSyncTime = CEI.Normal;
+        #endregion
+
+        #region Construction
+        public SCK(LBK provider)
+        {
+            this.device = provider; // device
+            this.logSet = new LCK(this); // create child log set
+            this.rootLog = new RCK(this, 0, string.Empty, true); // create root dataset
+        }
+        #endregion
+
+        #region IDeviceDataSource Members
+        /// <summary>
+        /// Same as RCK.LO, except the new item goes into the root log.
+        /// </summary>
+        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out AGK operation)
+        {
+            AGK _operation = null;
+            operation = null;
+            if (!string.IsNullOrEmpty(itemsId))
+            {
+                if (!string.IsNullOrEmpty(newParentID))
+                {
+                    PCK le = rootLog.HBB.I(logType, itemsId, newParentID);
+                    _operation = le.NHB(completedHandler, KEK.I);
+                    operation = _operation;
+                    return le;
+                }
+            }
+            return null;
+        }
+
+        public AGK XB(SyncCompletedHandler completedHandler, object state) // BeginSynchronize
+        {
+            return null;
+        }
+        #endregion
+
+        #region IDataAssociationBasedDataSource Members
+        public AGK YB(ZALRELIN.Device.Symbian.OBI association, SyncCompletedHandler completedHandler, object state) // BeginAssociate
+        {
+            return null;
+        }
+
+        public AGK ZB(ZALRELIN.Device.Symbian.OBI association, SyncCompletedHandler completedHandler, object state) // BeginDisassociate()
+        {
+            return null;
+        }
+        #endregion
+
+        #region Internal Methods
+        private void NHB(YDI args)
+        {
+            XDI handler = this.changed;
+            if ((XDI)null != handler)
+            {
+                handler(this, args);
+            }
+        }
+        #endregion
+
+        #region WDI Members
+        public int PO // CurrentItemCount
+        {
+            // Once the root log is populated, its count is the total; otherwise the total is the
+            // sum of the per-log counts.
+            get
+            {
+                if (this.rootLog.HBB.SyncState == ZGK.Complete)
+                    return this.rootLog.HBB.Count;
+
+                int result = 0;
+                foreach (var existLogEntry in this.logSet)
+                {
+                    RCK logEntry = (RCK)existLogEntry;
+                    result += logEntry.HBB.Count;
+                }
+                return result;
+            }
+        }
+
+        public LBK PS
+        {
+            get { return this.device; }
+        }
+
+        public AEI DBB
+        {
+            get
+            {
+                return this.logSet;
+            }
+        }
+
+        AEI WDI.DBB
+        {
+            get { return this.logSet; }
+        }
+
+        ZDI WDI.EBB
+        {
+            get { return this.rootLog.HBB; }
+        }
+
+        public NCK EBB
+        {
+            get { return this.rootLog.HBB; }
+        }
+
+        public CEI IC // ExpectedSyncTime
+        {
+            get { return DefaultExpectedSyncTime; }
+        }
+
+        public event XDI TO
+        {
+            add
+            {
+                XDI v;
+                XDI rhs = this.changed;
+                // A lock-free add: it retries the compare-exchange until no other thread has
+                // changed the handler chain in between.
+                do
+                {
+                    v = rhs;
+                    rhs = Interlocked.CompareExchange<XDI>(ref this.changed, (XDI)Delegate.Combine(v, value), rhs);
+                } while (v != rhs);
+            }
+            remove
+            {
+                XDI previous;
+                XDI rhs = this.changed;
+                do
+                {
+                    previous = rhs;
+                    rhs = Interlocked.CompareExchange<XDI>(ref this.changed, (XDI)Delegate.Remove(previous, value), rhs);
+                } while (previous != rhs);
+            }
+        }
+        #endregion
+    }
+}

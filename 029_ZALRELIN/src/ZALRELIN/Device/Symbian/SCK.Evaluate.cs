@@ -1,0 +1,281 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using ZALRELIN.Device;
+
+namespace ZALRELIN.Device.Symbian
+{
+    /// <summary>
+    /// Holds one conversation log per contact, built by the populate operation from the message
+    /// list and kept sorted newest first.
+    /// </summary>
+    internal class LCK : DataItemList<RCK, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH //LogEntryList
+    {
+        public class KCK : IComparer<RCK>
+        {
+            #region IComparer<LogEntry> Members
+            /// <summary>
+            /// Sorts in descending order by the log's timestamp, so the most recent conversation
+            /// comes first.
+            /// </summary>
+            public int Compare(RCK a, RCK b)
+            {
+                return b.OP.CompareTo(a.OP);
+            }
+            #endregion
+        }
+
+        private SCK parentProvider;
+        private ZGK dataSetState;
+
+        internal LCK(SCK parentProvider)
+        {
+            this.parentProvider = parentProvider;
+        }
+
+        #region Internal Methods
+        /// <summary>
+        /// Adds a log that has several names and a creation time, and returns it through the
+        /// interface type.
+        /// </summary>
+        public BEI I(int type, string[] logName, DateTime creationTime) // AddLogEntry
+        {
+            RCK newEntry = new RCK(parentProvider, type, logName, creationTime);
+            base.Add(newEntry);
+            return newEntry;
+        }
+
+        /// <summary>
+        /// Adds a log under a single name; callers use type 0 with an empty name for the bucket
+        /// that holds messages with no remote key.
+        /// </summary>
+        public RCK I(int type, string logName) // AddLogEntry
+        {
+            RCK newEntry = new RCK(parentProvider, type, logName);
+            base.Add(newEntry);
+            return newEntry;
+        }
+
+        /// <summary>
+        /// Marks the set Active before starting, so readers see that a refresh is running until NHB
+        /// sets Complete or Error.
+        /// </summary>
+        public AGK Z(SyncCompletedHandler completedHandler, object state) // BeginPopulate
+        {
+            dataSetState = ZGK.Active;
+            ITK operation = new ITK(new USK(NHB), null, completedHandler, state);
+            operation.IB();
+            return operation;
+        }
+
+        /// <summary>
+        /// Runs on the operation: clears the list, reads the messages, groups them into logs by
+        /// remote key, and then fills in each log's counts and latest message.
+        /// </summary>
+        private bool NHB(ITK operation, object state)
+        {
+            base.ListClear();
+            IBK reader = new IBK(parentProvider, 0);
+            try
+            {
+                ((GBK)reader).AB = new DBK(operation.JC);
+                // The reader covers progress 0 to 50; the loop below covers 50 to 100.
+                List<PCK> list = reader.AB(0, 50);
+                ((KTK)operation).JC(50);
+                int index = 1;
+                int listCount = list.Count;
+                Dictionary<string, RCK> dbIndex = new Dictionary<string, RCK>();
+                int progressValue = 0;
+                foreach (PCK le in list)
+                {
+                    RCK logEntry;
+
+                    // here we should take account of null or empty value
+                    if (string.IsNullOrEmpty(le.JP))
+                    {
+                        // Messages with no remote key go into the log with id 0, which is created
+                        // on first use; looking it up by id keeps them all in one log.
+                        logEntry = OD(0);
+                        if (logEntry == null)
+                        {
+                            logEntry = I(0, string.Empty);
+                            logEntry.AU();
+                        }
+                    }
+                    else
+                    {
+                        // dbIndex matches remote keys by exact, case-sensitive string, so keys
+                        // that differ only in case make separate logs.
+                        if (!dbIndex.TryGetValue(le.JP, out logEntry))
+                        {
+                            // Each new log takes the current message index as its id. Index starts
+                            // at 1, so it never clashes with the id-0 bucket.
+                            logEntry = new RCK(parentProvider, index, le.JP);
+                            ListAdd(logEntry);
+                            logEntry.AU();
+                            dbIndex.Add(le.JP, logEntry);
+                        }
+                    }
+
+                    PCK newLe = logEntry.HBB.NHB(le);
+                    // Maps message index to 50..100. For example, with 200 messages, message 100
+                    // gives 50 + 5000/200 = 75. The loop only runs when the list has entries, so
+                    // listCount is never zero here.
+                    int percent = 50 + (index * 50)/listCount;
+                    // Progress is reported only when the whole percent changes, which limits
+                    // callbacks on large lists.
+                    if (percent != progressValue)
+                    {
+                        ((KTK)operation).JC(percent);
+                        progressValue = percent;
+                    }
+                    index++;
+                }
+
+                foreach (RCK existLogEntry in this)
+                {
+                    RCK logEntry = existLogEntry;
+
+                    // Sorts the log's items oldest first, so the last item is the newest message.
+                    logEntry.HBB.NHB();
+                    logEntry.BT.Z = logEntry.HBB.Count;
+                    logEntry.XZ();
+
+                    int newItemsForSyncCount = 0;
+                    foreach (var x in logEntry.HBB)
+                    {
+                        PCK item = (PCK)x;
+                        // Counts the items whose UP flag is false into BT.AB, which YP exposes.
+                        if (item.UP == false)
+                            newItemsForSyncCount++;
+                    }
+                    logEntry.BT.AB = newItemsForSyncCount;
+
+                    // Logs with no items keep their creation time and ZP.
+                    if (logEntry.HBB.Count > 0)
+                    {
+                        PCK item = (PCK)logEntry.HBB[logEntry.HBB.Count - 1];
+                        logEntry.OP = item.OP;
+                        logEntry.ZP = item.MP;
+                    }
+                    logEntry.HBB.SyncState = ZGK.Complete;
+                    logEntry.YZ();
+                    logEntry.AU();
+                }
+
+                // Sorts only after the timestamps above are set, because the comparer orders logs
+                // by OP.
+                Sort();
+                dataSetState = ZGK.Complete;
+            }
+            catch
+            {
+                dataSetState = ZGK.Error;
+            }
+            finally
+            {
+                // The reader is disposed whether or not the populate succeeds.
+                reader.Dispose();
+            }
+            return dataSetState == ZGK.Complete;
+        }
+
+        private void Sort() // SortLogEntry
+        {
+            base.ListSort(new KCK());
+        }
+        #endregion
+
+        #region AEI Members
+        BEI AEI.OD(int id) // GetLogById
+        {
+            return OD(id);
+        }
+
+        BEI AEI.I(int type) // GetLogByType
+        {
+            return I(type, string.Empty);
+        }
+
+        /// <summary>
+        /// Linear search by id; returns null if no log matches.
+        /// </summary>
+        public RCK OD(int id) // GetLogById
+        {
+            foreach (var x in this)
+            {
+                RCK item = (RCK)x;
+                if (item.TB == id)
+                    return item;
+            }
+            return null;
+        }
+
+        BEI AEI.OD(string[] logName) // GetLogByName
+        {
+            return OD(logName);
+        }
+
+        /// <summary>
+        /// Name match is decided by CVK.I on the whole name array; returns null if nothing matches.
+        /// </summary>
+        public RCK OD(string[] logName) // GetLogByName
+        {
+            foreach (var x in this)
+            {
+                RCK item = (RCK)x;
+                if (CVK.I(item.BQ, logName))
+                    return item;
+            }
+            return null;
+        }
+        #endregion
+
+        #region IDataSet Members
+        public DHK BB // LogType
+        {
+            get { return DHK.Synchronous; }
+        }
+
+        public ZGK SyncState // DataSetState
+        {
+            get { return dataSetState; }
+        }
+
+        public AHK CB // DataChangeType
+        {
+            get { return AHK.Changeable; }
+        }
+        #endregion
+
+        #region AEI Members
+        void AEI.Clear() // Clear()
+        {
+            base.Clear();
+        }
+
+        bool AEI.RN(BEI item) // Remove
+        {
+            return base.Remove(item);
+        }
+
+        void AEI.RemoveAt(int index) // RemoveAt
+        {
+            base.RemoveAt(index);
+        }
+
+        BEI AEI.get_SN(int index) // get_Item
+        {
+            return base[index];
+        }
+        #endregion
+
+        #region VGK Members
+        int VGK.SyncVersion
+        {
+            get { return base.SyncVersion; }
+        }
+        #endregion
+    }
+}

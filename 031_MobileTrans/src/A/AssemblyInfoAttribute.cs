@@ -1,0 +1,8 @@
+namespace A
+{
+	class AssemblyInfoAttribute : System.Attribute
+	{
+		public AssemblyInfoAttribute (string str) {
+		}
+	}
+}

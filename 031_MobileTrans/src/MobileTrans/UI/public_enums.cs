@@ -1,0 +1,267 @@
+namespace MobileTrans.UI
+{
+	/// <summary>
+	/// These values cross into native code as plain integers, so each number must stay fixed; -1
+	/// means no mode has been chosen yet.
+	/// </summary>
+	public enum TransMode
+	{
+		kTransMode_Select = -1,	
+		kTransMode_Phone = 0,			        
+		kTransMode_Restore = 1,		    
+		kTransMode_Backup = 2,
+		kTransMode_Erase = 3
+	};
+	
+	/// <summary>
+	/// The screens from which the copy flow can be brought to the front.
+	/// </summary>
+	public enum FunctionOrderFrontPlace
+	{
+		kFunctionOrderFrontPlace_GetStarted = 0,
+		kFunctionOrderFrontPlace_StartCopy = 1,
+		kFunctionOrderFrontPlace_EndCopy = 2,
+		kFunctionOrderFrontPlace_MainMenuBeforeCopy = 3,
+		kFunctionOrderFrontPlace_MainMenuAfterCopy = 4
+	};
+	
+	/// <summary>
+	/// Index of the device's role in a transfer: 0 is the source phone, 1 the target.
+	/// </summary>
+	public enum MobileIdentifier
+	{
+		kMobileIdentifier_Source = 0,
+		kMobileIdentifier_Target = 1
+	};
+	
+	public enum MobileState
+	{
+		kMobileState_Welcome = 0,            
+		kMobileState_Connecting = 1,         
+		kMobileState_ConnectFailed = 2,      
+		kMobileState_ConnectSucceed = 3,     
+		kMobileState_WinPhone = 4          
+	};
+	
+	/// <summary>
+	/// -1 means the state has not been set yet. Cancelling moves through WillCancel, then
+	/// Canceling, then DidCancel.
+	/// </summary>
+	public enum TransferState
+	{
+		kTransferState_Unknown = -1,                        
+		kTransferState_Normal = 0,                          
+		kTransferState_DeviceDisconnected = 1,              
+		kTransferState_Succeed = 2,                         
+		kTransferState_iOSRebooting = 3,                    
+		kTransferState_WillCancel = 4,                      
+		kTransferState_Canceling = 5,                       
+		kTransferState_DidCancel = 6,                       
+		kTransferState_iOS8WaitTypePassword = 7             
+	};
+	
+	public enum DownloadBackupResult
+	{
+		DownloadBackup_Success = 0,			
+		DownloadBackup_Fail = 1,						
+		DownloadBackup_Abort = 2				
+	};
+	
+	public enum ParseBackupInfoResult
+	{
+		ParseBackupInfo_Success = 0,		
+		ParseBackupInfo_Fail = 1,		
+		ParseBackupInfo_NoBackup = 2	
+	};
+	
+	/// <summary>
+	/// Each member is one bit, so content types combine with OR; for example Contacts | SMS |
+	/// Picture = 0x1 | 0x2 | 0x10 = 0x13. None (0) means nothing is selected. The type has no
+	/// [Flags] attribute, so ToString of a combined value prints the number, not the names.
+	/// </summary>
+	public enum TransferContent
+	{
+		kTransferContent_None = 0x0,								
+		kTransferContent_Contacts = 0x1,							
+		kTransferContent_SMS = 0x2,									
+		kTransferContent_Calllog = 0x4,								
+		kTransferContent_Application = 0x8,							
+		kTransferContent_Picture = 0x10,							
+		kTransferContent_Music = 0x20,								
+		kTransferContent_Video = 0x40,								
+		/// <summary>
+		/// The lower-case "c" in this name differs from the other members; code that refers to it
+		/// must use the name exactly as written.
+		/// </summary>
+		kTransfercontent_Calendar = 0x80							
+	};
+	
+	public enum TransferContentState
+	{
+		kTransferContentState_Welcome = 0,
+		kTransferContentState_Loading = 1,
+		kTransferContentState_LoadFailed = 2,
+		kTransferContentState_LoadSucceed = 3,
+		kTransferContentState_NotSupport = 4
+	};
+	
+	/// <summary>
+	/// -1 means unknown. Copying (4) and StartWaiting (5) come after the success and failure
+	/// values, so the numbers do not follow the order of the task's steps.
+	/// </summary>
+	public enum TransferTaskState
+	{
+		kTransferTaskState_Unknown = -1,						
+		kTransferTaskState_Waiting = 0,							
+		kTransferTaskState_Transfering = 1,						
+		kTransferTaskState_TransferFailed = 2,					
+		kTransferTaskState_TransferSucceed = 3,					
+		kTransferTaskState_Copying = 4,							
+		kTransferTaskState_StartWaiting = 5						
+	};
+	
+	/// <summary>
+	/// Loading and Loaded come after Finished in number, so a range check such as "state &gt;=
+	/// Finished" also catches them.
+	/// </summary>
+	public enum TransferGroupState
+	{
+		kTransferGroupState_Unknown = -1,					
+		kTransferGroupState_Waiting = 0,					
+		kTransferGroupState_Transfering = 1,				
+		kTransferGroupState_Finished = 2,					
+		kTransferGroupState_Loading = 3,					
+		kTransferGroupState_Loaded = 4,						
+		kTransferGroupState_Synchroning = 5,				
+		kTransferGroupState_Failed = 6						
+	};
+	
+	/// <summary>
+	/// -1 means no restore source has been selected.
+	/// </summary>
+	public enum RestoreMode
+	{
+		kRestoreMode_None = -1,                
+		kRestoreMode_FromMobileTrans = 0,      
+		kRestoreMode_FromBlackBerry = 1,       
+		kRestoreMode_FromiTunesBackup = 2,     
+		kRestoreMode_FromiTunesMusic = 3,      
+		kRestoreMode_FromiCloud = 4,            
+		kRestoreMode_FromOneDriver = 5         
+	};
+	
+	/// <summary>
+	/// Numbering starts at 1, so 0 does not name any alert. Values are matched one to one, so add
+	/// new IDs at the end rather than renumbering.
+	/// </summary>
+	public enum TransferAlertID
+	{  
+		kTransferAlertID_ComfirmCancelTransfer = 1,                                              
+		kTransferAlertID_AndroidSetDefaultSMSApplication = 2,                                    
+		kTransferAlertID_AndroidRestoreDefaultSMSApplication = 3,                                
+		kTransferAlertID_iOSMusicPrivacyError = 4,                                               
+		kTransferAlertID_iOSFindMyiPhoneError = 5,                                               
+		kTransferAlertID_iOSBackupEncryptError = 6,                                              
+		kTransferAlertID_SpaceNotEnoughError = 7,                                                
+		kTransferAlertID_CloseiCloud = 8,                                                        
+		kTransferAlertID_InstalliTunes = 9,                                                      
+		kTransferAlertID_TransferSuccess = 10,                                                   
+		kTransferAlertID_iOS7Authorization = 11,                                                 
+		kTransferAlertID_iOSReadMusicFailed = 12,                                                
+		kTransferAlertID_iOSUnkeepPasscode = 13,                                                 
+		kTransferAlertID_AllowUnmarketInstall = 14,                                              
+		kTransferAlertID_AllowReinstallApplication = 15,                                         
+		kTransferAlertID_iTunesDBError = 16,                                                     
+		kTransferAlertID_iTunesCDBError = 17,                                                    
+		kTransferAlertID_DiskNotEnoughError = 18,                                                
+		kTransferAlertID_iOSUnkeepPasscodeSMSTransfer = 19,                                      
+		kTransferAlertID_iTunesBackupFileEncrypted = 20,                                         
+		kTransferAlertID_BlackBerryBackupFileEncrypted = 21,                                     
+		kTransferAlertID_CloseiTunesTip = 22,                                                    
+		kTransferAlertID_BackupSpaceNotEnoughError = 23,                                         
+		kTransferAlertID_TransLimit5thDeviceTip = 24,                                            
+		kTransferAlertID_TransLimit6thDeviceTip = 25,                                            
+		kTransferAlertID_SEiTunesVersionLess107 = 26,                                            
+		kTransferAlertID_SEAndroidinternalStorage = 27,                                          
+		kTransferAlertID_JumpToSE = 28,                                                          
+		kTransferAlertID_DeviceDisconnect = 29,                                                  
+		kTransferAlertID_SE_iOSFindMyiPhoneError = 30,                                           
+		kTransferAlertID_SE_iOSUnkeepPasscodeError = 31,                                         
+		kTransferAlertID_SE_iOSBackupEncryptError = 32,                                          
+		kTransferAlertID_iOSUnkeepPasscodeSMSLoad = 33, 
+		kTransferAlertID_iTunesVersionLess114 = 34,                                              
+		kTransferAlertID_WAFDeviceExpire = 35,                                                  
+		kTransferAlertID_WAFTimeExpire = 36,															    
+		kTransferAlertID_iOS11Authorization = 37														    
+	};
+	
+	public enum WipeStatus
+	{
+		kWipeStatus_None = 0,
+		kWipeStatus_Wiping = 1,
+		kWipeStatus_Wait = 2,
+		kWipeStatus_Success = 3,
+		kWipeStatus_Failed = 4
+	};
+	
+	/// <summary>
+	/// The codes are grouped by range: 0 is no error, 1000s are task errors, 2000s are install
+	/// failures and 3000 means copying is not supported.
+	/// </summary>
+	public enum KnowedTaskErrorCode
+	{
+		kKnowedTaskErrorCode_NoError = 0,
+		kKnowedTaskErrorCode_FileError = 1000,
+		kKnowedTaskErrorCode_NoSpace = 1001,
+		kKnowedTaskErrorCode_MissComponent = 1002,
+		kKnowedTaskErrorCode_ContainerError = 1003,
+		kKnowedTaskErrorCode_OlderSDK = 1004,
+		kKnowedTaskErrorCode_SharedUserIncompatible = 1005,
+		kKnowedTaskErrorCode_Dexpot = 1006,
+		kKnowedTaskErrorCode_AlreadyExists = 1007,
+		kKnowedTaskErrorCode_ConflictingProvider = 1008,
+		kKnowedTaskErrorCode_InconsistentCertificates = 1009,
+		kKnowedTaskErrorCode_MainfestMalformed = 1010,
+		kKnowedTaskErrorCode_UnexpectedException = 1011,
+		kKnowedTaskErrorCode_NoCertificates = 1012,
+		kKnowedTaskErrorCode_UpdateIncompatible = 1013,
+		kKnowedTaskErrorCode_InstallFailed_InvalidAPK = 2000,
+		kKnowedTaskErrorCode_InstallFailed_MediaUnavilable = 2001,
+		kKnowedTaskErrorCode_NotSupportCopy = 3000
+	};
+	
+	public enum DataCollectType
+	{
+		kDataCollectType_Common = 0,
+		kDataCollectType_AutoCreated = 1,
+		kDataCollectType_CustomString = 2
+	};
+	
+	/// <summary>
+	/// 0 means the system type is unknown.
+	/// </summary>
+	public enum MobileSystemType
+	{
+		kMobileSystemType_Unknown = 0,
+		kMobileSystemType_iOS = 1,
+		kMobileSystemType_Android = 2
+	};
+	
+	public enum LogoinAuthResult
+	{
+		LogoinAuth_OK = 0,								
+		LogoinAuth_Error = 1,								
+		LogoinAuth_RequestTimeout = 2,							
+	};
+	
+	/// <summary>
+	/// Unlike MobileSystemType, this enum starts iOS at 0, so the two cannot be cast into each
+	/// other directly.
+	/// </summary>
+	public enum DeviceSystem
+	{
+		DeviceSystem_iOS = 0,							
+		DeviceSystem_Android = 1,							
+		DeviceSystem_Wphone = 2,							
+	};
+}

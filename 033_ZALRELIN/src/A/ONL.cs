@@ -1,0 +1,223 @@
+namespace A
+{
+    #region Using Directives
+
+    using System;
+
+    using ZALRELIN.Device;
+    using ZALRELIN.Device.WinPhone.Serialization;
+
+    #endregion
+
+    #region Class ONL
+
+    /// <summary>
+    /// Wraps one message thread record. The record is exposed through BT and its messages through
+    /// HBB, which is created per instance and never shared.
+    /// </summary>
+    internal class ONL : GTB<MsgThreadRecord>, BEI, FWH, RBI, GHK
+    {
+        private KNL owner;
+        private MNL messages;
+
+        #region Private Fields
+
+        private bool flagged;
+
+        #endregion
+
+        #region Constructors
+
+        internal ONL(KNL owner, MsgThreadRecord record)
+        {
+            this.owner = owner;
+            BT = record;
+            messages = new MNL(this);
+        }
+
+        /// <summary>
+        /// Sets fields on the existing BT record rather than assigning a new one, so BT must
+        /// already be non-null before this body runs.
+        /// </summary>
+        internal ONL(KNL owner, int id, string[] numbers, DateTime time)
+        {
+            this.owner = owner;
+            messages = new MNL(this);
+            BT.Id = id;
+            BT.Numbers = numbers;
+            BT.Time = LKL.I(time);
+        }
+
+        /// <summary>
+        /// Delegates with flagged set to false, so both overloads fill the record the same way.
+        /// </summary>
+        internal ONL(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time)
+            : this(owner, id, number, contactId, contactName, snippet, time, false)
+        {
+        }
+
+        internal ONL(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time, bool flagged)
+        {
+            this.owner = owner;
+
+            this.flagged = flagged;
+
+            messages = new MNL(this);
+            BT.Id = id;
+            BT.Snippet = snippet;
+            BT.Time = LKL.I(time);
+
+            // A looked-up contact is used only when no contactName was given and the number is
+            // non-empty. The looked-up id and name go into locals only and are never written to
+            // the record.
+            string name = contactName;
+            if (string.IsNullOrEmpty(name))
+            {
+                if (!string.IsNullOrEmpty(number))
+                {
+                    PZH contact = owner.PS.EC.KQ.CG(number);
+                    if (contact != null)
+                    {
+                        contactId = ((RBI)contact).TB;
+                        name = contact.SG;
+                    }
+                }
+            }
+
+            // Always a one-element array, even when number is null or empty.
+            BT.Numbers = new string[] { number };
+        }
+
+
+        #endregion
+
+        #region Public Methods and Operators
+
+        /// <summary>
+        /// Accepts the message list's pending changes after the base accept, so the thread and its
+        /// messages are committed together.
+        /// </summary>
+        public override void AU()
+        {
+            base.AU();
+
+            HBB.AcceptChanges();
+        }
+        #endregion
+
+        #region Implemented Interfaces
+
+        #region IBaseSyncUtility
+
+        /// <summary>
+        /// Returns a task built with false, without contacting the device.
+        /// </summary>
+        public AGK Z(SyncCompletedHandler completed, object state)
+        {
+            return new TTK(false, completed, state);
+        }
+
+
+        public AGK AB(SyncItemCompletedHandler completed, object state)
+        {
+            return new TTK(false, completed, state);
+        }
+
+        #endregion
+
+        #region IGroupInfo
+
+        /// <summary>
+        /// Not supported for threads: result is set to null and null is returned.
+        /// </summary>
+        public EEI LO(string name, string number, GEI info, SyncCompletedHandler completed, out AGK result)
+        {
+            result = null;
+
+            return null;
+        }
+        #endregion
+
+        #endregion
+
+        #region Properties
+
+        internal KNL IGB
+        {
+            get { return owner; }
+        }
+
+        public int TB
+        {
+            get { return BT.Id; }
+            internal set { BT.Id = value; }
+        }
+
+        public int WP
+        {
+            get { return BT.MessageCount; }
+            set { BT.MessageCount = value; }
+        }
+
+        public int YP
+        {
+            get { return BT.UnReadCount; }
+            set { BT.UnReadCount = value; }
+        }
+
+        public string ZP
+        {
+            get { return BT.Snippet; }
+            set { BT.Snippet = value; }
+        }
+
+        /// <summary>
+        /// Stored in the record in the LKL form. It is converted on every get and set, so callers
+        /// only ever see a DateTime.
+        /// </summary>
+        public DateTime OP
+        {
+            get { return LKL.Z(BT.Time); }
+            set { BT.Time = LKL.I(value); }
+        }
+
+        public bool AQ
+        {
+            get { return BT.AllRead; }
+            set { BT.AllRead = value; }
+        }
+
+        public string[] BQ
+        {
+            get { return BT.Numbers; }
+        }
+
+        public string XC
+        {
+            get { return BT.DisplayName; }
+        }
+
+        public MNL HBB
+        {
+            get { return messages; }
+        }
+
+        ZDI BEI.HBB
+        {
+            get { return messages; }
+        }
+
+        public bool NHB
+        {
+            get { return flagged; }
+        }
+
+        public JEI[] CQ
+        {
+            get { return null; }
+        }
+        #endregion
+    }
+
+    #endregion
+}

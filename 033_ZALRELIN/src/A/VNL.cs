@@ -1,0 +1,119 @@
+namespace A
+{
+    #region Using Directives
+
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+
+    using ZALRELIN.Device;
+
+    #endregion
+
+    /// <summary>
+    /// Track list of one album. Names added by path are kept unique within the list.
+    /// </summary>
+    internal class VNL : ZALRELIN.Device.DataItemList<XNL, BDI>, DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    {
+        private UNL album;
+
+        public VNL(UNL album)
+        {
+            this.album = album;
+        }
+
+        #region Implemented Interfaces
+
+        #region IMediaGroup<IMediaItem>
+
+        public BDI I(string path)
+        {
+            string fileName = Path.GetFileName(path);
+            // VC is given '_', and its output is the name that is made unique.
+            fileName = YNL.VC(fileName, '_');
+
+            XNL item = new XNL(album, null, string.Empty);
+            // The item is created with no file, so reading KB returns null. ContainsFileName
+            // therefore never matches such items, and only file-backed names act as taken.
+            item.KB = GetUniqueName(fileName);
+            Add(item);
+
+            return item;
+        }
+
+        public BDI I(AZD file)
+        {
+            XNL item = new XNL(album, file, string.Empty);
+            Add(item);
+
+            return item;
+        }
+
+        public BDI I(string path, MediaCategoryType category)
+        {
+            return I(path);
+        }
+        #endregion
+        #endregion
+
+        private bool ContainsFileName(string name)
+        {
+            foreach (XNL item in this)
+            {
+                // The comparison is ordinal and case-sensitive.
+                if (string.Equals(item.KB, name) == true)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Appends (1), (2) and so on before the extension until the name is free. For example,
+        /// "a.mp3" becomes "a(1).mp3" and then "a(2).mp3".
+        /// </summary>
+        private string GetUniqueName(string fileName)
+        {
+            string extension = Path.GetExtension(fileName);
+            string baseName = Path.GetFileNameWithoutExtension(fileName);
+
+            string candidate = baseName + extension;
+            int counter = 1;
+
+            while (true)
+            {
+                if (!ContainsFileName(candidate))
+                {
+                    break;
+                }
+
+                candidate = string.Format("{0}({1}){2}", baseName, counter, extension);
+                counter++;
+            }
+
+            return candidate;
+        }
+
+        void DDI.Clear()
+        {
+            base.Clear();
+        }
+
+        bool DDI.RN(BDI item)
+        {
+            return base.Remove(item);
+        }
+
+        void DDI.RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        BDI DDI.this[int index]
+        {
+            get { return base[index]; }
+        }
+    }
+}

@@ -1,0 +1,83 @@
+namespace ZALRELIN.Device.WinPhoneBackup
+{
+    internal class KNL : WDI, DBI
+    {
+        private YNL device;
+
+        private const CEI InterfaceKind = CEI.DeviceInterface;
+
+        private LNL cllNotes;
+
+        public KNL(YNL device)
+        {
+            this.device = device;
+            cllNotes = new LNL(this);
+        }
+
+        public EEI LO(string name, string number, GEI type, SyncCompletedHandler completed, out AGK command)
+        {
+            command = null;
+
+            return null;
+        }
+
+        /// <exclude />
+        internal void NHB(YDI record)
+        {
+            XDI handler = TO;
+            if (handler != null) handler(this, record);
+        }
+
+        public AGK XB(SyncCompletedHandler completed, object state)
+        {
+            cllNotes.ListClear();
+
+            return new TTK(true, completed, state);
+        }
+
+        public int PO
+        {
+            get
+            {
+                int count = 0;
+
+                ONL note;
+                foreach (BEI thread in cllNotes)
+                {
+                    note = (ONL)thread;
+
+                    count += note.HBB.Count;
+                }
+
+                return count;
+            }
+        }
+
+        public YNL PS
+        {
+            get { return device; }
+        }
+
+        AEI WDI.DBB
+        {
+            get { return cllNotes; }
+        }
+
+        public LNL DBB
+        {
+            get { return cllNotes; }
+        }
+
+        ZDI WDI.EBB
+        {
+            get { return null; }
+        }
+
+        public CEI IC
+        {
+            get { return InterfaceKind; }
+        }
+
+        public event XDI TO;
+    }
+}

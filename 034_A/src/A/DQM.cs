@@ -1,0 +1,71 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace A {
+  #region Converter interfaces
+  /// <summary>
+  /// Media Converter interface
+  /// </summary>
+  [Guid("2FD501FB-E2BB-487E-8260-C6450BEA51F2")]
+  [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+  [ComVisible(true)]
+  public interface DQM : KQM {
+    #region Properties
+    /// <summary>
+    /// Output file name.
+    /// </summary>
+    string BHB { get; set; }
+
+    /// <summary>
+    /// Core converter settings, including the video, audio and tag sub-objects.
+    /// </summary>
+    NQM HC { get; }
+
+    /// <summary>
+    /// Settable sub-object exposed by the converter.
+    /// </summary>
+    IQM CHB { get; set; }
+
+    /// <summary>
+    /// Input file list; read only, so it is changed through its own members.
+    /// </summary>
+    JQM DHB { get; }
+
+    /// <summary>
+    /// Clip Info collections. Use this to specify trimming input file to converies.
+    /// </summary>
+    GQM EHB { get; }
+
+    /// <summary>
+    /// Converting notifications.
+    /// </summary>
+    LQM FHB { get; set; }
+
+    /// <summary>
+    /// Image layer placed over the video frames.
+    /// </summary>
+    FQM GHB { get; }
+
+    /// <summary>
+    /// GemaFunc for this converter
+    /// </summary>
+    EQM HHB { get; }
+
+    /// <summary>
+    /// Input stream. Specify an input stream instead of an input file for converting
+    /// </summary>
+    XIL IHB { get; set; }
+
+    /// <summary>
+    /// Use this to convert a still image into the converted video
+    /// </summary>
+    TQM JHB { get; }
+
+    /// <summary>
+    /// Fade settings; lengths in seconds, where zero disables the fade.
+    /// </summary>
+    VQM KHB { get; }
+    #endregion
+  }
+  #endregion
+}

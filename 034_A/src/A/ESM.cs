@@ -1,0 +1,5 @@
+namespace A {
+  internal sealed class ESM {
+    internal static object I;
+  }
+}

@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+
+namespace A {
+  internal sealed class ETM {
+    internal static AVM I;
+  }
+}

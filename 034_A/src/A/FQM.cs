@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace A {
+  #region Frames Converter interface
+  [Guid("8BD0DA4D-1435-4e5b-BAE8-89E864BEE92B")]
+  [InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+  [ComVisible(true)]
+  public interface FQM {
+    #region Properties
+    /// <summary>Image layer scale mode.</summary>
+    AEN Align { get; set; }
+
+    /// <summary>Gets the layer image.</summary>
+    AVM Image { get; set; }
+
+    /// <summary>Image position and size inside the video frame.</summary>
+    EBN Bounds { get; set; }
+
+    /// <summary>Image opacity.</summary>
+    int Opacity { get; set; }
+
+    /// <summary>Layer presentation start time in 100-ns units.</summary>
+    long StartTime { get; set; }
+
+    /// <summary>Layer presentation duration in 100-ns units.</summary>
+    long Duration { get; set; }
+    #endregion
+  }
+  #endregion
+}

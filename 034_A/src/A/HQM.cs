@@ -1,0 +1,49 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace A {
+  #region IConvertStreamInfo
+  [Guid("7989E375-2877-4f59-A52E-4287C122B8CD")]
+  [InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+  [ComVisible(true)]
+  public interface HQM : BZM, ZYM, AZM {
+    #region Properties
+    /// <summary>
+    /// Input file name
+    /// </summary>
+    string FileName { get; }
+
+    /// <summary>
+    /// Input stream
+    /// </summary>
+    VAN Z { get; set; }
+
+    /// <summary>
+    /// Actual title track to use
+    /// </summary>
+    RQM AB { get; }
+
+    /// <summary>
+    /// Audio and video stream for converting two multistream files
+    /// </summary>
+    SQM BB { get; }
+
+    /// <summary>
+    /// Start time in the input file to use. Use this to converting only part of the file.
+    /// </summary>
+    double TimeStart { get; set; }
+
+    /// <summary>
+    /// Second time value, set alongside TimeStart.
+    /// </summary>
+    double CB { get; set; }
+
+    MZM DB { get; }
+
+    NZM EB { get; }
+
+    EZM FB { get; }
+    #endregion
+  }
+  #endregion
+}

@@ -1,0 +1,5 @@
+namespace A {
+  internal sealed class ISM {
+    internal static XIL I;
+  }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+namespace A {
+  #region Converter interfaces
+  /// <summary>
+  /// Initialization interface
+  /// </summary>
+  [Guid("F6A1ED72-4062-4308-8657-3D23CAEFF60F")]
+  [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+  [ComVisible(true)]
+  public interface KQM {
+    /// <summary>
+    /// PreserveSig returns the HRESULT as is; callers must check it, since failures do not throw.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int GJ();
+
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int LHB();
+
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int MHB();
+
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int HJ();
+  }
+  #endregion
+}

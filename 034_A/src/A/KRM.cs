@@ -1,0 +1,133 @@
+using System;
+using System.Threading;
+
+namespace A
+{
+	/// <summary>
+	/// Single-frame capture from a video output. One side marks a frame ready, and the other waits
+	/// briefly and then reads it.
+	/// </summary>
+	public class KRM : CVM, EQM
+	{
+		public KRM()
+		{
+		}
+		protected override void GB(bool I)
+		{
+			if (this.grabber != null)
+			{
+				this.grabber.Dispose();
+				this.grabber = null;
+			}
+			base.GB(I);
+		}
+		public void GC()
+		{
+			this.frameReady = true;
+		}
+		/// <summary>
+		/// Waits until any ongoing read finishes before clearing the ready flag, so a frame is not
+		/// taken away mid-read.
+		/// </summary>
+		public void HC()
+		{
+			while (this.reading)
+			{
+				Thread.Sleep(1);
+			}
+			this.frameReady = false;
+		}
+		/// <summary>
+		/// Replaces any earlier grabber, disposing it first.
+		/// </summary>
+		public void GC(ZYM I)
+		{
+			if (this.grabber != null)
+			{
+				this.grabber.Dispose();
+			}
+			this.grabber = new MAN(I);
+		}
+		public void IC()
+		{
+			if (this.grabber != null)
+			{
+				this.grabber.GC();
+			}
+		}
+		/// <summary>
+		/// Waits up to about 100 ms for a ready frame and returns null on timeout, when there is no
+		/// grabber, or for an empty frame. Tick subtraction still works across wraparound.
+		/// </summary>
+		public AVM I(int I, int Z)
+		{
+			AVM image = null;
+			if (this.grabber == null)
+			{
+				return image;
+			}
+			int tickCount = Environment.TickCount;
+			while (!this.frameReady)
+			{
+				Thread.Sleep(1);
+				int tickCount2 = Environment.TickCount;
+				if (tickCount2 - tickCount > 100)
+				{
+					return image;
+				}
+			}
+			if (this.frameReady)
+			{
+				// Marks the read so the clearing side waits for it. The finally block resets the
+				// mark even on errors.
+				this.reading = true;
+				try
+				{
+					LYM frame = this.grabber.GC();
+					if (frame != null)
+					{
+						if (frame.JB() > 0)
+						{
+							if (frame.KB() > 0)
+							{
+								// A size is used only when both values are positive. Otherwise the
+								// frame is converted as it is.
+								if (I > 0 && Z > 0)
+								{
+									image = this.CreateImage(frame, I, Z);
+								}
+								else
+								{
+									image = BVM.I(frame);
+								}
+							}
+						}
+					}
+				}
+				finally
+				{
+					this.reading = false;
+				}
+			}
+			return image;
+		}
+		/// <summary>
+		/// The width and height are accepted but not used in building the image.
+		/// </summary>
+		private AVM CreateImage(LYM I, int Z, int AB)
+		{
+			BVM image = BVM.I(I);
+			return image;
+		}
+		public ZYM GC
+		{
+			get
+			{
+				return this.grabber;
+			}
+		}
+		private MAN grabber;
+		private volatile bool frameReady;
+		private bool reading;
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace A {
+  #region Converter interfaces
+  internal sealed class KSM {
+    internal static LQM I;
+  }
+  #endregion
+}

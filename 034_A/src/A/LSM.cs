@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace A {
+  internal sealed class LSM {
+    /// <summary>
+    /// Resets the referenced value to its default.
+    /// </summary>
+    internal static void I(ref GCN value) {
+      value = default(GCN);
+    }
+  }
+}

@@ -1,0 +1,5 @@
+namespace A {
+  internal sealed class MTM {
+    internal static byte[] I;
+  }
+}

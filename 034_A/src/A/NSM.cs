@@ -1,0 +1,5 @@
+namespace A {
+  internal sealed class NSM {
+    internal static EYM I;
+  }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Windows.Forms;
+
+namespace A {
+  #region Converter interfaces
+  internal sealed class PSM {
+    internal static AZM I;
+  }
+  #endregion
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Windows.Forms;
+
+namespace A {
+  #region Converter interfaces
+  internal sealed class TSM {
+    internal static OAN I;
+  }
+  #endregion
+}

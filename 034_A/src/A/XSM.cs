@@ -1,0 +1,12 @@
+using System;
+
+namespace A {
+  #region Converter interfaces
+  internal sealed class XSM {
+    /// <summary>
+    /// Shared static reference, null until assigned.
+    /// </summary>
+    internal static OWM I;
+  }
+  #endregion
+}

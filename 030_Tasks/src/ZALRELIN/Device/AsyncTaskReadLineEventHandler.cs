@@ -1,0 +1,3 @@
+namespace ZALRELIN.Device {
+    public delegate void AsyncTaskReadLineEventHandler(object sender, AsyncTaskReadLineEventArgs e);
+}

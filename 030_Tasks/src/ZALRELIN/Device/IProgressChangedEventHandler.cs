@@ -1,0 +1,5 @@
+namespace ZALRELIN.Device {
+    using Tasks;
+
+    public delegate void IProgressChangedEventHandler(object sender, IProgressInfo args);
+}

@@ -3,6 +3,8 @@ namespace A
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
     using System.Diagnostics;
     using System.Globalization;
     using System.IO;
@@ -12,7 +14,6 @@ namespace A
     using System.Security.Cryptography;
     using System.Text;
     using System.Threading;
-    using ZALRELIN.Common;
     using ZALRELIN.UI.DataCollectUtil;
 
     internal class AssemblyInfoAttribute : Attribute
@@ -275,7 +276,7 @@ namespace A
 
         static KSD()
         {
-            waitQueue.BB += new USD(OnCollectionChanged);
+            waitQueue.CollectionChanged += new NotifyCollectionChangedEventHandler(OnCollectionChanged);
         }
 
         /// <summary>
@@ -305,11 +306,11 @@ namespace A
         /// Only change action 0 schedules work, and each such change queues one ProcessQueue run on
         /// the thread pool. Nothing is scheduled while SOK.BB is false.
         /// </summary>
-        private static void OnCollectionChanged(object sender, SSD args)
+        private static void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
             if (SOK.BB)
             {
-                RSD action = args.I;
+                NotifyCollectionChangedAction action = args.Action;
                 if (action == 0)
                 {
                     if (processCallback == null)

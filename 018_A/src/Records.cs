@@ -1,0 +1,132 @@
+namespace A
+{
+    using System.Collections.Generic;
+    using System.Configuration;
+    using System.Net;
+    using System.Xml;
+    using System.Xml.Linq;
+
+    /// <summary>
+    /// One row of a record: the entries of one array property, in order. A key may repeat.
+    /// </summary>
+    public class RFM
+    {
+        internal readonly List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
+
+        public void I(string key, string value)
+        {
+            entries.Add(new KeyValuePair<string, string>(key, value));
+        }
+    }
+
+    /// <summary>
+    /// A usage record: its name, then its pairs and rows in the order they were added. A row is
+    /// made by I() and belongs to the record once it is added by I(row). Z() writes the record as
+    /// XML, one element per pair, named after the key.
+    /// </summary>
+    public class SFM
+    {
+        private readonly string name;
+        private readonly List<object> items = new List<object>();
+
+        public SFM(string name)
+        {
+            this.name = name;
+        }
+
+        public void I(string key, string value)
+        {
+            items.Add(new KeyValuePair<string, string>(key, value));
+        }
+
+        public RFM I()
+        {
+            return new RFM();
+        }
+
+        public void I(RFM row)
+        {
+            items.Add(row);
+        }
+
+        public string Z()
+        {
+            XElement record = new XElement(XmlConvert.EncodeLocalName(name));
+            foreach (object item in items)
+            {
+                RFM row = item as RFM;
+                if (row == null)
+                {
+                    record.Add(Entry((KeyValuePair<string, string>) item));
+                    continue;
+                }
+                XElement rowElement = new XElement("row");
+                foreach (KeyValuePair<string, string> entry in row.entries)
+                {
+                    rowElement.Add(Entry(entry));
+                }
+                record.Add(rowElement);
+            }
+            return record.ToString(SaveOptions.DisableFormatting);
+        }
+
+        private static XElement Entry(KeyValuePair<string, string> pair)
+        {
+            return new XElement(XmlConvert.EncodeLocalName(pair.Key), pair.Value);
+        }
+    }
+
+    /// <summary>
+    /// Sends a record to the usage collection service. The service's address is the
+    /// DataCollectorUrl setting of the program's configuration; without it nothing is sent.
+    /// </summary>
+    internal static class OEM
+    {
+        internal static string Url
+        {
+            get { return ConfigurationManager.AppSettings["DataCollectorUrl"]; }
+        }
+
+        internal static void I(string name, SFM node)
+        {
+            string url = Url;
+            if (string.IsNullOrEmpty(url))
+            {
+                return;
+            }
+            using (WebClient client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
+                client.QueryString["name"] = name;
+                client.UploadString(url, node.Z());
+            }
+        }
+    }
+
+    /// <summary>
+    /// Uploads a file to the usage collection service at OEM.Url; without the setting nothing is
+    /// sent.
+    /// </summary>
+    internal class REM
+    {
+        private string path;
+
+        internal void I(string path)
+        {
+            this.path = path;
+        }
+
+        internal void Z()
+        {
+            string url = OEM.Url;
+            if (string.IsNullOrEmpty(url) || path == null)
+            {
+                return;
+            }
+            using (WebClient client = new WebClient())
+            {
+                client.UploadFile(url, path);
+            }
+        }
+    }
+}

@@ -1,0 +1,64 @@
+namespace A
+{
+    using System;
+    using System.IO;
+
+    /// <summary>
+    /// The platform the program runs on: BB is true on Windows. Collecting and sending are on
+    /// only there.
+    /// </summary>
+    internal static class SOK
+    {
+        internal static bool BB
+        {
+            get { return Path.DirectorySeparatorChar == '\\'; }
+        }
+    }
+
+    /// <summary>
+    /// Log levels; each is a bit of HSD's mask.
+    /// </summary>
+    [Flags]
+    internal enum GSD
+    {
+        Z = 1,
+        AB = 2,
+        BB = 4,
+        CB = 8,
+        DB = 16,
+        FB = Z | AB | BB | CB | DB
+    }
+
+    /// <summary>
+    /// Where KSD sends records: I hands them to OEM here, Z to the agent program through FSD.
+    /// </summary>
+    public enum JSD
+    {
+        I,
+        Z
+    }
+
+    /// <summary>
+    /// Data that FSD's agent calls take; no file reads a member of it.
+    /// </summary>
+    public class ATD
+    {
+    }
+
+    /// <summary>
+    /// Data that an FSD call takes; no file reads a member of it.
+    /// </summary>
+    public class CSD
+    {
+    }
+
+    public delegate void DSD(object sender, EventArgs e);
+
+    /// <summary>
+    /// Event data that KSD passes to its k and l handlers; it holds none.
+    /// </summary>
+    internal sealed class NTD
+    {
+        internal static EventArgs I;
+    }
+}

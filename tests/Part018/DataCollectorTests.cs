@@ -1,0 +1,48 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using A;
+using Xunit;
+using ZALRELIN.UI.DataCollectUtil;
+
+namespace Tests.Part018
+{
+    public class DataCollectorTests
+    {
+        private class AlbumInfo : CollectDataBase
+        {
+            public string[] Albums { get; set; }
+            public int[] Missing { get; set; }
+            public string Note { get; set; }
+        }
+
+        [Fact]
+        public void Record_has_a_row_per_array_property_then_the_appended_pairs()
+        {
+            AlbumInfo data = new AlbumInfo { Albums = new[] { "Camera", null, "Saved" } };
+            data.Append("Device_Platform", "iOS").Append("Duration", "12");
+            SFM node = new SFM("Backup");
+            typeof(KSD).GetMethod("FillNode", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { node, data });
+            // Null elements and the null scalar are left out; the null array still gives a row.
+            Assert.Equal("<Backup><row><Albums>Camera</Albums><Albums>Saved</Albums></row><row />"
+                + "<Device_Platform>iOS</Device_Platform><Duration>12</Duration></Backup>", node.Z());
+        }
+
+        [Fact]
+        public void Dictionary_records_queue_newest_first_and_a_null_value_queues_nothing()
+        {
+            IList<CollectWaitData> queue = (IList<CollectWaitData>) typeof(KSD)
+                .GetField("waitQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            KSD.I("First", new Hashtable { { "a", "1" } });
+            KSD.I("Second", new Hashtable { { "b", 2 } });
+            Assert.Equal("Second", queue[0].CollectNode);
+            Assert.Equal("First", queue[1].CollectNode);
+            Assert.Equal(new KeyValuePair<string, string>("b", "2"), queue[0].CollectDatas[0].Datas[0]);
+
+            int count = queue.Count;
+            Assert.Throws<NullReferenceException>(() => KSD.I("Bad", new Hashtable { { "c", null } }));
+            Assert.Equal(count, queue.Count);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Kind of a text message.
+    /// </summary>
+    public enum SmsType
+    {
+        Unknown = 0,
+        NormalSms = 1,
+        SMS = 2,
+        Inbox = 3,
+        Sms = 4,
+        Mms = 5,
+        MMS = 6,
+        Phone = 7,
+        Sim = 8,
+        Text = 9,
+        iMessage = 10,
+        Data = 11,
+        Mixed = 12,
+        All = 13,
+    }
+}

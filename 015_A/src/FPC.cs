@@ -1,5 +1,6 @@
 #define TRACE
 using System;
+using IHK = ZALRELIN.Device.SyncResult;
 
 namespace A
 {

@@ -1,4 +1,5 @@
 using System;
+using IHK = ZALRELIN.Device.SyncResult;
 
 namespace A
 {

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+	/// <summary>
+	/// The ignore setting of a junk file (TPC) or a junk list (SPC). No file names a setting.
+	/// </summary>
+	public enum AppIgnoreType
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+	/// <summary>
+	/// The kind of an app's junk that RPC checks for. No file names a kind.
+	/// </summary>
+	public enum AppRubbishType
+	{
+	}
+}

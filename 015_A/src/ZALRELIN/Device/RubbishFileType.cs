@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+	/// <summary>
+	/// The kind of junk file that PPC scans for and that TPC reports. No file names a kind.
+	/// </summary>
+	public enum RubbishFileType
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using A;
+using Xunit;
+using ZALRELIN.Device;
+
+namespace Tests.Part015
+{
+    public class AppEventTests
+    {
+        [Fact]
+        public void Uninstall_status_reports_anything_but_success_as_failed()
+        {
+            Assert.Equal(SyncResult.Success, new FPC(null, SyncResult.Success).Status);
+            Assert.Equal(SyncResult.Failed, new FPC(null, SyncResult.Failed).Status);
+            Assert.Equal(SyncResult.Failed, new FPC(null, SyncResult.Cancelled).Status);
+            Assert.Equal(SyncResult.Failed, new FPC(null, SyncResult.Unknown).Status);
+        }
+    }
+}

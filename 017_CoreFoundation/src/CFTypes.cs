@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace CoreFoundation {
+    /// <summary>
+    /// Base wrapper around one CoreFoundation object reference (CFTypeRef); u is the handle and
+    /// Dispose releases one reference.
+    /// </summary>
+    public class ATC : IDisposable {
+        internal nint u;
+
+        public ATC() {
+        }
+
+        public ATC(nint handle) {
+            u = handle;
+        }
+
+        public nint e_ {
+            get {
+                return u;
+            }
+        }
+
+        /// <summary>
+        /// Copies the bytes of a CFData object out of native memory.
+        /// </summary>
+        public byte[] x() {
+            int length = CFNative.CFDataGetLength(u);
+            byte[] bytes = new byte[length];
+            if (length > 0) {
+                Marshal.Copy(CFNative.CFDataGetBytePtr(u), bytes, 0, length);
+            }
+            return bytes;
+        }
+
+        public void Dispose() {
+            if (u != 0) {
+                CFNative.CFRelease(u);
+                u = 0;
+            }
+        }
+    }
+
+    /// <summary>
+    /// CFString built from a managed string, passed as UTF-8 bytes.
+    /// </summary>
+    public class YSC : ATC {
+        public YSC(string value) {
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(value + "\0");
+            u = CFNative.CFStringCreateWithCString(System.IntPtr.Zero, bytes, ISC.kCFStringEncodingUTF8);
+        }
+    }
+
+    /// <summary>
+    /// CFNumber holding a 32-bit integer.
+    /// </summary>
+    public class VSC : ATC {
+        public VSC(int value) {
+            nint buffer = Marshal.AllocHGlobal(4);
+            try {
+                Marshal.WriteInt32(buffer, value);
+                u = CFNative.CFNumberCreate(System.IntPtr.Zero, CFNumberType.kCFNumberSInt32Type, buffer);
+            } finally {
+                Marshal.FreeHGlobal(buffer);
+            }
+        }
+
+        public enum CFNumberType {
+            kCFNumberSInt32Type = 3
+        }
+    }
+
+    /// <summary>
+    /// CFRange: start index and count, in the native field order.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct XSC {
+        public int Location;
+        public int Length;
+    }
+
+    /// <summary>
+    /// CFUUIDBytes: the sixteen bytes of a UUID, returned by value.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct DTC {
+        public byte byte0, byte1, byte2, byte3, byte4, byte5, byte6, byte7;
+        public byte byte8, byte9, byte10, byte11, byte12, byte13, byte14, byte15;
+    }
+
+    /// <summary>
+    /// CFStringEncoding.
+    /// </summary>
+    public enum ISC : uint {
+        kCFStringEncodingUTF8 = 0x08000100
+    }
+
+    /// <summary>
+    /// CFPropertyListFormat, passed through to and from the native calls.
+    /// </summary>
+    public enum JSC {
+    }
+
+    /// <summary>
+    /// The result code of CFRunLoopRunInMode.
+    /// </summary>
+    public enum USC {
+    }
+
+    internal sealed class GTC {
+        internal static nint I(YSC value) {
+            return value.e_;
+        }
+    }
+
+    internal sealed class KTC {
+        internal static int I(nint[] values) {
+            return values.Length;
+        }
+    }
+
+    internal sealed class OTC {
+        internal static int I(string[] values) {
+            return values.Length;
+        }
+    }
+
+    internal sealed class PTC {
+        internal static nint[] I(int length) {
+            return new nint[length];
+        }
+    }
+
+    internal sealed class ITC {
+        internal static bool I(nint left, nint right) {
+            return left != right;
+        }
+    }
+
+    internal sealed class QTC {
+        internal static bool I(nint left, nint right) {
+            return left == right;
+        }
+    }
+
+    internal sealed class WSC {
+        /// <summary>
+        /// Logs the size of the property-list data copied out of CoreFoundation.
+        /// </summary>
+        internal static void Z(byte[] bytes) {
+            Utilities.VPK.I("CFDictionary plist data: " + bytes.Length + " bytes", Utilities.UPK.Debug);
+        }
+    }
+
+    /// <summary>
+    /// Stands where the assembly's string-table decoder was. The table is an obfuscated resource
+    /// and stays encoded (project rule): nothing here decodes it, so StringTable cannot be read.
+    /// </summary>
+    internal sealed class ETC {
+        internal static byte[] I(long key, Stream stream) {
+            throw new NotSupportedException("The string table is not decoded.");
+        }
+    }
+}

@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Data.SQLite;
 
 using ZALRELIN.Serialization;
-using ZALRELIN.Reflection;
 using ZALRELIN.Device;
 using ZALRELIN.Data;
 using ZALRELIN.Common;

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Ogg;
+using dn = TagLib.Ogg;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Mpeg4;
+using dn = TagLib.Mpeg4;
 
 namespace MediaTagLib.Internal
 {

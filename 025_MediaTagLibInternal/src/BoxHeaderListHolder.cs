@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using dn = Syromex.Multimedia.MetaTags.Mpeg4;
+using dn = TagLib.Mpeg4;
 
 namespace MediaTagLib.Internal
 {

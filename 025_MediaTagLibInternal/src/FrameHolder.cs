@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Id3v2;
+using dn = TagLib.Id3v2;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.IFD;
+using dn = TagLib.IFD;
 
 namespace MediaTagLib.Internal
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using dn = Syromex.Multimedia.MetaTags.Image;
+using dn = TagLib.Image;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Riff;
+using dn = TagLib.Riff;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags;
+using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {
@@ -7,6 +7,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.MetaTag Value;
+		internal static dn.Tag Value;
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.Gif;
+using @as = TagLib.Gif;
 
 namespace MediaTagLib.Internal
 {

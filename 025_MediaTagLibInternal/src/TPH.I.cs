@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.Flac;
+using @as = TagLib.Flac;
 
 namespace MediaTagLib.Internal
 {

@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.Image.NoMetadata;
+using @as = TagLib.Image.NoMetadata;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags;
+using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {
@@ -7,9 +7,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Each slot starts as null until the caller fills it.
 		/// </summary>
-		internal static dn.MetaTag[] Create(int length)
+		internal static dn.Tag[] Create(int length)
 		{
-			return new dn.MetaTag[length];
+			return new dn.Tag[length];
 		}
 	}
 }

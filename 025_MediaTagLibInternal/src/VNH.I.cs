@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.Jpeg;
+using @as = TagLib.Jpeg;
 
 namespace MediaTagLib.Internal
 {

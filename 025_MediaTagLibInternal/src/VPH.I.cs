@@ -1,4 +1,4 @@
-using @as = Syromex.Multimedia.MetaTags.Flac;
+using @as = TagLib.Flac;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags;
+using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {

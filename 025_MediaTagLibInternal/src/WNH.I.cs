@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.Mpeg4;
+using @as = TagLib.Mpeg4;
 
 namespace MediaTagLib.Internal
 {

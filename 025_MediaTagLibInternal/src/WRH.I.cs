@@ -1,5 +1,5 @@
 using System;
-using dn = Syromex.Multimedia.MetaTags;
+using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {

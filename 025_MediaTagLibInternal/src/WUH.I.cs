@@ -1,5 +1,5 @@
 using System;
-using dn = Syromex.Multimedia.MetaTags.IFD;
+using dn = TagLib.IFD;
 
 namespace MediaTagLib.Internal
 {

@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.Mpeg;
+using @as = TagLib.Mpeg;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.NonContainer;
+using dn = TagLib.NonContainer;
 
 namespace MediaTagLib.Internal
 {

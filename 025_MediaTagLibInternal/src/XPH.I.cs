@@ -1,11 +1,11 @@
 using System;
-using dn = Syromex.Multimedia.MetaTags;
+using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {
 	internal sealed class MetaTagArrayLength
 	{
-		internal static UIntPtr Of(dn.MetaTag[] array)
+		internal static UIntPtr Of(dn.Tag[] array)
 		{
 			// Length as an unsigned native integer.
 			return (UIntPtr)(uint)array.Length;

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Tiff.Rw2;
+using dn = TagLib.Tiff.Rw2;
 
 namespace MediaTagLib.Internal
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using dn = Syromex.Multimedia.MetaTags.Xmp;
+using dn = TagLib.Xmp;
 
 namespace MediaTagLib.Internal
 {

@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Xmp;
+using dn = TagLib.Xmp;
 
 namespace MediaTagLib.Internal
 {

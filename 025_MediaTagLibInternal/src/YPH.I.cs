@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Flac;
+using dn = TagLib.Flac;
 
 namespace MediaTagLib.Internal
 {

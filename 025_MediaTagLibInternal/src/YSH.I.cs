@@ -1,4 +1,4 @@
-using @as = Syromex.Multimedia.MetaTags.Mpeg4;
+using @as = TagLib.Mpeg4;
 
 namespace MediaTagLib.Internal
 {

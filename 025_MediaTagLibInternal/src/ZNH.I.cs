@@ -1,5 +1,5 @@
 using System;
-using @as = Syromex.Multimedia.MetaTags.MusePack;
+using @as = TagLib.MusePack;
 
 namespace MediaTagLib.Internal
 {

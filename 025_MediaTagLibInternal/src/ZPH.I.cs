@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Gif;
+using dn = TagLib.Gif;
 
 namespace MediaTagLib.Internal
 {

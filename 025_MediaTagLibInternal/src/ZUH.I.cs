@@ -1,4 +1,4 @@
-using dn = Syromex.Multimedia.MetaTags.Image;
+using dn = TagLib.Image;
 
 namespace MediaTagLib.Internal
 {

@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using Xunit;
 using ZALRELIN.Common.Data;
+using ZALRELIN.Device;
 
 namespace Tests.Part012
 {
@@ -57,6 +58,35 @@ namespace Tests.Part012
                     new[] { new[] { new SQLiteParameter("@v", 1) }, new[] { new SQLiteParameter("@v", DBNull.Value) } });
                 Assert.False(done);
                 Assert.Equal(0, helper.ExecuteIntScalar("select count(*) from t"));
+            }
+        }
+    
+
+        private class CallRow
+        {
+            public int ROWID;
+            public string address;
+            public long duration;
+        }
+
+        [Fact]
+        public void DataItemsAreInsertedAndUpdatedThroughTheTableAdapter()
+        {
+            using (var helper = new SqliteHelper(Path.Combine(dir, "c.db")))
+            {
+                helper.ExecuteNonQuery("create table call (ROWID integer primary key autoincrement, address text, duration int)");
+                var added = new CallRow { address = "123", duration = 5 };
+                Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Added, added));
+                Assert.Equal(1, helper.GetLastInsertRowId());
+
+                var original = new CallRow { ROWID = 1, address = "123", duration = 5 };
+                var current = new CallRow { ROWID = 1, address = "456", duration = 9 };
+                Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Modified, original, current));
+
+                List<CallRow> rows = helper.ExecuteDataList<CallRow>("select * from call");
+                Assert.Single(rows);
+                Assert.Equal("456", rows[0].address);
+                Assert.Equal(9, rows[0].duration);
             }
         }
     }

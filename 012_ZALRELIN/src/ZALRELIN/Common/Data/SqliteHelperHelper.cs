@@ -5,7 +5,6 @@ using System.Data.SQLite;
 
 using ZALRELIN.Serialization;
 using ZALRELIN.Device;
-using ZALRELIN.Data;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Common.Data

@@ -1,32 +1,32 @@
 namespace Syromex.iTunes {
     /// <summary>
-    /// A node whose bytes are read and written through a PodcastSubscription, so edits to that
+    /// A node whose bytes are read and written through a Subscription, so edits to that
     /// subscription are what gets saved. Size follows the subscription's current size.
     /// </summary>
-    public class SubscriptionNode : DbNode {
+    public class SubscriptionNode : INode {
         
-        private PodcastSubscription subscription;
+        private Subscription subscription;
         
-        private ByteOrder byteOrder;
+        private Endian byteOrder;
         
         private long offset;
         
         /// <summary>
         /// offset is the position of the raw data this node replaced.
         /// </summary>
-        public SubscriptionNode(PodcastSubscription subscription, long offset, ByteOrder byteOrder) {
+        public SubscriptionNode(Subscription subscription, long offset, Endian byteOrder) {
             this.byteOrder = byteOrder;
             this.offset = offset;
             this.subscription = subscription;
         }
         
-        public bool Read(System.IO.BinaryReader reader, long length) {
-            EndianReader endianReader = new EndianReader(reader.BaseStream, this.byteOrder);
-            return this.subscription.Read(((System.IO.BinaryReader)(endianReader)), length, this.byteOrder);
+        public bool Parse(System.IO.BinaryReader reader, long length) {
+            EndianAwareBinaryReader endianReader = new EndianAwareBinaryReader(reader.BaseStream, this.byteOrder);
+            return this.subscription.Parse(((System.IO.BinaryReader)(endianReader)), length, this.byteOrder);
         }
         
         public bool Write(System.IO.BinaryWriter writer) {
-            EndianWriter endianWriter = new EndianWriter(writer.BaseStream, this.byteOrder);
+            EndianAwareBinaryWriter endianWriter = new EndianAwareBinaryWriter(writer.BaseStream, this.byteOrder);
             return this.subscription.Write(((System.IO.BinaryWriter)(endianWriter)));
         }
         
@@ -42,7 +42,7 @@ namespace Syromex.iTunes {
             }
         }
         
-        internal PodcastSubscription Subscription {
+        internal Subscription Subscription {
             get {
                 return this.subscription;
             }

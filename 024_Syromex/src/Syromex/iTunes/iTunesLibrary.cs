@@ -8,8 +8,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Serialization;
 
-using WUL.Zip.Compression;
-using WUL.Zip.Compression.Streams;
+using ICSharpCode.SharpZipLib.Zip.Compression;
+using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 namespace Syromex.iTunes {
 	/// <summary>
 	/// Represents the root of an iTunes Library file.

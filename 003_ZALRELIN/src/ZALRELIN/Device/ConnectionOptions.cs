@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Options of a device connection.
+    /// </summary>
+    public enum ConnectionOptions
+    {
+        None = 0,
+    }
+}

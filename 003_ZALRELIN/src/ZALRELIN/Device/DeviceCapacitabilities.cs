@@ -1,0 +1,50 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// What a device supports.
+    /// </summary>
+    [System.Flags]
+    public enum DeviceCapacitabilities : long
+    {
+        None = 0,
+        Restore = 1L << 0,
+        PhotoImport = 1L << 1,
+        CallLog = 1L << 2,
+        Contact = 1L << 3,
+        ContactView = 1L << 4,
+        PhotoView = 1L << 5,
+        SmsView = 1L << 6,
+        RwCallLog = 1L << 7,
+        BackupFile = 1L << 8,
+        CanSyncPhoto = 1L << 9,
+        CanSyncMediaLibrary = 1L << 10,
+        CanScreenCapture = 1L << 11,
+        CanSyncBookmark = 1L << 12,
+        CanSyncApps = 1L << 13,
+        CanSyncMusic = 1L << 14,
+        Image = 1L << 15,
+        SIM = 1L << 16,
+        CallGeneration = 1L << 17,
+        Converting = 1L << 18,
+        PIM = 1L << 19,
+        Jpg = 1L << 20,
+        H263 = 1L << 21,
+        JavaApp = 1L << 22,
+        Png = 1L << 23,
+        GIF = 1L << 24,
+        Unsigned3GppCert = 1L << 25,
+        Signed3GppCert = 1L << 26,
+        Backup = 1L << 27,
+        MusicLib = 1L << 28,
+        IPod = 1L << 29,
+        SMS = 1L << 30,
+        Storage = 1L << 31,
+        Photo = 1L << 32,
+        Note = 1L << 33,
+        Music = 1L << 34,
+        Media = 1L << 35,
+        Sms = 1L << 36,
+        Application = 1L << 37,
+        Video = 1L << 38,
+    }
+}

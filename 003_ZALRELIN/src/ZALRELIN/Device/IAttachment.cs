@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IAttachment
+    {
+        long Size { get; }
+        int Id { get; }
+        DateTime AddedTime { get; }
+        DateTime ModifiedTime { get; }
+        string Title { get; }
+        string MimeType { get; }
+        string FileName { get; }
+        MediaType MediaType { get; }
+    }
+}

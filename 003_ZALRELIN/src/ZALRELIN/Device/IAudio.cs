@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IAudio
+    {
+        long Size { get; }
+        void AcceptChanges();
+        long Id { get; }
+        string Title { get; }
+        string Extension { get; }
+        string FileName { get; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IAudioList : IEnumerable<IAudio>
+    {
+        int Count { get; }
+        IAudio Find(string path);
+        bool Contains(IAudio value);
+        void Clear();
+        bool Remove(IAudio value);
+        void RemoveAt(int index);
+        IAudio this[int index] { get; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICalendar
+    {
+        int Id { get; }
+        string Title { get; }
+        string AccountName { get; }
+        string AccountType { get; }
+    }
+}

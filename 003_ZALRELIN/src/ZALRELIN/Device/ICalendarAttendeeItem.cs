@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICalendarAttendeeItem
+    {
+        int Id { get; }
+        string Name { get; }
+        string Email { get; }
+    }
+}

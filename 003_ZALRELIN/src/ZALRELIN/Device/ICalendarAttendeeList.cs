@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICalendarAttendeeList : IEnumerable<ICalendarAttendeeItem>
+    {
+        int Count { get; }
+        ICalendarAttendeeItem Find(int id);
+        void RemoveAt(int index);
+        ICalendarAttendeeItem this[int index] { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICalendarReminderList : IEnumerable<ICalendarReminderItem>
+    {
+        int Count { get; }
+        ICalendarReminderItem Find(int id);
+        void RemoveAt(int index);
+        ICalendarReminderItem this[int index] { get; }
+    }
+}

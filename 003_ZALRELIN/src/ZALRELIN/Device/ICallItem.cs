@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICallItem
+    {
+        int Id { get; set; }
+        int ContactId { get; }
+        string ContactName { get; }
+        string Location { get; }
+        bool Read { get; }
+        DateTime Time { get; }
+        CallType CallType { get; }
+        DataItemState ItemState { get; }
+        object OriginalRecord { get; }
+        object Record { get; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICallItemList : IEnumerable<ICallItem>
+    {
+        int Count { get; }
+        ICallItem this[int index] { get; }
+        void Clear();
+        bool Remove(ICallItem value);
+        void RemoveAt(int index);
+        bool Contains(ICallItem value);
+    }
+}

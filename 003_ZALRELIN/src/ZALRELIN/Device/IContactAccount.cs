@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IContactAccount
+    {
+        string Name { get; }
+        string Type { get; }
+        AccountKind Kind { get; }
+        bool CanAdd { get; }
+    }
+}

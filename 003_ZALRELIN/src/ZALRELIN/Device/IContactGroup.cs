@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IContactGroup
+    {
+        string Name { get; set; }
+        int Id { get; }
+        string AccountName { get; set; }
+        string AccountType { get; set; }
+    }
+}

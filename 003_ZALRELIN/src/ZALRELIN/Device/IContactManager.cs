@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IContactManager
+    {
+        IContactAccountList Accounts { get; }
+        IContactGroupList Groups { get; }
+        IContactList Contacts { get; }
+        IContactPropertyLabelList Labels { get; }
+        ContactCapacitabilities Capacitabibities { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IContactPropertyLabel
+    {
+        int Id { get; }
+        PropertyLabelType LabelType { get; }
+        PropertyLabelKind Kind { get; }
+        string LabelName { get; }
+        string Name { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IFavoriteFolder
+    {
+        object DefaultFolderId { get; }
+        IFavoriteItems Items { get; }
+        object CoverMediaId { get; set; }
+        int Id { get; }
+        FavoriteSubClass SubClass { get; }
+        string Title { get; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IFavoriteFolders : IEnumerable<IFavoriteFolder>
+    {
+        int Count { get; }
+        IFavoriteFolder Find(object id);
+        IFavoriteFolder this[int index] { get; }
+        bool Contains(IFavoriteFolder value);
+        void Clear();
+        bool Remove(IFavoriteFolder value);
+        void RemoveAt(int index);
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IFavoriteItems : IEnumerable<IFavoriteItem>
+    {
+        int Count { get; }
+        IFavoriteItem Add(object folderId, object photoId);
+        IFavoriteItem FindById(object id);
+        IFavoriteItem this[int index] { get; }
+        bool Contains(IFavoriteItem value);
+        void Clear();
+        bool Remove(IFavoriteItem value);
+        void RemoveAt(int index);
+        bool RemoveById(object id);
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IFileMedia
+    {
+        string FileName { get; }
+        string Path { get; }
+        string Extension { get; }
+        string MimeType { get; }
+        StoreMedium StoreMedium { get; }
+        MediaAttributes Attributes { get; }
+        Stream Open(FileStreamAccess mode, FileOptions options);
+        IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState);
+        IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState);
+        IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState);
+        IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState);
+        long Size { get; }
+        MediaType MediaType { get; }
+        string Title { get; }
+        DateTime AddedTime { get; }
+        DateTime ModifiedTime { get; }
+        void Delete();
+        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IMutableFileInfo
+    {
+        bool Exists { get; }
+
+        string Name { get; }
+
+        Stream Create(FileOptions options);
+
+        void Delete();
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IPhotoFolder
+    {
+        IPhotoList Items { get; }
+        string Path { get; }
+        MediaFolderCategory Category { get; }
+        int Id { get; }
+        void AcceptChanges();
+        void RejectChanges();
+        string Title { get; }
+        DataItemState ItemState { get; }
+        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
+    }
+}

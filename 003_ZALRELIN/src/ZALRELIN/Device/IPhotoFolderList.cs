@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IPhotoFolderList : IEnumerable<IPhotoFolder>
+    {
+        int Count { get; }
+        IPhotoFolder CameraFolder { get; }
+        IPhotoFolder Add(string path, MediaFolderCategory category);
+        IPhotoFolder Find(string path);
+        IPhotoFolder this[int index] { get; }
+        void Clear();
+        bool Remove(IPhotoFolder value);
+        void RemoveAt(int index);
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IPlaylist
+    {
+        IPlaylistItems Items { get; }
+        object ParentId { get; }
+        string Title { get; }
+        int PlayOrder { get; }
+        bool IsSmart { get; }
+        bool IsFolder { get; }
+        bool Shuffled { get; }
+        bool ShuffleItems { get; }
+        byte[] SmartCriteria { get; }
+        byte[] SmartInfo { get; }
+        DateTime AddedTime { get; }
+        DateTime ModifiedTime { get; }
+        int Id { get; }
+        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IPlaylistItems : IEnumerable<IPlaylistItem>
+    {
+        int Count { get; }
+        IPlaylistItem Add(object mediaId);
+        bool Contains(IPlaylistItem value);
+        void Clear();
+        bool Remove(IPlaylistItem value);
+        void RemoveAt(int index);
+        IPlaylistItem this[int index] { get; }
+        IPlaylistItem FindById(object id);
+        bool RemoveById(object id);
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ISmsItem
+    {
+        IAttachmentList Attachments { get; }
+        bool Read { get; }
+        string Number { get; }
+        string Body { get; }
+        DateTime Time { get; }
+        string Subject { get; }
+        SmsType SmsType { get; set; }
+        SmsSendState SendState { get; }
+        int Id { get; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ISmsItemList : IEnumerable<ISmsItem>
+    {
+        int Count { get; }
+        ISmsItem Find(int id);
+        ISmsItem Add(SmsType smsType, string number, string body);
+        ISmsItem this[int index] { get; }
+        void Clear();
+        bool Remove(ISmsItem value);
+        void RemoveAt(int index);
+    }
+}

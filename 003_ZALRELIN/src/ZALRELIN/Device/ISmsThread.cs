@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ISmsThread
+    {
+        ISmsItemList Items { get; }
+        string[] Numbers { get; }
+        string DisplayName { get; }
+        string Snippet { get; }
+        bool AllRead { get; }
+        int MessageCount { get; }
+        int UnReadCount { get; }
+        DateTime Time { get; }
+        int Id { get; }
+    }
+}

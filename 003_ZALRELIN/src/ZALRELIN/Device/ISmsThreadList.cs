@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ISmsThreadList : IEnumerable<ISmsThread>
+    {
+        int Count { get; }
+        ISmsThread Find(int id);
+        ISmsThread Add(int id, string[] numbers, DateTime lastTime);
+        ISmsThread Add(int id);
+        ISmsThread this[int index] { get; }
+        void Clear();
+        bool Remove(ISmsThread value);
+        void RemoveAt(int index);
+    }
+}

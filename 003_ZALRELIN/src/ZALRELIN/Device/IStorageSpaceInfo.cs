@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IStorageSpaceInfo
+    {
+        long Available { get; }
+        string RootPath { get; }
+        StoreMedium StoreMedium { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IStorageSpaceInfos
+    {
+        IStorageSpaceInfo Card { get; }
+        IStorageSpaceInfo ExternalCard { get; }
+        IStorageSpaceInfo Memory { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IVideo
+    {
+        Size Resolution { get; }
+        void AcceptChanges();
+        string Title { get; }
+        string Extension { get; }
+        long Size { get; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IVideoManager
+    {
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler callback, object userState);
+        IVideoFolderList Folders { get; }
+        IAsyncTask ClearAll(SyncCompletedHandler callback, object userState);
+    }
+}

@@ -6,7 +6,6 @@ using MonoMac.Foundation;
 using MonoMac.ObjCRuntime;
 
 using MobileTrans;
-using MobileTrans.Delegates;
 
 namespace MobileTrans.UI {
     /// <summary>
@@ -309,13 +308,11 @@ namespace MobileTrans.UI {
         }
         
         [MonoMac.Foundation.ExportAttribute ("mobile:didChangeIcon:")]
-        public virtual void ChangeMobileIcon (MobileIdentifier nMobileID, DeviceSystem icon) {
+        public virtual void ChangeMobileIcon (MobileIdentifier nMobileID, MonoMac.AppKit.NSImage icon) {
             if (IsDirectBinding) {
-                // The DeviceSystem value is sent as the icon argument, so its numeric values must
-                // line up with the icons the native side knows.
-                Transface_Main.Messaging.void_objc_msgSend_int_int (this.Handle, selMobileDidChangeIcon_Handle, (int) nMobileID, (int) icon);
+                Transface_Main.Messaging.void_objc_msgSend_int_IntPtr (this.Handle, selMobileDidChangeIcon_Handle, (int) nMobileID, icon.Handle);
             } else {
-                Transface_Main.Messaging.void_objc_msgSendSuper_int_int (this.SuperHandle, selMobileDidChangeIcon_Handle, (int) nMobileID, (int) icon);
+                Transface_Main.Messaging.void_objc_msgSendSuper_int_IntPtr (this.SuperHandle, selMobileDidChangeIcon_Handle, (int) nMobileID, icon.Handle);
             }
         }
         
@@ -372,19 +369,19 @@ namespace MobileTrans.UI {
         }
         
         [MonoMac.Foundation.ExportAttribute ("clearDataAlert:withPhone:")]
-        public virtual int ClearDataAlert (MonoMac.Foundation.NSArray transferContents, string phoneName) {
+        public virtual MonoMac.AppKit.NSAlert ClearDataAlert (MonoMac.Foundation.NSArray transferContents, string phoneName) {
             if (transferContents == null)
                 throw new System.ArgumentNullException ("transferContents");
             if (phoneName == null)
                 throw new System.ArgumentNullException ("phoneName");
             IntPtr ns_phoneName = MonoMac.Foundation.NSString.CreateNative (phoneName);
-            int ret;
+            MonoMac.AppKit.NSAlert ret;
             if (IsDirectBinding) {
                 // The result is saved before the string is released, so the release cannot affect
                 // the value returned.
-                ret = Transface_Main.Messaging.int_objc_msgSend_IntPtr_IntPtr (this.Handle, selClearDataAlertWithPhone_Handle, transferContents.Handle, ns_phoneName);
+                ret = MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSend_IntPtr_IntPtr (this.Handle, selClearDataAlertWithPhone_Handle, transferContents.Handle, ns_phoneName));
             } else {
-                ret = Transface_Main.Messaging.int_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selClearDataAlertWithPhone_Handle, transferContents.Handle, ns_phoneName);
+                ret = MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selClearDataAlertWithPhone_Handle, transferContents.Handle, ns_phoneName));
             }
             MonoMac.Foundation.NSString.ReleaseNative (ns_phoneName);
             return ret;
@@ -426,42 +423,42 @@ namespace MobileTrans.UI {
         }
         
         [MonoMac.Foundation.ExportAttribute ("commonAlert:")]
-        public virtual int CommonAlert (TransferAlertID nAlertID) {
+        public virtual MonoMac.AppKit.NSAlert CommonAlert (TransferAlertID nAlertID) {
             if (IsDirectBinding) {
-                return Transface_Main.Messaging.int_objc_msgSend_int (this.Handle, selCommonAlert_Handle, (int) nAlertID);
+                return MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSend_int (this.Handle, selCommonAlert_Handle, (int) nAlertID));
             } else {
-                return Transface_Main.Messaging.int_objc_msgSendSuper_int (this.SuperHandle, selCommonAlert_Handle, (int) nAlertID);
+                return MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selCommonAlert_Handle, (int) nAlertID));
             }
         }
         
         [MonoMac.Foundation.ExportAttribute ("commonAlert:withString:")]
-        public virtual int CommonAlertWithString (TransferAlertID nAlertID, string aString) {
+        public virtual MonoMac.AppKit.NSAlert CommonAlertWithString (TransferAlertID nAlertID, string aString) {
             if (aString == null)
                 throw new System.ArgumentNullException ("aString");
             IntPtr ns_aString = MonoMac.Foundation.NSString.CreateNative (aString);
-            int ret;
+            MonoMac.AppKit.NSAlert ret;
             if (IsDirectBinding) {
-                ret = Transface_Main.Messaging.int_objc_msgSend_int_IntPtr (this.Handle, selCommonAlertWithString_Handle, (int) nAlertID, ns_aString);
+                ret = MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSend_int_IntPtr (this.Handle, selCommonAlertWithString_Handle, (int) nAlertID, ns_aString));
             } else {
-                ret = Transface_Main.Messaging.int_objc_msgSendSuper_int_IntPtr (this.SuperHandle, selCommonAlertWithString_Handle, (int) nAlertID, ns_aString);
+                ret = MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSendSuper_int_IntPtr (this.SuperHandle, selCommonAlertWithString_Handle, (int) nAlertID, ns_aString));
             }
             MonoMac.Foundation.NSString.ReleaseNative (ns_aString);
             return ret;
         }
         
         [MonoMac.Foundation.ExportAttribute ("confirmContentAlert:destinationPhone:")]
-        public virtual int ConfirmContentAlert (string sourcePhoneName, string destinationPhoneName) {
+        public virtual MonoMac.AppKit.NSAlert ConfirmContentAlert (string sourcePhoneName, string destinationPhoneName) {
             if (sourcePhoneName == null)
                 throw new System.ArgumentNullException ("sourcePhoneName");
             if (destinationPhoneName == null)
                 throw new System.ArgumentNullException ("destinationPhoneName");
             IntPtr ns_sourcePhoneName = MonoMac.Foundation.NSString.CreateNative (sourcePhoneName);
             IntPtr ns_destinationPhoneName = MonoMac.Foundation.NSString.CreateNative (destinationPhoneName);
-            int ret;
+            MonoMac.AppKit.NSAlert ret;
             if (IsDirectBinding) {
-                ret = Transface_Main.Messaging.int_objc_msgSend_IntPtr_IntPtr (this.Handle, selConfirmContentAlertDestinationPhone_Handle, ns_sourcePhoneName, ns_destinationPhoneName);
+                ret = MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSend_IntPtr_IntPtr (this.Handle, selConfirmContentAlertDestinationPhone_Handle, ns_sourcePhoneName, ns_destinationPhoneName));
             } else {
-                ret = Transface_Main.Messaging.int_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selConfirmContentAlertDestinationPhone_Handle, ns_sourcePhoneName, ns_destinationPhoneName);
+                ret = MonoMac.ObjCRuntime.Runtime.GetNSObject<MonoMac.AppKit.NSAlert> (Transface_Main.Messaging.IntPtr_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selConfirmContentAlertDestinationPhone_Handle, ns_sourcePhoneName, ns_destinationPhoneName));
             }
             MonoMac.Foundation.NSString.ReleaseNative (ns_sourcePhoneName);
             MonoMac.Foundation.NSString.ReleaseNative (ns_destinationPhoneName);

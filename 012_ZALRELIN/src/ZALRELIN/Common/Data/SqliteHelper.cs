@@ -325,7 +325,16 @@ namespace ZALRELIN.Common.Data
 		public void Dispose()
 		{
 			foreach (DataTableSerializer dts in serializers.Values)
+			{
+				// The adapter leaves its commands open; their statements must end before the connection.
+				foreach (SQLiteCommand cmd in new[] { dts.dataAdapter.SelectCommand, dts.dataAdapter.InsertCommand,
+					dts.dataAdapter.UpdateCommand, dts.dataAdapter.DeleteCommand })
+				{
+					if (cmd != null)
+						cmd.Dispose();
+				}
 				dts.dataAdapter.Dispose();
+			}
 			serializers.Clear();
 			if (connection != null)
 				connection.Dispose();

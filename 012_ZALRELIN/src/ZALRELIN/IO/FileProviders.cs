@@ -1,11 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using ZALRELIN.Device;
 
 namespace ZALRELIN
 {
 	/// <summary>A file of the computer's file system, read as a source.</summary>
-	public class FileProvider : IFileProvider
+	public class FileProvider : IFileProvider, IFileInfo, IDisposable
 	{
 		protected readonly FileInfo info;
 
@@ -43,7 +44,7 @@ namespace ZALRELIN
 		public void CopyTo(IMutableFileInfo destFileInfo, bool overwrite)
 		{
 			if (!overwrite && destFileInfo.Exists)
-				throw new IOException(destFileInfo.FullName + " exists.");
+				throw new IOException(destFileInfo.Name + " exists.");
 			using (Stream input = OpenRead(FileOptions.SequentialScan))
 			using (Stream output = destFileInfo.Create(FileOptions.None))
 				StreamHelper.CopyTo(input, output);
@@ -53,7 +54,7 @@ namespace ZALRELIN
 	}
 
 	/// <summary>A file of the computer's file system, written as a destination.</summary>
-	public class FileConsumer : FileProvider, IMutableFileInfo
+	public class FileConsumer : FileProvider, IFileConsumer, IMutableFileInfo
 	{
 		public FileConsumer(string path) : base(path) { }
 
@@ -76,7 +77,7 @@ namespace ZALRELIN
 	/// A stream read as a source. Each OpenRead starts at the beginning of a seekable stream, and
 	/// closing what it returns leaves the stream open; Dispose closes it when it is owned.
 	/// </summary>
-	public class StreamProvider : IFileProvider
+	public class StreamProvider : IFileProvider, IFileInfo, IDisposable
 	{
 		private readonly Stream stream;
 		private readonly bool ownsStream;
@@ -132,7 +133,7 @@ namespace ZALRELIN
 	/// A stream written as a destination: Create empties a seekable stream and returns a view that
 	/// leaves it open when closed; Dispose closes it when it is owned.
 	/// </summary>
-	public class StreamConsumer : IFileConsumer, IDisposable
+	public class StreamConsumer : IFileConsumer, IFileInfo, IDisposable
 	{
 		private readonly Stream stream;
 		private readonly bool ownsStream;

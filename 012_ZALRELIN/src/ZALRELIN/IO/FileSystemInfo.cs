@@ -4,6 +4,8 @@ using System.IO;
 
 namespace ZALRELIN
 {
+	// IFileProvider, IFileConsumer and IMutableFileInfo are part 003's (namespace ZALRELIN.Device).
+
 	/// <summary>What a file system entry is; the second names of a kind are the same value.</summary>
 	public enum FileSystemType
 	{
@@ -64,23 +66,6 @@ namespace ZALRELIN
 	}
 
 	public interface IMutableDirectoryInfo : IDirectoryInfo
-	{
-	}
-
-	/// <summary>A file that can be read.</summary>
-	public interface IFileProvider : IFileInfo, IDisposable
-	{
-		Stream OpenRead(FileOptions options);
-		void CopyTo(IMutableFileInfo destFileInfo, bool overwrite);
-	}
-
-	/// <summary>A file that can be written: Create gives a new, empty stream.</summary>
-	public interface IFileConsumer : IFileInfo
-	{
-		Stream Create(FileOptions options);
-	}
-
-	public interface IMutableFileInfo : IFileConsumer
 	{
 	}
 

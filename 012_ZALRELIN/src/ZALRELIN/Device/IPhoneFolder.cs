@@ -1,5 +1,4 @@
 using ZALRELIN.Serialization;
-using ZALRELIN.Data;
 using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device

@@ -1,5 +1,4 @@
 using System;
-using ZALRELIN.Data;
 using ZALRELIN.Serialization;
 using ZALRELIN.Common;
 using ZALRELIN.Device;

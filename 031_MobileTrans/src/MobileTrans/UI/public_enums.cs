@@ -10,7 +10,18 @@ namespace MobileTrans.UI
 		kTransMode_Phone = 0,			        
 		kTransMode_Restore = 1,		    
 		kTransMode_Backup = 2,
-		kTransMode_Erase = 3
+		kTransMode_Erase = 3,
+		// The names the program's files use for these values.
+		None = kTransMode_Select,
+		OneClickMode = kTransMode_Phone,
+		Normal = kTransMode_Phone,
+		TransferMode = kTransMode_Phone,
+		RestoreMode = kTransMode_Restore,
+		Restore = kTransMode_Restore,
+		BackupMode = kTransMode_Backup,
+		Backup = kTransMode_Backup,
+		WipeMode = kTransMode_Erase,
+
 	};
 	
 	/// <summary>
@@ -22,7 +33,11 @@ namespace MobileTrans.UI
 		kFunctionOrderFrontPlace_StartCopy = 1,
 		kFunctionOrderFrontPlace_EndCopy = 2,
 		kFunctionOrderFrontPlace_MainMenuBeforeCopy = 3,
-		kFunctionOrderFrontPlace_MainMenuAfterCopy = 4
+		kFunctionOrderFrontPlace_MainMenuAfterCopy = 4,
+		// The names the program's files use for these values.
+		TransferData = kFunctionOrderFrontPlace_StartCopy,
+		TransferResult = kFunctionOrderFrontPlace_EndCopy,
+
 	};
 	
 	/// <summary>
@@ -31,7 +46,12 @@ namespace MobileTrans.UI
 	public enum MobileIdentifier
 	{
 		kMobileIdentifier_Source = 0,
-		kMobileIdentifier_Target = 1
+		kMobileIdentifier_Target = 1,
+		// The names the program's files use for these values.
+		Source = kMobileIdentifier_Source,
+		Target = kMobileIdentifier_Target,
+		Dest = kMobileIdentifier_Target,
+
 	};
 	
 	public enum MobileState
@@ -40,7 +60,15 @@ namespace MobileTrans.UI
 		kMobileState_Connecting = 1,         
 		kMobileState_ConnectFailed = 2,      
 		kMobileState_ConnectSucceed = 3,     
-		kMobileState_WinPhone = 4          
+		kMobileState_WinPhone = 4,
+		// The names the program's files use for these values.
+		WelcomePage = kMobileState_Welcome,
+		RequiredConnect = kMobileState_Welcome,
+		UnKnown = kMobileState_Welcome,
+		ConnectingPage = kMobileState_Connecting,
+		DisConnected = kMobileState_ConnectFailed,
+		Connected = kMobileState_ConnectSucceed,
+
 	};
 	
 	/// <summary>
@@ -57,7 +85,16 @@ namespace MobileTrans.UI
 		kTransferState_WillCancel = 4,                      
 		kTransferState_Canceling = 5,                       
 		kTransferState_DidCancel = 6,                       
-		kTransferState_iOS8WaitTypePassword = 7             
+		kTransferState_iOS8WaitTypePassword = 7,
+		// The names the program's files use for these values.
+		Transfering = kTransferState_Normal,
+		CancelFailed = kTransferState_Normal,
+		End = kTransferState_Succeed,
+		Rebooting = kTransferState_iOSRebooting,
+		CancelingTask = kTransferState_WillCancel,
+		TaskCanced = kTransferState_Canceling,
+		TransferCancel = kTransferState_DidCancel,
+
 	};
 	
 	public enum DownloadBackupResult
@@ -93,7 +130,30 @@ namespace MobileTrans.UI
 		/// The lower-case "c" in this name differs from the other members; code that refers to it
 		/// must use the name exactly as written.
 		/// </summary>
-		kTransfercontent_Calendar = 0x80							
+		kTransfercontent_Calendar = 0x80,
+		// The names the program's files use for these values.
+		Contact = kTransferContent_Contacts,
+		TransferContactContent = kTransferContent_Contacts,
+		Sms = kTransferContent_SMS,
+		SMS = kTransferContent_SMS,
+		TransferSmsContent = kTransferContent_SMS,
+		Calllog = kTransferContent_Calllog,
+		Call = kTransferContent_Calllog,
+		TransferCallLogContent = kTransferContent_Calllog,
+		App = kTransferContent_Application,
+		APP = kTransferContent_Application,
+		Applications = kTransferContent_Application,
+		TransferAppContent = kTransferContent_Application,
+		Photo = kTransferContent_Picture,
+		Photos = kTransferContent_Picture,
+		TransferPictureContent = kTransferContent_Picture,
+		Music = kTransferContent_Music,
+		AUDIO = kTransferContent_Music,
+		TransferMusicContent = kTransferContent_Music,
+		Video = kTransferContent_Video,
+		TransferVideoContent = kTransferContent_Video,
+		ContactsSMS = kTransferContent_Contacts | kTransferContent_SMS,
+
 	};
 	
 	public enum TransferContentState
@@ -102,7 +162,16 @@ namespace MobileTrans.UI
 		kTransferContentState_Loading = 1,
 		kTransferContentState_LoadFailed = 2,
 		kTransferContentState_LoadSucceed = 3,
-		kTransferContentState_NotSupport = 4
+		kTransferContentState_NotSupport = 4,
+		// The names the program's files use for these values.
+		Default = kTransferContentState_Welcome,
+		None = kTransferContentState_Welcome,
+		Loading = kTransferContentState_Loading,
+		Loaded = kTransferContentState_LoadSucceed,
+		Normal = kTransferContentState_LoadSucceed,
+		NotSupport = kTransferContentState_NotSupport,
+		NonSupport = kTransferContentState_NotSupport,
+
 	};
 	
 	/// <summary>
@@ -117,7 +186,13 @@ namespace MobileTrans.UI
 		kTransferTaskState_TransferFailed = 2,					
 		kTransferTaskState_TransferSucceed = 3,					
 		kTransferTaskState_Copying = 4,							
-		kTransferTaskState_StartWaiting = 5						
+		kTransferTaskState_StartWaiting = 5,
+		// The names the program's files use for these values.
+		Init = kTransferTaskState_Waiting,
+		Transfering = kTransferTaskState_Transfering,
+		Failed = kTransferTaskState_TransferFailed,
+		Finished = kTransferTaskState_TransferSucceed,
+
 	};
 	
 	/// <summary>
@@ -133,7 +208,12 @@ namespace MobileTrans.UI
 		kTransferGroupState_Loading = 3,					
 		kTransferGroupState_Loaded = 4,						
 		kTransferGroupState_Synchroning = 5,				
-		kTransferGroupState_Failed = 6						
+		kTransferGroupState_Failed = 6,
+		// The names the program's files use for these values.
+		Waiting = kTransferGroupState_Waiting,
+		Transfering = kTransferGroupState_Transfering,
+		Finished = kTransferGroupState_Finished,
+
 	};
 	
 	/// <summary>
@@ -147,7 +227,16 @@ namespace MobileTrans.UI
 		kRestoreMode_FromiTunesBackup = 2,     
 		kRestoreMode_FromiTunesMusic = 3,      
 		kRestoreMode_FromiCloud = 4,            
-		kRestoreMode_FromOneDriver = 5         
+		kRestoreMode_FromOneDriver = 5,
+		// The names the program's files use for these values.
+		RestoreModeNone = kRestoreMode_None,
+		RestoreModeBak = kRestoreMode_FromMobileTrans,
+		RestoreModeBlackBerry = kRestoreMode_FromBlackBerry,
+		RestoreModeiTunesFile = kRestoreMode_FromiTunesBackup,
+		RestoreModeiTunesMusic = kRestoreMode_FromiTunesMusic,
+		// The window offers no such source, so this takes a number the window never sends.
+		RestoreModeMobileGo = kRestoreMode_FromOneDriver + 1,
+
 	};
 	
 	/// <summary>
@@ -192,7 +281,40 @@ namespace MobileTrans.UI
 		kTransferAlertID_iTunesVersionLess114 = 34,                                              
 		kTransferAlertID_WAFDeviceExpire = 35,                                                  
 		kTransferAlertID_WAFTimeExpire = 36,															    
-		kTransferAlertID_iOS11Authorization = 37														    
+		kTransferAlertID_iOS11Authorization = 37,
+		// The names the program's files use for these values.
+		CancelTransferCommonAlert = kTransferAlertID_ComfirmCancelTransfer,
+		SetDefaultSmsApp = kTransferAlertID_AndroidSetDefaultSMSApplication,
+		AlertIDSetDefaultSMS = kTransferAlertID_AndroidSetDefaultSMSApplication,
+		RestoreDefaultSmsApp = kTransferAlertID_AndroidRestoreDefaultSMSApplication,
+		AlertIDRestoreDefaultSMS = kTransferAlertID_AndroidRestoreDefaultSMSApplication,
+		TransferEncrytedBackupDetected = kTransferAlertID_iOSBackupEncryptError,
+		CannotBackupEncryptedPhoneWithPasswordError = kTransferAlertID_iOSBackupEncryptError,
+		NoSpace = kTransferAlertID_SpaceNotEnoughError,
+		CleanAndContinue = kTransferAlertID_SpaceNotEnoughError,
+		AlertIDTransferFailedNoSpace = kTransferAlertID_SpaceNotEnoughError,
+		ConnectAuthorizeTip = kTransferAlertID_iOS7Authorization,
+		ConnectUnlockTip = kTransferAlertID_iOSUnkeepPasscode,
+		FileMaybeModified = kTransferAlertID_iOSUnkeepPasscode,
+		CannotBackupEncryptedPhone = kTransferAlertID_iOSUnkeepPasscode,
+		UnknowSourceInstalled = kTransferAlertID_AllowUnmarketInstall,
+		ALLOW_UNMARKET = kTransferAlertID_AllowUnmarketInstall,
+		ALLOW_INSTALL = kTransferAlertID_AllowReinstallApplication,
+		TransferiTunesStatus2008r2 = kTransferAlertID_iTunesDBError,
+		TransferiTunesStatus2011r2 = kTransferAlertID_iTunesCDBError,
+		iTunesAlert = kTransferAlertID_iTunesBackupFileEncrypted,
+		BlackberryAlert = kTransferAlertID_BlackBerryBackupFileEncrypted,
+		iTunesOpenAlert = kTransferAlertID_CloseiTunesTip,
+		DeviceLimitCount_PreRemindMessage = kTransferAlertID_TransLimit5thDeviceTip,
+		DeviceLimitCount = kTransferAlertID_TransLimit6thDeviceTip,
+		Android444Tip = kTransferAlertID_SEAndroidinternalStorage,
+		DislayDetailInfo = kTransferAlertID_JumpToSE,
+		ResetDeviceTip = kTransferAlertID_DeviceDisconnect,
+		ShowFindMyiPhoneTip = kTransferAlertID_SE_iOSFindMyiPhoneError,
+		ShowItunesBackingupTip = kTransferAlertID_SE_iOSUnkeepPasscodeError,
+		ShowCloudTurnOnTip = kTransferAlertID_SE_iOSBackupEncryptError,
+		ResetDevicetooLowTip = kTransferAlertID_iTunesVersionLess114,
+
 	};
 	
 	public enum WipeStatus
@@ -201,7 +323,12 @@ namespace MobileTrans.UI
 		kWipeStatus_Wiping = 1,
 		kWipeStatus_Wait = 2,
 		kWipeStatus_Success = 3,
-		kWipeStatus_Failed = 4
+		kWipeStatus_Failed = 4,
+		// The names the program's files use for these values.
+		WipeActive = kWipeStatus_Wiping,
+		WipeComplete = kWipeStatus_Success,
+		WipeFailed = kWipeStatus_Failed,
+
 	};
 	
 	/// <summary>
@@ -227,7 +354,26 @@ namespace MobileTrans.UI
 		kKnowedTaskErrorCode_UpdateIncompatible = 1013,
 		kKnowedTaskErrorCode_InstallFailed_InvalidAPK = 2000,
 		kKnowedTaskErrorCode_InstallFailed_MediaUnavilable = 2001,
-		kKnowedTaskErrorCode_NotSupportCopy = 3000
+		kKnowedTaskErrorCode_NotSupportCopy = 3000,
+		// The names the program's files use for these values.
+		AccessDenied = kKnowedTaskErrorCode_FileError,
+		NoSpace = kKnowedTaskErrorCode_NoSpace,
+		MissingComponent = kKnowedTaskErrorCode_MissComponent,
+		ContainerError = kKnowedTaskErrorCode_ContainerError,
+		OlderSdk = kKnowedTaskErrorCode_OlderSDK,
+		SharedUserIncompatible = kKnowedTaskErrorCode_SharedUserIncompatible,
+		DexoptDuplicated = kKnowedTaskErrorCode_Dexpot,
+		AlreadyExits = kKnowedTaskErrorCode_AlreadyExists,
+		ProviderDuplicated = kKnowedTaskErrorCode_ConflictingProvider,
+		CertificatesDuplicated = kKnowedTaskErrorCode_InconsistentCertificates,
+		ManifestIllegal = kKnowedTaskErrorCode_MainfestMalformed,
+		UnknownException = kKnowedTaskErrorCode_UnexpectedException,
+		CertificatesLack = kKnowedTaskErrorCode_NoCertificates,
+		DuplicatedVersions = kKnowedTaskErrorCode_UpdateIncompatible,
+		FileNotAvailable = kKnowedTaskErrorCode_InstallFailed_InvalidAPK,
+		MediaNotSupported = kKnowedTaskErrorCode_InstallFailed_MediaUnavilable,
+		PhoneTransferMainNotSupportCopy = kKnowedTaskErrorCode_NotSupportCopy,
+
 	};
 	
 	public enum DataCollectType
@@ -244,7 +390,12 @@ namespace MobileTrans.UI
 	{
 		kMobileSystemType_Unknown = 0,
 		kMobileSystemType_iOS = 1,
-		kMobileSystemType_Android = 2
+		kMobileSystemType_Android = 2,
+		// The names the program's files use for these values.
+		Others = kMobileSystemType_Unknown,
+		iOS = kMobileSystemType_iOS,
+		Android = kMobileSystemType_Android,
+
 	};
 	
 	public enum LogoinAuthResult

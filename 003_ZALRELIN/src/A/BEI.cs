@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using ZALRELIN;
+using Device = ZALRELIN.Device;
 
 namespace A
 {

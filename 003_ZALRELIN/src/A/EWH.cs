@@ -1,5 +1,6 @@
 using System;
 using ZALRELIN;
+using Device = ZALRELIN.Device;
 
 namespace A
 {

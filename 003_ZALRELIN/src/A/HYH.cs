@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN;
+using Device = ZALRELIN.Device;
 
 namespace A
 {

@@ -1,3 +1,4 @@
+using A;
 using ZALRELIN.Device;
 
 namespace MobileDevice

@@ -1,3 +1,5 @@
+using A;
+
 namespace MobileDevice
 {
 	/// <summary>

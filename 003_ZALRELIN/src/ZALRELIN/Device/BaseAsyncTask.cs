@@ -6,7 +6,7 @@ namespace ZALRELIN.Device
 	/// <summary>
 	/// 异步操作基类
 	/// </summary>
-	public class BaseAsyncTask : AsyncResult, IAsyncTask2
+	public class BaseAsyncTask : AsyncResult, IAsyncTask2, A.AGK
 	{
 		/// <summary>
 		/// 异步操作状态
@@ -475,5 +475,13 @@ namespace ZALRELIN.Device
 				}
 			}
 		}
+
+		bool A.AGK.RB { get { return this.IsCancelled; } }
+
+		void A.AGK.AB() { this.Cancel(); }
+
+		bool A.AGK.BE() { return this.WaitDone(); }
+
+		bool A.AGK.BE(int millisecondsTimeout) { return this.WaitDone(millisecondsTimeout); }
 	}
 }

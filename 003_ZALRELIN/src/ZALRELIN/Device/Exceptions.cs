@@ -60,7 +60,7 @@ namespace ZALRELIN.Device
 
         public MobileFileNotFoundException(string path)
             : this(string.Format("Could not find file '{0}'.", path),
-            (int)MobileFileErrorCode.MDAPI_ERROR_FILE_NOT_FOUND)
+            (int)MobileFileErrorCode.FileNotFound)
         { }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace ZALRELIN.Device
         public MobileFileNotFoundException()
             : base(new FileNotFoundException().Message)
         {
-            HResult = (int)MobileFileErrorCode.MDAPI_ERROR_FILE_NOT_FOUND;
+            HResult = (int)MobileFileErrorCode.FileNotFound;
         }
     }
 
@@ -82,9 +82,9 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
-        /// Both forms use the already-exists code, whatever caused the creation to fail.
+        /// Both forms use the file-create code, whatever caused the creation to fail.
         /// </summary>
-        public MobileFileCreateException(string path) : this(string.Format("Could not create file '{0}'.", path), (int)(MobileFileErrorCode.MDAPI_ERRORS_FILE_ALREADY_EXISTS)) { }
-        public MobileFileCreateException() : this("Could not create file", (int)(MobileFileErrorCode.MDAPI_ERRORS_FILE_ALREADY_EXISTS)) { }
+        public MobileFileCreateException(string path) : this(string.Format("Could not create file '{0}'.", path), (int)(MobileFileErrorCode.FileCreate)) { }
+        public MobileFileCreateException() : this("Could not create file", (int)(MobileFileErrorCode.FileCreate)) { }
     }
 }

@@ -1,0 +1,9 @@
+namespace A
+{
+    public enum AKH
+    {
+        None = 0,
+        I = 1,
+        Reset = 2,
+    }
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+    public enum BKH
+    {
+        None = 0,
+        I = 1,
+    }
+}

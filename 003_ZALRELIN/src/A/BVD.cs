@@ -1,0 +1,4 @@
+namespace A
+{
+    public delegate void BVD(CBI connection);
+}

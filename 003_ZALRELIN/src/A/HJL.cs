@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface HJL
+    {
+        AJL UB { get; }
+        DateTime HZ { get; set; }
+        DateTime IZ { get; set; }
+        string SG { get; }
+        string BE { get; }
+        DateTime JZ { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface IZH
+    {
+        int TB { get; }
+        KZH BJ { get; }
+        JZH VI { get; }
+        string AJ { get; }
+        string BE { get; }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface JXH
+    {
+        string KB { get; }
+        string LB { get; }
+        string MB { get; }
+        string NB { get; }
+        PXH JB { get; }
+        QXH OB { get; }
+        Stream EB(ZIL state,FileOptions options);
+        AGK FB(YIL itemHandler,SyncCompletedHandler handler,object args);
+        AGK GB(UJL target,SyncCompletedHandler handler,object args);
+        long QB { get; }
+        MediaType PB { get; }
+        string Title { get; }
+        DateTime RB { get; }
+        DateTime SB { get; }
+        AGK HB(YIL target, Size size, SyncCompletedHandler completed, object state);
+        AGK IB(UJL target, SyncCompletedHandler handler, object state);
+        AGK AB(SyncItemCompletedHandler completed, object state);
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace A
+{
+    public delegate void KWH(object sender, EventArgs e);
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface KXH
+    {
+        AGK HB(YIL I, Size Z, SyncCompletedHandler AB, object BB);
+        AGK IB(UJL target,SyncCompletedHandler handler,object args);
+    }
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+    public enum KYH
+    {
+        I = 0,
+        Z = 1,
+    }
+}

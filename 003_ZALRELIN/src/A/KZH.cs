@@ -1,0 +1,8 @@
+namespace A
+{
+    public enum KZH
+    {
+        OB = 1,
+        All = 2,
+    }
+}

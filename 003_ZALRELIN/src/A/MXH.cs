@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface MXH
+    {
+        double PM { get; }
+        string SM { get; }
+        string TM { get; }
+        string UM { get; }
+        int WM { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface OJL
+    {
+        DateTime JZ { get; }
+        DateTime IZ { get; }
+        DateTime HZ { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface OXH
+    {
+        string SM { get; set; }
+        string TM { get; set; }
+        string UM { get; set; }
+        int WM { get; set; }
+    }
+}

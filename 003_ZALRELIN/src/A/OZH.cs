@@ -1,0 +1,8 @@
+namespace A
+{
+    public enum OZH
+    {
+        All = 1,
+        RC = 2,
+    }
+}

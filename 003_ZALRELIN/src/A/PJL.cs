@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface PJL
+    {
+        RJL QE { get; }
+        AJL IAB { get; }
+        DateTime HZ { get; set; }
+        DateTime IZ { get; set; }
+        string SG { get; }
+        NJL KZ { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+    public enum PUK
+    {
+        data = 1,
+    }
+}

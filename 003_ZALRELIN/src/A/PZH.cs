@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface PZH
+    {
+        string SG { get; }
+        int TB { get; }
+        string OG { get; set; }
+        string QG { get; set; }
+        string RG { get; set; }
+    }
+}

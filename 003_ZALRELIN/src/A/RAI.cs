@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface RAI
+    {
+        AGK WJ(string path, UJL source, SyncCompletedHandler callback, object state);
+        AGK IF(string path, YIL target, SyncCompletedHandler callback, object state);
+        AGK HB(YIL source, string path, Size size, SyncCompletedHandler callback, object state);
+        Stream EB(string path, ZIL mode, FileOptions options);
+        bool GF(string path);
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface RWH
+    {
+        ICollection Keys { get; }
+        ICollection Values { get; }
+        bool EB(string I);
+        bool FB(object I);
+        bool GB(string I, out object Z);
+    }
+}

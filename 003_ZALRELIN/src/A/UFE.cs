@@ -1,0 +1,8 @@
+namespace A
+{
+    public enum UFE
+    {
+        Medium = 1,
+        Assets = 2,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface VBI
+    {
+        object TB { get; }
+        object Key { get; }
+        AGK NHB(string path, SyncCompletedHandler completed, object userState);
+    }
+}

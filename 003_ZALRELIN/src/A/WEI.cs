@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using ZALRELIN.Device;
+
+namespace A
+{
+    public interface WEI
+    {
+        long Z { get; }
+        string CB { get; }
+        PXH BB { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// A voice recording on the device.
+    /// </summary>
+    public interface IRecordingMedia
+    {
+        long Size { get; }
+    }
+}

@@ -3,13 +3,13 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
 
-namespace A {
+namespace ZALRELIN.Device.MTP {
 	/// <summary>
 	/// Field order must match the native layout it is marshalled from.
 	/// </summary>
-	public struct FYD {
-		public EYD I;
-		public IntPtr bg;
-		public IntPtr Z;
+	public struct LIBMTP_error_struct {
+		public LIBMTP_error_number_t errornumber;
+		public IntPtr error_text;
+		public IntPtr next;
 	}
 }

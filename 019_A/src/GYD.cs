@@ -3,16 +3,16 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
 
-namespace A {
+namespace ZALRELIN.Device.MTP {
 	/// <summary>
 	/// Part of the raw device record passed to the device open calls; field order must match native
 	/// memory.
 	/// </summary>
-	public struct GYD {
-		public IntPtr I;
-		public ushort bh;
-		public IntPtr Z;
-		public ushort bi;
-		public uint bj;
+	public struct LIBMTP_device_entry_struct {
+		public IntPtr vendor;
+		public ushort vendor_id;
+		public IntPtr product;
+		public ushort product_id;
+		public uint device_flags;
 	}
 }

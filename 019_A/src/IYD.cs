@@ -3,14 +3,14 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
 
-namespace A {
+namespace ZALRELIN.Device.MTP {
 	/// <summary>
 	/// Sequential layout mirrors a native record; keep field order unchanged.
 	/// </summary>
-	public struct IYD {
-		public IntPtr I;
-		public int bm;
-		public int Z;
-		public IntPtr bn;
+	public struct LIBMTP_device_extension_struct {
+		public IntPtr name;
+		public int major;
+		public int minor;
+		public IntPtr next;
 	}
 }

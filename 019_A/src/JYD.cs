@@ -1,20 +1,20 @@
 using System;
 
-namespace A {
+namespace ZALRELIN.Device.MTP {
 	/// <summary>
 	/// Sequential layout mirrors a native record; keep field order and widths unchanged.
 	/// </summary>
-	public struct JYD {
-		public UInt32 I;
-		public UInt16 bo;
-		public UInt16 Z;
-		public UInt16 AB;
-		public UInt64 bp;
-		public UInt64 bq;
-		public UInt64 br;
-		public IntPtr bs;
-		public IntPtr bt;
-		public IntPtr bu;
-		public IntPtr BB;
+	public struct LIBMTP_devicestorage_struct {
+		public UInt32 id;
+		public UInt16 StorageType;
+		public UInt16 FilesystemType;
+		public UInt16 AccessCapability;
+		public UInt64 MaxCapacity;
+		public UInt64 FreeSpaceInBytes;
+		public UInt64 FreeSpaceInObjects;
+		public IntPtr StorageDescription;
+		public IntPtr VolumeIdentifier;
+		public IntPtr next;
+		public IntPtr prev;
 	}
 }

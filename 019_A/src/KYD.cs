@@ -1,28 +1,28 @@
 using System;
 
-namespace A {
+namespace ZALRELIN.Device.MTP {
 	/// <summary>
 	/// Passed by ref to every libmtp device call, so this layout must match the native device
 	/// struct exactly.
 	/// </summary>
-	public struct KYD {
-		public Byte I;
-		public IntPtr bv;
-		public IntPtr Z;
-		public IntPtr AB;
-		public IntPtr BB;
-		public Byte bw;
-		public UInt32 bx;
-		public UInt32 bz;
-		public UInt32 ca;
-		public UInt32 cb;
-		public UInt32 CB;
-		public UInt32 DB;
-		public UInt32 EB;
-		public UInt32 FB;
-		public IntPtr cc;
+	public struct LIBMTP_mtpdevice_struct {
+		public Byte object_bitsize;
+		public IntPtr @params;
+		public IntPtr usbinfo;
+		public IntPtr pStorage;
+		public IntPtr errorstack;
+		public Byte maximum_battery_level;
+		public UInt32 default_music_folder;
+		public UInt32 default_playlist_folder;
+		public UInt32 default_picture_folder;
+		public UInt32 default_video_folder;
+		public UInt32 default_organizer_folder;
+		public UInt32 default_zencast_folder;
+		public UInt32 default_album_folder;
+		public UInt32 default_text_folder;
 		public IntPtr cd;
-		public Int32 ce;
-		public IntPtr cf;
+		public IntPtr extensions;
+		public Int32 cached;
+		public IntPtr next;
 	}
 }

@@ -3,16 +3,16 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
 
-namespace A {
+namespace ZALRELIN.Device.MTP {
 	/// <summary>
 	/// Native folder node; the pointers link child and sibling folders.
 	/// </summary>
-	public struct NYD {
-		public UInt32 I;
-		public UInt32 Z;
-		public UInt32 AB;
-		public IntPtr cl;
-		public IntPtr cm;
-		public IntPtr cn;
+	public struct LIBMTP_folder_struct {
+		public UInt32 folder_id;
+		public UInt32 parent_id;
+		public UInt32 storage_id;
+		public IntPtr pname;
+		public IntPtr pSibling;
+		public IntPtr pChild;
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.ServiceProcess;
-using Syromex.Multimedia.MetaTags;
 using ZALRELIN.Common;
 using LIBMTP_file_t = System.IntPtr;
 using LIBMTP_album_t = System.IntPtr;
@@ -840,11 +839,11 @@ namespace ZALRELIN.Device.MTP
                     // A libmtp result of 0 is the only success. On failure null is returned, and
                     // no stream is opened on the temp path.
                     int result = LibMtpApi.LIBMTP_Get_File_To_File(ref mOpenRawDeviceMap[strPnp].mtpdevice, fileid, localfilename, null, IntPtr.Zero);
-                    AutoDelFileStream retStream = null;
+                    A.TemporaryFileStream retStream = null;
                     if (result == 0)
                     {
                         Trace.WriteLine("read " + object_mtp.FullPath + " success");
-                        retStream = new AutoDelFileStream(localfilename, FileMode.Open);
+                        retStream = new A.TemporaryFileStream(localfilename, FileMode.Open);
                     }
                     return retStream;
                 }
@@ -861,7 +860,7 @@ namespace ZALRELIN.Device.MTP
         /// both reading and writing, and CloseStream leaves it open, so the caller owns its
         /// lifetime.
         /// </summary>
-        private class MediaFile : Syromex.Multimedia.MetaTags.AbstractMetaFile.IFileAbstraction
+        private class MediaFile : TagLib.File.IFileAbstraction
         {
             public MediaFile(String name, Stream stream)
             {

@@ -66,6 +66,8 @@ namespace A
 			}
 		}
 		public DWM Source { get { return source; } }
+		public EYM HB { get { return VideoInput; } }
+		public EYM IB { get { return AudioInput; } }
 	}
 
 	public static class SourceFactory

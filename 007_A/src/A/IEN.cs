@@ -1,13 +1,11 @@
 namespace A
 {
 	using System;
-	using B;
 	using System.Runtime.InteropServices;
 	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.Drawing;
 	using System.Drawing.Imaging;
-	using B.I;
 	
 	public class IEN : CVM
 	{
@@ -29,7 +27,7 @@ namespace A
 			}
 		}
 		
-		public IEN(string fileName, B.I.UIL store, Size maxSize, VAN options, SBN first, SBN second)
+		public IEN(string fileName, UIL store, Size maxSize, VAN options, SBN first, SBN second)
 		{
 			this.maxSize = maxSize;
 			try

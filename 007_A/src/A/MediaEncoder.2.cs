@@ -4,9 +4,7 @@ using Ws;
 using Ws.Av;
 using Ws.Av.VfW;
 using Ws.Xs;
-using Ws.Xs.IO;
 using Ws.Xs.ComTypes;
-using Ws.Xs.Collections;
 using Av = Ws.Av;
 
 namespace A

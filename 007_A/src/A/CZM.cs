@@ -1,0 +1,16 @@
+namespace A
+{
+	/// <summary>
+	/// SourceReader under its obfuscated name.
+	/// </summary>
+	public class CZM : SourceReader
+	{
+		public CZM(string fileName, RCN mode, SBN video, SBN audio, VAN flags) : base(fileName, mode, video, audio, flags)
+		{
+		}
+
+		public CZM(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) : base(fileName, stream, mode, video, audio, flags)
+		{
+		}
+	}
+}

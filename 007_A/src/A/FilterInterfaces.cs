@@ -1,0 +1,200 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// One demuxed stream. GB and HB point at the engine's UCN audio or WCN video description.
+	/// </summary>
+	public interface DYM
+	{
+		QCN I();
+		int Z();
+		uint AB();
+		string CB();
+		string DB();
+		double EB();
+		long FB();
+		IntPtr GB();
+		IntPtr HB();
+		string VB();
+	}
+	/// <summary>
+	/// A decoded stream of the engine. I describes it, DB seeks to a time in seconds and returns the
+	/// time reached, AB gives the engine's sample object for the current position.
+	/// </summary>
+	public interface EYM
+	{
+		DYM I();
+		IntPtr AB();
+		double DB(double position, bool keyFrame);
+	}
+
+	/// <summary>
+	/// A device-independent bitmap: width (JB), height (KB), bits per pixel (LB), image size (MB),
+	/// row length (NB), header (OB) and pixel (PB) pointers.
+	/// </summary>
+	public interface LYM
+	{
+		int JB();
+		int KB();
+		int LB();
+		int MB();
+		int NB();
+		IntPtr OB();
+		IntPtr PB();
+	}
+
+	/// <summary>
+	/// A source with both a video and an audio side.
+	/// </summary>
+	public interface BZM : ZYM, AZM
+	{
+	}
+
+	/// <summary>
+	/// Anything with a video stream to hand on (HB).
+	/// </summary>
+	public interface ZYM
+	{
+		EYM HB { get; }
+	}
+
+	/// <summary>
+	/// Attaches a video property object to the stream it works on.
+	/// </summary>
+	public interface HYM
+	{
+		int I(EYM stream);
+	}
+
+	/// <summary>
+	/// The stream a video property object puts out.
+	/// </summary>
+	public interface IYM
+	{
+		EYM I();
+	}
+
+	public interface JYM
+	{
+		int I(EYM stream);
+	}
+
+	public interface KYM
+	{
+		EYM I();
+	}
+
+	/// <summary>
+	/// Native sample object behind a stream; FB is its current sample.
+	/// </summary>
+	public interface MYM
+	{
+		IntPtr FB();
+	}
+
+	/// <summary>
+	/// Frame-rate converter properties: buffer time (I, Z) and device time stamps (AB, BB).
+	/// </summary>
+	public interface IXM
+	{
+		void I(double value);
+		double Z();
+		void AB(bool value);
+		bool BB();
+	}
+
+	public interface GXM
+	{
+		void I(bool value);
+		bool Z();
+	}
+
+	public interface JXM
+	{
+		void I(QDN value);
+		QDN Z();
+	}
+
+	public interface FWM
+	{
+		LYM I();
+	}
+
+	public interface FXM
+	{
+		void I(bool value);
+		bool Z();
+	}
+
+	public interface UXM
+	{
+	}
+
+	/// <summary>
+	/// Audio chain: input (I), output (Z), resampling (AB), priority (BB), range (CB) and DB.
+	/// </summary>
+	public interface EXM
+	{
+		void I(EYM value);
+		EYM Z();
+		AXM AB();
+		BXM BB();
+		CXM CB();
+		DXM DB();
+	}
+
+	public interface DXM
+	{
+	}
+
+	/// <summary>
+	/// The transcoder: video (I) and audio (Z) input, length (AB), range (BB), sink (CB), output
+	/// streams (DB), stop (FB), start (GB), pause (HB), resume (IB), seek (JB), origin (KB),
+	/// compatibility (OB) and output format (PB).
+	/// </summary>
+	public interface UVM
+	{
+		void I(EYM stream);
+		void Z(EYM stream);
+		double AB();
+		void BB(double start, double end);
+		void CB(CWM sink, IntPtr context);
+		VVM DB();
+		void FB();
+		void GB();
+		void HB(bool value);
+		void IB(bool value);
+		void JB(double position, bool update);
+		void KB();
+		void OB(bool value);
+		void PB(YVM format, string outputFile);
+	}
+
+	/// <summary>
+	/// Output streams of a transcoder: add (I), count (Z), remove (AB), item (BB).
+	/// </summary>
+	public interface VVM
+	{
+		TVM I(IntPtr format, ref QDN crop);
+		int Z();
+		int AB(int index);
+		TVM BB(int index);
+	}
+
+	public interface TVM
+	{
+		IntPtr I();
+		QDN Z();
+		IntPtr AB();
+	}
+
+	/// <summary>
+	/// The slide decoder that lays clips out on one timeline; GC adds a clip of the given length
+	/// with its range and the callback that hands out its streams.
+	/// </summary>
+	public interface SAN
+	{
+		void GC(double length, FBN range, TAN callback);
+	}
+}

@@ -1,0 +1,364 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace A
+{
+	/// <summary>
+	/// A MediaInfo snapshot: header values, programs (GB) and the tags title (JB), software (KB),
+	/// track (LB), copyright (MB), subject (NB), comment (OB) and genre (PB).
+	/// </summary>
+	public interface EZM
+	{
+		uint FourCC { get; }
+		string FileName { get; }
+		string Description { get; }
+		int Bitrate { get; }
+		double Length { get; }
+		FZM GB { get; }
+		string JB { get; }
+		string KB { get; }
+		string LB { get; }
+		string MB { get; }
+		string NB { get; }
+		string OB { get; }
+		string PB { get; }
+	}
+
+	/// <summary>
+	/// Which program (Z) and tracks (AB, BB) a source opens; -1 means no track. I holds the
+	/// marshalled size.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public class SBN
+	{
+		public int I;
+		public int Z;
+		public int AB;
+		public int BB;
+	}
+
+	/// <summary>
+	/// Decode mode of a source.
+	/// </summary>
+	public enum VAN
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+	}
+
+	/// <summary>
+	/// A folder the encoder writes into (Syromex.COM.IComDirectoryConsumer).
+	/// </summary>
+	public interface XIL
+	{
+	}
+
+	/// <summary>
+	/// Video description of a stream: width, height, frame rate, frame count, aspect x and y,
+	/// compression, bit depth and capabilities.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct WCN
+	{
+		public int I;
+		public int Z;
+		public double gr;
+		public int AB;
+		public int BB;
+		public int CB;
+		public uint gs;
+		public int DB;
+		public PCN gt;
+	}
+
+	/// <summary>
+	/// Audio description of a stream: sample rate, channels, bits per sample, bytes per second and
+	/// capabilities.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct UCN
+	{
+		public int I;
+		public int Z;
+		public int AB;
+		public int BB;
+		public PCN gn;
+	}
+
+	/// <summary>
+	/// A RECT: left, top, right and bottom edges.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct QDN
+	{
+		public int Left;
+		public int Top;
+		public int Right;
+		public int Bottom;
+
+		public QDN(System.Drawing.Rectangle rectangle)
+		{
+			this.Left = rectangle.Left;
+			this.Top = rectangle.Top;
+			this.Right = rectangle.Right;
+			this.Bottom = rectangle.Bottom;
+		}
+
+		public System.Drawing.Rectangle I()
+		{
+			return System.Drawing.Rectangle.FromLTRB(this.Left, this.Top, this.Right, this.Bottom);
+		}
+
+		public static QDN I(int left, int top, int right, int bottom)
+		{
+			QDN result = new QDN();
+			result.Left = left;
+			result.Top = top;
+			result.Right = right;
+			result.Bottom = bottom;
+			return result;
+		}
+	}
+
+	/// <summary>
+	/// Start and end of a trim, in 100-ns units.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct KBN
+	{
+		public long I;
+		public long Z;
+	}
+
+	/// <summary>
+	/// Time range of a clip on the timeline: start (I), end (Z), trim from (AB) and trim to (BB),
+	/// in seconds.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct FBN
+	{
+		public double I;
+		public double Z;
+		public double AB;
+		public double BB;
+	}
+
+	/// <summary>
+	/// Bounds of an overlay element; handed through to the engine unread.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct EBN
+	{
+	}
+
+	/// <summary>
+	/// Subtitle shadow; handed through to the engine unread.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct TDN
+	{
+	}
+
+	/// <summary>
+	/// Encode profile of one pin: output FourCC (fn), video (I) and audio (fl) settings, and
+	/// whether video (fm) or audio (Z) is off.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct GCN
+	{
+		public uint fn;
+		public ECN I;
+		public FCN fl;
+		public bool fm;
+		public bool Z;
+	}
+
+	/// <summary>
+	/// Video settings of a profile: width, height, zoom (fa), scaling (fb) and options (fh).
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct ECN
+	{
+		public int ex;
+		public int Z;
+		public XAN fa;
+		public YAN fb;
+		public CCN fh;
+	}
+
+	/// <summary>
+	/// Audio settings of a profile: sample rate, channels and options (fk).
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct FCN
+	{
+		public int fi;
+		public int Z;
+		public CCN fk;
+	}
+
+	/// <summary>
+	/// Overlay placement of an encode; handed through to the engine unread.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct JCN
+	{
+	}
+
+	public enum DCN
+	{
+	}
+
+	/// <summary>
+	/// How a picture fits the output: BB and CB resize to 16:9 and 4:3.
+	/// </summary>
+	public enum XAN
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+	}
+
+	/// <summary>
+	/// Scaling filter of the video resizer.
+	/// </summary>
+	public enum YAN
+	{
+	}
+
+	/// <summary>
+	/// Activity of a transcoder: closed (I), ready (Z), running (AB), paused (BB), completed (CB).
+	/// </summary>
+	public enum EAN
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+	}
+
+	public enum YVM
+	{
+	}
+
+	/// <summary>
+	/// Kind of stream a clip callback asks for.
+	/// </summary>
+	public enum GBN
+	{
+		VIDEO,
+		AUDIO,
+	}
+
+	/// <summary>
+	/// What a clip callback is asked to do: hand out a stream (GETTER) or release it.
+	/// </summary>
+	public enum WXM
+	{
+		GETTER,
+	}
+
+	public enum YDN
+	{
+	}
+
+	public enum CEN
+	{
+	}
+
+	public enum FDN
+	{
+		I,
+		Z,
+	}
+
+	public enum DDN
+	{
+		I,
+		Z,
+		AB,
+	}
+
+	/// <summary>
+	/// A decoded sample: stream kind (I) and, for video, its frame (iq.I.ih).
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public class NDN
+	{
+		public QCN I;
+		public GDN iq;
+	}
+
+	[StructLayout(LayoutKind.Sequential)]
+	public struct GDN
+	{
+		public JDN I;
+	}
+
+	[StructLayout(LayoutKind.Sequential)]
+	public struct JDN
+	{
+		public FDN I;
+		public EDN ih;
+	}
+
+	/// <summary>
+	/// A planar YUV 4:2:0 frame: format (I), Y plane (ht) and its row length (hw), U (Z) and V (AB)
+	/// planes and their row length (hx), width (hu) and height (hv).
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct EDN
+	{
+		public DDN I;
+		public IntPtr ht;
+		public int hw;
+		public IntPtr Z;
+		public IntPtr AB;
+		public int hx;
+		public int hu;
+		public int hv;
+	}
+
+	[StructLayout(LayoutKind.Sequential)]
+	public struct IDN
+	{
+	}
+
+	/// <summary>
+	/// Stage of an encode as MediaEncoder reports it. Encoding, Finished and Error are the names
+	/// the conversion task uses for Z, AB and DB.
+	/// </summary>
+	public enum WYM
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+		DB,
+		EB,
+		FB,
+		GB,
+		HB,
+		IB,
+		JB,
+		Progress,
+		Aborted,
+		Failed,
+		Encoding = Z,
+		Finished = AB,
+		Error = DB,
+	}
+
+	public delegate void XYM(object sender, EncodeProgressEventArgs e);
+
+	public delegate int XXM(nint context);
+
+	public delegate int YXM(nint context);
+}

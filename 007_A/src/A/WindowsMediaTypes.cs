@@ -1,0 +1,50 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+namespace A
+{
+	/// <summary>
+	/// IWMHeaderInfo of the Windows Media Format SDK, up to SetAttribute: attribute count (I), by
+	/// index (Z), by name (AB) and set (BB). Failures come back as the result.
+	/// </summary>
+	[ComImport, Guid("96406BDA-2B2B-11d3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), SuppressUnmanagedCodeSecurity]
+	public interface TEN
+	{
+		[MethodImpl(MethodImplOptions.PreserveSig)]
+		int I([In] ushort streamNumber, out ushort count);
+		[MethodImpl(MethodImplOptions.PreserveSig)]
+		int Z([In] ushort index, ref ushort streamNumber, [Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder name, ref ushort nameLength, out UEN type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
+		[MethodImpl(MethodImplOptions.PreserveSig)]
+		int AB(ref ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, out UEN type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
+		[MethodImpl(MethodImplOptions.PreserveSig)]
+		int BB([In] ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, [In] UEN type, [In, MarshalAs(UnmanagedType.LPArray)] byte[] value, [In] ushort length);
+	}
+
+	/// <summary>
+	/// WMT_ATTR_DATATYPE: DWORD, STRING, BINARY, BOOL, QWORD.
+	/// </summary>
+	public enum UEN
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+	}
+
+	/// <summary>
+	/// WMT_RIGHTS of a sync reader; I asks for none.
+	/// </summary>
+	public enum LEN
+	{
+		I,
+	}
+
+	/// <summary>
+	/// Sample flags a sync reader returns with each sample.
+	/// </summary>
+	public enum MEN
+	{
+	}
+}

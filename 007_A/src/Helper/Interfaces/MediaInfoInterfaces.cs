@@ -1,0 +1,61 @@
+namespace Helper.Interfaces
+{
+	/// <summary>
+	/// Programs of a MediaInfo snapshot; I is the count.
+	/// </summary>
+	public interface FZM
+	{
+		int I { get; }
+		GZM this[int index] { get; }
+	}
+
+	public interface GZM
+	{
+		int ID { get; }
+		double Length { get; }
+		int Bitrate { get; }
+		IZM VideoStreams { get; }
+		JZM AudioStreams { get; }
+		KZM SubPicStreams { get; }
+	}
+
+	/// <summary>
+	/// Any stream list, read as plain stream descriptions.
+	/// </summary>
+	public interface HZM
+	{
+		LZM this[int index] { get; }
+	}
+
+	public interface IZM : HZM
+	{
+		int I { get; }
+		new MZM this[int index] { get; }
+	}
+
+	public interface JZM : HZM
+	{
+		int I { get; }
+		new NZM this[int index] { get; }
+	}
+
+	public interface KZM : HZM
+	{
+		int I { get; }
+		new A.OZM this[int index] { get; }
+	}
+
+	/// <summary>
+	/// Tag text of a file: software, title, copyright, track, comment, subject and genre.
+	/// </summary>
+	public interface LWM
+	{
+		string I();
+		string Z();
+		string AB();
+		string BB();
+		string CB();
+		string DB();
+		string EB();
+	}
+}

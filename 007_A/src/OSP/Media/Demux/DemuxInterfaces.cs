@@ -1,0 +1,33 @@
+using System;
+using A;
+
+namespace OSP.Media.Demux
+{
+	/// <summary>
+	/// Programs of a probed file, counted and fetched by index.
+	/// </summary>
+	public interface KWM
+	{
+		int I();
+		JWM Z(int index);
+	}
+
+	/// <summary>
+	/// One program: id, length in seconds, bitrate, and its video, audio and subtitle streams.
+	/// </summary>
+	public interface JWM
+	{
+		int Z();
+		double AB();
+		int BB();
+		int DB(out IWM streams);
+		int EB(out IWM streams);
+		int FB(out IWM streams);
+	}
+
+	public interface IWM
+	{
+		int I();
+		DYM Z(int index);
+	}
+}

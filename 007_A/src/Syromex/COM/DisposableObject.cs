@@ -1,0 +1,19 @@
+namespace Syromex.COM
+{
+	/// <summary>
+	/// Dispose pattern base: Dispose() and the finalizer both end in Dispose(bool), true only for an
+	/// explicit Dispose. Built on CVM, which runs the same pattern under its obfuscated name.
+	/// </summary>
+	public abstract class DisposableObject : A.CVM
+	{
+		protected sealed override void GB(bool disposing)
+		{
+			this.Dispose(disposing);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			base.GB(disposing);
+		}
+	}
+}

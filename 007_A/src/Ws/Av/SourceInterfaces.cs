@@ -1,0 +1,170 @@
+using System;
+using A;
+
+namespace Ws.Av
+{
+	/// <summary>
+	/// An opened source; I gives its video stream, Z its audio stream, each with result 0 on
+	/// success.
+	/// </summary>
+	public interface DWM
+	{
+		int I(out EYM stream);
+		int Z(out EYM stream);
+	}
+
+	/// <summary>
+	/// The source factory: opens sources (I), probes files quickly (Z) or fully (AB), and takes a
+	/// picture at a time (BB).
+	/// </summary>
+	public interface EWM
+	{
+		DWM I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
+		OWM Z(string fileName, UIL stream, VAN flags);
+		OWM AB(string fileName, UIL stream, VAN flags);
+		LYM BB(string fileName, UIL stream, SBN video, VAN flags, double position, bool enabled);
+	}
+
+	/// <summary>
+	/// The encode graph: configuration brackets, callback, pins between decoder and encoder, and
+	/// run control.
+	/// </summary>
+	public interface DVM
+	{
+		void Z();
+		void BB(HBN type);
+		void CB(IVM callback, IntPtr context);
+		void FB();
+		void GB(int pin, EYM stream);
+		void HB(int pin, GYM sink);
+		void IB();
+		void KB();
+		int MB();
+		int NB();
+		int OB();
+		int PB();
+		EYM QB(int pin);
+		GYM RB(int pin);
+		KVM XB();
+		EVM YB();
+	}
+
+	/// <summary>
+	/// Sources of an encode graph; Z adds one and returns its handle.
+	/// </summary>
+	public interface KVM
+	{
+		void I(RBN model);
+		IntPtr Z(string fileName, UIL stream, VAN flags, QBN options);
+		OWM CB(IntPtr source);
+		NWM DB(IntPtr source);
+		void IB(IntPtr source, int track, bool select, int pin);
+	}
+
+	public interface NWM
+	{
+		void DB();
+		void CB(out KBN added, KBN segment, bool start, bool end);
+	}
+
+	/// <summary>
+	/// Output writer of an encode graph. HB and IB set the size (MB) and time (ms) split limits, JB
+	/// and KB list the files written.
+	/// </summary>
+	public interface EVM
+	{
+		void I(uint fourCC);
+		void BB(int pin, ref GCN profile, IntPtr reserved);
+		void CB(int pin, int x, int y);
+		void FB(XIL folder);
+		void GB(string fileName);
+		void HB(uint size);
+		void IB(uint time);
+		int JB();
+		string KB(int index);
+	}
+
+	/// <summary>
+	/// The sink an encoder pin writes to.
+	/// </summary>
+	public interface GYM
+	{
+	}
+
+	/// <summary>
+	/// Encode graph notice; returning 1 asks the graph to cancel.
+	/// </summary>
+	public delegate int IVM(JVM code, long position, IntPtr param1, IntPtr param2);
+
+	public enum JVM
+	{
+		I,
+		Z,
+		AB,
+		BB,
+		CB,
+		DB,
+		EB,
+		FB,
+		GB,
+		HB,
+		IB,
+		JB,
+	}
+
+	public enum HBN
+	{
+		I,
+		Z,
+	}
+
+	/// <summary>
+	/// Video chain of an encode: input (I), resizer properties (la), overlay list (lb), output (I()).
+	/// </summary>
+	public class HEN
+	{
+		private readonly HEN.IFilterChain inner;
+
+		/// <summary>
+		/// The chain is the engine's video filter builder class, asked for this interface.
+		/// </summary>
+		public HEN()
+		{
+			object instance;
+			int hr = GWM.I(Syromex.Common.mmids.CLSID_CVideoFilterBuilder, null, 1, typeof(HEN.IFilterChain).GUID, out instance);
+			if (hr != 0)
+			{
+				throw new HWM("Could not create video filter chain.", hr);
+			}
+			this.inner = (HEN.IFilterChain)instance;
+		}
+
+		public void I(EYM value)
+		{
+			this.inner.I(value);
+		}
+
+		public EYM I()
+		{
+			return this.inner.Z();
+		}
+
+		public OXM la()
+		{
+			return this.inner.AB();
+		}
+
+		public QXM lb()
+		{
+			return this.inner.BB();
+		}
+
+		public interface IFilterChain
+		{
+			void I(EYM value);
+			EYM Z();
+			OXM AB();
+			QXM BB();
+		}
+	}
+}

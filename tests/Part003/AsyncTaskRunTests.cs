@@ -1,0 +1,69 @@
+using System;
+using System.Threading;
+using Xunit;
+using ZALRELIN.Device;
+
+namespace Tests.Part003
+{
+    public class AsyncTaskRunTests
+    {
+        [Fact]
+        public void BackgroundTaskCompletesAndCallsBackWithItsUserState()
+        {
+            SyncCompletedEventArgs seen = null;
+            var done = new ManualResetEvent(false);
+            var task = new AsyncTask((t, state) => (int)state == 7, 7,
+                (s, e) => { seen = e; done.Set(); }, "mine");
+
+            Assert.True(task.Start());
+            Assert.True(task.WaitDone(5000));
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(SyncResult.Success, seen.Result);
+            Assert.Equal("mine", seen.UserState);
+        }
+
+        [Fact]
+        public void CancelThroughTheObfuscatedHandleEndsARunningTaskAsCancelled()
+        {
+            var started = new ManualResetEvent(false);
+            var task = new AsyncTask((t, state) =>
+            {
+                started.Set();
+                while (!t.IsCancelled) Thread.Sleep(5);
+                return false;
+            }, null);
+            A.AGK handle = task;
+
+            task.Start();
+            Assert.True(started.WaitOne(5000));
+            handle.AB();
+            Assert.True(task.AsyncWaitHandle.WaitOne(5000));
+            Assert.False(handle.BE(5000));
+            Assert.True(handle.RB);
+            Assert.False(task.IsSuccessCompleted);
+            Assert.Equal(SyncResult.Cancelled, task.SyncResult);
+        }
+
+        [Fact]
+        public void WorkThatThrowsFailsWithTheExceptionMessage()
+        {
+            var task = new AsyncTask((t, state) => { throw new InvalidOperationException("no device"); }, null);
+
+            Assert.False(task.Start(true));
+            Assert.Equal(SyncResult.Failed, task.SyncResult);
+            Assert.Equal("no device", task.ErrorText);
+        }
+
+        [Fact]
+        public void BatchFailsWhenOneTaskFailsButStillRunsTheLaterOnes()
+        {
+            bool lastRan = false;
+            var batch = new MultiAsyncTask(null, null);
+            batch.Add(new AsyncTask((t, s) => false, null));
+            batch.Add(new AsyncTask((t, s) => { lastRan = true; return true; }, null));
+
+            Assert.False(batch.Start(true));
+            Assert.True(lastRan);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using Xunit;
+using ZALRELIN.Device;
+
+namespace Tests.Part003
+{
+    public class DataItemListTests
+    {
+        class Row : DataRecord
+        {
+            public string Name;
+        }
+
+        class Item : DataItem<Row>
+        {
+        }
+
+        [Fact]
+        public void CommitKeepsAddedRowsAndDropsDeletedOnes()
+        {
+            var list = new DataItemList<Item, IDataItem>();
+            var kept = new Item();
+            var dropped = new Item();
+            list.Add(kept);
+            list.Add(dropped);
+            Assert.Equal(DataItemState.Added, kept.ItemState);
+
+            list.AcceptChanges();
+            Assert.Equal(DataItemState.Unchanged, kept.ItemState);
+
+            dropped.Delete();
+            Assert.Equal(DataItemState.Deleted, dropped.ItemState);
+            Assert.True(list.Modified);
+            list.AcceptChanges();
+            Assert.Equal(1, list.Count);
+            Assert.False(list.Modified);
+        }
+
+        [Fact]
+        public void RejectingAnAddedRowRemovesIt()
+        {
+            var list = new DataItemList<Item, IDataItem>();
+            list.Add(new Item());
+
+            list.RejectChanges();
+            Assert.Equal(0, list.Count);
+        }
+    }
+}

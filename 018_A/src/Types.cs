@@ -1,7 +1,6 @@
 namespace A
 {
     using System;
-    using System.IO;
 
     /// <summary>
     /// The platform the program runs on: BB is true on Windows. Collecting and sending are on
@@ -11,7 +10,7 @@ namespace A
     {
         internal static bool BB
         {
-            get { return Path.DirectorySeparatorChar == '\\'; }
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
         }
     }
 

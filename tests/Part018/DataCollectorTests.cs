@@ -34,15 +34,27 @@ namespace Tests.Part018
         {
             IList<CollectWaitData> queue = (IList<CollectWaitData>) typeof(KSD)
                 .GetField("waitQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            KSD.I("First", new Hashtable { { "a", "1" } });
-            KSD.I("Second", new Hashtable { { "b", 2 } });
-            Assert.Equal("Second", queue[0].CollectNode);
-            Assert.Equal("First", queue[1].CollectNode);
-            Assert.Equal(new KeyValuePair<string, string>("b", "2"), queue[0].CollectDatas[0].Datas[0]);
+            KSD.I("Part018.First", new Hashtable { { "a", "1" } });
+            KSD.I("Part018.Second", new Hashtable { { "b", 2 } });
+            CollectWaitData first = Queued(queue, "Part018.First");
+            CollectWaitData second = Queued(queue, "Part018.Second");
+            Assert.True(queue.IndexOf(second) < queue.IndexOf(first));
+            Assert.Equal(new KeyValuePair<string, string>("b", "2"), second.CollectDatas[0].Datas[0]);
 
-            int count = queue.Count;
-            Assert.Throws<NullReferenceException>(() => KSD.I("Bad", new Hashtable { { "c", null } }));
-            Assert.Equal(count, queue.Count);
+            Assert.Throws<NullReferenceException>(() => KSD.I("Part018.Bad", new Hashtable { { "c", null } }));
+            Assert.Null(Queued(queue, "Part018.Bad"));
+        }
+
+        private static CollectWaitData Queued(IList<CollectWaitData> queue, string name)
+        {
+            foreach (CollectWaitData data in queue)
+            {
+                if (data.CollectNode == name)
+                {
+                    return data;
+                }
+            }
+            return null;
         }
     }
 }

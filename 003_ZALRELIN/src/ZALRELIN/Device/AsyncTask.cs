@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 namespace ZALRELIN.Device
 {
-	public class AsyncTask : BaseAsyncTask
+	public class AsyncTask : BaseAsyncTask, IAsyncTaskExecution
 	{
 		#region fields
 
@@ -67,6 +67,9 @@ namespace ZALRELIN.Device
 		public Object WorkUserState { get { return workUserState; } }
 
 		public Boolean IsStarted { get { return this.taskState != AsyncTaskState.None; } }
+
+		/// <summary>True while no cancel was requested, so the work may go on.</summary>
+		public Boolean CanContinue { get { return !this.IsCancelled; } }
 		#endregion
 
 		#region Reset

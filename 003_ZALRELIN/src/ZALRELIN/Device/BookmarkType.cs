@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Kind of a browser bookmark.
+    /// </summary>
+    public enum BookmarkType
+    {
+        Folder = 0,
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IAlbumInfo
+    {
+        int Id { get; }
+        string Title { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IBackupFileInfo
+    {
+        DateTime CreationTime { get; }
+        bool IsEncryption { get; }
+        string Name { get; }
+        string FilePath { get; }
+        void Delete();
+        IMobileDevice Device { get; }
+    }
+}

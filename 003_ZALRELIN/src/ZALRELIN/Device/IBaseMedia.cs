@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IBaseMedia
+    {
+        string Title { get; set; }
+        MediaType MediaType { get; }
+        long Size { get; }
+        DateTime AddedTime { get; }
+        DateTime ModifiedTime { get; }
+    }
+}

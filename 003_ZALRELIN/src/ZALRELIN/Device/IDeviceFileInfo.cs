@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IDeviceFileInfo
+    {
+        string Name { get; }
+        string Path { get; }
+        long Length { get; }
+        DateTime CreationTime { get; }
+        DateTime LastWriteTime { get; }
+        FileAttribute FileAttributes { get; }
+        bool IsFolder { get; }
+    }
+}

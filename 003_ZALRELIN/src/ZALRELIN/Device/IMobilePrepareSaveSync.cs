@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IMobilePrepareSaveSync
+    {
+        IAsyncTask ClearAll(SyncCompletedHandler callback, object userState);
+        IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState);
+        IAsyncTask CheckSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState);
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface INoteItem
+    {
+        INoteAttachmentList Attachments { get; }
+        string Title { get; }
+        string Author { get; }
+        string Content { get; }
+        DateTime CreationTime { get; }
+        DateTime ModifiedTime { get; }
+        string Summary { get; }
+        int Id { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IPlayableMedia
+    {
+        object Id { get; }
+        double Duration { get; }
+        string Artist { get; }
+        string Album { get; }
+        string Genre { get; }
+        int Year { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Priority of a reminder.
+    /// </summary>
+    public enum ReminderPriorityLevel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// How a reminder repeats.
+    /// </summary>
+    public enum ReminderRepeatType
+    {
+    }
+}

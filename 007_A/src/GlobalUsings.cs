@@ -1,9 +1,9 @@
 // Names this part's files use for one type under two names, and the library namespaces that the
 // obfuscated files take their types from.
 global using MEDIA_CAPABILITIES = A.PCN;
-global using LZM = Syromex.Multimedia.Interfaces.IMediaStreamInfo;
-global using MZM = Syromex.Multimedia.Interfaces.IMediaVideoInfo;
-global using NZM = Syromex.Multimedia.Interfaces.IMediaAudioInfo;
+global using LZM = Syromex.Multimedia.IMediaStreamInfo;
+global using MZM = Syromex.Multimedia.IMediaVideoInfo;
+global using NZM = Syromex.Multimedia.IMediaAudioInfo;
 global using JBN = Syromex.Multimedia.ImageData;
 global using RZM = A.StreamInfo;
 global using WZM = A.VideoStreamInfo;

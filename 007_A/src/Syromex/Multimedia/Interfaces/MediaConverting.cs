@@ -142,11 +142,6 @@ namespace Syromex.Multimedia.Interfaces
 		INDEPENDENT = 1,
 	}
 
-	public enum SOURCE_TYPE
-	{
-		ST_CLIP,
-	}
-
 	/// <summary>
 	/// One trim of a source, in 100-ns units.
 	/// </summary>
@@ -155,6 +150,14 @@ namespace Syromex.Multimedia.Interfaces
 	{
 		public long StartTime;
 		public long EndTime;
+	}
+}
+
+namespace Syromex.Multimedia
+{
+	public enum SOURCE_TYPE
+	{
+		ST_CLIP,
 	}
 
 	/// <summary>

@@ -46,6 +46,25 @@ namespace Syromex.Multimedia.Interfaces
 	}
 
 	/// <summary>
+	/// Which program and tracks a decoder opens; -1 in Track or SubTrack means none. Size holds
+	/// the marshalled size for the engine to check.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public class DecParam
+	{
+		public int Size;
+		public int ProgramID;
+		public int Track;
+		public int SubTrack;
+		public bool DirectCopy;
+	}
+}
+
+namespace Syromex.Multimedia
+{
+	using Syromex.Multimedia.Interfaces;
+
+	/// <summary>
 	/// Managed copy of a bitmap that can travel between processes.
 	/// </summary>
 	public interface IMarshalBitmapData : A.AVM
@@ -64,19 +83,5 @@ namespace Syromex.Multimedia.Interfaces
 	public interface IAudioSource
 	{
 		IMediaStream AudioStream { get; }
-	}
-
-	/// <summary>
-	/// Which program and tracks a decoder opens; -1 in Track or SubTrack means none. Size holds
-	/// the marshalled size for the engine to check.
-	/// </summary>
-	[StructLayout(LayoutKind.Sequential)]
-	public class DecParam
-	{
-		public int Size;
-		public int ProgramID;
-		public int Track;
-		public int SubTrack;
-		public bool DirectCopy;
 	}
 }

@@ -17,7 +17,7 @@ namespace Syromex.Multimedia.Converter
         static void Main(string[] args)
         {
             //防止崩溃
-            NativeMethods.SetErrorMode(NativeMethods.SEM.FAILCRITICALERRORS | NativeMethods.SEM.NOGPFAULTERRORBOX | NativeMethods.SEM.NOOPENFILEERRORBOX);
+            NativeMethods.SetErrorMode(NativeMethods.SEM.SEM_FAILCRITICALERRORS | NativeMethods.SEM.SEM_NOGPFAULTERRORBOX | NativeMethods.SEM.SEM_NOOPENFILEERRORBOX);
 
             //保证相对路径正确
             string cwd = Path.GetDirectoryName(SimpleApplication.ExecutablePath);

@@ -5,15 +5,9 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
-using FileAttributes = Syromex.COM.FileAttributes;
 using FILETIME = System.Runtime.InteropServices.FILETIME;
 using Syromex;
-using Syromex.Threading;
 using Syromex.COM;
-using Syromex.GDI;
-using Syromex.Filters;
-using Syromex.Utils;
-using Syromex.Interop;
 using ZALRELIN.Common;
 
 namespace Syromex.Multimedia.Converter
@@ -23,7 +17,7 @@ namespace Syromex.Multimedia.Converter
 		public static IRemoteMediaConverter CreateInstance()
 		{
 			if (OSUtils.IsWindows)
-				return new CoRemoteMediaConverter();
+				return (IRemoteMediaConverter)new CoRemoteMediaConverter();
 			else
 			{
 				MediaUtils.Init(string.Empty);

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Syromex.Multimedia.Interfaces
+namespace Syromex.Multimedia
 {
 	/// <summary>
 	/// What one output channel encodes; a converter adds it once per channel with the other kind

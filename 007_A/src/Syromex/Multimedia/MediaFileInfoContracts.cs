@@ -1,4 +1,4 @@
-namespace Syromex.Multimedia.Interfaces
+namespace Syromex.Multimedia
 {
 	/// <summary>
 	/// Managed snapshot of a probed file (MediaFileInfo).

@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface QVD
+    public interface QVD : System.IDisposable
     {
     }
 }

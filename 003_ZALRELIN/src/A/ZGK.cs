@@ -1,0 +1,52 @@
+namespace A
+{
+    /// <summary>
+    /// Where a list stands in loading from or saving to the device.
+    /// </summary>
+    public enum ZGK
+    {
+        I = 0,
+        Z = 1,
+        AB = 2,
+        BB = 3,
+        CB = 4,
+        DB = 5,
+        MB = 6,
+        BZ = 7,
+        EZ = 8,
+        C = 9,
+        B = 10,
+        SUCCESS = 11,
+        NONE = 12,
+        NotSupported = 13,
+        None = 14,
+        Synced = 15,
+        Failed = 16,
+        Syncing = 17,
+        Cancel = 18,
+        Success = 19,
+        Synchronizing = 20,
+        Synchronized = 21,
+        Complete = 22,
+        Unknown = 23,
+        ND = 24,
+        HD = 25,
+        Refreshing = 26,
+        IsCanceled = 27,
+        Completed = 28,
+        Processing = 29,
+        Succeed = 30,
+        Active = 31,
+        Error = 32,
+        Normal = 33,
+        Now = 34,
+        SyncFailed = 35,
+        Upgraded = 36,
+        JustConnected = 37,
+        UpToDate = 38,
+        NeedsUpdate = 39,
+        Ready = 40,
+        Idle = 41,
+        Restoring = 42,
+    }
+}

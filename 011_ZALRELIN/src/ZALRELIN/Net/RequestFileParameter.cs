@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Microsoft.Win32;
 
-using ZALRELIN.ShellControls;
 using Device = ZALRELIN.Device;
 
 namespace ZALRELIN.Net
@@ -11,7 +10,7 @@ namespace ZALRELIN.Net
 	public class RequestFileParameter :RequestParameter
 	{
 		public RequestFileParameter(string name, string filePath)
-			:this(name, new Device.FileProvider(filePath))
+			:this(name, new FileProvider(filePath))
 		{
 		}
 
@@ -30,7 +29,7 @@ namespace ZALRELIN.Net
 			}
 		}
 
-		public string FileName { get { return Device.IFileProviderHelper.GetFileName(source); } }
+		public string FileName { get { return source.Name; } }
 
 		public Device.IFileProvider source;
 

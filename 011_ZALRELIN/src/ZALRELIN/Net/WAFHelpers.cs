@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Microsoft.Win32;
 
-using ZALRELIN.ShellControls;
 using Device = ZALRELIN.Device;
 using ZALRELIN.Common;
 

@@ -1,13 +1,9 @@
 using System.IO.Ports;
 
 
-using ZALRELIN.ShellControls;
-using ZALRELIN.IO;
 using ZALRELIN.Net;
 using ZALRELIN.Common;
-using ZALRELIN.Common.DeviceUdid;
 using ZALRELIN.Common.DataCollect;
-using ZALRELIN.Tasks;
 
 namespace ZALRELIN.Device.Connection
 {

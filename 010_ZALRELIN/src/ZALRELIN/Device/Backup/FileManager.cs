@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using ZALRELIN.Common;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup;

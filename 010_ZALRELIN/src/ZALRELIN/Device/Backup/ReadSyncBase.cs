@@ -1,9 +1,8 @@
-using ZALRELIN.Device.Serialization;
 
 
 namespace ZALRELIN.Device.Backup
 {
-	using AsyncTaskWorkCallback = ZALRELIN.Device.Serialization.AsyncTaskWorkCallback;
+	using AsyncTaskWorkCallback = ZALRELIN.Device.AsyncTaskWorkCallback;
 	/// <summary>
 	/// 只能读同步的list
 	/// </summary>

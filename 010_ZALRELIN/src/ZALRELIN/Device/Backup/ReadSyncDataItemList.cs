@@ -1,4 +1,3 @@
-using ZALRELIN.Device.Serialization;
 
 
 namespace ZALRELIN.Device.Backup

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ZALRELIN.Device.Serialization;
 
 
 namespace ZALRELIN.Device.Backup

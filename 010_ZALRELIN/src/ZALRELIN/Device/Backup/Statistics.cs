@@ -78,7 +78,7 @@ namespace ZALRELIN.Device.Backup
 		/// <summary>
 		/// 未实现
 		/// </summary>
-		public IAsyncTask Load(ZALRELIN.Device.Serialization.SyncCompletedHandler callback, object userState)
+		public IAsyncTask Load(SyncCompletedHandler callback, object userState)
 		{
 			return new DummyAsyncTask(false, callback, userState);
 		}

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using ZALRELIN.Common;
-using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace ZALRELIN.Device.Backup.Archive
 {

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace ZALRELIN.Device.Backup.Archive
 {

@@ -3,6 +3,8 @@ using System.IO;
 using System.Threading;
 using System.Collections.Generic;
 using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
+using ZipFile = WUL.Zip.ZipFile;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Device.Backup.Archive

@@ -1,6 +1,4 @@
-using ZALRELIN.Device.Serialization;
 using System.IO;
-using ZALRELIN.Device.Apple;
 
 namespace ZALRELIN.Device.Backup.Serialization
 {

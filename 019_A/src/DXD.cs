@@ -2,31 +2,32 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using ZALRELIN.Extensions;
 
-namespace A
+namespace ZALRELIN.Device.Interop.Mac
 {
-	internal class NativeIteratorHandle : NativeObjectHandle
+	public class IOIteratorHandle : IOObjectHandle
 	{
-		private NativeIteratorHandle() : base(IntPtr.Zero, false)
+		private IOIteratorHandle() : base(IntPtr.Zero, false)
 		{
 		}
 
-		public NativeIteratorHandle(IntPtr handle, bool ownsHandle) : base(handle, ownsHandle)
+		public IOIteratorHandle(IntPtr handle, bool ownsHandle) : base(handle, ownsHandle)
 		{
 		}
 	}
 
-	internal class HandleCollection : IEnumerable<NativeObjectHandle>, IEnumerable<SafeHandle>, IEnumerable
+	internal class IOIteratorEnumerable : IEnumerable<IOObjectHandle>, IEnumerable<SafeHandle>, IEnumerable
 	{
-		private class HandleEnumerator : IEnumerator<NativeObjectHandle>, IEnumerator<SafeHandle>, IEnumerator
+		private class HandleEnumerator : IEnumerator<IOObjectHandle>, IEnumerator<SafeHandle>, IEnumerator
 		{
-			private NativeIteratorHandle iterator;
+			private IOIteratorHandle iterator;
 
-			private NativeObjectHandle current;
+			private IOObjectHandle current;
 
 			private bool ownsIterator;
 
-			public HandleEnumerator(NativeIteratorHandle iterator, bool ownsIterator)
+			public HandleEnumerator(IOIteratorHandle iterator, bool ownsIterator)
 			{
 				this.iterator = iterator;
 				this.ownsIterator = ownsIterator;
@@ -34,10 +35,10 @@ namespace A
 
 			public void Dispose()
 			{
-				_ = XNK.I(current);
+				current.SafeClose();
 				if (ownsIterator)
 				{
-					_ = XNK.I(iterator);
+					iterator.SafeClose();
 				}
 			}
 
@@ -49,7 +50,7 @@ namespace A
 				}
 			}
 
-			NativeObjectHandle IEnumerator<NativeObjectHandle>.Current
+			IOObjectHandle IEnumerator<IOObjectHandle>.Current
 			{
 				get
 				{
@@ -75,33 +76,33 @@ namespace A
 
 			public bool MoveNext()
 			{
-				_ = XNK.I(current);
-				if (XNK.I(iterator))
+				current.SafeClose();
+				if (iterator.IsValid())
 				{
-					current = XBE.I(iterator);
+					current = MacNativeMethods.IOIteratorNext(iterator);
 				}
-				return XNK.I(current);
+				return current.IsValid();
 			}
 
 			public void Reset()
 			{
-				XBE.kg(iterator);
+				MacNativeMethods.IOIteratorReset(iterator);
 			}
 		}
 
-		private NativeIteratorHandle iterator;
+		private IOIteratorHandle iterator;
 
 		private bool ownsIterator;
 
-		public HandleCollection(NativeIteratorHandle iterator) : this(iterator, true)
+		public IOIteratorEnumerable(IOIteratorHandle iterator) : this(iterator, true)
 		{
 		}
 
-		public HandleCollection(IntPtr iterator, bool ownsIterator) : this(new NativeIteratorHandle(iterator, ownsIterator), ownsIterator)
+		public IOIteratorEnumerable(IntPtr iterator, bool ownsIterator) : this(new IOIteratorHandle(iterator, ownsIterator), ownsIterator)
 		{
 		}
 
-		public HandleCollection(NativeIteratorHandle iterator, bool ownsIterator)
+		public IOIteratorEnumerable(IOIteratorHandle iterator, bool ownsIterator)
 		{
 			this.iterator = iterator;
 			this.ownsIterator = ownsIterator;
@@ -111,7 +112,7 @@ namespace A
 		/// Every enumerator shares the same iterator, so separate enumerations move one native
 		/// position rather than each having its own.
 		/// </summary>
-		public IEnumerator<NativeObjectHandle> GetEnumerator()
+		public IEnumerator<IOObjectHandle> GetEnumerator()
 		{
 			return new HandleEnumerator(iterator, ownsIterator);
 		}
@@ -127,17 +128,17 @@ namespace A
 		}
 	}
 
-	internal class DeviceCollection : IEnumerable<RXD.DXD>, IEnumerable
+	internal class DevNodeInfoEnumerable : IEnumerable<DeviceHelper.EnumDevNodeInfo>, IEnumerable
 	{
-		private class DeviceEnumerator : IEnumerator<RXD.DXD>, IEnumerator
+		private class DeviceEnumerator : IEnumerator<DeviceHelper.EnumDevNodeInfo>, IEnumerator
 		{
-			private NativeIteratorHandle iterator;
+			private IOIteratorHandle iterator;
 
-			private NativeObjectHandle current;
+			private IOObjectHandle current;
 
 			private Guid deviceClass;
 
-			public DeviceEnumerator(NativeIteratorHandle iterator, Guid deviceClass)
+			public DeviceEnumerator(IOIteratorHandle iterator, Guid deviceClass)
 			{
 				this.iterator = iterator;
 				this.deviceClass = deviceClass;
@@ -149,8 +150,8 @@ namespace A
 			/// </summary>
 			public void Dispose()
 			{
-				_ = XNK.I(current);
-				_ = XNK.I(iterator);
+				current.SafeClose();
+				iterator.SafeClose();
 			}
 
 			object IEnumerator.Current
@@ -161,27 +162,27 @@ namespace A
 				}
 			}
 
-			public RXD.DXD Current
+			public DeviceHelper.EnumDevNodeInfo Current
 			{
 				get
 				{
-					string name = RXD.I(current);
+					string name = DeviceHelper.GetDeviceNodeId(current);
 					// A new DXD is built on every read of Current, and all of them wrap the same
 					// current handle.
-					return new RXD.DXD(current, name, deviceClass, RXD.MXD.Z);
+					return new DeviceHelper.EnumDevNodeInfo(current, name, deviceClass, DeviceHelper.DevNodeStatus.OK);
 				}
 			}
 
 			public bool MoveNext()
 			{
-				_ = XNK.I(current);
-				if (XNK.I(iterator))
+				current.SafeClose();
+				if (iterator.IsValid())
 				{
 					// Guid.Empty means no filter, so every element from the iterator is yielded as
 					// it comes.
-					if (YCE.I(deviceClass, Guid.Empty))
+					if (A.YCE.I(deviceClass, Guid.Empty))
 					{
-						current = XBE.I(iterator);
+						current = MacNativeMethods.IOIteratorNext(iterator);
 					} else
 					{
 						// Keeps taking elements until one matches the numeric class, subclass and
@@ -189,75 +190,75 @@ namespace A
 						// Elements with no info are skipped.
 						do
 						{
-							current = XBE.I(iterator);
-							RXD.HXD info = RXD.ix(current);
+							current = MacNativeMethods.IOIteratorNext(iterator);
+							DeviceHelper.USBInterfaceDescInfo info = DeviceHelper.GetDeviceNodeInterfaceInfo(current);
 							if (info != null)
 							{
-								// The CXD.DB class accepts two distinct patterns: 6/1/1, or
+								// The WPD class accepts two distinct patterns: 6/1/1, or
 								// 255/255/0.
-								if (YCE.I(deviceClass, CXD.DB))
+								if (A.YCE.I(deviceClass, DeviceClassGuids.GUID_DEVINTERCLASS_WPD))
 								{
-									if (info.CB == 6 && info.DB == 1 && info.EB == 1)
+									if (info.bInterfaceClass == 6 && info.bInterfaceSubClass == 1 && info.bInterfaceProtocol == 1)
 									{
 										break;
 									}
-									if (info.CB == 255 && info.DB == 255 && info.EB == 0)
+									if (info.bInterfaceClass == 255 && info.bInterfaceSubClass == 255 && info.bInterfaceProtocol == 0)
 									{
 										break;
 									}
-								} else if (YCE.I(deviceClass, CXD.HB) || YCE.I(deviceClass, CXD.IB))
+								} else if (A.YCE.I(deviceClass, DeviceClassGuids.AndroidUSBClassId) || A.YCE.I(deviceClass, DeviceClassGuids.AndroidWinUSBClassId))
 								{
-									if (info.BB == 2 && info.CB == 255 && info.DB == 66 && info.EB == 1)
+									if (info.bNumEndpoints == 2 && info.bInterfaceClass == 255 && info.bInterfaceSubClass == 66 && info.bInterfaceProtocol == 1)
 									{
 										break;
 									}
 									// In a do-while, continue jumps to the loop condition, so this
 									// has the same effect as falling through.
 									continue;
-								} else if (YCE.I(deviceClass, CXD.PB))
+								} else if (A.YCE.I(deviceClass, DeviceClassGuids.IOSUSBInterfaceId))
 								{
-									if (info.BB == 2 && info.CB == 255 && info.DB == 254 && info.EB == 2)
+									if (info.bNumEndpoints == 2 && info.bInterfaceClass == 255 && info.bInterfaceSubClass == 254 && info.bInterfaceProtocol == 2)
 									{
 										break;
 									}
-								} else if (YCE.I(deviceClass, CXD.OB))
+								} else if (A.YCE.I(deviceClass, DeviceClassGuids.GUID_DEVINTERFACE_USBCDROM))
 								{
-									if (info.BB == 2 && info.CB == 8 && info.DB == 6 && info.EB == 80)
+									if (info.bNumEndpoints == 2 && info.bInterfaceClass == 8 && info.bInterfaceSubClass == 6 && info.bInterfaceProtocol == 80)
 									{
 										break;
 									}
-								} else if (YCE.I(deviceClass, CXD.MB) && info.CB == 9)
+								} else if (A.YCE.I(deviceClass, DeviceClassGuids.UsbHubClassId) && info.bInterfaceClass == 9)
 								{
 									break;
 								}
 							}
-						} while (XNK.I(current));
+						} while (current.IsValid());
 					}
 				}
-				return XNK.I(current);
+				return current.IsValid();
 			}
 
 			public void Reset()
 			{
-				XBE.kg(iterator);
+				MacNativeMethods.IOIteratorReset(iterator);
 			}
 		}
 
-		private NativeIteratorHandle iterator;
+		private IOIteratorHandle iterator;
 
 		private Guid deviceClass;
 
-		public DeviceCollection(NativeIteratorHandle iterator) : this(iterator, Guid.Empty)
+		public DevNodeInfoEnumerable(IOIteratorHandle iterator) : this(iterator, Guid.Empty)
 		{
 		}
 
-		public DeviceCollection(NativeIteratorHandle iterator, Guid deviceClass)
+		public DevNodeInfoEnumerable(IOIteratorHandle iterator, Guid deviceClass)
 		{
 			this.iterator = iterator;
 			this.deviceClass = deviceClass;
 		}
 
-		public IEnumerator<RXD.DXD> GetEnumerator()
+		public IEnumerator<DeviceHelper.EnumDevNodeInfo> GetEnumerator()
 		{
 			return new DeviceEnumerator(iterator, deviceClass);
 		}

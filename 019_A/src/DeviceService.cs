@@ -1,17 +1,24 @@
+using ZALRELIN.Device.Interop;
+using ZALRELIN.Device.Interop.Mac;
+using ZALRELIN.Device.MTP;
+using ZALRELIN.Extensions;
+using ZALRELIN.Serialization;
+using CoreFoundation;
+
 namespace A
 {
-	internal static class ZBE
+	internal static class MacUsbNotifier
 	{
-		private static SXD session;
+		private static IOObjectHandle session;
 		private static System.IntPtr listener;
 		private static BBE arrivalCallback;
 		private static BBE removalCallback;
-		private static RXD.PXD deviceHandler;
+		private static DeviceHelper.DeviceNotification deviceHandler;
 		private static System.Threading.WaitCallback workItem;
 		private static BBE arrivalCallbackCache;
 		private static BBE removalCallbackCache;
 		private static readonly System.Object syncRoot = new System.Object();
-		private static System.Collections.Generic.Dictionary<System.String, RXD.IXD> devicesById = new System.Collections.Generic.Dictionary<System.String, RXD.IXD>();
+		private static System.Collections.Generic.Dictionary<System.String, DeviceHelper.USB_DEVICE_NODE_INFO> devicesById = new System.Collections.Generic.Dictionary<System.String, DeviceHelper.USB_DEVICE_NODE_INFO>();
 		private static System.Collections.Generic.Dictionary<System.IntPtr, System.String> idsByHandle = new System.Collections.Generic.Dictionary<System.IntPtr, System.String>();
 
 		public static event ACE DeviceChanged;
@@ -21,7 +28,7 @@ namespace A
 		/// handler keeps whatever was stored before, so calling this again with null does not
 		/// remove a listener.
 		/// </summary>
-		public static System.Boolean I(RXD.PXD handler)
+		public static System.Boolean StartMonitor(DeviceHelper.DeviceNotification handler)
 		{
 			if (handler != null)
 			{
@@ -31,7 +38,7 @@ namespace A
 			// registrations never stay open at the same time.
 			lock (syncRoot)
 			{
-				ZBE.I();
+				MacUsbNotifier.StopMonitor();
 				if (workItem == null)
 				{
 					workItem = new System.Threading.WaitCallback(OnWorkItem);
@@ -45,32 +52,32 @@ namespace A
 
 		private static void OnWorkItem(System.Object state)
 		{
-			// Registration has to finish before TSC.Z runs on the same pool thread.
+			// Registration has to finish before the run loop runs on the same pool thread.
 			Register();
-			TSC.Z();
+			CFNative.CFRunLoopRun();
 		}
 
 		/// <summary>
 		/// Closes the current session if it is valid. The same lock as registration guards this, so
 		/// it cannot run while I(handler) is queuing work.
 		/// </summary>
-		public static void I()
+		public static void StopMonitor()
 		{
 			lock (syncRoot)
 			{
-				if (XNK.I(session))
+				if (session.IsValid())
 				{
-					System.IntPtr notifyHandle = XBE.Z(session);
+					System.IntPtr notifyHandle = MacNativeMethods.IONotificationPortGetRunLoopSource(session);
 					if (RCE.I(notifyHandle, System.IntPtr.Zero))
 					{
 						// The notification handle is detached from the listener before the session
 						// is closed, which is the reverse of the order used in Register.
-						TSC.Z(listener, notifyHandle, NCE.I(6148));
+						CFNative.CFRunLoopRemoveSource(listener, notifyHandle, NCE.I(6148));
 					}
-					XBE.I(session);
+					MacNativeMethods.IONotificationPortDestroy(session);
 					// session is reset so a second call finds no valid session and does nothing.
 					session = SHE.I;
-					TSC.FB(listener);
+					CFNative.CFRunLoopStop(listener);
 				}
 			}
 		}
@@ -82,19 +89,19 @@ namespace A
 		/// </summary>
 		private static void Register()
 		{
-			YBE status = YBE.I;
+			kern_return_t status = kern_return_t.SUCCESS;
 			System.IntPtr deviceList;
-			XBE.I(0U, out deviceList);
+			MacNativeMethods.IOMasterPort(0U, out deviceList);
 			if (status == 0 && RCE.I(deviceList, System.IntPtr.Zero))
 			{
-				session = XBE.I(deviceList);
-				if (XNK.I(session))
+				session = MacNativeMethods.IONotificationPortCreate(deviceList);
+				if (session.IsValid())
 				{
-					System.IntPtr notifyHandle = XBE.Z(session);
+					System.IntPtr notifyHandle = MacNativeMethods.IONotificationPortGetRunLoopSource(session);
 					if (RCE.I(notifyHandle, System.IntPtr.Zero))
 					{
-						listener = TSC.DB();
-						TSC.I(listener, notifyHandle, NCE.I(6148));
+						listener = CFNative.CFRunLoopGetCurrent();
+						CFNative.CFRunLoopAddSource(listener, notifyHandle, NCE.I(6148));
 						// The delegates are kept in static fields so the garbage collector does
 						// not collect them while native code still holds the callback.
 						if (arrivalCallbackCache == null)
@@ -103,7 +110,7 @@ namespace A
 						}
 						arrivalCallback = arrivalCallbackCache;
 						System.IntPtr arrived;
-						status = XBE.I(session, NCE.I(6191), XBE.I(ABE.I), arrivalCallback, System.IntPtr.Zero, out arrived);
+						status = MacNativeMethods.IOServiceAddMatchingNotification(session, NCE.I(6191), MacNativeMethods.IOServiceMatching(IOKitDefines.kIOUSBDeviceClassName), arrivalCallback, System.IntPtr.Zero, out arrived);
 						// Devices already present are reported here through the same path as live
 						// arrivals, so listeners see them as arrivals.
 						OnDevicesArrived(System.IntPtr.Zero, arrived);
@@ -113,17 +120,17 @@ namespace A
 						}
 						removalCallback = removalCallbackCache;
 						System.IntPtr removed;
-						status = XBE.I(session, NCE.I(6230), XBE.I(ABE.I), removalCallback, System.IntPtr.Zero, out removed);
+						status = MacNativeMethods.IOServiceAddMatchingNotification(session, NCE.I(6230), MacNativeMethods.IOServiceMatching(IOKitDefines.kIOUSBDeviceClassName), removalCallback, System.IntPtr.Zero, out removed);
 						// The removal list is walked without doing anything with each entry, so
 						// devices removed before subscribing are not reported.
-						foreach (SXD removedDevice in new VXD(removed, false))
+						foreach (IOObjectHandle removedDevice in new IOIteratorEnumerable(removed, false))
 						{
 						}
 					}
 				}
 				// The device list is released on every path that got past the status check, once
 				// the session has been taken from it.
-				XBE.I(XBE.I(), deviceList);
+				MacNativeMethods.mach_port_deallocate(MacNativeMethods.mach_task_self(), deviceList);
 				return;
 			}
 			System.Console.WriteLine(NCE.I(6267), status);
@@ -133,12 +140,12 @@ namespace A
 		/// Returns the handle of a known or freshly read device, or null when no device matches the
 		/// id.
 		/// </summary>
-		public static SXD I(System.String id)
+		public static IOObjectHandle I(System.String id)
 		{
-			RXD.IXD device = ki(id);
+			DeviceHelper.USB_DEVICE_NODE_INFO device = GetDeviceInfo(id);
 			if (device != null)
 			{
-				return OCE.I(device.I);
+				return OCE.I(device.handle);
 			}
 			return null;
 		}
@@ -147,15 +154,15 @@ namespace A
 		/// Looks in the cache first. On a miss it tries to open the device by id and reads it,
 		/// which also adds it to the cache.
 		/// </summary>
-		public static RXD.IXD ki(System.String id)
+		public static DeviceHelper.USB_DEVICE_NODE_INFO GetDeviceInfo(System.String id)
 		{
-			RXD.IXD device;
+			DeviceHelper.USB_DEVICE_NODE_INFO device;
 			if (!devicesById.TryGetValue(id, out device))
 			{
-				SXD handle = RXD.ic(id);
+				IOObjectHandle handle = DeviceHelper.GetDeviceNodeInst(id);
 				if (handle != null)
 				{
-					device = ZBE.I(handle);
+					device = MacUsbNotifier.GetDeviceInfo(handle);
 				}
 			}
 			return device;
@@ -166,52 +173,52 @@ namespace A
 		/// it. It returns null for an invalid handle or when the info read fails. The later status
 		/// values are not checked, so a failed string read leaves an empty field.
 		/// </summary>
-		public static RXD.IXD I(SXD handle)
+		public static DeviceHelper.USB_DEVICE_NODE_INFO GetDeviceInfo(IOObjectHandle handle)
 		{
-			if (!XNK.I(handle))
+			if (!handle.IsValid())
 			{
 				return null;
 			}
-			TQK info;
-			YBE status = XBE.I(handle, out info, ABE.gq, 0U);
+			NSDictionary info;
+			kern_return_t status = MacNativeMethods.IORegistryEntryCreateCFProperties(handle, out info, IOKitDefines.kCFAllocatorDefault, 0U);
 			if (status != 0)
 			{
 				return null;
 			}
 			// The buffers are sized at 512 characters for the id and 256 for the name and
-			// description; longer values depend on how XBE fills them.
+			// description; longer values depend on how IOKit fills them.
 			System.Text.StringBuilder idBuilder = new System.Text.StringBuilder(512);
-			status = XBE.I(handle, ABE.AB, idBuilder);
+			status = MacNativeMethods.IORegistryEntryGetPath(handle, IOKitDefines.kIOServicePlane, idBuilder);
 			System.String id = idBuilder.ToString();
 			System.Text.StringBuilder nameBuilder = new System.Text.StringBuilder(256);
-			status = XBE.I(handle, nameBuilder);
+			status = MacNativeMethods.IORegistryEntryGetName(handle, nameBuilder);
 			System.Text.StringBuilder descriptionBuilder = new System.Text.StringBuilder(256);
-			status = XBE.Z(handle, descriptionBuilder);
-			// A second SXD with owns-handle true wraps the same raw pointer, so the device's
+			status = MacNativeMethods.IOObjectGetClass(handle, descriptionBuilder);
+			// A second handle with owns-handle true wraps the same raw pointer, so the device's
 			// lifetime is tied to ownedHandle and not to the enumerated handle.
-			SXD ownedHandle = new SXD(handle.DangerousGetHandle(), true);
-			ownedHandle.I();
-			RXD.IXD device = new RXD.IXD(ownedHandle, id, nameBuilder.ToString(), info)
+			IOObjectHandle ownedHandle = new IOObjectHandle(handle.DangerousGetHandle(), true);
+			ownedHandle.Release();
+			DeviceHelper.USB_DEVICE_NODE_INFO device = new DeviceHelper.USB_DEVICE_NODE_INFO(ownedHandle, id, nameBuilder.ToString(), info)
 			{
-				AB = descriptionBuilder.ToString()
+				ClassName = descriptionBuilder.ToString()
 			};
 			System.IntPtr interfaces;
-			status = XBE.I(handle, ABE.AB, out interfaces);
+			status = MacNativeMethods.IORegistryEntryGetChildIterator(handle, IOKitDefines.kIOServicePlane, out interfaces);
 			// Interfaces are only added when listing them succeeds, so a device can be cached with
-			// an empty aj list.
+			// an empty Interfaces list.
 			if (status == 0)
 			{
-				foreach (SXD child in new VXD(interfaces, false))
+				foreach (IOObjectHandle child in new IOIteratorEnumerable(interfaces, false))
 				{
-					TQK childInfo;
-					status = XBE.I(child, out childInfo, ABE.gq, 0U);
+					NSDictionary childInfo;
+					status = MacNativeMethods.IORegistryEntryCreateCFProperties(child, out childInfo, IOKitDefines.kCFAllocatorDefault, 0U);
 					if (status == 0)
 					{
-						System.Boolean matches = XBE.I(child, ABE.Z);
+						System.Boolean matches = MacNativeMethods.IOObjectConformsTo(child, IOKitDefines.kIOUSBInterfaceClassName);
 						if (matches)
 						{
-							RXD.HXD entry = new RXD.HXD(childInfo);
-							device.aj.Add(entry);
+							DeviceHelper.USBInterfaceDescInfo entry = new DeviceHelper.USBInterfaceDescInfo(childInfo);
+							device.Interfaces.Add(entry);
 						}
 					}
 				}
@@ -219,7 +226,7 @@ namespace A
 			// Both maps are overwritten, so a device that arrives again replaces its earlier
 			// entry. The raw pointer becomes the key that removal looks up by.
 			devicesById[id] = device;
-			idsByHandle[handle.DangerousGetHandle()] = device.l;
+			idsByHandle[handle.DangerousGetHandle()] = device.Id;
 			return device;
 		}
 
@@ -252,12 +259,12 @@ namespace A
 		private static void OnDevicesArrived(System.IntPtr context, System.IntPtr list)
 		{
 			// Each device is cached even when it is then ignored, so it can still be found by id.
-			foreach (SXD handle in new VXD(list, false))
+			foreach (IOObjectHandle handle in new IOIteratorEnumerable(list, false))
 			{
-				RXD.IXD device = ZBE.I(handle);
+				DeviceHelper.USB_DEVICE_NODE_INFO device = MacUsbNotifier.GetDeviceInfo(handle);
 				if (device != null)
 				{
-					if (!IsIgnoredDevice(device.s, device.r))
+					if (!IsIgnoredDevice(device.idProduct, device.idVendor))
 					{
 						RaiseArrived(device);
 					}
@@ -267,21 +274,21 @@ namespace A
 
 		private static void OnDevicesRemoved(System.IntPtr context, System.IntPtr list)
 		{
-			foreach (SXD handle in new VXD(list, false))
+			foreach (IOObjectHandle handle in new IOIteratorEnumerable(list, false))
 			{
 				System.IntPtr key = handle.DangerousGetHandle();
 				System.String id;
 				if (idsByHandle.TryGetValue(key, out id))
 				{
-					RXD.IXD device = ki(id);
+					DeviceHelper.USB_DEVICE_NODE_INFO device = GetDeviceInfo(id);
 					if (device != null)
 					{
 						RaiseRemoved(device);
-						System.Runtime.InteropServices.SafeHandle deviceHandle = device.I;
+						System.Runtime.InteropServices.SafeHandle deviceHandle = device.handle;
 						if (deviceHandle != null)
 						{
 							deviceHandle.Close();
-							device.I = RHE.I;
+							device.handle = RHE.I;
 						}
 					}
 					// The handle mapping is dropped but devicesById keeps the entry, so a later
@@ -291,17 +298,17 @@ namespace A
 			}
 		}
 
-		private static void RaiseArrived(RXD.IXD device)
+		private static void RaiseArrived(DeviceHelper.USB_DEVICE_NODE_INFO device)
 		{
 			Raise(device, true);
 		}
 
-		private static void RaiseRemoved(RXD.IXD device)
+		private static void RaiseRemoved(DeviceHelper.USB_DEVICE_NODE_INFO device)
 		{
 			Raise(device, false);
 		}
 
-		private static void Raise(RXD.IXD device, System.Boolean arrived)
+		private static void Raise(DeviceHelper.USB_DEVICE_NODE_INFO device, System.Boolean arrived)
 		{
 			// The event is copied to a local first so an unsubscribe on another thread cannot null
 			// it between the check and the call.
@@ -312,12 +319,12 @@ namespace A
 			}
 			if (deviceHandler != null)
 			{
-				deviceHandler.Invoke(new RXD.DXD(device.I, device.l, device.ac, RXD.MXD.Z), arrived);
+				deviceHandler.Invoke(new DeviceHelper.EnumDevNodeInfo(device.handle, device.Id, device.ClassGuid, DeviceHelper.DevNodeStatus.OK), arrived);
 			}
 		}
 	}
 
-	internal static class DCE
+	public static class DCE
 	{
 		public enum BCE : System.Int32
 		{
@@ -607,7 +614,7 @@ namespace A
 		}
 
 		/// <summary>
-		/// When no elevation is needed, readiness is checked in process through RXD.it on an ITK
+		/// When no elevation is needed, the drivers are rescanned in process on an ITK
 		/// task instead of launching the helper.
 		/// </summary>
 		public static AGK AB(System.String deviceId)
@@ -678,7 +685,7 @@ namespace A
 		private static System.Boolean IsDeviceReady(ITK task, System.Object state)
 		{
 			System.String deviceId = UCE.I(state);
-			return RXD.it(deviceId);
+			return DeviceHelper.RescanDrivers(deviceId);
 		}
 
 		public static void I(System.Int32 processId)
@@ -826,7 +833,7 @@ namespace A
 	{
 		internal static System.RuntimeTypeHandle I()
 		{
-			return typeof(OYD).TypeHandle;
+			return typeof(LIBMTP_playlist_struct).TypeHandle;
 		}
 	}
 
@@ -946,7 +953,7 @@ namespace A
 	{
 		internal static System.RuntimeTypeHandle I()
 		{
-			return typeof(JYD).TypeHandle;
+			return typeof(LIBMTP_devicestorage_struct).TypeHandle;
 		}
 	}
 
@@ -1002,7 +1009,7 @@ namespace A
 	{
 		internal static System.RuntimeTypeHandle I()
 		{
-			return typeof(NYD).TypeHandle;
+			return typeof(LIBMTP_folder_struct).TypeHandle;
 		}
 	}
 
@@ -1034,7 +1041,7 @@ namespace A
 	{
 		internal static System.RuntimeTypeHandle I()
 		{
-			return typeof(MYD).TypeHandle;
+			return typeof(LIBMTP_file_struct).TypeHandle;
 		}
 	}
 
@@ -1128,9 +1135,9 @@ namespace A
 
 	internal sealed class MDE
 	{
-		internal static void I(ref HYD value)
+		internal static void I(ref LIBMTP_raw_device_struct value)
 		{
-			value = default(HYD);
+			value = default(LIBMTP_raw_device_struct);
 		}
 	}
 
@@ -1168,9 +1175,9 @@ namespace A
 
 	internal sealed class NDE
 	{
-		internal static void I(ref KYD value)
+		internal static void I(ref LIBMTP_mtpdevice_struct value)
 		{
-			value = default(KYD);
+			value = default(LIBMTP_mtpdevice_struct);
 		}
 	}
 
@@ -1200,9 +1207,9 @@ namespace A
 
 	internal sealed class OCE
 	{
-		internal static SXD I(System.Object value)
+		internal static IOObjectHandle I(System.Object value)
 		{
-			return (SXD)value;
+			return (IOObjectHandle)value;
 		}
 	}
 
@@ -1210,7 +1217,7 @@ namespace A
 	{
 		internal static System.RuntimeTypeHandle I()
 		{
-			return typeof(KYD).TypeHandle;
+			return typeof(LIBMTP_mtpdevice_struct).TypeHandle;
 		}
 	}
 
@@ -1330,7 +1337,7 @@ namespace A
 	{
 		internal static System.RuntimeTypeHandle I()
 		{
-			return typeof(HYD).TypeHandle;
+			return typeof(LIBMTP_raw_device_struct).TypeHandle;
 		}
 	}
 
@@ -1368,9 +1375,9 @@ namespace A
 
 	internal sealed class SDE
 	{
-		internal static void I(ref MYD value)
+		internal static void I(ref LIBMTP_file_struct value)
 		{
-			value = default(MYD);
+			value = default(LIBMTP_file_struct);
 		}
 	}
 

@@ -2,15 +2,15 @@ using System;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 
-namespace A
+namespace ZALRELIN.Device.Interop.Mac
 {
-	internal class NativeObjectHandle : SafeHandleZeroOrMinusOneIsInvalid
+	public class IOObjectHandle : SafeHandleZeroOrMinusOneIsInvalid
 	{
 		/// <summary>
 		/// Parameterless constructor for the interop marshaller; the marshaller sets the handle
 		/// afterwards.
 		/// </summary>
-		private NativeObjectHandle() : base(false)
+		private IOObjectHandle() : base(false)
 		{
 		}
 
@@ -18,19 +18,23 @@ namespace A
 		/// Zero and -1 count as invalid handles. When ownsHandle is false, ReleaseHandle is never
 		/// run for this wrapper.
 		/// </summary>
-		public NativeObjectHandle(IntPtr handle, bool ownsHandle) : base(ownsHandle)
+		public IOObjectHandle(IntPtr handle, bool ownsHandle) : base(ownsHandle)
 		{
 			SetHandle(handle);
 		}
 
+		/// <summary>
+		/// Takes one more reference on the object (IOObjectRetain), for a wrapper that owns a handle
+		/// another wrapper releases.
+		/// </summary>
 		public void Release()
 		{
-			_ = XBE.Z(handle);
+			_ = MacNativeMethods.IOObjectRetain(handle);
 		}
 
 		protected override bool ReleaseHandle()
 		{
-			return XBE.ke(handle) == YBE.I;
+			return MacNativeMethods.IOObjectRelease(handle) == kern_return_t.SUCCESS;
 		}
 	}
 }

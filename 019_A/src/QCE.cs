@@ -1,4 +1,5 @@
 using A;
+using Utilities;
 
 namespace A {
 	internal sealed class QCE {

@@ -1,10 +1,10 @@
 namespace A
 {
     /// <summary>
-    /// Shares one SXD instance through a static field that starts null.
+    /// Shares one IOObjectHandle instance through a static field that starts null.
     /// </summary>
     internal sealed class SHE
     {
-        internal static SXD I;
+        internal static ZALRELIN.Device.Interop.Mac.IOObjectHandle I;
     }
 }

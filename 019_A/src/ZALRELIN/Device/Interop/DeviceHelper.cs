@@ -5,17 +5,16 @@ using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using System.Text;
 using System.Threading;
+using A;
 using MediaTagLib;
 using ZALRELIN.Apple.CoreFoundation;
 using ZALRELIN.Device.Interop.Mac;
 using ZALRELIN.Extensions;
-using ZALRELIN.Resources;
 using ZALRELIN.Serialization;
-using ZALRELIN.Tasks;
 
 namespace ZALRELIN.Device.Interop
 {
-    internal static class DeviceHelper
+    public static class DeviceHelper
     {
         public static bool RegisterDevicesNotify(HandleRef hRecipient,
             DeviceHelper.DeviceNotification notif, EventHandler changed)

@@ -9,5 +9,6 @@ namespace A
 {
     public interface MYH
     {
+        AGK AB(SyncCompletedHandler handler, object state);
     }
 }

@@ -9,7 +9,6 @@ namespace A
 {
     public interface QJK
     {
-        bool IsEnabled { get; }
         int SyncVersion { get; }
     }
 }

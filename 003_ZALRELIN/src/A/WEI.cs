@@ -12,5 +12,6 @@ namespace A
         long Z { get; }
         string CB { get; }
         PXH BB { get; }
+        long I { get; }
     }
 }

@@ -15,5 +15,6 @@ namespace ZALRELIN.Device
         bool Remove(IAudio value);
         void RemoveAt(int index);
         IAudio this[int index] { get; }
+        IAudio Add(string destFileName);
     }
 }

@@ -12,5 +12,6 @@ namespace ZALRELIN.Device
         ICalendarReminderItem Find(int id);
         void RemoveAt(int index);
         ICalendarReminderItem this[int index] { get; }
+        ICalendarReminderItem Add(long minutes);
     }
 }

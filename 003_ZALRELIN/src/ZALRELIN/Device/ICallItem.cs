@@ -5,7 +5,7 @@ using System.IO;
 
 namespace ZALRELIN.Device
 {
-    public interface ICallItem
+    public interface ICallItem : IDataItem
     {
         int Id { get; set; }
         int ContactId { get; }
@@ -14,8 +14,5 @@ namespace ZALRELIN.Device
         bool Read { get; }
         DateTime Time { get; }
         CallType CallType { get; }
-        DataItemState ItemState { get; }
-        object OriginalRecord { get; }
-        object Record { get; }
     }
 }

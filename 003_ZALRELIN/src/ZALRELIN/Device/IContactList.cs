@@ -11,7 +11,6 @@ namespace ZALRELIN.Device
         IContact Add();
         IContact this[int index] { get; }
         void RemoveAt(int index);
-        IContact GetItemById(int id);
         IContact Find(int id);
         IContact FindByNumber(string number);
         int Count { get; }

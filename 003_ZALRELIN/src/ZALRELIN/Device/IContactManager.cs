@@ -12,5 +12,7 @@ namespace ZALRELIN.Device
         IContactList Contacts { get; }
         IContactPropertyLabelList Labels { get; }
         ContactCapacitabilities Capacitabibities { get; }
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler callback, object userState);
     }
 }

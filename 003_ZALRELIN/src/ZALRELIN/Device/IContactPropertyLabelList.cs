@@ -11,5 +11,6 @@ namespace ZALRELIN.Device
         int Count { get; }
         IContactPropertyLabel this[int index] { get; }
         IContactPropertyLabel Add(int id, string labelName, string dispName, PropertyLabelType labelType, PropertyLabelKind kind);
+        IContactPropertyLabel[] GetLabels(PropertyLabelType type);
     }
 }

@@ -37,5 +37,7 @@ namespace ZALRELIN.Device
         string Alias { get; }
         string SmallIcon { get; }
         bool IsUnknown { get; }
+        event EventHandler Changed;
+        IAsyncTask Load(SyncCompletedHandler callback, object userState);
     }
 }

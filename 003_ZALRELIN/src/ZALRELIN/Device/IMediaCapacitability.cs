@@ -9,7 +9,6 @@ namespace ZALRELIN.Device
     {
         MediaCapacitability Capacitabilities { get; }
         string[] SupportFileExtensions { get; }
-        string[] GetSupportFileExtensions(MediaCategoryType category);
         IEncodeParams EncodeParams { get; }
     }
 }

@@ -17,5 +17,6 @@ namespace ZALRELIN.Device
         string Title { get; }
         string Extension { get; }
         long Size { get; }
+        MediaCategoryType Category { get; }
     }
 }

@@ -14,5 +14,6 @@ namespace ZALRELIN.Device
         bool Remove(IPhoto value);
         void RemoveAt(int index);
         IPhoto Find(object id);
+        IPhoto Add(string destFileName);
     }
 }

@@ -8,5 +8,6 @@ namespace ZALRELIN.Device
     public interface IPhotoManager
     {
         IPhotoFolderList Folders { get; }
+        int PhotoCount { get; }
     }
 }

@@ -9,5 +9,6 @@ namespace ZALRELIN.Device
     {
         ISmsThreadList Threads { get; }
         ISmsItemList AllSms { get; }
+        int SMSCount { get; }
     }
 }

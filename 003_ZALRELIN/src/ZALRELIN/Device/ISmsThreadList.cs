@@ -16,5 +16,6 @@ namespace ZALRELIN.Device
         void Clear();
         bool Remove(ISmsThread value);
         void RemoveAt(int index);
+        MobileSyncMethods SupportSyncMethods { get; }
     }
 }

@@ -8,5 +8,6 @@ namespace ZALRELIN.Device
     public interface IStatItem
     {
         int Count { get; }
+        bool IsDirtied { get; set; }
     }
 }

@@ -10,5 +10,6 @@ namespace ZALRELIN.Device
         long Available { get; }
         string RootPath { get; }
         StoreMedium StoreMedium { get; }
+        long Total { get; }
     }
 }

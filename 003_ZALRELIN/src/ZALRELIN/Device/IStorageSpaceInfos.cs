@@ -10,5 +10,7 @@ namespace ZALRELIN.Device
         IStorageSpaceInfo Card { get; }
         IStorageSpaceInfo ExternalCard { get; }
         IStorageSpaceInfo Memory { get; }
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler completed, object userState);
     }
 }

@@ -13,5 +13,6 @@ namespace ZALRELIN.Device
         bool Remove(IVideo value);
         void RemoveAt(int index);
         IVideo this[int index] { get; }
+        IVideo Add(string destFileName);
     }
 }

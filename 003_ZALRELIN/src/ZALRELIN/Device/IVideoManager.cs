@@ -11,5 +11,6 @@ namespace ZALRELIN.Device
         IAsyncTask Load(SyncCompletedHandler callback, object userState);
         IVideoFolderList Folders { get; }
         IAsyncTask ClearAll(SyncCompletedHandler callback, object userState);
+        int VideoCount { get; }
     }
 }

@@ -12,6 +12,7 @@ namespace AndroidConnection
     using System.Xml;
     using ZALRELIN.Device;
     using ZALRELIN.Device.Android.Protocols.Packets;
+    using StringTable = A.ResourceStrings;
 
     /// <summary>
     /// Keeps one TCP session with the helper service. A reader thread parses the XML stream, a

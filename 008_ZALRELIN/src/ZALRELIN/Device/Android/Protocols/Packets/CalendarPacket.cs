@@ -90,7 +90,7 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
 		/// The serializer never writes or reads the four repeat fields.
 		/// </summary>
 		[XmlIgnore]
-		public EventRepeatType repeat;
+		public CalendarEventRepeatType repeat;
 		[XmlIgnore]
 		public int interval;
 		[XmlIgnore]
@@ -107,7 +107,7 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
 		public int allday;
 		public int hasalarm;
 
-		public EventStatus status;
+		public CalendarEventStatus status;
 		public int visibility;
 		public string duration;//event duration
 

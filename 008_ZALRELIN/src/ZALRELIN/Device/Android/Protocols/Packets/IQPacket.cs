@@ -1,4 +1,5 @@
 using System.Xml;
+using A;
 using ZALRELIN.Device.Android.Util.Streams;
 
 namespace ZALRELIN.Device.Android.Protocols.Packets

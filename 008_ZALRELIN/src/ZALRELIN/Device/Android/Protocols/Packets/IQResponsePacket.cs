@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using A;
 using ZALRELIN.Device.Android.Util.Streams;
 
 namespace ZALRELIN.Device.Android.Protocols.Packets

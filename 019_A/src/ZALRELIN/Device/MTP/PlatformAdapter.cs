@@ -46,9 +46,8 @@ namespace ZALRELIN.Device.MTP
                 {
                     // Each raw-device entry is read at base + index * struct size from the array
                     // libmtp returned. For example, with a 16-byte struct the third entry starts
-                    // at base + 32. The pointer goes through ToInt32, so this arithmetic is only
-                    // correct while addresses fit in 32 bits.
-                    devEntry = (LIBMTP_raw_device_struct)Marshal.PtrToStructure((IntPtr)(pdevice.ToInt32() + Marshal.SizeOf(devEntry) * i), typeof(LIBMTP_raw_device_struct));
+                    // at base + 32.
+                    devEntry = (LIBMTP_raw_device_struct)Marshal.PtrToStructure((IntPtr)(pdevice.ToInt64() + Marshal.SizeOf(devEntry) * i), typeof(LIBMTP_raw_device_struct));
                     prawdevices.Add(devEntry);
                 }
             }

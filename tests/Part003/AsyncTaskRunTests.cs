@@ -44,6 +44,34 @@ namespace Tests.Part003
             Assert.Equal(SyncResult.Cancelled, task.SyncResult);
         }
 
+        class CountingTask : A.ITK
+        {
+            public int Runs;
+            public SyncResult Seen = SyncResult.Unknown;
+
+            protected override bool I(object state)
+            {
+                Runs++;
+                return true;
+            }
+
+            protected override void HB(SyncCompletedEventArgs e)
+            {
+                Seen = e.Result;
+                base.HB(e);
+            }
+        }
+
+        [Fact]
+        public void ObfuscatedTaskRunsItsWorkOverrideAndCompletionHook()
+        {
+            var task = new CountingTask();
+
+            Assert.True(task.IB(true));
+            Assert.Equal(1, task.Runs);
+            Assert.Equal(SyncResult.Success, task.Seen);
+        }
+
         [Fact]
         public void WorkThatThrowsFailsWithTheExceptionMessage()
         {

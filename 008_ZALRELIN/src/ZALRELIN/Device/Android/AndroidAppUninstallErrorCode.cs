@@ -1,5 +1,4 @@
 using ZALRELIN.Common;
-using ZALRELIN.Data;
 
 namespace ZALRELIN.Device.Android
 {

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface ICalendarManager
+    {
+        ICalendarEventList Events { get; }
+        ICalendarList Calendars { get; }
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler completed, object userState);
+        IAsyncTask ClearAll(SyncCompletedHandler callback, object userState);
+    }
+}

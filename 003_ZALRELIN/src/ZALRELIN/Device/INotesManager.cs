@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface INotesManager
+    {
+        INoteItemList Notes { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+
+namespace ZALRELIN.Device
+{
+    public interface IReminderManager
+    {
+    }
+}

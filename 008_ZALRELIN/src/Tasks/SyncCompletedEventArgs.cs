@@ -1,7 +1,7 @@
 namespace Tasks
 {
     using System;
-    using ZALRELIN.Device;
+    using AndroidConnection;
 
     /// <summary>
     /// The state a reply from the device-side service leaves a sync in.

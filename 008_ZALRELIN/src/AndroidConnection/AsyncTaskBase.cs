@@ -1,14 +1,15 @@
-namespace ZALRELIN.Device
+namespace AndroidConnection
 {
     using System;
     using System.ComponentModel;
     using System.Threading;
     using Tasks;
+    using ZALRELIN.Device;
 
     public delegate void AsyncTaskCallback(object sender, AsyncTaskCompletedEventArgs e);
 
     /// <summary>
-    /// A task that a caller may start and wait on.
+    /// A request that the connection runs and its caller may wait on.
     /// </summary>
     public interface IAsyncTaskControl
     {

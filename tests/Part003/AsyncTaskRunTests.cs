@@ -73,6 +73,21 @@ namespace Tests.Part003
         }
 
         [Fact]
+        public void NewTaskHandsItsArgumentsToTheWorkWhenStarted()
+        {
+            string seen = null;
+            var task = AsyncTask.NewTask<string, int>("join", (t, text, count) =>
+            {
+                seen = text + count;
+                return true;
+            }, "a", 2, null, null);
+
+            Assert.Null(seen);
+            Assert.True(task.Start(true));
+            Assert.Equal("a2", seen);
+        }
+
+        [Fact]
         public void WorkThatThrowsFailsWithTheExceptionMessage()
         {
             var task = new AsyncTask((t, state) => { throw new InvalidOperationException("no device"); }, null);

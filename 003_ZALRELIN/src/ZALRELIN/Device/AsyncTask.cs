@@ -23,6 +23,8 @@ namespace ZALRELIN.Device
 		/// ends.
 		/// </summary>
 		private IAsyncTask[] childTasks = null;
+
+		private string caption = string.Empty;
 		#endregion
 
 		#region init
@@ -248,6 +250,41 @@ namespace ZALRELIN.Device
 				this.childTasks = null;
 			}
 		}
+
+		#region NewTask
+		/// <summary>
+		/// Makes a task, not yet started, that runs the work with the given arguments; the
+		/// caption names the task.
+		/// </summary>
+		public static AsyncTask NewTask(string caption, AsyncTaskWorkCallback work, object workUserState, SyncCompletedHandler completed, object userState)
+		{
+			AsyncTask task = new AsyncTask(work, workUserState, completed, userState);
+			task.caption = caption;
+			return task;
+		}
+
+		public static AsyncTask NewTask(string caption, AsyncTaskFunction work, SyncCompletedHandler completed, object userState)
+		{
+			return NewTask(caption, (task, state) => work(task), null, completed, userState);
+		}
+
+		public static AsyncTask NewTask<T1>(string caption, AsyncTaskFunction<T1> work, T1 arg1, SyncCompletedHandler completed, object userState)
+		{
+			return NewTask(caption, (task, state) => work(task, arg1), null, completed, userState);
+		}
+
+		public static AsyncTask NewTask<T1, T2>(string caption, AsyncTaskFunction<T1, T2> work, T1 arg1, T2 arg2, SyncCompletedHandler completed, object userState)
+		{
+			return NewTask(caption, (task, state) => work(task, arg1, arg2), null, completed, userState);
+		}
+
+		public static AsyncTask NewTask<T1, T2, T3>(string caption, AsyncTaskFunction<T1, T2, T3> work, T1 arg1, T2 arg2, T3 arg3, SyncCompletedHandler completed, object userState)
+		{
+			return NewTask(caption, (task, state) => work(task, arg1, arg2, arg3), null, completed, userState);
+		}
+
+		public string Caption { get { return this.caption; } }
+		#endregion
 
 		#region Start
         /// <summary>

@@ -406,6 +406,11 @@ namespace ZALRELIN.Device
 		#endregion
 
 		#region GetCompltedEventArgs
+		public SyncCompletedEventArgs GetCompletedEventArgs(Boolean isSucceed)
+		{
+			return GetCompltedEventArgs(isSucceed);
+		}
+
 		public SyncCompletedEventArgs GetCompltedEventArgs()
 		{
 			return GetCompltedEventArgs(this.SyncResult);

@@ -65,6 +65,45 @@ namespace ZALRELIN.Device.Backup
 			return task;
 		}
 
+		protected StatItem statItem = new StatItem();
+
+		public IStatItem StatItem
+		{
+			get { return this.statItem; }
+		}
+
+		/// <summary>
+		/// A loaded list counts at once; otherwise the list is loaded and OnStatLoaded counts it
+		/// before the caller's handler runs.
+		/// </summary>
+		public IAsyncTask LoadStat(SyncCompletedHandler completed, object userState)
+		{
+			if (this.syncState == SyncState.Loaded)
+			{
+				this.OnStatLoaded(this, new SyncCompletedEventArgs(null, SyncResult.Success, 0, string.Empty));
+				return new DummyAsyncTask(true, completed, userState);
+			}
+			this.statItem.statState = SyncState.Loading;
+			return this.Load(new SyncCompletedHandler(this.OnStatLoaded) + completed, userState);
+		}
+
+		/// <summary>
+		/// Counts the items of a successful load; a failed load keeps the earlier figures.
+		/// </summary>
+		protected virtual void OnStatLoaded(object sender, SyncCompletedEventArgs e)
+		{
+			if (e.Result == SyncResult.Success)
+			{
+				this.statItem.Count = this.Count;
+				this.statItem.statState = SyncState.Loaded;
+				this.statItem.IsDirtied = false;
+			}
+			else
+			{
+				this.statItem.statState = SyncState.Error;
+			}
+		}
+
 		/// <summary>
 		/// Explicit implementation exposes the version kept by the base list, since this class has
 		/// no counter of its own.

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Zip;
 
 namespace ZALRELIN.Device.Backup
 {
-    using IO;
     using Serialization;
-    using Xml;
 
     /// <summary>
     /// Keeps the list of voice recordings in the backup store and loads or saves it as one plist

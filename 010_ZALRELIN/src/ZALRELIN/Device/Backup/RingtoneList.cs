@@ -4,7 +4,6 @@ using System.IO;
 
 namespace ZALRELIN.Device.Backup
 {
-    using IO;
     using Serialization;
 
     /// <summary>

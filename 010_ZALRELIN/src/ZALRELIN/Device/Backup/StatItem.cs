@@ -7,6 +7,11 @@ namespace ZALRELIN.Device.Backup
 		/// </summary>
 		private long size;
 		private int count;
+		/// <summary>
+		/// Where the figures stand: loading, loaded or failed.
+		/// </summary>
+		internal SyncState statState;
+		public bool IsDirtied { get; set; }
 		public long	Size						{ get { return this.size; } set { this.size = value; } }
 		public int	Count						{ get { return this.count; } set { this.count = value; } }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO.Streams;
 
 namespace ZALRELIN.Device.Backup
 {

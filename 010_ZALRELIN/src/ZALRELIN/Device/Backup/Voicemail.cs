@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Tasks;
 
 namespace ZALRELIN.Device.Backup
 {

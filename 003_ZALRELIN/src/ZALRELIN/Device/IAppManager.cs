@@ -1,12 +1,7 @@
-using System;
-using System.Collections;
-using System.Drawing;
-using System.IO;
-
 namespace ZALRELIN.Device
 {
     public interface IAppManager
     {
-
+        bool IsAllowUnMarketInstall { get; }
     }
 }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
 
 namespace ZALRELIN.Device
 {
@@ -12,5 +8,6 @@ namespace ZALRELIN.Device
         void RemoveAt(int index);
         ICalendarEvent this[int index] { get; }
         ICalendarEvent Find(int id);
+        ICalendarEvent Add();
     }
 }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
 
 namespace ZALRELIN.Device
 {
@@ -11,5 +7,7 @@ namespace ZALRELIN.Device
         int Count { get; }
         void RemoveAt(int index);
         ICalendar this[int index] { get; }
+        ICalendar Find(int id);
+        ICalendar Add();
     }
 }

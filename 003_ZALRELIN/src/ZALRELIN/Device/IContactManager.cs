@@ -1,8 +1,3 @@
-using System;
-using System.Collections;
-using System.Drawing;
-using System.IO;
-
 namespace ZALRELIN.Device
 {
     public interface IContactManager

@@ -1,7 +1,4 @@
 using System;
-using System.Collections;
-using System.Drawing;
-using System.IO;
 
 namespace ZALRELIN.Device
 {

@@ -1,6 +1,3 @@
-using System;
-using System.Collections;
-using System.Drawing;
 using System.IO;
 
 namespace ZALRELIN.Device

@@ -202,7 +202,7 @@ namespace ZALRELIN.Device
             }
             // On other systems a task that is already finished is returned, with false as its
             // result.
-            return new DummyAsyncTask(false, null);
+            return new DummyAsyncTask(false, (SyncCompletedHandler)null, null);
         }
 
         public bool Eject(EjectDeviceOptions options)
@@ -596,7 +596,7 @@ namespace ZALRELIN.Device
         {
             get
             {
-                return DeviceHelper.GetDeviceNodeStatus(id);
+                return (DeviceNodeStatus)DeviceHelper.GetDeviceNodeStatus(id);
             }
         }
 
@@ -620,7 +620,7 @@ namespace ZALRELIN.Device
         /// </summary>
         public USBConnectionStatus ConnectionStatus
         {
-            get { return DeviceHelper.GetDeviceNodeConnectionStatus(id); }
+            get { return (USBConnectionStatus)DeviceHelper.GetDeviceNodeConnectionStatus(id); }
         }
 
         /// <summary>
@@ -633,7 +633,7 @@ namespace ZALRELIN.Device
                 DeviceHelper.USB_DEVICE_NODE_INFO info;
                 if (DeviceHelper.GetDeviceNodeInfo(id, out info))
                 {
-                    return info.Speed;
+                    return (USBDeviceSpeed)info.Speed;
                 }
                 return USBDeviceSpeed.None;
             }
@@ -644,7 +644,7 @@ namespace ZALRELIN.Device
         /// </summary>
         public DeviceNodeCapacility Capacility
         {
-            get { return DeviceHelper.GetDeviceNodeCapacility(id); }
+            get { return (DeviceNodeCapacility)DeviceHelper.GetDeviceNodeCapacility(id); }
         }
 
         /// <summary>

@@ -771,7 +771,7 @@ namespace ZALRELIN.Device.Connection
 			add
 			{
 				connectStepChanged += value;
-				var task2 = this.connectTask;
+				var task2 = this.connectTask as AsyncTask;
 				if (value != null && task2 != null && task2.State == AsyncTaskState.Running) {
 					task2.StepChanged -= OnConnectTaskStepChanged;
 					task2.StepChanged += OnConnectTaskStepChanged;

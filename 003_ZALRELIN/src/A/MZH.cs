@@ -8,5 +8,6 @@ namespace A
         BAI this[ int index ] { get; }
         BAI get_SN(int index);
         BAI OD(int id);
+        BAI OD(string I);
     }
 }

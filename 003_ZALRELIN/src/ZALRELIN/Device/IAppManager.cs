@@ -3,5 +3,6 @@ namespace ZALRELIN.Device
     public interface IAppManager
     {
         bool IsAllowUnMarketInstall { get; }
+        IAppItemList Applications { get; }
     }
 }

@@ -12,5 +12,6 @@ namespace ZALRELIN.Device
         void RemoveAt(int index);
         IAudio this[int index] { get; }
         IAudio Add(string destFileName);
+        IAudio Find(object id);
     }
 }

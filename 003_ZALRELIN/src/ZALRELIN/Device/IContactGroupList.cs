@@ -9,5 +9,6 @@ namespace ZALRELIN.Device
         void RemoveAt(int index);
         IContactGroup Find(string name);
         IContactGroup Add();
+        IContactGroup Find(int id);
     }
 }

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace ZALRELIN.Device
 {
-    public interface IDeviceInfo
+    public interface IDeviceInfo : IDeviceBaseInfo
     {
         string DisplayName { get; }
         string CustomName { get; }
@@ -37,5 +37,6 @@ namespace ZALRELIN.Device
         bool IsUnknown { get; }
         event EventHandler Changed;
         IAsyncTask Load(SyncCompletedHandler callback, object userState);
+        DeviceDriverInstallState DriverInstallState { get; }
     }
 }

@@ -5,7 +5,7 @@ namespace ZALRELIN.Device
         IPhotoList Items { get; }
         string Path { get; }
         MediaFolderCategory Category { get; }
-        int Id { get; }
+        object Id { get; }
         void AcceptChanges();
         void RejectChanges();
         string Title { get; }

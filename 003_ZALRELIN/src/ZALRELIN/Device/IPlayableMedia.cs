@@ -8,5 +8,10 @@ namespace ZALRELIN.Device
         string Album { get; }
         string Genre { get; }
         int Year { get; }
+        string Path { get; }
+        string FileName { get; }
+        long Size { get; }
+        string Title { get; }
+        MediaCategoryType Category { get; }
     }
 }

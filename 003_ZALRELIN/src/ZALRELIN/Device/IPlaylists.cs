@@ -13,5 +13,7 @@ namespace ZALRELIN.Device
         IPlaylist this[int index] { get; }
         MobileSyncMethods SupportSyncMethods { get; }
         IPlaylist Add(string name);
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler callback, object userState);
     }
 }

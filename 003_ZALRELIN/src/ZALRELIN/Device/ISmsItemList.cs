@@ -11,5 +11,7 @@ namespace ZALRELIN.Device
         void Clear();
         bool Remove(ISmsItem value);
         void RemoveAt(int index);
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler callback, object userState);
     }
 }

@@ -14,5 +14,9 @@ namespace ZALRELIN.Device
         bool Remove(ISmsThread value);
         void RemoveAt(int index);
         MobileSyncMethods SupportSyncMethods { get; }
+        SyncState SyncState { get; }
+        IAsyncTask Load(SyncCompletedHandler callback, object userState);
+        void CopyTo(ISmsThread[] array, int arrayIndex);
+        ISmsThread Find(string[] numbers);
     }
 }

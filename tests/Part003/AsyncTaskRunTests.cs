@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Xunit;
 using ZALRELIN.Device;
@@ -85,6 +86,38 @@ namespace Tests.Part003
             Assert.Null(seen);
             Assert.True(task.Start(true));
             Assert.Equal("a2", seen);
+        }
+
+        [Fact]
+        public void WeightedStepsAnnounceThemselvesAndFillTheirShareOfProgress()
+        {
+            var steps = new List<object>();
+            var seen = new List<int>();
+            var task = new AsyncTask((t, state) =>
+            {
+                t.OnStepChanged(0.1);
+                var child = new AsyncTask((c, s) => { c.OnProgress(50); return true; }, null);
+                return t.ExecuteTask(child, "Download", TaskStep.DownloadDriver, 0.8);
+            }, null);
+            task.StepChanged += (s, e) => steps.Add(e.Value);
+            task.ProgressChanged += (s, e) => seen.Add(e.ProgressPercentage);
+
+            Assert.True(task.Start(true));
+            Assert.Equal(new object[] { TaskStep.DownloadDriver }, steps);
+            Assert.Equal(new[] { 0, 10, 50, 90, 100 }, seen);
+        }
+
+        [Fact]
+        public void AStepHandlerThatCancelsStopsTheTask()
+        {
+            bool childRan = false;
+            var task = new AsyncTask((t, state) =>
+                t.ExecuteTask(new AsyncTask((c, s) => childRan = true, null), "NeedUnlock", TaskStep.NeedUnlock, 0.5), null);
+            task.StepChanged += (s, e) => e.Cancel = true;
+
+            Assert.False(task.Start(true));
+            Assert.False(childRan);
+            Assert.True(task.IsCancelled);
         }
 
         [Fact]

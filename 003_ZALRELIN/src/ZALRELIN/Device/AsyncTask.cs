@@ -25,6 +25,13 @@ namespace ZALRELIN.Device
 		private IAsyncTask[] childTasks = null;
 
 		private string caption = string.Empty;
+
+		/// <summary>
+		/// Share of the work (0 to 1) that the finished weighted steps make up, and the share given
+		/// to the weighted step now running (0 when none runs).
+		/// </summary>
+		private double stepBase = 0;
+		private double stepWeight = 0;
 		#endregion
 
 		#region init
@@ -286,6 +293,86 @@ namespace ZALRELIN.Device
 		public string Caption { get { return this.caption; } }
 		#endregion
 
+		#region Steps
+		/// <summary>
+		/// Raised when the work reaches a named step; a handler that sets Cancel cancels the task.
+		/// </summary>
+		public event AsyncTaskStepEventHandler StepChanged;
+
+		/// <summary>
+		/// Tells the StepChanged handlers that the work reached the step; false when a handler
+		/// cancelled the task.
+		/// </summary>
+		public bool OnStepChanging(string name, object value)
+		{
+			return this.OnStepChanging(name, value, string.Empty);
+		}
+
+		public bool OnStepChanging(string name, object value, string valueName)
+		{
+			AsyncTaskStepEventArgs e = new AsyncTaskStepEventArgs(this, name, value, valueName, TaskCompletedStatus.Success);
+			AsyncTaskStepEventHandler handler = this.StepChanged;
+			if (handler != null)
+			{
+				handler(this, e);
+			}
+			if (e.Cancel)
+			{
+				this.Cancel();
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Counts a share (0 to 1) of the work as done and reports the progress reached.
+		/// </summary>
+		public void OnStepChanged(double weight)
+		{
+			this.stepBase = Math.Min(1.0, this.stepBase + weight);
+			int percent = (int)(this.stepBase * 100);
+			if (percent > this.LastPercent)
+			{
+				OnProgress(percent);
+			}
+		}
+
+		public bool ExecuteTask(IAsyncTask task, double weight)
+		{
+			return this.ExecuteTask(task, null, null, string.Empty, weight);
+		}
+
+		public bool ExecuteTask(IAsyncTask task, string name, object value, double weight)
+		{
+			return this.ExecuteTask(task, name, value, string.Empty, weight);
+		}
+
+		/// <summary>
+		/// Runs the task as a step that makes up the given share of this task's work: the step is
+		/// announced first (when it has a name or value), the task's progress fills the share, and
+		/// the share counts as done when it ends.
+		/// </summary>
+		public bool ExecuteTask(IAsyncTask task, string name, object value, string valueName, double weight)
+		{
+			if ((!string.IsNullOrEmpty(name) || value != null) && !this.OnStepChanging(name, value, valueName))
+			{
+				return false;
+			}
+			bool result;
+			this.stepWeight = weight;
+			try
+			{
+				result = this.ExecuteTask(task);
+			}
+			finally
+			{
+				this.stepWeight = 0;
+			}
+			this.OnStepChanged(weight);
+			return result;
+		}
+		#endregion
+
 		#region Start
         /// <summary>
         /// Only the first call starts work; later calls just block until the task is done and
@@ -492,7 +579,12 @@ namespace ZALRELIN.Device
 		{
 			int curStepProgress = Math.Min(100, percent);
 			int totalStepPercent;
-			if (this.stepCount > 0)
+			if (this.stepWeight > 0)
+			{
+				// A weighted step fills its share: base 0.1, weight 0.8, child at 50% gives 50%.
+				totalStepPercent = Math.Min(100, (int)((this.stepBase + this.stepWeight * curStepProgress / 100.0) * 100));
+			}
+			else if (this.stepCount > 0)
 			{
 				// Example: stepCount 4, stepIndex 1, current step at 50% gives (100 + 50) / 4 =
 				// 37%.

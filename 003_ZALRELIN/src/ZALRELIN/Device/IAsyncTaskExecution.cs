@@ -13,5 +13,15 @@ namespace ZALRELIN.Device
         bool ExecuteTask(AsyncTask task);
 
         bool WaitTaskDone(IAsyncTask task, int millisecondsTimeout);
+
+        bool ExecuteTask(IAsyncTask task, double weight);
+
+        bool ExecuteTask(IAsyncTask task, string name, object value, double weight);
+
+        bool ExecuteTask(IAsyncTask task, string name, object value, string valueName, double weight);
+
+        bool OnStepChanging(string name, object value);
+
+        void OnStepChanged(double weight);
     }
 }

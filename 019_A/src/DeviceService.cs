@@ -514,7 +514,7 @@ namespace A
 					}
 					// A service already Running is reported as success without waiting; other
 					// states report whether it is running now.
-					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Running, HEE.I);
+					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Running, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
 				}
 			}
 			catch (System.Exception exception)
@@ -567,7 +567,7 @@ namespace A
 							break;
 						}
 					}
-					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Stopped, HEE.I);
+					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Stopped, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
 				}
 			}
 			catch (System.Exception exception)
@@ -596,7 +596,7 @@ namespace A
 				startInfo.Arguments = NCE.I(6721);
 				return Launch(startInfo);
 			}
-			return new TTK(false, HEE.I);
+			return new TTK(false, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
 		}
 
 		public static AGK Z(System.String target)

@@ -19,7 +19,8 @@ namespace Tests.Part003
             Assert.True(task.Start());
             Assert.True(task.WaitDone(5000));
             Assert.True(done.WaitOne(5000));
-            Assert.Equal(SyncResult.Success, seen.Result);
+            Assert.True(seen.IsSuccessCompleted);
+            Assert.Same(task, seen.Task);
             Assert.Equal("mine", seen.UserState);
         }
 

@@ -429,6 +429,14 @@ namespace ZALRELIN.Device
 			return false;
 		}
 
+		/// <summary>
+		/// Runs the work on the calling thread and tells whether it succeeded.
+		/// </summary>
+		public Boolean Run()
+		{
+			return Start(true);
+		}
+
 		public Boolean Start()
 		{
             return Start(false);

@@ -424,7 +424,9 @@ namespace ZALRELIN.Device
 
 		public SyncCompletedEventArgs GetCompltedEventArgs(SyncResult syncResult)
 		{
-			return new SyncCompletedEventArgs(this.userState, this.syncObject, syncResult, this.errorCode, this.errorText, this.error, this.lastPercent, this.Result);
+			SyncCompletedEventArgs e = new SyncCompletedEventArgs(this.userState, this.syncObject, syncResult, this.errorCode, this.errorText, this.error, this.lastPercent, this.Result);
+			e.Task = this;
+			return e;
 		}
 		#endregion
 

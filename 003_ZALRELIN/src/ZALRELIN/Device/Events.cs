@@ -121,6 +121,19 @@ namespace ZALRELIN.Device
             }
         }
 
+        public bool IsSuccessCompleted
+        {
+            get
+            {
+                return this.result == ZALRELIN.Device.SyncResult.Success;
+            }
+        }
+
+        /// <summary>
+        /// The task that completed, when a task made these arguments.
+        /// </summary>
+        public IAsyncTask Task { get; internal set; }
+
         public object UserState
         {
             get
@@ -205,8 +218,10 @@ namespace ZALRELIN.Device
         /// </summary>
         public SyncCompletedEventArgs Clone(object newUserState)
         {
-            return new SyncCompletedEventArgs(newUserState, this.SyncObject, this.Result,
+            SyncCompletedEventArgs clone = new SyncCompletedEventArgs(newUserState, this.SyncObject, this.Result,
                 this.ErrorCode, this.ErrorText, error, this.progressPercentage, this.syncResult);
+            clone.Task = this.Task;
+            return clone;
         }
     }
 

@@ -82,6 +82,15 @@ namespace ZALRELIN.Device
         /// Gets the child device list.
         /// </summary>
         IDeviceNodeInfoList Children { get; }
+        string ParentId { get; }
+        int Address { get; }
+        string Manufacturer { get; }
+        string Product { get; }
+        IDeviceNodeInfo WpdNode { get; }
+        string WpdId { get; }
+        string PhysicalDeviceObjectName { get; }
+        string[] OldIds { get; }
+        bool IsAvailable { get; }
         #endregion
 
         /// <summary>

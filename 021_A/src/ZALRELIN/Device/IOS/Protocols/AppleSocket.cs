@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 namespace ZALRELIN.Device.IOS.Protocols
 {
-    public class AppleSocket : IDisposable
+    public partial class AppleSocket : IDisposable
     {
         public const int SOCKET_SEND_RECV_SIZE = 65536;
         public const int SOCKET_SEND_RECV_MAX_SIZE = 268435456;//256MB
@@ -283,7 +283,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                 {
                     var str = String.Format("Service {0} Send Error {1}", name, ex);
                     Loger.WriteLine(str, LogLevel.ERROR);
-                    throw new MobileIOException(str, ex);
+                    throw new MobileIOException(str);
                 }
                 else
                 {
@@ -391,7 +391,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                 {
                     var str = String.Format("Service {0} Receive Error {1}", name, ex);
                     Loger.WriteLine(str, LogLevel.ERROR);
-                    throw new MobileIOException(str, ex);
+                    throw new MobileIOException(str);
                 }
             }
 

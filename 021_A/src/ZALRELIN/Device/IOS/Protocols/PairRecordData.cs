@@ -153,10 +153,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                     {
                         certs = new X509Certificate2Collection();
 
-                        X509Certificate2 cert = new X509Certificate2(CertificateUtils.ParsePemData(rootCertificate));
-
-                        RSACryptoServiceProvider key = CertificateUtils.GetRSAServiceProvider(rootPrivateKey);
-                        cert.PrivateKey = key;
+                        X509Certificate2 cert = CertificateUtils.GetCertificateWithKey(rootCertificate, rootPrivateKey);
 
                         certs.Add(cert);
                     }

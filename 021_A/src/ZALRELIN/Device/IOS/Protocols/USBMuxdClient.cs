@@ -15,7 +15,7 @@ namespace ZALRELIN.Device.IOS.Protocols
     /// Client for the local USB multiplexing daemon. Each request method opens a connection, sends
     /// one message, reads one reply and closes. The same socket object is reused across calls.
     /// </summary>
-    internal class USBMuxdClient : IDisposable
+    internal partial class USBMuxdClient : IDisposable
     {
         #region Constants
 

@@ -1,7 +1,6 @@
 using System;
 
 
-using ZALRELIN.ShellControls;
 
 namespace ZALRELIN.Device.Android
 {

@@ -4,7 +4,6 @@ namespace A
 {
     public interface VGK
     {
-        SEI NHB { get; }
         int SyncVersion { get; }
     }
 }

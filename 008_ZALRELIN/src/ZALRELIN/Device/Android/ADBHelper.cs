@@ -9,7 +9,6 @@ namespace ZALRELIN.Device.Android
 	using ZALRELIN.Common;
 	using ZALRELIN.Configuration;
 
-	using WS.ICSharpCode.SharpZipLib.Zip;
 	using System.Collections.Generic;
 	using System.Collections;
 

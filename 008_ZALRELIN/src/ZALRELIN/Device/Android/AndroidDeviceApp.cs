@@ -88,13 +88,13 @@ namespace ZALRELIN.Device.Android
 					// Offline and missing device are reported by error code, not thrown.
 					if (resultStr.Contains("device offline"))
 					{
-						ErrorCode = (int)UploadAppErrorCode.AdbDeviceOffline;
+						ErrorCode = (int)AndroidAppUninstallErrorCode.DeviceOffline;
 						ErrorText = "device offline";
 						return false;
 					}
 					else if (resultStr.Contains("device not found"))
 					{
-						ErrorCode = (int)UploadAppErrorCode.AdbDeviceNotFound;
+						ErrorCode = (int)AndroidAppUninstallErrorCode.DeviceNotExists;
 						ErrorText = "device not found";
 						return false;
 					}	

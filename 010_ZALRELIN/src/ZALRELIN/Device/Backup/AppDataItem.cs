@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.Backup
 	/// Describes one app's data folder as a file-like media item, so that it can be listed, read
 	/// and saved in the same way as other device files.
 	/// </summary>
-	internal class AppDataItem : FileMedia<AppDataItemRecord>, IAppDataItem
+	internal class AppDataItem : FileMedia<AppDataItemRecord>, IAppDataItem, IFileMedia, IBaseMedia, IMobileItemSync
 	{
 		AppItem owner;
 

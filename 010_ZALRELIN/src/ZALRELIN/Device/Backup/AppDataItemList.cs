@@ -4,7 +4,7 @@ namespace ZALRELIN.Device.Backup
     /// App data entries of one app; load, save and clear finish at once, since entries are stored
     /// within the Apps index.
     /// </summary>
-    internal class AppDataItemList : DataItemList<AppDataItem, IAppDataItem>, IAppDataItemList
+    internal class AppDataItemList : DataItemList<AppDataItem, IAppDataItem>, IAppDataItemList, IMobileReadSync
     {
         private AppItem owner;
         private SyncState syncState;

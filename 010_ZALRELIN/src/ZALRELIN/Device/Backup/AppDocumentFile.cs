@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Backup
     /// <summary>
     /// A document on mobile appliation.
     /// </summary>
-    internal class AppDocumentFile : FileMedia<AppDocumentFileRecord>, IAppDocumentFile
+    internal class AppDocumentFile : FileMedia<AppDocumentFileRecord>, IAppDocumentFile, IFileMedia, IBaseMedia, IMobileItemSync
     {
         private AppDocumentItem owner;
         private string localPath;

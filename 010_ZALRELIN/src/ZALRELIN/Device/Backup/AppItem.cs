@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
     /// A backed-up app package stored as a file, with its app data entries and metadata kept in the
     /// record.
     /// </summary>
-    internal class AppItem : FileMedia<AppRecord>, IDeviceAppItem
+    internal class AppItem : FileMedia<AppRecord>, IDeviceAppItem, IFileMedia, IBaseMedia, IAppDataAppItem, IMobileItemSync
     {
         private AppManager owner;
 

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
     /// MIME type and media type.
     /// </summary>
     internal class Attachment : FileMedia<MsgAttachmentRecord>,
-        IAttachment
+        IAttachment, IFileMedia, IBaseMedia, IObjectIdKeyDataItem, IMobileItemSync
     {
         private SmsItem owner;
         

@@ -38,12 +38,43 @@ namespace ZALRELIN.Device.Backup
         public BackupDevice(string path, string password, BackupRestoreMode mode)
         {
             connection = new Connection(this, path, password, mode);
+            HookConnection();
         }
 
         public BackupDevice(ArchiveInfo archiveInfo, BackupRestoreMode mode)
         {
             connection = new Connection(archiveInfo, mode);
+            HookConnection();
         }
+
+        /// <summary>
+        /// The connection's events reach the device's handlers with the device as sender.
+        /// </summary>
+        private void HookConnection()
+        {
+            connection.Connected += (sender, e) => Raise(Connected, e);
+            connection.DisConnected += (sender, e) => Raise(DisConnected, e);
+            connection.BeginConnected += (sender, e) => Raise(BeginConnected, e);
+            connection.EndConnected += (sender, e) => Raise(EndConnected, e);
+        }
+
+        private void Raise(EventHandler handler, EventArgs e)
+        {
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        public event EventHandler Connected;
+        public event EventHandler DisConnected;
+        public event EventHandler BeginConnected;
+        public event EventHandler EndConnected;
+
+        /// <summary>
+        /// A backup file never shuts down, so this is never raised.
+        /// </summary>
+        public event DeviceShutdowningEventHandler Shutdowning;
 
         /// <summary>
         /// The finalizer releases nothing; managed parts are only disposed through Dispose().
@@ -81,9 +112,89 @@ namespace ZALRELIN.Device.Backup
             return async.WaitDone();
         }
 
-        public void DisConnect()
+        public bool DisConnect()
         {
             this.connection.DisConnect(null, null);
+            return true;
+        }
+
+        public IAsyncTask BeginConnect(AsyncCallback callback, object state)
+        {
+            AsyncTask task = new AsyncTask((t, userState) => Connect(), null, callback, state);
+            task.Start();
+            return task;
+        }
+
+        public IAsyncTask WaitReady(WaitReadyState expectState, SyncCompletedHandler callback, object state)
+        {
+            return this.connection.WaitReady(expectState, ConnectionOptions.None, callback, state);
+        }
+
+        public bool IsOnline
+        {
+            get { return this.connection.IsOnline; }
+        }
+
+        public DeviceConnectionStatus Status
+        {
+            get { return this.connection.Status; }
+        }
+
+        public DeviceConnectionMode ConnectionMode
+        {
+            get { return this.connection.ConnectionMode; }
+        }
+
+        /// <summary>
+        /// The path of the backup file.
+        /// </summary>
+        public string Address
+        {
+            get { return this.connection.Path; }
+        }
+
+        /// <summary>
+        /// While set, the connection holds back its events.
+        /// </summary>
+        public bool IsBlockingEvents
+        {
+            get { return this.connection.IsPreventingEvents; }
+            set
+            {
+                if (value)
+                    this.connection.BeginPreventEvents();
+                else
+                    this.connection.EndPreventEvents();
+            }
+        }
+
+        /// <summary>
+        /// A backup file takes data as it is, so there is no restore mode to enter or leave.
+        /// </summary>
+        public bool EnterRestoreMode()
+        {
+            return true;
+        }
+
+        public bool LeaveRestoreMode()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// A file cannot be rebooted.
+        /// </summary>
+        public bool Reboot()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// A backup file is not erased through the device.
+        /// </summary>
+        public IWipeManager WipeManager
+        {
+            get { return null; }
         }
 
         public System.Drawing.Bitmap GetScreenshot()

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Backup
 	/// Bookmark held in the backup store; every property reads and writes the wrapped
 	/// BookmarkRecord, so Record must be set before any property is used.
 	/// </summary>
-	class Bookmark : ZALRELIN.Device.Backup.DeviceObject<ZALRELIN.Device.Backup.Serialization.BookmarkRecord>,IBookmark
+	class Bookmark : ZALRELIN.Device.Backup.DeviceObject<ZALRELIN.Device.Backup.Serialization.BookmarkRecord>,IBookmark, IMobileItemSync
 	{
         private ZALRELIN.Device.Backup.BookmarkManager owner;
 

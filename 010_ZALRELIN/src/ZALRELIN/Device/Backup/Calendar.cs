@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.Backup
     /// <summary>
     /// Calendar entry; Title is stored in the record's Name field.
     /// </summary>
-    class Calendar : DeviceObject<CalendarRecord>, ICalendar
+    class Calendar : DeviceObject<CalendarRecord>, ICalendar, IMobileItemSync
     {
         private CalendarManager owner;
 

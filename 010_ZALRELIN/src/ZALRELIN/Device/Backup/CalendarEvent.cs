@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.Backup
     /// Event that keeps its duration, reminders and attendees outside the record and writes them
     /// back into it whenever Record is read.
     /// </summary>
-    class CalendarEvent : DeviceObject<CalendarEventRecord>, ICalendarEvent
+    class CalendarEvent : DeviceObject<CalendarEventRecord>, ICalendarEvent, IMobileItemSync
     {
         private CalendarManager owner;
 

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.Backup {
 	/// One call log entry wrapping its serialized record; the record stores time in UTC and
 	/// duration in seconds.
 	/// </summary>
-	internal class CallItem : DeviceObject<CalllogRecord>, ICallItem {
+	internal class CallItem : DeviceObject<CalllogRecord>, ICallItem, IMobileItemSync {
 		private CalllogManager owner;
 
 		public CallItem(CalllogManager owner, CalllogRecord callLog)

@@ -82,6 +82,39 @@ namespace ZALRELIN.Device.Backup
             get; private set;
         }
 
+        /// <summary>
+        /// A backup is not a USB device, so it has no device node to wait for.
+        /// </summary>
+        public IDeviceNodeInfo DeviceNode
+        {
+            get { return null; }
+        }
+
+        public DeviceNodeStatus ExpectInterfaceStatus
+        {
+            get { return DeviceNodeStatus.Unknown; }
+        }
+
+        public string Alias
+        {
+            get { return this.baseInfo.Alias; }
+        }
+
+        public string SmallIcon
+        {
+            get { return this.baseInfo.SmallIcon; }
+        }
+
+        public string LargeIcon
+        {
+            get { return this.baseInfo.LargeIcon; }
+        }
+
+        public bool IsUnknown
+        {
+            get { return this.baseInfo.IsUnknown; }
+        }
+
         public Version OSVersionCode
         {
             // Throws if the stored string is null, empty or not in a Version format, such as when

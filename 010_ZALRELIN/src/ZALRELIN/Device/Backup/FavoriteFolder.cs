@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.Backup
     /// One favourite photo album in a backup, holding the ids of its photos in a FavoriteItemList.
     /// </summary>
     internal class FavoriteFolder : BaseFolder<FavoriteFolderRecord>,
-        IFavoriteFolder, IMobileItemSync
+        IFavoriteFolder, IMobileItemSync, IBaseFolder
     {
         #region Construction and disposing
 

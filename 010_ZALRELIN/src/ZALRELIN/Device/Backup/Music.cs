@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.Backup
     /// A music track stored in the backup, with its record, storage medium and file access coming
     /// through the owning MusicManager.
     /// </summary>
-    internal class Music : PlayableMedia<AudioRecord>, IAudio
+    internal class Music : PlayableMedia<AudioRecord>, IAudio, IPlayableMedia, IMedia, IFileMedia, IBaseMedia, IBaseMetaInfo, IObjectIdKeyDataItem, IMobileItemSync
     {
         private MusicManager owner;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using ZALRELIN.Device.Backup.Serialization;
 
 namespace ZALRELIN.Device.Backup

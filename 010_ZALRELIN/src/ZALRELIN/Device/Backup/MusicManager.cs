@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Backup
     /// Keeps the music library of the backup in the file "Music.list" and keeps its count and total
     /// size for statistics.
     /// </summary>
-    internal class MusicManager : ReadWriteSync, IMusicManager
+    internal class MusicManager : ReadWriteSync, IMusicManager, IMobilePrepareSaveSync
     {
         private const String MusicListFileName = "Music.list";
         private BackupDevice device;

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Backup
     /// <summary>
     /// A file attached to a note; file access goes through the device of the note's manager.
     /// </summary>
-    internal class NoteAttachment : FileMedia<NoteAttachmentRecord>, INoteAttachment
+    internal class NoteAttachment : FileMedia<NoteAttachmentRecord>, INoteAttachment, IFileMedia, IBaseMedia, IMobileItemSync
     {
         private NoteItem owner;
 

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.Backup {
     /// <summary>
     /// A single photo. Its fields live in the PhotoRecord that is serialised to the list file.
     /// </summary>
-    internal class Photo : Media<PhotoRecord>, IPhoto {
+    internal class Photo : Media<PhotoRecord>, IPhoto, IMedia, IFileMedia, IBaseMedia, IMobileItemSync {
         private PhotoFolder folder;
 
         /// <summary>

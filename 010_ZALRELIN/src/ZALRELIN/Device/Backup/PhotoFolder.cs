@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.Backup {
     /// One photo folder and its photo list. The storage medium is worked out once from the path,
     /// when the folder is built.
     /// </summary>
-    internal class PhotoFolder : MediaFolder<PhotoFolderRecord>, IPhotoFolder, IPhotoAlbum {
+    internal class PhotoFolder : MediaFolder<PhotoFolderRecord>, IPhotoFolder, IPhotoAlbum, IMediaFolder, IBaseFolder, IMobileItemSync {
         private PhotoManager owner;
         private PhotoList list;
         private StoreMedium storeMedium;

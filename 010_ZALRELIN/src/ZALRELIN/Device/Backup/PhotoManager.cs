@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.Backup {
     /// Photo side of the backup device. Folders and photos are read from and written to one list
     /// file, and favourite folders load as a second step after it.
     /// </summary>
-    internal class PhotoManager : ReadWriteSync, IPhotoManager, IMobileStatistics {
+    internal class PhotoManager : ReadWriteSync, IPhotoManager, IMobileStatistics, IMobilePrepareSaveSync {
         private const string PhotoListName = "Photos.list";
         /// <summary>
         /// The leading "*" comes first in the list the host reads, alongside the named image

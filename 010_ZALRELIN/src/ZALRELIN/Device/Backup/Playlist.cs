@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Backup {
     /// A playlist stored in the playlist list file. Its items are written into the record each time
     /// Record is read.
     /// </summary>
-    internal class Playlist : DeviceObject<PlaylistRecord>, IPlaylist {
+    internal class Playlist : DeviceObject<PlaylistRecord>, IPlaylist, IObjectIdKeyDataItem, IMobileItemSync {
         Playlists owner;
         private PlaylistItems items;
         private MediaAttributes attrs

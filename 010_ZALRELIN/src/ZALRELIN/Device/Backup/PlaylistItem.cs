@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.Backup {
     /// <summary>
     /// A single playlist entry that refers to a media item by its id.
     /// </summary>
-    internal class PlaylistItem : DeviceObject<PlaylistItemRecord>, IPlaylistItem {
+    internal class PlaylistItem : DeviceObject<PlaylistItemRecord>, IPlaylistItem, IObjectIdKeyDataItem, IMobileItemSync {
         Playlist owner;
         IPlayableMedia music;
 

@@ -124,6 +124,37 @@ namespace ZALRELIN.Device.Backup
 			return bret;
 		}
 		/// <summary>
+		/// Pack needs nothing; Upload first loads what the backup holds unless it is loaded;
+		/// Overwrite clears it.
+		/// </summary>
+		public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+		{
+			switch (purpose)
+			{
+				case PurposeOfPrepareSave.Pack:
+					return new DummyAsyncTask(true, completed, userState);
+				case PurposeOfPrepareSave.Upload:
+					if (this.SyncState == SyncState.Synced)
+					{
+						return new DummyAsyncTask(true, completed, userState);
+					}
+					return this.Load(completed, userState);
+				case PurposeOfPrepareSave.Overwrite:
+					return this.ClearAll(completed, userState);
+				default:
+					throw new System.ArgumentOutOfRangeException("purpose");
+			}
+		}
+
+		/// <summary>
+		/// A backup needs no check before saving, so there is no task.
+		/// </summary>
+		public IAsyncTask CheckSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+		{
+			return null;
+		}
+
+		/// <summary>
 		/// Default clears nothing and reports success.
 		/// </summary>
 		protected virtual bool OnClear(AsyncTask task, object userState)

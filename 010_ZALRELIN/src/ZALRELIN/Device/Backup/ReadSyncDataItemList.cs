@@ -72,6 +72,11 @@ namespace ZALRELIN.Device.Backup
 			get { return this.statItem; }
 		}
 
+		public SyncState StatState
+		{
+			get { return this.statItem.statState; }
+		}
+
 		/// <summary>
 		/// A loaded list counts at once; otherwise the list is loaded and OnStatLoaded counts it
 		/// before the caller's handler runs.

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
     /// Keeps the list of voice recordings in the backup store and loads or saves it as one plist
     /// file.
     /// </summary>
-    class RecordingManager : ReadWriteSync, IRecordingManager
+    class RecordingManager : ReadWriteSync, IRecordingManager, IMobilePrepareSaveSync
     {
         private BackupDevice device;
         private RecordingList recordings;
@@ -276,7 +276,7 @@ namespace ZALRELIN.Device.Backup
     }
 
     class RecordingMedia : PlayableMedia<RecordingMediaRecord>,
-        IRecordingMedia
+        IRecordingMedia, IPlayableMedia, IMedia, IFileMedia, IBaseMedia, IBaseMetaInfo, IObjectIdKeyDataItem, IMobileItemSync
     {
         private RecordingManager owner;
 

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.Backup
 	/// Device-side reminder whose properties read and write straight through to its serializable
 	/// record.
 	/// </summary>
-	internal class Reminder : DeviceObject<ReminderRecord>, IReminder
+	internal class Reminder : DeviceObject<ReminderRecord>, IReminder, IMobileItemSync
 	{
 		ReminderManager	owner;
 		

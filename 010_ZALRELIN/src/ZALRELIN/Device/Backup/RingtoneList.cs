@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
     /// Keeps the list of ringtones in the backup store and loads or saves it as one plist file; the
     /// list itself is created once here and only cleared and refilled after that.
     /// </summary>
-    class RingtoneManager : ReadWriteSync, IRingtoneManager
+    class RingtoneManager : ReadWriteSync, IRingtoneManager, IMobilePrepareSaveSync
     {
         private const string RingtoneListFileName = "Ringtones.list";
         private BackupDevice device;

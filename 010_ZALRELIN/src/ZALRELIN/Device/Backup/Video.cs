@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
     /// A single video file stored inside a video folder.
     /// </summary>
     internal class Video : PlayableMedia<VideoRecord>,
-        IVideo
+        IVideo, IPlayableMedia, IMedia, IFileMedia, IBaseMedia, IBaseMetaInfo, IObjectIdKeyDataItem, IMobileItemSync
     {
         private VideoFolder folder;
         

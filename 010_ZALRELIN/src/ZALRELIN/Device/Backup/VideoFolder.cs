@@ -1,7 +1,6 @@
 using System.Drawing;
 
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Device.Backup.Media;
 
 namespace ZALRELIN.Device.Backup
 {
@@ -9,7 +8,7 @@ namespace ZALRELIN.Device.Backup
     /// Folder of videos; its storage slot is fixed when the folder is built from its path.
     /// </summary>
     internal class VideoFolder : MediaFolder<VideoFolderRecord>,
-        IVideoFolder
+        IVideoFolder, IMediaFolder, IBaseFolder, IMobileItemSync
     {
         private VideoManager owner;
         private VideoList list;

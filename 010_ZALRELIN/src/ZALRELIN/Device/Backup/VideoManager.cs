@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.Backup
     /// <summary>
     /// Keeps video folders and their videos, persisted together as one list file in the archive.
     /// </summary>
-    internal class VideoManager : ReadWriteSync, IVideoManager
+    internal class VideoManager : ReadWriteSync, IVideoManager, IMobilePrepareSaveSync
     {
         private const String VideoListName = "Videos.list"; 
         private BackupDevice device;

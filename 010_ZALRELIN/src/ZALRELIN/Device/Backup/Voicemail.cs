@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Backup
     /// while stepping through lists.
     /// </summary>
     [DebuggerDisplay("Number='{Number}', Name='{Name}'")]
-    internal class Voicemail: PlayableMedia<VoicemailRecord>, IVoicemail
+    internal class Voicemail: PlayableMedia<VoicemailRecord>, IVoicemail, IPlayableMedia, IMedia, IFileMedia, IBaseMedia, IBaseMetaInfo, IObjectIdKeyDataItem, IMobileItemSync
     {
         /// <summary>
         /// The owner is the only way to reach the device, so it must not be null once FileManager

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+	/// <summary>
+	/// The data folders of an app.
+	/// </summary>
+	public interface IAppDataItemList
+	{
+	}
+}

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
-using Mono.Data.Sqlite;
+using SqliteParameter = System.Data.SQLite.SQLiteParameter;
 using ZALRELIN.Common.Data;
 using ZALRELIN.Device;
 using ZALRELIN.Device.IOS;

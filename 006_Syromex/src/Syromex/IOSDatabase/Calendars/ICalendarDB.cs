@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
 using ZALRELIN.Device;
 using ZALRELIN.Common;
 

@@ -14,7 +14,7 @@ using System.Runtime.InteropServices;
 
 namespace ZALRELIN.Device.IOS
 {
-    internal static class IOSUtils
+    public static class IOSUtils
     {
         private static readonly DateTime date1904 = new DateTime(1904, 1, 1, 0, 0, 0, 0, CultureInfo.InvariantCulture.Calendar, DateTimeKind.Utc);
         private static readonly DateTime date1970 = new DateTime(1970, 1, 1, 0, 0, 0, 0, CultureInfo.InvariantCulture.Calendar, DateTimeKind.Utc);

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
 using Microsoft.Win32;
-using DORLAVIO.Utilities;
-using DORLAVIO.VirtualFS;
-using DORLAVIO.Disk;
 using ZALRELIN.Common;
-using ZALRELIN.Media;
-using ZALRELIN.IO;
 using ZALRELIN.Device;
 using ZALRELIN.Device.IOS.COM;
 using ZALRELIN.Conversion;
-using ZALRELIN.Localization;
 using System.ComponentModel;
-using ZALRELIN.Multimedia.OpenAPI;
 using ZALRELIN.Multimedia;
 
 namespace ZALRELIN.Device.IOS

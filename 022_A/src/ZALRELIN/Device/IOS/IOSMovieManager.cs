@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ZALRELIN.DataManager;
 using ZALRELIN.Device;
 using System.Data.SQLite;
 using ZALRELIN.Conversion;

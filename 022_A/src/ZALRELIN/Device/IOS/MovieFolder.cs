@@ -1,13 +1,7 @@
 using System;
 using System.Drawing;
 using MediaTagLib;
-using ZALRELIN.Core;
 using ZALRELIN.Device;
-using ZALRELIN.Formats.Avi;
-using ZALRELIN.Formats.Metadata;
-using ZALRELIN.Multimedia.Xml;
-using WulDevice;
-using WulPortable;
 
 namespace ZALRELIN.Device.IOS
 {

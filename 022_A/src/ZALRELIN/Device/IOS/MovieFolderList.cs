@@ -1,9 +1,6 @@
 using System;
-using ZALRELIN.Core;
 using ZALRELIN.Device;
 using MediaTagLib;
-using ZALRELIN.Multimedia.Xml;
-using WulPortable;
 
 namespace ZALRELIN.Device.IOS
 {

@@ -1,7 +1,5 @@
 using System;
-using ZALRELIN.Core;
 using MediaTagLib;
-using WulPortable;
 
 namespace ZALRELIN.Device.IOS
 {

@@ -2,10 +2,8 @@ using System;
 using System.Data.SQLite;
 using System.Drawing;
 
-using ZALRELIN.Data;
 using ZALRELIN.Device;
 using ZALRELIN.Device.IOS;
-using ZALRELIN.MediaTag;
 
 namespace ZALRELIN.Device.IOS
 {

@@ -1,11 +1,8 @@
 using System;
 using System.IO;
 using ZALRELIN.Common;
-using ZALRELIN.Device.Utility;
 using System.Diagnostics;
-using ZALRELIN.Common.ExternalCommand;
-using Syromex.Multimedia.MetaTags;
-using ZALRELIN.LanguageHelper;
+using AbstractMetaFile = TagLib.File;
 using Syromex.Multimedia;
 
 namespace ZALRELIN.Device.IOS.COM

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN.Device.IOS.iPod;
-using ZALRELIN.Device.IOS.MediaDB;
 using System.IO;
+using AbstractMetaFile = TagLib.File;
 using Syromex.Multimedia;
 using ZALRELIN.Device.IOS.COM;
 
@@ -285,7 +285,7 @@ namespace ZALRELIN.Device.IOS.COM
     /// stream, and CloseStream does nothing, so the caller keeps ownership and the stream stays
     /// open after parsing.
     /// </summary>
-    class MediaFile : Syromex.Multimedia.MetaTags.AbstractMetaFile.IFileAbstraction
+    class MediaFile : AbstractMetaFile.IFileAbstraction
     {
         string name;
         Stream stream;

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ZALRELIN.Device.IOS.iPod;
-using ZALRELIN.Device.IOS.MediaDB;
 using System.Drawing;
 using ZALRELIN.Common;
 using System.IO;
 using Syromex.Multimedia;
-using Syromex.Multimedia.MetaTags;
-using ZALRELIN.Device.Utility;
-using Syromex.Multimedia.MediaInfo;
+using AbstractMetaFile = TagLib.File;
 using Syromex.COM;
 
 namespace ZALRELIN.Device.IOS.COM

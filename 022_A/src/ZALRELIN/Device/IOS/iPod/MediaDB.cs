@@ -6,11 +6,9 @@ using System.Text;
 using System.Drawing;
 using Syromex.COM;
 using Syromex.Multimedia;
-using Syromex.Multimedia.MediaInfo;
-using Syromex.Multimedia.MetaTags;
+using AbstractMetaFile = TagLib.File;
 using ZALRELIN.Common;
 using ZALRELIN.Device.IOS.COM;
-using ZALRELIN.Device.IOS.Utility;
 using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.IOS.iPod

@@ -5,7 +5,6 @@ using ZALRELIN.Device;
 using ZALRELIN.Device.IOS.iPod;
 using ZALRELIN.Serialization;
 using ZALRELIN.Common;
-using ZALRELIN.Configuration;
 
 namespace ZALRELIN.Device.IOS.iPod
 {

@@ -110,15 +110,15 @@ namespace ZALRELIN.Common
             }
         }
 
-        public static string ToHexString(this byte[] data, bool lowerCase)
+        public static string ToHexString(this byte[] data, bool upperCase)
         {
-            return ToHexString(data, 0, data.Length, lowerCase);
+            return ToHexString(data, 0, data.Length, upperCase);
         }
 
-        public static string ToHexString(this byte[] data, int offset, int count, bool lowerCase)
+        public static string ToHexString(this byte[] data, int offset, int count, bool upperCase)
         {
             StringBuilder sb = new StringBuilder(count * 2);
-            string format = lowerCase ? "x2" : "X2";
+            string format = upperCase ? "X2" : "x2";
             for (int i = offset; i < offset + count; i++)
             {
                 sb.Append(data[i].ToString(format));

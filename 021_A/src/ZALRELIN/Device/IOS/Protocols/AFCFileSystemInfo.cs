@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.IOS.Protocols
     /// alone. The other details are fetched from the device on first access and cached until
     /// Refresh.
     /// </summary>
-    public class AFCFileSystemInfo : IFileSystemInfo, IFileSystemInfoLength, IFileSystemInfoExists, IFileSystemInfoName, IFileSystemInfoTime
+    public partial class AFCFileSystemInfo : IFileSystemInfo, IFileSystemInfoLength, IFileSystemInfoExists, IFileSystemInfoName, IFileSystemInfoTime
     {
         public AFCFileSystemInfo(AFCFileService service, string path)
         {

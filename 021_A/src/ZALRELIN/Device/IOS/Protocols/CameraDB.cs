@@ -6,7 +6,6 @@ using System.IO;
 using System.Xml.Serialization;
 using ZALRELIN.Common;
 using ZALRELIN.Common.Data;
-using ZALRELIN.Security.Cryptography;
 
 namespace ZALRELIN.Device.IOS.Protocols
 {

@@ -9,6 +9,7 @@ using ZALRELIN.Common;
 using ZALRELIN;
 using ZALRELIN.Configuration;
 using ZALRELIN.Serialization;
+using ZALRELIN.Device.Protocols;
 
 namespace ZALRELIN.Device.IOS.Protocols
 {

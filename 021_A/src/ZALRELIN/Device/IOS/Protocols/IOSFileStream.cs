@@ -166,7 +166,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         }
     }
 
-    public class AFCFileInfo : AFCFileSystemInfo
+    public class AFCFileInfo : AFCFileSystemInfo, IFileInfo
     {
         public AFCFileInfo(AFCFileService service, string path)
             : base(service, path)
@@ -174,7 +174,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         }
     }
 
-    public class AFCDirectoryInfo : AFCFileSystemInfo
+    public class AFCDirectoryInfo : AFCFileSystemInfo, IDirectoryInfo
     {
         public AFCDirectoryInfo(AFCFileService service, string path)
             : base(service, path)

@@ -82,8 +82,6 @@ namespace ZALRELIN.Device.IOS.Protocols
 
     public delegate void DeviceArriveEventHandler(object sender, DeviceArriveEventArgs e);
 
-    public delegate void AMDeviceListChangeEventHandler(AMDeviceListChangeEventArgs e);
-
     /// <summary>
     /// A device the multiplexing daemon reports as attached: its daemon id, USB product id, UDID
     /// and USB location. Paired and UnPaired tell of the daemon's pairing notices; Disposed of its

@@ -55,6 +55,14 @@ namespace ZALRELIN.Device.IOS.Protocols
         }
 
         /// <summary>
+        /// Sends a packet header; true when all of it was written.
+        /// </summary>
+        public bool send_packet(usbmuxd_header header)
+        {
+            return socket.FixSizeSend(header, receiveTimeout) == Marshal.SizeOf(typeof(usbmuxd_header));
+        }
+
+        /// <summary>
         /// Asks the daemon to connect this socket to a port of the device. The port goes out in
         /// network byte order, as the daemon expects: in a property list Connect message for
         /// protocol 1, else as the binary CONNECT payload (device id, port, two reserved bytes).

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.IOS.Protocols
@@ -17,6 +18,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         private AFCFileService fileService;
         private readonly Dictionary<AMDeviceResKey, object> resLocks = new Dictionary<AMDeviceResKey, object>();
         private readonly object syncObject = new object();
+        private IntPtr handle;
 
         public AMDevice(string udid)
         {
@@ -89,6 +91,23 @@ namespace ZALRELIN.Device.IOS.Protocols
                     if (pairRecord == null)
                         pairRecord = UserPref.ReadPairRecord(udid);
                     return pairRecord;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A handle that stands for this object where a handle is passed on (a GC handle, freed
+        /// on Dispose), as AFCFileService.AFCHandle does for its client.
+        /// </summary>
+        public IntPtr Handle
+        {
+            get
+            {
+                lock (syncObject)
+                {
+                    if (handle == IntPtr.Zero)
+                        handle = GCHandle.ToIntPtr(GCHandle.Alloc(this, GCHandleType.Normal));
+                    return handle;
                 }
             }
         }
@@ -225,6 +244,14 @@ namespace ZALRELIN.Device.IOS.Protocols
             {
                 service.Dispose();
             }
+            lock (syncObject)
+            {
+                if (handle != IntPtr.Zero)
+                {
+                    GCHandle.FromIntPtr(handle).Free();
+                    handle = IntPtr.Zero;
+                }
+            }
         }
     }
 
@@ -308,6 +335,34 @@ namespace ZALRELIN.Device.IOS.Protocols
                 }
                 return new Version(0, 0);
             }
+        }
+
+        /// <summary>
+        /// The device's pictures in its own colours before the plain one: the large icon's name
+        /// with "_" and the enclosure colour, then the front colour, put before its extension
+        /// ("iPhone10,3.png" gives "iPhone10,3_1.png" for colour 1). Null without an icon.
+        /// </summary>
+        public string[] GetLargeIconWithColor(string largeIcon)
+        {
+            if (string.IsNullOrEmpty(largeIcon))
+            {
+                return null;
+            }
+            System.Collections.Generic.List<string> images = new System.Collections.Generic.List<string>();
+            int dot = largeIcon.LastIndexOf('.');
+            int slash = largeIcon.LastIndexOf('/');
+            foreach (string key in new string[] { "DeviceEnclosureColor", "DeviceColor" })
+            {
+                string color = GetString(key);
+                if (!string.IsNullOrEmpty(color) && dot > slash)
+                {
+                    string image = largeIcon.Substring(0, dot) + "_" + color + largeIcon.Substring(dot);
+                    if (!images.Contains(image))
+                        images.Add(image);
+                }
+            }
+            images.Add(largeIcon);
+            return images.ToArray();
         }
 
         /// <summary>

@@ -56,6 +56,21 @@ namespace WUL.Zip
 			}
 		}
 
+		/// <summary>
+		/// False when there is no entry of that name, where SharpZipLib throws.
+		/// </summary>
+		public new bool Delete(string fileName)
+		{
+			try
+			{
+				return base.Delete(fileName);
+			}
+			catch (ZipException)
+			{
+				return false;
+			}
+		}
+
 		public new void Close()
 		{
 			base.Close();

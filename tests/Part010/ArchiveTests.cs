@@ -96,6 +96,27 @@ namespace Tests.Part010
         }
 
         [Fact]
+        public void ADeletedEntryIsGoneAfterReopening()
+        {
+            string path = Path.Combine(dir, "del.bak");
+            using (var archive = new ArchiveInfo(path, FileAccess.ReadWrite))
+            {
+                Write(archive.GetFileInfo("Calllogs.list"), new byte[] { 1 });
+                Write(archive.GetFileInfo("Messages.list"), new byte[] { 2 });
+            }
+            using (var archive = new ArchiveInfo(path, FileAccess.ReadWrite))
+            {
+                archive.GetFileInfo("Calllogs.list").Delete();
+                archive.GetFileInfo("Missing.list").Delete();
+            }
+            using (var archive = new ArchiveInfo(path, FileAccess.Read))
+            {
+                Assert.False(archive.GetFileInfo("Calllogs.list").Exists);
+                Assert.Equal(new byte[] { 2 }, Read(archive.GetFileInfo("Messages.list")));
+            }
+        }
+
+        [Fact]
         public void OpeningAMissingEntryOrAMissingArchiveThrowsFileNotFound()
         {
             string path = Path.Combine(dir, "one.bak");

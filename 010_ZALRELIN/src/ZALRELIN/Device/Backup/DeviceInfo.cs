@@ -115,6 +115,31 @@ namespace ZALRELIN.Device.Backup
             get { return this.baseInfo.IsUnknown; }
         }
 
+        string IDeviceBaseInfo.LargeIcon
+        {
+            get { return this.baseInfo.LargeIcon; }
+            set { this.baseInfo.LargeIcon = value; }
+        }
+
+        public string FriendlyName
+        {
+            get { return this.baseInfo.FriendlyName; }
+            set { this.baseInfo.FriendlyName = value; }
+        }
+
+        public string PSN
+        {
+            get { return this.baseInfo.PSN; }
+        }
+
+        /// <summary>
+        /// A backup needs no driver; the state is kept as it is set.
+        /// </summary>
+        public DeviceDriverInstallState DriverInstallState
+        {
+            get; set;
+        }
+
         public Version OSVersionCode
         {
             // Throws if the stored string is null, empty or not in a Version format, such as when

@@ -535,6 +535,21 @@ namespace ZALRELIN.Device.Backup
             }
         }
 
+        /// <summary>
+        /// Removes every file of the backup.
+        /// </summary>
+        IAsyncTask IMobileResManager.ClearAll(SyncCompletedHandler completed, object userState)
+        {
+            lock (ArchiveInfo.SyncRoot)
+            {
+                foreach (IArchiveFileInfo entry in ArchiveInfo.GetFiles(SearchOption.AllDirectories))
+                {
+                    entry.Delete();
+                }
+            }
+            return new DummyAsyncTask(true, completed, userState);
+        }
+
         public bool Rename(string ExistingFileName, string newFileName)
         {
             throw new NotSupportedException();

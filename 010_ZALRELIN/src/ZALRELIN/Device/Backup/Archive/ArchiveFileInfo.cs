@@ -83,9 +83,9 @@ namespace ZALRELIN.Device.Backup.Archive
 
 		public void Delete()
 		{
-			// The delete is done only when a host FileInfo is set. That constructor leaves archive
-			// null, so entries built from a zip are not deleted here.
-			if (fileInfo != null)
+			// Only an entry of the zip is deleted from the archive; one built from a host FileInfo
+			// has no archive.
+			if (fileInfo == null)
 			{
 				this.archive.Delete(this.FullName);
 			}

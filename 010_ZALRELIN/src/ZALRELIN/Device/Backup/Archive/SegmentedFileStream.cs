@@ -364,11 +364,24 @@ namespace ZALRELIN.Device.Backup.Archive
         }
 
         /// <summary>
-        /// Only the tracked length changes; no file is truncated or extended.
+        /// The segment holding the new end is cut there and the parts after it are deleted, so a
+        /// zip that shrinks leaves no old bytes behind its end.
         /// </summary>
         public override void SetLength(long value)
         {
             this.length = value;
+            int last = segmentSize > 0 ? (int)(value / segmentSize) : 0;
+            if (last < segments.Count)
+            {
+                segments[last].Stream.SetLength(value - (long)last * Math.Max(segmentSize, 0));
+                while (segments.Count > last + 1)
+                {
+                    Segment segment = segments[segments.Count - 1];
+                    segment.Dispose();
+                    File.Delete(segment.Path);
+                    segments.RemoveAt(segments.Count - 1);
+                }
+            }
         }
 
         public override void Write(byte[] buffer, int offset, int count)

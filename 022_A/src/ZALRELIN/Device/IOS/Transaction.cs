@@ -34,7 +34,7 @@ namespace ZALRELIN.Device.IOS
             this.mediaDB = mediaDB;
         }
 
-        public void Add(AsyncTask task)
+        void IAsyncTaskScheduler.Add(AsyncTask task)
         {
             Enqueue(task as ISchedulableAsyncTask ?? new TaskRunner(task), false);
         }
@@ -44,9 +44,9 @@ namespace ZALRELIN.Device.IOS
             Enqueue(task, false);
         }
 
-        public void Start(AsyncTask task)
+        void IAsyncTaskScheduler.Start(AsyncTask task)
         {
-            Add(task);
+            ((IAsyncTaskScheduler)this).Add(task);
         }
 
         public void AddTaskDelayCommit(AsyncTask task)

@@ -1,0 +1,113 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace ZALRELIN.Device.IOS
+{
+    /// <summary>
+    /// Count and total size of a manager's items, for example 3 items making up 4096 bytes.
+    /// </summary>
+    internal class StatItem : IStatItem
+    {
+        public StatItem()
+        {
+        }
+
+        public StatItem(int count, long size)
+        {
+            Count = count;
+            Size = size;
+        }
+
+        public int Count { get; set; }
+
+        public long Size { get; set; }
+
+        public bool IsDirtied { get; set; }
+    }
+
+    /// <summary>
+    /// One artist, album or genre of the library.
+    /// </summary>
+    internal class MusicCategory : IAudioCategory
+    {
+        private int id;
+        private string title;
+
+        public MusicCategory(int id, string title)
+        {
+            this.id = id;
+            this.title = title;
+        }
+
+        public int Id
+        {
+            get { return id; }
+        }
+
+        public string Title
+        {
+            get { return title; }
+        }
+    }
+
+    /// <summary>
+    /// The artists, albums or genres of the library, in the order they were added.
+    /// </summary>
+    internal class MusicCategoryList : IAudioCategoryList, IEnumerable<MusicCategory>
+    {
+        private List<MusicCategory> list = new List<MusicCategory>();
+
+        public int Count
+        {
+            get { return list.Count; }
+        }
+
+        public MusicCategory this[int index]
+        {
+            get { return list[index]; }
+        }
+
+        public void Add(MusicCategory value)
+        {
+            list.Add(value);
+        }
+
+        public void Clear()
+        {
+            list.Clear();
+        }
+
+        public IEnumerator<MusicCategory> GetEnumerator()
+        {
+            return list.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return list.GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// Marks of a library item that a reload keeps: taken off the device, or checked for adding.
+    /// </summary>
+    [Flags]
+    internal enum MediaAttribute
+    {
+        None = 0x00,
+        IsRemovedFromDevice = 0x01,
+        IsCheckAddToDevice = 0x02,
+    }
+
+    /// <summary>
+    /// Device information of a player: the device node of its connection and the base device it
+    /// reads its values from.
+    /// </summary>
+    internal interface iPodDeviceInfo
+    {
+        IDeviceNodeInfo DeviceNode { get; }
+
+        IDevice BaseDevice { get; set; }
+    }
+}

@@ -15,6 +15,9 @@ namespace MobileDevice
 		MyStream = 5,
 		SharedStream = 6,
 		CloudCamera = 7,
-		RecentlyDeleted = 8
+		RecentlyDeleted = 8,
+		// Names other versions' files give the members above.
+		Stream = MyStream,
+		Normal = None,
 	}
 }

@@ -125,7 +125,9 @@ namespace MobileDevice
 	{
 		Normal = 0,
 		Customer = 0,
-		Smart = 1
+		Smart = 1,
+		// Names other versions' files give the members above.
+		PT_Normal = Normal,
 	}
 
 	/// <summary>

@@ -13,6 +13,18 @@ namespace ZALRELIN.Device
         EveryTwoWeeks,
         EveryMonthWeeks,
         EveryMonth,
-        EveryYear
+        EveryYear,
+        // Names other versions' files give the members above.
+        RepeatOff = None, Null = None, Essentially_Never = None,
+        Daily = EveryDay, RepeatDay = EveryDay, Day = EveryDay,
+        WorkingDaily = EveryWorkingDay, Weekday = EveryWorkingDay,
+        Weekly = EveryWeek, RepeatWeek = EveryWeek, Week = EveryWeek,
+        Bi_Weekly = EveryTwoWeeks, BiWeekly = EveryTwoWeeks, RepeatBiWeek = EveryTwoWeeks,
+        WeekDay = EveryTwoWeeks,
+        RepeatWeekOfMonth = EveryMonthWeeks,
+        Monthly = EveryMonth, RepeatMonius = EveryMonth, Month = EveryMonth, MonthNthDay = EveryMonth,
+        Yearly = EveryYear, RepeatYear = EveryYear, Year = EveryYear,
+        // Members only other versions' files name.
+        Custom = 8,
     }
 }

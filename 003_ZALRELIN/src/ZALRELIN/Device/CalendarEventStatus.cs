@@ -7,6 +7,9 @@ namespace ZALRELIN.Device
         /// </summary>
         Tentative,
         Confirmed,
-        Cancelled
+        Cancelled,
+        // Names other versions' files give the members above.
+        Busy = Confirmed,
+        Free = Tentative,
     }
 }

@@ -6,6 +6,10 @@ namespace ZALRELIN.Device
         /// Busy is 0, so an unset transparency reads as Busy.
         /// </summary>
         Busy,
-        Free
+        Free,
+        // Names other versions' files give the members above.
+        Opaque = Busy,
+        // Members only other versions' files name.
+        Unkonwn = 2,
     }
 }

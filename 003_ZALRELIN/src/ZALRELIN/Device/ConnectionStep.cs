@@ -47,5 +47,10 @@ namespace ZALRELIN.Device
         /// 全部完成。
         /// </summary>
         Finished,
+        // Members only other versions' files name.
+        AndroidAuthDialog = 10, DaemonConnect = 11, ReadyGetAuthenticationRequest = 12, ConnectionSuccess = 13,
+        WaitReady = 14, DeviceReady = 15, InitializingDevice = 16, DevicePrepared = 17,
+        DebugEngineServerConnecting = 18, DebugEngineServerConnected = 19, StopShutdownServer = 20,
+        StopDebugEngineServer = 21,
     }
 }

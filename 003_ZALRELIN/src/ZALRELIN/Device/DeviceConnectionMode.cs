@@ -19,5 +19,11 @@ namespace ZALRELIN.Device
 
         Backup,
         Restore,
+        // Names other versions' files give the members above.
+        Usb = USB, UsbConnect = USB, ADB = USB, Interface = USB, Local = USB,
+        WIFI = WiFi, Wifi = WiFi,
+        // Members only other versions' files name.
+        USBCradle = 8, iTunesBackup = 9, WifiFile = 10, Music = 11, WsEncryptedItdf = 12, RIM_USB = 13,
+        FileSystem = 14, Update = 15, All = 16,
     }
 }

@@ -59,5 +59,16 @@ namespace ZALRELIN.Device
         /// 手机处于recovery模式。
         /// </summary>
         Recovery,
+        // Names other versions' files give the members above.
+        Connected = Online, Normal = Online, DataConnected = Online,
+        Disconnected = Offline, OffLine = Offline, Closed = Offline,
+        Idle = None, Abort = None,
+        WaitUnlock = Password, Locked = Password,
+        WaitUnpaired = Auth,
+        DeviceRemoved = Unplugged,
+        // Members only other versions' files name.
+        Ready = 9, WaitReady = 10, Debuggee = 11, NeedReplug = 12, Untrusted = 13, Destroyed = 14,
+        Unplugged = 15, NoDriver = 16, DFUConnected = 17, Disable = 18, TooManyPswAttempts = 19,
+        Disconnecting = 20, Pushing = 21, Recognizing = 22, Updating = 23,
     }
 }

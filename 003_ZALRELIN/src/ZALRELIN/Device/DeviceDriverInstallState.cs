@@ -34,5 +34,10 @@ namespace ZALRELIN.Device
         /// 安装完毕
         /// </summary>
         FinishInstall,
+        // Names other versions' files give the members above.
+        Succeeded = Installed, InstallSucceed = Installed,
+        Failed = FailedInstall, InstallFailed = FailedInstall,
+        // Members only other versions' files name.
+        Unsigned = 6, Signed = 7,
     }
 }

@@ -93,5 +93,19 @@ namespace ZALRELIN.Device
         /// 驱动程序未签名
         /// </summary>
         UnsignedDriver = NativeMethods.CM_PROB_UNSIGNED_DRIVER,
+        // Names other versions' files give the members above.
+        Success = OK, Normal = OK, Started = OK, Enabled = OK, StartedNoFilter = OK, Ready = OK, ReadyUse = OK,
+        Online = OK, Desired = OK,
+        HaveProblemNeedReset = NeedRestart,
+        DriverLoadFailed = DriverFailedLoad,
+        FailInstall = FailedInstall,
+        DeviceDisabled = Disabled,
+        DeviceNotExist = DeviceNotThere, Offline = DeviceNotThere,
+        Eject = HeldForEject, Ejected = HeldForEject,
+        // Members only other versions' files name.
+        Corrupt = 0x1000, DevicePending = 0x1001, DeviceHasProblem = 0x1002, NoJreRuntime = 0x1003,
+        NoAndroidDriver = 0x1004, UsbDebugModeNotOpened = 0x1005, TransferProcfileNotExist = 0x1006,
+        ToolkitInvalid = 0x1007, IOSApplePodsNotInstalled = 0x1008, UsbDriverNotInstalled = 0x1009,
+        NoIosDriver = 0x100A, USBDebugMode = 0x100B, IosDeviceNotReady = 0x100C,
     }
 }

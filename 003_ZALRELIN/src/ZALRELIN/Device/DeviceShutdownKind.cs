@@ -7,6 +7,8 @@ namespace ZALRELIN.Device
     {
         Shutdown,
         Reboot,
+        // Members only other versions' files name.
+        EnterRecovery = 2,
         
     }   
 }

@@ -9,5 +9,8 @@ namespace ZALRELIN.Device
         Read,
         ReadWrite,
         Create,
+        // Names other versions' files give the members above.
+        Write = Create, Save = Create, ContentWrite = Create,
+        ContentRead = Read,
     }
 }

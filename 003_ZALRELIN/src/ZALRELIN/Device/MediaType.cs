@@ -65,6 +65,17 @@ namespace ZALRELIN.Device
         /// *.txt
         /// </summary>
         TextFile = 512,
+        // Names other versions' files give the members above.
+        Music = Audio, Song = Audio, Voice = Audio, Sound = Audio, Ringtone = Audio,
+        Picture = Image, Photo = Image, Pictures = Image, CameraRollPhoto = Image, AppIcon = Image,
+        Any = Image,
+        Movie = Video, Mpeg4 = Video,
+        Undefined = Unknown, Unknow = Unknown, None = Unknown, Default = Unknown, File = Unknown,
+        VCard = vCard, Contacts = vCard,
+        SMSText = Text, TextText = Text, Message = Text,
+        Apk = App, Application = App,
+        // Members only other versions' files name.
+        HEIF = 0x400, Camera = 0x800,
     }
 
 }

@@ -8,6 +8,11 @@ namespace ZALRELIN.Device
         Down = 180,
         Left = 90,
         Right = 270,
-        Up = 0
+        Up = 0,
+        // Names other versions' files give the members above.
+        Rotate0 = Up, ORIENT_0 = Up, Normal = Up, Landscape = Up,
+        ORIENT_90 = Left,
+        // Members only other versions' files name.
+        Unknown = -1,
     }
 }

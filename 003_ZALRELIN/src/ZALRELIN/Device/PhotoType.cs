@@ -7,5 +7,9 @@ namespace ZALRELIN.Device
     {
         Camera,
         AllPhotos,
+        // Names other versions' files give the members above.
+        Usual = Photo, JPEG = Photo,
+        // Members only other versions' files name.
+        Photo = 2, Video = 3,
     }
 }

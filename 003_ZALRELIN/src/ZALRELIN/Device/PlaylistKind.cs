@@ -17,7 +17,9 @@ namespace ZALRELIN.Device
 		[System.Reflection.Obfuscation]
 		Smart, 
 		[System.Reflection.Obfuscation]
-		Preset
+		Preset,
+		// Names other versions' files give the members above.
+		Standard = Normal, Regular = Normal, Playlist = Normal, None = Normal,
 	}
 	#endregion
 }

@@ -26,5 +26,7 @@ namespace ZALRELIN.Device
         Plugged = 262144,
         Losted = 524288,
         OnLost = 1048576,
+        // Members only other versions' files name.
+        Enum = 256, Helper = 1024,
     }
 }

@@ -21,5 +21,14 @@ namespace ZALRELIN.Device
         SE_WhatsappAttachment = 13,
         SE_Photos = 14,
         SE_Music = 15,
+        // Names other versions' files give the members above.
+        IDT_CONTACTS = SE_Contact,
+        IDT_MESSAGE = SE_Message,
+        IDT_RECENTCALL = SE_CallHistory,
+        IDT_CALENDAR = SE_CalendarReminder,
+        IDT_NOTES = SE_Notes,
+        IDT_VOICEMEMO = SE_VoiceMemo,
+        IDT_WEBBOOKMARK = SE_SafariBookmark,
+        IDT_Photo = SE_Photos,
     }
 }

@@ -12,5 +12,10 @@ namespace ZALRELIN.Device
         Add,
         Delete,
         Change,
+        // Names other versions' files give the members above.
+        New = Add, Added = Add,
+        Update = Change, Modified = Change, Changed = Change, Save = Change,
+        Remove = Delete, Deleted = Delete,
+        Default = None, Unknown = None,
     }
 }

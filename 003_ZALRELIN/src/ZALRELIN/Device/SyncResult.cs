@@ -30,5 +30,12 @@ namespace ZALRELIN.Device
         /// 取消。
         /// </summary>
         Cancelled,
+        // Names other versions' files give the members above.
+        OK = Success, Ok = Success, Succeeded = Success, Successed = Success, Succeed = Success,
+        Successful = Success, Completed = Success,
+        Error = Failed, Fail = Failed, Failure = Failed, FailError = Failed, SyncError = Failed,
+        Cancel = Cancelled, Canceled = Cancelled, UserCanceled = Cancelled, UserAbort = Cancelled,
+        TimeOut = Timeout,
+        Running = Unknown,
     }
 }

@@ -26,5 +26,11 @@ namespace ZALRELIN.Device
         /// 重新连接上。
         /// </summary>
         Reconnect,
+        // Names other versions' files give the members above.
+        Arrived = Exists,
+        WaitPaired = Online, AuthTip = Online,
+        WaitEscrow = Connected, Tip = Connected, FullyConnected = Connected,
+        // Members only other versions' files name.
+        VSStudio = 6, WaitMtpReady = 7, MoreReady = 8, SuitReady = 9,
     }
 }

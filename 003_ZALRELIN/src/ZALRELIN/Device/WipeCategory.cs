@@ -43,6 +43,18 @@ namespace ZALRELIN.Device
         /// Factory reset bit, 128.
         /// </summary>
         ResetFactory = 1 << 7,
+        // Names other versions' files give the members above.
+        Apps = App, Data = App,
+        Music = Media,
+        PhotoLibrary = Photo,
+        Settings = Setting,
+        Restore = WipeData, UserData = WipeData,
+        FindMyiPhone = OpenFindMyiPhone, iCloudAccount = OpenFindMyiPhone,
+        SystemData = BackupEncry,
+        FactoryReset = ResetFactory, ResetFactorySettings = ResetFactory,
+        PersonalData = Privacy,
+        // Members only other versions' files name.
+        OTG = 0x100, Event = 0x200, SdCard = 0x400, Privacy = 0x800,
 
      }
 }

@@ -8,5 +8,8 @@ namespace ZALRELIN.Device
         High,
         Medium,
         Lower,
+        // Names other versions' files give the members above.
+        Low = Lower,
+        Normal = Medium, Standard = Medium,
     }
 }

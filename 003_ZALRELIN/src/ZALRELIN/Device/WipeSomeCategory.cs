@@ -23,6 +23,9 @@ namespace ZALRELIN.Device
         iTunesBackup = 1<<13, 
 
         OpenFindMyiPhone = 1 << 14,    //is lost phone
+        // Names other versions' files give the members above.
+        CalendarandReminder = CalendarAndReminder,
+        FindMyiPhone = OpenFindMyiPhone,
 
 
     }

@@ -78,6 +78,30 @@ namespace ZALRELIN.Device
         BackupiDevice,
         RestoreiDevice,
         RebootEfficient,
+        // Names other versions' files give the members above.
+        Start = None, WipeStart = None, WipeStepFirst = None,
+        WipeAppStep = App, Apps = App, WipeAppData = App, WipeStepInstallApp = App,
+        WipeMedia = Media, WipeMeida = Media, Music = Media, FormatMusic = Media, WipeStepVideos = Media,
+        WipeStepVideoLib = Media,
+        WipePhotoLibraryStep = Photo, WipePhoto = Photo, WipeStepPhotos = Photo,
+        WipeSomePhoto = EraserPhoto, WipeStepPhotoLib = EraserPhoto,
+        FindMyiPhone = OpenFindMyiPhone,
+        WipeSomeContacts = Contacts, WipeContact = Contacts, WipeStepContact = Contacts,
+        WipeSomeMessages = Messages, WipeStepSMS = Messages,
+        WipeSomeCallHistory = CallHistory, WipeStepCall = CallHistory,
+        WipeSomeCalendarandReminder = CalendarAndReminder, WipeStepCalendar = CalendarAndReminder,
+        WipeStepReminders = CalendarAndReminder,
+        WipeSomeNotes = Notes, WipeStepNotepad = Notes, WipeStepNotesLib = Notes,
+        WipeSomeVoiceMemo = VoiceMemo, WipeStepMemos = VoiceMemo,
+        WipeAppSafariBookmarkHistory = SafariBookmark, WipeStepBookMark = SafariBookmark,
+        WipeItunesbackup = EraseriTunesBackup,
+        WipeSomeRestoreiDevice = RestoreiDevice,
+        WipeRebootEfficient = RebootEfficient,
+        WipeResetAllSettings = Setting,
+        WipeRestore = WipeData, WipeStepData = WipeData,
+        // Members only other versions' files name.
+        Completed = 21, OTG = 22, Event = 23, FormatStorageCard = 24, WipeStepPreCheck = 25,
+        WipeStepEmail = 26, WipeStepVoiceMail = 27,
 
     }
 }

@@ -45,6 +45,21 @@ namespace ZALRELIN.Device.Android
 			return Execute(taskMgr, cmd, deviceSN, DefaultTimeout, waitResult);
 		}
 
+		/// <summary>
+		/// Runs the command for a step of a wipe; false, with no output, when the task was cancelled
+		/// before the command ran.
+		/// </summary>
+		public static bool Execute(IAsyncTaskExecution parentTask, string cmd, string deviceSN, out string result)
+		{
+			result = null;
+			if (parentTask != null && parentTask.IsCancelled)
+			{
+				return false;
+			}
+			result = Execute(null, cmd, deviceSN, true);
+			return true;
+		}
+
 		public static string Execute(ICancelTaskMgr taskMgr, string cmd, string deviceSN, int timeout, bool waitResult)
 		{
 	

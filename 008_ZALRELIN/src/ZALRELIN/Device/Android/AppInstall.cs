@@ -195,6 +195,15 @@ namespace ZALRELIN.Device.Android
 		/// reachable by name from INSTALL_FAILED_PERMISSION_DENIED.
 		/// </summary>
 		PermissionDenied = 30,
+		// The names the program's files give the members above: adb's own failure codes.
+		INSTALL_FAILED_ALREADY_EXISTS = AlreadyExists, INSTALL_FAILED_INVALID_APK = InvalidApk,
+		INSTALL_FAILED_INVALID_URI = InvalidUri, INSTALL_FAILED_INSUFFICIENT_STORAGE = InsufficientStorage,
+		INSTALL_FAILED_UPDATE_INCOMPATIBLE = UpdateIncompatible, INSTALL_FAILED_SHARED_USER_INCOMPATIBLE = SharedUserIncompatible,
+		INSTALL_FAILED_DEXOPT = Dexopt, INSTALL_FAILED_OLDER_SDK = OlderSdk,
+		INSTALL_FAILED_CONFLICTING_PROVIDER = ConflictingProvider, INSTALL_FAILED_MISSING_FEATURE = FailedMissingFeature,
+		INSTALL_FAILED_CONTAINER_ERROR = ContainerError, INSTALL_FAILED_MEDIA_UNAVAILABLE = MediaUnavailable,
+		INSTALL_PARSE_FAILED_INCONSISTENT_CERTIFICATES = InconsistentCertificate, INSTALL_PARSE_FAILED_MANIFEST_MALFORMED = ManifestMalformed,
+		INSTALL_PARSE_FAILED_UNEXPECTED_EXCEPTION = UnexpectedException, INSTALL_PARSE_FAILED_NO_CERTIFICATES = NoCertificates,
 	}
 
 	/// <summary>

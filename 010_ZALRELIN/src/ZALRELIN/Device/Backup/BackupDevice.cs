@@ -112,10 +112,13 @@ namespace ZALRELIN.Device.Backup
             return async.WaitDone();
         }
 
+        /// <summary>
+        /// Waits until the connection has flushed the archive, so the file is complete when this
+        /// returns.
+        /// </summary>
         public bool DisConnect()
         {
-            this.connection.DisConnect(null, null);
-            return true;
+            return this.connection.DisConnect(null, null).WaitDone();
         }
 
         public IAsyncTask BeginConnect(AsyncCallback callback, object state)

@@ -51,5 +51,44 @@ namespace Tests.Part003
             Assert.True(second.IsCancelled);
             Assert.False(secondRan);
         }
+
+        [Fact]
+        public void StartOfAQueuedTaskNeitherBlocksNorRunsItTwice()
+        {
+            var gate = new ManualResetEvent(false);
+            int runs = 0;
+            var scheduler = new SingleAsyncTaskScheduler();
+            var first = new AsyncTask((t, s) => gate.WaitOne(5000), null);
+            var second = new AsyncTask((t, s) => { Interlocked.Increment(ref runs); return true; }, null);
+            scheduler.Add(first);
+            scheduler.Add(second);
+
+            Assert.True(second.Start());
+            Assert.False(second.IsStarted);
+            gate.Set();
+            Assert.True(second.AsyncWaitHandle.WaitOne(5000));
+            Assert.True(second.Start());
+            Assert.Equal(1, runs);
+        }
+
+        [Fact]
+        public void AParentExecutingAQueuedTaskWaitsForItsTurn()
+        {
+            var gate = new ManualResetEvent(false);
+            bool childRanBeforeGate = false;
+            var scheduler = new SingleAsyncTaskScheduler();
+            var first = new AsyncTask((t, s) => gate.WaitOne(5000), null);
+            var child = new AsyncTask((t, s) => { childRanBeforeGate = !gate.WaitOne(0); return true; }, null);
+            var parent = new AsyncTask((t, s) => t.ExecuteTask(child, 0.5), null);
+            scheduler.Add(first);
+            scheduler.Add(child);
+
+            parent.Start();
+            Thread.Sleep(50);
+            gate.Set();
+            Assert.True(parent.WaitDone(5000));
+            Assert.True(parent.IsSuccessCompleted);
+            Assert.False(childRanBeforeGate);
+        }
     }
 }

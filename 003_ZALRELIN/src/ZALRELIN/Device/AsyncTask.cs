@@ -32,6 +32,11 @@ namespace ZALRELIN.Device
 		/// </summary>
 		private double stepBase = 0;
 		private double stepWeight = 0;
+
+		/// <summary>
+		/// Set when a SingleAsyncTaskScheduler holds the task: the scheduler starts it in its turn.
+		/// </summary>
+		internal bool queued = false;
 		#endregion
 
 		#region init
@@ -149,7 +154,7 @@ namespace ZALRELIN.Device
 				return false;
 			if (task != null)
 			{
-				if (this.stepCount > 0)
+				if (this.stepCount > 0 || this.stepWeight > 0)
 				{
 					task.ProgressChanged -= this.OnStepProgressChanged;
 					task.ProgressChanged += this.OnStepProgressChanged;
@@ -342,6 +347,11 @@ namespace ZALRELIN.Device
 			return this.ExecuteTask(task, null, null, string.Empty, weight);
 		}
 
+		public bool ExecuteTask(AsyncTask task, double weight)
+		{
+			return this.ExecuteTask((IAsyncTask)task, weight);
+		}
+
 		public bool ExecuteTask(IAsyncTask task, string name, object value, double weight)
 		{
 			return this.ExecuteTask(task, name, value, string.Empty, weight);
@@ -371,6 +381,25 @@ namespace ZALRELIN.Device
 			this.OnStepChanged(weight);
 			return result;
 		}
+
+		/// <summary>
+		/// Waits for the task as a step that makes up the given share of this task's work.
+		/// </summary>
+		public bool WaitTaskDone(IAsyncTask task, int millisecondsTimeout, double weight)
+		{
+			bool result;
+			this.stepWeight = weight;
+			try
+			{
+				result = this.WaitTaskDone(task, millisecondsTimeout);
+			}
+			finally
+			{
+				this.stepWeight = 0;
+			}
+			this.OnStepChanged(weight);
+			return result;
+		}
 		#endregion
 
 		#region Start
@@ -379,6 +408,27 @@ namespace ZALRELIN.Device
         /// return its success.
         /// </summary>
         public Boolean Start(Boolean synchronous, object workUserState)
+		{
+			// A task its scheduler holds is started by the scheduler in its turn: starting it
+			// here neither runs it a second time nor waits for it.
+			if (this.queued && !synchronous)
+			{
+				return true;
+			}
+			return this.StartWork(synchronous, workUserState);
+		}
+
+		/// <summary>
+		/// The scheduler's turn for the task: it runs as an asynchronous task, and the scheduler
+		/// waits for it before the next one.
+		/// </summary>
+		internal void RunQueued()
+		{
+			this.StartWork(false, this.workUserState);
+			this.WaitDone();
+		}
+
+		private Boolean StartWork(Boolean synchronous, object workUserState)
 		{		
             if (this.taskState == AsyncTaskState.None)
 			{
@@ -471,6 +521,11 @@ namespace ZALRELIN.Device
 		{
 			if (task != null)
 			{
+				if (task.queued)
+				{
+					// Its scheduler runs it in its turn; this task waits for it as its step.
+					return this.WaitTaskDone(task);
+				}
 				if (!this.IsCancelled)
 				{
 					// Marks the child so it does not raise its own 0 and 100 progress, which would

@@ -4,33 +4,34 @@ using System.Collections.Generic;
 namespace ZALRELIN.Device
 {
 	/// <summary>
+	/// 异步操作状态
+	/// </summary>
+	public enum AsyncTaskState
+	{
+		/// <summary>
+		/// 初始化完成
+		/// </summary>
+		None = 0,
+		/// <summary>
+		/// 等待操作线程
+		/// </summary>
+		Waiting = 1,
+		/// <summary>
+		/// 正在操作
+		/// </summary>
+		Working = 2,			
+		/// <summary>
+		/// 操作已完成
+		/// </summary>
+		Completed = 3,
+		End=4,
+		Running = Working,
+	}
+	/// <summary>
 	/// 异步操作基类
 	/// </summary>
 	public class BaseAsyncTask : AsyncResult, IAsyncTask2, A.AGK
 	{
-		/// <summary>
-		/// 异步操作状态
-		/// </summary>
-		protected enum AsyncTaskState
-		{
-			/// <summary>
-			/// 初始化完成
-			/// </summary>
-			None = 0,
-			/// <summary>
-			/// 等待操作线程
-			/// </summary>
-			Waiting = 1,
-			/// <summary>
-			/// 正在操作
-			/// </summary>
-			Working = 2,			
-			/// <summary>
-			/// 操作已完成
-			/// </summary>
-			Completed = 3,
-			End=4,
-		}
 		#region fields
 
 		protected Boolean isSuccess = true;
@@ -109,7 +110,12 @@ namespace ZALRELIN.Device
 
 		public Boolean IsCancelled { get { return isCancelled; } }
 
-		public virtual Object Result { get { return isSuccess; } }
+		/// <summary>What the task gives back: set by its work, else whether it succeeded.</summary>
+		public virtual Object Result { get { return resultSet ? result : isSuccess; } set { result = value; resultSet = true; } }
+		private object result;
+		private bool resultSet;
+
+		public AsyncTaskState State { get { return this.taskState; } }
 
 		/// <summary>文本信息，发生错误时描述错误</summary>
 		public string ErrorText

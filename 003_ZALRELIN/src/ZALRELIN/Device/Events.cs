@@ -39,6 +39,24 @@ namespace ZALRELIN.Device
             this.step = step;
         }
 
+        /// <summary>
+        /// A step the connection's task reached: the task, the step's name, the step and its
+        /// value's name.
+        /// </summary>
+        public ConnectionStepChangedEventArgs(IAsyncTask task, string name, ConnectionStep step, string valueName)
+            : this(step)
+        {
+            this.Task = task;
+            this.Name = name;
+            this.ValueName = valueName;
+        }
+
+        public IAsyncTask Task { get; private set; }
+
+        public string Name { get; private set; }
+
+        public string ValueName { get; private set; }
+
         public ConnectionStep Step
         {
             get

@@ -14,6 +14,8 @@ namespace ZALRELIN.Device
 
         bool WaitTaskDone(IAsyncTask task, int millisecondsTimeout);
 
+        bool WaitTaskDone(IAsyncTask task, int millisecondsTimeout, double weight);
+
         bool ExecuteTask(IAsyncTask task, double weight);
 
         bool ExecuteTask(IAsyncTask task, string name, object value, double weight);

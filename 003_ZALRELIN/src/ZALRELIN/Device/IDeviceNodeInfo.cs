@@ -37,8 +37,6 @@ namespace ZALRELIN.Device
 
         string Description { get; }
 
-        string BusDescription { get; }
-
         string DevicePath { get; }
 
         string DriverKey { get; }
@@ -49,11 +47,6 @@ namespace ZALRELIN.Device
         /// </summary>
         int VID { get; }
         int PID { get; }
-        /// <summary>
-        /// OldPID is writable and holds the product id from before a ChangeId.
-        /// </summary>
-        int OldPID { get; set; }
-
         /// <summary>
         /// USB class, subclass and protocol ids, used by the IsCompatible overloads.
         /// </summary>
@@ -91,6 +84,7 @@ namespace ZALRELIN.Device
         string PhysicalDeviceObjectName { get; }
         string[] OldIds { get; }
         bool IsAvailable { get; }
+        USBDeviceSpeed DeviceSpeed { get; }
         #endregion
 
         /// <summary>
@@ -102,22 +96,21 @@ namespace ZALRELIN.Device
         /// 改变状态。
         /// </summary>
         /// <param name="stateChange">状态。</param>
-        /// <returns>成功返回 true。</returns>
-        bool ChangeState(DeviceNodeStateChange stateChange);
+        /// <returns>The task that changes the state; it succeeds when the state changed.</returns>
+        IAsyncTask ChangeState(DeviceNodeStateChange stateChange);
 
         /// <summary>
         /// 弹出设备。
         /// </summary>
         /// <returns>成功返回 true。</returns>
-        bool Eject();
+        bool Eject(EjectDeviceOptions options);
 
         /// <summary>
         /// 重新设置设备的ID（使用PID）.
         /// 极少数情况才会使用.
         /// </summary>
         /// <param name="id">指定ID,null则默认设成当前PID的ID.</param>
-        /// <param name="pid">指定PID,-1则默认为0x1120.</param>
-        void ChangeId(String id, int pid);
+        void ChangeId(String id);
 
         /// <summary>
         /// 检查兼容性。

@@ -23,7 +23,7 @@ namespace ZALRELIN.Device
         /// 不区分大小写。
         /// </param>
         /// <returns>找到设备返回它的节点; 否则null。</returns>
-        IDeviceNodeInfo Find(string Id);
+        IDeviceNodeInfo Find(string Id, bool recursion);
 
         /// <summary>
         /// 搜索符合特定设备型号和子型号的第一个设备。
@@ -32,14 +32,16 @@ namespace ZALRELIN.Device
         /// <param name="subClassId">子型号。</param>
         /// <param name="protId">Protocol。</param>
         /// <returns>找到设备返回它的节点; 否则null。</returns>
-        IDeviceNodeInfo Find(int classId, int subClassId, int protId);
+        IDeviceNodeInfo Find(int classId, int subClassId, int protId, bool recursion);
+
+        IDeviceNodeInfo Find(Guid classGuid, int classId, int subClassId, int protId, bool recursion);
 
         /// <summary>
         /// 搜索符合特定设备型号的第一个设备。
         /// </summary>
         /// <param name="classGuid">如：<c>{4d36e96d-e325-11ce-bfc1-08002be10318}</c> 表示 "Modem"。不区分大小写。</param>
         /// <returns>找到设备返回它的节点; 否则null。</returns>
-        IDeviceNodeInfo Find(Guid classGuid);
+        IDeviceNodeInfo Find(Guid classGuid, bool recursion, bool enumInterface);
 
     }
 }

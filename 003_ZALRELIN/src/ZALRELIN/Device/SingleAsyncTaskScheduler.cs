@@ -5,7 +5,8 @@ namespace ZALRELIN.Device
 {
     /// <summary>
     /// Runs its tasks one at a time, in the order they were added, on one pool thread at a time;
-    /// Clear cancels the tasks that have not started yet.
+    /// a task's own Start then neither runs it again nor waits for it. Clear cancels the tasks
+    /// that have not started yet.
     /// </summary>
     public class SingleAsyncTaskScheduler : IAsyncTaskScheduler
     {
@@ -18,6 +19,7 @@ namespace ZALRELIN.Device
             {
                 return;
             }
+            task.queued = true;
             lock (this.queue)
             {
                 this.queue.Enqueue(task);
@@ -63,7 +65,7 @@ namespace ZALRELIN.Device
                     }
                     task = this.queue.Dequeue();
                 }
-                task.Start(true);
+                task.RunQueued();
             }
         }
     }

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device
 	/// <summary>
 	/// Writable file view of a device media item, used as a copy destination.
 	/// </summary>
-	public class DeviceFileConsumer : IFileConsumer
+	public class DeviceFileConsumer : IFileConsumer, IFileInfo
 	{
 		private IFileMedia destMedia;
 

@@ -221,6 +221,11 @@ namespace ZALRELIN.Device
 		{
 			return This.Create(FileOptions.None);
 		}
+
+		public static Stream Create(this IMutableFileInfo This)
+		{
+			return This.Create(FileOptions.None);
+		}
 	}
 
 	public static class IFileProviderHelper

@@ -32,6 +32,8 @@ namespace ZALRELIN
 	/// <summary>The path rules (separator and the like) of a file system.</summary>
 	public interface IFileSystemPathUtils
 	{
+		/// <summary>The name with each character the file system does not allow in a name replaced by c.</summary>
+		string ReplaceFileNameInvalidChars(string fileName, char c);
 	}
 
 	/// <summary>A file or directory on the computer, a device or in a backup.</summary>
@@ -74,5 +76,32 @@ namespace ZALRELIN
 	{
 		StreamBufferedLevel BufferedLevel { get; }
 		event ProgressChangedEventHandler BufferedProgressChanged;
+	}
+
+	public static class IBufferedStreamHelper
+	{
+		/// <summary>
+		/// Hands the stream's buffering progress to the handler when the stream is buffered.
+		/// </summary>
+		public static void AddBufferedProgressHandler(this System.IO.Stream stream, ProgressChangedEventHandler handler)
+		{
+			IBufferedStream buffered = stream as IBufferedStream;
+			if (buffered != null)
+				buffered.BufferedProgressChanged += handler;
+		}
+	}
+
+	/// <summary>
+	/// The path rules of the Unix-style file systems of devices and backups ('/' separators).
+	/// </summary>
+	public class UnixPathUtilsBase : IFileSystemPathUtils
+	{
+		public static readonly UnixPathUtilsBase Instance = new UnixPathUtilsBase();
+
+		/// <summary>'/' and NUL are the characters a Unix name cannot hold.</summary>
+		public string ReplaceFileNameInvalidChars(string fileName, char c)
+		{
+			return fileName == null ? null : fileName.Replace('/', c).Replace('\0', c);
+		}
 	}
 }

@@ -106,7 +106,7 @@ namespace ZALRELIN.Device.Base {
 		/// <summary>
 		/// Returns a task, and the callback receives userState when the save completes.
 		/// </summary>
-		public abstract ZALRELIN.Sync.IAsyncTask Save(ZALRELIN.Sync.SyncItemCompletedHandler callback, object userState);
+		public abstract IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
 	}
 
 

@@ -4,8 +4,6 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Data.SQLite;
-using Utilities;
-using Utilities.Security;
 using ZALRELIN.Common;
 using System.Data.Common;
 

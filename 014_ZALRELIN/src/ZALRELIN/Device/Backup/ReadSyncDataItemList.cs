@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.Backup
     /// </summary>
     /// <typeparam name="T"></typeparam>
     /// <typeparam name="TI"></typeparam>
-    abstract class ReadSyncDataItemList<T, TI> : DataItemList<T, TI>, IMobileReadSync where T : class, ZALRELIN.Device.Backup.IDataItem, TI
+    abstract class ReadSyncDataItemList<T, TI> : DataItemList<T, TI>, IMobileReadSync where T : class, IDataItem, TI
     {
         #region IMobileReadSync 成员
 
@@ -53,17 +53,17 @@ namespace ZALRELIN.Device.Backup
 			}
 			catch (Exception)
 			{
-				this.syncState = ZALRELIN.Device.Backup.SyncState.Failed;
+				this.syncState = SyncState.Failed;
 				throw;
 			}
 
 			if (result)
 			{
-				this.syncState = ZALRELIN.Device.Backup.SyncState.Successed;
+				this.syncState = SyncState.Successed;
 			}
 			else
 			{
-				this.syncState = ZALRELIN.Device.Backup.SyncState.Failed;
+				this.syncState = SyncState.Failed;
 			}
 
 			return result;
@@ -73,7 +73,7 @@ namespace ZALRELIN.Device.Backup
 
 		public IAsyncTask Load(SyncCompletedHandler callback, object userState)
 		{
-			this.syncState = ZALRELIN.Device.Backup.SyncState.Syncing;
+			this.syncState = SyncState.Syncing;
 			var task = this.GetLoadTask(callback, userState);
 			task.Start();
 			return task;

@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.Backup
     /// <typeparam name="T"></typeparam>
     /// <typeparam name="TI"></typeparam>
     abstract class ReadWriteSyncItemList<T, TI> : ReadSyncDataItemList<T, TI>, IMobileWriteSync, IMobileListSync
-		where T : class, ZALRELIN.Device.Backup.IDataItem, TI
+		where T : class, IDataItem, TI
 	{
         #region IMobileReadSync
 

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace ZALRELIN.Device.Backup
 {
@@ -8,6 +9,13 @@ namespace ZALRELIN.Device.Backup
     /// </summary>
     static class Util
     {
+        /// <summary>
+        /// The folder where the BlackBerry desktop software keeps its backups, asked of the
+        /// program's native helper library.
+        /// </summary>
+        [DllImport("iMobileDevice.dylib", ExactSpelling = true)]
+        public static extern int GetBerryBackupPath([MarshalAs(UnmanagedType.BStr)] out string outPath);
+
         /// <summary>
         /// DateTime.MinValue marks an unset time and is passed through unchanged, so it never
         /// shifts by the local offset.

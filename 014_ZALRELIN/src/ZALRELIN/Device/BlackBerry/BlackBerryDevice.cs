@@ -1,7 +1,6 @@
 using System;
 using ZALRELIN.Device.Connection;
 using System.IO;
-using ZALRELIN.Device.Resources;
 using ZALRELIN.Device.BlackBerry.Serialization;
 
 namespace ZALRELIN.Device.BlackBerry
@@ -27,7 +26,105 @@ namespace ZALRELIN.Device.BlackBerry
         public BlackBerryDevice(string filepath)
         {
             connection = new BackupConnection(this, filepath);
-            
+            connection.Connected += (sender, e) => Raise(Connected, e);
+            connection.DisConnected += (sender, e) => Raise(DisConnected, e);
+            connection.BeginConnected += (sender, e) => Raise(BeginConnected, e);
+            connection.EndConnected += (sender, e) => Raise(EndConnected, e);
+        }
+
+        /// <summary>
+        /// The connection's events reach the device's handlers with the device as sender.
+        /// </summary>
+        private void Raise(EventHandler handler, EventArgs e)
+        {
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        public event EventHandler Connected;
+        public event EventHandler DisConnected;
+        public event EventHandler BeginConnected;
+        public event EventHandler EndConnected;
+
+        /// <summary>
+        /// A backup file never shuts down, so this is never raised.
+        /// </summary>
+        public event DeviceShutdowningEventHandler Shutdowning;
+
+        public IAsyncTask BeginConnect(AsyncCallback callback, object state)
+        {
+            AsyncTask task = new AsyncTask((t, userState) => Connect(), null, callback, state);
+            task.Start();
+            return task;
+        }
+
+        public IAsyncTask WaitReady(WaitReadyState expectState, SyncCompletedHandler callback, object state)
+        {
+            return this.connection.WaitReady(expectState, ConnectionOptions.None, callback, state);
+        }
+
+        public bool IsOnline
+        {
+            get { return this.connection.IsOnline; }
+        }
+
+        public DeviceConnectionStatus Status
+        {
+            get { return this.connection.Status; }
+        }
+
+        public DeviceConnectionMode ConnectionMode
+        {
+            get { return this.connection.ConnectionMode; }
+        }
+
+        /// <summary>
+        /// The path of the backup file.
+        /// </summary>
+        public string Address
+        {
+            get { return this.connection.Path; }
+        }
+
+        /// <summary>
+        /// While set, the connection holds back its events.
+        /// </summary>
+        public bool IsBlockingEvents
+        {
+            get { return this.connection.IsPreventingEvents; }
+            set
+            {
+                if (value)
+                    this.connection.BeginPreventEvents();
+                else
+                    this.connection.EndPreventEvents();
+            }
+        }
+
+        /// <summary>
+        /// A backup file is read as it is, so there is no restore mode to enter or leave, nothing
+        /// to reboot and nothing to erase.
+        /// </summary>
+        public bool EnterRestoreMode()
+        {
+            return true;
+        }
+
+        public bool LeaveRestoreMode()
+        {
+            return true;
+        }
+
+        public bool Reboot()
+        {
+            return false;
+        }
+
+        public IWipeManager WipeManager
+        {
+            get { return null; }
         }
 
         public void Dispose()

@@ -1,5 +1,4 @@
 using System;
-using ZALRELIN.Device.Resources;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.BlackBerry.Serialization;
 
@@ -9,7 +8,7 @@ namespace ZALRELIN.Device.BlackBerry
     /// One call-log entry. The record stores times in UTC, and the properties convert them to local
     /// time.
     /// </summary>
-    class CallItem : DeviceObject<CalllogRecord>, ICallItem
+    class CallItem : DeviceObject<CalllogRecord>, ICallItem, IMobileItemSync
     {
         CalllogManager owner;
 

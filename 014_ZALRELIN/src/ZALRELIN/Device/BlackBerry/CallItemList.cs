@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZALRELIN.Device.Resources;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.BlackBerry.Serialization;
 

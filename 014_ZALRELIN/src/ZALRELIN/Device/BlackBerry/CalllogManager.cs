@@ -1,5 +1,4 @@
 using System;
-using ZALRELIN.Device.Resources;
 
 namespace ZALRELIN.Device.BlackBerry
 {

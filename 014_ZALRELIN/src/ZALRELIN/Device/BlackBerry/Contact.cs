@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.BlackBerry
 {
     #region Contacts
 
-    internal class Contact : DeviceObject<ContactRecord>, IContact
+    internal class Contact : DeviceObject<ContactRecord>, IContact, IMobileItemSync
     {
         private ContactManager owner;
         private GroupPropertyList groups;
@@ -778,7 +778,7 @@ namespace ZALRELIN.Device.BlackBerry
         #region NamedPropertyList<T, TI>
 
         internal class NamedPropertyList<T, TI> : PropertyList<T, TI>, INamedPropertyList<TI>
-            where T : class, TI, new()
+            where T : class, IDataItem, TI, new()
             where TI : class, INamedProperty
         {
             #region INamedPropertyList<TI> Members
@@ -832,7 +832,7 @@ namespace ZALRELIN.Device.BlackBerry
         #region NormalPropertyList<T, TI>
 
         internal class NormalPropertyList<T, TI> : NamedPropertyList<T, TI>
-            where T : class, TI, new()
+            where T : class, IDataItem, TI, new()
             where TI : class, IContactNormalProperty
         {
             public TI Add(string name, string value)

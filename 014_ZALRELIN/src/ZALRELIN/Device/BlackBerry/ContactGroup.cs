@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.BlackBerry
 	/// <summary>
 	/// A contact group whose stored fields live in its ContactGroupRecord.
 	/// </summary>
-	internal class ContactGroup : DeviceObject<ContactGroupRecord>, IContactGroup
+	internal class ContactGroup : DeviceObject<ContactGroupRecord>, IContactGroup, IMobileItemSync
 	{
         private ContactManager owner;
         private int memberCount;

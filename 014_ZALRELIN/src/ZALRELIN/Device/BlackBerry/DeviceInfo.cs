@@ -37,6 +37,49 @@ namespace ZALRELIN.Device.BlackBerry
         {
         }
 
+        /// <summary>
+        /// A backup is known by its file path (the connection's base info holds it as the Id); it
+        /// has no serial number, icons, USB node or driver behind it.
+        /// </summary>
+        public string Id
+        {
+            get { return this.device.Connection.DeviceInfo.Id; }
+        }
+
+        public string PSN
+        {
+            get { return string.Empty; }
+        }
+
+        public string FriendlyName { get; set; }
+
+        public string LargeIcon { get; set; }
+
+        public string SmallIcon
+        {
+            get { return string.Empty; }
+        }
+
+        public bool IsUnknown
+        {
+            get { return false; }
+        }
+
+        public IDeviceNodeInfo DeviceNode
+        {
+            get { return null; }
+        }
+
+        public DeviceNodeStatus ExpectInterfaceStatus
+        {
+            get { return DeviceNodeStatus.OK; }
+        }
+
+        public DeviceDriverInstallState DriverInstallState
+        {
+            get { return DeviceDriverInstallState.Installed; }
+        }
+
         public BatteryStatus BatteryStatus { get; private set; }
 
         public IDeviceInfoDictionary DeviceInfoDict

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.BlackBerry
     /// A favorite folder. attrs selects sync behaviour; a folder created by name also carries
     /// NewAdded.
     /// </summary>
-    class Favorite : DataItem<Favorite.ItemRecord>, IFavoriteFolder
+    class Favorite : DataItem<Favorite.ItemRecord>, IFavoriteFolder, IObjectIdKeyDataItem
     {
         public class ItemRecord : DataRecord
         {

@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.BlackBerry
     ///<summary>
     ///业务-收藏夹的照片
     ///</summary>
-    class FavoriteItem : DataItem<FavoriteItem.ItemRecord>, IFavoriteItem
+    class FavoriteItem : DataItem<FavoriteItem.ItemRecord>, IFavoriteItem, IObjectIdKeyDataItem
     {
         public class ItemRecord : DataRecord
         {

@@ -8,7 +8,7 @@ using ZALRELIN.Device.BlackBerry.Serialization;
 using System.Xml;
 using System.Security.Cryptography;
 using System.Diagnostics;
-using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using ZALRELIN.Common;
 using ZALRELIN.Device.BlackBerry;
 using System.Drawing;
@@ -91,15 +91,10 @@ namespace ZALRELIN.Device.BlackBerry
 
         private void GetBackupData(Stream stream)
         {
-            parseDatas = new byte[stream.Length];
-            int totalRead = 0;
-            while (totalRead < parseDatas.Length)
-            {
-                int read = stream.Read(parseDatas, totalRead, parseDatas.Length - totalRead);
-                if (read <= 0)
-                    break;
-                totalRead += read;
-            }
+            // A deflated zip entry's stream cannot tell its length, so it is read to its end.
+            MemoryStream buffer = new MemoryStream();
+            stream.CopyTo(buffer);
+            parseDatas = buffer.ToArray();
             string Gmt = System.Text.Encoding.UTF8.GetString(parseDatas, 0, 37);
             string version = System.Text.Encoding.UTF8.GetString(parseDatas, 37, 1);
             byte one = parseDatas[38];
@@ -496,6 +491,9 @@ namespace ZALRELIN.Device.BlackBerry
         public T[] MacLoadContent<T>() where T : class
         {
             List<T> list = new List<T>();
+            // The messages of every record are gathered first and grouped into threads by their
+            // session once the whole file has been read.
+            IList<InnerSMSRecord> smsRecords = new List<InnerSMSRecord>();
             string typeName = typeof(T).Name;
             Trace.WriteLine("Start to Parse BBB");
             int p = parseStart;
@@ -635,13 +633,50 @@ namespace ZALRELIN.Device.BlackBerry
 
                                 offset += dbLen;
                                 this.databaseName = dbName;
-                                IList<InnerSMSRecord> smsRecords = new List<InnerSMSRecord>();
                                 BaseLoadBlock<InnerSMSRecord> block = new SMSLoadBlock<InnerSMSRecord>(databaseName);
                                 block.ParseBlock(dbData, 0);
                                 if (block.Data != null && !String.IsNullOrEmpty(block.Data.Record.Content))
                                 {
                                     smsRecords.Add(block.Data);
                                 }
+                            }
+                        }
+                        break;
+                    case "FileRecord":
+                        {
+                            int cnt;
+                            ZipEntry entry = GetEntryByName("Content Store", out cnt);
+                            if (entry != null)
+                            {
+                                GetBackupData(bbbFile.GetInputStream(entry));
+                                while (parseStart < parseDatas.Length - 1 && parseDatas.Length - parseStart - 1 > 13)
+                                {
+                                    BaseLoadBlock<FileRecord> block = new LoadPhotoBlock<FileRecord>(databaseName);
+                                    parseStart = block.ParseBlock(parseDatas, parseStart);
+                                    list.Add(block.Data as T);
+                                }
+                            }
+                        }
+                        break;
+                }
+                if (!effect)
+                {
+                    if (dbOffset < 0)
+                    {
+                        offset = 6;
+                    }
+                    else
+                    {
+                        //Read database length
+                        int dbLen = BitConverter.ToInt32(parseDatas, p + offset);
+                        offset += dbLen + 4;
+                    }
+                }
+               
+                p += offset;
+            }
+            if (typeName == "MsgThreadRecord")
+            {
                                 if (smsRecords.Count > 0)
                                 {
                                     Dictionary<long, MsgThreadRecord> msgThreads = new Dictionary<long, MsgThreadRecord>();
@@ -700,41 +735,6 @@ namespace ZALRELIN.Device.BlackBerry
                                         Trace.WriteLine(e);
                                     }
                                 }
-                            }
-                        }
-                        break;
-                    case "FileRecord":
-                        {
-                            int cnt;
-                            ZipEntry entry = GetEntryByName("Content Store", out cnt);
-                            if (entry != null)
-                            {
-                                GetBackupData(bbbFile.GetInputStream(entry));
-                                while (parseStart < parseDatas.Length - 1 && parseDatas.Length - parseStart - 1 > 13)
-                                {
-                                    BaseLoadBlock<FileRecord> block = new LoadPhotoBlock<FileRecord>(databaseName);
-                                    parseStart = block.ParseBlock(parseDatas, parseStart);
-                                    list.Add(block.Data as T);
-                                }
-                            }
-                        }
-                        break;
-                }
-                if (!effect)
-                {
-                    if (dbOffset < 0)
-                    {
-                        offset = 6;
-                    }
-                    else
-                    {
-                        //Read database length
-                        int dbLen = BitConverter.ToInt32(parseDatas, p + offset);
-                        offset += dbLen + 4;
-                    }
-                }
-               
-                p += offset;
             }
            
             //Contact Group
@@ -844,7 +844,7 @@ namespace ZALRELIN.Device.BlackBerry
             throw new NotSupportedException();
         }
 
-        public WUL.Virtual.IO.Vfs.IAsyncTask GetThumbnail(WUL.Virtual.IO.Vfs.IFileConsumer storage, string path, Size resolution, WUL.Virtual.IO.Vfs.SyncCompletedHandler completed, object userState)
+        public IAsyncTask GetThumbnail(IFileConsumer storage, string path, Size resolution, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }
@@ -854,7 +854,7 @@ namespace ZALRELIN.Device.BlackBerry
             throw new NotSupportedException();
         }
 
-        public WUL.Virtual.IO.Vfs.IAsyncTask MoveFile(string srcFileName, string destFileName, bool copy, WUL.Virtual.IO.Vfs.SyncCompletedHandler completed, object userState)
+        public IAsyncTask MoveFile(string srcFileName, string destFileName, bool copy, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }
@@ -877,15 +877,15 @@ namespace ZALRELIN.Device.BlackBerry
             #endregion
         }
 
-        public Stream Open(string deviceFile, WUL.Virtual.IO.Vfs.FileStreamAccess access, FileOptions options)
+        public Stream Open(string deviceFile, FileStreamAccess access, FileOptions options)
         {
             switch (access)
             {
-                case WUL.Virtual.IO.Vfs.FileStreamAccess.Read:
+                case FileStreamAccess.Read:
                     return File.OpenRead(deviceFile);
-                case WUL.Virtual.IO.Vfs.FileStreamAccess.Write:
+                case FileStreamAccess.Write:
                     return File.Create(deviceFile);
-                case WUL.Virtual.IO.Vfs.FileStreamAccess.ReadWrite:
+                case FileStreamAccess.ReadWrite:
                     return File.Open(deviceFile, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
                 default:
                     return null;
@@ -902,10 +902,10 @@ namespace ZALRELIN.Device.BlackBerry
         #region IFileManager Members
 
 
-        public WUL.Virtual.IO.Vfs.IAsyncTask GetFile(string deviceFile, WUL.Virtual.IO.Vfs.IFileConsumer storage, WUL.Virtual.IO.Vfs.SyncCompletedHandler completed, object userState)
+        public IAsyncTask GetFile(string deviceFile, IFileConsumer storage, SyncCompletedHandler completed, object userState)
         {
 
-            WUL.Virtual.IO.Vfs.AsyncTask task = WUL.Virtual.IO.Vfs.IFileProviderHelper.CopyToAsync(new WUL.Virtual.IO.Vfs.FileProvider(deviceFile), storage, completed, userState);
+            AsyncTask task = IFileProviderHelper.CopyToAsync(new FileProvider(deviceFile), storage, completed, userState);
             task.Start();
             return task;
         }
@@ -915,9 +915,9 @@ namespace ZALRELIN.Device.BlackBerry
         #region IFileManager Members
 
 
-        public WUL.Virtual.IO.Vfs.IAsyncTask PutFile(string deviceFile, WUL.Virtual.IO.Vfs.IFileProvider source, WUL.Virtual.IO.Vfs.SyncCompletedHandler completed, object userState)
+        public IAsyncTask PutFile(string deviceFile, IFileProvider source, SyncCompletedHandler completed, object userState)
         {
-            WUL.Virtual.IO.Vfs.AsyncTask task = WUL.Virtual.IO.Vfs.IFileProviderHelper.CopyToAsync(source, new WUL.Virtual.IO.Vfs.FileConsumer(deviceFile), completed, userState);
+            AsyncTask task = IFileProviderHelper.CopyToAsync(source, new FileConsumer(deviceFile), completed, userState);
             task.Start();
             return task;
         }
@@ -937,7 +937,7 @@ namespace ZALRELIN.Device.BlackBerry
         #region IFileManager Members
 
 
-        public WUL.Virtual.IO.Vfs.IAsyncTask Search(string path, string key, WUL.Virtual.IO.Vfs.SyncCompletedHandler callback, WUL.Virtual.IO.Vfs.SyncPageReadHandler pageCompleted, object userState)
+        public IAsyncTask Search(string path, string key, SyncCompletedHandler callback, SyncPageReadHandler pageCompleted, object userState)
         {
             throw new NotSupportedException();
         }

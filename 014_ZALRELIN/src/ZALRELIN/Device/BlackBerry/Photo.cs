@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.BlackBerry
     /// <summary>
     /// A photo whose data is kept in PhotoRecord. The attributes are held outside the record.
     /// </summary>
-    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto
+    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto, IObjectIdKeyDataItem
     {
         private PhotoFolder folder;
         private MediaAttributes attrs;
@@ -41,7 +41,7 @@ namespace ZALRELIN.Device.BlackBerry
 
         /// <summary>
         /// Copies the info into the record, and the store medium is always Device. Photo types
-        /// other than Video and Usual leave the media type as it was, which is Image for a new
+        /// other than Video and Photo leave the media type as it was, which is Image for a new
         /// record. A null or empty path keeps the previous path.
         /// </summary>
         internal void Assign(IPhotoInfo photoInfo)
@@ -57,7 +57,7 @@ namespace ZALRELIN.Device.BlackBerry
                 case PhotoType.Video:
                     this.Record.type = MediaType.Video;
                     break;
-                case PhotoType.Usual:
+                case PhotoType.Photo:
                     this.Record.type = MediaType.Image;
                     break;
             }
@@ -219,7 +219,7 @@ namespace ZALRELIN.Device.BlackBerry
             throw new NotImplementedException();
         }
 
-        public IAsyncTask Save(Common.SyncItemCompletedHandler callback, object userState)
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
         {
             throw new NotImplementedException();
         }

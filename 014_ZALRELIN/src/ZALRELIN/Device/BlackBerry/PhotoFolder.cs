@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.BlackBerry
     /// A photo folder that is also exposed as an album. Id, title and category live in the record,
     /// while attributes are held outside it.
     /// </summary>
-    internal class PhotoFolder : DataItem<PhotoFolder.FolderRecod>, IPhotoFolder, IPhotoAlbum
+    internal class PhotoFolder : DataItem<PhotoFolder.FolderRecod>, IPhotoFolder, IPhotoAlbum, IObjectIdKeyDataItem
     {
         private PhotoList photos;
         private PhotoManager owner;
@@ -96,18 +96,18 @@ namespace ZALRELIN.Device.BlackBerry
 
         public string Path { get { return this.path; } }
 
-        public event ZALRELIN.Common.SyncItemCompletedHandler SyncItem
+        public event SyncItemCompletedHandler SyncItem
         {
             add {}
             remove {}
         }
 
-        public ZALRELIN.Tasks.IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, ZALRELIN.Common.SyncCompletedHandler completed, object userState)
+        public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
         {
             throw new NotImplementedException();
         }
 
-        public ZALRELIN.Tasks.IAsyncTask Save(Common.SyncItemCompletedHandler callback, object userState)
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
         {
             throw new NotImplementedException();
         }

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.BlackBerry
     /// <summary>
     /// Builds photo folders from the file records in the backup. Saving and clearing throw.
     /// </summary>
-    class PhotoManager : ReadSync, IPhotoManager
+    class PhotoManager : ReadSync, IPhotoManager, IFavoriteManager
     {
         private BlackBerryDevice device;
 

@@ -21,7 +21,7 @@ namespace ZALRELIN.Device.BlackBerry
         /// Rebuilds the list from the backup content. Clearing first keeps a reload from
         /// duplicating threads. Null content leaves the list empty and still reports success.
         /// </summary>
-        protected override bool OnLoad(ZALRELIN.Tasks.AsyncTask task, object userState)
+        protected override bool OnLoad(AsyncTask task, object userState)
         {
             this.ListClear();
             Serialization .MsgThreadRecord[] threadRecords = this.owner.Device.FileManager.LoadContent<Serialization.MsgThreadRecord>();

@@ -1,6 +1,4 @@
 using System;
-using ZALRELIN.Utilities;
-using ZALRELIN.Utilities.Info;
 
 namespace ZALRELIN.Device.BlackBerry
 {

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Common;
 using System.Reflection;
-using ZALRELIN.XmlSerialization;
 
 namespace ZALRELIN.Device.BlackBerry.Serialization
 {

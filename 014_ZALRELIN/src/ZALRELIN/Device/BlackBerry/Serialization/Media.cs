@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.IO;
 using System.Reflection;
-using ZALRELIN.XmlSerialization;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Device.BlackBerry.Serialization

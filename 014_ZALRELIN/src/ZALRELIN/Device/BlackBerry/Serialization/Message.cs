@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.Reflection;
-using ZALRELIN.XmlSerialization;
 
 namespace ZALRELIN.Device.BlackBerry.Serialization
 {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device.Backup;
+using ZALRELIN.Device.BlackBerry.Archive;
 
 namespace ZALRELIN.Device.BlackBerryBackupDevice.Archive
 {
@@ -38,11 +39,11 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice.Archive
 			// folder already produced.
 			try
 			{
-				if (!string.IsNullOrEmpty(ZalrelinConfig.AppConfig.Backup.BlackBerryBackupPath))
+				if (!string.IsNullOrEmpty(BaseConfig.Instance.Backup.BlackBerryBackupPath))
 				{
-					if (path != ZalrelinConfig.AppConfig.Backup.BlackBerryBackupPath)
+					if (path != BaseConfig.Instance.Backup.BlackBerryBackupPath)
 					{
-						BackupDiretoryInfo diretory = new BackupDiretoryInfo(ZalrelinConfig.AppConfig.Backup.BlackBerryBackupPath);
+						BackupDiretoryInfo diretory = new BackupDiretoryInfo(BaseConfig.Instance.Backup.BlackBerryBackupPath);
 						filepathList.AddRange(diretory.GetFiles());
 					}
 				}
@@ -123,136 +124,6 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice.Archive
 				}
 			}
 			return filepathList.ToArray();
-		}
-	}
-
-	/// <summary>
-	/// 备份文件
-	/// </summary>
-	public class BackupFileInfo : IBackupFileInfo
-	{
-		private FileInfo fileInfo;
-
-		public BackupFileInfo(string filePath)
-		{
-			this.fileInfo = new FileInfo(filePath);
-		}
-
-		/// <summary>
-		/// 名称
-		/// </summary>
-		public string Name
-		{
-			get { return this.fileInfo.Name; }
-		}
-
-		/// <summary>
-		/// 文件地址
-		/// </summary>
-		public string FilePath
-		{
-			get
-			{
-				return this.fileInfo.FullName;
-			}
-		}
-
-		/// <summary>
-		/// 创建时间
-		/// </summary>
-		public System.DateTime CreationTime
-		{
-			get { return this.fileInfo.CreationTime; }
-		}
-
-		private BlackBerryDevice device;
-
-		/// <summary>
-		/// The device is created on first access and kept, so every caller shares one device and
-		/// one open file per archive.
-		/// </summary>
-		public IMobileDevice Device
-		{
-			get
-			{
-				if (this.device == null)
-				{
-					this.device = new BlackBerryDevice(this.fileInfo.FullName);
-				}
-
-				return device;
-			}
-		}
-
-		/// <summary>
-		/// 备份文件是否已加密
-		/// </summary>
-		public bool IsEncryption
-		{
-			// Reports false until Device has been read at least once, because no device exists yet
-			// to inspect the archive.
-			get
-			{
-				if (this.device != null)
-				{
-					return this.device.FileManager.IsEncryption;
-				}
-
-				return false;
-			}
-		}
-
-		/// <summary>
-		/// Nothing is deleted when Device was never read, since the method only acts on an existing
-		/// device.
-		/// </summary>
-		public void Delete()
-		{
-			if (this.device != null)
-			{
-				// The device is closed and released before the file is deleted so that its own
-				// handle does not keep the file locked.
-				this.device.DisConnect();
-				this.device.Dispose();
-				this.device = null;
-				try
-				{
-					File.Delete(this.fileInfo.FullName);
-				}
-				catch
-				{
-					// If the file is still locked, deletion is retried every second after an
-					// initial two-second wait.
-					timer = new Timer(new TimerCallback(DeleteFunc), null, 2000, 1000);
-				}
-			}
-		}
-
-		private Timer timer;
-
-		/// <summary>
-		/// Runs on a thread-pool timer thread; the timer is disposed only on a tick that finds the
-		/// file already gone, which means one extra tick after a successful delete.
-		/// </summary>
-		void DeleteFunc(object p)
-		{
-			lock (this.timer)
-			{
-				try
-				{
-					if (File.Exists(fileInfo.FullName))
-					{
-						File.Delete(fileInfo.FullName);
-					}
-					else
-					{
-						timer.Dispose();
-					}
-				}
-				catch
-				{
-				}
-			}
 		}
 	}
 }

@@ -1,0 +1,16 @@
+using ZALRELIN.Device;
+
+namespace A
+{
+    /// <summary>
+    /// A photo of an album: its orientation and where it was taken (latitude, longitude).
+    /// </summary>
+    public interface MDI : NXH, LXH, JXH, IXH, GXH, FXH, HXH, GHK, KXH, VBI
+    {
+        PhotoOrientation XN { get; }
+
+        double YN { get; }
+
+        double ZN { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Drawing;
+
+namespace A
+{
+    /// <summary>
+    /// A picture's size in pixels.
+    /// </summary>
+    public interface NXH
+    {
+        Size QM { get; }
+    }
+}

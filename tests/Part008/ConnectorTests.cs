@@ -21,7 +21,7 @@ namespace Tests.Part008
                 Assert.False(iq.IsSuccessCompleted);
                 Assert.Equal(IQResponseType.error, reply.State);
                 Assert.Equal("state", reply.UserState);
-                Assert.Equal(Tasks.SyncState.SynchronizeError, ((Tasks.SyncCompletedEventArgs)done).State);
+                Assert.Equal(ZALRELIN.Tasks.SyncState.SynchronizeError, ((ZALRELIN.Tasks.SyncCompletedEventArgs)done).State);
 
                 MsgResponseEventArgs msg = null;
                 IMsgRequest request = connector.SendMsg(new MsgPacket(MsgPacketType.chat, null),

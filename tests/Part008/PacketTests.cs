@@ -52,7 +52,7 @@ namespace Tests.Part008
             Assert.Null(e.GetBody<MsgBody>());
 
             Assert.Equal(MsgResponseType.error, new MsgResponseEventArgs(Parse("<msg id=\"3\" msgType=\"bogus\"/>"), null).State);
-            Assert.Equal(Tasks.SyncState.SynchronizeError, new MsgResponseEventArgs(null, null).ToSyncCompletedEventArgs(null).State);
+            Assert.Equal(ZALRELIN.Tasks.SyncState.SynchronizeError, new MsgResponseEventArgs(null, null).ToSyncCompletedEventArgs(null).State);
             Assert.IsType<IQTimeoutException>(new MsgResponseEventArgs(MsgResponseType.timeout, null).Exception);
         }
 

@@ -1,4 +1,4 @@
-namespace Tasks
+namespace ZALRELIN.Tasks
 {
     using System;
     using AndroidConnection;

@@ -1,0 +1,82 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+using ZALRELIN.Configuration;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Android;
+
+namespace Tests.Part008
+{
+    /// <summary>
+    /// adb replaced by a script that prints what the test gives it for each command.
+    /// </summary>
+    public class AdbTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "part008-" + Guid.NewGuid().ToString("N"));
+        private readonly string oldPath = ZalrelinConfig.AppConfig.Drivers.ADBPath;
+        private readonly bool hadConfig = File.Exists(ZalrelinConfig.AppConfig.FileName);
+
+        public AdbTests()
+        {
+            Directory.CreateDirectory(dir);
+            string adb = Path.Combine(dir, "adb");
+            File.WriteAllText(adb, "#!/bin/sh\n[ \"$1\" = -s ] && shift 2\nf=\"" + dir + "/$(echo \"$*\" | tr ' ' _)\"\n[ -f \"$f\" ] && cat \"$f\"\nexit 0\n");
+            Process.Start("chmod", "+x " + adb).WaitForExit();
+            ZalrelinConfig.AppConfig.WriteValue("Drivers", "ADBPath", adb);
+        }
+
+        public void Dispose()
+        {
+            ZalrelinConfig.AppConfig.WriteValue("Drivers", "ADBPath", oldPath);
+            if (!hadConfig)
+            {
+                File.Delete(ZalrelinConfig.AppConfig.FileName);
+            }
+            Directory.Delete(dir, true);
+        }
+
+        private void Reply(string command, string output)
+        {
+            File.WriteAllText(Path.Combine(dir, command.Replace(' ', '_')), output);
+        }
+
+        [Fact]
+        public void DevicesAreListedWithTheirStates()
+        {
+            Reply("devices", "List of devices attached\nA1\tdevice\nB2\toffline\nC3\tunauthorized\n\n");
+            Assert.Equal(new[] { "A1", "B2", "C3" }, AdbHelper.GetAdbDevices());
+            Assert.Equal("offline", AdbHelper.GetDeviceState(null, "b2"));
+            Assert.Equal(string.Empty, AdbHelper.GetDeviceState(null, "Z9"));
+        }
+
+        [Fact]
+        public void OfflineAndUnauthorizedRepliesThrow()
+        {
+            Reply("shell getprop ro.product.model", "error: device offline\n");
+            Assert.Throws<AdbDeviceOfflineException>(() => AdbHelper.Execute(null, "shell getprop ro.product.model", "A1"));
+            Reply("shell pm clear org.demo", "error: device unauthorized\n");
+            Assert.Throws<DeviceNeedAuthException>(() => { string s; AdbHelper.ClearAppData(null, "org.demo", "A1", out s); });
+            Reply("forward tcp:7767 tcp:7767", "error: cannot bind\n");
+            Assert.False(AdbHelper.Forward(null, 7767, "A1"));
+        }
+
+        [Fact]
+        public void UninstallFailureCodeIsReadFromTheReply()
+        {
+            Reply("shell pm uninstall org.demo", "Failure [DELETE_FAILED_INTERNAL_ERROR]\n");
+            AppUninstallTask task = new AppUninstallTask(null, "org.demo", "A1", false, null, null);
+            task.Start();
+            task.WaitDone(10000);
+            Assert.True(task.IsCompleted);
+            Assert.False(task.IsSuccess);
+            Assert.Equal("delete failed internal error", task.ErrorText);
+            Assert.Equal((int)AndroidAppUninstallErrorCode.Unknown, task.ErrorCode);
+
+            Reply("shell pm uninstall org.demo", "Success\n");
+            task = new AppUninstallTask(null, "org.demo", "A1", false, null, null);
+            task.Start();
+            Assert.True(task.WaitDone(10000));
+        }
+    }
+}

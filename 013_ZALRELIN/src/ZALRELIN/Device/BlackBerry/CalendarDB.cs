@@ -7,7 +7,6 @@ using System.Reflection;
 using ZALRELIN.Common.Data;
 using ZALRELIN.Common;
 using System.Diagnostics;
-using ZALRELIN.Device.Multimedia;
 
 namespace ZALRELIN.Device.BlackBerry
 {

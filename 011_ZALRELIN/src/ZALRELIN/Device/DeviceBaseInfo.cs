@@ -98,6 +98,14 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
+        /// 初始化<see cref="DeviceBaseInfo"/>类的新实例，ID和序列号取自设备结点（无结点时为空）。
+        /// </summary>
+        public DeviceBaseInfo(IDeviceNodeInfo usbInfo, string alias, string manufacturer, string model, MobilePlatformID osplatform, string smallIcon, string largeIcon, bool isUnknown)
+            : this(usbInfo == null ? string.Empty : usbInfo.Id, usbInfo == null ? string.Empty : usbInfo.SerialNumber, alias, manufacturer, string.Empty, model, osplatform, smallIcon, largeIcon, isUnknown)
+        {
+        }
+
+        /// <summary>
         /// 释放由<see cref="DeviceBaseInfo"/>占用的非托管资源，并在必要时释放托管资源。
         /// </summary>
         ~DeviceBaseInfo()

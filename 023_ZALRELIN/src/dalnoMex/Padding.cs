@@ -10,7 +10,7 @@ namespace dalnoMex
 	/// Four-sided spacing. isAll marks that all four sides are equal, and while it is set the
 	/// getters read every side from top.
 	/// </summary>
-	internal struct Padding
+	public struct Padding
 	{
 		private bool	isAll;
 		private int		top;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.Device.Resolvers;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
@@ -47,7 +46,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             return list.ToArray();
         }
 
-        private static Backup.iTunesBackupDevice iTunesDevice = null;
+        private static iTunesBackupDevice iTunesDevice = null;
 
         private static IAsyncTask getPlayListTask = null;
 
@@ -74,7 +73,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             {
                 // The device is created on a placeholder folder path with the flag set to true.
                 BackupDiretoryInfo diretoryInfo = new BackupDiretoryInfo(@"x:\");
-                iTunesDevice = new Backup.iTunesBackupDevice(diretoryInfo,true);
+                iTunesDevice = new iTunesBackupDevice(diretoryInfo,true);
             }
 
             // If a load is already running, it waits on the task stored earlier instead of

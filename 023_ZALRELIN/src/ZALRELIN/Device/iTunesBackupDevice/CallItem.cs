@@ -58,6 +58,23 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         public int Id
         {
             get { return Record.id; }
+            set { Record.id = value; }
+        }
+
+        /// <summary>
+        /// The backup's call tables keep no place of the call.
+        /// </summary>
+        public string Location
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// The backup's call tables keep no unread mark, so every call counts as seen.
+        /// </summary>
+        public bool Read
+        {
+            get { return true; }
         }
 
         /// <summary>
@@ -114,7 +131,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         /// <param name="completed">回调</param>
         /// <param name="userState">自定义对象</param>
         /// <returns></returns>
-        public ITAll.IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
+        public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
         {
             // Call items cannot be saved, so callers receive null and no task.
             return null;

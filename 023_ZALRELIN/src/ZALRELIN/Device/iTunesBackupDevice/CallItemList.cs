@@ -8,9 +8,10 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     using ITAll;
     using ZALRELIN.Common.Data;
     using ZALRELIN.Device.Backup;
-    using ZALRELIN.Device.Data;
     using ZALRELIN.Device.IOS;
     using ZALRELIN.Device.iTunesBackupDevice.Common;
+    using Loger = ZALRELIN.Device.iTunesBackupDevice.Utility.Loger;
+    using LogerLevel = ZALRELIN.Device.iTunesBackupDevice.Utility.LogerLevel;
     using ZALRELIN.Serialization;
 
     /// <summary>

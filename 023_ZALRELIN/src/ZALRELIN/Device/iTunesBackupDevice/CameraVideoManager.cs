@@ -99,7 +99,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             }
         }
 
-        protected override bool OnLoad(ITAll.AsyncTask task, object userState)
+        protected override bool OnLoad(AsyncTask task, object userState)
         {
             return this.LoadCameraVideo();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN.Device.iTunesBackupDevice.Common;
+using ContactLabelType = ZALRELIN.Device.iTunesBackup.Common.PropertyLabelId;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
@@ -67,7 +68,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		/// Adds label-based creation and lookup, where Name holds the label text.
 		/// </summary>
 		internal class NamedPropertyList<T, TI> : PropertyList<T, TI>, INamedPropertyList<TI>
-			where T : class, TI, new()
+			where T : class, IDataItem, TI, new()
 			where TI : class, INamedProperty
 		{
 			public NamedPropertyList() { }
@@ -114,7 +115,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		/// Named list whose items also carry a Value.
 		/// </summary>
 		internal class NormalPropertyList<T, TI> : NamedPropertyList<T, TI>
-			where T : class, TI, new()
+			where T : class, IDataItem, TI, new()
 			where TI : class, IContactNormalProperty
 		{
 			public NormalPropertyList() { }
@@ -1128,11 +1129,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			// One work organization is added when any of job title, department or company is
 			// non-empty.
 			if (!string.IsNullOrEmpty(record.jobTitle) || !string.IsNullOrEmpty(record.department) || !string.IsNullOrEmpty(record.company))
-				organizations.Add(new OrganizationProperty(((int)OrganizationType.work).ToString(), record.department, record.company, record.jobTitle));
+				organizations.Add(new OrganizationProperty(((int)ContactLabelType.Work).ToString(), record.department, record.company, record.jobTitle));
 			// A birthday is added only when hasBirthday is set, labelled DateType.birthday as a
 			// decimal string.
 			if (record.hasBirthday)
-				dates.Add(new ContactDateProperty(((int) DateType.birthday).ToString(), record.birthday));
+				dates.Add(new ContactDateProperty(((int) ContactLabelType.Birthday).ToString(), record.birthday));
 		}
 
 		#region IContact 成员

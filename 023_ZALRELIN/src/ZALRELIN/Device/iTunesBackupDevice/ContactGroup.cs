@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZALRELIN.Device.iTunesBackupDevice.Common;
-using ZALRELIN.Device.iTunesBackupDevice.Common.Core;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

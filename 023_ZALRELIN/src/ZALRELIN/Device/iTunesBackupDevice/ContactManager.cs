@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Diagnostics;
-using Mono.Data.Sqlite;
+using SqliteParameter = System.Data.SQLite.SQLiteParameter;
+using ContactLabelType = ZALRELIN.Device.iTunesBackup.Common.PropertyLabelId;
 using System.IO;
 
 using DORLAVIO.Localization;
@@ -831,7 +832,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                         string str = label.Replace(@"_$!<", null);
                         str = str.Replace(@">!$_", null);
                         ContactLabelType t = ContactPropertyLabelList.DBGetLabelType(str);
-                        if(t != ContactLabelType.None ||  str == "Other")
+                        if(t != ContactLabelType.Unknown ||  str == "Other")
                         {
                             labelString = ((int)t).ToString();
                         }

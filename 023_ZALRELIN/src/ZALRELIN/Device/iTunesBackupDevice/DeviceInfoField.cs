@@ -18,6 +18,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         public string Manufacturer { get; set; }
         public string Brand { get; set; }
         public string Model { get; set; }
+        public string FriendlyName { get; set; }
         public string Carrier { get; set; }
         public string PhoneNumber { get; set; }
         public string SerialNumber { get; set; }
@@ -42,6 +43,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         public string Bootloader { get; set; }
 
         public string BatteryLevel { get; set; }
+        public string TimeZone { get; set; }
 
         public bool HasRoot { get; set; } // Root权限
 

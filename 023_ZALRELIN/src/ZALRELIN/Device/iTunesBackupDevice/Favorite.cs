@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// A favourite album; its id and title come from the album info or from a name given when it is
     /// added by hand.
     /// </summary>
-    internal class Favorite : DataItem<Favorite.ItemRecord>, IFavoriteFolder, IMobileItemSync
+    internal class Favorite : DataItem<Favorite.ItemRecord>, IFavoriteFolder, IMobileItemSync, IObjectIdKeyDataItem
     {
         private FavoriteFolders parent;
         private FavoriteItems items;
@@ -94,6 +94,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         public FavoriteFolders Parent
         {
             get { return this.parent; }
+        }
+
+        /// <summary>
+        /// A backup's albums are read only.
+        /// </summary>
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotSupportedException();
         }
 
         public FavoriteSubClass SubClass

@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// One photo inside a favourite, identified by the pair of photo id and folder id; Order
     /// defaults to 0.
     /// </summary>
-    internal class FavoriteItem : DataItem<FavoriteItem.ItemRecord>, IFavoriteItem
+    internal class FavoriteItem : DataItem<FavoriteItem.ItemRecord>, IFavoriteItem, IObjectIdKeyDataItem
     {
         IMedia media;
         IMediaFolder folder;
@@ -28,6 +28,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             this(parent, foderId, photoId, 0) { }
 
         object IObjectIdKeyDataItem.Id
+        {
+            get { return this.Record.id; }
+        }
+
+        object IFavoriteItem.Id
         {
             get { return this.Record.id; }
         }

@@ -71,5 +71,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             base.RemoveAt(index);
         }
+
+        bool IFavoriteItems.RemoveById(object id)
+        {
+            IFavoriteItem item = ((IFavoriteItems)this).FindById(id);
+            return item != null && base.Remove(item);
+        }
     }
 }

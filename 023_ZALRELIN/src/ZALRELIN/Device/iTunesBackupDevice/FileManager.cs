@@ -162,6 +162,21 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             throw new NotSupportedException();
         }
 
+        public IAsyncTask PutFile(string deviceFile, IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IAsyncTask GetFile(string deviceFile, IFileConsumer storage, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IAsyncTask GetThumbnail(IFileConsumer storage, string deviceFile, Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
         public IAsyncTask Search(string path, string key, SyncCompletedHandler callback, SyncPageReadHandler pageCompleted, object userState)
         {
             throw new NotSupportedException();

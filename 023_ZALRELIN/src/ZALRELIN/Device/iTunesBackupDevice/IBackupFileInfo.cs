@@ -25,7 +25,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         /// <summary>
         /// iTunesBackupDevice
         /// </summary>
-        private Backup.iTunesBackupDevice device;
+        private iTunesBackupDevice device;
 
         /// <summary>
         /// Status.plist
@@ -404,7 +404,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 	        get {
                 if (device == null)
                 {
-                    device = new Backup.iTunesBackupDevice(this, false);
+                    device = new iTunesBackupDevice(this, false);
                     
                 }
                 return device;

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// A backup track exposed as IAudio; values are copied into the record when it is built.
     /// </summary>
-    class Music : DataItem<Music.MusicRecord>, IAudio
+    class Music : DataItem<Music.MusicRecord>, IAudio, IObjectIdKeyDataItem
     {
         public class MusicRecord : DataRecord
         {

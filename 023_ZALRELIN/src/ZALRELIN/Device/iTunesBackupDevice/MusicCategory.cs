@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// A fixed id and title pair for a category.
     /// </summary>
-    class MusicCategory : IAudioCategory
+    class MusicCategory : IAudioCategory, ILongIdKeyDataItem
     {
         int id;
         string title;

@@ -11,7 +11,6 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     using ZALRELIN.Device.Backup;
     using ZALRELIN.Device.IOS;
     using System.Xml.Serialization;
-    using ZALRELIN.Logic;
     using ZALRELIN.Serialization;
     using DORLAVIO.Localization;
 

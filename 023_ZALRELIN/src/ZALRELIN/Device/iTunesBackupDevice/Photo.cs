@@ -3,16 +3,13 @@ using System.IO;
 using System.Drawing;
 
 using ZALRELIN.Device.IOS;
-using ZALRELIN.Device.Mapping;
-using ZALRELIN.Device.MediaType;
-using ZALRELIN.Device.Maps;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
     /// <summary>
     /// 设备照片
     /// </summary>
-    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto
+    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto, IObjectIdKeyDataItem
     {
         /// <summary>
         /// Record fields back every IPhoto property; storeMedium defaults to Flash and type to
@@ -31,7 +28,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             public string mimetype;
             public PhotoType photoType;
             public StoreMedium storeMedium = StoreMedium.Flash;
-            public MediaType.MediaType type = ZALRELIN.Device.MediaType.MediaType.IOS_PHOTO;
+            public ZALRELIN.Device.MediaType type = ZALRELIN.Device.MediaType.Image;
 
         }
         private PhotoFolder folder;
@@ -42,7 +39,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         /// Only this constructor marks the item NewAdd; ResetNewAdded clears that flag later. Path
         /// must be non-null, because GetExtension followed by TrimStart would throw on null.
         /// </summary>
-        public Photo(string name, string path, DateTime createTime, MediaType.MediaType mediaType)
+        public Photo(string name, string path, DateTime createTime, ZALRELIN.Device.MediaType mediaType)
         {
             // Items built from an id or from IPhotoInfo start with no attribute flags, so only
             // items created here report as newly added.
@@ -58,7 +55,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             };
         }
 
-        public Photo(int id, string name, string path, DateTime createTime, MediaType.MediaType mediaType)
+        public Photo(int id, string name, string path, DateTime createTime, ZALRELIN.Device.MediaType mediaType)
         {
             Record = new PhotoRecord()
             {
@@ -166,7 +163,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get { return Record.storeMedium; }
         }
 
-        public MediaType.MediaType MediaType
+        public ZALRELIN.Device.MediaType MediaType
         {
             get { return Record.type; }
         }
@@ -191,7 +188,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             get
             {
-                return MediaType == ZALRELIN.Device.MediaType.MediaType.IOS_VIDEO ? MediaCategoryType.IOS_PHOTOFRAME_VIDEO : MediaCategoryType.IOS_PHOTOFRAME_PHOTO;
+                return MediaType == ZALRELIN.Device.MediaType.Video ? MediaCategoryType.IOS_PHOTOFRAME_VIDEO : MediaCategoryType.IOS_PHOTOFRAME_PHOTO;
             }
         }
         #endregion
@@ -240,10 +237,10 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             switch (photoInfo.Type)
             {
                 case PhotoType.Video:
-                     Record.type = ZALRELIN.Device.MediaType.MediaType.IOS_VIDEO;
+                     Record.type = ZALRELIN.Device.MediaType.Video;
                      break;
                 case PhotoType.Photo:
-                    Record.type = ZALRELIN.Device.MediaType.MediaType.IOS_PHOTO;
+                    Record.type = ZALRELIN.Device.MediaType.Image;
                     break;
             }
             #region
@@ -316,6 +313,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         }
 
         public IAsyncTask GetThumbnail(Stream destStream, Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }

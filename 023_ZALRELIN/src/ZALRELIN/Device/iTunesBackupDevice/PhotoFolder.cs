@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// One static photo album. Its modified state follows changes to its photo list.
     /// </summary>
-    internal class PhotoFolder : DataItem<PhotoFolder.FolderRecoder>, IPhotoFolder, IMobileItemSync
+    internal class PhotoFolder : DataItem<PhotoFolder.FolderRecoder>, IPhotoFolder, IMobileItemSync, IObjectIdKeyDataItem
     {
         private PhotoList photos;
         private PhotoManager photoManager;
@@ -44,6 +44,19 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         object IObjectIdKeyDataItem.Id
         {
             get { return Record.id; }
+        }
+
+        object IPhotoFolder.Id
+        {
+            get { return Record.id; }
+        }
+
+        /// <summary>
+        /// A backup's albums are read only.
+        /// </summary>
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotSupportedException();
         }
 
         public PhotoManager PhotoManager

@@ -48,5 +48,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             base.RemoveAt(index);
         }
+
+        /// <summary>
+        /// A backup's albums are read only.
+        /// </summary>
+        IPhoto IPhotoList.Add(string destFileName)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

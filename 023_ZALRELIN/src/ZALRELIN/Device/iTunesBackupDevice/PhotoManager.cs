@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// Loads photo albums from the backup's photo database into folders, and exposes the favourite
     /// albums through a separate list that shares the same database.
     /// </summary>
-    internal class PhotoManager : ReadSync, IPhotoManager
+    internal class PhotoManager : ReadSync, IPhotoManager, IFavoriteManager
     {
         private iTunesBackupDevice device;
 
@@ -160,7 +160,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         }
 
-        protected override bool OnLoad(Backup.AsyncTask task, object userState)
+        protected override bool OnLoad(AsyncTask task, object userState)
         {
             return LoadPhoto(task);
         }

@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// A user playlist rebuilt from the backup, holding only track ids.
     /// </summary>
-    class Playlist : DataItem<Playlist.ListRecord>, IPlaylist
+    class Playlist : DataItem<Playlist.ListRecord>, IPlaylist, IObjectIdKeyDataItem
     {
         PlaylistItems items;
 

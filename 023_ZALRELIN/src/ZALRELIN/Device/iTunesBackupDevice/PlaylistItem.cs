@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// A playlist entry that points to a track by media id.
     /// </summary>
-    class PlaylistItem : DataItem<PlaylistItem.ItemRecord>, IPlaylistItem
+    class PlaylistItem : DataItem<PlaylistItem.ItemRecord>, IPlaylistItem, IObjectIdKeyDataItem
     {
         /// <summary>
         /// One shared Random is used so ids created together do not repeat a seed; the lock guards

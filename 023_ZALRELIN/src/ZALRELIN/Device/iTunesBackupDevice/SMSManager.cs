@@ -180,7 +180,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		{
 			foreach (SmsThread thread in this)
 			{
-				if (Utils.StringArrayEquals(thread.Numbers, numbers))
+				if (StringUtils.StringArrayEquals(thread.Numbers, numbers))
 					return thread;
 			}
 			return null;
@@ -895,6 +895,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		}
 		public object Id { get { return Record.id; } }
 
+		/// <summary>
+		/// The number form of the attachment's key (a Guid for the attachments a backup holds).
+		/// </summary>
+		int IAttachment.Id { get { return Record.id == null ? 0 : Record.id.GetHashCode(); } }
+
 		public string FileName
 		{
 			get { return Record.fileName; }
@@ -990,17 +995,17 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		/// </summary>
 		public IAsyncTask Read(Stream destStream, SyncCompletedHandler completed, object userState)
 		{
-			return smsItem.Thread.Owner.Device.FileManager.ReadFile(this.Path, destStream, completed, userState);
+			return ((FileManager)smsItem.Thread.Owner.Device.FileManager).ReadFile(this.Path, destStream, completed, userState);
 		}
 
 		public IAsyncTask Read(string destPath, SyncCompletedHandler completed, object userState)
 		{
-			return smsItem.Thread.Owner.Device.FileManager.ReadFile(this.Path, destPath, completed, userState);
+			return ((FileManager)smsItem.Thread.Owner.Device.FileManager).ReadFile(this.Path, destPath, completed, userState);
 		}
 
 		public IAsyncTask Write(Stream stream, SyncCompletedHandler completed, object userState)
 		{
-			return smsItem.Thread.Owner.Device.FileManager.WriteFile(Path, stream, completed, userState);
+			return ((FileManager)smsItem.Thread.Owner.Device.FileManager).WriteFile(Path, stream, completed, userState);
 		}
 
 		#region IMedia interface
@@ -1013,7 +1018,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		#endregion
 	}
 
-	class AttachmentList : DataItemList<Attachment, IAttachment>, IAttachmentList
+	class AttachmentList : DataItemList<Attachment, IAttachment>, IAttachmentList, IMobileReadSync
 	{
 		private SmsItem smsItem;
 		private SyncState syncState;
@@ -1086,6 +1091,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			}
 		}
 
+		/// <summary>
+		/// A message's attachments are read with the message, so there is nothing more to load.
+		/// </summary>
+		IAsyncTask IMobileReadSync.Load(SyncCompletedHandler completed, object userState)
+		{
+			return new DummyAsyncTask(true, completed, userState);
+		}
+
 		#endregion
 	}
 
@@ -1139,6 +1152,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		public SyncState SyncState
 		{
 			get { return SyncState.Loaded; }
+		}
+
+		/// <summary>
+		/// A backup keeps no storage figures, so the descriptors are complete as they are.
+		/// </summary>
+		public IAsyncTask Load(SyncCompletedHandler completed, object userState)
+		{
+			return new DummyAsyncTask(true, completed, userState);
 		}
 
 		public MobileSyncSupports SyncSupports

@@ -5,6 +5,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     using ITAll;
     using ZALRELIN.Device.IOS;
     using ZALRELIN.Device.iTunesBackupDevice.Serialization;
+    using ZALRELIN.Device.iTunesBackupDevice.Utility;
     using ZALRELIN.Serialization;
     using System.Diagnostics;
 

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Imaging;
+using dalnoMex;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

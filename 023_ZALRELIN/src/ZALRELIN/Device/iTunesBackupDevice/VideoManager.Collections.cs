@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZALRELIN.DataModel;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.iTunesBackupDevice.Serialization;
 using ZALRELIN.Device.iTunesBackupDevice.Utility;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZALRELIN.Device.Backup;
 using System.IO;
-using ZALRELIN.DataModel;
 using ZALRELIN.Device.iTunesBackupDevice.Serialization;
 using ZALRELIN.Device.iTunesBackupDevice.Utility;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZALRELIN.DataModel;
 using Syromex.iTunes;
-using ZALRELIN.Utils;
 using System.IO;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.iTunesBackupDevice.Serialization;
@@ -75,7 +73,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         #region IMobileWriteSync 成员
 
-        public ZALRELIN.Conversion.IEncodeParams EncodeParams
+        public IEncodeParams EncodeParams
         {
             get { return ZALRELIN.Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize, MediaType.Video, MobilePlatformID.Apple); }
         }

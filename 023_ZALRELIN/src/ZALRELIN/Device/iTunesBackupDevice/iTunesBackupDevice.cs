@@ -144,6 +144,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             }
         }
 
+        /// <summary>
+        /// A backup folder is read without a device connection.
+        /// </summary>
+        public IDeviceConnection Connection
+        {
+            get { return null; }
+        }
+
         public IDaemonManager DaemonManager
         {
             get { return null; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using ZALRELIN.Serialization;
 using ZALRELIN.Device.iTunesBackupDevice.Utility;
+using ContactLabelType = ZALRELIN.Device.iTunesBackup.Common.PropertyLabelId;
 
 namespace ZALRELIN.Device.iTunesBackupDevice.Common
 {

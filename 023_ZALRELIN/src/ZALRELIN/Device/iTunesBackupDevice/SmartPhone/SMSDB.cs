@@ -9,11 +9,11 @@ using System.IO;
 using ZALRELIN.Device.iTunesBackupDevice.Utility;
 using System.Xml;
 using System.Text.RegularExpressions;
-using Mono.Data.Sqlite;
+using SqliteParameter = System.Data.SQLite.SQLiteParameter;
+using SqliteDataReader = System.Data.SQLite.SQLiteDataReader;
 using ZALRELIN.Device.iTunesBackupDevice.COM;
-using ZALRELIN.Device.iTunesBackupDevice.Model;
-using ZALRELIN.Device.iTunesBackupDevice.SmartDevice.Label;
 using ZALRELIN.Common;
+using Loger = ZALRELIN.Device.iTunesBackupDevice.Utility.Loger;
 namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 {
     class SMSDB : ISMSDB, IBatchDB
@@ -525,7 +525,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             {
                 List<SmsDBItem> records = new List<SmsDBItem>();
                 DataTable dataTable = msgSqlite.ExecuteDataTable(SMSThreadItemsQuerySql,
-                     new SqliteParameter("@groupId", threadId));
+                     new SqliteParameter("@groupid", threadId));
                 if (dataTable != null)
                 {
                     foreach (DataRow dataRow in dataTable.Rows)
@@ -665,7 +665,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 {
                     // A failing participant query is logged and leaves the thread with an empty
                     // numbers array instead of aborting the listing.
-                    numberTable = msgSqlite.ExecuteDataTable(msgNumberSql, new SqliteParameter("@groupId", record.id));
+                    numberTable = msgSqlite.ExecuteDataTable(msgNumberSql, new SqliteParameter("@groupid", record.id));
                 }
                 catch (Exception e) {
                     Loger.WriteLine(e.Message, LogerLevel.Error);

@@ -17,6 +17,12 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Utility
     /// </summary>
     public static class IOSUtils
     {
+        /// <summary>
+        /// The results a database load task reports.
+        /// </summary>
+        public static readonly SyncResult SyncSucceedResult = SyncResult.Success;
+        public static readonly SyncResult SyncFailedResult = SyncResult.Failed;
+
         private const string itunesRegPath = @"SOFTWARE\Apple Computer, Inc.\iPod\RegisteredApps\4";
         private const string itunesCoreDllPath = @"SOFTWARE\Apple Inc.\Apple Mobile Device Support\Shared";
 
@@ -462,7 +468,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Utility
 
         /// <summary>
         /// SHA-1 of the UTF-8 bytes of the string itself, not of a file's contents. Returns 40
-        /// upper-case hex characters.
+        /// lower-case hex characters, as backup folders name their files.
         /// </summary>
         public static string GetFileSHA1(string value)
         {
@@ -473,7 +479,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Utility
                 StringBuilder sb = new StringBuilder(ret.Length);
                 foreach (byte b in ret)
                 {
-                    sb.AppendFormat("{0:X2}", b);
+                    sb.AppendFormat("{0:x2}", b);
                 }
                 return sb.ToString();
             }

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Text;
+using Xunit;
+using ZALRELIN.Common.Data;
+using ZALRELIN.Device.iTunesBackupDevice;
+using ZALRELIN.Device.iTunesBackupDevice.Serialization;
+using ZALRELIN.Device.iTunesBackupDevice.SmartPhone;
+
+namespace Tests.Part023
+{
+    /// <summary>
+    /// A small backup folder built by each test: Manifest.mbdb and the message database under the
+    /// name a backup gives it.
+    /// </summary>
+    public class iTunesBackupTests : IDisposable
+    {
+        private const string SmsKey = "3d0d7e5fb2ce288813306e4d4636395e047a3d28";
+        private const string AddressBookKey = "31bb7ba8914766d4ba40d6dfb6113c8b614be442";
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "part023-" + Guid.NewGuid().ToString("N"));
+
+        public iTunesBackupTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        private static void Str(Stream s, string v)
+        {
+            if (v == null) { s.WriteByte(0xFF); s.WriteByte(0xFF); return; }
+            byte[] b = Encoding.UTF8.GetBytes(v);
+            s.WriteByte((byte)(b.Length >> 8)); s.WriteByte((byte)b.Length);
+            s.Write(b, 0, b.Length);
+        }
+
+        /// <summary>
+        /// An mbdb file: header, then per file domain, path, link, hash, key and 40 fixed bytes
+        /// (the last one the property count); the first file carries one property.
+        /// </summary>
+        private string WriteManifest(byte[] header, params string[] domainPaths)
+        {
+            string path = Path.Combine(dir, "Manifest.mbdb");
+            using (var s = File.Create(path))
+            {
+                s.Write(header, 0, header.Length);
+                for (int i = 0; i < domainPaths.Length; i += 2)
+                {
+                    Str(s, domainPaths[i]); Str(s, domainPaths[i + 1]); Str(s, null); Str(s, null); Str(s, null);
+                    byte[] fixedPart = new byte[40];
+                    fixedPart[39] = (byte)(i == 0 ? 1 : 0);
+                    s.Write(fixedPart, 0, 40);
+                    if (i == 0) { Str(s, "com.apple.attr"); Str(s, "x"); }
+                }
+            }
+            return path;
+        }
+
+        private static readonly byte[] MbdbHeader = { (byte)'m', (byte)'b', (byte)'d', (byte)'b', 5, 0 };
+
+        [Fact]
+        public void ManifestListsEachFileUnderItsBackupName()
+        {
+            string path = WriteManifest(MbdbHeader, "HomeDomain", "Library/SMS/sms.db",
+                "HomeDomain", "Library/AddressBook/AddressBook.sqlitedb");
+            List<MBFileRecord> records = new Manifest(path).ReadMBFileRecordList();
+            Assert.Equal(2, records.Count);
+            Assert.Equal("Library/SMS/sms.db", records[0].Path);
+            Assert.Equal(SmsKey, records[0].key);
+            Assert.Equal(AddressBookKey, records[1].key);
+        }
+
+        [Fact]
+        public void ManifestOfAnotherFormatIsRefusedAndACutRecordEndsTheList()
+        {
+            string path = WriteManifest(new byte[] { (byte)'m', (byte)'b', (byte)'d', (byte)'x', 5, 0 }, "HomeDomain", "a");
+            Assert.Throws<InvalidDataException>(() => new Manifest(path).ReadMBFileRecordList());
+
+            path = WriteManifest(MbdbHeader, "HomeDomain", "a", "HomeDomain", "b");
+            byte[] data = File.ReadAllBytes(path);
+            Array.Resize(ref data, data.Length - 10);
+            File.WriteAllBytes(path, data);
+            List<MBFileRecord> records = new Manifest(path).ReadMBFileRecordList();
+            Assert.Single(records);
+            Assert.Equal("a", records[0].Path);
+        }
+
+        /// <summary>
+        /// The message database of iOS 6 and later: one chat with a contact, an incoming read
+        /// message (seconds since 2001) and a sent one with a picture.
+        /// </summary>
+        private string WriteSmsDB()
+        {
+            string path = Path.Combine(dir, SmsKey);
+            using (var db = new SqliteHelper(path))
+            {
+                db.ExecuteNonQuery(new[] {
+                    "create table chat (ROWID integer primary key, chat text, properties blob, service_name text)",
+                    "create table handle (ROWID integer primary key, id text, uncanonicalized_id text, service text)",
+                    "create table chat_handle_join (chat_id int, handle_id int)",
+                    "create table chat_message_join (chat_id int, message_id int)",
+                    "create table message (ROWID integer primary key, text text, date int, attributedBody blob, cache_has_attachments int, subject text, account text, service text, error int, is_delivered int, handle_id int, is_finished int, is_from_me int, is_sent int, is_read int)",
+                    "create table attachment (ROWID integer primary key, guid text, filename text, mime_type text)",
+                    "create table message_attachment_join (message_id int, attachment_id int)",
+                    "insert into chat values (1, null, null, 'SMS')",
+                    "insert into handle values (1, '+15550102345', '555-010-2345', 'SMS')",
+                    "insert into chat_handle_join values (1, 1)",
+                    "insert into chat_message_join values (1, 1)",
+                    "insert into chat_message_join values (1, 2)",
+                    "insert into message values (1, 'Hello', 400000000, null, 0, null, null, 'SMS', 0, 1, 1, 1, 0, 0, 1)",
+                    "insert into message values (2, 'See' || char(65532), 400000060, null, 1, null, null, 'SMS', 0, 1, 1, 1, 1, 1, 0)",
+                    "insert into attachment values (1, '00000000-0000-0000-0000-000000000001', '~/Library/SMS/Attachments/p.jpg', 'image/jpeg')",
+                    "insert into message_attachment_join values (2, 1)",
+                });
+            }
+            return path;
+        }
+
+        [Fact]
+        public void MessagesOfABackupAreReadByThread()
+        {
+            var sms = new SMSDB(WriteSmsDB(), new Version(6, 1), new object(), "udid");
+            SmsDBThread[] threads = sms.GetThreads();
+            Assert.Single(threads);
+            Assert.Equal(new[] { "555-010-2345" }, threads[0].numbers);
+            Assert.Equal(2, threads[0].messageCount);
+            Assert.Equal("See\uFFFC", threads[0].snippet);
+
+            SmsDBItem[] items = sms.GetThreadItems(threads[0].id, null, threads[0].service);
+            Assert.Equal(2, items.Length);
+            Assert.Equal(SmsDBSendState.InBox, items[0].sendState);
+            Assert.True(items[0].read);
+            Assert.Equal(new DateTime(2001, 1, 1).AddSeconds(400000000).ToLocalTime(), items[0].time);
+            Assert.Equal(SmsDBSendState.Sent, items[1].sendState);
+            int count;
+            Assert.True(sms.GetCount(out count));
+            Assert.Equal(2, count);
+        }
+
+        [Fact]
+        public void PicturePlaceholderTakesTheAttachmentFileOfTheBackup()
+        {
+            var sms = new SMSDB(WriteSmsDB(), new Version(6, 1), new object(), "udid");
+            SmsDBItem item = sms.GetThreadItems(1, null, SmsDBServiceType.SMS)[1];
+            Assert.Equal(2, item.attachments.Length);
+            Assert.Equal(AttachmentDBItemType.Text, item.attachments[0].type);
+            Assert.Equal("See", item.attachments[0].value);
+            AttachmentDBItem picture = item.attachments[1];
+            Assert.Equal(AttachmentDBItemType.GUID, picture.type);
+            Assert.Equal("/var/mobile/Library/SMS/Attachments/p.jpg", picture.location);
+            Assert.Equal("p.jpg", picture.filename);
+
+            // The picture is the backup file named by the hash of its media domain path.
+            Assert.Null(sms.GetAttachmentStream(picture));
+            string name = ZALRELIN.Device.iTunesBackupDevice.Utility.IOSUtils.GetFileSHA1("MediaDomain-Library/SMS/Attachments/p.jpg");
+            File.WriteAllBytes(Path.Combine(dir, name), new byte[] { 1, 2, 3 });
+            using (Stream s = sms.GetAttachmentStream(picture))
+            {
+                Assert.Equal(3, s.Length);
+            }
+        }
+
+        [Fact]
+        public void MessageTimesAndAddressesFollowTheirRules()
+        {
+            Assert.Equal(DateTime.MinValue, SMSDB.GetEmailDateTime(0, OriginType.SMS));
+            // Past ten digits a time is taken as milliseconds.
+            Assert.Equal(SMSDB.GetEmailDateTime(1300000000, OriginType.SMS), SMSDB.GetEmailDateTime(1300000000000, OriginType.SMS));
+            Assert.True(SMSDB.CompareEmailOrNumber("Ann@Example.com", "ann@example.com"));
+            Assert.False(SMSDB.CompareEmailOrNumber("ann@example.com", "5550102345"));
+            Assert.True(SMSDB.CompareEmailOrNumber("+1 (555) 010-2345", "5550102345"));
+            Assert.False(SMSDB.CompareEmailOrNumber("5550102345", "5550102346"));
+        }
+    }
+}

@@ -176,6 +176,13 @@ namespace ZALRELIN.ThirdParty.Nokia
         [DllImport("ConnAPI", CharSet = CharSet.Unicode, SetLastError = true, ExactSpelling = true)]
         public static extern int CONAFreeFileDataMemory(IntPtr fileData);
 
+        /// <summary>
+        /// Writes fileInfo.iFileSize bytes of fileData as the file fileInfo.pstrName in targetPath;
+        /// option 0x100 writes over an existing file.
+        /// </summary>
+        [DllImport("ConnAPI", CharSet = CharSet.Unicode, SetLastError = true, ExactSpelling = true)]
+        public static extern int CONAWriteFile(IntPtr fsHandle, int options, ref CONAPI_FILE_INFO fileInfo, IntPtr fileData, string targetPath);
+
         [DllImport("ConnAPI", CharSet = CharSet.Unicode, SetLastError = true, ExactSpelling = true)]
         public static extern int CONAReadFileInBlocks(IntPtr fsHandle, ref CONAPI_FILE_INFO fileInfo, int options, CONAFileDataCallback callback, int blockSize, string targetPath);
     }

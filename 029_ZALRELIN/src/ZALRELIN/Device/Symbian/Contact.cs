@@ -726,7 +726,7 @@ namespace ZALRELIN.Device.Symbian
             }
             
             // Add Task to update Contact
-            SymbianTask task = new SymbianTask(action, OnSaveContact ,null, completed, userState);
+            SyncItemAsyncTask task = new SyncItemAsyncTask(OnSaveContact, null, null, userState, completed, action, this);
             return task;
         }
 
@@ -740,7 +740,7 @@ namespace ZALRELIN.Device.Symbian
             ContactSDK sdk = owner.SDK;
             if (sdk != null)
             {
-                flag = DoSaveContact(((SymbianTask)task).Action, sdk);
+                flag = DoSaveContact(((SyncItemAsyncTask)task).Action, sdk);
 
                 // The commit runs here only when the SDK reports it is not inside a transaction,
                 // and whether or not the save succeeded.
@@ -1301,6 +1301,29 @@ namespace ZALRELIN.Device.Symbian
                 this.owner = owner;
             }
 
+            /// <summary>
+            /// A copy of the list: each item is cloned and kept in the state it had.
+            /// </summary>
+            public PropertyList(IEnumerable<TI> collection)
+            {
+                foreach (TI item in collection)
+                {
+                    ListAdd((T)((ICloneable)item).Clone());
+                }
+            }
+
+            public T Find(int id)
+            {
+                foreach (T item in this)
+                {
+                    if (((IIntIdKeyDataItem)item).Id == id)
+                    {
+                        return item;
+                    }
+                }
+                return null;
+            }
+
             #region IContactPropertyList<TI> Members
 
             public virtual T Add()
@@ -1336,7 +1359,7 @@ namespace ZALRELIN.Device.Symbian
         /// string, which the save path parses back into a subtype.
         /// </summary>
         internal class NamedPropertyList<T, TI> : PropertyList<T, TI>, INamedPropertyList<TI>
-            where T : class, TI, new()
+            where T : class, TI, IDataItem, new()
             where TI : class, INamedProperty
         {
             public NamedPropertyList()
@@ -1376,7 +1399,7 @@ namespace ZALRELIN.Device.Symbian
         }
 
         internal class NormalPropertyList<T, TI> : NamedPropertyList<T, TI>
-            where T : class,  TI, new()
+            where T : class,  TI, IDataItem, new()
             where TI : class, IContactNormalProperty
         {
             public NormalPropertyList()

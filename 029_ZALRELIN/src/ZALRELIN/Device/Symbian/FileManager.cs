@@ -869,6 +869,14 @@ namespace ZALRELIN.Device.Symbian
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// As the photo and video managers, the file manager clears nothing on the phone.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
         public SymbianDevice Device
         {
             get

@@ -136,7 +136,7 @@ namespace ZALRELIN.Device.Symbian
                 {
                     // Skips folders, files without the ReadOnly bit, and empty files, before
                     // checking the extension.
-                    if (iFile.IsFolder || ((iFile.FileAttributes & (int)FileAttrFlags.ReadOnly) != (int)FileAttrFlags.ReadOnly))
+                    if (iFile.IsFolder || ((iFile.FileAttributes & FileAttribute.Readonly) != FileAttribute.Readonly))
                         continue;
 
                     if (iFile.Length <= 0) //Empty file

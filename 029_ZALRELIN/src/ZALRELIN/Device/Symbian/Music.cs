@@ -202,6 +202,14 @@ namespace ZALRELIN.Device.Symbian
             }
         }
 
+        long IAudio.Id
+        {
+            get
+            {
+                return this.Record.id;
+            }
+        }
+
         #endregion
 
         #region IPlayableMedia 成员

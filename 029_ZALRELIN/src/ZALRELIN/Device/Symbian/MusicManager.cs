@@ -1,8 +1,6 @@
 using System;
 
 using ZALRELIN.Device;
-using ZALRELIN.Device.IO;
-using DORLAVIO.DeviceConnection;
 
 namespace ZALRELIN.Device.Symbian
 {
@@ -99,10 +97,10 @@ namespace ZALRELIN.Device.Symbian
                 IDeviceFileInfo[] subFiles = this.fileManager.GetFiles(subDir.Path, fsHanlde);
                 foreach (IDeviceFileInfo file in subFiles)
                 {
-                    // Only non-empty entries with the Archive bit set and a supported extension
-                    // are kept, so a zero-length file or one without Archive is skipped even if
-                    // its extension matches.
-                    if (!file.IsFolder && (file.FileAttributes & FileAttributes.Archive) == FileAttributes.Archive && file.Length > 0 
+                    // Only non-empty entries with the read bit set (FileInfo's Readonly) and a
+                    // supported extension are kept, so a zero-length or unreadable file is skipped
+                    // even if its extension matches.
+                    if (!file.IsFolder && (file.FileAttributes & FileAttribute.Readonly) == FileAttribute.Readonly && file.Length > 0 
                         && IsSupported(file.Name))
                     {
 

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// One picture file on the phone. Resolution, orientation and MIME type are fixed defaults, not
     /// read from the file.
     /// </summary>
-    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto
+    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto, IObjectIdKeyDataItem
     {
         #region DataRecord
         public class PhotoRecord : DataRecord

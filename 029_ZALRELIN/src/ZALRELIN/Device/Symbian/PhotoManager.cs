@@ -2,8 +2,6 @@ using System;
 using System.IO;
 
 using ZALRELIN.Device;
-using ZALRELIN.Device.IO;
-using DORLAVIO.DeviceConnection;
 using System.Diagnostics;
 
 
@@ -130,8 +128,8 @@ namespace ZALRELIN.Device.Symbian
                     IDeviceFileInfo[] subFiles = this.fileManager.GetFiles(folderPath, fsHanlde);
                     foreach (IDeviceFileInfo file in subFiles)
                     {
-                        // Same filter as music: non-empty, Archive bit set, supported extension.
-                        if (!file.IsFolder && (file.FileAttributes & FileAttributes.Archive) == FileAttributes.Archive && file.Length > 0
+                        // Same filter as music: non-empty, read bit set, supported extension.
+                        if (!file.IsFolder && (file.FileAttributes & FileAttribute.Readonly) == FileAttribute.Readonly && file.Length > 0
                             && IsSupported(file.Name))
                         {
 

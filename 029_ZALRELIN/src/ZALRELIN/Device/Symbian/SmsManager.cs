@@ -292,7 +292,7 @@ namespace ZALRELIN.Device.Symbian
     /// 字符线程中包括着所有的SMS
     /// </summary>
     class SymbianSmsItemList : DataItemList<SmsItem, ISmsItem>,
-        ISmsItemList
+        ISmsItemList, IMobileReadSync
     {
         public class SmsTimeComparer : IComparer<SmsItem>
         {
@@ -808,7 +808,7 @@ namespace ZALRELIN.Device.Symbian
             this.SendState = SmsSendState.Unsent;
 
             List<PIMFolder> folders;
-            using (PIMContentSDK content = new PIMContentSDK(thread.Owner.Device.Connection.DeviceInfo.PSN, ePIMType.SMS))
+            using (PIMContentSDK content = new PIMContentSDK(thread.Owner.Device.Connection.DeviceInfo.PSN, PIMContentSDK.PIM_TYPE.SMS))
             {
                 // Lists the SMS folders only to find the outbox, reporting progress from 0 to 20.
                 content.TraverseFolder(0, 20);

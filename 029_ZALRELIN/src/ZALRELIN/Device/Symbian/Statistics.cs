@@ -150,7 +150,7 @@ namespace ZALRELIN.Device.Symbian
                 {
                     // Only files whose ReadOnly attribute bit is set are counted; every other file
                     // is skipped.
-                    if ((iFile.FileAttributes & (int)FileAttrFlags.ReadOnly) == (int)FileAttrFlags.ReadOnly)
+                    if ((iFile.FileAttributes & FileAttribute.Readonly) == FileAttribute.Readonly)
                     {
                         // The first matching manager wins, so an extension supported by more than
                         // one manager is counted only once.
@@ -313,6 +313,7 @@ namespace ZALRELIN.Device.Symbian
         public bool IsDirtied
         {
             get { return isDirtied; }
+            set { isDirtied = value; }
         }
 
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using ZALRELIN.Device;
 using System.Runtime.InteropServices;
+using StorageMountState = MobileDevice.StorageMountState;
 
 namespace ZALRELIN.Device.Symbian
 {

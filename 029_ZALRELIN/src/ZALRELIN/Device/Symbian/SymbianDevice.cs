@@ -30,6 +30,11 @@ namespace ZALRELIN.Device.Symbian {
 			// handed to another device object.
 			connection.FinalConnection -= OnFinalConnect;
 			connection.FinalConnection += OnFinalConnect;
+			connection.Connected += (sender, e) => Raise(Connected, e);
+			connection.DisConnected += (sender, e) => Raise(DisConnected, e);
+			connection.BeginConnected += (sender, e) => Raise(BeginConnected, e);
+			connection.EndConnected += (sender, e) => Raise(EndConnected, e);
+			connection.Shutdowning += (sender, e) => { if (Shutdowning != null) Shutdowning(this, e); };
 			deviceInfo = new SymbianDeviceInfo(this, connection.DeviceInfo);
 			contactManager = new ContactManager(this);
 			smsManager = new SMSManager(this);
@@ -75,7 +80,7 @@ namespace ZALRELIN.Device.Symbian {
 					// A cancelled task skips the connect call but still sleeps and loops, so
 					// cancellation does not end the loop early.
 					if (connection.SDK.Connect(deviceInfo.Id, deviceInfo.PSN)) {
-						task.OnStepChanged(80, 0.1);
+						task.OnStepChanged(0.1);
 
 						// Device info is loaded only after the session is open, since the load
 						// reads from the phone.
@@ -92,7 +97,96 @@ namespace ZALRELIN.Device.Symbian {
 
 		#endregion
 
+		/// <summary>
+		/// The connection's events reach the device's handlers with the device as sender.
+		/// </summary>
+		private void Raise(EventHandler handler, EventArgs e) {
+			if (handler != null) {
+				handler(this, e);
+			}
+		}
+
 		#region IMobileDevice Members
+
+		public event EventHandler Connected;
+		public event EventHandler DisConnected;
+		public event EventHandler BeginConnected;
+		public event EventHandler EndConnected;
+		public event DeviceShutdowningEventHandler Shutdowning;
+
+		public bool IsOnline {
+			get { return connection.IsOnline; }
+		}
+
+		public DeviceConnectionStatus Status {
+			get { return connection.Status; }
+		}
+
+		public DeviceConnectionMode ConnectionMode {
+			get { return connection.Mode; }
+		}
+
+		/// <summary>
+		/// The device id, whose end is the address the device manager lists the phone under.
+		/// </summary>
+		public string Address {
+			get { return deviceInfo.Id; }
+		}
+
+		/// <summary>
+		/// While set, the connection holds back its events.
+		/// </summary>
+		public bool IsBlockingEvents {
+			get { return connection.IsPreventingEvents; }
+			set {
+				if (value)
+					connection.BeginPreventEvents();
+				else
+					connection.EndPreventEvents();
+			}
+		}
+
+		public IAsyncTask BeginConnect(AsyncCallback callback, object state) {
+			AsyncTask task = new AsyncTask((t, userState) => Connect(), null, callback, state);
+			task.Start();
+			return task;
+		}
+
+		public IAsyncTask WaitReady(WaitReadyState expectState, SyncCompletedHandler callback, object state) {
+			return connection.WaitReady(expectState, ConnectionOptions.None, callback, state);
+		}
+
+		/// <summary>
+		/// Blocks the caller until the connect task finishes.
+		/// </summary>
+		public bool Connect() {
+			IAsyncTask task = connection.BeginConnect(DeviceConnectionToStatus.Ready, IntPtr.Zero, ConnectionOptions.None, null, null);
+			return task.WaitDone();
+		}
+
+		public bool DisConnect() {
+			IAsyncTask task = connection.DisConnect(null, null);
+			return task.WaitDone();
+		}
+
+		/// <summary>
+		/// The PC Suite gives no restore mode, no reboot and no erase of a Symbian phone.
+		/// </summary>
+		public bool EnterRestoreMode() {
+			return false;
+		}
+
+		public bool LeaveRestoreMode() {
+			return false;
+		}
+
+		public bool Reboot() {
+			return false;
+		}
+
+		public IWipeManager WipeManager {
+			get { return null; }
+		}
 
 		public IDeviceConnection Connection {
 			get { return connection; }

@@ -151,6 +151,10 @@ namespace ZALRELIN.Device.Symbian
         {
             if (CanWrite)
             {
+                if (!dataWritn)
+                {
+                    BeginWrite();
+                }
                 // Data goes only to the in-memory buffer here, at the current position.
                 writeBufferStream.Position = position;
                 writeBufferStream.Write(buffer, offset, count);

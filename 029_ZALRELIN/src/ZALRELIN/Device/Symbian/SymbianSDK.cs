@@ -40,6 +40,21 @@ namespace ZALRELIN.Device.Symbian
 
 		#region Constructors (2)
 
+		/// <summary>
+		/// The content targets of the phone, as DAOpenCA takes them.
+		/// </summary>
+		public enum PIM_TYPE
+		{
+			CONTACTS = 1,
+			SMS = 4,
+			MMS = 5
+		}
+
+		public PIMContentSDK(string deviceSn, PIM_TYPE targetType)
+			: this(deviceSn, (int)targetType)
+		{
+		}
+
 		public PIMContentSDK(string deviceSn, int targetType)
 		{
 			this.deviceSn = deviceSn;
@@ -471,6 +486,28 @@ namespace ZALRELIN.Device.Symbian
 				if (caItem.pbUid != IntPtr.Zero)
 					Marshal.FreeCoTaskMem(caItem.pbUid);
 			}
+		}
+
+		/// <summary>
+		/// The id of the first folder named folderName below folderInfo, depth first, or 0.
+		/// </summary>
+		private int TraverseSubFolderGetNewFolderId(CA_FOLDER_INFO2 folderInfo, String folderName)
+		{
+			unsafe
+			{
+				var pf = (CA_FOLDER_INFO2*)(void*)(IntPtr)folderInfo.pSubFolders;
+				for (var i = 0; i < folderInfo.iSubFolderCount; i++)
+				{
+					CA_FOLDER_INFO2 subFolderInfo = *pf;
+					if (Marshal.PtrToStringAuto(subFolderInfo.pstrName) == folderName)
+						return subFolderInfo.iFolderId;
+					int id = TraverseSubFolderGetNewFolderId(subFolderInfo, folderName);
+					if (id != 0)
+						return id;
+					pf = (CA_FOLDER_INFO2*)((IntPtr)pf + sizeof(CA_FOLDER_INFO2));
+				}
+			}
+			return 0;
 		}
 
 		private int ReverseGetNewFolderId(String newFolderPath)

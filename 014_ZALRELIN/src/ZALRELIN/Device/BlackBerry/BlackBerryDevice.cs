@@ -65,9 +65,13 @@ namespace ZALRELIN.Device.BlackBerry
             return this.connection.WaitReady(expectState, ConnectionOptions.None, callback, state);
         }
 
+        /// <summary>
+        /// A backup's connection ends in Ready once the file's device info is read; that is as far
+        /// as it goes, so the device is online from then on.
+        /// </summary>
         public bool IsOnline
         {
-            get { return this.connection.IsOnline; }
+            get { return this.connection.IsReady; }
         }
 
         public DeviceConnectionStatus Status
@@ -77,7 +81,7 @@ namespace ZALRELIN.Device.BlackBerry
 
         public DeviceConnectionMode ConnectionMode
         {
-            get { return this.connection.ConnectionMode; }
+            get { return this.connection.Mode; }
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Collections;
 using System.Collections.Generic;
 using ZALRELIN.Device.Interop;
-using System.Windows.WPD;
 
 namespace ZALRELIN.Device
 {

@@ -6,7 +6,6 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Tasks.Download;
 using ZALRELIN.Net;
-using ZALRELIN.Utilities;
 
 namespace ZALRELIN.Device.Connection
 {

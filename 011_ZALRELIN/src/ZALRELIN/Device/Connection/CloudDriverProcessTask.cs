@@ -9,7 +9,6 @@ using ZALRELIN.Device;
 using ZALRELIN.Device.DriverManager;
 using ZALRELIN.Device.Interop;
 using ZALRELIN.Net;
-using ZALRELIN.Utilities;
 
 namespace ZALRELIN.Device.Connection
 {

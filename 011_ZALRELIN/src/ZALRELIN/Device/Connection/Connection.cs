@@ -147,6 +147,10 @@ namespace ZALRELIN.Device.Connection
 		/// 连接一次时的结果:有三种结果 连接成功，connect,retry,cancel
 		/// </summary>
 		Connect_Result,
+		/// <summary>
+		/// iOS连接前的检查结果
+		/// </summary>
+		IOS_ConnectPrepareCheck,
 		#endregion
 
 		#region 各种步骤

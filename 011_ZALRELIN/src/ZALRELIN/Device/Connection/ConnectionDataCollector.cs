@@ -415,7 +415,7 @@ namespace ZALRELIN.Device.Connection
             SetDataValue(ConnectionDataCollectorKeys.Connect_Status.ToString(), status.ToString());
             this.status = status;
 
-            if (status == toStatus)
+            if (Enum.TryParse(toStatus.ToString(), out DeviceConnectionStatus reached) && status == reached)
             {
                 OnSuccess(deviceInfo);
             }

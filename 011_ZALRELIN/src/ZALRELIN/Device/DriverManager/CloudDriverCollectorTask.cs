@@ -8,7 +8,6 @@ using ZALRELIN.Device.Interop;
 using ZALRELIN.Device.Connection;
 using ZALRELIN.Net;
 using ZALRELIN.Serialization;
-using ZALRELIN.Utilities;
 
 namespace ZALRELIN.Device.DriverManager
 {

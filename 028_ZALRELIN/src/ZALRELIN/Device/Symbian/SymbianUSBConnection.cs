@@ -177,7 +177,7 @@ namespace ZALRELIN.Device.Symbian
 			{
 				if (e.Arrival && string.Equals(e.DeviceSerialNumber, psn, StringComparison.OrdinalIgnoreCase))
 				{
-					DoComplete();
+					DoComplete(true);
 				}
 			}
 

@@ -60,9 +60,9 @@ namespace VelvaVel.DeviceSymbian
             this.RemoveAt(index);
         }
 
-        MDI SDI.get_SN(int index)
+        MDI SDI.this[int index]
         {
-            return this[index];
+            get { return this[index]; }
         }
     }
 }

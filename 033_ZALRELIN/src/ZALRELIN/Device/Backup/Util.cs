@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
         /// DateTime.MinValue marks an unset time and is passed through unchanged, so it never
         /// shifts by the local offset and stays recognisable as unset.
         /// </summary>
-        public static DateTime LocalToUtc(DateTime value)
+        public static DateTime LocalToUtc(this DateTime value)
         {
             if (value != DateTime.MinValue)
                 return value.ToUniversalTime();
@@ -18,7 +18,7 @@ namespace ZALRELIN.Device.Backup
                 return value;
         }
 
-        public static DateTime UtcToLocal(DateTime value)
+        public static DateTime UtcToLocal(this DateTime value)
         {
             if (value != DateTime.MinValue)
                 return value.ToLocalTime();

@@ -6,7 +6,7 @@ using ZALRELIN.Device.WinPhone.Serialization;
 
 namespace ZALRELIN.Device.WinPhone
 {
-    class CallItem : DeviceObject<CalllogRecord>, ICallItem
+    class CallItem : DeviceObject<CalllogRecord>, ICallItem, IMobileItemSync
     {
         CalllogManager owner;
 

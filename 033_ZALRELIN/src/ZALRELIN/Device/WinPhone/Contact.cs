@@ -7,7 +7,7 @@ using ZALRELIN.Device.WinPhone.Serialization;
 namespace ZALRELIN.Device.WinPhone
 {
     class Contact : DeviceObject<ContactRecord>,
-        IContact
+        IContact, IMobileItemSync
     {
         ContactManager owner;
 
@@ -828,6 +828,21 @@ namespace ZALRELIN.Device.WinPhone
                 return item;
             }
 
+            /// <summary>
+            /// The first entry with the id, or null.
+            /// </summary>
+            public T Find(int id)
+            {
+                foreach (T item in this)
+                {
+                    if (((TI)item).Id == id)
+                    {
+                        return item;
+                    }
+                }
+                return null;
+            }
+
             #region IContactPropertyList<TI> Members
 
             TI IContactPropertyList<TI>.Add()
@@ -895,7 +910,7 @@ namespace ZALRELIN.Device.WinPhone
         internal class NamedPropertyList<T, TI> :
             PropertyList<T, TI>,
             INamedPropertyList<TI>
-            where T : class, TI,new()
+            where T : class, IDataItem, TI,new()
             where TI : class, INamedProperty
         {
             #region INamedPropertyList<T> Members
@@ -942,7 +957,7 @@ namespace ZALRELIN.Device.WinPhone
 
         internal class NormalPropertyList<T, TI> :
             NamedPropertyList<T, TI>
-            where T : class, TI ,new()
+            where T : class, IDataItem, TI ,new()
             where TI : class, IContactNormalProperty
         {
             public TI Add(string name, string value)

@@ -1,6 +1,5 @@
 using System;
 using ZALRELIN.Device.WinPhone.Serialization;
-using ZALRELIN.Device.WinPhone.Utils;
 using ZALRELIN.Device.Backup;
 
 namespace ZALRELIN.Device.WinPhone

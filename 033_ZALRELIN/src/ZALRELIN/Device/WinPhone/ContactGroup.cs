@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.WinPhone
     /// </summary>
     class ContactGroup
         : DeviceObject<ContactGroupRecord>,
-          IContactGroup
+          IContactGroup, IMobileItemSync
     {
         private ContactManager owner;
         private int memberCount;

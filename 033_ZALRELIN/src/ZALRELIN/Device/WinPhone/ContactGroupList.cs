@@ -1,5 +1,4 @@
 using ZALRELIN.Device.WinPhone.Serialization;
-using ZALRELIN.Device.WinPhone.Utils;
 using ZALRELIN.Device.Backup;
 
 namespace ZALRELIN.Device.WinPhone

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ZALRELIN.Device.WinPhone.Serialization;
-using ZALRELIN.Device.WinPhone.Utils;
 using ZALRELIN.Device.Backup;
 using g=WUL.Localization.ML;
 

@@ -99,6 +99,27 @@ namespace ZALRELIN.Device.WinPhone
             return task;
         }
 
+        /// <summary>
+        /// Like Open, the path is a local one; false when there is no such file.
+        /// </summary>
+        public bool Delete(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+            File.Delete(path);
+            return true;
+        }
+
+        /// <summary>
+        /// The files carry no thumbnails.
+        /// </summary>
+        public IAsyncTask GetThumbnail(IFileConsumer storage, string deviceFile, System.Drawing.Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            throw new System.NotSupportedException();
+        }
+
         #endregion
     }
 }

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.WinPhone
     /// Holds an id and title pair. Only the int Id is usable, because the long
     /// ILongIdKeyDataItem.Id always throws.
     /// </summary>
-    class MusicCategory : IAudioCategory
+    class MusicCategory : IAudioCategory, ILongIdKeyDataItem
     {
         int id;
         string title;

@@ -67,7 +67,7 @@ namespace ZALRELIN.Device.WinPhone
         public IAudio Add(string destFilePath)
         {
             string filename = Path.GetFileName(destFilePath);
-            filename = ZALRELIN.Device.WinPhone.WinPhoneBackupDevice.ReplaceFileNameInvalidChars(filename, '_');
+            filename = System.IO.PathUtils.ReplaceFileNameInvalidChars(filename, '_');
             string dir;
             // Until storage info is synced, the folder is built from the first storage; this
             // throws if the device has no storage.

@@ -64,7 +64,7 @@ namespace ZALRELIN.Device.WinPhone {
         /// </summary>
         public IPhoto Add(string fileName) {
             string name = System.IO.Path.GetFileName(fileName);
-            name = WinPhoneBackupDevice.ReplaceFileNameInvalidChars(name, '_');
+            name = System.IO.PathUtils.ReplaceFileNameInvalidChars(name, '_');
             PhotoType type = PhotoType.AllPhotos;
             string extName = Path.GetExtension(name);
             if (extName == ".mp4") {
@@ -89,7 +89,7 @@ namespace ZALRELIN.Device.WinPhone {
         /// </summary>
         public IPhoto Add(string destFileName, MediaType mediaType, DateTime createTime, DateTime modifiedTime) {
             string name = System.IO.Path.GetFileName(destFileName);
-            name = WinPhoneBackupDevice.ReplaceFileNameInvalidChars(name, '_');
+            name = System.IO.PathUtils.ReplaceFileNameInvalidChars(name, '_');
             PhotoType type = PhotoType.AllPhotos;
             if (mediaType == MediaType.Camera) {
                 type = PhotoType.Camera;

@@ -7,7 +7,6 @@ namespace ZALRELIN.Device.WinPhone
     using ZALRELIN.Conversion;
     using ZALRELIN.Device;
     using ZALRELIN.Device.MTP;
-    using ZALRELIN.Device.Thumb;
 
     using Trace = System.Diagnostics.Trace;
 

@@ -63,7 +63,7 @@ namespace ZALRELIN.Device.WinPhone
             string destFileName = Path.GetFileName(fileName);
             // Invalid file-name characters become '_' before the name is checked for uniqueness,
             // so the check sees the final name.
-            destFileName = WinPhoneBackupDevice.ReplaceFileNameInvalidChars(destFileName, '_');
+            destFileName = System.IO.PathUtils.ReplaceFileNameInvalidChars(destFileName, '_');
 
             // No device object is given, so the video exists in this list only until it is saved
             // elsewhere.

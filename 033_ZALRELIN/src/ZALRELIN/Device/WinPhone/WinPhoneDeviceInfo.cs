@@ -45,6 +45,58 @@ namespace ZALRELIN.Device.WinPhone
 
         public BatteryStatus BatteryStatus { get; private set; }
 
+        /// <summary>
+        /// Identity, names and icons are those of the connection the phone came on; the device
+        /// node is the USB one when the connection has one.
+        /// </summary>
+        public string Id
+        {
+            get { return device.Connection.DeviceInfo.Id; }
+        }
+
+        public string FriendlyName
+        {
+            get { return device.Connection.DeviceInfo.FriendlyName; }
+            set { device.Connection.DeviceInfo.FriendlyName = value; }
+        }
+
+        public string PSN
+        {
+            get { return device.Connection.DeviceInfo.PSN; }
+        }
+
+        public string LargeIcon
+        {
+            get { return device.Connection.DeviceInfo.LargeIcon; }
+            set { device.Connection.DeviceInfo.LargeIcon = value; }
+        }
+
+        public string SmallIcon
+        {
+            get { return device.Connection.DeviceInfo.SmallIcon; }
+        }
+
+        public bool IsUnknown
+        {
+            get { return device.Connection.DeviceInfo.IsUnknown; }
+        }
+
+        public IDeviceNodeInfo DeviceNode
+        {
+            get
+            {
+                IUSBDeviceBaseInfo usbInfo = device.Connection.DeviceInfo as IUSBDeviceBaseInfo;
+                return usbInfo != null ? usbInfo.DeviceNode : null;
+            }
+        }
+
+        public DeviceNodeStatus ExpectInterfaceStatus
+        {
+            get { return DeviceNodeStatus.Unknown; }
+        }
+
+        public DeviceDriverInstallState DriverInstallState { get; set; }
+
         public IDeviceInfoDictionary DeviceInfoDict
         {
             get

@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device.WinPhone
+{
+    /// <summary>
+    /// Where the phone keeps the messages it reports.
+    /// </summary>
+    internal enum StorePlaces
+    {
+        Main,
+    }
+}

@@ -12,13 +12,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     {
         internal class VideoRecord : DataRecord
         {
-            public long id;
             public string title;
             public string filename;
             public string extension;
             public string path;
             public long fileSize;
-            public DateTime addedTime;
         }
 
         private VideoFolder folder;
@@ -26,25 +24,16 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         public Video(VideoFolder folder, Track track)
         {
             this.folder = folder;
-            Record.id = track.Id;
             Record.title = track.Name;
             Path = track.Path;
             Record.fileSize = track.Size;
-            Record.addedTime = track.DateAdded;
         }
 
         public Video(IPhotoInfo photoInfo)
         {
-            Record.id = photoInfo.Id;
             Record.title = photoInfo.Title;
             Path = photoInfo.Path;
             Record.fileSize = photoInfo.Size;
-            Record.addedTime = photoInfo.CreateTime;
-        }
-
-        public long Id
-        {
-            get { return Record.id; }
         }
 
         public string Title
@@ -81,22 +70,12 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get { return Record.fileSize; }
         }
 
-        public DateTime AddedTime
-        {
-            get { return Record.addedTime; }
-        }
-
         /// <summary>
         /// Neither the library nor the photo database gives a video's frame size.
         /// </summary>
         public System.Drawing.Size Resolution
         {
             get { return System.Drawing.Size.Empty; }
-        }
-
-        public VideoFolder Folder
-        {
-            get { return folder; }
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace ZALRELIN.Common
             return Epoch1970.AddSeconds(seconds);
         }
 
-        public static double ToEpoch1970(DateTime time)
+        public static double ToEpoch1970(this DateTime time)
         {
             return (time.ToUniversalTime() - Epoch1970).TotalSeconds;
         }
@@ -36,12 +36,12 @@ namespace ZALRELIN.Common
         /// <summary>
         /// The local time a count of seconds since 1970 UTC names.
         /// </summary>
-        public static DateTime DateTimeFrom1970(double seconds)
+        public static DateTime DateTimeFrom1970(this double seconds)
         {
             return Epoch1970.AddSeconds(seconds).ToLocalTime();
         }
 
-        public static double ToEpoch2001(DateTime time)
+        public static double ToEpoch2001(this DateTime time)
         {
             return (time.ToUniversalTime() - Epoch2001).TotalSeconds;
         }
@@ -49,9 +49,14 @@ namespace ZALRELIN.Common
         /// <summary>
         /// The local time a count of seconds since 2001 UTC names.
         /// </summary>
-        public static DateTime DateTimeFrom2001(double seconds)
+        public static DateTime DateTimeFrom2001(this double seconds)
         {
             return Epoch2001.AddSeconds(seconds).ToLocalTime();
+        }
+
+        public static DateTime DateTimeFrom2001(this long seconds)
+        {
+            return DateTimeFrom2001((double)seconds);
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using ZALRELIN;
 using ZALRELIN.Configuration;
-using ZALRELIN.Base;
-using ZALRELIN.Data;
 
 namespace ZALRELIN.Device
 {
@@ -459,6 +457,54 @@ namespace ZALRELIN.Device
 			get { return GetDictString("Country", string.Empty); }
 			set { this.dict["Country"] = value; }
 		}
+		#endregion
+
+		#region IDeviceBaseInfo Members
+
+		/// <summary>The name the user gave the device (CustomName).</summary>
+		public string FriendlyName
+		{
+			get { return CustomName; }
+			set { CustomName = value; }
+		}
+
+		public string PSN
+		{
+			get { return baseInfo != null ? baseInfo.PSN : SerialNumber; }
+		}
+
+		public string LargeIcon
+		{
+			get { return baseInfo != null ? baseInfo.LargeIcon : string.Empty; }
+			set { if (baseInfo != null) baseInfo.LargeIcon = value; }
+		}
+
+		public string SmallIcon
+		{
+			get { return baseInfo != null ? baseInfo.SmallIcon : string.Empty; }
+		}
+
+		public bool IsUnknown
+		{
+			get { return baseInfo != null && baseInfo.IsUnknown; }
+		}
+
+		/// <summary>No device node here; a device seen on USB overrides it.</summary>
+		public virtual IDeviceNodeInfo DeviceNode
+		{
+			get { return null; }
+		}
+
+		public virtual DeviceNodeStatus ExpectInterfaceStatus
+		{
+			get { return DeviceNodeStatus.Unknown; }
+		}
+
+		public virtual DeviceDriverInstallState DriverInstallState
+		{
+			get; set;
+		}
+
 		#endregion
 
 		public bool TryGetValue(string key, out Object value)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ZALRELIN.Data;
 using System.Drawing;
 using System.IO;
 using ZALRELIN.Device;

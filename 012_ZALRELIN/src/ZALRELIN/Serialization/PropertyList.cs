@@ -84,6 +84,14 @@ namespace ZALRELIN.Serialization
             return TryGetValue<string>(key, null);
         }
 
+        /// <summary>
+        /// The string under key in dictionary; null when the dictionary is null or holds none.
+        /// </summary>
+        public static string TryGetString(NSDictionary dictionary, string key)
+        {
+            return dictionary == null ? null : dictionary.TryGetString(key);
+        }
+
         public byte[] GetBytes(NSPropertyListFormat format)
         {
             return new NSPropertyList(this).GetBytes(format);

@@ -1,6 +1,5 @@
 using System;
 using ZALRELIN.Device.Base;
-using ZALRELIN.Utilities.Extension;
 namespace ZALRELIN.Device.Base {
 	/// <summary>
 	/// Every property forwards to a record field. TimeZone and IsBirthDayEvent are on the record

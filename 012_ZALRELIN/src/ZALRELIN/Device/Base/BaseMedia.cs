@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Drawing;
-using ZALRELIN.Data;
 using ZALRELIN.Serialization;
 using ZALRELIN.Common;
 using ZALRELIN.Device;

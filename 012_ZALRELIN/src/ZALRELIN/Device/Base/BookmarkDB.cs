@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
-using Common.Log;
 using ZALRELIN.Common.Data;
 using ZALRELIN.Device;
 namespace ZALRELIN.Device.Base {

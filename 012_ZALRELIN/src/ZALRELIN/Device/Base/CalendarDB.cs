@@ -9,7 +9,6 @@ namespace ZALRELIN.Device.Base {
 	using System.Data;
 
 
-	using ZALRELIN.Device.Base.Calllog;
 
 	using ZALRELIN.Common.Data;
 

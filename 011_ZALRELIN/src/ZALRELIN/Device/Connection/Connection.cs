@@ -28,6 +28,14 @@ namespace ZALRELIN.Device.Connection
 		/// </summary>
 		Cloud,
 		/// <summary>
+		/// Local disk only: the driver database is not consulted
+		/// </summary>
+		LocalForce,
+		/// <summary>
+		/// Same as Local: a local driver first (the other version's name)
+		/// </summary>
+		PreferLocal = Local,
+		/// <summary>
 		/// Same as Local
 		/// </summary>
 		Min = Local,

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 namespace ZALRELIN.Device.Interop
@@ -18,6 +19,30 @@ namespace ZALRELIN.Device.Interop
         public static IAsyncTask ChangeDeviceNodeState(string deviceId, DeviceNodeStateChange stateChange)
         {
             return Run((task, state) => ChangeState(deviceId, (int)stateChange));
+        }
+
+        /// <summary>
+        /// Runs the iPod helper program (fileName) with the given arguments, its window hidden; the
+        /// task is done when the program has ended. Empty arguments start nothing and give null.
+        /// </summary>
+        public static IAsyncTask CreateIpodConfig(string arguments, string fileName)
+        {
+            if (string.IsNullOrEmpty(arguments))
+            {
+                return null;
+            }
+            ProcessStartInfo startInfo = new ProcessStartInfo(fileName, arguments);
+            startInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            return Run((task, state) => RunProgram(startInfo));
+        }
+
+        private static bool RunProgram(ProcessStartInfo startInfo)
+        {
+            using (Process process = Process.Start(startInfo))
+            {
+                process.WaitForExit();
+                return true;
+            }
         }
 
         private static IAsyncTask Run(AsyncTaskWorkCallback work)

@@ -1,10 +1,7 @@
 using System;
 using System.Text;
-using Transfer;
 using ZALRELIN.Configuration;
 using System.Security.Cryptography;
-using ZALRELIN.Common.ExceptionHandler;
-using ZALRELIN.Common.Logger;
 
 namespace MobileTrans
 {

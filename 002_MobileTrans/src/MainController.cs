@@ -15,7 +15,6 @@ using ZALRELIN.USBDeviceNotifier;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
-using Syromex.Registration;
 using System.Timers;
 
 namespace MobileTrans
@@ -1757,6 +1756,19 @@ namespace MobileTrans
 			LoadStatisticsInfo (true);
 		}
 		
+		/// <summary>
+		/// Reboots each connected iPhone whose interface state is unknown, as the window asks when
+		/// such a phone cannot be read.
+		/// </summary>
+		public void RebootiOSDevice ()
+		{
+			foreach (IMobileDevice device in DeviceManager.Devices.ToArray ()) {
+				if (isUnknownIOSDevice (device)) {
+					device.Reboot ();
+				}
+			}
+		}
+
 		bool isUnknownIOSDevice (IMobileDevice iDevice)
 		{
 			if ((iDevice.DeviceInfo.OSPlatform == MobilePlatformID.iPhone)

@@ -5,7 +5,7 @@ namespace MobileTrans
     /// <summary>
     /// Reasons a scheduler is asked to run its decision pass again.
     /// </summary>
-    public enum TaskScheduleReason { TaskRequest, TaskFinish, TaskStateChange, TaskStepChange, SchedulePolicyChange }
+    public enum TaskScheduleReason { TaskRequest, TaskFinish, TaskStateChange, TaskStepChange, SchedulePolicyChange, ManualStart = TaskRequest }
     public enum TaskExecuteMode { Asynchronous, Synchronous }
     public enum TaskListChangeType { Add, Remove}
 

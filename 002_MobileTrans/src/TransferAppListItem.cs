@@ -2,12 +2,10 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Windows;
-using ZALRELIN.ControlEditor;
 using Microsoft.Win32;
 using MobileTrans.UI;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Android;
-using ZALRELIN.Device.WindowsPhone;
 using MonoMac.AppKit;
 
 namespace MobileTrans
@@ -231,7 +229,7 @@ namespace MobileTrans
 				if (this.destDevice.DeviceInfo.OSPlatform == MobilePlatformID.Android && e.ErrorCode == (int)AndroidAppInstallErrorCode.INSTALL_FAILED_INVALID_URI) {
 					string appName = string.Empty;
 					if (curItem != null) {
-						appName = curItem.ItemCaption;
+						appName = curItem.Title;
 					}
 					reInstall = (ShowAllowInstallMessageBox (appName) == 1);
 					cancelAllTask = !reInstall;

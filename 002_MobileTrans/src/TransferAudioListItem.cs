@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Windows;
-using ZALRELIN.ControlEditor;
 using ZALRELIN.Device;
 using Microsoft.Win32;
-using ZALRELIN.ProgressBar;
 
-using BlackBerry.Device;
 using ZALRELIN.Device.Android;
 using MobileTrans.UI;
 
@@ -83,7 +80,7 @@ namespace MobileTrans
 
 		private void CleanSourceMusic()
 		{
-			StepState = TransferMediaListItem.StepStates.Loading;
+			StepState = StepStates.Loading;
 			IMusicManager sourceMusicMgr = this.sourceDevice.MusicManager;
 			IMusicManager destMusicMgr = this.destDevice.MusicManager;
 			PhoneTransferTrace.Log ("[PT] TransferCalllog: sourceMusicMgr.Load");
@@ -96,12 +93,12 @@ namespace MobileTrans
 				curTask.WaitDone();
 				curTask = null;
 			}
-			StepState = TransferMediaListItem.StepStates.Loaded;
+			StepState = StepStates.Loaded;
 		}
 
 		private void TransferMusic()
 		{
-			StepState = TransferMediaListItem.StepStates.Start;
+			StepState = StepStates.Start;
 			IMusicManager destMusicMgr = this.destDevice.MusicManager;
 			// Transactions are used only when the capability flag is set and the manager also
 			// implements IMobileTransaction.
@@ -163,14 +160,14 @@ namespace MobileTrans
 					if (task != null) {
 						curTask = task;
 						if (task.WaitDone ()) {
-							StepState = TransferMediaListItem.StepStates.Finish;
+							StepState = StepStates.Finish;
 						}
 						curTask = null;
 					} else {
-						StepState = TransferMediaListItem.StepStates.Finish;
+						StepState = StepStates.Finish;
 					}
 				} else {
-					StepState = TransferMediaListItem.StepStates.Finish;
+					StepState = StepStates.Finish;
 				}
 			}
 			finally {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using System.Text.RegularExpressions;
 
-using Transface;
 using ZALRELIN.Device;
 
 

@@ -10,7 +10,6 @@ using ZALRELIN.Device.BlackBerry;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Configuration;
 using ZALRELIN.Common;
-using ZALRELIN.Core;
 using MonoMac.AppKit;
 using Syromex.CBS;
 using MobileTrans.UI;
@@ -443,7 +442,7 @@ namespace MobileTrans
 
         private void InitialUITask()
         {
-            transUI.TransferWillStart();
+            transUI.TransferWillStart(destDevice.ConnectionMode == DeviceConnectionMode.Backup ? TransMode.RestoreMode : sourceDevice.ConnectionMode == DeviceConnectionMode.USB ? TransMode.TransferMode : TransMode.BackupMode);
             foreach (TransferListItem item in this.transferItems)
             {
                 transUI.AddTransferGroup(item.GroupID, item.ListType, item.TotalCount);

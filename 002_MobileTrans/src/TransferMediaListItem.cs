@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.ComponentModel;
 using ZALRELIN;
 using ZALRELIN.Device;
-using ZALRELIN.Updater;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
 using ZALRELIN.Conversion;
@@ -1253,7 +1252,7 @@ namespace MobileTrans
 			}
 		}
 		
-		public Syromex.Multimedia.Interfaces.IMarshalBitmapData GetPreviewImage(System.Drawing.Size imageSize)
+		public Syromex.Multimedia.IMarshalBitmapData GetPreviewImage(System.Drawing.Size imageSize)
 		{
 			return null;
 		}
@@ -1333,13 +1332,13 @@ namespace MobileTrans
 				this.owner = owner;
 			}
 
-			int IMediaConvertProgress.OnProgress(Syromex.Multimedia.Interfaces.MediaEncodingStep step, int progress, int progressMax)
+			int IMediaConvertProgress.OnProgress(Syromex.Multimedia.MediaEncodingStep step, int progress, int progressMax)
 			{
 				int stop = 0;
 				switch (step)
 				{
-					case Syromex.Multimedia.Interfaces.MediaEncodingStep.Encoding:
-					case Syromex.Multimedia.Interfaces.MediaEncodingStep.Merging:
+					case Syromex.Multimedia.MediaEncodingStep.Encoding:
+					case Syromex.Multimedia.MediaEncodingStep.Merging:
 						{
 							var e = new CancelableTaskProgressChangedEventArgs(
 								progress * 100 / progressMax, //Video encoding progress, from 0~progressMax
@@ -1353,20 +1352,20 @@ namespace MobileTrans
 						}
 						break;
 						
-					case Syromex.Multimedia.Interfaces.MediaEncodingStep.Failed:
+					case Syromex.Multimedia.MediaEncodingStep.Failed:
 						owner.Failed();
 						owner.OnConvertCompleted(false);
 						break;
 					
-					case Syromex.Multimedia.Interfaces.MediaEncodingStep.Cancel:
-					case Syromex.Multimedia.Interfaces.MediaEncodingStep.Stopped:
+					case Syromex.Multimedia.MediaEncodingStep.Cancel:
+					case Syromex.Multimedia.MediaEncodingStep.Stopped:
 						// Cancel and Stop both end the task as Cancelled before the wait is
 						// released.
 						owner.RequestedState = TaskState.Cancelled;
 						owner.OnConvertCompleted(false);
 						break;
 						
-					case Syromex.Multimedia.Interfaces.MediaEncodingStep.Completed:
+					case Syromex.Multimedia.MediaEncodingStep.Completed:
 						owner.OnConvertCompleted(true);
 						break;
 						

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN.Device;
-using ZALRELIN.Common.File;
 using System.IO;
 
 

@@ -15,7 +15,6 @@ using MonoMac.ObjCRuntime;
 
 namespace MobileTrans
 {
-	using UI = MobileTrans.UI;
 	
 	/// <summary>
 	/// Moves every SMS thread, its messages and their attachments from the source phone to the

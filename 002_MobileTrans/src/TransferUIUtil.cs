@@ -4,7 +4,6 @@ using MonoMac.ObjCRuntime;
 using MonoMac.WebKit;
 using MonoMac.AppKit;
 using ZALRELIN.Configuration;
-using UpdaterCommon;
 
 namespace MobileTrans
 {

@@ -7,7 +7,6 @@
  using System.Media;
 
  using MobileTrans.UI;
- using UCH;
 
 
 namespace MobileTrans

@@ -89,6 +89,12 @@ namespace MonoMac.Foundation
 			}
 		}
 
+		/// <summary>The Foundation object for a value: itself, an NSString for a string, an NSNumber for a number or bool.</summary>
+		public static NSObject FromObject (object obj)
+		{
+			return NSDictionary.FromObject (obj);
+		}
+
 		public NSObject Retain ()
 		{
 			LibObjc.Retain (handle);

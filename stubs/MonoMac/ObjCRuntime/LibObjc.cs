@@ -12,8 +12,10 @@ namespace MonoMac.ObjCRuntime
 	/// A message goes, in this order, to the managed NSObject's [Export]ed method (one that a class
 	/// outside the bindings declares or overrides, as the registrar would register it), to the
 	/// stand-in native class registered under the receiver's class name (RegisterClass), or to the
-	/// methods every NSObject answers (alloc, init, retain, release, autorelease). Anything else
-	/// fails as an unrecognized selector; a message to nil returns zero.
+	/// methods every NSObject answers (alloc, init, retain, release, autorelease). A message none
+	/// of these answers goes to the stand-in's forwardInvocation: method, if it has one, as the
+	/// selector's name and the raw arguments (handles, numbers); anything else fails as an
+	/// unrecognized selector. A message to nil returns zero.
 	/// </summary>
 	public static class LibObjc
 	{
@@ -374,6 +376,15 @@ namespace MonoMac.ObjCRuntime
 			case "release":
 				Release (o.Handle);
 				return null;
+			}
+			MethodInfo forward = o.Native == null ? null : Exported (o.Native.GetType (), "forwardInvocation:", BindingFlags.Instance);
+			if (forward != null) {
+				try {
+					return ToObjC (forward.Invoke (o.Native, new object [] { sel, args }));
+				} catch (TargetInvocationException e) {
+					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
+					throw;
+				}
 			}
 			throw Unrecognized ("-", o.Class.Name, sel);
 		}

@@ -1,5 +1,4 @@
-using Product.Interface;
-using Product.Helper;
+using WSHPHelper = A.HelperService;
 
 namespace Syromex.CBS
 {

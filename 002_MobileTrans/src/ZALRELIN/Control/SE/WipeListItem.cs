@@ -12,5 +12,6 @@ namespace ZALRELIN.Control.SE
         WipePersonalData,
         WipeDocument,
         WipeFillBlankData,
+        WipeBackup = WipeDocument, // the name SEControl gives this row
     }
 }

@@ -1,0 +1,123 @@
+// Stands in for the window framework's Transface: a console. It prints each message the program
+// sends the window, and each line typed on standard input is one user action, sent to the
+// window's delegate as "selector arg …" (plain text, numbers, YES/NO, enum names, and
+// dictionaries or arrays as JSON). A line "@answer CODE" answers the open alert or modal window.
+// The end of the input closes the program.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using MobileTrans.UI;
+using MonoMac.AppKit;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
+
+namespace Host
+{
+	class ConsoleWindow : StandIn
+	{
+		IntPtr windowDelegate;
+		IntPtr collectDelegate;
+
+		public ConsoleWindow () : base (typeof (Transface))
+		{
+			Console.Out.WriteLine ("Transface console open: type \"selector arg ...\" for a user action, \"@answer CODE\" for an alert.");
+			Console.Out.Flush ();
+			Thread reader = new Thread (Read) { IsBackground = true, Name = "console" };
+			reader.Start ();
+		}
+
+		protected override object Answer (string selector, object [] args)
+		{
+			if (selector == "setDelegate:")
+				windowDelegate = (IntPtr) args [0];
+			else if (selector == "setCollectDelegate:")
+				collectDelegate = (IntPtr) args [0];
+			return base.Answer (selector, args);
+		}
+
+		void Read ()
+		{
+			string line;
+			while ((line = Console.In.ReadLine ()) != null) {
+				string action = line;
+				NSApplication.SharedApplication.BeginInvokeOnMainThread (() => Act (action));
+			}
+			NSApplication.SharedApplication.BeginInvokeOnMainThread (() => NSApplication.SharedApplication.Terminate (null));
+		}
+
+		static void Say (string text)
+		{
+			Console.Out.WriteLine (text);
+			Console.Out.Flush ();
+		}
+
+		/// <summary>Sends one typed action to the delegate that answers its selector and prints the answer.</summary>
+		void Act (string line)
+		{
+			List<string> tokens = Format.Split (line);
+			if (tokens.Count == 0) {
+				Say ("refused: an empty line is no action; type \"selector arg ...\"");
+				return;
+			}
+			string selector = tokens [0];
+			tokens.RemoveAt (0);
+			if (selector == "@answer") {
+				int code;
+				if (tokens.Count != 1 || !int.TryParse (tokens [0], out code)) {
+					Say ("refused: @answer takes one number, the code of the button");
+					return;
+				}
+				NSApplication.SharedApplication.StopModalWithCode (code);
+				Say ("@answer -> " + code);
+				return;
+			}
+			MethodInfo m = Exported (typeof (TransfaceDelegate), selector);
+			IntPtr receiver = windowDelegate;
+			if (m == null) {
+				m = Exported (typeof (TransfaceDataCollectDelegate), selector);
+				receiver = collectDelegate;
+			}
+			if (m == null) {
+				Say ("refused: the window sends no \"" + selector + "\"");
+				return;
+			}
+			ParameterInfo [] ps = m.GetParameters ();
+			if (tokens.Count != ps.Length) {
+				Say ("refused: " + selector + " takes " + ps.Length + " argument(s), not " + tokens.Count);
+				return;
+			}
+			if (receiver == IntPtr.Zero) {
+				Say ("refused: the program has set no delegate that answers " + selector);
+				return;
+			}
+			object [] args = new object [ps.Length];
+			for (int i = 0; i < ps.Length; i++) {
+				try {
+					args [i] = Format.Argument (tokens [i], ps [i].ParameterType);
+				} catch (Exception e) {
+					Say ("refused: argument " + (i + 1) + " of " + selector + " (" + tokens [i] + "): " + e.Message);
+					return;
+				}
+			}
+			try {
+				IntPtr sel = Selector.GetHandle (selector);
+				Type type = m.ReturnType;
+				string answer;
+				if (type == typeof (void)) {
+					LibObjc.objc_msgSend (receiver, sel, args);
+					answer = "done";
+				} else if (type == typeof (bool)) {
+					answer = Format.Value (LibObjc.objc_msgSend<bool> (receiver, sel, args));
+				} else if (type.IsEnum || type.IsPrimitive) {
+					answer = Format.Value (LibObjc.objc_msgSend<long> (receiver, sel, args));
+				} else {
+					answer = Format.Value (LibObjc.objc_msgSend<IntPtr> (receiver, sel, args));
+				}
+				Say (selector + " -> " + answer);
+			} catch (Exception e) {
+				Say ("error: " + selector + ": " + e);
+			}
+		}
+	}
+}

@@ -39,14 +39,14 @@ namespace System.IO
 			return path.Substring(0, i);
 		}
 
-		public static string GetFileName(string path)
+		public static string GetFileName(this string path)
 		{
 			if (path == null)
 				return null;
 			return path.Substring(path.LastIndexOf(DirectorySeparatorChar) + 1);
 		}
 
-		public static string GetFileNameWithoutExtension(string path)
+		public static string GetFileNameWithoutExtension(this string path)
 		{
 			string name = GetFileName(path);
 			if (name == null)

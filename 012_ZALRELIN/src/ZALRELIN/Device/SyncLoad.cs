@@ -5,12 +5,12 @@ namespace ZALRELIN.Device
     /// <summary>How thoroughly a load reads the device.</summary>
     public enum SyncLoadKind
     {
-        /// <summary>Reads what is cheap to read.</summary>
-        Quick = 0,
-        /// <summary>Reads again what may have changed.</summary>
-        Check = 1,
         /// <summary>Reads again only what is marked dirty.</summary>
-        SurelyForce = 2,
+        SurelyForce = 0,
+        /// <summary>Reads what is cheap to read.</summary>
+        Quick = 1,
+        /// <summary>Reads again what may have changed.</summary>
+        Check = 2,
     }
 
     /// <summary>Whether a load task is started when it is made.</summary>

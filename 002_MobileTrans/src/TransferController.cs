@@ -1294,9 +1294,9 @@ namespace MobileTrans
             base.BeginInvokeOnMainThread(delegate            
             {
                 TransferListItem listItem = sender as TransferListItem;
-                if (listItem.ListType == TransferContent.ContactsSMS || listItem.ListType == TransferContent.Applications)
+                if (listItem.ListType == TransferContent.Calllog || listItem.ListType == TransferContent.Sms)
                 {
-                    if (listItem.ListType == TransferContent.ContactsSMS)
+                    if (listItem.ListType == TransferContent.Calllog)
                     {
                         transUI.AddGroupFinishItemCount(listItem.GroupID);
                     }

@@ -1,9 +1,12 @@
 using System;
 using System.Globalization;
 using System.Xml;
+using A;
+using AXH = ZALRELIN.Device.IEncodeParams;
+using PQI = ZALRELIN.Conversion.IConvertSettings;
 
 
-namespace A
+namespace ZALRELIN.Conversion
 {
     /// <summary>
     /// Conversion options with XML load and save. Time values are in seconds and are written with
@@ -46,7 +49,7 @@ namespace A
 
         public ConvertSettings()
         {
-            this.EncodeParams = new RQI();
+            this.EncodeParams = new EPEncodeParams();
         }
 
         /// <summary>
@@ -111,7 +114,7 @@ namespace A
             XmlElement xmlElement = DVK.I(element, "EncoderParams");
             if (xmlElement != null)
             {
-                this.EncodeParams = RQI.AB(xmlElement);
+                this.EncodeParams = EPEncodeParams.Load(xmlElement);
             }
         }
 
@@ -130,7 +133,7 @@ namespace A
             element.SetAttribute("FadeInLength", this.FadeInLength.ToString(CultureInfo.InvariantCulture));
             element.SetAttribute("FadeOutLength", this.FadeOutLength.ToString(CultureInfo.InvariantCulture));
             XmlElement newChild = DVK.I(element, "EncoderParams");
-            this.EncodeParams.Z(newChild);
+            this.EncodeParams.SaveToXml(newChild);
         }
 
         public AXH EncodeParams

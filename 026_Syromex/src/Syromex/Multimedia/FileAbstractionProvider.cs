@@ -25,7 +25,7 @@ namespace Syromex.Multimedia
         /// </summary>
         public string Name
         {
-            get { return ((IFileSystemInfoName)fileSource).Name; }
+            get { return fileSource.Name; }
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace ZALRELIN.Multimedia
             thumbnail = null;
             using (Stream stream = FullBufferedStream.Buffered(fileProvider.OpenRead(FileOptions.RandomAccess)))
             {
-                string fileName = fileProvider.GetFileName();
+                string fileName = fileProvider.Name;
       
                 // Both the tag reader and the service read the same stream, so it is rewound to
                 // this position before each pass and again at the end.
@@ -46,17 +46,16 @@ namespace ZALRELIN.Multimedia
 
                 if (tagFile != null)
                 {
-                    if ((tagFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.Audio) == 
-                        Syromex.Multimedia.MetaTags.MediaTypes.Audio)
+                    if ((tagFile.Properties.MediaTypes & TagLib.MediaTypes.Audio) == 
+                        TagLib.MediaTypes.Audio)
                         mediaType |= ZALRELIN.Device.MediaType.Audio;
-                    if ((tagFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.Video) == 
-                        Syromex.Multimedia.MetaTags.MediaTypes.Video)
+                    if ((tagFile.Properties.MediaTypes & TagLib.MediaTypes.Video) == 
+                        TagLib.MediaTypes.Video)
                         mediaType |= ZALRELIN.Device.MediaType.Video;
-                    if((tagFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.Photo) == 
-                        Syromex.Multimedia.MetaTags.MediaTypes.Photo)
+                    if((tagFile.Properties.MediaTypes & TagLib.MediaTypes.Photo) == 
+                        TagLib.MediaTypes.Photo)
                         mediaType |= ZALRELIN.Device.MediaType.Photo;
-                    if ((tagFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.HEIF) ==
-                        Syromex.Multimedia.MetaTags.MediaTypes.HEIF)
+                    if (ZALRELIN.Conversion.HEIF.IsHEICFile(fileName))
                         mediaType |= ZALRELIN.Device.MediaType.HEIF;
                 }
 

@@ -7,14 +7,18 @@ using System.Drawing.Imaging;
 using System.Diagnostics.CodeAnalysis;
 
 using ZALRELIN.Device;
-using Syromex.Collections.ExtensionMethods;
+using ResizeModes = ZALRELIN.Device.EPVideoResizeStyle;
+using InterpolationModes = ZALRELIN.Device.EPVideoInterpolationStyle;
+using TVNorms = ZALRELIN.Device.EPTVNorm;
+using MpegFormats = ZALRELIN.Device.EPMPEGFormat;
+using Model = ZALRELIN.Device.MobilePlatformID;
 
-namespace Syromex.Multimedia.MediaConverter
+namespace ZALRELIN.Conversion
 {
     /// <summary>
     /// Encoding settings of media data.
     /// </summary>
-    public sealed class AbstractMediaProfile : MediaProfileBase, ICloneable
+    public sealed class EPEncodeParams : IEncodeParams
     {
         #region Field Declaration
 
@@ -189,18 +193,18 @@ namespace Syromex.Multimedia.MediaConverter
         #endregion
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="AbstractMediaProfile"/> class.
+        /// Initializes a new instance of the <see cref="EPEncodeParams"/> class.
         /// </summary>
-        public AbstractMediaProfile()
+        public EPEncodeParams()
             : base()
         {
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="AbstractMediaProfile"/> class.
+        /// Initializes a new instance of the <see cref="EPEncodeParams"/> class.
         /// </summary>
         /// <param name="element">The element holding the saved settings.</param>
-        private AbstractMediaProfile(XmlElement element)
+        private EPEncodeParams(XmlElement element)
         {
             // Every attribute except maxDuration is parsed strictly, so a missing or malformed
             // attribute throws here and the whole load fails; only maxDuration falls back to its
@@ -258,7 +262,7 @@ namespace Syromex.Multimedia.MediaConverter
         /// <summary>
         /// Creates the default profile for the given media type.
         /// </summary>
-        public static AbstractMediaProfile CreateDefaultVideoProfile(Size thumbnailSize, MediaType targetMediaType, Model model)
+        public static EPEncodeParams Build(Size thumbnailSize, MediaType targetMediaType, Model model)
         {
             // Only the video case computes its settings here; the audio and image cases delegate,
             // and any other media type gets a profile with every field at its default.
@@ -288,12 +292,12 @@ namespace Syromex.Multimedia.MediaConverter
 
                         // Width always takes the larger side and height the smaller, so a portrait
                         // size is stored in landscape orientation.
-                        return new AbstractMediaProfile()
+                        return new EPEncodeParams()
                         {
                             FileFourCC = FourCCConverter.FromString("fcc://4cc/mp4f"),
                             VideoEncoder = FourCCConverter.FromString("fcc://4cc/mp4v"),
                             VideoBitrate = videoBitrate,
-                            ResizeStyle = ResizeModes.UseFitMode,
+                            ResizeStyle = ResizeModes.LetterBox,
                             FrameRate = 24d,
                             VideoWidth = thumbnailSize.Width > thumbnailSize.Height ? thumbnailSize.Width : thumbnailSize.Height,
                             VideoHeight = thumbnailSize.Width <= thumbnailSize.Height ? thumbnailSize.Width : thumbnailSize.Height,
@@ -306,7 +310,7 @@ namespace Syromex.Multimedia.MediaConverter
                     }
                 case MediaType.Audio:
                     {
-                        return CreateDefaultAudioProfile(model);
+                        return BuildAudioEncodeParams(model);
                     }
                 case MediaType.Image:
                     {
@@ -314,7 +318,7 @@ namespace Syromex.Multimedia.MediaConverter
                     }
                 default:
                     {
-                        return new AbstractMediaProfile();
+                        return new EPEncodeParams();
                     }
             }
         }
@@ -322,10 +326,10 @@ namespace Syromex.Multimedia.MediaConverter
         /// <summary>
         /// Creates the default audio profile.
         /// </summary>
-        public static AbstractMediaProfile CreateDefaultAudioProfile(Model model)
+        public static EPEncodeParams BuildAudioEncodeParams(Model model)
         {
             // The model argument is not used by either of these factory methods.
-            AbstractMediaProfile defaultAudioProfile = new AbstractMediaProfile();
+            EPEncodeParams defaultAudioProfile = new EPEncodeParams();
 
             string selectedExtension = MRU.Singleton.CurrentConfiguration.ExtensionOfAudioFile;
             // The container and the audio encoder use the same four-character code.
@@ -342,9 +346,9 @@ namespace Syromex.Multimedia.MediaConverter
         /// <summary>
         /// Creates the default image profile.
         /// </summary>
-        public static AbstractMediaProfile CreateDefaultImageProfile(Model model)
+        public static EPEncodeParams CreateDefaultImageProfile(Model model)
         {
-            AbstractMediaProfile defaultImageProfile = new AbstractMediaProfile();
+            EPEncodeParams defaultImageProfile = new EPEncodeParams();
             defaultImageProfile.FormatExt = ".jpg";
             defaultImageProfile.ImageFormat = ImageFormat.Jpeg;
             return defaultImageProfile;
@@ -355,16 +359,16 @@ namespace Syromex.Multimedia.MediaConverter
         /// <summary>
         /// Loads a profile from the given element.
         /// </summary>
-        public static AbstractMediaProfile Load(XmlElement element)
+        public static EPEncodeParams Load(XmlElement element)
         {
-            AbstractMediaProfile newInst = new AbstractMediaProfile(element);
+            EPEncodeParams newInst = new EPEncodeParams(element);
             return newInst;
         }
 
         /// <summary>
         /// Saves the profile into the given element.
         /// </summary>
-        public void Save(XmlElement element)
+        public void SaveToXml(XmlElement element)
         {
             // Save and Load must stay symmetric in attribute names and in formatting; ImageFormat
             // is not persisted.
@@ -402,7 +406,7 @@ namespace Syromex.Multimedia.MediaConverter
         /// <summary>
         /// Gets or Sets whether the video has been set to automatic or not.
         /// </summary>
-        public bool IsAutomatic
+        public bool KeepOriginalResolution
         {
             // Automatic means a video encoder is set but at least one video dimension is zero.
             get { return this.VideoEncoder != 0 && (this.VideoWidth == 0 || this.VideoHeight == 0); }

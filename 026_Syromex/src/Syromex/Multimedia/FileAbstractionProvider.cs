@@ -20,8 +20,7 @@ namespace Syromex.Multimedia
         #region IFileAbstraction 成员
 
         /// <summary>
-        /// Assumes the provider also implements IFileSystemInfoName; otherwise the cast throws
-        /// InvalidCastException.
+        /// The provider's own file name.
         /// </summary>
         public string Name
         {

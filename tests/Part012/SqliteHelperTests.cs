@@ -78,13 +78,17 @@ namespace Tests.Part012
                 var added = new CallRow { address = "123", duration = 5 };
                 Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Added, added));
                 Assert.Equal(1, helper.GetLastInsertRowId());
+                // A second new row is written too, and each object gets the key it was given.
+                var second = new CallRow { address = "789", duration = 1 };
+                Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Added, second));
+                Assert.Equal(new[] { 1, 2 }, new[] { added.ROWID, second.ROWID });
 
                 var original = new CallRow { ROWID = 1, address = "123", duration = 5 };
                 var current = new CallRow { ROWID = 1, address = "456", duration = 9 };
                 Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Modified, original, current));
 
-                List<CallRow> rows = helper.ExecuteDataList<CallRow>("select * from call");
-                Assert.Single(rows);
+                List<CallRow> rows = helper.ExecuteDataList<CallRow>("select * from call order by ROWID");
+                Assert.Equal(2, rows.Count);
                 Assert.Equal("456", rows[0].address);
                 Assert.Equal(9, rows[0].duration);
             }

@@ -306,14 +306,41 @@ namespace ZALRELIN.Common.Data
 				dts.dataAdapter.DeleteCommand = builder.GetDeleteCommand();
 				dts.table = new DataTable(tableName);
 				dts.dataAdapter.FillSchema(dts.table, SchemaType.Source);
-				// The serializer fills key columns too (the original row of an update).
+				// The serializer fills key columns too (the original row of an update). The table
+				// keeps the rows it has written, so it may hold a key twice (a row added, then
+				// changed): it checks no keys, the database does.
+				dts.table.PrimaryKey = null;
+				dts.table.Constraints.Clear();
 				foreach (DataColumn column in dts.table.Columns)
+				{
 					column.ReadOnly = false;
+					column.Unique = false;
+				}
+				dts.dataAdapter.RowUpdated += (sender, e) => OnRowUpdated(dts, e);
 				serializers.Add(tableName, dts);
 			}
 			if (dts.serializer == null || dts.serializer.objType != objType)
 				dts.serializer = new DataSerializer(dts.table, objType);
 			return dts;
+		}
+
+		/// <summary>
+		/// A row just inserted gets the key the database gave it, and so does its object.
+		/// </summary>
+		private void OnRowUpdated(DataTableSerializer dts, System.Data.Common.RowUpdatedEventArgs e)
+		{
+			if (e.StatementType != StatementType.Insert || e.Status != UpdateStatus.Continue || e.RecordsAffected <= 0)
+				return;
+			foreach (DataColumn column in dts.table.Columns)
+			{
+				if (column.AutoIncrement)
+				{
+					long id = connection.LastInsertRowId;
+					e.Row[column] = Convert.ChangeType(id, column.DataType);
+					if (dts.serializer != null)
+						dts.serializer.WriteBack(e.Row, column.ColumnName, id);
+				}
+			}
 		}
 
 		public void Close()

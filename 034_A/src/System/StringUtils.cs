@@ -1,6 +1,6 @@
 namespace System
 {
-    public static class StringUtils
+    internal static class StringUtils
     {
         /// <summary>
         /// The text as a zero-terminated wide-character array, as the engine's fixed text fields

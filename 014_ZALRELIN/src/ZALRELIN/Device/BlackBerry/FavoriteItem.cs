@@ -106,6 +106,11 @@ namespace ZALRELIN.Device.BlackBerry
             get { return Record.id; }
         }
 
+        object IFavoriteItem.Id
+        {
+            get { return Record.id; }
+        }
+
         object IFavoriteItem.FolderId
         {
             get { return this.Record.folderid; }

@@ -799,6 +799,11 @@ namespace ZALRELIN.Device.BlackBerry
             throw new NotSupportedException();
         }
 
+        public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
         public bool Delete(string path)
         {
             throw new NotSupportedException();

@@ -80,6 +80,8 @@ namespace ZALRELIN.Device.BlackBerry
 
         object IObjectIdKeyDataItem.Id { get { return this.Record.id; } }
 
+        object IPhotoFolder.Id { get { return this.Record.id; } }
+
         public int Id { get { return this.Record.id; } }
 
         public string Title

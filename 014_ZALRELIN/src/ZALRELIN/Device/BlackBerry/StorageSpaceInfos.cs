@@ -1,4 +1,5 @@
 using System;
+using MobileDevice;
 
 namespace ZALRELIN.Device.BlackBerry
 {

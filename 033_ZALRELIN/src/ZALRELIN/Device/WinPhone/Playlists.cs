@@ -221,7 +221,7 @@ namespace ZALRELIN.Device.WinPhone
                 callback,
                 userState
                 );
-
+            task.Start();
             return task;
         }
         #endregion

@@ -129,14 +129,10 @@ namespace ZALRELIN.Device.WinPhone
         }
         #region IMobileReadSync Members
 
-        /// <summary>
-        /// The task is returned without being started here, unlike VideoManager.Load, so the caller
-        /// must start it.
-        /// </summary>
         public IAsyncTask Load(SyncCompletedHandler completed, object userState)
         {
             AsyncTask task = new AsyncTask(OnLoadWork, null, completed, userState);
-
+            task.Start();
             return task;
         }
 

@@ -37,6 +37,6 @@ namespace ZALRELIN.Device
         bool IsUnknown { get; }
         event EventHandler Changed;
         IAsyncTask Load(SyncCompletedHandler callback, object userState);
-        DeviceDriverInstallState DriverInstallState { get; }
+        DeviceDriverInstallState DriverInstallState { get; set; }
     }
 }

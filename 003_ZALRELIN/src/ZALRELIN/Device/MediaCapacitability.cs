@@ -68,5 +68,11 @@ namespace ZALRELIN.Device
         IsHasCameraFolder = 1L << 59,
         IsTrunFavoriteStruct = 1L << 60,
         IsHasExpandCameraRoll = 1L << 61,
+        // Name other versions' files give the member above.
+        Transfer = Transferable,
+        /// <summary>Items keep the names they are given.</summary>
+        Name = 1L << 62,
+        /// <summary>Files the device does not list as supported are refused.</summary>
+        DenySupported = 1L << 63,
     }
 }

@@ -36,7 +36,7 @@ namespace ZALRELIN.Device
         Full = Smart, FullSync = Smart, FullBackup = Smart, ListSync = Smart, LoadSave = Smart,
         ReadWrite = Smart, Write = Smart, WriteOnly = Smart, WriteSync = Smart,
         BatchSave = Transaction,
-        Mix = All,
+        Mix = All, ListOrBatch = All,
         Read = None, ReadOnly = None, ReadSync = None, Load = None, AlwaysRead = None, Pull = None,
         Enumerate = None, LoadFromBackup = None,
         Clear = ClearAll,

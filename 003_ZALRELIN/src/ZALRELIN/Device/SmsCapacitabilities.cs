@@ -23,5 +23,7 @@ namespace ZALRELIN.Device
         All = 16384,
         ReceiveSms = 32768,
         Attachment = 65536,
+        // Name other versions' files give the member above.
+        ReadSMS = ReadSms,
     }
 }

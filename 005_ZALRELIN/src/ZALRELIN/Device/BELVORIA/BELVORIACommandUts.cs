@@ -6,21 +6,15 @@ using ZALRELIN.Device.BELVORIA.COM;
 namespace ZALRELIN.Device.BELVORIA
 {
     /// <summary>
-    /// Event data for a command completion; Result carries the command's integer outcome and stays
-    /// 0 when the parameterless constructor is used.
+    /// Represents a excetption during any IOS operation.
     /// </summary>
-    public class CommadExecuteArgs : EventArgs
+    public class IOSException : Exception
     {
-        public int Result = 0;
-        public CommadExecuteArgs(int Args)
+        public IOSException(string exception)
+            : base(exception)
         {
-            Result = Args; 
         }
-        public CommadExecuteArgs()
-        {
-            
-        }
-    }
+    } 
 
     public delegate void CommadExecuteHandler(object sender, CommadExecuteArgs args); 
 

@@ -185,15 +185,4 @@ namespace ZALRELIN.Device.BELVORIA
         }
        
     }
-
-    /// <summary>
-    /// Represents a excetption during any IOS operation.
-    /// </summary>
-    public class IOSException : Exception
-    {
-        public IOSException(string exception)
-            : base(exception)
-        {
-        }
-    } 
 }

@@ -1,5 +1,4 @@
 using System;
-using ZALRELIN.Device.Error;
 using ZALRELIN.Device.IOS.Protocols;
 
 namespace ZALRELIN.Device.BELVORIA

@@ -1,5 +1,6 @@
 using System;
 using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using ZALRELIN.Serialization;
 using ZALRELIN.Device.BELVORIA.COM;
@@ -91,7 +92,7 @@ namespace ZALRELIN.Device.BELVORIA
                 {
                     System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
                     doc.Load(ms);
-                    dataDic = new NSDictionary(doc);
+                    dataDic = NSPropertyList.FromData(xmlBuffer).ContentDict;
                 }
                 return true;
             }

@@ -73,7 +73,7 @@ namespace ZALRELIN.Device.BELVORIA
                     {
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
-                            if (reader.IsDBNull(0))
+                            if (!reader.Read() || reader.IsDBNull(0))
                             {
                                 success = false;
                             }

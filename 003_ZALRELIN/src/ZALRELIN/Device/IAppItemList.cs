@@ -5,7 +5,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// The apps of a device; Add makes the entry a package is then put into.
     /// </summary>
-    public interface IAppItemList : IEnumerable<IDeviceAppItem>
+    public interface IAppItemList : IEnumerable<IDeviceAppItem>, IMobileSync
     {
         int Count { get; }
         IDeviceAppItem this[int index] { get; }

@@ -1,14 +1,7 @@
-using System.Drawing;
-
 namespace ZALRELIN.Device
 {
-    public interface IAudio
+    public interface IAudio : IPlayableMedia
     {
-        long Size { get; }
         void AcceptChanges();
-        long Id { get; }
-        string Title { get; }
-        string Extension { get; }
-        string FileName { get; }
     }
 }

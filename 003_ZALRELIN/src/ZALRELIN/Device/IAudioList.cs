@@ -13,5 +13,7 @@ namespace ZALRELIN.Device
         IAudio this[int index] { get; }
         IAudio Add(string destFileName);
         IAudio Find(object id);
+        IAudio Add(string destFileName, MediaCategoryType category);
+        void RejectChanges();
     }
 }

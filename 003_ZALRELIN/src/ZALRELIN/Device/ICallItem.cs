@@ -2,8 +2,10 @@ using System;
 
 namespace ZALRELIN.Device
 {
-    public interface ICallItem : IDataItem
+    public interface ICallItem : IDataItem, IMobileItemSync
     {
+        string Number { get; }
+        TimeSpan Duration { get; }
         int Id { get; set; }
         int ContactId { get; }
         string ContactName { get; }

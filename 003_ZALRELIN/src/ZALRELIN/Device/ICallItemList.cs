@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-    public interface ICallItemList : IEnumerable<ICallItem>
+    public interface ICallItemList : IEnumerable<ICallItem>, IMobileSync
     {
+        ICallItem Add(string number, DateTime time, TimeSpan duration, CallType calltype);
         int Count { get; }
         ICallItem this[int index] { get; }
         void Clear();

@@ -1,6 +1,6 @@
 namespace ZALRELIN.Device
 {
-    public interface ICallManager
+    public interface ICallManager : IMobileClearAll
     {
         ICallItemList CallLog { get; }
     }

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
         void RemoveAt(int index);
         IContactGroup Find(string name);
         IContactGroup Add();
+        IContactGroup Add(string name);
         IContactGroup Find(int id);
     }
 }

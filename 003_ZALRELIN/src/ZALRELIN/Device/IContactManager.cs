@@ -1,13 +1,11 @@
 namespace ZALRELIN.Device
 {
-    public interface IContactManager
+    public interface IContactManager : IMobileReadSync, IMobileClearAll
     {
         IContactAccountList Accounts { get; }
         IContactGroupList Groups { get; }
         IContactList Contacts { get; }
         IContactPropertyLabelList Labels { get; }
         ContactCapacitabilities Capacitabibities { get; }
-        SyncState SyncState { get; }
-        IAsyncTask Load(SyncCompletedHandler callback, object userState);
     }
 }

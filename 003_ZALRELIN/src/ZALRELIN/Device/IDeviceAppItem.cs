@@ -1,13 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
 
 namespace ZALRELIN.Device
 {
-    public interface IDeviceAppItem
+    public interface IDeviceAppItem : IFileMedia
     {
-        IAppdataDirectoryList Appdatas { get; }
         int Id { get; }
         string PackageName { get; }
         string DisplayName { get; }
@@ -19,12 +15,7 @@ namespace ZALRELIN.Device
         long Memory { get; }
         IDictionary<string, string> Permissions { get; }
         IAsyncTask Put(IFileProvider source, AppInstallMedia appInstallMedia, AppInstallOptions options, SyncCompletedHandler completed, object userState);
-        void Delete();
-        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
         bool IsSystem { get; }
-        long Size { get; }
-        string Path { get; }
-        IAsyncTask Read(Stream destStream, SyncCompletedHandler completed, object userState);
         void RejectChanges();
     }
 }

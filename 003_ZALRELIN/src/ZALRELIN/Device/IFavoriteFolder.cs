@@ -1,11 +1,10 @@
 namespace ZALRELIN.Device
 {
-    public interface IFavoriteFolder
+    public interface IFavoriteFolder : IObjectIdKeyDataItem
     {
         object DefaultFolderId { get; }
         IFavoriteItems Items { get; }
         object CoverMediaId { get; set; }
-        int Id { get; }
         FavoriteSubClass SubClass { get; }
         string Title { get; }
     }

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-    public interface IFavoriteFolders : IEnumerable<IFavoriteFolder>
+    public interface IFavoriteFolders : IEnumerable<IFavoriteFolder>, IMobileSync
     {
+        IFavoriteFolder Add(object defaultFolderId, FavoriteSubClass subClass, string name);
         int Count { get; }
         IFavoriteFolder Find(object id);
         IFavoriteFolder this[int index] { get; }

@@ -5,6 +5,7 @@ namespace ZALRELIN.Device
 {
     public interface IFileManager
     {
+        IDevicePath Path { get; }
         Stream Open(string deviceFile, FileStreamAccess mode, FileOptions options);
         bool Delete(string path);
         IAsyncTask PutFile(string deviceFile, IFileProvider source, SyncCompletedHandler completed, object userState);

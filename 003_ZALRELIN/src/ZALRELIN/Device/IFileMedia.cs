@@ -1,10 +1,9 @@
-using System;
 using System.Drawing;
 using System.IO;
 
 namespace ZALRELIN.Device
 {
-    public interface IFileMedia
+    public interface IFileMedia : IBaseMedia, IMobileItemSync
     {
         string FileName { get; }
         string Path { get; }
@@ -17,12 +16,6 @@ namespace ZALRELIN.Device
         IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState);
         IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState);
         IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState);
-        long Size { get; }
-        MediaType MediaType { get; }
-        string Title { get; }
-        DateTime AddedTime { get; }
-        DateTime ModifiedTime { get; }
         void Delete();
-        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
     }
 }

@@ -1,16 +1,8 @@
-using System;
-using System.Drawing;
-
 namespace ZALRELIN.Device
 {
-    public interface IMedia
+    public interface IMedia : IFileMedia
     {
         MediaCategoryType Category { get; }
-        long Size { get; }
-        string Title { get; }
         void RejectChanges();
-        MediaType MediaType { get; }
-        DateTime AddedTime { get; }
-        DateTime ModifiedTime { get; }
     }
 }

@@ -2,7 +2,6 @@ namespace ZALRELIN.Device
 {
     public interface IMediaFolder
     {
-        string LocalPath { get; }
         string Path { get; }
     }
 }

@@ -11,6 +11,6 @@ namespace ZALRELIN.Device
         /// <param name="callback">任务完成回调。</param>
         /// <param name="userState">客户状态对象。</param>
         /// <returns>异步操作对象。</returns>
-        IAsyncTask ClearAll(SyncCompletedHandler callback, object userState);
+        IAsyncTask ClearAll(SyncCompletedHandler callback = null, object userState = null);
     }
 }

@@ -11,6 +11,6 @@ namespace ZALRELIN.Device
         /// <param name="callback">任务完成回调。</param>
         /// <param name="userState">客户状态对象。</param>
         /// <returns>异步操作对象。</returns>
-        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
+        IAsyncTask Save(SyncItemCompletedHandler callback = null, object userState = null);
     }
 }

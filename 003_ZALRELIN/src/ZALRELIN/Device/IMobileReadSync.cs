@@ -26,6 +26,6 @@ namespace ZALRELIN.Device
         /// <param name="completed">任务完成回调。</param>
         /// <param name="userState">客户状态对象。</param>
         /// <returns>异步操作对象。</returns>
-        IAsyncTask Load(SyncCompletedHandler completed, object userState);
+        IAsyncTask Load(SyncCompletedHandler completed = null, object userState = null);
     }
 }

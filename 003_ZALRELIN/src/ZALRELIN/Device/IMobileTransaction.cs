@@ -22,7 +22,7 @@ namespace ZALRELIN.Device
         /// <param name="callback">任务完成回调。</param>
         /// <param name="userState">客户状态对象。</param>
         /// <returns>异步操作对象。</returns>
-        IAsyncTask Commit(SyncCompletedHandler callback, object userState);
+        IAsyncTask Commit(SyncCompletedHandler callback = null, object userState = null);
 
     }
 

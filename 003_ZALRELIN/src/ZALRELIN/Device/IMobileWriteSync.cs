@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
         /// <param name="completed">任务完成回调。</param>
         /// <param name="userState">客户状态对象。</param>
         /// <returns>异步操作对象。</returns>
-        IAsyncTask Save(SyncCompletedHandler completed, object userState);
+        IAsyncTask Save(SyncCompletedHandler completed = null, object userState = null);
 
     }
 }

@@ -1,6 +1,6 @@
 namespace ZALRELIN.Device
 {
-    public interface INoteAttachment
+    public interface INoteAttachment : IFileMedia
     {
 
     }

@@ -2,7 +2,7 @@ using System;
 
 namespace ZALRELIN.Device
 {
-    public interface INoteItem
+    public interface INoteItem : IMobileItemSync
     {
         INoteAttachmentList Attachments { get; }
         string Title { get; }

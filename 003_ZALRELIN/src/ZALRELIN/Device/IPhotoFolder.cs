@@ -1,15 +1,13 @@
 namespace ZALRELIN.Device
 {
-    public interface IPhotoFolder
+    public interface IPhotoFolder : IObjectIdKeyDataItem, IMobileItemSync
     {
         IPhotoList Items { get; }
         string Path { get; }
         MediaFolderCategory Category { get; }
-        object Id { get; }
         void AcceptChanges();
         void RejectChanges();
         string Title { get; }
         DataItemState ItemState { get; }
-        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
     }
 }

@@ -12,5 +12,6 @@ namespace ZALRELIN.Device
         void Clear();
         bool Remove(IPhotoFolder value);
         void RemoveAt(int index);
+        void RejectChanges();
     }
 }

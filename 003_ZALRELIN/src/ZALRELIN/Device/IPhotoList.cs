@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace ZALRELIN.Device
@@ -11,5 +12,6 @@ namespace ZALRELIN.Device
         void RemoveAt(int index);
         IPhoto Find(object id);
         IPhoto Add(string destFileName);
+        IPhoto Add(string destFileName, MediaType mediaType, DateTime createTime, DateTime modifiedTime);
     }
 }

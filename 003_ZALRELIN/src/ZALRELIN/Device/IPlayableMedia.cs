@@ -1,17 +1,15 @@
 namespace ZALRELIN.Device
 {
-    public interface IPlayableMedia
+    /// <summary>
+    /// Music, video or a recording. Its Id is the object one of IObjectIdKeyDataItem: the
+    /// devices keep ids of their own types.
+    /// </summary>
+    public interface IPlayableMedia : IMedia, IObjectIdKeyDataItem
     {
-        object Id { get; }
         double Duration { get; }
         string Artist { get; }
         string Album { get; }
         string Genre { get; }
         int Year { get; }
-        string Path { get; }
-        string FileName { get; }
-        long Size { get; }
-        string Title { get; }
-        MediaCategoryType Category { get; }
     }
 }

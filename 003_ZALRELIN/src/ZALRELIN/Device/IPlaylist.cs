@@ -2,7 +2,7 @@ using System;
 
 namespace ZALRELIN.Device
 {
-    public interface IPlaylist
+    public interface IPlaylist : IObjectIdKeyDataItem, IMobileItemSync
     {
         IPlaylistItems Items { get; }
         object ParentId { get; }
@@ -16,7 +16,5 @@ namespace ZALRELIN.Device
         byte[] SmartInfo { get; }
         DateTime AddedTime { get; }
         DateTime ModifiedTime { get; }
-        int Id { get; }
-        IAsyncTask Save(SyncItemCompletedHandler callback, object userState);
     }
 }

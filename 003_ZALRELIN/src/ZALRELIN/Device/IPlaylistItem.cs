@@ -1,8 +1,7 @@
 namespace ZALRELIN.Device
 {
-    public interface IPlaylistItem
+    public interface IPlaylistItem : IObjectIdKeyDataItem
     {
         object MediaId { get; }
-        int Id { get; }
     }
 }

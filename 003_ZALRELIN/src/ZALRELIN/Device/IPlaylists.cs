@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-    public interface IPlaylists : IEnumerable<IPlaylist>
+    public interface IPlaylists : IEnumerable<IPlaylist>, IMobileListSync
     {
         int Count { get; }
         IPlaylist Find(object id);
@@ -11,9 +11,7 @@ namespace ZALRELIN.Device
         bool Remove(IPlaylist value);
         void RemoveAt(int index);
         IPlaylist this[int index] { get; }
-        MobileSyncMethods SupportSyncMethods { get; }
         IPlaylist Add(string name);
-        SyncState SyncState { get; }
-        IAsyncTask Load(SyncCompletedHandler callback, object userState);
+        void RejectChanges();
     }
 }

@@ -3,8 +3,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A voice recording on the device.
     /// </summary>
-    public interface IRecordingMedia
+    public interface IRecordingMedia : IPlayableMedia
     {
-        long Size { get; }
     }
 }

@@ -22,6 +22,5 @@ namespace ZALRELIN.Device
         DateTime EndRepeatTime { get; }
         int Id { get; }
         DataItemState ItemState { get; }
-        long Minutes { get; }
     }
 }

@@ -2,16 +2,17 @@ using System;
 
 namespace ZALRELIN.Device
 {
-    public interface ISmsItem
+    public interface ISmsItem : IMobileItemSync
     {
         IAttachmentList Attachments { get; }
-        bool Read { get; }
+        bool Read { get; set; }
         string Number { get; }
         string Body { get; }
-        DateTime Time { get; }
-        string Subject { get; }
+        DateTime Time { get; set; }
+        string Subject { get; set; }
         SmsType SmsType { get; set; }
-        SmsSendState SendState { get; }
+        SmsSendState SendState { get; set; }
+        void Delete();
         int Id { get; }
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-    public interface ISmsItemList : IEnumerable<ISmsItem>
+    public interface ISmsItemList : IEnumerable<ISmsItem>, IMobileReadSync
     {
         int Count { get; }
         ISmsItem Find(int id);
@@ -11,7 +11,5 @@ namespace ZALRELIN.Device
         void Clear();
         bool Remove(ISmsItem value);
         void RemoveAt(int index);
-        SyncState SyncState { get; }
-        IAsyncTask Load(SyncCompletedHandler callback, object userState);
     }
 }

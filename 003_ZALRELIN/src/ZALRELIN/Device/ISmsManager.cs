@@ -1,7 +1,8 @@
 namespace ZALRELIN.Device
 {
-    public interface ISmsManager
+    public interface ISmsManager : IMobileClearAll
     {
+        SmsCapacitabilities Capacitabilities { get; }
         ISmsThreadList Threads { get; }
         ISmsItemList AllSms { get; }
         int SMSCount { get; }

@@ -2,7 +2,7 @@ using System;
 
 namespace ZALRELIN.Device
 {
-    public interface ISmsThread
+    public interface ISmsThread : IMobileItemSync
     {
         ISmsItemList Items { get; }
         string[] Numbers { get; }

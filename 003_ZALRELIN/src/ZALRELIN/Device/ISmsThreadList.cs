@@ -3,8 +3,10 @@ using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-    public interface ISmsThreadList : IEnumerable<ISmsThread>
+    public interface ISmsThreadList : IEnumerable<ISmsThread>, IMobileSync
     {
+        object SyncRoot { get; }
+        void RejectChanges();
         int Count { get; }
         ISmsThread Find(int id);
         ISmsThread Add(int id, string[] numbers, DateTime lastTime);
@@ -13,9 +15,6 @@ namespace ZALRELIN.Device
         void Clear();
         bool Remove(ISmsThread value);
         void RemoveAt(int index);
-        MobileSyncMethods SupportSyncMethods { get; }
-        SyncState SyncState { get; }
-        IAsyncTask Load(SyncCompletedHandler callback, object userState);
         void CopyTo(ISmsThread[] array, int arrayIndex);
         ISmsThread Find(string[] numbers);
     }

@@ -2,12 +2,9 @@ using System.Drawing;
 
 namespace ZALRELIN.Device
 {
-    public interface IVideo
+    public interface IVideo : IPlayableMedia
     {
         Size Resolution { get; }
         void AcceptChanges();
-        string Title { get; }
-        string Extension { get; }
-        long Size { get; }
     }
 }

@@ -10,5 +10,6 @@ namespace ZALRELIN.Device
         void RemoveAt(int index);
         IVideo this[int index] { get; }
         IVideo Add(string destFileName);
+        IVideo Add(string destFileName, MediaCategoryType category);
     }
 }

@@ -1,11 +1,8 @@
 namespace ZALRELIN.Device
 {
-    public interface IVideoManager
+    public interface IVideoManager : IMobileListSync, IMobileClearAll, IMediaCapacitability
     {
-        SyncState SyncState { get; }
-        IAsyncTask Load(SyncCompletedHandler callback, object userState);
         IVideoFolderList Folders { get; }
-        IAsyncTask ClearAll(SyncCompletedHandler callback, object userState);
         int VideoCount { get; }
     }
 }

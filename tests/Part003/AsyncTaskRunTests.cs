@@ -75,6 +75,29 @@ namespace Tests.Part003
         }
 
         [Fact]
+        public void StartInThreadRunsTheWorkOffThePool()
+        {
+            bool? onPool = null;
+            var task = new AsyncTask((t, state) => { onPool = Thread.CurrentThread.IsThreadPoolThread; return true; }, null);
+
+            Assert.True(task.StartInThread());
+            Assert.True(task.WaitDone(5000));
+            Assert.False(onPool);
+        }
+
+        [Fact]
+        public void TaskStartedThroughItsControlGivesItsResultOrNullOnFailure()
+        {
+            IAsyncTaskControl made = new AsyncTask((t, state) => { t.Result = "info"; return true; }, null);
+            IAsyncTaskControl failing = new AsyncTask((t, state) => false, null);
+
+            Assert.True(made.Start());
+            Assert.Equal("info", made.WaitResultValue());
+            failing.Start();
+            Assert.Null(failing.WaitResultValue());
+        }
+
+        [Fact]
         public void NewTaskHandsItsArgumentsToTheWorkWhenStarted()
         {
             string seen = null;

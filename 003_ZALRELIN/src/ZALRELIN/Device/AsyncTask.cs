@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 namespace ZALRELIN.Device
 {
-	public class AsyncTask : BaseAsyncTask, IAsyncTaskExecution
+	public class AsyncTask : BaseAsyncTask, IAsyncTaskExecution, IAsyncTaskControl
 	{
 		#region fields
 
@@ -428,7 +428,7 @@ namespace ZALRELIN.Device
 			this.WaitDone();
 		}
 
-		private Boolean StartWork(Boolean synchronous, object workUserState)
+		private Boolean StartWork(Boolean synchronous, object workUserState, bool ownThread = false)
 		{		
             if (this.taskState == AsyncTaskState.None)
 			{
@@ -444,6 +444,13 @@ namespace ZALRELIN.Device
                 {
                     DoWork(workUserState);
                     return IsSuccessCompleted;
+                }
+                else if (ownThread)
+                {
+                    Thread thread = new Thread(DoWork);
+                    thread.IsBackground = true;
+                    thread.Start(workUserState);
+                    return true;
                 }
                 else 
                 {
@@ -490,6 +497,20 @@ namespace ZALRELIN.Device
 		public Boolean Start()
 		{
             return Start(false);
+		}
+
+		/// <summary>
+		/// Starts the work on a thread of its own rather than a pool thread, for work that runs
+		/// as long as the program does (a listener's loop).
+		/// </summary>
+		public Boolean StartInThread()
+		{
+			return this.StartWork(false, this.workUserState, true);
+		}
+
+		public object WaitResultValue()
+		{
+			return this.WaitResult(-1);
 		}
 
 		#endregion

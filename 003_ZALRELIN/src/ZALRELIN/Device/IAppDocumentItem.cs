@@ -10,5 +10,6 @@ namespace ZALRELIN.Device
         string AppName { get; }
 
         string SandBoxName { get; }
+        IAppDocumentFileList Documents { get; }
     }
 }

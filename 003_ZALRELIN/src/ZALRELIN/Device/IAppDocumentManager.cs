@@ -2,5 +2,6 @@ namespace ZALRELIN.Device
 {
     public interface IAppDocumentManager
     {
+        IAppDocumentList Apps { get; }
     }
 }

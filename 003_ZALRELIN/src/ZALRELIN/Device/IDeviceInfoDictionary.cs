@@ -1,8 +1,9 @@
 using System.Collections;
+using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-    public interface IDeviceInfoDictionary
+    public interface IDeviceInfoDictionary : IEnumerable<KeyValuePair<string, object>>
     {
         ICollection Keys { get; }
         ICollection Values { get; }

@@ -2,5 +2,6 @@ namespace ZALRELIN.Device
 {
     public interface IMediaLibManager
     {
+        IMediaCategoryList Categories { get; }
     }
 }

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// The media categories of a media library.
+    /// </summary>
+    public interface IMediaCategoryList
+    {
+    }
+}

@@ -52,6 +52,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             return folder;
         }
 
+        /// <summary>
+        /// A backup's favourite albums are all static ones.
+        /// </summary>
+        IFavoriteFolder IFavoriteFolders.Add(object defaultFolderId, FavoriteSubClass subClass, string name)
+        {
+            return this.Add(defaultFolderId, name);
+        }
+
         IFavoriteFolder IFavoriteFolders.Find(object id)
         {
             // The id must be a boxed int; a boxed long would fail the unboxing cast.

@@ -169,7 +169,20 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         public IAsyncTask GetFile(string deviceFile, IFileConsumer storage, SyncCompletedHandler completed, object userState)
         {
-            throw new NotSupportedException();
+            return CopyFile(deviceFile, storage, completed, userState);
+        }
+
+        /// <summary>
+        /// Copies a file of the backup (a path on this computer) into the storage on a pool
+        /// thread; the storage's stream is closed before completed is called.
+        /// </summary>
+        internal static IAsyncTask CopyFile(string filePath, IFileConsumer storage, SyncCompletedHandler completed, object userState)
+        {
+            Stream destStream = storage.Create(FileOptions.None);
+            ReadStreamFileAsyncTask task = new ReadStreamFileAsyncTask(filePath, destStream, completed, null, userState);
+            task.Complete += delegate { destStream.Close(); };
+            new ZALRELIN.Device.IOS.VoidReturnHandler(() => { task.Execute(); }).BeginInvoke((ia) => { }, null);
+            return task;
         }
 
         public IAsyncTask GetThumbnail(IFileConsumer storage, string deviceFile, Size resolution, SyncCompletedHandler completed, object userState)

@@ -263,6 +263,29 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             throw new NotSupportedException();
         }
 
+        public IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
+        {
+            return FileManager.CopyFile(this.Path, storage, completed, userState);
+        }
+
+        /// <summary>
+        /// Writing back is not offered, as with Write.
+        /// </summary>
+        public IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            return null;
+        }
+
+        public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            return null;
+        }
+
         #endregion
 
         #region IMobileFileSync Members

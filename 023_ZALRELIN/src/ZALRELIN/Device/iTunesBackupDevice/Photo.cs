@@ -322,6 +322,21 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             throw new NotSupportedException();
         }
 
+        public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
+        {
+            return FileManager.CopyFile(Path, storage, completed, userState);
+        }
+
+        public IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
         public IAsyncTask SetThumbnail(Stream sourceStream, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();

@@ -46,11 +46,6 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get { return Record.id; }
         }
 
-        object IPhotoFolder.Id
-        {
-            get { return Record.id; }
-        }
-
         /// <summary>
         /// A backup's albums are read only.
         /// </summary>

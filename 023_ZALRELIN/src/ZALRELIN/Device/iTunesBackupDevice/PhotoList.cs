@@ -56,5 +56,10 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             throw new System.NotSupportedException();
         }
+
+        IPhoto IPhotoList.Add(string destFileName, MediaType mediaType, System.DateTime createTime, System.DateTime modifiedTime)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

@@ -140,6 +140,30 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         /// <summary>
         /// Every folder id maps to the same single database, so the argument is ignored.
         /// </summary>
+        /// <summary>
+        /// Empties the loaded albums; nothing in the backup is touched.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState)
+        {
+            this.folderList.ListClear();
+            return new DummyAsyncTask(true, callback, userState);
+        }
+
+        /// <summary>
+        /// A backup's albums are read only, so nothing is saved.
+        /// </summary>
+        public IAsyncTask Save(SyncCompletedHandler completed, object userState)
+        {
+            return new DummyAsyncTask(false, completed, userState);
+        }
+
+        /// <summary>
+        /// A backup is only read from, never cleared before a transfer to it.
+        /// </summary>
+        public void MarkNeedClearAll(bool needClear)
+        {
+        }
+
         internal IPhotoDB GetPhotoDB(int folderId)
         {
             return this.PhotoDB;

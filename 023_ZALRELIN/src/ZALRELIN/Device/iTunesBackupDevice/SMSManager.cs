@@ -111,6 +111,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 	class SmsThreadList : ReadSyncDataItemList<SmsThread, ISmsThread>, ISmsThreadList
 	{
 		private const string SMSListName = "Messages.list";
+
+		/// <summary>
+		/// A backup's messages are read only, so nothing is saved.
+		/// </summary>
+		public IAsyncTask Save(SyncCompletedHandler completed, object userState)
+		{
+			return new DummyAsyncTask(false, completed, userState);
+		}
 		private SMSManager owner;
 		private int maxId;
 		private LoadThreasTask loadTask;
@@ -895,10 +903,6 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		}
 		public object Id { get { return Record.id; } }
 
-		/// <summary>
-		/// The number form of the attachment's key (a Guid for the attachments a backup holds).
-		/// </summary>
-		int IAttachment.Id { get { return Record.id == null ? 0 : Record.id.GetHashCode(); } }
 
 		public string FileName
 		{
@@ -1013,6 +1017,50 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		public IAsyncTask SetThumbnail(Stream sourceStream, SyncCompletedHandler completed, object userState)
 		{
 			throw new NotSupportedException();
+		}
+
+		/// <summary>
+		/// Copies the attachment's content (as Open gives it) into the storage.
+		/// </summary>
+		public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
+		{
+			Stream source = Open(FileStreamAccess.Read, FileOptions.None);
+			if (source == null)
+			{
+				return new DummyAsyncTask(false, completed, userState);
+			}
+			if (source.CanSeek)
+			{
+				source.Position = 0;
+			}
+			using (Stream dest = storage.Create(FileOptions.None))
+			{
+				source.CopyTo(dest);
+			}
+			return new DummyAsyncTask(true, completed, userState);
+		}
+
+		public IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState)
+		{
+			throw new NotSupportedException();
+		}
+
+		public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
+		{
+			return null;
+		}
+
+		public IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState)
+		{
+			throw new NotSupportedException();
+		}
+
+		/// <summary>
+		/// A backup's messages are read only.
+		/// </summary>
+		public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
+		{
+			return new DummyAsyncTask(false, completed, userState);
 		}
 
 		#endregion

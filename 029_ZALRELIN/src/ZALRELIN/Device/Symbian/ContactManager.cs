@@ -18,6 +18,7 @@ namespace ZALRELIN.Device.Symbian
         private ContactPropertyLabelList labels = new ContactPropertyLabelList();
         private ContactSDK sdk;
         private SyncState syncState = SyncState.Empty;
+        private int syncVersion;
 
         public ContactManager(SymbianDevice device)
         {
@@ -89,6 +90,26 @@ namespace ZALRELIN.Device.Symbian
             get { return syncState; }
         }
 
+        public int SyncVersion
+        {
+            get { return syncVersion; }
+        }
+
+        public MobileSyncSupports SyncSupports
+        {
+            get { return MobileSyncSupports.SyncLoad; }
+        }
+
+        /// <summary>
+        /// Deletes from the phone every contact the loaded list holds, then empties the list.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler callback = null, object userState = null)
+        {
+            AsyncTask task = new AsyncTask(OnClearAll, null, callback, userState);
+            task.Start();
+            return task;
+        }
+
         /// <summary>
         /// Reads every contact of the phone again, replacing the list.
         /// </summary>
@@ -115,12 +136,30 @@ namespace ZALRELIN.Device.Symbian
                     item.AcceptChanges();
                 }
                 syncState = SyncState.Loaded;
+                syncVersion++;
             }
             catch
             {
                 syncState = SyncState.LoadFailed;
             }
             return syncState == SyncState.Loaded;
+        }
+
+        private bool OnClearAll(AsyncTask task, object userState)
+        {
+            bool result = true;
+            foreach (Contact contact in contacts.ToArray())
+            {
+                result &= SDK.DeleteItem(contact);
+            }
+            // As a saved contact does, the deletes are committed unless a transaction holds them.
+            if (!SDK.InTrasaction)
+            {
+                SDK.CommitTransaction();
+            }
+            contacts.ListClear();
+            syncVersion++;
+            return result;
         }
     }
 
@@ -140,6 +179,15 @@ namespace ZALRELIN.Device.Symbian
         {
             Contact item = new Contact(owner);
             base.Add(item);
+            return item;
+        }
+
+        public IContact Add(string givenName, string middleName, string familyName)
+        {
+            IContact item = Add();
+            item.GivenName = givenName;
+            item.MiddleName = middleName;
+            item.FamilyName = familyName;
             return item;
         }
 
@@ -193,6 +241,11 @@ namespace ZALRELIN.Device.Symbian
         {
             throw new NotSupportedException();
         }
+
+        public IContactGroup Add(string name)
+        {
+            throw new NotSupportedException();
+        }
     }
 
     /// <summary>
@@ -219,6 +272,16 @@ namespace ZALRELIN.Device.Symbian
         public IContactPropertyLabel[] GetLabels(PropertyLabelType type)
         {
             return FindAll(label => label.LabelType == type).ToArray();
+        }
+
+        public IContactPropertyLabel Find(int id, PropertyLabelType type)
+        {
+            return Find(label => label.Id == id && label.LabelType == type);
+        }
+
+        public IContactPropertyLabel Find(string idName, PropertyLabelType type)
+        {
+            return Find(label => label.LabelName == idName && label.LabelType == type);
         }
     }
 }

@@ -202,14 +202,6 @@ namespace ZALRELIN.Device.Symbian
             }
         }
 
-        long IAudio.Id
-        {
-            get
-            {
-                return this.Record.id;
-            }
-        }
-
         #endregion
 
         #region IPlayableMedia 成员

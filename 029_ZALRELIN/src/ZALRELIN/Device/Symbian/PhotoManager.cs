@@ -306,6 +306,14 @@ namespace ZALRELIN.Device.Symbian
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The phone's photos are not cleared (ClearAll is not supported), so there is nothing to
+        /// mark.
+        /// </summary>
+        public void MarkNeedClearAll(bool needClear)
+        {
+        }
+
         public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();

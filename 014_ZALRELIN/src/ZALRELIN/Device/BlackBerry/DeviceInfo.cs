@@ -77,8 +77,11 @@ namespace ZALRELIN.Device.BlackBerry
 
         public DeviceDriverInstallState DriverInstallState
         {
-            get { return DeviceDriverInstallState.Installed; }
+            get { return this.driverInstallState; }
+            set { this.driverInstallState = value; }
         }
+
+        private DeviceDriverInstallState driverInstallState = DeviceDriverInstallState.Installed;
 
         public BatteryStatus BatteryStatus { get; private set; }
 

@@ -61,7 +61,7 @@ namespace ZALRELIN.Device.BlackBerry
         {
             foreach (var item in this)
             {
-                if (item.Id == id)
+                if (((Favorite)item).Id == id)
                 {
                     return item;
                 }

@@ -80,8 +80,6 @@ namespace ZALRELIN.Device.BlackBerry
 
         object IObjectIdKeyDataItem.Id { get { return this.Record.id; } }
 
-        object IPhotoFolder.Id { get { return this.Record.id; } }
-
         public int Id { get { return this.Record.id; } }
 
         public string Title

@@ -129,6 +129,11 @@ namespace ZALRELIN.Device.BlackBerry
             throw new NotSupportedException();
         }
 
+        public void MarkNeedClearAll(bool needClear)
+        {
+            throw new NotSupportedException();
+        }
+
         public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();

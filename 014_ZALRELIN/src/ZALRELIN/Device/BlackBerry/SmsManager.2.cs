@@ -338,6 +338,8 @@ namespace ZALRELIN.Device.BlackBerry
             {
                 return string.Empty;
             }
+            // A backup's messages are read only.
+            set { throw new NotSupportedException(); }
         }
 
         #endregion

@@ -6,6 +6,7 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.Connection;
 using ZALRELIN.Device.Interop;
+using USBVendorIds = A.ICE;
 
 
 namespace ZALRELIN.Device.Management
@@ -42,7 +43,7 @@ namespace ZALRELIN.Device.Management
             // A zero VID or PID, or a class code outside the included set, rules the device out
             // before the capability and speed checks.
             if (usbInfo.PID != 0 && usbInfo.VID != 0 && IsIncludeUSBNode(usbInfo))
-                return (usbInfo.Capacility & USBCapacility.IsMobileDevice) == USBCapacility.IsMobileDevice && usbInfo.DeviceSpeed != USBDeviceSpeed.None;
+                return (usbInfo.Capacility & DeviceNodeCapacility.Removable) == DeviceNodeCapacility.Removable && usbInfo.DeviceSpeed != USBDeviceSpeed.None;
             return false;
         }
         private static bool IsIncludeUSBNode(IDeviceNodeInfo usbNode)

@@ -169,7 +169,7 @@ namespace ZALRELIN.Device.Management {
         /// before the caller is told the scan finished. When DeviceIds is null, nothing is added or
         /// removed and only Loaded is updated.
         /// </summary>
-        private static void OnDeviceScanCompleted(object sender, ZALRELIN.Tasks.SyncCompletedEventArgs e)
+        private static void OnDeviceScanCompleted(object sender, ZALRELIN.Device.SyncCompletedEventArgs e)
         {
             if (isClosedAll)
             {
@@ -717,7 +717,7 @@ namespace ZALRELIN.Device.Management {
 
 		public static IAsyncTask AddWirelessConnection(MobilePlatformID osplatform, string address, string argument2, SyncCompletedHandler completed, object userState) {
             AsyncTask task = AsyncTask.NewTask<MobilePlatformID, string, string>(string.Empty, 
-                new AsyncTaskFunc<MobilePlatformID, string, string>(DoAddConnection ),
+                new AsyncTaskFunction<MobilePlatformID, string, string>(DoAddConnection ),
                 osplatform, address, argument2, completed, userState);
             task.Start();
             return task;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZALRELIN.Common;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Connection;
-using ZALRELIN.Device.Asynchronous;
 using ZALRELIN.Device.Interop;
 
 namespace ZALRELIN.Device.Management
@@ -135,7 +134,12 @@ namespace ZALRELIN.Device.Management
 
 
 			//刷新设备
-			ids = DeviceHelper.Scan();
+			// The device list comes from the macOS USB watcher (IOKit), which no other system has:
+			// elsewhere the scan finds no device instead of failing on the watcher's thread.
+			if (OSUtils.IsMacOSX)
+			{
+				ids = DeviceHelper.Scan();
+			}
 
 			// Always false here; the scan outcome is reported only through Result and DeviceIds.
 			return rlt;

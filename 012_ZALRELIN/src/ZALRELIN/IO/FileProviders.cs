@@ -210,6 +210,12 @@ namespace ZALRELIN
 		{
 			source.CopyTo(destination, 81920);
 		}
+
+		/// <summary>A task, not yet started, that copies source into destination (progress by the share of a seekable source copied).</summary>
+		public static AsyncTask CopyToAsync(Stream source, Stream destination, int bufferSize = 81920)
+		{
+			return new AsyncTask((task, state) => IFileProviderHelper.Copy(task, source, destination, source.CanSeek ? source.Length : 0, bufferSize), null);
+		}
 	}
 }
 
@@ -260,7 +266,7 @@ namespace ZALRELIN.Device
 			}, null);
 		}
 
-		private static bool Copy(AsyncTask task, Stream input, Stream output, long length, int bufferSize)
+		internal static bool Copy(AsyncTask task, Stream input, Stream output, long length, int bufferSize)
 		{
 			byte[] buffer = new byte[bufferSize];
 			long done = 0;

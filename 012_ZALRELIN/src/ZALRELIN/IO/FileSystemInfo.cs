@@ -69,6 +69,9 @@ namespace ZALRELIN
 
 	public interface IMutableDirectoryInfo : IDirectoryInfo
 	{
+		/// <summary>The entry for the file of that name in this directory (it may not exist yet).</summary>
+		ZALRELIN.Device.IMutableFileInfo GetFile(string name);
+		void DeleteFile(string name);
 	}
 
 	/// <summary>A source that can hold its data in memory while it is read.</summary>

@@ -119,6 +119,16 @@ namespace ZALRELIN.Device.IOS.Protocols
         /// </summary>
         private static EndPoint GetDefaultEndPort()
         {
+            // USBMUXD_SOCKET_ADDRESS ("UNIX:path" or "host:port", as libusbmuxd reads it) points
+            // the client at another daemon on this machine.
+            string setting = Environment.GetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS");
+            if (!string.IsNullOrEmpty(setting))
+            {
+                int colon = setting.LastIndexOf(':');
+                if (setting.StartsWith("UNIX:", StringComparison.Ordinal))
+                    return new UnixEndPoint(setting.Substring(5));
+                return new IPEndPoint(IPAddress.Parse(setting.Substring(0, colon)), int.Parse(setting.Substring(colon + 1)));
+            }
             if (OSUtils.IsWindows)
                 return new IPEndPoint(USBMUXD_SOCKET_ADDRESS, USBMUXD_SOCKET_PORT);
             else

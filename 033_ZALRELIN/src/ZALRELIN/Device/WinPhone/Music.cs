@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.WinPhone
     /// One track. Without an MTP object, name, path and title come from the record; once one is
     /// attached, they come from the object.
     /// </summary>
-    internal class Music : DataItem<Music.MusicRecord>, IAudio, IObjectIdKeyDataItem
+    internal class Music : DataItem<Music.MusicRecord>, IAudio
     {
         public class MusicRecord : DataRecord
         {
@@ -435,14 +435,6 @@ namespace ZALRELIN.Device.WinPhone
                 }
                 return null;
             }
-        }
-
-        /// <summary>
-        /// The MTP object id is the decimal text of a number; 0 while the track is not on the phone.
-        /// </summary>
-        long IAudio.Id
-        {
-            get { return this.Id != null ? long.Parse(this.Id) : 0; }
         }
         #endregion
 

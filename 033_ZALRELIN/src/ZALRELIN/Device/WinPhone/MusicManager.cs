@@ -225,6 +225,19 @@ namespace ZALRELIN.Device.WinPhone
         {
             get { return MobileSyncMethods.Mix; }
         }
+
+        /// <summary>
+        /// Tracks and playlists are saved one by one, so, as for photos, there is no list to save.
+        /// </summary>
+        public IAsyncTask Save(SyncCompletedHandler completed, object userState)
+        {
+            return null;
+        }
+
+        public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
+        {
+            return null;
+        }
         #endregion
     }
 }

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.WinPhone {
     /// locally and its properties come from Record. After a successful Put they come from the MTP
     /// object.
     /// </summary>
-    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto, IObjectIdKeyDataItem {
+    internal class Photo : DataItem<Photo.PhotoRecord>, IPhoto {
         private PhotoFolder folder;
         private MediaAttributes attrs;
 
@@ -255,13 +255,6 @@ namespace ZALRELIN.Device.WinPhone {
 
         object IObjectIdKeyDataItem.Id {
             get { return this.Id; }
-        }
-
-        /// <summary>
-        /// The MTP object id is the decimal text of a number; 0 while the photo is not on the phone.
-        /// </summary>
-        int IPhoto.Id {
-            get { return this.Id != null ? int.Parse(this.Id) : 0; }
         }
 
         #endregion

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.WinPhone
     /// A folder of photos identified by its path. Id is always empty, so the path is the effective
     /// key.
     /// </summary>
-    class PhotoFolder : ZALRELIN.Device.DataItem<PhotoFolder.FolderRecord>, IPhotoFolder, IPhotoAlbum, IObjectIdKeyDataItem
+    class PhotoFolder : ZALRELIN.Device.DataItem<PhotoFolder.FolderRecord>, IPhotoFolder, IPhotoAlbum
     {
 
         private PhotoList photos;
@@ -92,11 +92,6 @@ namespace ZALRELIN.Device.WinPhone
         #region IObjectIdKeyDataItem 成员
 
         object IObjectIdKeyDataItem.Id
-        {
-            get { return Id; }
-        }
-
-        object IPhotoFolder.Id
         {
             get { return Id; }
         }

@@ -247,6 +247,13 @@ namespace ZALRELIN.Device.WinPhone
         {
             return null;
         }
+
+        /// <summary>
+        /// Clearing is not offered (ClearAll returns null), so nothing is marked.
+        /// </summary>
+        public void MarkNeedClearAll(bool needClear)
+        {
+        }
         #endregion
 
         internal WinPhoneBackupDevice Device

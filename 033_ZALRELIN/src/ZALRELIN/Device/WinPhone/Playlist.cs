@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.WinPhone
     /// One phone playlist. Id and Title come from the MTP object when one exists, and from the
     /// local record otherwise.
     /// </summary>
-    class Playlist : DataItem<Playlist.ListRecord>, IPlaylist, IObjectIdKeyDataItem
+    class Playlist : DataItem<Playlist.ListRecord>, IPlaylist
     {
      
         PlaylistItems items;
@@ -24,15 +24,6 @@ namespace ZALRELIN.Device.WinPhone
         object IObjectIdKeyDataItem.Id
         {
             get { return Id; }
-        }
-
-        /// <summary>
-        /// The MTP object id is the decimal text of a number; 0 while the playlist is not on the
-        /// phone.
-        /// </summary>
-        int IPlaylist.Id
-        {
-            get { return Id != null ? int.Parse(Id) : 0; }
         }
         #endregion
 

@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.WinPhone
     /// <summary>
     /// One playlist entry, keyed by a random int id and holding the media id string it points to.
     /// </summary>
-    class PlaylistItem : DataItem<PlaylistItem.ItemRecord>, IPlaylistItem, IObjectIdKeyDataItem
+    class PlaylistItem : DataItem<PlaylistItem.ItemRecord>, IPlaylistItem
     {
         private IPlayableMedia music;
 

@@ -203,6 +203,10 @@ namespace ZALRELIN.Device.WinPhone
             {
                 return string.Empty;
             }
+            // A subject given is dropped, as the message has no place for it.
+            set
+            {
+            }
         }
         #endregion
     }

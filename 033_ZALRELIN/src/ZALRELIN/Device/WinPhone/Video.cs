@@ -9,7 +9,7 @@ using System.Drawing.Imaging;
 
 namespace ZALRELIN.Device.WinPhone
 {
-    internal class Video : DataItem<Video.VideoRecord>, IVideo, IObjectIdKeyDataItem
+    internal class Video : DataItem<Video.VideoRecord>, IVideo
     {
         internal class VideoRecord : DataRecord
         {

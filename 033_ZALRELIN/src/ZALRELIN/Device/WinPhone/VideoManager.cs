@@ -122,6 +122,19 @@ namespace ZALRELIN.Device.WinPhone
         {
             get { return MobileSyncMethods.Add | MobileSyncMethods.Update; }
         }
+
+        /// <summary>
+        /// Videos are saved one by one, so, as for photos, there is no list to save.
+        /// </summary>
+        public IAsyncTask Save(SyncCompletedHandler completed, object userState)
+        {
+            return null;
+        }
+
+        public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
+        {
+            return null;
+        }
         #endregion
 
         #region IMobileResManager members

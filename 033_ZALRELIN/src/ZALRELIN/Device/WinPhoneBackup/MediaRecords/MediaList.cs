@@ -168,9 +168,9 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             base.RemoveAt(index);
         }
 
-        QDI RDI.get_SN(int index)
+        QDI RDI.this[int index]
         {
-            return base[index];
+            get { return base[index]; }
         }
     }
 
@@ -495,9 +495,9 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             base.RemoveAt(index);
         }
 
-        MDI SDI.get_SN(int index)
+        MDI SDI.this[int index]
         {
-            return base[index];
+            get { return base[index]; }
         }
     }
     /// <summary>

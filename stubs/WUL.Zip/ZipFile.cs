@@ -57,6 +57,15 @@ namespace WUL.Zip
 		}
 
 		/// <summary>
+		/// The entry's data, with its uncompressed size as the stream's Length (SharpZipLib's
+		/// inflating and decrypting streams have none).
+		/// </summary>
+		public new Stream GetInputStream(long entryIndex)
+		{
+			return new EntryInputStream(base.GetInputStream(entryIndex), this[(int)entryIndex].Size);
+		}
+
+		/// <summary>
 		/// False when there is no entry of that name, where SharpZipLib throws.
 		/// </summary>
 		public new bool Delete(string fileName)
@@ -125,6 +134,46 @@ namespace WUL.Zip
 					added = true;
 					owner.Add(new TempFileSource(tempFile), entry);
 				}
+			}
+		}
+
+		class EntryInputStream : Stream
+		{
+			readonly Stream source;
+			readonly long length;
+			long position;
+
+			public EntryInputStream(Stream source, long length)
+			{
+				this.source = source;
+				this.length = length;
+			}
+
+			public override bool CanRead { get { return true; } }
+			public override bool CanSeek { get { return false; } }
+			public override bool CanWrite { get { return false; } }
+			public override long Length { get { return length; } }
+			public override long Position { get { return position; } set { throw new NotSupportedException(); } }
+
+			public override int Read(byte[] buffer, int offset, int count)
+			{
+				int n = source.Read(buffer, offset, count);
+				position += n;
+				return n;
+			}
+
+			public override void Flush() { }
+			public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+			public override void SetLength(long value) { throw new NotSupportedException(); }
+			public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+
+			protected override void Dispose(bool disposing)
+			{
+				if (disposing)
+				{
+					source.Dispose();
+				}
+				base.Dispose(disposing);
 			}
 		}
 

@@ -112,6 +112,16 @@ namespace ZALRELIN.Serialization
             return NSPropertyList.FromData(data, 0, data.Length, format).ContentDict;
         }
 
+        public static NSDictionary FromStream(Stream stream, NSPropertyListFormat format = NSPropertyListFormat.Any)
+        {
+            return NSPropertyList.FromStream(stream).ContentDict;
+        }
+
+        public void Save(Stream stream, NSPropertyListFormat format)
+        {
+            new NSPropertyList(this).Save(stream, format);
+        }
+
         public override string ToString()
         {
             return new NSPropertyList(this).ToString();

@@ -48,6 +48,24 @@ namespace ZALRELIN.Device.Backup {
 			return label;
 		}
 
+		public IContactPropertyLabel Find(int id, PropertyLabelType type) {
+			foreach (IContactPropertyLabel label in this) {
+				if (label.Id == id && (label.LabelType & type) == type) {
+					return label;
+				}
+			}
+			return null;
+		}
+
+		public IContactPropertyLabel Find(string idName, PropertyLabelType type) {
+			foreach (IContactPropertyLabel label in this) {
+				if ((label.LabelType & type) == type && string.Compare(idName, label.LabelName, true) == 0) {
+					return label;
+				}
+			}
+			return null;
+		}
+
 		/// <summary>
 		/// The labels of the given type, one for each display name.
 		/// </summary>

@@ -162,6 +162,12 @@ namespace ZALRELIN.Device.Backup {
         }
         #endregion
 
+        /// <summary>
+        /// A backup is written as a new archive, so there is nothing in it to clear first.
+        /// </summary>
+        public void MarkNeedClearAll(bool needClear) {
+        }
+
         public IStatItem StatItem {
             get { return statItem; }
         }

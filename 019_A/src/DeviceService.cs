@@ -383,14 +383,14 @@ namespace A
 
 		public static AGK I(System.String deviceId, BCE action)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6371), action.ToString(), deviceId);
 			return Launch(startInfo);
 		}
 
 		public static AGK I(System.IntPtr ownerHandle, System.String target, System.String[] values, System.Boolean extended)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
 			startInfo.CreateNoWindow = true;
 			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
@@ -406,7 +406,7 @@ namespace A
 
 		public static AGK I(System.IntPtr ownerHandle, System.String target, System.Guid classId)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
 			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 			startInfo.CreateNoWindow = true;
@@ -423,7 +423,7 @@ namespace A
 
 		public static AGK I(System.IntPtr ownerHandle, System.String path, System.String arguments)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
 			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 			startInfo.CreateNoWindow = true;
@@ -444,7 +444,7 @@ namespace A
 
 		public static AGK I(System.IntPtr ownerHandle, System.String target)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
 			startInfo.UseShellExecute = true;
 			startInfo.CreateNoWindow = true;
@@ -455,7 +455,7 @@ namespace A
 
 		public static AGK I(System.String target)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6616), target);
 			return Launch(startInfo);
 		}
@@ -579,7 +579,7 @@ namespace A
 
 		private static AGK RequestServiceChange(System.ServiceProcess.ServiceController controller, CCE action)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6678), controller.ServiceName, action);
 			return Launch(startInfo);
 		}
@@ -592,7 +592,7 @@ namespace A
 		{
 			if (SOK.Z)
 			{
-				System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+				System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 				startInfo.Arguments = NCE.I(6721);
 				return Launch(startInfo);
 			}
@@ -601,7 +601,7 @@ namespace A
 
 		public static AGK Z(System.String target)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			if (!System.String.IsNullOrEmpty(target))
 			{
 				startInfo.Arguments = System.String.Format(NCE.I(6736), target);
@@ -646,7 +646,7 @@ namespace A
 		/// </summary>
 		public static AGK BB(System.String target)
 		{
-			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(GMK.Z.Z.YB);
+			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			if (!System.String.IsNullOrEmpty(target))
 			{
 				startInfo.Arguments = System.String.Format(NCE.I(6774), target);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using System.Text;
@@ -19,7 +20,8 @@ namespace ZALRELIN.Device.Interop
         public static bool RegisterDevicesNotify(HandleRef hRecipient,
             DeviceHelper.DeviceNotification notif, EventHandler changed)
         {
-            return MacUsbNotifier.StartMonitor(notif);
+            // The watcher is IOKit's: elsewhere its thread would end the process.
+            return IsMacOSX && MacUsbNotifier.StartMonitor(notif);
         }
 
         public static void StopDevicesNotify()
@@ -33,8 +35,19 @@ namespace ZALRELIN.Device.Interop
 
         public static List<string> Scan()
         {
-            MacUsbNotifier.StartMonitor(null);
+            if (IsMacOSX)
+                MacUsbNotifier.StartMonitor(null);
             return null;
+        }
+
+        /// <summary>Mono reports a Mac as Unix; the Mac is told by its system version file.</summary>
+        static bool IsMacOSX
+        {
+            get
+            {
+                return Environment.OSVersion.Platform == PlatformID.MacOSX
+                    || (Environment.OSVersion.Platform == PlatformID.Unix && File.Exists("/System/Library/CoreServices/SystemVersion.plist"));
+            }
         }
 
         public static bool IsPendingInstallEvents(string deviceId, int dwTimeout)
@@ -726,6 +739,9 @@ namespace ZALRELIN.Device.Interop
             MFG = 12,
             PHYSICAL_DEVICE_OBJECT_NAME = 15,
             SERVICE = 5,
+            ClassGuid = CLASSGUID,
+            LowerFilter = LOWERFILTERS,
+            Service = SERVICE,
         }
         #endregion
         #region PnPWatcherEx
@@ -1046,10 +1062,70 @@ namespace ZALRELIN.Device.Interop
                 case DevPropId.CLASSGUID: return GetDeviceNodeClassGuid(deviceId).ToString();
                 case DevPropId.SERVICE: return string.Empty;
                 case DevPropId.LOWERFILTERS: return string.Empty;
+                case DevPropId.PHYSICAL_DEVICE_OBJECT_NAME: return GetDeviceNodePath(deviceId);
                 default:
                     throw new NotSupportedException();
             }
         }
+        /// <summary>
+        /// The name the node is opened by: on IOKit its registry path.
+        /// </summary>
+        public static string GetPhysicalDeviceObjectName(string deviceId)
+        {
+            return GetDeviceNodeInfo(deviceId, DevPropId.PHYSICAL_DEVICE_OBJECT_NAME);
+        }
+
+        public static DriveInfo[] GetChildDiskVolumes(string deviceId)
+        {
+            return GetChildVolumes(deviceId, false);
+        }
+
+        public static DriveInfo[] GetChildCDRomVolumes(string deviceId)
+        {
+            return GetChildVolumes(deviceId, true);
+        }
+
+        /// <summary>
+        /// The mounted volumes of the media under deviceId in the service plane: CD and DVD media
+        /// when cdRom is set, other media otherwise. A volume is matched by the number of the
+        /// device it is mounted from, the media's BSD major and minor.
+        /// </summary>
+        static DriveInfo[] GetChildVolumes(string deviceId, bool cdRom)
+        {
+            var devices = new List<int>();
+            AddChildMediaDevices(deviceId, cdRom, devices);
+            var drives = new List<DriveInfo>();
+            if (devices.Count > 0)
+            {
+                foreach (var drive in DriveInfo.GetDrives())
+                {
+                    int device;
+                    if (MacNativeMethods.GetDeviceNumber(drive.RootDirectory.FullName, out device) && devices.Contains(device))
+                        drives.Add(drive);
+                }
+            }
+            return drives.ToArray();
+        }
+
+        static void AddChildMediaDevices(string id, bool cdRom, List<int> devices)
+        {
+            foreach (IOObjectHandle handle in EnumChildNode(id, true))
+            {
+                if (MacNativeMethods.IOObjectConformsTo(handle, IOKitDefines.kIOMediaClass)
+                    && cdRom == (MacNativeMethods.IOObjectConformsTo(handle, IOKitDefines.kIOCDMediaClass) || MacNativeMethods.IOObjectConformsTo(handle, IOKitDefines.kIODVDMediaClass)))
+                {
+                    NSDictionary properties;
+                    if (MacNativeMethods.IORegistryEntryCreateCFProperties(handle, out properties, IOKitDefines.kCFAllocatorDefault, 0) == kern_return_t.SUCCESS
+                        && properties != null && properties.TryGetValue("BSD Major", -1) >= 0)
+                    {
+                        // A device number holds the major in its high byte and the minor below.
+                        devices.Add(properties.TryGetValue("BSD Major", 0) << 24 | properties.TryGetValue("BSD Minor", 0));
+                    }
+                }
+                AddChildMediaDevices(GetDeviceNodeId(handle), cdRom, devices);
+            }
+        }
+
         public static bool GetDeviceNodeInfo(string id, out USB_DEVICE_NODE_INFO nodeInfo)
         {
             nodeInfo = MacUsbNotifier.GetDeviceInfo(id);

@@ -17,6 +17,12 @@ namespace ZALRELIN.Device.Interop.Mac
 
         public const string kIOUSBInterfaceClassName = "IOUSBInterface";
 
+        public const string kIOMediaClass = "IOMedia";
+
+        public const string kIOCDMediaClass = "IOCDMedia";
+
+        public const string kIODVDMediaClass = "IODVDMedia";
+
         public const int kUSBHubClass = 9;
 
         public const int kUSBVendorSpecificClass = 255;

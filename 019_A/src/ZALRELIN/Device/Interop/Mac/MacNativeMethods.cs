@@ -94,6 +94,21 @@ namespace ZALRELIN.Device.Interop.Mac
         [DllImport(LibSystem)]
         public static extern kern_return_t mach_port_deallocate(IntPtr task, IntPtr name);
 
+        [DllImport(LibSystem)]
+        private static extern int stat(string path, byte[] buffer);
+
+        /// <summary>
+        /// The number of the device that holds path: st_dev, the first field of struct stat in
+        /// each of its layouts.
+        /// </summary>
+        public static bool GetDeviceNumber(string path, out int device)
+        {
+            var buffer = new byte[512];
+            bool found = stat(path, buffer) == 0;
+            device = found ? BitConverter.ToInt32(buffer, 0) : 0;
+            return found;
+        }
+
         [DllImport(IOKit)]
         public static extern kern_return_t IOMasterPort(uint bootstrapPort, out IntPtr masterPort);
 

@@ -23,5 +23,40 @@ namespace Tests.Part003
             Assert.True(task.IsSuccessCompleted);
             Assert.Equal(new[] { 0, 33, 50, 100 }, seen);
         }
+
+        class CommandTask : BaseAsyncTask
+        {
+            public CommandTask(SyncCompletedHandler completed) : base(completed, null) { }
+
+            public void Run(SyncResult result)
+            {
+                Reset();
+                SyncResult = result;
+                FireCompleted();
+            }
+        }
+
+        [Fact]
+        public void ACommandTaskResetForAnotherRunCompletesAgainWithThatRunsResult()
+        {
+            var seen = new List<SyncResult>();
+            var task = new CommandTask((s, e) => seen.Add(e.Result));
+
+            task.Run(SyncResult.Failed);
+            task.Run(SyncResult.Success);
+            Assert.Equal(new List<SyncResult> { SyncResult.Failed, SyncResult.Success }, seen);
+        }
+
+        [Fact]
+        public void ATaskNotToStartOnItsOwnRunsOnlyWhenItsOwnerStartsIt()
+        {
+            int runs = 0;
+            var task = new AsyncTask((t, state) => { runs++; return true; }, null) { AutoStart = false };
+
+            Assert.True(((IAsyncTaskControl)task).Start());
+            Assert.False(task.IsStarted);
+            Assert.True(task.Start(true));
+            Assert.Equal(1, runs);
+        }
     }
 }

@@ -37,6 +37,8 @@ namespace ZALRELIN.Device
 		/// Set when a SingleAsyncTaskScheduler holds the task: the scheduler starts it in its turn.
 		/// </summary>
 		internal bool queued = false;
+
+		private bool autoStart = true;
 		#endregion
 
 		#region init
@@ -84,18 +86,12 @@ namespace ZALRELIN.Device
 
 		/// <summary>True while no cancel was requested, so the work may go on.</summary>
 		public Boolean CanContinue { get { return !this.IsCancelled; } }
-		#endregion
 
-		#region Reset
 		/// <summary>
-		/// Lets the task be started again; the wait handle is not reset, so an existing handle
-		/// stays signalled.
+		/// Whether a Start() from whoever gets the task runs it (the default); a task made with
+		/// false waits for its owner to start it with Start(synchronous).
 		/// </summary>
-		protected void Reset()
-		{
-			this.taskState = AsyncTaskState.None;
-			this.isCompleted = false;
-		}
+		public Boolean AutoStart { get { return this.autoStart; } set { this.autoStart = value; } }
 		#endregion
 
 		#region Cancel
@@ -496,6 +492,10 @@ namespace ZALRELIN.Device
 
 		public Boolean Start()
 		{
+			if (!this.autoStart)
+			{
+				return true;
+			}
             return Start(false);
 		}
 

@@ -342,7 +342,27 @@ namespace ZALRELIN.Device
 			}
 		}
 
+		#region Reset
+		/// <summary>
+		/// Lets the task be started again; the wait handle is not reset, so an existing handle
+		/// stays signalled.
+		/// </summary>
+		protected void Reset()
+		{
+			this.taskState = AsyncTaskState.None;
+			this.isCompleted = false;
+		}
+		#endregion
+
 		#region FireCompleted
+		/// <summary>
+		/// Completes the task with the result it holds (cancelled, succeeded or failed).
+		/// </summary>
+		public void FireCompleted()
+		{
+			this.Complete();
+		}
+
 		public void FireCompleted(Boolean isSuccess)
 		{
 			this.DoComplete(isSuccess);

@@ -514,6 +514,8 @@ namespace ZALRELIN.Device
             this.newRecord = record;
         }
 
+        object IDataItem.OriginalRecord { get { return this.OriginalRecord; } }
+
         object IDataItem.Record
         {
             get

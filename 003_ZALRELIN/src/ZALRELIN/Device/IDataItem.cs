@@ -8,6 +8,8 @@ namespace ZALRELIN.Device
     {
         object Record { get; }
 
+        object OriginalRecord { get; }
+
         DataItemState ItemState { get; }
 
         void Attach(DataItemListInternal owner);

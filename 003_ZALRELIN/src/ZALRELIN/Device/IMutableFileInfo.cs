@@ -1,14 +1,10 @@
-using System.IO;
-
 namespace ZALRELIN.Device
 {
-    public interface IMutableFileInfo
+    public interface IMutableFileInfo : IFileConsumer
     {
         bool Exists { get; }
 
         string Name { get; }
-
-        Stream Create(FileOptions options);
 
         void Delete();
     }

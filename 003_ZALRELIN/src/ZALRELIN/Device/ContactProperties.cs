@@ -7,9 +7,9 @@ namespace ZALRELIN.Device
     /// One value of a contact field (a number, an address, a group membership...), edited in
     /// place between BeginEdit and EndEdit.
     /// </summary>
-    public interface IContactProperty
+    public interface IContactProperty : IIntIdKeyDataItem
     {
-        int Id { get; set; }
+        new int Id { get; set; }
 
         DataItemState ItemState { get; }
 

@@ -376,6 +376,22 @@ namespace ZALRELIN.Device
 
         #endregion // IList<T>
 
+        /// <summary>
+        /// The first item whose int key is the id, or the default when none has it.
+        /// </summary>
+        public T Find(int id)
+        {
+            foreach (T item in this.list)
+            {
+                IIntIdKeyDataItem keyItem = item as IIntIdKeyDataItem;
+                if (keyItem != null && keyItem.Id == id)
+                {
+                    return item;
+                }
+            }
+            return default(T);
+        }
+
         public T[] ToArray()
         {
             return this.list.ToArray();

@@ -6,6 +6,7 @@ namespace ZALRELIN.Device
     {
         int Count { get; }
         IContactAccount Add();
+        void Add(IContactAccount account);
         IContactAccount this[int index] { get; }
         void RemoveAt(int index);
     }

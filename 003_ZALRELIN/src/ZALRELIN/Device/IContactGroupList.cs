@@ -11,5 +11,7 @@ namespace ZALRELIN.Device
         IContactGroup Add();
         IContactGroup Add(string name);
         IContactGroup Find(int id);
+        void Add(IContactGroup group);
+        void Clear();
     }
 }

@@ -17,5 +17,6 @@ namespace ZALRELIN.Device
         string LargeIcon { get; set; }
         string SmallIcon { get; }
         bool IsUnknown { get; }
+        IDeviceNodeInfo DeviceNode { get; }
     }
 }

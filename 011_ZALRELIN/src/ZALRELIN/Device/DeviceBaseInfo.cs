@@ -30,6 +30,7 @@ namespace ZALRELIN.Device
         private string cachedFilePath;
         private string address;
         private Version osVersion;
+        private IDeviceNodeInfo deviceNode;
 
         private bool modelSeted;
         private bool ischanged;
@@ -103,6 +104,13 @@ namespace ZALRELIN.Device
         public DeviceBaseInfo(IDeviceNodeInfo usbInfo, string alias, string manufacturer, string model, MobilePlatformID osplatform, string smallIcon, string largeIcon, bool isUnknown)
             : this(usbInfo == null ? string.Empty : usbInfo.Id, usbInfo == null ? string.Empty : usbInfo.SerialNumber, alias, manufacturer, string.Empty, model, osplatform, smallIcon, largeIcon, isUnknown)
         {
+            this.deviceNode = usbInfo;
+        }
+
+        /// <summary>The device node the information was made from (none for other devices).</summary>
+        IDeviceNodeInfo IDeviceBaseInfo.DeviceNode
+        {
+            get { return this.deviceNode; }
         }
 
         /// <summary>

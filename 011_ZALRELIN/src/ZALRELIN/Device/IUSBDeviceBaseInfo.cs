@@ -8,8 +8,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public interface IUSBDeviceBaseInfo : IDeviceBaseInfo
     {
-        IDeviceNodeInfo DeviceNode { get; }
-
         Version OSVersion { get; }
 
         DeviceNodeStatus ExpectInterfaceStatus { get; }

@@ -507,7 +507,7 @@ namespace ZALRELIN.Device
 
         #region IUSBDeviceBaseInfo Members
 
-        IDeviceNodeInfo IUSBDeviceBaseInfo.DeviceNode
+        IDeviceNodeInfo IDeviceBaseInfo.DeviceNode
         {
             get { return deviceNode; }
         }

@@ -134,12 +134,7 @@ namespace ZALRELIN.Device.Management
 
 
 			//刷新设备
-			// The device list comes from the macOS USB watcher (IOKit), which no other system has:
-			// elsewhere the scan finds no device instead of failing on the watcher's thread.
-			if (OSUtils.IsMacOSX)
-			{
-				ids = DeviceHelper.Scan();
-			}
+			ids = DeviceHelper.Scan();
 
 			// Always false here; the scan outcome is reported only through Result and DeviceIds.
 			return rlt;

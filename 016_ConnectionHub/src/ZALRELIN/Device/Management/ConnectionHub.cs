@@ -396,7 +396,7 @@ namespace ZALRELIN.Device.Management {
                             // A failing Dispose is logged and ConnectionDisposed is still raised,
                             // so listeners always learn that the connection is gone.
                             try {
-                                connection.Dispose();
+                                ((IDisposable)connection).Dispose();
                             }
                             catch (Exception exception) {
                                 Loger.WriteLine("Dispose Connection Error: ", exception);
@@ -781,7 +781,7 @@ namespace ZALRELIN.Device.Management {
 				if (raiseEvent) {
 					OnConnectionRemoved(connection);
 				}
-				connection.Dispose();
+				((IDisposable)connection).Dispose();
 				OnConnectionDisposed(connection);
 			}             
         }

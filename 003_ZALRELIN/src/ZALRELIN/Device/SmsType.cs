@@ -12,8 +12,9 @@ namespace ZALRELIN.Device
         Sms = 4,
         Mms = 5,
         MMS = 6,
-        Phone = 7,
-        Sim = 8,
+        // Part 029's names for the two kinds it reads (a text pass and a multimedia pass).
+        Phone = Sms,
+        Sim = Mms,
         Text = 9,
         iMessage = 10,
         Data = 11,

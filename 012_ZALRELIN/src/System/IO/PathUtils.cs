@@ -25,6 +25,18 @@ namespace System.IO
 			return Replace(path, Path.GetInvalidPathChars(), c);
 		}
 
+		/// <summary>
+		/// True when the file's extension (without the dot, any case) is one of extensions, given
+		/// in lower case; "*" among them takes every file.
+		/// </summary>
+		public static bool IsSupportFile(string[] extensions, string fileName)
+		{
+			if (Array.IndexOf(extensions, "*") >= 0)
+				return true;
+			string ext = Path.GetExtension(fileName).TrimStart('.').ToLowerInvariant();
+			return ext.Length > 0 && Array.IndexOf(extensions, ext) >= 0;
+		}
+
 		private static string Replace(string s, char[] invalid, char c)
 		{
 			if (string.IsNullOrEmpty(s))

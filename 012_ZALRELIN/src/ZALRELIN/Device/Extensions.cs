@@ -4,6 +4,7 @@ using System.Text;
 using System.Drawing;
 using System.IO;
 using ZALRELIN.Device;
+using MediaCapacitabilities = ZALRELIN.Device.MediaCapacitability;
 
 namespace ZALRELIN.Device
 {
@@ -32,6 +33,12 @@ namespace ZALRELIN.Device
 			var track = This.Add(sourceInfo.Name);
 			task = track.Put(sourceInfo, appInstallMedia, options, completed, userState);
 			return track;
+		}
+		public static IDeviceAppItem Install(this IAppItemList This, string sourcePath,
+			AppInstallMedia appInstallMedia, bool overwrite,
+			SyncCompletedHandler completed, Object userState, ref IAsyncTask task)
+		{
+			return Install(This, sourcePath, null, appInstallMedia, overwrite, completed, userState, out task);
 		}
 		public static IAsyncTask Write(this IDeviceAppItem This, string sourcePath, string destFileName,
 			AppInstallMedia appInstallMedia, bool overwrite,

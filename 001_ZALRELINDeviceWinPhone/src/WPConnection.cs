@@ -36,10 +36,10 @@ namespace ZALRELIN.Device.WinPhone
 		{
 			bool result = true;
 			IDeviceNodeInfo deviceNode = this.DeviceInfo.DeviceNode;
-			// Polls until the node reports Online; stops early once WaitForPendingInstallEvents
+			// Polls until the node reports Online; stops early once WaitNoPendingInstall
 			// returns false, so the MTP open below can still run against a node that is not
 			// online.
-			while (deviceNode.Status != DeviceNodeStatus.Online && this.WaitForPendingInstallEvents(task, 60000))
+			while (deviceNode.Status != DeviceNodeStatus.Online && this.WaitNoPendingInstall(task, 60000))
 			{
 				task.Sleep(10);
 			}

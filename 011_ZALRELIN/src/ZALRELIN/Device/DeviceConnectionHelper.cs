@@ -29,5 +29,17 @@ namespace ZALRELIN.Device
             IAsyncTask task = This.Shutdown(DeviceShutdownKind.Reboot, null, null);
             return (task != null && task.WaitDone());
         }
+
+        [Obsolete]
+        public static void CancelConnect(this IMobileDevice This)
+        {
+            This.Connection.CancelConnect();
+        }
+
+        [Obsolete]
+        public static DeviceConnectPrepareStatus ConnectPrepareCheck(this IMobileDevice This)
+        {
+            return This.Connection.ConnectPrepareCheck();
+        }
     }
 }

@@ -314,6 +314,12 @@ namespace MobileTrans.UI
 		ShowItunesBackingupTip = kTransferAlertID_SE_iOSUnkeepPasscodeError,
 		ShowCloudTurnOnTip = kTransferAlertID_SE_iOSBackupEncryptError,
 		ResetDevicetooLowTip = kTransferAlertID_iTunesVersionLess114,
+		// A message save that failed: the phone would not let its messages be read (locked), its
+		// message sync is off (messages kept in iCloud), or another cause, which the window has
+		// no alert of its own for.
+		AlertIDTransferFailedNotRead = kTransferAlertID_iOSUnkeepPasscodeSMSTransfer,
+		AlertIDTransferFailedSyncDisabled = kTransferAlertID_CloseiCloud,
+		AlertIDTransferFailedCommon = 38,
 
 	};
 	

@@ -17,6 +17,12 @@ namespace ZALRELIN.Device.Interop
 {
     public static class DeviceHelper
     {
+        /// <summary>
+        /// The USB devices the program's USB watcher reported plugged in, by location ID: each
+        /// device's properties (name, serial number, vendor and product IDs) as text.
+        /// </summary>
+        public static Dictionary<string, Dictionary<string, object>> allDeviceInfoDic = new Dictionary<string, Dictionary<string, object>>();
+
         public static bool RegisterDevicesNotify(HandleRef hRecipient,
             DeviceHelper.DeviceNotification notif, EventHandler changed)
         {

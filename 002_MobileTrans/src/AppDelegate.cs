@@ -11,7 +11,9 @@ namespace MobileTrans
 	/// <summary>
 	/// The application's delegate: on launch it opens the window framework (Transface), creates the
 	/// MainController and hands the window's callbacks to it. The registration state comes from the
-	/// registration manager; the register sheet is the registration controller's.
+	/// registration manager; the register sheet is the registration controller's. The registration
+	/// manager's binding takes its class and selector names from a hidden string table that this
+	/// build cannot read: it then cannot be loaded, and the program runs unregistered.
 	/// </summary>
 	public class AppDelegate : NSApplicationDelegate
 	{
@@ -29,7 +31,11 @@ namespace MobileTrans
 		public override void FinishedLaunching (NSObject notification)
 		{
 			Syromex.CBS.ProductClient.InitializeWithHelper (new WSHPHelper ());
-			registerManager = new RegisterManager ();
+			try {
+				registerManager = new RegisterManager ();
+			} catch (TypeInitializationException e) {
+				Console.WriteLine ("The registration manager cannot be loaded, the program runs unregistered: " + e.InnerException.Message);
+			}
 			register = new RegisterCtl ();
 			transUI = new Transface ();
 			mainController = new MainController ();
@@ -41,13 +47,13 @@ namespace MobileTrans
 
 		public bool IsRegistered ()
 		{
-			return registerManager.IsRegistered ();
+			return registerManager != null && registerManager.IsRegistered ();
 		}
 
 		/// <summary>The e-mail address the program is registered to.</summary>
 		public string RegEmmail ()
 		{
-			return registerManager.RegEmail ();
+			return registerManager == null ? string.Empty : registerManager.RegEmail ();
 		}
 
 		public void SetRegisterPlace (FunctionOrderFrontPlace place)

@@ -14,6 +14,7 @@ using ZALRELIN.DeviceManagement;
 using MobileTrans.UI;
 using System.IO;
 using ZALRELIN.Common;
+using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
 namespace MobileTrans
 {
 	public class ConnectController : NSObject, IConnectControl

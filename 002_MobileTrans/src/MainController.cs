@@ -12,6 +12,7 @@ using ZALRELIN.Device.IOS;
 using ZALRELIN.Configuration;
 using MonoMac.ObjCRuntime;
 using ZALRELIN.USBDeviceNotifier;
+using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
@@ -1772,7 +1773,7 @@ namespace MobileTrans
 		bool isUnknownIOSDevice (IMobileDevice iDevice)
 		{
 			if ((iDevice.DeviceInfo.OSPlatform == MobilePlatformID.iPhone)
-				&& iDevice.DeviceInfo.ExpectInterfaceStatus == LowZip.DeviceInterface.DeviceStatus.Unkown) {
+				&& iDevice.DeviceInfo.ExpectInterfaceStatus == DeviceNodeStatus.Unknown) {
 				return true;
 			}
 			return false;

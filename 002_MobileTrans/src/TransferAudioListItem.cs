@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using ZALRELIN.Device;
+using MediaCapacitiabilities = ZALRELIN.Device.MediaCapacitability;
 using Microsoft.Win32;
 
 using ZALRELIN.Device.Android;

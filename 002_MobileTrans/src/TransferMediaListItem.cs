@@ -10,6 +10,7 @@ using ZALRELIN.Device;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
 using ZALRELIN.Conversion;
+using Syromex.Multimedia;
 using Syromex.Multimedia.Interfaces;
 using Syromex.Multimedia.Converter;
 
@@ -920,10 +921,10 @@ namespace MobileTrans
 				}
 				
 
-				videoParams.InterpolationMode = source.Interpolation;
-				videoParams.ZoomMode = source.ResizeStyle;
-				videoParams.Norm = source.TVNorm;
-				videoParams.MpegFormat = source.MPEGFormat;
+				videoParams.InterpolationMode = (VideoInterpolationMode)source.Interpolation;
+				videoParams.ZoomMode = (VideoZoomMode)source.ResizeStyle;
+				videoParams.Norm = (TVNorm)source.TVNorm;
+				videoParams.MpegFormat = (MPEGFormat)source.MPEGFormat;
 				videoParams.UseVBR = source.VideoVBR;
 				// With VBR the peak is capped at twice the target bitrate, e.g. 1000 gives a
 				// maximum of 2000.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN.Device;
+using MobileSync = ZALRELIN.Device.MobileSyncMethods;
 using System.IO;
 
 

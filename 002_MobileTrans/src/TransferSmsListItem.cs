@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 
 using ZALRELIN.Device;
+using SmsCapacitability = ZALRELIN.Device.SmsCapacitabilities;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Common;

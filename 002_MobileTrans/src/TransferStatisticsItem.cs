@@ -6,6 +6,7 @@ using MonoMac.AppKit;
 using MonoMac.Foundation;
 
 using ZALRELIN.Device;
+using SyncSupports = ZALRELIN.Device.MobileSyncSupports;
 
 namespace MobileTrans
 {

@@ -1,6 +1,8 @@
  using System;
  using System.Collections.Generic;
  using ZALRELIN.Device;
+ using MediaItemCapabilities = ZALRELIN.Device.MediaCapacitability;
+ using SyncMethods = ZALRELIN.Device.MobileSyncMethods;
  using System.Drawing;
  using System.IO;
  using MobileTrans;
@@ -170,7 +172,7 @@ namespace MobileTrans
             bool dstSupportFolderName = (destDevice.VideoManager.Capacitabilities & MediaItemCapabilities.Name) == MediaItemCapabilities.Name;
             bool bothSupportFolderName = (srcSupportFolderName && dstSupportFolderName);
             IVideoFolder destRootFolder = null;
-            int id = 0;
+            object id = null;
             // The first Camera folder on the target is the fallback for every source folder when
             // the target cannot take folder names.
             foreach (IVideoFolder item in destMovieMgr.Folders)

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ZALRELIN.Device;
-using ZALRELIN.Device.Android;
+using ZALRELIN.Device.Symbian;
 using ZALRELIN.Device.Management;
 
 namespace ZALRELIN.DeviceManagement
@@ -50,11 +50,15 @@ namespace ZALRELIN.DeviceManagement
 			ConnectionHub.Scan (null, null);
 		}
 
+		/// <summary>
+		/// The device object of a phone connection: a Symbian phone's. (The Android device layer is
+		/// in no file; the iPhone device, IOSDevice, is not written yet.)
+		/// </summary>
 		static IMobileDevice CreateDevice (IDeviceConnection connection)
 		{
 			switch (connection.DeviceInfo.OSPlatform) {
-			case MobilePlatformID.Android:
-				return new AndroidDevice (connection);
+			case MobilePlatformID.Symbian:
+				return new SymbianDevice ((SymbianUSBConnection)connection);
 			}
 			return null;
 		}

@@ -10,7 +10,9 @@ namespace ZALRELIN.Device.Base {
 
 
 
+	using ZALRELIN.Common;
 	using ZALRELIN.Common.Data;
+	using Syromex.IOSDatabase.Calendars;
 
 	using System.Data.SQLite;
 

@@ -397,7 +397,7 @@ namespace ZALRELIN.Device.IOS
             			}
             		}
 
-					using (IAsyncTask waitEvent = DeviceListener.AddWait(device.UDID, null, null))
+					using (IAsyncTask2 waitEvent = DeviceListener.AddWait(device.UDID, null, null))
 					{
 						// Each 30-second timeout re-runs InitService. A restart is asked for only
 						// when the driver and service look fine yet no data connection has
@@ -707,7 +707,7 @@ namespace ZALRELIN.Device.IOS
 				}
 				else
 				{
-					this.CancelAll();
+					this.Cancel();
 				}
 				return ret;
 			}

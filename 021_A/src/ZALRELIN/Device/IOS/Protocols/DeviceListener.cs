@@ -671,7 +671,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         /// When the device is already listed, the returned task is completed before it is returned
         /// and is never queued.
         /// </summary>
-        public static IAsyncTask AddWait(string udid, SyncCompletedHandler completed, object userState)
+        public static IAsyncTask2 AddWait(string udid, SyncCompletedHandler completed, object userState)
         {
             DeviceWaitEvent task = new DeviceWaitEvent(udid, completed, userState);
             AddWaitHandler(task);

@@ -3,7 +3,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A task that is made first and started by whoever gets it.
     /// </summary>
-    public interface IAsyncTaskControl
+    public interface IAsyncTaskControl : IAsyncTask
     {
         bool Start();
         /// <summary>

@@ -17,5 +17,11 @@ namespace ZALRELIN.Device
         IDeviceNodeInfo FindExpectInterface();
 
         bool ContainsExpertInterface();
+
+        bool HasWpdName { get; }
+
+        void Refresh();
+
+        void ChangeId(string newId);
     }
 }

@@ -36,6 +36,25 @@ namespace ZALRELIN.Device.Interop
             return Run((task, state) => RunProgram(startInfo));
         }
 
+        /// <summary>Releases the device installer; this version holds none, so there is nothing to release.</summary>
+        public static void ReleaseInstaller()
+        {
+        }
+
+        public static void KillProcess(int processId)
+        {
+            Process.GetProcessById(processId).Kill();
+        }
+
+        /// <summary>
+        /// Removes a device node and its driver binding, so that Windows installs it afresh when
+        /// the device is found again.
+        /// </summary>
+        public static IAsyncTask UninstallDriver(string deviceId)
+        {
+            return Run((task, state) => Remove(deviceId));
+        }
+
         private static bool RunProgram(ProcessStartInfo startInfo)
         {
             using (Process process = Process.Start(startInfo))
@@ -93,10 +112,31 @@ namespace ZALRELIN.Device.Interop
             }
         }
 
+        private static bool Remove(string deviceId)
+        {
+            IntPtr set = SetupDiCreateDeviceInfoList(IntPtr.Zero, IntPtr.Zero);
+            if (set == INVALID_HANDLE_VALUE)
+            {
+                return false;
+            }
+            try
+            {
+                SP_DEVINFO_DATA data = new SP_DEVINFO_DATA();
+                data.cbSize = Marshal.SizeOf(typeof(SP_DEVINFO_DATA));
+                return SetupDiOpenDeviceInfoW(set, deviceId, IntPtr.Zero, 0, ref data)
+                    && SetupDiCallClassInstaller(DIF_REMOVE, set, ref data);
+            }
+            finally
+            {
+                SetupDiDestroyDeviceInfoList(set);
+            }
+        }
+
         private const int CR_SUCCESS = 0;
         private const int CM_LOCATE_DEVNODE_NORMAL = 0;
         private const int CM_REENUMERATE_SYNCHRONOUS = 1;
         private const int DIF_PROPERTYCHANGE = 0x12;
+        private const int DIF_REMOVE = 0x05;
         private const int DICS_FLAG_GLOBAL = 1;
         private static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
 

@@ -269,13 +269,13 @@ namespace MobileTrans
 					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("CheckContent", content);
 				}
 					break;
-				case TransMode.BackupMode:
+				case TransMode.Backup:
 				{
 					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("BackupSelectContent", content);
 					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("BackupPhoneModel", string.Format("{0}__{1}", device.DeviceInfo.Manufacturer, device.DeviceInfo.Model));
 				}
 					break;
-				case TransMode.RestoreMode:
+				case TransMode.Restore:
 				{
 					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("RestoreSelectContent", content);
 					string model =  string.Empty;
@@ -1417,7 +1417,7 @@ namespace MobileTrans
 		{
 			// Only restore mode loads anything. Files are requested before InitStatControls
 			// creates the items, because the fetch is asynchronous.
-			if(mode != TransMode.RestoreMode)
+			if(mode != TransMode.Restore)
 			{
 				return;
 			}

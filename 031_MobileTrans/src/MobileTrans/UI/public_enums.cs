@@ -16,9 +16,12 @@ namespace MobileTrans.UI
 		OneClickMode = kTransMode_Phone,
 		Normal = kTransMode_Phone,
 		TransferMode = kTransMode_Phone,
-		RestoreMode = kTransMode_Restore,
+		// The program's controller calls the mode that backs a phone up to a file RestoreMode (its
+		// destination is the backup file) and the one that restores a phone from a backup
+		// BackupMode (the backup is its source).
+		RestoreMode = kTransMode_Backup,
 		Restore = kTransMode_Restore,
-		BackupMode = kTransMode_Backup,
+		BackupMode = kTransMode_Restore,
 		Backup = kTransMode_Backup,
 		WipeMode = kTransMode_Erase,
 

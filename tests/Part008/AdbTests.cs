@@ -1,16 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.Serialization;
 using Xunit;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Android;
+using ZALRELIN.Device.Connection;
 
 namespace Tests.Part008
 {
     /// <summary>
     /// adb replaced by a script that prints what the test gives it for each command.
     /// </summary>
+    [Collection("adb")]
     public class AdbTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "part008-" + Guid.NewGuid().ToString("N"));
@@ -77,6 +81,44 @@ namespace Tests.Part008
             task = new AppUninstallTask(null, "org.demo", "A1", false, null, null);
             task.Start();
             Assert.True(task.WaitDone(10000));
+        }
+
+        // A phone that asks its user to allow this computer ends the connect in Auth; the wait
+        // that follows lasts until adb lists it as a device, and a connect then succeeds.
+        [Fact]
+        public void AUSBPhoneConnectsOnceAdbListsItAsADevice()
+        {
+            // The info's constructors read the USB node through macOS's IOKit: made without them.
+            USBDeviceBaseInfo info = (USBDeviceBaseInfo)FormatterServices.GetUninitializedObject(typeof(USBDeviceBaseInfo));
+            info.PSN = "SER1";
+            USBADBConnection connection = new USBADBConnection(info);
+            Reply("devices", "List of devices attached\nSER1\tunauthorized\n");
+            Assert.False(connection.BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone(10000));
+            Assert.Equal(DeviceConnectionStatus.Auth, connection.Status);
+
+            IAsyncTask wait = connection.WaitReady(WaitReadyState.Tip, ConnectionOptions.None, null, null);
+            Assert.False(wait.WaitDone(1500));
+            Reply("devices", "List of devices attached\nSER1\tdevice\n");
+            Assert.True(wait.WaitDone(10000));
+            Assert.True(connection.BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone(10000));
+        }
+
+        [Fact]
+        public void TheWirelessScanFindsPhonesAdbListsByAddressAndAddsOneAdbConnects()
+        {
+            Reply("devices", "List of devices attached\n192.168.0.7:5555\tdevice\nSER1\tdevice\n");
+            List<IWirelessConnectionInfo> found = new List<IWirelessConnectionInfo>();
+            WirelessADBConnectionScan.Scan(null, found);
+            Assert.Equal("192.168.0.7:5555", Assert.Single(found).CreateConnection().DeviceInfo.Id);
+
+            Reply("connect 192.168.0.8", "connected to 192.168.0.8:5555\n");
+            IAsyncTaskControl add = WirelessADBConnectionScan.AddConnection(MobilePlatformID.Android, "192.168.0.8", null, null, null);
+            Assert.True(add.Start());
+            Assert.Equal("192.168.0.8:5555", ((IWirelessConnectionInfo)add.WaitResultValue()).CreateConnection().DeviceInfo.Id);
+            Reply("connect 192.168.0.9", "failed to connect to 192.168.0.9:5555\n");
+            add = WirelessADBConnectionScan.AddConnection(MobilePlatformID.Android, "192.168.0.9", null, null, null);
+            add.Start();
+            Assert.Null(add.WaitResultValue());
         }
     }
 }

@@ -240,6 +240,7 @@ namespace ZALRELIN.Device.IOS
         }
 
         #region RepairTask
+#if ITUNESCDB_ENGINE // rebuilds the track database through the native track-database engine (iTunesCDBHelper), which is not there; nothing creates this task
         private class RepairTask : AsyncExecuteTask
         {
             private IOSMediaManager mediaManger;
@@ -357,6 +358,7 @@ namespace ZALRELIN.Device.IOS
                 return null;
             }
         }
+#endif
         #endregion RepairTask
         #region SupendSyncAsyncTask
         private class SupendSyncAsyncTask : AsyncExecuteTask
@@ -903,7 +905,7 @@ namespace ZALRELIN.Device.IOS
             // This is a linear search, and the first item with a matching Id is returned.
             foreach (IPlayableMedia meida in this)
             {
-                if (meida.Id == id)
+                if (id.Equals(meida.Id))
                     return meida;
             }
 

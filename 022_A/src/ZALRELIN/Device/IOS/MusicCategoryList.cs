@@ -90,6 +90,52 @@ namespace ZALRELIN.Device.IOS
     }
 
     /// <summary>
+    /// One media category of the library, for example its movies.
+    /// </summary>
+    internal class MediaCategory
+    {
+        public MediaCategory(MediaCategoryType categoryType)
+        {
+            CategoryType = categoryType;
+        }
+
+        public MediaCategoryType CategoryType { get; private set; }
+    }
+
+    /// <summary>
+    /// The media categories of the library whose database category the player's database
+    /// supports; Movie and HomeVideos both stand for the database's movies.
+    /// </summary>
+    internal class MediaCategoryList : IMediaCategoryList, IEnumerable<MediaCategory>
+    {
+        private static readonly MediaCategoryType[] libraryCategories = new MediaCategoryType[] {
+            MediaCategoryType.Music, MediaCategoryType.Movie, MediaCategoryType.Podcast, MediaCategoryType.Audiobooks,
+            MediaCategoryType.iTunesU, MediaCategoryType.MusicVideo, MediaCategoryType.TVShow, MediaCategoryType.HomeVideos };
+
+        private List<MediaCategory> list = new List<MediaCategory>();
+
+        public MediaCategoryList(IOSMediaManager owner)
+        {
+            MediaDBCategoryType supported = owner.MediaDB.GetSupportCategory();
+            foreach (MediaCategoryType category in libraryCategories)
+            {
+                if ((supported & IOSMediaManager.CategoryToDBCategory(category)) != 0)
+                    list.Add(new MediaCategory(category));
+            }
+        }
+
+        public IEnumerator<MediaCategory> GetEnumerator()
+        {
+            return list.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return list.GetEnumerator();
+        }
+    }
+
+    /// <summary>
     /// Marks of a library item that a reload keeps: taken off the device, or checked for adding.
     /// </summary>
     [Flags]

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.IO;
 
 namespace ZALRELIN.Device.IOS
 {
@@ -67,7 +69,7 @@ namespace ZALRELIN.Device.IOS
             get { return Record.id; }
         }
 
-        object IPlayableMedia.Id
+        object IObjectIdKeyDataItem.Id
         {
             get { return Record.id; }
         }
@@ -75,6 +77,48 @@ namespace ZALRELIN.Device.IOS
         public string Title
         {
             get { return Record.name; }
+            set { Record.name = value; }
+        }
+
+        /// <summary>
+        /// Without a database media (an item added from the desktop) the type is not known yet.
+        /// </summary>
+        public MediaType MediaType
+        {
+            get { return Record.media != null ? IOSMediaManager.DBMediaTypeToMediaType(Record.media.MediaType) : MediaType.Unknown; }
+        }
+
+        public DateTime AddedTime
+        {
+            get { return Record.media != null ? Record.media.AddedTime : DateTime.MinValue; }
+        }
+
+        public DateTime ModifiedTime
+        {
+            get { return Record.media != null ? Record.media.ModifiedTime : DateTime.MinValue; }
+        }
+
+        /// <summary>
+        /// Without its leading dot, for example "mp3".
+        /// </summary>
+        public string Extension
+        {
+            get { return System.IO.Path.GetExtension(Record.path).TrimStart('.'); }
+        }
+
+        public string MimeType
+        {
+            get { return string.Empty; }
+        }
+
+        public StoreMedium StoreMedium
+        {
+            get { return StoreMedium.Device; }
+        }
+
+        MediaAttributes IFileMedia.Attributes
+        {
+            get { return MediaAttributes.CanErase | MediaAttributes.CanRead | MediaAttributes.CanRename | MediaAttributes.CanWrite | MediaAttributes.Removable; }
         }
 
         public string FileName
@@ -139,16 +183,68 @@ namespace ZALRELIN.Device.IOS
             return new SaveAsyncTask(this, callback, userState);
         }
 
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            AsyncTask task = GetSaveTask(callback, userState);
+            parent.MediaManager.Device.MediaWriteConn.AddTaskDelayCommit(task);
+            return task;
+        }
+
+        /// <summary>
+        /// Uploads the file of an item added to the list; the item then takes the id, path and
+        /// size the database gives it.
+        /// </summary>
+        public IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            SaveAsyncTask task = new SaveAsyncTask(this, source, completed, userState);
+            parent.MediaManager.Device.MediaWriteConn.AddTaskDelayCommit(task);
+            return task;
+        }
+
+        public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
+        {
+            return IOSFileManager.GetFile(parent.MediaManager.Device.BaseDevice.FileSystem, Path, storage, completed, userState);
+        }
+
+        public Stream Open(FileStreamAccess access, FileOptions options)
+        {
+            return parent.MediaManager.Device.FileManager.Open(Path, access, options);
+        }
+
+        /// <summary>
+        /// The artwork the database keeps for the item, read on the read connection.
+        /// </summary>
+        public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            AsyncTask task = AsyncTask.NewTask(string.Empty, t => parent.MediaManager.MediaDB.ReadArtwork(Id, storage, resolution.Height, resolution.Width, Progress.Empty), completed, userState);
+            ((IAsyncTaskScheduler)parent.MediaManager.Device.MediaReadConn).Add(task);
+            task.Start();
+            return task;
+        }
+
+        public IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Writes the item's pending change to the database: a deleted item is removed from the
-        /// player, a modified one is written back. A new item has no file to upload from here and
-        /// is left as it is.
+        /// player, a modified one is written back, a new one is uploaded from the source that Put
+        /// gives (a new item saved without Put is left as it is).
         /// </summary>
         private class SaveAsyncTask : AsyncExecuteTask
         {
             private PlayableMedia media;
+            private IFileProvider source;
             private SyncItemCompletedHandler itemComplete;
             private SyncItemAction action;
+
+            public SaveAsyncTask(PlayableMedia media, IFileProvider source, SyncCompletedHandler completed, object userState)
+                : base(media, userState, completed)
+            {
+                this.media = media;
+                this.source = source;
+            }
 
             public SaveAsyncTask(PlayableMedia media, SyncItemCompletedHandler complete, object userState)
                 : base(userState)
@@ -166,6 +262,14 @@ namespace ZALRELIN.Device.IOS
                 {
                     switch (media.ItemState)
                     {
+                        case DataItemState.Added:
+                            if (source != null && !db.UploadMedia(media.Id, media.Title, media.FileName, media.Path, source, IOSMediaManager.CategoryToDBCategory(media.Category), this))
+                            {
+                                errorText = "Upload Media Error";
+                                syncResult = SyncResult.Failed;
+                            }
+                            action = SyncItemAction.Add;
+                            break;
                         case DataItemState.Deleted:
                             if (media.Id != 0 && !db.DeleteMedia(media.Id, this))
                             {
@@ -195,6 +299,15 @@ namespace ZALRELIN.Device.IOS
             {
                 if (IsSuccess)
                 {
+                    if (source != null && media.ItemState == DataItemState.Added)
+                    {
+                        IMediaDB db = media.Parent.MediaManager.MediaDB;
+                        long mediaId;
+                        db.EndAddMedia(media.Id, IOSMediaManager.CategoryToDBCategory(media.Category), out mediaId);
+                        Media stored = db.GetMedia(mediaId);
+                        if (stored != null)
+                            media.Record = new MediaRecord(stored);
+                    }
                     media.AcceptChanges();
                 }
                 if (itemComplete != null)

@@ -76,6 +76,30 @@ namespace ZALRELIN.Device.IOS
             return task;
         }
 
+        public MobileSyncSupports SyncSupports
+        {
+            get { return owner.SyncSupports; }
+        }
+
+        public IAsyncTask Save(SyncCompletedHandler callback, object userState)
+        {
+            return Save(callback, null, userState);
+        }
+
+        /// <summary>
+        /// One save task for each changed playlist, queued together with a delayed commit.
+        /// </summary>
+        public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
+        {
+            MultiAsyncTask task = new MultiAsyncTask(allCompleted, userState);
+            foreach (Playlist playlist in GetChanges())
+            {
+                task.Add(playlist.GetSaveTask(itemCompleted, userState));
+            }
+            WriteConn.AddTaskDelayCommit(task);
+            return task;
+        }
+
         protected override void OnItemChanged(DataItemChangeEventArgs e)
         {
             base.OnItemChanged(e);

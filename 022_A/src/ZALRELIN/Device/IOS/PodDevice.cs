@@ -40,6 +40,11 @@ namespace ZALRELIN.Device.IOS
             get { return deviceInfo; }
         }
 
+        /// <summary>
+        /// The device's files by device path, set by the device that creates this player.
+        /// </summary>
+        public IFileManager FileManager { get; set; }
+
         public Transaction MediaReadConn
         {
             get { return mediaReadConn; }

@@ -7,6 +7,7 @@ using System.Drawing;
 using ZALRELIN.Common;
 using System.IO;
 using Syromex.Multimedia;
+using Syromex.Multimedia.MediaInfo;
 using AbstractMetaFile = TagLib.File;
 using Syromex.COM;
 

@@ -162,5 +162,23 @@ namespace Tests.Part022
             Assert.Equal("Road", road.Title);
             Assert.Equal(new object[] { 12L, 10L }, road.Items.Select(i => i.MediaId));
         }
+
+        [Fact]
+        public void APutTrackIsUploadedAndADeletedOneRemovedInsideOneDatabaseWrite()
+        {
+            TestMediaDB db;
+            IOSMediaManager manager = NewManager(out db);
+            Assert.Equal(SyncResult.Success, Wait(done => manager.Load(done, null)));
+
+            IPlayableMedia song = ((PlayableMediaList)manager.Medias).Add("/music/song.mp3", MediaCategoryType.Music);
+            Assert.Equal(SyncResult.Success, Wait(done => song.Put(new StreamProvider(new MemoryStream(new byte[5])), done, null)));
+            Assert.Equal(77L, song.Id);
+            Assert.Equal("/iTunes_Control/Music/F00/song.mp3", song.Path);
+
+            manager.Medias.Find((object)11L).Delete();
+            Assert.Equal(SyncResult.Success, Wait(done => manager.Save(done, null)));
+            Assert.True(SpinWait.SpinUntil(() => db.Log.Count(l => l == "perform") == db.Log.Count(l => l == "suspend"), 5000));
+            Assert.Equal(new[] { "upload -1 song.mp3 5", "delete 11" }, db.Log.Where(l => l != "suspend" && l != "perform"));
+        }
     }
 }

@@ -28,7 +28,7 @@ namespace ZALRELIN.Device
         ItemAdded = 21,
         ItemRemoved = 22,
         ItemChanged = 23,
-        Added = 24,
+        Added = Add,
         Removed = 25,
         ValueChanged = 26,
         Property = 27,
@@ -39,8 +39,8 @@ namespace ZALRELIN.Device
         Modified = 32,
         Reset = 33,
         ModifyState = 34,
-        AddedToDevice = 35,
-        AddedToList = 36,
+        AddedToDevice = Commit,
+        AddedToList = Add,
         ItemStateChange = 37,
     }
 }

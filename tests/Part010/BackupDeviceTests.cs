@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using Xunit;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Backup;
+using ZALRELIN.Device.Backup.Archive;
+
+namespace Tests.Part010
+{
+    public class BackupDeviceTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "part010-dev-" + Guid.NewGuid().ToString("N"));
+
+        public BackupDeviceTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        [Fact]
+        public void ABackupInTheProgramsFormatReadsBackThroughTheBackupDevice()
+        {
+            string path = Path.Combine(dir, "Phone_20240101_093000.bak");
+            var device = (BackupDevice)BackupFileManager.CreateDevice(path, "key", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            device.DeviceInfo.DisplayName = "Phone";
+            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
+            IContact contact = device.ContactManager.Contacts.Add();
+            contact.GivenName = "Ann";
+            contact.PhoneNumbers.Add("mobile", "+1 555-0100");
+            Assert.True(((IMobileWriteSync)device.ContactManager.Contacts).Save(null, null).WaitDone());
+            SmsThread thread = ((SMSManager)device.SmsManager).Threads.Add(0, "5550100", 1, "Ann", "hi", DateTime.Now);
+            thread.Items.Add(SmsType.Inbox, "5550100", "hi");
+            Assert.True(((IMobileWriteSync)device.SmsManager.Threads).Save(null, null).WaitDone());
+            ((CallItemList)device.CallManager.CallLog).Add("5550100", DateTime.Now, TimeSpan.FromSeconds(12), CallType.ConnectIn);
+            Assert.True(((IMobileWriteSync)device.CallManager.CallLog).Save(null, null).WaitDone());
+            device.DisConnect();
+            device.Dispose();
+
+            IBackupFileInfo file = BackupFileManager.GetFiles(dir, "key")[0];
+            Assert.Equal("Phone_20240101_093000.bak", file.Name);
+            var restore = (BackupDevice)file.Device;
+            Assert.True(restore.Connect());
+            Assert.Equal("Phone", restore.DeviceInfo.DisplayName);
+            Assert.True(((IMobileReadSync)restore.ContactManager).Load(null, null).WaitDone());
+            Assert.Equal("Ann", restore.ContactManager.Contacts[0].GivenName);
+            Assert.Equal("+1 555-0100", restore.ContactManager.Contacts[0].PhoneNumbers[0].Value);
+            Assert.True(((IMobileReadSync)restore.SmsManager.Threads).Load(null, null).WaitDone());
+            Assert.Equal("hi", restore.SmsManager.Threads[0].Items[0].Body);
+            Assert.True(((IMobileReadSync)restore.CallManager.CallLog).Load(null, null).WaitDone());
+            Assert.Equal(1, restore.CallManager.CallLog.Count);
+            file.Delete();
+            Assert.Empty(BackupFileManager.GetFiles(dir, "key"));
+        }
+    }
+}

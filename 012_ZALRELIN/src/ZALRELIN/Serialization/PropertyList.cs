@@ -92,6 +92,45 @@ namespace ZALRELIN.Serialization
             return dictionary == null ? null : dictionary.TryGetString(key);
         }
 
+        /// <summary>
+        /// Sets key to value when the dictionary is not null.
+        /// </summary>
+        public static void TrySetValue(NSDictionary dictionary, string key, object value)
+        {
+            if (dictionary != null)
+                dictionary[key] = value;
+        }
+
+        /// <summary>
+        /// Sets key to value; a null value removes the key.
+        /// </summary>
+        public static void TrySetString(NSDictionary dictionary, string key, string value)
+        {
+            if (dictionary == null)
+                return;
+            if (value == null)
+                dictionary.Remove(key);
+            else
+                dictionary[key] = value;
+        }
+
+        /// <summary>
+        /// Sets key to value only when value is not null.
+        /// </summary>
+        public static void TrySetNotNullString(NSDictionary dictionary, string key, string value)
+        {
+            if (value != null)
+                TrySetValue(dictionary, key, value);
+        }
+
+        /// <summary>
+        /// The dictionary at the root of the property list file, whatever its encoding.
+        /// </summary>
+        public static NSDictionary FromFile(string fileName)
+        {
+            return NSPropertyList.FromFile(fileName, NSPropertyListFormat.Any).ContentDict;
+        }
+
         public byte[] GetBytes(NSPropertyListFormat format)
         {
             return new NSPropertyList(this).GetBytes(format);

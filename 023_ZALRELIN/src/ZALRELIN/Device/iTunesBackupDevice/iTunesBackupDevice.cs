@@ -162,9 +162,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get
             {
                 if (IsMusicMode)
-                    return DeviceCapacitabilities.MusicLib;
-                // Music mode reports only MusicLib; normal mode also reports IPod and SMS.
-                return DeviceCapacitabilities.MusicLib | DeviceCapacitabilities.IPod | DeviceCapacitabilities.SMS;
+                    return DeviceCapacitabilities.MusicLib | DeviceCapacitabilities.Music;
+                // Music mode reports the music library; normal mode the backup's contents (IPod and
+                // SMS: contacts, call log, photos, videos and text messages).
+                return DeviceCapacitabilities.MusicLib | DeviceCapacitabilities.IPod | DeviceCapacitabilities.SMS
+                    | DeviceCapacitabilities.Contact | DeviceCapacitabilities.CallLog | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Video;
             }
         }
 

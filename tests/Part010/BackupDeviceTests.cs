@@ -39,6 +39,10 @@ namespace Tests.Part010
             Assert.Equal("Phone_20240101_093000.bak", file.Name);
             var restore = (BackupDevice)file.Device;
             Assert.True(restore.Connect());
+            // The program's statistics show a kind only when the device reports its bit.
+            const DeviceCapacitabilities kinds = DeviceCapacitabilities.Contact | DeviceCapacitabilities.Sms | DeviceCapacitabilities.CallLog
+                | DeviceCapacitabilities.Application | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Music | DeviceCapacitabilities.Video;
+            Assert.Equal(kinds, restore.Capacitabilities & kinds);
             Assert.Equal("Phone", restore.DeviceInfo.DisplayName);
             Assert.True(((IMobileReadSync)restore.ContactManager).Load(null, null).WaitDone());
             Assert.Equal("Ann", restore.ContactManager.Contacts[0].GivenName);

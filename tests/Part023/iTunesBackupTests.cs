@@ -5,20 +5,23 @@ using System.IO;
 using System.Text;
 using Xunit;
 using ZALRELIN.Common.Data;
+using ZALRELIN.Device;
 using ZALRELIN.Device.iTunesBackupDevice;
 using ZALRELIN.Device.iTunesBackupDevice.Serialization;
 using ZALRELIN.Device.iTunesBackupDevice.SmartPhone;
+using ZALRELIN.Serialization;
 
 namespace Tests.Part023
 {
     /// <summary>
-    /// A small backup folder built by each test: Manifest.mbdb and the message database under the
-    /// name a backup gives it.
+    /// A small backup folder built by each test: Manifest.mbdb, the plists, and the message and
+    /// address book databases under the names a backup gives them.
     /// </summary>
     public class iTunesBackupTests : IDisposable
     {
         private const string SmsKey = "3d0d7e5fb2ce288813306e4d4636395e047a3d28";
         private const string AddressBookKey = "31bb7ba8914766d4ba40d6dfb6113c8b614be442";
+        private const string AddressBookImagesKey = "cd6702cea29fe89cf280a76794405adb17f9a0ee";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "part023-" + Guid.NewGuid().ToString("N"));
 
         public iTunesBackupTests() { Directory.CreateDirectory(dir); }
@@ -169,6 +172,100 @@ namespace Tests.Part023
             Assert.False(SMSDB.CompareEmailOrNumber("ann@example.com", "5550102345"));
             Assert.True(SMSDB.CompareEmailOrNumber("+1 (555) 010-2345", "5550102345"));
             Assert.False(SMSDB.CompareEmailOrNumber("5550102345", "5550102346"));
+        }
+
+        /// <summary>
+        /// The address book: the phone's own store, one contact with a mobile number in a group;
+        /// its picture database holds no picture.
+        /// </summary>
+        private void WriteAddressBook()
+        {
+            using (var db = new SqliteHelper(Path.Combine(dir, AddressBookKey)))
+            {
+                db.ExecuteNonQuery(new[] {
+                    "create table ABStore (ROWID integer primary key, Name text, ExternalIdentifier text, Type int, ConstraintsPath text, ExternalModificationTag text, ExternalSyncTag text)",
+                    "create table ABPerson (ROWID integer primary key, First text, Last text, Middle text, FirstPhonetic text, MiddlePhonetic text, LastPhonetic text, Organization text, Department text, Note text, Kind int, Birthday text, JobTitle text, Nickname text, Prefix text, Suffix text, FirstSort text, LastSort text, CreationDate int, ModificationDate int, ExternalIdentifier text, StoreID int, DisplayName text, ExternalModificationTag text, ExternalUUID text, FirstSortSection text, LastSortSection text, FirstSortLanguageIndex int, LastSortLanguageIndex int, PersonLink int, ImageURI text, IsPreferredName int)",
+                    "create table ABGroup (ROWID integer primary key, Name text, ExternalIdentifier text, StoreID int, ExternalUUID text, ExternalModificationTag text)",
+                    "create table ABGroupMembers (UID integer primary key, group_id int, member_type int, member_id int)",
+                    "create table ABMultiValue (UID integer primary key, record_id int, property int, identifier int, label int, value text)",
+                    "create table ABMultiValueLabel (value text)",
+                    "create table ABMultiValueEntry (parent_id int, key int, value text)",
+                    "create table ABMultiValueEntryKey (value text)",
+                    "insert into ABStore values (1, null, null, 0, null, null, null)",
+                    "insert into ABPerson (ROWID, First, Last, Note, CreationDate, StoreID) values (1, 'Ann', 'Lee', 'met at work', 400000000, 1)",
+                    "insert into ABGroup values (1, 'Friends', null, 1, null, null)",
+                    "insert into ABGroupMembers values (1, 1, 0, 1)",
+                    "insert into ABMultiValueLabel values ('_$!<Mobile>!$_')",
+                    "insert into ABMultiValue values (1, 1, 3, 0, 1, '555-010-2345')",
+                });
+            }
+            using (var db = new SqliteHelper(Path.Combine(dir, AddressBookImagesKey)))
+            {
+                db.ExecuteNonQuery(new[] {
+                    "create table ABThumbnailImage (record_id int, data blob)",
+                    "create table ABFullSizeImage (record_id int, data blob)",
+                });
+            }
+        }
+
+        private void WritePlist(string name, NSDictionary dict)
+        {
+            dict.Save(Path.Combine(dir, name), NSPropertyListFormat.Binary);
+        }
+
+        private void WriteBackup()
+        {
+            WritePlist("Info.plist", new NSDictionary { { "Display Name", "Ann's iPhone" }, { "IMEI", "01 234567 890123 4" }, { "iTunes Version", "12.0" } });
+            WritePlist("Status.plist", new NSDictionary { { "Date", new DateTime(2014, 5, 1, 8, 0, 0, DateTimeKind.Utc) }, { "UUID", "udid" }, { "Is Full-Backup", true } });
+            WritePlist("Manifest.plist", new NSDictionary { { "IsEncrypted", false }, { "Lockdown", new NSDictionary { { "ProductType", "iPhone6,1" }, { "ProductVersion", "7.1" }, { "DeviceName", "Ann's phone" } } } });
+            WriteManifest(MbdbHeader, "HomeDomain", "Library/SMS/sms.db", "HomeDomain", "Library/AddressBook/AddressBook.sqlitedb");
+            WriteSmsDB();
+            WriteAddressBook();
+        }
+
+        [Fact]
+        public void BackupFolderIsReadAsADeviceWithItsContactsAndMessages()
+        {
+            WriteBackup();
+            var info = new BackupDiretoryInfo(dir);
+            Assert.True(info.ParseBackupInfo());
+            Assert.Equal("Ann's iPhone", info.Name);
+            Assert.False(info.IsEncryption);
+            Assert.Equal(new DateTime(2014, 5, 1, 8, 0, 0, DateTimeKind.Utc), info.CreationTime.ToUniversalTime());
+            Assert.Equal(2, info.BackupFileRecordList.Count);
+
+            IMobileDevice device = info.Device;
+            Assert.True(device.Connect());
+            Assert.Equal(DeviceCapacitabilities.Contact | DeviceCapacitabilities.Sms,
+                device.Capacitabilities & (DeviceCapacitabilities.Contact | DeviceCapacitabilities.Sms));
+
+            Assert.True(((IMobileReadSync)device.ContactManager).Load(null, null).WaitDone());
+            IContactList contacts = device.ContactManager.Contacts;
+            Assert.Equal(1, contacts.Count);
+            IContact ann = contacts[0];
+            Assert.Equal("Ann", ann.GivenName);
+            Assert.Equal("Lee", ann.FamilyName);
+            Assert.Equal("555-010-2345", ann.PhoneNumbers[0].Value);
+            Assert.Equal(1, ann.Groups.Count);
+            Assert.Equal("Friends", device.ContactManager.Groups[0].Name);
+
+            ISmsThreadList threads = device.SmsManager.Threads;
+            Assert.True(((IMobileReadSync)threads).Load(null, null).WaitDone());
+            Assert.Equal(1, threads.Count);
+            Assert.Equal(2, threads[0].Items.Count);
+        }
+
+        [Fact]
+        public void BackupWithoutDisplayNameIsNamedAfterTheDeviceAndOneWithoutManifestIsNotListed()
+        {
+            WriteBackup();
+            WritePlist("Info.plist", new NSDictionary { { "IMEI", "1" } });
+            var info = new BackupDiretoryInfo(dir);
+            Assert.True(info.ParseBackupInfo());
+            Assert.Equal("Ann's phone", info.Name);
+
+            File.Delete(Path.Combine(dir, "Manifest.mbdb"));
+            Assert.False(new BackupDiretoryInfo(dir).ParseBackupInfo());
         }
     }
 }

@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// Device details read from the backup manifest. When realInfo is false, only the fixed
     /// platform values are filled in.
     /// </summary>
-    class DeviceInfo : DeviceInfoField, IDeviceInfo
+    class DeviceInfo : DeviceInfoField, IDeviceInfo, IMobileReadSync
     {
         private iTunesBackupDevice device;
         private DeviceNodeInfo deviceNode;

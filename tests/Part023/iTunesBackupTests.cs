@@ -256,13 +256,19 @@ namespace Tests.Part023
         }
 
         [Fact]
-        public void BackupWithoutDisplayNameIsNamedAfterTheDeviceAndOneWithoutManifestIsNotListed()
+        public void BackupWithoutDisplayNameIsNamedAfterTheDeviceEncryptionIsReadAndOneWithoutManifestIsNotListed()
         {
             WriteBackup();
             WritePlist("Info.plist", new NSDictionary { { "IMEI", "1" } });
             var info = new BackupDiretoryInfo(dir);
             Assert.True(info.ParseBackupInfo());
             Assert.Equal("Ann's phone", info.Name);
+
+            // An encrypted backup says so (the program then refuses it).
+            WritePlist("Manifest.plist", new NSDictionary { { "IsEncrypted", true } });
+            info = new BackupDiretoryInfo(dir);
+            Assert.True(info.ParseBackupInfo());
+            Assert.True(info.IsEncryption);
 
             File.Delete(Path.Combine(dir, "Manifest.mbdb"));
             Assert.False(new BackupDiretoryInfo(dir).ParseBackupInfo());

@@ -54,5 +54,50 @@ namespace Tests.Part010
             file.Delete();
             Assert.Empty(BackupFileManager.GetFiles(dir, "key"));
         }
+
+        private static byte[] Read(IFileMedia media)
+        {
+            var m = new MemoryStream();
+            Assert.True(media.Read(m, null, null).WaitDone());
+            return m.ToArray();
+        }
+
+        [Fact]
+        public void PhotosMusicAndVideosOfABackupReadBackAfterTheListSavesTheProgramMakes()
+        {
+            string path = Path.Combine(dir, "Phone_20240101_093000.bak");
+            var device = (BackupDevice)BackupFileManager.CreateDevice(path, "", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
+            IPhotoManager photos = device.PhotoManager;
+            IPhotoFolder folder = photos.Folders.Add("DCIM/100APPLE", MediaFolderCategory.CameraRoll);
+            Assert.True(folder.Save().WaitDone());
+            Assert.True(((IFileMedia)folder.Items.Add("a.jpg", MediaType.Image, DateTime.Now, DateTime.Now)).Write(new MemoryStream(new byte[] { 1, 2, 3 }), null, null).WaitDone());
+            // The program saves a photo list only for these methods, through IMobileListSync.
+            Assert.Equal(MobileSyncMethods.Batch, photos.SupportSyncMethods & (MobileSyncMethods.Batch | MobileSyncMethods.Transaction));
+            Assert.True((photos as IMobileListSync).Save(null).WaitDone());
+            IMusicManager music = device.MusicManager;
+            Assert.True(((IFileMedia)music.Musics.Add("b.mp3", MediaCategoryType.Song)).Write(new MemoryStream(new byte[] { 4 }), null, null).WaitDone());
+            Assert.Equal(MobileSyncMethods.SaveAll, music.SupportSyncMethods & (MobileSyncMethods.SaveAll | MobileSyncMethods.WriteItem));
+            Assert.True(music.Save(null, null, null).WaitDone());
+            IVideoManager videos = device.VideoManager;
+            IVideoFolder videoFolder = videos.Folders.Add("Movies", MediaFolderCategory.Library);
+            Assert.True(((IFileMedia)videoFolder.Items.Add("c.mp4", MediaCategoryType.Video)).Write(new MemoryStream(new byte[] { 5, 6 }), null, null).WaitDone());
+            Assert.Equal(MobileSyncMethods.List, videos.SupportSyncMethods & MobileSyncMethods.ListOrBatch);
+            Assert.True(videos.Save(null, null, null).WaitDone());
+            device.DisConnect();
+            device.Dispose();
+
+            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
+            Assert.True(restore.Connect());
+            Assert.True(restore.PhotoManager.Load(null, null).WaitDone());
+            Assert.Equal(new byte[] { 1, 2, 3 }, Read(restore.PhotoManager.Folders[0].Items[0]));
+            Assert.True(restore.MusicManager.Load(null, null).WaitDone());
+            Assert.Equal(new byte[] { 4 }, Read(restore.MusicManager.Musics[0]));
+            Assert.True(restore.VideoManager.Load(null, null).WaitDone());
+            Assert.Equal(new byte[] { 5, 6 }, Read(restore.VideoManager.Folders[0].Items[0]));
+            restore.DisConnect();
+            restore.Dispose();
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.Backup {
     /// Photo side of the backup device. Folders and photos are read from and written to one list
     /// file, and favourite folders load as a second step after it.
     /// </summary>
-    internal class PhotoManager : ReadWriteSync, IPhotoManager, IMobileStatistics, IMobilePrepareSaveSync {
+    internal class PhotoManager : ReadWriteSync, IPhotoManager, IMobileListSync, IMobileStatistics, IMobilePrepareSaveSync {
         private const string PhotoListName = "Photos.list";
         /// <summary>
         /// The leading "*" comes first in the list the host reads, alongside the named image
@@ -119,6 +119,14 @@ namespace ZALRELIN.Device.Backup {
         }
 
         #region IPhotoManager members
+        /// <summary>
+        /// Photos are written one by one and their list all at once, which the program asks of a
+        /// photo destination before it saves the list.
+        /// </summary>
+        public override MobileSyncMethods SupportSyncMethods {
+            get { return MobileSyncMethods.AllItem | MobileSyncMethods.SingleItem; }
+        }
+
         public BackupDevice Device {
             get { return this.device; }
         }

@@ -7,8 +7,5 @@ namespace Tasks {
     /// </summary>
     public interface IReadLineTask : IBackgroundTask, IAsyncTaskEvents, ITaskNotifications, IAsyncResult, IDisposable {
         event AsyncTaskReadLineEventHandler ReadLine;
-
-        /// <summary>Ends the task with that result (a reader that has seen the line it waits for).</summary>
-        void FireCompleted(bool isSuccess);
     }
 }

@@ -1,20 +1,19 @@
 namespace ZALRELIN.Device {
     using System;
-    using Tasks;
 
     /// <summary>
     /// One line of output read by a task, with the task that read it.
     /// </summary>
     public class AsyncTaskReadLineEventArgs : EventArgs {
-        private IReadLineTask task;
+        private AsyncTask task;
         private string result;
 
-        public AsyncTaskReadLineEventArgs(IReadLineTask task, string result) {
+        public AsyncTaskReadLineEventArgs(AsyncTask task, string result) {
             this.task = task;
             this.result = result;
         }
 
-        public IReadLineTask Task {
+        public AsyncTask Task {
             get {
                 return task;
             }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using MobileTrans;
 using Xunit;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup;
@@ -39,10 +40,10 @@ namespace Tests.Part010
             Assert.Equal("Phone_20240101_093000.bak", file.Name);
             var restore = (BackupDevice)file.Device;
             Assert.True(restore.Connect());
-            // The program's statistics show a kind only when the device reports its bit.
-            const DeviceCapacitabilities kinds = DeviceCapacitabilities.Contact | DeviceCapacitabilities.Sms | DeviceCapacitabilities.CallLog
-                | DeviceCapacitabilities.Application | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Music | DeviceCapacitabilities.Video;
-            Assert.Equal(kinds, restore.Capacitabilities & kinds);
+            // The program's restore page counts what the backup holds.
+            Assert.Equal(1, Count(new ContactStatisticsItem(), restore));
+            Assert.Equal(1, Count(new SmsStatisticsItem(), restore));
+            Assert.Equal(1, Count(new CalllogStatisticsItem(), restore));
             Assert.Equal("Phone", restore.DeviceInfo.DisplayName);
             Assert.True(((IMobileReadSync)restore.ContactManager).Load(null, null).WaitDone());
             Assert.Equal("Ann", restore.ContactManager.Contacts[0].GivenName);
@@ -53,6 +54,16 @@ namespace Tests.Part010
             Assert.Equal(1, restore.CallManager.CallLog.Count);
             file.Delete();
             Assert.Empty(BackupFileManager.GetFiles(dir, "key"));
+        }
+
+        private static int Count(TransferStatisticsItem item, IMobileDevice source)
+        {
+            var loaded = new System.Threading.ManualResetEvent(false);
+            item.itemLoaded += (sender, e) => loaded.Set();
+            item.LoadStat(source, null, false);
+            Assert.True(loaded.WaitOne(10000));
+            Assert.False(item.NotSupport);
+            return item.TotalCount;
         }
 
         private static byte[] Read(IFileMedia media)
@@ -90,7 +101,9 @@ namespace Tests.Part010
 
             var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
             Assert.True(restore.Connect());
-            Assert.True(restore.PhotoManager.Load(null, null).WaitDone());
+            Assert.Equal(1, Count(new PhotoStatisticsItem(), restore));
+            Assert.Equal(1, Count(new MusicStatisticsItem(), restore));
+            Assert.Equal(1, Count(new VideoStatisticsItem(), restore));
             Assert.Equal(new byte[] { 1, 2, 3 }, Read(restore.PhotoManager.Folders[0].Items[0]));
             Assert.True(restore.MusicManager.Load(null, null).WaitDone());
             Assert.Equal(new byte[] { 4 }, Read(restore.MusicManager.Musics[0]));

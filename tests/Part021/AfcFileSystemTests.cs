@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+using ZALRELIN.Device;
+using ZALRELIN.Device.IOS.Protocols;
+
+namespace Tests.Part021
+{
+    /// <summary>
+    /// The phone's files through its file service (started through a lockdown session under the
+    /// pair record the daemon keeps) on the peer phone.
+    /// </summary>
+    [Collection("iPhone peer")]
+    public class AfcFileSystemTests : IDisposable
+    {
+        private const string Photo = "/DCIM/100APPLE/IMG_0001.JPG";
+        private readonly IPhonePeer peer;
+        private readonly AMDevice device;
+        private readonly string local = Path.Combine(Path.GetTempPath(), "part021-" + Guid.NewGuid().ToString("N"));
+
+        public AfcFileSystemTests(IPhonePeer peer)
+        {
+            this.peer = peer;
+            Assert.True(DeviceListener.PullDevices(null, null).WaitDone());
+            peer.Lockdown = r => r.TryGetString("Request") == "StartService" ? IPhonePeer.Dict("Port", IPhonePeer.AfcPort) : null;
+            device = new AMDevice(IPhonePeer.Udid);
+        }
+
+        public void Dispose()
+        {
+            device.Dispose();
+            File.Delete(local);
+        }
+
+        [Fact]
+        public void FilesAreWrittenListedAndReadBack()
+        {
+            AFCFileService files = device.FileService;
+            using (Stream stream = files.Create(Photo))
+                stream.Write(Encoding.ASCII.GetBytes("jpeg data"), 0, 9);
+            Assert.Equal("jpeg data", Encoding.ASCII.GetString(peer.Files[Photo]));
+
+            File.WriteAllText(local, "song");
+            DateTime time = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(local, time);
+            Assert.True(files.PutFile("/Music/a.mp3", local, null, null).WaitDone());
+
+            Assert.Equal(new[] { "/DCIM", "/DCIM/100APPLE", Photo, "/Music", "/Music/a.mp3" },
+                files.GetFilesInfo(null, "/", AFCFileType.All, true).Select(i => i.FullName).OrderBy(n => n, StringComparer.Ordinal));
+            AFCFileInfo song = files.GetFileInfo("/Music/a.mp3");
+            Assert.Equal(4, song.Length);
+            Assert.Equal(time, song.LastWriteTime.ToUniversalTime());
+
+            Assert.True(files.GetFile(Photo, local, null, null).WaitDone());
+            Assert.Equal("jpeg data", File.ReadAllText(local));
+            using (IOSFileStream part = files.Open(Photo, AFCFileMode.ReadOnly, 5, 4))
+                Assert.Equal("data", new StreamReader(part).ReadToEnd());
+        }
+
+        [Fact]
+        public void RefusedServiceGivesTheDevicesError()
+        {
+            peer.Lockdown = r => r.TryGetString("Request") == "StartService" ? IPhonePeer.Dict("Error", "ServiceProhibited") : null;
+            using (Service service = new Service(device, AFCFileService.ServiceName))
+            {
+                Assert.Equal(LockdownErrorCode.ServiceProhibited, service.StartInternal(true, true));
+                Assert.False(service.Started);
+            }
+        }
+
+        [Fact]
+        public void MissingFileFailsTheCopyAndLeavesNothing()
+        {
+            Assert.False(device.FileService.FileExists("/none"));
+            Assert.False(device.FileService.GetFile("/none", local, null, null).WaitDone());
+            Assert.False(File.Exists(local));
+        }
+    }
+}

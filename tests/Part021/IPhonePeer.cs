@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Text;
+using System.Threading;
+using Org.BouncyCastle.OpenSsl;
+using Xunit;
+using ZALRELIN.Common;
+using ZALRELIN.Device.IOS.Protocols;
+using ZALRELIN.Serialization;
+
+namespace Tests.Part021
+{
+    [CollectionDefinition("iPhone peer")]
+    public class IPhonePeerCollection : ICollectionFixture<IPhonePeer> { }
+
+    /// <summary>
+    /// A phone behind a multiplexing daemon on a loopback port (USBMUXD_SOCKET_ADDRESS points the
+    /// client at it): the daemon lists one device and keeps its pair record; lockdown answers what
+    /// the test's Lockdown gives (over SSL once a session asks for it); the file service serves Files.
+    /// A listener is told of a second phone plugged in, and of its unplugging when Unplug is set.
+    /// </summary>
+    public sealed class IPhonePeer : IDisposable
+    {
+        public const string Udid = "00008020-peer";
+        public const string ListenUdid = "00008020-plugged";
+        public const int AfcPort = 49200;
+        public readonly AutoResetEvent Unplug = new AutoResetEvent(false);
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        public readonly byte[] DevicePublicKey;
+        public readonly PairRecordData PairRecord = new PairRecordData();
+        public byte[] SavedPairRecord;
+        public Func<NSDictionary, NSDictionary> Lockdown;
+        public readonly List<string> LockdownLog = new List<string>();
+        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+        public readonly Dictionary<string, long> ModTimes = new Dictionary<string, long>();
+
+        public IPhonePeer()
+        {
+            StringWriter pem = new StringWriter();
+            new PemWriter(pem).WriteObject(CertificateUtils.MakeRSAKeyPair().Public);
+            DevicePublicKey = Encoding.ASCII.GetBytes(pem.ToString());
+            PairRecord.HostID = "HOST-1";
+            PairRecord.SystemBUID = "BUID-1";
+            PairRecord.Generate(DevicePublicKey);
+            listener.Start();
+            Environment.SetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            new Thread(Accept) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS", null);
+            listener.Stop();
+        }
+
+        public static NSDictionary Dict(params object[] pairs)
+        {
+            NSDictionary dict = new NSDictionary();
+            for (int i = 0; i < pairs.Length; i += 2)
+                dict[(string)pairs[i]] = pairs[i + 1];
+            return dict;
+        }
+
+        private void Accept()
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                }
+            }
+            catch (SocketException) { }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            using (client)
+            using (Stream stream = client.GetStream())
+            {
+                try
+                {
+                    byte[] header;
+                    while ((header = Read(stream, 16)) != null)
+                    {
+                        NSDictionary request = NSPropertyList.FromData(Read(stream, BitConverter.ToInt32(header, 0) - 16)).ContentDict;
+                        string type = request.TryGetString("MessageType");
+                        NSDictionary answer = Dict("MessageType", "Result", "Number", 0);
+                        if (type == "ListDevices")
+                            answer = Dict("DeviceList", new NSArray(Dict("DeviceID", 1, "Properties",
+                                Dict("DeviceID", 1, "SerialNumber", Udid, "LocationID", 0L, "ProductID", 0x12A8))));
+                        else if (type == "ReadPairRecord")
+                            answer = Dict("PairRecordData", PairRecord.ToPList(true).GetBytes(NSPropertyListFormat.Xml));
+                        else if (type == "ReadBUID")
+                            answer = Dict("BUID", PairRecord.SystemBUID);
+                        else if (type == "SavePairRecord")
+                            SavedPairRecord = request.TryGetValue<byte[]>("PairRecordData", null);
+                        Send(stream, header, answer);
+                        if (type == "Listen")
+                        {
+                            Send(stream, header, Dict("MessageType", "Attached", "DeviceID", 2, "Properties",
+                                Dict("DeviceID", 2, "SerialNumber", ListenUdid, "LocationID", 0L, "ProductID", 0x12A8)));
+                            Unplug.WaitOne();
+                            Send(stream, header, Dict("MessageType", "Detached", "DeviceID", 2));
+                        }
+                        if (type == "Connect")
+                        {
+                            if ((ushort)IPAddress.NetworkToHostOrder((short)request.TryGetValue("PortNumber", 0)) == LockdownClient.LockdownPort)
+                                ServeLockdown(stream);
+                            else
+                                ServeAfc(stream);
+                            return;
+                        }
+                    }
+                }
+                catch (IOException) { }
+                catch (ObjectDisposedException) { }
+            }
+        }
+
+        private static void Send(Stream stream, byte[] header, NSDictionary message)
+        {
+            byte[] payload = message.GetBytes(NSPropertyListFormat.Xml);
+            stream.Write(BitConverter.GetBytes(16 + payload.Length), 0, 4);
+            stream.Write(BitConverter.GetBytes(1), 0, 4);
+            stream.Write(BitConverter.GetBytes(8), 0, 4);
+            stream.Write(header, 12, 4);
+            stream.Write(payload, 0, payload.Length);
+        }
+
+        private void ServeLockdown(Stream stream)
+        {
+            byte[] length;
+            while ((length = Read(stream, 4)) != null)
+            {
+                NSDictionary request = NSPropertyList.FromData(Read(stream, BEBitConverter.ToInt32(length, 0))).ContentDict;
+                string name = request.TryGetString("Request");
+                lock (LockdownLog)
+                    LockdownLog.Add(name + (stream is SslStream ? " (ssl)" : ""));
+                NSDictionary answer = Lockdown(request) ?? new NSDictionary();
+                answer["Request"] = name;
+                byte[] payload = answer.GetBytes(NSPropertyListFormat.Xml);
+                stream.Write(BEBitConverter.GetBytes((uint)payload.Length), 0, 4);
+                stream.Write(payload, 0, payload.Length);
+                if (name == "StartSession" && answer.TryGetValue("EnableSessionSSL", false))
+                {
+                    SslStream ssl = new SslStream(stream, true, (s, c, ch, e) => true);
+                    ssl.AuthenticateAsServer(PairRecord.Certificates[0], true, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                    stream = ssl;
+                }
+                else if (name == "StopSession")
+                    return;
+            }
+        }
+
+        private void ServeAfc(Stream stream)
+        {
+            Dictionary<long, string> open = new Dictionary<long, string>();
+            Dictionary<long, int> position = new Dictionary<long, int>();
+            byte[] header;
+            while ((header = Read(stream, 40)) != null)
+            {
+                byte[] body = Read(stream, (int)BitConverter.ToInt64(header, 8) - 40);
+                int argLength = (int)BitConverter.ToInt64(header, 16) - 40;
+                long op = BitConverter.ToInt64(header, 32);
+                string path = Encoding.UTF8.GetString(body, 0, argLength).Split('\0')[0];
+                long handle = argLength >= 8 ? BitConverter.ToInt64(body, 0) : 0;
+                long answer = 2, status = 0;
+                byte[] reply = new byte[0];
+                lock (Files)
+                {
+                    switch (op)
+                    {
+                        case 3: // ReadDir
+                            string dir = path.TrimEnd('/') + "/";
+                            reply = Strings(new[] { ".", ".." }.Concat(Files.Keys.Where(k => k.StartsWith(dir)).Select(k => k.Substring(dir.Length).Split('/')[0]).Distinct()));
+                            break;
+                        case 8: // RemovePath
+                            status = Files.Remove(path) ? 0 : 8;
+                            break;
+                        case 10: // GetFileInfo
+                            if (Files.ContainsKey(path))
+                                reply = Strings(new[] { "st_size", Files[path].Length.ToString(), "st_ifmt", "S_IFREG", "st_mtime", (ModTimes.ContainsKey(path) ? ModTimes[path] : 0).ToString() });
+                            else if (Files.Keys.Any(k => k.StartsWith(path + "/")))
+                                reply = Strings(new[] { "st_size", "0", "st_ifmt", "S_IFDIR" });
+                            else
+                                status = 8;
+                            break;
+                        case 13: // FileOpen
+                            path = Encoding.UTF8.GetString(body, 8, argLength - 9);
+                            if (!Files.ContainsKey(path) && handle == 1)
+                            {
+                                status = 8;
+                                break;
+                            }
+                            if (handle == 3)
+                                Files[path] = new byte[0];
+                            long opened = open.Count + 5;
+                            open[opened] = path;
+                            position[opened] = 0;
+                            answer = 14;
+                            reply = BitConverter.GetBytes(opened);
+                            break;
+                        case 15: // FileRead
+                            byte[] file = Files[open[handle]];
+                            int count = (int)Math.Min(BitConverter.ToInt64(body, 8), file.Length - position[handle]);
+                            reply = file.Skip(position[handle]).Take(count).ToArray();
+                            position[handle] += count;
+                            break;
+                        case 16: // FileWrite
+                            Files[open[handle]] = Files[open[handle]].Take(position[handle]).Concat(body.Skip(argLength)).ToArray();
+                            position[handle] += body.Length - argLength;
+                            break;
+                        case 17: // FileSeek
+                            long offset = BitConverter.ToInt64(body, 16);
+                            position[handle] = (int)(BitConverter.ToInt64(body, 8) == 2 ? Files[open[handle]].Length + offset : BitConverter.ToInt64(body, 8) == 1 ? position[handle] + offset : offset);
+                            break;
+                        case 18: // FileTell
+                            answer = 19;
+                            reply = BitConverter.GetBytes((long)position[handle]);
+                            break;
+                        case 30: // SetFileModTime
+                            ModTimes[Encoding.UTF8.GetString(body, 8, argLength - 9)] = handle;
+                            break;
+                    }
+                }
+                if (answer == 2 && reply.Length == 0 && op != 15)
+                {
+                    answer = 1;
+                    reply = BitConverter.GetBytes(status);
+                }
+                byte[] response = new byte[40 + reply.Length];
+                BitConverter.GetBytes(AFCClient.Magic).CopyTo(response, 0);
+                BitConverter.GetBytes((long)response.Length).CopyTo(response, 8);
+                BitConverter.GetBytes(40L).CopyTo(response, 16);
+                Array.Copy(header, 24, response, 24, 8);
+                BitConverter.GetBytes(answer).CopyTo(response, 32);
+                reply.CopyTo(response, 40);
+                stream.Write(response, 0, response.Length);
+            }
+        }
+
+        private static byte[] Strings(IEnumerable<string> items)
+        {
+            return Encoding.UTF8.GetBytes(string.Concat(items.Select(i => i + "\0")));
+        }
+
+        private static byte[] Read(Stream stream, int count)
+        {
+            byte[] buffer = new byte[count];
+            int read = 0, n;
+            while (read < count && (n = stream.Read(buffer, read, count - read)) > 0)
+                read += n;
+            return read == count ? buffer : null;
+        }
+    }
+}

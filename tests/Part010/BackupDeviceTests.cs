@@ -24,15 +24,20 @@ namespace Tests.Part010
             Assert.True(device.Connect());
             device.DeviceInfo.DisplayName = "Phone";
             Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
-            IContact contact = device.ContactManager.Contacts.Add();
-            contact.GivenName = "Ann";
+            // Written as the program's transfer writes a backup: its list saves, in its forms.
+            IContactList contacts = device.ContactManager.Contacts;
+            IContact contact = contacts.Add("Ann", null, null);
             contact.PhoneNumbers.Add("mobile", "+1 555-0100");
-            Assert.True(((IMobileWriteSync)device.ContactManager.Contacts).Save(null, null).WaitDone());
-            SmsThread thread = ((SMSManager)device.SmsManager).Threads.Add(0, "5550100", 1, "Ann", "hi", DateTime.Now);
-            thread.Items.Add(SmsType.Inbox, "5550100", "hi");
-            Assert.True(((IMobileWriteSync)device.SmsManager.Threads).Save(null, null).WaitDone());
-            ((CallItemList)device.CallManager.CallLog).Add("5550100", DateTime.Now, TimeSpan.FromSeconds(12), CallType.ConnectIn);
-            Assert.True(((IMobileWriteSync)device.CallManager.CallLog).Save(null, null).WaitDone());
+            Assert.Equal(MobileSyncMethods.List, ((IMobileSync)contacts).SupportSyncMethods & MobileSyncMethods.List);
+            Assert.True(((IMobileListSync)contacts).Save(null, null, null).WaitDone());
+            ISmsThreadList threads = device.SmsManager.Threads;
+            threads.Add(0, new[] { "5550100" }, DateTime.Now).Items.Add(SmsType.Inbox, "5550100", "hi");
+            Assert.Equal(MobileSyncMethods.Save, threads.SupportSyncMethods & (MobileSyncMethods.Save | MobileSyncMethods.Add));
+            Assert.True(threads.Save(null, null).WaitDone());
+            ICallItemList calls = device.CallManager.CallLog;
+            calls.Add("5550100", DateTime.Now, TimeSpan.FromSeconds(12), CallType.ConnectIn);
+            Assert.Equal(MobileSyncMethods.Save, calls.SupportSyncMethods & (MobileSyncMethods.Save | MobileSyncMethods.Add));
+            Assert.True(calls.Save(null, null).WaitDone());
             device.DisConnect();
             device.Dispose();
 

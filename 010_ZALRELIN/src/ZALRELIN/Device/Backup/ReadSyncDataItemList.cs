@@ -125,7 +125,7 @@ namespace ZALRELIN.Device.Backup
 	/// <summary>
 	/// 可以同步到设备的内存list
 	/// </summary>
-	internal abstract class ReadWriteSyncItemList<T, TI> : ReadSyncDataItemList<T, TI>, IMobileWriteSync
+	internal abstract class ReadWriteSyncItemList<T, TI> : ReadSyncDataItemList<T, TI>, IMobileWriteSync, IMobileListSync
 		where T : class, IDataItem, TI
 	{
 		public override MobileSyncSupports SyncSupports

@@ -9,6 +9,6 @@ namespace ZALRELIN.Device
         Connected = 1,
         FullyConnected = 2,
         Debuggee = 3,
-        Running = 4,
+        Running = Debuggee,
     }
 }

@@ -436,13 +436,18 @@ namespace ZALRELIN.Device.MTP
                         fullpath += name;
                         // The item id goes through an int cast so it has the same signed decimal
                         // form as the folder ObjectIDs that GetMtpFolderObjById parses.
-                        MtpFileObject fileobj = new MtpFileObject(parent.MTPDevice, parent, fullpath, ((int)libfiles.item_id).ToString(), MTP_File_Type.MTP_normal);
-                        fileobj.FileSize = (long)libfiles.filesize;
+                        // A playlist is listed as an MtpPlayList, of the type the playlist
+                        // loaders look for.
                         if (FindisPlaylistID(plistids, libfiles.item_id))
                         {
-                            fileobj.FileType = MTP_File_Type.MTP_playlist;
+                            objList.Add(new MtpPlayList(parent.MTPDevice, parent, name, ((int)libfiles.item_id).ToString()));
                         }
-                        objList.Add(fileobj);
+                        else
+                        {
+                            MtpFileObject fileobj = new MtpFileObject(parent.MTPDevice, parent, fullpath, ((int)libfiles.item_id).ToString(), MTP_File_Type.MTP_normal);
+                            fileobj.FileSize = (long)libfiles.filesize;
+                            objList.Add(fileobj);
+                        }
                         if (libfiles.pNext != IntPtr.Zero)
                         {
                             libfiles = (LIBMTP_file_struct)Marshal.PtrToStructure(libfiles.pNext, typeof(LIBMTP_file_struct));
@@ -1048,6 +1053,78 @@ namespace ZALRELIN.Device.MTP
                 Trace.WriteLine("ReadPlaylistFile MtpDevice ont open or null error .........");
             }
             return retList;
+        }
+
+        /// <summary>
+        /// Makes the playlist in its parent folder (id 0, no folder, lets libmtp choose its
+        /// playlist folder) under the object's name; objid is the id the device gave it, empty on
+        /// failure.
+        /// </summary>
+        public static bool CreatePlaylistFile(MtpObject object_mtp, List<string> trackIds, out string objid)
+        {
+            objid = String.Empty;
+            String strPnp = (String)object_mtp.MTPDevice.Device;
+            if (!String.IsNullOrEmpty(strPnp) && mOpenRawDeviceMap.ContainsKey(strPnp))
+            {
+                LIBMTP_playlist_struct playobj = new LIBMTP_playlist_struct();
+                playobj.parent_id = (object_mtp.Parent == null) ? 0 : (uint)int.Parse(object_mtp.Parent.ObjectID);
+                playobj.storage_id = 0;
+                playobj.pname = Marshal.StringToHGlobalAnsi(object_mtp.Name);
+                if (WritePlaylist(strPnp, ref playobj, trackIds, true))
+                {
+                    objid = ((int)playobj.playlist_id).ToString();
+                }
+                Marshal.FreeHGlobal(playobj.pname);
+                return (!String.IsNullOrEmpty(objid));
+            }
+            Trace.WriteLine("CreatePlaylistFile MtpDevice ont open or null error .........");
+            return false;
+        }
+
+        /// <summary>
+        /// Replaces the tracks of the device's playlist, which keeps its name and folder; a device
+        /// that gives the playlist a new id in doing so leaves that id in the object.
+        /// </summary>
+        public static bool UpdatePlaylistFile(MtpObject object_mtp, List<string> trackIds)
+        {
+            String strPnp = (String)object_mtp.MTPDevice.Device;
+            if (!String.IsNullOrEmpty(strPnp) && mOpenRawDeviceMap.ContainsKey(strPnp))
+            {
+                IntPtr retobj = LibMtpApi.LIBMTP_Get_Playlist(ref mOpenRawDeviceMap[strPnp].mtpdevice, (uint)int.Parse(object_mtp.ObjectID));
+                if (IntPtr.Zero != retobj)
+                {
+                    LIBMTP_playlist_struct playobj = (LIBMTP_playlist_struct)Marshal.PtrToStructure(retobj, typeof(LIBMTP_playlist_struct));
+                    bool updated = WritePlaylist(strPnp, ref playobj, trackIds, false);
+                    object_mtp.ObjectID = ((int)playobj.playlist_id).ToString();
+                    return updated;
+                }
+                return false;
+            }
+            Trace.WriteLine("UpdatePlaylistFile MtpDevice ont open or null error .........");
+            return false;
+        }
+
+        /// <summary>
+        /// The track ids go to libmtp as an array of 4-byte ids, the inverse of ReadPlaylistFile.
+        /// </summary>
+        private static bool WritePlaylist(String strPnp, ref LIBMTP_playlist_struct playobj, List<string> trackIds, bool create)
+        {
+            playobj.no_tracks = (uint)trackIds.Count;
+            playobj.pTracks = Marshal.AllocHGlobal(Math.Max(1, trackIds.Count) * 4);
+            for (int i = 0; i < trackIds.Count; i++)
+            {
+                Marshal.WriteInt32(playobj.pTracks, i * 4, int.Parse(trackIds[i]));
+            }
+            int ret = create ? LibMtpApi.LIBMTP_Create_New_Playlist(ref mOpenRawDeviceMap[strPnp].mtpdevice, ref playobj)
+                : LibMtpApi.LIBMTP_Update_Playlist(ref mOpenRawDeviceMap[strPnp].mtpdevice, ref playobj);
+            Marshal.FreeHGlobal(playobj.pTracks);
+            playobj.pTracks = IntPtr.Zero;
+            if (ret != 0)
+            {
+                LibMtpApi.LIBMTP_Clear_Errorstack(ref mOpenRawDeviceMap[strPnp].mtpdevice);
+                Console.WriteLine("WritePlaylist error." + ret.ToString());
+            }
+            return (ret == 0);
         }
 
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZALRELIN.Device;
+using ZALRELIN.Device.IOS;
 using ZALRELIN.Device.Symbian;
 using ZALRELIN.Device.Management;
 
@@ -51,12 +52,14 @@ namespace ZALRELIN.DeviceManagement
 		}
 
 		/// <summary>
-		/// The device object of a phone connection: a Symbian phone's. (The Android device layer is
-		/// in no file; the iPhone device, IOSDevice, is not written yet.)
+		/// The device object of a phone connection: an iPhone's or a Symbian phone's. (The Android
+		/// device layer is in no file.)
 		/// </summary>
 		static IMobileDevice CreateDevice (IDeviceConnection connection)
 		{
 			switch (connection.DeviceInfo.OSPlatform) {
+			case MobilePlatformID.iOS:
+				return new IOSDevice (connection);
 			case MobilePlatformID.Symbian:
 				return new SymbianDevice ((SymbianUSBConnection)connection);
 			}

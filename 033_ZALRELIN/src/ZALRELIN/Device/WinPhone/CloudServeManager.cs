@@ -96,9 +96,7 @@ namespace ZALRELIN.Device.WinPhone
                 JObject recordInfo = (JObject)contactsJSON[index];
                 record.FamilyName = (string)recordInfo["last_name"];
                 record.GivenName = (string)recordInfo["first_name"];
-                // The given and family names are joined with no separator, e.g. "Ann" and "Lee"
-                // give "AnnLee".
-                record.FullName = record.GivenName + record.FamilyName;
+                record.FullName = (record.GivenName + " " + record.FamilyName).Trim();
 
                 // The explicit bool cast throws if "is_favorite" is missing or null.
                 record.Favorited = (bool)recordInfo["is_favorite"];

@@ -190,11 +190,16 @@ namespace ZALRELIN.Device.WinPhone
         }
 
         /// <summary>
-        /// Must match the managers that return data: contacts, photos, music and videos.
+        /// Must match the managers that return data: contacts, and photos, music and videos only
+        /// when the phone's MTP device is open (a device made from an account token has none).
         /// </summary>
         public DeviceCapacitabilities Capacitabilities
         {
-            get { return DeviceCapacitabilities.Contact | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Music | DeviceCapacitabilities.Video; }
+            get
+            {
+                DeviceCapacitabilities media = DeviceCapacitabilities.Photo | DeviceCapacitabilities.Music | DeviceCapacitabilities.Video;
+                return DeviceCapacitabilities.Contact | (mtpDevice != null ? media : 0);
+            }
         }
 
         public BackupConnection Connection

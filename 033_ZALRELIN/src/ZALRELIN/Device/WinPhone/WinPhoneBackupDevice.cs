@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.WinPhone
     /// </summary>
     class WinPhoneBackupDevice : IMobileDevice, IOneDriveToken
     {
-        BackupConnection connection;
+        DeviceConnection connection;
         MtpDevice mtpDevice;
         string token;
 
@@ -28,7 +28,21 @@ namespace ZALRELIN.Device.WinPhone
 
         public WinPhoneBackupDevice()
         {
-            connection = new BackupConnection(this, string.Empty);
+            Attach(new BackupConnection(this, string.Empty));
+        }
+
+        /// <summary>
+        /// The phone on the USB connection the connection hub made for it (part 001's Windows
+        /// phone connection), whose phone node's portable-device id opens its MTP device.
+        /// </summary>
+        public WinPhoneBackupDevice(DeviceConnection connection)
+        {
+            Attach(connection);
+        }
+
+        private void Attach(DeviceConnection connection)
+        {
+            this.connection = connection;
             connection.Connected += (sender, e) => Raise(Connected, e);
             connection.DisConnected += (sender, e) => Raise(DisConnected, e);
             connection.BeginConnected += (sender, e) => Raise(BeginConnected, e);
@@ -82,11 +96,20 @@ namespace ZALRELIN.Device.WinPhone
         }
 
         /// <summary>
-        /// The phone's MTP device; null while none is open.
+        /// The phone's MTP device, opened once its USB connection is made (the connection has
+        /// then waited for the phone's node and its unlocking); null while none is open.
         /// </summary>
         public MtpDevice MTPDevice
         {
-            get { return mtpDevice; }
+            get
+            {
+                IUSBDeviceBaseInfo usbInfo = connection.DeviceInfo as IUSBDeviceBaseInfo;
+                if (mtpDevice == null && usbInfo != null && connection.Status == DeviceConnectionStatus.Connected)
+                {
+                    mtpDevice = MtpDeviceHelper.CreateDevice(usbInfo.DeviceNode.WpdId);
+                }
+                return mtpDevice;
+            }
         }
 
         public IAsyncTask BeginConnect(AsyncCallback callback, object state)
@@ -191,18 +214,18 @@ namespace ZALRELIN.Device.WinPhone
 
         /// <summary>
         /// Must match the managers that return data: contacts, and photos, music and videos only
-        /// when the phone's MTP device is open (a device made from an account token has none).
+        /// from a phone's MTP device (a device made from an account token has none).
         /// </summary>
         public DeviceCapacitabilities Capacitabilities
         {
             get
             {
                 DeviceCapacitabilities media = DeviceCapacitabilities.Photo | DeviceCapacitabilities.Music | DeviceCapacitabilities.Video;
-                return DeviceCapacitabilities.Contact | (mtpDevice != null ? media : 0);
+                return DeviceCapacitabilities.Contact | (MTPDevice != null ? media : 0);
             }
         }
 
-        public BackupConnection Connection
+        public DeviceConnection Connection
         {
             get { return connection; }
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ZALRELIN.Device;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Device.Symbian;
+using ZALRELIN.Device.WinPhone.Archive;
 using ZALRELIN.Device.Management;
 
 namespace ZALRELIN.DeviceManagement
@@ -52,8 +53,8 @@ namespace ZALRELIN.DeviceManagement
 		}
 
 		/// <summary>
-		/// The device object of a phone connection: an iPhone's or a Symbian phone's. (The Android
-		/// device layer is in no file.)
+		/// The device object of a phone connection: an iPhone's, a Symbian phone's or a Windows
+		/// phone's. (The Android device layer is in no file.)
 		/// </summary>
 		static IMobileDevice CreateDevice (IDeviceConnection connection)
 		{
@@ -62,6 +63,8 @@ namespace ZALRELIN.DeviceManagement
 				return new IOSDevice (connection);
 			case MobilePlatformID.Symbian:
 				return new SymbianDevice ((SymbianUSBConnection)connection);
+			case MobilePlatformID.Windows:
+				return WindowPhoneDeviceManager.CreateDevice (connection);
 			}
 			return null;
 		}

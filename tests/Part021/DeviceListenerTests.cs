@@ -19,6 +19,7 @@ namespace Tests.Part021
         public void PluggedAndUnpluggedPhonesAreTold()
         {
             List<bool> arrived = new List<bool>();
+            peer.Unplug.Reset();
             using (AMDevice device = new AMDevice(IPhonePeer.ListenUdid))
             {
                 device.Arrived += (s, e) => arrived.Add(e.IsArrived);

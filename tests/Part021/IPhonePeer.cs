@@ -23,14 +23,15 @@ namespace Tests.Part021
     /// A phone behind a multiplexing daemon on a loopback port (USBMUXD_SOCKET_ADDRESS points the
     /// client at it): the daemon lists one device and keeps its pair record; lockdown answers what
     /// the test's Lockdown gives (over SSL once a session asks for it); the file service serves Files.
-    /// A listener is told of a second phone plugged in, and of its unplugging when Unplug is set.
+    /// A listener is told of the phone and of a second one plugged in, and of that one's unplugging
+    /// when Unplug is set.
     /// </summary>
     public sealed class IPhonePeer : IDisposable
     {
         public const string Udid = "00008020-peer";
         public const string ListenUdid = "00008020-plugged";
         public const int AfcPort = 49200;
-        public readonly AutoResetEvent Unplug = new AutoResetEvent(false);
+        public readonly ManualResetEvent Unplug = new ManualResetEvent(false);
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         public readonly byte[] DevicePublicKey;
         public readonly PairRecordData PairRecord = new PairRecordData();
@@ -105,9 +106,12 @@ namespace Tests.Part021
                         Send(stream, header, answer);
                         if (type == "Listen")
                         {
-                            Send(stream, header, Dict("MessageType", "Attached", "DeviceID", 2, "Properties",
-                                Dict("DeviceID", 2, "SerialNumber", ListenUdid, "LocationID", 0L, "ProductID", 0x12A8)));
-                            Unplug.WaitOne();
+                            foreach (string udid in new[] { Udid, ListenUdid })
+                                Send(stream, header, Dict("MessageType", "Attached", "DeviceID", udid == Udid ? 1 : 2, "Properties",
+                                    Dict("DeviceID", udid == Udid ? 1 : 2, "SerialNumber", udid, "LocationID", 0L, "ProductID", 0x12A8)));
+                            while (!Unplug.WaitOne(100))
+                                if (client.Client.Poll(0, SelectMode.SelectRead) && client.Available == 0)
+                                    return; // the listener has stopped
                             Send(stream, header, Dict("MessageType", "Detached", "DeviceID", 2));
                         }
                         if (type == "Connect")

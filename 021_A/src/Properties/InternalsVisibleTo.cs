@@ -4,3 +4,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("016_ConnectionHub")]
 // The tests reach the internal protocol clients (usbmuxd, camera database).
 [assembly: InternalsVisibleTo("Tests")]
+// The iPhone device makes the erase control's connection of its own (IOSUSBConnection).
+[assembly: InternalsVisibleTo("005_ZALRELIN")]

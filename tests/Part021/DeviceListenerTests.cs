@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using Xunit;
+using ZALRELIN.Configuration;
 using ZALRELIN.Device.IOS.Protocols;
 
 namespace Tests.Part021
@@ -39,6 +42,34 @@ namespace Tests.Part021
                     DeviceListener.Stop();
                 }
             }
+        }
+
+        // The program's own service counts as started once it prints that it is ready; one that
+        // ends without saying so failed to start.
+        [Fact]
+        public void TheServiceStartsWhenItTellsItIsReady()
+        {
+            string path = BaseConfig.Instance.Drivers.AppleServicePath;
+            try
+            {
+                bool changed;
+                Script(path, "echo starting; echo 'Init OK'; sleep 2");
+                Assert.True(DeviceListener.StartMyAppleService(null, out changed));
+                Assert.True(changed);
+                Script(path, "echo 'Init ok, waiting'");
+                Assert.False(DeviceListener.StartMyAppleService(null, out changed));
+                Assert.False(changed);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        private static void Script(string path, string body)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + body + "\n");
+            Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
         }
     }
 }

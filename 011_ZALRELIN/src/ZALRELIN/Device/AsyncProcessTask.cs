@@ -24,6 +24,7 @@ namespace ZALRELIN.Device
         private readonly ProcessStartInfo startInfo;
         private readonly ExecuteWait wait;
         private int exitCode;
+        private Process process;
 
         public event AsyncTaskReadLineEventHandler NewOutputLine;
 
@@ -47,36 +48,35 @@ namespace ZALRELIN.Device
         protected override bool OnWork(object workUserState)
         {
             this.startInfo.RedirectStandardOutput = true;
-            using (Process process = new Process())
+            Process process = new Process();
+            process.StartInfo = this.startInfo;
+            process.OutputDataReceived += OnDataReceived;
+            process.ErrorDataReceived += OnDataReceived;
+            this.process = process;
+            process.Start();
+            process.BeginOutputReadLine();
+            if (this.startInfo.RedirectStandardError)
             {
-                process.StartInfo = this.startInfo;
-                process.OutputDataReceived += OnDataReceived;
-                process.ErrorDataReceived += OnDataReceived;
-                process.Start();
-                process.BeginOutputReadLine();
-                if (this.startInfo.RedirectStandardError)
-                {
-                    process.BeginErrorReadLine();
-                }
-                while (!process.WaitForExit(100))
-                {
-                    if (this.IsCancelled)
-                    {
-                        process.Kill();
-                        return false;
-                    }
-                    if (this.wait == ExecuteWait.WaitOutputLine && this.IsCompleted)
-                    {
-                        // the program goes on running; its later lines are no longer read
-                        process.CancelOutputRead();
-                        return this.IsSuccessCompleted;
-                    }
-                }
-                // the wait without a timeout also waits for the end of the redirected output
-                process.WaitForExit();
-                this.exitCode = process.ExitCode;
-                return this.wait == ExecuteWait.WaitExit ? !this.IsCancelled : this.IsSuccessCompleted;
+                process.BeginErrorReadLine();
             }
+            while (!process.WaitForExit(100))
+            {
+                if (this.IsCancelled)
+                {
+                    process.Kill();
+                    return false;
+                }
+                if (this.wait == ExecuteWait.WaitOutputLine && this.IsCompleted)
+                {
+                    // the program goes on running, and its later lines are still read, so that
+                    // its writes do not fail on a closed pipe
+                    return this.IsSuccessCompleted;
+                }
+            }
+            // the wait without a timeout also waits for the end of the redirected output
+            process.WaitForExit();
+            this.exitCode = process.ExitCode;
+            return this.wait == ExecuteWait.WaitExit ? !this.IsCancelled : this.IsSuccessCompleted;
         }
 
         private void OnDataReceived(object sender, DataReceivedEventArgs e)

@@ -20,13 +20,26 @@ namespace Tests.Part021
         }
 
         // A phone the daemon keeps a pair record of connects once its pairing is validated, and
-        // shows its name and iOS version.
+        // shows its name and iOS version; a reboot asks its diagnostics service to restart it and
+        // waits until it has left.
         [Fact]
-        public void APairedPhoneConnectsWithItsNameAndVersion()
+        public void APairedPhoneConnectsAndReboots()
         {
-            peer.Lockdown = r => r.TryGetString("Request") == "GetValue"
-                ? IPhonePeer.Dict("Value", IPhonePeer.Dict("DeviceName", "Peer", "ProductType", "iPhone11,2", "ProductVersion", "12.4"))
-                : null;
+            peer.Restarted.Reset();
+            peer.Lockdown = r =>
+            {
+                switch (r.TryGetString("Request"))
+                {
+                    case "GetValue":
+                        return IPhonePeer.Dict("Value", IPhonePeer.Dict("DeviceName", "Peer", "ProductType", "iPhone11,2", "ProductVersion", "12.4"));
+                    case "StartService":
+                        return IPhonePeer.Dict("Port", IPhonePeer.RelayPort);
+                    case "Restart":
+                        peer.Restarted.Set();
+                        return IPhonePeer.Dict("Status", "Success");
+                }
+                return null;
+            };
             // The info and its USB node are read from the system by their constructors: made without them.
             USBDeviceBaseInfo info = (USBDeviceBaseInfo)FormatterServices.GetUninitializedObject(typeof(USBDeviceBaseInfo));
             info.PSN = IPhonePeer.Udid;
@@ -39,10 +52,14 @@ namespace Tests.Part021
                     Assert.True(connection.BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone(20000));
                     Assert.Equal("Peer", info.FriendlyName);
                     Assert.Equal(new Version(12, 4), info.OSVersion);
+
+                    Assert.True(connection.Shutdown(DeviceShutdownKind.Reboot, null, null).WaitDone(20000));
+                    Assert.False(connection.BaseDevice.IsArrived);
                 }
             }
             finally
             {
+                peer.Restarted.Reset();
                 DeviceListener.Stop();
                 // the listener forgets its phones once its thread has ended
                 for (int i = 0; i < 50 && DeviceListener.Devices.FindDevice(IPhonePeer.ListenUdid) != null; i++)

@@ -39,6 +39,7 @@ namespace Tests.Part021
                 }
                 finally
                 {
+                    peer.Unplug.Reset();
                     DeviceListener.Stop();
                 }
             }

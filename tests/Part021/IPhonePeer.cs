@@ -22,16 +22,18 @@ namespace Tests.Part021
     /// <summary>
     /// A phone behind a multiplexing daemon on a loopback port (USBMUXD_SOCKET_ADDRESS points the
     /// client at it): the daemon lists one device and keeps its pair record; lockdown answers what
-    /// the test's Lockdown gives (over SSL once a session asks for it); the file service serves Files.
-    /// A listener is told of the phone and of a second one plugged in, and of that one's unplugging
-    /// when Unplug is set.
+    /// the test's Lockdown gives (over SSL once a session asks for it), and so does a service at
+    /// RelayPort; the file service serves Files. A listener is told of the phone and of a second one
+    /// plugged in, of the phone's leaving when Restarted is set and of the other's when Unplug is.
     /// </summary>
     public sealed class IPhonePeer : IDisposable
     {
         public const string Udid = "00008020-peer";
         public const string ListenUdid = "00008020-plugged";
         public const int AfcPort = 49200;
+        public const int RelayPort = 49201;
         public readonly ManualResetEvent Unplug = new ManualResetEvent(false);
+        public readonly ManualResetEvent Restarted = new ManualResetEvent(false);
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         public readonly byte[] DevicePublicKey;
         public readonly PairRecordData PairRecord = new PairRecordData();
@@ -106,17 +108,28 @@ namespace Tests.Part021
                         Send(stream, header, answer);
                         if (type == "Listen")
                         {
-                            foreach (string udid in new[] { Udid, ListenUdid })
-                                Send(stream, header, Dict("MessageType", "Attached", "DeviceID", udid == Udid ? 1 : 2, "Properties",
-                                    Dict("DeviceID", udid == Udid ? 1 : 2, "SerialNumber", udid, "LocationID", 0L, "ProductID", 0x12A8)));
-                            while (!Unplug.WaitOne(100))
+                            string[] udids = { Udid, ListenUdid };
+                            ManualResetEvent[] leave = { Restarted, Unplug };
+                            for (int i = 0; i < 2; i++)
+                                Send(stream, header, Dict("MessageType", "Attached", "DeviceID", i + 1, "Properties",
+                                    Dict("DeviceID", i + 1, "SerialNumber", udids[i], "LocationID", 0L, "ProductID", 0x12A8)));
+                            for (int left = 0; left < 2; Thread.Sleep(50))
+                            {
                                 if (client.Client.Poll(0, SelectMode.SelectRead) && client.Available == 0)
                                     return; // the listener has stopped
-                            Send(stream, header, Dict("MessageType", "Detached", "DeviceID", 2));
+                                for (int i = 0; i < 2; i++)
+                                    if (leave[i] != null && leave[i].WaitOne(0))
+                                    {
+                                        Send(stream, header, Dict("MessageType", "Detached", "DeviceID", i + 1));
+                                        leave[i] = null;
+                                        left++;
+                                    }
+                            }
                         }
                         if (type == "Connect")
                         {
-                            if ((ushort)IPAddress.NetworkToHostOrder((short)request.TryGetValue("PortNumber", 0)) == LockdownClient.LockdownPort)
+                            int port = (ushort)IPAddress.NetworkToHostOrder((short)request.TryGetValue("PortNumber", 0));
+                            if (port == LockdownClient.LockdownPort || port == RelayPort)
                                 ServeLockdown(stream);
                             else
                                 ServeAfc(stream);

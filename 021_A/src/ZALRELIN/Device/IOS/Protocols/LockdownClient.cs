@@ -24,11 +24,6 @@ namespace ZALRELIN.Device.IOS.Protocols
             this.deviceId = deviceId;
         }
 
-        public string SessionID
-        {
-            get { return sessionId; }
-        }
-
         internal AppleSocket Socket
         {
             get { return socket; }
@@ -122,14 +117,6 @@ namespace ZALRELIN.Device.IOS.Protocols
             NSDictionary dict = new NSDictionary();
             dict["Request"] = request;
             return dict;
-        }
-
-        public LockdownErrorCode QueryType(out string type)
-        {
-            NSDictionary response;
-            LockdownErrorCode result = Request(NewRequest("QueryType"), out response);
-            type = response == null ? null : response.TryGetString("Type");
-            return result;
         }
 
         /// <summary>

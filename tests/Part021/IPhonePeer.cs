@@ -81,6 +81,7 @@ namespace Tests.Part021
                 }
             }
             catch (SocketException) { }
+            catch (ObjectDisposedException) { }
         }
 
         private void Serve(TcpClient client)

@@ -1,10 +1,11 @@
-using System;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Tests.Part021;
 using Xunit;
 using ZALRELIN.Device;
-using ZALRELIN.Device.Connection;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Device.IOS.Protocols;
 using ZALRELIN.Serialization;
@@ -12,9 +13,7 @@ using ZALRELIN.Serialization;
 namespace Tests.Part005
 {
     /// <summary>
-    /// The iPhone device on a connection to the peer phone (part 021's stand-in) that is ready
-    /// once the daemon lists the phone (the USB connection's device nodes need the macOS USB
-    /// registry).
+    /// The iPhone device on its USB connection to the peer phone (part 021's stand-in).
     /// </summary>
     [Collection("iPhone peer")]
     public class IOSDeviceTests
@@ -24,22 +23,6 @@ namespace Tests.Part005
         public IOSDeviceTests(IPhonePeer peer)
         {
             this.peer = peer;
-        }
-
-        private class PeerConnection : DeviceConnection, IIOSDeviceConnection
-        {
-            public PeerConnection()
-                : base(new DeviceBaseInfo("usb-peer", IPhonePeer.Udid, string.Empty, "Apple Inc.", "Apple", "iPhone", MobilePlatformID.iOS, string.Empty, string.Empty, false), DeviceConnectionMode.USB)
-            {
-                BaseDevice = new AMDevice(IPhonePeer.Udid);
-            }
-            public AMDevice BaseDevice { get; private set; }
-            public override DeviceConnectPrepareStatus ConnectPrepareCheck() { return DeviceConnectPrepareStatus.Ok; }
-            public override AsyncTask GetBeginConnectTask(DeviceConnectionToStatus toStatus, IntPtr wndOwner, ConnectionOptions options, SyncCompletedHandler completed, object userState)
-            {
-                return GetConnectTask(toStatus, wndOwner, options, completed, userState);
-            }
-            protected override bool DoWaitReady(IAsyncTaskExecution task, WaitReadyState expectState, ConnectionOptions options) { return BaseDevice.IsArrived; }
         }
 
         private NSDictionary Lockdown(NSDictionary request)
@@ -73,22 +56,35 @@ namespace Tests.Part005
             peer.Lockdown = Lockdown;
             lock (peer.Files)
                 peer.Files["/DCIM/100APPLE/IMG_0001.JPG"] = Encoding.ASCII.GetBytes("jpeg");
-            Assert.True(DeviceListener.PullDevices(null, null).WaitDone());
-            IOSDevice device = new IOSDevice(new PeerConnection());
+            // The info and its USB node are read from the system by their constructors: made without them.
+            USBDeviceBaseInfo info = (USBDeviceBaseInfo)FormatterServices.GetUninitializedObject(typeof(USBDeviceBaseInfo));
+            info.PSN = IPhonePeer.Udid;
+            typeof(USBDeviceBaseInfo).GetField("deviceNode", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(info, FormatterServices.GetUninitializedObject(typeof(DeviceNodeInfo)));
+            IOSDevice device = new IOSDevice(new IOSUSBConnection(info));
+            try
+            {
+                Assert.True(device.Connect());
+                Assert.Equal(DeviceConnectionStatus.Connected, device.Status);
+                Assert.Equal("Peer's iPhone", device.DeviceInfo.DisplayName);
+                Assert.Equal("12.4", device.DeviceInfo.OSVersion);
+                Assert.Equal("F2LXQ0001", device.DeviceInfo.SerialNumber);
 
-            Assert.True(device.Connect());
-            Assert.Equal(DeviceConnectionStatus.Connected, device.Status);
-            Assert.Equal("Peer's iPhone", device.DeviceInfo.DisplayName);
-            Assert.Equal("12.4", device.DeviceInfo.OSVersion);
-            Assert.Equal("F2LXQ0001", device.DeviceInfo.SerialNumber);
+                Assert.True(device.StorageInfos.Load(null, null).WaitDone());
+                Assert.Equal(64000000000L, device.StorageInfos.Card.Total);
+                Assert.Equal(20000000000L, device.StorageInfos.Card.Available);
+                Assert.True(device.IsStorageExists);
 
-            Assert.True(device.StorageInfos.Load(null, null).WaitDone());
-            Assert.Equal(64000000000L, device.StorageInfos.Card.Total);
-            Assert.Equal(20000000000L, device.StorageInfos.Card.Available);
-            Assert.True(device.IsStorageExists);
-
-            using (Stream stream = device.FileManager.Open("/DCIM/100APPLE/IMG_0001.JPG", FileStreamAccess.Read, FileOptions.None))
-                Assert.Equal("jpeg", new StreamReader(stream).ReadToEnd());
+                using (Stream stream = device.FileManager.Open("/DCIM/100APPLE/IMG_0001.JPG", FileStreamAccess.Read, FileOptions.None))
+                    Assert.Equal("jpeg", new StreamReader(stream).ReadToEnd());
+            }
+            finally
+            {
+                DeviceListener.Stop();
+                // the listener forgets its phones once its thread has ended
+                for (int i = 0; i < 50 && DeviceListener.Devices.FindDevice(IPhonePeer.ListenUdid) != null; i++)
+                    Thread.Sleep(100);
+            }
         }
     }
 }

@@ -17,6 +17,7 @@ namespace ZALRELIN.Device.IOS
         #region Variables
 
         private DeviceConnection connection;
+        private IOSBaseDevice baseDevice;
         private IOSDeviceInfo deviceInfo;
         private FileManager fileManager;
         private StorageSpaceInfos storageInfos;
@@ -39,9 +40,8 @@ namespace ZALRELIN.Device.IOS
             this.connection.EndConnected += (sender, e) => Raise(EndConnected, e);
             this.connection.Shutdowning += (sender, e) => { if (Shutdowning != null) Shutdowning(this, e); };
             fileManager = new FileManager(device);
-            IOSBaseDevice baseDevice = new IOSBaseDevice(device, fileManager);
+            baseDevice = new IOSBaseDevice(device, fileManager);
             deviceInfo = new IOSDeviceInfo(new PodDevice(connection, baseDevice), connection.DeviceInfo);
-            deviceInfo.BaseDevice = baseDevice;
             storageInfos = new StorageSpaceInfos(baseDevice);
         }
 
@@ -50,11 +50,13 @@ namespace ZALRELIN.Device.IOS
         #region Device Connection
 
         /// <summary>
-        /// Once the connection has paired with the phone, the device reads its information; the
-        /// connect ends Connected only when that read succeeds.
+        /// Once the connection has paired with the phone, its base device is attached to the
+        /// device information, which then reads the phone's values; the connect ends Connected
+        /// only when that read succeeds.
         /// </summary>
         private void OnFinalConnect(object sender, DeviceConnectionEventArgs e)
         {
+            deviceInfo.BaseDevice = baseDevice;
             IAsyncTask loadInfo = deviceInfo.Load(null, null);
             if (loadInfo != null)
             {

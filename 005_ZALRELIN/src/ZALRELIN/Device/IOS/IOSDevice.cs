@@ -8,8 +8,9 @@ namespace ZALRELIN.Device.IOS
     /// An iPhone on its USB connection (part 021's IOSUSBConnection): the connection pairs with the
     /// phone, the device then reads its lockdown values (the device information, through the
     /// player's PodDeviceInfo of part 022), its storage and its files (the file service). No file
-    /// reads the phone's contacts, messages, call log, photos, apps or media library (its track
-    /// database engine and its backup protocol are in no file), so those managers are null and
+    /// holds the phone's contact, message, call log, photo or app managers (its contacts and
+    /// messages come from a backup of the phone, whose protocol is in no file either), nor the
+    /// track database engine its media library needs, so those managers are null and
     /// Capacitabilities offers none of them.
     /// </summary>
     public partial class IOSDevice : IMobileDevice

@@ -171,6 +171,18 @@ namespace MobileTrans
 		}
 
 		/// <summary>
+		/// The OneDrive account's device is the restore source as a selected backup's is: its
+		/// statistics load against the destination (null clears them).
+		/// </summary>
+		public void ChangeOneDriveBackup (IMobileDevice device)
+		{
+			ResetStatisticsInfo ();
+			restoreControl.Device = device;
+			restoreControl.LoadStatisticsInfo (restoreControl.OppositeDevice, false);
+			UpdateCopyStatus ();
+		}
+
+		/// <summary>
 		/// Each non-None mode call subscribes to the DeviceManager events again. ExitTranferPage is
 		/// the only place shown that removes these subscriptions.
 		/// </summary>

@@ -4,15 +4,16 @@ using MonoMac.Foundation;
 using MobileTrans.UI;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
+using ZALRELIN.Device.WinPhone;
 using ZALRELIN.DeviceManagement;
 
 namespace MobileTrans
 {
 	/// <summary>
 	/// The window's callbacks: each selector the window sends goes to the MainController method
-	/// written for it. The window also offers sources the program does not restore from (iCloud,
-	/// OneDrive) and decryption of encrypted backups, which the program refuses (RestoreControl
-	/// rejects an encrypted backup): those are answered as failed.
+	/// written for it. The window also offers a source the program does not restore from (iCloud)
+	/// and decryption of encrypted backups, which the program refuses (RestoreControl rejects an
+	/// encrypted backup): those are answered as failed.
 	/// </summary>
 	public class MainTransfaceDelegate : TransfaceDelegate
 	{
@@ -288,9 +289,10 @@ namespace MobileTrans
 			transUI.ParseiCloudBackupInfoResult (ParseBackupInfoResult.ParseBackupInfo_NoBackup, new NSArray ());
 		}
 
+		/// <summary>The account the window signed in to (its token) becomes the restore source; none without a token.</summary>
 		public override void ChangeoneDriveBackup (NSString strToken)
 		{
-			Console.WriteLine ("changeoneDriveBackup: the program restores from no OneDrive backup");
+			main.ChangeOneDriveBackup (new WinphoneManager ().CreatDeviceByToken (strToken));
 		}
 	}
 }

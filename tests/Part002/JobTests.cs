@@ -85,10 +85,11 @@ namespace Tests.Part002
 
 		/// <summary>
 		/// Job 4: the restore page lists the program's backups of its backup folder, the latest
-		/// first, each with the ID the window hands back to choose or delete it.
+		/// first, each with the ID the window hands back to choose or delete it; a deleted backup
+		/// leaves the disk and the list.
 		/// </summary>
 		[Fact]
-		public void TheProgramsBackupsAreListedLatestFirst ()
+		public void TheProgramsBackupsAreListedLatestFirstAndOneIsDeleted ()
 		{
 			string older = Backup ("Ann_20240101_093000.bak");
 			File.SetLastWriteTime (older, new DateTime (2024, 1, 1));
@@ -99,6 +100,10 @@ namespace Tests.Part002
 			Assert.Contains ("\"kRestoreDataItemID\":\"0\",\"kRestoreDataItemBackupPath\":\"" + newer + "\"}", list);
 			Assert.Contains ("{\"kRestoreDataItemTitle\":\"Ann\",\"kRestoreDataItemBackupTime\":", list);
 			Assert.Contains ("\"kRestoreDataItemID\":\"1\",\"kRestoreDataItemBackupPath\":\"" + older + "\"}", list);
+			list = Act ("deleteBackupFile: {\"kRestoreDataItemID\":\"1\"}", "[Transface setRestoreData:");
+			Assert.False (File.Exists (older), list);
+			Assert.True (File.Exists (newer));
+			Assert.DoesNotContain ("Ann", list.Substring (list.IndexOf ("[Transface setRestoreData:")));
 		}
 
 		/// <summary>

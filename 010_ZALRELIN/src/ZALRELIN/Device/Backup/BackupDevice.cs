@@ -113,12 +113,18 @@ namespace ZALRELIN.Device.Backup
         }
 
         /// <summary>
-        /// Waits until the connection has flushed the archive, so the file is complete when this
-        /// returns.
+        /// Flushes the archive on the calling thread, so the file is complete when this returns;
+        /// the disconnect runs on without a wait, as its handlers may wait for the caller's thread.
         /// </summary>
         public bool DisConnect()
         {
-            return this.connection.DisConnect(null, null).WaitDone();
+            ArchiveInfo archive = this.connection.Archive;
+            if (archive != null)
+            {
+                archive.Flush();
+            }
+            this.connection.DisConnect(null, null);
+            return true;
         }
 
         public IAsyncTask BeginConnect(AsyncCallback callback, object state)

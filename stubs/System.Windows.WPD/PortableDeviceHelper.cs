@@ -22,15 +22,10 @@ namespace System.Windows.WPD
     /// </summary>
     public class WpdObject
     {
-        public WpdObject(WpdDevice device)
-        {
-            Device = device;
-        }
-
         /// <summary>
         /// The device's own properties.
         /// </summary>
-        public WpdDevice Device { get; private set; }
+        public WpdDevice Device { get; }
     }
 
     /// <summary>
@@ -38,12 +33,12 @@ namespace System.Windows.WPD
     /// </summary>
     public class WpdDevice
     {
-        public string Manufacturer { get; set; }
+        public string Manufacturer { get; }
 
-        public string Model { get; set; }
+        public string Model { get; }
 
-        public string FriendlyName { get; set; }
+        public string FriendlyName { get; }
 
-        public string FirmwareVersion { get; set; }
+        public string FirmwareVersion { get; }
     }
 }

@@ -71,7 +71,6 @@ namespace MonoMac.AppKit
 		{
 			Session s = new Session { Window = theWindow };
 			modal.Push (s);
-			theWindow.IsVisible = true;
 			try {
 				MainLoop.Run (() => s.Stopped || terminated);
 			} finally {
@@ -106,7 +105,6 @@ namespace MonoMac.AppKit
 		public void BeginSheet (NSWindow sheet, NSWindow docWindow, NSObject modalDelegate, Selector didEndSelector, IntPtr contextInfo)
 		{
 			sheets [sheet] = new Sheet { DocWindow = docWindow, Delegate = modalDelegate, DidEnd = didEndSelector, Context = contextInfo };
-			sheet.IsVisible = true;
 		}
 
 		public void BeginSheet (NSWindow sheet, NSWindow docWindow, NSAction onEnded)

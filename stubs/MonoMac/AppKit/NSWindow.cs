@@ -21,8 +21,6 @@ namespace MonoMac.AppKit
 
 		public NSWindowDelegate Delegate { get; set; }
 
-		public bool IsVisible { get; internal set; }
-
 		/// <summary>Raised by Close, with the NSNotification (whose Object is the window) as sender.</summary>
 		public event EventHandler WillClose;
 
@@ -32,7 +30,7 @@ namespace MonoMac.AppKit
 
 		public void OrderOut (NSObject sender)
 		{
-			IsVisible = false;
+			// Nothing to hide: the stand-in's windows are not drawn.
 		}
 
 		public void Close ()
@@ -40,7 +38,6 @@ namespace MonoMac.AppKit
 			EventHandler handler = WillClose;
 			if (handler != null)
 				handler (new NSNotification (this), EventArgs.Empty);
-			IsVisible = false;
 		}
 	}
 

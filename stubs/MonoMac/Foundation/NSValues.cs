@@ -13,21 +13,6 @@ namespace MonoMac.Foundation
 		public NSDate (IntPtr handle) : base (handle)
 		{
 		}
-
-		NSDate (DateTime value) : base (NSObjectFlag.Empty)
-		{
-			LibObjc.SetValue (Handle, value.ToUniversalTime ());
-		}
-
-		public static explicit operator DateTime (NSDate d)
-		{
-			return (DateTime) LibObjc.ValueOf (d.Handle);
-		}
-
-		public static explicit operator NSDate (DateTime dt)
-		{
-			return new NSDate (dt);
-		}
 	}
 
 	[Register ("NSData", true)]

@@ -15,10 +15,6 @@ namespace MonoMac.ObjCRuntime
 
 		public IntPtr Handle { get; private set; }
 
-		public string Name {
-			get { return LibObjc.GetSelectorName (Handle); }
-		}
-
 		public static IntPtr GetHandle (string name)
 		{
 			return LibObjc.GetSelector (name);

@@ -34,14 +34,6 @@ namespace ZALRELIN.Common
             this.logPath = logPath;
         }
 
-        /// <summary>
-        /// The file the log is written to.
-        /// </summary>
-        public string LogPath
-        {
-            get { return logPath; }
-        }
-
         public void Log(LogLevel level, string line)
         {
             Loger.WriteLine(line, level);

@@ -9,13 +9,11 @@ namespace ZALRELIN.Device
     public class DeviceConnectionEventArgs : EventArgs
     {
         private IAsyncTaskExecution task;
-        private DeviceConnectionToStatus toStatus;
 
         public DeviceConnectionEventArgs(IAsyncTaskExecution task, DeviceConnectionStatus status, DeviceConnectionToStatus toStatus)
         {
             this.task = task;
             this.Status = status;
-            this.toStatus = toStatus;
         }
 
         public IAsyncTaskExecution Task
@@ -24,11 +22,6 @@ namespace ZALRELIN.Device
         }
 
         public DeviceConnectionStatus Status { get; set; }
-
-        public DeviceConnectionToStatus ToStatus
-        {
-            get { return toStatus; }
-        }
     }
 
     public delegate void DeviceConnectionEventHandler(object sender, DeviceConnectionEventArgs e);

@@ -6,8 +6,8 @@ namespace ZALRELIN.Device.Connection
     /// <summary>
     /// The base of connections to a device on USB. A connect waits for the device to be ready and
     /// runs the connection's connect steps, raising BeginConnected and EndConnected (and Connected
-    /// when it ends online) around them. FixOffline restarts a device node that has gone offline
-    /// and waits for it to come back.
+    /// when it ends online) around them. The fix-offline task restarts a device node that has gone
+    /// offline and waits for it to come back.
     /// </summary>
     public abstract class USBDeviceConnection : DeviceConnection, IUSBDeviceConnection
     {
@@ -15,8 +15,6 @@ namespace ZALRELIN.Device.Connection
         private const PreventingEvents NodeRestartEvents = PreventingEvents.DeviceArrived | PreventingEvents.DeviceRemoved
             | PreventingEvents.DeviceDetached | PreventingEvents.DeviceReconnecting | PreventingEvents.DeviceReset
             | PreventingEvents.DeviceDFUModeChanged;
-
-        private IAsyncTask driverInstallTask;
 
         protected USBDeviceConnection(USBDeviceBaseInfo baseInfo)
             : base(baseInfo, DeviceConnectionMode.USB)
@@ -52,38 +50,17 @@ namespace ZALRELIN.Device.Connection
         }
 
         /// <summary>
-        /// Waits for a driver install started for this device to end; true when none is running.
+        /// Waits for a driver install started for this device to end; nothing in the program starts
+        /// one (the driver install chain is left out), so there is none to wait for: true.
         /// </summary>
         public bool WaitDriverInstallDone(IAsyncTaskExecution task, int millisecondsTimeout)
         {
-            IAsyncTask install = driverInstallTask;
-            if (install == null)
-            {
-                return true;
-            }
-            return task != null ? task.WaitTaskDone(install, millisecondsTimeout) : install.WaitDone(millisecondsTimeout);
-        }
-
-        protected void OnDriverInstallBegin(IAsyncTask task)
-        {
-            driverInstallTask = task;
-        }
-
-        protected void OnDriverInstallEnd(IAsyncTask task)
-        {
-            driverInstallTask = null;
+            return true;
         }
 
         public AsyncTask GetFixOfflineTask(bool blockEvents)
         {
             return AsyncTask.NewTask(string.Empty, DoFixOffline, blockEvents, null, null);
-        }
-
-        public IAsyncTask FixOffline(bool blockEvents)
-        {
-            AsyncTask task = GetFixOfflineTask(blockEvents);
-            task.Start();
-            return task;
         }
 
         /// <summary>

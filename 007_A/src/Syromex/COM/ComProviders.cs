@@ -47,11 +47,6 @@ namespace Syromex.COM
 
 		public string FileName { get; private set; }
 
-		public IStream Stream
-		{
-			get { return this.stream; }
-		}
-
 		public void Dispose()
 		{
 			IStream stream = this.stream;

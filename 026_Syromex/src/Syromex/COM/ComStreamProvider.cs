@@ -21,11 +21,6 @@ namespace Syromex.COM
 
 		public string FileName { get; private set; }
 
-		public Stream Stream
-		{
-			get { return this.stream; }
-		}
-
 		public void Dispose()
 		{
 			Stream stream = this.stream;

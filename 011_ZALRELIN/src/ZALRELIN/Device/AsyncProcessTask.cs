@@ -24,7 +24,6 @@ namespace ZALRELIN.Device
         private readonly ProcessStartInfo startInfo;
         private readonly ExecuteWait wait;
         private int exitCode;
-        private Process process;
 
         public event AsyncTaskReadLineEventHandler NewOutputLine;
 
@@ -52,7 +51,6 @@ namespace ZALRELIN.Device
             process.StartInfo = this.startInfo;
             process.OutputDataReceived += OnDataReceived;
             process.ErrorDataReceived += OnDataReceived;
-            this.process = process;
             process.Start();
             process.BeginOutputReadLine();
             if (this.startInfo.RedirectStandardError)

@@ -9,7 +9,6 @@ namespace ZALRELIN.UI.DataCollectUtil
     /// </summary>
     public class CollectDataBase
     {
-        private string name;
         public List<KeyValuePair<string, string>> Datas = new List<KeyValuePair<string, string>>();
 
         public CollectDataBase()
@@ -18,7 +17,6 @@ namespace ZALRELIN.UI.DataCollectUtil
 
         public CollectDataBase(string name)
         {
-            this.name = name;
         }
 
         public CollectDataBase Append(string key, string value)

@@ -34,48 +34,12 @@ namespace AndroidConnection
     internal delegate void PageProgressEventHandler(object sender, PageProgressEventArgs e);
 
     /// <summary>
-    /// One page of a paged reply: where it sits and the items read from it.
+    /// One page of a paged reply.
     /// </summary>
     internal class PageProgressEventArgs : EventArgs
     {
-        private int pageIndex;
-        private int pageCount;
-        private int pageSize;
-        private int total;
-        private ICollection items;
-
         public PageProgressEventArgs(int pageIndex, int pageCount, int pageSize, int total, ICollection items)
         {
-            this.pageIndex = pageIndex;
-            this.pageCount = pageCount;
-            this.pageSize = pageSize;
-            this.total = total;
-            this.items = items;
-        }
-
-        public int PageIndex
-        {
-            get { return this.pageIndex; }
-        }
-
-        public int PageCount
-        {
-            get { return this.pageCount; }
-        }
-
-        public int PageSize
-        {
-            get { return this.pageSize; }
-        }
-
-        public int Total
-        {
-            get { return this.total; }
-        }
-
-        public ICollection Items
-        {
-            get { return this.items; }
         }
     }
 
@@ -98,7 +62,6 @@ namespace AndroidConnection
 
     internal interface IMsgRequest : IAsyncTask
     {
-        MsgResponseEventArgs Response { get; }
     }
 
     /// <summary>
@@ -182,11 +145,6 @@ namespace AndroidConnection
         public IPEndPoint EndPoint { get; set; }
 
         public ISynchronizeInvoke SynchronizingObject { get; set; }
-
-        public bool IsLoggedIn
-        {
-            get { return this.loggedIn; }
-        }
 
         ~ConnectionBase()
         {

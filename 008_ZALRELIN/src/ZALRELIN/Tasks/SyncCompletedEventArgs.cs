@@ -24,36 +24,22 @@ namespace ZALRELIN.Tasks
     }
 
     /// <summary>
-    /// Completion of a request to the device: its sync state, the error code and text of the
-    /// reply, and the object it synchronized.
+    /// Completion of a request to the device: its sync state and the error code and text of the
+    /// reply.
     /// </summary>
     public class SyncCompletedEventArgs : AsyncTaskCompletedEventArgs
     {
-        private object syncObject;
         private SyncState state;
-        private ActionType action;
 
         public SyncCompletedEventArgs(object userState, object syncObject, SyncState state, int errorCode, string errorText, ActionType action)
             : base(state == SyncState.Synchronized, state == SyncState.Canceled, errorCode, errorText, userState)
         {
-            this.syncObject = syncObject;
             this.state = state;
-            this.action = action;
-        }
-
-        public object SyncObject
-        {
-            get { return this.syncObject; }
         }
 
         public SyncState State
         {
             get { return this.state; }
-        }
-
-        public ActionType Action
-        {
-            get { return this.action; }
         }
     }
 

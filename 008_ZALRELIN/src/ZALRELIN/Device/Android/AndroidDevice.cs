@@ -14,11 +14,6 @@ namespace ZALRELIN.Device.Android
             this.connection = connection;
         }
 
-        public IDeviceConnection Connection
-        {
-            get { return this.connection; }
-        }
-
         public IDeviceBaseInfo DeviceInfo
         {
             get { return this.connection.DeviceInfo; }

@@ -90,11 +90,10 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
     }
 
     /// <summary>
-    /// A finished or running iq request that hands out its reply.
+    /// A finished or running iq request.
     /// </summary>
     public interface IIQAsyncResult : IAsyncTask
     {
-        IQResponseEventArgs Response { get; }
     }
 
     public delegate void IQResponseEventHandler(object sender, IQResponseEventArgs e);

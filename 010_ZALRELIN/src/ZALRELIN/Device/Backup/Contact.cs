@@ -96,10 +96,6 @@ namespace ZALRELIN.Device.Backup {
 			set { base.Record = value; }
 		}
 
-		internal ContactManager Owner {
-			get { return this.owner; }
-		}
-
 		public int Id {
 			get { return base.Record.Id; }
 			set { base.Record.Id = value; }

@@ -26,13 +26,10 @@ namespace ZALRELIN.Device
     }
 
     /// <summary>
-    /// The connection hub as a service: its connections and the connection being worked on.
+    /// The connection hub as a service.
     /// </summary>
     public interface IDeviceConnectionHub
     {
-        IDeviceConnectionCollect Connections { get; }
-
-        IDeviceConnection CurrentConnection { get; set; }
     }
 
     /// <summary>
@@ -40,16 +37,5 @@ namespace ZALRELIN.Device
     /// </summary>
     public interface IDeviceConnectionHubEvents
     {
-        event EventHandler CurrentConnectionChanged;
-
-        event DeviceConnectionChangedEventHandler ConnectionInserted;
-
-        event DeviceConnectionChangedEventHandler ConnectionRemoved;
-
-        event DeviceConnectionChangedEventHandler ConnectionDisposed;
-
-        event UnsupportDeviceEventHandler UnsupportDeviceInserted;
-
-        event UnsupportDeviceEventHandler UnsupportDeviceRemoved;
     }
 }

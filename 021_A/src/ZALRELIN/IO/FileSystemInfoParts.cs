@@ -1,5 +1,3 @@
-using System;
-
 namespace ZALRELIN
 {
     // The parts of IFileSystemInfo that a caller can ask of an item alone.
@@ -11,18 +9,13 @@ namespace ZALRELIN
 
     public interface IFileSystemInfoExists
     {
-        bool Exists { get; }
     }
 
     public interface IFileSystemInfoName
     {
-        string Name { get; }
     }
 
     public interface IFileSystemInfoTime
     {
-        DateTime CreationTime { get; set; }
-        DateTime LastWriteTime { get; set; }
-        DateTime LastAccessTime { get; set; }
     }
 }

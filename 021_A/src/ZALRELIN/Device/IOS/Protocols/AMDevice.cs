@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.IOS.Protocols
@@ -18,7 +17,6 @@ namespace ZALRELIN.Device.IOS.Protocols
         private AFCFileService fileService;
         private readonly Dictionary<AMDeviceResKey, object> resLocks = new Dictionary<AMDeviceResKey, object>();
         private readonly object syncObject = new object();
-        private IntPtr handle;
 
         public AMDevice(string udid)
         {
@@ -91,23 +89,6 @@ namespace ZALRELIN.Device.IOS.Protocols
                     if (pairRecord == null)
                         pairRecord = UserPref.ReadPairRecord(udid);
                     return pairRecord;
-                }
-            }
-        }
-
-        /// <summary>
-        /// A handle that stands for this object where a handle is passed on (a GC handle, freed
-        /// on Dispose), as AFCFileService.AFCHandle does for its client.
-        /// </summary>
-        public IntPtr Handle
-        {
-            get
-            {
-                lock (syncObject)
-                {
-                    if (handle == IntPtr.Zero)
-                        handle = GCHandle.ToIntPtr(GCHandle.Alloc(this, GCHandleType.Normal));
-                    return handle;
                 }
             }
         }
@@ -243,14 +224,6 @@ namespace ZALRELIN.Device.IOS.Protocols
             if (service != null)
             {
                 service.Dispose();
-            }
-            lock (syncObject)
-            {
-                if (handle != IntPtr.Zero)
-                {
-                    GCHandle.FromIntPtr(handle).Free();
-                    handle = IntPtr.Zero;
-                }
             }
         }
     }

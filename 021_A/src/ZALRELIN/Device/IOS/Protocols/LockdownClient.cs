@@ -24,11 +24,6 @@ namespace ZALRELIN.Device.IOS.Protocols
             this.deviceId = deviceId;
         }
 
-        internal AppleSocket Socket
-        {
-            get { return socket; }
-        }
-
         /// <summary>
         /// Opens a connection through the daemon to the given device port; null when the device is
         /// gone or the daemon refuses.

@@ -26,16 +26,6 @@ namespace ZALRELIN.Device.IOS.Protocols
             Dispose(false);
         }
 
-        public AMDevice Device
-        {
-            get { return device; }
-        }
-
-        public string Name
-        {
-            get { return serviceName; }
-        }
-
         public AppleSocket Socket
         {
             get { return socket; }

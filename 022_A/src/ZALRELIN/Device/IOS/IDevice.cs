@@ -53,14 +53,6 @@ namespace ZALRELIN.Device.IOS
     /// </summary>
     internal interface IFileSystem : IDisposable
     {
-        bool FileExists(string path);
-
-        bool DirectoryExists(string path);
-
-        void CreateDirectory(string path);
-
-        bool DeleteFile(string path);
-
         Stream Open(string path, OpenMode mode);
     }
 }

@@ -79,11 +79,6 @@ namespace ZALRELIN.Device.IOS
     /// </summary>
     internal class MediaManageBase : IDisposable
     {
-        /// <summary>
-        /// The video files the player takes.
-        /// </summary>
-        internal static string[] supportFileExtensions = new string[] { "mp4", "3gp", "m4v", "mov" };
-
         protected PodDevice device;
         protected MediaType mediaType;
         protected MediaCapacitability capacitabilities;

@@ -31,18 +31,11 @@ namespace ZALRELIN.Device.IOS
     /// </summary>
     internal class MusicCategory : IAudioCategory
     {
-        private int id;
         private string title;
 
         public MusicCategory(int id, string title)
         {
-            this.id = id;
             this.title = title;
-        }
-
-        public int Id
-        {
-            get { return id; }
         }
 
         public string Title
@@ -61,11 +54,6 @@ namespace ZALRELIN.Device.IOS
         public int Count
         {
             get { return list.Count; }
-        }
-
-        public MusicCategory this[int index]
-        {
-            get { return list[index]; }
         }
 
         public void Add(MusicCategory value)
@@ -147,13 +135,9 @@ namespace ZALRELIN.Device.IOS
     }
 
     /// <summary>
-    /// Device information of a player: the device node of its connection and the base device it
-    /// reads its values from.
+    /// Device information of a player.
     /// </summary>
     internal interface iPodDeviceInfo
     {
-        IDeviceNodeInfo DeviceNode { get; }
-
-        IDevice BaseDevice { get; set; }
     }
 }

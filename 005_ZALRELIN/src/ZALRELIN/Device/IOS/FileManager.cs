@@ -68,26 +68,6 @@ namespace ZALRELIN.Device.IOS
 
         #region IFileSystem Members
 
-        public bool FileExists(string path)
-        {
-            return device.FileService.FileExists(path);
-        }
-
-        public bool DirectoryExists(string path)
-        {
-            return device.FileService.DirectoryExists(path);
-        }
-
-        public void CreateDirectory(string path)
-        {
-            device.FileService.CreateDirectory(path);
-        }
-
-        public bool DeleteFile(string path)
-        {
-            return Delete(path);
-        }
-
         public Stream Open(string path, OpenMode mode)
         {
             return mode == OpenMode.ReadOnly ? device.FileService.OpenRead(path) : device.FileService.Create(path);

@@ -1,15 +1,13 @@
-using System;
 using ZALRELIN.Device;
 using ZALRELIN.Device.iTunesBackupDevice.Serialization;
 
 namespace ITAll
 {
     /// <summary>
-    /// A command that can be executed.
+    /// A command.
     /// </summary>
     public interface ICommand
     {
-        void Execute();
     }
 
     /// <summary>
@@ -17,10 +15,5 @@ namespace ITAll
     /// </summary>
     public interface ICmdAsyncTask : IAsyncTask, ICommand, IProgress
     {
-        event EventHandler Complete;
-
-        event EventHandler Executed;
-
-        event EventHandler Executing;
     }
 }

@@ -175,16 +175,6 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         }
 
         /// <summary>
-        /// Copies the file into destStream on a pool thread; the returned task reports the end.
-        /// </summary>
-        public IAsyncTask Read(Stream destStream, SyncCompletedHandler completed, object userState)
-        {
-            ReadStreamFileAsyncTask task = new ReadStreamFileAsyncTask(this.Path, destStream, completed, null, userState);
-            new ZALRELIN.Device.IOS.VoidReturnHandler(() => { task.Execute(); }).BeginInvoke((ia) => { }, completed);
-            return task;
-        }
-
-        /// <summary>
         /// The file is opened read-only whatever access is asked.
         /// </summary>
         public Stream Open(FileStreamAccess access, FileOptions options)

@@ -21,8 +21,6 @@ namespace Syromex.iTunes
 
 		bool Write(BinaryWriter writer);
 
-		long Offset { get; }
-
 		int Size { get; }
 	}
 

@@ -1,10 +1,9 @@
 namespace ZALRELIN.Device
 {
     /// <summary>
-    /// Content that loads in pages: pageCompleted is raised after each page of pageSize items.
+    /// Content that loads in pages.
     /// </summary>
     internal interface IMobilePageReadSync
     {
-        IAsyncTask Load(int pageSize, SyncPageReadHandler pageCompleted, SyncCompletedHandler completed, object userState);
     }
 }

@@ -29,12 +29,9 @@ namespace ZALRELIN.Device.IOS
     /// </summary>
     internal class AsyncExecuteTask : AsyncTask, IProgress, ISchedulableAsyncTask
     {
-        protected object owner;
-
         public AsyncExecuteTask(object owner, object asyncState, SyncCompletedHandler complete)
             : base(complete, asyncState)
         {
-            this.owner = owner;
         }
 
         public AsyncExecuteTask(object asyncState)

@@ -80,13 +80,11 @@ namespace ZALRELIN.Device.IOS
     internal class MediaManageBase : IDisposable
     {
         protected PodDevice device;
-        protected MediaType mediaType;
         protected MediaCapacitability capacitabilities;
 
         public MediaManageBase(PodDevice device, MediaType mediaType)
         {
             this.device = device;
-            this.mediaType = mediaType;
         }
 
         ~MediaManageBase()

@@ -30,14 +30,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             public MediaCategoryType category;
         }
 
-        private VideoFolder folder;
-
         /// <summary>
         /// A movie of the library (its length in milliseconds there).
         /// </summary>
         public Video(VideoFolder folder, Track track)
         {
-            this.folder = folder;
             Record.id = track.Id;
             Record.title = track.Name;
             Path = track.Path;

@@ -5,13 +5,8 @@ namespace Syromex.iTunes
 	/// </summary>
 	public class Settings
 	{
-		private NodeContainer data;
-		private Endian endian;
-
 		public Settings(NodeContainer node, Endian endian)
 		{
-			this.endian = endian;
-			this.data = node;
 		}
 	}
 }

@@ -83,24 +83,19 @@ namespace ZALRELIN.Device.IOS.Protocols
     public delegate void DeviceArriveEventHandler(object sender, DeviceArriveEventArgs e);
 
     /// <summary>
-    /// A device the multiplexing daemon reports as attached: its daemon id, USB product id, UDID
-    /// and USB location. Paired and UnPaired tell of the daemon's pairing notices; Disposed of its
-    /// removal.
+    /// A device the multiplexing daemon reports as attached: its daemon id and UDID. Paired and
+    /// UnPaired tell of the daemon's pairing notices; Disposed of its removal.
     /// </summary>
     public class AMDeviceId : IDisposable
     {
         public AMDeviceId(int id, ushort productId, string udid, int locationId)
         {
             Id = id;
-            ProductId = productId;
             UDID = udid;
-            LocationId = locationId;
         }
 
         public int Id { get; private set; }
-        public ushort ProductId { get; private set; }
         public string UDID { get; private set; }
-        public int LocationId { get; private set; }
 
         public event EventHandler Paired;
         public event EventHandler UnPaired;

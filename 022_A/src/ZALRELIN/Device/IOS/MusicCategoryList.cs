@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace ZALRELIN.Device.IOS
 {
     /// <summary>
-    /// Count and total size of a manager's items, for example 3 items making up 4096 bytes.
+    /// Count of a manager's items.
     /// </summary>
     internal class StatItem : IStatItem
     {
@@ -16,12 +16,9 @@ namespace ZALRELIN.Device.IOS
         public StatItem(int count, long size)
         {
             Count = count;
-            Size = size;
         }
 
         public int Count { get; set; }
-
-        public long Size { get; set; }
 
         public bool IsDirtied { get; set; }
     }

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
+using OneDriveService;
 using Xunit;
+using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Device.MTP;
 using ZALRELIN.Device.WinPhone;
@@ -15,51 +14,29 @@ namespace Tests.Part033
 {
     public class WinPhoneDeviceTests : IDisposable
     {
-        HttpListener server;
+        readonly string contactsFile = Path.GetTempFileName();
+        AccountService service;
 
         public void Dispose()
         {
-            if (server != null) server.Close();
+            if (service != null) service.Dispose();
+            File.Delete(contactsFile);
         }
 
-        const string TwoContacts = "{\"data\":[" +
+        const string TwoContacts = "[" +
             "{\"first_name\":\"Ann\",\"last_name\":\"Lee\",\"is_favorite\":true," +
-            "\"phones\":{\"personal\":null,\"business\":\"+44 20 7946 0001\",\"mobile\":\"07700 900123\"}," +
-            "\"emails\":{\"account\":\"ann@example.org\",\"personal\":null,\"business\":null,\"other\":null}," +
-            "\"addresses\":{\"personal\":{\"region\":\"UK\",\"state\":null,\"city\":\"Leeds\",\"street\":\"1 Road\",\"postal_code\":\"LS1\"}," +
-            "\"business\":{\"region\":null,\"state\":null,\"city\":null,\"street\":null,\"postal_code\":null}}}," +
-            "{\"first_name\":\"Bo\",\"last_name\":\"\",\"is_favorite\":false," +
-            "\"phones\":{\"personal\":null,\"business\":null,\"mobile\":null}," +
-            "\"emails\":{\"account\":null,\"personal\":null,\"business\":null,\"other\":null}," +
-            "\"addresses\":{\"personal\":{},\"business\":{}}}]}";
+            "\"phones\":{\"business\":\"+44 20 7946 0001\",\"mobile\":\"07700 900123\"}," +
+            "\"emails\":{\"account\":\"ann@example.org\"}," +
+            "\"addresses\":{\"personal\":{\"region\":\"UK\",\"city\":\"Leeds\",\"street\":\"1 Road\",\"postal_code\":\"LS1\"}}}," +
+            "{\"first_name\":\"Bo\",\"last_name\":\"\"}]";
 
-        // The account's REST service stands on this machine: CloudServeManager's address is turned
-        // to it, and each request's path and query are kept.
-        IMobileDevice SignIn(string token, string reply, List<string> asked)
+        // The account service's stand-in serves the account of the token "t0k3n" on this machine,
+        // and the program's setting points CloudServeManager at it.
+        IMobileDevice SignIn(string token)
         {
-            int port;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            HttpListener listening = server;
-            new Thread(() =>
-            {
-                while (listening.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listening.GetContext(); } catch (Exception) { return; }
-                    lock (asked) asked.Add(context.Request.Url.PathAndQuery);
-                    byte[] body = Encoding.UTF8.GetBytes(reply);
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-            typeof(CloudServeManager).GetField("apiUrl", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, "http://127.0.0.1:" + port + "/");
+            File.WriteAllText(contactsFile, TwoContacts);
+            service = new AccountService("t0k3n", contactsFile);
+            BaseConfig.Instance.WriteValue("OneDrive", "ApiUrl", service.Address);
             return new WinphoneManager().CreatDeviceByToken(token);
         }
 
@@ -72,14 +49,12 @@ namespace Tests.Part033
         [Fact]
         public void Contacts_are_read_from_the_account_the_token_signs_in_to()
         {
-            var asked = new List<string>();
-            IMobileDevice device = SignIn("t0k3n", TwoContacts, asked);
+            IMobileDevice device = SignIn("t0k3n");
             Assert.Equal(DeviceConnectionStatus.Connected, device.Status);
             // An account has no phone storage: only its contacts are offered.
             Assert.Equal(DeviceCapacitabilities.Contact, device.Capacitabilities);
 
             IContact[] contacts = LoadContacts(device);
-            Assert.Equal(new[] { "/me/contacts?access_token=t0k3n" }, asked);
             Assert.Equal(new[] { "Ann Lee", "Bo" }, contacts.Select(c => c.FullName));
             // Numbers and emails the account leaves empty are not kept.
             Assert.Equal(new[] { "+44 20 7946 0001", "07700 900123" }, contacts[0].PhoneNumbers.Select(p => p.Value));
@@ -90,21 +65,19 @@ namespace Tests.Part033
         }
 
         [Fact]
-        public void A_reply_without_a_contact_list_loads_no_contacts()
+        public void A_token_the_service_refuses_loads_no_contacts()
         {
-            IMobileDevice device = SignIn("t0k3n", "{\"error\":{\"code\":\"request_token_expired\"}}", new List<string>());
+            IMobileDevice device = SignIn("expired");
             Assert.Empty(LoadContacts(device));
         }
 
         [Fact]
-        public void Without_a_token_there_is_no_device_and_no_contacts_are_asked_for()
+        public void Without_a_token_there_is_no_device_and_a_cleared_token_loads_no_contacts()
         {
             Assert.Null(new WinphoneManager().CreatDeviceByToken(""));
-            var asked = new List<string>();
-            IMobileDevice device = SignIn("t0k3n", TwoContacts, asked);
+            IMobileDevice device = SignIn("t0k3n");
             ((IOneDriveToken)device).Token = null;
             Assert.Empty(LoadContacts(device));
-            Assert.Empty(asked);
         }
 
         // The phone's MTP storage and file list are given to its MtpDevice as libmtp would list

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Text;
 
+using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Device.WinPhone.Serialization;
 using Newtonsoft.Json.Linq;
@@ -21,7 +22,7 @@ namespace ZALRELIN.Device.WinPhone
 
         //multiple thread support
         private Object SyncObj = new Object(); 
-        static string apiUrl =  @"https://apis.live.net/v5.0/";
+        static string apiUrl { get { return BaseConfig.Instance.ReadValue("OneDrive", "ApiUrl", @"https://apis.live.net/v5.0/"); } }
         static string contactsServe = @"me/contacts?access_token=";
 
         public CloudServeManager(WinPhoneBackupDevice device, string sztoken)

@@ -439,7 +439,9 @@ namespace MobileTrans
 			string MobileSerial = ((NSString)usbDeviceInfo.ObjectForKey (new NSString ("USB Serial Number"))).ToString ();
 			string MobileIdProduct = ((NSString)usbDeviceInfo.ObjectForKey (new NSString ("idProduct"))).ToString ();
 			string MobileIdVender = ((NSString)usbDeviceInfo.ObjectForKey (new NSString ("idVendor"))).ToString ();
-			// Removal goes through the same call as arrival, with the flag set to false.
+			// Removal goes through the same call as arrival, with the flag set to false, once the
+			// device has left the list that the hub's scan finds.
+			DeviceHelper.allDeviceInfoDic.Remove (MobileIndex);
 			DeviceManager.OnDeviceArrival(MobileIndex, "null", Int32.Parse(MobileIdVender), Int32.Parse(MobileIdProduct), MobileSerial,false);
 			Console.Write("device:" + MobileModel + " remove \n");
 		}

@@ -156,6 +156,8 @@ namespace A
 		/// </summary>
 		public static DeviceHelper.USB_DEVICE_NODE_INFO GetDeviceInfo(System.String id)
 		{
+			if (DeviceHelper.IsReported(id))
+				return DeviceHelper.GetReportedDeviceInfo(id);
 			DeviceHelper.USB_DEVICE_NODE_INFO device;
 			if (!devicesById.TryGetValue(id, out device))
 			{

@@ -83,8 +83,8 @@ namespace Tests.Part016
             }
         }
 
-        // The USB device list comes from the macOS watcher; elsewhere a scan must end, finding
-        // nothing, instead of ending the process on the watcher's thread.
+        // The USB devices are those the program's USB watcher reported: with none, a scan ends
+        // and adds no USB connection (off macOS it asks no IOKit watcher).
         [Fact]
         public void AUSBScanOffMacOSEndsWithoutUSBConnections()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
@@ -19,7 +20,7 @@ namespace ZALRELIN.Device.Interop
     {
         /// <summary>
         /// The USB devices the program's USB watcher reported plugged in, by location ID: each
-        /// device's properties (name, serial number, vendor and product IDs) as text.
+        /// device's properties (name, serial number, vendor and product IDs, its interfaces) as text.
         /// </summary>
         public static Dictionary<string, Dictionary<string, object>> allDeviceInfoDic = new Dictionary<string, Dictionary<string, object>>();
 
@@ -43,7 +44,52 @@ namespace ZALRELIN.Device.Interop
         {
             if (IsMacOSX)
                 MacUsbNotifier.StartMonitor(null);
-            return null;
+            // The devices found are those the program's USB watcher reported.
+            return new List<string>(allDeviceInfoDic.Keys);
+        }
+
+        /// <summary>
+        /// Whether the id's node is answered from what the program's USB watcher reported: for an
+        /// id it reported, and off macOS, where there is no IOKit, for every id (gone once unplugged).
+        /// </summary>
+        internal static bool IsReported(string id)
+        {
+            return !IsMacOSX || (id != null && allDeviceInfoDic.ContainsKey(id));
+        }
+
+        /// <summary>
+        /// The node of a device the program's USB watcher reported, with its interfaces, read from
+        /// what it reported; null once it is unplugged.
+        /// </summary>
+        internal static USB_DEVICE_NODE_INFO GetReportedDeviceInfo(string id)
+        {
+            Dictionary<string, object> reported;
+            if (id == null || !allDeviceInfoDic.TryGetValue(id, out reported))
+                return null;
+            NSDictionary properties = Reported(reported);
+            USB_DEVICE_NODE_INFO info = new USB_DEVICE_NODE_INFO(null, id, properties.TryGetString("USB Product Name"), properties);
+            object interfaces;
+            if (reported.TryGetValue("DeviceInterface", out interfaces))
+                foreach (Dictionary<string, object> entry in (List<Dictionary<string, object>>)interfaces)
+                    info.Interfaces.Add(new USBInterfaceDescInfo(Reported(entry)));
+            return info;
+        }
+
+        /// <summary>
+        /// The watcher's properties as the node reads them: it keeps each number as its text, and
+        /// a text that is a number's own form is read as that number again.
+        /// </summary>
+        static NSDictionary Reported(Dictionary<string, object> reported)
+        {
+            NSDictionary properties = new NSDictionary();
+            foreach (KeyValuePair<string, object> p in reported)
+            {
+                string text = p.Value as string;
+                long number;
+                properties[p.Key] = text != null && long.TryParse(text, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out number)
+                    && number.ToString(CultureInfo.InvariantCulture) == text ? (object)number : p.Value;
+            }
+            return properties;
         }
 
         /// <summary>Mono reports a Mac as Unix; the Mac is told by its system version file.</summary>
@@ -255,6 +301,8 @@ namespace ZALRELIN.Device.Interop
 
         public static bool IsDeviceExists(string deviceId)
         {
+            if (IsReported(deviceId))
+                return GetReportedDeviceInfo(deviceId) != null;
             IntPtr port;
             // The master port is released with mach_port_deallocate after the lookup. Any early
             // return added between here and the release would leak that port right.
@@ -333,6 +381,9 @@ namespace ZALRELIN.Device.Interop
         /// </summary>
         public static string GetParentId(string deviceId)
         {
+            // The watcher reports no hub.
+            if (IsReported(deviceId))
+                return string.Empty;
             IntPtr port;
             MacNativeMethods.IOMasterPort(0, out port);
             var ret = string.Empty;
@@ -706,6 +757,9 @@ namespace ZALRELIN.Device.Interop
         /// </summary>
         public static IEnumerable<SafeHandle> EnumChildNode(string id, bool isServicePlane)
         {
+            // A reported device's interfaces are in its node's Interfaces.
+            if (IsReported(id))
+                return new SafeHandle[0];
             IntPtr iterator = IntPtr.Zero;
 
             IntPtr port;
@@ -814,12 +868,23 @@ namespace ZALRELIN.Device.Interop
         /// </summary>
         public static IEnumerable<EnumDevNodeInfo> SetupEnumDeviceInterfaces(Guid guid, string enumerator, bool exclude_not_present, bool exclude_removed, bool active_only)
         {
+            // The reported devices with an interface of the class, each by its own id; then, on
+            // macOS, IOKit's interfaces.
+            var reported = new List<EnumDevNodeInfo>();
+            foreach (string id in new List<string>(allDeviceInfoDic.Keys))
+            {
+                USB_DEVICE_NODE_INFO info = GetReportedDeviceInfo(id);
+                if (info != null && info.Interfaces.Exists(i => i.ClassGuid == guid))
+                    reported.Add(new EnumDevNodeInfo(null, id, guid, DevNodeStatus.OK));
+            }
+            if (!IsMacOSX)
+                return reported;
             IOIteratorHandle iterator;
             IntPtr port;
             MacNativeMethods.IOMasterPort(Macros.MACH_PORT_NULL, out port);
             var res = MacNativeMethods.IOServiceGetMatchingServices(port, MacNativeMethods.IOServiceMatching(IOKitDefines.kIOUSBInterfaceClassName), out iterator);
             MacNativeMethods.mach_port_deallocate(MacNativeMethods.mach_task_self(), port);
-            return new DevNodeInfoEnumerable(iterator, guid);
+            return System.Linq.Enumerable.Concat(reported, new DevNodeInfoEnumerable(iterator, guid));
         }
 
         public static string GetDeviceNodePath(string deviceId)
@@ -951,6 +1016,8 @@ namespace ZALRELIN.Device.Interop
 
         public static DevNodeStatus GetDeviceNodeStatus(string deviceId)
         {
+            if (IsReported(deviceId))
+                return IsDeviceExists(deviceId) ? DevNodeStatus.OK : DevNodeStatus.DeviceNotThere;
             DevNodeStatus reval = DevNodeStatus.Unknown;
             var nodeHandle = GetDeviceNodeInst(deviceId);
             if (nodeHandle != null)

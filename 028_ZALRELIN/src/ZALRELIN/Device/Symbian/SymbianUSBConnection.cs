@@ -129,6 +129,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 //step2: 用于判断"某个设备已连上"
                 case WaitReadyState.Online:
+                case WaitReadyState.FullyConnected:
                 case WaitReadyState.MoreReady:
                 //more ready一定要保证suit ready, 不然会导致suit在Windows增加错误的com
                 case WaitReadyState.SuitReady:

@@ -157,10 +157,12 @@ namespace ZALRELIN.Device.Symbian {
 		}
 
 		/// <summary>
-		/// Blocks the caller until the connect task finishes.
+		/// Blocks the caller until the connect task finishes. Only a full connect raises the
+		/// connection's final step (OnFinalConnect, which opens the PC Suite session) and keeps the
+		/// Connected status it sets.
 		/// </summary>
 		public bool Connect() {
-			IAsyncTask task = connection.BeginConnect(DeviceConnectionToStatus.Ready, IntPtr.Zero, ConnectionOptions.None, null, null);
+			IAsyncTask task = connection.BeginConnect(DeviceConnectionToStatus.FullyConnected, IntPtr.Zero, ConnectionOptions.None, null, null);
 			return task.WaitDone();
 		}
 

@@ -399,7 +399,7 @@ namespace ZALRELIN.Device.Symbian
 					CA_FOLDER_INFO2 subFolderInfo = *pf;
 					PIMFolder caFolder = new PIMFolder
 					{
-						Name = Marshal.PtrToStringAuto(subFolderInfo.pstrName),
+						Name = Marshal.PtrToStringUni(subFolderInfo.pstrName),
 						Id = subFolderInfo.iFolderId,
 						ParentId = folderInfo.iFolderId,
 						AccessAuthority = folderInfo.iOptions
@@ -499,7 +499,7 @@ namespace ZALRELIN.Device.Symbian
 				for (var i = 0; i < folderInfo.iSubFolderCount; i++)
 				{
 					CA_FOLDER_INFO2 subFolderInfo = *pf;
-					if (Marshal.PtrToStringAuto(subFolderInfo.pstrName) == folderName)
+					if (Marshal.PtrToStringUni(subFolderInfo.pstrName) == folderName)
 						return subFolderInfo.iFolderId;
 					int id = TraverseSubFolderGetNewFolderId(subFolderInfo, folderName);
 					if (id != 0)

@@ -1,7 +1,8 @@
 // Stands in for the window framework's Transface: a console. It prints each message the program
 // sends the window, and each line typed on standard input is one user action, sent to the
 // window's delegate as "selector arg …" (plain text, numbers, YES/NO, enum names, and
-// dictionaries or arrays as JSON). A line "@answer CODE" answers the open alert or modal window.
+// dictionaries or arrays as JSON). A line "@answer CODE" answers the open alert or modal window;
+// "@plug {…}" and "@unplug {…}" plug a USB device in and out (see Plug).
 // The end of the input closes the program.
 using System;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using MobileTrans.UI;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
 using MonoMac.ObjCRuntime;
+using ZALRELIN.USBDeviceNotifier;
 
 namespace Host
 {
@@ -52,6 +54,31 @@ namespace Host
 			Console.Out.Flush ();
 		}
 
+		/// <summary>
+		/// "@plug {…}" or "@unplug {…}": a USB device plugged in or out, announced through the USB
+		/// watcher with the properties the native watcher reports (locationID, USB Product Name, USB
+		/// Serial Number, idVendor, idProduct as text, DeviceInterface: its interfaces' numbers).
+		/// </summary>
+		static void Plug (string selector, List<string> tokens)
+		{
+			NSDictionary properties = null;
+			try {
+				if (tokens.Count == 1)
+					properties = (NSDictionary) Runtime.GetNSObject ((IntPtr) Format.Argument (tokens [0], typeof (NSDictionary)));
+			} catch (Exception) {
+			}
+			if (properties == null) {
+				Say ("refused: " + selector + " takes one JSON object, the USB device's properties");
+				return;
+			}
+			try {
+				USBNotifier.Announce (properties, selector == "@plug");
+				Say (selector + " -> done");
+			} catch (Exception e) {
+				Say ("error: " + selector + ": " + e);
+			}
+		}
+
 		/// <summary>Sends one typed action to the delegate that answers its selector and prints the answer.</summary>
 		void Act (string line)
 		{
@@ -70,6 +97,10 @@ namespace Host
 				}
 				NSApplication.SharedApplication.StopModalWithCode (code);
 				Say ("@answer -> " + code);
+				return;
+			}
+			if (selector == "@plug" || selector == "@unplug") {
+				Plug (selector, tokens);
 				return;
 			}
 			MethodInfo m = Exported (typeof (TransfaceDelegate), selector);

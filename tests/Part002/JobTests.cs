@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
+using IPhone;
 using Xunit;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.Backup.Archive;
@@ -154,6 +155,28 @@ namespace Tests.Part002
 			Assert.Contains ("oldlimitEmail -> \"shop@example.com\"", Act ("oldlimitEmail", "oldlimitEmail ->"));
 			Act ("cleanLimitDevices", "cleanLimitDevices ->");
 			Assert.Contains ("oldLimitCount -> 2", Act ("oldLimitCount", "oldLimitCount ->"));
+		}
+
+		/// <summary>
+		/// Job 2: an iPhone plugged in (the phone stand-in behind usbmuxd, its USB device announced
+		/// through the launcher) is connected into a slot when a page is entered, and the window is
+		/// told its name and its state; unplugged, it is gone and the window is told the count 0.
+		/// </summary>
+		[Fact]
+		public void APluggediPhoneIsConnectedWithItsNameThenUnpluggedAndGone ()
+		{
+			const string usb = "{\"locationID\":\"1\",\"USB Product Name\":\"iPhone\",\"USB Serial Number\":\"00008020-000A\",\"idVendor\":\"1452\",\"idProduct\":\"4776\","
+				+ "\"DeviceInterface\":[{\"bInterfaceClass\":255,\"bInterfaceSubClass\":254,\"bInterfaceProtocol\":2,\"bNumEndpoints\":2}]}";
+			using (IPhonePeer phone = new IPhonePeer ()) {
+				phone.Plug ("00008020-000A", IPhonePeer.Dict ("DeviceName", "Ann's iPhone", "ProductType", "iPhone10,3", "ProductVersion", "12.4"));
+				Start ();
+				Act ("enterTransModePage:restore: kTransMode_Phone kRestoreMode_FromMobileTrans", "enterTransModePage:restore: ->");
+				string connect = Act ("@plug " + usb, "didChangeState: 3]");
+				Assert.Contains ("didChangeName: \"Ann's iPhone\"]", connect);
+				Assert.Contains ("currentDeviceInfo -> \" iPhone 10 (12.4)\\n\"", Act ("currentDeviceInfo", "currentDeviceInfo ->"));
+				Act ("@unplug " + usb, "[Transface mobileDidChangeConnectCount: 0]");
+				Assert.Contains ("currentDeviceInfo -> \"\"", Act ("currentDeviceInfo", "currentDeviceInfo ->"));
+			}
 		}
 
 		/// <summary>Job 8: what the window collects reaches the usage data helper in the form of its type.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using IPhone;
 using Xunit;
 using ZALRELIN.Device;
 using ZALRELIN.Device.IOS.Protocols;
@@ -23,9 +24,10 @@ namespace Tests.Part021
         public AfcFileSystemTests(IPhonePeer peer)
         {
             this.peer = peer;
+            peer.Plug(IPhonePeerCollection.Udid, new ZALRELIN.Serialization.NSDictionary());
             Assert.True(DeviceListener.PullDevices(null, null).WaitDone());
             peer.Lockdown = r => r.TryGetString("Request") == "StartService" ? IPhonePeer.Dict("Port", IPhonePeer.AfcPort) : null;
-            device = new AMDevice(IPhonePeer.Udid);
+            device = new AMDevice(IPhonePeerCollection.Udid);
         }
 
         public void Dispose()

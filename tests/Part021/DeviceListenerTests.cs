@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using IPhone;
 using Xunit;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device.IOS.Protocols;
+using ZALRELIN.Serialization;
 
 namespace Tests.Part021
 {
@@ -18,28 +20,29 @@ namespace Tests.Part021
             this.peer = peer;
         }
 
+        // The daemon tells its listener of a phone plugged in and out.
         [Fact]
         public void PluggedAndUnpluggedPhonesAreTold()
         {
             List<bool> arrived = new List<bool>();
-            peer.Unplug.Reset();
-            using (AMDevice device = new AMDevice(IPhonePeer.ListenUdid))
+            using (AMDevice device = new AMDevice(IPhonePeerCollection.ListenUdid))
             {
                 device.Arrived += (s, e) => arrived.Add(e.IsArrived);
                 Assert.False(device.IsArrived);
                 try
                 {
                     Assert.True(DeviceListener.Start(null));
-                    Assert.True(DeviceListener.AddWait(IPhonePeer.ListenUdid, null, null).WaitDone(5000));
+                    peer.Plug(IPhonePeerCollection.ListenUdid, new NSDictionary());
+                    Assert.True(DeviceListener.AddWait(IPhonePeerCollection.ListenUdid, null, null).WaitDone(5000));
                     Assert.True(device.IsArrived);
-                    peer.Unplug.Set();
+                    peer.Unplug(IPhonePeerCollection.ListenUdid);
                     for (int i = 0; i < 50 && device.IsArrived; i++)
                         Thread.Sleep(100);
                     Assert.Equal(new[] { true, false }, arrived);
                 }
                 finally
                 {
-                    peer.Unplug.Reset();
+                    peer.Unplug(IPhonePeerCollection.ListenUdid);
                     DeviceListener.Stop();
                 }
             }

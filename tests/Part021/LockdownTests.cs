@@ -1,4 +1,5 @@
 using System;
+using IPhone;
 using Xunit;
 using ZALRELIN.Device.IOS.Protocols;
 using ZALRELIN.Serialization;
@@ -12,11 +13,12 @@ namespace Tests.Part021
     public class LockdownTests
     {
         private readonly IPhonePeer peer;
-        private readonly AMDeviceId device = new AMDeviceId(1, 0x12A8, IPhonePeer.Udid, 0);
+        private readonly AMDeviceId device = new AMDeviceId(1, 0x12A8, IPhonePeerCollection.Udid, 0);
 
         public LockdownTests(IPhonePeer peer)
         {
             this.peer = peer;
+            peer.Plug(IPhonePeerCollection.Udid, new NSDictionary());
             lock (peer.LockdownLog)
                 peer.LockdownLog.Clear();
         }

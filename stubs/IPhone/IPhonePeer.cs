@@ -1,3 +1,11 @@
+// Stands in for iPhones behind the multiplexing daemon usbmuxd: at USBMUXD_SOCKET_ADDRESS
+// (host:port) it serves the daemon (the phones plugged in, told to its listeners as they come and
+// go, the pair record it keeps, connections to a phone's ports) and, for each phone, its lockdown
+// service (over SSL once a session that Lockdown answers asks for it), its file service and its
+// diagnostics relay.
+// A phone answers lockdown from the values it was plugged in with, as a phone's own (DeviceName,
+// ProductType, ProductVersion, …; a domain's values in a dictionary under the domain's name), unless
+// Lockdown answers; a restart makes it leave and come back. The phones share one file system, Files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,32 +17,17 @@ using System.Security.Authentication;
 using System.Text;
 using System.Threading;
 using Org.BouncyCastle.OpenSsl;
-using Xunit;
 using ZALRELIN.Common;
 using ZALRELIN.Device.IOS.Protocols;
 using ZALRELIN.Serialization;
 
-namespace Tests.Part021
+namespace IPhone
 {
-    [CollectionDefinition("iPhone peer")]
-    public class IPhonePeerCollection : ICollectionFixture<IPhonePeer> { }
-
-    /// <summary>
-    /// A phone behind a multiplexing daemon on a loopback port (USBMUXD_SOCKET_ADDRESS points the
-    /// client at it): the daemon lists one device and keeps its pair record; lockdown answers what
-    /// the test's Lockdown gives (over SSL once a session asks for it), and so does a service at
-    /// RelayPort; the file service serves Files. A listener is told of the phone and of a second one
-    /// plugged in, of the phone's leaving when Restarted is set and of the other's when Unplug is.
-    /// </summary>
     public sealed class IPhonePeer : IDisposable
     {
-        public const string Udid = "00008020-peer";
-        public const string ListenUdid = "00008020-plugged";
         public const int AfcPort = 49200;
         public const int RelayPort = 49201;
-        public readonly ManualResetEvent Unplug = new ManualResetEvent(false);
-        public readonly ManualResetEvent Restarted = new ManualResetEvent(false);
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener listener;
         public readonly byte[] DevicePublicKey;
         public readonly PairRecordData PairRecord = new PairRecordData();
         public byte[] SavedPairRecord;
@@ -42,7 +35,13 @@ namespace Tests.Part021
         public readonly List<string> LockdownLog = new List<string>();
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
         public readonly Dictionary<string, long> ModTimes = new Dictionary<string, long>();
+        // Every phone plugged in so far, its DeviceID its place + 1; those plugged in now; the
+        // daemon's listeners with the header of their Listen request.
+        private readonly List<string> udids = new List<string>();
+        private readonly Dictionary<string, NSDictionary> plugged = new Dictionary<string, NSDictionary>();
+        private readonly Dictionary<Stream, byte[]> listeners = new Dictionary<Stream, byte[]>();
 
+        /// <summary>Serves at USBMUXD_SOCKET_ADDRESS, or on a loopback port that it sets there.</summary>
         public IPhonePeer()
         {
             StringWriter pem = new StringWriter();
@@ -51,9 +50,18 @@ namespace Tests.Part021
             PairRecord.HostID = "HOST-1";
             PairRecord.SystemBUID = "BUID-1";
             PairRecord.Generate(DevicePublicKey);
+            string address = Environment.GetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS");
+            int colon = address == null ? -1 : address.LastIndexOf(':');
+            listener = colon < 0 ? new TcpListener(IPAddress.Loopback, 0)
+                : new TcpListener(IPAddress.Parse(address.Substring(0, colon)), int.Parse(address.Substring(colon + 1)));
             listener.Start();
-            Environment.SetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            Environment.SetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS", Address);
             new Thread(Accept) { IsBackground = true }.Start();
+        }
+
+        public string Address
+        {
+            get { return listener.LocalEndpoint.ToString(); }
         }
 
         public void Dispose()
@@ -68,6 +76,81 @@ namespace Tests.Part021
             for (int i = 0; i < pairs.Length; i += 2)
                 dict[(string)pairs[i]] = pairs[i + 1];
             return dict;
+        }
+
+        /// <summary>A phone plugged in with its lockdown values: the daemon lists it and tells its listeners.</summary>
+        public void Plug(string udid, NSDictionary values)
+        {
+            lock (plugged)
+            {
+                if (!udids.Contains(udid))
+                    udids.Add(udid);
+                bool told = plugged.ContainsKey(udid);
+                plugged[udid] = values;
+                if (!told)
+                    Tell(Attached(udid));
+            }
+        }
+
+        /// <summary>A phone unplugged: the daemon no longer lists it and tells its listeners.</summary>
+        public void Unplug(string udid)
+        {
+            lock (plugged)
+                if (plugged.Remove(udid))
+                    Tell(Dict("MessageType", "Detached", "DeviceID", udids.IndexOf(udid) + 1));
+        }
+
+        private NSDictionary Attached(string udid)
+        {
+            int id = udids.IndexOf(udid) + 1;
+            return Dict("MessageType", "Attached", "DeviceID", id, "Properties",
+                Dict("DeviceID", id, "SerialNumber", udid, "LocationID", 0L, "ProductID", 0x12A8));
+        }
+
+        private void Tell(NSDictionary message)
+        {
+            foreach (KeyValuePair<Stream, byte[]> l in listeners.ToArray())
+            {
+                try
+                {
+                    Send(l.Key, l.Value, message);
+                }
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+                {
+                    listeners.Remove(l.Key); // the listener has stopped
+                }
+            }
+        }
+
+        /// <summary>
+        /// A phone's lockdown answers from its values: a value, or a domain's values; a session; the
+        /// file service's port, or the relay's for another service. On a restart the phone leaves
+        /// and comes back three seconds later.
+        /// </summary>
+        private NSDictionary Answer(string udid, NSDictionary request)
+        {
+            NSDictionary values;
+            lock (plugged)
+                if (!plugged.TryGetValue(udid, out values))
+                    return Dict("Error", "NoDevice");
+            switch (request.TryGetString("Request"))
+            {
+                case "GetValue":
+                    string domain = request.TryGetString("Domain"), key = request.TryGetString("Key");
+                    object value = domain == null ? values : values[domain];
+                    if (key != null)
+                        value = value is NSDictionary ? ((NSDictionary)value)[key] : null;
+                    return value == null ? Dict("Error", "MissingValue") : Dict("Value", value);
+                case "StartSession":
+                    return Dict("SessionID", udid);
+                case "StartService":
+                    return Dict("Port", request.TryGetString("Service") == AFCFileService.ServiceName ? AfcPort : RelayPort);
+                case "Restart":
+                    Unplug(udid);
+                    new Thread(() => { Thread.Sleep(3000); Plug(udid, values); }) { IsBackground = true }.Start();
+                    return Dict("Status", "Success");
+            }
+            return null;
         }
 
         private void Accept()
@@ -98,40 +181,39 @@ namespace Tests.Part021
                         string type = request.TryGetString("MessageType");
                         NSDictionary answer = Dict("MessageType", "Result", "Number", 0);
                         if (type == "ListDevices")
-                            answer = Dict("DeviceList", new NSArray(Dict("DeviceID", 1, "Properties",
-                                Dict("DeviceID", 1, "SerialNumber", Udid, "LocationID", 0L, "ProductID", 0x12A8))));
+                            lock (plugged)
+                                answer = Dict("DeviceList", new NSArray(plugged.Keys.Select(u => (object)Attached(u)).ToArray()));
                         else if (type == "ReadPairRecord")
                             answer = Dict("PairRecordData", PairRecord.ToPList(true).GetBytes(NSPropertyListFormat.Xml));
                         else if (type == "ReadBUID")
                             answer = Dict("BUID", PairRecord.SystemBUID);
                         else if (type == "SavePairRecord")
                             SavedPairRecord = request.TryGetValue<byte[]>("PairRecordData", null);
-                        Send(stream, header, answer);
                         if (type == "Listen")
                         {
-                            string[] udids = { Udid, ListenUdid };
-                            ManualResetEvent[] leave = { Restarted, Unplug };
-                            for (int i = 0; i < 2; i++)
-                                Send(stream, header, Dict("MessageType", "Attached", "DeviceID", i + 1, "Properties",
-                                    Dict("DeviceID", i + 1, "SerialNumber", udids[i], "LocationID", 0L, "ProductID", 0x12A8)));
-                            for (int left = 0; left < 2; Thread.Sleep(50))
+                            lock (plugged)
                             {
-                                if (client.Client.Poll(0, SelectMode.SelectRead) && client.Available == 0)
-                                    return; // the listener has stopped
-                                for (int i = 0; i < 2; i++)
-                                    if (leave[i] != null && leave[i].WaitOne(0))
-                                    {
-                                        Send(stream, header, Dict("MessageType", "Detached", "DeviceID", i + 1));
-                                        leave[i] = null;
-                                        left++;
-                                    }
+                                Send(stream, header, answer);
+                                foreach (string udid in plugged.Keys)
+                                    Send(stream, header, Attached(udid));
+                                listeners[stream] = header;
                             }
+                            while (!(client.Client.Poll(100000, SelectMode.SelectRead) && client.Available == 0))
+                            {
+                            }
+                            lock (plugged)
+                                listeners.Remove(stream); // the listener has stopped
+                            return;
                         }
+                        Send(stream, header, answer);
                         if (type == "Connect")
                         {
                             int port = (ushort)IPAddress.NetworkToHostOrder((short)request.TryGetValue("PortNumber", 0));
+                            string udid;
+                            lock (plugged)
+                                udid = udids[request.TryGetValue("DeviceID", 1) - 1];
                             if (port == LockdownClient.LockdownPort || port == RelayPort)
-                                ServeLockdown(stream);
+                                ServeLockdown(stream, udid);
                             else
                                 ServeAfc(stream);
                             return;
@@ -153,7 +235,7 @@ namespace Tests.Part021
             stream.Write(payload, 0, payload.Length);
         }
 
-        private void ServeLockdown(Stream stream)
+        private void ServeLockdown(Stream stream, string udid)
         {
             byte[] length;
             while ((length = Read(stream, 4)) != null)
@@ -162,7 +244,7 @@ namespace Tests.Part021
                 string name = request.TryGetString("Request");
                 lock (LockdownLog)
                     LockdownLog.Add(name + (stream is SslStream ? " (ssl)" : ""));
-                NSDictionary answer = Lockdown(request) ?? new NSDictionary();
+                NSDictionary answer = (Lockdown != null ? Lockdown(request) : Answer(udid, request)) ?? new NSDictionary();
                 answer["Request"] = name;
                 byte[] payload = answer.GetBytes(NSPropertyListFormat.Xml);
                 stream.Write(BEBitConverter.GetBytes((uint)payload.Length), 0, 4);

@@ -159,8 +159,9 @@ namespace Tests.Part002
 
 		/// <summary>
 		/// Job 2: an iPhone plugged in (the phone stand-in behind usbmuxd, its USB device announced
-		/// through the launcher) is connected into a slot when a page is entered, and the window is
-		/// told its name and its state; unplugged, it is gone and the window is told the count 0.
+		/// through the launcher) is listed, and connected into a slot when a page is entered: the
+		/// window is told its name and its state; unplugged, it is gone and the window is told the
+		/// count 0.
 		/// </summary>
 		[Fact]
 		public void APluggediPhoneIsConnectedWithItsNameThenUnpluggedAndGone ()
@@ -170,8 +171,13 @@ namespace Tests.Part002
 			using (IPhonePeer phone = new IPhonePeer ()) {
 				phone.Plug ("00008020-000A", IPhonePeer.Dict ("DeviceName", "Ann's iPhone", "ProductType", "iPhone10,3", "ProductVersion", "12.4"));
 				Start ();
-				Act ("enterTransModePage:restore: kTransMode_Phone kRestoreMode_FromMobileTrans", "enterTransModePage:restore: ->");
-				string connect = Act ("@plug " + usb, "didChangeState: 3]");
+				Act ("@plug " + usb, "@plug ->");
+				// The hub's scan runs on its own thread: the phone is listed once the scan has found it.
+				string list = string.Empty;
+				for (int i = 0; i < 100 && !list.Contains ("\"ID\":\"1\"}]"); i++, Thread.Sleep (100))
+					list = Act ("getDevices", "getDevices ->");
+				Assert.Contains ("\"ID\":\"1\"}]", list);
+				string connect = Act ("enterTransModePage:restore: kTransMode_Phone kRestoreMode_FromMobileTrans", "didChangeState: 3]");
 				Assert.Contains ("didChangeName: \"Ann's iPhone\"]", connect);
 				Assert.Contains ("currentDeviceInfo -> \" iPhone 10 (12.4)\\n\"", Act ("currentDeviceInfo", "currentDeviceInfo ->"));
 				Act ("@unplug " + usb, "[Transface mobileDidChangeConnectCount: 0]");

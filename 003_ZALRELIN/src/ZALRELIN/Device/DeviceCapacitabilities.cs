@@ -26,11 +26,13 @@ namespace ZALRELIN.Device
         CanSyncBookmark = 1L << 12,
         CanSyncApps = Application,
         CanSyncMusic = Music,
-        Image = 1L << 15,
+        // The Symbian device's other version names: its images are the photos, its PIM content
+        // (the PC Suite's content access) the contacts and text messages.
+        Image = Photo,
         SIM = 1L << 16,
         CallGeneration = 1L << 17,
         Converting = 1L << 18,
-        PIM = 1L << 19,
+        PIM = Contact | Sms,
         Jpg = 1L << 20,
         H263 = 1L << 21,
         JavaApp = 1L << 22,

@@ -29,6 +29,7 @@ namespace ZALRELIN.Device
         // Names other versions' files give the members above.
         Load = Read, ReadOnly = Read, ReadSync = Read, ReadSupported = Read, ReadOnlySync = Read,
         ReadAll = Read, ReadFromPhone = Read, SyncLoad = Read, ReadRequiredLoad = Read, Info = Read,
+        Picture = Read, NotifyBeforeSync = Read, NotifyAfterSync = Write,
         Save = Write, WriteSupported = Write, WriteToPhone = Write, SyncSave = Write,
         ReadAndWrite = ReadWrite, Both = ReadWrite, ReadWriteSync = ReadWrite, All = ReadWrite,
         Full = ReadWrite,
@@ -36,8 +37,8 @@ namespace ZALRELIN.Device
         // Members only other versions' files name.
         Add = 0x4, AddOrUpdate = 0x8, Remove = 0x10, ClearAll = 0x20, MobileModify = 0x40, Changed = 0x80,
         Incremental = 0x100, AutoSync = 0x200, Count = 0x400, FileOperation = 0x800, Force = 0x1000,
-        Mobile = 0x2000, NonAsynch = 0x4000, NotifyAfterSync = 0x8000, NotifyBeforeSync = 0x10000,
-        Reload = 0x20000, Music = 0x40000, Picture = 0x80000, SupportExportMedia = 0x100000,
+        Mobile = 0x2000, NonAsynch = 0x4000,
+        Reload = 0x20000, Music = 0x40000, SupportExportMedia = 0x100000,
         SupportImportMedia = 0x200000,
     }
 

@@ -95,9 +95,12 @@ namespace ZALRELIN.Device.Symbian
             get { return syncVersion; }
         }
 
+        /// <summary>
+        /// The contacts are read and, through Contact's save, written.
+        /// </summary>
         public MobileSyncSupports SyncSupports
         {
-            get { return MobileSyncSupports.SyncLoad; }
+            get { return MobileSyncSupports.SyncLoad | MobileSyncSupports.SyncSave; }
         }
 
         /// <summary>
@@ -163,13 +166,41 @@ namespace ZALRELIN.Device.Symbian
         }
     }
 
-    internal class ContactList : DataItemList<Contact, IContact>, IContactList
+    internal class ContactList : DataItemList<Contact, IContact>, IContactList, IMobileSync
     {
         private ContactManager owner;
 
         public ContactList(ContactManager owner)
         {
             this.owner = owner;
+        }
+
+        /// <summary>
+        /// Each contact is saved by itself (Contact.Save); the list is loaded by its manager.
+        /// </summary>
+        public MobileSyncMethods SupportSyncMethods
+        {
+            get { return MobileSyncMethods.Item; }
+        }
+
+        public SyncState SyncState
+        {
+            get { return owner.SyncState; }
+        }
+
+        public MobileSyncSupports SyncSupports
+        {
+            get { return owner.SyncSupports; }
+        }
+
+        public IAsyncTask Load(SyncCompletedHandler completed = null, object userState = null)
+        {
+            return owner.Load(completed, userState);
+        }
+
+        public IAsyncTask Save(SyncCompletedHandler completed = null, object userState = null)
+        {
+            return null;
         }
 
         /// <summary>

@@ -18,6 +18,14 @@ namespace ZALRELIN.Device.Symbian
             OSPlatform = MobilePlatformID.Symbian;
         }
 
+        /// <summary>
+        /// As a USB device's: the status its USB connection's base info reads off the device.
+        /// </summary>
+        public override DeviceNodeStatus ExpectInterfaceStatus
+        {
+            get { return ((IUSBDeviceBaseInfo)baseInfo).ExpectInterfaceStatus; }
+        }
+
         public override IAsyncTask Load(SyncCompletedHandler callback, object userState)
         {
             SyncState = SyncState.Loading;

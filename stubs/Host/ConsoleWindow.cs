@@ -1,7 +1,8 @@
 // Stands in for the window framework's Transface: a console. It prints each message the program
 // sends the window, and each line typed on standard input is one user action, sent to the
 // window's delegate as "selector arg …" (plain text, numbers, YES/NO, enum names, and
-// dictionaries or arrays as JSON). A line "@answer CODE" answers the open alert or modal window;
+// dictionaries or arrays as JSON). A line "@answer CODE" answers the open alert, modal window or
+// sheet (whose status the window then reads as CODE);
 // "@plug {…}" and "@unplug {…}" plug a USB device in and out (see Plug).
 // The end of the input closes the program.
 using System;
@@ -20,6 +21,7 @@ namespace Host
 	{
 		IntPtr windowDelegate;
 		IntPtr collectDelegate;
+		int sheetCode;
 
 		public ConsoleWindow () : base (typeof (Transface))
 		{
@@ -35,6 +37,8 @@ namespace Host
 				windowDelegate = (IntPtr) args [0];
 			else if (selector == "setCollectDelegate:")
 				collectDelegate = (IntPtr) args [0];
+			else if (selector == "trialLimitWindowReturnStatus")
+				return sheetCode;
 			return base.Answer (selector, args);
 		}
 
@@ -57,7 +61,8 @@ namespace Host
 		/// <summary>
 		/// "@plug {…}" or "@unplug {…}": a USB device plugged in or out, announced through the USB
 		/// watcher with the properties the native watcher reports (locationID, USB Product Name, USB
-		/// Serial Number, idVendor, idProduct as text, DeviceInterface: its interfaces' numbers).
+		/// Serial Number, idVendor, idProduct as text, DeviceInterface: its interfaces' numbers; for
+		/// a Nokia phone, Folder: its folder for the PC Suite's stand-in).
 		/// </summary>
 		static void Plug (string selector, List<string> tokens)
 		{
@@ -72,11 +77,31 @@ namespace Host
 				return;
 			}
 			try {
+				PlugNokia (properties, selector == "@plug");
 				USBNotifier.Announce (properties, selector == "@plug");
 				Say (selector + " -> done");
 			} catch (Exception e) {
 				Say ("error: " + selector + ": " + e);
 			}
+		}
+
+		/// <summary>
+		/// A Nokia phone (vendor 1057) is plugged into the PC Suite's stand-in as well, with its
+		/// folder: "Folder" on the line, else Nokia/SERIAL in the home folder.
+		/// </summary>
+		static void PlugNokia (NSDictionary properties, bool plugged)
+		{
+			Func<string, string> text = key => {
+				NSObject value = properties.ObjectForKey (new NSString (key));
+				return value == null ? null : value.ToString ();
+			};
+			if (text ("idVendor") != "1057")
+				return;
+			string serial = text ("USB Serial Number");
+			if (plugged)
+				PCSuite.StandIn.Phones.Plug (serial, text ("USB Product Name"), text ("Folder") ?? System.IO.Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), "Nokia", serial));
+			else
+				PCSuite.StandIn.Phones.Unplug (serial);
 		}
 
 		/// <summary>Sends one typed action to the delegate that answers its selector and prints the answer.</summary>
@@ -95,8 +120,16 @@ namespace Host
 					Say ("refused: @answer takes one number, the code of the button");
 					return;
 				}
-				NSApplication.SharedApplication.StopModalWithCode (code);
+				// A sheet open on the modal window is answered by its button: it closes, and the
+				// window reads the code as the sheet's status.
+				NSWindow modal = NSApplication.SharedApplication.ModalWindow;
+				NSWindow sheet = modal == null ? null : modal.AttachedSheet;
 				Say ("@answer -> " + code);
+				if (sheet != null) {
+					sheetCode = code;
+					sheet.Close ();
+				} else
+					NSApplication.SharedApplication.StopModalWithCode (code);
 				return;
 			}
 			if (selector == "@plug" || selector == "@unplug") {

@@ -445,13 +445,19 @@ int CONAFindBegin(void *fs, int options, void **find, const wchar16 *targetPath)
         if (nd) qsort(folders, nd, sizeof(char *), byName);
         *find = newHandle(H_FIND, h->phone);
         Handle *f = handle(*find, H_FIND);
-        f->path = path;
-        f->names = malloc((nf + nd + 1) * sizeof(char *));
-        if (nf) memcpy(f->names, files, nf * sizeof(char *));
-        if (nd) memcpy(f->names + nf, folders, nd * sizeof(char *));
-        f->count = nf + nd;
-        f->files = nf;
-        f->nextFolder = nf;
+        char **names = malloc((nf + nd + 1) * sizeof(char *));
+        if (nf) memcpy(names, files, nf * sizeof(char *));
+        if (nd) memcpy(names + nf, folders, nd * sizeof(char *));
+        if (f) {
+            f->path = path;
+            f->names = names;
+            f->count = nf + nd;
+            f->files = f->nextFolder = nf;
+        } else {   /* no handle left */
+            for (int i = 0; i < nf + nd; i++) free(names[i]);
+            free(names); free(path);
+            d = NULL;
+        }
         free(files); free(folders);
     } else free(path);
     UNLOCK;

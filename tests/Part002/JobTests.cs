@@ -17,7 +17,7 @@ namespace Tests.Part002
 	/// Each test runs the program in a folder of its own: HOME (the backups, the iTunes folders)
 	/// and the program's folder (Config.ini beside the program: links to the launcher's files).
 	/// </summary>
-	public class JobTests : IDisposable
+	public partial class JobTests : IDisposable
 	{
 		readonly string home = Path.Combine (Path.GetTempPath (), "part002-" + Guid.NewGuid ().ToString ("N"));
 		readonly StringBuilder output = new StringBuilder ();
@@ -55,17 +55,18 @@ namespace Tests.Part002
 			p.BeginOutputReadLine ();
 		}
 
-		/// <summary>Sends one user action and waits until the window has been sent the given text since.</summary>
-		string Act (string line, string waitFor)
+		/// <summary>Sends one user action and waits until the window has been sent each given text since.</summary>
+		string Act (string line, params string [] waitFor)
 		{
 			lock (output) {
 				int from = output.Length;
 				p.StandardInput.WriteLine (line);
 				DateTime end = DateTime.Now.AddSeconds (30);
-				while (output.ToString ().IndexOf (waitFor, from, StringComparison.Ordinal) < 0) {
-					Assert.True (DateTime.Now < end, output.ToString ());
-					Monitor.Wait (output, TimeSpan.FromSeconds (1));
-				}
+				foreach (string text in waitFor)
+					while (output.ToString ().IndexOf (text, from, StringComparison.Ordinal) < 0) {
+						Assert.True (DateTime.Now < end, output.ToString ());
+						Monitor.Wait (output, TimeSpan.FromSeconds (1));
+					}
 				return output.ToString ().Substring (from);
 			}
 		}

@@ -26,6 +26,9 @@ namespace Tests.Part023
 
         public iTunesBackupTests() { Directory.CreateDirectory(dir); }
 
+        /// <summary>For a backup folder of another test's (see WriteBackup).</summary>
+        internal iTunesBackupTests(string dir) { this.dir = dir; Directory.CreateDirectory(dir); }
+
         public void Dispose() { Directory.Delete(dir, true); }
 
         private static void Str(Stream s, string v)
@@ -213,7 +216,7 @@ namespace Tests.Part023
             dict.Save(Path.Combine(dir, name), NSPropertyListFormat.Binary);
         }
 
-        private void WriteBackup()
+        internal void WriteBackup()
         {
             WritePlist("Info.plist", new NSDictionary { { "Display Name", "Ann's iPhone" }, { "IMEI", "01 234567 890123 4" }, { "iTunes Version", "12.0" } });
             WritePlist("Status.plist", new NSDictionary { { "Date", new DateTime(2014, 5, 1, 8, 0, 0, DateTimeKind.Utc) }, { "UUID", "udid" }, { "Is Full-Backup", true } });

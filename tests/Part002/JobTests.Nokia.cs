@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using OneDriveService;
 using Xunit;
 
 namespace Tests.Part002
@@ -141,6 +142,34 @@ namespace Tests.Part002
 			Act ("@answer 1", "[Transface transferStateDidChanged: 2]");
 			Act ("endTransfer", "startTransfer ->");
 			Assert.Equal (new [] { "1 2 Ann", "1 2 Bob Stone" }, Names (target));
+		}
+
+		/// <summary>
+		/// Job 5: a Nokia phone restored from a OneDrive account, the account service's stand-in at
+		/// the address Config.ini gives. A token the service refuses leaves no contacts to restore
+		/// and the program goes on; the account's token has its two contacts counted against the
+		/// phone and brought by the trial; no token clears the source, so nothing is loaded.
+		/// </summary>
+		[Fact]
+		public void ANokiaPhoneIsRestoredFromAOneDriveAccount ()
+		{
+			string target = Nokia ("NOKIA3", 0);
+			string contacts = Path.Combine (home, "contacts.json");
+			File.WriteAllText (contacts, "[{\"first_name\":\"Ann\",\"last_name\":\"Lee\",\"phones\":{\"mobile\":\"07700 900123\"}},{\"first_name\":\"Bo\"}]");
+			using (AccountService service = new AccountService ("t0k3n", contacts)) {
+				File.WriteAllText (Path.Combine (App, "Config.ini"), "[OneDrive]\nApiUrl=" + service.Address + "\n");
+				Start ();
+				Act (Plug ("3", "NOKIA3"), "@plug ->");
+				Act ("enterTransModePage:restore: kTransMode_Restore kRestoreMode_FromOneDriver", "[Transface mobile: 1 didChangeState: 3]");
+				Act ("changeoneDriveBackup: expired", "[Transface content: 1 didChangeItemCount: 0]", "[Transface setTransferEnabled: NO]");
+				Act ("changeoneDriveBackup: t0k3n", "[Transface content: 1 didChangeItemCount: 2]", "[Transface setTransferEnabled: YES]");
+				Assert.Contains ("[Transface initializeTrialLimit: [\"Ann Lee\",\"Bo\"]]", Act ("startTransfer", "[Transface trialLimitWindow]"));
+				Act ("@answer 1", "[Transface transferStateDidChanged: 2]");
+				Act ("endTransfer", "startTransfer ->");
+				Assert.Equal (new [] { "1 2 Ann", "1 2 Bo" }, Names (target));
+				Act ("changeoneDriveBackup: \"\"", "[Transface content: 1 didChangeState: 0]", "[Transface setTransferEnabled: NO]");
+				Assert.DoesNotContain ("[Transface content: 1 didChangeState: 1]", Act ("currentDeviceInfo", "currentDeviceInfo ->"));
+			}
 		}
 	}
 }

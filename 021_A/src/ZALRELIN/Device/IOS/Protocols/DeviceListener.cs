@@ -103,10 +103,10 @@ namespace ZALRELIN.Device.IOS.Protocols
                     }
                     WaitAsyncTask task = new WaitAsyncTask();
                     AsyncTask monitor = AsyncTask.NewTask<WaitAsyncTask>("usbmuxd monitor", DoMonitor, task, null, null);
-                    monitor.StartInThread();
-                    // monitorTask is assigned only after StartInThread. DoMonitor's finally block
-                    // can clear it again if the first listen fails quickly.
+                    // monitorTask is assigned before the monitor starts, so DoMonitor's finally
+                    // block clears it again when the first listen fails, however quickly.
                     monitorTask = monitor;
+                    monitor.StartInThread();
                     if (parentTask != null)
                     {
                         // This waits for DoMonitor's first listen attempt to report through
@@ -133,9 +133,6 @@ namespace ZALRELIN.Device.IOS.Protocols
 
         public static bool Stop()
         {
-            // Closing the shared socket first makes a blocking receive in get_next_event fail. The
-            // monitor loop can then see the cancellation and leave.
-            socket.Close();
             AsyncTask task = monitorTask;
             if (task != null)
             {
@@ -143,6 +140,14 @@ namespace ZALRELIN.Device.IOS.Protocols
                 // case.
                 monitorTask = null;
                 task.Cancel();
+            }
+            // Closing the shared socket once the monitor is cancelled makes a blocking receive in
+            // get_next_event fail. The monitor loop then sees the cancellation and leaves, and
+            // Stop waits for it: a Start that follows has the socket and the device list alone.
+            socket.Close();
+            if (task != null)
+            {
+                task.AsyncWaitHandle.WaitOne();
             }
 
             return task != null;

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.Backup
     /// Device details of one phone held in a backup, loaded from and saved to DeviceInfo.list in
     /// the backup archive.
     /// </summary>
-    internal class DeviceInfo : DeviceInfoContent, IDeviceInfo, IMobileAssignable, IMobileWriteSync, IBackupDeviceInfo
+    internal class DeviceInfo : DeviceInfoContent, IDeviceInfo, IMobileAssignable, IMobileReadSync, IMobileWriteSync, IBackupDeviceInfo
     {
         private const string DeviceInfoListFileName = "DeviceInfo.list";
 

@@ -29,6 +29,7 @@ namespace MobileTrans
         string defaultPhoneImage;
         string defaultAndroidImage;
 		private static object uiLock = new Object();
+        private readonly object statLock = new object();
         List<string> usedDeviceIds;
         public UI.Transface transUI;
         public DeviceTypes deviceType;
@@ -601,7 +602,10 @@ namespace MobileTrans
 					});
 
                     TaskFactory taskFactory = new TaskFactory();
-                    taskFactory.StartNew(() =>
+                    // The source's and the destination's loads each start a count; the counts run
+                    // one at a time, as a device's managers (made on first use) and the items are
+                    // not read by two threads at once.
+                    taskFactory.StartNew(() => { lock (statLock)
                     {
                         // Only iOS 8 sources go through the encrypted-backup check before contacts
                         // and SMS are counted. With a zero flag and no forced reload they load at
@@ -636,7 +640,7 @@ namespace MobileTrans
                         stPhoto.LoadStat(sourceDevice, destDevice, forceReload);
                         stMusic.LoadStat(sourceDevice, destDevice, forceReload);
                         stVideo.LoadStat(sourceDevice, destDevice, forceReload);
-                    });
+                    }});
                 }
                 else
                 {

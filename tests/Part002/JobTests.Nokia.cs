@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using OneDriveService;
 using Xunit;
 
@@ -55,9 +56,13 @@ namespace Tests.Part002
 			Start ();
 			Act (Plug ("2", "NOKIA2"), "@plug ->");
 			Act (Plug ("1", "NOKIA1"), "@plug ->");
-			string page = Act ("enterTransModePage:restore: kTransMode_Phone kRestoreMode_FromMobileTrans", "[Transface content: 1 didChangeItemCount: 6]",
-				"[Transface content: 2 didChangeItemCount: 1]", "[Transface content: 16 didChangeItemCount: 1]", "[Transface setTransferEnabled: YES]");
-			Assert.Contains ("[Transface content: 2 didChangeState: 4]", page);
+			// The hub's scan runs on its own thread: the page is entered once it has listed both phones.
+			string list = string.Empty;
+			for (int i = 0; i < 100 && !(list.Contains ("\"ID\":\"1\"}") && list.Contains ("\"ID\":\"2\"}")); i++, Thread.Sleep (100))
+				list = Act ("getDevices", "getDevices ->");
+			Act ("enterTransModePage:restore: kTransMode_Phone kRestoreMode_FromMobileTrans", "[Transface content: 1 didChangeItemCount: 6]",
+				"[Transface content: 2 didChangeItemCount: 1]", "[Transface content: 2 didChangeState: 4]", "[Transface content: 16 didChangeItemCount: 1]",
+				"[Transface setTransferEnabled: YES]");
 			Act ("setContent:isTransfer: kTransferContent_Contacts YES", "setContent:isTransfer: ->");
 			Act ("setClearDestination: YES", "[Transface clearDataAlert:");
 			Act ("@answer 1", "[Transface destionationDidChangeClearState: YES]");
@@ -87,7 +92,8 @@ namespace Tests.Part002
 				"[Transface content: 2 didChangeItemCount: 1]", "[Transface content: 16 didChangeItemCount: 1]", "[Transface setTransferEnabled: YES]");
 			Act ("setContent:isTransfer: kTransferContent_SMS YES", "setContent:isTransfer: ->");
 			Act ("setContent:isTransfer: kTransferContent_Picture YES", "setContent:isTransfer: ->");
-			Act ("startTransfer", "[Transface transferDidStart]");
+			// Stopped once the copy runs (its first group transferring), not while it is still queued.
+			Act ("startTransfer", "[Transface group: 1 didChangeState: 1]");
 			Act ("cancelTransfer", "[Transface commonAlert:");
 			Act ("@answer 1", "[Transface transferStateDidChanged: 6]");
 			// The stopped backup is gone; a new one takes the destination's place.

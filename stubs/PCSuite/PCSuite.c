@@ -136,6 +136,16 @@ static Handle *handle(void *h, int kind)
     return r && (kind == H_DM || phones[r->phone].plugged) ? r : NULL;
 }
 
+/* Closes a handle of the given kind. */
+static int freeHandle(void *h, int kind)
+{
+    LOCK;
+    Handle *r = slot(h, kind);
+    if (r) r->kind = H_FREE;
+    UNLOCK;
+    return r ? OK : ERR_FAILED;
+}
+
 static void *newHandle(int kind, int phone)
 {
     for (int i = 0; i < 1024; i++)
@@ -220,14 +230,7 @@ int CONAOpenDM(void **dm)
     return *dm ? OK : ERR_FAILED;
 }
 
-int CONACloseDM(void *dm)
-{
-    LOCK;
-    Handle *h = slot(dm, H_DM);
-    if (h) h->kind = H_FREE;
-    UNLOCK;
-    return h ? OK : ERR_FAILED;
-}
+int CONACloseDM(void *dm) { return freeHandle(dm, H_DM); }
 
 int CONARefreshDeviceList(void *dm, int options) { return OK; }
 
@@ -351,14 +354,7 @@ int CONAOpenFS(const wchar16 *serial, int *media, void **fs, int *deviceId)
     return *fs ? OK : ERR_NOT_FOUND;
 }
 
-int CONACloseFS(void *fs)
-{
-    LOCK;
-    Handle *h = slot(fs, H_FS);
-    if (h) h->kind = H_FREE;
-    UNLOCK;
-    return h ? OK : ERR_FAILED;
-}
+int CONACloseFS(void *fs) { return freeHandle(fs, H_FS); }
 
 static char *localPath(int phone, const wchar16 *folder, const wchar16 *name)
 {
@@ -688,14 +684,7 @@ int DAOpenCA(const wchar16 *serial, int *media, int target, void **ca)
     return *ca ? OK : ERR_NOT_FOUND;
 }
 
-int DACloseCA(void *ca)
-{
-    LOCK;
-    Handle *h = slot(ca, H_CA);
-    if (h) h->kind = H_FREE;
-    UNLOCK;
-    return h ? OK : ERR_FAILED;
-}
+int DACloseCA(void *ca) { return freeHandle(ca, H_CA); }
 
 int CARegisterNotifyCallback(void *ca, int state, CANotify callback)
 {

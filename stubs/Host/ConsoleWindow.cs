@@ -62,7 +62,9 @@ namespace Host
 		/// "@plug {…}" or "@unplug {…}": a USB device plugged in or out, announced through the USB
 		/// watcher with the properties the native watcher reports (locationID, USB Product Name, USB
 		/// Serial Number, idVendor, idProduct as text, DeviceInterface: its interfaces' numbers; for
-		/// a Nokia phone, Folder: its folder for the PC Suite's stand-in).
+		/// a Windows phone, USB Address, USB Vendor Name and Folder: its device number, maker and
+		/// folder for the MTP phone's stand-in; for a Nokia phone, Folder: its folder for the PC
+		/// Suite's stand-in).
 		/// </summary>
 		static void Plug (string selector, List<string> tokens)
 		{
@@ -77,12 +79,43 @@ namespace Host
 				return;
 			}
 			try {
-				PlugNokia (properties, selector == "@plug");
+				if (!PlugWindowsPhone (properties, selector == "@plug"))
+					PlugNokia (properties, selector == "@plug");
 				USBNotifier.Announce (properties, selector == "@plug");
 				Say (selector + " -> done");
 			} catch (Exception e) {
 				Say ("error: " + selector + ": " + e);
 			}
+		}
+
+		/// <summary>A property as text (a number as its digits), null when missing.</summary>
+		static string Text (NSDictionary properties, string key)
+		{
+			NSObject value = properties.ObjectForKey (new NSString (key));
+			return value == null ? null : value.ToString ();
+		}
+
+		/// <summary>
+		/// A Windows phone (an interface of class, subclass and protocol 255) is plugged into the MTP
+		/// phone's stand-in as well, with its USB numbers (device number "USB Address", else -1, which
+		/// no device number matches) and folder: "Folder" on the line, else WinPhone/SERIAL in the home
+		/// folder; unplugged by its serial number. False for another device.
+		/// </summary>
+		static bool PlugWindowsPhone (NSDictionary properties, bool plugged)
+		{
+			string serial = Text (properties, "USB Serial Number");
+			if (!plugged)
+				return MTP.StandIn.Phones.Unplug (serial);
+			NSArray interfaces = properties.ObjectForKey (new NSString ("DeviceInterface")) as NSArray;
+			bool windowsPhone = false;
+			for (uint i = 0; interfaces != null && i < interfaces.Count; i++) {
+				NSDictionary face = Runtime.GetNSObject (interfaces.ValueAt (i)) as NSDictionary;
+				windowsPhone |= face != null && Text (face, "bInterfaceClass") == "255" && Text (face, "bInterfaceSubClass") == "255" && Text (face, "bInterfaceProtocol") == "255";
+			}
+			if (windowsPhone)
+				MTP.StandIn.Phones.Plug (int.Parse (Text (properties, "idVendor")), int.Parse (Text (properties, "idProduct")), uint.Parse (Text (properties, "locationID")), int.Parse (Text (properties, "USB Address") ?? "-1"),
+					serial, Text (properties, "USB Vendor Name"), Text (properties, "USB Product Name"), Text (properties, "Folder") ?? System.IO.Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), "WinPhone", serial));
+			return windowsPhone;
 		}
 
 		/// <summary>
@@ -91,15 +124,11 @@ namespace Host
 		/// </summary>
 		static void PlugNokia (NSDictionary properties, bool plugged)
 		{
-			Func<string, string> text = key => {
-				NSObject value = properties.ObjectForKey (new NSString (key));
-				return value == null ? null : value.ToString ();
-			};
-			if (text ("idVendor") != "1057")
+			if (Text (properties, "idVendor") != "1057")
 				return;
-			string serial = text ("USB Serial Number");
+			string serial = Text (properties, "USB Serial Number");
 			if (plugged)
-				PCSuite.StandIn.Phones.Plug (serial, text ("USB Product Name"), text ("Folder") ?? System.IO.Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), "Nokia", serial));
+				PCSuite.StandIn.Phones.Plug (serial, Text (properties, "USB Product Name"), Text (properties, "Folder") ?? System.IO.Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), "Nokia", serial));
 			else
 				PCSuite.StandIn.Phones.Unplug (serial);
 		}

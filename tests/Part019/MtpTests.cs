@@ -15,7 +15,7 @@ namespace Tests.Part019
             return method.Invoke(null, args);
         }
 
-        // Opening goes through Debian's libmtp (mapped by 019_A.dll.config): with no phone attached
+        // Opening goes through the MTP phone's stand-in (mapped by 019_A.dll.config): with no phone plugged
         // the id is not among the detected devices, and a malformed id is refused before detection.
         [Fact]
         public void CreateDevice_WithoutThatPhone_GivesNull()

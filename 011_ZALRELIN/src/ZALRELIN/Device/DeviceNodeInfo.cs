@@ -62,7 +62,8 @@ namespace ZALRELIN.Device
                     this.parentId = DeviceHelper.GetParentId(id);
                     this.portNum = DeviceHelper.GetDeviceNodePortNum(id);
                     DeviceHelper.USB_DEVICE_NODE_INFO info;
-                    if (DeviceHelper.GetDeviceNodeInfo(parentId, this.portNum, out info))
+                    // A device that the USB watcher reported hangs from no hub: it is found by its own id.
+                    if (DeviceHelper.GetDeviceNodeInfo(parentId, this.portNum, out info) || DeviceHelper.GetDeviceNodeInfo(id, out info))
                     {
                         // Each field from the node query is taken only when it is non-zero or
                         // non-empty, so an earlier value survives a blank reading.

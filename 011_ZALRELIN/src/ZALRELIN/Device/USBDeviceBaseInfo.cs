@@ -74,7 +74,7 @@ namespace ZALRELIN.Device
                     DeviceHelper.USB_DEVICE_NODE_INFO usbNode;
 
                     //调用一次DeviceHelper.GetDeviceNodeInfo初始化InterfaceDescInfo
-                    if (DeviceHelper.GetDeviceNodeInfo(busNode.ParentId, busNode.PortNum, out usbNode) &&
+                    if ((DeviceHelper.GetDeviceNodeInfo(busNode.ParentId, busNode.PortNum, out usbNode) || DeviceHelper.GetDeviceNodeInfo(busNode.Id, out usbNode)) &&
                         usbNode.Interfaces != null)
                     {
                         bool isAndroidDevice = Enum.IsDefined(typeof(AndroidVenderIds), busNode.VID);
@@ -405,7 +405,8 @@ namespace ZALRELIN.Device
 
                     //先找子设备的期望接口
                     this.deviceNode.Children.Update();
-                    deviceNode = this.deviceNode.Children.Find(classId, subClassId, protId, true);
+                    // A device that the USB watcher reported holds its interfaces in its own node.
+                    deviceNode = this.deviceNode.Children.Find(classId, subClassId, protId, true) ?? (ContainsExpertInterface() ? this.deviceNode : null);
                 }
             }
 

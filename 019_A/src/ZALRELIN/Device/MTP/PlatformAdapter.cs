@@ -263,12 +263,17 @@ namespace ZALRELIN.Device.MTP
         public static void FreeMtpDevice(MtpDevice device)
         {
             Loger.WriteLine(string.Format("Free Mtp Device  on map {0}", device.DeviceID), LogLevel.Error);
-            // This only removes the entry from the map. The native device stays unreleased, and
-            // later calls for this id will open it again.
+            // This only removes the entry from the map (CloseDevice releases the native device),
+            // and later calls for this id will open it again.
             mOpenRawDeviceMap.Remove(device.DeviceID);
         }
         public static void CloseDevice(MtpDevice device)
         {
+            LibMtpdevice opened;
+            if (mOpenRawDeviceMap.TryGetValue(device.DeviceID, out opened))
+            {
+                LibMtpApi.LIBMTP_Release_Device(ref opened.mtpdevice);
+            }
         }
 
         //***********************************************************************

@@ -212,12 +212,10 @@ namespace ZALRELIN.Device.WinPhone
             throw new NotSupportedException();
         }
 
-        /// <summary>
-        /// Unlike Put and Save, the task is returned unstarted; the caller must start it.
-        /// </summary>
         public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
         {
             var task = new AsyncTask(OnReadWork, storage, completed, userState);
+            task.Start();
             return task;
         }
 

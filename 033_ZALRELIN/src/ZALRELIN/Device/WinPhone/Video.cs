@@ -172,6 +172,7 @@ namespace ZALRELIN.Device.WinPhone
         public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
         {
             AsyncTask task = new AsyncTask(new AsyncTaskWorkCallback(this.OnReadWork), storage, completed, userState);
+            task.Start();
             return task;
         }
         private bool OnReadWork(AsyncTask task, object userState)

@@ -47,6 +47,7 @@ namespace ZALRELIN.Device.WinPhone
             connection.DisConnected += (sender, e) => Raise(DisConnected, e);
             connection.BeginConnected += (sender, e) => Raise(BeginConnected, e);
             connection.EndConnected += (sender, e) => Raise(EndConnected, e);
+            connection.Losted += (sender, e) => DisConnect();
         }
 
         /// <summary>
@@ -128,8 +129,17 @@ namespace ZALRELIN.Device.WinPhone
             return task.WaitDone();
         }
 
+        /// <summary>
+        /// Releases the phone's MTP device (the phone unplugged does this too), so that the phone
+        /// plugged in again opens its own.
+        /// </summary>
         public bool DisConnect()
         {
+            if (mtpDevice != null)
+            {
+                MtpDeviceHelper.CloseMtpDevice(mtpDevice);
+                mtpDevice = null;
+            }
             return true;
         }
 

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.WinPhone
     /// Device details for a Windows phone on MTP. Name and serial come from the connection at
     /// construction; manufacturer, model and alias are filled only by a load.
     /// </summary>
-    internal class DeviceInfo : DeviceInfoField, IDeviceInfo
+    internal class DeviceInfo : DeviceInfoField, IDeviceInfo, IMobileReadSync
     {
         private WinPhoneBackupDevice device;
 
@@ -92,7 +92,11 @@ namespace ZALRELIN.Device.WinPhone
 
         public DeviceNodeStatus ExpectInterfaceStatus
         {
-            get { return DeviceNodeStatus.Unknown; }
+            get
+            {
+                IUSBDeviceBaseInfo usbInfo = device.Connection.DeviceInfo as IUSBDeviceBaseInfo;
+                return usbInfo != null ? usbInfo.ExpectInterfaceStatus : DeviceNodeStatus.Unknown;
+            }
         }
 
         public DeviceDriverInstallState DriverInstallState { get; set; }

@@ -45,7 +45,7 @@ namespace Tests.Part002
 		/// <summary>
 		/// Job 4: a Windows phone backed up. Its photos, songs and video are counted on the backup
 		/// page and the backup holds them; unplugged, the phone leaves, and plugged in again it is
-		/// connected again; the restore page lists the backup and counts its photos against a Nokia
+		/// connected and read again; the restore page lists the backup and counts its photos against a Nokia
 		/// phone (which takes no music or video).
 		/// </summary>
 		[Fact]
@@ -66,7 +66,7 @@ namespace Tests.Part002
 					zip.Cast<ZipEntry> ().Select (e => e.Name).Where (n => !n.EndsWith (".list")).OrderBy (n => n).ToArray ());
 
 			Act ("@unplug " + WinPhone ("LUMIA1"), "[Transface mobileDidChangeConnectCount: 0]");
-			Act ("@plug " + WinPhone ("LUMIA1"), "[Transface mobile: 0 didChangeState: 3]");
+			Act ("@plug " + WinPhone ("LUMIA1"), "[Transface mobile: 0 didChangeState: 3]", "[Transface content: 16 didChangeItemCount: 2]");
 			Act ("@unplug " + WinPhone ("LUMIA1"), "[Transface mobileDidChangeConnectCount: 0]");
 			Act (Plug ("3", "NOKIA3"), "@plug ->");
 			Act ("exitTranModePage", "exitTranModePage ->");

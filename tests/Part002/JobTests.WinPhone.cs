@@ -59,7 +59,9 @@ namespace Tests.Part002
 				"[Transface content: 16 didChangeItemCount: 2]", "[Transface content: 32 didChangeItemCount: 2]", "[Transface content: 64 didChangeItemCount: 1]",
 				"[Transface mobile: 1 didChangeState: 3]", "[Transface setTransferEnabled: YES]");
 			Act ("startTransfer", "[Transface transferStateDidChanged: 2]");
-			Act ("endTransfer", "startTransfer ->");
+			// A new backup takes the destination's place, named by the second it is made in: a second later.
+			Thread.Sleep (1000);
+			Act ("endTransfer", "startTransfer ->", "[Transface mobile: 1 didChangeState: 3]");
 			string bak = Directory.GetFiles (Path.Combine (home, ".config/ZALRELIN/Backup")).Single ();
 			using (ZipFile zip = new ZipFile (bak))
 				Assert.Equal (new [] { "Camera Roll/a.jpg", "Camera Roll/b.jpg", "Card/Music/one.mp3", "Card/Music/two.mp3", "Videos/v.mp4" },

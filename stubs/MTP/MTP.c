@@ -19,7 +19,6 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-#include <strings.h>
 #include <sys/stat.h>
 #include <sys/statvfs.h>
 #include <time.h>
@@ -29,6 +28,7 @@
 #define ALL_STORAGE 0xFFFFFFFF
 #define ERROR_NONE 0
 #define ERROR_NO_DEVICE_ATTACHED 5
+#define FILETYPE_UNKNOWN 44   /* LIBMTP_FILETYPE_UNKNOWN of part 019's LIBMTP_filetype_t */
 
 /* ---- the structures of libmtp (see part 019's KYD, HYD, GYD, JYD, MYD, NYD, OYD) ---- */
 
@@ -186,18 +186,6 @@ static void freeObjects(Objects *all)
     free(all->o);
 }
 
-/* Values of part 019's LIBMTP_filetype_t. */
-static int filetype(const char *name)
-{
-    static const struct { const char *ext; int type; } types[] = {
-        { "wav", 1 }, { "mp3", 2 }, { "wma", 3 }, { "mp4", 6 }, { "wmv", 8 }, { "avi", 9 }, { "mov", 12 },
-        { "jpg", 14 }, { "jpeg", 14 }, { "bmp", 17 }, { "gif", 18 }, { "png", 20 }, { "m4a", 34 } };
-    const char *dot = strrchr(name, '.');
-    for (size_t i = 0; dot && i < sizeof types / sizeof types[0]; i++)
-        if (strcasecmp(dot + 1, types[i].ext) == 0) return types[i].type;
-    return 44;   /* LIBMTP_FILETYPE_UNKNOWN */
-}
-
 /* Object i as a playlist when it is a .pla file, with the ids of the tracks it lists. */
 static LIBMTP_playlist_t *playlist(Objects *all, int i)
 {
@@ -333,10 +321,9 @@ LIBMTP_file_t *LIBMTP_Get_Filelisting_With_Callback(LIBMTP_mtpdevice_t *device, 
     LIBMTP_file_t *first = NULL, **last = &first;
     if (objects(device, &all) != 0) return NULL;
     for (int i = 0; i < all.n; i++) {
-        if (callback) callback(i + 1, all.n, data);
         if (all.o[i].folder) continue;
         *last = malloc(sizeof **last);
-        **last = (LIBMTP_file_t){ i + 1, all.o[i].parent, STORAGE_ID, strdup(all.o[i].name), all.o[i].size, all.o[i].time, filetype(all.o[i].name) };
+        **last = (LIBMTP_file_t){ i + 1, all.o[i].parent, STORAGE_ID, strdup(all.o[i].name), all.o[i].size, all.o[i].time, FILETYPE_UNKNOWN };
         last = &(*last)->next;
     }
     freeObjects(&all);
@@ -372,13 +359,10 @@ int LIBMTP_Get_File_To_File(LIBMTP_mtpdevice_t *device, uint32_t id, const char 
     FILE *out = in ? fopen(path, "wb") : NULL;
     if (out) {
         char buffer[65536];
-        uint64_t sent = 0, total = all.o[id - 1].size;
         size_t n;
         r = 0;
-        while (r == 0 && (n = fread(buffer, 1, sizeof buffer, in)) > 0) {
-            sent += n;
-            if (fwrite(buffer, 1, n, out) != n || (callback && callback(sent, total, data) != 0)) r = -1;
-        }
+        while (r == 0 && (n = fread(buffer, 1, sizeof buffer, in)) > 0)
+            if (fwrite(buffer, 1, n, out) != n) r = -1;
         if (fclose(out) != 0 || ferror(in)) r = -1;
         if (r != 0) unlink(path);
     }

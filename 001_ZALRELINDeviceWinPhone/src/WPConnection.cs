@@ -89,7 +89,12 @@ namespace ZALRELIN.Device.WinPhone
 			}
 			
 			if(!task.CanContinue)
+			{
 				MtpDeviceHelper.CloseMtpDevice(mtpDevice);
+				mtpDevice = null;
+				Status = DeviceConnectionStatus.Disconnected;
+				return false;
+			}
 			
 			if (bIsLockScreen)
 			{

@@ -1656,9 +1656,9 @@ namespace MobileTrans
         {
             System.Console.WriteLine("Will ChangeMobileImage onMainthread for imagePath {0}...", imagePath);
             lock (this) {
-                // This blocks the caller until the main thread has set the icon. A bad image file
-                // is ignored and the old icon stays.
-                InvokeOnMainThread (delegate
+                // The icon is set later on the main thread; the caller does not wait. A bad image
+                // file is ignored and the old icon stays.
+                BeginInvokeOnMainThread (delegate
                 {
                     try
                     {
@@ -1694,16 +1694,18 @@ namespace MobileTrans
             using(var pool = new NSAutoreleasePool()) 
             {
                 string url = URLobj as string;
+                string iconUrl = url;
+                var lDevice = device;
                 NSUrl imageUrl = new NSUrl(url);
                 NSData imageData = NSData.FromUrl(imageUrl);
 
                 //if failed, retry Model image
-                if (imageData == null && !string.IsNullOrEmpty(device.DeviceInfo.Model))
+                if (imageData == null && lDevice != null && !string.IsNullOrEmpty(lDevice.DeviceInfo.Model))
                 {
                     Uri uri = new Uri(ZalrelinConfig.AppConfig.Drivers.DriversDBUrl);
                     url = string.Format("http://{0}/DeviceImages/{1}.png",
                                                        uri.Host,
-                                                       device.DeviceInfo.Model.Replace(" ", string.Empty));
+                                                       lDevice.DeviceInfo.Model.Replace(" ", string.Empty));
                     imageUrl = new NSUrl(url);
                     imageData = NSData.FromUrl(imageUrl);
 
@@ -1719,8 +1721,11 @@ namespace MobileTrans
                                 ZalrelinConfig.AppConfig.WorkingDirectory.DeviceImageCachePath,
                                 url, true);
                     imageData.Save(lImagePath, false, out err);
-                    phoneImagePath = lImagePath;
-                    ChangeMobileImage(phoneImagePath);
+                    if (lDevice != null && lDevice == device && lDevice.DeviceInfo.LargeIcon == iconUrl)
+                    {
+                        phoneImagePath = lImagePath;
+                        ChangeMobileImage(phoneImagePath);
+                    }
                 }
                 else
                 {

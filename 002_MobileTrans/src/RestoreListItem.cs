@@ -23,9 +23,9 @@ namespace MobileTrans
             {
                 case BackupFileType.SyroMex:
                     // Takes everything before the last underscore minus nine more characters; a
-                    // name with an underscore closer than nine characters to its start makes
-                    // Substring throw.
-                    backupName = (file.Name.Contains("_") ? file.Name.Substring(0, file.Name.LastIndexOf('_') - 9) : Path.GetFileNameWithoutExtension(file.Name)); 
+                    // name with an underscore closer than nine characters to its start falls
+                    // back to the file name without its extension.
+                    backupName = (file.Name.Contains("_") && file.Name.LastIndexOf('_') >= 9 ? file.Name.Substring(0, file.Name.LastIndexOf('_') - 9) : Path.GetFileNameWithoutExtension(file.Name)); 
                     break;
                 case BackupFileType.BlackBerry:
                     backupName = Path.GetFileNameWithoutExtension(file.Name);

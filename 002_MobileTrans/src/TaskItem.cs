@@ -812,14 +812,13 @@ namespace MobileTrans
             {
                 try
                 {
-                    // Completion runs here only in asynchronous mode. In synchronous mode nothing
-                    // shown here calls DoCompleted after DoWork.
-                    if (this.taskExecuteMode == TaskExecuteMode.Asynchronous)
-                        this.DoCompleted(args);
+                    // Completion runs here in both asynchronous and synchronous mode.
+                    this.DoCompleted(args);
                 }
             
                 catch (Exception)
                 {
+                    this.Complete();
                 }
             }
         }

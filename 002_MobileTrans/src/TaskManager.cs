@@ -361,7 +361,7 @@ namespace MobileTrans
             }
             // Stops from the last index to the first, one task per snapshot entry.
             for (int i = list.Length - 1; i >= 0; i--) {
-                TaskItem item = tasks[i];
+                TaskItem item = list[i];
                 item.Stop();
             }
         }
@@ -397,12 +397,14 @@ namespace MobileTrans
         }
 
         /// <summary>
-        /// Completion always decrements the counter, while start increments it only for tasks with
+        /// Completion decrements the counter and start increments it, both only for tasks with
         /// CountWorking set.
         /// </summary>
         internal void InvokeTaskCompleted(TaskCompletedEventArgs e)
         {
-            workingTaskCount--;
+            if (e.TaskItem.CountWorking) {
+                workingTaskCount--;
+            }
             OnTaskCompleted(e);
         }
 

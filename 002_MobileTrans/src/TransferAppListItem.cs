@@ -174,12 +174,15 @@ namespace MobileTrans
 								destAppItem.RejectChanges ();
 								curTask = null;
 								if (reInstall) {
+									reInstall = false;
 									continue; // <--- Android may need transfer again
 								}
 							}
 							break;
 						}
 						currentStep++;
+					} else {
+						curItem.Step = DetialStepStates.Failed;
 					}
 					curTask = null;
 				} else {

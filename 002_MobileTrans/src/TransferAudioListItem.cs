@@ -38,7 +38,10 @@ namespace MobileTrans
             // differ.
             TotalCount = sourceDevice.MusicManager == null ? 0 : sourceDevice.MusicManager.Musics.Count;
 			int itemID = groupID + 1;
-			// This loop does not check MusicManager for null, unlike the line above.
+			// With no MusicManager there is nothing to list, as in the line above.
+			if (sourceDevice.MusicManager == null) {
+				return;
+			}
 			foreach (IAudio layout in sourceDevice.MusicManager.Musics) {
 				if (layout != null) {
 					TransferItem subItem= new TransferItem(itemID, layout.Title

@@ -796,7 +796,7 @@ namespace MobileTrans
                                 }
                             }
                         }
-                        else
+                        else if (item.StepState != StepStates.Failed)
                         {
                             item.StepState = StepStates.Finish;
                         }

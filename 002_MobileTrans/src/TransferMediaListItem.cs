@@ -79,11 +79,20 @@ namespace MobileTrans
 					srcStream = new FileStream(cacheFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
 					curTask = ((IFileMedia)sourceMedia).Read(srcStream, null, null);
 					// A null task means the source offers no download task, so the device stream
-					// is opened directly instead; in that case no cache file is filled for a later
-					// conversion.
+					// is opened directly instead; when a conversion follows, it is copied into the
+					// cache file first.
 					if (null == curTask)
 					{
-						srcStream = ((IFileMedia)sourceMedia).Open(FileStreamAccess.Read, FileOptions.RandomAccess);
+						Stream deviceStream = ((IFileMedia)sourceMedia).Open(FileStreamAccess.Read, FileOptions.RandomAccess);
+						if (needConvert)
+						{
+							deviceStream.CopyTo(srcStream);
+							deviceStream.Close();
+						}
+						else
+						{
+							srcStream = deviceStream;
+						}
 						currentStep = currentStep + 1;
 					}
 					else
@@ -471,9 +480,9 @@ namespace MobileTrans
 			{
 				outputFileName = GenerateOutputFileName(convertSettings.OutputLocation, convertSettings.MergedFilename, encodeParams.FormatExt);
 			}
-			else if (inputFiles.Length == 1)
+			else if (null != inputMedia)
 			{
-				outputFileName = GenerateOutputFileName(convertSettings.OutputLocation, inputFiles[0], encodeParams.FormatExt);
+				outputFileName = GenerateOutputFileName(convertSettings.OutputLocation, inputMedia.Title, encodeParams.FormatExt);
 			}
 			else
 			{

@@ -44,6 +44,7 @@ namespace MobileTrans
             // items found in the folders. A null PhotoManager gives a count of 0.
             this.TotalCount = sourceDevice.PhotoManager == null ? 0 : sourceDevice.PhotoManager.PhotoCount;
             int itemIndex = this.groupID + 1;
+            if (sourceDevice.PhotoManager != null)
             foreach (IPhotoFolder folder in sourceDevice.PhotoManager.Folders)
             {
                 foreach (IPhoto file in folder.Items)
@@ -74,7 +75,7 @@ namespace MobileTrans
             }
             this.TransferFolders();
 
-            return true;
+            return this.StepState != StepStates.Failed;
         }
 
 
@@ -523,13 +524,13 @@ namespace MobileTrans
                     if (batchSave != null)
                     {
                         curTask = batchSave;
-                        if (batchSave.WaitDone())
+                        if (batchSave.WaitDone() && this.StepState != StepStates.Failed)
                         {
                             this.StepState = StepStates.Finish;
                         }
                         curTask = null;
                     }
-                    else
+                    else if (this.StepState != StepStates.Failed)
                     {
                         this.StepState = StepStates.Finish;
                     }
@@ -543,7 +544,7 @@ namespace MobileTrans
                         }
                     }
                 }
-                else
+                else if (this.StepState != StepStates.Failed)
                 {
                     this.StepState = StepStates.Finish;
                 }

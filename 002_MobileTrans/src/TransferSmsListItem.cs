@@ -297,13 +297,13 @@ namespace MobileTrans
 				inTransaction = mt.BeginTransaction();
 			}
 
-			// Threads are walked from the last index down to 0. Returning on cancel skips the
-			// rollback further down, even if a transaction is open.
+			// Threads are walked from the last index down to 0. Returning on cancel rolls back
+			// any open transaction first.
 			for (int i = sSmsM.Threads.Count - 1; i >=0 ; --i)
 			{
 				if (rootTask.IsCanceled)
 				{
-					return false;
+					return AbortTransaction(mt);
 				}
 
 				// 加载短信
@@ -319,7 +319,7 @@ namespace MobileTrans
 				// 等待加载完成
 				if (rootTask.IsCanceled)
 				{
-					return false;
+					return AbortTransaction(mt);
 				}
 				
 				string[] numbers = sTh.Numbers;
@@ -344,7 +344,7 @@ namespace MobileTrans
 					// 检查是否已取消
 					if (rootTask.IsCanceled)
 					{
-						return false;
+						return AbortTransaction(mt);
 					}
 
 					string name = smsItem.Number;
@@ -449,6 +449,7 @@ namespace MobileTrans
 					curTask.ProgressChanged += new ProgressChangedEventHandler(OnCommitProgress);
 					curTask.WaitDone ();
 					curTask = null;
+					ret = StepState != StepStates.Failed;
 				}
 			}
 			// Failed can be set by the commit callback or by a save-failure handler, and it must
@@ -460,6 +461,16 @@ namespace MobileTrans
 			return ret;
 		}
 		
+		private bool AbortTransaction(IMobileTransaction mt)
+		{
+			if (inTransaction)
+			{
+				mt.Rollback();
+				destDevice.SmsManager.Threads.RejectChanges();
+			}
+			return false;
+		}
+
 		void OnCommitCallBackup(object sender, SyncCompletedEventArgs e)
 		{
 			if (e.Result == SyncResult.Success)

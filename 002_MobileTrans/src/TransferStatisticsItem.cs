@@ -326,6 +326,10 @@ namespace MobileTrans
                 {
                     OnLoadStat(sender, e);
                 }
+                else if (this.SourceState == UpdateState.Loading)
+                {
+                    this.SourceState = UpdateState.None;
+                }
             }
         }
         private void OnLoadStat(object sender, SyncCompletedEventArgs e)

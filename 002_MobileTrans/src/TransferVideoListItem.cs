@@ -43,8 +43,8 @@ namespace MobileTrans
             int id = groupID + 1;
             foreach (IVideoFolder folder in sourceDevice.VideoManager.Folders)
             {
-                // Other folders are skipped here. TransferMovie still walks every source folder,
-                // so it depends on the index bound check.
+                // Other folders are skipped here. TransferMovie skips them too, so sub-item
+                // order matches its copy loop.
                 if (folder.Category == MediaFolderCategory.Other)
                 {
                     continue;
@@ -200,6 +200,10 @@ namespace MobileTrans
             {
                 foreach (IVideoFolder sourceFolder in sourceMovieMgr.Folders)
                 {
+                    if (sourceFolder.Category == MediaFolderCategory.Other)
+                    {
+                        continue;
+                    }
                     IVideoFolder destFolder = null;
 
                     string srcSplitFolder = sourceFolder.Title;
@@ -338,7 +342,10 @@ namespace MobileTrans
                     else
                     {
                         curTask = tranRoot.Commit(null, null);
-                        curTask.WaitDone();
+                        if (curTask.WaitDone())
+                        {
+                            this.StepState = StepStates.Finish;
+                        }
                         curTask = null;
                         countForTransaction = 0;
                     }

@@ -195,7 +195,12 @@ namespace ZALRELIN.Control.SE
                     bool bVersionUnOk =false;
                     try
                     {
-                    	 System.Version comPareVersion = new System.Version(device.DeviceInfo.OSVersion);
+                        string osVersion = device.DeviceInfo.OSVersion;
+                        if (osVersion.IndexOf('.') < 0)
+                        {
+                            osVersion += ".0";
+                        }
+                    	 System.Version comPareVersion = new System.Version(osVersion);
 
                         bVersionUnOk = (comPareVersion>= (new System.Version("4.4")) );
                     }
@@ -252,6 +257,7 @@ namespace ZALRELIN.Control.SE
             if (currentDevice != null)
             {
                 isWorking = true; 
+                isCancel = false;
               
                 if (currentDevice.DeviceInfo.OSPlatform == MobilePlatformID.iPhone)
                 {
@@ -614,8 +620,8 @@ namespace ZALRELIN.Control.SE
 
             isWorking = false;
             isWiping = false;
-            // isCancel is never cleared in this class. After a stop, every later completion and
-            // progress handler on this instance cancels and returns.
+            // isCancel is cleared only when a new run starts. Until then, every later completion
+            // and progress handler on this instance cancels and returns.
             this.isCancel = true;
         }
 
@@ -851,7 +857,8 @@ namespace ZALRELIN.Control.SE
                             {
                                 UpdateUIState((int)currentWorkItem, WipeStatus.WipeFailed, 100);
                             }
-                        // This line overwrites a failed state on the media row with complete.
+                        // This line repeats the complete state on the media row only when it succeeded.
+                        if (e.Result == SyncResult.OK)
                         UpdateUIState((int)currentWorkItem, WipeStatus.WipeComplete, 100);
 					                      	 	currentWorkItem = WipeListItem.WipePhoto; 
 					                        UpdateUIState((int)currentWorkItem, WipeStatus.WipeActive, 1);

@@ -170,7 +170,7 @@ namespace MobileDevice
 	{
 		None = 0,
 		Delete = 2,
-		Export = 2,
+		Export = 4,
 		Send = 8,
 		Import = 16,
 		MarkAsRead = 32

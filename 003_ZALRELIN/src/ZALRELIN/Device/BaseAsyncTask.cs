@@ -389,12 +389,19 @@ namespace ZALRELIN.Device
         }
 		protected void DoComplete(Boolean isSucceed)
 		{
-			this.isSuccess = isSucceed;
-			this.Complete();
+			if (!this.isCompleted)
+			{
+				this.isSuccess = isSucceed;
+				this.Complete();
+			}
 		}
 
 		protected void DoComplete(Boolean isSucceed, Exception exception)
 		{
+			if (this.isCompleted)
+			{
+				return;
+			}
 			this.isSuccess = isSucceed;
 			if (exception != null)
 			{

@@ -796,7 +796,10 @@ namespace ZALRELIN.Device
                 DataItemState state = this.ItemState;
                 this.OnItemChanging(DataItemAction.Delete);
                 this.ownerList.RaiseItemChanging(this, DataItemAction.Delete);
-                this.oldRecord = this.newRecord;
+                if (this.oldRecord == null)
+                {
+                    this.oldRecord = this.newRecord;
+                }
                 this.newRecord = null;
                 this.ownerList.RaiseItemChanged(this, DataItemAction.Delete);
                 this.OnItemChanged(DataItemAction.Delete);

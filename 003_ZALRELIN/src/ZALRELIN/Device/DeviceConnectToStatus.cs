@@ -9,12 +9,12 @@ namespace ZALRELIN.Device
         /// <summary>
         /// Depends on DeviceConnectionStatus.Online staying at 3.
         /// </summary>
-        Online = DeviceConnectionStatus.Online,
+        Online = (int)DeviceConnectionStatus.Online,
 
         /// <summary>
         /// 手机冻结。
         /// 我们连接到手机，我们仅能得到一个纯净 offline 状态。
         /// </summary>
-        Freeze = DeviceConnectionStatus.Freeze,
+        Freeze = (int)DeviceConnectionStatus.Freeze,
     }
 }

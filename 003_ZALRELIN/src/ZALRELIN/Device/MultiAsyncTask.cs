@@ -78,9 +78,9 @@ namespace ZALRELIN.Device
 				}
 				catch (Exception exception)
 				{
-					// An exception from one task is logged and swallowed, leaving the batch result
-					// unchanged for that task.
+					// An exception from one task is logged and marks the batch failed.
 					Trace.WriteLine("MultiAsync Task Execute Error: " + exception.ToString());
+					this.isSuccess = false;
 				}
 				this.procCount++;
 				// Tasks added while the batch runs grow the total so progress percentages stay

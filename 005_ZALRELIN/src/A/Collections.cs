@@ -1309,13 +1309,13 @@ namespace A
                     }
                     if (KPJ.I(fileName, WOJ.I(27319)))
                     {
-                        // GetBuffer returns the stream's whole internal array, which can be longer
-                        // than the data written.
-                        infoData = memoryStream.GetBuffer();
+                        // ToArray returns a copy holding only the data written, without unused
+                        // capacity.
+                        infoData = memoryStream.ToArray();
                     }
                     else
                     {
-                        artworkData = memoryStream.GetBuffer();
+                        artworkData = memoryStream.ToArray();
                     }
                     memoryStream.Close();
                 }

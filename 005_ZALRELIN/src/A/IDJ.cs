@@ -26,7 +26,7 @@ namespace A
             {
                 if (!String.IsNullOrEmpty(device.KB))
                 {
-                    this.I = System.IO.Path.Combine(I.Z, device.HB);
+                    this.I = System.IO.Path.Combine(device.KB, device.HB);
                 }
             }
     }

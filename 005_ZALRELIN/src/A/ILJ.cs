@@ -276,6 +276,8 @@ namespace A {
 
                 if (res != 0 || readSize == 0) {
 
+                    bState = (res == 0);
+
                     break;
 
                 }
@@ -750,7 +752,7 @@ namespace A {
         }
 
         /// <summary>
-        /// Reads in 1 KiB blocks and decodes each block as UTF-8 on its own.
+        /// Reads in 1 KiB blocks and decodes the collected bytes as UTF-8 at the end.
         /// </summary>
         public string ReadText(string AfcTargetPath) {
 
@@ -764,6 +766,8 @@ namespace A {
 
             string buff = string.Empty;
 
+            MemoryStream textBytes = new MemoryStream();
+
             while (true) {
 
                 ret = DYE.I(this.afcHandle, handle, fileBuffer, ref length);
@@ -774,9 +778,11 @@ namespace A {
 
                 }
 
-                buff = ((buff + Encoding.UTF8.GetString(fileBuffer, 0, (int)length)));
+                textBytes.Write(fileBuffer, 0, (int)length);
 
             }
+
+            buff = Encoding.UTF8.GetString(textBytes.ToArray());
 
             ret = DYE.AB(this.afcHandle, handle);
 
@@ -1022,6 +1028,8 @@ namespace A {
                         }
 
                     }
+
+                    DYE.I(afcHandle, dir);
 
                 }
 
@@ -1274,18 +1282,17 @@ namespace A {
                     throw new ArgumentException();
                 }
                 long pos;
-                if (canChangeLength) {
+                if (canChangeLength || origin != System.IO.SeekOrigin.Begin) {
                     pos = offset;
                 }
                 else {
                     pos = offset + this.startOffset;
                 }
-                // In range mode the returned value is the absolute file position, including
-                // startOffset.
+                // The returned value is the same position that the Position getter reports.
                 if (DYE.CB(this.client.afcHandle, this.fileHandle, pos, (long)(int)origin) != 0) {
                     throw new EOJ(WOJ.I(24082));
                 }
-                return pos;
+                return this.Position;
             }
 
             public override void SetLength(long value) {
@@ -1353,7 +1360,7 @@ namespace A {
                         if (client == null || !isOpen) {
                             throw new ArgumentException();
                         }
-                        if (DYE.CB(client.afcHandle, this.fileHandle, (long)value, (long)(int)System.IO.SeekOrigin.Begin) != 0) {
+                        if (DYE.CB(client.afcHandle, this.fileHandle, canChangeLength ? value : value + this.startOffset, (long)(int)System.IO.SeekOrigin.Begin) != 0) {
                             throw new EOJ(WOJ.I(24221));
                         }
                     }

@@ -443,9 +443,8 @@ namespace A
 		{
 			get
 			{
-				// True when the caller is on the worker thread; this is the opposite of the usual
-				// ISynchronizeInvoke meaning.
-				return Thread.CurrentThread.ManagedThreadId.Equals(threadMonitor.ThreadId);
+				// True when the caller is not on the worker thread, as ISynchronizeInvoke expects.
+				return !Thread.CurrentThread.ManagedThreadId.Equals(threadMonitor.ThreadId);
 			}
 		}
 
@@ -681,12 +680,15 @@ namespace A
 						}
 						
 						// The queue may have been emptied between IsEmpty and Dequeue by Remove;
-						// then Dequeue throws.
+						// then nothing is dequeued.
 						INJ invokeObject = IRJ.I;
 
 						lock(this.queue.SyncRoot)
 						{
-							invokeObject = (INJ)this.queue.Dequeue();
+							if(this.queue.Count > 0)
+							{
+								invokeObject = (INJ)this.queue.Dequeue();
+							}
 						}
 
 						//针对操作进行线程同步加锁
@@ -701,7 +703,14 @@ namespace A
 								//只要可以执行就执行操作
 								if(!e.Cancel)
 								{
-								    invokeObject.GD();
+									try
+									{
+										invokeObject.GD();
+									}
+									catch(Exception ex)
+									{
+										VPK.I(ex.Message,UPK.Z);
+									}
 								}
 							}
 						}
@@ -716,7 +725,13 @@ namespace A
 
 					if(autoSuspend)
 					{
-						Stopped = true;
+						lock(this.stateLock)
+						{
+							if(IsEmpty)
+							{
+								this.stopped = true;
+							}
+						}
 					}
 					else
 					{
@@ -855,8 +870,12 @@ namespace A
 			{
 				get
 				{
-					// The thread exists only after Start in dedicated mode; otherwise this throws
-					// NullReferenceException.
+					// The thread exists only after Start in dedicated mode; otherwise this returns
+					// -1, which matches no thread.
+					if(thread == null)
+					{
+						return -1;
+					}
 					Debug.Assert(thread != HRJ.I,WOJ.I(39707));
 
 					return thread.ManagedThreadId;

@@ -70,6 +70,7 @@ namespace A
       ((IServiceContainer)device.VW).RemoveService(typeof(KMW));
       ((IServiceContainer)device.VW).RemoveService(typeof(FMW));
       ((IServiceContainer)device.VW).RemoveService(typeof(CMW));
+      ((TUQ)device.VW).JQ -= new BDB(Device_Connected);
 
       // clean-up device wrapper nativer
       if (nativer != null)
@@ -132,8 +133,8 @@ namespace A
           }
           else
           {
-            // The handler subscription that follows is never undone in Dispose.
-            nativer.Z = (XRX.I(device.VW)).BB;
+            // The handler subscription that follows is undone in Dispose.
+            nativer.Z = (XRX.I(device.VW)).BB.I;
           }
 
           ((IServiceContainer)device.VW).AddService(typeof(KMW), this);

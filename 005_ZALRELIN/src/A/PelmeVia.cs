@@ -207,7 +207,7 @@ namespace A
             if (e.I == YVD.CB || e.I == YVD.BB)
             {
                 XYE deviceState = ((AYE)owner.FC).EE;
-                tracker.Z = deviceState.I;
+                tracker.Z = deviceState;
             }
         }
         /// <summary>
@@ -227,6 +227,7 @@ namespace A
             ((IServiceContainer)owner.FC).RemoveService(typeof(UPC));
             ((IServiceContainer)owner.FC).RemoveService(typeof(VPC));
             ((IServiceContainer)owner.FC).RemoveService(typeof(WPC));
+            ((UVD)owner.FC).ND -= new IWD(OnSyncCompleted);
             if (tracker != null)
             {
                 tracker.Dispose();

@@ -109,6 +109,8 @@ namespace A
                 Trace.WriteLine(exception.Message);
                 Trace.WriteLine(exception.StackTrace);
                 args = new ZALRELIN.Device.SyncCompletedEventArgs(this, IHK.AW, 0, exception.Message);
+                this.TC(args);
+                this.OC();
             }
         }
 

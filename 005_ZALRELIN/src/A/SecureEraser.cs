@@ -33,7 +33,7 @@ namespace A {
             this.device = dev;
 
             // This connection uses the root chosen by JLJ.Sung. Connections opened later inside
-            // Wipe use the default root instead.
+            // Wipe use the same root.
             this.afc = new AfcConnection(this.device, JLJ.Sung);
 
             this.phases = new List<GLJ>();
@@ -275,9 +275,9 @@ namespace A {
 
                             }
 
-                            // A failed piece does not end the loop. bb keeps only the result of
-                            // the last piece.
-                            bb = this.WritePiece(strFilename, phase, fileLength, pc, nFileProccess, i, nStep, perPhasePercent);
+                            // A failed piece does not end the loop. bb stays false once any piece
+                            // has failed.
+                            bb = this.WritePiece(strFilename, phase, fileLength, pc, nFileProccess, i, nStep, perPhasePercent) && bb;
 
                         }
 
@@ -290,11 +290,11 @@ namespace A {
                         if (nFreeSize > 0L && !this.stopRequested) {
 
                             strFilename = WOJ.I(22966);
-                            // The connection is reopened on the default root, with a one-second
+                            // The connection is reopened on the same root, with a one-second
                             // gap between closing and opening.
                             this.afc.Dispose();
                             Thread.Sleep(1000);
-                            this.afc = new AfcConnection(this.device);
+                            this.afc = new AfcConnection(this.device, JLJ.Sung);
                             // The remainder is cast to int, so this single buffer must fit in the
                             // int range.
                             byte[] oBuf = PPJ.I((int)(nFreeSize));
@@ -320,7 +320,7 @@ namespace A {
 
                             Thread.Sleep(1000);
 
-                            this.afc = new AfcConnection(this.device);
+                            this.afc = new AfcConnection(this.device, JLJ.Sung);
 
                             bExist = this.afc.DeleteDirectory(WOJ.I(9574));
 

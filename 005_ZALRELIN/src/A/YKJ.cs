@@ -530,7 +530,7 @@ namespace A
 						progress.SC = IHK.WipeFailed;
 						string text2 = XOJ.I(text, WOJ.I(20304));
 						progress.CB = text2;
-						base.VF = text2;
+						base.CB = text2;
 						VPK.I(WOJ.I(20335), UPK.Debug);
 						VPK.I(XOJ.I(WOJ.I(20386), progress.CB), UPK.Debug);
 					}

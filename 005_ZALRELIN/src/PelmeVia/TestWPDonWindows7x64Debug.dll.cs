@@ -888,9 +888,9 @@ namespace PelmeVia
 		public static bool TableExists(string path, string query)
 		{
 			bool result = true;
+			SQLiteConnection sQLiteConnection = null;
 			try
 			{
-				SQLiteConnection sQLiteConnection;
 				result = SQLiteDatabase.OpenDatabase(path, out sQLiteConnection);
 				if (result)
 				{
@@ -918,6 +918,10 @@ namespace PelmeVia
 			{
 				DebugLog.Write("TableExists - Exception: " + ex.Message, LogLevel.Error);
 				result = false;
+			}
+			finally
+			{
+				SQLiteDatabase.CloseDatabase(sQLiteConnection);
 			}
 			return result;
 		}
@@ -1088,10 +1092,10 @@ namespace PelmeVia
 					}
 					else
 					{
-						fileStream.Read(array, 0, (int)num);
+						fileStream.Read(array, (int)fileStream.Position, (int)num);
 					}
 					fileStream.Seek(fileStream.Position, SeekOrigin.Begin);
-					num = fileStream.Length - num;
+					num = fileStream.Length - fileStream.Position;
 				}
 				fileStream.Close();
 				return array;

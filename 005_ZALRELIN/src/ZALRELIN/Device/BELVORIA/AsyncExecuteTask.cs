@@ -38,6 +38,8 @@ namespace ZALRELIN.Device.BELVORIA
 				}
 				catch (Exception ex)
 				{
+					base.ErrorText = ex.Message;
+					base.SyncResult = SyncResult.Failed;
 					Trace.WriteLine("AsyncExecuteTask execute exception: " + ex.Message);
 					Trace.Write(ex.StackTrace);
 				}

@@ -653,7 +653,7 @@ namespace ZALRELIN.Device.BELVORIA
                 }
                 FileInfo info = new FileInfo(Filepath);
                 Filebuff = new byte[info.Length];
-                FileStream reader = new FileStream(Filepath, FileMode.Open);
+                FileStream reader = new FileStream(Filepath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 reader.Read(Filebuff, 0, (int)info.Length);
                 reader.Close();
             }

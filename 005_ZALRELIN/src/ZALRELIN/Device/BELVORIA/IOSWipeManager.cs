@@ -885,6 +885,13 @@ namespace ZALRELIN.Device.BELVORIA
                         scanCallBack(this, new SyncCompletedEventArgs(this.scanDatas, SyncResult.Success, 0, string.Empty));
                     }
                 }
+                else
+                {
+                    if (scanCallBack != null)
+                    {
+                        scanCallBack(this, new SyncCompletedEventArgs(this.scanDatas, SyncResult.Failed, 0, string.Empty));
+                    }
+                }
             }
             #endregion
 

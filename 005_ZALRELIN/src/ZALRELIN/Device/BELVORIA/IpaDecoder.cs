@@ -27,7 +27,7 @@ namespace ZALRELIN.Device.BELVORIA
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
                 throw new ArgumentNullException("filePath");
             // The stream is owned by this object and closed in Dispose.
-            source = new FileStream(filePath, FileMode.Open);
+            source = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             packageSize = source.Length;
         }
 
@@ -118,7 +118,7 @@ namespace ZALRELIN.Device.BELVORIA
                 // one extra header is read.
                 if (data != null && artwork != null)
                     break;
-                // Matching uses only the file name, so the first match in any folder is taken.
+                // Matching uses the file name; Info.plist must also lie at the app's own level.
                 string zipName = Path.GetFileName(entry.Name);
                 if (zipName == DATA_FILENAME || zipName == ARTWORK_FILENAME)
                 {
@@ -134,7 +134,12 @@ namespace ZALRELIN.Device.BELVORIA
                     }
 
                     if (zipName == DATA_FILENAME)
-                        data = mStream.ToArray();
+                    {
+                        // Only the app's own list (Payload/<name>.app/Info.plist) is taken; nested
+                        // frameworks and plugins lie deeper, whatever their order in the package.
+                        if (entry.Name.Split('/').Length <= 3)
+                            data = mStream.ToArray();
+                    }
                     else
                         artwork = mStream.ToArray();
 

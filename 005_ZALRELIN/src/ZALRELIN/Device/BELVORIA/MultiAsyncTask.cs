@@ -75,6 +75,7 @@ namespace ZALRELIN.Device.BELVORIA
 			SyncCompletedHandler h = completed2;
 			if (h != null)
 				h(this, e);
+			OnComplete(EventArgs.Empty);
 		}
 
 		public void FireComplete()

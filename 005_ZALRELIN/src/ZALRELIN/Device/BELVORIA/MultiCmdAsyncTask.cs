@@ -43,6 +43,9 @@ namespace ZALRELIN.Device.BELVORIA
 			{
 				System.Diagnostics.Trace.WriteLine("MultiCmdAsyncTask Execute Exception: " + ex.Message);
 				System.Diagnostics.Trace.WriteLine(ex.StackTrace);
+				ErrorText = ex.Message;
+				SyncResult = SyncResult.Failed;
+				FireComplete();
 			}
 		}
 
@@ -90,6 +93,7 @@ namespace ZALRELIN.Device.BELVORIA
 			SyncCompletedHandler h = completed2;
 			if (h != null)
 				h(this, e);
+			OnComplete(EventArgs.Empty);
 		}
 
 		private void currentTaskProgressChanged(object sender, ProgressChangedEventArgs e)

@@ -453,7 +453,7 @@ namespace ZALRELIN.Device.BELVORIA
 				{
 					Debug.Assert(workingThread != null);
 
-					if(!workingThread.IsAlive)
+					if(workingThread == null || !workingThread.IsAlive)
 					{
 						return ;
 					}
@@ -525,7 +525,14 @@ namespace ZALRELIN.Device.BELVORIA
 
 								if(!evt.Cancel)
 								{
-									asyncTask.Execute();
+									try
+									{
+										asyncTask.Execute();
+									}
+									catch(Exception ex)
+									{
+										Loger.WriteLine(string.Format("Command Execute Exception:{0}",ex.Message),LogLevel.Exception);
+									}
 								}
 							}						
 						}
@@ -542,7 +549,13 @@ namespace ZALRELIN.Device.BELVORIA
 					{
 						// In thread-pool mode the work item exits once the queue is drained; the
 						// next EnqueueTask starts a new one.
-						this.EndLoop = true;
+						lock(this.endLoopSyncRoot)
+						{
+							if(QueueEmpty)
+							{
+								this.isEndLoop = true;
+							}
+						}
 					}
 					else
 					{
@@ -553,17 +566,26 @@ namespace ZALRELIN.Device.BELVORIA
 			
 			public void EnqueueTask(ICommand task)
 			{
-				lock(this.workItemQueue.SyncRoot)
+				bool startPool = false;
+
+				lock(this.endLoopSyncRoot)
 				{
-					this.workItemQueue.Enqueue(task);
+					lock(this.workItemQueue.SyncRoot)
+					{
+						this.workItemQueue.Enqueue(task);
+					}
+
+					if(this.useThreadPool && this.isEndLoop == true)
+					{
+						this.isEndLoop = false;
+						startPool = true;
+					}
 				}
 
 				// EndLoop is cleared before Start so only one enqueue starts a new pool item; the
-				// queue check and restart are not atomic, so a task enqueued just as the loop
-				// exits could wait until the next enqueue.
-				if(this.useThreadPool && this.EndLoop == true)
+				// queue check and restart share the loop's lock with the worker's exit check.
+				if(startPool)
 				{
-					this.EndLoop = false;
 					this.Start();
 				}
 				else
@@ -676,10 +698,9 @@ namespace ZALRELIN.Device.BELVORIA
 			{
 				get
 				{
-					// Only valid with a dedicated thread; in thread-pool mode workingThread is
-					// null.
-					Debug.Assert(this.workingThread != null,"Make sure Thread is Running");
-					return this.workingThread.ManagedThreadId;
+					// Only valid with a dedicated thread; in thread-pool mode, or before Start,
+					// workingThread is null and -1 is returned.
+					return this.workingThread != null ? this.workingThread.ManagedThreadId : -1;
 				}
 			}
 
@@ -780,9 +801,8 @@ namespace ZALRELIN.Device.BELVORIA
 		{
 			get
 			{
-				// Both ids are boxed separately, so ReferenceEquals compares two new objects and
-				// this is always false.
-				return object.ReferenceEquals(Thread.CurrentThread.ManagedThreadId,this.workThread.ThreadId);
+				// True unless the caller is on the dedicated worker thread.
+				return Thread.CurrentThread.ManagedThreadId != this.workThread.ThreadId;
 			}
 		}
 		#endregion

@@ -113,10 +113,12 @@ namespace Syromex.IOSDatabase.Calendars
                                         break;
                                     }
                                 }
-                                // If five days are given but one is not a weekday, the type stays
-                                // None rather than Weekly.
+                                // If five days are given but one is not a weekday, the type is
+                                // Weekly.
                                 if (isWeekday)
                                     type = CalendarEventRepeatType.WorkingDaily;
+                                else
+                                    type = CalendarEventRepeatType.Weekly;
                             }
                             else
                                 type = CalendarEventRepeatType.Weekly;
@@ -145,8 +147,8 @@ namespace Syromex.IOSDatabase.Calendars
         }
 
         /// <summary>
-        /// This is the reverse of the numeric mapping. Weekly and Bi_Weekly both become 2, and
-        /// WorkingDaily falls to the default of 0, so it does not survive a round trip through this
+        /// This is the reverse of the numeric mapping. WorkingDaily, Weekly and Bi_Weekly all
+        /// become 2, so the distinction between them does not survive a round trip through this
         /// number.
         /// </summary>
         public static int GetCalendarEventRepeatTypeValue(CalendarEventRepeatType repeat)
@@ -168,6 +170,7 @@ namespace Syromex.IOSDatabase.Calendars
                 case CalendarEventRepeatType.Daily:
                     type = 1;
                     break;
+                case CalendarEventRepeatType.WorkingDaily:
                 case CalendarEventRepeatType.Weekly:
                 case CalendarEventRepeatType.Bi_Weekly:
                     type = 2;

@@ -36,9 +36,9 @@ namespace Syromex.IOSDatabase.Calendars
                 // result, and nothing is rethrown.
                 using (var dbHelper = new CalendarDB(osVersion, dbPath))
                 {
-                    LoadCalendar(dbHelper);
-                    LoadEventList(dbHelper);
-                    LoadReminderList(dbHelper);
+                    if (!LoadCalendar(dbHelper)) return false;
+                    if (!LoadEventList(dbHelper)) return false;
+                    if (!LoadReminderList(dbHelper)) return false;
                 }
                 return true;
             }

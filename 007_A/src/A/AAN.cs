@@ -212,12 +212,9 @@ namespace A
 				{
 					A.BKK.I(this.potographSource);
 				}
-				else
+				if ((this.audioSource != null))
 				{
-					if ((this.audioSource != null))
-					{
-						A.BKK.I(this.audioSource);
-					}
+					A.BKK.I(this.audioSource);
 				}
 			}
 			this.potographSource = null;

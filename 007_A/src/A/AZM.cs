@@ -167,13 +167,21 @@ namespace A
 		public static OWM GetInfo(string fileName, UIL stream, RCN mode, VAN flags)
 		{
 			EWM e = GetFactory();
+			System.IntPtr local2 = System.IntPtr.Zero;
 
 			if (stream != null) {
 				if (!System.Runtime.InteropServices.Marshal.IsComObject(stream)) {
-					System.IntPtr local2 = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(stream);
+					local2 = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(stream);
 				}
 			}
-			OWM bx = e.AB(fileName, stream, flags);
+			OWM bx;
+			try {
+				bx = e.AB(fileName, stream, flags);
+			} finally {
+				if (local2 != System.IntPtr.Zero) {
+					System.Runtime.InteropServices.Marshal.Release(local2);
+				}
+			}
 			int f10 = System.Runtime.InteropServices.Marshal.ReleaseComObject(e);
 			return bx;
 		}

@@ -49,7 +49,8 @@ namespace A
             count = source.I;
             this.streams = HGN.I(count);
             for (int i = 0; i < count; i++)
-                this.streams[i] = new AudioStreamInfo(source[i]);
+                if (source[i] != null)
+                    this.streams[i] = new AudioStreamInfo(source[i]);
         }
 
         #region JZM Members

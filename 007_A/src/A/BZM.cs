@@ -199,9 +199,12 @@ namespace A
 			{
 				if (programs.I > 0)
 				{
-					if (programs[0].VideoStreams.I > 0)
+					for (int i = 0; i < programs[0].VideoStreams.I; i++)
 					{
-						return programs[0].VideoStreams[0];
+						if (programs[0].VideoStreams[i] != null)
+						{
+							return programs[0].VideoStreams[i];
+						}
 					}
 				}
 				return null;

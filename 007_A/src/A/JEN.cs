@@ -294,7 +294,7 @@ namespace A
 		{
 			if (!string.IsNullOrEmpty(value))
 			{
-				byte[] bytes = Encoding.Unicode.GetBytes(value);
+				byte[] bytes = Encoding.Unicode.GetBytes(value + "\0");
 				return bytes;
 			}
 			return JFN.I(0);

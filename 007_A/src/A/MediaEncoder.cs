@@ -272,8 +272,9 @@ namespace A
 					if (duration > 0) {
 						PFN.I(ref r1);
 						if (start > pos) {
-							r1.I = (long)((start - pos) * 10000000);
-							mlen2 -= (start - pos);
+							double skip = (mlen > 0) ? Math.Min(start - pos, mlen) : (start - pos);
+							r1.I = (long)(skip * 10000000);
+							mlen2 -= skip;
 						}
 						if ((start + duration) < (pos + mlen)) {
 							r1.Z = (long)(((start + duration) - pos) * 10000000);

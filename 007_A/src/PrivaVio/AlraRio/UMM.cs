@@ -64,6 +64,9 @@ namespace PrivaVio.AlraRio
 		{
 			if (disposing) {
 				Clear();
+				if(streamList != null){
+					streamList.Dispose(); streamList=null;
+				}
 				moManager.CB(null, IntPtr.Zero);
 				if(SourceCaptureSinkFilter != null){
 					SourceCaptureSinkFilter.Dispose(); SourceCaptureSinkFilter=null;
@@ -225,6 +228,7 @@ namespace PrivaVio.AlraRio
             }
 
             if (parsing != null) {
+				ULM oldParsing = SourceParsing;
 				SourceParsing = parsing;
 				// The sink filter is created on the first Open and reused afterwards. Later opens
 				// only swap its parsing source.
@@ -236,6 +240,10 @@ namespace PrivaVio.AlraRio
 				}
 				ALM piUnk = SourceCaptureSinkFilter.IB;
                 moManager.Z(piUnk);
+                if ((oldParsing != null) && !object.ReferenceEquals(oldParsing, parsing) &&
+                    !object.ReferenceEquals(oldParsing, SourceCapturing) && !object.ReferenceEquals(oldParsing, capturing)) {
+                    WNC.I((object)oldParsing);
+                }
                 ZKM MediaInfo = piUnk.I();
                 if (MediaInfo != null) {
                     // The parsing source's duration is the starting value. The capturing source
@@ -257,6 +265,7 @@ namespace PrivaVio.AlraRio
                 // A capturing object whose HB is null is ignored entirely. It is not stored, and
                 // it does not count toward success.
                 if (EngineSource != null) {
+                    TLM oldCapturing = SourceCapturing;
                     SourceCapturing = capturing;
                     ZKM MediaInfo = EngineSource.I();
                     if (MediaInfo != null) {
@@ -270,6 +279,10 @@ namespace PrivaVio.AlraRio
                         Marshal.ReleaseComObject(MediaInfo);
                     }
                     moManager.I(EngineSource);
+                    if ((oldCapturing != null) && !object.ReferenceEquals(oldCapturing, capturing) &&
+                        !object.ReferenceEquals(oldCapturing, SourceParsing)) {
+                        WNC.I((object)oldCapturing);
+                    }
                     Marshal.ReleaseComObject(EngineSource);
                 }
             }
@@ -303,8 +316,8 @@ namespace PrivaVio.AlraRio
                 else if ((this.State == YMM.Z) || (this.State == YMM.CB)) {
                     // A stop_pos of zero or less means play to the end. The value becomes the
                     // engine duration minus start_pos, with a minimum of 1. For example, a
-                    // duration of 120 and a start of 30 give 90. Only an explicit stop_pos is
-                    // passed to the engine through BB.
+                    // duration of 120 and a start of 30 give 90. The range is passed to the engine
+                    // through BB when stop_pos is explicit or start_pos is positive.
                     if (stop_pos <= 0.0) {
                         double duration = moManager.AB();
                         if (duration > 0.0) {
@@ -312,6 +325,9 @@ namespace PrivaVio.AlraRio
                         }
                         else {
                             stop_pos = this.durationSeconds;
+                        }
+                        if (start_pos > 0.0) {
+                            this.moManager.BB(start_pos, stop_pos);
                         }
                     }
                     else {

@@ -45,6 +45,10 @@ namespace Syromex.Multimedia
 			list = new MediaAudioInfo[count];
 			for (int i = 0; i < count; i++)
 			{
+				if (streamInfos[i] == null)
+				{
+					continue;
+				}
 				list[i] = new MediaAudioInfo(streamInfos[i]);
 			}
 		}

@@ -391,7 +391,7 @@ namespace Syromex.Multimedia{
 				int iAudioStreamIndex = -1;
 
 				//编码参数.
-				EncodeParam encParam = encParams.encParam;
+				EncodeParam encParam = this.EncodeParams.encParam;
 				bool isNoVideo = encParam.VideoDisable;
 				bool isNoAudio = encParam.AudioDisable;              
 
@@ -494,7 +494,7 @@ namespace Syromex.Multimedia{
 					}
 
 					//片段到达或者超过结尾
-					if(begintime >= clipStart + clipLen)
+					if(clipLen > 0 && begintime >= clipStart + clipLen)
 						break;
 				}
 

@@ -18,6 +18,11 @@ namespace Syromex.Multimedia{
         private static IntPtr	decmgr;
 
         /// <summary>
+        /// Guards creation and release of the shared decode manager pointer.
+        /// </summary>
+        private static readonly object decmgrLock = new object();
+
+        /// <summary>
         /// 媒体解码管理类的构造.
         /// </summary>
         static MediaDecodeManager()
@@ -30,6 +35,7 @@ namespace Syromex.Multimedia{
         public static void DisposeCurrentThreadedDecMgr()
         {
             // Clearing the pointer lets the next CreateDecMgr make a fresh instance.
+            lock (decmgrLock)
             if (decmgr != IntPtr.Zero)
             {
                 Marshal.Release(decmgr);
@@ -43,18 +49,21 @@ namespace Syromex.Multimedia{
         /// <returns>媒体解码管理对象.</returns>
         private static IPlayDecMgr CreateDecMgr()
         {
-            if (decmgr == IntPtr.Zero)
+            lock (decmgrLock)
             {
-                int hr = WSInterfaceFactory.CreateInstance(mmids.CLSID_CPlayDecMgr, null, 1, mmids.IID_IPlayDecMgr, out decmgr);
-                if (hr != 0)
+                if (decmgr == IntPtr.Zero)
                 {
-                    Marshal.ThrowExceptionForHR(hr);
+                    int hr = WSInterfaceFactory.CreateInstance(mmids.CLSID_CPlayDecMgr, null, 1, mmids.IID_IPlayDecMgr, out decmgr);
+                    if (hr != 0)
+                    {
+                        Marshal.ThrowExceptionForHR(hr);
+                    }
                 }
-            }
 
-            // Every call gets its own wrapper, which the caller releases; the shared pointer stays
-            // alive.
-            return (IPlayDecMgr)COMHelper.SafeGetObjectForIUnknown(decmgr);
+                // Every call gets its own wrapper, which the caller releases; the shared pointer stays
+                // alive.
+                return (IPlayDecMgr)COMHelper.SafeGetObjectForIUnknown(decmgr);
+            }
         }
 
         /// <summary>
@@ -183,14 +192,18 @@ namespace Syromex.Multimedia{
         {
             IPlayDecMgr	decMgr = CreateDecMgr();
             IntPtr pSrc = IntPtr.Zero;
-            // Only a managed provider gets a COM pointer here, and it is never released in this
-            // method.
+            // Only a managed provider gets a COM pointer here, and it is released after the
+            // call.
             if(pSource != null && !Marshal.IsComObject(pSource))
             {
                 pSrc = Marshal.GetIUnknownForObject(pSource);
             }
 
             IMediaInfo mediaInfo = decMgr.GetMediaInfo(mediaPath, pSource, decModel);
+            if (pSrc != IntPtr.Zero)
+            {
+                Marshal.Release(pSrc);
+            }
 
             Marshal.ReleaseComObject(decMgr);
             return mediaInfo;

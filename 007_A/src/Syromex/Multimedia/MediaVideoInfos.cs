@@ -47,7 +47,10 @@ namespace Syromex.Multimedia
 			list = new MediaVideoInfo[count];
 			for (int i = 0; i < count; i++)
 			{
-				list[i] = new MediaVideoInfo(streamInfos[i]);
+				if (streamInfos[i] != null)
+				{
+					list[i] = new MediaVideoInfo(streamInfos[i]);
+				}
 			}
 		}
 

@@ -535,13 +535,15 @@ namespace A
         {
             // Returns true when no wait handle was ever created, meaning no waitable action is
             // pending.
+            RLK waitStatus;
             lock (this)
             {
-                if (_HasWaitStatus != null)
-                    return ((TLK)_HasWaitStatus).WaitOne(iTimeOut);
-                else
-                    return true;
+                waitStatus = _HasWaitStatus;
             }
+            if (waitStatus != null)
+                return ((TLK)waitStatus).WaitOne(iTimeOut);
+            else
+                return true;
         }
 
         private void p_ActionComplete()

@@ -448,15 +448,16 @@ namespace A
 
         /// <summary>
         /// When the file exists it is deserialized into info here, before any server check. A
-        /// malformed local or server version throws from the Version constructor, and this call
-        /// sits outside LoadConfig's try. An empty server reply keeps the local file and returns
-        /// true.
+        /// corrupt local file or a malformed local or server version makes this return false. An
+        /// empty server reply keeps the local file and returns true.
         /// </summary>
         private bool CheckUpdate()
         {
             XmlSerializer textSerializer = new XmlSerializer(typeof(TextVersion), new XmlRootAttribute("ApkConfigs"));
 
             //取配置文件中的版本号比较
+            try
+            {
             if (System.IO.File.Exists(LRC.Instance.Paths.ApkConfigFile))
             {
                 using (System.IO.StreamReader reader2 = new System.IO.StreamReader(LRC.Instance.Paths.ApkConfigFile, true))
@@ -484,6 +485,12 @@ namespace A
                 }
                 return true;
             }
+            }
+            catch (Exception exp)
+            {
+                Console.WriteLine(exp.Message);
+                return false;
+            }
             // With no local file the download result decides whether LoadConfig goes on to read
             // it.
             return this.DownloadConfig(LRC.Instance.Paths.ApkConfigFile);
@@ -502,7 +509,7 @@ namespace A
             string url2 = LRC.Instance.Paths.ApkConfigUrl;
             try
             {
-                AMK ae = new AMK(LRC.Instance.Paths.ApkConfigUrl, url2, string.Empty, FMK.Explicit,
+                AMK ae = new AMK(url2, savePath, string.Empty, FMK.Explicit,
                     YN.Empty);
                 result = ae.AsyncStart(true);
 

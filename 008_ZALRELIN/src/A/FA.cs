@@ -66,6 +66,7 @@ namespace A {
             }
             else {
                 request = this.CreateRequest(callback, state);
+                this.pendingRequest = request;
                 // With a synchronization context, the flush is posted to run later on that
                 // context. Without one, it is handed to GKK with 500 instead.
                 System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;

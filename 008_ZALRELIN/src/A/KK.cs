@@ -197,6 +197,10 @@ namespace A {
                         }
                     }
                 }
+            } else if (response.IsFirstPage) {
+                foreach (PK file in newFiles.Values) {
+                    file.Folder.IT.ListAdd(file);
+                }
             }
             // The library only becomes Loaded after the last page; earlier pages leave it at
             // Loading.
@@ -355,6 +359,7 @@ namespace A {
             this.AQ.Id = 0;
             if (string.IsNullOrEmpty(path)) {
                 path = defaultPath;
+                this.AQ.FullPath = path;
             } else if (string.IsNullOrEmpty(IN.sv(path))) {
                 this.AQ.FullPath = IN.I(defaultPath, path);
             } else {

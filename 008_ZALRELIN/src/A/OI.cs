@@ -200,7 +200,7 @@ namespace A
             // response handler runs.
             this.SyncState = RJK.Syncing;
             MMK ret = this.client.PC.FB(new ZALRELIN.Device.Android.Protocols.Packets.IQPacket(ZALRELIN.Device.Android.Protocols.Packets.IQPacketType.@get,
-                    new ZALRELIN.Device.Android.Protocols.Packets.IQQuery(UN.I(3570))), new ZALRELIN.Device.Android.Protocols.Packets.IQResponseEventHandler(GZ),context, state);
+                    new ZALRELIN.Device.Android.Protocols.Packets.IQQuery(UN.I(3570))), new ZALRELIN.Device.Android.Protocols.Packets.IQResponseEventHandler((sender, e) => this.GZ()),context, state);
             return ret;
         }
 

@@ -223,7 +223,7 @@ namespace A
                     Log(UN.I(5004), NUK.Error);
                     // Only on the first attempt: if AE succeeds, the attempt is counted and the
                     // outer loop re-enters the attempts. Otherwise the result becomes Cancel.
-                    if (!QB && attempt == 0)
+                    if (!QB && attempt == 0 && collector != null)
                     {
                         if (KE(collector.AE(true), 0d))
                         {

@@ -85,9 +85,9 @@ namespace A
             // The processed result is written back into the event args so the raiser of
             // DataReceived sees it.
             e.I = context.UF;
-            // Only the USB path does this. It reads the field directly, not through WB, so WB must
-            // have been read before USB data arrives.
-            m_accountInfo.GZ();
+            // Only the USB path does this. It goes through WB, so the account info is created on
+            // first use if nothing has read it yet.
+            WB.GZ();
         }
 
         /// <summary>

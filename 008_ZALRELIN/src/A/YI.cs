@@ -185,7 +185,7 @@ namespace A
 
         public MMK EB(int index, Size size, string filePath, VYJ handler, MediaType mediaType, BKK callback, object userState)
         {
-            AL aL = new AL(this.device, 0, filePath, handler, mediaType, size, callback, userState);
+            AL aL = new AL(this.device, index, filePath, handler, mediaType, size, callback, userState);
             bool flag = this.taskQueue.DB(aL);
             return aL;
         }

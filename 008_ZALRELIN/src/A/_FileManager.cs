@@ -415,11 +415,12 @@ namespace A
             }
 
             this.manager = manager;
-            this.AQ.Id = 0;
+            this.AQ.Id = category == QJH.Error ? 3 : 0;
 
             if (string.IsNullOrEmpty(path))
             {
                 path = root;
+                this.AQ.Path = path;
             }
             else if (string.IsNullOrEmpty(IN.sv(path))) // For referencing a file.
             {

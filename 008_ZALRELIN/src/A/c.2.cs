@@ -336,7 +336,7 @@ namespace A
                     return allMessages.IT.Count;
                 }
 
-                if (threads.GZ == RJK.Synchronized)
+                if (threads.SyncState == RJK.Synchronized)
                 {
                     return threads.GN.Z;
                 }

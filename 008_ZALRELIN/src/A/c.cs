@@ -178,21 +178,25 @@ namespace A
                 int indexG = header.GreenOffset / 8;
                 int indexB = header.BlueOffset / 8;
                 int indexA = header.AlphaOffset / 8;
+                int carry = 0;
                 while (bytesReceived < bytesTotal)
                 {
-                    int a = socket.Receive(buffer, 0, (int)FU.I(buffer), SocketFlags.None);
+                    int a = socket.Receive(buffer, carry, (int)FU.I(buffer) - carry, SocketFlags.None);
                     // A zero-length read ends the loop early. The bitmap is still returned, with
                     // the unreceived tail left unwritten.
                     bytesReceived += a;
 
                     if (a > 0)
                     {
+                        a += carry;
+                        int whole = a;
                         if (pixelFormat == PixelFormat.Format32bppArgb)
                         {
                             byte r, g, b, alpha;
+                            whole = a - a % bytesPerPixel;
                             // The i + bytesPerPixel bound keeps every channel read inside the
                             // 8192-byte buffer.
-                            for (int i = 0; i < a && i + bytesPerPixel <= buffer.Length; i += bytesPerPixel)
+                            for (int i = 0; i < whole && i + bytesPerPixel <= buffer.Length; i += bytesPerPixel)
                             {
                                 r = buffer[i + indexR];
                                 g = buffer[i + indexG];
@@ -225,7 +229,9 @@ namespace A
                         }
 
                         // RGB565 chunks are copied unchanged.
-                        pointerStream.Write(buffer, 0, a);
+                        pointerStream.Write(buffer, 0, whole);
+                        carry = a - whole;
+                        Buffer.BlockCopy(buffer, whole, buffer, 0, carry);
                     }
                     else
                     {
@@ -717,6 +723,7 @@ namespace A
                 // transport.Z may change port through ref. The updated value is the one connected
                 // to and later removed.
                 bool pack = transport.Z(device, ref port, forwardDelay);
+                ok = pack;
                 if (pack)
                 {
                     Connection.me = path;

@@ -591,7 +591,10 @@ namespace AndroidDevice
                     AddTime = IN.AB(node.addtime);
                     LastModified = IN.AB(node.lastmodified);
                     MimeType = node.mimetype;
-                    Category = MediaCategoryType.Other;
+                    if (node.folder == null || node.folder.id != 3)
+                    {
+                        Category = MediaCategoryType.Other;
+                    }
                 }
                 catch (Exception e)
                 {

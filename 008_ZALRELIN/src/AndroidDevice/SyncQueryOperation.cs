@@ -89,7 +89,7 @@ namespace AndroidDevice
             {
                 if (pair.Key != null)
                 {
-                    pair.Key(this, e);
+                    pair.Key(this, new EKK(pair.Value, base.UF, RC, QC, CB, m_SyncType));
                 }
             }
         }

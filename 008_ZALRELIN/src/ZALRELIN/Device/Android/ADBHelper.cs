@@ -77,7 +77,8 @@ namespace ZALRELIN.Device.Android
 			{
 				// Auth is retried as a side effect, but the caller still gets an exception and has
 				// to repeat the command.
-				RetryAuth(taskMgr, deviceSN);
+				if (cmd != "retry-auth")
+					RetryAuth(taskMgr, deviceSN);
 				throw new DeviceNeedAuthException();				
 			}
 			else if (resultLower.Contains("device offline"))
@@ -87,9 +88,8 @@ namespace ZALRELIN.Device.Android
 			else if (resultLower.Contains("ADB server didn't ACK") || resultLower.Contains("adb server is out of date.  killing"))
 			{
 				KillAllAdbs();
-				// The rerun's output is discarded, so the caller still receives the text from the
-				// failed first attempt.
-				Execute(taskMgr, cmd, deviceSN, timeout, waitResult);
+				// The rerun's output replaces the text from the failed first attempt.
+				result = Execute(taskMgr, cmd, deviceSN, timeout, waitResult);
 			}
 			// A command that had to start the daemon first and then reported an error is rerun
 			// once the daemon is up; "start-server" is excluded because it always prints that

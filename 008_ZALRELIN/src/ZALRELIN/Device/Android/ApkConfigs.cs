@@ -302,11 +302,12 @@ namespace ZALRELIN.Device.Android
                     string networkVersion = HttpHelper.Instance.Get(ZalrelinConfig.AppConfig.Backup.ApksInfoVersionURL, 10000);
                     if (!string.IsNullOrEmpty(networkVersion))
                     {
-                        // A local or remote version string that cannot be parsed throws out of
-                        // this method, and from there out of Load.
-                        Version localVsn = new Version(localVersion);
-                        Version netVsn = new Version(networkVersion);
-                        if (netVsn > localVsn)
+                        // A local or remote version string that cannot be parsed skips the update,
+                        // and the local copy is kept.
+                        System.Version localVsn;
+                        System.Version netVsn;
+                        if (System.Version.TryParse(localVersion, out localVsn) && System.Version.TryParse(networkVersion, out netVsn)
+                            && netVsn > localVsn)
                         {
                             Trace.WriteLine(string.Format("Download Xmlconfig Ok, Version={0}", networkVersion));
 

@@ -112,7 +112,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 							I2.pdu = new PD();
 							I2.pdu.sub = this.ob;
 							I2.time = IN.Z(this.od);
-							if (Z.oa != null) {
+							if (Z.oa != null && Z.oa.Count > 0) {
 								int i = 0;
 								foreach (BN _mmsPart in Z.oa)
 								{

@@ -43,6 +43,8 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
 		/// </summary>
 		public T GetResponse<T>() where T : IQResponse
 		{
+			if (this.responsePacket == null)
+				return default(T);
 			this.responseIq = new IQResponsePacket(this.responsePacket, typeof(T));
 			return (T)responseIq.Response;
 		}

@@ -40,6 +40,8 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
 		/// </summary>
 		public T GetBody<T>() where T : MsgBody
 		{
+			if (responsePacket == null)
+				return null;
 			MsgResponsePacket packet = new MsgResponsePacket(responsePacket, typeof(T));
 			return (T)packet.Body;
 		}

@@ -581,9 +581,20 @@ namespace ZALRELIN.Device.Android.Protocols
                     // event, so the next WaitOne returns at once and that item is not missed.
                     while (!this.terminated && this.transferEvent.WaitOne())
                     {
-                        while (!this.terminated && this.transferQueue.Count > 0)
+                        while (!this.terminated)
                         {
-                            TransferItem item = this.transferQueue.Dequeue();
+                            TransferItem item = null;
+                            lock (this.transferQueue.SyncRoot)
+                            {
+                                if (this.transferQueue.Count > 0)
+                                {
+                                    item = this.transferQueue.Dequeue();
+                                }
+                            }
+                            if (item == null)
+                            {
+                                break;
+                            }
 
                             this.transingItem = item;
                             try

@@ -29,6 +29,11 @@ namespace ZALRELIN.Device.Android.Sync
 
 		private SyncState mSyncState;
 
+		private Dictionary<string, MusicFile> mReserved = new Dictionary<string, MusicFile>();
+		private Dictionary<int, CategoryFile> mAlbumMap = new Dictionary<int, CategoryFile>();
+		private Dictionary<int, CategoryFile> mArtistMap = new Dictionary<int, CategoryFile>();
+		private Dictionary<int, CategoryFile> mGenreMap = new Dictionary<int, CategoryFile>();
+
 		public MusicDevice(DeviceTasks mTasks)
 		{
 			this.mTasks = mTasks;
@@ -152,9 +157,13 @@ namespace ZALRELIN.Device.Android.Sync
 		{
 			if (args.State == IQResponseType.response)
 			{
-				Dictionary<string, MusicFile> reserved = new Dictionary<string, MusicFile>();
+				Dictionary<string, MusicFile> reserved = mReserved;
 				if (args.IsFirstPage)
 				{
+					reserved.Clear();
+					mAlbumMap.Clear();
+					mArtistMap.Clear();
+					mGenreMap.Clear();
 					// Walks backwards so removing by index does not shift entries still to be
 					// visited.
 					for (int index = mDataSetCollection.Count - 1; index >= 0; index--)
@@ -177,11 +186,11 @@ namespace ZALRELIN.Device.Android.Sync
 				AudioResponse response = args.GetResponse<AudioResponse>();
 				if (response.items != null)
 				{
-					// These maps exist for one page only; the collections themselves persist
-					// across pages.
-					Dictionary<int, CategoryFile> albums = new Dictionary<int, CategoryFile>();
-					Dictionary<int, CategoryFile> artists = new Dictionary<int, CategoryFile>();
-					Dictionary<int, CategoryFile> genres = new Dictionary<int, CategoryFile>();
+					// These maps persist across pages, like the collections themselves, and are
+					// reset on the first page.
+					Dictionary<int, CategoryFile> albums = mAlbumMap;
+					Dictionary<int, CategoryFile> artists = mArtistMap;
+					Dictionary<int, CategoryFile> genres = mGenreMap;
 					AudioNode[] nodes = response.items;
 					int index = 0;
 					while (index < nodes.Length)
@@ -191,8 +200,8 @@ namespace ZALRELIN.Device.Android.Sync
 						CategoryFile artist = GetCategory(node.artist, artists, mArtistCollection);
 						CategoryFile genre = GetCategory(node.genre, genres, mGenreCollection);
 						MusicFile file;
-						// The reserved map is filled only on the first page, so later pages never
-						// match and always create new files.
+						// The reserved map is filled on the first page and kept for later pages,
+						// so any page can match a reserved file.
 						if (reserved.TryGetValue(node.path.ToLower(), out file))
 						{
 							file.ClearReserve();
@@ -367,7 +376,7 @@ namespace ZALRELIN.Device.Android.Sync
 					Version mifVersion = mTasks.MobileDevice.MIFVersion;
 					if (mifVersion.Major == 0)
 					{
-						return SupportOrderList;
+						return OMIF31Order;
 					}
 					// Versions 3.1 and above get the six-entry list, and anything lower gets five.
 					if (mifVersion.CompareTo(new Version(3, 1)) >= 0)

@@ -188,7 +188,7 @@ namespace ZALRELIN.Device.Android.Sync
 				string extension = Path.GetExtension(attrData.url);
 				// The file name follows Name and keeps the old extension, e.g. url dir/a.mp3 with
 				// name b gives dir/b.mp3.
-				string newUrl = Utils.CombinePath(Utils.GetDirectoryName(attrData.url), Path.ChangeExtension(attrData.name, extension));
+				string newUrl = Utils.CombinePath(Utils.GetDirectoryName(attrData.url), attrData.name + extension);
 				if (newUrl != attrData.url)
 				{
 					// The URL is edited and then committed at once with AcceptChanges.

@@ -49,7 +49,7 @@ namespace ZALRELIN.Device.Android.Util.Streams
 			this._currentLength = 0;
 			if ((fileOptions & FileOptions.SequentialScan) != FileOptions.SequentialScan)
 			{
-				fileOptions |= FileOptions.RandomAccess;
+				this.fileOptions |= FileOptions.RandomAccess;
 			}
 		}
 		#endregion
@@ -149,7 +149,7 @@ namespace ZALRELIN.Device.Android.Util.Streams
 					break;
 				total += read;
 			}
-			_position += length;
+			_position += total;
 			return total;
 		}
 

@@ -182,7 +182,7 @@ namespace ZALRELIN.Device.Android.Util.Streams
 			{
 				qr = block.Dispatcher.SyncSend(
 					new IQPacket(t, new ReceiveFileQuery(localFilePath, fs.iQIO.DataPort)
-					), null, null, tag);
+					), new IQResponseEventHandler(fs.AcceptIQ), dispatcher, tag);
 				// The listener must be ready before the wait. The stream is then forced sequential
 				// and marked open and resolved, so Read and Write skip their own read or write
 				// request.

@@ -167,18 +167,20 @@ namespace ZALRELIN.Device.Android
 								int iinterval = 0;
 								int isince = 1;
 								float ipercent = 5f;
-								IAsyncTask asyntask = this.device.StorageInfos.WipeSdcard(null, null);
-								bRet = asyntask.WaitDone();
 								objr.isWipefinished = false;
 								objr.isClearfinished = false;
 								objr.isfailed = false;
-								bool IsCancel = false;
-								int ilap = 0;
-								IAsyncTask loadtask = null;
 								string rootname = "/msg/body[@ns='storageinfo']";
 								// The handler must be registered before the polling loops read the
 								// status flags set from storage info packets.
 								this.device.Session.PacketDispatcher.AddHandler(rootname, new ReceivePacketHandler(objr.OnStorageInfoPacket));
+								IAsyncTask asyntask = this.device.StorageInfos.WipeSdcard(null, null);
+								bRet = asyntask.WaitDone();
+								if (!bRet)
+									objr.isfailed = true;
+								bool IsCancel = false;
+								int ilap = 0;
+								IAsyncTask loadtask = null;
 								while (!objr.isClearfinished && this.device.IsOnline && !objr.isfailed)
 								{
 									// 取消

@@ -65,6 +65,8 @@ namespace ZALRELIN.Device.SEAndroid {
             // Assigning a different device re-registers both services on that device's connection.
             set {
                 if(value != device) {
+                    ((IServiceContainer)this.device.Connection).RemoveService(typeof(IWipeDevice));
+                    ((IServiceContainer)this.device.Connection).RemoveService(typeof(IWipeManager));
                     device = (AndroidDevice)value;
                     ((IServiceContainer)this.device.Connection).AddService(typeof(IWipeDevice), this);
                     ((IServiceContainer)this.device.Connection).AddService(typeof(IWipeManager), OnGetManager);

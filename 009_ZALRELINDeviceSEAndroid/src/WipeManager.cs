@@ -167,7 +167,7 @@ namespace ZALRELIN.Device.SEAndroid {
                                 // Phase 1 waits for "clearfinish", checking once a second.
                                 // Progress rises by 1 every 10 seconds, reaching at most 4, then
                                 // jumps to 5 when the phase ends.
-                                while(isClearfinished == false && device.Connection.IsOnline && isfailed == false) {
+                                while(result && isClearfinished == false && device.Connection.IsOnline && isfailed == false) {
                                     if(bCancel) {
                                         IAsyncTask cancelTask = device.StorageInfos.CancelWipeSdcard(null, null);
                                         result = cancelTask.WaitDone();
@@ -191,7 +191,7 @@ namespace ZALRELIN.Device.SEAndroid {
                                 // Phase 2 reloads storage figures every 5 seconds. It ends after 5
                                 // consecutive loaded results, and exceptions also count toward
                                 // those 5.
-                                while(repeatTime < 5 && device.Connection.IsOnline && isWipefinished == false && isCancel == false && isfailed == false) {
+                                while(result && repeatTime < 5 && device.Connection.IsOnline && isWipefinished == false && isCancel == false && isfailed == false) {
                                     try {
                                         if(bCancel) {
                                             IAsyncTask cancelTask = device.StorageInfos.CancelWipeSdcard(null, null);
@@ -217,9 +217,9 @@ namespace ZALRELIN.Device.SEAndroid {
                                         Thread.Sleep(5000);
                                     }
                                 }
-                                // A "failed" notification leaves result true, so later categories
-                                // still run.
-                                result = (isfailed ? true : result);
+                                // A "failed" notification sets result to false, so later categories
+                                // are skipped.
+                                result = (isfailed ? false : result);
                             }
                         }
                         OnProgress(100);
@@ -273,7 +273,7 @@ namespace ZALRELIN.Device.SEAndroid {
 
                 //indicate "Restore to factory settings"
                 if((category & WipeCategory.ResetFactorySettings) == WipeCategory.ResetFactorySettings) {
-                    if(result) {
+                    if(result && bCancel == false) {
                         IAsyncTask task = device.ResetFactory(null, null);
                         result = task.WaitDone();
                     }

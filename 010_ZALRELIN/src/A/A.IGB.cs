@@ -159,6 +159,8 @@ namespace A
 				{
 					MGB folder = new MGB(owner, thread);
 					base.ListAdd(folder);
+					if (folder.TB > lastId)
+						lastId = folder.TB;
 					// AU runs after ListAdd, so each folder and message is in its list before AU
 					// is called on it.
 					folder.AU();
@@ -246,8 +248,8 @@ namespace A
 		BEI AEI.I(int kind, string[] numbers, DateTime time)
         {
             MGB folder = new MGB(owner, kind, numbers, time);
-            // New ids come from a counter starting at zero for each list instance and are not
-            // compared with loaded ids, so they can repeat ids already in the list.
+            // New ids come from a counter that is raised past every loaded id, so they do not
+            // repeat ids already in the list.
             folder.TB = ++lastId;
             this.Add(folder);
             return folder;
@@ -348,6 +350,11 @@ namespace A
 		}
  
 		public LGB I() {
+			foreach (LGB existing in this)
+			{
+				if (existing.TB > lastId)
+					lastId = existing.TB;
+			}
 			LGB entry = new LGB(thread);
 			entry.TB = ++lastId;
 			this.Add(entry);
@@ -431,9 +438,9 @@ namespace A
         internal LGB(MGB thread, BFB record) : this(thread)
         {
             this.BT = record;
-            // The loaded time is passed through UGB.Z once here, and the OP getter applies UGB.Z
-            // again on each read.
-            this.BT.Time = UGB.Z(record.Time);
+            // The loaded time is kept in its stored form; the OP getter applies UGB.Z on each
+            // read.
+            this.BT.Time = record.Time;
  
             if (record.Attachments != null)
             {

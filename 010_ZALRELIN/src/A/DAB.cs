@@ -40,6 +40,7 @@ namespace A
 					record = records[i];
 					A.CAB calendar = new A.CAB(owner, record);
 					base.ListAdd(calendar);
+					if (calendar.TB > lastId) lastId = calendar.TB;
 					calendar.AU();
 				}
 			}

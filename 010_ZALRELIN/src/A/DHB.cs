@@ -176,6 +176,10 @@ namespace A
 						this.ListAdd(item);
 
 						item.AU();
+
+						long loadedId=Convert.ToInt64(item.TB);
+						if(loadedId>this.recordIndex)
+							this.recordIndex=loadedId;
 					}
 				}
 

@@ -41,6 +41,7 @@ namespace A
 					A.FAB calendarEvent = new A.FAB(owner, record);
 					base.ListAdd(calendarEvent);
 					calendarEvent.AU();
+					if (calendarEvent.TB > lastId) lastId = calendarEvent.TB;
 				}
 			}
 			return true;

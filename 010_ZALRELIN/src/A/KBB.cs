@@ -1401,7 +1401,7 @@ namespace A
         {
             public GAI I(string Name, DateTime Date)
             {
-               GAI Item = new ZAB(Name, Date);
+               ZAB Item = new ZAB(Name, Date);
 
                 // Added through the base add with a ready item, so the name and date are set
                 // before the item joins the list.

@@ -73,8 +73,7 @@ namespace A
                     PZH contact = I.PS.EC.KQ.CG(AB);
                     if ((contact != null))
                     {
-                        // BB and displayName are only local copies here: neither is written to BT,
-                        // so the looked-up name and id do not reach the record.
+                        // BB is only a local copy here; displayName is written to BT below.
                         BB = ((RBI)(contact)).TB;
                         displayName = contact.SG;
                     }
@@ -82,6 +81,7 @@ namespace A
             }
             BT.Numbers = new System.String[1] {
                     AB};
+            BT.DisplayName = displayName;
         }
         
         public override void AU()

@@ -91,13 +91,14 @@ namespace A
 				case OAB.Z:
 					if ( !Connection.GB.Z)
 						Connection.GB.FB();
-					// If the connection is not open after the attempt, preparation is treated as
-					// done and returns true.
+					// With its folder made, a missing archive is a new backup: preparation is
+					// done and returns true. An existing archive fails it, as Connection does.
 					if ( !Connection.Z)
 					{
 						base.FD = YVD.DB;
 						return true;
 					}
+					base.FD = YVD.MB;
 					break;
 				}
 			}

@@ -50,7 +50,7 @@ internal class  UBB :YEB, OWH, HHK, BHK, PWH, QWH, VGK
         WiFiAddress=V.WiFiAddress;
         IMEI=V.IMEI;
         IMSI=V.IMSI;
-	OSPlatform=V.KU;
+	OSPlatform=(source is UBB)?((UBB)source).JU:V.KU;
 	OSVersion=V.OSVersion;
 	IU=V.IU;
 	FirmwareVersion=V.FirmwareVersion;

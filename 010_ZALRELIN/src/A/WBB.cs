@@ -14,8 +14,8 @@ internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.C
     #endregion
     #region C# : FCI I(object I,GCI Z,string AB)
     /// <summary>
-    /// Ids come from a counter that starts at zero each instance and is not raised by loading, so
-    /// new ids can match loaded ones.
+    /// Ids come from a counter that is raised past every loaded id, so new ids do not match
+    /// loaded ones.
     /// </summary>
     public  FCI I(object folderId,GCI subClass,string title)
     { VBB folder=new VBB(owner);
@@ -53,6 +53,8 @@ internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.C
           VBB folder=new VBB(owner,record);
           ListAdd(folder);
           folder.AU();
+          long loadedId=System.Convert.ToInt64(folder.TB);
+          if(loadedId > lastId) lastId=loadedId;
           NFB itemRecord=null;
           NFB[] itemRecords=record.Items;
           for(int itemIndex=0; itemIndex < IKB.I(itemRecords);itemIndex+=1)

@@ -3,7 +3,7 @@ using ZALRELIN.Device;
 namespace A
 {
 /// <summary>
-/// Items of one favorite folder; new ids count up from zero in this list.
+/// Items of one favorite folder; new ids count up from the highest id in this list.
 /// </summary>
 internal class  XBB :DataItemList<YBB,JCI>, ICI, System.Collections.ICollection, System.Collections.IEnumerable
   {
@@ -12,7 +12,11 @@ internal class  XBB :DataItemList<YBB,JCI>, ICI, System.Collections.ICollection,
     public  XBB(VBB folder) { this.folder=folder; }
     #region C# : JCI I(object I,object Z)
     public  JCI I(object mediaId,object value)
-    { YBB item=new YBB(folder);
+    { foreach(JCI existing in this)
+      { object existingId=((VBI)existing).TB;
+        if(existingId is long && (long)existingId>lastId) lastId=(long)existingId;
+      }
+      YBB item=new YBB(folder);
       item.TB=++lastId;
       item.HV=mediaId;
       item.KL=value;

@@ -328,8 +328,8 @@ namespace Breeze.Backup {
           // ListAdd and Commit load items as unchanged; using Add would mark them as new and
           // include them as changes in the next save.
           base.ListAdd(set);
-          // A folder with a null Items array would throw here; only the top-level folder array is
-          // checked.
+          // A folder with a null Items array is loaded without notes.
+          if (folder.Items != null)
           foreach (NoteData record in folder.Items) {
             Note note = new Note(set, record);
             set.Set.ListAdd(note);
@@ -700,10 +700,15 @@ namespace Breeze.Backup {
     }
 
     /// <summary>
-    /// Ids count from 1 for each note on its own, and the counter is not raised by loaded
-    /// attachments, so a new id can repeat one that was loaded.
+    /// Ids count from 1 for each note on its own, and the counter is first raised to the largest
+    /// id already in the list, so a new id does not repeat one that was loaded.
     /// </summary>
     public IAttachment Add(string path) {
+      foreach (IAttachment item in (IEnumerable<IAttachment>)this) {
+        if (((Attachment)item).Id > count) {
+          count = ((Attachment)item).Id;
+        }
+      }
       Attachment attachment = new Attachment(note, path);
       attachment.Id = ++count;
       this.Add(attachment);

@@ -172,10 +172,13 @@ namespace Breeze.Backup {
     }
 
     /// <summary>
-    /// Ids come from a counter that starts at zero and is not raised by loaded categories.
+    /// Ids come from a counter that is first raised to the highest id already in the list.
     /// </summary>
     public IPhotoCategory Add(string path, EnumCategory category) {
       path = PathUtility.Normalize(path);
+      foreach (IPhotoCategory existing in (IEnumerable<IPhotoCategory>)this) {
+        count = Math.Max(count, ((PhotoCategory)existing).Record.Id);
+      }
       PhotoCategory item = new PhotoCategory(photos, ++count, path, category);
       Add(item);
       return item;

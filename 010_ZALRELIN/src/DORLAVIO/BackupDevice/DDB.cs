@@ -39,6 +39,8 @@ namespace DORLAVIO.BackupDevice
 		{
 			_playlist = playlist;
 			BT = item;
+			if (BT.Id > _id)
+				_id = (int)BT.Id;
 		}
 
 		/// <summary>

@@ -50,6 +50,7 @@ namespace DORLAVIO.BackupDevice
 				{
 					CDB myPlaylist = new CDB(this, playlist);
 					base.ListAdd(myPlaylist);
+					_lastId = Math.Max(_lastId, myPlaylist.TB);
 					// Each loaded playlist and entry is marked unchanged, so loading alone creates
 					// nothing to save.
 					myPlaylist.AU();

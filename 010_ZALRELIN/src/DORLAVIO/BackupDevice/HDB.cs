@@ -54,6 +54,10 @@ namespace DORLAVIO.BackupDevice
 				{
 					IDB item = new IDB(_tasks, info);
 					base.ListAdd(item);
+					if (item.TB > _id)
+					{
+						_id = item.TB;
+					}
 					// Loaded reminders are marked unchanged.
 					item.AU();
 				}

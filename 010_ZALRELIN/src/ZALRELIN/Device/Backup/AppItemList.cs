@@ -15,8 +15,8 @@ namespace ZALRELIN.Device.Backup
 
         private AppManager owner;
         /// <summary>
-        /// Highest id given out so far, used to link documents to apps; it is not restored on load,
-        /// so ids start again from 1 after a reload.
+        /// Highest id given out so far, used to link documents to apps; it is raised on load to the
+        /// highest id among the loaded apps.
         /// </summary>
         private int maxId;//用于文档关联应用使用，当前最大Id值
 
@@ -32,8 +32,8 @@ namespace ZALRELIN.Device.Backup
         {
             AppContent content = new AppContent();
 
-            // App data records are attached only for apps that have any, so an app without data
-            // keeps whatever Appdatas its record held.
+            // App data records are attached only for apps that have any; an app without data
+            // has its record's Appdatas cleared.
             this.AcceptChanges();
             content.Applications = this.GetRecords<AppRecord>();
             foreach (AppItem app in this)
@@ -43,6 +43,10 @@ namespace ZALRELIN.Device.Backup
                     AppRecord record = app.Record;
                     app.Appdatas.AcceptChanges();
                     record.Appdatas = app.Appdatas.GetRecords<AppDataItemRecord>();
+                }
+                else
+                {
+                    app.Record.Appdatas = null;
                 }
             }
 
@@ -63,6 +67,8 @@ namespace ZALRELIN.Device.Backup
                 {
                     AppItem app = new AppItem(owner, apps);
                     ListAdd(app);
+                    if (app.Id > maxId)
+                        maxId = app.Id;
                     app.AcceptChanges();
                     if (apps.Appdatas != null)
                     {

@@ -24,9 +24,9 @@ namespace ZALRELIN.Device.Backup.Archive
 		{
 			List<IArchiveDirectoryInfo> result = new List<IArchiveDirectoryInfo>();
 
-			// An empty search pattern is passed as is, together with the caller's recursion
+			// A match-all search pattern is passed, together with the caller's recursion
 			// choice.
-			DirectoryInfo[] entrys = this.dirInfo.GetDirectories(string.Empty, searchOption);
+			DirectoryInfo[] entrys = this.dirInfo.GetDirectories("*", searchOption);
 
 			foreach (DirectoryInfo info in entrys)
 			{
@@ -41,7 +41,7 @@ namespace ZALRELIN.Device.Backup.Archive
 		{
 			List<IArchiveFileInfo> result = new List<IArchiveFileInfo>();
 
-			FileInfo[] entrys = this.dirInfo.GetFiles(string.Empty, searchOption);
+			FileInfo[] entrys = this.dirInfo.GetFiles("*", searchOption);
 
 			foreach (FileInfo info in entrys)
 			{

@@ -44,8 +44,8 @@ namespace ZALRELIN.Device.Backup.Archive
         }
 
         /// <summary>
-        /// Does nothing unless Device has been opened; then it disconnects, deletes the archive
-        /// files and lets a new device be made on the next access.
+        /// Deletes the backup's files directly if Device has not been opened; otherwise it
+        /// disconnects, deletes the archive files and lets a new device be made on the next access.
         /// </summary>
         public void Delete()
         {
@@ -55,6 +55,11 @@ namespace ZALRELIN.Device.Backup.Archive
                 device.Archive.Delete();
                 device.Dispose();
                 device = null;
+            }
+            else
+            {
+                foreach (FileInfo segment in SegmentedFileStream.GetSegmentFiles(fileInfo))
+                    segment.Delete();
             }
         }
 

@@ -75,7 +75,7 @@ namespace ZALRELIN.Device.Backup.Archive
             if (exp.Length > 0)
                 first = exp[0];
 
-            string patten = Path.ChangeExtension(fileInfo.Name, null) + "." + first + new string('?', exp.Length - 1);
+            string patten = Path.ChangeExtension(fileInfo.Name, null) + "." + first + new string('?', Math.Max(0, exp.Length - 1));
             return dir.GetFiles(patten, SearchOption.TopDirectoryOnly);
         }
 
@@ -171,6 +171,8 @@ namespace ZALRELIN.Device.Backup.Archive
                 case FileMode.Truncate:
                     foreach (FileInfo f in files)
                         f.Delete();
+                    if (fileMode == FileMode.Truncate && files.Length > 0)
+                        fileMode = FileMode.Create;
                     break;
                 case FileMode.CreateNew:
                     if (files.Length > 0)

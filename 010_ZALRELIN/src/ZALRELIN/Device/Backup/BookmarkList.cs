@@ -12,8 +12,8 @@ namespace ZALRELIN.Device.Backup
 		private const string BookmarkListName = "Bookmark.list";
         private ZALRELIN.Device.Backup.BookmarkManager owner;
         /// <summary>
-        /// Only Add() raises this counter; loading from file does not, so after a load new ids
-        /// start again at 1 and can repeat ids that were loaded.
+        /// Add() raises this counter, and loading from file raises it to the highest loaded id,
+        /// so new ids do not repeat ids that were loaded.
         /// </summary>
         private int maxId = 0;
 
@@ -61,6 +61,10 @@ namespace ZALRELIN.Device.Backup
                 {
                     Bookmark bookmark = new Bookmark(owner, record);
                     ListAdd(bookmark);
+                    if (bookmark.Id > maxId)
+                    {
+                        maxId = bookmark.Id;
+                    }
                     // Marks each loaded item unchanged so loading alone never counts as an edit.
                     bookmark.AcceptChanges();
                 }

@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.Backup
         private const string CalendarListName = "CalendarEvent.list";
         private ZALRELIN.Device.Backup.CalendarManager owner;
         /// <summary>
-        /// Only Add() raises this; loaded events leave it at 0, so ids restart at 1 after a load.
+        /// Add() and loading raise this to the highest id in use, so new ids follow loaded ones.
         /// </summary>
         private int maxId = 0;
 
@@ -61,6 +61,10 @@ namespace ZALRELIN.Device.Backup
                     CalendarEvent calendar = new CalendarEvent(owner, record);
                     ListAdd(calendar);
                     calendar.AcceptChanges();
+                    if (calendar.Id > maxId)
+                    {
+                        maxId = calendar.Id;
+                    }
                 }
             }
 

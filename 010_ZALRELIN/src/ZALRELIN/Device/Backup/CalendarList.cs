@@ -16,7 +16,7 @@ namespace ZALRELIN.Device.Backup
         private const string CalendarListName = "Calendar.list";
         private ZALRELIN.Device.Backup.CalendarManager owner;
         /// <summary>
-        /// Only Add() raises this; loaded items leave it at 0, so new ids start at 1 after a load.
+        /// Add() and loaded items raise this, so new ids follow the highest id in use.
         /// </summary>
         private int maxId = 0;
 
@@ -62,6 +62,10 @@ namespace ZALRELIN.Device.Backup
                 foreach (CalendarRecord record in content.Calendars)
                 {
                     Calendar calendar = new Calendar(owner, record);
+                    if (calendar.Id > maxId)
+                    {
+                        maxId = calendar.Id;
+                    }
                     ListAdd(calendar);
                     // Loaded items start out unchanged.
                     calendar.AcceptChanges();

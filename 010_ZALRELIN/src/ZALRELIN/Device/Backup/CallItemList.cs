@@ -74,6 +74,7 @@ namespace ZALRELIN.Device.Backup {
 						}
 						CallItem logitem = new CallItem(this.owner, logrecord);
 						this.ListAdd(logitem);
+						this.maxId = Math.Max(this.maxId, logitem.Id);
 						// Records read from the archive start out unchanged, so a later save does
 						// not treat them as new.
 						logitem.AcceptChanges();
@@ -88,8 +89,8 @@ namespace ZALRELIN.Device.Backup {
 
 		public ICallItem Add(string number, DateTime time, TimeSpan duration, CallType calltype) {
 			CallItem item = new CallItem(this.owner, number, time, duration, calltype);
-			// Ids are handed out from a counter that starts at zero and is not raised by loading,
-			// so the first added call gets id 1.
+			// Ids are handed out from a counter that is raised to the highest id seen while loading,
+			// so an added call gets the next unused id.
 			item.Id = ++this.maxId;
 			this.Add(item);
 			return item;

@@ -92,6 +92,7 @@ namespace ZALRELIN.Device.Backup {
 							this.Status = DeviceConnectionStatus.Online;
 							return true;
 						}
+						this.Status = DeviceConnectionStatus.Offline;
 						break;
 				}
 			} catch (Exception error) {

@@ -13,8 +13,12 @@ namespace ZALRELIN.Device.Backup
         public IFavoriteItem Add(object folderId, object photoId)
         {
             FavoriteItem item = new FavoriteItem(folder);
-            // maxId starts at zero in every new list and is not raised by items added through
-            // ListAdd, so ids given here can match those of items loaded from the file.
+            // maxId is raised past the ids of items already in the list, including those added
+            // through ListAdd, so ids given here do not match those of items loaded from the file.
+            foreach (IFavoriteItem existing in this)
+            {
+                if (existing.Id is long && (long)existing.Id > maxId) maxId = (long)existing.Id;
+            }
             item.Id = ++maxId;
             item.FolderId = folderId;
             item.MediaId = photoId;

@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Backup
 
         private MusicManager owner;
         /// <summary>
-        /// Highest id handed out by Add; it starts at 0 and is not raised by loaded records.
+        /// Highest id handed out by Add; it starts at 0 and Add skips ids already held in the list.
         /// </summary>
         private long maxId;
 
@@ -48,7 +48,8 @@ namespace ZALRELIN.Device.Backup
                 path = PathUtils.ReplacePathInvalidChars(destFileName,' ');
             }
             // Ids count up from 1 on each Add and are never reused after a removal.
-            Music item = new Music(this.owner, ++this.maxId,
+            do { ++this.maxId; } while (this.Find((object)this.maxId) != null);
+            Music item = new Music(this.owner, this.maxId,
                                    path, MediaCategoryType.Music);
             base.Add(item);
             return item;

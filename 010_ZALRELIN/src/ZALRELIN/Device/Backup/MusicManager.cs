@@ -45,9 +45,9 @@ namespace ZALRELIN.Device.Backup
                 this.statItem.statState = SyncState.Working;
             }
 
-            // OnStatLoaded is combined after the caller's handler, so the caller's handler runs
-            // first.
-            return this.Load(completed + OnStatLoaded, userState);
+            // OnStatLoaded is combined before the caller's handler, so the stat numbers are filled
+            // in first.
+            return this.Load(new SyncCompletedHandler(OnStatLoaded) + completed, userState);
         }
 
         private void OnStatLoaded(Object sender, SyncCompletedEventArgs e)
@@ -160,7 +160,7 @@ namespace ZALRELIN.Device.Backup
         public MediaCapacitability Capacitabilities
         {
             get { 
-                return MediaCapacitability.Read | MediaCapacitability.Write | MediaCapacitability.CategoryByArtist; 
+                return MediaCapacitability.Read | MediaCapacitability.Write; 
             }
         }
         #endregion

@@ -23,8 +23,13 @@ namespace ZALRELIN.Device.Backup {
 
         public INoteAttachment Add(string fileName) {
             NoteAttachment attachment = new NoteAttachment(this.owner, fileName);
-            // Ids count up from the last one handed out in this list and are never reused. After a
-            // load maxId is still 0, so a loaded attachment can share an id with a new one.
+            // Ids count up from the last one handed out in this list and are never reused. Loaded
+            // attachments are counted too, so a new id is above every id already in the list.
+            foreach (NoteAttachment existing in this) {
+                if (existing.Id > this.maxId) {
+                    this.maxId = existing.Id;
+                }
+            }
             attachment.Id = this.maxId = this.maxId + 1;
             this.Add(attachment);
             return attachment;

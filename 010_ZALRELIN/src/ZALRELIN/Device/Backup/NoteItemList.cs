@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.Backup
         private NotesManager owner;
 
         /// <summary>
-        /// Highest id handed out by Add; it starts at 0 and is not raised by loaded records.
+        /// Highest id handed out by Add or seen in loaded records; it starts at 0.
         /// </summary>
         private int maxId;
 
@@ -57,6 +57,7 @@ namespace ZALRELIN.Device.Backup
                 {
                     NoteItem item = new NoteItem(this.owner, record);
                     this.ListAdd(item);
+                    this.maxId = Math.Max(this.maxId, item.Id);
 
                     item.AcceptChanges();
                 }
@@ -70,7 +71,7 @@ namespace ZALRELIN.Device.Backup
         public INoteItem Add(string title, string content)
         {
             NoteItem item = new NoteItem(this.owner, title, content);
-            // Ids count up from 1 for notes added in this session and are never reused after a
+            // Ids count up past the highest id seen so far and are never reused after a
             // removal.
             item.Id = ++this.maxId;
             this.Add(item);

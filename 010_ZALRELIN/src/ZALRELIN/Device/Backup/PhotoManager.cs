@@ -49,9 +49,9 @@ namespace ZALRELIN.Device.Backup {
                 return new DummyAsyncTask(true, completed, userState);
             }
             statItem.statState = SyncState.Loading;
-            // OnStatLoaded is chained after the caller's handler, so the stats get updated on
+            // OnStatLoaded is chained before the caller's handler, so the stats get updated on
             // every load started here.
-            return this.Load(completed + this.OnStatLoaded, userState);
+            return this.Load(new SyncCompletedHandler(this.OnStatLoaded) + completed, userState);
         }
 
         /// <summary>

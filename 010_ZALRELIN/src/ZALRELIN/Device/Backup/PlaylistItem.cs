@@ -10,14 +10,16 @@ namespace ZALRELIN.Device.Backup {
         IPlayableMedia music;
 
         /// <summary>
-        /// Static, so ids count up over every playlist in the process. Loaded ids do not move the
-        /// counter, so a new id can clash with a loaded one.
+        /// Static, so ids count up over every playlist in the process. Loaded ids move the
+        /// counter up, so a new id follows the highest loaded one.
         /// </summary>
         static int maxId;
 
         public PlaylistItem(Playlist owner, PlaylistItemRecord record) {
             this.owner = owner;
             this.Record = record;
+            if (record.Id > maxId)
+                maxId = (int)record.Id;
         }
 
         public PlaylistItem(Playlist owner, long mediaid) {

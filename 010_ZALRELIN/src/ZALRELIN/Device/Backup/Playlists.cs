@@ -32,6 +32,8 @@ namespace ZALRELIN.Device.Backup {
             if (plist != null) {
                 foreach (PlaylistRecord playRecord in plist.Playlists) {
                     Playlist folder = new Playlist(this, playRecord);
+                    if (folder.Id > this.maxId)
+                        this.maxId = folder.Id;
                     this.ListAdd(folder);
                     // The playlist is accepted before its items are added, so each item is
                     // accepted on its own after it is added.
@@ -77,7 +79,7 @@ namespace ZALRELIN.Device.Backup {
 
         public IPlaylist Add(string name) {
             Playlist retval = new Playlist(this, name);
-            // maxId starts at 0 and is not raised by OnLoad, so new ids can repeat loaded ones.
+            // maxId is raised by OnLoad to the highest loaded id, so new ids do not repeat loaded ones.
             retval.Id = ++this.maxId;
             this.Add(retval);
             return retval;

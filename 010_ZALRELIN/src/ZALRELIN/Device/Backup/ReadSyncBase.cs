@@ -112,6 +112,7 @@ namespace ZALRELIN.Device.Backup
 		public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
 		{
 			AsyncTask task = new AsyncTask(this.ClearWork, null, completed, userState);
+			task.Start();
 			return task;
 		}
 		private bool ClearWork(AsyncTask task, object userState)

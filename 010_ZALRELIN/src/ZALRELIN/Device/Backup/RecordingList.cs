@@ -92,10 +92,10 @@ namespace ZALRELIN.Device.Backup
                 statItem.statState = SyncState.Syncing;
             }
 
-            // OnStatLoaded is chained after the caller's handler, so the caller runs before the
-            // count and size are updated.
-            return this.Load(completed
-                + new SyncCompletedHandler(this.OnStatLoaded), userState);
+            // OnStatLoaded is chained before the caller's handler, so the count and size are
+            // updated before the caller runs.
+            return this.Load(new SyncCompletedHandler(this.OnStatLoaded)
+                + completed, userState);
         }
 
         /// <summary>
@@ -191,8 +191,8 @@ namespace ZALRELIN.Device.Backup
     {
         private RecordingManager owner;
         /// <summary>
-        /// Never raised from loaded records, so ids from Add can match ids of items already read
-        /// in.
+        /// Raised from the items in the list on each Add, so new ids never match ids of items
+        /// already read in.
         /// </summary>
         private long maxId = 0;
         private const string recordingsFolder = "Recordings";
@@ -226,6 +226,10 @@ namespace ZALRELIN.Device.Backup
                 fullTextName = PathUtils.ReplaceFileNameInvalidChars(destFileName);
             }
 
+            foreach (IRecordingMedia r in this)
+            {
+                maxId = Math.Max(maxId, Convert.ToInt64(((IObjectIdKeyDataItem)r).Id));
+            }
             RecordingMedia result = new RecordingMedia(owner, ++maxId, fullTextName, MediaCategoryType.Recordings);
             this.Add(result);
 

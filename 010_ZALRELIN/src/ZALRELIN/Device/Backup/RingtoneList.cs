@@ -94,10 +94,10 @@ namespace ZALRELIN.Device.Backup
                 statItem.statState = SyncState.Syncing;
             }
 
-            // OnStatLoaded is chained after the caller's handler, so the caller is called first
-            // and may still see the old count and size.
-            return this.Load(completed
-                + new SyncCompletedHandler(this.OnStatLoaded), userState);
+            // OnStatLoaded is chained before the caller's handler, so the caller sees the new
+            // count and size.
+            return this.Load(new SyncCompletedHandler(this.OnStatLoaded)
+                + completed, userState);
         }
 
         /// <summary>
@@ -194,8 +194,8 @@ namespace ZALRELIN.Device.Backup
     {
         private RingtoneManager owner;
         /// <summary>
-        /// Starts at zero and is never raised from the loaded records, so ids from Add can match
-        /// ids of items read from the plist.
+        /// Starts at zero and is raised to the highest id in the list before each Add, so new ids
+        /// do not match ids of items read from the plist.
         /// </summary>
         private long maxId = 0;
         private const string ringTonesFolder = "Ringtones";
@@ -228,6 +228,11 @@ namespace ZALRELIN.Device.Backup
             else
             {
                 fullTextName = PathUtils.ReplaceFileNameInvalidChars(destFileName);
+            }
+
+            foreach (IRingtone r in this)
+            {
+                maxId = Math.Max(maxId, Convert.ToInt64(((IObjectIdKeyDataItem)r).Id));
             }
 
             // Pre-increment gives the first added ringtone id 1.

@@ -50,8 +50,8 @@ namespace ZALRELIN.Device.Backup
             // Replaces the record made by the chained constructor, so the ThreadId set there is
             // lost and the stored value is used.
             this.Record = record;
-            // Turns the UTC time read from the file into local time inside the record.
-            this.Record.Time = Util.UtcToLocal(record.Time);
+            // Keeps the UTC time read from the file in the record; the Time property converts it.
+            this.Record.Time = record.Time;
             if (record.Attachments != null)
             {
                 foreach (Serialization.MsgAttachmentRecord attRecord in record.Attachments)

@@ -38,6 +38,8 @@ namespace ZALRELIN.Device.Backup
                 foreach (Serialization.MsgThreadRecord msgThread in content.Threads)
                 {
                     SmsThread thread = new SmsThread(this.owner, msgThread);
+                    if (thread.Id > this.maxId)
+                        this.maxId = thread.Id;
                     // ListAdd and AcceptChanges mark the loaded threads and messages as unchanged,
                     // so loading alone never triggers a save.
                     this.ListAdd(thread);

@@ -59,8 +59,8 @@ namespace ZALRELIN.Device.Backup
                 return new DummyAsyncTask(true, completed, userState);
             }
             this.statItem.statState = SyncState.Loading;
-            // OnStatLoaded runs after the caller's handler in the combined delegate.
-            return base.Load(completed + this.OnStatLoaded, userState);
+            // OnStatLoaded runs before the caller's handler in the combined delegate.
+            return base.Load(new SyncCompletedHandler(this.OnStatLoaded) + completed, userState);
         }
 
         private void OnStatLoaded(object sender, SyncCompletedEventArgs e)

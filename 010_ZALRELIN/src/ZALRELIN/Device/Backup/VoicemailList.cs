@@ -178,6 +178,10 @@ namespace ZALRELIN.Device.Backup
                         Voicemail voicemail = new Voicemail(owner, record);
                         this.ListAdd(voicemail);
                         voicemail.AcceptChanges();
+                        if ((long)voicemail.Id > maxId)
+                        {
+                            maxId = (long)voicemail.Id;
+                        }
                     }
                 }
                 return true;
@@ -190,7 +194,7 @@ namespace ZALRELIN.Device.Backup
 
         #region Voicemail list interface
         /// <summary>
-        /// Ids count up from 1 in this list and are not raised from loaded records.
+        /// Ids count up from the highest id in this list, including loaded records.
         /// </summary>
         public IVoicemail Add(string number, DateTime time, double duration, VoicemailState state)
         {
@@ -230,6 +234,6 @@ namespace ZALRELIN.Device.Backup
         #endregion
 
         private const string VoicemailListName = "Voicemails.list";
-        private int maxId = 0;
+        private long maxId = 0;
     }
 }

@@ -63,8 +63,9 @@ namespace A
         {
             canceled = true;
             // After a cancel request the connection gets 20000 ms (20 s) to finish; the timer
-            // fires once, then ends the request as failed. No reference to the timer is kept.
-            new System.Threading.Timer(
+            // fires once, then ends the request as failed. The timer is kept in a field so it
+            // stays alive until it fires.
+            timeoutTimer = new System.Threading.Timer(
              OnTimeout, null, 20000, System.Threading.Timeout.Infinite);
         }
 
@@ -79,6 +80,7 @@ namespace A
         #region Fields
         private SNB connection;
         private bool canceled;
+        private System.Threading.Timer timeoutTimer;
         #endregion Fields
     }
     #endregion Class AOB

@@ -65,7 +65,7 @@ namespace A
                         int required = (~(int)capabilities) & 0xf;
                         if ((required & flag) == required)
                         {
-                            int score = QNK.PC(required & flag);
+                            int score = QNK.PC(flag);
                             if (score < bestScore)
                             {
                                 bestScore = score;
@@ -121,7 +121,7 @@ namespace A
             {
                 using (ZKK profiles = DataBaseAccess.ProfileDatabase)
                 {
-                    string query = String.Format(@"SELECT * FROM ModelName WHERE Code={0}", modelCode.ToString(@"X"));
+                    string query = String.Format(@"SELECT * FROM ModelName WHERE Code='{0}'", modelCode.ToString(@"X"));
                     using (DataTable table = profiles.ExecuteQuery(query))
                         if (table != null)
                             if (table.Rows.Count > 0)
@@ -188,7 +188,7 @@ namespace A
                     using (ZKK profiles = DataBaseAccess.ProfileDatabase)
                     {
                         string vendorIdMask = String.Empty;
-                        string query = String.Format("SELECT * FROM USBDevices WHERE ProductId = {0} AND VendorID = {1}", device.WB.ToString(@"X"), device.XB.ToString(@"X"));
+                        string query = String.Format("SELECT * FROM USBDevices WHERE ProductId = '{0}' AND VendorID = '{1}'", device.WB.ToString(@"X"), device.XB.ToString(@"X"));
                         DataTable devices = profiles.ExecuteQuery(query);
                         using (devices)
                             if (devices != null)
@@ -542,14 +542,15 @@ namespace A
                 return DataBaseAccess.DoCompleteDeviceProfileUpload(device, friendlyPlatformLine, updateKey);
             if (DataBaseAccess.uploadCallback == null)
                 DataBaseAccess.uploadCallback = new WaitCallback(DataBaseAccess.UploadDeviceProfileWorker);
-            ThreadPool.QueueUserWorkItem(DataBaseAccess.uploadCallback, device);
+            ThreadPool.QueueUserWorkItem(DataBaseAccess.uploadCallback, new object[] { device, friendlyPlatformLine, updateKey });
             return false;
         }
 
         private static void UploadDeviceProfileWorker(Object state)
         {
-            SUD device = (SUD)state;
-            DataBaseAccess.DoCompleteDeviceProfileUpload(device, String.Empty, String.Empty);
+            object[] args = (object[])state;
+            SUD device = (SUD)args[0];
+            DataBaseAccess.DoCompleteDeviceProfileUpload(device, (string)args[1], (string)args[2]);
         }
 
         private static bool DoCompleteDeviceProfileUpload(SUD device, string friendlyPlatformLine, string updateKey)

@@ -92,10 +92,9 @@ namespace A {
         /// A hash code for the current <see cref="T:System.Object"/>.
         /// </returns>
         public override int GetHashCode() {
-            if (!String.IsNullOrEmpty( this.id )) {
-                return this.id.GetHashCode();
-            }
-            return base.GetHashCode();
+            // Equals matches ids without regard to case and can match nodes whose ids differ, so
+            // every node shares one hash code to stay consistent with it.
+            return 0;
         }
 
         /// <summary>

@@ -107,8 +107,8 @@ namespace A {
 			fields.Add(new DOB(NOB.I(11507), fileName));
 			fields.Add(new EOB(NOB.I(11524), this.archivePath));
 			GOB request = new GOB(QNB.Z, true, true, fields.ToArray());
-			// On failure the server response is kept as the error text, yet the method still
-			// returns true.
+			// On failure the server response is kept as the error text, and the method
+			// returns false.
 			bool sent = base.UE(request);
 			if (!sent)
 			{
@@ -117,7 +117,7 @@ namespace A {
 					base.CB = request.VF.ToString();
 				}
 			}
-			return true;
+			return sent;
 		}
 
 		private bool QueryExisting()

@@ -184,14 +184,15 @@ namespace A {
 				this.mode = Z;
 				this.handle = AB;
 				this.options = BB;
-				// Device messages are forwarded to the data collector for as long as this task
-				// lives.
+				// Device messages are forwarded to the data collector until this task completes
+				// or is cancelled.
 				I.OD += this.OnDeviceMessage;
 			}
 			
 			public override void AB()
 			{
 				base.AB();
+				this.owner.OD -= this.OnDeviceMessage;
 				// Cancelling this task also cancels the running driver install.
 				this.CancelInner();
 			}
@@ -208,6 +209,7 @@ namespace A {
 			protected override void HB(ZALRELIN.Device.SyncCompletedEventArgs I)
 			{
 				base.HB(I);
+				this.owner.OD -= this.OnDeviceMessage;
 				this.CancelInner();
 			}
 			

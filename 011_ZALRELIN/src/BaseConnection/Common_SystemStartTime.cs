@@ -8,7 +8,7 @@ namespace BaseConnection
         public static DateTime GetSystemStartTime()
         {
             //获取系统启动之后经过的毫秒数
-            int nTicks = Environment.TickCount & Int32.MaxValue;
+            long nTicks = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
 
             //获得TimeSpan对象
             TimeSpan CpuTicks = new TimeSpan(Convert.ToInt64(Convert.ToInt64(nTicks) * TimeSpan.TicksPerMillisecond)); //毫秒级的CPU Ticks

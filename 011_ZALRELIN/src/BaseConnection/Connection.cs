@@ -201,8 +201,7 @@ namespace BaseConnection
          return result;
       }
       protected virtual bool DoRelease(ITaskContext task, ReleaseMode mode) {
-         CanRelease(mode);
-         return false;
+         return CanRelease(mode) && OnReleaseRequested(mode);
       }
 
       /// <summary>
@@ -213,7 +212,6 @@ namespace BaseConnection
       public AsyncTaskBase BeginConnect(ConnectMode mode, IntPtr windowHandle, ConnectOptions options, SyncCompletedHandler callback, object state) {
          AsyncTask asyncTask = mConnectTask as AsyncTask;
          if (asyncTask != null) {
-            ((IAsyncTaskHandlers)asyncTask).AddCallback(callback);
             ((IAsyncTaskHandlers)asyncTask).AddCallback(callback, state);
             return asyncTask;
          }

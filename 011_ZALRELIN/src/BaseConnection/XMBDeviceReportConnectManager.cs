@@ -173,11 +173,12 @@ namespace BaseConnection {
             // 第一种情况， 文件不存在或打不开， 则创建新文件
             if (!System.IO.File.Exists(FilePath) || !LoadXmlDocument(FilePath)) {
                 // 创建头部节点
-                XmlDeclaration xmldecl = msXmlDocument.CreateXmlDeclaration("1.0", "UTF-8", "true");
+                XmlDeclaration xmldecl = msXmlDocument.CreateXmlDeclaration("1.0", "UTF-8", "yes");
                 XmlNode root = msXmlDocument.AppendChild(xmldecl);
                 // 创建根节点
                 msXmlDocument.AppendChild(msXmlDocument.CreateElement(sRootNodeName));
                 // 创建文件 - 保存文档 - 啥也不做也无所谓
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
                 bool bSaveXmlDoc = SaveXmlDocument();
             } else {
                 // 第二种情况， 正常的文件， 则正常处理
@@ -215,7 +216,7 @@ namespace BaseConnection {
                 return null;
             }
             // 取第一个匹配到的节点
-            return this.msXmlDocument.SelectSingleNode(string.Format("{0}[@{1}='{2}']", XMBDeviceReportConnectManager.DeviceNode.NodeName, 
+            return this.msXmlDocument.DocumentElement.SelectSingleNode(string.Format("{0}[@{1}='{2}']", XMBDeviceReportConnectManager.DeviceNode.NodeName, 
                                                                                 XMBDeviceReportConnectManager.DeviceNode.PSNName, psn)) as XmlElement;
         }
         // 根据PSN取设备, 如果没有就创建, 如果xml中有, 则从xml中读取, 如果xml中没有, 则创建新的
@@ -425,7 +426,7 @@ namespace BaseConnection {
                 try
                 {
                     thisNode.SetAttribute(LastEndConnectTimeName, LastEndConnectTime.ToString());
-                    thisNode.SetAttribute(ProgramVersionName, ModelVersion.ToString(3));
+                    thisNode.SetAttribute(ProgramVersionName, ModelVersion.ToString());
                     thisNode.SetAttribute(CommitName, ExitCommit.ToString());
                     thisNode.SetAttribute(TryFailCountName, TryFailCount.ToString());
                 }

@@ -246,9 +246,8 @@ namespace ZALRELIN.Common.DataCollect.DriverConnect
                 try
                 {
                     thisNode.SetAttribute(LastEndConnectTimeName, LastEndConnectTime.ToString());
-                    // Only three version parts are stored, so a four-part DefaultVersion never
-                    // equals the value read back and always triggers a reset.
-                    thisNode.SetAttribute(ProgramVersionName, ModelVersion.ToString(3));
+                    // The whole version is stored, so it reads back equal to DefaultVersion.
+                    thisNode.SetAttribute(ProgramVersionName, ModelVersion.ToString());
                     thisNode.SetAttribute(CommitName, ExitCommit.ToString());
                     thisNode.SetAttribute(TryFailCountName, TryFailCount.ToString());
                 }
@@ -450,7 +449,15 @@ namespace ZALRELIN.Common.DataCollect.DriverConnect
 
         ~ConnectDuplicateReport()
         {
-            Save();
+            if (!ReferenceEquals(config, this))
+                return;
+            try
+            {
+                Save();
+            }
+            catch
+            {
+            }
         }
 
         private bool Load()

@@ -6,9 +6,9 @@ namespace ZALRELIN.Common.DataCollect.DriverConnect
     {
         public static DateTime SystemRunTime()
         {
-            // The mask drops the sign bit, so a negative tick count still gives a non-negative
-            // uptime.
-            int iTick = System.Environment.TickCount & Int32.MaxValue;
+            // Milliseconds since start from the stopwatch's timestamp, which does not wrap as the
+            // 32-bit tick count does after about 24.9 days.
+            long iTick = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
             TimeSpan runDays = new TimeSpan(Convert.ToInt64(Convert.ToInt64(iTick) * 10000));
             // Subtracts the uptime piece by piece; milliseconds are dropped, so the result can be
             // up to a second late.

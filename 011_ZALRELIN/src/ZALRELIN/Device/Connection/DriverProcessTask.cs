@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.Connection
                         if (!ExecuteTask(downTask, String.Empty, TaskStep.Driver, PrecentConsts.DriverDownload)) {
                             if (loc == PreferredDriverLocation.Local) {
                                 if (downTask.DriverInfo != null && downTask.DriverInfo.Location == DriverLocation.Remote) {
-                                    loc = PreferredDriverLocation.Remote;
+                                    loc = PreferredDriverLocation.Remote - 1;
                                 }
                             }
                             else {

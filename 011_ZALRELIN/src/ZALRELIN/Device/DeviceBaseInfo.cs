@@ -205,10 +205,10 @@ namespace ZALRELIN.Device
         /// </summary>
         public override int GetHashCode()
         {
-            // The hash uses the case-sensitive string hash while Equals ignores case, so ids
-            // differing only in case may land in different hash buckets.
+            // The hash ignores case just as Equals does, so ids differing only in case land in
+            // the same hash bucket.
             if (!string.IsNullOrEmpty(id))
-                return id.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(id);
 
             return base.GetHashCode();
         }

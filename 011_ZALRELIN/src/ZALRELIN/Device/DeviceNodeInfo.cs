@@ -165,6 +165,9 @@ namespace ZALRELIN.Device
             if (!string.IsNullOrEmpty(newId) && !string.Equals(this.id, newId))
             {
                 this.id = newId;
+                this.path = this.driverKey = this.physicalPath = string.Empty;
+                this.parentId = this.manufacturer = this.product = null;
+                this.address = 0;
                 Load();
             }
         }
@@ -298,6 +301,9 @@ namespace ZALRELIN.Device
                     if (IsSame(D.InstanceId))
                     {
                         this.id = D.InstanceId;
+                        this.path = this.driverKey = this.physicalPath = string.Empty;
+                        this.parentId = this.manufacturer = this.product = null;
+                        this.address = 0;
                         Load();
                         return true;
                     }
@@ -470,7 +476,7 @@ namespace ZALRELIN.Device
             get
             {
                 // The result is cached after the first non-empty lookup; Load clears the cache
-                // only when the id is empty.
+                // when the id is empty, ChangeId and Relocate when the id changes.
                 if (string.IsNullOrEmpty(driverKey))
                 {
                     driverKey = DeviceHelper.GetDeviceNodeDriverKey(id);

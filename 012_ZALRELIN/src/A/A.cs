@@ -337,7 +337,7 @@ namespace A {
 
 		private bool WriteThumbnail(ITK task, YIL target, System.Drawing.Size size) {
 			// Type 4 is drawn and saved as PNG and reports true; types 2 and 1 go through the
-			// byte-array path, which always returns false even after writing.
+			// byte-array path, which reports true once the bytes are written.
 			if (this.mediaType == (MediaType)4) {
 				using (System.Drawing.Image image = this.I(size)) {
 					if (image != null) {
@@ -353,6 +353,7 @@ namespace A {
 					using (System.IO.Stream stream = target.FF(System.IO.FileOptions.SequentialScan)) {
 						KSK.AB(stream, data, 0, (int)UWB.I(data));
 					}
+					return true;
 				}
 			}
 			return false;
@@ -1124,10 +1125,10 @@ namespace A {
 		}
 
 		internal ITK AF(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object userState) {
-			return new ITK(new USK(this.RunSync), itemCompleted, completed, userState);
+			return new ITK(new USK(delegate(ITK t, object a) { return this.RunSync(t, a, userState); }), itemCompleted, completed, userState);
 		}
 
-		private bool RunSync(ITK task, object argument) {
+		private bool RunSync(ITK task, object argument, object userState) {
 			bool success = this.IR(task, argument);
 			IHK outcome;
 			if (!success) {
@@ -1145,7 +1146,7 @@ namespace A {
 				// Every entry in the list is reported with the same overall outcome, since the
 				// sync does not track items one by one.
 				foreach (T entry in this) {
-					ZALRELIN.Device.SyncItemCompletedEventArgs e = new ZALRELIN.Device.SyncItemCompletedEventArgs(argument, entry, outcome, ((KTK)task).RC, ((KTK)task).CB, (JHK) 0 );
+					ZALRELIN.Device.SyncItemCompletedEventArgs e = new ZALRELIN.Device.SyncItemCompletedEventArgs(userState, entry, outcome, ((KTK)task).RC, ((KTK)task).CB, (JHK) 0 );
 					handler(task, e);
 				}
 			}

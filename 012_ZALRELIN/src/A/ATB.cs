@@ -158,9 +158,8 @@ namespace A
                 string sql = "SELECT * FROM ZCALL";
                 if (this._dbVersion.Major >= 9)
                 {
-                    // Version 9 and up filters on ZCALL_CATEGORY = 1, plus a condition on a result
-                    // column.
-                    sql = sql + " WHERE result = 0 OR ZCALL_CATEGORY = 1";
+                    // Version 9 and up filters on ZCALL_CATEGORY = 1.
+                    sql = sql + " WHERE ZCALL_CATEGORY = 1";
                 }
                 sql += " ORDER BY ZDATE";
                 IList<VSB.CallLogDBItem> list2 = this._database.I<VSB.CallLogDBItem>(sql);

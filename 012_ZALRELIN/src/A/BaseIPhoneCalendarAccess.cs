@@ -20,7 +20,7 @@ namespace A
         /// Used as a lookup set. Repeat days are lower-cased before they are compared with it.
         /// </summary>
         public static string[] ax = new string[]{ 
-            "tue", "wed", "thu", "fri", "sat"
+            "mon", "tue", "wed", "thu", "fri", "sat"
         };
 
         /// <summary>
@@ -585,6 +585,9 @@ namespace A
                     case CalendarEventRepeatType.RepeatWeek :
                     dt = dt.AddSeconds(day_Time * 7 * count);
                     break;
+                case CalendarEventRepeatType.RepeatBiWeek :
+                    dt = dt.AddSeconds(day_Time * 14 * count);
+                    break;
                 case CalendarEventRepeatType.RepeatMonius :
                     // This uses fixed lengths of 31 days per month and 365 days per year, so the
                     // result is an estimate. Example: monthly with count 2 gives start + 62 days.
@@ -606,7 +609,7 @@ namespace A
             string sql;
             if (version.Major >= 9)
             {
-                sql = "select a.ROWID as ID,a.Title,a.Flags,a.supported_entity_types as types,b.name as accountName,b.name as accountType from Calendar a left join Store as b on b.ROWID==a.store_id where (supported_entity_types=4 or supported_entity_types=0)";
+                sql = ItemAlarmQuery;
             }
             else
             {
@@ -709,7 +712,7 @@ namespace A
                             long num2 = this.InsertLocation(num, m_cibcRemoteCalendarItem);
                             if (num2 > 0L)
                             {
-                                DataTable dataTable = this.Database.Z(string.Format("INSERT INTO OccurrenceCache(day,event_id,calendar_id,store_id,occurrence_date,occurrence_start_date,occurrence_end_date)  VALUES({0},{1},1,1,{2},{2},{3})", num2, num));
+                                DataTable dataTable = this.Database.Z(string.Format("INSERT INTO OccurrenceCache(day,event_id,calendar_id,store_id,occurrence_date,occurrence_start_date,occurrence_end_date)  VALUES({0},{1},1,1,{2},{2},{3})", num2, num, YNK.HB(m_cibcRemoteCalendarItem.ET), YNK.HB(m_cibcRemoteCalendarItem.FT)));
                             }
                         }
                     }
@@ -768,9 +771,11 @@ namespace A
         {
             try
             {
-                SQLiteParameter title = new SQLiteParameter("@title", calanderItem.Title);
+                SQLiteParameter title = new SQLiteParameter("@summary", calanderItem.Title);
                 SQLiteParameter item_owner_id = new SQLiteParameter("@item_owner_id", calanderItem.CT);
                 SQLiteParameter url = new SQLiteParameter("@url", YNK.HB(calanderItem.FT));
+                SQLiteParameter end_date = new SQLiteParameter("@end_date", YNK.HB(calanderItem.FT));
+                SQLiteParameter description = new SQLiteParameter("@description", DBNull.Value);
                 string allDayName = "@all_day";
                 int num;
                 if (calanderItem.QT)
@@ -804,7 +809,7 @@ namespace A
                 SQLiteParameter parameter = new SQLiteParameter("@due_all_day", DbType.AnsiString);
                 SQLiteParameter creation_date = new SQLiteParameter("@creation_date", YNK.HB(DateTime.Now));
                 SQLiteParameter start_date = new SQLiteParameter("@start_date", YNK.HB(calanderItem.ET));
-                int num3 = Database.I("INSERT INTO CalendarItem(summary,location_id,description,start_date,start_tz,end_date,all_day,calendar_id,orig_item_id,organizer_id,self_attendee_id, status,availability,privacy_level,url,sequence_num,birthday_id,modified_properties,external_tracking_status,unique_identifier,hidden, has_recurrences,has_attendees,UUID,entity_type,priority,due_all_day,creation_date) values(@summary,0,@description,@start_date,null,@end_date,@all_day,@calendar_id,0,0,0,0,0,0,@url,0,0,0,0,@unique_identifier,0, @has_recurrences,@has_attendees,@UUID,2,0,@due_all_day,@creation_date)", title, item_owner_id, url, all_day, calendar_id, uuid, itemUuid, has_recurrences, has_attendees, unique_identifier, parameter, creation_date, start_date);
+                int num3 = Database.I("INSERT INTO CalendarItem(summary,location_id,description,start_date,start_tz,end_date,all_day,calendar_id,orig_item_id,organizer_id,self_attendee_id, status,availability,privacy_level,url,sequence_num,birthday_id,modified_properties,external_tracking_status,unique_identifier,hidden, has_recurrences,has_attendees,UUID,entity_type,priority,due_all_day,creation_date) values(@summary,0,@description,@start_date,null,@end_date,@all_day,@calendar_id,0,0,0,0,0,0,@url,0,0,0,0,@unique_identifier,0, @has_recurrences,@has_attendees,@UUID,2,0,@due_all_day,@creation_date)", title, item_owner_id, url, all_day, calendar_id, uuid, itemUuid, has_recurrences, has_attendees, unique_identifier, parameter, creation_date, start_date, end_date, description);
                 if (num3 > 0)
                 {
                     // Returns the new item id, or 0 on failure. EB skips items that return 0.

@@ -20,8 +20,8 @@ namespace A
 		{
 			get
 			{
-				// A pending edit hides the current value; the setter also replaces the pending
-				// value if one exists.
+				// A pending edit hides the current value; the setter replaces the pending value
+				// instead if one exists.
 				if (PendingWorking != null)
 				{
 					return PendingWorking;
@@ -42,7 +42,10 @@ namespace A
 				{
 					PendingWorking = value;
 				}
-				NewWorking = value;
+				else
+				{
+					NewWorking = value;
+				}
 			}
 		}
 

@@ -319,6 +319,7 @@ namespace A
 					{
 						I.ZX = value;
 					}
+					customName = value;
 					MAB(EventArgs.Empty);
 				}
 			}

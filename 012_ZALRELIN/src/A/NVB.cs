@@ -361,7 +361,14 @@ namespace A
                     // When the marker is absent, position stays 0 and the length is read from
                     // bytes 1 and 2; if the scan runs off the end, position equals data.Length and
                     // this index throws, which DecodeContent catches and turns into an empty body.
-                    if (data[position + 1] >= 128)
+                    if (data[position + 1] >= 128 && data[position + 2] >= 128)
+                    {
+                        // Three-byte length: seven bits from each of the first two bytes, then the
+                        // third byte whole, and the text starts right after it.
+                        result = (data[position + 1] & 127) + ((data[position + 2] & 127) << 7) + (data[position + 3] << 14);
+                        offset = position + 4;
+                    }
+                    else if (data[position + 1] >= 128)
                     {
                         int odd = (int)(data[position + 2] % 2);
                         int high = (int)(data[position + 2] / 2);
@@ -783,6 +790,29 @@ namespace A
             return result;
         }
 
+        /// <summary>
+        /// Returns the key of the stored folder that FolderExists would match, preferring an id
+        /// match over a title match; the folder's own key when none matches.
+        /// </summary>
+        private int ExistingFolderKey(DCI folder)
+        {
+            int key = ((RBI)folder).TB;
+            bool titleFound = false;
+            foreach (UUB current in this.I())
+            {
+                if (((YUB)current).I == ((RBI)folder).TB)
+                {
+                    return ((RBI)folder).TB;
+                }
+                if (!titleFound && current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
+                {
+                    key = ((YUB)current).I;
+                    titleFound = true;
+                }
+            }
+            return key;
+        }
+
         private int DeleteFolder(DCI folder)
         {
             string deleteObject = TWB.I(30644);
@@ -849,7 +879,7 @@ namespace A
             int bodyKey = this.fn.Z(NVB.Sql.MaxBodyKey, BXB.I(0));
             double now = YNK.HB(DateTime.Now);
             string syncId = Guid.NewGuid().ToString();
-            int folderKey = ((RBI)folder).TB;
+            int folderKey = this.ExistingFolderKey(folder);
             // An existing folder keeps its own key, and notes are added into it; only a new folder
             // takes the next object and link keys.
             if (!this.FolderExists(folder))
@@ -896,7 +926,7 @@ namespace A
             // The modification date is stored as this fixed base date and not as the current time.
             DateTime baseDate = new DateTime(1899, 12, 30);
             int noteKey = objectKey;
-            byte[] content = Encoding.ASCII.GetBytes(note.DW);
+            byte[] content = Encoding.UTF8.GetBytes(note.DW);
             this.fn.I(NVB.Sql.InsertNote, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(30566), noteKey),

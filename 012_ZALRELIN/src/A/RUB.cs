@@ -45,6 +45,7 @@ namespace A {
 
 		public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			ITK task = new ITK(RunRefresh, null, handler, state);
+			task.IB();
 			return task;
 		}
 
@@ -69,7 +70,7 @@ namespace A {
 
 		/// <summary>
 		/// Skip and an already Complete IfNeeded return a finished TTK without doing any work.
-		/// Refresh builds the refresh task but does not start it. Any other mode throws.
+		/// Refresh builds and starts the refresh task. Any other mode throws.
 		/// </summary>
 		public AGK YB(OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			switch (mode) {

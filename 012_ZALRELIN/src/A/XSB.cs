@@ -193,6 +193,7 @@ namespace A
                 // ROWID 41 gives id 42. Two writers between read and insert would get the same
                 // number.
                 row.id = this.GetMaxRowId() + 1;
+                row.ROWID = row.id;
                 num = this.EB("INSERT OR REPLACE INTO call VALUES(@ROWID,@address,@date,@duration,@flags,@id,@name,@country_code,@network_code,@read,@assisted,@face_time_data,@originalAddress,@answered);", (FWH)call, row);
                 ((SBI)call).TB = row.ROWID;
                 if (num > 0)

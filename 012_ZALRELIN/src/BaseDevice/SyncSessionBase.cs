@@ -118,12 +118,15 @@ namespace BaseDevice
 			{
 				// Inner closers share one pending task that does not start on its own; it runs
 				// only when the final commit completes.
-				if (this.pendingTask == null)
+				lock (this.syncRoot)
 				{
-					this.pendingTask = new SyncTask(handler, obj);
-					this.pendingTask.AutoStart = false;
+					if (this.pendingTask == null)
+					{
+						this.pendingTask = new SyncTask(handler, obj);
+						this.pendingTask.AutoStart = false;
+					}
+					task = this.pendingTask;
 				}
-				task = this.pendingTask;
 			}
 			return task;
 		}

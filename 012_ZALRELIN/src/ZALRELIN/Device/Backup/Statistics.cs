@@ -56,6 +56,7 @@ namespace ZALRELIN.Device.Backup
             calllog.Reset();
             medias.Reset();
             playlists.Reset();
+            books.Reset();
         }
 
         public IAsyncTask Load(SyncCompletedHandler callback, object userState)

@@ -146,11 +146,12 @@ namespace ZALRELIN.Device.Backup
         #region Clear
 
         /// <summary>
-        /// The task is returned without being started, unlike the ones from Load and Save.
+        /// The task is started before it is returned, like the ones from Load and Save.
         /// </summary>
         public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
         {
             AsyncTask clearTask = new AsyncTask(ClearWork, null, completed, userState);
+            clearTask.Start();
             return clearTask;
         }
 

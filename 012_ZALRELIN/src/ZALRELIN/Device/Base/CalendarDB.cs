@@ -120,6 +120,12 @@ namespace ZALRELIN.Device.Base {
 			+" VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)";
 
 		/// <summary>
+		/// Same as INSERT_ALARM. From version 9 the owner column is calendaritem_owner_id.
+		/// </summary>
+		private const string INSERT_ALARM_IOS9 = "INSERT INTO Alarm(trigger_interval,type,calendaritem_owner_id,external_id,UUID,proximity,disabled,location_id) "
+			+" VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)";
+
+		/// <summary>
 		/// location_id starts at 0. SaveCalendar sets it once the Location row exists, because that
 		/// row needs this event's row id first.
 		/// </summary>
@@ -482,7 +488,7 @@ namespace ZALRELIN.Device.Base {
 						SQLiteParameter trigger_interval = new SQLiteParameter("@trigger_interval", reminder.Minutes * 60);
 						SQLiteParameter owner_id = new SQLiteParameter("@owner_id", eventId);
 						SQLiteParameter UUID = new SQLiteParameter("@UUID", System.Guid.NewGuid().ToString().ToUpper());
-						int r = this.SQLHelper.ExecuteNonQuery(INSERT_ALARM, trigger_interval, owner_id, UUID);
+						int r = this.SQLHelper.ExecuteNonQuery(this.osVersion.Major >= 9 ? INSERT_ALARM_IOS9 : INSERT_ALARM, trigger_interval, owner_id, UUID);
 						// A failed insert makes the result false, but the remaining reminders are
 						// still written.
 						res &= (r > 0 ? true : false);

@@ -128,7 +128,8 @@ namespace ZALRELIN.Device.Base
 		}
 
 		/// <summary>
-		/// Highest Z_PK added in this session; Commit writes it to Z_PRIMARYKEY. It stays 0 when
+		/// Highest Z_PK added in this session; Commit writes it, or the table's largest key if
+		/// higher, to Z_PRIMARYKEY. It stays 0 when
 		/// nothing was added.
 		/// </summary>
 		private int maxKey = 0;
@@ -280,7 +281,7 @@ namespace ZALRELIN.Device.Base
 		/// </summary>
 		public void Commit()
 		{
-			UpdateMaxPK(maxKey);
+			UpdateMaxPK(Math.Max(maxKey, GetMaxPK()));
 			UpdateCallProperties(1);
 		}
 

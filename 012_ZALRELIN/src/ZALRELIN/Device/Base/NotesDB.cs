@@ -260,6 +260,7 @@ namespace ZALRELIN.Device.Base
                     foreach (NoteDBItem dbitem in dbitems)
                     {
                         BaseNoteRecord item = new BaseNoteRecord();
+                        dbitem.Fill(item);
                         result.Add(item);
                     }
                 }

@@ -463,7 +463,7 @@ namespace ZALRELIN.Device.Base
 
                     // A length byte of 128 or more uses the three-byte form, and the text then
                     // starts one byte later. For example, 0x85 (133) followed by 2 gives an even
-                    // second byte, so part2 = 1 and len = 1*255 + (133-128) = 260, starting at
+                    // second byte, so part2 = 1 and len = 1*256 + (133-128) = 261, starting at
                     // nindex+3.
                     if (byContent[nindex + 1] >= 128) // 大于128时的算法
                     {
@@ -471,11 +471,11 @@ namespace ZALRELIN.Device.Base
                         int part2 = byContent[nindex + 2] / 2;
                         if (nmod > 0)
                         {
-                            len = part2 * 255 + byContent[nindex + 1];
+                            len = part2 * 256 + byContent[nindex + 1];
                         }
                         else
                         {
-                            len = part2 * 255 + (byContent[nindex + 1] - 128);
+                            len = part2 * 256 + (byContent[nindex + 1] - 128);
                         }
 
                         nStartIndex = nindex + 3;

@@ -109,6 +109,20 @@ namespace Tests.Part002
 		}
 
 		/// <summary>
+		/// Job 4: a backup the user renamed, its last underscore near the start of its name, is
+		/// listed under its file name.
+		/// </summary>
+		[Fact]
+		public void ARenamedBackupIsListedUnderItsFileName ()
+		{
+			string renamed = Backup ("my_phone.bak");
+			Start ();
+			string list = Act ("enterTransModePage:restore: kTransMode_Restore kRestoreMode_FromMobileTrans", "[Transface setRestoreData:");
+			Assert.Contains ("{\"kRestoreDataItemTitle\":\"my_phone\",\"kRestoreDataItemBackupTime\":", list);
+			Assert.Contains ("\"kRestoreDataItemBackupPath\":\"" + renamed + "\"}", list);
+		}
+
+		/// <summary>
 		/// Job 5: the restore page's sources other than the program's own: an iTunes backup of the
 		/// user's backup folder, then a BlackBerry 7 backup of a folder the user adds.
 		/// </summary>

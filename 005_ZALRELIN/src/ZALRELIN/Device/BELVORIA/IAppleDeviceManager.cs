@@ -66,6 +66,7 @@ namespace ZALRELIN.Device.BELVORIA
             device.Connection.RemoveService(typeof(IWipeDevice));
             device.Connection.RemoveService(typeof(IWipeManager));
             device.Connection.RemoveService(typeof(IScanManager));
+            device.Connection.EndConnected -= new DeviceConnectingEventHandler(OnEndConnected);
             if(baseDevice != null)
             {
                 baseDevice.Dispose();

@@ -510,7 +510,10 @@ namespace ZALRELIN.Device.BELVORIA
 
 						lock(this.workItemQueue.SyncRoot)
 						{
-							asyncTask = (ICommand)this.workItemQueue.Dequeue();
+							if(this.workItemQueue.Count > 0)
+							{
+								asyncTask = (ICommand)this.workItemQueue.Dequeue();
+							}
 						}
 
 						// Commands run under syncRoot, so callers holding Synchronizer.SyncRoot

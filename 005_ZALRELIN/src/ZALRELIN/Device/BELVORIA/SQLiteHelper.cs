@@ -61,10 +61,10 @@ namespace ZALRELIN.Device.BELVORIA
         public static bool ExsitRecodeinTable(string dbpath, string sqltext)
         {
             bool success = true;
+            SQLiteConnection SqlConn = null;
             try
             {
 
-                SQLiteConnection SqlConn;
                 success = OpenSQLite(dbpath, out SqlConn);
                 //2014/1/17 修复备份Messages.db 偶尔弹出无法链接数据库的错误后退出崩溃 闪退问题
                 if (success)
@@ -94,6 +94,10 @@ namespace ZALRELIN.Device.BELVORIA
             {
                 Loger.WriteLine("ExsitRecodeinTable failed: " + ex.Message, LogLevel.LOG_ERROR);
                 success = false;
+            }
+            finally
+            {
+                CloseSQLite(SqlConn);
             }
             return success;
         }
@@ -261,10 +265,10 @@ namespace ZALRELIN.Device.BELVORIA
                     }
                     else
                     {
-                        streamread.Read(readbuff, 0, (int)msglength);
+                        streamread.Read(readbuff, (int)streamread.Position, (int)msglength);
                     }
                     streamread.Seek(streamread.Position, SeekOrigin.Begin);
-                    msglength = streamread.Length - msglength;
+                    msglength = streamread.Length - streamread.Position;
                 }
                 streamread.Close();
                 return readbuff;

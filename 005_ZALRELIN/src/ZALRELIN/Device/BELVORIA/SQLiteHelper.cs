@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.BELVORIA
             bool success = true;
             try
             {
-                using (FileStream StreamRead = new FileStream(dbpath, FileMode.Open))
+                using (FileStream StreamRead = new FileStream(dbpath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     // Check header "SQLite" ; Minimum size data base
                     byte[] bufRead = new byte[15];
@@ -253,7 +253,7 @@ namespace ZALRELIN.Device.BELVORIA
             }
             try
             {
-                FileStream streamread = new FileStream(dbpath, FileMode.Open);
+                FileStream streamread = new FileStream(dbpath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 byte[] readbuff = new byte[streamread.Length];
                 long msglength = streamread.Length;
                 while (streamread.Position < streamread.Length)

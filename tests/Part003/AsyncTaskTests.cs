@@ -48,6 +48,16 @@ namespace Tests.Part003
         }
 
         [Fact]
+        public void ACancelledTaskStaysCancelledWhenItsWorkLaterReportsSuccess()
+        {
+            var task = new BaseAsyncTask(null, null);
+            task.Cancel();
+
+            task.FireCompleted(true);
+            Assert.Equal(SyncResult.Cancelled, task.SyncResult);
+        }
+
+        [Fact]
         public void ATaskNotToStartOnItsOwnRunsOnlyWhenItsOwnerStartsIt()
         {
             int runs = 0;

@@ -36,6 +36,24 @@ namespace Tests.Part003
         }
 
         [Fact]
+        public void RejectingTheDeleteOfAnEditedRowBringsBackItsCommittedValues()
+        {
+            var list = new DataItemList<Item, IDataItem>();
+            var item = new Item();
+            item.Record.Name = "Ann";
+            list.Add(item);
+            list.AcceptChanges();
+
+            item.BeginEdit();
+            item.Record.Name = "Bea";
+            item.EndEdit();
+            item.Delete();
+            item.RejectChanges();
+            Assert.Equal(DataItemState.Unchanged, item.ItemState);
+            Assert.Equal("Ann", item.Record.Name);
+        }
+
+        [Fact]
         public void RejectingAnAddedRowRemovesIt()
         {
             var list = new DataItemList<Item, IDataItem>();

@@ -19,18 +19,27 @@ namespace Tests.Part005
 
         public void Dispose() { Directory.Delete(dir, true); }
 
-        private static MemoryStream Ipa(bool withArtwork)
+        private static void Plist(ZipOutputStream zip, string path, string id)
         {
             NSDictionary info = new NSDictionary();
-            info["CFBundleIdentifier"] = "com.example.notes";
+            info["CFBundleIdentifier"] = id;
             info["CFBundleDisplayName"] = "Notes";
             info["CFBundleVersion"] = "2.1";
+            zip.PutNextEntry(new ZipEntry(path));
+            byte[] plist = info.GetBytes(NSPropertyListFormat.Binary);
+            zip.Write(plist, 0, plist.Length);
+        }
+
+        private static MemoryStream Ipa(bool withArtwork, bool withNested = false)
+        {
             MemoryStream ms = new MemoryStream();
             using (ZipOutputStream zip = new ZipOutputStream(ms) { IsStreamOwner = false })
             {
-                zip.PutNextEntry(new ZipEntry("Payload/Notes.app/Info.plist"));
-                byte[] plist = info.GetBytes(NSPropertyListFormat.Binary);
-                zip.Write(plist, 0, plist.Length);
+                if (withNested)
+                    Plist(zip, "Payload/Notes.app/Frameworks/Kit.framework/Info.plist", "com.example.kit");
+                Plist(zip, "Payload/Notes.app/Info.plist", "com.example.notes");
+                if (withNested)
+                    Plist(zip, "Payload/Notes.app/PlugIns/Share.appex/Info.plist", "com.example.notes.share");
                 if (withArtwork)
                 {
                     zip.PutNextEntry(new ZipEntry("iTunesArtwork"));
@@ -55,6 +64,16 @@ namespace Tests.Part005
             using (IpaDecoder decoder = new IpaDecoder(Ipa(false)))
             {
                 Assert.False(decoder.Decode());
+            }
+        }
+
+        [Fact]
+        public void IpaPackageNamesItsOwnAppNotANestedFrameworkOrPlugin()
+        {
+            using (IpaDecoder decoder = new IpaDecoder(Ipa(true, true)))
+            {
+                Assert.True(decoder.Decode());
+                Assert.Equal("com.example.notes", decoder.PackageName);
             }
         }
 

@@ -132,6 +132,25 @@ namespace Tests.Part005
             public void Execute() { Runs++; }
         }
 
+        private class Fails : ICommand
+        {
+            public void Execute() { throw new InvalidOperationException("device gone"); }
+        }
+
+        [Fact]
+        public void SynchronizerGoesOnWithTheNextCommandsAfterOneThrows()
+        {
+            using (Synchronizer sync = new Synchronizer(ApartmentState.MTA, true, null))
+            {
+                Count run = new Count();
+                sync.BeginInvoke(new Fails());
+                sync.BeginInvoke(run);
+                object value = sync.Invoke(new Func<int, int>(x => x * 2), new object[] { 21 });
+                Assert.Equal(42, value);
+                Assert.Equal(1, run.Runs);
+            }
+        }
+
         [Fact]
         public void SynchronizerRunsCommandsInTurnAndSkipsCancelledOnes()
         {

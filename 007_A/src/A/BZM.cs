@@ -434,7 +434,10 @@ namespace A
 			streams = DGN.I(num2);
 			for (int i = 0; i < num2; i++)
 			{
-				streams[i] = new WZM(other[i]);
+				if (other[i] != null)
+				{
+					streams[i] = new WZM(other[i]);
+				}
 			}
 		}
 

@@ -157,15 +157,17 @@ namespace Syromex.Multimedia
 		{
 			get
 			{
-				if(programs.Count > 0 &&
-					programs[0].VideoStreams.Count > 0)
+				if(programs.Count > 0)
 				{
-					return programs[0].VideoStreams[0];
+					for (int i = 0; i < programs[0].VideoStreams.Count; i++)
+					{
+						if (programs[0].VideoStreams[i] != null)
+						{
+							return programs[0].VideoStreams[i];
+						}
+					}
 				}
-				else
-				{
-					return null;
-				}
+				return null;
 			}
 		}
 

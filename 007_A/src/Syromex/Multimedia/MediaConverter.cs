@@ -454,8 +454,9 @@ namespace Syromex.Multimedia{
 								// this source's start offset in the joined timeline, scaled to
 								// 100-ns units. E.g. clip at 70 s with this source beginning at 60
 								// s trims from 10 s, which is 100000000 ticks.
-								trim.StartTime = (long)((clipStart - begintime)*TIME_SCALE);
-								fragLen -= (clipStart - begintime);
+								double skip = (dur > 0) ? Math.Min(clipStart - begintime, dur) : (clipStart - begintime);
+								trim.StartTime = (long)(skip*TIME_SCALE);
+								fragLen -= skip;
 							}
 							// The end is trimmed only when the clip ends inside this source;
 							// otherwise the source plays to its own end.

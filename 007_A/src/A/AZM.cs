@@ -77,12 +77,18 @@ namespace A
 		/// </summary>
 		static System.IntPtr factory = System.IntPtr.Zero;
 
+		/// <summary>
+		/// Guards creation and release of the shared factory pointer.
+		/// </summary>
+		static readonly object factoryLock = new object();
+
 		static SourceFactory()
 		{
 		}
 
 		public static void Release()
 		{
+			lock (factoryLock)
 			if (factory != System.IntPtr.Zero) {
 				int rf = System.Runtime.InteropServices.Marshal.Release(factory);
 				factory = System.IntPtr.Zero;
@@ -95,15 +101,18 @@ namespace A
 		/// </summary>
 		private static EWM GetFactory()
 		{
-			if (factory == System.IntPtr.Zero)
+			lock (factoryLock)
 			{
-				int e = GWM.I(ZWM.TB, null, 1, ZWM.CC, out factory);
-				if (e != 0)
+				if (factory == System.IntPtr.Zero)
 				{
-					System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(e);
+					int e = GWM.I(ZWM.TB, null, 1, ZWM.CC, out factory);
+					if (e != 0)
+					{
+						System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(e);
+					}
 				}
+				return (EWM)BKK.I(factory);
 			}
-			return (EWM)BKK.I(factory);
 		}
 
 

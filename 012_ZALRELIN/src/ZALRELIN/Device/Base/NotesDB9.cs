@@ -465,7 +465,14 @@ namespace ZALRELIN.Device.Base
                     // starts one byte later. For example, 0x85 (133) followed by 2 gives an even
                     // second byte, so part2 = 1 and len = 1*256 + (133-128) = 261, starting at
                     // nindex+3.
-                    if (byContent[nindex + 1] >= 128) // 大于128时的算法
+                    if (byContent[nindex + 1] >= 128 && byContent[nindex + 2] >= 128)
+                    {
+                        // Texts of 16384 bytes or more: seven bits from each of the first two
+                        // bytes, then the third byte whole, and the text starts at nindex+4.
+                        len = (byContent[nindex + 1] & 127) + ((byContent[nindex + 2] & 127) << 7) + (byContent[nindex + 3] << 14);
+                        nStartIndex = nindex + 4;
+                    }
+                    else if (byContent[nindex + 1] >= 128) // 大于128时的算法
                     {
                         int nmod = byContent[nindex + 2] % 2;
                         int part2 = byContent[nindex + 2] / 2;

@@ -66,8 +66,8 @@ namespace A
         /// <summary>
         /// Maps a text frequency to a repeat type. Null, empty, "none" and unknown values give
         /// RepeatOff. For "weekly", device 2 gives bi-weekly. For device 1, five days that all
-        /// appear in ax give RepeatWeekOfMonth, five days with any other name leave RepeatOff, and
-        /// other day lists give RepeatWeek. Any other device leaves RepeatOff.
+        /// appear in ax give RepeatWeekOfMonth, and any other day lists give RepeatWeek. Any other
+        /// device leaves RepeatOff.
         /// </summary>
         public static CalendarEventRepeatType I(string repeatType
             , int device = 1
@@ -107,6 +107,10 @@ namespace A
                                 {
                                     ret = CalendarEventRepeatType.RepeatWeekOfMonth;
                                 }
+                                else
+                                {
+                                    ret = CalendarEventRepeatType.RepeatWeek;
+                                }
 
                             }
                             else
@@ -140,8 +144,8 @@ namespace A
         }
 
         /// <summary>
-        /// This is the reverse of the code mapping. RepeatBiWeek and RepeatWeek both give 2, and
-        /// RepeatWeekOfMonth falls to 0, so it is written as non-repeating.
+        /// This is the reverse of the code mapping. RepeatBiWeek, RepeatWeek and RepeatWeekOfMonth
+        /// all give 2.
         /// </summary>
         public static int I( CalendarEventRepeatType rt)
         {
@@ -153,6 +157,7 @@ namespace A
                     break;
                  case  CalendarEventRepeatType.RepeatBiWeek:
                 case CalendarEventRepeatType.RepeatWeek:
+                case CalendarEventRepeatType.RepeatWeekOfMonth:
                     ret = 2;
                     break;
                 case  CalendarEventRepeatType.RepeatMonius:
@@ -931,7 +936,8 @@ namespace A
                                 // Each alarm result is ANDed into the flag. One failed insert
                                 // makes the result false, but the remaining alarms are still
                                 // inserted.
-                                flag = (flag & (Database.I("INSERT INTO Alarm(trigger_interval,type,owner_id,external_id,UUID,proximity,disabled,location_id)  VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)", new SQLiteParameter[]
+                                // From version 9 the owner column is calendaritem_owner_id.
+                                flag = (flag & (Database.I(version.Major >= 9 ? "INSERT INTO Alarm(trigger_interval,type,calendaritem_owner_id,external_id,UUID,proximity,disabled,location_id)  VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)" : "INSERT INTO Alarm(trigger_interval,type,owner_id,external_id,UUID,proximity,disabled,location_id)  VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)", new SQLiteParameter[]
                                 {
                                     trigger_interval,
                                     owner_id,

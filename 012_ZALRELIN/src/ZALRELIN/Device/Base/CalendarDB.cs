@@ -273,6 +273,9 @@ namespace ZALRELIN.Device.Base {
 				case CalendarEventRepeatType.Week:
 					res = res.AddSeconds(dayTime * 7* count);
 					break;
+				case CalendarEventRepeatType.WeekDay:
+					res = res.AddSeconds(dayTime * 14 * count);
+					break;
 				case CalendarEventRepeatType.Month:
 					res = res.AddSeconds(dayTime * 31 * count);
 					break;

@@ -335,11 +335,12 @@ namespace ZALRELIN.Device
             }
             set
             {
-                // When an edit is pending, both the edit copy and the current record take the same
-                // value.
+                // When an edit is pending, only the edit copy takes the value, so CancelEdit
+                // still restores the current record.
                 if (this.tempRecord != null)
                     this.tempRecord = value;
-                this.newRecord = value;
+                else
+                    this.newRecord = value;
             }
         }
 

@@ -233,7 +233,7 @@ namespace ZALRELIN.Device
 
 		/// <summary>
 		/// Lookup order is the name stored for IMEI, then the one stored for Id, then the friendly
-		/// name taken from baseInfo.
+		/// name taken from baseInfo or set here.
 		/// </summary>
 		internal string CustomNameInternal
 		{
@@ -273,6 +273,7 @@ namespace ZALRELIN.Device
 					{
 						baseInfo.FriendlyName = value;
 					}
+					this.customName = value;
 					OnChanged(EventArgs.Empty);
 				}
 			}

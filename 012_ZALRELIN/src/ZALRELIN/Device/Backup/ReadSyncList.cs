@@ -148,7 +148,7 @@ namespace ZALRELIN.Device.Backup
                 foreach(T item in this)
                 {
                     SyncItemCompletedEventArgs e = 
-                        new SyncItemCompletedEventArgs(userState, item, syncResult, ((AsyncTask)task).ErrorCode, ((AsyncTask)task).ErrorText, SyncItemAction.Unknown);
+                        new SyncItemCompletedEventArgs(((AsyncTask)task).AsyncState, item, syncResult, ((AsyncTask)task).ErrorCode, ((AsyncTask)task).ErrorText, SyncItemAction.Unknown);
                     itemCompleted(task, e);
                 }
             }

@@ -231,7 +231,7 @@ namespace ZALRELIN.Device.Backup
                         break;
                     }
                     SyncItemCompletedEventArgs e = 
-                        new SyncItemCompletedEventArgs(userState, item, syncResult, ((AsyncTask)task).ErrorCode, ((AsyncTask)task).ErrorText, action);
+                        new SyncItemCompletedEventArgs(((AsyncTask)task).AsyncState, item, syncResult, ((AsyncTask)task).ErrorCode, ((AsyncTask)task).ErrorText, action);
                     itemCompleted(task, e);
                 }
             }

@@ -82,8 +82,7 @@ namespace ZALRELIN.Device
         #region Private Helpers
 
         /// <summary>
-        /// Returns true only for an image thumbnail that was saved. Audio and video return false
-        /// even when thumbnail bytes were written.
+        /// Returns true when a thumbnail was saved, for an image or for audio and video.
         /// </summary>
         private bool GetThumbnailWorker(AsyncTask task, IFileConsumer storage, Size resolution)
         {
@@ -116,6 +115,7 @@ namespace ZALRELIN.Device
                     {
                         System.IO.StreamHelper.FixSizeWrite(outStream, thumbnail, 0, thumbnail.Length);
                     }
+                    return true;
                 }
                 break;
             }

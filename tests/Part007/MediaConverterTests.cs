@@ -31,7 +31,8 @@ namespace Tests.Part007
         public int ResumeWorkTask() { return 0; }
         public int StopWorkTask() { return 0; }
         public void SetMultiSourceModel(MULTI_SOURCE_MODEL model) { }
-        public IntPtr AddSource(string fileName, IComFileProvider source, DEC_MODEL mode, SOURCE_TYPE sourceType) { return new IntPtr(1); }
+        public readonly List<string> Sources = new List<string>();
+        public IntPtr AddSource(string fileName, IComFileProvider source, DEC_MODEL mode, SOURCE_TYPE sourceType) { Sources.Add(fileName); return new IntPtr(1); }
         public IMediaInfo GetMediaInfo(IntPtr source) { return null; }
         public void SelectStream(IntPtr source, int track, bool select, int streamIndex) { }
         public IMediaSetting GetMediaSettingInterace(IntPtr source) { return this; }
@@ -78,6 +79,17 @@ namespace Tests.Part007
             engine.Callback(ConverterMessage.PROGRESSUPDATE, 2000000000, IntPtr.Zero, IntPtr.Zero);
             engine.Callback(ConverterMessage.TASKFINISH, 0, IntPtr.Zero, IntPtr.Zero);
             Assert.Equal(new[] { "Encoding 50", "Encoding 100", "Finished" }, seen);
+        }
+
+        [Fact]
+        public void Without_a_clip_range_every_added_source_is_converted()
+        {
+            Engine engine = new Engine();
+            MediaConverter converter = Converter(engine);
+            converter.AddSource("part1.mp4", DEC_MODEL.Inner, SOURCE_TYPE.ST_CLIP);
+            converter.AddSource("part2.mp4", DEC_MODEL.Inner, SOURCE_TYPE.ST_CLIP);
+            Assert.Equal(0, converter.Start());
+            Assert.Equal(new[] { "part1.mp4", "part2.mp4" }, engine.Sources);
         }
 
         [Fact]

@@ -93,6 +93,16 @@ namespace Tests.Part007
         }
 
         [Fact]
+        public void A_video_stream_after_an_audio_slot_still_gives_video_decoder_parameters()
+        {
+            Probe probe = VideoWithSound();
+            probe.Video.Insert(0, probe.Audio[0]);
+            DecParam video = null, audio = null;
+            new MediaFileInfo(probe).GetDecodeParam(ref video, ref audio);
+            Assert.Equal(1, video.Track);
+        }
+
+        [Fact]
         public void Decoder_parameters_set_by_the_caller_are_kept_and_missing_kinds_stay_null()
         {
             Probe probe = new Probe();

@@ -142,8 +142,6 @@ namespace ZALRELIN.Device.SEAndroid {
                                 int nTime = 0;
                                 int TickCount = 1;
                                 float maxProgress = 5;
-                                IAsyncTask task = device.StorageInfos.WipeSdcard(null, null);
-                                result = task.WaitDone();
                                 bool isWipefinished = false;
                                 bool isClearfinished = false;
                                 bool isfailed = false;
@@ -164,6 +162,8 @@ namespace ZALRELIN.Device.SEAndroid {
                                     }
 
                                 });
+                                IAsyncTask task = device.StorageInfos.WipeSdcard(null, null);
+                                result = task.WaitDone();
                                 // Phase 1 waits for "clearfinish", checking once a second.
                                 // Progress rises by 1 every 10 seconds, reaching at most 4, then
                                 // jumps to 5 when the phase ends.

@@ -306,7 +306,7 @@ namespace ZALRELIN.Device.Android
 				// 高级抹除
 				if ((category & WipeCategory.FactoryReset) == WipeCategory.FactoryReset)
 				{
-					if (bRet)
+					if (bRet && !bCancel)
 					{
 						// 恢复出厂设置
 						IAsyncTask sendResetFatoryTask = device.ResetFactory(null, null);

@@ -356,7 +356,7 @@ namespace A {
             }
             this.library = library;
             this.category = category;
-            this.AQ.Id = 0;
+            this.AQ.Id = category == QJH.Camera ? 3 : 0;
             if (string.IsNullOrEmpty(path)) {
                 path = defaultPath;
                 this.AQ.FullPath = path;

@@ -65,6 +65,19 @@ namespace Tests.Part008
             Assert.False(AdbHelper.Forward(null, 7767, "A1"));
         }
 
+        // A phone still waiting for its user to allow this computer answers "device offline auth",
+        // and so does the auth retry: the retry is asked for once and the caller is told the phone
+        // needs authorizing (the retry's own reply must not start another retry).
+        [Fact]
+        public void APhoneWaitingForAuthGetsOneAuthRetry()
+        {
+            string calls = Path.Combine(dir, "calls");
+            File.WriteAllText(Path.Combine(dir, "adb"), "#!/bin/sh\n[ \"$1\" = -s ] && shift 2\necho \"$*\" >> \"" + calls + "\"\n"
+                + "[ $(grep -c . \"" + calls + "\") -le 3 ] && echo 'error: device offline auth'\nexit 0\n");
+            Assert.Throws<DeviceNeedAuthException>(() => AdbHelper.Execute(null, "shell getprop ro.product.model", "A1"));
+            Assert.Equal(new[] { "shell getprop ro.product.model", "retry-auth" }, File.ReadAllLines(calls));
+        }
+
         [Fact]
         public void UninstallFailureCodeIsReadFromTheReply()
         {

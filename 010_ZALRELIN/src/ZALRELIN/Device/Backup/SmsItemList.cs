@@ -105,8 +105,13 @@ namespace ZALRELIN.Device.Backup
         /// <returns></returns>
         public SmsItem Add()
         {
+            foreach (SmsItem existing in this)
+            {
+                if (existing.Id > this.maxId)
+                    this.maxId = existing.Id;
+            }
             SmsItem item = new SmsItem(this.thread);
-            // Id is the next counter value within this thread.
+            // Id is the next counter value within this thread, above every id already in it.
             item.Id = ++this.maxId;
             this.Add(item);
             return item;

@@ -73,10 +73,12 @@ namespace A
 							}
 						}
 						// Records restored from the archive keep the Id they were saved with;
-						// lastId is not advanced here.
+						// lastId is raised to it, so later ids do not repeat it.
 						MAB item
 = new MAB( device, record);
 						ListAdd( item);
+						if ( item.TB > lastId)
+							lastId = item.TB;
 						item.AU();
 					}
 				}

@@ -67,7 +67,7 @@ namespace ZALRELIN.Device.Backup
         #endregion
 
         /// <summary>
-        /// Returns the task without starting it here; the list is cleared only when ClearWork runs.
+        /// Starts the task before it is returned; the list is cleared when ClearWork runs.
         /// </summary>
         public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
         {
@@ -77,6 +77,7 @@ namespace ZALRELIN.Device.Backup
                 completed,
                 userState
                 );
+            task.Start();
             return task;
         }
 

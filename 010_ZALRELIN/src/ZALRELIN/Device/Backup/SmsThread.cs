@@ -93,6 +93,7 @@ namespace ZALRELIN.Device.Backup
           
             // A single-number thread; any earlier Numbers value is replaced.
             this.Record.Numbers = new string[]{number};
+            this.Record.DisplayName = displayName;
         }
      
         /// <summary>

@@ -47,7 +47,8 @@ namespace ZALRELIN.Device.Backup
             WiFiAddress = srcEx.WiFiAddress;
             IMEI = srcEx.IMEI;
             IMSI = srcEx.IMSI;
-            base.OSPlatform = srcEx.OSPlatform;
+            // Another backup's OSPlatform always reads MediaDevice, so its stored platform is taken.
+            base.OSPlatform = (srcEx is DeviceInfo) ? ((DeviceInfo)srcEx).OriginalOSPlatform : srcEx.OSPlatform;
             OSVersion = srcEx.OSVersion;
             OSVersionCode = srcEx.OSVersionCode;
             FirmwareVersion = srcEx.FirmwareVersion;

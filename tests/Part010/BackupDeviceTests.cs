@@ -61,6 +61,20 @@ namespace Tests.Part010
             Assert.Empty(BackupFileManager.GetFiles(dir, "key"));
         }
 
+        [Fact]
+        public void ClearingABackupsCallLogAndMusicFinishes()
+        {
+            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            device.CallManager.CallLog.Add("5550100", DateTime.Now, TimeSpan.FromSeconds(12), CallType.ConnectIn);
+            // The transfer clears a destination this way and waits for it before copying.
+            Assert.True(device.CallManager.ClearAll().WaitDone(10000));
+            Assert.Equal(0, device.CallManager.CallLog.Count);
+            Assert.True(device.MusicManager.ClearAll().WaitDone(10000));
+            device.DisConnect();
+            device.Dispose();
+        }
+
         private static int Count(TransferStatisticsItem item, IMobileDevice source)
         {
             var loaded = new System.Threading.ManualResetEvent(false);

@@ -469,6 +469,7 @@ namespace ZALRELIN.Common.DataCollect.DriverConnect
             {
                 xmlDoc.AppendChild(xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", "yes"));
                 xmlDoc.AppendChild(xmlDoc.CreateElement(DevicesName));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
                 Save();
             }
             else

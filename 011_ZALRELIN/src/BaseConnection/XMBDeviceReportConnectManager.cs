@@ -162,7 +162,13 @@ namespace BaseConnection {
         // 退出的时候执行
         ~XMBDeviceReportConnectManager() {
             // 最后存储一下
-            bool bSaveXmlDoc = SaveXmlDocument();
+            if (!ReferenceEquals(msSingleInstance, this)) {
+                return;
+            }
+            try {
+                bool bSaveXmlDoc = SaveXmlDocument();
+            } catch {
+            }
         }
         #endregion
         #region 文件操作

@@ -140,10 +140,9 @@ namespace ZALRELIN.Device
         /// </summary>
         public override int GetHashCode()
         {
-            if (!string.IsNullOrEmpty(id))
-                return id.GetHashCode();
-
-            return base.GetHashCode();
+            // Equals matches ids without regard to case and can match nodes whose ids differ, so
+            // every node shares one hash code to stay consistent with it.
+            return 0;
         }
 
 

@@ -146,9 +146,8 @@ namespace A {
         /// <param name="obj">The object to compare with the current object. </param>
         /// <filterpriority>2</filterpriority>
         public override bool Equals( object obj ) {
-            // Any SUD with the same connection string counts as equal, ignoring case. GetHashCode
-            // below hashes with case, so two values that differ only in case can be equal yet hash
-            // apart.
+            // Any SUD with the same connection string counts as equal, ignoring case, and
+            // GetHashCode below ignores case too.
             var sConfig = obj as SUD;
             if (null != sConfig) {
                 return String.Equals( sConfig.TB, this.connectionString, StringComparison.OrdinalIgnoreCase );
@@ -168,7 +167,7 @@ namespace A {
             // changes the hash, so a node must not be changed while it sits in a hashed
             // collection.
             if (!String.IsNullOrEmpty( this.connectionString )) {
-                return this.connectionString.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode( this.connectionString );
             }
             return base.GetHashCode();
         }

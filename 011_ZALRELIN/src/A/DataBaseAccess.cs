@@ -258,7 +258,7 @@ namespace A
             string platformName = String.Empty;
             string productModelId = String.Empty;
             string platformLine = String.Empty;
-            string query = String.Format("SELECT * FROM USBDevices WHERE ProductId = {0}", device.WB.ToString(@"X"));
+            string query = String.Format("SELECT * FROM USBDevices WHERE ProductId = '{0}'", device.WB.ToString(@"X"));
             using (DataTable devices = profiles.ExecuteQuery(query))
                 if (devices != null)
                 {

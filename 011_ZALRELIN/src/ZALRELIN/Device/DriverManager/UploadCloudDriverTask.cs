@@ -105,7 +105,7 @@ namespace ZALRELIN.Device.DriverManager
             if (!doResult && request.ResultObject != null) {
                 this.ErrorText = request.ResultObject.ToString();
             }
-            return true;
+            return doResult;
         }
         private bool QueryServerDriverInfo()
         {

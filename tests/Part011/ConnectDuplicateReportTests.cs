@@ -82,6 +82,17 @@ namespace Tests.Part011
         }
 
         [Fact]
+        public void AFourPartVersionInANewFolderLetsTheNextOutcomeBeReported()
+        {
+            ConnectDuplicateReport report = ConnectDuplicateReport.CreateConfig(Path.Combine(dir, "MobileGo"), new Version(1, 2, 3, 4));
+            report.DuplicateCommitHandler += (sender, e) => commits.Add(e);
+            report.CheckCommitCollectIf(false, "PSN-5", Hour);
+
+            Assert.True(report.CheckCommitCollectIf(false, "PSN-5", TimeSpan.Zero));
+            Assert.Equal(2, Assert.Single(commits).Info.TryFailCount);
+        }
+
+        [Fact]
         public void AnOutcomeWithoutADeviceIsIgnored()
         {
             ConnectDuplicateReport report = Create();

@@ -571,13 +571,16 @@ namespace ZALRELIN.Device
             }
             set
             {
-                // A setter call during an open edit replaces the edit copy and the current record
-                // alike.
+                // A setter call during an open edit replaces only the edit copy, so CancelEdit
+                // still restores the current record.
                 if (this.tempRecord != null)
                 {
                     this.tempRecord = value;
                 }
-                this.newRecord = value;
+                else
+                {
+                    this.newRecord = value;
+                }
             }
         }
 

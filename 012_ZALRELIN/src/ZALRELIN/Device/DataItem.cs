@@ -215,9 +215,11 @@ namespace ZALRELIN.Device
                     OnItemChanging(DataItemAction.Delete);
                     ownerList.RaiseItemChanging(this, DataItemAction.Delete);
 
-                    // Deleting moves the current record into the original slot. For an added item,
-                    // old becomes non-null and new becomes null, so the events report Deleted.
-                    this.oldRecord = this.newRecord;
+                    // Deleting keeps the committed original and clears the current record. An added
+                    // item has no original, so its current record moves into the original slot and
+                    // the events report Deleted.
+                    if (this.oldRecord == null)
+                        this.oldRecord = this.newRecord;
                     this.newRecord = null;
 
                     ownerList.RaiseItemChanged(this, DataItemAction.Delete);
@@ -237,7 +239,8 @@ namespace ZALRELIN.Device
                     var oldItemState = this.ItemState;
 
                     OnItemChanging(DataItemAction.Delete);
-                    this.oldRecord = this.newRecord;
+                    if (this.oldRecord == null)
+                        this.oldRecord = this.newRecord;
                     this.newRecord = null;
                     OnItemChanged(DataItemAction.Delete);
 

@@ -22,6 +22,11 @@ namespace Syromex.IOSDatabase.Calendars
 
         private const string SELECT_ALARM = "select ROWID as ID,Trigger_Date,Trigger_interval,Type,Owner_Id,Proximity,Disabled from Alarm";
 
+        /// <summary>
+        /// Same as SELECT_ALARM. From version 9 the owner column is calendaritem_owner_id.
+        /// </summary>
+        private const string SELECT_ALARM_IOS9 = "select ROWID as ID,Trigger_Date,Trigger_interval,Type,calendaritem_owner_id as Owner_Id,Proximity,Disabled from Alarm";
+
         private const string SELECT_CALENDAR = "select a.ROWID as ID,a.Title,a.Flags,a.supported_entity_types as types,b.name as accountName,b.name as accountType from Calendar a left join Store as b on b.ROWID==a.store_id where (supported_entity_types=4 or supported_entity_types=0)";
 
         private const string INSERT_CALENDAR = "INSERT INTO Calendar(store_id,title,flags,supported_entity_types,UUID,color,color_is_display) " +
@@ -35,6 +40,12 @@ namespace Syromex.IOSDatabase.Calendars
 
         private const string INSERT_ALARM = "INSERT INTO Alarm(trigger_interval,type,owner_id,external_id,UUID,proximity,disabled,location_id) " +
                                             " VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)";
+
+        /// <summary>
+        /// Same as INSERT_ALARM. From version 9 the owner column is calendaritem_owner_id.
+        /// </summary>
+        private const string INSERT_ALARM_IOS9 = "INSERT INTO Alarm(trigger_interval,type,calendaritem_owner_id,external_id,UUID,proximity,disabled,location_id) " +
+                                                 " VALUES(@trigger_interval,0,@owner_id,@UUID,@UUID,0,0,0)";
 
         private const string INSERT_EVENT = "INSERT INTO CalendarItem(summary,location_id,description,start_date,start_tz,end_date,all_day,calendar_id,orig_item_id,organizer_id,self_attendee_id," +
                                             " status,availability,privacy_level,url,sequence_num,birthday_id,modified_properties,external_tracking_status,unique_identifier,hidden," +
@@ -199,6 +210,9 @@ namespace Syromex.IOSDatabase.Calendars
                 case CalendarEventRepeatType.Weekly:
                     utiltime = utiltime.AddSeconds(DAY_SECONDS * 7 * count);
                     break;
+                case CalendarEventRepeatType.BiWeekly:
+                    utiltime = utiltime.AddSeconds(DAY_SECONDS * 14 * count);
+                    break;
                 case CalendarEventRepeatType.Monthly:
                     utiltime = utiltime.AddSeconds(DAY_SECONDS * 31 * count);
                     break;
@@ -212,7 +226,7 @@ namespace Syromex.IOSDatabase.Calendars
 
         public IList<BaseReminderRecord> GetCalendarReminderList()
         {
-            var Dbitems = SQLHelper.ExecuteDataList<DBCalendarReminderItem>(SELECT_ALARM);
+            var Dbitems = SQLHelper.ExecuteDataList<DBCalendarReminderItem>(IOSVersion.Major >= 9 ? SELECT_ALARM_IOS9 : SELECT_ALARM);
             if (Dbitems != null && Dbitems.Count > 0)
             {
                 var allitems = new List<BaseReminderRecord>(Dbitems.Count);
@@ -423,7 +437,7 @@ namespace Syromex.IOSDatabase.Calendars
                         var triggerIntervalParam = new SqliteParameter("@trigger_interval", reminderItem.Minutes * 60);
                         var ownerIdParam = new SqliteParameter("@owner_id",eventId);
                         var UUIDParam = new SqliteParameter("@UUID", Guid.NewGuid().ToString().ToUpper());
-                        int status = SQLHelper.ExecuteNonQuery(INSERT_ALARM, triggerIntervalParam, ownerIdParam, UUIDParam);
+                        int status = SQLHelper.ExecuteNonQuery(IOSVersion.Major >= 9 ? INSERT_ALARM_IOS9 : INSERT_ALARM, triggerIntervalParam, ownerIdParam, UUIDParam);
                         // All reminders are attempted. One failed insert makes the result false
                         // but does not stop the rest.
                         ret = ret && (status > 0);

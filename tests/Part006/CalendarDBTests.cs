@@ -28,7 +28,7 @@ namespace Tests.Part006
                     "create table CalendarItem(summary text, description text, start_tz text, start_date real, end_date real, all_day int, calendar_id int, url text, birthday_id int, hidden int, availability int, has_recurrences int, has_attendees int, priority int, due_date real, due_all_day int, completion_date real, orig_item_id int, orig_date real);" +
                     "create table Location(title text, item_owner_id int);" +
                     "create table Recurrence(frequency int, interval int, end_date real, count int, week_start int, specifier text, owner_id int);" +
-                    "create table Alarm(trigger_date real, trigger_interval int, type int, owner_id int, proximity int, disabled int);" +
+                    "create table Alarm(trigger_date real, trigger_interval int, type int, calendaritem_owner_id int, proximity int, disabled int);" +
                     "insert into Store values('iCloud');" +
                     "insert into Calendar values(1, 'Home', 0, 4);" +
                     "insert into Calendar values(1, 'Reminders', 0, 2);" +
@@ -36,7 +36,7 @@ namespace Tests.Part006
                     "insert into CalendarItem(summary, start_tz, start_date, end_date, all_day, calendar_id, birthday_id, orig_item_id) values('Meet', 'Europe/Paris', 600000000, 600001800, 0, 1, 3, 0);" +
                     "insert into Recurrence(frequency, interval, count, specifier, owner_id) values(1, 1, 5, '', 1);" +
                     "insert into Location values('Office', 2);" +
-                    "insert into Alarm(trigger_interval, type, owner_id) values(-90, 0, 2);";
+                    "insert into Alarm(trigger_interval, type, calendaritem_owner_id) values(-90, 0, 2);";
                 cmd.ExecuteNonQuery();
             }
         }

@@ -332,8 +332,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are only traced and never rethrown. Completion is not fired here,
-                    // so OnExecute must call FireComplete itself or waiters are never released.
+                    // Exceptions are recorded as a failed result and never rethrown. Completion is
+                    // not fired here, so OnExecute must call FireComplete itself or waiters are
+                    // never released.
+                    this.errorText = ex.Message;
+                    this.syncResult = SyncResult.Failed;
                     Trace.WriteLine(
                         "AsyncExecuteTask execute exception: " + ex.Message);
                     Trace.Write(ex.StackTrace);

@@ -68,7 +68,7 @@ namespace ZALRELIN.Device.Backup
 
                     // Every item gets the same overall result and action None, because this list
                     // keeps no per-item state.
-                    SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(userState, item, result, task.ErrorCode, task.ErrorText, SyncItemAction.None);
+                    SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(task.AsyncState, item, result, task.ErrorCode, task.ErrorText, SyncItemAction.None);
                     handler(task, e);
                 }
             }

@@ -94,7 +94,7 @@ namespace ZALRELIN.Device.Backup
                             action = SyncItemAction.None;
                             break;
                     }
-                    SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(userState, temp, result, task.ErrorCode, task.ErrorText, action);
+                    SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(task.AsyncState, temp, result, task.ErrorCode, task.ErrorText, action);
                     handler(task, e);
                 }
             }

@@ -93,7 +93,7 @@ namespace ZALRELIN.Device.Backup
 				{
 					// Every item gets the same overall result and error, since the save is all or
 					// nothing here.
-					SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(userState, item, result, task.ErrorCode, task.ErrorText, SyncItemAction.Default);
+					SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(task.AsyncState, item, result, task.ErrorCode, task.ErrorText, SyncItemAction.Default);
 					handler(task, e);
 				}
 			}

@@ -193,7 +193,7 @@ namespace ZALRELIN.Device.Backup
 							action = SyncItemAction.Default;
 							break;
 					}
-					SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(userState, item, result, task.ErrorCode, task.ErrorText, action);
+					SyncItemCompletedEventArgs e = new SyncItemCompletedEventArgs(task.AsyncState, item, result, task.ErrorCode, task.ErrorText, action);
 					handler(task, e);
 				}
 			}

@@ -106,7 +106,7 @@ namespace ZALRELIN.Device.Backup
 							break;
 					}
 
-					var itemArgs = new SyncItemCompletedEventArgs(userState, item, syncResult, task.ErrorCode, task.ErrorText, itemState);
+					var itemArgs = new SyncItemCompletedEventArgs(task.AsyncState, item, syncResult, task.ErrorCode, task.ErrorText, itemState);
 					callback(task, itemArgs);
 				}
 			}

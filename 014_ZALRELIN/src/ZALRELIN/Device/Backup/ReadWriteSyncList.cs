@@ -70,7 +70,7 @@ namespace ZALRELIN.Device.Backup
                 {
                     // Every item gets the same overall result, because OnSave does not report
                     // per-item outcomes.
-                    var itemArgs = new SyncItemCompletedEventArgs(userState, item, syncResult, task.ErrorCode, task.ErrorText, SyncItemAction.None);
+                    var itemArgs = new SyncItemCompletedEventArgs(task.AsyncState, item, syncResult, task.ErrorCode, task.ErrorText, SyncItemAction.None);
                     callback(task, itemArgs);
                 }
             }

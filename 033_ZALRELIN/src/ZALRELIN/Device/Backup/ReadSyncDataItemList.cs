@@ -117,7 +117,7 @@ namespace ZALRELIN.Device.Backup
                             action = SyncItemAction.None;
                             break;
                     }
-                    itemCompleted(task, new SyncItemCompletedEventArgs(userState, item, syncResult, task.ErrorCode, task.ErrorText, action));
+                    itemCompleted(task, new SyncItemCompletedEventArgs(task.AsyncState, item, syncResult, task.ErrorCode, task.ErrorText, action));
                 }
             }
             return result;

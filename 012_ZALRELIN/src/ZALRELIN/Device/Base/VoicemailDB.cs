@@ -190,6 +190,8 @@ namespace ZALRELIN.Device.Base
                 flags = (int)item.State;
                 if (string.IsNullOrEmpty(record.token))
                     token = "Complete";
+                else
+                    token = record.token;
 
                 // date and expiration get the same epoch value, and trashed_date is always 0.
                 date = expiration = (Int64)(item.AddedTime.ToEpoch1970());

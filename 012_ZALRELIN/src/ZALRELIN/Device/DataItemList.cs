@@ -264,10 +264,11 @@ namespace ZALRELIN.Device
             {
                 return list[index];
             }
-            // Replaces the item without attaching it and without raising any events.
+            // Deletes the current item and inserts the new one, attached and with events, at its position.
             set
             {
-                list[index] = (T)value;
+                RemoveInternal(list[index]);
+                this.Insert(index, (T)value);
             }
         }
 

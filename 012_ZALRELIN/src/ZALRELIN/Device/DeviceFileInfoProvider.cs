@@ -154,7 +154,7 @@ namespace ZALRELIN.Device
                     if (!this.buffered || (options & (System.IO.FileOptions.WriteThrough | System.IO.FileOptions.SequentialScan)) != 0)
                     {
                         if ((options & (System.IO.FileOptions.WriteThrough | System.IO.FileOptions.SequentialScan)) == 0)
-                            return new System.IO.BufferedStream(stream, (((int)Math.Min(4096, this.fileInfo.Length)) + 1023) / 1024 * 1024);
+                            return new System.IO.BufferedStream(stream, (((int)Math.Max(1, Math.Min(4096, this.fileInfo.Length))) + 1023) / 1024 * 1024);
                         else
                             return stream;
                     }

@@ -141,12 +141,12 @@ namespace ZALRELIN.Device
 					if (!buffered || ((options & (FileOptions.WriteThrough | FileOptions.SequentialScan)) != 0))
 					{
 						// Plain reads get a BufferedStream sized to min(4096, Size), rounded up to
-						// a multiple of 1024. Size 1500 gives 2048, and any size from 3073 up
+						// a multiple of 1024 and at least 1024. Size 1500 gives 2048, and any size from 3073 up
 						// gives 4096.
 						if ((options & (FileOptions.WriteThrough | FileOptions.SequentialScan)) == 0)
 						{
 							// BufferSize
-							return new BufferedStream(stream, ((((int)Math.Min(4096L, sourceMedia.Size)) + 0x3ff) / 0x400) * 0x400);
+							return new BufferedStream(stream, ((((int)Math.Max(1L, Math.Min(4096L, sourceMedia.Size))) + 0x3ff) / 0x400) * 0x400);
 						}
 						return stream;
 					}

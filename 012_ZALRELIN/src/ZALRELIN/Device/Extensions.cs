@@ -272,9 +272,9 @@ namespace ZALRELIN.Device
 				loadTask = GetLoadTask(This);
 				if (loadTask == null)
 				{
-					// A SurelyForce request on a statistics item that is not dirtied starts no
+					// A Quick request on a statistics item that is not dirtied starts no
 					// load. It returns a DummyAsyncTask carrying completed and userState.
-					if (!This.StatItem.IsDirtied && loadKind == SyncLoadKind.SurelyForce)
+					if (!This.StatItem.IsDirtied && loadKind == SyncLoadKind.Quick)
 					{
 						loadTask = new DummyAsyncTask(true, completed, userState);
 					}

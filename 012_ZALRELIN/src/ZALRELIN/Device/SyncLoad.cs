@@ -5,9 +5,9 @@ namespace ZALRELIN.Device
     /// <summary>How thoroughly a load reads the device.</summary>
     public enum SyncLoadKind
     {
-        /// <summary>Reads again only what is marked dirty.</summary>
+        /// <summary>Reads again, dirty or not.</summary>
         SurelyForce = 0,
-        /// <summary>Reads what is cheap to read.</summary>
+        /// <summary>Reads what is cheap to read: again only what is marked dirty.</summary>
         Quick = 1,
         /// <summary>Reads again what may have changed.</summary>
         Check = 2,

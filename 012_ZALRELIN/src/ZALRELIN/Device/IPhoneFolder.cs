@@ -89,16 +89,16 @@ namespace ZALRELIN.Device
 			}
 			
 			// The card wins over memory only with strictly more space. On a tie, or with memory
-			// larger, the card is still returned below.
+			// larger, memory is returned below.
 			if (card != null)
 			{
 				if (memory == null || card.Available > memory.Available)
 					return card;
 			}
 
-			// Memory is never returned here, even when it has the most space; the result is null
-			// when there is no card.
-			return card; // default if card is not available.
+			// Memory is returned here when it has at least as much space as the card; the result
+			// is null only when there is no memory either.
+			return memory; // default if card is not available.
 		}
 
 		/// <summary>

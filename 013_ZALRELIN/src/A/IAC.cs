@@ -72,6 +72,7 @@ namespace A
             }
             else
             {
+                HashSet<int> addedEventIds = new HashSet<int>();
                 foreach (FolderRow folderRow in this.GetFolders())
                 {
                     JAC folder = new JAC();
@@ -81,10 +82,14 @@ namespace A
 				    folder.er = LFC.I(4157);
 				    folder.AB = LFC.I(4157);
 				    this.folders.Add(folder);
-				    // Events are queried by the folder's account id, not its row id, so folders
-				    // sharing an account receive the same events.
+				    // Events are queried by the folder's account id, not its row id, so events
+				    // already added for another folder of the same account are skipped.
 				    foreach (HAC row in this.GetEvents(folder.Z))
 				    {
+					    if (!addedEventIds.Add(row.id))
+					    {
+						    continue;
+					    }
 					    NAC calendarEvent = new NAC();
 					    calendarEvent.fd = row.all_day;
 					    calendarEvent.eu = row.folder_id;

@@ -34,8 +34,8 @@ namespace A
         /// </summary>
         private const int PartCount = 3;
         /// <summary>
-        /// Worker threads increment this counter with ++, which is not atomic. Restore never resets
-        /// it, so counts carry over from one call to the next on the same instance.
+        /// Worker threads increment this counter with ++, which is not atomic. Restore resets it
+        /// before the parts are queued.
         /// </summary>
         private int extractFailures;
         private int decryptFailures;
@@ -181,6 +181,8 @@ namespace A
                 // All three parts are queued before the wait loop starts. Each queue call raises
                 // the counter first, so the counter cannot reach zero while parts are still being
                 // queued.
+                this.extractFailures = 0;
+                this.decryptFailures = 0;
                 this.QueueFirstPart(text3, text2);
                 this.QueueSecondPart(text3, text2);
                 this.QueueThirdPart(text3, text2);

@@ -237,12 +237,12 @@ namespace A
                         // matches the part name and there is an extension. Otherwise the record
                         // points at the source file in place.
                         if (fileName == part.name && !string.IsNullOrEmpty(value.Extension))
-                            copyPath = GetAttachmentPath(part.name);
+                            copyPath = GetAttachmentPath(part.rowId + "_" + part.name);
 
                         if (copyPath != null)
                         {
-                            // overwrite is true, so a second attachment with the same name
-                            // replaces the earlier copy.
+                            // The copy name carries the attachment row id; overwrite is true, so
+                            // a copy of the same attachment is replaced.
                             File.Copy(sourcePath, copyPath, true);
                             value.Path = copyPath;
                         }
@@ -274,9 +274,8 @@ namespace A
                 {
                     try
                     {
-                        // The body string is turned into bytes with the system default ANSI code
-                        // page, not UTF-8.
-                        byte[] bytes = Encoding.Default.GetBytes(part.bodyBytes);
+                        // The body string is turned into bytes with UTF-8.
+                        byte[] bytes = Encoding.UTF8.GetBytes(part.bodyBytes);
 
 
                         if (part.name.EndsWith(LFC.I(22782)) || part.name.EndsWith(LFC.I(22797)))
@@ -539,13 +538,13 @@ namespace A
         }
 
         /// <summary>
-        /// Converts Unix epoch milliseconds to a local time. The epoch itself is converted to local
-        /// time with today's zone rules. Example: 86400000 gives the epoch plus one day.
+        /// Converts Unix epoch milliseconds to a local time. The UTC result is converted to local
+        /// time with the zone rules for that date. Example: 86400000 gives the epoch plus one day.
         /// </summary>
         private DateTime ToDateTime(long milliseconds)
         {
-            DateTime lt = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            return lt.AddMilliseconds(milliseconds);
+            DateTime lt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            return lt.AddMilliseconds(milliseconds).ToLocalTime();
         }
 
         private List<ConversationRow> GetConversations()

@@ -123,14 +123,14 @@ namespace BlackBerryBackup10Device
         }
 
         /// <summary>
-        /// Compares array references, not their contents, so only the same array instance will
+        /// Compares the recipient arrays by their contents, so an array with equal contents will
         /// match.
         /// </summary>
         public BEI OD(string[] aRecipients)
         {
             foreach (BEI message in this)
             {
-                if (message.BQ == aRecipients)
+                if (StringUtils.StringArrayEquals(message.BQ, aRecipients))
                 {
                     return message;
                 }

@@ -139,7 +139,7 @@ namespace BlackBerryBackup10Device
             Trace.WriteLine(LFC.I(15346));
             this.otherFiles = new List<String>();
             this.CollectTopLevelFiles(false, true);
-            this.CollectSharedFiles(false, true, true);
+            this.CollectSharedFiles(false, true, false);
             String folder = Path.Combine(this.rootFolder, LFC.I(15407));
             if (Directory.Exists(folder))
             {
@@ -248,6 +248,10 @@ namespace BlackBerryBackup10Device
             {
                 String name = IZB.I(file.Name);
                 String extension = file.Extension.ToLower();
+                if (extension.Length == 0)
+                {
+                    continue;
+                }
                 if (this.kl.Contains(extension))
                 {
                     if (pictures)

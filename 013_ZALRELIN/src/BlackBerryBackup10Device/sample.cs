@@ -659,6 +659,7 @@ namespace BlackBerryBackup10Device
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 return contacts;
@@ -982,7 +983,7 @@ namespace BlackBerryBackup10Device
                                     // Allocates the whole file as one byte array; a file over 2 GB
                                     // cannot be held in one array. A single Read call is assumed
                                     // to fill the buffer.
-                                    using (FileStream stream = File.Open(picturePath, FileMode.Open))
+                                    using (FileStream stream = File.Open(picturePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                                     {
                                         contact.VG = new byte[stream.Length];
                                         stream.Read(contact.VG, 0, (int)stream.Length);

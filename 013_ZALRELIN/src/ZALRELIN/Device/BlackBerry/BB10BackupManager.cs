@@ -99,8 +99,12 @@ namespace ZALRELIN.Device.BlackBerry
 
             if (file != null)
             {
-                // packetList stays null until GetBackupPackets has run, so calling this first
-                // throws. Duplicates are not filtered here, unlike in GetPacketsTask.AddItem.
+                // packetList is created here if GetBackupPackets has not run yet.
+                // Duplicates are not filtered here, unlike in GetPacketsTask.AddItem.
+                if (packetList == null)
+                {
+                    packetList = new List<IBBBackupFileInfo>();
+                }
                 packetList.Add(file);
             }
             return file;

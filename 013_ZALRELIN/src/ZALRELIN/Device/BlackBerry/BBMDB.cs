@@ -480,12 +480,13 @@ namespace ZALRELIN.Device.BlackBerry
                     }
                     if (File.Exists(target))
                     {
-                        string tgt = Path.GetDirectoryName(target);
+                        string tgt = Path.Combine(Path.GetDirectoryName(target), oldAttach.attachId.ToString());
                         string tgd = Path.Combine(tgt, record.FileName);
-                        // The file is copied next to the source under the display file name,
-                        // overwriting any existing copy, so the export carries a readable name.
-                        if (target != tgd)
+                        // The file is copied into a folder named by the transfer id beside the
+                        // source, under the display file name, so the export carries a readable name.
+                        if (Path.GetFileName(target) != record.FileName)
                         {
+                            Directory.CreateDirectory(tgt);
                             File.Copy(target, tgd, true);
 
                             record.Path = tgd;
@@ -524,7 +525,9 @@ namespace ZALRELIN.Device.BlackBerry
                         string src = Path.Combine(dir, oriFileName);
                         if (File.Exists(src))
                         {
-                            target = Path.Combine(dir, record.FileName);
+                            string dstDir = Path.Combine(dir, oldAttach.attachId.ToString());
+                            Directory.CreateDirectory(dstDir);
+                            target = Path.Combine(dstDir, record.FileName);
                             File.Copy(src, target, true);
                         }
                     }
@@ -600,14 +603,14 @@ namespace ZALRELIN.Device.BlackBerry
 
         private DateTime ConvertTimeStamp(long timeStamp, bool isMillisecond)
         {
-            // The epoch is converted to local time once, and the offset is then added. Values are
-            // seconds unless isMillisecond is set.
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            // The offset is added to the UTC epoch, and the result is converted to local time.
+            // Values are seconds unless isMillisecond is set.
+            DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             if (isMillisecond)
             {
-                return startTime.AddMilliseconds((double)timeStamp);
+                return startTime.AddMilliseconds((double)timeStamp).ToLocalTime();
             }
-            return startTime.AddSeconds((double)timeStamp);
+            return startTime.AddSeconds((double)timeStamp).ToLocalTime();
         }
 
 

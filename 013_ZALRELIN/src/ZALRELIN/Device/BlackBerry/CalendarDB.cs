@@ -78,9 +78,8 @@ namespace ZALRELIN.Device.BlackBerry
                 calendar.AccountType = "Local";
                 this.calendarList.Add(calendar);
 
-                // Events are selected by the calendar's account_id, not its id, so calendars
-                // sharing an account would load the same events twice.
-                List<EventDBItem> eventDbList = this.QueryEventsById(calendar.AccountId);
+                // Events are selected by the calendar's id, matched against each event's folder_id.
+                List<EventDBItem> eventDbList = this.QueryEventsById(calendar.Id);
                 foreach (EventDBItem eventDbItem in eventDbList)
                 {
                     BB10CalendarEventItem eventItem = new BB10CalendarEventItem();
@@ -275,7 +274,7 @@ namespace ZALRELIN.Device.BlackBerry
         static string GetAllCalendars_10_2_0 = "SELECT * FROM Calendar;";
 
         static string GetAllEvents_10_2_0 = "SELECT * FROM CalendarEvent";
-        static string GetEventsById_10_2_0 = GetAllEvents_10_2_0 + " WHERE account_id = @id";
+        static string GetEventsById_10_2_0 = GetAllEvents_10_2_0 + " WHERE folder_id = @id";
 
         static string GetAllAttendees_10_2_0 = "SELECT * FROM EventAttendee";
         static string GetAttendeesById_10_2_0 = GetAllAttendees_10_2_0 + " WHERE event_id = @id";

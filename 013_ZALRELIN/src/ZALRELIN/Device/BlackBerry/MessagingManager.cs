@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ZALRELIN.Device;
 
@@ -133,9 +134,9 @@ namespace ZALRELIN.Device.BlackBerry
         {
             foreach (ISmsThread thread in this)
             {
-                // Numbers is an array, so == compares references: a match needs the very array the
-                // thread exposes, and a separate array with equal entries never matches.
-                if (thread.Numbers == numbers)
+                // Numbers is an array, so the entries are compared: a separate array with equal
+                // entries matches.
+                if (StringUtils.StringArrayEquals(thread.Numbers, numbers))
                 {
                     return thread;
                 }
@@ -464,8 +465,14 @@ namespace ZALRELIN.Device.BlackBerry
             // The id is derived from the message id plus the current attachment count. For
             // example, message 15 with 2 attachments gives 15 + 2 + 200 = 217. It reads
             // smsItem.Attachments, so that list must already exist. Ids from different messages
-            // can collide, such as message 16 with 1 attachment also giving 217.
-            Record.Id = smsItem.Id + smsItem.Attachments.Count + 200;
+            // can collide, such as message 16 with 1 attachment also giving 217. If the id is
+            // already held by an attachment of this message, the next free one is used.
+            int id = smsItem.Id + smsItem.Attachments.Count + 200;
+            while (smsItem.Attachments.Any(a => object.Equals(a.Id, id)))
+            {
+                id++;
+            }
+            Record.Id = id;
 
             Record.Title = title;
             Record.FileName = fileName;

@@ -70,8 +70,8 @@ namespace ZALRELIN.Device.BlackBerry
                 this.uid           = uid;
                 this.mediaType     = mediaType;
                 this.addedTime     = createTime;
-                // The modifiedTime argument is ignored and MinValue is stored.
-                this.modifiedTime  = DateTime.MinValue;
+                // The modifiedTime argument is stored as given.
+                this.modifiedTime  = modifiedTime;
                 this.longitude     = double.PositiveInfinity;
                 this.latitude      = double.PositiveInfinity;
             }
@@ -114,7 +114,7 @@ namespace ZALRELIN.Device.BlackBerry
             Record.id = photoInfo.Id;
             Record.addedTime = photoInfo.CreateTime;
             // Extension is kept without the dot, e.g. "clip.MP4" gives "MP4".
-            Record.extension = System.IO.Path.GetExtension(photoInfo.Path).TrimStart(new char[] { '.' });
+            Record.extension = (System.IO.Path.GetExtension(photoInfo.Path) ?? string.Empty).TrimStart(new char[] { '.' });
             Record.title = photoInfo.Title;
             Record.filename = System.IO.Path.GetFileName(photoInfo.Path);
             Record.storeMedium = StoreMedium.Phone;

@@ -239,8 +239,8 @@ namespace ZALRELIN.Device.BlackBerry
                     smsRecord.SmsType = SmsType.Sms;
                 }
 
-                // Folders outside 1 to 4 leave SendState at its default; Read is set only for
-                // received messages, so others stay unread and count toward UnReadCount.
+                // Folders outside 1 to 4 leave SendState and Read at their defaults; received
+                // messages take Read from the status and outgoing ones count as read.
                 switch (smsItem.folderId)
                 {
                     case 1:
@@ -249,12 +249,15 @@ namespace ZALRELIN.Device.BlackBerry
                         break;
                     case 2:
                         smsRecord.SendState = SmsSendState.Failed;
+                        smsRecord.Read = true;
                         break;
                     case 3:
                         smsRecord.SendState = SmsSendState.Queued;
+                        smsRecord.Read = true;
                         break;
                     case 4:
                         smsRecord.SendState = SmsSendState.Sent;
+                        smsRecord.Read = true;
                         break;
                 }
                 
@@ -298,11 +301,12 @@ namespace ZALRELIN.Device.BlackBerry
                     {
                         string fileName = Path.GetFileName(localPath);
                         // When the stored file name differs from the attachment name, a copy under
-                        // the attachment name is made, overwriting any earlier copy of the same
-                        // name.
+                        // the attachment name is made in a folder named after the attachment row id.
                         if (fileName != dbAttach.name && !string.IsNullOrEmpty(att.Extension))
                         {
-                            string targetPath = Path.Combine(newAttachDir, Path.GetFileName(dbAttach.name));
+                            string targetDir = Path.Combine(newAttachDir, dbAttach.rowId.ToString());
+                            Directory.CreateDirectory(targetDir);
+                            string targetPath = Path.Combine(targetDir, Path.GetFileName(dbAttach.name));
                             File.Copy(localPath, targetPath, true);
                             att.Path = targetPath;
                         }

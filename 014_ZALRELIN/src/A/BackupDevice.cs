@@ -988,8 +988,8 @@ namespace A
 					
 					extension = Path.GetExtension(record.LocalPath);
 					extensionName = extension.Trim('.');
-					// The match is case-sensitive, so "JPG" is not found in the lower-case list.
-					if (!string.IsNullOrEmpty(extensionName) && this.photoExtensions.Contains(extensionName))
+					// The match ignores case, so "JPG" is found in the lower-case list.
+					if (!string.IsNullOrEmpty(extensionName) && this.photoExtensions.Contains(extensionName.ToLowerInvariant()))
 					{
 						// Photos are grouped by the directory of the path on the device, not by
 						// their local path.
@@ -1073,11 +1073,11 @@ namespace A
 		}
 
 		/// <summary>
-		/// The id must box a long, or the unboxing cast throws.
+		/// The id may box an int or a long; it is converted to a long.
 		/// </summary>
 		FCI HCI.OD(object id)
 		{
-			return OD((long)id);
+			return OD(Convert.ToInt64(id));
 		}
 
 		public FCI OD(long id)

@@ -185,6 +185,7 @@ namespace A
                     ZALRELIN.Device.BlackBerry.Serialization.MsgThreadRecord threadRecord = records[i];
                     ZKC thread = new ZKC(this.owner, threadRecord);
                     this.ListAdd(thread);
+                    this.lastId = System.Math.Max(this.lastId, thread.TB);
                     thread.AU();
                     ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord[] items = threadRecord.Items;
                     // Items of each thread must be non-null; a record without items throws here.
@@ -390,12 +391,16 @@ namespace A
         }
 
         /// <summary>
-        /// Message ids count up from 1 per thread and are not checked against ids already loaded
+        /// Message ids count up from 1 per thread, continuing past ids already loaded
         /// from the backup.
         /// </summary>
         public YKC I()
         {
             YKC message = new YKC(this.thread);
+            foreach (EEI existing in (System.Collections.Generic.IEnumerable<EEI>)this)
+            {
+                this.lastId = System.Math.Max(this.lastId, XNC.I(existing).TB);
+            }
             message.TB = this.lastId = this.lastId + 1;
             this.Add(message);
             return message;

@@ -39,6 +39,7 @@ namespace A
 					VLC Contact = new VLC(cq, ContactRecord);
 					base.ListAdd(Contact);
 					Contact.AU();
+					if (Contact.TB > cr) cr = (int)Contact.TB;
 				}
 			}
 
@@ -69,8 +70,8 @@ namespace A
 		#endregion
 		#region 重写方法
 		/// <summary>
-		/// New contacts get ids from a counter that starts at 1 and is never reset or compared with
-		/// loaded ids. Its first use yields 1, even if a loaded contact already has that id.
+		/// New contacts get ids from a counter that is raised to the highest loaded id on load, so
+		/// each new id is above every loaded one.
 		/// </summary>
 		public new VLC I()
 		{

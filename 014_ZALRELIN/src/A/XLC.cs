@@ -36,7 +36,8 @@ namespace A
                 this.ListAdd( group );
                 // AU runs only after the group is in the list.
                 group.AU();
-                return true;
+                if ( group.TB > this.lastId )
+                    this.lastId = group.TB;
             }
             return true;
         }
@@ -56,7 +57,7 @@ namespace A
         {
             YLC group = new YLC( this.owner );
             // Pre-increment, so an id is never 0 from this counter; ids from seeded records are
-            // not counted.
+            // counted.
             group.TB = ++this.lastId;
             this.Add( group );
             return group;

@@ -413,6 +413,7 @@ namespace ZALRELIN.Connection
                                 }
                                 catch
                                 {
+                                    break;
                                 }
                                 if (!string.IsNullOrEmpty(readRecord.Result.Number))
                                     items.Add(readRecord.Result as T);
@@ -479,11 +480,11 @@ namespace ZALRELIN.Connection
                         }
 
                         // When fewer contacts are parsed than the os_info count declares, the
-                        // whole list is replaced with the result of ReadItems2. This repeats until
-                        // the count is met. ReadItems2 returns an empty array when
-                        // _isContactsExist is set, and then the loop never ends. If recordCount is
-                        // 0 because no os_info entry matched, the loop is skipped.
-                        while (items.Count < recordCount)
+                        // whole list is replaced once with the result of ReadItems2. On SAMSUNG
+                        // ReadItems2 calls back into this method, so the fallback is used only for
+                        // the sequential layout. If recordCount is 0 because no os_info entry
+                        // matched, the fallback is skipped.
+                        if (items.Count < recordCount && !DeviceOptions.IsSAMSUNG)
                         {
                             items.Clear();
                             var list = this.ReadItems2<ContactRecord>();
@@ -631,6 +632,7 @@ namespace ZALRELIN.Connection
             Trace.WriteLine("开始读取流!");
 
             int temp;
+            IList<MMS> c = new List<MMS>();
             // This loop starts from the cursor left by the last table parse, so it needs
             // InitializationMessagesStream to have run first. Each record is a 2-byte stream
             // index, a 4-byte body length, then the body. The cursor moves forward by 6 + length.
@@ -646,9 +648,9 @@ namespace ZALRELIN.Connection
                     string calllog = "Calllog";
                     string calllogSIM = "DTMFCallLog";
                     // Unlike the contact and SMS branches, this accepts any non-negative index as
-                    // long as either call log stream appears past position 0. A record whose index
+                    // long as either call log stream is listed. A record whose index
                     // matches neither stream is marked found and skipped without being parsed.
-                    if (sa >= 0 && (_streamNames.IndexOf(calllog) > 0 || _streamNames.IndexOf(calllogSIM) > 0))
+                    if (sa >= 0 && (_streamNames.IndexOf(calllog) >= 0 || _streamNames.IndexOf(calllogSIM) >= 0))
                     {
                         isFind = true;
                         int count = BitConverter.ToInt32(_buf, indexOffset + temp);
@@ -756,9 +758,8 @@ namespace ZALRELIN.Connection
 
                         _recordName = msg;
 
-                        // Threads here are built from a single record at a time. Every SMS
-                        // therefore becomes its own thread with Id 1.
-                        IList<MMS> c = new List<MMS>();
+                        // Messages are collected across the whole scan and grouped into threads
+                        // after it.
                         ICReadRecord<MMS> readRecord = new ICReadMsgRecord<MMS>(_recordName);
                         int iReadResult = readRecord.Read(bs, 0);
                         if (readRecord.Result != null)
@@ -766,64 +767,6 @@ namespace ZALRELIN.Connection
                             if (!string.IsNullOrEmpty(readRecord.Result.Item.Content))
                             {
                                 c.Add(readRecord.Result);
-                            }
-                        }
-
-                        if (c.Count > 0)
-                        {
-                            Dictionary<long, MsgThreadRecord> sessions = new Dictionary<long, MsgThreadRecord>();
-                            Dictionary<MsgThreadRecord, List<MsgItemRecord>> messages = new Dictionary<MsgThreadRecord, List<MsgItemRecord>>();
-                            foreach (var one in c)
-                            {
-                                if (sessions.ContainsKey(one.SessionId))
-                                {
-                                    messages[sessions[one.SessionId]].Add(one.Item);
-                                }
-                                else
-                                {
-                                    MsgThreadRecord record = new MsgThreadRecord();
-                                    sessions.Add(one.SessionId, record);
-                                    messages.Add(record, new List<MsgItemRecord> { one.Item });
-                                }
-                            }
-                            int index = 1;
-                            try
-                            {
-                                foreach (var one in messages)
-                                {
-                                    List<string> numbers = new List<string>();
-                                    List<MsgItemRecord> itemRecords = new List<MsgItemRecord>();
-                                    foreach (var item in one.Value)
-                                    {
-                                        if (!string.IsNullOrEmpty(item.Number))
-                                        {
-                                            string[] temp1 = item.Number.Split(',');
-                                            for (int i1 = 0; i1 < temp1.Length; i1++)
-                                            {
-                                                string number = temp1[i1];
-                                                if (!numbers.Contains(number)) numbers.Add(number);
-                                                itemRecords.Add(CopyMsgItemRecord(item, number));
-                                            }
-                                        }
-                                        else
-                                        {
-                                            string number = "0";
-                                            numbers.Add(number);
-                                            itemRecords.Add(CopyMsgItemRecord(item, number));
-                                        }
-                                    }
-                                    one.Key.MessageCount = one.Value.Count;
-                                    one.Key.Numbers = numbers.ToArray();
-                                    one.Key.Id = index++;
-                                    one.Key.Items = itemRecords.ToArray();
-                                    one.Key.AllRead = true;
-                                    one.Key.UnReadCount = 0;
-                                    items.Add(one.Key as T);
-                                }
-                            }
-                            catch (Exception exc)
-                            {
-                                Trace.WriteLine(exc);
                             }
                         }
                     }
@@ -867,6 +810,64 @@ namespace ZALRELIN.Connection
                     }
                 }
                 indexOffset += temp;
+            }
+
+            if (c.Count > 0)
+            {
+                Dictionary<long, MsgThreadRecord> sessions = new Dictionary<long, MsgThreadRecord>();
+                Dictionary<MsgThreadRecord, List<MsgItemRecord>> messages = new Dictionary<MsgThreadRecord, List<MsgItemRecord>>();
+                foreach (var one in c)
+                {
+                    if (sessions.ContainsKey(one.SessionId))
+                    {
+                        messages[sessions[one.SessionId]].Add(one.Item);
+                    }
+                    else
+                    {
+                        MsgThreadRecord record = new MsgThreadRecord();
+                        sessions.Add(one.SessionId, record);
+                        messages.Add(record, new List<MsgItemRecord> { one.Item });
+                    }
+                }
+                int index = 1;
+                try
+                {
+                    foreach (var one in messages)
+                    {
+                        List<string> numbers = new List<string>();
+                        List<MsgItemRecord> itemRecords = new List<MsgItemRecord>();
+                        foreach (var item in one.Value)
+                        {
+                            if (!string.IsNullOrEmpty(item.Number))
+                            {
+                                string[] temp1 = item.Number.Split(',');
+                                for (int i1 = 0; i1 < temp1.Length; i1++)
+                                {
+                                    string number = temp1[i1];
+                                    if (!numbers.Contains(number)) numbers.Add(number);
+                                    itemRecords.Add(CopyMsgItemRecord(item, number));
+                                }
+                            }
+                            else
+                            {
+                                string number = "0";
+                                numbers.Add(number);
+                                itemRecords.Add(CopyMsgItemRecord(item, number));
+                            }
+                        }
+                        one.Key.MessageCount = one.Value.Count;
+                        one.Key.Numbers = numbers.ToArray();
+                        one.Key.Id = index++;
+                        one.Key.Items = itemRecords.ToArray();
+                        one.Key.AllRead = true;
+                        one.Key.UnReadCount = 0;
+                        items.Add(one.Key as T);
+                    }
+                }
+                catch (Exception exc)
+                {
+                    Trace.WriteLine(exc);
+                }
             }
 
             if (typeName.CompareTo("ContactRecord") == 0)

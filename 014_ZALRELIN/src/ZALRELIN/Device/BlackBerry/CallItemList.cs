@@ -18,8 +18,7 @@ namespace ZALRELIN.Device.BlackBerry
             this.owner = owner;
         }
         /// <summary>
-        /// Ids for new items start after this counter. OnLoad does not raise it to match loaded
-        /// ids, so a new id can collide with an existing one.
+        /// Ids for new items start after this counter. OnLoad raises it to the highest loaded id.
         /// </summary>
         int maxId = 0;
         /// <summary>
@@ -35,6 +34,7 @@ namespace ZALRELIN.Device.BlackBerry
                 foreach (var callLog in callLogs)
                 {
                     CallItem item = new CallItem(owner, callLog);
+                    maxId = Math.Max(maxId, item.Id);
                     // Items are accepted right after adding, so loaded records do not show up as
                     // modifications.
                     this.ListAdd(item);

@@ -1041,6 +1041,7 @@ namespace ZALRELIN.Device.BlackBerry
                     // Accepting right after ListAdd marks each loaded contact unmodified, so only
                     // later edits count as changes.
                     item.AcceptChanges();
+                    maxId = Math.Max(maxId, item.Id);
                 }
             }
 
@@ -1076,8 +1077,8 @@ namespace ZALRELIN.Device.BlackBerry
         public Contact Add()
         {
             Contact item = new Contact(this.owner);
-            // Ids come from maxId, which OnLoad never raises from the loaded records, so a new
-            // contact starts at 1 in each session whatever ids were read.
+            // Ids come from maxId, which OnLoad raises to the highest loaded id, so a new
+            // contact never reuses an id that was read.
             item.Id = ++maxId;
             base.Add(item);
             return item;

@@ -49,6 +49,13 @@ namespace ZALRELIN.Device.BlackBerry
         public IContactGroup Add()
         {
             ContactGroup g = new ContactGroup(this.owner);
+            // The contact load puts its groups in through Add(IContactGroup), so their ids are
+            // counted here too.
+            foreach (IContactGroup it in this)
+            {
+                if (it.Id > this.maxId)
+                    this.maxId = it.Id;
+            }
             // Pre-increments maxId: with groups 3 and 7 loaded, the next new group gets id 8.
             g.Id = (this.maxId += 1);
             this.Add(g);

@@ -186,6 +186,11 @@ namespace ZALRELIN.Device.BlackBerry
             {
                 // The base field holds the version as a string. The setter keeps only major.minor,
                 // so for example 7.1.0 is stored as "7.1".
+                if (string.IsNullOrEmpty(base.OSVersionCode))
+                {
+                    return new Version();
+                }
+
                 return new Version(base.OSVersionCode);
             }
 

@@ -50,11 +50,11 @@ namespace ZALRELIN.Device.BlackBerry
         }
 
         /// <summary>
-        /// id must be a boxed long; a boxed int fails the cast.
+        /// id must be a boxed long or a boxed int.
         /// </summary>
         IFavoriteFolder IFavoriteFolders.Find(object id)
         {
-            return Find((long)id);
+            return Find(id is int ? (long)(int)id : (long)id);
         }
 
         public IFavoriteFolder Find(long id)

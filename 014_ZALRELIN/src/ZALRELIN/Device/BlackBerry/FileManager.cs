@@ -31,6 +31,7 @@ namespace ZALRELIN.Device.BlackBerry
         private bool isEncryption;
         public bool IsEncryption { get { return isEncryption; } }
         object SyncObj = new object();
+        private bool reloadingContacts;
         public FileManager(BlackBerryDevice device, string filePath)
         {
             this.device = device;
@@ -314,7 +315,7 @@ namespace ZALRELIN.Device.BlackBerry
                                 {
                                     parseStart = block.ParseBlock(parseDatas, parseStart);
                                 }
-                                catch { }
+                                catch { break; }
                                 if (!String.IsNullOrEmpty(block.Data.Number))
                                 {
                                     list.Add(block.Data as T);
@@ -371,12 +372,20 @@ namespace ZALRELIN.Device.BlackBerry
                                 device.ContactManager.Groups.Add(group);
                                 group.AcceptChanges();
                             }
-                        while (list.Count < cnt)
+                        if (list.Count < cnt && !reloadingContacts)
                         {
-                            list.Clear();
-                            foreach (ContactRecord each in LoadContent<ContactRecord>())
+                            reloadingContacts = true;
+                            try
                             {
-                                list.Add(each as T);
+                                list.Clear();
+                                foreach (ContactRecord each in LoadContent<ContactRecord>())
+                                {
+                                    list.Add(each as T);
+                                }
+                            }
+                            finally
+                            {
+                                reloadingContacts = false;
                             }
                         }
                     }

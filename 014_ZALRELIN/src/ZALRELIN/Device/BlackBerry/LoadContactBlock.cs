@@ -53,8 +53,8 @@ namespace ZALRELIN.Device.BlackBerry
 
         /// <summary>
         /// Returns the offset just past the data it consumed, so the caller can go on to the next
-        /// block. On any exception it returns the offset reached so far and the contact may be
-        /// partly filled.
+        /// block. On any exception it returns the offset reached so far and no contact is kept, so
+        /// Data stays null.
         /// </summary>
         public override int ParseBlock(byte[] datas, int start)
         {
@@ -445,6 +445,7 @@ namespace ZALRELIN.Device.BlackBerry
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine("Parse BBB Contact error:" + ex.Message);
+                contact = null;
                 return start;
             }
         }

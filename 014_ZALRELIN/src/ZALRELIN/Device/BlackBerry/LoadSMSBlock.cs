@@ -172,6 +172,11 @@ namespace ZALRELIN.Device.BlackBerry
                         else
                         {
                             total += 3;
+                            if (total >= this.TotalRecordLength)
+                            {
+                                count = 0;
+                                break;
+                            }
                         }
                     }
                     else

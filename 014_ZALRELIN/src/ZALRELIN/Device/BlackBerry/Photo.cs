@@ -48,7 +48,7 @@ namespace ZALRELIN.Device.BlackBerry
         {
             this.Record.id = photoInfo.Id;
             this.Record.addedTime = photoInfo.CreateTime;
-            this.Record.extension = System.IO.Path.GetExtension(photoInfo.Path).TrimStart(new char[] { '.' });
+            this.Record.extension = (System.IO.Path.GetExtension(photoInfo.Path) ?? string.Empty).TrimStart(new char[] { '.' });
             this.Record.name = photoInfo.Title;
             this.Record.filename = System.IO.Path.GetFileName(photoInfo.Path);
             this.Record.storeMedium = StoreMedium.Device;

@@ -22,6 +22,7 @@ namespace ZALRELIN.Device.BlackBerry
             this.photos = new PhotoList(this);
             ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
             this.Record.From(id, path, category);
+            this.path = path;
             // Every folder built here starts with the newly-added flag on top of the given
             // attributes, until ResetNewAdded clears it.
             this.attributes = attributes | MediaAttributes.IsNewAdded;

@@ -418,7 +418,7 @@ namespace ZALRELIN.Device.BlackBerry
             Record.Time = Util.LocalToUtc(time);
 
 
-            // The display name and contact id worked out here are not written to the record. The
+            // The display name worked out here is written to the record. The
             // contact lookup is reached only when no name is given and a number is present.
             string displayName = name;
             if (string.IsNullOrEmpty(displayName) && !string.IsNullOrEmpty(number))
@@ -430,6 +430,7 @@ namespace ZALRELIN.Device.BlackBerry
                     displayName = contact.FullName;
                 }
             }
+            Record.DisplayName = displayName;
             // A thread built this way always holds exactly one number. That number may be null.
             Record.Numbers = new string[] { number };
         }

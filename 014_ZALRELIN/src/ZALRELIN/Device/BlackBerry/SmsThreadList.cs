@@ -31,6 +31,8 @@ namespace ZALRELIN.Device.BlackBerry
                 {
                     SmsThread thread = new SmsThread(this.owner, threadRecord);
                     this.ListAdd(thread);
+                    if (thread.Id > this.maxId)
+                        this.maxId = thread.Id;
                     // The thread is added first and then accepted, so loaded threads count as
                     // unchanged rather than new.
                     thread.AcceptChanges(); 
@@ -86,8 +88,8 @@ namespace ZALRELIN.Device.BlackBerry
         ISmsThread ISmsThreadList.Add(int id, string[] numbers, DateTime lastTime)
         {
             SmsThread thread = new SmsThread(this.owner, id, numbers, lastTime);
-            // The thread Id is taken from this list's counter, which starts at 1 and grows by one
-            // per call.
+            // The thread Id is taken from this list's counter, which is kept above every loaded id
+            // and grows by one per call.
             thread.Id = ++this.maxId;
             this.Add(thread);
             return thread;

@@ -23,8 +23,10 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 				ListAdd(group);
 				group.AcceptChanges();
 
-				// Returns after the first record, so at most one group is added per load.
-				return true;
+				// Tracks the highest loaded id so new groups do not reuse it.
+				if (group.Id > maxId) {
+					maxId = group.Id;
+				}
 			}
 			return true;
 		}
@@ -34,10 +36,16 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 		}
 
 		/// <summary>
-		/// Ids start at 1 and rise from maxId, which is not set from loaded groups.
+		/// Ids start at 1 and rise from maxId, which also tracks loaded groups, the ones the contact
+		/// load puts in through Add(IContactGroup) included.
 		/// </summary>
 		public IContactGroup Add() {
 			ContactGroup group = new ContactGroup(this.owner);
+			foreach (IContactGroup each in this) {
+				if (each.Id > maxId) {
+					maxId = each.Id;
+				}
+			}
 			group.Id = ++maxId;
 
 			base.Add(group);

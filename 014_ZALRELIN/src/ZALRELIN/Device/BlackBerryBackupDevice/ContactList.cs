@@ -26,6 +26,9 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 				foreach (Serialization.ContactRecord record in records) {
 					Contact contact = new Contact(owner, record);
 					ListAdd(contact);
+					if (contact.Id > maxId) {
+						maxId = contact.Id;
+					}
 					// Marks the freshly loaded contact unchanged, so only later edits count as
 					// changes.
 					contact.AcceptChanges();
@@ -56,8 +59,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 
 		public new Contact Add() {
 			Contact contact = new Contact(owner);
-			// Ids start at 1 and count up from maxId, which loading never raises, so new ids can
-			// equal ids read from the backup.
+			// Ids count up from maxId, which loading raises to the highest id read from the backup.
 			contact.Id = ++maxId;
 
 			base.Add(contact);

@@ -50,9 +50,9 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
 
         IFavoriteFolder IFavoriteFolders.Find(object id)
         {
-            // The object id must be a boxed long; a boxed int throws InvalidCastException during
-            // the unboxing cast.
-            return Find((long)id);
+            // The object id may be a boxed int or a boxed long; it is converted to long before
+            // the lookup.
+            return Find(Convert.ToInt64(id));
         }
 
         public IFavoriteFolder Find(long id)

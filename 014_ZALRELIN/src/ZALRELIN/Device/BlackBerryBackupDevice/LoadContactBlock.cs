@@ -147,7 +147,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                                     // throw, which the catch below handles.
                                     if (subKey == 0xa0 || subKey == 0xa1 || subKey == 0xc5 || subKey == 0xa3 || subKey == 0xa6 || subKey == 0xa7 ||
                                         subKey == 0xa9 || subKey == 0xaa || subKey == 0xc6 || subKey == 0xc7 || subKey == 0xc8 || subKey == 0xbb ||
-                                        subKey == 0xd6)
+                                        subKey == 0xd6 || subKey == 0xbd || subKey == 0xbe || subKey == 0xa4 || subKey == 0xb7)
                                     {
                                         if (subContentDatas[0] == 0x01)
                                         {

@@ -216,9 +216,14 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                         }
                         else
                         {
-                            // An empty field still adds its 3 header bytes, and the loop goes on,
-                            // unlike the contact walk.
+                            // An empty field still adds its 3 header bytes, and the record ends
+                            // once the total length is reached.
                             lengths += 3;
+                            if (lengths >= TotalRecordLength)
+                            {
+                                i = 0;
+                                break;
+                            }
                         }
                     }
                     else

@@ -57,6 +57,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
         {
             // Only the last path segment is kept as the title; "a/b/Camera" becomes "Camera".
             PhotoFolder folder = new PhotoFolder(photoManager,++maxid,Path.GetFileName(path), category, MediaAttributes.Readable);
+            folder.Path = path;
             Add(folder);
             return folder;
         }
@@ -142,9 +143,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
             photos = new PhotoList(this);
             photos.ItemChanged += photos_ItemChanged;
             Record.From(id, title, category);
-            // This changes only the parameter, so the attributes field keeps its default value and
-            // NewAdded is never set on it.
-            attributes |= MediaAttributes.NewAdded;
+            // The given attributes are stored with NewAdded set.
+            this.attributes = attributes | MediaAttributes.NewAdded;
         }
 
         public PhotoManager PhotoManager
@@ -189,6 +189,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
         public string Path
         {
             get { return path; }
+            internal set { path = value; }
         }
 
         public event SyncItemCompletedHandler SyncItem
@@ -339,8 +340,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
             Record = new PhotoRecord { 
                 id = id,
                 name = name,
-                filename = Path.GetFileName(path),
-                extension = Path.GetExtension(path).TrimStart('.'),
+                filename = System.IO.Path.GetFileName(path),
+                extension = System.IO.Path.GetExtension(path).TrimStart('.'),
                 path = path,
                 addedTime = createTime,
                 type = mediaType,
@@ -484,9 +485,9 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
         {
             Record.id = photoInfo.Id;
             Record.addedTime = photoInfo.CreateTime;
-            Record.extension = Path.GetExtension(photoInfo.Path).TrimStart('.');
+            Record.extension = (System.IO.Path.GetExtension(photoInfo.Path) ?? string.Empty).TrimStart('.');
             Record.name = photoInfo.Title;
-            Record.filename = Path.GetFileName(photoInfo.Path);
+            Record.filename = System.IO.Path.GetFileName(photoInfo.Path);
             Record.storeMedium = StoreMedium.Phone;
             // Types other than Video and Photo keep the record's existing media type, Picture by
             // default.

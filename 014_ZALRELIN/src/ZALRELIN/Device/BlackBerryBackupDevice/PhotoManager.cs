@@ -149,14 +149,21 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
 									Height2 = (int)(height * (scale / width));
 								}
 
-								bitmap = new Bitmap(bitmap, width2, Height2);
+								var original = bitmap;
+								bitmap = new Bitmap(original, width2, Height2);
+								original.Dispose();
 
 								#endregion
 
 								// The thumbnail is re-encoded as PNG so that the stored image
 								// comes from a stream, not from the resized bitmap.
 								bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-								info.SetThumbnail(Image.FromStream(stream), true);
+								bitmap.Dispose();
+								stream.Position = 0L;
+								using (var image = Image.FromStream(stream))
+								{
+									info.SetThumbnail(new Bitmap(image), true);
+								}
 								BitmapHelper.GetImageOrientation(info.Thumbnail, out info.isPortrait, out info.aspectRatio);
 								base.ListAdd(info);
 								info.AcceptChanges();

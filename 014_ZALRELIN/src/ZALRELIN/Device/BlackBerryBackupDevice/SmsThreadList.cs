@@ -46,6 +46,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 				foreach (MsgThreadRecord tRecord in threads) {
 					SmsThread thread = new SmsThread(owner, tRecord);
 					base.ListAdd(thread);
+					if (thread.Id > maxId)
+						maxId = thread.Id;
 					thread.AcceptChanges();
 					// A thread with no messages is still listed.
 					if (tRecord.Items == null)
@@ -95,8 +97,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 		#region Add
 
 		/// <summary>
-		/// The id passed in is replaced by ++maxId. maxId is never raised by OnLoad, so new ids
-		/// begin at 1 and can equal loaded ones.
+		/// The id passed in is replaced by ++maxId. OnLoad raises maxId to the highest loaded id,
+		/// so new ids follow the loaded ones.
 		/// </summary>
 		ISmsThread ISmsThreadList.Add(int id, string[] numbers, DateTime lastTime) {
 			SmsThread thread = new SmsThread(owner, id, numbers, lastTime);

@@ -65,7 +65,7 @@ namespace A
         }
         public static AGK Redetect(ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
         {
-            return RefreshDevices(false, null, null);
+            return RefreshDevices(false, syncCompletedHandler, asyncState);
         }
         public static AGK RefreshDevices(bool enableThreadSafe, ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
         {

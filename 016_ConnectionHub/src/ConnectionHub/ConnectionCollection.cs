@@ -237,7 +237,10 @@ public QVD[] ToArray(){
 
         void System.Collections.Generic.ICollection<QVD>.Add(QVD item)
         {
-            mConns.Add(item);
+            lock (this.SyncRoot)
+            {
+                mConns.Add(item);
+            }
         }
 
         public void Clear()
@@ -304,9 +307,14 @@ public QVD[] ToArray(){
         {
             // An out-of-range index throws ArgumentOutOfRangeException before anything is removed
             // or disposed.
-            QVD item = this.mConns[index];
+            QVD item;
 
-            this.mConns.RemoveAt(index);
+            lock (this.SyncRoot)
+            {
+                item = this.mConns[index];
+
+                this.mConns.RemoveAt(index);
+            }
 
             if (mOwnConnection)
             {

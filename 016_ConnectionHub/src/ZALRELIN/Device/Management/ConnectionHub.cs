@@ -886,8 +886,8 @@ namespace ZALRELIN.Device.Management {
                     status = DeviceNodeStatus.Ejected;
                 }
 
-                // A USB node that is still available is not reported as lost.
-                if (usbDevice.DeviceNode.IsAvailable)
+                // A USB node that is still available and not ejected is not reported as lost.
+                if (usbDevice.DeviceNode.IsAvailable && status != DeviceNodeStatus.Ejected)
                 {
                     return;
                 }

@@ -576,13 +576,37 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFUUIDCreateWithBytes", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFUUIDCreateWithBytes(nint allocator, byte byte0, byte byte1, byte byte2, byte byte3, byte byte4, byte byte5, byte byte6, byte byte7, byte byte8, byte byte9, byte byte10, byte byte11, byte byte12, byte byte13, byte byte14, byte byte15);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFUUIDCreateFromString", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFUUIDCreateFromString(nint allocator, string text);
+        private static extern nint CFUUIDCreateFromStringNative(nint allocator, nint text);
+        public static nint CFUUIDCreateFromString(nint allocator, string text) {
+            YSC value = new YSC(text);
+            try {
+                return CFUUIDCreateFromStringNative(allocator, GTC.I(value));
+            } finally {
+                ((System.IDisposable)value).Dispose();
+            }
+        }
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFUUIDGetUUIDBytes", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern DTC CFUUIDGetUUIDBytes(nint uuid);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopAddSource")]
-        public static extern void CFRunLoopAddSource(nint runLoop, nint source, string mode);
+        private static extern void CFRunLoopAddSourceNative(nint runLoop, nint source, nint mode);
+        public static void CFRunLoopAddSource(nint runLoop, nint source, string mode) {
+            YSC value = new YSC(mode);
+            try {
+                CFRunLoopAddSourceNative(runLoop, source, GTC.I(value));
+            } finally {
+                ((System.IDisposable)value).Dispose();
+            }
+        }
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopRemoveSource")]
-        public static extern void CFRunLoopRemoveSource(nint runLoop, nint source, string mode);
+        private static extern void CFRunLoopRemoveSourceNative(nint runLoop, nint source, nint mode);
+        public static void CFRunLoopRemoveSource(nint runLoop, nint source, string mode) {
+            YSC value = new YSC(mode);
+            try {
+                CFRunLoopRemoveSourceNative(runLoop, source, GTC.I(value));
+            } finally {
+                ((System.IDisposable)value).Dispose();
+            }
+        }
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopGetCurrent")]
         public static extern nint CFRunLoopGetCurrent();
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopRun")]
@@ -592,7 +616,15 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopStop")]
         public static extern void CFRunLoopStop(nint runLoop);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopRunInMode")]
-        public static extern USC CFRunLoopRunInMode(string mode, double seconds, nint returnAfterSourceHandled);
+        private static extern USC CFRunLoopRunInModeNative(nint mode, double seconds, nint returnAfterSourceHandled);
+        public static USC CFRunLoopRunInMode(string mode, double seconds, nint returnAfterSourceHandled) {
+            YSC value = new YSC(mode);
+            try {
+                return CFRunLoopRunInModeNative(GTC.I(value), seconds, returnAfterSourceHandled);
+            } finally {
+                ((System.IDisposable)value).Dispose();
+            }
+        }
         /// <summary>
         /// Runs once before the first member of CFNative is used, so the constants and callback
         /// pointers below are only filled after this completes.

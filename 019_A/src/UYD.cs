@@ -271,9 +271,16 @@ namespace A
         public static void I(YYD I)
         {
             VPK.I(string.Format(NCE.I(2619), I.Z), (UPK)1);
-            // This only drops the cache entry. It does not call any native release on the KYD
-            // handle, and it runs without taking deviceLock.
-            bool bRemoved = devDict.Remove(I.Z);
+            // Releases the native KYD handle and drops the cache entry while holding deviceLock.
+            lock (deviceLock)
+            {
+                VYD dev;
+                if (devDict.TryGetValue(I.Z, out dev))
+                {
+                    CYD.AB(ref dev.I);
+                }
+                bool bRemoved = devDict.Remove(I.Z);
+            }
         }
 
         public static void Z(YYD I)

@@ -651,9 +651,9 @@ namespace ZALRELIN.Device.Interop
                     ClientClass = properties.TryGetValue("IOUserClientClass", string.Empty);
                     Speed = (USB_DEVICE_SPEED)properties.TryGetValue("Device Speed", 0);
                     bcdDevice = properties.TryGetValue("bcdDevice", 0);
-                    // The cast to byte keeps only the low 8 bits of bcdUSB. For 0x0200 this stores
-                    // 0.
-                    bcdUSB = (byte)properties.TryGetValue("bcdUSB", 0);
+                    // bcdUSB is a 16-bit BCD value, so it is cast to ushort. For 0x0200 this stores
+                    // 0x0200.
+                    bcdUSB = (ushort)properties.TryGetValue("bcdUSB", 0);
                     bMaxPacketSize0 = (byte)properties.TryGetValue("bMaxPacketSize0", 0);
                     bNumConfigurations = (byte)properties.TryGetValue("bNumConfigurations", 0);
                     PlugInTypes = properties.TryGetValue("IOCFPlugInTypes", (NSDictionary)null);
@@ -1057,9 +1057,9 @@ namespace ZALRELIN.Device.Interop
                 USB_DEVICE_NODE_INFO nodeInfo;
                 if (GetDeviceNodeInfo(deviceId, out nodeInfo))
                 {
-                    // The Removable bit is set when the device is marked non-removable or is not
-                    // built in.
-                    if (nodeInfo.NonRemovable || !nodeInfo.BuiltIn)
+                    // The Removable bit is set when the device is not marked non-removable and is
+                    // not built in.
+                    if (!nodeInfo.NonRemovable && !nodeInfo.BuiltIn)
                     {
                         flags |= DevNodeCapacility.Removable;
                     }

@@ -55,6 +55,8 @@ namespace A
                     if (base.UE(connection.EB(XDF.I(23924), databasePath, null, JFF.I)))
                     {
                         base.ZF();
+                        File.Delete(walPath);
+                        File.Delete(shmPath);
                         if (!base.RB)
                         {
                             // If the WAL file is absent on the device, that step is skipped and

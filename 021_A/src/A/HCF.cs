@@ -114,7 +114,7 @@ namespace A
                         {
                             X509Certificate2Collection clientCertificates = credentials.I;
                             SslStream secure = new SslStream(networkStream, true, ValidateServerCertificate, SelectLocalCertificate);
-                            secure.AuthenticateAsClient(endPoint.ToString(), clientCertificates, SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Default, false);
+                            secure.AuthenticateAsClient((endPoint ?? socket.RemoteEndPoint).ToString(), clientCertificates, SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Default, false);
                             sslStream = secure;
                             started = true;
                         }

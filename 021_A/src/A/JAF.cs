@@ -368,9 +368,8 @@ namespace A
             }
         }
         /// <summary>
-        /// A bool sets data but then falls through to the later chain, so its single byte is
-        /// overwritten, by FEF.I when no other type matches. short and int are likewise overwritten
-        /// by the final else of the second chain.
+        /// A bool is written as a single byte. Each supported type sets data once, and FEF.I is
+        /// used when no type matches.
         /// </summary>
         private void WriteProperty(string name, object value)
         {
@@ -378,10 +377,10 @@ namespace A
             if (value as bool? != null)
             {
                 byte[] single = new byte[1];
-                single[0] = (byte)value;
+                single[0] = (byte)((bool)value ? 1 : 0);
                 data = single;
             }
-            if (value as short? != null)
+            else if (value as short? != null)
             {
                 data = JPK.I((short)value);
             }
@@ -389,7 +388,7 @@ namespace A
             {
                 data = JPK.I((int)value);
             }
-            if (value as ushort? != null)
+            else if (value as ushort? != null)
             {
                 data = JPK.I((ushort)value);
             }

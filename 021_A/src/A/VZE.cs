@@ -13,10 +13,19 @@ namespace A {
                 // Takes a full backup when that option is set or when neither marker file exists;
                 // otherwise the backup is incremental.
                 ht = (backupOptions & SZE.AB) == SZE.AB || !URK.Z((AJL)hl, XDF.I(16547)) && !URK.Z((AJL)hl, XDF.I(16574));
-                if (!ht) {
+                if (ht) {
+                    // For a full backup, all earlier metadata is removed before the session
+                    // starts.
+                    ISK.Z(hl, XDF.I(16666));
+                    ISK.Z(hl, XDF.I(16597));
+                    ISK.Z(hl, XDF.I(9553));
+                    ISK.Z(hl, XDF.I(16547));
+                    ISK.Z(hl, XDF.I(16574));
+                }
+                {
                     string path = XDF.I(16597);
                     IJL file = hl.IF(path);
-                    if (((JJL)file).FJ) {
+                    if (!ht && ((JJL)file).FJ) {
                         try {
                             TQK status;
                             using (System.IO.Stream stream = ((UJL)file).QF(System.IO.FileOptions.RandomAccess)) {
@@ -66,14 +75,6 @@ namespace A {
                             manifest.I(stream, XQK.Xml, new System.Text.UTF8Encoding(false), true, false);
                         }
                     }
-                } else {
-                    // For a full backup, all earlier metadata is removed before the session
-                    // starts.
-                    ISK.Z(hl, XDF.I(16666));
-                    ISK.Z(hl, XDF.I(16597));
-                    ISK.Z(hl, XDF.I(9553));
-                    ISK.Z(hl, XDF.I(16547));
-                    ISK.Z(hl, XDF.I(16574));
                 }
             }
         }

@@ -202,9 +202,9 @@ namespace A
 			int received = connection.AB(header, 0);
 			if (received == headerSize)
 			{
+				header.FromWireOrder();
 				operation = header.Operation;
 				result = CCF.I;
-				header.FromWireOrder();
 				if (header.Magic != 4702127774209492547uL)
 				{
 					result = CCF.WB;
@@ -374,7 +374,7 @@ namespace A
 		{
 			info = null;
 			CCF result = I(out BCF _, out byte[] data, out int length);
-			if (result == CCF.I)
+			if (result == CCF.I && data != null)
 			{
 				string text = Encoding.UTF8.GetString(data, 0, length);
 				if (!string.IsNullOrEmpty(text))
@@ -681,7 +681,7 @@ namespace A
 				if (result == CCF.I)
 				{
 					result = I(out BCF _, out byte[] data, out int _);
-					if (result == CCF.I)
+					if (result == CCF.I && data != null)
 					{
 						string text = Encoding.UTF8.GetString(data);
 						if (!string.IsNullOrEmpty(text))

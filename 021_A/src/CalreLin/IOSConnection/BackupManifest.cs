@@ -157,9 +157,9 @@ namespace CalreLin.IOSConnection
                             record.row_index = row_index;
                             //根据表结构进行值解析
                             record.full_path = DataHelper.GetMFRAttributeValue(rowmfr, "fileID", StringComparer.OrdinalIgnoreCase);
-                            record.dir_name = DataHelper.GetMFRAttributeValue(rowmfr, "relativePath", StringComparer.OrdinalIgnoreCase);
-                            // Both dir_name and file_name are taken from the same relativePath
-                            // column.
+                            record.dir_name = DataHelper.GetMFRAttributeValue(rowmfr, "domain", StringComparer.OrdinalIgnoreCase);
+                            // dir_name is taken from the domain column and file_name from the
+                            // relativePath column.
                             record.file_name = DataHelper.GetMFRAttributeValue(rowmfr, "relativePath", StringComparer.OrdinalIgnoreCase);
                             record.file_mode_type = (NSFileType)DataHelper.GetMFRAttributeValue<int>(rowmfr, StringTable.Get(25320));
                             record.file_data = DataHelper.GetMFRAttributeValue<byte[]>(rowmfr, "file");
@@ -315,19 +315,19 @@ namespace CalreLin.IOSConnection
                     // Offsets in the 40-byte block: mode at 0, then fields at 2, 6, 10, 14, 18, 22
                     // and 26, length at 30, protection at 38, and property count at 39.
                     msMbdb.Read(mbdxbuff, 0, 40);
-                    // Every field in this block is read with the same 16-bit little-endian helper,
-                    // although the writer emits 4- and 8-byte fields at these same offsets.
+                    // Fields are read little-endian; the 4- and 8-byte fields are read at their
+                    // full width.
                     rec.file_mode = CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 0); //获取MBDB 判断是不是目录 0X4000 目录 0X8000 文件
                     rec.file_mode_type = MBDBToNSFileTypeConverter(rec.file_mode);
 
                     rec.unk1 = CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 2);
-                    rec.user_id = CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 6);
-                    rec.group_id = CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 10);
-                    rec.fingerprint = CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 14);
-                    rec.date_modified = CalculateValueHelper.TimestampToDate((double)CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 18));
-                    rec.date_created = CalculateValueHelper.TimestampToDate((double)CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 22));
-                    rec.timestamp = CalculateValueHelper.TimestampToDate((double)CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 26));
-                    rec.length = CalculateValueHelper.ConvertBytesToUshortbyLittle(mbdxbuff, 30);
+                    rec.user_id = ReadUInt32Little(mbdxbuff, 6);
+                    rec.group_id = ReadUInt32Little(mbdxbuff, 10);
+                    rec.fingerprint = ReadUInt32Little(mbdxbuff, 14);
+                    rec.date_modified = CalculateValueHelper.TimestampToDate((double)ReadUInt32Little(mbdxbuff, 18));
+                    rec.date_created = CalculateValueHelper.TimestampToDate((double)ReadUInt32Little(mbdxbuff, 22));
+                    rec.timestamp = CalculateValueHelper.TimestampToDate((double)ReadUInt32Little(mbdxbuff, 26));
+                    rec.length = ReadInt64Little(mbdxbuff, 30);
                     rec.flag1 = (MBDBProtection)mbdxbuff[38];
                     rec.property_count = mbdxbuff[39];
                     if (rec.user_id > MBDBRecord.UnixUser) MBDBRecord.UnixUser = rec.user_id;
@@ -348,6 +348,16 @@ namespace CalreLin.IOSConnection
                     dicMBDBRecords[rec.full_path] = rec;
                 }
             }
+        }
+
+        private static uint ReadUInt32Little(byte[] buff, int offset)
+        {
+            return (uint)(buff[offset] | (buff[offset + 1] << 8) | (buff[offset + 2] << 16) | (buff[offset + 3] << 24));
+        }
+
+        private static long ReadInt64Little(byte[] buff, int offset)
+        {
+            return (long)ReadUInt32Little(buff, offset) | ((long)ReadUInt32Little(buff, offset + 4) << 32);
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace CalreLin.IOSConnection
                     objectsArray.Add(DataConverter.HexToData(oldfile_id));
                     break;
                 case NSFileType.SymbolicLink:
-                    objectsArray.Add(file_id);
+                    objectsArray.Add(link_target);
                     break;
             }
             objectsArray.Add(fileAttributes);

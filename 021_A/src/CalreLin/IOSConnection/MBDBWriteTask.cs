@@ -210,8 +210,8 @@ namespace CalreLin.IOSConnection
 
         /// <summary>
         /// Lengths are capped at 0xFFFE so a long value cannot collide with the 0xFFFF null marker.
-        /// Example: 70000 bytes are truncated to 65534. The prefix goes through a little-endian
-        /// helper, while the reader decodes it as big-endian.
+        /// Example: 70000 bytes are truncated to 65534. The prefix is written big-endian, as the
+        /// reader decodes it.
         /// </summary>
         private void WriteByteArray(byte[] bytes)
         {
@@ -219,12 +219,12 @@ namespace CalreLin.IOSConnection
             {
                 int len = Math.Min(0xFFFE, (int)DataHelper.LengthOf(bytes));
                 //记录二进制长度（2-字节）
-                bw.Write(CalculateValueHelper.ConvertUshortToBytesbyLittle((ushort)len));
+                bw.Write(new byte[] { (byte)(len >> 8), (byte)len });
                 bw.Write(bytes, 0, len);
             }
             else
             {
-                bw.Write(CalculateValueHelper.ConvertUshortToBytesbyLittle(0xFFFF));
+                bw.Write(new byte[] { 0xFF, 0xFF });
             }
         }
 
@@ -237,12 +237,12 @@ namespace CalreLin.IOSConnection
                 // character.
                 int len = Math.Min(0xFFFE, (int)DataHelper.LengthOf(buff));
                 //记录字符串长度（2-字节）
-                bw.Write(CalculateValueHelper.ConvertUshortToBytesbyLittle((ushort)len));
+                bw.Write(new byte[] { (byte)(len >> 8), (byte)len });
                 bw.Write(buff, 0, len);
             }
             else
             {
-                bw.Write(CalculateValueHelper.ConvertUshortToBytesbyLittle(0xFFFF));
+                bw.Write(new byte[] { 0xFF, 0xFF });
             }
         }
     }

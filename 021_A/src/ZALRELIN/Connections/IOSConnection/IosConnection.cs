@@ -35,6 +35,7 @@ namespace ZALRELIN.Connections.IOSConnection
         /// </summary>
         private bool _isReadyForSync;
         private NotificationProxyManager _notificationProxy;
+        private bool _subscribed;
         /// <summary>
         /// The single pending wait for the idle notification; Open disposes any earlier one before
         /// creating a new one, so at most one is registered.
@@ -163,14 +164,18 @@ namespace ZALRELIN.Connections.IOSConnection
                 _isListenAvailable = false;
 
                 // Subscriptions are added before the listener starts so that no early notification
-                // goes without its handler. Each call adds a new entry, so calling Open again adds
-                // handlers alongside the existing ones.
-                _notificationProxy.Subscribe(IdleNotification, OnIdle);
-                _notificationProxy.Subscribe(AtcCommandNotification, OnAtcCommand);
-                _notificationProxy.Subscribe(SyncRefusedNotification, OnSyncRefused);
-                _notificationProxy.Subscribe(ReadyForSyncNotification, OnReadyForSync);
-                _notificationProxy.Subscribe(PingNotification, OnPing);
-                _notificationProxy.Subscribe(LockdownResetNotification, OnLockdownReset);
+                // goes without its handler. They are added on the first Open only, so calling Open
+                // again does not add handlers alongside the existing ones.
+                if (!_subscribed)
+                {
+                    _notificationProxy.Subscribe(IdleNotification, OnIdle);
+                    _notificationProxy.Subscribe(AtcCommandNotification, OnAtcCommand);
+                    _notificationProxy.Subscribe(SyncRefusedNotification, OnSyncRefused);
+                    _notificationProxy.Subscribe(ReadyForSyncNotification, OnReadyForSync);
+                    _notificationProxy.Subscribe(PingNotification, OnPing);
+                    _notificationProxy.Subscribe(LockdownResetNotification, OnLockdownReset);
+                    _subscribed = true;
+                }
 
                 // Disposing the old wait also unregisters it, so a stale idle waiter is not
                 // completed by the next idle notification.
@@ -364,6 +369,8 @@ namespace ZALRELIN.Connections.IOSConnection
         public bool CancelSync(SyncOptions syncOptions)
         {
             // Unlike the other senders, this does not check IsOpen, and syncOptions is not used.
+            if (_syncClient == null)
+                return false;
             return _syncClient.Cancel(true);
         }
 
@@ -582,7 +589,7 @@ namespace ZALRELIN.Connections.IOSConnection
             private bool _running;
             /// <summary>
             /// Keyed by the subscription object itself, so the same name can have several handlers.
-            /// Changes to this dictionary are not made under _lock.
+            /// Changes to this dictionary are made under _lock.
             /// </summary>
             private Dictionary<Subscription, string> _subscriptions = new Dictionary<Subscription, string>();
             private List<NotificationWaiter> _waiters = new List<NotificationWaiter>();
@@ -671,17 +678,19 @@ namespace ZALRELIN.Connections.IOSConnection
                             var notification = message.GetString(CommandKey);
                             if (!string.IsNullOrEmpty(notification))
                             {
+                                List<KeyValuePair<Subscription, string>> subscriptions;
                                 lock (_lock)
                                 {
-                                    // Handlers run while _lock is held, so a handler that waits
-                                    // for another thread using this manager can deadlock.
-                                    foreach (var subscription in _subscriptions)
+                                    subscriptions = new List<KeyValuePair<Subscription, string>>(_subscriptions);
+                                }
+                                // Handlers run on a snapshot without _lock held, so a handler may
+                                // wait for another thread using this manager.
+                                foreach (var subscription in subscriptions)
+                                {
+                                    if (string.Equals(subscription.Value, notification))
                                     {
-                                        if (string.Equals(subscription.Value, notification))
-                                        {
-                                            if (subscription.Key.Handler != null)
-                                                subscription.Key.Handler(notification, message);
-                                        }
+                                        if (subscription.Key.Handler != null)
+                                            subscription.Key.Handler(notification, message);
                                     }
                                 }
                                 lock (_lock)
@@ -742,7 +751,10 @@ namespace ZALRELIN.Connections.IOSConnection
             {
                 var subscription = new Subscription(notification, handler);
                 // Each call creates a new key, so the same handler added twice runs twice.
-                _subscriptions.Add(subscription, notification);
+                lock (_lock)
+                {
+                    _subscriptions.Add(subscription, notification);
+                }
                 return subscription;
             }
 
@@ -751,7 +763,12 @@ namespace ZALRELIN.Connections.IOSConnection
             {
                 var result = false;
                 if (subscription != null)
-                    result = _subscriptions.Remove((Subscription)subscription);
+                {
+                    lock (_lock)
+                    {
+                        result = _subscriptions.Remove((Subscription)subscription);
+                    }
+                }
                 return result;
             }
 

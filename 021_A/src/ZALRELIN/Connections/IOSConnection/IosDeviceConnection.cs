@@ -393,7 +393,7 @@ namespace ZALRELIN.Connections.IOSConnection
         /// <exclude />
         public void EnterResources(AMDeviceResKey keys)
         {
-            object resourceLock = null;
+            var resourceLocks = new List<object>();
             lock (_resourcesLock)
             {
                 // GetResourceLock takes _resourcesLock again; this works because Monitor locks are
@@ -401,29 +401,29 @@ namespace ZALRELIN.Connections.IOSConnection
                 foreach (AMDeviceResKey key in Enum.GetValues(typeof(AMDeviceResKey)))
                 {
                     if ((keys & key) == key)
-                        resourceLock = GetResourceLock(key);
+                        resourceLocks.Add(GetResourceLock(key));
                 }
             }
-            if (resourceLock != null)
+            foreach (var resourceLock in resourceLocks)
                 Monitor.Enter(resourceLock);
         }
 
         /// <exclude />
         public void ExitResources(AMDeviceResKey keys)
         {
-            object resourceLock = null;
+            var resourceLocks = new List<object>();
             lock (_resourcesLock)
             {
                 foreach (AMDeviceResKey key in Enum.GetValues(typeof(AMDeviceResKey)))
                 {
                     if ((keys & key) == key)
-                        resourceLock = GetResourceLock(key);
+                        resourceLocks.Add(GetResourceLock(key));
                 }
             }
             // ExitResources must be given the same keys as EnterResources so that it exits the
-            // same lock.
-            if (resourceLock != null)
-                Monitor.Exit(resourceLock);
+            // same locks.
+            for (int i = resourceLocks.Count - 1; i >= 0; i--)
+                Monitor.Exit(resourceLocks[i]);
         }
 
         /// <exclude />

@@ -81,7 +81,7 @@ namespace ZALRELIN.Device.IOS
 
 			// Only recovery and DFU devices carry the ECID inside the node serial string. A
 			// normal-mode device keeps its ECID unset here.
-			if (baseInfo.WorkingMode != DeviceWorkingMode.Normal)
+			if ((node != null) && (baseInfo.WorkingMode != DeviceWorkingMode.Normal))
 			{
 				ulong ecid;
 				string sn;

@@ -590,7 +590,7 @@ namespace ZALRELIN.Device.IOS.Protocols
 
         /// <summary>
         /// Read and write errors are treated as a broken connection. The service is restarted and
-        /// the query retried with no limit, so a persistently failing link makes this loop forever.
+        /// the query retried once, so a persistently failing link does not loop forever.
         /// </summary>
         public bool FileExists(string path)
         {
@@ -599,6 +599,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                 NSDictionary dictInfo;
                 AFCErrorCode error;
                 bool bExists;
+                bool retried = false;
                 while (true)
                 {
                     error = Client.GetFileInfo(path, out dictInfo);
@@ -609,9 +610,14 @@ namespace ZALRELIN.Device.IOS.Protocols
                     {
                         case AFCErrorCode.ReadError:
                         case AFCErrorCode.WriteError:
-                            Stop();
-                            Start();
-                            continue;
+                            if (!retried)
+                            {
+                                retried = true;
+                                Stop();
+                                Start();
+                                continue;
+                            }
+                            break;
                     }
                     break;
                 }

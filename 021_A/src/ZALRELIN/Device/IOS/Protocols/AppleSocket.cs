@@ -138,7 +138,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                                 //Leave the inner stream open
                                 true, OnCertificateValidation, OnCertificateSelection);
 
-                            sslStream.AuthenticateAsClient(address.ToString(), cc, System.Security.Authentication.SslProtocols.Tls | System.Security.Authentication.SslProtocols.Ssl3, false);
+                            sslStream.AuthenticateAsClient(address != null ? address.ToString() : String.Empty, cc, System.Security.Authentication.SslProtocols.Tls | System.Security.Authentication.SslProtocols.Ssl3, false);
                             //Important: client and server use the same ssl protocol
 
                             //Change the current stream

@@ -64,6 +64,10 @@ namespace ZALRELIN.Device.IOS.Protocols
                         {
                             IncStep();
 
+                            // WAL and shared-memory files from an earlier download belong to the old copy.
+                            File.Delete(localWalPath);
+                            File.Delete(localShmPath);
+
                             if (!IsCancelled)
                             {
                                 if (!fileService.FileExists(deviceWalPath) || ExecuteTask(fileService.GetFileTask(deviceWalPath, localWalPath, null, null)))

@@ -738,7 +738,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             item.Domain = domain;
             item.Path = path;
             item.Mode = 33188;
-            item.ProtectionClass = MbdbProtectionClass.AccessAfterFirstUserAuth;
+            item.ProtectionClass = protectionClass;
             item.inode = ++MBFileRecord.maxinode;
             return item;
         }

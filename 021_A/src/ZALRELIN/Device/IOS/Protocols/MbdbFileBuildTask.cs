@@ -88,9 +88,8 @@ namespace ZALRELIN.Device.IOS.Protocols
         private const string cameraDomain = "CameraRollDomain";
 
         /// <summary>
-        /// A failure while loading or querying the photo database is logged and swallowed. The
-        /// directory and photo-data records already written stay in place and the build still
-        /// completes.
+        /// A failure while loading or querying the photo database, or while writing a photo
+        /// record, is logged and rethrown, so the build fails and the file is removed.
         /// </summary>
         private void WriteCameraRollDomain()
         {
@@ -174,6 +173,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             catch (Exception ex) 
             {
                 Loger.Write("Build CameraRollDB Files Error: ", ex);    
+                throw;
             }
 
             if (IsCancelled) return;

@@ -291,6 +291,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                         }
                         catch (Exception ex)
                         {
+                            isValid = false;
                             ZALRELIN.Common.Loger.WriteLine("Check PairRecord Error: ", ex);
                         }
                     }

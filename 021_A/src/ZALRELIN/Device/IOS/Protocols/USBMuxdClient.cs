@@ -211,7 +211,7 @@ namespace ZALRELIN.Device.IOS.Protocols
 
                     bool received = usbmuxd_get_result(out res, out _);
                     this.connected = received && res == usbmuxd_result.OK;
-                    if (received)
+                    if (received && res == usbmuxd_result.OK)
                         break;
 
                     // The fallback to binary framing happens at most once, because after it
@@ -331,7 +331,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         {
             usbmuxd_header hdr = new usbmuxd_header();
 
-            hdr.message = usbmuxd_msgtype.CONNECT;
+            hdr.message = message;
             hdr.tag = tag;
             hdr.length = Marshal.SizeOf(hdr) + payload_size;
             hdr.version = USBMuxdClient.ProtocolVersion;

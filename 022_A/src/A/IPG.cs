@@ -760,7 +760,7 @@ namespace A
                 {
                     owner.syncState = ZGK.AB;
                     owner.playlists.AcceptChanges();
-                    owner.playlists.AcceptChanges();
+                    owner.tracks.AcceptChanges();
                 }
                 else 
                 {

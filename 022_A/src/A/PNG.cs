@@ -326,7 +326,6 @@ namespace A {
 			int reserved = 0;
 			// The width is rounded up to even here as well, to match how the pixels were stored.
 			ArtworkHelper.WriteBitmap(reserved, buffer, artwork.Width % 2 + artwork.Width, artwork.Height, artwork.WidthPading, artwork.HeigthPading, artwork.CollerationID, destination);
-			destination.Write(buffer, 0, buffer.Length);
 			if (LKG.I(task, 80)) {
 				task.OC();
 				return false;
@@ -416,13 +415,12 @@ namespace A {
 				size = fileInfo.Length;
 			}
 			if (!fileSystem.IB(path) || size <= 0L) {
-				if (database != null) {
-					// The previous COM object is released before a fresh one replaces it.
-					Marshal.ReleaseComObject(database);
-				}
+				// A fresh COM object builds the file and is released once done; the caller's
+				// object stays usable.
 				database = LTG.I(MLG.I(Type.GetTypeFromHandle(WRG.I())));
 				if (!ArtworkHelper.InitializeDatabase(database, formatCount)) {
 					VPK.I(MRG.I(13813), UPK.EB);
+					Marshal.ReleaseComObject(database);
 					return false;
 				}
 				VPK.I(MRG.I(13772), UPK.IB);
@@ -430,6 +428,7 @@ namespace A {
 					ArtworkHelper.SaveDatabase(database, stream);
 					stream.Close();
 				}
+				Marshal.ReleaseComObject(database);
 			}
 			return true;
 		}

@@ -452,8 +452,8 @@ namespace A
                                 base.VF = "Delete song failed!";
                                 base.VF = IHK.I;
                             }
-                            // An update of a stored song returns without setting changeKind, so
-                            // the item event reports its default value.
+                            // An update of a stored song sets changeKind before returning.
+                            this.changeKind = JHK.Z;
                             return;
                         }
                         this.changeKind = JHK.Z;

@@ -122,9 +122,9 @@ namespace A
                             }
                             command.ExecuteNonQuery();
                         }
-                        // The cached unknown artist is marked as having both songs and music
-                        // videos, whatever the current track's kind.
-                        unknownArtist = new LOG { Value = MRG.I(20744), Id = lz++, IsUnknown = true, HasSongs = true, HasMusicVideos = true };
+                        // The cached unknown artist is marked as having songs, and as having music
+                        // videos only when the current track is an FB track.
+                        unknownArtist = new LOG { Value = MRG.I(20744), Id = lz++, IsUnknown = true, HasSongs = true, HasMusicVideos = track.RM.Equals(PMG.FB) };
                         ls.Add(unknownArtist);
                     }
                     else

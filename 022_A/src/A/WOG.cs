@@ -261,9 +261,9 @@ namespace A
                     foreach (long id in ResolveIds(ids.ToArray()))
                     {
                         OLG track = GetTrack(id);
-                        // A track is kept only when its kind contains every flag asked for, so
-                        // asking for Audio and Video together keeps only tracks flagged as both.
-                        if (track != null && (track.PB & kind) == kind)
+                        // A track is kept when its kind contains any flag asked for, so asking
+                        // for Audio and Video together keeps tracks flagged as either.
+                        if (track != null && (track.PB & kind) != 0)
                         {
                             tracks.Add(track);
                         }
@@ -507,11 +507,11 @@ namespace A
                             }
                         }
                         // With no artwork ids found, numbering starts at 100; otherwise the new id
-                        // is one above the highest stored id, and maxArtworkId keeps that value
-                        // for the next add.
+                        // is one above the highest stored id; in both cases maxArtworkId keeps
+                        // that value for the next add.
                         if (maxArtworkId == 0)
                         {
-                            track.QHB = 100;
+                            track.QHB = maxArtworkId = 100;
                         }
                         else
                         {

@@ -175,9 +175,9 @@ namespace A
                     {
                         driveName = drives[0].Name;
                     }
-                    // Arguments are used, capacity, available; available is computed as used minus
-                    // total, which is negative whenever used is less than total.
-                    this.owner.statisticalInfo = new ARG(used, total, used - total, string.Empty, PXH.Statistical, XEI.I);
+                    // Arguments are used, capacity, available; available is computed as total minus
+                    // used.
+                    this.owner.statisticalInfo = new ARG(used, total, total - used, string.Empty, PXH.Statistical, XEI.I);
                     // Cache entry: freePM as used, freePB as capacity, difference as available,
                     // rooted at the first drive name or empty when there is none.
                     this.owner.cacheInfo = new ARG(freePm, freePb, freePm - freePb, driveName, PXH.Cache, XEI.I);

@@ -465,6 +465,7 @@ namespace A
                 // back becomes the final status and no totals state is set to Synced.
                 if (LKG.I(this, ref result, ref progress, step * 100 / steps))
                 {
+                    owner.syncState = ZGK.Failed;
                     base.SC = result;
                     OC();
                     return;
@@ -472,6 +473,7 @@ namespace A
                 step++;
                 if (LKG.I(this, ref result, ref progress, step * 100 / steps))
                 {
+                    owner.syncState = ZGK.Failed;
                     base.SC = result;
                     OC();
                     return;
@@ -480,6 +482,7 @@ namespace A
                 result = base.SC;
                 if (LKG.I(this, ref result, ref progress, step * 100 / steps))
                 {
+                    owner.syncState = ZGK.Failed;
                     base.SC = result;
                     OC();
                     return;
@@ -1223,8 +1226,9 @@ namespace A
         }
         /// <summary>
         /// Starts a new device-info sync only when more than 500 ms have passed since the last
-        /// start and none is running. Otherwise the handler is parked in the pending list and the
-        /// running operation is returned. That is null if nothing has started yet.
+        /// start and none is running. Otherwise the handler is parked in the pending list, or called
+        /// at once with the last result when that sync has already finished, and the current
+        /// operation is returned. That is null if nothing has started yet.
         /// </summary>
         public override AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
@@ -1248,13 +1252,20 @@ namespace A
             }
             if (handler != null)
             {
-                PendingSyncCompleted += handler;
+                if (!syncing && currentOperation != null)
+                {
+                    handler.Invoke(currentOperation, new ZALRELIN.Device.SyncCompletedEventArgs(state, ((KTK)currentOperation).SC, 0, ((KTK)currentOperation).CB));
+                }
+                else
+                {
+                    PendingSyncCompleted += handler;
+                }
             }
             return currentOperation;
         }
         /// <summary>
         /// Fires every parked handler with the result of the operation that just finished, then
-        /// clears the list so each parked handler runs exactly once.
+        /// removes those handlers from the list so each parked handler runs exactly once.
         /// </summary>
         private void OnSyncOperationCompleted(object sender, System.EventArgs e)
         {
@@ -1267,9 +1278,9 @@ namespace A
                     handlers.Invoke(sender, new ZALRELIN.Device.SyncCompletedEventArgs(((TSK)operation).AsyncState, ((KTK)operation).SC, 0, ((KTK)operation).CB));
                 }
             }
-            // The list is cleared even when the sender is not a sync operation, which drops any
-            // parked handlers without calling them.
-            syncCompletedHandlers = ATG.I;
+            // The handlers read above are removed even when the sender is not a sync operation,
+            // which drops them without calling them. Handlers parked since then stay in the list.
+            PendingSyncCompleted -= handlers;
             // Cleared last, so a sync requested from inside a parked handler still sees syncing as
             // true and is parked rather than started.
             syncing = false;

@@ -90,10 +90,11 @@ namespace DORLAVIO.WsDevices.Internal.iPod
 			/// </summary>
 			public List<long> GetTrackPlaylistIds(long trackId, iPodMediaCategory category)
 			{
-				// GetTrack returns null for an unknown id, and the next branch then dereferences
-				// it.
+				// GetTrack returns null for an unknown id, which yields an empty list.
 				iPodTrack track = GetTrack(trackId);
 				List<long> playlistIds = new List<long>();
+				if (track == null)
+					return playlistIds;
 				string filter = BuildCategoryFilter(category, string.Empty, SqlStatements.PrimaryCategoryFilterSql, SqlStatements.SecondaryCategoryFilterSql);
 				// Library-backed tracks read membership from the database; other tracks read the
 				// playlist id array from their metadata file.
@@ -109,9 +110,9 @@ namespace DORLAVIO.WsDevices.Internal.iPod
 					}
 				} else {
 					string fileName = string.Format(StringTable.Get(17995), Convert.ToString(trackId, 16).ToUpper());
-					// This path is built from mn and mt, not from ml as in GetTrack, so the two
-					// lookups may point at different files.
-					string filePath = Path.Combine(mn, mt + fileName + StringTable.Get(18020));
+					// This path is built from ml as in GetTrack, so both lookups read the same
+					// file.
+					string filePath = Path.Combine(ml, fileName + StringTable.Get(18020));
 					FileInfo file = new FileInfo(filePath);
 					XmlDocument xmlDoc = new XmlDocument();
 					// A null resolver keeps the XML load from fetching external entities or DTDs.
@@ -240,8 +241,8 @@ namespace DORLAVIO.WsDevices.Internal.iPod
 				}
 				WriteAdaptorHelper.RecordPlaylistAddition(adaptor, trackId, playlistId);
 				if (track.IsIndirect) {
-					// The max-order query is formatted with trackId, not playlistId.
-					string sqlGetMaxOrder = string.Format(SqlStatements.SelectMaxPlaylistOrderSql, trackId);
+					// The max-order query is formatted with playlistId.
+					string sqlGetMaxOrder = string.Format(SqlStatements.SelectMaxPlaylistOrderSql, playlistId);
 					int maxOrder = DaoHelper.GetColumnIntValue(mo, sqlGetMaxOrder, StringTable.Get(20282), true);
 					string sqlInsertItem = string.Format(SqlStatements.InsertPlaylistItemSql, playlistId, trackId, maxOrder + 1);
 					DaoHelper.ExecuteCommand(mo, sqlInsertItem, false);
@@ -291,7 +292,7 @@ namespace DORLAVIO.WsDevices.Internal.iPod
 					// With no stored order there is no gap to close, so the shift is skipped.
 					if (!string.IsNullOrEmpty(order)) {
 						int orderIndex = Convert.ToInt32(order);
-						string sqlDecreaseOrder = string.Format(SqlStatements.DecreasePlaylistOrderSql, trackId, orderIndex);
+						string sqlDecreaseOrder = string.Format(SqlStatements.DecreasePlaylistOrderSql, playlistId, orderIndex);
 						DaoHelper.ExecuteCommand(mo, sqlDecreaseOrder, true);
 					}
 					isDataBaseChanged = true;
@@ -841,9 +842,7 @@ namespace DORLAVIO.WsDevices.Internal.iPod
 								if (affectedArtist.NameOrder != 4294967295)
 									affectedArtist.NameOrder -= 100;
 							}
-							// The name order is finally reset to the id for every affected artist,
-							// which overrides the minus-100 adjustment above.
-							affectedArtist.NameOrder = affectedArtist.Id;
+							// The adjusted name order is carried over as the new name order.
 							affectedArtist.NewNameOrder = affectedArtist.NameOrder;
 							SetArtist(affectedArtist);
 						}
@@ -948,9 +947,10 @@ namespace DORLAVIO.WsDevices.Internal.iPod
 			/// </summary>
 			private void CleanUpComposer(iPodTrackRecord track)
 			{
-				// GetComposer returns null for an unknown id, and composer.Id is read without a
-				// check.
+				// GetComposer returns null for an unknown id, and then nothing is done.
 				ComposerRecord composer = GetComposer(track.ComposerId);
+				if (composer == null)
+					return;
 				int composerCategoryCount = 0;
 				int composerRemainingCount = 0;
 				GetComposerFlags(ref composerCategoryCount,

@@ -58,7 +58,10 @@ namespace IOSDevice
         public AGK AB(SyncItemCompletedHandler syncItemCompletedHandler, object userState)
         {
             ITK command = AF(syncItemCompletedHandler, userState);
-            ((APG)NHB).NHB.AB(command);
+            if ((object)command != artworkCommand)
+            {
+                ((APG)NHB).NHB.AB(command);
+            }
             return command;
         }
 
@@ -497,8 +500,7 @@ namespace IOSDevice
                 base.SC = IHK.Succeeded;
                 VMG mf = ((APG)track.NHB).NHB;
 
-                // Z opens a batch on the device that AB closes; the delete branch returns before
-                // AB is called.
+                // Z opens a batch on the device that AB closes.
                 mf.Z();
                 switch (track.FAB)
                 {
@@ -528,7 +530,6 @@ namespace IOSDevice
                                 base.VF = MRG.I(81777);
                                 base.VF = IHK.Failed;
                             }
-                            return;
                         }
                         state = JHK.Removed;
                         break;

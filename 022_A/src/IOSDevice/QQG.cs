@@ -415,13 +415,16 @@ namespace IOSDevice
                 }
                 catch
                 {
-                    // On any exception the lists keep what was loaded so far, and the state still
-                    // becomes Ready with a new version.
+                    // On any exception the lists keep what was loaded so far, and the state
+                    // becomes Failed without a new version.
                     VF = IHK.Failed;
+                    device.syncState = ZGK.Failed;
+                    OC();
+                    return;
                 }
 
-                // The version increases on every run that gets this far, including failed ones, so
-                // consumers can detect a reload.
+                // The version increases on every run that gets this far, so consumers can detect
+                // a reload.
                 device.syncVersion++;
                 device.syncState = ZGK.Ready;
 

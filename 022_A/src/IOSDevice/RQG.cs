@@ -57,13 +57,17 @@ namespace IOSDevice
             return this.I(name, (MediaCategoryType)1);
         }
         /// <summary>
-        /// The device's success flag is ignored, and newId is given to the track as returned.
+        /// Returns null if the device fails to create the track; otherwise newId is given to the track as returned.
         /// </summary>
         public IDI I(string name, MediaCategoryType category)
         {
             VQG track = new VQG(name, category);
             long newId;
             bool created = ((APG)device).NHB.NB(out newId, IPG.NHB(category));
+            if (!created)
+            {
+                return null;
+            }
             
             track.ND(newId);
             this.Add(track);

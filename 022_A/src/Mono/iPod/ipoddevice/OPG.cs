@@ -59,7 +59,7 @@ namespace Mono.iPod.ipoddevice {
 		public AGK AB (ZALRELIN.Device.SyncItemCompletedHandler completedHandler, object asyncState)
 		{
 			ITK asyncObj = this.AF (completedHandler, asyncState);
-			if (asyncObj != null)
+			if (asyncObj != null && !object.ReferenceEquals (asyncObj, this.pendingReplace))
 				((APG) this.NHB).NHB.AB (asyncObj);
 			return asyncObj;
 		}

@@ -265,6 +265,8 @@ namespace Mono.iPod.ipoddevice {
 				finally {
 					if (iTunesDB != null)
 						iTunesDB.DB ();
+					if (trackList.syncState == ZGK.Syncing)
+						trackList.syncState = ZGK.NeedsUpdate;
 					pc.VF ();
 				}
 			}

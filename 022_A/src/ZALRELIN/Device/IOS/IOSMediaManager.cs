@@ -603,7 +603,7 @@ namespace ZALRELIN.Device.IOS
             {
                 // The state stays Saving until OnComplete sets it to Loaded or Corrupted.
                 mediaManager.syncState = SyncState.Saving;
-                mediaManager.playlists.ListClear();
+                mediaManager.medias.ListClear();
                 mediaManager.albums.Clear();
                 mediaManager.artists.Clear();
                 mediaManager.genres.Clear();

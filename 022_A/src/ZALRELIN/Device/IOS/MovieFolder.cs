@@ -819,8 +819,7 @@ namespace ZALRELIN.Device.IOS
                         action = SyncItemAction.Remove;
                         break;
                     case DataItemState.Modified:
-                        // Edits are sent only for movies that already have a database id; this
-                        // branch returns before PerformSync and before setting the action.
+                        // Edits are sent only for movies that already have a database id.
                         if (movie.Id != 0)
                         {
                             if (!db.EditMedia(movie.Record.ToNode(movie.ItemState), this))
@@ -828,7 +827,6 @@ namespace ZALRELIN.Device.IOS
                                 errorText = "Delete Media Error";
                                 syncResult = SyncResult.Failed;
                             }
-                            return;
                         }
                         action = SyncItemAction.Update;
                         break;
@@ -870,7 +868,7 @@ namespace ZALRELIN.Device.IOS
                 }
                 if (itemComplete != null)
                 {
-                    itemComplete(this, new SyncItemCompletedEventArgs(AsyncState, this, syncResult, 0, errorText, action));
+                    itemComplete(this, new SyncItemCompletedEventArgs(AsyncState, movie, syncResult, 0, errorText, action));
                 }
                 base.OnComplete(e);
             }

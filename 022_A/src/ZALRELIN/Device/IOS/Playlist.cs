@@ -300,10 +300,10 @@ namespace ZALRELIN.Device.IOS
                             // and insert item in playlist
 
                             steps.OnProgress(20);
-                            mediaDB.RemoveMediaFromPlaylist(playlist.Id, item.OriginalRecord.mediaid, steps);
+                            mediaDB.RemoveMediaFromPlaylist(playlist.Id, item.OriginalRecord.mediaid, itemProgress);
 
                             steps.OnProgress(60);
-                            mediaDB.AddMediaToPlaylist(playlist.Id, item.MediaId, steps);
+                            mediaDB.AddMediaToPlaylist(playlist.Id, item.MediaId, itemProgress);
 
                             // Unchanged and modified entries complete their step here; added and
                             // removed entries rely on the database call to complete theirs.

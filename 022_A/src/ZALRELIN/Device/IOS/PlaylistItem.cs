@@ -100,14 +100,14 @@ namespace ZALRELIN.Device.IOS
             }
 
             /// <summary>
-            /// The branch is chosen by the owning playlist's state, not this entry's, so the entry
-            /// is added, removed or moved according to what the playlist is doing.
+            /// The branch is chosen by the owning playlist's state, unless this entry is deleted, so
+            /// the entry is added, removed or moved according to what the playlist is doing.
             /// </summary>
             protected override void OnExecute()
             {
                 IMediaDB mediaDB = playlist.MediaDB;
 
-                switch (playlist.ItemState)
+                switch (playlistItem.ItemState == DataItemState.Deleted ? DataItemState.Deleted : playlist.ItemState)
                 {
                     case DataItemState.AddNew:
                         AddAction(mediaDB, this);

@@ -100,7 +100,7 @@ namespace ZALRELIN.Device.IOS
         public override IAsyncTask Load(SyncCompletedHandler callback, object userState)
         {
             //设置刷新时间间隔，避免连续刷新
-            if (Environment.TickCount - lastLoadTime > DEVICEINFO_DELAY_REFRESH_TIME && !loading)
+            if ((lastLoadTask == null || Environment.TickCount - lastLoadTime > DEVICEINFO_DELAY_REFRESH_TIME) && !loading)
             {
                 // Environment.TickCount wraps about every 24.9 days, but the difference is still
                 // correct as long as both readings fall within one wrap interval.
@@ -127,8 +127,8 @@ namespace ZALRELIN.Device.IOS
                 LoadFinish += callback;
             }
 
-            // Before the first load this is null, so a caller throttled by the time window alone
-            // gets no task to wait on.
+            // This is the running task, or the last one started; the first call always starts a
+            // new task.
             return lastLoadTask;
         }
         /// <summary>
@@ -464,7 +464,7 @@ namespace ZALRELIN.Device.IOS
                     SyncResult = SyncResult.Success;
                     deviceInfo.SyncState = SyncState.Loaded;
                     deviceInfo.OnChanged(EventArgs.Empty);
-                    deviceInfo.OnLoaded(new SyncCompletedEventArgs(AsyncState, result, 0, ErrorText));
+                    deviceInfo.OnLoaded(new SyncCompletedEventArgs(AsyncState, SyncResult, 0, ErrorText));
                     FireComplete();
                 }
                 catch

@@ -422,6 +422,7 @@ namespace ZALRELIN.Device.IOS.iPod
             catch (Exception e)
             {
                 Loger.WriteLine("RepairiPodDevice failed: " + e, LogLevel.Error); 
+                return false;
             }
             return true;
         }
@@ -1146,6 +1147,7 @@ namespace ZALRELIN.Device.IOS.iPod
         {
             string strErorr;
             bool bRet;
+            bool bFireComplete = false;
             try
             {
                 Loger.WriteLine("start UploadMedia " + name, LogLevel.End);
@@ -1288,6 +1290,7 @@ namespace ZALRELIN.Device.IOS.iPod
                     // The thumbnail given here is disposed when PerformSync clears the upload
                     // queue.
                     bRet = AddUploadOperation(info.Id, info.Id.ToString(), info.Path, source, image, progress);
+                    bFireComplete = true;
                 }
                 finally
                 {
@@ -1302,6 +1305,7 @@ namespace ZALRELIN.Device.IOS.iPod
             {
                 Loger.WriteLine(String.Format("Upload Media FileOperation Exception:{0}", x.StackTrace), LogLevel.Error);
                 bRet = false;
+                bFireComplete = true;
             }
             finally
             {
@@ -1309,7 +1313,7 @@ namespace ZALRELIN.Device.IOS.iPod
                 // PerformSync runs first so the database is written before the caller is told the
                 // upload finished. FireComplete is called on every path through the method.
                 PerformSync();
-                if (progress != null)
+                if (progress != null && bFireComplete)
                {
                     progress.FireComplete();
                }
@@ -1834,10 +1838,12 @@ namespace ZALRELIN.Device.IOS.iPod
         {
             long playlistId = playlist.Id;
             bool bRet = false;
+            long[] memberIds = new long[0];
             if (iTunesCDBHelper.ExistPlaylist(itunesDB, playlistId))
             {
                 long itemId;
                 int Pos;
+                memberIds = GetPlaylistMedias(playlistId, MediaDBCategoryType.All);
                 if (itunesDB.GetPlayListItemCount(playlistId, out Pos) == (int)CtdbError.CDB_ERROR_NONE)
                 {
                     // Walks from the last index down to zero, so deleting an item does not shift
@@ -1880,9 +1886,9 @@ namespace ZALRELIN.Device.IOS.iPod
                         }
                         break;
                     default:
-                        // For lists that are not Podcast or iTunesU, the current members are read
-                        // back and added again after the list was emptied above.
-                        long[] ids = GetPlaylistMedias(playlistId, MediaDBCategoryType.All);
+                        // For lists that are not Podcast or iTunesU, the members read before the
+                        // list was emptied above are added again.
+                        long[] ids = memberIds;
                         foreach (long id in ids)
                         {
                             iTunesCDBHelper.AddMediaToPlayList(itunesDB, playlistId, id);
@@ -2242,9 +2248,7 @@ namespace ZALRELIN.Device.IOS.iPod
             try
             {
                 SuspendSync();
-                // The id passed in is replaced by a new random one, so the playlist's id can
-                // differ from the one BeginAddPlaylist returned.
-                id = IOSUtils.GenerateRandomLongId();
+                // The id passed in, as returned by BeginAddPlaylist, becomes the playlist's id.
                 playlist = new PlayListBase(id, title, string.Empty, DateTime.Now, DateTime.Now, false, false, false, null, null, DistinguishedKind.Common);
                 IPlayListInfo newplaylist = playlist;
 
@@ -2359,10 +2363,13 @@ namespace ZALRELIN.Device.IOS.iPod
                     }
                     System.Threading.Thread.Sleep(200);
                 }
-                progress.SyncResult = SyncResult.OK;
+                progress.SyncResult = bret ? SyncResult.OK : SyncResult.Error;
                 progress.FireComplete();
-                return true;
+                return bret;
             }
+            progress.SyncResult = SyncResult.Error;
+            progress.ErrorText = "Artwork is not exist";
+            progress.FireComplete();
             return bret;
         }
         #region IBatchDB 成员

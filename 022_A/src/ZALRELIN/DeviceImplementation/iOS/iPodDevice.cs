@@ -591,6 +591,10 @@ namespace ZALRELIN.DeviceImplementation.iOS
 							using (Stream iTunesStream = _connection.Z(_iTunesDB_Shadow, MMG.BB))
 							{
 								bool isValid = ULG.I(_database, _DeviceInfo.JB, _DeviceInfo.FB, iTunesStream);
+								if (!isValid)
+								{
+									throw new ArgumentException("Database can't be written!");
+								}
 							}
 							if (GetDeviceGeneration(_DeviceInfo) == 1)
 							{
@@ -1167,8 +1171,8 @@ namespace ZALRELIN.DeviceImplementation.iOS
 			finally
 			{
 				// A playlist change only forces a database rewrite on generation 1 devices; on
-				// other generations this overwrites any pending change flag with false.
-				_databaseChanged = GetDeviceGeneration(_DeviceInfo) == 1;
+				// other generations any pending change flag is left as it is.
+				_databaseChanged |= GetDeviceGeneration(_DeviceInfo) == 1;
 				AB();
 			}
 		}

@@ -75,10 +75,10 @@ namespace iPodDevice
                 // The device path must be assigned before the local path below is built from it.
                 iTrack.Location = GetPodPath(Path.GetExtension(pcFilePath), fileName);
                 // Prefixing the marker keeps the local copy under its own folder, and the device
-                // path's '/' becomes the local separator. With extension ".mp3" the device path
-                // ":07/ABCD.mp3" gives targetDir\#XXX:07\ABCD.mp3 when the separator constant is
-                // "/".
-                iTrack.m_szThunmbnail = Path.Combine(targetDir, string.Concat(invalidStr, iTrack.Location).Replace('/', Path.DirectorySeparatorChar));
+                // path's '/' becomes the local separator; its ':' is dropped. With extension ".mp3"
+                // the device path ":07/ABCD.mp3" gives targetDir\#XXX07\ABCD.mp3 when the separator
+                // constant is "/".
+                iTrack.m_szThunmbnail = Path.Combine(targetDir, string.Concat(invalidStr, iTrack.Location).Replace(":", string.Empty).Replace('/', Path.DirectorySeparatorChar));
                 string strRealTargetDir = Path.GetDirectoryName(iTrack.m_szThunmbnail);
                 // The target folder is created up front so the later write of the file does not
                 // fail on a missing folder.

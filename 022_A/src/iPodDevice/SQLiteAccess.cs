@@ -80,8 +80,7 @@ namespace iPodDevice
             /// <param name="i_track"></param>
             private void AddGenreAlbum(Track i_track)
             {
-                // GetGenreAlbum can return null; the CHUID check below then throws
-                // NullReferenceException.
+                // GetGenreAlbum can return null; the WPD album index is then not written.
                 GenreAlbum2 genreAlbum = GetGenreAlbum(i_track.GenreId);
                 int genreOrder = 0;
                 int albumInGenre = 0;
@@ -100,7 +99,7 @@ namespace iPodDevice
                 {
                     string sqlString = string.Format(SqlCommands.INSERT_GENRE_ALBUM_MAP, i_track.GenreId);
                     mo.ExecuteNonQuery(sqlString, false);
-                    if (genreAlbum.CHUID != 0xffffffff)
+                    if (genreAlbum != null && genreAlbum.CHUID != 0xffffffff)
                     {
                         InsertAlbumWPD(genreAlbum);
                     }
@@ -688,9 +687,9 @@ namespace iPodDevice
                 album.HasVideo |= !string.IsNullOrEmpty(i_track.AlbumName) && i_track.M_ContentTypeFlag == PublicDefine.ContentTypeFlag.Video;
                 album.HasAudio |= !string.IsNullOrEmpty(i_track.AlbumName) && i_track.M_ContentTypeFlag == PublicDefine.ContentTypeFlag.Audio;
 
-                // The default album is created or updated only when the sort album name is empty.
-                // Named albums with a sort name skip this block.
-                if (string.IsNullOrEmpty(i_track.SortAlbumName))
+                // The default album is created or updated only when the album name is empty.
+                // Named albums skip this block.
+                if (string.IsNullOrEmpty(i_track.AlbumName))
                 {
                     if (defaultAlbum == null)
                     {

@@ -235,6 +235,7 @@ namespace iPodDevice
                     if (unknownArtist != null)
                     {
                         unknownArtist.NewId = (unknownOrder / 100) + 1;
+                        lastId++;
                         // The unknown artist keeps its stored name order, which is uint.MaxValue
                         // when it was created here, so it still sorts last.
                         unknownArtist.NewNameOrder = unknownArtist.NameOrder;

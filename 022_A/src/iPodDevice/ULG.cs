@@ -91,6 +91,10 @@ namespace iPodDevice
                     }
 
                     Z = ULG.WriteKeyAndCopy(I, AB, BB, CB);
+                    if (Z == false)
+                    {
+                        return false;
+                    }
                 }
                 
                 // Same normalization as the directory classifier at 524 (trim, lower case,
@@ -116,6 +120,7 @@ namespace iPodDevice
             catch (Exception ex)
             {
                 VPK.I(ASG.I(MRG.I(1598), ex), (UPK)16);
+                return false;
             }
 
             return true;
@@ -1165,7 +1170,7 @@ namespace iPodDevice
             FLG _Flag = FLG.I;
 
             int _oRet = 0;
-            if (!kind)
+            if (kind)
             {
                 _oRet = I.JB(
                    Z.TB    
@@ -2069,6 +2074,11 @@ namespace iPodDevice
                 {
                     ULG.I(_RetVal, Z.JB, Z.FB, _DbStream);
                 }
+            }
+            else
+            {
+                ULG.vz(_RetVal);
+                _RetVal = null;
             }
 
             return _RetVal;

@@ -159,7 +159,7 @@ namespace iPodDevice.VirSystem
 				// The already resolved path goes back through OpenFile, which normalizes again.
 				// Because the path exists by now, it is used as is.
 				System.IO.Stream stream2 = this.OpenFile(empty, mode);
-				if (stream2 != null)
+				if (stream2 != null && stream2 != System.IO.Stream.Null)
 				{
 					byte[] bArray = new byte[(int)count];
 					if (stream2.CanSeek)
@@ -167,13 +167,12 @@ namespace iPodDevice.VirSystem
 						// On a stream that cannot seek, reading starts at 0 and offset is ignored.
 						stream2.Position = offset;
 					}
-					// A short read leaves the tail of the buffer zeroed, and the returned stream
-					// still has length count.
+					// A short read gives a returned stream that holds only the bytes read.
 					int num = stream2.Read(bArray, 0, (int)count);
 					stream2.Dispose();
 					// For a 100-byte file with offset 90 and count 20, the stream holds 10 data
-					// bytes followed by 10 zero bytes.
-					System.IO.Stream memoryStream = new System.IO.MemoryStream(bArray);
+					// bytes.
+					System.IO.Stream memoryStream = new System.IO.MemoryStream(bArray, 0, num);
 					stream = memoryStream;
 				}
 				else
@@ -490,8 +489,8 @@ namespace iPodDevice.VirSystem
 
 		/// <summary>
 		/// newName replaces only the last part of the path and stays in the same parent folder. A
-		/// path that resolves only under rootPath is moved as a file, even if it is a folder,
-		/// because flag1 stays true. Errors return false with no warning.
+		/// path that resolves only under rootPath is moved as a folder if a folder exists there.
+		/// Errors return false with no warning.
 		/// </summary>
 		public bool Rename(string path, string newName)
 		{
@@ -522,7 +521,7 @@ namespace iPodDevice.VirSystem
 				{
 					string directoryName = Path.GetDirectoryName(empty);
 					string str = Path.Combine(directoryName, newName);
-					if (!flag1)
+					if (!flag1 || System.IO.Directory.Exists(empty))
 					{
 						System.IO.Directory.Move(empty, str);
 					}

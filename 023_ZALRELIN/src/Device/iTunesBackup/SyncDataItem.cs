@@ -60,7 +60,8 @@ namespace Device.iTunesBackup
                 // The Uid string is kept as given. Uid2Ref only tries to pull the numeric Id out
                 // of it, so Id may stay unchanged when parsing fails.
                 gsUID = value;
-                Uid2Ref(value);
+                if (value != null)
+                    Uid2Ref(value);
             }
         }
 

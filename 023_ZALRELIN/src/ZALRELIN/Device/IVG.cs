@@ -113,7 +113,6 @@ namespace ZALRELIN.Device
                 {
                     return false;
                 }
-                _IsLoaded = true;
                 // Overrides the date read from the record above with the status date, converted to
                 // local time.
                 _LastBackupDate = _Status.Date.ToLocalTime();
@@ -122,6 +121,7 @@ namespace ZALRELIN.Device
                 // file is used only when the newer one is absent.
                 KAF _index = new KAF(_hasNewIndex ? _newIndexPath : _indexPath);
                 _Files = new List<MAF>(_index.I.Values);
+                _IsLoaded = true;
                 return true;
             }
             catch (Exception ex)
@@ -384,9 +384,9 @@ namespace ZALRELIN.Device
                     }
                 }
             }
-            // Reached also when the fallbacks find nothing. With an empty name this resolves to
-            // the folder itself, which File.Exists reports as missing.
-            string _filePath = GetFilePath(_entry.I);
+            // Reached also when the fallbacks find nothing. With an empty name the path is left
+            // empty, which File.Exists reports as missing.
+            string _filePath = string.IsNullOrEmpty(_entry.I) ? string.Empty : GetFilePath(_entry.I);
             if (File.Exists(_filePath))
             {
                 return _filePath;

@@ -112,7 +112,6 @@ namespace ZALRELIN.Device.iTunesBackup
 				if (!File.Exists(SMSDBFullPath) || !File.Exists(ContactDBFullPath))
 				 return false;
 				
-				isParse = true;
 				// The status date replaces the LastBackupDate read from Info.plist above.
 				this.createTime = status.Date.ToLocalTime();
 				isEncryption = mainFest.IsEncrypted;  //是否加密的备份
@@ -126,6 +125,7 @@ namespace ZALRELIN.Device.iTunesBackup
 					
 				MbdbFileParser manifestMbdb = new MbdbFileParser(fullManifestPath);
 			    backupFileRecordList = new List<MBFileRecord>(manifestMbdb.Files.Values);
+				isParse = true;
 				
 				return true;
             }
@@ -431,7 +431,7 @@ namespace ZALRELIN.Device.iTunesBackup
 				
 			}
 			
-			dbPath = GetBackupFilePath(file.Key);
+			dbPath = string.IsNullOrEmpty(file.Key) ? string.Empty : GetBackupFilePath(file.Key);
 			if (File.Exists(dbPath)) return dbPath;
 			Trace.WriteLine("not find:" + path);
 			return null;

@@ -483,7 +483,7 @@ namespace ZALRELIN.Device.iTunesBackup.Contacts
 
                 // Contacts can be added only to the phone account. Facebook accounts return before
                 // this line and set CanAdd to false themselves.
-                account.CanAdd = account.Type == AccountType.Phone.ToString() ? true : false;
+                account.CanAdd = account.Type == GetAccountType(AccountType.Phone) ? true : false;
 
                 account.UUID = accountId;
 
@@ -584,6 +584,11 @@ namespace ZALRELIN.Device.iTunesBackup.Contacts
                 if (identifier.StartsWith("http://") || identifier.StartsWith("https://"))
                 {
                     int pos = identifier.IndexOf("@");
+                    if (pos < 0 || identifier.IndexOf("/", pos + 1) < 0)
+                    {
+                        email = string.Empty;
+                        return type;
+                    }
                     string tmp = identifier.Substring(0, pos);
                     string str = identifier.Substring(pos + 1);
                     str = str.Substring(0, str.IndexOf("/"));

@@ -96,7 +96,10 @@ namespace ZALRELIN.Device.iTunesBackup
                         // Progress is cumulative messages over total messages. For example, after
                         // 50 of 200 messages it reports 25. The long multiply keeps index * 100
                         // from overflowing int.
-                        ReportStepProgress((int)(index * 100L / msgCount));
+                        if (msgCount > 0)
+                        {
+                            ReportStepProgress((int)(index * 100L / msgCount));
+                        }
                     }
 
                     // Set only after every thread has been added, so Full means the list is

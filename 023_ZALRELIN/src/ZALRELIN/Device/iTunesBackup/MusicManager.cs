@@ -137,6 +137,7 @@ namespace ZALRELIN.Device.iTunesBackup
         protected override bool OnLoad(AsyncTask task, object userState)
         {
             musicList.ListClear();
+            this.playlists = new Playlists(this);
             BackupDiretoryManager.PlayList.Clear();
             string iTunesLibitunesStr = Device.BackupDiretoryInfo.ITunesMusicLibraryITLPath;
             //if the configure file is non-exsit,return true

@@ -281,7 +281,7 @@ namespace ZALRELIN.Device.iTunesBackup
         {
             get
             {
-                if (this.MediaType == MediaType.Video)
+                if (this.MediaType != MediaType.Video)
                     return folder.Category == MediaFolderCategory.MyPicture ? MediaCategoryType.MyPicture : MediaCategoryType.Photo;
                 else
                     return MediaCategoryType.Video;

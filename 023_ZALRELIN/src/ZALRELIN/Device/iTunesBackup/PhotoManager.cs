@@ -324,6 +324,7 @@ namespace ZALRELIN.Device.iTunesBackup
 								var photos = photoDB.GetPhotos(photoFolder);
 								foreach (Photo.PhotoRecord pr in photos)
 								{
+									UpdateMaxPhotoId(pr.id);
 									string path = Device.BackupDiretoryInfo.GetPhotoPath(pr.path);
 									// Database rows whose file is missing from the backup are
 									// dropped rather than shown as broken items.

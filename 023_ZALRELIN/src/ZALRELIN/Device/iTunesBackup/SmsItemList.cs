@@ -30,8 +30,8 @@ namespace ZALRELIN.Device.iTunesBackup
         }
 
         /// <summary>
-        /// In this all-messages list, owner and smsManager stay null. OnItemChanged and Add
-        /// dereference owner, so they would throw here.
+        /// In this all-messages list, owner and smsManager stay null. Add dereferences owner,
+        /// so it would throw here.
         /// </summary>
         internal SmsItemList(SMSManager smsManager)
         {
@@ -73,6 +73,7 @@ namespace ZALRELIN.Device.iTunesBackup
         protected override void OnItemChanged(DataItemChangeEventArgs e)
         {
             base.OnItemChanged(e);
+            if (owner == null) return;
             SmsItem smsItem = (SmsItem)e.DataItem;
             List<string> numbers = null;
             string number = string.Empty;
@@ -80,7 +81,8 @@ namespace ZALRELIN.Device.iTunesBackup
             {
                 case DataItemAction.Remove:
                     // On a remove, the first number that matches the removed message's number by
-                    // phone-number comparison is dropped from the thread.
+                    // phone-number comparison is dropped from the thread, unless another message
+                    // in the thread still has that number.
                     numbers = new List<string>(owner.Record.numbers);
                     number = numbers.Find(
                         delegate(string value)
@@ -88,7 +90,17 @@ namespace ZALRELIN.Device.iTunesBackup
                             return PhoneNumberUtils.compare(value, smsItem.Number, true);
                         }
                     );
-                    if (!string.IsNullOrEmpty(number))
+                    bool stillUsed = false;
+                    foreach (SmsItem item in this)
+                    {
+                        if (!object.ReferenceEquals(item, smsItem)
+                            && PhoneNumberUtils.compare(item.Number, smsItem.Number, true))
+                        {
+                            stillUsed = true;
+                            break;
+                        }
+                    }
+                    if (!string.IsNullOrEmpty(number) && !stillUsed)
                     {
                         numbers.Remove(number);
                     }

@@ -408,7 +408,7 @@ namespace ZALRELIN.Device.iTunesBackup
 			public DateTime addedTime;
 			public DateTime modifiedTime;
 			public StoreMedium storeMedium = StoreMedium.Internal;
-			public MediaType type = MediaType.Audio;
+			public MediaType type = MediaType.Video;
 			public MediaCategoryType category = MediaCategoryType.VideoMovie;
 			public string album;
 			public string artist;

@@ -13,7 +13,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice.COM
         {
             // A null str throws ArgumentNullException from GetBytes. The text is passed as UTF-8
             // bytes with the matching UTF8 encoding.
-            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
+            byte[] utf8 = System.Text.Encoding.UTF8.GetBytes(str);
+            byte[] bytes = new byte[utf8.Length + 1];
+            Array.Copy(utf8, bytes, utf8.Length);
             typeRef = CFLibrary.CFStringCreateWithCString(IntPtr.Zero, bytes, CFStringEncoding.UTF8);
         }
 

@@ -33,8 +33,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         public MobileSyncMethods SupportSyncMethods
         {
-            // This claims write support, yet both Save overloads throw NotSupportedException.
-            get { return MobileSyncMethods.ReadSync | MobileSyncMethods.WriteSync; }
+            // Only read support is claimed; both Save overloads throw NotSupportedException.
+            get { return MobileSyncMethods.ReadSync; }
         }
 
         #endregion
@@ -137,11 +137,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                     var tyepVal = CallType.Unknow;
                                     // In this schema the direction comes from ZORIGINATED, not
                                     // flags, even though flags is also selected.
-                                    if ((node.originated & 1) == 1)
+                                    if ((node.originated & 1) == 0)
                                     {
                                         tyepVal = node.duration != 0 ? CallType.CALLIN_ACCEPTED : CallType.CALLIN_REJECT;
                                     }
-                                    else if ((node.originated & 1) == 0)
+                                    else if ((node.originated & 1) == 1)
                                     {
                                         tyepVal = node.duration != 0 ? CallType.CALLOUT_CONNECTED : CallType.CALLOUT_UNCONNECTED;
                                     }

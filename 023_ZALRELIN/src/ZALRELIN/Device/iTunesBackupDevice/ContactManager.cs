@@ -413,6 +413,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     catch(Exception ex)
                     {
                         Debug.WriteLine("Get Contacts: " + ex.Message);
+                        throw;
                     }
                     return items;
                 }
@@ -497,6 +498,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     catch(Exception ex)
                     {
                         Loger.WriteLine(ex.Message, LogerLevel.Error);
+                        throw;
                     }
                     return accounts;
                 }
@@ -539,7 +541,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     catch (Exception ex)
                     {
                         Loger.WriteLine(ex.Message, LogerLevel.Error);
-                        // Unlike GetContacts, group errors propagate, so a bad group row makes the
+                        // As in GetContacts, group errors propagate, so a bad group row makes the
                         // whole load fail.
                         throw ex;
                     }
@@ -637,7 +639,18 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                             break;
                         default:
                             string email = string.Empty;
-                            item.Type = GetAccountType(CutIdentifierStr(extIdentify, out email));
+                            AccountType parsedType;
+                            try
+                            {
+                                parsedType = CutIdentifierStr(extIdentify, out email);
+                            }
+                            catch (Exception ex)
+                            {
+                                Loger.WriteLine("ConvertToAccount:" + ex.Message, LogerLevel.Error);
+                                email = string.Empty;
+                                parsedType = AccountType.Other;
+                            }
+                            item.Type = GetAccountType(parsedType);
                             if (!string.IsNullOrEmpty(email))
                             {
                                 item.Name = email;
@@ -650,7 +663,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     }
                     // Only the phone's own account accepts new contacts. Every other account type,
                     // including Exchange and the synced services, is read-only here.
-                    item.CanAdd = (item.Type == AccountType.Phone.ToString()) ? true : false;
+                    item.CanAdd = (item.Type == GetAccountType(AccountType.Phone)) ? true : false;
                     return item;
                 }
                 /// <summary>
@@ -790,8 +803,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                             {
                                 email = string.Empty;
                                 Debug.WriteLine("jdoe Unknown Email Format：" + beforeAnStr);
-                                // A user part with no encoded '@' is treated as an error, not as
-                                // Other, so the exception aborts the rest of the account scan.
+                                // A user part with no encoded '@' is treated as an error here;
+                                // ConvertToAccount then records the account as Other.
                                 throw new ArgumentException("jdoe Unknown Email Format：" + beforeAnStr);
                             }
 

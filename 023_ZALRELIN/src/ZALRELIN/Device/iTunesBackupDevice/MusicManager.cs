@@ -152,6 +152,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         protected override bool OnLoad(AsyncTask task, object userState)
         {
             musicList.ListClear();
+            this.playlists = new Playlists(this);
             BackupDiretoryManager.PlayList.Clear(); 
      
             string plistPath = Device.BackupDiretoryInfo.ITunesMusicLibraryITLPath;
@@ -204,7 +205,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                         // Compilation tracks are kept only if their extension is
                                         // in SupportFileExtensions; because that list contains
                                         // "*", only an empty extension can fail this check.
-                                        if (track.IsCompilation && !ffmpegSupportextensions.Contains(extension))
+                                        if (track.IsCompilation && !ffmpegSupportextensions.Contains(extension)
+                                            && !(ffmpegSupportextensions.Contains("*") && extension.Length > 0))
                                             continue;
                                         Music d = new Music(track);
                                         musicList.ListAdd(d);

@@ -801,7 +801,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		{
 			get
 			{
-				if (this.path == this.attachmentDBItem.location)
+				if (this.attachmentDBItem != null && this.path == this.attachmentDBItem.location)
 				{
 					try
 					{
@@ -830,7 +830,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 				}
 				else
 				{
-					return File.OpenRead(this.path);
+					return this.path == null ? null : File.OpenRead(this.path);
 				}
 			}
 		}
@@ -912,7 +912,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
 		public string Path
 		{
-			get { return Record.path; }
+			get { return this.path; }
 			set {
 				this.path = value;
 			}
@@ -942,6 +942,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 				if (this.originAttaStream == null)
 				{
 					Stream stream = this.AttachmentStream;
+					if (stream != null && stream != this.originAttaStream)
+					{
+						using (stream)
+						{
+							return stream.Length;
+						}
+					}
 				}
 				if (this.originAttaStream == null)
 				{
@@ -1105,7 +1112,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		{
 			foreach (IAttachment attachment in this)
 			{
-				if (attachment.Id.Equals(id))
+				if (object.Equals(attachment.Id, id))
 					return attachment;
 			}
 			return null;

@@ -595,7 +595,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             {
                 sqls = new String[]
                 {   
-                    clearPhotoFromAlbum5xSql,
+                    "delete from [Z_6ASSETS] where [Z_6ASSETS].[Z_6ALBUMS] = @id",
                     deleteAlbumSql,
                 };
             }
@@ -603,7 +603,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             {
                 sqls = new String[]
                 {   
-                    clearPhotoFromAlbum6xSql,
+                    "delete from [Z_8ASSETS] where [Z_8ASSETS].[Z_8ALBUMS] = @id",
                     deleteAlbumSql,
                 };
             }
@@ -611,7 +611,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             {
                 sqls = new String[]
                 {   
-                    clearPhotoFromAlbum7xSql,
+                    "delete from [Z_11ASSETS] where [Z_11ASSETS].[Z_11ALBUMS] = @id",
                     deleteAlbumSql,
                 };
             }
@@ -619,7 +619,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             {
                 sqls = new String[]
                 {   
-                    clearPhotoFromAlbum8xSql,
+                    "delete from [Z_16ASSETS] where [Z_16ASSETS].[Z_16ALBUMS] = @id",
                     deleteAlbumSql,
                 };
             }
@@ -629,7 +629,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 PrimaryKey assetkey = GetPrimaryKeyByName("Asset", sqliteHelper);
                 sqls = new String[]
                 {   
-                     string.Format(Photo5Dao.clearPhotoFromAlbumFutureSql, CheckValue(faceAlbumkey, 16),CheckValue(assetkey, 23)),
+                     string.Format("delete from [Z_{0}ASSETS] where [Z_{0}ALBUMS] = @id", CheckValue(faceAlbumkey, 16),CheckValue(assetkey, 23)),
                     deleteAlbumSql,
                 };
             }
@@ -717,10 +717,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             }
             else
             {
-                // Guid.ToString gives lower-case text with the first groups in little-endian
-                // order, while ConvertUid gives upper-case text in byte order. Lookups by byte[]
-                // on iOS 8+ may therefore not match albums stored through this path.
-                uidParameter = new SqliteParameter("@uid", uid.ToString());
+                // The text is written in the ConvertUid form, upper-case in byte order, so
+                // lookups by byte[] on iOS 8+ match albums stored through this path.
+                uidParameter = new SqliteParameter("@uid", Photo5Dao.ConvertUid(uid.ToByteArray()));
             }
 
             try
@@ -943,7 +942,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             }
             else
             {
-                uidParameter = new SqliteParameter("@uid", uid.ToString());
+                uidParameter = new SqliteParameter("@uid", Photo5Dao.ConvertUid(uid.ToByteArray()));
             }
 
             // The in-memory photo keeps the raw Guid bytes whatever the OS version, and it has

@@ -328,7 +328,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
         "    from [chat_message_join] group by [chat_message_join].[chat_id] ) " +
          "[lastmsgidt]   " +
          "    on [lastmsgidt].[chatid] = [chat].[ROWID] " +
-         " where [chat].[chat] = @groupid ";
+         " where [chat].[ROWID] = @groupid ";
 
             public const string SMSThreadItemsQuerySql = "select [message_id] as [msgid] from [chat_message_join] where [chat_message_join].[chat_id] = @groupid";
             public const string SMSItemAttachment = "select [filename] as [fileName] ,[mime_type] as [mimeType] from [attachment] where [guid]=@guid";
@@ -1200,6 +1200,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         foreach (DataRow dataRow in dataTable.Rows)
                         {
                             SmsDBThread record = ParseIMessageNullThread(msgSqlite, dataRow);
+                            if (record == null) continue;
                             threads.Add(record);
                         }
                     }

@@ -615,7 +615,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Utility
         public static int RotateLeft(int value, int nBits)
         {
             nBits %= 32;
-            return (value << nBits) | (value >> (32 - nBits));
+            return (value << nBits) | (int)((uint)value >> (32 - nBits));
         }
 
         /// <summary>
@@ -650,7 +650,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Utility
             // Integer division: the count is in whole megabytes, rounded down.
             long dataRateInMBytes = hasTotalReadLength / 1024 / 1024;
             int n = (int)Math.Sqrt((double)dataRateInMBytes / raiseSeed);
-            return (int)((1 - 1 / Math.Pow(2, n + 1) + (dataRateInMBytes - 30 * (Math.Pow(2, n + 1) - 1)) / (30 * Math.Pow(2, n + 1)) / Math.Pow(2, n + 2)) * 100);
+            return Math.Min(99, (int)((1 - 1 / Math.Pow(2, n + 1) + (dataRateInMBytes - 30 * (Math.Pow(2, n + 1) - 1)) / (30 * Math.Pow(2, n + 1)) / Math.Pow(2, n + 2)) * 100));
 		}
 
         /// <summary>

@@ -171,6 +171,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 // cleared only at the start.
                 this.syncState = SyncState.Error;
             }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.Dispose();
+                }
+            }
 
 
 

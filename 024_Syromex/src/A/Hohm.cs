@@ -122,12 +122,12 @@ public class Hohm : HohmBase, EHH
 	public void SetText(JHH encoding, string text)
 	{
 		byte[] bytes;
-		// JHH.BB text is stored under JHH.Z as little-endian UTF-16, so a record written here
-		// never keeps JHH.BB as its kind.
+		// JHH.BB text is stored under JHH.Z as UTF-16 in the record's byte order, so a record
+		// written here never keeps JHH.BB as its kind.
 		if (encoding == JHH.BB)
 		{
 			encoding = JHH.Z;
-			bytes = Encoding.Unicode.GetBytes(text);
+			bytes = GetEncoding(encoding).GetBytes(text);
 		}
 		else
 		{

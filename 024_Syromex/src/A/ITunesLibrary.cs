@@ -35,7 +35,9 @@ namespace A
         private TrackCollection tracks;
         private AlbumCollection albums;
         private ArtistCollection artists;
+        [ThreadStatic]
         private static CHH reader;
+        private CHH libraryReader;
         public string PersistentId;
         private List<BIH> records = new List<BIH>();
         #endregion Fields
@@ -74,6 +76,7 @@ namespace A
             GIH libraryHeader = KIH.Z(reader, (int)stream.Length);
 
             ITunesLibrary library = new ITunesLibrary(libraryHeader);
+            library.libraryReader = reader;
             library.LoadPersistentId();
             library.DeviceName = deviceName;
 
@@ -82,9 +85,9 @@ namespace A
 
         public void Close()
         {
-            if (reader != null)
+            if (libraryReader != null)
             {
-                reader.Close();
+                libraryReader.Close();
             }
         }
 
@@ -358,6 +361,7 @@ namespace A
                 }
             }
 
+            if (this.albums != null)
             foreach (object item in this.albums)
             {
                 HJH album = OLH.I(item);
@@ -963,7 +967,7 @@ namespace A
             {
                 if (this.Version.Major >= 11)
                 {
-                    if (this.Version.Minor >= 1)
+                    if (this.Version.Major > 11 || this.Version.Minor >= 1)
                     {
                         return 724;
                     }

@@ -255,7 +255,7 @@ namespace A
 				long totalReaded = 0;
 				while (totalReaded < sizeLimit)
 				{
-					BIH a = XAtomFactory.Read(reader, sizeLimit);
+					BIH a = XAtomFactory.Read(reader, sizeLimit - totalReaded);
 
 					// A null child, or one whose length is zero or less, ends the loop, since
 					// adding it would never advance totalReaded.

@@ -100,10 +100,10 @@ namespace A
       this.SongId = songId; // 长ID
       this.ItemKind = itemKind; // iTunes Store Item Kind (Video/Media/Browser/...Podcast...)
       this.Title = title; // 音频文件名
-      // Location here receives the feed URL itself. The FilePath setter writes Location as an
+      // Location here receives the path as given. The FilePath setter writes Location as an
       // absolute path instead, so the two kinds of track hold different things under Location.
       this.SetValue(DJH.CC, feedUrl); // 播客RSS xml 路径
-      this.SetValue(DJH.FB, feedUrl); // 播客文件路径
+      this.SetValue(DJH.FB, path); // 播客文件路径
       this.Visible = true; // isPodcast
     }
 

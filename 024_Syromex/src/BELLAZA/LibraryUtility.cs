@@ -253,7 +253,7 @@ public static partial class LibraryUtility {
 			// ArgumentNullException.
 			byte[] bytes = System.Text.Encoding.ASCII.GetBytes( fccString );
 			int value = iTunesLibrary_FourCharCodeToInt32( bytes, 0 );
-			DHH.I( data, 4, value, offsetType );
+			DHH.I( data, offset, value, offsetType );
 		}
 
 		public static string iTunesLibrary_ReadFourCharCodeIntToString( BinaryReader reader )

@@ -147,7 +147,7 @@ namespace Syromex.iTunes
 			if (encodingFlag == PropertyEncoding.Windows1252)
 			{
 				encodingFlag = PropertyEncoding.Unicode;
-				valueBytes = Encoding.Unicode.GetBytes(value);
+				valueBytes = GetEncoding(encodingFlag).GetBytes(value);
 			}
 			else
 				valueBytes = GetEncoding(encodingFlag).GetBytes(value);

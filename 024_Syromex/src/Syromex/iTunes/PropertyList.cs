@@ -32,8 +32,7 @@ namespace Syromex.iTunes {
         /// </summary>
         public bool GetFlag(PropertyFlag flag) {
             byte current = this.chunk.Data[((int)(flag))];
-            this.chunk.Data[((int)(flag))] = ((byte)((current & 1)));
-            bool isSet = (0 == this.chunk.Data[((int)(flag))]);
+            bool isSet = (0 == (current & 1));
             return ((flag != PropertyFlag.Inverted) ? isSet : !isSet);
         }
     }

@@ -266,13 +266,17 @@ namespace Syromex.iTunes {
 			}
 			// Albums and artists are numbered after tracks, so only values not already seen on a
 			// track get new numbers here.
-			foreach(Album album in Albums){
-				FixNodeOrderNoSort(album.Properties,albumOrder);
-				FixNodeOrderNoSort(album.Properties,artistOrder);
-				FixNodeOrderNoSort(album.Properties,feedUrlOrder);
+			if(Albums!=null){
+				foreach(Album album in Albums){
+					FixNodeOrderNoSort(album.Properties,albumOrder);
+					FixNodeOrderNoSort(album.Properties,artistOrder);
+					FixNodeOrderNoSort(album.Properties,feedUrlOrder);
+				}
 			}
-			foreach(Artist artist in Artists){
-				FixNodeOrderNoSort(artist.Properties,artistOrder);
+			if(Artists!=null){
+				foreach(Artist artist in Artists){
+					FixNodeOrderNoSort(artist.Properties,artistOrder);
+				}
 			}
 		}
 

@@ -463,6 +463,7 @@ namespace ConnAPI
         {
             // The native fields hold UTC, and the offsets below record how local time relates to
             // it.
+            DateTime localTime = dtDateTime;
             dtDateTime = TimeZone.CurrentTimeZone.ToUniversalTime(dtDateTime);
             wTime.m_nSize = Marshal.SizeOf(wTime);
             wTime.m_wYear = (UInt16)dtDateTime.Year;
@@ -471,8 +472,8 @@ namespace ConnAPI
             wTime.m_bHour = (byte) dtDateTime.Hour;
             wTime.m_bMinute = (byte) dtDateTime.Minute;
             wTime.m_bSecond = (byte) dtDateTime.Second;
-            // The daylight check is made on the value after it has been converted to UTC.
-            if(TimeZone.CurrentTimeZone.IsDaylightSavingTime(dtDateTime))
+            // The daylight check is made on the value before it was converted to UTC.
+            if(TimeZone.CurrentTimeZone.IsDaylightSavingTime(localTime))
             {
                 // While daylight saving is in effect, a fixed 60 minutes is kept apart from the
                 // base offset.
@@ -483,7 +484,7 @@ namespace ConnAPI
                 wTime.m_nExtendedOffset = 0;
             }
 
-            TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(dtDateTime);
+            TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(localTime);
             // Example: at UTC+2 in summer the offset is 120 minutes, giving m_nOffset 60 and
             // m_nExtendedOffset 60.
             wTime.m_nOffset = (int)offset.TotalMinutes - wTime.m_nExtendedOffset;
@@ -631,9 +632,12 @@ namespace ConnAPI
         /// <param name="wTime">Time structure that receives the current time.</param>
         public static void GetCurrentTime(ref CFINT_TIME wTime)
         {
-            // This is local time, not UTC, and the offset fields are left as they were;
-            // ToNativeTime instead converts to UTC.
-            DateTime utcTime = DateTime.Now;
+            // The native fields hold UTC, and the offsets record how local time relates to it, as
+            // in ToNativeTime.
+            DateTime utcTime = DateTime.UtcNow;
+            DateTime localTime = utcTime.ToLocalTime();
+            wTime.m_nExtendedOffset = TimeZone.CurrentTimeZone.IsDaylightSavingTime(localTime) ? 60 : 0;
+            wTime.m_nOffset = (int)TimeZone.CurrentTimeZone.GetUtcOffset(localTime).TotalMinutes - wTime.m_nExtendedOffset;
 
             wTime.m_nSize = Marshal.SizeOf(wTime);
             wTime.m_wYear = (UInt16)utcTime.Year;

@@ -278,6 +278,8 @@ namespace ConnAPI
                     res = DeviceManagerApi.GetDevices(s_hCAHandle, ref conflicts, rOutPairsPtr);
                     if (res < 0)
                     {
+                        Marshal.FreeCoTaskMem(rOutPairsPtr);
+                        rOutPairsPtr = IntPtr.Zero;
                         return false;
                     }
 
@@ -368,6 +370,7 @@ namespace ConnAPI
                 if (conflicts > 0)
                 {
                     rOutPairs = new CFINT_DEVICE_INFO[conflicts];
+                    _connectedDevice = null;
 
                     IntPtr rOutPairsPtr = Marshal.AllocCoTaskMem(conflicts * Marshal.SizeOf(typeof(CFINT_DEVICE_INFO)));
                     try
@@ -375,6 +378,8 @@ namespace ConnAPI
                         res = DeviceManagerApi.GetDevices(s_hCAHandle, ref conflicts, rOutPairsPtr);
                         if (res < 0)
                         {
+                            Marshal.FreeCoTaskMem(rOutPairsPtr);
+                            rOutPairsPtr = IntPtr.Zero;
                             throw new SymbianError(res);
                         }
 
@@ -428,8 +433,8 @@ namespace ConnAPI
                             Marshal.FreeCoTaskMem(rOutPairsPtr);
                         }
                     }
-                    // _connectedDevice is not cleared on entry, so a device selected earlier can
-                    // satisfy this check.
+                    // _connectedDevice is cleared before the search, so only a device found above
+                    // satisfies this check.
                     if (String.IsNullOrEmpty(_connectedDevice))
                     {
                         Trace.WriteLine(StringTable.Get(733));

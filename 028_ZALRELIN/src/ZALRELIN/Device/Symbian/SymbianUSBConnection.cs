@@ -63,10 +63,6 @@ namespace ZALRELIN.Device.Symbian
 						status |= DeviceConnectPrepareStatus.SDKExists | DeviceConnectPrepareStatus.SDKCheckDone;
 					}
 				}
-				else
-				{
-					status |= DeviceConnectPrepareStatus.DriverCheckDone;
-				}
 
 				return status;
 			}
@@ -186,12 +182,19 @@ namespace ZALRELIN.Device.Symbian
 			{
 				// psn may be replaced by the resolved serial, which the arrival handler then
 				// compares against.
-				if (sdk.CheckDeviceExists(deviceId, ref psn))
+				try
 				{
-					return true;
-				}
+					if (sdk.CheckDeviceExists(deviceId, ref psn))
+					{
+						return true;
+					}
 
-				return WaitDone();
+					return WaitDone();
+				}
+				finally
+				{
+					PCSuitSDK.DeviceNotify -= OnDeviceNotify;
+				}
 			}
 		}
 		#endregion WaitOnlineTask

@@ -80,8 +80,8 @@ namespace A
                 UnregisterCallback(PortHandle);
                 int result = YWJ.I(ref rootInfo);
                 ClosePort(PortHandle);
-                // Once this is null, a later ChangeOperationType registers a null callback, so a
-                // closed instance is not meant to be reopened.
+                // Once this is null, a later ChangeOperationType creates a new callback before
+                // registering it.
                 functionCallback = null;
                 PortHandle = IntPtr.Zero;
             }
@@ -102,6 +102,10 @@ namespace A
                 ClosePortConnection();
                 OperationType = type;
                 PortHandle = OpenPort(PortName, type);
+                if (functionCallback == null)
+                {
+                    functionCallback = new EXJ(OnFunctionStatus);
+                }
                 RegisterCallback(PortHandle);
                 ReadRootInfo();
                 // The constructor path always takes one session reference here, which the

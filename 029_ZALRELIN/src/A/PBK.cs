@@ -381,6 +381,7 @@ namespace A
                     {
                         MBK fInfo = new MBK(dirInfo, path);
                         DYJ.FB(pointer);
+                        Marshal.FreeCoTaskMem(pointer);
                         return fInfo;
                     }
                     DYJ.FB(pointer);
@@ -539,7 +540,15 @@ namespace A
 				int arg = 16;
 				int result = 0;
                 int res = DYJ.I(this.connection.SC.XX, ref arg, ref h, ref result);//Device Handle
+                if (res < 0)
+                {
+                    throw new DWJ(res);
+                }
                 res = DYJ.Z(h, intOp, from.AB, from.dm, to.FullPath);
+                if (res < 0)
+                {
+                    throw new DWJ(res);
+                }
 			}
 			catch
             {

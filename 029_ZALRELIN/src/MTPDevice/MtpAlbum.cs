@@ -77,10 +77,9 @@ namespace MTPDevice
 				if (value != Data.Title)
 				{
 					Data.Title = value;
-					// Renaming rewrites the path as its parent directory plus a separator token
-					// plus the new title. After that, FindByPath no longer matches the original
-					// folder path.
-					Data.Path = System.IO.Path.GetDirectoryName(Data.Path) + TitleSeparator + value;
+					// Renaming rewrites the path as its parent directory combined with the new
+					// title, so FindByPath matches the renamed folder path.
+					Data.Path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Data.Path), value);
 				}
 			}
 		}

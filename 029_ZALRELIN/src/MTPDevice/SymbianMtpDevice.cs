@@ -13,8 +13,8 @@ namespace MTPDevice
 		#region Members
 
 		/// <summary>
-		/// Stored with a leading dot and in upper case, while IsPlayableFile compares against a
-		/// lower-case extension with the dot stripped.
+		/// Stored with a leading dot and in upper case, the same form IsPlayableFile compares
+		/// against.
 		/// </summary>
 		static readonly string[] sAudioExtensions = new string[] 
 		{
@@ -147,7 +147,7 @@ namespace MTPDevice
 						// For example "D:\a\b\c\d" splits into five parts and becomes "D:\a\b\c".
 						if (result.Length > 3)
 						{
-							strTitle = "D:\\" + string.Join("\\", result, 0, 3);
+							strTitle = "D:\\" + string.Join("\\", result, 1, 3);
 						}
 						
 						album = hAlbums.AddAlbum(Path.GetFileName(strTitle), strTitle, itemType);
@@ -196,7 +196,7 @@ namespace MTPDevice
         /// </summary>
         internal static bool IsPlayableFile(string filePath)
         {
-            string ext = Path.GetExtension(filePath).TrimStart('.').ToLower();
+            string ext = Path.GetExtension(filePath).ToUpperInvariant();
             return Array.Exists<string>(sAudioExtensions,
                 item => item == ext);
         }

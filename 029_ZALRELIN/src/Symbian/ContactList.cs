@@ -266,7 +266,7 @@ namespace Symbian
         {
             get
             {
-                return base.SyncVersion;
+                return syncVersion;
             }
         }
     }

@@ -396,9 +396,9 @@ namespace SymbianDevice.Contacts
 						// replaced below, so handlers are attached again to the copies.
 						S60SyncItem ret = new S60SyncItem(_Client);
 						ret.Data = (ContactData)Data.Clone();
-						// The group list is built with this instance as owner, not ret, so the
-						// clone's GroupRelItems point back to the source contact.
-						ret.m_Accounts = new GroupRelItemList(this, m_Accounts);
+						// The group list is built with ret as owner, so the clone's
+						// GroupRelItems point to the copy.
+						ret.m_Accounts = new GroupRelItemList(ret, m_Accounts);
 						ret.m_Email2Addresses = new StringItemList(m_Email2Addresses);
 						ret.m_Addresses = new AddressItemList(m_Addresses);
 						ret.m_Email3Addresses = new StringItemList(m_Email3Addresses);

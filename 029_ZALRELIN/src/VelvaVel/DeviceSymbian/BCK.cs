@@ -18,10 +18,10 @@ namespace VelvaVel.DeviceSymbian
 
         public MDI OD(object id)
         {
-            // == here compares object references, so a boxed int equal in value to an id still
-            // does not match.
+            // Equals here compares values, so a boxed int equal in value to an id
+            // matches.
             foreach (MDI media in this)
-                if (((VBI)media).TB == id)
+                if (object.Equals(((VBI)media).TB, id))
                     return media;
             return null;
         }

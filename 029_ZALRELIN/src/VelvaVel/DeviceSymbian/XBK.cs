@@ -171,13 +171,13 @@ namespace VelvaVel.DeviceSymbian
             if (path.EndsWith(@"\"))
                 return EYH.Current;
 
-            // The check is case-sensitive, so "\My Camera" does not match.
+            // The check ignores case, so "\My Camera" also matches.
             string test = @"\my camera";
-            if (path.Contains(test))
+            if (path.ToLower().Contains(test))
                 return EYH.DisplayPicture;
 
             test = @"\photos";
-            if (path.Contains(test))
+            if (path.ToLower().Contains(test))
                 return EYH.DisplayPicture;
 
             // Ignore everything else

@@ -800,9 +800,9 @@ namespace ZALRELIN.Device.Symbian
                     // list to ensure each contact list item has unique reference.
                     if (flag)
                     {
-                        // ItemUID is still null after a successful add when no UID came back in
-                        // the notification. In that case the owner is asked to reload.
-                        if (ItemUID == null)
+                        // ItemUID is set after a successful add when a UID came back in the
+                        // notification. In that case the owner is asked to reload.
+                        if (ItemUID != null)
                         {
                             owner.NeedReload();
                         }

@@ -47,7 +47,7 @@ namespace ZALRELIN.Device.Symbian
         }
 
         /// <summary>
-        /// A contact was added but no UID came back for it, so the list no longer matches the
+        /// A contact was added and a UID came back for it, so the list no longer matches the
         /// phone until it is loaded again.
         /// </summary>
         internal void NeedReload()

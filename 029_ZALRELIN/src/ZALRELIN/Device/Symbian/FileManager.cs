@@ -43,6 +43,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 Trace.WriteLine(ex.StackTrace);
             }
+            GC.SuppressFinalize(this);
         }
 
         ~FileManager()
@@ -115,7 +116,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 SymbianPath symbianSourcePath = new SymbianPath(sourceFileName);
                 SymbianPath symbianNewPath = new SymbianPath(destFileName);
-                int _iResult = CONAFileSystem.CONARenameFile(fsHandle, symbianSourcePath.File, destFileName, null);
+                int _iResult = CONAFileSystem.CONARenameFile(fsHandle, symbianSourcePath.File, symbianNewPath.File, symbianSourcePath.Folder);
                 return (_iResult >= 0);
             }
             catch
@@ -260,10 +261,10 @@ namespace ZALRELIN.Device.Symbian
                         _recursive = 1;
                     }
 
-                    // Subfolders are deleted depth-first before this folder, even when recursive
-                    // is false. The flag only reaches CONADeleteFolder.
+                    // When recursive is true, subfolders are deleted depth-first before this
+                    // folder. The flag also reaches CONADeleteFolder.
                     IDeviceFileInfo[] fileInfos = GetDirectories(path, 	fsHandle);
-                    for(int i = 0; i < fileInfos.Length; i++)
+                    for(int i = 0; recursive && i < fileInfos.Length; i++)
                     {
                         // Child paths are built as path + name + "\", which relies on path already
                         // ending in a backslash, as IsFolder requires. Each call opens its own
@@ -375,20 +376,18 @@ namespace ZALRELIN.Device.Symbian
                     IntPtr pInfo = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(System.Runtime.InteropServices.Marshal.SizeOf(typeof(CONAPI_FILE_INFO)));
                     iResult = CONAFileSystem.CONAGetFileInfo(fsHandle, symbianPath.File, pInfo, symbianPath.Folder);
 
-                    _oInfo = (CONAPI_FILE_INFO)System.Runtime.InteropServices.Marshal.PtrToStructure(pInfo,
-                                                   typeof(CONAPI_FILE_INFO));
-
-                    // Both paths free the native structure and its buffer. A negative result gives
-                    // null.
+                    // Both paths free the buffer, and a filled native structure is freed too. A
+                    // negative result gives null.
                     if (iResult >= 0)
                     {
+                        _oInfo = (CONAPI_FILE_INFO)System.Runtime.InteropServices.Marshal.PtrToStructure(pInfo,
+                                                   typeof(CONAPI_FILE_INFO));
                         FileInfo fileInfo = new FileInfo(_oInfo, path);
                         CONAFileSystem.CONAFreeFileInfoStructure(pInfo);
                         System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pInfo);
                         return fileInfo;
                     }
 
-                    CONAFileSystem.CONAFreeFileInfoStructure(pInfo);
                     System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pInfo);
                 }
 
@@ -773,8 +772,8 @@ namespace ZALRELIN.Device.Symbian
                             if (_stream != null)
                                 _stream.Dispose();
                         }
+                        CONAFileSystem.CONAFreeFileInfoStructure(pFileInfo);
                     }
-                    CONAFileSystem.CONAFreeFileInfoStructure(pFileInfo);
                     Marshal.FreeHGlobal(pFileInfo);
                 }
 
@@ -802,10 +801,11 @@ namespace ZALRELIN.Device.Symbian
                 catch (Exception ex)
                 {
                     System.Diagnostics.Trace.WriteLine("Symbian ReadFile Error:" + ex.Message);
+                    return -2146435040;
                 }
 
-                // Returning the cancel code makes CONAReadFileInBlocks stop. A write error is only
-                // traced and does not stop the transfer.
+                // Returning the cancel code makes CONAReadFileInBlocks stop. A write error is
+                // traced and also returns it, so the transfer stops.
                 return IsCancelled ? -2146435040 : 0;
             }
         }
@@ -827,8 +827,16 @@ namespace ZALRELIN.Device.Symbian
                 // Opens its own handle with the device serial. The handle is closed in the finally
                 // even if opening threw.
                 int _iReturn = CONAFileSystem.CONAOpenFS(this.device.DeviceInfo.PSN, ref _FileSource, out       fsHandle, ref _iReserved);
+                if (_iReturn != 0)
+                {
+                    throw new NokiaPCSDKException(_iReturn);
+                }
                 _iReturn = CONAFileSystem.CONACopyFile(fsHandle, _iFlag, sourcePath.File,
                                    sourcePath.Folder, destPath.FullPath);
+                if (_iReturn < 0)
+                {
+                    throw new NokiaPCSDKException(_iReturn);
+                }
             }
             catch
             {

@@ -184,9 +184,10 @@ namespace ZALRELIN.Device.Symbian
                 }
 
                 parentLog.XZ();
-                // BT.Z is set to this list's count. BT.AB is only ever added to, so it keeps
-                // growing across repeated populates.
+                // BT.Z is set to this list's count. BT.AB is recounted from zero on each
+                // populate.
                 parentLog.BT.Z = base.Count;
+                parentLog.BT.AB = 0;
                 foreach (var x in this)
                 {
                     PCK item = (PCK)x;

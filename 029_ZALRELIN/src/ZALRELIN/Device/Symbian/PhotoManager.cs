@@ -179,12 +179,12 @@ namespace ZALRELIN.Device.Symbian
             }
             #endregion
             string rule = @"\Images\Camera\";
-            if (folderName.Contains(rule))
+            if ((folderName + @"\").Contains(rule))
             {
                 return MediaFolderCategory.SystemCamera;
             }
             rule = @"\Images\照相\";
-            if (folderName.Contains(rule))
+            if ((folderName + @"\").Contains(rule))
             {
                 return MediaFolderCategory.SystemCamera;
             }

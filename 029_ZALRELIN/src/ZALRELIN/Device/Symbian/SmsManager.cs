@@ -401,13 +401,15 @@ namespace ZALRELIN.Device.Symbian
         {
             base.ListClear();
 
+            MessageSDK message = null;
             try
             {
-                MessageSDK message = new MessageSDK(thread.Owner, SmsType.Phone);
+                message = new MessageSDK(thread.Owner, SmsType.Phone);
 
                 message.ProgressChanged = task.OnProgress;
                 // The phone pass reports progress from 0 to 25 and the SIM pass from 25 to 50.
-                // Only the list returned by the SIM pass is added to this list.
+                // LoadItems keeps its items across passes, so the list the SIM pass returns holds
+                // the messages of both passes.
                 message.LoadItems(0, 25);
                 
                 message.Init(SmsType.Sim);
@@ -439,6 +441,11 @@ namespace ZALRELIN.Device.Symbian
             {
                 this.syncState = SyncState.Error;
             }
+            finally
+            {
+                if (message != null)
+                    message.Dispose();
+            }
 
             return this.syncState == SyncState.Complete;          
         }
@@ -447,15 +454,16 @@ namespace ZALRELIN.Device.Symbian
         {
             base.ListClear();
 
+            MessageSDK message = null;
             try
             {
-                MessageSDK message = new MessageSDK(thread.Owner, SmsType.Phone);
+                message = new MessageSDK(thread.Owner, SmsType.Phone);
 
                 message.ProgressChanged = task.OnProgress;
 
                 message.LoadItems(0, 25);
                 
-                // Same two-pass load as LoadAllSMS. The list comes from the SIM pass.
+                // Same two-pass load as LoadAllSMS. The list from the SIM pass holds both passes.
                 message.Init(SmsType.Sim);
                 List<SmsItem> list = message.LoadItems(25, 50);
 
@@ -509,6 +517,11 @@ namespace ZALRELIN.Device.Symbian
             catch
             {
                 this.syncState = SyncState.Error;
+            }
+            finally
+            {
+                if (message != null)
+                    message.Dispose();
             }
 
             return this.syncState == SyncState.Complete;          

@@ -86,14 +86,16 @@ namespace ZALRELIN.Device.Symbian
 
                 using (PIMContentSDK sdk = new PIMContentSDK(PSN, PIMContentSDK.PIM_TYPE.MMS))
                 {
-                    // This adds to the previous MMS count instead of replacing it, so each reload
-                    // accumulates on top of the last value.
-                    mms.Count += sdk.GetItemsCount();
+                    // This replaces the previous MMS count, so each reload reflects the current value.
+                    mms.Count = sdk.GetItemsCount();
                 }
                 //调用系统CONAAPI，获取目录结构
                 photos.Count = 0;
                 musics.Count = 0;
                 movies.Count = 0;
+                photos.IncSize(-photos.Size);
+                musics.IncSize(-musics.Size);
+                movies.IncSize(-movies.Size);
 
                 // The string literal is two backslashes, the file system root used by the walk;
                 // Load sets syncState to Loaded only when a handle was opened.
@@ -288,7 +290,7 @@ namespace ZALRELIN.Device.Symbian
         }
 
         /// <summary>
-        /// There is no setter for Size, so a byte total only grows for the life of the item.
+        /// There is no setter for Size; passing the negated current Size brings the byte total back to zero.
         /// </summary>
         public void IncSize(long size)
         {

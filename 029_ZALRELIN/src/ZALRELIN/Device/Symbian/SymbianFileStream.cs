@@ -119,10 +119,11 @@ namespace ZALRELIN.Device.Symbian
             if (BeginReadData())
             {
                 int read = count;
+                long end = Math.Min(length, (long)fileInfo.iFileSize);
                 // Count is clamped to the bytes left, so at the end of the file Read returns 0.
-                if (position + count > length)
+                if (position + count > end)
                 {
-                    read = (int)(length - position);
+                    read = (int)(end - position);
                 }
 
                 if (read > 0)

@@ -222,6 +222,8 @@ namespace ZALRELIN.Device.Symbian
 				Cleanup();
 				this.targetType = targetType;
 				caHandle = OpenCA(deviceSn, targetType);
+				if (pfNotify == null)
+					pfNotify = CANotifyCallBack;
 				RegisterNotify(caHandle);
 				InitRootFolder();
 				// Keeps one operation open from connect time, so operationCount starts at 1. Every

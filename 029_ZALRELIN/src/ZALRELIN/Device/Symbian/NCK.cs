@@ -107,9 +107,10 @@ namespace ZALRELIN.Device.Symbian
         internal bool OHB(ITK operation, object state) // PopulateAll
         {
             base.ListClear();
+            IBK reader = null;
             try
             {
-                IBK reader = new IBK(parentLog.IGB, 0);
+                reader = new IBK(parentLog.IGB, 0);
                 ((GBK)reader).AB = new DBK(operation.JC);
                 // The first read fills progress up to 25, then the Chat-type read goes from 25 to
                 // 50. Only the second list is copied into this set.
@@ -141,15 +142,21 @@ namespace ZALRELIN.Device.Symbian
             {
                 dataSetState = ZGK.Error;
             }
+            finally
+            {
+                if (reader != null)
+                    reader.Dispose();
+            }
             return dataSetState == ZGK.Complete;
         }
 
         internal bool PHB(ITK operation, object state) // PopulateForLog
         {
             base.ListClear();
+            IBK reader = null;
             try
             {
-                IBK reader = new IBK(parentLog.IGB, 0);
+                reader = new IBK(parentLog.IGB, 0);
                 ((GBK)reader).AB = new DBK(operation.JC);
                 List<PCK> firstList = reader.AB(0, 25);
                 reader.AB(GEI.Chat);
@@ -201,6 +208,11 @@ namespace ZALRELIN.Device.Symbian
             catch
             {
                 dataSetState = ZGK.Error;
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Dispose();
             }
             return dataSetState == ZGK.Complete;
         }

@@ -104,11 +104,13 @@ namespace ZALRELIN.Device.Symbian
                 // Total is the store count plus the message-way count.
                 totalCount.Z = messageWayStoreCount.Z + messageWayCount.Z;
 
-                // The per-type counters are reset to 0 before Reload adds to them. Their sizes are
-                // not reset, so sizes start from -1 and keep adding up across refreshes.
+                // The per-type counters and their sizes are reset to 0 before Reload adds to them.
                 smsCount.Z = 0;
                 wapCount.Z = 0;
                 mmsCount.Z = 0;
+                smsCount.FB(-smsCount.I);
+                wapCount.FB(-wapCount.I);
+                mmsCount.FB(-mmsCount.I);
 
                 // "Batch" is the name of the top entry the recursive count starts from.
                 Z("Batch");

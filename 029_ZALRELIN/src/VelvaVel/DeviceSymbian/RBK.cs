@@ -115,6 +115,8 @@ namespace VelvaVel.DeviceSymbian
 		{
 			if (CanWrite)
 			{
+				if (!dw)
+					Z();
 				// Writes go to the in-memory buffer at the current position, not straight to the
 				// device.
 				du.Position = dy;

@@ -676,7 +676,7 @@ namespace ZALRELIN.Device.Symbian
 
         /// <summary>
         /// The clone copies the record and each list; the list copy constructors clone their items.
-        /// The groups copy is created with this contact as owner, not the clone. Handlers are
+        /// The groups copy is created with the clone as owner. Handlers are
         /// hooked again on the copied lists, because the ones from the constructor were on the
         /// discarded empty lists.
         /// </summary>
@@ -685,7 +685,7 @@ namespace ZALRELIN.Device.Symbian
             Contact cloned = new Contact(owner);
             cloned.Record = (ContactRecord)Record.Clone();
 
-            cloned.groups = new GroupPropertyList(this, groups);
+            cloned.groups = new GroupPropertyList(cloned, groups);
             cloned.emails = new NormalPropertyList(this.emails);
             cloned.addresses = new AddressPropertyList(this.addresses);
             cloned.numbers = new NormalPropertyList(this.numbers);

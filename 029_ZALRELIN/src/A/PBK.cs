@@ -39,7 +39,7 @@ namespace A
             {
                 Trace.WriteLine(exc.StackTrace);
             }
-
+            GC.SuppressFinalize(this);
         }
 
         ~PBK()
@@ -124,8 +124,8 @@ namespace A
                 QBK oFile=new QBK(oldPath);
                 QBK nFile=new QBK(newPath);
 
-                // The new name is passed as the full new path string, not split by QBK.
-                int val = DYJ.AB(ph, oFile.AB, newPath, ZDK.I);	//Rename
+                // The new name and the folder are passed as QBK splits them.
+                int val = DYJ.AB(ph, oFile.AB, nFile.AB, oFile.dm);	//Rename
                 return val >= 0;
             }
             catch
@@ -262,11 +262,11 @@ namespace A
                         removeDir = 1;//All the folder will be deleted.
                     }
 
-                    // Children are deleted one by one before the folder itself, and the first
-                    // failure stops the walk and is returned.
+                    // With forceDel, children are deleted one by one before the folder itself,
+                    // and the first failure stops the walk and is returned.
                     ABI[] data = this.KK(path, ph);
                    
-                    for(int i=0; i<data.Length;i++)
+                    for(int i=0; forceDel && i<data.Length;i++)
                     {
                         bool res;
                         // A trailing backslash is appended so the child is treated as a folder
@@ -373,18 +373,15 @@ namespace A
 
                     val = DYJ.AB(ph, qFile.AB, pointer, qFile.dm);
 
-                    // The structure is copied out before checking the result, so on failure its
-                    // content is not used.
-                    dirInfo = (UXJ)Marshal.PtrToStructure(pointer, typeof(UXJ));
-
+                    // The structure is copied out and freed only when the query succeeded.
                     if (val >= 0)
                     {
+                        dirInfo = (UXJ)Marshal.PtrToStructure(pointer, typeof(UXJ));
                         MBK fInfo = new MBK(dirInfo, path);
                         DYJ.FB(pointer);
                         Marshal.FreeCoTaskMem(pointer);
                         return fInfo;
                     }
-                    DYJ.FB(pointer);
                     Marshal.FreeCoTaskMem(pointer);
 
                 }
@@ -654,6 +651,7 @@ namespace A
                 catch (Exception ex)
                 {
                     Trace.WriteLine(NDK.I(HDK.I(2882), ex.Message));
+                    return -2146435040;
                 }
                 // Returning this code once cancellation is requested tells the library to stop
                 // sending data.

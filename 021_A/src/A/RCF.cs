@@ -135,10 +135,9 @@ namespace A
                     // that says OK.
                     fConversing = received && result == SCF.StatusOK;
 
-                    if (received) break;
-                    // A Retry that could not be parsed as a reply triggers one resend with
-                    // protocol version 0. Once the version is 0 this branch no longer matches, so
-                    // the loop cannot spin forever.
+                    if (received && result == SCF.StatusOK) break;
+                    // A Retry reply triggers one resend with protocol version 0. Once the version
+                    // is 0 this branch no longer matches, so the loop cannot spin forever.
                     if (result == SCF.StatusRetry && s_protocolVersion == 1) {
                         s_protocolVersion = 0;
                         continue;
@@ -242,12 +241,12 @@ namespace A
         }
 
         /// <summary>
-        /// The what argument is ignored, and the header is always a turn-direction one.
+        /// The header carries the given what.
         /// </summary>
         public UCF MakeTurnDirectionHeader(TCF what, int conversationID, int length)
         {
             var msgHdr = new UCF();
-            msgHdr.UCF_what = TCF.kTurnDirection;
+            msgHdr.UCF_what = what;
             msgHdr.UCF_conversationID = conversationID;
             msgHdr.UCF_length = Marshal.SizeOf(msgHdr) + length;
             msgHdr.UCF_version = s_protocolVersion;

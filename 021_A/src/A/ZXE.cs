@@ -332,9 +332,9 @@ namespace A
                 }
             }
 
-            // If the device is null, the connect type already stored is used. Reaching the parse
-            // with a non-normal type and a null device would throw.
-            if (((DNB)deviceInfo).JY != ConnectTypeNormal)
+            // If the device is null, the connect type already stored is used, and no ECID is
+            // parsed.
+            if (device != null && ((DNB)deviceInfo).JY != ConnectTypeNormal)
             {
                 ulong ecid;
 

@@ -135,6 +135,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             catch (Exception ex)
             {
                 Loger.Write("Build CameraRollDB Files Error: ", ex);
+                throw;
             }
         }
 

@@ -117,8 +117,8 @@ namespace A
                     directoryEnumerator.Dispose();
                 }
             }
-            // Failures while reading the database are logged and swallowed, so the entries written
-            // so far remain in the manifest.
+            // Failures while reading the database or writing its entries are logged and rethrown,
+            // so the build fails and the file is removed.
             try
             {
                 string libraryId = string.Empty;
@@ -173,6 +173,7 @@ namespace A
             catch (Exception ex)
             {
                 VPK.Z(XDF.I(24371), ex);
+                throw;
             }
             if (base.RB)
             {

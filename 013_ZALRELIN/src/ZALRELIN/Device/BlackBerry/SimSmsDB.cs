@@ -573,13 +573,13 @@ namespace ZALRELIN.Device.BlackBerry
         }
 
         /// <summary>
-        /// The timestamp counts milliseconds from 1970 and is shifted to the current local time
-        /// zone.
+        /// The timestamp counts milliseconds from 1970 and is shifted to the local time zone with
+        /// the rules for that date.
         /// </summary>
         private DateTime ConvertTimeStamp(long timeStamp)
         {
-            DateTime now = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            return now.AddMilliseconds(timeStamp);
+            DateTime now = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            return now.AddMilliseconds(timeStamp).ToLocalTime();
         }
 
         #region Old db table proc

@@ -334,13 +334,12 @@ namespace ZALRELIN.Device.BlackBerry
                     }
                 }
 
-                // Text parts with no file are written out from the body text using the system
-                // default encoding.
+                // Text parts with no file are written out from the body text as UTF-8.
                 if (string.IsNullOrEmpty(dbAttach.path) && att.MediaType == MediaType.Text)
                 {
                     try
                     {
-                        byte[] bytes = Encoding.Default.GetBytes(dbAttach.bodyBytes);
+                        byte[] bytes = Encoding.UTF8.GetBytes(dbAttach.bodyBytes);
                         string attachPath = Path.Combine(newAttachDir, Path.GetFileName(dbAttach.name));
 
                         // Names ending in ".cs.txt" or ".xls.txt" lose the last four characters,

@@ -340,7 +340,9 @@ namespace ZALRELIN.Device.BlackBerry
                     try
                     {
                         byte[] bytes = Encoding.UTF8.GetBytes(dbAttach.bodyBytes);
-                        string attachPath = Path.Combine(newAttachDir, Path.GetFileName(dbAttach.name));
+                        string attachDir = Path.Combine(newAttachDir, dbAttach.rowId.ToString());
+                        Directory.CreateDirectory(attachDir);
+                        string attachPath = Path.Combine(attachDir, Path.GetFileName(dbAttach.name));
 
                         // Names ending in ".cs.txt" or ".xls.txt" lose the last four characters,
                         // so "a.xls.txt" is saved as "a.xls".

@@ -159,8 +159,8 @@ namespace A
                     record.SmsType = GEI.Sms;
                 }
 
-                // Folder ids outside 1 to 4 leave SendState unset. Read is set only for received
-                // messages, and only status 1 counts as read.
+                // Folder ids outside 1 to 4 leave SendState and Read unset. Received messages
+                // count as read only with status 1; outgoing ones count as read.
                 switch (message.folderId)
                 {
                     case 1:
@@ -172,16 +172,19 @@ namespace A
                     case 2:
                         {
                             record.SendState = KEI.Draft;
+                            record.Read = true;
                             break;
                         }
                     case 3:
                         {
                             record.SendState = KEI.Sending;
+                            record.Read = true;
                             break;
                         }
                     case 4:
                         {
                             record.SendState = KEI.Sent;
+                            record.Read = true;
                             break;
                         }
                 }

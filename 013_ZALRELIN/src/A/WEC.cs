@@ -292,8 +292,9 @@ namespace A
                         }
 
                         // A null result means the name is empty or would resolve outside the
-                        // attachment folder, and in that case nothing is written.
-                        string outputFile = GetAttachmentPath(part.name);
+                        // attachment folder, and in that case nothing is written. The file name
+                        // carries the attachment row id, as copies do.
+                        string outputFile = string.IsNullOrEmpty(part.name) ? null : GetAttachmentPath(part.rowId + "_" + part.name);
                         if (outputFile != null)
                         {
                             using (FileStream file = new FileStream(outputFile, FileMode.Create, FileAccess.ReadWrite))

@@ -97,8 +97,8 @@ namespace BlackBerryBackup10Device
                     {
                         String name = IZB.I(file.Name);
                         // Extra files are matched with Contains on the whole media string, so a
-                        // substring of it also counts as a match.
-                        if (this.km.Contains(file.Extension.ToLower()))
+                        // substring of it also counts as a match; a file with no extension does not.
+                        if (file.Extension.Length != 0 && this.km.Contains(file.Extension.ToLower()))
                         {
                             this.Store(3, file, name);
                         }

@@ -449,19 +449,19 @@ namespace ZALRELIN.BBDevice
             return smsDbManage.ReadDataRows<BBSMSAttachRecord>(getMMSAttachSql04, sqlitParam.ToArray());
         }
         /// <summary>
-        /// Converts Unix epoch time to local time. The epoch is shifted to local time once, using
-        /// today's offset, so times from the other side of a daylight-saving change can be off by
-        /// an hour. Example: 86400 seconds gives one day after the local epoch.
+        /// Converts Unix epoch time to local time. The offset is added to the UTC epoch and the
+        /// result is shifted to local time with the rules for that date. Example: 86400 seconds
+        /// gives one day after the epoch.
         /// </summary>
         private DateTime GetDateTime(long seconds,bool miliSeconds)
         {
-            DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             if (miliSeconds)
             {
-                return dt.AddMilliseconds(seconds);
+                return dt.AddMilliseconds(seconds).ToLocalTime();
             }
             else {
-                return dt.AddSeconds(seconds);
+                return dt.AddSeconds(seconds).ToLocalTime();
             }
             
         }

@@ -348,13 +348,13 @@ namespace ZALRELIN.BBDevice
                     }
                     if (File.Exists(path))
                     {
-                        string pdir = Path.GetDirectoryName(path);
+                        string pdir = Path.Combine(Path.GetDirectoryName(path), ab.attachId.ToString());
                         string npath = Path.Combine(pdir, record.FileName);
-                        // The file is copied next to itself under its display name so it can be
-                        // opened with the right extension. Copying overwrites, so two attachments
-                        // with the same name in one folder end up sharing one file.
-                        if (DataTools.CompareString(path, npath) == false)
+                        // The file is copied into a folder named by the attachment id beside it,
+                        // under its display name, so it can be opened with the right extension.
+                        if (DataTools.CompareString(Path.GetFileName(path), record.FileName) == false)
                         {
+                            Directory.CreateDirectory(pdir);
                             File.Copy(path, npath, true);
                             record.Path = npath;
                         }
@@ -392,7 +392,9 @@ namespace ZALRELIN.BBDevice
                         // attachment.
                         if (File.Exists(fpatn))
                         {
-                            fullpath = Path.Combine(jname, record.FileName);
+                            string dstDir = Path.Combine(jname, ab.attachId.ToString());
+                            Directory.CreateDirectory(dstDir);
+                            fullpath = Path.Combine(dstDir, record.FileName);
                             File.Copy(fpatn, fullpath, true);
                         }
 

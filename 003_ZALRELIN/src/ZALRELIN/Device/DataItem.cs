@@ -137,8 +137,10 @@ namespace ZALRELIN.Device
             }
             set
             {
-                // Replaces the slot directly, with no Attach and no change events.
-                list[index] = (T)value;
+                // Deletes the current item and inserts the new one, attached and with events, at
+                // its position.
+                this.RemoveInternal(this.list[index]);
+                Insert(index, (T)value);
             }
         }
 

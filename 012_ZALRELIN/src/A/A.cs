@@ -29,9 +29,9 @@ namespace A {
 				// task instead of starting a second sync.
 				task = VTB.FindPending(list);
 				if (task == null) {
-					// When the list's state object reports CB false and mode is 0, no sync runs
+					// When the list's state object reports CB false and mode is 1, no sync runs
 					// and an already-completed task is returned at once.
-					if (!list.WO.CB && (mode == 0)) {
+					if (!list.WO.CB && (mode == (YGK)1)) {
 						task = new TTK(true, completed, userState);
 					} else {
 						task = VTB.Register(list, completed, userState);

@@ -228,7 +228,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             Record.id = photoInfo.Id;
             Record.addedTime = photoInfo.CreateTime;
-            Record.extension = System.IO.Path.GetExtension(photoInfo.Path).TrimStart('.');
+            Record.extension = (System.IO.Path.GetExtension(photoInfo.Path) ?? string.Empty).TrimStart('.');
             Record.name = photoInfo.Title;            //文件名[不包含文件后缀]
             Record.filename = System.IO.Path.GetFileName(photoInfo.Path);            //文件名[包含文件后缀]
             Record.storeMedium = StoreMedium.ExternalMedium_SD;

@@ -64,9 +64,8 @@ namespace ZALRELIN.Device.iTunesBackup
                 this.uid = uid;
                 this.mediaType = mediaType;
                 this.addedTime = createTime;
-                // The modifiedTime argument is not stored; a created record always starts at
-                // DateTime.MinValue.
-                this.modifiedTime = DateTime.MinValue; 
+                // The modifiedTime argument is stored as given.
+                this.modifiedTime = modifiedTime;
                 this.longitude = double.PositiveInfinity;
                 this.latitude = double.PositiveInfinity;
             }

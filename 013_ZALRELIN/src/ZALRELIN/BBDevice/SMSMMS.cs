@@ -24,9 +24,14 @@ namespace ZALRELIN.BBDevice
             this.sms = sms;
             // Attachment ids are derived from the owning message: a message with RecordId 1000 and
             // two attachments already gives the next one id 1202. The value depends on how many
-            // were added before, so removing attachments can make a later id repeat an earlier
-            // one.
-            InstanceData.Id = sms.RecordId + sms.Attachments.Count + 200;
+            // were added before, so after a removal an id still held by an attachment is passed
+            // over for the next free one.
+            int id = sms.RecordId + sms.Attachments.Count + 200;
+            while ( sms.Attachments.FindByRecordId( id ) != null )
+            {
+                id++;
+            }
+            InstanceData.Id = id;
             InstanceData.Title = title;
             InstanceData.FileName = fileName;
             InstanceData.MimeType = mimeType;

@@ -225,8 +225,7 @@ namespace BlackBerryBackup10Device
         }
 
         /// <summary>
-        /// Treats the file as an image and uses the current time for both dates. AEC's EB
-        /// overwrites the modification time with DateTime.MinValue.
+        /// Treats the file as an image and uses the current time for both dates.
         /// </summary>
         public MDI I(string aPath)
         {
@@ -521,7 +520,7 @@ namespace BlackBerryBackup10Device
                 Id = aId;
                 Type = aType;
                 Created = aCreationTime;
-                Modified = DateTime.MinValue;
+                Modified = aModificationTime;
                 Longitude = Double.PositiveInfinity;
                 Latitude = Double.PositiveInfinity;
             }

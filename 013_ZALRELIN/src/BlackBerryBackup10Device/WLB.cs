@@ -302,7 +302,7 @@ namespace BlackBerryBackup10Device
             BT.Cookie = aInfo.Cookie;
             BT.Created = aInfo.Time;
             // For example, "IMG_1.jpg" gives the extension "jpg", with the dot removed.
-            BT.Extension = Path.GetExtension(aInfo.Path).TrimStart('.');
+            BT.Extension = (Path.GetExtension(aInfo.Path) ?? string.Empty).TrimStart('.');
             BT.Title = aInfo.Title;
             BT.FileName = Path.GetFileName(aInfo.Path);
             BT.ProfileType = PXH.Photo;

@@ -198,8 +198,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         bool isParse = false;
         /// <summary>
-        /// Runs once. The flag is set before parsing, so a later call returns true even when the
-        /// first attempt failed.
+        /// Runs once. The flag is set only after a full parse, so a failed attempt is made again on
+        /// a later call.
         /// </summary>
         public bool ParseBackupInfo()
         {
@@ -209,7 +209,6 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 {
                     return isParse;
                 }
-                isParse = true;
                 // ParsePlistFile never returns null from a read failure; it falls back to a
                 // default instance, so the field uses below do not need null checks.
                 this.status = ParsePlistFile<StatusRecord>("Status.plist");
@@ -262,6 +261,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 // unparsed.
                 Manifest manifest = new Manifest(maniferMbsdFilePath);
                 this.backupFileRecordList = manifest.ReadMBFileRecordList();
+                isParse = true;
                 return true;
             }
             catch (Exception xe)

@@ -114,8 +114,7 @@ namespace ZALRELIN.Device.iTunesBackup
 
         public string[] SupportFileExtensions
         {
-            // The leading "*" entry is kept with the real extensions, so a check against this
-            // array also matches an extension that is literally "*".
+            // The leading "*" entry stands for any extension, beside the real extensions.
             get { return new string[] { "*", "mp3", "mp2", "aac", "ogg", "m4a", "flac", "wav" }; }
         }
 
@@ -183,7 +182,8 @@ namespace ZALRELIN.Device.iTunesBackup
                         if (!File.Exists(track.Path))
                             continue;
                         //if track is a compilation,check if this music's formate is in the supported format list.
-                        if (track.IsCompilation && !supportPhoneExtensions.Contains(mediaExtension))
+                        if (track.IsCompilation && !supportPhoneExtensions.Contains(mediaExtension)
+                            && !(supportPhoneExtensions.Contains("*") && mediaExtension.Length > 0))
                             continue;
                         //add the music to musicList
                         Music audio = new Music(this.musicList, track);

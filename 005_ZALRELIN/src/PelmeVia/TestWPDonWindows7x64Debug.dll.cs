@@ -756,7 +756,7 @@ namespace PelmeVia
 		public static int RotateLeft(int value, int count)
 		{
 			count %= 32;
-			return value << count | value >> 32 - count;
+			return value << count | (int)((uint)value >> 32 - count);
 		}
 
 		public static string RandomDigitString()

@@ -333,13 +333,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 catch (Exception ex)
                 {
                     // Exceptions are recorded as a failed result and never rethrown. Completion is
-                    // not fired here, so OnExecute must call FireComplete itself or waiters are
-                    // never released.
+                    // fired here unless OnExecute already fired it, so waiters are released.
                     this.errorText = ex.Message;
                     this.syncResult = SyncResult.Failed;
                     Trace.WriteLine(
                         "AsyncExecuteTask execute exception: " + ex.Message);
                     Trace.Write(ex.StackTrace);
+                    FireComplete();
                 }
             }
         }

@@ -42,6 +42,7 @@ namespace ZALRELIN.Device.BELVORIA
 					base.SyncResult = SyncResult.Failed;
 					Trace.WriteLine("AsyncExecuteTask execute exception: " + ex.Message);
 					Trace.Write(ex.StackTrace);
+					FireComplete();
 				}
 			}
 		}

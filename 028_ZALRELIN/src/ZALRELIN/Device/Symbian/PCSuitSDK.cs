@@ -332,6 +332,8 @@ namespace ZALRELIN.Device.Symbian
                     errorCode = CONADeviceManagement.CONAGetDevices(dmHandle, ref nCount, ptrDevices);
                     if (errorCode < 0)
                     {
+                        Marshal.FreeCoTaskMem(ptrDevices);
+                        ptrDevices = IntPtr.Zero;
                         return false;
                     }
                     unsafe
@@ -434,6 +436,8 @@ namespace ZALRELIN.Device.Symbian
                         errorCode = CONADeviceManagement.CONAGetDevices(dmHandle, ref nCount, ptrDevices);
                         if (errorCode < 0)
                         {
+                            Marshal.FreeCoTaskMem(ptrDevices);
+                            ptrDevices = IntPtr.Zero;
                             throw new NokiaPCSDKException(errorCode);
                         }
 

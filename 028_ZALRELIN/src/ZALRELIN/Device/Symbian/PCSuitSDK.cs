@@ -429,6 +429,7 @@ namespace ZALRELIN.Device.Symbian
                 if (nCount > 0)
                 {
                     deviceList = new CONAPI_DEVICE[nCount];
+                    this.deviceSN = null;
 
                     IntPtr ptrDevices = Marshal.AllocCoTaskMem(nCount * Marshal.SizeOf(typeof(CONAPI_DEVICE)));
                     try

@@ -650,6 +650,7 @@ namespace ZALRELIN.Device.Symbian
         /// <param name="pimDate">CA_DATA_DATE结构体</param>
         public static void ConvertDateTime2CADataDate(DateTime dateCurrent, ref CA_DATA_DATE pimDate)
         {
+            DateTime dateLocal = dateCurrent;
             dateCurrent = TimeZone.CurrentTimeZone.ToUniversalTime(dateCurrent);
             pimDate.iSize = Marshal.SizeOf(pimDate);
             pimDate.wYear = (ushort)dateCurrent.Year;
@@ -658,7 +659,7 @@ namespace ZALRELIN.Device.Symbian
             pimDate.bHour = (byte)dateCurrent.Hour;
             pimDate.bMinute = (byte)dateCurrent.Minute;
             pimDate.bSecond = (byte)dateCurrent.Second;
-            if (TimeZone.CurrentTimeZone.IsDaylightSavingTime(dateCurrent))
+            if (TimeZone.CurrentTimeZone.IsDaylightSavingTime(dateLocal))
             {
                 pimDate.lBias = 60;
             }
@@ -666,7 +667,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 pimDate.lBias = 0;
             }
-            TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(dateCurrent);
+            TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(dateLocal);
             pimDate.lTimeZoneBias = (int)(utcOffset.TotalMinutes) - pimDate.lBias;
         }
 

@@ -788,7 +788,7 @@ namespace ZALRELIN.Device.Symbian
         /// <param name="pimDate"></param>
         public static void GetCurrentPIMDate(ref CA_DATA_DATE pimDate)
         {
-            DateTime dateTime = DateTime.Now;
+            DateTime dateTime = DateTime.UtcNow;
             pimDate.iSize = Marshal.SizeOf(pimDate);
             pimDate.wYear = (ushort)dateTime.Year;
             pimDate.bMonth = (byte)dateTime.Month;
@@ -796,6 +796,8 @@ namespace ZALRELIN.Device.Symbian
             pimDate.bHour = (byte)dateTime.Hour;
             pimDate.bMinute = (byte)dateTime.Minute;
             pimDate.bSecond = (byte)dateTime.Second;
+            pimDate.lBias = TimeZone.CurrentTimeZone.IsDaylightSavingTime(dateTime.ToLocalTime()) ? 60 : 0;
+            pimDate.lTimeZoneBias = (int)TimeZone.CurrentTimeZone.GetUtcOffset(dateTime.ToLocalTime()).TotalMinutes - pimDate.lBias;
         }
 
         /// <summary>

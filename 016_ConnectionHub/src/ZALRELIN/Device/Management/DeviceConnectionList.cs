@@ -186,12 +186,15 @@ namespace ZALRELIN.Device.Management
 		#region ICollection<T> 成员
 
 		/// <summary>
-		/// This explicit interface path only appends: it neither locks nor raises the add event,
-		/// unlike the public Add.
+		/// This explicit interface path only appends: it raises no add event, unlike the public
+		/// Add.
 		/// </summary>
 		void ICollection<IDeviceConnection>.Add(IDeviceConnection item)
 		{
-			list.Add(item);
+			lock (SyncRoot)
+			{
+				list.Add(item);
+			}
 		}
 
 		public void Clear()
@@ -247,10 +250,14 @@ namespace ZALRELIN.Device.Management
 
 		public void RemoveAt(int index)
 		{
-			// Unlike Remove, this path takes no lock and throws ArgumentOutOfRangeException for an
-			// index outside 0..Count-1 before any event is raised.
-			IDeviceConnection item = list[index];
-			list.RemoveAt(index);
+			// This throws ArgumentOutOfRangeException for an index outside 0..Count-1 before any
+			// event is raised.
+			IDeviceConnection item;
+			lock (SyncRoot)
+			{
+				item = list[index];
+				list.RemoveAt(index);
+			}
 			if (doEvent)
 			{
 				ConnectionHub.OnConnectionRemoved(item);

@@ -265,7 +265,10 @@ namespace ZALRELIN.Device.MTP
             Loger.WriteLine(string.Format("Free Mtp Device  on map {0}", device.DeviceID), LogLevel.Error);
             // This only removes the entry from the map (CloseDevice releases the native device),
             // and later calls for this id will open it again.
-            mOpenRawDeviceMap.Remove(device.DeviceID);
+            lock (_Root)
+            {
+                mOpenRawDeviceMap.Remove(device.DeviceID);
+            }
         }
         public static void CloseDevice(MtpDevice device)
         {

@@ -67,8 +67,8 @@ namespace Syromex.iTunes {
 			if (stream == null || !stream.CanRead) {
 				throw new ArgumentException("Stream");
 			}
-			// The reader is stored in a static field because Parse and Decompression both read
-			// from it later. Loading a second library replaces it for every instance.
+			// The reader is stored in a per-thread static field because Parse and Decompression
+			// both read from it later; the library keeps it for Close.
 			reader=new EndianAwareBinaryReader(stream, Endian.Big);
 
             // The whole stream length is passed so the root container can bound its children to
@@ -76,6 +76,7 @@ namespace Syromex.iTunes {
             NodeContainer root = NodeHelper.ParseRootContainer(reader, (int)stream.Length);
 
 			iTunesLibrary itl=new iTunesLibrary(root);
+			itl.libraryReader=reader;
 
             // This runs after the constructor has parsed the root, because it reads root.Header
             // using the byte order that Parse sets in rootEndia.
@@ -85,8 +86,8 @@ namespace Syromex.iTunes {
 		}
 
 		public void Close(){
-			if(reader!=null){
-				reader.Close();
+			if(libraryReader!=null){
+				libraryReader.Close();
 			}
 		}
 
@@ -833,10 +834,11 @@ namespace Syromex.iTunes {
 			}
 		}
 		/// <summary>
-		/// This one reader is shared by every instance. Close and a later FromStream affect all
-		/// libraries loaded through it.
+		/// The reader of the load running on this thread; each library closes its own.
 		/// </summary>
+		[ThreadStatic]
 		private static EndianAwareBinaryReader reader;
+		private EndianAwareBinaryReader libraryReader;
 		public class PlaylistCollection : NodeItemsCollection{
 			private ulong maxId;
 			internal iTunesLibrary owner;

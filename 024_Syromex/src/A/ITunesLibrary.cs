@@ -370,6 +370,7 @@ namespace A
                 UpdateStringIndices(album.Z, list[list.Count - 1]);
             }
 
+            if (Artists != null)
             foreach (object item in Artists)
             {
                 FJH artist = PLH.I(item);

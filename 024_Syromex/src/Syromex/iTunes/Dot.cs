@@ -1400,7 +1400,7 @@ namespace Syromex.iTunes
                 while (size < length)
                 {
                     long position = reader.BaseStream.Position;
-                    INode node = NodeHelper.Parse(reader, length);
+                    INode node = NodeHelper.Parse(reader, length - size);
                     if (node != null)
                     {
                         size += node.Size;

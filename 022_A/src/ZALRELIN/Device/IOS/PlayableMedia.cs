@@ -312,7 +312,7 @@ namespace ZALRELIN.Device.IOS
                 }
                 if (itemComplete != null)
                 {
-                    itemComplete(this, new SyncItemCompletedEventArgs(AsyncState, this, syncResult, 0, errorText, action));
+                    itemComplete(this, new SyncItemCompletedEventArgs(AsyncState, media, syncResult, 0, errorText, action));
                 }
                 base.OnComplete(e);
             }

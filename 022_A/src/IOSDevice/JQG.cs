@@ -575,7 +575,7 @@ namespace IOSDevice
 
                 if (siCompletedHandler != null)
                 {
-                    siCompletedHandler(this, new SyncItemCompletedEventArgs(AsyncState, this, base.VF, 0, base.VF, state));
+                    siCompletedHandler(this, new SyncItemCompletedEventArgs(AsyncState, track, base.VF, 0, base.VF, state));
                 }
                 base.TC(e);
             }

@@ -502,7 +502,7 @@ namespace A
                 // The item callback runs before the base completion.
                 if (this.itemCompleted != null)
                 {
-                    this.itemCompleted(this, new ZALRELIN.Device.SyncItemCompletedEventArgs(base.AsyncState, this, base.VF, 0, base.VF, this.changeKind));
+                    this.itemCompleted(this, new ZALRELIN.Device.SyncItemCompletedEventArgs(base.AsyncState, this.song, base.VF, 0, base.VF, this.changeKind));
                 }
                 base.TC(e);
             }

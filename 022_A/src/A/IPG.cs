@@ -723,7 +723,7 @@ namespace A
             protected override void WC()
             {
                 owner.syncState = ZGK.BB;
-                owner.playlists.ListClear();
+                owner.tracks.ListClear();
                 owner.albums.Clear();
                 owner.artists.Clear();
                 owner.genres.Clear();

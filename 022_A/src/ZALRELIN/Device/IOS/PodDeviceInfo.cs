@@ -94,8 +94,8 @@ namespace ZALRELIN.Device.IOS
         }
         /// <summary>
         /// Calls that arrive within 500 ms of the previous start, or while a load is running, start
-        /// nothing new; they attach their callback to LoadFinish and get back the running task, or
-        /// the last one if none is running.
+        /// nothing new; they get back the running task, or the last one if none is running, and
+        /// their callback goes to LoadFinish, or gets the last result at once if none is running.
         /// </summary>
         public override IAsyncTask Load(SyncCompletedHandler callback, object userState)
         {
@@ -122,9 +122,12 @@ namespace ZALRELIN.Device.IOS
 
             if (callback != null)
             {
-                // Throttled callers are notified together when the current task completes; their
-                // callback is dropped if no task is running.
-                LoadFinish += callback;
+                // Throttled callers are notified together when the current task completes; when
+                // none is running, the callback gets the last task's result at once.
+                if (!loading)
+                    callback(lastLoadTask, new SyncCompletedEventArgs(userState, lastLoadTask.SyncResult, 0, lastLoadTask.ErrorText));
+                else
+                    LoadFinish += callback;
             }
 
             // This is the running task, or the last one started; the first call always starts a

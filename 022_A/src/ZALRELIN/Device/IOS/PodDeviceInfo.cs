@@ -154,9 +154,9 @@ namespace ZALRELIN.Device.IOS
                                   task.ErrorText));
             }
 
-            // Queued callbacks fire at most once; clearing them also lets the next Load start a
-            // fresh task.
-            LoadFinish = null;
+            // Queued callbacks fire at most once; those parked since they were read stay queued
+            // for the next task.
+            LoadFinish -= theEvent;
             // The first callback passed to Load goes to the task itself, not to LoadFinish, so it
             // is not invoked here.
             loading = false;

@@ -1234,7 +1234,7 @@ namespace A
         {
             // TickCount is in milliseconds. For example, a call 300 ms after the last start reuses
             // the current operation even if it has already finished.
-            if (System.Environment.TickCount - lastSyncTick > SyncInterval)
+            if (currentOperation == null || System.Environment.TickCount - lastSyncTick > SyncInterval)
             {
                 if (!syncing)
                 {

@@ -111,7 +111,7 @@ namespace A
             protected override void WC()
             {
                 VMG database = this.playlist.NHB;
-                IWH status = this.playlist.FAB;
+                IWH status = this.item.FAB == IWH.Deleted ? IWH.Deleted : this.playlist.FAB;
                 switch (status)
                 {
                     case IWH.Added:

@@ -653,9 +653,9 @@ namespace A
                             stream.JC(20);
                             // The remove uses the song reference from the original snapshot (JGB),
                             // because the current value may already point to the new song.
-                            bool flag2 = database.ZB(this.playlist.TB, tpg.JGB.Z, stream);
+                            bool flag2 = database.ZB(this.playlist.TB, tpg.JGB.Z, task);
                             stream.JC(60);
-                            bool flag3 = database.YB(this.playlist.TB, tpg.KL, stream);
+                            bool flag3 = database.YB(this.playlist.TB, tpg.KL, task);
                             stream.OC();
                             break;
 

@@ -2370,8 +2370,7 @@ namespace A
             {
                 this.Z();
 
-                // The id passed in is replaced by a freshly drawn one.
-                I = DRG.zb();
+                // The id passed in, as returned by TB, becomes the playlist's id.
                 AB = new WMG(I, Z, string.Empty, System.DateTime.Now, System.DateTime.Now, false, false, false, null, null, TMG.I);
 
                 UMG _new_pl = AB;

@@ -1301,6 +1301,7 @@ namespace A
         /// </summary>
         public bool OB(long I, string Z, string AB, string BB, UJL CB, PMG DB, JKG EB)
         {
+            bool fireComplete = false;
             try
             {
                 VPK.I("开始同步媒体文件: " + Z, UPK.Info);
@@ -1459,12 +1460,14 @@ namespace A
 
                     // The bitmap now belongs to the queued transfer and is disposed when the batch
                     // ends.
+                    fireComplete = true;
                     return QueueTransfer(_media.TB, _media.TB.ToString(), _media.LB, CB, _bitmap, EB);
                 }
             }
             catch (Exception e)
             {
                 VPK.I(string.Format("failed to sync media to device. {0}", e.StackTrace), UPK.Error);
+                fireComplete = true;
 
                 return false;
             }
@@ -1472,7 +1475,7 @@ namespace A
             {
                 this.AB();
 
-                if (EB != null)
+                if (EB != null && fireComplete)
                     EB.OC();
             }
         }

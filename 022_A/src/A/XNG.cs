@@ -2502,6 +2502,9 @@ namespace A
                 return true;
             }
 
+            CB.SC = IHK.Failed;
+            CB.CB = MRG.I(16665);
+            CB.OC();
             return _copied;
         }
 

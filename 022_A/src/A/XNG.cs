@@ -2497,9 +2497,9 @@ namespace A
                     Thread.Sleep(200);
                 }
 
-                CB.SC = IHK.Succeeded;
+                CB.SC = _copied ? IHK.Succeeded : IHK.Failed;
                 CB.OC();
-                return true;
+                return _copied;
             }
 
             CB.SC = IHK.Failed;

@@ -2046,10 +2046,12 @@ namespace A
         {
             long _pl_id = playlist.I;
             bool _ready = false;
+            long[] _member_ids = new long[0];
 
             if (ULG.I(database, _pl_id))
             {
                 int _item_n;
+                _member_ids = SB(_pl_id, PMG.Z);
                 if (database.SB(_pl_id, out _item_n) == 0)
                 {
                     // Tracks are removed from the last index down, so each removal leaves the
@@ -2088,7 +2090,7 @@ namespace A
                         }
                         break;
                     default:
-                        foreach (long _track_id in SB(_pl_id, PMG.Z))
+                        foreach (long _track_id in _member_ids)
                         {
                             ULG.I(database, _pl_id, _track_id);
                         }

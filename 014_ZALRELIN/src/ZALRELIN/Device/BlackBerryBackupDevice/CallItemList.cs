@@ -36,6 +36,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
 					CallItem item = new CallItem(this.owner, record);
 					this.ListAdd(item);
 					item.AcceptChanges();
+					if (item.Id > this.maxId)
+						this.maxId = item.Id;
 				}
 			}
 			else
@@ -44,8 +46,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
 		}
 
 		/// <summary>
-		/// Ids count up from the highest id handed out by this method, starting at 1; ids of loaded
-		/// records are not taken into account.
+		/// Ids count up from the highest id handed out by this method or loaded, starting at 1.
 		/// </summary>
 		public ICallItem Add(string number, DateTime time, TimeSpan duration, CallType calltype)
 		{

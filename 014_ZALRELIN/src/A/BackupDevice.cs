@@ -615,6 +615,8 @@ namespace A
 					AKC item = new AKC(this.folder, record);
 					base.ListAdd(item);
 					item.AU();
+					if (item.TB > this.lastId)
+						this.lastId = item.TB;
 				}
 			}
 			return true;
@@ -623,8 +625,8 @@ namespace A
 		public AZH I(string number, DateTime time, TimeSpan duration, BZH callType)
 		{
 			AKC item = new AKC(this.folder, number, time, duration, callType);
-			// New ids continue from a counter that starts at 0 for each instance. Loaded records
-			// keep the ids stored in the backup.
+			// New ids continue from a counter that starts at 0 for each instance and is raised past
+			// the loaded records, which keep the ids stored in the backup.
 			item.TB = (this.lastId = this.lastId + 1);
 			Add(item);
 			return item;

@@ -91,8 +91,10 @@ namespace ZALRELIN.Device.BlackBerry
         {
             SmsItem msg = new SmsItem(thread);
             // Ids come from a per-list counter that starts at zero, so the first message added
-            // gets 1. Messages loaded from records do not advance it, so an added message can
-            // reuse an id already present in the list.
+            // gets 1. It is first raised past the messages already in the list, so an added
+            // message does not reuse one of their ids.
+            foreach (SmsItem item in this)
+                maxId = Math.Max(maxId, item.Id);
             msg.Id = ++maxId;
             Add(msg);
             return msg;

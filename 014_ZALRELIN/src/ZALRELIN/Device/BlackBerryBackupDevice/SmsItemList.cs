@@ -70,10 +70,15 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 		}
 		#region Add
 		/// <summary>
-		/// Ids come from this list's own counter, starting at 1 for each thread.
+		/// Ids come from this list's own counter, starting at 1 for each thread and kept above the
+		/// ids of the messages already in the list.
 		/// </summary>
 		public SmsItem Add() {
 			SmsItem item = new SmsItem(thread);
+			foreach (SmsItem each in this) {
+				if (each.Id > maxId)
+					maxId = each.Id;
+			}
 			item.Id = ++maxId;
 			this.Add(item);
 			return item;

@@ -99,9 +99,9 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
 
 		public new Version OSVersionCode
 		{
-			// The base stores the code as a string, so each read parses a new Version; a null or
-			// malformed stored string makes this getter throw.
-			get { return new Version(base.OSVersionCode); }
+			// The base stores the code as a string, so each read parses a new Version; an unset
+			// code reads as an empty Version, and a malformed stored string makes this getter throw.
+			get { return string.IsNullOrEmpty(base.OSVersionCode) ? new Version() : new Version(base.OSVersionCode); }
 			// Only major and minor are kept, so setting 4.1.2 reads back as 4.1; a version with
 			// fewer than two components throws here.
 			set { base.OSVersionCode = value.ToString(2); }

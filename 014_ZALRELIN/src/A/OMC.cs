@@ -249,6 +249,10 @@ namespace A
   {
    get
    {
+    if (string.IsNullOrEmpty(OSVersionCode))
+    {
+     return new Version();
+    }
     return new Version(OSVersionCode);
    }
    // Only major and minor are kept, so 4.6.1 is stored as "4.6"; a null value throws.

@@ -937,7 +937,7 @@ namespace A
         {
             this.BT.I = record.I;
             this.BT.au = record.CB;
-            this.BT.AB = Path.GetExtension(record.AB).TrimStart(new char[]
+            this.BT.AB = (Path.GetExtension(record.AB) ?? string.Empty).TrimStart(new char[]
 			{
 				'.'
 			});

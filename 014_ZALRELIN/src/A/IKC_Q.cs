@@ -497,12 +497,11 @@ namespace A
         }
 
         /// <summary>
-        /// Location starts as an empty string, so lookups by location on a new album compare
-        /// against "".
+        /// Location is the album's path, so lookups by location find the album.
         /// </summary>
         internal LKC(BKC source, int id, string path, EYH category, QXH flags)
         {
-            this.location = System.String.Empty;
+            this.location = path;
             this.source = source;
             this.items = new MKC(this);
             ((FTB)this.items).OHB += new MWH(this.OnItemsChanged);

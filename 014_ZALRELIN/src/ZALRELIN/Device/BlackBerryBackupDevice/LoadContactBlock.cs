@@ -455,6 +455,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
             catch (Exception ex)
             {
                 Trace.WriteLine("Parse BBB Contact error:" + ex.Message);
+                contact = null;
                 return start;
             }
 

@@ -351,6 +351,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                 List<T> loadall = new List<T>();
                 string typeName = typeof(T).Name;
                 Trace.WriteLine("Start to Parse BBB");
+                IList<InnerSMSRecord> smss = new List<InnerSMSRecord>();
                 // Each record starts with a 2-byte type and a 4-byte length; the loop stops when
                 // 14 or fewer bytes remain.
                 for (int parseIndex = parseStart; parseIndex < parseDatas.Length - 1 && (parseDatas.Length - parseIndex - 1) > 13; )
@@ -498,7 +499,6 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                                         //move to next
                                         interVerse += length;
                                         databaseName = databaseNameSms;
-                                        IList<InnerSMSRecord> smss = new List<InnerSMSRecord>();
                                         BaseLoadBlock<InnerSMSRecord> loadSMS = new SMSLoadBlock<InnerSMSRecord>(databaseName);
                                         loadSMS.ParseBlock(datas, 0);
                                         if (loadSMS.Data != null)
@@ -506,74 +506,6 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                                             if (!string.IsNullOrEmpty(loadSMS.Data.Record.Content))
                                             {
                                                 smss.Add(loadSMS.Data);
-                                            }
-                                        }
-                                        if (smss.Count > 0)
-                                        {
-                                            // Each record yields at most one message, so every
-                                            // thread built here holds a single message and threads
-                                            // are not merged across records.
-                                            Dictionary<long, MsgThreadRecord> threadMap = new Dictionary<long, MsgThreadRecord>();
-                                            Dictionary<MsgThreadRecord, List<MsgItemRecord>> threadList = new Dictionary<MsgThreadRecord, List<MsgItemRecord>>();
-                                            foreach (var sms in smss)
-                                            {
-                                                if (threadMap.ContainsKey(sms.SessionId))
-                                                {
-                                                    threadList[threadMap[sms.SessionId]].Add(sms.Record);
-                                                }
-                                                else
-                                                {
-                                                    MsgThreadRecord thread = new MsgThreadRecord();
-                                                    threadMap.Add(sms.SessionId, thread);
-                                                    threadList.Add(thread, new List<MsgItemRecord>() { sms.Record });
-                                                }
-                                            }
-                                            int threadIndex = 1;
-                                            try
-                                            {
-                                                foreach (var msgitems in threadList)
-                                                {
-                                                    List<string> numbers = new List<string>();
-                                                    List<MsgItemRecord> records = new List<MsgItemRecord>();
-                                                    foreach (var each in msgitems.Value)
-                                                    {
-                                                        if (!string.IsNullOrEmpty(each.Number))
-                                                        {
-                                                            // A message to several numbers becomes one item per
-                                                            // number, so Items can outnumber MessageCount.
-                                                            foreach (var num in each.Number.Split(new char[] { ',' }))
-                                                            {
-                                                                if (!numbers.Contains(num))
-                                                                {
-                                                                    numbers.Add(num);
-                                                                }
-                                                                records.Add(ConstructMsgRecord(each,num));
-                                                            }
-                                                        }
-                                                        else
-                                                        {
-                                                            // Messages with no number are filed under this fixed
-                                                            // label.
-                                                            string num = "BlackBerry";
-                                                            numbers.Add(num);
-                                                            records.Add(ConstructMsgRecord(each, num));
-                                                        }
-                                                    }
-                                                    //MsgThreadRecord
-                                                    msgitems.Key.MessageCount = msgitems.Value.Count;
-                                                    msgitems.Key.Numbers = numbers.ToArray();
-                                                    // Thread ids restart at 1 for every record, so ids
-                                                    // repeat across threads.
-                                                    msgitems.Key.Id = threadIndex++;
-                                                    msgitems.Key.Items = records.ToArray();
-                                                    msgitems.Key.AllRead = true;
-                                                    msgitems.Key.UnReadCount = 0;
-                                                    loadall.Add(msgitems.Key as T);
-                                                }
-                                            }
-                                            catch (Exception e)
-                                            {
-                                                Trace.WriteLine(e);
                                             }
                                         }
                                     }
@@ -630,6 +562,70 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                         }
                     }
                     parseIndex += interVerse;
+                }
+                if (smss.Count > 0)
+                {
+                    // The messages of the whole walk are grouped into threads by their session.
+                    Dictionary<long, MsgThreadRecord> threadMap = new Dictionary<long, MsgThreadRecord>();
+                    Dictionary<MsgThreadRecord, List<MsgItemRecord>> threadList = new Dictionary<MsgThreadRecord, List<MsgItemRecord>>();
+                    foreach (var sms in smss)
+                    {
+                        if (threadMap.ContainsKey(sms.SessionId))
+                        {
+                            threadList[threadMap[sms.SessionId]].Add(sms.Record);
+                        }
+                        else
+                        {
+                            MsgThreadRecord thread = new MsgThreadRecord();
+                            threadMap.Add(sms.SessionId, thread);
+                            threadList.Add(thread, new List<MsgItemRecord>() { sms.Record });
+                        }
+                    }
+                    int threadIndex = 1;
+                    try
+                    {
+                        foreach (var msgitems in threadList)
+                        {
+                            List<string> numbers = new List<string>();
+                            List<MsgItemRecord> records = new List<MsgItemRecord>();
+                            foreach (var each in msgitems.Value)
+                            {
+                                if (!string.IsNullOrEmpty(each.Number))
+                                {
+                                    // A message to several numbers becomes one item per
+                                    // number, so Items can outnumber MessageCount.
+                                    foreach (var num in each.Number.Split(new char[] { ',' }))
+                                    {
+                                        if (!numbers.Contains(num))
+                                        {
+                                            numbers.Add(num);
+                                        }
+                                        records.Add(ConstructMsgRecord(each,num));
+                                    }
+                                }
+                                else
+                                {
+                                    // Messages with no number are filed under this fixed
+                                    // label.
+                                    string num = "BlackBerry";
+                                    numbers.Add(num);
+                                    records.Add(ConstructMsgRecord(each, num));
+                                }
+                            }
+                            //MsgThreadRecord
+                            msgitems.Key.MessageCount = msgitems.Value.Count;
+                            msgitems.Key.Numbers = numbers.ToArray();
+                            msgitems.Key.Id = threadIndex++;
+                            msgitems.Key.Items = records.ToArray();
+                            msgitems.Key.AllRead = true;
+                            msgitems.Key.UnReadCount = 0;
+                            loadall.Add(msgitems.Key as T);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Trace.WriteLine(e);
+                    }
                 }
                 // After a contact load the manager's groups are rebuilt from every group seen so
                 // far, and AcceptChanges marks them unmodified.

@@ -369,9 +369,9 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                                 string databaseNameCalllog2 = "Phone History";
                                 if (type >= 0)
                                 {
-                                    // Call logs are only taken when a call-log name sits past
-                                    // index 0; a database at index 0 is never parsed here.
-                                    if (databaseNames.IndexOf(databaseNameCalllog) > 0 || databaseNames.IndexOf(databaseNameCalllog2) > 0)
+                                    // Call logs are only taken when a call-log database is
+                                    // listed, at any index.
+                                    if (databaseNames.IndexOf(databaseNameCalllog) >= 0 || databaseNames.IndexOf(databaseNameCalllog2) >= 0)
                                     {
                                         shouldBreak = true;
                                         int length = BitConverter.ToInt32(parseDatas, parseIndex + interVerse);

@@ -62,5 +62,22 @@ namespace Tests.Part003
             list.RejectChanges();
             Assert.Equal(0, list.Count);
         }
+
+        [Fact]
+        public void AssigningThroughTheIndexerAddsTheNewRowAndDeletesTheOldOne()
+        {
+            var list = new DataItemList<Item, IDataItem>();
+            var old = new Item();
+            list.Add(old);
+            list.AcceptChanges();
+
+            var replacement = new Item();
+            list[0] = replacement;
+            Assert.Equal(DataItemState.Added, replacement.ItemState);
+            Assert.Equal(DataItemState.Deleted, old.ItemState);
+            list.AcceptChanges();
+            Assert.Equal(1, list.Count);
+            Assert.Same(replacement, list[0]);
+        }
     }
 }

@@ -19,14 +19,14 @@ namespace Tests.Part014
     /// </summary>
     static class Bbb
     {
-        static byte[] Field(byte type, byte[] data)
+        public static byte[] Field(byte type, byte[] data)
         {
             var b = new List<byte>(BitConverter.GetBytes((short)data.Length)) { type };
             b.AddRange(data);
             return b.ToArray();
         }
 
-        static byte[] Text(string s) { return Encoding.UTF8.GetBytes(s); }
+        public static byte[] Text(string s) { return Encoding.UTF8.GetBytes(s); }
 
         static byte[] Record(short database, params byte[][] fields)
         {
@@ -48,12 +48,18 @@ namespace Tests.Part014
             return Record(database, Field(1, new byte[1]), Field(2, new byte[1]), Field(3, new byte[1]), Field(10, own));
         }
 
+        /// <summary>A contact with the own fields given.</summary>
+        public static byte[] Contact(short database, params byte[][] own)
+        {
+            return Record(database, Field(1, new byte[1]), Field(2, new byte[1]), Field(3, new byte[1]), Field(10, own.SelectMany(f => f).ToArray()));
+        }
+
         /// <summary>A leading block of flags (byte 0: incoming), then number, session and text.</summary>
-        public static byte[] Sms(short database, string number, long session, string text, bool incoming)
+        public static byte[] Sms(short database, string number, long session, string text, bool incoming, params byte[][] more)
         {
             var head = new byte[40];
             head[0] = (byte)(incoming ? 1 : 0);
-            return Record(database, Field(0x0b, head), Field(0x02, Text(number)), Field(0x11, BitConverter.GetBytes(session)), Field(0x04, Text(text)));
+            return Record(database, new[] { Field(0x0b, head), Field(0x02, Text(number)), Field(0x11, BitConverter.GetBytes(session)), Field(0x04, Text(text)) }.Concat(more).ToArray());
         }
 
         public static byte[] Call(short database, string number, byte status)
@@ -133,6 +139,17 @@ namespace Tests.Part014
         }
 
         [Fact]
+        public void ANewGroupGetsAnIdAboveTheGroupsOfTheLoadedContacts()
+        {
+            var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
+                Bbb.Contact(0, Bbb.Field(32, Bbb.Text("Ann")), Bbb.Field(0x3b, Bbb.Text("Friends")))));
+            IContactManager manager = file.Device.ContactManager;
+            Assert.True(manager.Load(null, null).WaitDone());
+            IContactGroup added = manager.Groups.Add("New");
+            Assert.Same(added, manager.Groups.Find(added.Id));
+        }
+
+        [Fact]
         public void TheBackupsOfTheFolderTheUserGaveAreListed()
         {
             string backup = Bbb.Write(dir, false, Databases);
@@ -150,6 +167,17 @@ namespace Tests.Part014
         }
 
         [Fact]
+        public void ANewThreadGetsAnIdAboveTheLoadedThreads()
+        {
+            var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
+                Bbb.Sms(1, "555", 7, "hi", true), Bbb.Sms(1, "777", 9, "later", true)));
+            ISmsThreadList threads = file.Device.SmsManager.Threads;
+            Assert.True(threads.Load(null, null).WaitDone());
+            ISmsThread added = threads.Add(0, new[] { "999" }, DateTime.Now);
+            Assert.Same(added, threads.Find(added.Id));
+        }
+
+        [Fact]
         public void AnEncryptedBackupIsReportedAndGivesNoData()
         {
             var file = new BackupFileInfo(Bbb.Write(dir, true, Databases, Bbb.Contact(0, "Ann", "555")));
@@ -160,6 +188,19 @@ namespace Tests.Part014
         }
 
         [Fact]
+        public void AContactWhoseParseFailsIsLeftOutAndTheOthersLoad()
+        {
+            // Bob's company (0xa1) is empty, so it lacks the byte that tells its encoding.
+            var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
+                Bbb.Contact(0, "Ann", "555"),
+                Bbb.Contact(0, Bbb.Field(32, Bbb.Text("Bob")), Bbb.Field(0xa1, new byte[0]), Bbb.Field(8, Bbb.Text("666"))),
+                Bbb.Contact(0, "Cid", "777")));
+            IContactList contacts = file.Device.ContactManager.Contacts;
+            Load(contacts);
+            Assert.Equal(new[] { "Ann", "Cid" }, contacts.Select(c => c.GivenName).ToArray());
+        }
+
+        [Fact]
         public void CallStatesOfTheCallLogDatabase()
         {
             var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
@@ -167,6 +208,18 @@ namespace Tests.Part014
             ICallItemList calls = file.Device.CallManager.CallLog;
             Load(calls);
             Assert.Equal(new[] { CallType.Missed, CallType.Outgoing, CallType.Receiver }, calls.Select(c => c.CallType).ToArray());
+        }
+
+        [Fact]
+        public void AMessageWhoseLastFieldIsEmptyKeepsItsOneNumber()
+        {
+            var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
+                Bbb.Sms(1, "888", 11, "x", true, Bbb.Field(0x05, new byte[0]))));
+            ISmsThreadList threads = file.Device.SmsManager.Threads;
+            Assert.True(threads.Load(null, null).WaitDone());
+            ISmsThread thread = threads.Single();
+            Assert.Equal(new[] { "888" }, thread.Numbers);
+            Assert.Equal(1, thread.Items.Count);
         }
     }
 }

@@ -79,5 +79,25 @@ namespace Tests.Part021
             Assert.False(device.FileService.GetFile("/none", local, null, null).WaitDone());
             Assert.False(File.Exists(local));
         }
+
+        [Fact]
+        public void ForcedPhotoDatabaseReloadDropsTheEarlierLog()
+        {
+            string dir = Path.Combine(ZALRELIN.Configuration.BaseConfig.Instance.WorkingDirectory.iOSCachePath, IPhonePeerCollection.Udid, "Photo");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Photos.sqlite-wal"), "old log");
+            peer.Files["/PhotoData/Photos.sqlite"] = Encoding.ASCII.GetBytes("new database");
+            try
+            {
+                Assert.True(new CameraDBLoadTask(device, true, null, null).Run());
+                Assert.Equal("new database", File.ReadAllText(Path.Combine(dir, "Photos.sqlite")));
+                Assert.False(File.Exists(Path.Combine(dir, "Photos.sqlite-wal")));
+            }
+            finally
+            {
+                peer.Files.Remove("/PhotoData/Photos.sqlite");
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

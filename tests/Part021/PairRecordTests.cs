@@ -58,5 +58,14 @@ namespace Tests.Part021
             PairRecordData record = new PairRecordData(Encoding.ASCII.GetBytes("not a plist"), false);
             Assert.False(record.CheckValidate());
         }
+
+        [Fact]
+        public void RecordWithoutItsRootKeyIsInvalid()
+        {
+            PairRecordData record = new PairRecordData();
+            record.HostID = "HOST";
+            record.Generate(DevicePublicKeyPem());
+            Assert.False(new PairRecordData(record.ToPList(false), true).CheckValidate());
+        }
     }
 }

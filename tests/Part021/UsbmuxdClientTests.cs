@@ -83,6 +83,52 @@ namespace Tests.Part021
         }
 
         [Fact]
+        public void BadVersionRetriesInBinaryFraming()
+        {
+            USBMuxdClient.ProtocolVersion = 1;
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient peer = listener.AcceptTcpClient())
+                    using (NetworkStream stream = peer.GetStream())
+                    {
+                        // BADVERSION to the property list request, OK to the binary one
+                        foreach (int code in new[] { 6, 0 })
+                        {
+                            byte[] header = ReadFull(stream, 16);
+                            ReadFull(stream, BitConverter.ToInt32(header, 0) - 16);
+                            stream.Write(BitConverter.GetBytes(20), 0, 4);
+                            stream.Write(header, 4, 4);
+                            stream.Write(BitConverter.GetBytes((int)usbmuxd_msgtype.RESULT), 0, 4);
+                            stream.Write(header, 12, 4);
+                            stream.Write(BitConverter.GetBytes(code), 0, 4);
+                        }
+                        Thread.Sleep(200);
+                    }
+                }
+                catch (Exception)
+                {
+                    // the test ended first
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                using (USBMuxdClient client = new USBMuxdClient(new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port), 5000))
+                {
+                    Assert.Equal(usbmuxd_result.OK, client.Connect(3, 1234));
+                    Assert.True(client.Connected);
+                    Assert.Equal(0, USBMuxdClient.ProtocolVersion);
+                }
+            }
+            finally
+            {
+                USBMuxdClient.ProtocolVersion = 1;
+            }
+        }
+
+        [Fact]
         public void NoDaemonMeansNotConnect()
         {
             listener.Start();

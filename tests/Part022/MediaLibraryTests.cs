@@ -180,5 +180,51 @@ namespace Tests.Part022
             Assert.True(SpinWait.SpinUntil(() => db.Log.Count(l => l == "perform") == db.Log.Count(l => l == "suspend"), 5000));
             Assert.Equal(new[] { "upload -1 song.mp3 5", "delete 11" }, db.Log.Where(l => l != "suspend" && l != "perform"));
         }
+
+        [Fact]
+        public void ClearAllEmptiesTheTrackList()
+        {
+            TestMediaDB db;
+            IOSMediaManager manager = NewManager(out db);
+            Assert.Equal(SyncResult.Success, Wait(done => manager.Load(done, null)));
+
+            Assert.Equal(SyncResult.Success, Wait(done => manager.ClearAll(done, null)));
+
+            Assert.Empty(db.Medias);
+            Assert.Equal(0, ((PlayableMediaList)manager.Medias).Count);
+        }
+
+        [Fact]
+        public void AnEditedVideoIsWrittenInsideOneDatabaseWriteAndReportedAsUpdated()
+        {
+            var device = new TestDevice();
+            TestMediaDB db = device.DB;
+            db.Medias.Add(new Media { Id = 12, Name = "Clip", Path = "/a/clip.m4v", Category = MediaDBCategoryType.Movie, MediaType = MediaDBType.Video });
+            var movies = new IOSMovieManager(new PodDevice(new TestConnection(), device));
+            Assert.Equal(SyncResult.Success, Wait(done => movies.Load(done, null)));
+
+            Movie movie = (Movie)movies.Folders[0].Items[0];
+            movie.BeginEdit();
+            movie.Title = "Renamed";
+            movie.EndEdit();
+            SyncItemCompletedEventArgs args = null;
+            movie.Save((sender, e) => args = (SyncItemCompletedEventArgs)e, null);
+
+            Assert.True(SpinWait.SpinUntil(() => args != null, 5000));
+            Assert.Same(movie, args.SyncObject);
+            Assert.Equal(SyncItemAction.Update, args.Action);
+            Assert.True(SpinWait.SpinUntil(() => db.Log.Count(l => l == "perform") == db.Log.Count(l => l == "suspend"), 5000));
+            Assert.Equal(new[] { "edit 12" }, db.Log.Where(l => l != "suspend" && l != "perform"));
+        }
+
+        [Fact]
+        public void ADeviceInfoLoadAskedForRightAfterTheLastOneEndedStillReportsBack()
+        {
+            PodDeviceInfo info = new PodDevice(new TestConnection(), new TestDevice()).DeviceInfo;
+            Wait(done => info.Load(done, null));
+
+            // Within the refresh gap no new load starts; the caller still gets the last result.
+            Wait(done => info.Load(done, null));
+        }
     }
 }

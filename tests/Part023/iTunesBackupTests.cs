@@ -143,6 +143,15 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void OneThreadIsReadByItsChatRow()
+        {
+            var sms = new SMSDB(WriteSmsDB(), new Version(6, 1), new object(), "udid");
+            SmsDBThread thread = sms.GetThread(1, null, SmsDBServiceType.SMS);
+            Assert.NotNull(thread);
+            Assert.Equal(2, thread.messageCount);
+        }
+
+        [Fact]
         public void PicturePlaceholderTakesTheAttachmentFileOfTheBackup()
         {
             var sms = new SMSDB(WriteSmsDB(), new Version(6, 1), new object(), "udid");
@@ -163,6 +172,31 @@ namespace Tests.Part023
             {
                 Assert.Equal(3, s.Length);
             }
+        }
+
+        [Fact]
+        public void AttachmentMadeByHandIsReadFromThePathItIsGiven()
+        {
+            string file = Path.Combine(dir, "p.jpg");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            var attachment = new ZALRELIN.Device.iTunesBackupDevice.Attachment(null, "p", "p.jpg", null, MediaType.Unknown);
+            Assert.Equal(0, attachment.Size);
+            attachment.Path = file;
+            Assert.Equal(file, attachment.Path);
+            Assert.Equal(3, attachment.Size);
+        }
+
+        [Fact]
+        public void TaskWhoseWorkThrowsCompletesAsFailed()
+        {
+            SyncCompletedEventArgs done = null;
+            var task = new AsyncExecuteTask(null, null, (sender, e) => done = e);
+            task.Executing += (sender, e) => { throw new InvalidOperationException("no database"); };
+            task.Execute();
+            Assert.True(task.IsCompleted);
+            Assert.False(task.WaitDone());
+            Assert.Equal(SyncResult.Failed, done.Result);
+            Assert.Equal("no database", done.ErrorText);
         }
 
         [Fact]
@@ -251,11 +285,35 @@ namespace Tests.Part023
             Assert.Equal("555-010-2345", ann.PhoneNumbers[0].Value);
             Assert.Equal(1, ann.Groups.Count);
             Assert.Equal("Friends", device.ContactManager.Groups[0].Name);
+            Assert.True(device.ContactManager.Accounts[0].CanAdd);
 
             ISmsThreadList threads = device.SmsManager.Threads;
             Assert.True(((IMobileReadSync)threads).Load(null, null).WaitDone());
             Assert.Equal(1, threads.Count);
             Assert.Equal(2, threads[0].Items.Count);
+        }
+
+        [Fact]
+        public void CallsOfTheIOS8CallDatabaseKeepTheirDirection()
+        {
+            WriteBackup();
+            using (var db = new SqliteHelper(Path.Combine(dir, "5a4935c78a5255723f707230a451d79c540d2741")))
+            {
+                db.ExecuteNonQuery(new[] {
+                    "create table ZCALLRECORD (Z_PK integer primary key, ZCALLTYPE int, ZORIGINATED int, ZDATE timestamp, ZDURATION float, ZADDRESS text)",
+                    "insert into ZCALLRECORD values (1, 1, 1, 400000000, 60, '555-010-2345')",
+                    "insert into ZCALLRECORD values (2, 1, 0, 400000100, 30, '555-010-2346')",
+                });
+            }
+            var info = new BackupDiretoryInfo(dir);
+            Assert.True(info.ParseBackupInfo());
+            IMobileDevice device = info.Device;
+            Assert.True(device.Connect());
+            ICallItemList calls = device.CallManager.CallLog;
+            Assert.True(((IMobileReadSync)calls).Load(null, null).WaitDone());
+            Assert.Equal(2, calls.Count);
+            Assert.Equal(CallType.CALLOUT_CONNECTED, calls[0].CallType);
+            Assert.Equal(CallType.CALLIN_ACCEPTED, calls[1].CallType);
         }
 
         [Fact]
@@ -274,7 +332,9 @@ namespace Tests.Part023
             Assert.True(info.IsEncryption);
 
             File.Delete(Path.Combine(dir, "Manifest.mbdb"));
-            Assert.False(new BackupDiretoryInfo(dir).ParseBackupInfo());
+            info = new BackupDiretoryInfo(dir);
+            Assert.False(info.ParseBackupInfo());
+            Assert.False(info.ParseBackupInfo());
         }
     }
 }

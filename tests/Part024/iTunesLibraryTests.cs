@@ -7,8 +7,6 @@ using Xunit;
 
 namespace Tests.Part024
 {
-    // iTunesLibrary reads through one static reader, so every test that loads a library stays in
-    // this one class (xunit runs a class's tests one after another).
     public class iTunesLibraryTests
     {
         // A library like iTunes writes it: an "hdfm" root whose header holds the version and the
@@ -181,6 +179,22 @@ namespace Tests.Part024
             Assert.Equal("zzzz-raw", Encoding.ASCII.GetString(((UnknownNode)parsed.Children[0]).Data));
             Assert.Equal(written.Length, parsed.Size);
 
+            // An unknown record after a known one keeps to what is left of its container.
+            var section = new NodeContainer("hdsm", new byte[4]);
+            var track = new NodeContainer("htim", new byte[12]);
+            track.Children.Add(new Node("htlm", new byte[4]));
+            track.Children.Add(new UnknownNode(Encoding.ASCII.GetBytes("zzzz-raw")));
+            section.Children.Add(track);
+            section.Children.Add(new Node("hplm", new byte[4]));
+            bytes = new MemoryStream();
+            writer = new EndianAwareBinaryWriter(bytes, Endian.Big);
+            NodeHelper.Write(writer, section);
+            written = bytes.ToArray();
+            reader = new EndianAwareBinaryReader(new MemoryStream(written), Endian.Big);
+            parsed = (NodeContainer)NodeHelper.Parse(reader, written.Length);
+            Assert.Equal("zzzz-raw", Encoding.ASCII.GetString(((UnknownNode)((NodeContainer)parsed.Children[0]).Children[1]).Data));
+            Assert.Equal("hplm", ((Node)parsed.Children[1]).Signature);
+
             // A leaf whose length is shorter than its own signature and length field.
             byte[] bad = { (byte)'h', (byte)'t', (byte)'l', (byte)'m', 0, 0, 0, 4 };
             reader = new EndianAwareBinaryReader(new MemoryStream(bad), Endian.Big);
@@ -195,10 +209,11 @@ namespace Tests.Part024
             Assert.Equal(Encoding.BigEndianUnicode.GetBytes("Jazz"), big.GetBytesValue().Tail(16));
             Assert.Equal(Encoding.Unicode.GetBytes("Jazz"), little.GetBytesValue().Tail(16));
 
-            // Windows-1252 text is stored as little-endian UTF-16 under the Unicode id.
+            // Windows-1252 text is stored as UTF-16 under the Unicode id, in the property's byte order.
             var latin = new Property(HohmKind.Genre, PropertyEncoding.Windows1252, "Café", Endian.Little);
             Assert.Equal((int)PropertyEncoding.Unicode, EndianAwareBinaryReader.ReadInt32(latin.GetBytesValue(), 0, Endian.Little));
             Assert.Equal("Café", latin.GetStringValue());
+            Assert.Equal("Café", new Property(HohmKind.Genre, PropertyEncoding.Windows1252, "Café", Endian.Big).GetStringValue());
         }
     }
 

@@ -68,8 +68,7 @@ namespace A
             BT.Time = LKL.I(time);
 
             // A looked-up contact is used only when no contactName was given and the number is
-            // non-empty. The looked-up id and name go into locals only and are never written to
-            // the record.
+            // non-empty. The resulting name is written to the record as its display name.
             string name = contactName;
             if (string.IsNullOrEmpty(name))
             {
@@ -83,6 +82,8 @@ namespace A
                     }
                 }
             }
+
+            BT.DisplayName = name;
 
             // Always a one-element array, even when number is null or empty.
             BT.Numbers = new string[] { number };

@@ -117,11 +117,12 @@ namespace A
 				}
 			}
 
-			// Addresses with a null Street are dropped in the same way. IM addresses, SIPs and all
-			// other lists keep every entry.
+			// Addresses with every address field null are dropped in the same way. IM addresses,
+			// SIPs and all other lists keep every entry.
 			if (record.Addresses != null) {
 				foreach (ContactRecord.AddressPropertyRecord addressRecord in record.Addresses) {
-					if (addressRecord.Street != null) {
+					if (addressRecord.Street != null || addressRecord.City != null || addressRecord.PostalCode != null || addressRecord.Province != null
+						|| addressRecord.Country != null || addressRecord.Address != null || addressRecord.POBox != null || addressRecord.ExtendedData != null) {
 						CLL address = addresses.I();
 						address.BT = addressRecord;
 					}

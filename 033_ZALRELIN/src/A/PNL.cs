@@ -180,12 +180,11 @@ namespace A
         }
 
         /// <summary>
-        /// Each read also increments the counter, so two reads in a row never return the same
-        /// value.
+        /// Reading does not change the counter; only a load increments it.
         /// </summary>
         public int SyncVersion
         {
-            get { return syncVersion++; }
+            get { return syncVersion; }
         }
 
         #endregion

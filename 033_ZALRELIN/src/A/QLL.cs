@@ -44,6 +44,10 @@ namespace A
 							base.ListAdd(contact);
 							// AU runs after the contact is added to the list.
 							contact.AU();
+							if (((RBI)contact).TB > lastId)
+							{
+								lastId = ((RBI)contact).TB;
+							}
 							index++;
 						}
 					}
@@ -63,8 +67,8 @@ namespace A
 		}
 
 		/// <summary>
-		/// Ids come from a per-instance counter starting at 1. They do not account for ids already
-		/// present in loaded records, so duplicates are possible.
+		/// Ids come from a per-instance counter starting at 1 that is raised to the highest id of
+		/// the loaded records.
 		/// </summary>
 		public PLL I()
 		{

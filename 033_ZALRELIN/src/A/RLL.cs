@@ -34,6 +34,10 @@ namespace A
 					SLL group = new SLL(owner, record);
 					base.ListAdd(group);
 					group.AU();
+					if (group.TB > lastId)
+					{
+						lastId = group.TB;
+					}
 					index++;
 				}
 			}
@@ -46,7 +50,7 @@ namespace A
 		}
 
 		/// <summary>
-		/// The first group created gets id 1. The counter ignores ids of loaded groups.
+		/// The first group created gets id 1. The counter continues past ids of loaded groups.
 		/// </summary>
 		public BAI I()
 		{

@@ -105,9 +105,13 @@ namespace A
                     }
                 }
 
-                album = new UNL(owner, path, category);
-                Add(album);
-                base.AcceptChanges();
+                album = OD(path) as UNL;
+                if (album == null)
+                {
+                    album = new UNL(owner, path, category);
+                    Add(album);
+                    base.AcceptChanges();
+                }
             }
 
             return album;

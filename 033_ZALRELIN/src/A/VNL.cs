@@ -33,8 +33,8 @@ namespace A
             fileName = YNL.VC(fileName, '_');
 
             XNL item = new XNL(album, null, string.Empty);
-            // The item is created with no file, so reading KB returns null. ContainsFileName
-            // therefore never matches such items, and only file-backed names act as taken.
+            // The item is created with no file, so reading KB returns null. Its name is kept in
+            // the record, which ContainsFileName reads, so such names act as taken too.
             item.KB = GetUniqueName(fileName);
             Add(item);
 
@@ -61,7 +61,7 @@ namespace A
             foreach (XNL item in this)
             {
                 // The comparison is ordinal and case-sensitive.
-                if (string.Equals(item.KB, name) == true)
+                if (string.Equals(item.BT.Z, name) == true)
                 {
                     return true;
                 }

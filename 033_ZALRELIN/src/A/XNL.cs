@@ -53,8 +53,8 @@ namespace A
         #endregion
 
         /// <summary>
-        /// Status Z deletes the device file and then accepts changes. The delete result is not
-        /// checked, and a null file would throw here.
+        /// Status Z deletes the device file and then accepts changes, only when the delete
+        /// succeeds or there is no device file; a failed delete fails the task.
         /// </summary>
         protected virtual bool TU(ITK task, object state)
         {
@@ -63,10 +63,13 @@ namespace A
             switch (status)
             {
                 case IWH.Z:
-                    bool deleted = file.I();
-                    AU();
+                    bool deleted = file == null || file.I();
+                    if (deleted)
+                    {
+                        AU();
+                    }
 
-                    break;
+                    return deleted;
             }
 
             return true;
@@ -106,15 +109,14 @@ namespace A
         }
 
         /// <summary>
-        /// With bufferSize 0, the buffer is empty and each Read asks for 0 bytes, so the loop exits
-        /// after its first pass.
+        /// Copies in chunks of bufferSize × 2 bytes until Read returns 0.
         /// </summary>
         private bool WriteThumbnail(ITK task, object state)
         {
             bool result = false;
             YIL target = (YIL)state;
 
-            uint bufferSize = 0;
+            uint bufferSize = 271360;
 
             Stream source = JQL.I;
             if (source != null)
@@ -415,13 +417,17 @@ namespace A
         }
 
         /// <summary>
-        /// Unlike its neighbours, this does not check file for null and throws when there is no
-        /// file.
+        /// Without a file, the extension stored in the record is returned.
         /// </summary>
         public string MB
         {
             get
             {
+                if (file == null)
+                {
+                    return BT.AB;
+                }
+
                 if (string.IsNullOrEmpty(((BZD)file).BB) == false)
                 {
                     return Path.GetExtension(((BZD)file).BB).Replace('.', ' ').TrimStart();

@@ -95,7 +95,7 @@ namespace WinPhoneBackupDevice.Phone.Device {
 			// Before the storage has synced, the connection root path is not used and the first
 			// item of the file system stands in as the root.
 			if (_ParentStorage.ParentDevice.SourceConnection.SyncState != ZALRELIN.Device.SyncStateType.Synced) {
-				RootPath = string.Concat(_ParentStorage.ParentDevice.VirtualFileSystem.Item[0].FullName, "/");
+				RootPath = _ParentStorage.ParentDevice.VirtualFileSystem.Item[0].FullName;
 			} else {
 				RootPath = _ParentStorage.ParentDevice.SourceConnection.RootPath;
 			}
@@ -243,13 +243,16 @@ namespace WinPhoneBackupDevice.Phone.Device {
 		}
 		/// <summary>
 		/// Commits the file only for write or overwrite tasks; every other task type does nothing.
-		/// The result is true either way.
+		/// The result is false only when the commit fails.
 		/// </summary>
 		protected virtual bool InnerSend(WMAsyncTask Task, object Data) {
 			WUT.TaskDataType DataType = base.DataType;
 			if ((DataType == WUT.TaskDataType.Write) || (DataType == WUT.TaskDataType.Overwrite)) {
 				// We are writing
 				bool B = _VirtualItem.Commit();
+				if (!B) {
+					return false;
+				}
 				ClearChangedFlag();
 			}
 

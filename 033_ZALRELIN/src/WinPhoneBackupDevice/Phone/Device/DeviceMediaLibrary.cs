@@ -465,14 +465,15 @@ namespace WinPhoneBackupDevice.Phone.Device {
 			return null;
 		}
 		/// <summary>
-		/// Searches from the end and removes only the last match. Removal does not mark the
-		/// playlist modified.
+		/// Searches from the end and removes only the last match. Removal marks the owning
+		/// playlist modified, so the next send saves it.
 		/// </summary>
 		public bool RemoveKey(object Key) {
 			for (int Index = base.Count - 1; Index >= 0; Index--) {
 				WMD.OCI Item = base[Index];
 				if (((WMD.VBI) Item).Key.Equals(Key)) {
 					base.RemoveAt(Index);
+					_Owner.MarkModified();
 					return true;
 				}
 			}

@@ -118,9 +118,10 @@ namespace ZALRELIN.Device.WinPhone
             {
                 foreach (var r in record.Addresses)
                 {
-                    // Addresses are kept only when Street is not null; an address holding only
-                    // city, postal code or other fields is discarded on load.
-                    if (r.Street == null)
+                    // Addresses are kept when any address field is not null; an address with
+                    // every field null is discarded on load.
+                    if (r.Street == null && r.City == null && r.PostalCode == null && r.Province == null
+                        && r.Country == null && r.Address == null && r.POBox == null && r.ExtendedData == null)
                         continue;
 
                     var v = addresses.Add();

@@ -68,7 +68,9 @@ namespace Tests.Part033
         public void A_token_the_service_refuses_loads_no_contacts()
         {
             IMobileDevice device = SignIn("expired");
-            Assert.Empty(LoadContacts(device));
+            // The refusal fails the load rather than passing as an account without contacts.
+            Assert.False(device.ContactManager.Load(null, null).WaitDone());
+            Assert.Empty(device.ContactManager.Contacts);
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace ZALRELIN.Device.WinPhone
                         {
                             Contact item = new Contact(this.owner, record);
                             base.ListAdd(item);
+                            maxId = Math.Max(maxId, item.Id);
                             // Each loaded contact is marked unchanged so loading alone never
                             // counts as an edit to sync back.
                             item.AcceptChanges();
@@ -50,9 +51,10 @@ namespace ZALRELIN.Device.WinPhone
             }
             catch (Exception ex)
             {
-                // Any load error is only logged; the method still reports success with whatever
-                // contacts were added before the failure.
+                // Any load error is logged, the list is emptied and the load reports failure.
                 System.Console.WriteLine("CloudServeManager.loadContent Error:" + ex);
+                base.ListClear();
+                return false;
             }
             this.syncState = SyncState.Unchanged;
             return true;
@@ -66,8 +68,7 @@ namespace ZALRELIN.Device.WinPhone
         public Contact Add()
         {
             Contact contact = new Contact(owner);
-            // Ids come from a counter that starts at zero and is never raised by loaded records,
-            // so a new id can equal one read from the cloud.
+            // Ids come from a counter that is raised to the highest id of the loaded records.
             contact.Id = maxId = maxId + 1;
             Add(contact);
             return contact;

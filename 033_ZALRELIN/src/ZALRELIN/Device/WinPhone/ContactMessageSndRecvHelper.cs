@@ -316,6 +316,10 @@ namespace ZALRELIN.Device.WinPhone
                         // An empty property only adds its 3-byte header; index has already moved
                         // past it.
                         offset += 3;
+                        if ( offset >= CommandLength )
+                        {
+                            break;
+                        }
                     }
                 }
 

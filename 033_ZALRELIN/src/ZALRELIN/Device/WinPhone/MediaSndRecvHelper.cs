@@ -122,6 +122,10 @@ namespace ZALRELIN.Device.WinPhone
                         index += ( int ) dataLength + ( CommandLength - offset );
                         offset = CommandLength;
                     }
+                    else
+                    {
+                        offset += 3;
+                    }
                 }
             }
             catch ( Exception ex )

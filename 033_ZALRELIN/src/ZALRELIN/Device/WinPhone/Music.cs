@@ -163,9 +163,12 @@ namespace ZALRELIN.Device.WinPhone
                 case DataItemState.Deleted:
                 case DataItemState.OnPCDeleted:
                     {
-                        // Throws if the track never had an MTP object, as a track added by path
-                        // but never uploaded.
-                        wpdMusicObject.deleteMtpFile();
+                        // A track that never had an MTP object, as a track added by path but never
+                        // uploaded, has nothing to delete on the device.
+                        if (wpdMusicObject != null)
+                        {
+                            wpdMusicObject.deleteMtpFile();
+                        }
                         AcceptChanges();
                     }
                     break;

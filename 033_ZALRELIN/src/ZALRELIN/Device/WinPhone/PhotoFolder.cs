@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.WinPhone
             photos = new PhotoList(this);
             // Adding, removing or changing a photo moves an already stored folder to Modified.
             photos.ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
-            attributes |= MediaAttributes.Artificial;
+            this.attributes = attributes | MediaAttributes.Artificial;
         }
 
         internal void Assign(int id)

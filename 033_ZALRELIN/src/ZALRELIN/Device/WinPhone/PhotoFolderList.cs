@@ -90,6 +90,9 @@ namespace ZALRELIN.Device.WinPhone
                         }
                     }
                 }
+                result = Find(path);
+                if (result != null)
+                    return result;
                 result = new PhotoFolder(owner, path, category,
                     MediaAttributes.Auditable
                     | MediaAttributes.Includable

@@ -16,7 +16,7 @@ namespace ZALRELIN.Device.WinPhone
         MtpPlayList wpdPlaylistObject;
         Playlists parent;
         /// <summary>
-        /// Set for playlists created by name and when items are added through IPlaylistItems.
+        /// Set for playlists created by name and when items are added or removed through IPlaylistItems.
         /// OnSaveWork writes only flagged playlists.
         /// </summary>
         private bool mBneedSave=false;
@@ -325,7 +325,7 @@ namespace ZALRELIN.Device.WinPhone
         }
 
         /// <summary>
-        /// Called by PlaylistItems when an item is added, so the next save rewrites this playlist.
+        /// Called by PlaylistItems when an item is added or removed, so the next save rewrites this playlist.
         /// </summary>
         public void setNeedSave()
         {

@@ -46,13 +46,17 @@ namespace ZALRELIN.Device.WinPhone
         public bool RemoveById(object id)
         {
             // Scans from the end and removes at most one item, the last one with that id. Removal
-            // does not flag the playlist for save.
+            // flags the playlist for save.
             for (int i = Count - 1; i >= 0; i--)
             {
                 IPlaylistItem item = this[i];
                 if (item.Id.Equals(id))
                 {
                     RemoveAt(i);
+                    if (!owner.IsNeedSave)
+                    {
+                        owner.setNeedSave();
+                    }
                     return true;
                 }
             }
@@ -70,16 +74,29 @@ namespace ZALRELIN.Device.WinPhone
         void IPlaylistItems.Clear()
         {
             base.Clear();
+            if (!owner.IsNeedSave)
+            {
+                owner.setNeedSave();
+            }
         }
 
         bool IPlaylistItems.Remove(IPlaylistItem value)
         {
-            return base.Remove(value);
+            bool removed = base.Remove(value);
+            if (removed && !owner.IsNeedSave)
+            {
+                owner.setNeedSave();
+            }
+            return removed;
         }
 
         void IPlaylistItems.RemoveAt(int index)
         {
             base.RemoveAt(index);
+            if (!owner.IsNeedSave)
+            {
+                owner.setNeedSave();
+            }
         }
 
         IPlaylistItem IPlaylistItems.this[int index]

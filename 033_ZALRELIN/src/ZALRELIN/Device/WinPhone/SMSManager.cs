@@ -10,8 +10,7 @@ namespace ZALRELIN.Device.WinPhone {
     internal class SMSManager : ISmsManager, IMobileResManager {
         private WinPhoneBackupDevice device;
 
-        private const SmsCapacitabilities capacitities = SmsCapacitabilities.AsSender
-            | SmsCapacitabilities.AsReceiver | SmsCapacitabilities.SendWithPhoneNumbers;
+        private const SmsCapacitabilities capacitities = SmsCapacitabilities.AsReceiver;
 
         private SmsThreadList threads;
 

@@ -64,8 +64,8 @@ namespace ZALRELIN.Device.WinPhone
             this.Record.Id = id;
             this.Record.Snippet = content;
             this.Record.Time = time.LocalToUtc();
-            // With no name given, the contact found by number fills contactId and newName, but
-            // neither value is written to the record afterwards.
+            // With no name given, the contact found by number fills contactId and newName; the
+            // resulting name is written to the record afterwards.
             string newName = name;
             if (string.IsNullOrEmpty(newName) && !string.IsNullOrEmpty(number))
             {
@@ -81,6 +81,7 @@ namespace ZALRELIN.Device.WinPhone
 
             // Only this one number is stored; a null number becomes a single null entry.
             this.Record.Numbers = new string[] { number };
+            this.Record.DisplayName = newName;
         }
 
         /// <summary>

@@ -394,6 +394,10 @@ namespace ZALRELIN.Device.WinPhone
         {
             get
             {
+                if (wpdVideoObject == null)
+                {
+                    return Record.extension ?? string.Empty;
+                }
                 if (!string.IsNullOrEmpty(wpdVideoObject.Name))
                 {
                     return System.IO.Path.GetExtension(wpdVideoObject.Name).Replace('.', ' ').TrimStart();

@@ -94,12 +94,15 @@ namespace ZALRELIN.Device.WinPhone
                         }
                     }
                 }
-                // The path built here is not searched for again, so it can duplicate an existing
-                // folder.
-                folder = new VideoFolder(this.owner, path, category);
+                // The path built here is searched for again before a new folder is added.
+                folder = this.Find(path);
+                if (folder == null)
+                {
+                    folder = new VideoFolder(this.owner, path, category);
 
-                this.Add(folder);
-                AcceptChanges();
+                    this.Add(folder);
+                    AcceptChanges();
+                }
             }
 
             return folder;

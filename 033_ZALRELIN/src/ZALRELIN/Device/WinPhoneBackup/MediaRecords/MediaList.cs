@@ -80,10 +80,14 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
                     }
                 }
 
-                mediaFolder = new ENL(this.context, fileFullPath, category, QXH.WinPhone80);
-                this.Add(mediaFolder);
+                mediaFolder = OD(fileFullPath);
+                if (mediaFolder == null)
+                {
+                    mediaFolder = new ENL(this.context, fileFullPath, category, QXH.WinPhone80);
+                    this.Add(mediaFolder);
 
-                AcceptChanges();
+                    AcceptChanges();
+                }
             }
 
             return mediaFolder;
@@ -198,7 +202,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             this.category = category;
             this.items = new FNL(this);
             this.items.OHB += new MWH(OnListChanged);
-            access |= QXH.ByUserRequest;
+            mode = access | QXH.ByUserRequest;
         }
 
         internal void ND(int value)
@@ -711,7 +715,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         public AGK HB(YIL output, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ExportThumbnail), output, completed, state);
-
+            bool done = command.IB();
             return command;
         }
 

@@ -82,7 +82,7 @@ namespace A
 				{
 					GZM program = programs.get_Z(i);
 					int id = program.ID;
-					if (this.videoSelection.ProgramID == 0 || this.videoSelection.ProgramID == id)
+					if (this.videoStream == null && (this.videoSelection.ProgramID == 0 || this.videoSelection.ProgramID == id))
 					{
 						try
 						{
@@ -113,7 +113,7 @@ namespace A
 							Trace.WriteLine(VSM.I(SRM.I(13), ex));
 						}
 					}
-					if (this.audioSelection.ProgramID == 0 || this.audioSelection.ProgramID == id)
+					if (this.audioStream == null && (this.audioSelection.ProgramID == 0 || this.audioSelection.ProgramID == id))
 					{
 						try
 						{

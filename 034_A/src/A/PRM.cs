@@ -30,7 +30,7 @@ namespace A {
     /// Auto picks the A or W entry point by platform; the explicit A and W forms below are for
     /// windows known to be ANSI or Unicode.
     /// </summary>
-    [DllImport("user32.dll", EntryPoint = "GetMessage", CharSet = CharSet.Auto, ExactSpelling = true)]
+    [DllImport("user32.dll", EntryPoint = "GetMessage", CharSet = CharSet.Auto)]
     public static extern bool I([In,Out] ref MSG msg, HandleRef hWnd, int filterMin, int filterMax);
 
     [DllImport("user32.dll", EntryPoint = "GetMessageA", CharSet = CharSet.Ansi, ExactSpelling = true)]

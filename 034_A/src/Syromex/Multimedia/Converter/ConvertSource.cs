@@ -219,8 +219,8 @@ namespace Syromex.Multimedia.Converter
             // built.
             LoadMediaInfo();
 
-            // If construction fails the decoder stays null and the exception is only traced; the
-            // resizer and audio process are then built on a null decoder.
+            // If construction fails the decoder stays null and the exception is only traced; no
+            // chain is built and both sources are null.
             if (this.decoder == null)
             {
                 try
@@ -239,6 +239,13 @@ namespace Syromex.Multimedia.Converter
                 {
                     Trace.WriteLine("CreateMediaDecorder failed, error is " + ex.Message);
                 }
+            }
+
+            if (this.decoder == null)
+            {
+                this.lastVideoSource = null;
+                this.lastAudioSource = null;
+                return;
             }
 
 

@@ -23,7 +23,8 @@ namespace Syromex.Multimedia.Converter
         /// giving up.
         /// </summary>
         private volatile bool safe = false;
-        private bool getingImage = false;
+        private volatile bool getingImage = false;
+        private readonly object safeLock = new object();
 
         #endregion
 
@@ -57,11 +58,14 @@ namespace Syromex.Multimedia.Converter
 
         public void LeaveSafe()
         {
-            while (this.getingImage)
+            lock (this.safeLock)
             {
-                Thread.Sleep(1);
+                while (this.getingImage)
+                {
+                    Thread.Sleep(1);
+                }
+                this.safe = false;
             }
-            this.safe = false;
         }
 
         /// <summary>
@@ -111,11 +115,20 @@ namespace Syromex.Multimedia.Converter
                 }
             }
 
-            if (this.safe)
+            bool grab;
+            lock (this.safeLock)
             {
-                // Marks a grab in progress so LeaveSafe waits; the finally clears it even if
-                // GetFrame throws.
-                this.getingImage = true;
+                grab = this.safe;
+                if (grab)
+                {
+                    // Marks a grab in progress so LeaveSafe waits; the finally clears it even if
+                    // GetFrame throws.
+                    this.getingImage = true;
+                }
+            }
+
+            if (grab)
+            {
                 try
                 {
                     IDibImage dibImage = this.videoPreview.GetFrame();

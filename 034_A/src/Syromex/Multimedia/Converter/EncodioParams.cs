@@ -496,7 +496,7 @@ namespace Syromex.Multimedia.Converter
 
                 param.lpbi = this.lpbi;
 
-                // With no pixel data lpBits is left as the caller passed it in.
+                // With no pixel data lpBits is cleared.
                 if (this.Image.Bits != null && this.Image.Bits.Length > 0)
                 {
                     if (this.lpbits == IntPtr.Zero)
@@ -506,6 +506,10 @@ namespace Syromex.Multimedia.Converter
                     Marshal.Copy(this.Image.Bits, 0, this.lpbits, this.Image.Bits.Length);
 
                     param.lpBits = this.lpbits;
+                }
+                else
+                {
+                    param.lpBits = IntPtr.Zero;
                 }
 
             }

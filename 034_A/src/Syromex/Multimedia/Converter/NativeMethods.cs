@@ -80,7 +80,7 @@ namespace Syromex.Multimedia.Converter
         [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
         public static extern Boolean IsWindowUnicode(HandleRef hWnd);
 
-        [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern bool GetMessage(
                    [In, Out] ref MSG msg, HandleRef hWnd,
                    int uMsgFilterMin, int uMsgFilterMax);

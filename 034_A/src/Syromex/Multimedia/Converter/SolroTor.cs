@@ -58,10 +58,18 @@ namespace Syromex.Multimedia.Converter
         public static extern void cleanObject();
 
         [DllImport("@executable_path/SolroTor.dylib", EntryPoint = "addConvertFile", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void addConvertFile(ConvertNotificationCallback pCallBack,
+        private static extern void addConvertFileNative(ConvertNotificationCallback pCallBack,
                                                    [MarshalAs(UnmanagedType.BStr)]String filePath,
-                                                   [MarshalAs(UnmanagedType.LPStruct)] StructMediaEncodeParam encodeParam,
+                                                   ref StructMediaEncodeParam encodeParam,
                                                    [MarshalAs(UnmanagedType.BStr)]String outFile);
+
+        public static void addConvertFile(ConvertNotificationCallback pCallBack,
+                                                   String filePath,
+                                                   StructMediaEncodeParam encodeParam,
+                                                   String outFile)
+        {
+            addConvertFileNative(pCallBack, filePath, ref encodeParam, outFile);
+        }
 
 
         [DllImport("@executable_path/SolroTor.dylib", EntryPoint = "startConvert", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]

@@ -144,14 +144,12 @@ namespace Syromex.Multimedia.Converter
 
                 this.timeLength = this.mediaInfo.Length;
                 IMediaProgramInfos mediaProgramInfos = this.mediaInfo.Programs;
-                // The break only leaves the stream loop, so a later matching program replaces the
-                // stream picked in an earlier one when the ID is 0.
                 for (int programIndex = 0; programIndex < mediaProgramInfos.Count; programIndex++)
                 {
                     IMediaProgramInfo pis = mediaProgramInfos[programIndex];
                     int programId = pis.ID;
 
-                    if (this.videoDecodeParams.ProgramID == 0 || this.videoDecodeParams.ProgramID == programId)
+                    if (this.videoInfo == null && (this.videoDecodeParams.ProgramID == 0 || this.videoDecodeParams.ProgramID == programId))
                     {
                         try
                         {
@@ -177,7 +175,7 @@ namespace Syromex.Multimedia.Converter
                         }
                     }
 
-                    if (this.audioDecodeParams.ProgramID == 0 || this.audioDecodeParams.ProgramID == programId)
+                    if (this.audioInfo == null && (this.audioDecodeParams.ProgramID == 0 || this.audioDecodeParams.ProgramID == programId))
                     {
                         try
                         {

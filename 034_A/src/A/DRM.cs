@@ -166,6 +166,12 @@ namespace A
 					Trace.WriteLine(USM.I(SRM.I(127), ex.Message));
 				}
 			}
+			if (this.decoder == null)
+			{
+				this.videoOutput = null;
+				this.audioOutput = null;
+				return;
+			}
 			NQM settings = this.owner.HC;
 			if (!settings.BB && this.videoStream != null)
 			{

@@ -31,11 +31,14 @@ namespace A
 		/// </summary>
 		public void HC()
 		{
-			while (this.reading)
+			lock (this.readyLock)
 			{
-				Thread.Sleep(1);
+				while (this.reading)
+				{
+					Thread.Sleep(1);
+				}
+				this.frameReady = false;
 			}
-			this.frameReady = false;
 		}
 		/// <summary>
 		/// Replaces any earlier grabber, disposing it first.
@@ -76,11 +79,19 @@ namespace A
 					return image;
 				}
 			}
-			if (this.frameReady)
+			bool read;
+			lock (this.readyLock)
 			{
-				// Marks the read so the clearing side waits for it. The finally block resets the
-				// mark even on errors.
-				this.reading = true;
+				read = this.frameReady;
+				if (read)
+				{
+					// Marks the read so the clearing side waits for it. The finally block resets the
+					// mark even on errors.
+					this.reading = true;
+				}
+			}
+			if (read)
+			{
 				try
 				{
 					LYM frame = this.grabber.GC();
@@ -128,6 +139,7 @@ namespace A
 		}
 		private MAN grabber;
 		private volatile bool frameReady;
-		private bool reading;
+		private volatile bool reading;
+		private readonly object readyLock = new object();
 	}
 }

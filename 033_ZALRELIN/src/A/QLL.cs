@@ -19,8 +19,7 @@ namespace A
 		}
 
 		/// <summary>
-		/// Loading always reports success and marks the state as 2, even when reading the records
-		/// threw. The exception is only written to the console.
+		/// A failed read is written to the console, empties the list and reports failure.
 		/// </summary>
 		protected override bool XQ(ITK source, object state)
 		{
@@ -56,6 +55,8 @@ namespace A
 			catch (Exception ex)
 			{
 				System.Console.WriteLine(BPL.I(EOL.I(393), ex));
+				base.ListClear();
+				return false;
 			}
 			((OUB<PLL, PZH>)this).I = (ZGK)2;
 			return true;

@@ -954,9 +954,9 @@ namespace ZALRELIN.Device.Symbian
 					else
 						PCSuitFormat.ConvertDateTime2CADataDate(sms.Time, ref itemData.messageDate);
 
-					// The result of WriteItem is not passed on. This method returns true unless an
-					// exception is thrown, which is rewrapped as SymbianSetInfoToDeviceException.
-					WriteItem(sms, itemData);
+					// The result of WriteItem is passed on. An exception is rewrapped as
+					// SymbianSetInfoToDeviceException.
+					return WriteItem(sms, itemData);
 				}
 				finally
 				{
@@ -970,7 +970,6 @@ namespace ZALRELIN.Device.Symbian
 			{
 				throw new SymbianSetInfoToDeviceException("Write SMS Failed! Error:" + ex.Message);
 			}
-			return true;
 		}
 
 		private bool WriteMMS(SmsItem sms)
@@ -994,7 +993,7 @@ namespace ZALRELIN.Device.Symbian
 						itemData.pAddress = PCSuitFormat.GetSMSAddressBufferFromNumbers(addrs);
 					}
 
-					if (sms.Body.Length > 0)
+					if (sms.MMSData != null && sms.MMSData.Length > 0)
 					{
 						itemData.iDataLength = sms.MMSData.Length;
 						itemData.pbData = Marshal.AllocCoTaskMem(itemData.iDataLength);
@@ -1029,7 +1028,7 @@ namespace ZALRELIN.Device.Symbian
 					// MMS are always stamped with the current time; sms.Time is not used.
 					PCSuitFormat.GetCurrentPIMDate(ref itemData.messageDate);
 
-					WriteItem(sms, itemData);
+					return WriteItem(sms, itemData);
 
 				}
 				finally
@@ -1044,7 +1043,6 @@ namespace ZALRELIN.Device.Symbian
 			{
 				throw new SymbianSetInfoToDeviceException("Write MMS Failed! Error:" + ex.Message);
 			}
-			return true;
 		}
 
 		#endregion Public Methods

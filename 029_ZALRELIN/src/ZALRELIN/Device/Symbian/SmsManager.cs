@@ -843,8 +843,9 @@ namespace ZALRELIN.Device.Symbian
             using (MessageSDK message = new MessageSDK(thread.Owner, this.SmsType))
             {
                 // Sending means placing the item in the chosen folder. The state becomes Sent as
-                // soon as AddSMS returns, not when the network delivers it.
-                message.AddSMS(this);
+                // soon as AddSMS succeeds, not when the network delivers it.
+                if (!message.AddSMS(this))
+                    return false;
             }
 
             this.AcceptChanges();

@@ -367,7 +367,7 @@ namespace ZALRELIN.Device.Symbian
         public int Z
         {
             get { return count; }
-            set { count = value; }
+            set { count = value; isUnknown = false; }
         }
 
         public long I

@@ -157,9 +157,8 @@ namespace ZALRELIN.Device.WinPhone
         {
             get
             {
-                // Reading this property also increments the counter, so two reads in a row return
-                // different values.
-                return this.syncVersion++;
+                // Reading does not change the counter; only a load increments it.
+                return this.syncVersion;
             }
         }
         #endregion

@@ -486,12 +486,18 @@ namespace WinPhoneBackupDevice.Phone.Device {
 		}
 		void WMD.PCI.Clear() {
 			base.Clear();
+			_Owner.MarkModified();
 		}
 		bool WMD.PCI.Remove(WMD.OCI item) {
-			return base.Remove(item);
+			if (!base.Remove(item)) {
+				return false;
+			}
+			_Owner.MarkModified();
+			return true;
 		}
 		void WMD.PCI.RemoveAt(int index) {
 			base.RemoveAt(index);
+			_Owner.MarkModified();
 		}
 		WMD.OCI WMD.PCI.this[int index] {
 			get { return base[index]; }

@@ -107,7 +107,7 @@ namespace ZALRELIN.Device.WinPhone
         {
             get
             {
-                return this.callLog.Record as T;
+                return this.callLog == null ? default(T) : this.callLog.Record as T;
             }
         }
     }

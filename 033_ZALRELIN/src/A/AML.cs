@@ -109,7 +109,7 @@ namespace A
 		{
 			get
 			{
-				return (object)record.EB as T0;
+				return record == null ? null : (object)record.EB as T0;
 			}
 		}
 	}

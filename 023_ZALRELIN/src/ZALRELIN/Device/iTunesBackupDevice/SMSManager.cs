@@ -611,8 +611,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		}
 
 		/// <summary>
-		/// When no name is given, a contact is looked up by number; the found name and contactId
-		/// are not stored in the record, which keeps only the single number.
+		/// When no name is given, a contact is looked up by number; the given or found name is
+		/// stored as the display name, and the record keeps only the single number.
 		/// </summary>
 		internal SmsThread(SMSManager owner, int id, string number, int contactId, string name,
 			string content, DateTime time, bool isAllThread)
@@ -638,6 +638,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			}
 			
 			Record.numbers = new string[] { number };
+			Record.displayName = ss;
 		}
 
 		ISmsItemList ISmsThread.Items

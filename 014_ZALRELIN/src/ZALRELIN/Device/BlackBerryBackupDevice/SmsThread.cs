@@ -36,8 +36,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 		}
 		
 		/// <summary>
-		/// Looks up a contact by number only when no name is given; the name it finds becomes the
-		/// display name of the record.
+		/// Looks up a contact by number only when no name is given; the given name, or the one it
+		/// finds, becomes the display name of the record.
 		/// </summary>
 		internal SmsThread(SMSManager owner, int id, string number, int contactId, string name, string content, DateTime time, bool isAllThread) {
 			this.owner = owner;
@@ -53,11 +53,11 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice {
 					if (contact != null) {
 						contactId = contact.Id;
 						name = contact.FullName;
-						base.Record.DisplayName = name;
 					}
 				}
 				
 			}
+			base.Record.DisplayName = name;
 			// Always a single-number array, which can hold null or an empty string.
 			base.Record.Numbers = new string[] { number };
 		}

@@ -163,10 +163,11 @@ namespace ZALRELIN.Device.WinPhone {
         }
 
         /// <summary>
-        /// The task is returned without being started, unlike Get and Put.
+        /// The task is started here, like Get and Put.
         /// </summary>
         public IAsyncTask GetThumbnail(IFileConsumer storage, System.Drawing.Size resolution, SyncCompletedHandler completed, object userState) {
             AsyncTask task = new AsyncTask(new AsyncTaskWorkCallback(OnReadThumbnailWork), storage, completed, userState);
+            task.Start();
             return task;
         }
 

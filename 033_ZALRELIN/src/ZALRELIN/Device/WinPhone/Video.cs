@@ -163,6 +163,7 @@ namespace ZALRELIN.Device.WinPhone
         public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
         {
             AsyncTask task = new AsyncTask(new AsyncTaskWorkCallback(this.OnReadThumbnailWork), storage, completed, userState);
+            task.Start();
             return task;
         }
         public IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState)

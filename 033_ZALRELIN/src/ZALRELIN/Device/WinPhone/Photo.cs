@@ -215,7 +215,9 @@ namespace ZALRELIN.Device.WinPhone {
             DataItemState state = ItemState;
             if (state == DataItemState.Unchanged) {
             } else if (state == DataItemState.Deleted) {
-                wpdPhotoObject.deleteMtpFile();
+                if (wpdPhotoObject != null) {
+                    wpdPhotoObject.deleteMtpFile();
+                }
                 AcceptChanges();
             }
             return true;

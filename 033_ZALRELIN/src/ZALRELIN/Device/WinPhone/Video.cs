@@ -91,7 +91,10 @@ namespace ZALRELIN.Device.WinPhone
                     break;
 
                 case DataItemState.Removed:
-                    wpdVideoObject.deleteMtpFile();
+                    if (wpdVideoObject != null)
+                    {
+                        wpdVideoObject.deleteMtpFile();
+                    }
                     AcceptChanges();
                     break;
 

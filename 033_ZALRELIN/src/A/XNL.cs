@@ -158,12 +158,12 @@ namespace A
         }
 
         /// <summary>
-        /// Only creates the task. The size argument is not used.
+        /// Creates and starts the task. The size argument is not used.
         /// </summary>
         public AGK HB(YIL target, Size size, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(WriteThumbnail, target, completed, state);
-
+            bool started = task.IB();
             return task;
         }
 

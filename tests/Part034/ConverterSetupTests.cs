@@ -66,5 +66,19 @@ namespace Tests.Part034
                 Assert.Equal(7, Marshal.ReadByte(param.lpBits, 23));
             }
         }
+
+        [Fact]
+        public void Watermark_whose_image_lost_its_pixels_hands_over_no_pixel_pointer()
+        {
+            using (Watermark watermark = new Watermark { Opacity = 50 })
+            {
+                watermark.Image = new MarshalBitmapData { Width = 3, Height = 2, Stride = 12, PixelFormat = (int)PixelFormat.Format24bppRgb, Bits = new byte[24] };
+                WatermarkParam param = new WatermarkParam();
+                watermark.AssignTo(ref param);
+                watermark.Image.Bits = new byte[0];
+                watermark.AssignTo(ref param);
+                Assert.Equal(IntPtr.Zero, param.lpBits);
+            }
+        }
     }
 }

@@ -164,5 +164,14 @@ namespace Tests.Part033
             Assert.Empty(device.PhotoManager.Folders);
             Assert.Equal(SyncState.LoadFailed, photos.SyncState);
         }
+
+        [Fact]
+        public void An_address_without_a_street_is_kept()
+        {
+            IMobileDevice device = SignIn("t0k3n");
+            File.WriteAllText(contactsFile, "[{\"first_name\":\"Cy\",\"addresses\":{\"business\":{\"city\":\"York\",\"postal_code\":\"YO1\"}}}]");
+            // The personal address the account leaves empty is not kept.
+            Assert.Equal(new[] { "York YO1" }, LoadContacts(device)[0].Addresses.Select(a => a.City + " " + a.PostalCode));
+        }
     }
 }

@@ -84,7 +84,7 @@ namespace Tests.Part033
 
         // The phone's MTP storage and file list are given to its MtpDevice as libmtp would list
         // them.
-        static WinPhoneBackupDevice PhoneWith(params string[] files)
+        internal static WinPhoneBackupDevice PhoneWith(params string[] files)
         {
             var mtp = new MtpDevice("1118:1539:3:0", null, "NOKIA", "00000001", "Lumia 520", "Windows Phone", "8.0");
             var storage = new MtpStorage(mtp, null, "/Phone", "65537");

@@ -108,5 +108,17 @@ namespace Tests.Part029
                 Assert.Equal("Hello", thread.Items[0].Body);
             });
         }
+
+        [Fact]
+        public void AMessageSentToAPhoneUnpluggedBeforehandIsNotSent()
+        {
+            WithPhone(dir => { }, device =>
+            {
+                Assert.True(PCSuite.StandIn.Phones.Unplug("NOKIA7"));
+                ISmsItem sms = ((SMSManager)device.SmsManager).SendSms("+441234567", "Hi", SmsType.Sms, null, out IAsyncTask task);
+                Assert.False(task.WaitDone(20000));
+                Assert.NotEqual(SmsSendState.Sent, sms.SendState);
+            });
+        }
     }
 }

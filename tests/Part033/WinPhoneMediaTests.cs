@@ -1,0 +1,42 @@
+using System.Linq;
+using System.Reflection;
+using Xunit;
+using ZALRELIN.Device;
+using ZALRELIN.Device.WinPhone;
+
+namespace Tests.Part033
+{
+    public class WinPhoneMediaTests
+    {
+        // The phone stand-in of WinPhoneDeviceTests, loaded with these files.
+        static WinPhoneBackupDevice PhoneWith(params string[] files)
+        {
+            return (WinPhoneBackupDevice)typeof(WinPhoneDeviceTests).GetMethod("PhoneWith", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { files });
+        }
+
+        [Fact]
+        public void A_photo_folder_added_twice_by_name_is_one_folder_under_pictures()
+        {
+            WinPhoneBackupDevice device = PhoneWith("/Phone/Pictures/Camera Roll/WP_0001.JPG");
+            Assert.True(device.PhotoManager.Load(null, null).WaitDone());
+            IPhotoFolderList folders = device.PhotoManager.Folders;
+            IPhotoFolder trips = folders.Add("Trips", MediaFolderCategory.Custom);
+            Assert.Equal("/Phone/Pictures/Trips", trips.Path);
+            Assert.Same(trips, folders.Add("Trips", MediaFolderCategory.Custom));
+            Assert.Equal(3, folders.Count());
+        }
+
+        [Fact]
+        public void A_video_folder_added_without_a_path_is_the_videos_folder_the_load_found()
+        {
+            WinPhoneBackupDevice device = PhoneWith("/Phone/Videos/clip.WMV");
+            Assert.True(device.VideoManager.Load(null, null).WaitDone());
+            IVideoFolder videos = device.VideoManager.Folders.Single();
+            Assert.Same(videos, device.VideoManager.Folders.Add("", MediaFolderCategory.None));
+            Assert.Single(device.VideoManager.Folders);
+            // A video added by name, not yet on the phone, tells its extension.
+            Assert.Equal("mp4", videos.Items.Add("trip.mp4").Extension);
+        }
+    }
+}

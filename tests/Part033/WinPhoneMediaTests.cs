@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Xunit;
 using ZALRELIN.Device;
 using ZALRELIN.Device.WinPhone;
@@ -8,17 +7,10 @@ namespace Tests.Part033
 {
     public class WinPhoneMediaTests
     {
-        // The phone stand-in of WinPhoneDeviceTests, loaded with these files.
-        static WinPhoneBackupDevice PhoneWith(params string[] files)
-        {
-            return (WinPhoneBackupDevice)typeof(WinPhoneDeviceTests).GetMethod("PhoneWith", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { files });
-        }
-
         [Fact]
         public void A_photo_folder_added_twice_by_name_is_one_folder_under_pictures()
         {
-            WinPhoneBackupDevice device = PhoneWith("/Phone/Pictures/Camera Roll/WP_0001.JPG");
+            WinPhoneBackupDevice device = WinPhoneDeviceTests.PhoneWith("/Phone/Pictures/Camera Roll/WP_0001.JPG");
             Assert.True(device.PhotoManager.Load(null, null).WaitDone());
             IPhotoFolderList folders = device.PhotoManager.Folders;
             IPhotoFolder trips = folders.Add("Trips", MediaFolderCategory.Custom);
@@ -30,7 +22,7 @@ namespace Tests.Part033
         [Fact]
         public void A_video_folder_added_without_a_path_is_the_videos_folder_the_load_found()
         {
-            WinPhoneBackupDevice device = PhoneWith("/Phone/Videos/clip.WMV");
+            WinPhoneBackupDevice device = WinPhoneDeviceTests.PhoneWith("/Phone/Videos/clip.WMV");
             Assert.True(device.VideoManager.Load(null, null).WaitDone());
             IVideoFolder videos = device.VideoManager.Folders.Single();
             Assert.Same(videos, device.VideoManager.Folders.Add("", MediaFolderCategory.None));

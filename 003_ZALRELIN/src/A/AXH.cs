@@ -55,31 +55,31 @@ namespace A
 		}
 
 		/// <summary>
-		/// BXH uses -1 as its first member, so zero is not the lowest valid style.
+		/// VideoResizeStyle uses -1 as its first member, so zero is not the lowest valid style.
 		/// </summary>
-		BXH ResizeStyle
+		VideoResizeStyle ResizeStyle
 		{
 			get;
 			set;
 		}
 
-		EXH Interpolation
+		VideoInterpolation Interpolation
 		{
 			get;
 			set;
 		}
 
-		CXH TVNorm
+		TVNormStandard TVNorm
 		{
 			get;
 			set;
 		}
 
 		/// <summary>
-		/// Several DXH members share values, so a stored format may compare equal to more than one
+		/// Several MpegFormat members share values, so a stored format may compare equal to more than one
 		/// name.
 		/// </summary>
-		DXH MPEGFormat
+		MpegFormat MPEGFormat
 		{
 			get;
 			set;

@@ -7,15 +7,15 @@ namespace MobileDevice
 {
 	public interface IContactManager : QJK
 	{
-		BLH Contacts { get; }
+		IContactCollection Contacts { get; }
 
-		CLH Groups { get; }
+		IContactGroupCollection Groups { get; }
 
-		DLH Accounts { get; }
+		IContactAccountCollection Accounts { get; }
 
 		ITaskInfoCollection Tasks { get; }
 
-		ELH Settings { get; }
+		IContactSettings Settings { get; }
 	}
 
 	public interface INotable

@@ -19,7 +19,7 @@ namespace MobileDevice
 		CallLogOperations SupportedOperations { get; }
 	}
 
-	public delegate void CallLogEventHandler(object sender, TKH e);
+	public delegate void CallLogEventHandler(object sender, CallLogEventArgs e);
 
 	public interface ICallLogCollection : ICollection<ICallLog>, WJK, IEnumerable<ICallLog>, IEnumerable, UJK, QJK, TJK
 	{

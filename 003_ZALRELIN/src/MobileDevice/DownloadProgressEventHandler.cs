@@ -5,5 +5,5 @@ namespace MobileDevice
 	/// <summary>
 	/// 下载事件
 	/// </summary>
-	public delegate void DownloadProgressEventHandler(object sender, XMH e);
+	public delegate void DownloadProgressEventHandler(object sender, DownloadProgressEventArgs e);
 }

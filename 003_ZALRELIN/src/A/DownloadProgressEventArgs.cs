@@ -1,0 +1,8 @@
+using System;
+
+namespace A
+{
+    public class DownloadProgressEventArgs : EventArgs
+    {
+    }
+}

@@ -1,8 +1,0 @@
-using System;
-
-namespace A
-{
-    public class XMH : EventArgs
-    {
-    }
-}

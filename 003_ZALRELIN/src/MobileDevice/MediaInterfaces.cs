@@ -157,23 +157,23 @@ namespace MobileDevice
 
 	public interface IVideoCollection : ICollection, IEnumerable
 	{
-		XNH Add(string path);
+		IVideoItem Add(string path);
 
-		XNH Add(string path, MediaCategoryType category);
+		IVideoItem Add(string path, MediaCategoryType category);
 
-		XNH Find(string path);
+		IVideoItem Find(string path);
 
-		XNH Find(object key);
+		IVideoItem Find(object key);
 
-		bool Contains(XNH video);
+		bool Contains(IVideoItem video);
 
 		void Clear();
 
-		bool Remove(XNH video);
+		bool Remove(IVideoItem video);
 
 		void RemoveAt(int index);
 
-		XNH this[int index] { get; }
+		IVideoItem this[int index] { get; }
 	}
 
 	/// <summary>

@@ -1,6 +1,0 @@
-namespace A
-{
-    public interface XNH
-    {
-    }
-}

@@ -6,7 +6,7 @@ namespace A
 	/// Event data for one notification. All fields are set once in the constructor, and the private
 	/// setters keep it read-only to handlers.
 	/// </summary>
-	public class RVH : EventArgs
+	public class AppMessageNotifyEventArgs : EventArgs
 	{
 		private string tickerText;
 
@@ -111,7 +111,7 @@ namespace A
 		/// from the order the fields are declared in, so callers must pass positionally in this
 		/// order.
 		/// </summary>
-		public RVH(string packageName, string title, string text, string tickerText, string summaryText, string multiText, DateTime time)
+		public AppMessageNotifyEventArgs(string packageName, string title, string text, string tickerText, string summaryText, string multiText, DateTime time)
 		{
 			PackageName = packageName;
 			Title = title;

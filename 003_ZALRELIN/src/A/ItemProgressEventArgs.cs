@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// Progress data for stepping through a collection: position, total, value and its maximum.
 	/// </summary>
-	public class MBI : EventArgs
+	public class ItemProgressEventArgs : EventArgs
 	{
 		private int index;
 
@@ -83,7 +83,7 @@ namespace A
 			}
 		}
 
-		public MBI(int index, int count, int value, int maximum, ICollection items)
+		public ItemProgressEventArgs(int index, int count, int value, int maximum, ICollection items)
 		{
 			this.index = index;
 			this.count = count;

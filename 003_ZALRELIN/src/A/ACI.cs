@@ -28,7 +28,7 @@ namespace A
 			get;
 		}
 
-		ZBI FBB
+		INoteAttachmentCollection FBB
 		{
 			get;
 		}

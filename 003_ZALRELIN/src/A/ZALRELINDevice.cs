@@ -216,7 +216,7 @@ namespace A
 		System.Char Z { get; }
 	}
 
-	public interface ZBI : System.Collections.Generic.ICollection<A.BCI>, A.HWH, System.Collections.Generic.IEnumerable<A.BCI>, System.Collections.IEnumerable {
+	public interface INoteAttachmentCollection : System.Collections.Generic.ICollection<A.BCI>, A.HWH, System.Collections.Generic.IEnumerable<A.BCI>, System.Collections.IEnumerable {
 		A.BCI I(System.String I);
 		void RemoveAt(int index);
 		A.BCI OD(System.Int32 I);

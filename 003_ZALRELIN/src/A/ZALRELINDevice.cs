@@ -97,7 +97,7 @@ namespace A
 	}
 
 	public interface XBI : A.DBI, A.CHK, A.VGK, A.BHK {
-		A.CCI MW { get; }
+		A.INoteFolderCollection MW { get; }
 	}
 
 	/// <summary>

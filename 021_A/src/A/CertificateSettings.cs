@@ -7,7 +7,7 @@ namespace A
     /// Settings for a generated certificate. By default it is valid from now for one year and
     /// marked as both root CA and host CA.
     /// </summary>
-    internal class WXE
+    internal class CertificateSettings
     {
         public DateTime ValidFrom
         {
@@ -104,7 +104,7 @@ namespace A
         /// <summary>
         /// Uses local time, not UTC.
         /// </summary>
-        public WXE()
+        public CertificateSettings()
         {
             _validFrom = DateTime.Now;
 

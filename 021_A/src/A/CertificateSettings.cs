@@ -77,11 +77,11 @@ namespace A
 
                 if (!RootCA)
                 {
-                    usageFlags |= 0x1;
+                    usageFlags |= RootCA_Value;
                 }
                 if (!HostCertificationAuthority)
                 {
-                    usageFlags |= 0x2;
+                    usageFlags |= HostCA_Value;
                 }
                 return usageFlags;
             }

@@ -1163,7 +1163,7 @@ namespace A
 
         public bool IC(out long I)
         {
-            I = DRG.zb();
+            I = RandomNames.GenerateRandomLongId();
 
             return true;
         }
@@ -1176,7 +1176,7 @@ namespace A
 
         /// <summary>
         /// This builds a unique device path under the music folder: a random subfolder chosen from
-        /// DRG.I(3) or DRG.I(49), then "F", a random name, and the source extension. Names are
+        /// RandomNames.GetRandomFolderName(3) or RandomNames.GetRandomFolderName(49), then "F", a random name, and the source extension. Names are
         /// redrawn until no file exists there.
         /// </summary>
         private string CreateDeviceMediaPath(string sourceName)
@@ -1185,11 +1185,11 @@ namespace A
 
             if (hasSmartDatabase)
             {
-                _media_dir_path = Z_DB_Dir_Music + DRG.I(3);
+                _media_dir_path = Z_DB_Dir_Music + RandomNames.GetRandomFolderName(3);
             }
             else
             {
-                _media_dir_path = Z_DB_Dir_Music + DRG.I(49);
+                _media_dir_path = Z_DB_Dir_Music + RandomNames.GetRandomFolderName(49);
             }
 
             // A missing subfolder is created before the name check.
@@ -1198,12 +1198,12 @@ namespace A
                 bool f_2 = fileSystem.EB(_media_dir_path);
             }
 
-            string _file_name = DRG.I();
+            string _file_name = RandomNames.GetRandomFileName();
             string _file_path = _media_dir_path + "F" + _file_name + Path.GetExtension(sourceName);
 
             while (fileSystem.IB(_file_path))
             {
-                _file_name = DRG.I();
+                _file_name = RandomNames.GetRandomFileName();
 
                 _file_path = _media_dir_path + "F" + _file_name + Path.GetExtension(sourceName);
             }
@@ -1551,8 +1551,8 @@ namespace A
             {
                 this.Z();
 
-                // The new playlist's id is drawn from DRG.zb(), not taken from the database.
-                long z_new_pl_id = DRG.zb();
+                // The new playlist's id is drawn from RandomNames.GenerateRandomLongId(), not taken from the database.
+                long z_new_pl_id = RandomNames.GenerateRandomLongId();
                 Z = new WMG(z_new_pl_id, I, string.Empty, System.DateTime.Now, System.DateTime.Now, false, false, false, null, null, TMG.I);
 
                 UMG _new_pl = Z;
@@ -2353,7 +2353,7 @@ namespace A
 
         public bool NB(out long I, PMG Z)
         {
-            I = DRG.zb();
+            I = RandomNames.GenerateRandomLongId();
             return true;
         }
 
@@ -2365,7 +2365,7 @@ namespace A
 
         public bool TB(out long I)
         {
-            I = DRG.zb();
+            I = RandomNames.GenerateRandomLongId();
             return true;
         }
 

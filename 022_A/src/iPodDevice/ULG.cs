@@ -1054,7 +1054,7 @@ namespace iPodDevice
                     long _UniqueId = 0L;
                     for (int i = 0; i < 3; i++)
                     {
-                        _UniqueId = DRG.zb();
+                        _UniqueId = RandomNames.GenerateRandomLongId();
                         int _Index = playlists.FindIndex(p => p.I == _UniqueId);
                         if (_Index < 0)
                         {

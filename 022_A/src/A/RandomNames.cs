@@ -6,10 +6,10 @@ namespace A
     /// <summary>
     /// Random helpers seeded from a new Guid so separate runs give different sequences.
     /// </summary>
-    internal static class DRG
+    internal static class RandomNames
     {
         private static readonly Random random = new Random(Guid.NewGuid().GetHashCode());
-        public static string I()
+        public static string GetRandomFileName()
         {
             var sb = new StringBuilder(4);
             for (var i = 0; i < 4; i++)
@@ -19,27 +19,27 @@ namespace A
             }
             return sb.ToString();
         }
-        public static long zb()
+        public static long GenerateRandomLongId()
         {
             var buft = new byte[8];
             random.NextBytes(buft);
             var valueint = BitConverter.ToInt64(buft, 0);
             return valueint;
         }
-        public static int zc()
+        public static int GenerateRandomIntId()
         {
             var buft = new byte[4];
             random.NextBytes(buft);
             var valueint = BitConverter.ToInt32(buft, 0);
             return valueint;
         }
-        public static string Z()
+        public static string GetRandomFolderName()
         {
             // Two-digit suffix from 00 to 98.
             return string.Format("IPHONE_IPOD_{0:00}", random.Next(0, 99));
         }
 
-        public static string I(int count)
+        public static string GetRandomFolderName(int count)
         {
             // count must be positive; 0 throws DivideByZeroException. With count 10 the result is
             // 00 to 09.

@@ -568,7 +568,7 @@ namespace ZALRELIN.Device.IOS
 
 		public new USBDeviceBaseInfo DeviceInfo
 		{
-			get { return (USBDeviceBaseInfo) base.DeviceInfo; }
+			get { return base.DeviceInfo; }
 		}
 
 		#endregion

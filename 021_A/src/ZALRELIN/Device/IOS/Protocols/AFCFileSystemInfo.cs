@@ -98,7 +98,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             get
             {
                 InfoNeed();
-                FileAttributes attr = (FileAttributes)(FileAttributes.Device | FileAttributes.Offline);
+                FileAttributes attr = FileAttributes.Device | FileAttributes.Offline;
                 if (fileType == AFCFileType.Folder)
                 {
                     attr |= FileAttributes.Directory;

@@ -345,7 +345,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         string getS(BEBinaryReader reader, out int nLen)
         {
             nLen = 0;
-            int len = (UInt16)reader.ReadUInt16();
+            int len = reader.ReadUInt16();
             nLen += 2;
             // A length of 0xFFFF marks a null string, which is distinct from an empty one (length
             // 0); only the two length bytes are consumed in that case.
@@ -375,7 +375,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         {
             nLen = 0;
             byte[] abuf = null;
-            int len = (UInt16)reader.ReadUInt16();
+            int len = reader.ReadUInt16();
             nLen += 2;
             if (len == 0xFFFF)
                 return null;
@@ -388,7 +388,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         static string getD(BEBinaryReader reader, out int nLen)
         {
             nLen = 0;
-            int len = (UInt16)reader.ReadUInt16();
+            int len = reader.ReadUInt16();
             nLen += 2;
             if (len == 0xFFFF)
                 return null;

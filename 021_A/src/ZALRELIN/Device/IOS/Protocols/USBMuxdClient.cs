@@ -585,7 +585,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             {
                 // send Listen command
                 var command = create_plist_message("Listen");
-                ((NSDictionary)command.ContentDict)["ConnType"] = 1;
+                command.ContentDict["ConnType"] = 1;
                 res = send_plist_packet(this.tag, command);
             }
             else

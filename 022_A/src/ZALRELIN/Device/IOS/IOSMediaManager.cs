@@ -570,7 +570,7 @@ namespace ZALRELIN.Device.IOS
             }
             protected override void OnComplete(EventArgs e)
             {
-                ((DataItemListInternal)mediaManager.medias).IncVersion();
+                mediaManager.medias.IncVersion();
                 base.OnComplete(e);
             }
         }
@@ -861,7 +861,7 @@ namespace ZALRELIN.Device.IOS
         {
             get
             {
-                return ((DataItemListInternal)medias).SyncVersion;
+                return medias.SyncVersion;
             }
         }
 

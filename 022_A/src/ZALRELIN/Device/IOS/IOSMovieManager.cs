@@ -293,7 +293,7 @@ namespace ZALRELIN.Device.IOS
             this.syncState = SyncState.Syncing;
 
             LoadAsyncTask task = GetLoadTask(callback, userState);
-            device.MediaReadConn.Add((ISchedulableAsyncTask)task);
+            device.MediaReadConn.Add(task);
             task.Start();
 
             return task;
@@ -318,7 +318,7 @@ namespace ZALRELIN.Device.IOS
             AsyncTask task = GetSaveTask(allCompleted, itemCompleted,
                 userState);
 
-            WriteConn.AddTaskDelayCommit((AsyncTask)task);
+            WriteConn.AddTaskDelayCommit(task);
 
             return task;
         }
@@ -345,7 +345,7 @@ namespace ZALRELIN.Device.IOS
             {
                 AsyncTask task = GetClearAllTask(callback, userState);
 
-                WriteConn.AddTaskDelayCommit((AsyncTask)task);
+                WriteConn.AddTaskDelayCommit(task);
 
                 return task;
             }
@@ -355,7 +355,7 @@ namespace ZALRELIN.Device.IOS
                 multiTask.Add(GetLoadTask(null, null));
                 multiTask.Add(GetClearAllTask(null, null));
 
-                WriteConn.AddTaskDelayCommit((AsyncTask)multiTask);
+                WriteConn.AddTaskDelayCommit(multiTask);
                 return multiTask;
             }
         }

@@ -267,7 +267,7 @@ namespace ZALRELIN.Device.IOS
                         baseDevice.EndCopyValue();
                     }
                     //填充到Dictionary里
-                    Dictionary<string, object> deviceInfoDict = (Dictionary<string, object>)deviceInfo.dict;
+                    Dictionary<string, object> deviceInfoDict = deviceInfo.dict;
 
                     if (deviceInfo != null)
                     {

@@ -96,7 +96,7 @@ namespace A
             return result;
         }
 
-        public PCF OpenTable(string name, bool createIfMissing, out HCF table)
+        public PCF OpenTable(string name, bool createIfMissing, out AppleSocket table)
         {
             return this.database.I(name, createIfMissing, out table);
         }

@@ -14,7 +14,7 @@ namespace A
 		/// Owned connection; the tmpClient getter hands it out and leaves this field null, after
 		/// which Finish skips closing it.
 		/// </summary>
-		private HCF fClient;
+		private AppleSocket fClient;
 		private int fConversationID;
 		private bool fConversing;
 		/// <summary>
@@ -63,7 +63,7 @@ namespace A
         public RCF(EndPoint aEP, int timeout)
 		{
             m_recvTimeout = timeout;
-			fClient = new HCF(aEP);
+			fClient = new AppleSocket(aEP);
         }
 
 		~RCF()
@@ -503,7 +503,7 @@ namespace A
         /// <summary>
         /// fClient 的读取器，但在读取之后，即把它赋值成 nil。
         /// </summary>
-		public HCF tmpClient
+		public AppleSocket tmpClient
 		{
 			get
 			{
@@ -527,7 +527,7 @@ namespace A
 			}
 		}
 
-        public HCF NetClient {
+        public AppleSocket NetClient {
             get {
                 return fClient;
             }

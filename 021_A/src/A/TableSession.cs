@@ -11,7 +11,7 @@ namespace A
     public class TableSession : IDisposable
     {
         protected readonly GCF connection;
-        private HCF table;
+        private AppleSocket table;
         private string tableName;
         private bool isOpen;
         private bool verbose;
@@ -182,7 +182,7 @@ namespace A
             {
                 this.OnClosing();
             }
-            HCF hcf = this.table;
+            AppleSocket hcf = this.table;
             if (hcf != null)
             {
                 hcf.Z();
@@ -330,7 +330,7 @@ namespace A
             }
         }
 
-        public HCF Table
+        public AppleSocket Table
         {
             get
             {

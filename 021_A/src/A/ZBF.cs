@@ -104,7 +104,7 @@ namespace A
 			public long Size;
 		}
 
-		private HCF connection;
+		private AppleSocket connection;
 
 		private volatile uint packetNumber;
 
@@ -122,7 +122,7 @@ namespace A
 			}
 		}
 
-		public ZBF(HCF connection)
+		public ZBF(AppleSocket connection)
 		{
 			this.connection = connection;
 		}

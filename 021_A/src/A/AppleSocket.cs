@@ -9,7 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace A
 {
-    public partial class HCF : IDisposable
+    public partial class AppleSocket : IDisposable
     {
         public const int ReadChunkSize = 65536;
         public const int MaxMessageSize = 268435456;
@@ -21,18 +21,18 @@ namespace A
         private Stream sslStream;
         private bool alternateByteOrder;
 
-        public HCF(EndPoint endPoint)
+        public AppleSocket(EndPoint endPoint)
         {
             this.endPoint = endPoint;
         }
 
-        public HCF(IntPtr handle, bool reserved)
+        public AppleSocket(IntPtr handle, bool reserved)
         {
             socket = QPK.I(handle, AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP, true);
             networkStream = new NetworkStream(socket);
         }
 
-        ~HCF()
+        ~AppleSocket()
         {
             Dispose(false);
         }

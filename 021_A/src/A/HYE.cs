@@ -132,7 +132,7 @@ namespace A
 			{
 				cf--;
 				CCF eClose = BB();
-				ZBF pFileSystem = m_pDevice.b_;
+				AFCClient pFileSystem = m_pDevice.b_;
 				if (pFileSystem != null)
 				{
 					// The device handle is freed only while the connection is up; the local handle

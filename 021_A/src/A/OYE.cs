@@ -69,7 +69,7 @@ namespace A
 #endregion
 
 #region VirtualFile
-		private ZBF m_pFileSystem;
+		private AFCClient m_pFileSystem;
 #endregion
 
 #region PersistentConnectionPtr
@@ -113,7 +113,7 @@ namespace A
 #endregion
 
 #region VirtualFileSystem
-		public ZBF FileSystem
+		public AFCClient FileSystem
 		{
 			get 
 			{
@@ -141,7 +141,7 @@ namespace A
 #endregion
 
 #region VirtualFileSystemInternal
-		internal ZBF b_
+		internal AFCClient b_
 		{
 			get 
 			{
@@ -153,7 +153,7 @@ namespace A
 #region Open
 		protected override void AB()
 		{
-			m_pFileSystem = new ZBF(((QBF)this).DB);
+			m_pFileSystem = new AFCClient(((QBF)this).DB);
 		}
 #endregion
 

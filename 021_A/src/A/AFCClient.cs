@@ -7,7 +7,7 @@ using System.IO;
 
 namespace A
 {
-	public class ZBF
+	public class AFCClient
 	{
 		[StructLayout(LayoutKind.Sequential)]
 		private class PacketHeader
@@ -122,7 +122,7 @@ namespace A
 			}
 		}
 
-		public ZBF(AppleSocket connection)
+		public AFCClient(AppleSocket connection)
 		{
 			this.connection = connection;
 		}

@@ -12,7 +12,7 @@ namespace A
 	/// <summary>
 	/// IOS file class
 	/// </summary>
-	public class HYE : IDisposable
+	public class IOSFileStream : IDisposable
 	{
 		#region Private data
 		private OYE m_pDevice;
@@ -26,14 +26,14 @@ namespace A
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public HYE(OYE pDevice, string sPath, IYE eMode)
+		public IOSFileStream(OYE pDevice, string sPath, IYE eMode)
 		{
 			m_pDevice = pDevice;
 			m_eMode = eMode;
 			m_sPath = sPath;
 		}
 
-		~HYE()
+		~IOSFileStream()
 		{
 			Dispose(false);
 		}

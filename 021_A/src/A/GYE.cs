@@ -18,7 +18,7 @@ namespace A
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public GYE(OYE pDevice, string sPath) : base(pDevice, sPath)
+		public GYE(AFCFileService pDevice, string sPath) : base(pDevice, sPath)
 		{
 		}
 #endregion

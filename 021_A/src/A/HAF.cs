@@ -45,7 +45,7 @@ namespace A
             }
             VPK.I(XDF.I(23877), UPK.INFO);
             base.VF = 3;
-            OYE connection = device.I;
+            AFCFileService connection = device.I;
             // The camera resource is locked so that no other operation on the same device can
             // touch the photo files during the copy.
             lock (device.I(AMDeviceResKey.Camera))

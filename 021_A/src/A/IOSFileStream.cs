@@ -15,7 +15,7 @@ namespace A
 	public class IOSFileStream : IDisposable
 	{
 		#region Private data
-		private OYE m_pDevice;
+		private AFCFileService m_pDevice;
 		private long m_nHandle;
 		private string m_sPath;
 		private IYE m_eMode;
@@ -26,7 +26,7 @@ namespace A
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public IOSFileStream(OYE pDevice, string sPath, IYE eMode)
+		public IOSFileStream(AFCFileService pDevice, string sPath, IYE eMode)
 		{
 			m_pDevice = pDevice;
 			m_eMode = eMode;

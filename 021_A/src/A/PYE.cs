@@ -17,7 +17,7 @@ namespace A
 	public class PYE : PJL, KJL, JJL, LJL, OJL
 	{
 #region Data
-		protected OYE I;
+		protected AFCFileService I;
 		
 		protected string ct;
 
@@ -50,7 +50,7 @@ namespace A
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public PYE(OYE pDevice, string sPath)
+		public PYE(AFCFileService pDevice, string sPath)
 		{
 			this.I = pDevice;
 			ct = sPath;

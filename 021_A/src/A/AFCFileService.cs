@@ -17,7 +17,7 @@ namespace A
 	/// <summary>
 	/// IOS device class
 	/// </summary>
-	public class OYE : QBF
+	public class AFCFileService : QBF
 	{
 		public static readonly string cg = "DEFAULT_SERVICE";
 
@@ -25,11 +25,11 @@ namespace A
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public OYE(XYE pConnection) : this (pConnection, cg)
+		public AFCFileService(XYE pConnection) : this (pConnection, cg)
 		{
 		}
 
-		public OYE(XYE pConnection, string sName) : base(pConnection, sName)
+		public AFCFileService(XYE pConnection, string sName) : base(pConnection, sName)
 		{
 		}
 #endregion
@@ -855,16 +855,16 @@ namespace A
 #region DeviceController
 		public class JYE : ITK
 		{
-			private OYE m_pDevice;
+			private AFCFileService m_pDevice;
 
 #region Constructor
-			public JYE(OYE pDevice, SyncCompletedHandler pCallback, object pContext) : base(pCallback, pContext)
+			public JYE(AFCFileService pDevice, SyncCompletedHandler pCallback, object pContext) : base(pCallback, pContext)
 			{
 				m_pDevice = pDevice;
 			}
 #endregion
 
-			public OYE VF { get { return m_pDevice; } }
+			public AFCFileService VF { get { return m_pDevice; } }
 		}
 #endregion
 
@@ -876,7 +876,7 @@ namespace A
 			protected YIL m_pTarget;
 
 #region Constructor
-			public CopyFromDeviceTask(OYE pDevice, string sSource, YIL pTarget, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
+			public CopyFromDeviceTask(AFCFileService pDevice, string sSource, YIL pTarget, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
 			{
 				m_sSource = sSource;
 				m_pTarget = pTarget;
@@ -965,7 +965,7 @@ namespace A
 			private string m_sTarget;
 
 #region Constructor
-			public CopyToDeviceTask(OYE pDevice, string sTarget, UJL pSource, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
+			public CopyToDeviceTask(AFCFileService pDevice, string sTarget, UJL pSource, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
 			{
 				m_pSource = pSource;
 				m_sTarget = sTarget;
@@ -1051,7 +1051,7 @@ namespace A
 			/// <summary>
 			/// Passes no source, so running this task as is would fail when opening the source.
 			/// </summary>
-			public UpdateTask(OYE pDevice, string sTarget, string sSourceFile, bool bSkipCheck, SyncCompletedHandler pCallback, object pContext) : base(pDevice, sTarget, null, pCallback, pContext)
+			public UpdateTask(AFCFileService pDevice, string sTarget, string sSourceFile, bool bSkipCheck, SyncCompletedHandler pCallback, object pContext) : base(pDevice, sTarget, null, pCallback, pContext)
 			{
 				m_sSourceFile = sSourceFile;
 				m_bSkipCheck = bSkipCheck;

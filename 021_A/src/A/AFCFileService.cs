@@ -853,12 +853,12 @@ namespace A
 #endregion
 
 #region DeviceController
-		public class JYE : ITK
+		public class TransferTask : ITK
 		{
 			private AFCFileService m_pDevice;
 
 #region Constructor
-			public JYE(AFCFileService pDevice, SyncCompletedHandler pCallback, object pContext) : base(pCallback, pContext)
+			public TransferTask(AFCFileService pDevice, SyncCompletedHandler pCallback, object pContext) : base(pCallback, pContext)
 			{
 				m_pDevice = pDevice;
 			}
@@ -869,7 +869,7 @@ namespace A
 #endregion
 
 #region CopyFromDeviceTask
-		private class CopyFromDeviceTask : JYE
+		private class CopyFromDeviceTask : TransferTask
 		{
 			private string m_sSource;
 
@@ -958,7 +958,7 @@ namespace A
 		}
 #endregion
 #region CopyToDeviceTask
-		private class CopyToDeviceTask : JYE
+		private class CopyToDeviceTask : TransferTask
 		{
 			protected UJL m_pSource;
 

@@ -343,7 +343,7 @@ namespace A
 			return eAttributes;
 		}
 
-		public PYE DB(string sPath, NJL eType)
+		public AFCFileSystemInfo DB(string sPath, NJL eType)
 		{
 			QYE eAttributes = QYE.HB;
 
@@ -363,9 +363,9 @@ namespace A
 			return DB(sPath, eAttributes);
 		}
 
-		public PYE DB(string sPath, QYE eAttributes)
+		public AFCFileSystemInfo DB(string sPath, QYE eAttributes)
 		{
-			PYE pFile = BGF.I;
+			AFCFileSystemInfo pFile = BGF.I;
 
 			TQK pInfo;
 			if (DB(sPath, out pInfo) == CCF.I)
@@ -396,7 +396,7 @@ namespace A
 				case QYE.Z:
 					return new GYE(this, sPath);
 				default:
-					return new PYE(this, sPath);
+					return new AFCFileSystemInfo(this, sPath);
 			}
 		}
 
@@ -733,7 +733,7 @@ namespace A
 							if (string.IsNullOrEmpty(sExclude) || !String.Equals(sName, sExclude))
 							{
 								string sItem = RPK.AB(sPath, sName);
-								PYE pItem = DB(sItem, QYE.HB);
+								AFCFileSystemInfo pItem = DB(sItem, QYE.HB);
 								if (pItem != null)
 								{
 									pItems.Add(pItem);

@@ -12,7 +12,7 @@ namespace A
 	/// <summary>
 	/// IOS/IPhone file class
 	/// </summary>
-	public class GYE : PYE, IJL, HJL, PJL, JJL, LJL, OJL, KJL, UJL, YIL, MJL, QJL
+	public class GYE : AFCFileSystemInfo, IJL, HJL, PJL, JJL, LJL, OJL, KJL, UJL, YIL, MJL, QJL
 	{
 #region Constructor
 		/// <summary>

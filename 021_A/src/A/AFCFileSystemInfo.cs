@@ -14,7 +14,7 @@ namespace A
 	/// <summary>
 	/// IOS/IPhone file class
 	/// </summary>
-	public class PYE : PJL, KJL, JJL, LJL, OJL
+	public class AFCFileSystemInfo : PJL, KJL, JJL, LJL, OJL
 	{
 #region Data
 		protected AFCFileService I;
@@ -50,7 +50,7 @@ namespace A
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public PYE(AFCFileService pDevice, string sPath)
+		public AFCFileSystemInfo(AFCFileService pDevice, string sPath)
 		{
 			this.I = pDevice;
 			ct = sPath;

@@ -206,7 +206,7 @@ namespace A
 
 			// Constructing the node does not touch the device, so this check never fails; a
 			// missing source surfaces when it is opened.
-			GYE pOldFile = vi(sOldFile);
+			AFCFileInfo pOldFile = vi(sOldFile);
 			if (pOldFile != null)
 			{
 				using (HBF pIn = DB(sOldFile))
@@ -379,7 +379,7 @@ namespace A
 					}
 					else
 					{
-						pFile = new GYE(this, sPath);
+						pFile = new AFCFileInfo(this, sPath);
 					}
 				}
 				if (pFile != null)
@@ -394,15 +394,15 @@ namespace A
 				case QYE.AB:
 					return new FYE(this, sPath);
 				case QYE.Z:
-					return new GYE(this, sPath);
+					return new AFCFileInfo(this, sPath);
 				default:
 					return new AFCFileSystemInfo(this, sPath);
 			}
 		}
 
-		public GYE vi(string sPath)
+		public AFCFileInfo vi(string sPath)
 		{
-			return new GYE(this, sPath);
+			return new AFCFileInfo(this, sPath);
 		}
 
 		public FYE vj(string sPath)
@@ -424,7 +424,7 @@ namespace A
 		{
 			if (!string.IsNullOrEmpty(sPath))
 			{
-				GYE pNode = vi(sPath);
+				AFCFileInfo pNode = vi(sPath);
 				if (pNode != null && pNode.FJ)
 				{
 					return pNode.GAB;
@@ -437,7 +437,7 @@ namespace A
 		{
 			if (!string.IsNullOrEmpty(sPath))
 			{
-				GYE pNode = vi(sPath);
+				AFCFileInfo pNode = vi(sPath);
 				if (pNode != null && pNode.FJ)
 				{
 					return pNode.IZ;
@@ -666,7 +666,7 @@ namespace A
 							}
 							else
 							{
-								GYE pFile = vi(sItem);
+								AFCFileInfo pFile = vi(sItem);
 								if (pFile != null)
 								{
 									if (pFile.FJ)
@@ -912,7 +912,7 @@ namespace A
 							HJL pFileExt = DGF.I(m_pTarget);
 							if (pFileExt != null)
 							{
-								GYE pRemoteNode = VF.vi(m_sSource);
+								AFCFileInfo pRemoteNode = VF.vi(m_sSource);
 								if (pRemoteNode != null)
 								{
 									if (pRemoteNode.FJ)

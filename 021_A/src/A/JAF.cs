@@ -191,7 +191,7 @@ namespace A
             PJL entry;
             if (useDeviceTimes)
             {
-                GYE info = device.I.vi(path);
+                AFCFileInfo info = device.I.vi(path);
                 entry = info;
                 if (info != null)
                 {

@@ -12,13 +12,13 @@ namespace A
 	/// <summary>
 	/// IOS/IPhone file class
 	/// </summary>
-	public class GYE : AFCFileSystemInfo, IJL, HJL, PJL, JJL, LJL, OJL, KJL, UJL, YIL, MJL, QJL
+	public class AFCFileInfo : AFCFileSystemInfo, IJL, HJL, PJL, JJL, LJL, OJL, KJL, UJL, YIL, MJL, QJL
 	{
 #region Constructor
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public GYE(AFCFileService pDevice, string sPath) : base(pDevice, sPath)
+		public AFCFileInfo(AFCFileService pDevice, string sPath) : base(pDevice, sPath)
 		{
 		}
 #endregion

@@ -100,17 +100,17 @@ namespace A
                 return databasePath;
             }
         }
-        public GAF Database
+        public CameraDB Database
         {
             get
             {
                 Version version = device.I.I;
                 int major = version.Major;
-                // Major versions below 5 are rejected. Each call returns a new GAF, which the
+                // Major versions below 5 are rejected. Each call returns a new CameraDB, which the
                 // caller must dispose.
                 if (major >= 5)
                 {
-                    return new GAF(version, databasePath);
+                    return new CameraDB(version, databasePath);
                 }
                 throw new NotSupportedException(string.Format(XDF.I(24169), major));
             }

@@ -122,7 +122,7 @@ namespace A
             try
             {
                 string libraryId = string.Empty;
-                IList<GAF.DAF> assets = AIF.I;
+                IList<CameraDB.DAF> assets = AIF.I;
                 // From device version 8.3 on, file times come from the device when the file entry
                 // reports them.
                 bool useDeviceTimes = device.I.I.CompareTo(new Version(8, 3)) >= 0;
@@ -134,7 +134,7 @@ namespace A
                         HAF photoDatabase = new HAF(device, true, null, JFF.I);
                         if (base.UE(photoDatabase))
                         {
-                            using (GAF db = photoDatabase.Database)
+                            using (CameraDB db = photoDatabase.Database)
                             {
                                 if (db.Exists)
                                 {
@@ -147,8 +147,8 @@ namespace A
                 }
                 if (assets != null)
                 {
-                    GAF.DAF asset;
-                    IEnumerator<GAF.DAF> assetEnumerator = assets.GetEnumerator();
+                    CameraDB.DAF asset;
+                    IEnumerator<CameraDB.DAF> assetEnumerator = assets.GetEnumerator();
                     try
                     {
                         while (assetEnumerator.MoveNext())
@@ -180,7 +180,7 @@ namespace A
                 return;
             }
         }
-        private void WriteAsset(string domain, string root, GAF.DAF asset, string libraryId, bool useDeviceTimes)
+        private void WriteAsset(string domain, string root, CameraDB.DAF asset, string libraryId, bool useDeviceTimes)
         {
             string path = RPK.AB(asset.directory, asset.filename);
             DateTime accessed, empty = default(DateTime);
@@ -218,7 +218,7 @@ namespace A
             WriteRecord(domain, RPK.AB(root, path), accessed, modified, created, (ulong)asset.filesize, 33188, NAF.UntilFirstUnlock, propertyCount, FEF.I);
             WriteProperty(XDF.I(24436), (ushort)asset.assetype);
             WriteProperty(XDF.I(24491), (ushort)0);
-            WriteProperty(XDF.I(24556), COK.Z(GAF.I(asset.uid)));
+            WriteProperty(XDF.I(24556), COK.Z(CameraDB.I(asset.uid)));
             WriteProperty(XDF.I(24601), (object)libraryId);
             WriteProperty(XDF.I(24664), (object)asset.originfilename);
             WriteProperty(XDF.I(24733), IDF.Z(new VQK((object)asset.AB)));

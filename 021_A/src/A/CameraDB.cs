@@ -9,7 +9,7 @@ namespace A
     /// Wraps one copied photo library database opened through ZKK. Entity ids are read once, on
     /// first use, and reused by every asset query afterwards.
     /// </summary>
-    internal class GAF : IDisposable
+    internal class CameraDB : IDisposable
     {
         private Version version;
         private ZKK database;
@@ -30,7 +30,7 @@ namespace A
         /// The query templates depend on the major version, so they are built before the connection
         /// is opened. Dates are read as ticks with an unspecified kind.
         /// </summary>
-        public GAF(Version version, string path)
+        public CameraDB(Version version, string path)
         {
             entityQuery = XDF.I(23599);
             InitQueries(version);
@@ -38,7 +38,7 @@ namespace A
             databasePath = path;
             database = new ZKK(path, SQLiteDateFormats.Ticks, DateTimeKind.Unspecified);
         }
-        ~GAF()
+        ~CameraDB()
         {
             Dispose(false);
         }

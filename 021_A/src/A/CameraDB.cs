@@ -136,14 +136,14 @@ namespace A
         /// Both entity ids are passed into the template as {0} and {1}, so LoadEntities must run
         /// first. Major version 8 and later use the modern query.
         /// </summary>
-        internal IList<DAF> wq()
+        internal IList<PhotoInfo> wq()
         {
             LoadEntities();
             if (version.Major >= 8)
             {
-                return database.I<DAF>(string.Format(modernAssetQuery, assetEntity, relatedEntity));
+                return database.I<PhotoInfo>(string.Format(modernAssetQuery, assetEntity, relatedEntity));
             }
-            return database.I<DAF>(string.Format(assetQuery, assetEntity, relatedEntity));
+            return database.I<PhotoInfo>(string.Format(assetQuery, assetEntity, relatedEntity));
         }
         internal IList<string> wr()
         {
@@ -231,7 +231,7 @@ namespace A
         /// field breaks the mapping. uid is typed object because the column can be bytes, text or a
         /// Guid.
         /// </summary>
-        internal class DAF
+        internal class PhotoInfo
         {
             public int id;
             public object uid;

@@ -122,7 +122,7 @@ namespace A
             try
             {
                 string libraryId = string.Empty;
-                IList<CameraDB.DAF> assets = AIF.I;
+                IList<CameraDB.PhotoInfo> assets = AIF.I;
                 // From device version 8.3 on, file times come from the device when the file entry
                 // reports them.
                 bool useDeviceTimes = device.I.I.CompareTo(new Version(8, 3)) >= 0;
@@ -147,8 +147,8 @@ namespace A
                 }
                 if (assets != null)
                 {
-                    CameraDB.DAF asset;
-                    IEnumerator<CameraDB.DAF> assetEnumerator = assets.GetEnumerator();
+                    CameraDB.PhotoInfo asset;
+                    IEnumerator<CameraDB.PhotoInfo> assetEnumerator = assets.GetEnumerator();
                     try
                     {
                         while (assetEnumerator.MoveNext())
@@ -180,7 +180,7 @@ namespace A
                 return;
             }
         }
-        private void WriteAsset(string domain, string root, CameraDB.DAF asset, string libraryId, bool useDeviceTimes)
+        private void WriteAsset(string domain, string root, CameraDB.PhotoInfo asset, string libraryId, bool useDeviceTimes)
         {
             string path = RPK.AB(asset.directory, asset.filename);
             DateTime accessed, empty = default(DateTime);

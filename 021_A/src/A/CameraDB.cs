@@ -239,11 +239,11 @@ namespace A
             public string filename;
             public string directory;
             public long filesize;
-            public EAF kind;
+            public AssetKind kind;
             public double addedtime;
             public double createdtime;
             public double modifiedtime;
-            public FAF assetype;
+            public AssetType assetype;
             public int thumbnailIndex;
             public byte[] locationdata;
             public int width;
@@ -297,18 +297,18 @@ namespace A
                 }
             }
         }
-        internal enum EAF
+        internal enum AssetKind
         {
-            I = 0,
-            Z = 1,
+            Photo = 0,
+            Video = 1,
         }
-        internal enum FAF
+        internal enum AssetType
         {
-            I = 0,
-            Z = 2,
-            AB = 3,
-            BB = 4,
-            CB = 256,
+            None = 0,
+            MyStream = 2,
+            Camera = 3,
+            ShareStream = 4,
+            PhotoLib = 256,
         }
     }
 }

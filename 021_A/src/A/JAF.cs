@@ -131,7 +131,7 @@ namespace A
                     lock (device.I(AMDeviceResKey.Photo))
                     {
                         // forceCopy is true, so a fresh database copy is always taken here.
-                        HAF photoDatabase = new HAF(device, true, null, JFF.I);
+                        CameraDBLoadTask photoDatabase = new CameraDBLoadTask(device, true, null, JFF.I);
                         if (base.UE(photoDatabase))
                         {
                             using (CameraDB db = photoDatabase.Database)

@@ -9,7 +9,7 @@ namespace A
     /// they exist. The shared-memory files must be copied too, because recent writes may still sit
     /// in the WAL and not yet in the main file.
     /// </summary>
-    internal class HAF : ITK
+    internal class CameraDBLoadTask : ITK
     {
         private const string PhotoDataDirectory = "/PhotoData/";
         private const string DatabaseFileName = "Photos.sqlite";
@@ -21,7 +21,7 @@ namespace A
         private XYE device;
         private string databasePath;
         private bool forceCopy;
-        public HAF(XYE device, bool forceCopy, ZALRELIN.Device.SyncCompletedHandler callback, object state)
+        public CameraDBLoadTask(XYE device, bool forceCopy, ZALRELIN.Device.SyncCompletedHandler callback, object state)
             : base(callback, state)
         {
             this.device = device;

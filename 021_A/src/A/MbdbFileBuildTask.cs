@@ -5,7 +5,7 @@ using System.Text;
 using ZALRELIN.Device.IOS.Protocols;
 namespace A
 {
-    internal partial class JAF : ITK
+    internal partial class MbdbFileBuildTask : ITK
     {
         private XYE device;
         private IJL target;
@@ -13,7 +13,7 @@ namespace A
         private uint lastInode;
         private bool option;
         private const string CameraRollDomain = "CameraRollDomain";
-        public JAF(XYE device, IJL target, bool option)
+        public MbdbFileBuildTask(XYE device, IJL target, bool option)
         {
             this.device = device;
             this.target = target;
@@ -29,7 +29,7 @@ namespace A
             {
                 return new TAF(device, target, option);
             }
-            return new JAF(device, target, option);
+            return new MbdbFileBuildTask(device, target, option);
         }
         protected override bool I(object state)
         {

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace A
 {
-    public static class ADF
+    public static class UserPref
     {
         private const String kConfKey = "_pairing";
 
@@ -43,7 +43,7 @@ namespace A
         }
 
         public static bool SetPairRecord(String aKey, QCF aPairRecord) {
-            return ADF.SetPairRecord(aKey, aPairRecord.AsDict(true));
+            return UserPref.SetPairRecord(aKey, aPairRecord.AsDict(true));
         }
 
         /// <summary>

@@ -3,13 +3,13 @@ namespace A
     /// <summary>
     /// An SZE.AB flag is always added to the caller's options.
     /// </summary>
-    public class IAF : VZE
+    public class FullBackupTask : VZE
     {
-        public IAF(XYE device, EJL source, SZE options, ZALRELIN.Device.SyncCompletedHandler callback, object state)
+        public FullBackupTask(XYE device, EJL source, SZE options, ZALRELIN.Device.SyncCompletedHandler callback, object state)
             : base(device, source, options | SZE.AB, callback, state)
         {
         }
-        public IAF(XYE device, string source, SZE options, ZALRELIN.Device.SyncCompletedHandler callback, object state)
+        public FullBackupTask(XYE device, string source, SZE options, ZALRELIN.Device.SyncCompletedHandler callback, object state)
             : this(device, new FNK(source), options | SZE.AB, callback, state)
         {
         }

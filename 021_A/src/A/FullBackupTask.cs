@@ -3,7 +3,7 @@ namespace A
     /// <summary>
     /// An SZE.AB flag is always added to the caller's options.
     /// </summary>
-    public class FullBackupTask : VZE
+    public class FullBackupTask : BackupTask
     {
         public FullBackupTask(XYE device, EJL source, SZE options, ZALRELIN.Device.SyncCompletedHandler callback, object state)
             : base(device, source, options | SZE.AB, callback, state)

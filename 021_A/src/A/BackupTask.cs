@@ -3,9 +3,9 @@ namespace A {
     /// Runs a backup: prepares the status, info and manifest files, runs the session, then records
     /// the final state.
     /// </summary>
-    public class VZE : AAF {
+    public class BackupTask : AAF {
         private SZE backupOptions;
-        public VZE(XYE device, EJL target, SZE options, ZALRELIN.Device.SyncCompletedHandler handler, object state) : base(device, target, handler, state) {
+        public BackupTask(XYE device, EJL target, SZE options, ZALRELIN.Device.SyncCompletedHandler handler, object state) : base(device, target, handler, state) {
             backupOptions = options;
         }
         private void PrepareBackupFiles() {

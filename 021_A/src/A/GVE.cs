@@ -83,17 +83,17 @@ namespace A
         }
     }
 
-    internal static partial class XXE
+    internal static partial class CertificateUtils
     {
         public static RSAParameters I(byte[] rsaKey)
         {
-            SXE rsaParser = new SXE(XXE.uo(rsaKey));
+            SXE rsaParser = new SXE(CertificateUtils.uo(rsaKey));
              return rsaParser.I();
         }
 
         public static RSACryptoServiceProvider un(byte[] rsaKey)
         {
-            return XXE.AB(rsaKey);
+            return CertificateUtils.AB(rsaKey);
         }
 
         /// <summary>
@@ -150,13 +150,13 @@ namespace A
         public static byte[] I(RSAParameters rsaParam, AsymmetricCipherKeyPair privateKey, bool ca, bool applyKeyUsageExtension, bool applySubjectKeyIdExtension)
         {
             RsaKeyParameters bcKey = DotNetUtilities.GetRsaPublicKey(rsaParam);
-            return XXE.I(bcKey, privateKey, ca, applyKeyUsageExtension, applySubjectKeyIdExtension);
+            return CertificateUtils.I(bcKey, privateKey, ca, applyKeyUsageExtension, applySubjectKeyIdExtension);
         }
 
         public static byte[] I(AsymmetricCipherKeyPair publicKey, AsymmetricCipherKeyPair privateKey, bool ca, bool applyKeyUsageExtension, bool applySubjectKeyIdExtension)
         {
             AsymmetricKeyParameter asymmetricKeyParameter = publicKey.Public;
-            return XXE.I(asymmetricKeyParameter, privateKey, ca, applyKeyUsageExtension, applySubjectKeyIdExtension);
+            return CertificateUtils.I(asymmetricKeyParameter, privateKey, ca, applyKeyUsageExtension, applySubjectKeyIdExtension);
         }
 
         /// <summary>
@@ -284,14 +284,14 @@ namespace A
         /// </summary>
         public static RSACryptoServiceProvider AB(byte[] rsaKeyBytes)
         {
-            byte[] rsaKeyNoPemBytes = XXE.uo(rsaKeyBytes);
+            byte[] rsaKeyNoPemBytes = CertificateUtils.uo(rsaKeyBytes);
 
 
-            RSACryptoServiceProvider rsaKey = XXE.BB(rsaKeyNoPemBytes);
+            RSACryptoServiceProvider rsaKey = CertificateUtils.BB(rsaKeyNoPemBytes);
 
             if (rsaKey == null)
             {
-                rsaKey = XXE.CB(rsaKeyNoPemBytes);
+                rsaKey = CertificateUtils.CB(rsaKeyNoPemBytes);
             }
             return rsaKey;
         }
@@ -353,35 +353,35 @@ namespace A
 
                 // The eight integers must appear in PKCS#1 order, since each is read straight into
                 // the matching field.
-                int elementsize = XXE.GetIntegerSize(binaryReader);
+                int elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] modulus = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] e = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] d = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] p = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] q = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] dp = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] dq = binaryReader.ReadBytes(elementsize);
 
-                elementsize = XXE.GetIntegerSize(binaryReader);
+                elementsize = CertificateUtils.GetIntegerSize(binaryReader);
 
                 byte[] iq = binaryReader.ReadBytes(elementsize);
 

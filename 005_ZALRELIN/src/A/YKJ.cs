@@ -621,8 +621,8 @@ namespace A
 					if (flag && !stopped)
 					{
 						ReportStep(ZALRELIN.Device.WipeStep.WipeStepPhotoLib);
-						ZKJ photoLibrary = new ZKJ(owner.c_);
-						flag = photoLibrary.I(progress);
+						WipeMedia media = new WipeMedia(owner.c_);
+						flag = media.DelAllMedia(progress);
 						if (!flag)
 						{
 							progress.SC = IHK.WipeFailed;
@@ -642,8 +642,8 @@ namespace A
 					if (flag && !stopped)
 					{
 						ReportStep(ZALRELIN.Device.WipeStep.WipeStepVideoLib);
-						ALJ videoLibrary = new ALJ(owner.c_);
-						flag = videoLibrary.I(progress);
+						WipePhoto photo = new WipePhoto(owner.c_);
+						flag = photo.DelAllPhoto(progress);
 						if (flag)
 						{
 							progress.SC = IHK.WipeSucceeded;

@@ -2,31 +2,27 @@ using System;
 
 namespace A
 {
-	internal class ZKJ
+	internal class WipePhoto
 	{
 
 		private NLJ connection;
 
-		public ZKJ(NLJ info)
+		public WipePhoto(NLJ info)
 		{
 			connection = info;
 		}
 
 		/// <summary>
-		/// Clears three places in order, moving progress to 50, 70 and 100. It stops with false at
-		/// the first place whose check still reports true after the clear.
+		/// Same pattern as the photo library, with progress at 30, 50 and 100.
 		/// </summary>
-		internal bool I(LMJ progress)
+		public bool DelAllPhoto(LMJ progress)
 		{
 			bool result = true;
 			try
 			{
-				// When the count is 0 or less, an extra place is cleared first.
-				if (connection.ln() <= 0)
-				{
-					connection.Z.BB(WOJ.I(9574));
-				}
-				string text = WOJ.I(8125);
+				string text = WOJ.I(7949);
+				string text2 = WOJ.I(7970);
+				string text3 = WOJ.I(7938);
 				connection.Z.BB(text);
 				if (connection.Z.CB(text))
 				{
@@ -34,8 +30,7 @@ namespace A
 					return false;
 				}
 				connection.Z.DB(text);
-				progress.JC(50);
-				string text2 = WOJ.I(8183);
+				progress.JC(30);
 				connection.Z.BB(text2);
 				if (connection.Z.CB(text2))
 				{
@@ -43,8 +38,7 @@ namespace A
 					return false;
 				}
 				connection.Z.DB(text2);
-				progress.JC(70);
-				string text3 = WOJ.I(8020);
+				progress.JC(50);
 				connection.Z.BB(text3);
 				if (connection.Z.CB(text3))
 				{
@@ -56,7 +50,7 @@ namespace A
 			}
 			catch (Exception ex)
 			{
-				VPK.I(XOJ.I(WOJ.I(20624), ex.Message), UPK.Debug);
+				VPK.I(XOJ.I(WOJ.I(20665), ex.Message), UPK.Debug);
 				result = false;
 			}
 			return result;

@@ -117,7 +117,7 @@ namespace A
     {
         private CBI owner;
         private NLJ tracker;
-        private YKJ primaryService;
+        private IOSWipeManager primaryService;
         private QKJ secondaryService;
         public CBI I
         {
@@ -172,7 +172,7 @@ namespace A
                 // calls share one instance.
                 if (primaryService == null)
                 {
-                    primaryService = new YKJ(this, tracker);
+                    primaryService = new IOSWipeManager(this, tracker);
                 }
                 return primaryService;
             }

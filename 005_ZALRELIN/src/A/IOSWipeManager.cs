@@ -8,14 +8,14 @@ namespace A
 	/// Front end for one connected device: each entry point builds a worker, queues it on the
 	/// thread pool and returns it at once, so callers get a handle before any work runs.
 	/// </summary>
-	class YKJ : VPC
+	class IOSWipeManager : VPC
 	{
 		private FOJ device;
 
 
 		private NLJ connection;
 
-		public YKJ(FOJ owner, NLJ info)
+		public IOSWipeManager(FOJ owner, NLJ info)
 		{
 			device = owner;
 			connection = info;
@@ -27,7 +27,7 @@ namespace A
 		/// </summary>
 		public AGK I(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state)
 		{
-			WKJ wipe = new WKJ(device, ZALRELIN.Device.BELVORIA.WipeType.WipeAll, level, category, default(ZALRELIN.Device.WipeSomeCategory), completed, stepChanged, state);
+			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeAll, level, category, default(ZALRELIN.Device.WipeSomeCategory), completed, stepChanged, state);
 			wipe.IB();
 			return wipe;
 		}
@@ -38,14 +38,14 @@ namespace A
 		/// </summary>
 		public AGK Z(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state)
 		{
-			WKJ wipe = new WKJ(device, ZALRELIN.Device.BELVORIA.WipeType.WipeSome, level, default(ZALRELIN.Device.WipeCategory), categories, completed, stepChanged, state);
+			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeSome, level, default(ZALRELIN.Device.WipeCategory), categories, completed, stepChanged, state);
 			wipe.IB();
 			return wipe;
 		}
 
 		public AGK BB(ZALRELIN.Device.SyncCompletedHandler completed, KMJ options)
 		{
-			XKJ scan = new XKJ(connection, completed, options);
+			ScanTask scan = new ScanTask(connection, completed, options);
 			scan.IB();
 			return scan;
 		}
@@ -65,7 +65,7 @@ namespace A
 		/// stopped flag is checked before each step, so a stop takes effect between steps rather
 		/// than inside one.
 		/// </summary>
-		private class WKJ : PMJ
+		private class WipeTask : PMJ
 		{
 			private FOJ owner;
 
@@ -118,7 +118,7 @@ namespace A
 			private VKJ calendarWiper;
 
 
-			public WKJ(FOJ device, ZALRELIN.Device.BELVORIA.WipeType type, ZALRELIN.Device.WipeLevel wipeLevel, ZALRELIN.Device.WipeCategory wipeCategory, ZALRELIN.Device.WipeSomeCategory wipeSomeCategory, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state) : base(false, state, completed)
+			public WipeTask(FOJ device, ZALRELIN.Device.BELVORIA.WipeType type, ZALRELIN.Device.WipeLevel wipeLevel, ZALRELIN.Device.WipeCategory wipeCategory, ZALRELIN.Device.WipeSomeCategory wipeSomeCategory, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state) : base(false, state, completed)
 			{
 				wipeType = type;
 				someCategory = wipeSomeCategory;
@@ -761,7 +761,7 @@ namespace A
 		/// Scan worker: collects one record per callback and raises the completed handler with
 		/// them, but only when the scan returns true.
 		/// </summary>
-		private class XKJ : PMJ
+		private class ScanTask : PMJ
 		{
 			private NLJ connection;
 
@@ -777,7 +777,7 @@ namespace A
 
 			private List<YPC> results;
 
-			public XKJ(NLJ info, ZALRELIN.Device.SyncCompletedHandler completed, KMJ scanOptions) : base(RPJ.I)
+			public ScanTask(NLJ info, ZALRELIN.Device.SyncCompletedHandler completed, KMJ scanOptions) : base(RPJ.I)
 			{
 				connection = info;
 				completedHandler = completed;

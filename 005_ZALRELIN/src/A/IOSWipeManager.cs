@@ -10,12 +10,12 @@ namespace A
 	/// </summary>
 	class IOSWipeManager : VPC
 	{
-		private FOJ device;
+		private PelmeVia device;
 
 
 		private NLJ connection;
 
-		public IOSWipeManager(FOJ owner, NLJ info)
+		public IOSWipeManager(PelmeVia owner, NLJ info)
 		{
 			device = owner;
 			connection = info;
@@ -67,7 +67,7 @@ namespace A
 		/// </summary>
 		private class WipeTask : PMJ
 		{
-			private FOJ owner;
+			private PelmeVia owner;
 
 
 			private ZALRELIN.Device.WipeLevel level;
@@ -118,7 +118,7 @@ namespace A
 			private VKJ calendarWiper;
 
 
-			public WipeTask(FOJ device, ZALRELIN.Device.BELVORIA.WipeType type, ZALRELIN.Device.WipeLevel wipeLevel, ZALRELIN.Device.WipeCategory wipeCategory, ZALRELIN.Device.WipeSomeCategory wipeSomeCategory, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state) : base(false, state, completed)
+			public WipeTask(PelmeVia device, ZALRELIN.Device.BELVORIA.WipeType type, ZALRELIN.Device.WipeLevel wipeLevel, ZALRELIN.Device.WipeCategory wipeCategory, ZALRELIN.Device.WipeSomeCategory wipeSomeCategory, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state) : base(false, state, completed)
 			{
 				wipeType = type;
 				someCategory = wipeSomeCategory;

@@ -113,7 +113,7 @@ namespace A
     /// Provider that registers itself and two lazily created services with the owner's service
     /// container, and keeps a tracker in step with the device's sync state.
     /// </summary>
-    public class FOJ : IDisposable, UPC
+    public class PelmeVia : IDisposable, UPC
     {
         private CBI owner;
         private NLJ tracker;
@@ -196,7 +196,7 @@ namespace A
                 return tracker;
             }
         }
-        public FOJ(CBI owner)
+        public PelmeVia(CBI owner)
         {
             this.I = owner;
         }
@@ -214,7 +214,7 @@ namespace A
         /// The finalizer calls DB(false) only. It never touches the container or tracker, because
         /// those managed objects may already be finalized.
         /// </summary>
-        ~FOJ()
+        ~PelmeVia()
         {
             DB(false);
         }

@@ -118,7 +118,7 @@ namespace A
         private CBI owner;
         private NLJ tracker;
         private IOSWipeManager primaryService;
-        private QKJ secondaryService;
+        private IOSScanManager secondaryService;
         public CBI I
         {
             get
@@ -184,7 +184,7 @@ namespace A
                 // Same lazy caching as BB. This service gets the tracker but not the provider.
                 if (secondaryService == null)
                 {
-                    secondaryService = new QKJ(tracker);
+                    secondaryService = new IOSScanManager(tracker);
                 }
                 return secondaryService;
             }

@@ -4,7 +4,7 @@ namespace A
     using System.Collections.Generic;
     using System.Threading;
 
-    internal class QKJ : WPC
+    internal class IOSScanManager : WPC
     {
         private NLJ device = null;
         private string backupPath;
@@ -12,7 +12,7 @@ namespace A
         private NKJ countTask = null;
         private List<BPC> entries = new List<BPC>();
 
-        public QKJ(NLJ device)
+        public IOSScanManager(NLJ device)
         {
             this.device = device;
         }

@@ -12,7 +12,7 @@ namespace A
   {
     public string I;
 
-    private HDJ helper;
+    private BackupAndRestore helper;
     private PEJ device;
     private bool busy;
 
@@ -39,7 +39,7 @@ namespace A
     {
         base.LC(0);
 
-        helper = new HDJ(device);
+        helper = new BackupAndRestore(device);
         string val = string.Empty;
 
         ThreadPool.QueueUserWorkItem(new WaitCallback(AdvanceProgress));

@@ -13,7 +13,7 @@ using System.Security.Cryptography;
 
 namespace A
 {
-    internal class HDJ
+    internal class BackupAndRestore
     {
         private UCJ service;
         private string deviceId;
@@ -24,7 +24,7 @@ namespace A
         private string dataRoot;
 
         private NFJ progress;
-        public HDJ(PEJ I)
+        public BackupAndRestore(PEJ I)
         {
             this.backupRoot = I.Z;
             this.progress = XIJ.I;
@@ -749,7 +749,7 @@ namespace A
                 }
 
                 string pcktData = string.Empty;
-                HDJ.I(I, out pcktData);
+                BackupAndRestore.I(I, out pcktData);
 
 
                 byte[] bptok = RIJ.I(20);
@@ -798,7 +798,7 @@ namespace A
         public static byte[] lb(string I)
         {
             string data = string.Empty;
-            bool ret = HDJ.I(I, out data);
+            bool ret = BackupAndRestore.I(I, out data);
             byte[] retData = RIJ.I(20);
             int j = 0;
             for (int i = 0; j < data.Length; ++i) 

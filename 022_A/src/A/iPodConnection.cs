@@ -8,20 +8,20 @@ namespace A
 
     internal class ZPG : GTB<ZPG.XPG>, OCI, VBI, FWH, GHK
     {
-        private VPG playlist;
+        private iPodPlaylist playlist;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool isChecked;
         private MXH itemStatus;
         private QXH state;
 
-        public ZPG(VPG vpg, long songReferenceID, int playOrder)
+        public ZPG(iPodPlaylist vpg, long songReferenceID, int playOrder)
         {
             this.playlist = vpg;
             // A new entry uses the song reference as its own id, so TB and KL start out equal.
             base.BT = new XPG(songReferenceID, songReferenceID, playOrder);
         }
 
-        public ZPG(VPG vpg, long songReferenceID) :
+        public ZPG(iPodPlaylist vpg, long songReferenceID) :
             this(vpg, songReferenceID, 0)
         {
         }
@@ -91,12 +91,12 @@ namespace A
 
         private class ItemSyncOperation : MKG
         {
-            private VPG playlist;
+            private iPodPlaylist playlist;
             private SyncItemCompletedHandler completedHandler;
             private ZPG item;
             private JHK action;
 
-            public ItemSyncOperation(VPG iPodPlaylist, ZPG iPodPlaylistItem, SyncItemCompletedHandler completedDelegate, object asyncState) :
+            public ItemSyncOperation(iPodPlaylist iPodPlaylist, ZPG iPodPlaylistItem, SyncItemCompletedHandler completedDelegate, object asyncState) :
                 base(iPodPlaylist, asyncState, ATG.I)
             {
                 if (iPodPlaylist == null)
@@ -210,9 +210,9 @@ namespace A
 
     internal class WPG : ZALRELIN.Device.DataItemList<ZPG, OCI>, PCI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        private VPG playlist;
+        private iPodPlaylist playlist;
 
-        public WPG(VPG playlist)
+        public WPG(iPodPlaylist playlist)
         {
             this.playlist = playlist;
         }
@@ -326,13 +326,13 @@ namespace A
         }
     }
 
-    internal class VPG : GTB<VPG.TPG>, LCI, AYH, GXH, FXH, HXH, VBI, FWH, GHK
+    internal class iPodPlaylist : GTB<iPodPlaylist.TPG>, LCI, AYH, GXH, FXH, HXH, VBI, FWH, GHK
     {
         private QXH state;
         private SPG owner;
         private WPG items;
 
-        public VPG(long id, string title)
+        public iPodPlaylist(long id, string title)
         {
             base.BT = new TPG(id, title);
             this.items = new WPG(this);
@@ -340,7 +340,7 @@ namespace A
             this.state = QXH.Pending;
         }
 
-        public VPG(UMG record)
+        public iPodPlaylist(UMG record)
         {
             this.ND(record);
             this.items = new WPG(this);
@@ -511,11 +511,11 @@ namespace A
 
         private class PlaylistSyncOperation : MKG
         {
-            private VPG playlist;
+            private iPodPlaylist playlist;
             private SyncItemCompletedHandler completedHandler;
             private JHK action;
 
-            public PlaylistSyncOperation(VPG playlist, SyncItemCompletedHandler completed_callback, object user_object) :
+            public PlaylistSyncOperation(iPodPlaylist playlist, SyncItemCompletedHandler completed_callback, object user_object) :
                 base(playlist, user_object, ATG.I)
             {
                 if (playlist == null)

@@ -7,7 +7,7 @@ namespace Mono.iPod.ipoddevice {
 	/// Track list of one device, kept in step with the device database through the reload and sync
 	/// operations below.
 	/// </summary>
-	internal class SPG : ZALRELIN.Device.DataItemList <VPG, LCI>, KCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH {
+	internal class SPG : ZALRELIN.Device.DataItemList <iPodPlaylist, LCI>, KCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH {
 		private APG parentDevice;
 		private ZGK syncState;
 		private DHK listType = DHK.Tracks;
@@ -24,7 +24,7 @@ namespace Mono.iPod.ipoddevice {
 		{
 			long TB;
 			bool B = this.NHB.TB (out TB);
-			VPG ipodTrack = new VPG (TB, title);
+			iPodPlaylist ipodTrack = new iPodPlaylist (TB, title);
 			
 			this.Add (ipodTrack);
 			
@@ -57,7 +57,7 @@ namespace Mono.iPod.ipoddevice {
 		{
 			RUK asyncObj = new RUK (completedHandler, asyncArg);
 			
-			foreach (VPG track in this.GetChanges ()) {
+			foreach (iPodPlaylist track in this.GetChanges ()) {
 				if ((track.OB & QXH.SYNCREPLACE) != QXH.SYNCREPLACE && (track.OB & QXH.MANUAL) != QXH.MANUAL)
 					asyncObj.VF (track.AF (handler, asyncArg));
 			}
@@ -71,9 +71,9 @@ namespace Mono.iPod.ipoddevice {
 			return this.OD ((long) id);
 		}
 		
-		public new VPG OD (long id)
+		public new iPodPlaylist OD (long id)
 		{
-			foreach (VPG track in ((IEnumerable <LCI>) this)) {
+			foreach (iPodPlaylist track in ((IEnumerable <LCI>) this)) {
 				if (track.TB == id)
 					return track;
 			}
@@ -93,7 +93,7 @@ namespace Mono.iPod.ipoddevice {
 			base.OL (item);
 			
 			if (item.I == JWH.TRACK || item.I == JWH.MANUALX) {
-				VPG track = (VPG) item.I;
+				iPodPlaylist track = (iPodPlaylist) item.I;
 				track.IAB = this;
 			}
 		}
@@ -183,13 +183,13 @@ namespace Mono.iPod.ipoddevice {
 				
 				trackList.syncState = ZGK.Syncing;
 				try {
-					List <VPG> addedTracks = new List <VPG> ();
-					Dictionary <long, VPG> removedTracks = new Dictionary <long, VPG>();
+					List <iPodPlaylist> addedTracks = new List <iPodPlaylist> ();
+					Dictionary <long, iPodPlaylist> removedTracks = new Dictionary <long, iPodPlaylist>();
 					// Pending local adds and manual removals are collected before the clear,
 					// because the reload would otherwise drop them.
 					for (int i = trackList.Count - 1; i >= 0; i--)
 					{
-						VPG track = trackList [i] as VPG;
+						iPodPlaylist track = trackList [i] as iPodPlaylist;
 						if ((track.OB & QXH.SYNCADD) == QXH.SYNCADD)
 							addedTracks.Add (track);
 						if ((track.OB & QXH.MANUAL) == QXH.MANUAL)
@@ -232,7 +232,7 @@ namespace Mono.iPod.ipoddevice {
 						// object is re-added below with its pending state intact.
 						if (!removedTracks.ContainsKey (track.I))
 						{
-							VPG iPodTrack = new VPG (track);
+							iPodPlaylist iPodTrack = new iPodPlaylist (track);
 							int currentPos = 0;
 							
 							PMG mediaFlags = iTunesDB.EC ();
@@ -251,12 +251,12 @@ namespace Mono.iPod.ipoddevice {
 					}
 
 					// A pending add is re-added only when no loaded track has the same id.
-					foreach (VPG ipodTrack in addedTracks) {
+					foreach (iPodPlaylist ipodTrack in addedTracks) {
 						if (!ContainsTrack (ipodTrack))
 							trackList.ListAdd (ipodTrack);
 					}
 
-					foreach (KeyValuePair <long, VPG> kvp in removedTracks)
+					foreach (KeyValuePair <long, iPodPlaylist> kvp in removedTracks)
 						trackList.ListAdd (kvp.Value);
 
                     base.SC = IHK.Finished;
@@ -271,12 +271,12 @@ namespace Mono.iPod.ipoddevice {
 				}
 			}
 			
-			private bool ContainsTrack (VPG trackToFind)
+			private bool ContainsTrack (iPodPlaylist trackToFind)
 			{
 				bool result = false;
 				
 				foreach (LCI entry in (IEnumerable <LCI>) trackList) {
-					VPG track = (VPG) entry;
+					iPodPlaylist track = (iPodPlaylist) entry;
 					
 					if (trackToFind.TB == track.TB) {
 						result = true;

@@ -326,7 +326,7 @@ namespace A
         }
     }
 
-    internal class iPodPlaylist : GTB<iPodPlaylist.TPG>, LCI, AYH, GXH, FXH, HXH, VBI, FWH, GHK
+    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, GXH, FXH, HXH, VBI, FWH, GHK
     {
         private QXH state;
         private SPG owner;
@@ -334,7 +334,7 @@ namespace A
 
         public iPodPlaylist(long id, string title)
         {
-            base.BT = new TPG(id, title);
+            base.BT = new PlaylistRecord(id, title);
             this.items = new WPG(this);
             // A playlist created locally starts as Pending until its first sync clears the flag.
             this.state = QXH.Pending;
@@ -348,7 +348,7 @@ namespace A
 
         public void ND(UMG record)
         {
-            base.BT = new TPG(record);
+            base.BT = new PlaylistRecord(record);
         }
 
         public AGK AB(SyncItemCompletedHandler completedHandler, object asyncState)
@@ -667,7 +667,7 @@ namespace A
             }
         }
 
-        public class TPG : HTB
+        public class PlaylistRecord : HTB
         {
             public long I;
             public long Z;
@@ -683,11 +683,11 @@ namespace A
             public bool re;
             public long AB;
 
-            public TPG()
+            public PlaylistRecord()
             {
             }
 
-            public TPG(long id, string title)
+            public PlaylistRecord(long id, string title)
             {
                 this.I = id;
                 this.qv = title;
@@ -696,7 +696,7 @@ namespace A
                 this.rc = DateTime.Now;
             }
 
-            public TPG(UMG record)
+            public PlaylistRecord(UMG record)
             {
                 this.I = record.I;
                 // Records loaded from the device always start with Z set to 0.

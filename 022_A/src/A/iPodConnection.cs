@@ -6,7 +6,7 @@ namespace A
     using System.Drawing;
     using ZALRELIN.Device;
 
-    internal class ZPG : GTB<ZPG.XPG>, OCI, VBI, FWH, GHK
+    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.XPG>, OCI, VBI, FWH, GHK
     {
         private iPodPlaylist playlist;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -14,14 +14,14 @@ namespace A
         private MXH itemStatus;
         private QXH state;
 
-        public ZPG(iPodPlaylist vpg, long songReferenceID, int playOrder)
+        public iPodPlaylistItem(iPodPlaylist vpg, long songReferenceID, int playOrder)
         {
             this.playlist = vpg;
             // A new entry uses the song reference as its own id, so TB and KL start out equal.
             base.BT = new XPG(songReferenceID, songReferenceID, playOrder);
         }
 
-        public ZPG(iPodPlaylist vpg, long songReferenceID) :
+        public iPodPlaylistItem(iPodPlaylist vpg, long songReferenceID) :
             this(vpg, songReferenceID, 0)
         {
         }
@@ -93,10 +93,10 @@ namespace A
         {
             private iPodPlaylist playlist;
             private SyncItemCompletedHandler completedHandler;
-            private ZPG item;
+            private iPodPlaylistItem item;
             private JHK action;
 
-            public ItemSyncOperation(iPodPlaylist iPodPlaylist, ZPG iPodPlaylistItem, SyncItemCompletedHandler completedDelegate, object asyncState) :
+            public ItemSyncOperation(iPodPlaylist iPodPlaylist, iPodPlaylistItem iPodPlaylistItem, SyncItemCompletedHandler completedDelegate, object asyncState) :
                 base(iPodPlaylist, asyncState, ATG.I)
             {
                 if (iPodPlaylist == null)
@@ -208,7 +208,7 @@ namespace A
         }
     }
 
-    internal class WPG : ZALRELIN.Device.DataItemList<ZPG, OCI>, PCI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class WPG : ZALRELIN.Device.DataItemList<iPodPlaylistItem, OCI>, PCI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private iPodPlaylist playlist;
 
@@ -242,14 +242,14 @@ namespace A
 
         public OCI I(long songReferenceID)
         {
-            ZPG tpg = new ZPG(this.playlist, songReferenceID);
+            iPodPlaylistItem tpg = new iPodPlaylistItem(this.playlist, songReferenceID);
             base.Add(tpg);
             return tpg;
         }
 
         public OCI QL(long songReferenceId)
         {
-            foreach (ZPG tpg in this)
+            foreach (iPodPlaylistItem tpg in this)
             {
                 if (tpg.KL == songReferenceId)
                 {
@@ -266,7 +266,7 @@ namespace A
 
         public OCI OD(long songReferenceId)
         {
-            foreach (ZPG tpg in this)
+            foreach (iPodPlaylistItem tpg in this)
             {
                 if (tpg.KL == songReferenceId)
                 {
@@ -603,7 +603,7 @@ namespace A
                     bool flag2 = database.VB(this.playlist.TB, out playlistId);
                     umg = database.RB(playlistId);
                 }
-                foreach (ZPG tpg in (IEnumerable<OCI>) this.playlist.HBB)
+                foreach (iPodPlaylistItem tpg in (IEnumerable<OCI>) this.playlist.HBB)
                 {
                     // Each song is added with its own standalone sink, so item additions do not
                     // advance this operation's progress.
@@ -629,12 +629,12 @@ namespace A
             private void UpdatePlaylist(VMG database, JKG sink)
             {
                 KKG task = new KKG();
-                ZPG[] changes = this.playlist.items.GetChanges();
+                iPodPlaylistItem[] changes = this.playlist.items.GetChanges();
                 // One progress slot for the rename call plus one per changed item. For example, 3
                 // changed items give 4 slots.
                 NKG stream = new NKG(sink, changes.Length + 1);
                 bool flag = database.XB(this.playlist.TB, this.playlist.Title, stream);
-                foreach (ZPG tpg in changes)
+                foreach (iPodPlaylistItem tpg in changes)
                 {
                     switch (tpg.FAB)
                     {

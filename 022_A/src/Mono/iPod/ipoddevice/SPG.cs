@@ -240,7 +240,7 @@ namespace Mono.iPod.ipoddevice {
 							for (int k = 0; k < trackIds.Length; ++k)
 							{
 								long trackId = trackIds [k];
-								ZPG group = new ZPG (iPodTrack, trackId, currentPos++);
+								iPodPlaylistItem group = new iPodPlaylistItem (iPodTrack, trackId, currentPos++);
 								iPodTrack.HBB.ListAdd (group);
 								group.AU ();
 							}

@@ -6,7 +6,7 @@ namespace A
     using System.Drawing;
     using ZALRELIN.Device;
 
-    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.XPG>, OCI, VBI, FWH, GHK
+    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.ItemRecord>, OCI, VBI, FWH, GHK
     {
         private iPodPlaylist playlist;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -18,7 +18,7 @@ namespace A
         {
             this.playlist = vpg;
             // A new entry uses the song reference as its own id, so TB and KL start out equal.
-            base.BT = new XPG(songReferenceID, songReferenceID, playOrder);
+            base.BT = new ItemRecord(songReferenceID, songReferenceID, playOrder);
         }
 
         public iPodPlaylistItem(iPodPlaylist vpg, long songReferenceID) :
@@ -189,17 +189,17 @@ namespace A
             }
         }
 
-        public class XPG : HTB
+        public class ItemRecord : HTB
         {
             public long I;
             public int rl;
             public long Z;
 
-            public XPG()
+            public ItemRecord()
             {
             }
 
-            public XPG(long referenceID, long songReferenceId, int playOrder)
+            public ItemRecord(long referenceID, long songReferenceId, int playOrder)
             {
                 this.I = referenceID;
                 this.Z = songReferenceId;

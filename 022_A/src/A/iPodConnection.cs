@@ -208,11 +208,11 @@ namespace A
         }
     }
 
-    internal class WPG : ZALRELIN.Device.DataItemList<iPodPlaylistItem, OCI>, PCI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class iPodPlaylistItems : ZALRELIN.Device.DataItemList<iPodPlaylistItem, OCI>, PCI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private iPodPlaylist playlist;
 
-        public WPG(iPodPlaylist playlist)
+        public iPodPlaylistItems(iPodPlaylist playlist)
         {
             this.playlist = playlist;
         }
@@ -330,12 +330,12 @@ namespace A
     {
         private QXH state;
         private SPG owner;
-        private WPG items;
+        private iPodPlaylistItems items;
 
         public iPodPlaylist(long id, string title)
         {
             base.BT = new PlaylistRecord(id, title);
-            this.items = new WPG(this);
+            this.items = new iPodPlaylistItems(this);
             // A playlist created locally starts as Pending until its first sync clears the flag.
             this.state = QXH.Pending;
         }
@@ -343,7 +343,7 @@ namespace A
         public iPodPlaylist(UMG record)
         {
             this.ND(record);
-            this.items = new WPG(this);
+            this.items = new iPodPlaylistItems(this);
         }
 
         public void ND(UMG record)
@@ -403,7 +403,7 @@ namespace A
             get { return EYH.Playlist; }
         }
 
-        public WPG HBB
+        public iPodPlaylistItems HBB
         {
             get { return this.items; }
         }

@@ -20,7 +20,7 @@ namespace A
         internal static string[] I;
         private PPG categories;
         private KPG tracks;
-        private SPG playlists;
+        private iPodPlaylists playlists;
         private WQG artists = new WQG();
         private WQG albums = new WQG();
         private WQG genres = new WQG();
@@ -30,7 +30,7 @@ namespace A
         public IPG(DMG device) : base(device)
         {
             tracks = new KPG(this);
-            playlists = new SPG(this);
+            playlists = new iPodPlaylists(this);
         }
         /// <summary>
         /// Fixed list of twelve accepted file types, returned for podcasts and iTunes U and by GC.

@@ -329,7 +329,7 @@ namespace A
     internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, GXH, FXH, HXH, VBI, FWH, GHK
     {
         private QXH state;
-        private SPG owner;
+        private iPodPlaylists owner;
         private iPodPlaylistItems items;
 
         public iPodPlaylist(long id, string title)
@@ -428,7 +428,7 @@ namespace A
             get { return this.state; }
         }
 
-        internal SPG IAB
+        internal iPodPlaylists IAB
         {
             get { return this.owner; }
             set { this.owner = value; }

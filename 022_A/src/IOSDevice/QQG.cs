@@ -14,7 +14,7 @@ namespace IOSDevice
         #region Fields
         internal static string[] I = new string[] { MRG.I(3391), MRG.I(81291), MRG.I(81326), MRG.I(81319), MRG.I(81298), MRG.I(81305), MRG.I(81312) };
         RQG tracks;
-        SPG playlists;
+        iPodPlaylists playlists;
         ZGK syncState;
         int syncVersion;
         WQG artists = new WQG();
@@ -30,7 +30,7 @@ namespace IOSDevice
             : base(device, (MediaType)1)
         {
             tracks = new RQG(this);
-            playlists = new SPG(this);
+            playlists = new iPodPlaylists(this);
         }
 
 
@@ -273,7 +273,7 @@ namespace IOSDevice
                 return genres;
             }
         }
-        public SPG SK
+        public iPodPlaylists SK
         {
             get
             {

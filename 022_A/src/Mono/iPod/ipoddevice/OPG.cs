@@ -74,7 +74,7 @@ namespace Mono.iPod.ipoddevice {
 			if (this.syncInProgress)
 				return null;
 			
-			// KK items are marked MANUAL so that the list-wide sync in SPG skips them.
+			// KK items are marked MANUAL so that the list-wide sync in iPodPlaylists skips them.
 			if (this.FAB == IWH.KK)
 				this.syncStatus |= QXH.MANUAL;
 

@@ -7,12 +7,12 @@ namespace Mono.iPod.ipoddevice {
 	/// Track list of one device, kept in step with the device database through the reload and sync
 	/// operations below.
 	/// </summary>
-	internal class SPG : ZALRELIN.Device.DataItemList <iPodPlaylist, LCI>, KCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH {
+	internal class iPodPlaylists : ZALRELIN.Device.DataItemList <iPodPlaylist, LCI>, KCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH {
 		private APG parentDevice;
 		private ZGK syncState;
 		private DHK listType = DHK.Tracks;
 
-		public SPG (APG parentDevice)
+		public iPodPlaylists (APG parentDevice)
 		{
 			this.parentDevice = parentDevice;
 		}
@@ -157,9 +157,9 @@ namespace Mono.iPod.ipoddevice {
 		
 		class RPG : MKG
 		{
-			SPG trackList;
+			iPodPlaylists trackList;
 			
-			public RPG (SPG sender, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
+			public RPG (iPodPlaylists sender, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
 			{
 				this.trackList = sender;
 			}

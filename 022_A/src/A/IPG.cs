@@ -163,8 +163,8 @@ namespace A
         private RUK CreateChangesTask(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
         {
             RUK batch = new RUK(completed, state);
-            OPG change;
-            OPG[] changes = tracks.GetChanges();
+            PlayableMedia change;
+            PlayableMedia[] changes = tracks.GetChanges();
             int index = 0;
             while (index < changes.Length)
             {
@@ -580,15 +580,15 @@ namespace A
                 {
                     lock (owner.tracks.SyncRoot)
                     {
-                        Dictionary<long, OPG> changed = new Dictionary<long, OPG>();
-                        Dictionary<long, OPG> added = new Dictionary<long, OPG>();
+                        Dictionary<long, PlayableMedia> changed = new Dictionary<long, PlayableMedia>();
+                        Dictionary<long, PlayableMedia> added = new Dictionary<long, PlayableMedia>();
                         int index;
-                        OPG track;
+                        PlayableMedia track;
                         // Collects unsaved edits before the list is cleared. Dictionary.Add throws
                         // on a duplicate id, and the catch below then marks the load as failed.
                         for (index = owner.tracks.Count - 1; index >= 0; index--)
                         {
-                            track = (OPG)owner.tracks[index];
+                            track = (PlayableMedia)owner.tracks[index];
                             if ((track.OB & OSG.I) == OSG.I)
                             {
                                 changed.Add(track.TB, track);
@@ -615,7 +615,7 @@ namespace A
                         }
                         SMG entry;
                         int entryIndex = 0; 
-                        OPG newTrack;
+                        PlayableMedia newTrack;
                         while (entryIndex < entries.Length)
                         {
                             entry = entries[entryIndex];
@@ -625,7 +625,7 @@ namespace A
                             {
                                 if (!changed.ContainsKey(entry.TB))
                                 {
-                                    newTrack = new OPG(entry);
+                                    newTrack = new PlayableMedia(entry);
                                     owner.tracks.Add(newTrack);
                                     newTrack.AU();
                                     AddName(entry.SM, artistNames, owner.artists);
@@ -641,7 +641,7 @@ namespace A
                             owner.syncState = ZGK.I;
                             return;
                         }
-                        foreach (KeyValuePair<long, OPG> pair in changed)
+                        foreach (KeyValuePair<long, PlayableMedia> pair in changed)
                         {
                             // Locally held tracks marked IWH.AB are left out of the rebuilt list.
                             if (pair.Value.FAB != IWH.AB)
@@ -652,7 +652,7 @@ namespace A
                                 AddName(pair.Value.UM, genreNames, owner.genres);
                             }
                         }
-                        foreach (KeyValuePair<long, OPG> pair in added)
+                        foreach (KeyValuePair<long, PlayableMedia> pair in added)
                         {
                             if (pair.Value.FAB != IWH.AB)
                             {

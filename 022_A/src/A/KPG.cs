@@ -14,7 +14,7 @@ namespace A
     /// <summary>
     /// Track list for the device; lookups scan linearly.
     /// </summary>
-    internal class KPG : DataItemList<OPG, MXH>, XXH, ICollection, IEnumerable, HWH
+    internal class KPG : DataItemList<PlayableMedia, MXH>, XXH, ICollection, IEnumerable, HWH
     {
         private IPG owner;
         public KPG(IPG owner)
@@ -27,12 +27,12 @@ namespace A
         }
         public MXH OD(long id)
         {
-            OPG track;
+            PlayableMedia track;
             using (IEnumerator<MXH> enumerator = ((IEnumerable<MXH>)this).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    track = (OPG)enumerator.Current;
+                    track = (PlayableMedia)enumerator.Current;
                     if (track.TB == id)
                     {
                         return track;
@@ -43,12 +43,12 @@ namespace A
         }
         public MXH OD(string name)
         {
-            OPG track;
+            PlayableMedia track;
             using (IEnumerator<MXH> enumerator = ((IEnumerable<MXH>)this).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    track = (OPG)enumerator.Current;
+                    track = (PlayableMedia)enumerator.Current;
                     // Ordinal, case-sensitive match on LB; the first match wins.
                     if (string.Compare(track.LB, name) == 0)
                     {
@@ -63,7 +63,7 @@ namespace A
         /// </summary>
         public MXH I(string name, MediaCategoryType category)
         {
-            OPG track = new OPG(name, category);
+            PlayableMedia track = new PlayableMedia(name, category);
             long id;
             owner.Database.NB(out id, IPG.NHB(category));
             track.ND(id);
@@ -76,7 +76,7 @@ namespace A
             // For the event kinds BB and Z, the list sets itself as the track's IAB.
             if (args.I == JWH.BB || args.I == JWH.Z)
             {
-                OPG track = (OPG)args.I;
+                PlayableMedia track = (PlayableMedia)args.I;
                 track.IAB = this;
             }
         }

@@ -7,7 +7,7 @@ namespace Mono.iPod.ipoddevice {
 	/// Media item on the device. Numeric metadata lives in BT.I, tag strings in RDB, and syncStatus
 	/// holds the queued add, replace or removal flags that the sync operations read and clear.
 	/// </summary>
-	internal class OPG : GTB<OPG.LPG>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, PRF {
+	internal class PlayableMedia : GTB<PlayableMedia.LPG>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, PRF {
 		private QXH syncStatus;
 		private KPG owner;
 		private MPG pendingReplace;
@@ -18,7 +18,7 @@ namespace Mono.iPod.ipoddevice {
 		/// "song" and MB is "mp3". A path with no extension, such as "song" or "song.", throws. The
 		/// item starts flagged SYNCADD.
 		/// </summary>
-		public OPG (string path, ZALRELIN.Device.MediaCategoryType mediaCategoryType)
+		public PlayableMedia (string path, ZALRELIN.Device.MediaCategoryType mediaCategoryType)
 		{
 			string extension = Path.GetExtension (path).TrimStart ('.');
 			if (string.IsNullOrEmpty (extension))
@@ -32,7 +32,7 @@ namespace Mono.iPod.ipoddevice {
 			this.syncStatus = QXH.SYNCADD;
 		}
 		
-		public OPG (SMG item)
+		public PlayableMedia (SMG item)
 		{
 			this.ND (item);
 		}
@@ -395,18 +395,18 @@ namespace Mono.iPod.ipoddevice {
 		/// </summary>
 		class MPG : MKG, NGK
 		{
-			OPG item;
+			PlayableMedia item;
 			UJL fileTransferInfo;
 			ZALRELIN.Device.SyncItemCompletedHandler itemCompletedHandler;
 			JHK removeResult;
 			
-			public MPG (OPG sender, UJL fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
+			public MPG (PlayableMedia sender, UJL fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
 			{
 				this.item = sender;
 				this.fileTransferInfo = fileTransferInfo;
 			}
 
-			public MPG (OPG sender, ZALRELIN.Device.SyncItemCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, ATG.I)
+			public MPG (PlayableMedia sender, ZALRELIN.Device.SyncItemCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, ATG.I)
 			{
 				if (sender == null)
 					throw new ArgumentNullException ("sender");
@@ -522,13 +522,13 @@ namespace Mono.iPod.ipoddevice {
 		
 		class NPG : MKG
 		{
-			OPG item;
+			PlayableMedia item;
 			YIL coverArt;
 			
 			/// <summary>
 			/// Both sender and cover art are required.
 			/// </summary>
-			public NPG (OPG sender, YIL coverart, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
+			public NPG (PlayableMedia sender, YIL coverart, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
 			{
 				if (sender == null || coverart == null)
 					throw new ArgumentNullException ();

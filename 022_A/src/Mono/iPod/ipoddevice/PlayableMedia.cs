@@ -7,7 +7,7 @@ namespace Mono.iPod.ipoddevice {
 	/// Media item on the device. Numeric metadata lives in BT.I, tag strings in RDB, and syncStatus
 	/// holds the queued add, replace or removal flags that the sync operations read and clear.
 	/// </summary>
-	internal class PlayableMedia : GTB<PlayableMedia.LPG>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, PRF {
+	internal class PlayableMedia : GTB<PlayableMedia.MediaRecord>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, PRF {
 		private QXH syncStatus;
 		private KPG owner;
 		private MPG pendingReplace;
@@ -24,7 +24,7 @@ namespace Mono.iPod.ipoddevice {
 			if (string.IsNullOrEmpty (extension))
 				throw new ArgumentException ("Invalid File Extension", "path");
 			
-			this.BT = new LPG ();
+			this.BT = new MediaRecord ();
 			this.Title = Path.GetFileNameWithoutExtension (path);
 			this.MB = extension;
 			this.KB = path;
@@ -42,7 +42,7 @@ namespace Mono.iPod.ipoddevice {
 		/// </summary>
 		public void ND (SMG item)
 		{
-			this.BT = new LPG (item);
+			this.BT = new MediaRecord (item);
 		}
 		/// <summary>
 		/// Changes only the id of the current record and keeps every other field.
@@ -365,13 +365,13 @@ namespace Mono.iPod.ipoddevice {
 			get { return false; }
 		}
 		
-		public class LPG : HTB
+		public class MediaRecord : HTB
 		{
-			public LPG ()
+			public MediaRecord ()
 			{
 				this.I = new SMG ();
 			}
-			public LPG (SMG ipodFileInfo)
+			public MediaRecord (SMG ipodFileInfo)
 			{
 				this.I = ipodFileInfo;
 				this.SourcePath = Path.GetFileName (ipodFileInfo.LB);

@@ -19,7 +19,7 @@ namespace A
     {
         internal static string[] I;
         private PPG categories;
-        private KPG tracks;
+        private PlayableMediaList tracks;
         private iPodPlaylists playlists;
         private WQG artists = new WQG();
         private WQG albums = new WQG();
@@ -29,7 +29,7 @@ namespace A
         private CMG capacity = new CMG();
         public IPG(DMG device) : base(device)
         {
-            tracks = new KPG(this);
+            tracks = new PlayableMediaList(this);
             playlists = new iPodPlaylists(this);
         }
         /// <summary>

@@ -9,7 +9,7 @@ namespace Mono.iPod.ipoddevice {
 	/// </summary>
 	internal class PlayableMedia : GTB<PlayableMedia.MediaRecord>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, PRF {
 		private QXH syncStatus;
-		private KPG owner;
+		private PlayableMediaList owner;
 		private MPG pendingReplace;
 		private bool syncInProgress;
 
@@ -296,7 +296,7 @@ namespace Mono.iPod.ipoddevice {
 			get { return this.owner.NHB; }
 		}
 		
-		public KPG IAB {
+		public PlayableMediaList IAB {
 			get { return this.owner; }
 			internal set { this.owner = value; }
 		}

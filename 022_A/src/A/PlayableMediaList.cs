@@ -14,10 +14,10 @@ namespace A
     /// <summary>
     /// Track list for the device; lookups scan linearly.
     /// </summary>
-    internal class KPG : DataItemList<PlayableMedia, MXH>, XXH, ICollection, IEnumerable, HWH
+    internal class PlayableMediaList : DataItemList<PlayableMedia, MXH>, XXH, ICollection, IEnumerable, HWH
     {
         private IPG owner;
-        public KPG(IPG owner)
+        public PlayableMediaList(IPG owner)
         {
             this.owner = owner;
         }

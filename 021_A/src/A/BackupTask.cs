@@ -63,7 +63,7 @@ namespace A {
                     file = hl.IF(path);
                     if (!((JJL)file).FJ) {
                         using (System.IO.Stream stream = ((YIL)file).FF(System.IO.FileOptions.RandomAccess)) {
-                            VQK info = RZE.DB(hk);
+                            VQK info = BackupServiceSession.DB(hk);
                             IDF.I(info, stream);
                         }
                     }
@@ -84,7 +84,7 @@ namespace A {
             // Nothing runs unless progress reporting starts.
             if (base.UE((AGK)progressSource, 0d)) {
                 base.XE(base.XD, NHK.None);
-                using (RZE session = new RZE(hk)) {
+                using (BackupServiceSession session = new BackupServiceSession(hk)) {
                     // The session is stored in a field so other members can reach it while the
                     // backup runs.
                     hm = session;

@@ -150,7 +150,7 @@ namespace A {
         public bool NHB(MAF file) {
             // The file ID depends only on domain and relative path, so the same pair always maps
             // to the same row.
-            string fileId = RZE.wl(file.jh, file.AB);
+            string fileId = BackupServiceSession.wl(file.jh, file.AB);
             byte[] properties = file.I();
             return InsertFile(fileId, file.jh, file.AB, file.jj, properties);
         }
@@ -184,7 +184,7 @@ namespace A {
             return inserted;
         }
         public bool OHB(MAF file) {
-            string fileId = RZE.wl(file.jh, file.AB);
+            string fileId = BackupServiceSession.wl(file.jh, file.AB);
             byte[] properties = file.I();
             return UpdateFile(fileId, properties);
         }

@@ -11,12 +11,12 @@ namespace A {
         /// </summary>
         protected override bool I(object state) {
             bool result = false;
-            using (RZE session = new RZE(hk)) {
+            using (BackupServiceSession session = new BackupServiceSession(hk)) {
                 string infoPath = XDF.I(9553);
                 IJL infoFile = hl.IF(infoPath);
                 if (!((JJL)infoFile).FJ) {
                     using (System.IO.Stream stream = ((YIL)infoFile).FF(System.IO.FileOptions.RandomAccess)) {
-                        VQK info = RZE.DB(hk);
+                        VQK info = BackupServiceSession.DB(hk);
                         IDF.I(info, stream);
                     }
                 }

@@ -3,8 +3,8 @@ namespace A {
     /// A backup service session that negotiates the protocol version on connect and builds request
     /// and status messages.
     /// </summary>
-    public class RZE : JBF {
-        public RZE(XYE device) : base(device, RZE.I) {
+    public class BackupServiceSession : JBF {
+        public BackupServiceSession(XYE device) : base(device, BackupServiceSession.I) {
             // Sets the session's timeout value to 300.
             lr = 300;
         }

@@ -1,5 +1,5 @@
 namespace A {
-    public class QZE : AAF {
+    public class BackupPasswordTask : AAF {
         private string oldPassword;
         private string newPassword;
         private static FNK GetDeviceFolder(XYE device) {

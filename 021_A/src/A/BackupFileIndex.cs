@@ -3,7 +3,7 @@ namespace A {
     /// Keeps the backup's SQLite file index: one row per file, keyed by a file ID derived from
     /// domain and relative path, with insert and update commands prepared once and reused.
     /// </summary>
-    internal class OZE : TMK, System.IDisposable {
+    internal class BackupFileIndex : TMK, System.IDisposable {
         private const string InsertSql = "insert into Files(fileID, domain, relativePath, flags, file) values(@fileID, @domain, @path, @flag, @properties)";
         private const string UpdateSql = "update Files set file = @properties where fileID = @fileID";
         private const string DeleteSql = "delete from Files where fileID = @fileID";
@@ -24,11 +24,11 @@ namespace A {
         /// The constructor opens or creates the database straight away, so the commands are ready
         /// before any call returns.
         /// </summary>
-        public OZE(string path) {
+        public BackupFileIndex(string path) {
             databaseFile = new System.IO.FileInfo(path);
             Open();
         }
-        static OZE() {
+        static BackupFileIndex() {
             string[] reset = DHF.I(2);
             reset[0] = XDF.I(10349);
             reset[1] = XDF.I(10384);

@@ -13,7 +13,7 @@ namespace A
             : this(device, new FNK(source), options | SZE.AB, callback, state)
         {
         }
-        protected override void VB(XZE settings)
+        protected override void VB(BackupFileEventArgs settings)
         {
             settings.EB = true;
         }

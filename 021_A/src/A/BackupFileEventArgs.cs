@@ -3,7 +3,7 @@ namespace A {
     /// Per-file event arguments that handlers can use to skip the file or set its result, local
     /// path, kind and entry.
     /// </summary>
-    public class XZE : ZALRELIN.Device.CancelableEventArgs {
+    public class BackupFileEventArgs : ZALRELIN.Device.CancelableEventArgs {
         private string key;
         private string domain;
         private string localPath;
@@ -12,9 +12,9 @@ namespace A {
         private IJL entry;
         private bool skip;
         private YZE result;
-        public XZE(string domain, string relativePath, string localPath) : this(domain, relativePath, localPath, BAF.I, EHF.I) {
+        public BackupFileEventArgs(string domain, string relativePath, string localPath) : this(domain, relativePath, localPath, BAF.I, EHF.I) {
         }
-        public XZE(string domain, string relativePath, string localPath, BAF kind, IJL entry) {
+        public BackupFileEventArgs(string domain, string relativePath, string localPath, BAF kind, IJL entry) {
             // The key is derived from the relative path only, not the domain.
             this.key = RPK.I(relativePath);
             this.domain = domain;

@@ -17,7 +17,7 @@ namespace A {
                 if (!((JJL)infoFile).FJ) {
                     using (System.IO.Stream stream = ((YIL)infoFile).FF(System.IO.FileOptions.RandomAccess)) {
                         VQK info = BackupServiceSession.DB(hk);
-                        IDF.I(info, stream);
+                        PropertyListHelper.I(info, stream);
                     }
                 }
                 if (session.BB()) {

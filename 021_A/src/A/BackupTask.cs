@@ -56,7 +56,7 @@ namespace A {
                             } else {
                                 status = WF();
                             }
-                            IDF.I(status, stream);
+                            PropertyListHelper.I(status, stream);
                         }
                     }
                     path = XDF.I(9553);
@@ -64,7 +64,7 @@ namespace A {
                     if (!((JJL)file).FJ) {
                         using (System.IO.Stream stream = ((YIL)file).FF(System.IO.FileOptions.RandomAccess)) {
                             VQK info = BackupServiceSession.DB(hk);
-                            IDF.I(info, stream);
+                            PropertyListHelper.I(info, stream);
                         }
                     }
                     path = XDF.I(16666);

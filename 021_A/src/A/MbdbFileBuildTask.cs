@@ -221,8 +221,8 @@ namespace A
             WriteProperty(XDF.I(24556), COK.Z(CameraDB.I(asset.uid)));
             WriteProperty(XDF.I(24601), (object)libraryId);
             WriteProperty(XDF.I(24664), (object)asset.originfilename);
-            WriteProperty(XDF.I(24733), IDF.Z(new VQK((object)asset.AB)));
-            WriteProperty(XDF.I(24788), IDF.Z(new VQK((object)asset.I)));
+            WriteProperty(XDF.I(24733), PropertyListHelper.Z(new VQK((object)asset.AB)));
+            WriteProperty(XDF.I(24788), PropertyListHelper.Z(new VQK((object)asset.I)));
             if (asset.trashed > 0)
             {
                 WriteProperty(XDF.I(24861), (ushort)asset.trashed);

@@ -8,7 +8,7 @@ namespace A
     /// </summary>
     [Obsolete]
     [NSD]
-    public static class IDF
+    public static class PropertyListHelper
     {
         public static VQK ReadXP(string aPath) {
             return VQK.Read(aPath, XQK.kBinaryEncodeFlag);

@@ -802,7 +802,7 @@ namespace A
 
 			protected override void WC()
 			{
-				BLJ scanner = new BLJ(connection);
+				WipeScan scanner = new WipeScan(connection);
 				if (scanner.I(scanPath, new QJJ(AddItem), JQJ.I(options)) && completedHandler != null)
 				{
 					completedHandler(this, new ZALRELIN.Device.SyncCompletedEventArgs(results, IHK.WipeSucceeded, 0, string.Empty));

@@ -8,7 +8,7 @@ namespace A
     internal class SKJ : PMJ
     {
         private string backupPath = string.Empty;
-        private BLJ cleaner = null;
+        private WipeScan cleaner = null;
         private ZALRELIN.Device.SyncCompletedHandler completedHandler = null;
         private List<XPC> categories = null;
         private bool cancelled = false;
@@ -44,7 +44,7 @@ namespace A
             ZALRELIN.Device.SyncCompletedEventArgs args = CQJ.I;
             try
             {
-                this.cleaner = new BLJ(this.device);
+                this.cleaner = new WipeScan(this.device);
                 foreach (XPC xpc in this.categories)
                 {
                     // Cancellation is checked only between categories; the current category runs

@@ -10,7 +10,7 @@ namespace A
 	/// Scans device databases through a native handle. Count is increased for each matching record,
 	/// and collected items can be read back as an array.
 	/// </summary>
-	internal class BLJ
+	internal class WipeScan
 	{
 		private QJJ callback;
 
@@ -35,7 +35,7 @@ namespace A
 
 		private NLJ connection;
 
-		public BLJ(NLJ info)
+		public WipeScan(NLJ info)
 		{
 			items = new List<CLJ>();
 			items.Clear();

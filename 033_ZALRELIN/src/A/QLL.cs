@@ -7,7 +7,7 @@ namespace A
 	/// The contact list. It is filled from serialized contact records, and new contacts receive
 	/// increasing ids.
 	/// </summary>
-	internal class QLL : PUB<PLL, PZH>, LZH
+	internal class QLL : PUB<WinPhoneContact, PZH>, LZH
 	{
 		private const string ContactsListName = "Contacts.list";
 		private TKL owner;
@@ -39,7 +39,7 @@ namespace A
 						while (index < (int)APL.I(items))
 						{
 							record = items[index];
-							PLL contact = new PLL(owner, record);
+							WinPhoneContact contact = new WinPhoneContact(owner, record);
 							base.ListAdd(contact);
 							// AU runs after the contact is added to the list.
 							contact.AU();
@@ -58,7 +58,7 @@ namespace A
 				base.ListClear();
 				return false;
 			}
-			((OUB<PLL, PZH>)this).I = (ZGK)2;
+			((OUB<WinPhoneContact, PZH>)this).I = (ZGK)2;
 			return true;
 		}
 
@@ -71,9 +71,9 @@ namespace A
 		/// Ids come from a per-instance counter starting at 1 that is raised to the highest id of
 		/// the loaded records.
 		/// </summary>
-		public PLL I()
+		public WinPhoneContact I()
 		{
-			PLL contact = new PLL(owner);
+			WinPhoneContact contact = new WinPhoneContact(owner);
 			contact.TB = lastId = lastId + 1;
 			base.Add(contact);
 			return contact;
@@ -86,7 +86,7 @@ namespace A
 
 		public PZH I(string firstValue, string secondValue, string thirdValue)
 		{
-			PLL contact = this.I();
+			WinPhoneContact contact = this.I();
 			contact.OG = firstValue;
 			contact.QG = secondValue;
 			contact.RG = thirdValue;
@@ -124,7 +124,7 @@ namespace A
 		/// </summary>
 		public PZH CG(string number)
 		{
-			PLL contact;
+			WinPhoneContact contact;
 			System.Collections.Generic.IEnumerator<PZH> enumerator = ((System.Collections.Generic.IEnumerable<PZH>)this).GetEnumerator();
 			try
 			{

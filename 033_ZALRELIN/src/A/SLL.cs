@@ -72,7 +72,7 @@ namespace A
 			{
 				int groupId = TB;
 				System.Collections.Generic.List<PZH> members = new System.Collections.Generic.List<PZH>();
-				PLL contact;
+				WinPhoneContact contact;
 				System.Collections.Generic.IEnumerator<PZH> contacts = ((System.Collections.Generic.IEnumerable<PZH>)owner.KQ).GetEnumerator();
 				try
 				{

@@ -84,7 +84,7 @@ namespace A
          RUK task = new RUK(new SyncCompletedHandler(OnSyncCompleted), callback, null, state);
          // The entries are queued before the data list, and the task runs them in that order.
          task.VF(entryCollection.NHB(null, GOL.I));
-         task.VF(((OUB<PLL, PZH>)dataList).NHB(null, GOL.I));
+         task.VF(((OUB<WinPhoneContact, PZH>)dataList).NHB(null, GOL.I));
          // The start result is ignored; callers track progress through the returned task.
          bool started = ((ITK)task).IB();
          return task;

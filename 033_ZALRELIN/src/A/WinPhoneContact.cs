@@ -9,56 +9,56 @@ namespace A
 	/// <summary>
 	/// WinPhone联系人数据项类。<br/>
 	/// </summary>
-	internal class PLL : KML<ContactRecord>,
+	internal class WinPhoneContact : KML<ContactRecord>,
 		PZH, FWH, RBI, GZH, GHK
 	{
 		/// <summary>
-		/// Used only by ZKL.BE, through the owner field, to turn a group id into a group name.
+		/// Used only by GroupProperty.BE, through the owner field, to turn a group id into a group name.
 		/// </summary>
 		private TKL device;
 
-		private GLL groups;
+		private GroupPropertyList groups;
 
-		private JLL phoneNumbers;
+		private NormalPropertyList phoneNumbers;
 
-		private JLL emails;
+		private NormalPropertyList emails;
 
-		private LLL addresses;
+		private AddressPropertyList addresses;
 
-		private JLL websites;
+		private NormalPropertyList websites;
 
-		private KLL imAddresses;
+		private IMPropertyList imAddresses;
 
-		private NLL organizations;
+		private OrganizationPropertyList organizations;
 
-		private OLL dates;
+		private DatePropertyList dates;
 
-		private MLL nickNames;
+		private StringPropertyList nickNames;
 
-		private MLL notes;
+		private StringPropertyList notes;
 
-		private JLL sips;
+		private NormalPropertyList sips;
 
 		/// <summary>
-		/// 用默认值初始化<see cref="PLL"/>类的新实例。<br/>
+		/// 用默认值初始化<see cref="WinPhoneContact"/>类的新实例。<br/>
 		/// </summary>
-		public PLL(TKL device)
+		public WinPhoneContact(TKL device)
 		{
 			this.device = device;
 
 			// Every collection must exist before AttachChangeHandlers runs, because that method
 			// subscribes to each one. Only the group list gets this contact as its owner.
-			groups = new GLL(this);
-			emails = new JLL();
-			phoneNumbers = new JLL();
-			imAddresses = new KLL();
-			sips = new JLL();
-			addresses = new LLL();
-			organizations = new NLL();
-			websites = new JLL();
-			nickNames = new MLL();
-			notes = new MLL();
-			dates = new OLL();
+			groups = new GroupPropertyList(this);
+			emails = new NormalPropertyList();
+			phoneNumbers = new NormalPropertyList();
+			imAddresses = new IMPropertyList();
+			sips = new NormalPropertyList();
+			addresses = new AddressPropertyList();
+			organizations = new OrganizationPropertyList();
+			websites = new NormalPropertyList();
+			nickNames = new StringPropertyList();
+			notes = new StringPropertyList();
+			dates = new DatePropertyList();
 
 			// Handlers are attached before the record constructor fills the lists. Items added
 			// while loading can therefore raise change events.
@@ -66,9 +66,9 @@ namespace A
 		}
 
 		/// <summary>
-		/// 初始化<see cref="PLL"/>类的新实例。<br/>
+		/// 初始化<see cref="WinPhoneContact"/>类的新实例。<br/>
 		/// </summary>
-		public PLL(TKL device, ContactRecord record)
+		public WinPhoneContact(TKL device, ContactRecord record)
 			: this(device)
 		{
 			// The base record is set first. The BT getter later writes the rebuilt lists back onto
@@ -77,7 +77,7 @@ namespace A
 
 			if (record.Groups != null) {
 				foreach (ContactRecord.GroupPropertyRecord groupRecord in record.Groups) {
-					ZKL group = groups.I();
+					GroupProperty group = groups.I();
 					group.BT = groupRecord;
 				}
 			}
@@ -88,7 +88,7 @@ namespace A
 			if (record.Emails != null) {
 				foreach (ContactRecord.NormalPropertyRecord emailRecord in record.Emails) {
 					if (emailRecord.Value != null) {
-						XKL email = emails.I();
+						NormalProperty email = emails.I();
 						email.BT = emailRecord;
 					}
 				}
@@ -97,7 +97,7 @@ namespace A
 			if (record.PhoneNumbers != null) {
 				foreach (ContactRecord.NormalPropertyRecord phoneRecord in record.PhoneNumbers) {
 					if (phoneRecord.Value != null) {
-						XKL phone = phoneNumbers.I();
+						NormalProperty phone = phoneNumbers.I();
 						phone.BT = phoneRecord;
 					}
 				}
@@ -105,14 +105,14 @@ namespace A
 
 			if (record.IMAddresses != null) {
 				foreach (ContactRecord.IMAddressPropertyRecord imRecord in record.IMAddresses) {
-					BLL im = imAddresses.I();
+					IMAddressProperty im = imAddresses.I();
 					im.BT = imRecord;
 				}
 			}
 
 			if (record.Sips != null) {
 				foreach (ContactRecord.NormalPropertyRecord sipRecord in record.Sips) {
-					XKL sip = sips.I();
+					NormalProperty sip = sips.I();
 					sip.BT = sipRecord;
 				}
 			}
@@ -123,7 +123,7 @@ namespace A
 				foreach (ContactRecord.AddressPropertyRecord addressRecord in record.Addresses) {
 					if (addressRecord.Street != null || addressRecord.City != null || addressRecord.PostalCode != null || addressRecord.Province != null
 						|| addressRecord.Country != null || addressRecord.Address != null || addressRecord.POBox != null || addressRecord.ExtendedData != null) {
-						CLL address = addresses.I();
+						AddressProperty address = addresses.I();
 						address.BT = addressRecord;
 					}
 				}
@@ -131,35 +131,35 @@ namespace A
 
 			if (record.Organizations != null) {
 				foreach (ContactRecord.OrganizationPropertyRecord organizationRecord in record.Organizations) {
-					DLL organization = organizations.I();
+					OrganizationProperty organization = organizations.I();
 					organization.BT = organizationRecord;
 				}
 			}
 
 			if (record.Websites != null) {
 				foreach (ContactRecord.NormalPropertyRecord websiteRecord in record.Websites) {
-					XKL website = websites.I();
+					NormalProperty website = websites.I();
 					website.BT = websiteRecord;
 				}
 			}
 
 			if (record.NickNames != null) {
 				foreach (ContactRecord.StringPropertyRecord nickNameRecord in record.NickNames) {
-					YKL nickName = nickNames.I();
+					StringProperty nickName = nickNames.I();
 					nickName.BT = nickNameRecord;
 				}
 			}
 
 			if (record.Notes != null) {
 				foreach (ContactRecord.StringPropertyRecord noteRecord in record.Notes) {
-					YKL note = notes.I();
+					StringProperty note = notes.I();
 					note.BT = noteRecord;
 				}
 			}
 
 			if (record.Dates != null) {
 				foreach (ContactRecord.DatePropertyRecord dateRecord in record.Dates) {
-					ELL date = dates.I();
+					DateProperty date = dates.I();
 					date.BT = dateRecord;
 				}
 			}
@@ -645,7 +645,7 @@ namespace A
 		/// 表示一个联系人属性项数据基类。<br/>
 		/// </summary>
 		/// <typeparam name="TRecord">任何一个联系人属性项数据类型。</typeparam>
-		internal class UKL<TRecord> : GTB<TRecord>, EAI, ICloneable, RBI, FWH
+		internal class Property<TRecord> : GTB<TRecord>, EAI, ICloneable, RBI, FWH
 			where TRecord : ContactRecord.PropertyRecord, new()
 		{
 			/// <summary>
@@ -669,7 +669,7 @@ namespace A
 			/// 用属性项记录数据同步属性的值。<br/>
 			/// </summary>
 			/// <param name="source">属性项数据项引用。</param>
-			public virtual void ND(UKL<TRecord> source)
+			public virtual void ND(Property<TRecord> source)
 			{
 				// The record is cloned, so the copy and the source never share one record
 				// instance.
@@ -684,9 +684,9 @@ namespace A
 			/// </returns>
 			public virtual object Clone()
 			{
-				// The derived type needs a public parameterless constructor. A ZKL made this way
-				// has no owner until GLL.Add assigns one.
-				UKL<TRecord> copy = (UKL<TRecord>) Activator.CreateInstance(GetType());
+				// The derived type needs a public parameterless constructor. A GroupProperty made this way
+				// has no owner until GroupPropertyList.Add assigns one.
+				Property<TRecord> copy = (Property<TRecord>) Activator.CreateInstance(GetType());
 				copy.ND(this);
 				return copy;
 			}
@@ -696,7 +696,7 @@ namespace A
 		/// 表示一个联系人属性项数据基类。<br/>
 		/// </summary>
 		/// <typeparam name="TRecord">任何一个需要名称属性的联系人属性项数据类型。</typeparam>
-		internal class VKL<TRecord> : UKL<TRecord>, FAI
+		internal class NamedProperty<TRecord> : Property<TRecord>, FAI
 			where TRecord : ContactRecord.NamedPropertyRecord, new()
 		{
 			/// <summary>
@@ -720,7 +720,7 @@ namespace A
 		/// 类型为<see cref="ZALRELIN.Device.WinPhone.Serialization.ContactRecord.NormalPropertyRecord"/>的联系人属性类型基类。<br/>
 		/// </summary>
 		/// <typeparam name="TRecord">类型为<see cref="ZALRELIN.Device.WinPhone.Serialization.ContactRecord.NormalPropertyRecord"/>的类型参数。</typeparam>
-		internal class WKL<TRecord> : VKL<TRecord>, IAI
+		internal class NormalProperty<TRecord> : NamedProperty<TRecord>, IAI
 			where TRecord : ContactRecord.NormalPropertyRecord, new()
 		{
 			/// <summary>
@@ -753,23 +753,23 @@ namespace A
 		/// <summary>
 		/// 表示一个WinPhone联系人常规属性项数据类。<br/>
 		/// </summary>
-		internal class XKL : WKL<ContactRecord.NormalPropertyRecord>
+		internal class NormalProperty : NormalProperty<ContactRecord.NormalPropertyRecord>
 		{
 		}
 
 		/// <summary>
 		/// 表示一个WinPhone联系人字符串属性项数据类。<br/>
 		/// </summary>
-		internal class YKL : UKL<ContactRecord.StringPropertyRecord>, KAI
+		internal class StringProperty : Property<ContactRecord.StringPropertyRecord>, KAI
 		{
-			public YKL()
+			public StringProperty()
 			{
 			}
 
 			/// <summary>
-			/// 初始化<see cref="YKL"/>类的新实例。<br/>
+			/// 初始化<see cref="StringProperty"/>类的新实例。<br/>
 			/// </summary>
-			public YKL(string value)
+			public StringProperty(string value)
 			{
 				BT.Value = value;
 			}
@@ -791,15 +791,15 @@ namespace A
 		/// <summary>
 		/// 表示一个联系人分组属性项列表项类。<br/>
 		/// </summary>
-		internal class ZKL : UKL<ContactRecord.GroupPropertyRecord>, HAI
+		internal class GroupProperty : Property<ContactRecord.GroupPropertyRecord>, HAI
 		{
-			internal PLL owner;
+			internal WinPhoneContact owner;
 
-			public ZKL()
+			public GroupProperty()
 			{
 			}
 
-			public ZKL(PLL owner)
+			public GroupProperty(WinPhoneContact owner)
 			{
 				this.owner = owner;
 			}
@@ -824,7 +824,7 @@ namespace A
 			public string BE
 			{
 				get {
-					// This needs owner to be set. GLL.Add sets it for every item added through the
+					// This needs owner to be set. GroupPropertyList.Add sets it for every item added through the
 					// list.
 					BAI group = owner.device.EH.OD(VH);
 					if (group != null) {
@@ -840,7 +840,7 @@ namespace A
 		/// <summary>
 		/// 表示一个联系人网路联络属性值项类。<br/>
 		/// </summary>
-		internal class BLL : WKL<ContactRecord.IMAddressPropertyRecord>, JAI
+		internal class IMAddressProperty : NormalProperty<ContactRecord.IMAddressPropertyRecord>, JAI
 		{
 			public string YH
 			{
@@ -857,19 +857,19 @@ namespace A
 		/// <summary>
 		/// 表示一个联系人地址属性值项类。<br/>
 		/// </summary>
-		internal class CLL : VKL<ContactRecord.AddressPropertyRecord>, LAI
+		internal class AddressProperty : NamedProperty<ContactRecord.AddressPropertyRecord>, LAI
 		{
 			/// <summary>
-			/// 初始化<see cref="CLL"/>类的新实例。<br/>
+			/// 初始化<see cref="AddressProperty"/>类的新实例。<br/>
 			/// </summary>
-			public CLL()
+			public AddressProperty()
 			{
 			}
 
 			/// <summary>
-			/// 初始化<see cref="CLL"/>类的新实例。<br/>
+			/// 初始化<see cref="AddressProperty"/>类的新实例。<br/>
 			/// </summary>
-			public CLL(string name)
+			public AddressProperty(string name)
 			{
 				BT.Name = name;
 			}
@@ -979,19 +979,19 @@ namespace A
 		/// <summary>
 		/// 表示一个组织的联系方式属性值项类。<br/>
 		/// </summary>
-		internal class DLL : VKL<ContactRecord.OrganizationPropertyRecord>, MAI
+		internal class OrganizationProperty : NamedProperty<ContactRecord.OrganizationPropertyRecord>, MAI
 		{
 			/// <summary>
-			/// 初始化<see cref="DLL"/>类的新实例。<br/>
+			/// 初始化<see cref="OrganizationProperty"/>类的新实例。<br/>
 			/// </summary>
-			public DLL()
+			public OrganizationProperty()
 			{
 			}
 
 			/// <summary>
-			/// 初始化<see cref="DLL"/>类的新实例。<br/>
+			/// 初始化<see cref="OrganizationProperty"/>类的新实例。<br/>
 			/// </summary>
-			public DLL(string name, string company, string title)
+			public OrganizationProperty(string name, string company, string title)
 			{
 				BT.Name = name;
 				BT.Company = company;
@@ -1108,16 +1108,16 @@ namespace A
 		/// <summary>
 		/// 表示一个WinPhone联系人日期属性项数据类。<br/>
 		/// </summary>
-		internal class ELL : VKL<ContactRecord.DatePropertyRecord>, GAI
+		internal class DateProperty : NamedProperty<ContactRecord.DatePropertyRecord>, GAI
 		{
-			public ELL()
+			public DateProperty()
 			{
 			}
 
 			/// <summary>
-			/// 初始化<see cref="ELL"/>类的新实例。<br/>
+			/// 初始化<see cref="DateProperty"/>类的新实例。<br/>
 			/// </summary>
-			public ELL(string name, DateTime value)
+			public DateProperty(string name, DateTime value)
 			{
 				BT.Name = name;
 				BT.Value = LKL.I(value);
@@ -1140,17 +1140,17 @@ namespace A
 			}
 		}
 
-		internal class FLL<TItem, TModel> : DataItemList<TItem, TModel>, RZH<TModel>
+		internal class PropertyList<TItem, TModel> : DataItemList<TItem, TModel>, RZH<TModel>
 			where TItem : class, FWH, TModel, new()
 			where TModel : class, EAI
 		{
-			protected PLL owner;
+			protected WinPhoneContact owner;
 
-			public FLL()
+			public PropertyList()
 			{
 			}
 
-			public FLL(PLL owner)
+			public PropertyList(WinPhoneContact owner)
 				: this()
 			{
 				this.owner = owner;
@@ -1159,7 +1159,7 @@ namespace A
 			public virtual TItem I()
 			{
 				// The item is created through its parameterless constructor and added through Add.
-				// Overrides of Add, such as GLL's, therefore still run.
+				// Overrides of Add, such as GroupPropertyList's, therefore still run.
 				TItem item = Activator.CreateInstance<TItem>();
 				Add(item);
 				return item;
@@ -1182,16 +1182,16 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="PLL.ZKL"/>的对象列表项类。<br/>
+		/// 类型为<see cref="WinPhoneContact.GroupProperty"/>的对象列表项类。<br/>
 		/// </summary>
-		internal class GLL : FLL<PLL.ZKL, HAI>, SZH
+		internal class GroupPropertyList : PropertyList<WinPhoneContact.GroupProperty, HAI>, SZH
 		{
-			public GLL(PLL owner)
+			public GroupPropertyList(WinPhoneContact owner)
 				: base(owner)
 			{
 			}
 
-			public override void Add(ZKL item)
+			public override void Add(GroupProperty item)
 			{
 				// The owner is set before the item is stored, so groups created through I() can
 				// resolve their names.
@@ -1202,7 +1202,7 @@ namespace A
 			public HAI I(int groupId)
 			{
 				// No duplicate check is made. Callers that need uniqueness test Contains first.
-				ZKL group = new ZKL(owner);
+				GroupProperty group = new GroupProperty(owner);
 				group.VH = groupId;
 				Add(group);
 				return group;
@@ -1212,7 +1212,7 @@ namespace A
 			{
 				// This is a linear scan by group id, and it returns true on the first match.
 				foreach (HAI model in (IEnumerable<HAI>)this) {
-					ZKL group = (ZKL)model;
+					GroupProperty group = (GroupProperty)model;
 					if (group.VH == groupid) {
 						return true;
 					}
@@ -1225,7 +1225,7 @@ namespace A
 		/// <summary>
 		/// 带名称的属性项对象列表项类。<br/>
 		/// </summary>
-		internal class HLL<TItem, TModel> : FLL<TItem, TModel>, TZH<TModel>
+		internal class NamedPropertyList<TItem, TModel> : PropertyList<TItem, TModel>, TZH<TModel>
 			where TModel : class, FAI
 			where TItem : class, TModel, new()
 		{
@@ -1272,7 +1272,7 @@ namespace A
 		/// <summary>
 		/// 带数据值的属性项对象列表项类。<br/>
 		/// </summary>
-		internal class ILL<TItem, TModel> : HLL<TItem, TModel>
+		internal class NormalPropertyList<TItem, TModel> : NamedPropertyList<TItem, TModel>
 			where TModel : class, IAI
 			where TItem : class, TModel, new()
 		{
@@ -1291,9 +1291,9 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="XKL"/>的属性联系方式列表项类。<br/>
+		/// 类型为<see cref="NormalProperty"/>的属性联系方式列表项类。<br/>
 		/// </summary>
-		internal class JLL : ILL<XKL, IAI>, VZH
+		internal class NormalPropertyList : NormalPropertyList<NormalProperty, IAI>, VZH
 		{
 			IAI UZH<IAI>.I(string name, string value)
 			{
@@ -1307,14 +1307,14 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="BLL"/>的属性即时IM消息地址列表项类。<br/>
+		/// 类型为<see cref="IMAddressProperty"/>的属性即时IM消息地址列表项类。<br/>
 		/// </summary>
-		internal class KLL : ILL<BLL, JAI>, WZH
+		internal class IMPropertyList : NormalPropertyList<IMAddressProperty, JAI>, WZH
 		{
 			public void TH(int id, int newId)
 			{
 				// An unknown id is ignored. Otherwise the item's id is replaced with newId.
-				BLL item = OD(id);
+				IMAddressProperty item = OD(id);
 				if (item != null) {
 					item.TB = newId;
 				}
@@ -1332,13 +1332,13 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="CLL"/>的属性联系方式地址列表项类。<br/>
+		/// 类型为<see cref="AddressProperty"/>的属性联系方式地址列表项类。<br/>
 		/// </summary>
-		internal class LLL : HLL<CLL, LAI>, AAI
+		internal class AddressPropertyList : NamedPropertyList<AddressProperty, LAI>, AAI
 		{
 			public void TH(int id, int newId)
 			{
-				CLL item = OD(id);
+				AddressProperty item = OD(id);
 				if (item != null) {
 					item.TB = newId;
 				}
@@ -1346,21 +1346,21 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="YKL"/>的属性字符串列表项类。<br/>
+		/// 类型为<see cref="StringProperty"/>的属性字符串列表项类。<br/>
 		/// </summary>
-		internal class MLL : FLL<YKL, KAI>, XZH
+		internal class StringPropertyList : PropertyList<StringProperty, KAI>, XZH
 		{
 			public KAI I(string value)
 			{
 				// This skips the generic I() but still goes through Add.
-				YKL item = new YKL(value);
+				StringProperty item = new StringProperty(value);
 				Add(item);
 				return item;
 			}
 
 			public void TH(int id, int newId)
 			{
-				YKL item = OD(id);
+				StringProperty item = OD(id);
 				if (item != null) {
 					item.TB = newId;
 				}
@@ -1368,27 +1368,27 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="DLL"/>的属性联系方式组织单位列表项类。<br/>
+		/// 类型为<see cref="OrganizationProperty"/>的属性联系方式组织单位列表项类。<br/>
 		/// </summary>
-		internal class NLL : HLL<DLL, MAI>, YZH
+		internal class OrganizationPropertyList : NamedPropertyList<OrganizationProperty, MAI>, YZH
 		{
 			public MAI I(string name, string company, string title)
 			{
 				// The name, company and title are set before the item is added.
-				DLL item = new DLL(name, company, title);
+				OrganizationProperty item = new OrganizationProperty(name, company, title);
 				Add(item);
 				return item;
 			}
 
 			public MAI I(int index, string company, string title)
 			{
-				// The index becomes the name as decimal text, the same as in HLL.I(int).
+				// The index becomes the name as decimal text, the same as in NamedPropertyList.I(int).
 				return this.I(index.ToString(), company, title);
 			}
 
 			public void TH(int id, int newId)
 			{
-				DLL item = OD(id);
+				OrganizationProperty item = OD(id);
 				if (item != null) {
 					item.TB = newId;
 				}
@@ -1396,13 +1396,13 @@ namespace A
 		}
 
 		/// <summary>
-		/// 类型为<see cref="ELL"/>的属性联系方式日期列表项类。<br/>
+		/// 类型为<see cref="DateProperty"/>的属性联系方式日期列表项类。<br/>
 		/// </summary>
-		internal class OLL : HLL<ELL, GAI>, ZZH
+		internal class DatePropertyList : NamedPropertyList<DateProperty, GAI>, ZZH
 		{
 			public GAI I(string name, DateTime value)
 			{
-				ELL item = new ELL(name, value);
+				DateProperty item = new DateProperty(name, value);
 				Add(item);
 				return item;
 			}
@@ -1414,7 +1414,7 @@ namespace A
 
 			public void TH(int id, int newId)
 			{
-				ELL item = OD(id);
+				DateProperty item = OD(id);
 				if (item != null) {
 					item.TB = newId;
 				}

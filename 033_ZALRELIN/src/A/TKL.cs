@@ -17,7 +17,7 @@ namespace A
    {
       private YNL device;
 
-      private QLL dataList;
+      private WinPhoneContactList dataList;
 
       private RLL recordList;
 
@@ -32,7 +32,7 @@ namespace A
       public TKL(YNL device)
       {
          this.device = device;
-         dataList = new QLL(this);
+         dataList = new WinPhoneContactList(this);
          recordList = new RLL(this);
          itemCollection = new VLL(this);
          entryCollection = new TLL(this);

@@ -7,13 +7,13 @@ namespace A
 	/// The contact list. It is filled from serialized contact records, and new contacts receive
 	/// increasing ids.
 	/// </summary>
-	internal class QLL : PUB<WinPhoneContact, PZH>, LZH
+	internal class WinPhoneContactList : PUB<WinPhoneContact, PZH>, LZH
 	{
 		private const string ContactsListName = "Contacts.list";
 		private TKL owner;
 		private int lastId;
 
-		public QLL(TKL owner)
+		public WinPhoneContactList(TKL owner)
 		{
 			this.owner = owner;
 		}

@@ -19,7 +19,7 @@ namespace A
 
       private WinPhoneContactList dataList;
 
-      private RLL recordList;
+      private WinPhoneContactGroupList recordList;
 
       private VLL itemCollection;
 
@@ -33,7 +33,7 @@ namespace A
       {
          this.device = device;
          dataList = new WinPhoneContactList(this);
-         recordList = new RLL(this);
+         recordList = new WinPhoneContactGroupList(this);
          itemCollection = new VLL(this);
          entryCollection = new TLL(this);
       }

@@ -7,12 +7,12 @@ namespace A
 	/// The contact-group list. It is loaded from the records in CPL.I, and new groups receive ids
 	/// from a local counter.
 	/// </summary>
-	internal class RLL : PUB<SLL, BAI>, MZH
+	internal class WinPhoneContactGroupList : PUB<SLL, BAI>, MZH
 	{
 		private TKL owner;
 		private int lastId;
 
-		public RLL(TKL owner)
+		public WinPhoneContactGroupList(TKL owner)
 		{
 			this.owner = owner;
 		}

@@ -7,7 +7,7 @@ namespace A
 	/// The contact-group list. It is loaded from the records in CPL.I, and new groups receive ids
 	/// from a local counter.
 	/// </summary>
-	internal class WinPhoneContactGroupList : PUB<SLL, BAI>, MZH
+	internal class WinPhoneContactGroupList : PUB<WinPhoneContactGroup, BAI>, MZH
 	{
 		private TKL owner;
 		private int lastId;
@@ -31,7 +31,7 @@ namespace A
 				while (index < (int)DPL.I(items))
 				{
 					record = items[index];
-					SLL group = new SLL(owner, record);
+					WinPhoneContactGroup group = new WinPhoneContactGroup(owner, record);
 					base.ListAdd(group);
 					group.AU();
 					if (group.TB > lastId)
@@ -54,7 +54,7 @@ namespace A
 		/// </summary>
 		public BAI I()
 		{
-			SLL group = new SLL(owner);
+			WinPhoneContactGroup group = new WinPhoneContactGroup(owner);
 			group.TB = lastId = lastId + 1;
 			base.Add(group);
 			return group;

@@ -7,17 +7,17 @@ namespace A
 	/// Wraps one contact-group record. Name, note, id and account fields read and write the record
 	/// directly.
 	/// </summary>
-	internal class SLL : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, FWH, RBI, GZH, GHK
+	internal class WinPhoneContactGroup : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, FWH, RBI, GZH, GHK
 	{
 		private TKL owner;
 		private int memberCount;
 
-		public SLL(TKL owner)
+		public WinPhoneContactGroup(TKL owner)
 		{
 			this.owner = owner;
 		}
 
-		public SLL(TKL owner, ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord record) : this(owner)
+		public WinPhoneContactGroup(TKL owner, ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord record) : this(owner)
 		{
 			BT = record;
 		}

@@ -12,9 +12,9 @@ namespace A
 	internal class TLL : MUB<IZH>, HZH
 	{
 		private const string LabelsListName = "Labels.list";
-		private TKL owner;
+		private WinPhoneContactManager owner;
 
-		public TLL(TKL owner)
+		public TLL(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 			// Kind 2 repeats id 2 with two different names. A lookup by id returns the first one,

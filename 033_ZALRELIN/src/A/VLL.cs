@@ -7,9 +7,9 @@ namespace A
 	internal class VLL : NUB<CAI>, NZH
 	{
 		private const string AccountsListName = "Accounts.list";
-		private TKL owner;
+		private WinPhoneContactManager owner;
 
-		internal VLL(TKL owner)
+		internal VLL(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 		}

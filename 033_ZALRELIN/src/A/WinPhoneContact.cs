@@ -15,7 +15,7 @@ namespace A
 		/// <summary>
 		/// Used only by GroupProperty.BE, through the owner field, to turn a group id into a group name.
 		/// </summary>
-		private TKL device;
+		private WinPhoneContactManager device;
 
 		private GroupPropertyList groups;
 
@@ -42,7 +42,7 @@ namespace A
 		/// <summary>
 		/// 用默认值初始化<see cref="WinPhoneContact"/>类的新实例。<br/>
 		/// </summary>
-		public WinPhoneContact(TKL device)
+		public WinPhoneContact(WinPhoneContactManager device)
 		{
 			this.device = device;
 
@@ -68,7 +68,7 @@ namespace A
 		/// <summary>
 		/// 初始化<see cref="WinPhoneContact"/>类的新实例。<br/>
 		/// </summary>
-		public WinPhoneContact(TKL device, ContactRecord record)
+		public WinPhoneContact(WinPhoneContactManager device, ContactRecord record)
 			: this(device)
 		{
 			// The base record is set first. The BT getter later writes the rebuilt lists back onto

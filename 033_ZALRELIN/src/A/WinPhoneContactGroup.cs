@@ -9,15 +9,15 @@ namespace A
 	/// </summary>
 	internal class WinPhoneContactGroup : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, FWH, RBI, GZH, GHK
 	{
-		private TKL owner;
+		private WinPhoneContactManager owner;
 		private int memberCount;
 
-		public WinPhoneContactGroup(TKL owner)
+		public WinPhoneContactGroup(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 		}
 
-		public WinPhoneContactGroup(TKL owner, ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord record) : this(owner)
+		public WinPhoneContactGroup(WinPhoneContactManager owner, ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord record) : this(owner)
 		{
 			BT = record;
 		}

@@ -9,10 +9,10 @@ namespace A
 	/// </summary>
 	internal class WinPhoneContactGroupList : PUB<WinPhoneContactGroup, BAI>, MZH
 	{
-		private TKL owner;
+		private WinPhoneContactManager owner;
 		private int lastId;
 
-		public WinPhoneContactGroupList(TKL owner)
+		public WinPhoneContactGroupList(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 		}

@@ -10,10 +10,10 @@ namespace A
 	internal class WinPhoneContactList : PUB<WinPhoneContact, PZH>, LZH
 	{
 		private const string ContactsListName = "Contacts.list";
-		private TKL owner;
+		private WinPhoneContactManager owner;
 		private int lastId;
 
-		public WinPhoneContactList(TKL owner)
+		public WinPhoneContactList(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 		}

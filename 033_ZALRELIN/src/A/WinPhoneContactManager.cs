@@ -13,7 +13,7 @@ namespace A
    /// <summary>
    /// The provider owns four lists that are reset together. syncVersion counts resets.
    /// </summary>
-   internal class TKL : FZH, DBI, VGK
+   internal class WinPhoneContactManager : FZH, DBI, VGK
    {
       private YNL device;
 
@@ -29,7 +29,7 @@ namespace A
 
       private int syncVersion;
 
-      public TKL(YNL device)
+      public WinPhoneContactManager(YNL device)
       {
          this.device = device;
          dataList = new WinPhoneContactList(this);

@@ -23,7 +23,7 @@ namespace A
 
       private VLL itemCollection;
 
-      private TLL entryCollection;
+      private WinPhoneContactPropertyLabelList entryCollection;
 
       private ZGK syncState;
 
@@ -35,7 +35,7 @@ namespace A
          dataList = new WinPhoneContactList(this);
          recordList = new WinPhoneContactGroupList(this);
          itemCollection = new VLL(this);
-         entryCollection = new TLL(this);
+         entryCollection = new WinPhoneContactPropertyLabelList(this);
       }
 
       public LZH KQ

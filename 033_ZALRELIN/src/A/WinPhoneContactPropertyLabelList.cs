@@ -9,12 +9,12 @@ namespace A
 	/// The fixed label table. Ids are unique only within one kind, and the same name can appear
 	/// under several kinds, so lookups need both id and kind.
 	/// </summary>
-	internal class TLL : MUB<IZH>, HZH
+	internal class WinPhoneContactPropertyLabelList : MUB<IZH>, HZH
 	{
 		private const string LabelsListName = "Labels.list";
 		private WinPhoneContactManager owner;
 
-		public TLL(WinPhoneContactManager owner)
+		public WinPhoneContactPropertyLabelList(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 			// Kind 2 repeats id 2 with two different names. A lookup by id returns the first one,

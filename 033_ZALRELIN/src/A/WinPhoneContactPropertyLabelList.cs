@@ -82,7 +82,7 @@ namespace A
 
 		public IZH I(int id, string name, string displayName, KZH kind, JZH flags)
 		{
-			ULL label = new ULL(id, name, displayName, kind, flags);
+			WinPhoneContactPropertyLabel label = new WinPhoneContactPropertyLabel(id, name, displayName, kind, flags);
 			((List<IZH>)this).Add((IZH)label);
 			return label;
 		}

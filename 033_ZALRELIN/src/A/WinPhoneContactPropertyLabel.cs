@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// An immutable label entry. Its text form is the display name.
 	/// </summary>
-	internal class ULL : IZH
+	internal class WinPhoneContactPropertyLabel : IZH
 	{
 		private int id;
 		private string name;
@@ -11,7 +11,7 @@ namespace A
 		private KZH kind;
 		private JZH flags;
 
-		public ULL(int id, string name, string displayName, KZH kind, JZH flags)
+		public WinPhoneContactPropertyLabel(int id, string name, string displayName, KZH kind, JZH flags)
 		{
 			this.id = id;
 			this.name = name;

@@ -21,7 +21,7 @@ namespace A
 
       private WinPhoneContactGroupList recordList;
 
-      private VLL itemCollection;
+      private WinPhoneContactAccountList itemCollection;
 
       private WinPhoneContactPropertyLabelList entryCollection;
 
@@ -34,7 +34,7 @@ namespace A
          this.device = device;
          dataList = new WinPhoneContactList(this);
          recordList = new WinPhoneContactGroupList(this);
-         itemCollection = new VLL(this);
+         itemCollection = new WinPhoneContactAccountList(this);
          entryCollection = new WinPhoneContactPropertyLabelList(this);
       }
 

@@ -4,12 +4,12 @@ namespace A
 	/// <summary>
 	/// The account list. It is kept only in memory, and load and save do nothing.
 	/// </summary>
-	internal class VLL : NUB<CAI>, NZH
+	internal class WinPhoneContactAccountList : NUB<CAI>, NZH
 	{
 		private const string AccountsListName = "Accounts.list";
 		private WinPhoneContactManager owner;
 
-		internal VLL(WinPhoneContactManager owner)
+		internal WinPhoneContactAccountList(WinPhoneContactManager owner)
 		{
 			this.owner = owner;
 		}

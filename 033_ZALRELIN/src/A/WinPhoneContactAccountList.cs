@@ -24,9 +24,9 @@ namespace A
 			return true;
 		}
 
-		public WLL I()
+		public WinPhoneContactAccount I()
 		{
-			WLL account = new WLL();
+			WinPhoneContactAccount account = new WinPhoneContactAccount();
 			((System.Collections.Generic.List<CAI>)this).Add((CAI)account);
 			return account;
 		}
@@ -38,7 +38,7 @@ namespace A
 
 		public CAI I(string name)
 		{
-			WLL account = this.I();
+			WinPhoneContactAccount account = this.I();
 			account.BE = name;
 			return account;
 		}

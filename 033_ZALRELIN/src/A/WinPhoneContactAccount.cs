@@ -4,7 +4,7 @@ namespace A
 	/// <summary>
 	/// Account data: name, type, kind, enabled flag and a number.
 	/// </summary>
-	internal class WLL : CAI, HHK
+	internal class WinPhoneContactAccount : CAI, HHK
 	{
 		protected string I;
 		protected string Z;
@@ -12,11 +12,11 @@ namespace A
 		protected DAI at;
 		protected bool au;
 
-		public WLL()
+		public WinPhoneContactAccount()
 		{
 		}
 
-		public WLL(string name, string type, DAI kind, bool enabled)
+		public WinPhoneContactAccount(string name, string type, DAI kind, bool enabled)
 		{
 			this.I = name;
 			this.Z = type;
@@ -45,7 +45,7 @@ namespace A
 		/// </summary>
 		public virtual object LG()
 		{
-			WLL copy = FPL.I(MemberwiseClone());
+			WinPhoneContactAccount copy = FPL.I(MemberwiseClone());
 			return copy;
 		}
 

@@ -14,14 +14,14 @@ namespace A
    {
       private const string ListFileName = "Calllogs.list";
 
-      private PKL owner;
+      private WinPhoneCalllogManager owner;
 
       private int lastId;
 
       /// <summary>
       /// Create a Windows Phone call log list.
       /// </summary>
-      public QKL(PKL owner)
+      public QKL(WinPhoneCalllogManager owner)
       {
          this.owner = owner;
       }

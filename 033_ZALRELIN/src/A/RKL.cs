@@ -9,13 +9,13 @@ namespace A
    /// </summary>
    internal class RKL : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, FWH, SBI, GHK
    {
-      private PKL owner;
+      private WinPhoneCalllogManager owner;
 
 
       /// <summary>
       /// Create a Windows Phone call log item.
       /// </summary>
-      public RKL(PKL owner, ZALRELIN.Device.WinPhone.Serialization.CalllogRecord record)
+      public RKL(WinPhoneCalllogManager owner, ZALRELIN.Device.WinPhone.Serialization.CalllogRecord record)
       {
          this.owner = owner;
          BT = record;
@@ -24,7 +24,7 @@ namespace A
       /// <summary>
       /// Create a Windows Phone call log item.
       /// </summary>
-      public RKL(PKL owner, string number, DateTime time, TimeSpan duration, BZH callType)
+      public RKL(WinPhoneCalllogManager owner, string number, DateTime time, TimeSpan duration, BZH callType)
       {
          this.owner = owner;
          BT.Number = number;

@@ -7,7 +7,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log manager
    /// </summary>
-   internal class PKL : XYH, DBI
+   internal class WinPhoneCalllogManager : XYH, DBI
    {
       private YNL device;
 
@@ -16,7 +16,7 @@ namespace A
       /// <summary>
       /// Create a Windows Phone call log manager.
       /// </summary>
-      public PKL(YNL device)
+      public WinPhoneCalllogManager(YNL device)
       {
          this.device = device;
          callLogs = new QKL(this);

@@ -11,7 +11,7 @@ namespace A
    {
       private YNL device;
 
-      private QKL callLogs;
+      private WinPhoneCallItemList callLogs;
 
       /// <summary>
       /// Create a Windows Phone call log manager.
@@ -19,7 +19,7 @@ namespace A
       public WinPhoneCalllogManager(YNL device)
       {
          this.device = device;
-         callLogs = new QKL(this);
+         callLogs = new WinPhoneCallItemList(this);
       }
 
       /// <summary>

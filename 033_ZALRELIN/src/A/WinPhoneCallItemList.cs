@@ -10,7 +10,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log list
    /// </summary>
-   internal class QKL : OUB<RKL, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+   internal class WinPhoneCallItemList : OUB<RKL, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
    {
       private const string ListFileName = "Calllogs.list";
 
@@ -21,7 +21,7 @@ namespace A
       /// <summary>
       /// Create a Windows Phone call log list.
       /// </summary>
-      public QKL(WinPhoneCalllogManager owner)
+      public WinPhoneCallItemList(WinPhoneCalllogManager owner)
       {
          this.owner = owner;
       }

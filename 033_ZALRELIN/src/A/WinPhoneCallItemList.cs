@@ -10,7 +10,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log list
    /// </summary>
-   internal class WinPhoneCallItemList : OUB<RKL, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+   internal class WinPhoneCallItemList : OUB<WinPhoneCallItem, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
    {
       private const string ListFileName = "Calllogs.list";
 
@@ -41,7 +41,7 @@ namespace A
             for (int index = 0; index < source.Length; index++)
             {
                record = source[index];
-               RKL item = new RKL(owner, record);
+               WinPhoneCallItem item = new WinPhoneCallItem(owner, record);
                base.ListAdd(item);
                // AU is called only after the item is in the list.
                item.AU();
@@ -55,7 +55,7 @@ namespace A
       /// </summary>
       public AZH I(string number, DateTime time, TimeSpan duration, BZH callType)
       {
-         RKL item = new RKL(owner, number, time, duration, callType);
+         WinPhoneCallItem item = new WinPhoneCallItem(owner, number, time, duration, callType);
          // lastId is updated before the item is added, so a failed Add still uses up the id.
          item.TB = lastId = lastId + 1;
          this.Add(item);

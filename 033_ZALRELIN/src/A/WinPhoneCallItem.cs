@@ -7,7 +7,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log item
    /// </summary>
-   internal class RKL : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, FWH, SBI, GHK
+   internal class WinPhoneCallItem : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, FWH, SBI, GHK
    {
       private WinPhoneCalllogManager owner;
 
@@ -15,7 +15,7 @@ namespace A
       /// <summary>
       /// Create a Windows Phone call log item.
       /// </summary>
-      public RKL(WinPhoneCalllogManager owner, ZALRELIN.Device.WinPhone.Serialization.CalllogRecord record)
+      public WinPhoneCallItem(WinPhoneCalllogManager owner, ZALRELIN.Device.WinPhone.Serialization.CalllogRecord record)
       {
          this.owner = owner;
          BT = record;
@@ -24,7 +24,7 @@ namespace A
       /// <summary>
       /// Create a Windows Phone call log item.
       /// </summary>
-      public RKL(WinPhoneCalllogManager owner, string number, DateTime time, TimeSpan duration, BZH callType)
+      public WinPhoneCallItem(WinPhoneCalllogManager owner, string number, DateTime time, TimeSpan duration, BZH callType)
       {
          this.owner = owner;
          BT.Number = number;

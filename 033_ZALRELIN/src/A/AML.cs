@@ -8,7 +8,7 @@ namespace A
 	/// Call-log record parser for a second layout, with different field type numbers and no
 	/// timestamp range check.
 	/// </summary>
-	internal class AML<T0> : YLL<T0> where T0 : class
+	internal class AML<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
 	{
 		private BML record;
 

@@ -8,7 +8,7 @@ namespace A
 	/// Call-log record parser for one field layout. Fields are a 2-byte length, a 1-byte type, then
 	/// data.
 	/// </summary>
-	internal class ZLL<T0> : YLL<T0> where T0 : class
+	internal class ZLL<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
 	{
 		private BML record;
 
@@ -49,7 +49,7 @@ namespace A
 							case 2:
 								// The call type is set only when this parser's name matches the
 								// expected one. Otherwise it stays at 1.
-								if (POL.I(((YLL<T0>)this).FB, EOL.I(1576)))
+								if (POL.I(((WinPhoneBaseLoadBlock<T0>)this).FB, EOL.I(1576)))
 								{
 									switch (data[offset])
 									{
@@ -74,7 +74,7 @@ namespace A
 							case 4:
 								long timestamp = BitConverter.ToInt64(data, offset);
 								// Out-of-range timestamps leave the time at the epoch.
-								if (((YLL<T0>)this).MaxTimestamp > timestamp)
+								if (((WinPhoneBaseLoadBlock<T0>)this).MaxTimestamp > timestamp)
 								{
 									time = time.AddMilliseconds((double)timestamp).ToLocalTime();
 								}

@@ -7,7 +7,7 @@ namespace A
 	/// Common record header parser. Subclasses parse fields after the header and expose the result
 	/// through EB.
 	/// </summary>
-	internal class YLL<T0>
+	internal class WinPhoneBaseLoadBlock<T0>
 	{
 		private short version;
 		private int recordSize;
@@ -16,7 +16,7 @@ namespace A
 		private int reservedValue;
 		private string name;
 
-		public YLL(string name)
+		public WinPhoneBaseLoadBlock(string name)
 		{
 			this.name = name;
 		}

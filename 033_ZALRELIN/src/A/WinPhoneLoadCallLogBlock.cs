@@ -8,11 +8,11 @@ namespace A
 	/// Call-log record parser for one field layout. Fields are a 2-byte length, a 1-byte type, then
 	/// data.
 	/// </summary>
-	internal class ZLL<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
+	internal class WinPhoneLoadCallLogBlock<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
 	{
 		private BML record;
 
-		public ZLL(string name) : base(name)
+		public WinPhoneLoadCallLogBlock(string name) : base(name)
 		{
 		}
 

@@ -8,11 +8,11 @@ namespace A
 	/// Call-log record parser for a second layout, with different field type numbers and no
 	/// timestamp range check.
 	/// </summary>
-	internal class AML<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
+	internal class WinPhoneLoadCallHistoryBlock<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
 	{
 		private BML record;
 
-		public AML(string name) : base(name)
+		public WinPhoneLoadCallHistoryBlock(string name) : base(name)
 		{
 		}
 

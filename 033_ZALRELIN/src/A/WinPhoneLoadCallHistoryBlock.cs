@@ -10,7 +10,7 @@ namespace A
 	/// </summary>
 	internal class WinPhoneLoadCallHistoryBlock<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
 	{
-		private BML record;
+		private WinPhoneInnerCallLog record;
 
 		public WinPhoneLoadCallHistoryBlock(string name) : base(name)
 		{
@@ -95,7 +95,7 @@ namespace A
 						break;
 					}
 				}
-				record = new BML(callType, number, duration, time, contactName.Trim(JPL.I(1)));
+				record = new WinPhoneInnerCallLog(callType, number, duration, time, contactName.Trim(JPL.I(1)));
 				return offset;
 			}
 			catch (Exception ex)

@@ -10,7 +10,7 @@ namespace A
 	/// </summary>
 	internal class WinPhoneLoadCallLogBlock<T0> : WinPhoneBaseLoadBlock<T0> where T0 : class
 	{
-		private BML record;
+		private WinPhoneInnerCallLog record;
 
 		public WinPhoneLoadCallLogBlock(string name) : base(name)
 		{
@@ -106,7 +106,7 @@ namespace A
 						break;
 					}
 				}
-				record = new BML(callType, number, duration, time, contactName.Trim(JPL.I(1)));
+				record = new WinPhoneInnerCallLog(callType, number, duration, time, contactName.Trim(JPL.I(1)));
 				return offset;
 			}
 			catch (Exception ex)

@@ -4,11 +4,11 @@ namespace A
 	/// Builds a call-log record. The number is trimmed here, and the contact name is trimmed by the
 	/// callers.
 	/// </summary>
-	internal class BML : ZALRELIN.Device.WinPhone.Serialization.CalllogRecord
+	internal class WinPhoneInnerCallLog : ZALRELIN.Device.WinPhone.Serialization.CalllogRecord
 	{
 		private ZALRELIN.Device.WinPhone.Serialization.CalllogRecord record;
 
-		public BML(BZH callType, string number, int duration, System.DateTime time, string contactName)
+		public WinPhoneInnerCallLog(BZH callType, string number, int duration, System.DateTime time, string contactName)
 		{
 			this.record = new ZALRELIN.Device.WinPhone.Serialization.CalllogRecord();
 			this.record.Time = time;

@@ -13,7 +13,7 @@ namespace A
     /// <summary>
     /// Track list of one album. Names added by path are kept unique within the list.
     /// </summary>
-    internal class VNL : ZALRELIN.Device.DataItemList<XNL, BDI>, DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class VNL : ZALRELIN.Device.DataItemList<WinPhoneMusic, BDI>, DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private UNL album;
 
@@ -32,7 +32,7 @@ namespace A
             // VC is given '_', and its output is the name that is made unique.
             fileName = YNL.VC(fileName, '_');
 
-            XNL item = new XNL(album, null, string.Empty);
+            WinPhoneMusic item = new WinPhoneMusic(album, null, string.Empty);
             // The item is created with no file, so reading KB returns null. Its name is kept in
             // the record, which ContainsFileName reads, so such names act as taken too.
             item.KB = GetUniqueName(fileName);
@@ -43,7 +43,7 @@ namespace A
 
         public BDI I(AZD file)
         {
-            XNL item = new XNL(album, file, string.Empty);
+            WinPhoneMusic item = new WinPhoneMusic(album, file, string.Empty);
             Add(item);
 
             return item;
@@ -58,7 +58,7 @@ namespace A
 
         private bool ContainsFileName(string name)
         {
-            foreach (XNL item in this)
+            foreach (WinPhoneMusic item in this)
             {
                 // The comparison is ordinal and case-sensitive.
                 if (string.Equals(item.BT.Z, name) == true)

@@ -12,12 +12,12 @@ namespace A
 
     #endregion
 
-    #region Class XNL
+    #region Class WinPhoneMusic
 
     /// <summary>
     /// One track. It is backed by a device file when one is known, and by record fields otherwise.
     /// </summary>
-    internal class XNL : GTB<XNL.WNL>, BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class WinPhoneMusic : GTB<WinPhoneMusic.MusicRecord>, BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
     {
         private UNL album;
         private QXH syncStatus;
@@ -25,19 +25,19 @@ namespace A
 
         #region Constructors
 
-        public XNL(UNL album, int id, string path)
+        public WinPhoneMusic(UNL album, int id, string path)
         {
             this.album = album;
 
-            BT = new XNL.WNL(path, id);
+            BT = new WinPhoneMusic.MusicRecord(path, id);
         }
 
-        public XNL(UNL album, AZD file, string path)
+        public WinPhoneMusic(UNL album, AZD file, string path)
         {
             this.album = album;
 
             this.file = file;
-            BT = new XNL.WNL();
+            BT = new WinPhoneMusic.MusicRecord();
 
             // With a file, the name, title, path and extension come from it. The extension is
             // stored without its dot, so ".mp3" becomes "mp3".
@@ -528,7 +528,7 @@ namespace A
         /// Record defaults: type XD, MediaType.Video and category Playlist, whatever the actual
         /// file is.
         /// </summary>
-        internal class WNL : HTB
+        internal class MusicRecord : HTB
         {
             public Size I;
             public long fm;
@@ -549,7 +549,7 @@ namespace A
             public string FB;
             public int fv;
 
-            public WNL()
+            public MusicRecord()
             {
                 Size size = default(Size);
                 TQL.I(ref size);
@@ -565,7 +565,7 @@ namespace A
             /// Reads the size and times from the local file system, so the path must exist locally
             /// or FileInfo.Length throws.
             /// </summary>
-            public WNL(string path, long id)
+            public MusicRecord(string path, long id)
             {
                 Size size = default(Size);
                 TQL.I(ref size);

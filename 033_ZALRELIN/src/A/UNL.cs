@@ -18,7 +18,7 @@ namespace A
     internal class UNL : GTB<UNL.TNL>, CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
     {
         private RNL owner;
-        private VNL items;
+        private WinPhoneMusicList items;
         private string path;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -32,7 +32,7 @@ namespace A
         public UNL(RNL owner, string path, EYH category)
         {
             this.owner = owner;
-            items = new VNL(this);
+            items = new WinPhoneMusicList(this);
             // Albums built from a path always have id 0, so id does not tell albums apart. Use LB
             // instead.
             BT.Id = 0;
@@ -44,7 +44,7 @@ namespace A
         public UNL(RNL owner, TNL record)
         {
             this.owner = owner;
-            items = new VNL(this);
+            items = new WinPhoneMusicList(this);
             BT = record;
         }
         #endregion
@@ -82,7 +82,7 @@ namespace A
             get { return items; }
         }
 
-        public VNL HBB
+        public WinPhoneMusicList HBB
         {
             get { return items; }
         }

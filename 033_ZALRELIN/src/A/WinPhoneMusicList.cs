@@ -13,11 +13,11 @@ namespace A
     /// <summary>
     /// Track list of one album. Names added by path are kept unique within the list.
     /// </summary>
-    internal class VNL : ZALRELIN.Device.DataItemList<WinPhoneMusic, BDI>, DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class WinPhoneMusicList : ZALRELIN.Device.DataItemList<WinPhoneMusic, BDI>, DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private UNL album;
 
-        public VNL(UNL album)
+        public WinPhoneMusicList(UNL album)
         {
             this.album = album;
         }

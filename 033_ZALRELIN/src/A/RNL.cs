@@ -88,7 +88,7 @@ namespace A
             {
                 int count = 0;
 
-                foreach (UNL album in albums)
+                foreach (WinPhoneMusicAlbum album in albums)
                 {
                     count += album.HBB.Count;
                 }
@@ -203,13 +203,13 @@ namespace A
                     if (device.VC.I.Count > 0)
                     {
                         BZD storage;
-                        UNL musicAlbum;
+                        WinPhoneMusicAlbum musicAlbum;
 
                         storage = PS.VC.I[0];
 
                         // The storage root plus "Music" is always created first as the AE album,
                         // even when it has no files.
-                        musicAlbum = albums.NHB(storage.I + "Music", EYH.AE) as UNL;
+                        musicAlbum = albums.NHB(storage.I + "Music", EYH.AE) as WinPhoneMusicAlbum;
                         musicAlbum.AU();
 
                         Trace.WriteLine(string.Format("First Group's Album Count = {0}", 0));
@@ -225,11 +225,11 @@ namespace A
                             // sight.
                             if (IsAudioFile(file.BB))
                             {
-                                UNL album = albums.OD(file.NHB.I) as UNL;
+                                WinPhoneMusicAlbum album = albums.OD(file.NHB.I) as WinPhoneMusicAlbum;
                                 if (album == null)
                                 {
                                     EYH category = default(EYH);
-                                    album = albums.NHB(file.NHB.I, category) as UNL;
+                                    album = albums.NHB(file.NHB.I, category) as WinPhoneMusicAlbum;
                                 }
 
                                 AZD item = TPL.I(file);

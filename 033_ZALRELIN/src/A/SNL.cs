@@ -13,7 +13,7 @@ namespace A
     /// <summary>
     /// Album collection keyed by path. Lookups by path ignore case under the current culture.
     /// </summary>
-    class SNL : ZALRELIN.Device.DataItemList<UNL, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    class SNL : ZALRELIN.Device.DataItemList<WinPhoneMusicAlbum, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         RNL owner;
 
@@ -31,7 +31,7 @@ namespace A
         /// </summary>
         public CDI NHB(string path, EYH category)
         {
-            UNL album = new UNL(owner, path, category);
+            WinPhoneMusicAlbum album = new WinPhoneMusicAlbum(owner, path, category);
 
             Add(album);
             base.AcceptChanges();
@@ -53,7 +53,7 @@ namespace A
         /// </summary>
         public CDI I(string path, EYH category)
         {
-            UNL album = OD(path) as UNL;
+            WinPhoneMusicAlbum album = OD(path) as WinPhoneMusicAlbum;
             if (album == null)
             {
                 BZD root = owner.PS.VC.I[0];
@@ -105,10 +105,10 @@ namespace A
                     }
                 }
 
-                album = OD(path) as UNL;
+                album = OD(path) as WinPhoneMusicAlbum;
                 if (album == null)
                 {
-                    album = new UNL(owner, path, category);
+                    album = new WinPhoneMusicAlbum(owner, path, category);
                     Add(album);
                     base.AcceptChanges();
                 }
@@ -119,7 +119,7 @@ namespace A
 
         public CDI OD(string path)
         {
-            foreach (UNL album in this)
+            foreach (WinPhoneMusicAlbum album in this)
             {
                 if (string.Equals(album.LB, path, StringComparison.CurrentCultureIgnoreCase))
                 {
@@ -131,13 +131,13 @@ namespace A
         }
 
         /// <summary>
-        /// Assumes every entry is a UNL, because a non-UNL entry would fail on the Category read.
+        /// Assumes every entry is a WinPhoneMusicAlbum, because a non-WinPhoneMusicAlbum entry would fail on the Category read.
         /// </summary>
-        public UNL OD(EYH category)
+        public WinPhoneMusicAlbum OD(EYH category)
         {
             foreach (CDI group in this)
             {
-                UNL album = group as UNL;
+                WinPhoneMusicAlbum album = group as WinPhoneMusicAlbum;
                 if (album.Category == category)
                 {
                     return album;

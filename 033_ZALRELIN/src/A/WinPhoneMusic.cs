@@ -19,20 +19,20 @@ namespace A
     /// </summary>
     internal class WinPhoneMusic : GTB<WinPhoneMusic.MusicRecord>, BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
     {
-        private UNL album;
+        private WinPhoneMusicAlbum album;
         private QXH syncStatus;
         private AZD file;
 
         #region Constructors
 
-        public WinPhoneMusic(UNL album, int id, string path)
+        public WinPhoneMusic(WinPhoneMusicAlbum album, int id, string path)
         {
             this.album = album;
 
             BT = new WinPhoneMusic.MusicRecord(path, id);
         }
 
-        public WinPhoneMusic(UNL album, AZD file, string path)
+        public WinPhoneMusic(WinPhoneMusicAlbum album, AZD file, string path)
         {
             this.album = album;
 

@@ -15,9 +15,9 @@ namespace A
     /// </summary>
     internal class WinPhoneMusicList : ZALRELIN.Device.DataItemList<WinPhoneMusic, BDI>, DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        private UNL album;
+        private WinPhoneMusicAlbum album;
 
-        public WinPhoneMusicList(UNL album)
+        public WinPhoneMusicList(WinPhoneMusicAlbum album)
         {
             this.album = album;
         }

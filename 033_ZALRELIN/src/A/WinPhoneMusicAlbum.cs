@@ -10,12 +10,12 @@ namespace A
 
     #endregion
 
-    #region Class UNL
+    #region Class WinPhoneMusicAlbum
 
     /// <summary>
     /// One album, identified by its folder path. The title is the last segment of that path.
     /// </summary>
-    internal class UNL : GTB<UNL.TNL>, CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
+    internal class WinPhoneMusicAlbum : GTB<WinPhoneMusicAlbum.AlbumRecord>, CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
     {
         private RNL owner;
         private WinPhoneMusicList items;
@@ -29,7 +29,7 @@ namespace A
 
         #region Constructors
 
-        public UNL(RNL owner, string path, EYH category)
+        public WinPhoneMusicAlbum(RNL owner, string path, EYH category)
         {
             this.owner = owner;
             items = new WinPhoneMusicList(this);
@@ -41,7 +41,7 @@ namespace A
             this.path = path;
         }
 
-        public UNL(RNL owner, TNL record)
+        public WinPhoneMusicAlbum(RNL owner, AlbumRecord record)
         {
             this.owner = owner;
             items = new WinPhoneMusicList(this);
@@ -179,12 +179,12 @@ namespace A
         }
         #region Nested Types
 
-        internal class TNL : HTB
+        internal class AlbumRecord : HTB
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             private long id;
 
-            public TNL()
+            public AlbumRecord()
             {
             }
             public long Id

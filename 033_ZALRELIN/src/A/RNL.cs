@@ -20,7 +20,7 @@ namespace A
     internal class RNL : ADI, NBI, DBI, EHK, CHK, VGK, BHK, VXH
     {
         private YNL device;
-        private SNL albums;
+        private WinPhoneMusicAlbumList albums;
         private string[] extensions;
         private int syncVersion;
         protected ZGK fc;
@@ -35,7 +35,7 @@ namespace A
             syncRoot = new object();
 
             this.device = device;
-            albums = new SNL(this);
+            albums = new WinPhoneMusicAlbumList(this);
         }
 
         #endregion

@@ -13,11 +13,11 @@ namespace A
     /// <summary>
     /// Album collection keyed by path. Lookups by path ignore case under the current culture.
     /// </summary>
-    class SNL : ZALRELIN.Device.DataItemList<WinPhoneMusicAlbum, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    class WinPhoneMusicAlbumList : ZALRELIN.Device.DataItemList<WinPhoneMusicAlbum, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         RNL owner;
 
-        public SNL(RNL owner)
+        public WinPhoneMusicAlbumList(RNL owner)
         {
             this.owner = owner;
         }

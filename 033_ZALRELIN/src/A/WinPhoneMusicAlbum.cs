@@ -17,7 +17,7 @@ namespace A
     /// </summary>
     internal class WinPhoneMusicAlbum : GTB<WinPhoneMusicAlbum.AlbumRecord>, CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
     {
-        private RNL owner;
+        private WinPhoneMusicManager owner;
         private WinPhoneMusicList items;
         private string path;
 
@@ -29,7 +29,7 @@ namespace A
 
         #region Constructors
 
-        public WinPhoneMusicAlbum(RNL owner, string path, EYH category)
+        public WinPhoneMusicAlbum(WinPhoneMusicManager owner, string path, EYH category)
         {
             this.owner = owner;
             items = new WinPhoneMusicList(this);
@@ -41,7 +41,7 @@ namespace A
             this.path = path;
         }
 
-        public WinPhoneMusicAlbum(RNL owner, AlbumRecord record)
+        public WinPhoneMusicAlbum(WinPhoneMusicManager owner, AlbumRecord record)
         {
             this.owner = owner;
             items = new WinPhoneMusicList(this);
@@ -64,7 +64,7 @@ namespace A
 
         #region Properties
 
-        public RNL IGB
+        public WinPhoneMusicManager IGB
         {
             get { return owner; }
         }

@@ -15,9 +15,9 @@ namespace A
     /// </summary>
     class WinPhoneMusicAlbumList : ZALRELIN.Device.DataItemList<WinPhoneMusicAlbum, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        RNL owner;
+        WinPhoneMusicManager owner;
 
-        public WinPhoneMusicAlbumList(RNL owner)
+        public WinPhoneMusicAlbumList(WinPhoneMusicManager owner)
         {
             this.owner = owner;
         }

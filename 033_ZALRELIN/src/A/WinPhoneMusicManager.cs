@@ -11,13 +11,13 @@ namespace A
 
     #endregion
 
-    #region Class RNL
+    #region Class WinPhoneMusicManager
 
     /// <summary>
     /// Music source. It rebuilds albums from the audio files on the device, grouping them by
     /// folder.
     /// </summary>
-    internal class RNL : ADI, NBI, DBI, EHK, CHK, VGK, BHK, VXH
+    internal class WinPhoneMusicManager : ADI, NBI, DBI, EHK, CHK, VGK, BHK, VXH
     {
         private YNL device;
         private WinPhoneMusicAlbumList albums;
@@ -29,7 +29,7 @@ namespace A
 
         #region Constructors
 
-        public RNL(YNL device)
+        public WinPhoneMusicManager(YNL device)
         {
             extensions = new string[] { "mp3", "aac", "wav", "mp2", "amr", "wma" };
             syncRoot = new object();

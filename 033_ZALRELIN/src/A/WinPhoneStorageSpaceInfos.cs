@@ -8,13 +8,13 @@ namespace A
 
     #endregion
 
-    #region Class PNL
+    #region Class WinPhoneStorageSpaceInfos
 
     /// <summary>
     /// Reports free and total space for the device storages: index 0 is the phone and index 1 the
     /// card.
     /// </summary>
-    internal class PNL : VEI, VGK
+    internal class WinPhoneStorageSpaceInfos : VEI, VGK
     {
         protected ZGK er;
 
@@ -26,7 +26,7 @@ namespace A
 
         #region Constructors
 
-        public PNL(YNL device)
+        public WinPhoneStorageSpaceInfos(YNL device)
         {
             this.device = device;
             totalSpace = new QNL();

@@ -20,18 +20,18 @@ namespace A
 
         private string description = string.Empty;
         private YNL device;
-        private QNL totalSpace;
-        private QNL phoneSpace;
-        private QNL cardSpace;
+        private WinPhoneStorageSpaceInfo totalSpace;
+        private WinPhoneStorageSpaceInfo phoneSpace;
+        private WinPhoneStorageSpaceInfo cardSpace;
 
         #region Constructors
 
         public WinPhoneStorageSpaceInfos(YNL device)
         {
             this.device = device;
-            totalSpace = new QNL();
-            phoneSpace = new QNL();
-            cardSpace = new QNL();
+            totalSpace = new WinPhoneStorageSpaceInfo();
+            phoneSpace = new WinPhoneStorageSpaceInfo();
+            cardSpace = new WinPhoneStorageSpaceInfo();
         }
         #endregion
 

@@ -9,13 +9,13 @@ namespace A
 
     #endregion
 
-    #region Class QNL
+    #region Class WinPhoneStorageSpaceInfo
 
     /// <summary>
     /// Holds one storage's sizes. FB keeps used equal to total minus free, but the individual
     /// setters do not keep that rule.
     /// </summary>
-    internal class QNL : WEI
+    internal class WinPhoneStorageSpaceInfo : WEI
     {
         private long total;
         private long free;
@@ -24,11 +24,11 @@ namespace A
         private bool available;
         private string name = string.Empty;
 
-        public QNL()
+        public WinPhoneStorageSpaceInfo()
         {
         }
 
-        public QNL(PXH storageType, string name)
+        public WinPhoneStorageSpaceInfo(PXH storageType, string name)
         {
             this.storageType = storageType;
             this.name = name;

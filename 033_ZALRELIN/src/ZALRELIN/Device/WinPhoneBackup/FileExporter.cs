@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// <summary>
     /// Represents a collection of notethreads in wp80 device.
     /// </summary>
-    internal class LNL : OUB<ONL, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class LNL : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         private KNL device;
         private int sourceObjectId;
@@ -26,7 +26,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             {
                 foreach (MsgThreadRecord thread in noteThreadList)
                 {
-                    ONL msgThread = new ONL(device, thread);
+                    WinPhoneSmsThread msgThread = new WinPhoneSmsThread(device, thread);
                     base.ListAdd(msgThread);
 
                     //generate a trigger for the recovery.
@@ -51,9 +51,9 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return OD(id);
         }
 
-        public ONL OD(int id)
+        public WinPhoneSmsThread OD(int id)
         {
-            foreach (ONL noteThread in this)
+            foreach (WinPhoneSmsThread noteThread in this)
             {
                 if (noteThread.TB == id)
                 {
@@ -69,9 +69,9 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return OD(data);
         }
 
-        public ONL OD(string[] data)
+        public WinPhoneSmsThread OD(string[] data)
         {
-            foreach (ONL noteThread in this)
+            foreach (WinPhoneSmsThread noteThread in this)
             {
                 if (CVK.I(noteThread.BQ, data))
                 {
@@ -84,7 +84,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
         BEI AEI.I(int type, string[] data, System.DateTime time)
         {
-            ONL thread = new ONL(this.device, type, data, time);
+            WinPhoneSmsThread thread = new WinPhoneSmsThread(this.device, type, data, time);
             thread.TB = this.sourceObjectId = this.sourceObjectId + 1;
             this.Add(thread);
 
@@ -96,9 +96,9 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return this.I(type, string.Empty, 0, string.Empty, string.Empty, System.DateTime.Now);
         }
 
-        public ONL I(int type, string name, int count, string number, string content, System.DateTime time)
+        public WinPhoneSmsThread I(int type, string name, int count, string number, string content, System.DateTime time)
         {
-            ONL thread = new ONL(this.device, type, name, count, number, content, time);
+            WinPhoneSmsThread thread = new WinPhoneSmsThread(this.device, type, name, count, number, content, time);
 
             thread.TB = this.sourceObjectId = this.sourceObjectId + 1;
             this.Add(thread);
@@ -134,11 +134,11 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
     internal class MNL : PUB<NNL, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private ONL thread;
+        private WinPhoneSmsThread thread;
 
         private int sourceObjectId;
 
-        internal MNL(ONL thread)
+        internal MNL(WinPhoneSmsThread thread)
         {
             this.thread = thread;
         }
@@ -279,15 +279,15 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// 
     internal class NNL : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, EEI, DEI, FWH, RBI, GHK
     {
-        private ONL thread;
+        private WinPhoneSmsThread thread;
 
-        internal NNL(ONL thread)
+        internal NNL(WinPhoneSmsThread thread)
         {
             this.thread = thread;
             BT.ThreadId = thread.TB;
         }
 
-        internal NNL(ONL thread, string number, string content, GEI type)
+        internal NNL(WinPhoneSmsThread thread, string number, string content, GEI type)
         {
             this.thread = thread;
             BT.Number = number;
@@ -296,7 +296,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             BT.ThreadId = thread.TB;
         }
 
-        internal NNL(ONL thread, ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord record)
+        internal NNL(WinPhoneSmsThread thread, ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord record)
         {
             this.thread = thread;
             BT = record;

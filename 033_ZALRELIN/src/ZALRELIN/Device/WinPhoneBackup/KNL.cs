@@ -41,10 +41,10 @@ namespace ZALRELIN.Device.WinPhoneBackup
             {
                 int count = 0;
 
-                ONL note;
+                WinPhoneSmsThread note;
                 foreach (BEI thread in cllNotes)
                 {
-                    note = (ONL)thread;
+                    note = (WinPhoneSmsThread)thread;
 
                     count += note.HBB.Count;
                 }

@@ -9,13 +9,13 @@ namespace A
 
     #endregion
 
-    #region Class ONL
+    #region Class WinPhoneSmsThread
 
     /// <summary>
     /// Wraps one message thread record. The record is exposed through BT and its messages through
     /// HBB, which is created per instance and never shared.
     /// </summary>
-    internal class ONL : GTB<MsgThreadRecord>, BEI, FWH, RBI, GHK
+    internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, BEI, FWH, RBI, GHK
     {
         private KNL owner;
         private MNL messages;
@@ -28,7 +28,7 @@ namespace A
 
         #region Constructors
 
-        internal ONL(KNL owner, MsgThreadRecord record)
+        internal WinPhoneSmsThread(KNL owner, MsgThreadRecord record)
         {
             this.owner = owner;
             BT = record;
@@ -39,7 +39,7 @@ namespace A
         /// Sets fields on the existing BT record rather than assigning a new one, so BT must
         /// already be non-null before this body runs.
         /// </summary>
-        internal ONL(KNL owner, int id, string[] numbers, DateTime time)
+        internal WinPhoneSmsThread(KNL owner, int id, string[] numbers, DateTime time)
         {
             this.owner = owner;
             messages = new MNL(this);
@@ -51,12 +51,12 @@ namespace A
         /// <summary>
         /// Delegates with flagged set to false, so both overloads fill the record the same way.
         /// </summary>
-        internal ONL(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time)
+        internal WinPhoneSmsThread(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time)
             : this(owner, id, number, contactId, contactName, snippet, time, false)
         {
         }
 
-        internal ONL(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time, bool flagged)
+        internal WinPhoneSmsThread(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time, bool flagged)
         {
             this.owner = owner;
 

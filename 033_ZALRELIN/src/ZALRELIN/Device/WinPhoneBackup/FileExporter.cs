@@ -34,7 +34,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
                     foreach (MsgItemRecord noteItem in thread.Items)
                     {
-                        NNL noteRecord = new NNL(msgThread, noteItem);
+                        WinPhoneSmsItem noteRecord = new WinPhoneSmsItem(msgThread, noteItem);
                         msgThread.HBB.ListAdd(noteRecord);
 
                         //generate a trigger for the recovery.
@@ -132,7 +132,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
     }
 
-    internal class MNL : PUB<NNL, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class MNL : PUB<WinPhoneSmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         private WinPhoneSmsThread thread;
 
@@ -188,9 +188,9 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return OD(id);
         }
 
-        public NNL OD(int id)
+        public WinPhoneSmsItem OD(int id)
         {
-            foreach (NNL note in this)
+            foreach (WinPhoneSmsItem note in this)
             {
                 if (note.TB == id)
                 {
@@ -202,9 +202,9 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
 
         /// <exclude />
-        public NNL I()
+        public WinPhoneSmsItem I()
         {
-            NNL note = new NNL(this.thread);
+            WinPhoneSmsItem note = new WinPhoneSmsItem(this.thread);
             note.TB = this.sourceObjectId = this.sourceObjectId + 1;
             this.Add(note);
 
@@ -212,9 +212,9 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
 
         /// <exclude />
-        public NNL I(GEI type, string number, string content)
+        public WinPhoneSmsItem I(GEI type, string number, string content)
         {
-            NNL note = this.I();
+            WinPhoneSmsItem note = this.I();
 
             note.NP = type;
             note.JP = number;
@@ -277,17 +277,17 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// MediaRecord file definition of note for WP80.
     /// </summary>
     /// 
-    internal class NNL : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, EEI, DEI, FWH, RBI, GHK
+    internal class WinPhoneSmsItem : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, EEI, DEI, FWH, RBI, GHK
     {
         private WinPhoneSmsThread thread;
 
-        internal NNL(WinPhoneSmsThread thread)
+        internal WinPhoneSmsItem(WinPhoneSmsThread thread)
         {
             this.thread = thread;
             BT.ThreadId = thread.TB;
         }
 
-        internal NNL(WinPhoneSmsThread thread, string number, string content, GEI type)
+        internal WinPhoneSmsItem(WinPhoneSmsThread thread, string number, string content, GEI type)
         {
             this.thread = thread;
             BT.Number = number;
@@ -296,7 +296,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             BT.ThreadId = thread.TB;
         }
 
-        internal NNL(WinPhoneSmsThread thread, ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord record)
+        internal WinPhoneSmsItem(WinPhoneSmsThread thread, ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord record)
         {
             this.thread = thread;
             BT = record;

@@ -18,7 +18,7 @@ namespace A
     internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, BEI, FWH, RBI, GHK
     {
         private KNL owner;
-        private MNL messages;
+        private WinPhoneSmsItemList messages;
 
         #region Private Fields
 
@@ -32,7 +32,7 @@ namespace A
         {
             this.owner = owner;
             BT = record;
-            messages = new MNL(this);
+            messages = new WinPhoneSmsItemList(this);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace A
         internal WinPhoneSmsThread(KNL owner, int id, string[] numbers, DateTime time)
         {
             this.owner = owner;
-            messages = new MNL(this);
+            messages = new WinPhoneSmsItemList(this);
             BT.Id = id;
             BT.Numbers = numbers;
             BT.Time = LKL.I(time);
@@ -62,7 +62,7 @@ namespace A
 
             this.flagged = flagged;
 
-            messages = new MNL(this);
+            messages = new WinPhoneSmsItemList(this);
             BT.Id = id;
             BT.Snippet = snippet;
             BT.Time = LKL.I(time);
@@ -198,7 +198,7 @@ namespace A
             get { return BT.DisplayName; }
         }
 
-        public MNL HBB
+        public WinPhoneSmsItemList HBB
         {
             get { return messages; }
         }

@@ -132,13 +132,13 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
     }
 
-    internal class MNL : PUB<WinPhoneSmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         private WinPhoneSmsThread thread;
 
         private int sourceObjectId;
 
-        internal MNL(WinPhoneSmsThread thread)
+        internal WinPhoneSmsItemList(WinPhoneSmsThread thread)
         {
             this.thread = thread;
         }

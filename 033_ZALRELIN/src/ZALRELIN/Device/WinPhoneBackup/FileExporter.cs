@@ -7,12 +7,12 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// <summary>
     /// Represents a collection of notethreads in wp80 device.
     /// </summary>
-    internal class LNL : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         private KNL device;
         private int sourceObjectId;
 
-        internal LNL(KNL device)
+        internal WinPhoneSmsThreadList(KNL device)
         {
             this.device = device;
         }

@@ -6,12 +6,12 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
         private const CEI InterfaceKind = CEI.DeviceInterface;
 
-        private LNL cllNotes;
+        private WinPhoneSmsThreadList cllNotes;
 
         public KNL(YNL device)
         {
             this.device = device;
-            cllNotes = new LNL(this);
+            cllNotes = new WinPhoneSmsThreadList(this);
         }
 
         public EEI LO(string name, string number, GEI type, SyncCompletedHandler completed, out AGK command)
@@ -63,7 +63,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             get { return cllNotes; }
         }
 
-        public LNL DBB
+        public WinPhoneSmsThreadList DBB
         {
             get { return cllNotes; }
         }

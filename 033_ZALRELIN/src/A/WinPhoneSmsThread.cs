@@ -17,7 +17,7 @@ namespace A
     /// </summary>
     internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, BEI, FWH, RBI, GHK
     {
-        private KNL owner;
+        private WinPhoneSMSManager owner;
         private WinPhoneSmsItemList messages;
 
         #region Private Fields
@@ -28,7 +28,7 @@ namespace A
 
         #region Constructors
 
-        internal WinPhoneSmsThread(KNL owner, MsgThreadRecord record)
+        internal WinPhoneSmsThread(WinPhoneSMSManager owner, MsgThreadRecord record)
         {
             this.owner = owner;
             BT = record;
@@ -39,7 +39,7 @@ namespace A
         /// Sets fields on the existing BT record rather than assigning a new one, so BT must
         /// already be non-null before this body runs.
         /// </summary>
-        internal WinPhoneSmsThread(KNL owner, int id, string[] numbers, DateTime time)
+        internal WinPhoneSmsThread(WinPhoneSMSManager owner, int id, string[] numbers, DateTime time)
         {
             this.owner = owner;
             messages = new WinPhoneSmsItemList(this);
@@ -51,12 +51,12 @@ namespace A
         /// <summary>
         /// Delegates with flagged set to false, so both overloads fill the record the same way.
         /// </summary>
-        internal WinPhoneSmsThread(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time)
+        internal WinPhoneSmsThread(WinPhoneSMSManager owner, int id, string number, int contactId, string contactName, string snippet, DateTime time)
             : this(owner, id, number, contactId, contactName, snippet, time, false)
         {
         }
 
-        internal WinPhoneSmsThread(KNL owner, int id, string number, int contactId, string contactName, string snippet, DateTime time, bool flagged)
+        internal WinPhoneSmsThread(WinPhoneSMSManager owner, int id, string number, int contactId, string contactName, string snippet, DateTime time, bool flagged)
         {
             this.owner = owner;
 
@@ -143,7 +143,7 @@ namespace A
 
         #region Properties
 
-        internal KNL IGB
+        internal WinPhoneSMSManager IGB
         {
             get { return owner; }
         }

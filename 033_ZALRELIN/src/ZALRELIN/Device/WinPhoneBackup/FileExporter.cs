@@ -9,10 +9,10 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// </summary>
     internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private KNL device;
+        private WinPhoneSMSManager device;
         private int sourceObjectId;
 
-        internal WinPhoneSmsThreadList(KNL device)
+        internal WinPhoneSmsThreadList(WinPhoneSMSManager device)
         {
             this.device = device;
         }

@@ -1,6 +1,6 @@
 namespace ZALRELIN.Device.WinPhoneBackup
 {
-    internal class KNL : WDI, DBI
+    internal class WinPhoneSMSManager : WDI, DBI
     {
         private YNL device;
 
@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
         private WinPhoneSmsThreadList cllNotes;
 
-        public KNL(YNL device)
+        public WinPhoneSMSManager(YNL device)
         {
             this.device = device;
             cllNotes = new WinPhoneSmsThreadList(this);

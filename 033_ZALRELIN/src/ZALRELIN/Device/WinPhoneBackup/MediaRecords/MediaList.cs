@@ -374,7 +374,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a collection of media in a folder of WinPhone80 device.
     /// </summary>
-    internal class FNL : DataItemList<HNL, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class FNL : DataItemList<WinPhoneMediaItem, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private ENL mediaFolder;
 
@@ -385,7 +385,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         public MDI OD(object key)
         {
-            foreach (HNL mediaRecord in this)
+            foreach (WinPhoneMediaItem mediaRecord in this)
             {
                 if (POL.I(mediaRecord.TB, WPL.I(key)))
                 {
@@ -402,7 +402,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         /// 
         private bool ContainsName(string name)
         {
-            foreach (HNL mediaRecord in this)
+            foreach (WinPhoneMediaItem mediaRecord in this)
             {
                 if (POL.I(mediaRecord.KB, name))
                 {
@@ -447,7 +447,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
                 dFlag = JNL.I;
             }
 
-            HNL mediaRecord = new HNL(this.mediaFolder, null, dFlag);
+            WinPhoneMediaItem mediaRecord = new WinPhoneMediaItem(this.mediaFolder, null, dFlag);
 
             mediaRecord.KB = MakeUniqueName(fileName);
 
@@ -458,7 +458,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         public MDI I(AZD record, JNL flag)
         {
-            HNL mediaRecord = new HNL(this.mediaFolder, record, flag);
+            WinPhoneMediaItem mediaRecord = new WinPhoneMediaItem(this.mediaFolder, record, flag);
 
             this.Add(mediaRecord);
 
@@ -475,7 +475,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             {
                 dFlag = JNL.I;
             }
-            HNL mediaRecord = new HNL(this.mediaFolder, null, dFlag);
+            WinPhoneMediaItem mediaRecord = new WinPhoneMediaItem(this.mediaFolder, null, dFlag);
 
             mediaRecord.KB = MakeUniqueName(fileName);
 
@@ -507,7 +507,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a record in the media list of WinPhone80 device.
     /// </summary>
-    internal class HNL : GTB<HNL.GNL>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
     {
         private ENL mediaFolder;
 
@@ -517,13 +517,13 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         private JNL deleteFlag;
 
-        public HNL(ENL mediaFolder, AZD fileRecord, JNL toDoFlag)
+        public WinPhoneMediaItem(ENL mediaFolder, AZD fileRecord, JNL toDoFlag)
         {
             this.deleteFlag = toDoFlag;
             this.fileRecord = fileRecord;
             this.mediaFolder = mediaFolder;
 
-            this.BT = new HNL.GNL();
+            this.BT = new WinPhoneMediaItem.MediaItemRecord();
 
             if (fileRecord != null)
             {
@@ -1011,7 +1011,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         #region Local Records.
 
-        public class GNL : HTB
+        public class MediaItemRecord : HTB
         {
             public int id;
             public string Title;

@@ -180,7 +180,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
     internal class ENL : GTB<ENL.CNL>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
     {
-        private FNL items;
+        private WinPhoneMediaItemList items;
 
         private ANL context;
 
@@ -200,7 +200,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             this.context = context;
             relativePath = fileFullPath;
             this.category = category;
-            this.items = new FNL(this);
+            this.items = new WinPhoneMediaItemList(this);
             this.items.OHB += new MWH(OnListChanged);
             mode = access | QXH.ByUserRequest;
         }
@@ -256,7 +256,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             get { return mode; }
         }
 
-        public FNL HBB
+        public WinPhoneMediaItemList HBB
         {
             get { return items; }
         }
@@ -374,11 +374,11 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a collection of media in a folder of WinPhone80 device.
     /// </summary>
-    internal class FNL : DataItemList<WinPhoneMediaItem, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class WinPhoneMediaItemList : DataItemList<WinPhoneMediaItem, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private ENL mediaFolder;
 
-        public FNL(ENL mediaFolder)
+        public WinPhoneMediaItemList(ENL mediaFolder)
         {
             this.mediaFolder = mediaFolder;
         }

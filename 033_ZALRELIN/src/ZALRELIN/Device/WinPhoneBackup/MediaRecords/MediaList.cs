@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a collection of media folders in a WinPhone80 device.
     /// </summary>
-    internal class BNL : DataItemList<ENL, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class BNL : DataItemList<WinPhoneMediaFolder, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private ANL context;
 
@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         /// <exclude />
         public QDI NHB(string name, EYH category)
         {
-            ENL mediaFolder = new ENL(this.context, name, category, QXH.WinPhone80);
+            WinPhoneMediaFolder mediaFolder = new WinPhoneMediaFolder(this.context, name, category, QXH.WinPhone80);
             this.Add(mediaFolder);
 
             AcceptChanges();
@@ -33,7 +33,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         /// <exclude />
         public QDI I(string fileFullPath, EYH category)
         {
-            ENL mediaFolder = OD(fileFullPath);
+            WinPhoneMediaFolder mediaFolder = OD(fileFullPath);
             if (mediaFolder == null)
             {
                 BZD driveInfo = this.context.PS.VC.I[0];
@@ -83,7 +83,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
                 mediaFolder = OD(fileFullPath);
                 if (mediaFolder == null)
                 {
-                    mediaFolder = new ENL(this.context, fileFullPath, category, QXH.WinPhone80);
+                    mediaFolder = new WinPhoneMediaFolder(this.context, fileFullPath, category, QXH.WinPhone80);
                     this.Add(mediaFolder);
 
                     AcceptChanges();
@@ -96,11 +96,11 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         /// <summary>
         /// Gets the media folder of the camera roll, or null when there is none.
         /// </summary>
-        public ENL IBB
+        public WinPhoneMediaFolder IBB
         {
             get
             {
-                foreach (ENL mediaFolder in this)
+                foreach (WinPhoneMediaFolder mediaFolder in this)
                 {
                     if (mediaFolder.Category == EYH.Camera)
                     {
@@ -122,11 +122,11 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         /// <summary>
         /// Gets the media folder of the videos, or null when there is none.
         /// </summary>
-        public ENL VideoFolder
+        public WinPhoneMediaFolder VideoFolder
         {
             get
             {
-                foreach (ENL mediaFolder in this)
+                foreach (WinPhoneMediaFolder mediaFolder in this)
                 {
                     if (mediaFolder.Category == EYH.Video)
                     {
@@ -139,9 +139,9 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public ENL OD(string fileFullPath)
+        public WinPhoneMediaFolder OD(string fileFullPath)
         {
-            foreach (ENL mediaFolder in this)
+            foreach (WinPhoneMediaFolder mediaFolder in this)
             {
                 if (string.Compare(mediaFolder.LB, fileFullPath, true) == 0)
                 {
@@ -178,7 +178,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
     }
 
-    internal class ENL : GTB<ENL.CNL>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class WinPhoneMediaFolder : GTB<WinPhoneMediaFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
     {
         private WinPhoneMediaItemList items;
 
@@ -192,7 +192,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         private EYH category;
 
-        internal ENL(ANL context, string fileFullPath, EYH category, QXH access)
+        internal WinPhoneMediaFolder(ANL context, string fileFullPath, EYH category, QXH access)
         {
             relativePath = string.Empty;
             title = string.Empty;
@@ -344,7 +344,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         #region Local Records.
         /// <exclude />
-        public class CNL : HTB
+        public class FolderRecord : HTB
         {
             /// <exclude />
             public int id;
@@ -356,7 +356,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             public EYH category;
 
             /// <exclude />
-            public CNL()
+            public FolderRecord()
             {
             }
 
@@ -376,9 +376,9 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// </summary>
     internal class WinPhoneMediaItemList : DataItemList<WinPhoneMediaItem, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        private ENL mediaFolder;
+        private WinPhoneMediaFolder mediaFolder;
 
-        public WinPhoneMediaItemList(ENL mediaFolder)
+        public WinPhoneMediaItemList(WinPhoneMediaFolder mediaFolder)
         {
             this.mediaFolder = mediaFolder;
         }
@@ -509,7 +509,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// </summary>
     internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
     {
-        private ENL mediaFolder;
+        private WinPhoneMediaFolder mediaFolder;
 
         private QXH mode;
 
@@ -517,7 +517,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
 
         private JNL deleteFlag;
 
-        public WinPhoneMediaItem(ENL mediaFolder, AZD fileRecord, JNL toDoFlag)
+        public WinPhoneMediaItem(WinPhoneMediaFolder mediaFolder, AZD fileRecord, JNL toDoFlag)
         {
             this.deleteFlag = toDoFlag;
             this.fileRecord = fileRecord;
@@ -778,7 +778,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         /// Gets/Sets  MediaFile of current media item.
         /// </summary>
         /// 
-        public ENL IAB
+        public WinPhoneMediaFolder IAB
         {
             get { return mediaFolder; }
             internal set { mediaFolder = value; }

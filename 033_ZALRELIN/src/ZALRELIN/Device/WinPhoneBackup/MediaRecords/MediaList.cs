@@ -10,11 +10,11 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a collection of media folders in a WinPhone80 device.
     /// </summary>
-    internal class BNL : DataItemList<WinPhoneMediaFolder, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class WinPhoneMediaFolderList : DataItemList<WinPhoneMediaFolder, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private ANL context;
 
-        internal BNL(ANL context)
+        internal WinPhoneMediaFolderList(ANL context)
         {
             this.context = context;
         }

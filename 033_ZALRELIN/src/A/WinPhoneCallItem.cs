@@ -28,7 +28,7 @@ namespace A
       {
          this.owner = owner;
          BT.Number = number;
-         BT.Time = LKL.I(time);
+         BT.Time = WinPhoneUtil.LocalToUtc(time);
          BT.Duration = duration.TotalSeconds;
          BT.CallType = callType;
          // New entries are created as read.
@@ -50,7 +50,7 @@ namespace A
       {
          get
          {
-            return LKL.Z(BT.Time);
+            return WinPhoneUtil.UtcToLocal(BT.Time);
          }
       }
 

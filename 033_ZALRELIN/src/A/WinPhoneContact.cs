@@ -375,12 +375,12 @@ namespace A
 		public DateTime XG
 		{
 			get {
-				// Times are stored in the record's own form, and LKL converts them in both
+				// Times are stored in the record's own form, and WinPhoneUtil converts them in both
 				// directions.
-				return LKL.Z(BT.CreateTime);
+				return WinPhoneUtil.UtcToLocal(BT.CreateTime);
 			}
 			set {
-				BT.CreateTime = LKL.I(value);
+				BT.CreateTime = WinPhoneUtil.LocalToUtc(value);
 			}
 		}
 
@@ -393,10 +393,10 @@ namespace A
 		public DateTime SB
 		{
 			get {
-				return LKL.Z(BT.ModifiedTime);
+				return WinPhoneUtil.UtcToLocal(BT.ModifiedTime);
 			}
 			set {
-				BT.ModifiedTime = LKL.I(value);
+				BT.ModifiedTime = WinPhoneUtil.LocalToUtc(value);
 			}
 		}
 
@@ -1120,7 +1120,7 @@ namespace A
 			public DateProperty(string name, DateTime value)
 			{
 				BT.Name = name;
-				BT.Value = LKL.I(value);
+				BT.Value = WinPhoneUtil.LocalToUtc(value);
 			}
 
 			/// <summary>
@@ -1132,10 +1132,10 @@ namespace A
 			public DateTime WH
 			{
 				get {
-					return LKL.Z(BT.Value);
+					return WinPhoneUtil.UtcToLocal(BT.Value);
 				}
 				set {
-					BT.Value = LKL.I(value);
+					BT.Value = WinPhoneUtil.LocalToUtc(value);
 				}
 			}
 		}

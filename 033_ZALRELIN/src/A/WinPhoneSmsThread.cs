@@ -45,7 +45,7 @@ namespace A
             messages = new WinPhoneSmsItemList(this);
             BT.Id = id;
             BT.Numbers = numbers;
-            BT.Time = LKL.I(time);
+            BT.Time = WinPhoneUtil.LocalToUtc(time);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace A
             messages = new WinPhoneSmsItemList(this);
             BT.Id = id;
             BT.Snippet = snippet;
-            BT.Time = LKL.I(time);
+            BT.Time = WinPhoneUtil.LocalToUtc(time);
 
             // A looked-up contact is used only when no contactName was given and the number is
             // non-empty. The resulting name is written to the record as its display name.
@@ -173,13 +173,13 @@ namespace A
         }
 
         /// <summary>
-        /// Stored in the record in the LKL form. It is converted on every get and set, so callers
+        /// Stored in the record in the WinPhoneUtil form. It is converted on every get and set, so callers
         /// only ever see a DateTime.
         /// </summary>
         public DateTime OP
         {
-            get { return LKL.Z(BT.Time); }
-            set { BT.Time = LKL.I(value); }
+            get { return WinPhoneUtil.UtcToLocal(BT.Time); }
+            set { BT.Time = WinPhoneUtil.LocalToUtc(value); }
         }
 
         public bool AQ

@@ -219,7 +219,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             note.NP = type;
             note.JP = number;
             note.MP = content;
-            note.OP = LKL.I(System.DateTime.Now);
+            note.OP = WinPhoneUtil.LocalToUtc(System.DateTime.Now);
             note.PP = KEI.Successed;
 
             return note;
@@ -362,10 +362,10 @@ namespace ZALRELIN.Device.WinPhoneBackup
         /// 
         public DateTime OP
         {
-            get { return LKL.Z(BT.Time); }
+            get { return WinPhoneUtil.UtcToLocal(BT.Time); }
             set
             {
-                BT.Time = LKL.I(value);
+                BT.Time = WinPhoneUtil.LocalToUtc(value);
             }
         }
 

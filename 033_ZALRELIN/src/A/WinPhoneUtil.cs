@@ -7,13 +7,13 @@ namespace A
    /// Helpers that convert call times between local and universal time and map phone labels to
    /// number types.
    /// </summary>
-   internal static class LKL
+   internal static class WinPhoneUtil
    {
       /// <summary>
       /// DateTime.MinValue is returned unchanged so an unset time stays recognizable after
       /// conversion.
       /// </summary>
-      public static DateTime I(DateTime value)
+      public static DateTime LocalToUtc(DateTime value)
       {
          if (value == DateTime.MinValue)
          {
@@ -23,9 +23,9 @@ namespace A
       }
 
       /// <summary>
-      /// Reverses I(DateTime); MinValue again passes through untouched.
+      /// Reverses LocalToUtc; MinValue again passes through untouched.
       /// </summary>
-      public static DateTime Z(DateTime value)
+      public static DateTime UtcToLocal(DateTime value)
       {
          if (value == DateTime.MinValue)
          {

@@ -8,14 +8,14 @@ using ZALRELIN.Utilities;
 using WUL;
 namespace A
 {
-   internal class OKL : ZNB
+   internal class WinPhoneBackupConnection : ZNB
    {
       private YNL device;
 
       /// <summary>
       /// Wraps the path in an NKL and visits it as an application item.
       /// </summary>
-      public OKL(YNL device, string path) : base(new NKL(path), XVD.Application)
+      public WinPhoneBackupConnection(YNL device, string path) : base(new NKL(path), XVD.Application)
       {
          this.device = device;
       }

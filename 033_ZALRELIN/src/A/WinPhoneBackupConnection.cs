@@ -13,9 +13,9 @@ namespace A
       private YNL device;
 
       /// <summary>
-      /// Wraps the path in an NKL and visits it as an application item.
+      /// Wraps the path in an WinPhoneBackupBaseInfo and visits it as an application item.
       /// </summary>
-      public WinPhoneBackupConnection(YNL device, string path) : base(new NKL(path), XVD.Application)
+      public WinPhoneBackupConnection(YNL device, string path) : base(new WinPhoneBackupBaseInfo(path), XVD.Application)
       {
          this.device = device;
       }

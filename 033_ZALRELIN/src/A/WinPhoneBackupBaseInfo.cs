@@ -7,9 +7,9 @@ namespace A
    /// Read-only file wrapper: the path is exposed, but setting it or calling GF throws
    /// NotSupportedException.
    /// </summary>
-   internal class NKL : DNB, PWH, IDisposable
+   internal class WinPhoneBackupBaseInfo : DNB, PWH, IDisposable
    {
-      public NKL(string path) : base(path, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, TUD.Local, string.Empty, string.Empty, false)
+      public WinPhoneBackupBaseInfo(string path) : base(path, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, TUD.Local, string.Empty, string.Empty, false)
       {
       }
 

@@ -8,7 +8,7 @@ using ZALRELIN.Device.WinPhone.Serialization;
 using WUL;
 namespace A
 {
-   internal class SKL
+   internal class WinPhoneCloudServeManager
    {
       private YNL device;
 
@@ -19,7 +19,7 @@ namespace A
       /// <summary>
       /// Create a contact list downloader.
       /// </summary>
-      public SKL(YNL device, string queryValue)
+      public WinPhoneCloudServeManager(YNL device, string queryValue)
       {
          this.device = device;
          this.queryValue = queryValue;

@@ -3,12 +3,12 @@ namespace A
    /// <summary>
    /// Create a Windows Phone device manager.
    /// </summary>
-   public static class MKL
+   public static class WinPhoneDeviceManager
    {
       /// <summary>
       /// Every call returns a new YNL instance.
       /// </summary>
-      public static CBI I()
+      public static CBI CreateDevice()
       {
          return new YNL();
       }

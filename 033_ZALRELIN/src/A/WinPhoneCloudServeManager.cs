@@ -56,7 +56,7 @@ namespace A
       /// <summary>
       /// Get the records of the requested type.
       /// </summary>
-      public T[] I<T>() where T : class
+      public T[] LoadContent<T>() where T : class
       {
          T[] result = null;
          if (queryValue != null)
@@ -175,9 +175,9 @@ namespace A
       }
 
       /// <summary>
-      /// Changing this value affects later downloads; passing null disables I&lt;T&gt;.
+      /// Changing this value affects later downloads; passing null disables LoadContent&lt;T&gt;.
       /// </summary>
-      public void gp(string value)
+      public void UpdateAccessToken(string value)
       {
          queryValue = value;
       }

@@ -30,7 +30,7 @@ namespace A
 				// empty.
 				if (!string.IsNullOrEmpty(owner.PS.UC))
 				{
-					ZALRELIN.Device.WinPhone.Serialization.ContactRecord[] records = owner.PS.VC.I<ZALRELIN.Device.WinPhone.Serialization.ContactRecord>();
+					ZALRELIN.Device.WinPhone.Serialization.ContactRecord[] records = owner.PS.VC.LoadContent<ZALRELIN.Device.WinPhone.Serialization.ContactRecord>();
 					if (records != null)
 					{
 						ZALRELIN.Device.WinPhone.Serialization.ContactRecord record;

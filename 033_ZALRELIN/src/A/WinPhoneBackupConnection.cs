@@ -10,12 +10,12 @@ namespace A
 {
    internal class WinPhoneBackupConnection : ZNB
    {
-      private YNL device;
+      private WinPhoneDevice device;
 
       /// <summary>
       /// Wraps the path in an WinPhoneBackupBaseInfo and visits it as an application item.
       /// </summary>
-      public WinPhoneBackupConnection(YNL device, string path) : base(new WinPhoneBackupBaseInfo(path), XVD.Application)
+      public WinPhoneBackupConnection(WinPhoneDevice device, string path) : base(new WinPhoneBackupBaseInfo(path), XVD.Application)
       {
          this.device = device;
       }

@@ -9,14 +9,14 @@ namespace A
    /// </summary>
    internal class WinPhoneCalllogManager : XYH, DBI
    {
-      private YNL device;
+      private WinPhoneDevice device;
 
       private WinPhoneCallItemList callLogs;
 
       /// <summary>
       /// Create a Windows Phone call log manager.
       /// </summary>
-      public WinPhoneCalllogManager(YNL device)
+      public WinPhoneCalllogManager(WinPhoneDevice device)
       {
          this.device = device;
          callLogs = new WinPhoneCallItemList(this);
@@ -44,7 +44,7 @@ namespace A
          return true;
       }
 
-      public YNL PS
+      public WinPhoneDevice PS
       {
          get
          {

@@ -10,7 +10,7 @@ namespace A
 {
    internal class WinPhoneCloudServeManager
    {
-      private YNL device;
+      private WinPhoneDevice device;
 
       private string queryValue;
 
@@ -19,7 +19,7 @@ namespace A
       /// <summary>
       /// Create a contact list downloader.
       /// </summary>
-      public WinPhoneCloudServeManager(YNL device, string queryValue)
+      public WinPhoneCloudServeManager(WinPhoneDevice device, string queryValue)
       {
          this.device = device;
          this.queryValue = queryValue;

@@ -15,7 +15,7 @@ namespace A
    /// </summary>
    internal class WinPhoneContactManager : FZH, DBI, VGK
    {
-      private YNL device;
+      private WinPhoneDevice device;
 
       private WinPhoneContactList dataList;
 
@@ -29,7 +29,7 @@ namespace A
 
       private int syncVersion;
 
-      public WinPhoneContactManager(YNL device)
+      public WinPhoneContactManager(WinPhoneDevice device)
       {
          this.device = device;
          dataList = new WinPhoneContactList(this);
@@ -118,7 +118,7 @@ namespace A
          return new TTK(true, callback, state);
       }
 
-      public YNL PS
+      public WinPhoneDevice PS
       {
          get
          {

@@ -6,11 +6,11 @@ namespace A
    public static class WinPhoneDeviceManager
    {
       /// <summary>
-      /// Every call returns a new YNL instance.
+      /// Every call returns a new WinPhoneDevice instance.
       /// </summary>
       public static CBI CreateDevice()
       {
-         return new YNL();
+         return new WinPhoneDevice();
       }
    }
 }

@@ -30,7 +30,7 @@ namespace A
         {
             string fileName = Path.GetFileName(path);
             // VC is given '_', and its output is the name that is made unique.
-            fileName = YNL.VC(fileName, '_');
+            fileName = WinPhoneDevice.VC(fileName, '_');
 
             WinPhoneMusic item = new WinPhoneMusic(album, null, string.Empty);
             // The item is created with no file, so reading KB returns null. Its name is kept in

@@ -19,7 +19,7 @@ namespace A
     /// </summary>
     internal class WinPhoneMusicManager : ADI, NBI, DBI, EHK, CHK, VGK, BHK, VXH
     {
-        private YNL device;
+        private WinPhoneDevice device;
         private WinPhoneMusicAlbumList albums;
         private string[] extensions;
         private int syncVersion;
@@ -29,7 +29,7 @@ namespace A
 
         #region Constructors
 
-        public WinPhoneMusicManager(YNL device)
+        public WinPhoneMusicManager(WinPhoneDevice device)
         {
             extensions = new string[] { "mp3", "aac", "wav", "mp2", "amr", "wma" };
             syncRoot = new object();
@@ -100,7 +100,7 @@ namespace A
         }
         #endregion
 
-        public YNL PS
+        public WinPhoneDevice PS
         {
             get { return device; }
         }

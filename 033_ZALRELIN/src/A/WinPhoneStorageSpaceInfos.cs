@@ -19,14 +19,14 @@ namespace A
         protected ZGK er;
 
         private string description = string.Empty;
-        private YNL device;
+        private WinPhoneDevice device;
         private WinPhoneStorageSpaceInfo totalSpace;
         private WinPhoneStorageSpaceInfo phoneSpace;
         private WinPhoneStorageSpaceInfo cardSpace;
 
         #region Constructors
 
-        public WinPhoneStorageSpaceInfos(YNL device)
+        public WinPhoneStorageSpaceInfos(WinPhoneDevice device)
         {
             this.device = device;
             totalSpace = new WinPhoneStorageSpaceInfo();

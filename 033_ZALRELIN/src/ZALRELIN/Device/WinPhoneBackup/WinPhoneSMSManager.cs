@@ -2,13 +2,13 @@ namespace ZALRELIN.Device.WinPhoneBackup
 {
     internal class WinPhoneSMSManager : WDI, DBI
     {
-        private YNL device;
+        private WinPhoneDevice device;
 
         private const CEI InterfaceKind = CEI.DeviceInterface;
 
         private WinPhoneSmsThreadList cllNotes;
 
-        public WinPhoneSMSManager(YNL device)
+        public WinPhoneSMSManager(WinPhoneDevice device)
         {
             this.device = device;
             cllNotes = new WinPhoneSmsThreadList(this);
@@ -53,7 +53,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             }
         }
 
-        public YNL PS
+        public WinPhoneDevice PS
         {
             get { return device; }
         }

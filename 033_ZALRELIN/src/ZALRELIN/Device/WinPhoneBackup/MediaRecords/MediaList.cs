@@ -437,7 +437,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         public MDI I(string location)
         {
             string fileName = Path.GetFileName(location);
-            fileName = YNL.VC(fileName, '_');
+            fileName = WinPhoneDevice.VC(fileName, '_');
 
             JNL dFlag = JNL.Z;
 
@@ -468,7 +468,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         public MDI I(string location, MediaType type, DateTime creationTime, DateTime modificationTime)
         {
             string fileName = Path.GetFileName(location);
-            fileName = YNL.VC(fileName, '_');
+            fileName = WinPhoneDevice.VC(fileName, '_');
 
             JNL dFlag = JNL.Z;
             if (type == MediaType.Audio)

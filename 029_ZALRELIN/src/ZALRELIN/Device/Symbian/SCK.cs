@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.Symbian
     {
         #region Private Fields
         private LBK device;
-        private LCK logSet;
+        private LogEntryList logSet;
         private RCK rootLog;
         private XDI changed;
         #endregion
@@ -25,7 +25,7 @@ namespace ZALRELIN.Device.Symbian
         public SCK(LBK provider)
         {
             this.device = provider; // device
-            this.logSet = new LCK(this); // create child log set
+            this.logSet = new LogEntryList(this); // create child log set
             this.rootLog = new RCK(this, 0, string.Empty, true); // create root dataset
         }
         #endregion

@@ -10,9 +10,9 @@ namespace ZALRELIN.Device.Symbian
     /// Holds one conversation log per contact, built by the populate operation from the message
     /// list and kept sorted newest first.
     /// </summary>
-    internal class LCK : DataItemList<RCK, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH //LogEntryList
+    internal class LogEntryList : DataItemList<RCK, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH //LogEntryList
     {
-        public class KCK : IComparer<RCK>
+        public class LogEntryComparer : IComparer<RCK>
         {
             #region IComparer<LogEntry> Members
             /// <summary>
@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.Symbian
         private SCK parentProvider;
         private ZGK dataSetState;
 
-        internal LCK(SCK parentProvider)
+        internal LogEntryList(SCK parentProvider)
         {
             this.parentProvider = parentProvider;
         }
@@ -183,7 +183,7 @@ namespace ZALRELIN.Device.Symbian
 
         private void Sort() // SortLogEntry
         {
-            base.ListSort(new KCK());
+            base.ListSort(new LogEntryComparer());
         }
         #endregion
 

@@ -6,13 +6,13 @@ namespace ZALRELIN.Device.Symbian
     partial class RCK
     {
         private SCK dataSource;
-        private NCK items;
+        private LogItemList items;
         private bool isRootDataSet;
 
         internal RCK(SCK parentDataSource, int id, string[] logName, DateTime creationTime)
         {
             dataSource = parentDataSource;
-            items = new NCK(this);
+            items = new LogItemList(this);
             BT.I = id;
             BT.fy = logName;
             BT.fw = creationTime;
@@ -26,7 +26,7 @@ namespace ZALRELIN.Device.Symbian
         {
             dataSource = parentDataSource;
             this.isRootDataSet = isRootDataSet;
-            items = new NCK(this);
+            items = new LogItemList(this);
             BT.I = id;
             BT.fy = new string[] { logName };
         }
@@ -131,7 +131,7 @@ namespace ZALRELIN.Device.Symbian
             get { return items; }
         }
 
-        public NCK HBB // Items
+        public LogItemList HBB // Items
         {
             get { return this.items; }
         }

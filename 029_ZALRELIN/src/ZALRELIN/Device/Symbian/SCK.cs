@@ -123,7 +123,7 @@ namespace ZALRELIN.Device.Symbian
             get { return this.rootLog.HBB; }
         }
 
-        public NCK EBB
+        public LogItemList EBB
         {
             get { return this.rootLog.HBB; }
         }

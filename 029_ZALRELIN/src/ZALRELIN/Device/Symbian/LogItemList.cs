@@ -8,9 +8,9 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class NCK : DataItemList<PCK, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH // LogItemList
+    internal class LogItemList : DataItemList<PCK, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH // LogItemList
     {
-        public class MCK : IComparer<PCK>
+        public class LogItemComparer : IComparer<PCK>
         {
             /// <summary>
             /// Sorts in ascending order by timestamp, oldest first.
@@ -24,7 +24,7 @@ namespace ZALRELIN.Device.Symbian
         private RCK parentLog;
         private ZGK dataSetState;
 
-        internal NCK(RCK parentLog)
+        internal LogItemList(RCK parentLog)
         {
             this.parentLog = parentLog;
         }
@@ -68,7 +68,7 @@ namespace ZALRELIN.Device.Symbian
 
         internal void NHB() // SortByTimestamp
         {
-            base.ListSort(new MCK());
+            base.ListSort(new LogItemComparer());
         }
 
         public EEI OD(int id) // GetItemById

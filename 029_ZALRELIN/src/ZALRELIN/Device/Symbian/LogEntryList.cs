@@ -10,16 +10,16 @@ namespace ZALRELIN.Device.Symbian
     /// Holds one conversation log per contact, built by the populate operation from the message
     /// list and kept sorted newest first.
     /// </summary>
-    internal class LogEntryList : DataItemList<RCK, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH //LogEntryList
+    internal class LogEntryList : DataItemList<LogEntry, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH //LogEntryList
     {
-        public class LogEntryComparer : IComparer<RCK>
+        public class LogEntryComparer : IComparer<LogEntry>
         {
             #region IComparer<LogEntry> Members
             /// <summary>
             /// Sorts in descending order by the log's timestamp, so the most recent conversation
             /// comes first.
             /// </summary>
-            public int Compare(RCK a, RCK b)
+            public int Compare(LogEntry a, LogEntry b)
             {
                 return b.OP.CompareTo(a.OP);
             }
@@ -41,7 +41,7 @@ namespace ZALRELIN.Device.Symbian
         /// </summary>
         public BEI I(int type, string[] logName, DateTime creationTime) // AddLogEntry
         {
-            RCK newEntry = new RCK(parentProvider, type, logName, creationTime);
+            LogEntry newEntry = new LogEntry(parentProvider, type, logName, creationTime);
             base.Add(newEntry);
             return newEntry;
         }
@@ -50,9 +50,9 @@ namespace ZALRELIN.Device.Symbian
         /// Adds a log under a single name; callers use type 0 with an empty name for the bucket
         /// that holds messages with no remote key.
         /// </summary>
-        public RCK I(int type, string logName) // AddLogEntry
+        public LogEntry I(int type, string logName) // AddLogEntry
         {
-            RCK newEntry = new RCK(parentProvider, type, logName);
+            LogEntry newEntry = new LogEntry(parentProvider, type, logName);
             base.Add(newEntry);
             return newEntry;
         }
@@ -85,11 +85,11 @@ namespace ZALRELIN.Device.Symbian
                 ((KTK)operation).JC(50);
                 int index = 1;
                 int listCount = list.Count;
-                Dictionary<string, RCK> dbIndex = new Dictionary<string, RCK>();
+                Dictionary<string, LogEntry> dbIndex = new Dictionary<string, LogEntry>();
                 int progressValue = 0;
                 foreach (PCK le in list)
                 {
-                    RCK logEntry;
+                    LogEntry logEntry;
 
                     // here we should take account of null or empty value
                     if (string.IsNullOrEmpty(le.JP))
@@ -111,7 +111,7 @@ namespace ZALRELIN.Device.Symbian
                         {
                             // Each new log takes the current message index as its id. Index starts
                             // at 1, so it never clashes with the id-0 bucket.
-                            logEntry = new RCK(parentProvider, index, le.JP);
+                            logEntry = new LogEntry(parentProvider, index, le.JP);
                             ListAdd(logEntry);
                             logEntry.AU();
                             dbIndex.Add(le.JP, logEntry);
@@ -133,9 +133,9 @@ namespace ZALRELIN.Device.Symbian
                     index++;
                 }
 
-                foreach (RCK existLogEntry in this)
+                foreach (LogEntry existLogEntry in this)
                 {
-                    RCK logEntry = existLogEntry;
+                    LogEntry logEntry = existLogEntry;
 
                     // Sorts the log's items oldest first, so the last item is the newest message.
                     logEntry.HBB.NHB();
@@ -201,11 +201,11 @@ namespace ZALRELIN.Device.Symbian
         /// <summary>
         /// Linear search by id; returns null if no log matches.
         /// </summary>
-        public RCK OD(int id) // GetLogById
+        public LogEntry OD(int id) // GetLogById
         {
             foreach (var x in this)
             {
-                RCK item = (RCK)x;
+                LogEntry item = (LogEntry)x;
                 if (item.TB == id)
                     return item;
             }
@@ -220,11 +220,11 @@ namespace ZALRELIN.Device.Symbian
         /// <summary>
         /// Name match is decided by CVK.I on the whole name array; returns null if nothing matches.
         /// </summary>
-        public RCK OD(string[] logName) // GetLogByName
+        public LogEntry OD(string[] logName) // GetLogByName
         {
             foreach (var x in this)
             {
-                RCK item = (RCK)x;
+                LogEntry item = (LogEntry)x;
                 if (CVK.I(item.BQ, logName))
                     return item;
             }

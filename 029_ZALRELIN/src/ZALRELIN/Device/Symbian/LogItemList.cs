@@ -21,10 +21,10 @@ namespace ZALRELIN.Device.Symbian
             }
         }
 
-        private RCK parentLog;
+        private LogEntry parentLog;
         private ZGK dataSetState;
 
-        internal LogItemList(RCK parentLog)
+        internal LogItemList(LogEntry parentLog)
         {
             this.parentLog = parentLog;
         }

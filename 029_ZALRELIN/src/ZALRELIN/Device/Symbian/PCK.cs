@@ -30,9 +30,9 @@ namespace ZALRELIN.Device.Symbian
         }
         #endregion
 
-        private RCK parentLog;
+        private LogEntry parentLog;
 
-        internal PCK(RCK parentLog)
+        internal PCK(LogEntry parentLog)
         {
             this.parentLog = parentLog;
             // The id is random and not checked against existing ids, so two items can end up with
@@ -41,7 +41,7 @@ namespace ZALRELIN.Device.Symbian
             BT.fo = parentLog.TB;
         }
 
-        internal PCK(RCK parentLog, string remoteKey, string parentId, GEI logType)
+        internal PCK(LogEntry parentLog, string remoteKey, string parentId, GEI logType)
         {
             this.parentLog = parentLog;
             BT.I = new Random(Guid.NewGuid().GetHashCode()).Next();

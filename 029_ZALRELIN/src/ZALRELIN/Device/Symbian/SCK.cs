@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Symbian
         #region Private Fields
         private LBK device;
         private LogEntryList logSet;
-        private RCK rootLog;
+        private LogEntry rootLog;
         private XDI changed;
         #endregion
 
@@ -26,13 +26,13 @@ namespace ZALRELIN.Device.Symbian
         {
             this.device = provider; // device
             this.logSet = new LogEntryList(this); // create child log set
-            this.rootLog = new RCK(this, 0, string.Empty, true); // create root dataset
+            this.rootLog = new LogEntry(this, 0, string.Empty, true); // create root dataset
         }
         #endregion
 
         #region IDeviceDataSource Members
         /// <summary>
-        /// Same as RCK.LO, except the new item goes into the root log.
+        /// Same as LogEntry.LO, except the new item goes into the root log.
         /// </summary>
         public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out AGK operation)
         {
@@ -93,7 +93,7 @@ namespace ZALRELIN.Device.Symbian
                 int result = 0;
                 foreach (var existLogEntry in this.logSet)
                 {
-                    RCK logEntry = (RCK)existLogEntry;
+                    LogEntry logEntry = (LogEntry)existLogEntry;
                     result += logEntry.HBB.Count;
                 }
                 return result;

@@ -3,13 +3,13 @@ using ZALRELIN.Device;
 
 namespace ZALRELIN.Device.Symbian
 {
-    partial class RCK
+    partial class LogEntry
     {
         private SCK dataSource;
         private LogItemList items;
         private bool isRootDataSet;
 
-        internal RCK(SCK parentDataSource, int id, string[] logName, DateTime creationTime)
+        internal LogEntry(SCK parentDataSource, int id, string[] logName, DateTime creationTime)
         {
             dataSource = parentDataSource;
             items = new LogItemList(this);
@@ -18,11 +18,11 @@ namespace ZALRELIN.Device.Symbian
             BT.fw = creationTime;
         }
 
-        internal RCK(SCK parentDataSource, int id, string logName) : this(parentDataSource, id, logName, false)
+        internal LogEntry(SCK parentDataSource, int id, string logName) : this(parentDataSource, id, logName, false)
         {
         }
 
-        internal RCK(SCK parentDataSource, int id, string logName, bool isRootDataSet)
+        internal LogEntry(SCK parentDataSource, int id, string logName, bool isRootDataSet)
         {
             dataSource = parentDataSource;
             this.isRootDataSet = isRootDataSet;

@@ -3,10 +3,10 @@ using ZALRELIN.Device;
 
 namespace ZALRELIN.Device.Symbian
 {
-    internal partial class RCK : GTB<RCK.QCK>, BEI, FWH, RBI, GHK
+    internal partial class LogEntry : GTB<LogEntry.LogEntryRecord>, BEI, FWH, RBI, GHK
     {
         #region Internal Methods
-        public class QCK : HTB // data
+        public class LogEntryRecord : HTB // data
         {
             public int I;
             public int Z;
@@ -17,7 +17,7 @@ namespace ZALRELIN.Device.Symbian
             public string[] fy;
             public JEI[] fz;
 
-            public QCK()
+            public LogEntryRecord()
             {
                 // fy starts as ten null entries, so JP returns null, not empty, until a name is
                 // assigned.

@@ -7,7 +7,7 @@ namespace A
 	partial class IBK : GBK
     {
         private SCK m_Device;
-        private List<PCK> m_lstStorage;
+        private List<LogItem> m_lstStorage;
 
         /// <summary>
         /// Constructor
@@ -17,7 +17,7 @@ namespace A
         public IBK(SCK device, GEI type) : base(device.PS.FC.DE.XX,0)
         {
             this.m_Device = device;
-            this.m_lstStorage = new List<PCK>();        
+            this.m_lstStorage = new List<LogItem>();        
             AB(type);
         }
 
@@ -56,7 +56,7 @@ namespace A
         /// <param name="parentId">Storage id of the parent (Normally 0 is used)</param>
         /// <param name="storageType">Storage type</param>
         /// <returns>collection of storages</returns>
-        public List<PCK> AB(int parentId, int storageType)
+        public List<LogItem> AB(int parentId, int storageType)
         {
             try
             {
@@ -78,7 +78,7 @@ namespace A
         /// </summary>
         /// <param name="stor">Information about the storage</param>
         /// <returns>Result of the operation</returns>
-        public bool AB(PCK stor)
+        public bool AB(LogItem stor)
         {
             if (stor.NP == GEI.Enumeration)
             {
@@ -97,7 +97,7 @@ namespace A
         /// </summary>
         /// <param name="stor">Information about the storage</param>
         /// <returns>Result of the operation</returns>
-        public bool BB(PCK stor)
+        public bool BB(LogItem stor)
         {
             stor.PGB = 0;
             if (stor.NP == GEI.Enumeration)
@@ -151,7 +151,7 @@ namespace A
 
             if (status)
             {
-                PCK pck = new PCK(storage, infoObject);
+                LogItem pck = new LogItem(storage, infoObject);
                 this.m_lstStorage.Add(pck);
             }
             // The storage structure is handed back to the library whether or not the read

@@ -45,7 +45,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 if (!string.IsNullOrEmpty(newParentID))
                 {
-                    PCK le = HBB.I(logType, itemsId, newParentID);
+                    LogItem le = HBB.I(logType, itemsId, newParentID);
                     _operation = le.NHB(completedHandler, KEK.I);
                     operation = _operation;
                     return le;

@@ -81,13 +81,13 @@ namespace ZALRELIN.Device.Symbian
             {
                 ((GBK)reader).AB = new DBK(operation.JC);
                 // The reader covers progress 0 to 50; the loop below covers 50 to 100.
-                List<PCK> list = reader.AB(0, 50);
+                List<LogItem> list = reader.AB(0, 50);
                 ((KTK)operation).JC(50);
                 int index = 1;
                 int listCount = list.Count;
                 Dictionary<string, LogEntry> dbIndex = new Dictionary<string, LogEntry>();
                 int progressValue = 0;
-                foreach (PCK le in list)
+                foreach (LogItem le in list)
                 {
                     LogEntry logEntry;
 
@@ -118,7 +118,7 @@ namespace ZALRELIN.Device.Symbian
                         }
                     }
 
-                    PCK newLe = logEntry.HBB.NHB(le);
+                    LogItem newLe = logEntry.HBB.NHB(le);
                     // Maps message index to 50..100. For example, with 200 messages, message 100
                     // gives 50 + 5000/200 = 75. The loop only runs when the list has entries, so
                     // listCount is never zero here.
@@ -145,7 +145,7 @@ namespace ZALRELIN.Device.Symbian
                     int newItemsForSyncCount = 0;
                     foreach (var x in logEntry.HBB)
                     {
-                        PCK item = (PCK)x;
+                        LogItem item = (LogItem)x;
                         // Counts the items whose UP flag is false into BT.AB, which YP exposes.
                         if (item.UP == false)
                             newItemsForSyncCount++;
@@ -155,7 +155,7 @@ namespace ZALRELIN.Device.Symbian
                     // Logs with no items keep their creation time and ZP.
                     if (logEntry.HBB.Count > 0)
                     {
-                        PCK item = (PCK)logEntry.HBB[logEntry.HBB.Count - 1];
+                        LogItem item = (LogItem)logEntry.HBB[logEntry.HBB.Count - 1];
                         logEntry.OP = item.OP;
                         logEntry.ZP = item.MP;
                     }

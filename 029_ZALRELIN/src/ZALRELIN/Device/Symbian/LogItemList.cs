@@ -8,14 +8,14 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class LogItemList : DataItemList<PCK, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH // LogItemList
+    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH // LogItemList
     {
-        public class LogItemComparer : IComparer<PCK>
+        public class LogItemComparer : IComparer<LogItem>
         {
             /// <summary>
             /// Sorts in ascending order by timestamp, oldest first.
             /// </summary>
-            public int Compare(PCK a, PCK b)
+            public int Compare(LogItem a, LogItem b)
             {
                 return a.OP.CompareTo(b.OP);
             }
@@ -36,12 +36,12 @@ namespace ZALRELIN.Device.Symbian
         }
 
         /// <summary>
-        /// A new item starts as UnRead and stamped with the current local time; NHB(PCK) then
+        /// A new item starts as UnRead and stamped with the current local time; NHB(LogItem) then
         /// overwrites both when it copies a message.
         /// </summary>
-        public PCK I(GEI logType, string remoteKey, string parentId) // AddItem
+        public LogItem I(GEI logType, string remoteKey, string parentId) // AddItem
         {
-            PCK newItem = new PCK(parentLog);
+            LogItem newItem = new LogItem(parentLog);
             newItem.NP = logType;
             newItem.JP = remoteKey;
             newItem.MP = parentId;
@@ -53,13 +53,13 @@ namespace ZALRELIN.Device.Symbian
 
         /// <summary>
         /// Copies a message read from the device into this list. The status is taken from the raw
-        /// HV value through PCK.NHB(int), and the owner is set to this list's parent log.
+        /// HV value through LogItem.NHB(int), and the owner is set to this list's parent log.
         /// </summary>
-        internal PCK NHB(PCK source) // AddCopy
+        internal LogItem NHB(LogItem source) // AddCopy
         {
-            PCK newItem = I(source.NP, source.JP, source.MP);
+            LogItem newItem = I(source.NP, source.JP, source.MP);
             newItem.UP = source.UP;
-            newItem.PP = PCK.NHB(source.HV);
+            newItem.PP = LogItem.NHB(source.HV);
             newItem.OP = source.OP;
             newItem.BT.fo = parentLog.TB;
             newItem.AU();
@@ -75,7 +75,7 @@ namespace ZALRELIN.Device.Symbian
         {
             foreach (var x in this)
             {
-                PCK item = (PCK)x;
+                LogItem item = (LogItem)x;
                 if (item.TB == id)
                     return item;
             }
@@ -114,15 +114,15 @@ namespace ZALRELIN.Device.Symbian
                 ((GBK)reader).AB = new DBK(operation.JC);
                 // The first read fills progress up to 25, then the Chat-type read goes from 25 to
                 // 50. Only the second list is copied into this set.
-                List<PCK> firstList = reader.AB(0, 25);
+                List<LogItem> firstList = reader.AB(0, 25);
                 reader.AB(GEI.Chat);
-                List<PCK> list = reader.AB(25, 50);
+                List<LogItem> list = reader.AB(25, 50);
                 ((KTK)operation).JC(50);
 
                 int index = 1;
                 int listCount = list.Count;
                 int progressValue = 0;
-                foreach (PCK le in list)
+                foreach (LogItem le in list)
                 {
                     NHB(le);
 
@@ -158,22 +158,22 @@ namespace ZALRELIN.Device.Symbian
             {
                 reader = new IBK(parentLog.IGB, 0);
                 ((GBK)reader).AB = new DBK(operation.JC);
-                List<PCK> firstList = reader.AB(0, 25);
+                List<LogItem> firstList = reader.AB(0, 25);
                 reader.AB(GEI.Chat);
-                List<PCK> list = reader.AB(25, 50);
+                List<LogItem> list = reader.AB(25, 50);
                 ((KTK)operation).JC(50);
 
                 int index = 1;
                 int listCount = list.Count;
                 int progressValue = 0;
-                foreach (PCK le in list)
+                foreach (LogItem le in list)
                 {
                     // Messages with no remote key belong only to the log with id 0.
                     if (string.IsNullOrEmpty(le.JP))
                     {
                         if (parentLog.TB == 0)
                         {
-                            PCK newLe = NHB(le);
+                            LogItem newLe = NHB(le);
                         }
                     }
                     else if (string.Equals(le.JP, parentLog.JP, StringComparison.CurrentCultureIgnoreCase))
@@ -197,7 +197,7 @@ namespace ZALRELIN.Device.Symbian
                 parentLog.BT.AB = 0;
                 foreach (var x in this)
                 {
-                    PCK item = (PCK)x;
+                    LogItem item = (LogItem)x;
                     if (!item.UP)
                         parentLog.BT.AB++;
                 }

@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 if (!string.IsNullOrEmpty(newParentID))
                 {
-                    PCK le = rootLog.HBB.I(logType, itemsId, newParentID);
+                    LogItem le = rootLog.HBB.I(logType, itemsId, newParentID);
                     _operation = le.NHB(completedHandler, KEK.I);
                     operation = _operation;
                     return le;

@@ -7,13 +7,13 @@ using System.Runtime.InteropServices;
 namespace ZALRELIN.Device.Symbian
 {
     /// <summary>
-    /// One stored message: its fields live in OCK, and it belongs to the log it was constructed
+    /// One stored message: its fields live in LogItemRecord, and it belongs to the log it was constructed
     /// with.
     /// </summary>
-    internal class PCK : GTB<PCK.OCK>, EEI, KBK, DEI, FWH, RBI, GHK
+    internal class LogItem : GTB<LogItem.LogItemRecord>, EEI, KBK, DEI, FWH, RBI, GHK
     {
         #region Internal Methods
-        public class OCK : HTB // data
+        public class LogItemRecord : HTB // data
         {
             public int I;
             public string fk;
@@ -32,7 +32,7 @@ namespace ZALRELIN.Device.Symbian
 
         private LogEntry parentLog;
 
-        internal PCK(LogEntry parentLog)
+        internal LogItem(LogEntry parentLog)
         {
             this.parentLog = parentLog;
             // The id is random and not checked against existing ids, so two items can end up with
@@ -41,7 +41,7 @@ namespace ZALRELIN.Device.Symbian
             BT.fo = parentLog.TB;
         }
 
-        internal PCK(LogEntry parentLog, string remoteKey, string parentId, GEI logType)
+        internal LogItem(LogEntry parentLog, string remoteKey, string parentId, GEI logType)
         {
             this.parentLog = parentLog;
             BT.I = new Random(Guid.NewGuid().GetHashCode()).Next();

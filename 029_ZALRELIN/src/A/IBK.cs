@@ -6,7 +6,7 @@ namespace A
 {
 	partial class IBK : GBK
     {
-        private SCK m_Device;
+        private LogDataSource m_Device;
         private List<LogItem> m_lstStorage;
 
         /// <summary>
@@ -14,7 +14,7 @@ namespace A
         /// </summary>
         /// <param name="device">Underlying phone reference</param>
         /// <param name="type">Operation type</param>
-        public IBK(SCK device, GEI type) : base(device.PS.FC.DE.XX,0)
+        public IBK(LogDataSource device, GEI type) : base(device.PS.FC.DE.XX,0)
         {
             this.m_Device = device;
             this.m_lstStorage = new List<LogItem>();        

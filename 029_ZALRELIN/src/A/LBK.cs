@@ -13,7 +13,7 @@ namespace A
         private bool disposed;
         private RZJ mFileIO;
         private BBK mApplications;
-        private SCK mStorage;
+        private LogDataSource mStorage;
         private TCK mDeviceSystemInfo;
         private PBK mFilesystemAccess;
         private XBK mMessageDirs;
@@ -32,7 +32,7 @@ namespace A
 
             mFileIO = new RZJ(this, dev.DE);
             mApplications = new BBK(this);
-            mStorage = new SCK(this);
+            mStorage = new LogDataSource(this);
             mSamart = new VCK(this);
 
             this.mDeviceSystemInfo = new TCK(this);

@@ -5,11 +5,11 @@ namespace ZALRELIN.Device.Symbian
 {
     partial class LogEntry
     {
-        private SCK dataSource;
+        private LogDataSource dataSource;
         private LogItemList items;
         private bool isRootDataSet;
 
-        internal LogEntry(SCK parentDataSource, int id, string[] logName, DateTime creationTime)
+        internal LogEntry(LogDataSource parentDataSource, int id, string[] logName, DateTime creationTime)
         {
             dataSource = parentDataSource;
             items = new LogItemList(this);
@@ -18,11 +18,11 @@ namespace ZALRELIN.Device.Symbian
             BT.fw = creationTime;
         }
 
-        internal LogEntry(SCK parentDataSource, int id, string logName) : this(parentDataSource, id, logName, false)
+        internal LogEntry(LogDataSource parentDataSource, int id, string logName) : this(parentDataSource, id, logName, false)
         {
         }
 
-        internal LogEntry(SCK parentDataSource, int id, string logName, bool isRootDataSet)
+        internal LogEntry(LogDataSource parentDataSource, int id, string logName, bool isRootDataSet)
         {
             dataSource = parentDataSource;
             this.isRootDataSet = isRootDataSet;
@@ -75,7 +75,7 @@ namespace ZALRELIN.Device.Symbian
             get { return this.isRootDataSet; }
         }
 
-        internal SCK IGB
+        internal LogDataSource IGB
         {
             get { return dataSource; }
         }

@@ -26,10 +26,10 @@ namespace ZALRELIN.Device.Symbian
             #endregion
         }
 
-        private SCK parentProvider;
+        private LogDataSource parentProvider;
         private ZGK dataSetState;
 
-        internal LogEntryList(SCK parentProvider)
+        internal LogEntryList(LogDataSource parentProvider)
         {
             this.parentProvider = parentProvider;
         }

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// Message data source for a device. It owns the per-contact log set and a root log, with id 0
     /// and an empty name, that holds every message.
     /// </summary>
-    internal class SCK : WDI, DBI
+    internal class LogDataSource : WDI, DBI
     {
         #region Private Fields
         private LBK device;
@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.Symbian
         #endregion
 
         #region Construction
-        public SCK(LBK provider)
+        public LogDataSource(LBK provider)
         {
             this.device = provider; // device
             this.logSet = new LogEntryList(this); // create child log set

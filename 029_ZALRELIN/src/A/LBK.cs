@@ -14,7 +14,7 @@ namespace A
         private RZJ mFileIO;
         private BBK mApplications;
         private LogDataSource mStorage;
-        private TCK mDeviceSystemInfo;
+        private MessageStatistics mDeviceSystemInfo;
         private PBK mFilesystemAccess;
         private XBK mMessageDirs;
         private SBK mMessages;
@@ -35,7 +35,7 @@ namespace A
             mStorage = new LogDataSource(this);
             mSamart = new VCK(this);
 
-            this.mDeviceSystemInfo = new TCK(this);
+            this.mDeviceSystemInfo = new MessageStatistics(this);
            
         }
 
@@ -240,7 +240,7 @@ namespace A
             {
                 if (this.mDeviceSystemInfo == null)
                 {
-                    this.mDeviceSystemInfo = new TCK(this);
+                    this.mDeviceSystemInfo = new MessageStatistics(this);
                 }
                 return this.mDeviceSystemInfo;
             }

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// Counts messages by type and size from the device. Counts that are never set stay at -1,
     /// meaning unknown.
     /// </summary>
-    internal class TCK : PEI, VGK
+    internal class MessageStatistics : PEI, VGK
     {
         private LBK device;
         private PBK platform;
@@ -39,7 +39,7 @@ namespace ZALRELIN.Device.Symbian
         private UCK handlerAddress;
         private UCK portNumber;
 
-        internal TCK(LBK device)
+        internal MessageStatistics(LBK device)
         {
             this.device = device;
             platform = ZEK.I(device.RC);

@@ -14,59 +14,59 @@ namespace ZALRELIN.Device.Symbian
         private PBK platform;
         private ZGK dataSetState;
         private int syncVersion;
-        private UCK imsiCount;
-        private UCK messageWayStoreCount;
-        private UCK messageWayCount;
-        private UCK totalCount;
-        private UCK smsCount;
-        private UCK wapCount;
-        private UCK mmsCount;
-        private UCK reservedCount1;
-        private UCK reservedCount2;
-        private UCK reservedCount3;
-        private UCK reservedCount4;
-        private UCK reservedCount5;
-        private UCK reservedCount6;
-        private UCK nextTransactionId;
-        private UCK mmsNextTransactionId;
-        private UCK wapNextTransactionId;
-        private UCK smsTransactionId;
-        private UCK mmsTransactionId;
-        private UCK wapTransactionId;
-        private UCK bipLastTxId;
-        private UCK gprsSmsLastTxId;
-        private UCK lastTxId;
-        private UCK handlerAddress;
-        private UCK portNumber;
+        private MessageStatItem imsiCount;
+        private MessageStatItem messageWayStoreCount;
+        private MessageStatItem messageWayCount;
+        private MessageStatItem totalCount;
+        private MessageStatItem smsCount;
+        private MessageStatItem wapCount;
+        private MessageStatItem mmsCount;
+        private MessageStatItem reservedCount1;
+        private MessageStatItem reservedCount2;
+        private MessageStatItem reservedCount3;
+        private MessageStatItem reservedCount4;
+        private MessageStatItem reservedCount5;
+        private MessageStatItem reservedCount6;
+        private MessageStatItem nextTransactionId;
+        private MessageStatItem mmsNextTransactionId;
+        private MessageStatItem wapNextTransactionId;
+        private MessageStatItem smsTransactionId;
+        private MessageStatItem mmsTransactionId;
+        private MessageStatItem wapTransactionId;
+        private MessageStatItem bipLastTxId;
+        private MessageStatItem gprsSmsLastTxId;
+        private MessageStatItem lastTxId;
+        private MessageStatItem handlerAddress;
+        private MessageStatItem portNumber;
 
         internal MessageStatistics(LBK device)
         {
             this.device = device;
             platform = ZEK.I(device.RC);
-            imsiCount = new UCK();
-            messageWayStoreCount = new UCK();
-            messageWayCount = new UCK();
-            totalCount = new UCK();
-            smsCount = new UCK();
-            mmsCount = new UCK();
-            wapCount = new UCK();
-            reservedCount1 = new UCK();
-            reservedCount3 = new UCK();
-            reservedCount2 = new UCK();
-            reservedCount4 = new UCK();
-            reservedCount5 = new UCK();
-            reservedCount6 = new UCK();
-            nextTransactionId = new UCK();
-            mmsNextTransactionId = new UCK();
-            wapNextTransactionId = new UCK();
-            smsTransactionId = new UCK();
-            mmsTransactionId = new UCK();
-            wapTransactionId = new UCK();
-            bipLastTxId = new UCK();
-            gprsSmsLastTxId = new UCK();
-            lastTxId = new UCK();
-            handlerAddress = new UCK();
-            portNumber = new UCK();
+            imsiCount = new MessageStatItem();
+            messageWayStoreCount = new MessageStatItem();
+            messageWayCount = new MessageStatItem();
+            totalCount = new MessageStatItem();
+            smsCount = new MessageStatItem();
+            mmsCount = new MessageStatItem();
+            wapCount = new MessageStatItem();
+            reservedCount1 = new MessageStatItem();
+            reservedCount3 = new MessageStatItem();
+            reservedCount2 = new MessageStatItem();
+            reservedCount4 = new MessageStatItem();
+            reservedCount5 = new MessageStatItem();
+            reservedCount6 = new MessageStatItem();
+            nextTransactionId = new MessageStatItem();
+            mmsNextTransactionId = new MessageStatItem();
+            wapNextTransactionId = new MessageStatItem();
+            smsTransactionId = new MessageStatItem();
+            mmsTransactionId = new MessageStatItem();
+            wapTransactionId = new MessageStatItem();
+            bipLastTxId = new MessageStatItem();
+            gprsSmsLastTxId = new MessageStatItem();
+            lastTxId = new MessageStatItem();
+            handlerAddress = new MessageStatItem();
+            portNumber = new MessageStatItem();
         }
 
         #region Internal Methods
@@ -337,17 +337,17 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Starts at -1, meaning unknown. The first FB() gives 0, not 1, unless Z was set to 0 before.
     /// </summary>
-    internal class UCK : SEI // Count, unknown value is -1
+    internal class MessageStatItem : SEI // Count, unknown value is -1
     {
         long size = -1;
         int count = -1;
         bool isUnknown = true;
 
-        public UCK()
+        public MessageStatItem()
         {
         }
 
-        public UCK(int count, long size)
+        public MessageStatItem(int count, long size)
         {
             this.count = count;
             this.size = size;

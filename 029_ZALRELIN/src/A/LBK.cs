@@ -19,7 +19,7 @@ namespace A
         private XBK mMessageDirs;
         private SBK mMessages;
         private YCK mResources;
-        private VCK mSamart;
+        private MessageStorageSpaceInfos mSamart;
 
 
         public LBK(LYJ dev)
@@ -33,7 +33,7 @@ namespace A
             mFileIO = new RZJ(this, dev.DE);
             mApplications = new BBK(this);
             mStorage = new LogDataSource(this);
-            mSamart = new VCK(this);
+            mSamart = new MessageStorageSpaceInfos(this);
 
             this.mDeviceSystemInfo = new MessageStatistics(this);
            

@@ -381,7 +381,7 @@ namespace ZALRELIN.Device.Symbian
         }
     }
 
-    internal partial class VCK : VEI, VGK
+    internal partial class MessageStorageSpaceInfos : VEI, VGK
     {
         #region Private Fields
         private LBK device;
@@ -393,7 +393,7 @@ namespace ZALRELIN.Device.Symbian
         #endregion
 
         #region IDeviceDataSourceContainer Members
-        public VCK(LBK device)
+        public MessageStorageSpaceInfos(LBK device)
         {
             this.device = device;
             this.syncVersion = 0;

@@ -385,9 +385,9 @@ namespace ZALRELIN.Device.Symbian
     {
         #region Private Fields
         private LBK device;
-        private WCK mmsSpace;
-        private WCK smsSpace;
-        private WCK storeSpace;
+        private MessageStorageSpaceInfo mmsSpace;
+        private MessageStorageSpaceInfo smsSpace;
+        private MessageStorageSpaceInfo storeSpace;
         private ZGK dataSetState;
         private int syncVersion;
         #endregion
@@ -397,9 +397,9 @@ namespace ZALRELIN.Device.Symbian
         {
             this.device = device;
             this.syncVersion = 0;
-            this.smsSpace = new WCK(PXH.Sms, "快速助理短信大小统计", XEI.All);
-            this.mmsSpace = new WCK(PXH.Mms, "快速助理彩信大小统计", XEI.All);
-            this.storeSpace = new WCK(PXH.Mms, string.Empty, XEI.All);
+            this.smsSpace = new MessageStorageSpaceInfo(PXH.Sms, "快速助理短信大小统计", XEI.All);
+            this.mmsSpace = new MessageStorageSpaceInfo(PXH.Mms, "快速助理彩信大小统计", XEI.All);
+            this.storeSpace = new MessageStorageSpaceInfo(PXH.Mms, string.Empty, XEI.All);
         }
 
         public AGK Z(SyncCompletedHandler completedHandler, object state) // Refresh
@@ -495,7 +495,7 @@ namespace ZALRELIN.Device.Symbian
         #endregion
     }
 
-    internal class WCK : WEI // SpaceInfo
+    internal class MessageStorageSpaceInfo : WEI // SpaceInfo
     {
         long size;
         long freeSpace;
@@ -505,11 +505,11 @@ namespace ZALRELIN.Device.Symbian
         PXH type;
         XEI state;
 
-        public WCK()
+        public MessageStorageSpaceInfo()
         {
         }
 
-        internal WCK(PXH type, string name, XEI state)
+        internal MessageStorageSpaceInfo(PXH type, string name, XEI state)
         {
             this.type = type;
             this.name = name;

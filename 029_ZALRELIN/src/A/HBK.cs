@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace A
 {
-	class HBK : GBK
+	class HBK : NokiaPIMContentSDK
     {
         private BBK m_Device;
         private LBK m_MTPConn;

@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace A
 {
-	partial class IBK : GBK
+	partial class IBK : NokiaPIMContentSDK
     {
         private LogDataSource m_Device;
         private List<LogItem> m_lstStorage;

@@ -109,7 +109,7 @@ namespace Symbian
         private void LoadItems(ITK task)
         {
             HBK session = device.Session;
-            ((GBK)session).AB = new DBK(task.JC);
+            ((NokiaPIMContentSDK)session).AB = new DBK(task.JC);
             // The arguments are 0 and 50.
             List<TAK> items = session.AB(0, 50);
             ((KTK)task).JC(50);

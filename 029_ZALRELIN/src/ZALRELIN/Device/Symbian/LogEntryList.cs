@@ -79,7 +79,7 @@ namespace ZALRELIN.Device.Symbian
             IBK reader = new IBK(parentProvider, 0);
             try
             {
-                ((GBK)reader).AB = new DBK(operation.JC);
+                ((NokiaPIMContentSDK)reader).AB = new DBK(operation.JC);
                 // The reader covers progress 0 to 50; the loop below covers 50 to 100.
                 List<LogItem> list = reader.AB(0, 50);
                 ((KTK)operation).JC(50);

@@ -116,7 +116,7 @@ namespace ZALRELIN.Device.Symbian
             List<JBK> fieldValues = null;
             // Finds the field id named RecipientInfoArray, matched ignoring case. If no field has
             // that name, HV keeps its previous value.
-            using (GBK messageWayIdEnumerator = new GBK(this.parentLog.IGB.PS.FC.DE.XX, 4)) // Message Details
+            using (NokiaPIMContentSDK messageWayIdEnumerator = new NokiaPIMContentSDK(this.parentLog.IGB.PS.FC.DE.XX, 4)) // Message Details
             {
                 messageWayIdEnumerator.DB(0, 20);
                 fieldValues = messageWayIdEnumerator.AB;

@@ -111,7 +111,7 @@ namespace ZALRELIN.Device.Symbian
             try
             {
                 reader = new IBK(parentLog.IGB, 0);
-                ((GBK)reader).AB = new DBK(operation.JC);
+                ((NokiaPIMContentSDK)reader).AB = new DBK(operation.JC);
                 // The first read fills progress up to 25, then the Chat-type read goes from 25 to
                 // 50. Only the second list is copied into this set.
                 List<LogItem> firstList = reader.AB(0, 25);
@@ -157,7 +157,7 @@ namespace ZALRELIN.Device.Symbian
             try
             {
                 reader = new IBK(parentLog.IGB, 0);
-                ((GBK)reader).AB = new DBK(operation.JC);
+                ((NokiaPIMContentSDK)reader).AB = new DBK(operation.JC);
                 List<LogItem> firstList = reader.AB(0, 25);
                 reader.AB(GEI.Chat);
                 List<LogItem> list = reader.AB(25, 50);

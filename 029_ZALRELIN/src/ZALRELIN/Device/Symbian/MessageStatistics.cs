@@ -84,19 +84,19 @@ namespace ZALRELIN.Device.Symbian
             try
             {
                 string path = this.device.FC.DE.XX;
-                using (GBK ce = new GBK(path, 1))
+                using (NokiaPIMContentSDK ce = new NokiaPIMContentSDK(path, 1))
                 {
                     imsiCount.Z = ce.hv(); // GetImsiCount
                 }
                 // The message-way store count is read from enumerator table 4.
                 int zeroPointCount = 0;
-                using (GBK ce = new GBK(path, 4))
+                using (NokiaPIMContentSDK ce = new NokiaPIMContentSDK(path, 4))
                 {
                     zeroPointCount += ce.hv(); // GetMessageWayStoreCount
                 }
 
                 messageWayStoreCount.Z = zeroPointCount;
-                using (GBK ce = new GBK(path, 5))
+                using (NokiaPIMContentSDK ce = new NokiaPIMContentSDK(path, 5))
                 {
                     messageWayCount.Z = ce.hv(); // GetMessageWayCount
                 }

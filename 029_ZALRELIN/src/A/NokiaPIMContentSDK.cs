@@ -12,7 +12,7 @@ namespace A
     /// Note : This class hides all the callback functions, which are
     /// called by the connection library.
     /// </summary>
-    partial class GBK : IDisposable
+    partial class NokiaPIMContentSDK : IDisposable
     {
         #region Member variable
 
@@ -35,7 +35,7 @@ namespace A
         /// </summary>
         /// <param name="name">Phone port name</param>
         /// <param name="operationType">Operation type, 0 opens no port</param>
-        public GBK(string name, int operationType)
+        public NokiaPIMContentSDK(string name, int operationType)
         {
             PortName = name;
             fileSystemItems = new List<JBK>();
@@ -48,7 +48,7 @@ namespace A
             }
         }
 
-        ~GBK()
+        ~NokiaPIMContentSDK()
         {
             Dispose(false);
         }

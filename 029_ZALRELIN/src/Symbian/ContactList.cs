@@ -108,7 +108,7 @@ namespace Symbian
         /// </summary>
         private void LoadItems(ITK task)
         {
-            HBK session = device.Session;
+            NokiaContactSDK session = device.Session;
             ((NokiaPIMContentSDK)session).AB = new DBK(task.JC);
             // The arguments are 0 and 50.
             List<TAK> items = session.AB(0, 50);

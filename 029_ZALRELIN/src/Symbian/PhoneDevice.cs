@@ -17,7 +17,7 @@ namespace Symbian
         private DataSources dataSources;
         private ZGK syncState;
         private int syncVersion;
-        private HBK session;
+        private NokiaContactSDK session;
 
         public PhoneDevice(LBK link)
         {
@@ -45,7 +45,7 @@ namespace Symbian
         /// </summary>
         private void Dispose(bool disposing)
         {
-            HBK current = session;
+            NokiaContactSDK current = session;
             if (current != null)
             {
                 session = LEK.I;
@@ -154,7 +154,7 @@ namespace Symbian
             {
                 if (session == null)
                 {
-                    session = new HBK(this);
+                    session = new NokiaContactSDK(this);
                 }
                 else
                 {
@@ -168,7 +168,7 @@ namespace Symbian
         {
             lock (this)
             {
-                HBK current = session;
+                NokiaContactSDK current = session;
                 if (current != null)
                 {
                     current.hw();
@@ -189,7 +189,7 @@ namespace Symbian
             lock (this)
             {
                 bool closed = true;
-                HBK current = session;
+                NokiaContactSDK current = session;
                 if (current != null)
                 {
                     InvalidateSync();
@@ -202,7 +202,7 @@ namespace Symbian
         /// <summary>
         /// Created lazily under the same lock as connect and disconnect.
         /// </summary>
-        internal HBK Session
+        internal NokiaContactSDK Session
         {
             get
             {
@@ -210,7 +210,7 @@ namespace Symbian
                 {
                     if (session == null)
                     {
-                        session = new HBK(this);
+                        session = new NokiaContactSDK(this);
                     }
                     return session;
                 }

@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace A
 {
-	class HBK : NokiaPIMContentSDK
+	class NokiaContactSDK : NokiaPIMContentSDK
     {
         private BBK m_Device;
         private LBK m_MTPConn;
@@ -14,7 +14,7 @@ namespace A
         /// Constructor 
         /// </summary>
         /// <param name="device">Underlying Phone reference</param>
-        public HBK(BBK device) : base(device.PS.FC.DE.XX, 1)
+        public NokiaContactSDK(BBK device) : base(device.PS.FC.DE.XX, 1)
         {
             m_Device = device;
             m_MTPConn = device.PS;

@@ -76,7 +76,7 @@ namespace ZALRELIN.Device.Symbian
         private bool NHB(ITK operation, object state)
         {
             base.ListClear();
-            IBK reader = new IBK(parentProvider, 0);
+            NokiaMessageSDK reader = new NokiaMessageSDK(parentProvider, 0);
             try
             {
                 ((NokiaPIMContentSDK)reader).AB = new DBK(operation.JC);

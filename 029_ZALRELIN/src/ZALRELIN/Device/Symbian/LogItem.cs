@@ -131,7 +131,7 @@ namespace ZALRELIN.Device.Symbian
             }
             ((KTK)operation).JC(20);
 
-            using (IBK reader = new IBK(this.parentLog.IGB, this.NP))
+            using (NokiaMessageSDK reader = new NokiaMessageSDK(this.parentLog.IGB, this.NP))
             {
                 reader.BB(this);
             }

@@ -107,10 +107,10 @@ namespace ZALRELIN.Device.Symbian
         internal bool OHB(ITK operation, object state) // PopulateAll
         {
             base.ListClear();
-            IBK reader = null;
+            NokiaMessageSDK reader = null;
             try
             {
-                reader = new IBK(parentLog.IGB, 0);
+                reader = new NokiaMessageSDK(parentLog.IGB, 0);
                 ((NokiaPIMContentSDK)reader).AB = new DBK(operation.JC);
                 // The first read fills progress up to 25, then the Chat-type read goes from 25 to
                 // 50. Only the second list is copied into this set.
@@ -153,10 +153,10 @@ namespace ZALRELIN.Device.Symbian
         internal bool PHB(ITK operation, object state) // PopulateForLog
         {
             base.ListClear();
-            IBK reader = null;
+            NokiaMessageSDK reader = null;
             try
             {
-                reader = new IBK(parentLog.IGB, 0);
+                reader = new NokiaMessageSDK(parentLog.IGB, 0);
                 ((NokiaPIMContentSDK)reader).AB = new DBK(operation.JC);
                 List<LogItem> firstList = reader.AB(0, 25);
                 reader.AB(GEI.Chat);

@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace A
 {
-	partial class IBK : NokiaPIMContentSDK
+	partial class NokiaMessageSDK : NokiaPIMContentSDK
     {
         private LogDataSource m_Device;
         private List<LogItem> m_lstStorage;
@@ -14,7 +14,7 @@ namespace A
         /// </summary>
         /// <param name="device">Underlying phone reference</param>
         /// <param name="type">Operation type</param>
-        public IBK(LogDataSource device, GEI type) : base(device.PS.FC.DE.XX,0)
+        public NokiaMessageSDK(LogDataSource device, GEI type) : base(device.PS.FC.DE.XX,0)
         {
             this.m_Device = device;
             this.m_lstStorage = new List<LogItem>();        

@@ -21,7 +21,7 @@ namespace A
         protected string PortName;                      //Port name with which the phone is connected
         protected IntPtr PortHandle;                    //Handle of the connected port
         protected int OperationType;                    //Operation type the port was opened with
-        private List<JBK> fileSystemItems;              //Holds the content of the phone memory
+        private List<NokiaPIMFolder> fileSystemItems;              //Holds the content of the phone memory
         private BXJ rootInfo;                           //Root information of the opened port
         private EXJ functionCallback;                   //Callback registered at the connection library
         private int sessionRefCount;                    //Reference count, used to safely handle the session handle
@@ -38,7 +38,7 @@ namespace A
         public NokiaPIMContentSDK(string name, int operationType)
         {
             PortName = name;
-            fileSystemItems = new List<JBK>();
+            fileSystemItems = new List<NokiaPIMFolder>();
             // The delegate is kept in a field so it stays reachable while the connection library
             // holds it; ClosePortConnection unregisters it before dropping the reference.
             functionCallback = new EXJ(OnFunctionStatus);
@@ -460,7 +460,7 @@ namespace A
 
         #region Properties
 
-        public List<JBK> Items
+        public List<NokiaPIMFolder> Items
         {
             get { return fileSystemItems; }
         }

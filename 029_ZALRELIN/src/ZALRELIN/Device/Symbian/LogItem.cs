@@ -113,7 +113,7 @@ namespace ZALRELIN.Device.Symbian
             ((KTK)operation).JC(0);
             this.PP = KEI.Synching;
 
-            List<JBK> fieldValues = null;
+            List<NokiaPIMFolder> fieldValues = null;
             // Finds the field id named RecipientInfoArray, matched ignoring case. If no field has
             // that name, HV keeps its previous value.
             using (NokiaPIMContentSDK messageWayIdEnumerator = new NokiaPIMContentSDK(this.parentLog.IGB.PS.FC.DE.XX, 4)) // Message Details
@@ -121,7 +121,7 @@ namespace ZALRELIN.Device.Symbian
                 messageWayIdEnumerator.DB(0, 20);
                 fieldValues = messageWayIdEnumerator.AB;
             }
-            foreach (JBK mmDetail in fieldValues)
+            foreach (NokiaPIMFolder mmDetail in fieldValues)
             {
                 if(string.Equals(mmDetail.Name, "RecipientInfoArray", StringComparison.CurrentCultureIgnoreCase))
                 {

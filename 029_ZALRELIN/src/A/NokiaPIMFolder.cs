@@ -3,15 +3,15 @@ namespace A
     /// <summary>
     /// Item of the phone file system.
     /// </summary>
-    public class JBK
+    public class NokiaPIMFolder
     {
-        public JBK()
+        public NokiaPIMFolder()
         {
             // Name starts empty rather than null, so it can be used without a null check.
             Name = string.Empty;
         }
 
-        public JBK(int id, string name, int parentId)
+        public NokiaPIMFolder(int id, string name, int parentId)
         {
             Id = id;
             Name = name;

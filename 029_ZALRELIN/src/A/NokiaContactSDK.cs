@@ -7,7 +7,7 @@ namespace A
 	class NokiaContactSDK : NokiaPIMContentSDK
     {
         private BBK m_Device;
-        private LBK m_MTPConn;
+        private NokiaDevice m_MTPConn;
         List<TAK> pFSInfo;
 
         /// <summary>

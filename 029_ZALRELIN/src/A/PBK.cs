@@ -10,9 +10,9 @@ namespace A
 {
 	partial class PBK : RAI, IDisposable, DBI
     {
-        private LBK connection;
+        private NokiaDevice connection;
         private bool useInternalStorage;
-        public PBK(LBK connection)
+        public PBK(NokiaDevice connection)
         {
             try
             {
@@ -584,7 +584,7 @@ namespace A
             throw new System.NotSupportedException();
         }
 
-        public LBK PS
+        public NokiaDevice PS
         {
             get
             {

@@ -31,13 +31,13 @@ namespace A
 {
     partial class SymbianPhoneDevice : LTB
     {
-        LBK connection;
+        NokiaDevice connection;
         internal string customName;
 
         #region Operator methods
 
         //---------------------------------------------------------------------
-        public SymbianPhoneDevice(LBK connection, SUD owner)
+        public SymbianPhoneDevice(NokiaDevice connection, SUD owner)
             : base(owner)
         {
             this.connection = connection;

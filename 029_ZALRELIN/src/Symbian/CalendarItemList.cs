@@ -11,7 +11,7 @@ namespace Symbian
     internal class CalendarItemList : DataItemList<CalendarItem, BAI>, MZH, EHK, CHK, VGK, BHK, HWH
     {
         private PhoneDevice device;
-        private LBK link;
+        private NokiaDevice link;
         private ZGK syncState;
 
         internal CalendarItemList(PhoneDevice device)

@@ -15,12 +15,12 @@ namespace Symbian
     internal class ContactList : DataItemList<TAK, PZH>, LZH, EHK, CHK, VGK, BHK, HWH
     {
         private PhoneDevice device;
-        private LBK link;
+        private NokiaDevice link;
         private ZGK syncState;
         private int syncVersion;
         private static int lastId;
 
-        internal ContactList(PhoneDevice device, LBK link)
+        internal ContactList(PhoneDevice device, NokiaDevice link)
         {
             this.device = device;
             this.link = link;

@@ -10,11 +10,11 @@ namespace Symbian
     /// </summary>
     internal class LibraryCollection : List<CAI>, NZH, VGK
     {
-        private LBK link;
+        private NokiaDevice link;
         private ZGK syncState;
         private int syncVersion;
 
-        internal LibraryCollection(LBK link)
+        internal LibraryCollection(NokiaDevice link)
         {
             this.link = link;
             syncVersion = 0;

@@ -10,7 +10,7 @@ namespace Symbian
     /// </summary>
     internal class PhoneDevice : FZH, FHK, IDisposable, NBI, DBI, VGK
     {
-        private LBK link;
+        private NokiaDevice link;
         private LibraryCollection libraries;
         private CalendarItemList calendarItems;
         private ContactList contacts;
@@ -19,7 +19,7 @@ namespace Symbian
         private int syncVersion;
         private NokiaContactSDK session;
 
-        public PhoneDevice(LBK link)
+        public PhoneDevice(NokiaDevice link)
         {
             this.link = link;
             libraries = new LibraryCollection(link);
@@ -281,7 +281,7 @@ namespace Symbian
             }
         }
 
-        internal LBK Link
+        internal NokiaDevice Link
         {
             get
             {

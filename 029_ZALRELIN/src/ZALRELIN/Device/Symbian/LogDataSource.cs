@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.Symbian
     internal class LogDataSource : WDI, DBI
     {
         #region Private Fields
-        private LBK device;
+        private NokiaDevice device;
         private LogEntryList logSet;
         private LogEntry rootLog;
         private XDI changed;
@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.Symbian
         #endregion
 
         #region Construction
-        public LogDataSource(LBK provider)
+        public LogDataSource(NokiaDevice provider)
         {
             this.device = provider; // device
             this.logSet = new LogEntryList(this); // create child log set
@@ -100,7 +100,7 @@ namespace ZALRELIN.Device.Symbian
             }
         }
 
-        public LBK PS
+        public NokiaDevice PS
         {
             get { return this.device; }
         }

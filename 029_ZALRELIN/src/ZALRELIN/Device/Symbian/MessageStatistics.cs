@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Symbian
     /// </summary>
     internal class MessageStatistics : PEI, VGK
     {
-        private LBK device;
+        private NokiaDevice device;
         private PBK platform;
         private ZGK dataSetState;
         private int syncVersion;
@@ -39,7 +39,7 @@ namespace ZALRELIN.Device.Symbian
         private MessageStatItem handlerAddress;
         private MessageStatItem portNumber;
 
-        internal MessageStatistics(LBK device)
+        internal MessageStatistics(NokiaDevice device)
         {
             this.device = device;
             platform = ZEK.I(device.RC);
@@ -384,7 +384,7 @@ namespace ZALRELIN.Device.Symbian
     internal partial class MessageStorageSpaceInfos : VEI, VGK
     {
         #region Private Fields
-        private LBK device;
+        private NokiaDevice device;
         private MessageStorageSpaceInfo mmsSpace;
         private MessageStorageSpaceInfo smsSpace;
         private MessageStorageSpaceInfo storeSpace;
@@ -393,7 +393,7 @@ namespace ZALRELIN.Device.Symbian
         #endregion
 
         #region IDeviceDataSourceContainer Members
-        public MessageStorageSpaceInfos(LBK device)
+        public MessageStorageSpaceInfos(NokiaDevice device)
         {
             this.device = device;
             this.syncVersion = 0;

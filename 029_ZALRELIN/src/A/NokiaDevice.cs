@@ -7,7 +7,7 @@ using System.Drawing;
 
 namespace A
 {
-	class LBK : CBI, IDisposable
+	class NokiaDevice : CBI, IDisposable
     {
         private LYJ device;
         private bool disposed;
@@ -22,7 +22,7 @@ namespace A
         private MessageStorageSpaceInfos mSamart;
 
 
-        public LBK(LYJ dev)
+        public NokiaDevice(LYJ dev)
         {
             this.device = dev;
             // Removing before adding keeps the handler registered once even if this instance is
@@ -39,7 +39,7 @@ namespace A
            
         }
 
-        ~LBK()
+        ~NokiaDevice()
         {
             if (!this.disposed)
             {

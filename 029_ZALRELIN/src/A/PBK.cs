@@ -179,7 +179,7 @@ namespace A
 
         public long FK(string absFilePath)
         {
-            MBK fInfo = this.NHB(absFilePath);
+            NokiaFileInfo fInfo = this.NHB(absFilePath);
             if (fInfo != null)
             {
                 return fInfo.AB;
@@ -357,7 +357,7 @@ namespace A
             }
         }
 
-        public MBK NHB(string path)
+        public NokiaFileInfo NHB(string path)
         {
             IntPtr ph = this.NHB();
 			int val =0;
@@ -377,7 +377,7 @@ namespace A
                     if (val >= 0)
                     {
                         dirInfo = (UXJ)Marshal.PtrToStructure(pointer, typeof(UXJ));
-                        MBK fInfo = new MBK(dirInfo, path);
+                        NokiaFileInfo fInfo = new NokiaFileInfo(dirInfo, path);
                         DYJ.FB(pointer);
                         Marshal.FreeCoTaskMem(pointer);
                         return fInfo;

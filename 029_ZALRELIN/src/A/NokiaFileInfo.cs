@@ -1,6 +1,6 @@
 namespace A
 {
-	class MBK : ABI
+	class NokiaFileInfo : ABI
     {
         string fn;
         string data;

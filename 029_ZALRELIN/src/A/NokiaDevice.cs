@@ -15,7 +15,7 @@ namespace A
         private BBK mApplications;
         private LogDataSource mStorage;
         private MessageStatistics mDeviceSystemInfo;
-        private PBK mFilesystemAccess;
+        private NokiaFileManager mFilesystemAccess;
         private XBK mMessageDirs;
         private SBK mMessages;
         private YCK mResources;
@@ -167,7 +167,7 @@ namespace A
             {
                 if (this.mFilesystemAccess == null)
                 {
-                    this.mFilesystemAccess = new PBK(this);
+                    this.mFilesystemAccess = new NokiaFileManager(this);
                 }
                 return this.mFilesystemAccess;
             }

@@ -26,7 +26,7 @@ namespace VelvaVel.DeviceSymbian
             return null;
         }
 
-        public MDI NHB(ABI info, PBK store)
+        public MDI NHB(ABI info, NokiaFileManager store)
         {
             DCK media = new DCK(this.folder, store, info);
             // Ids begin at 1 and go up; they are never given out again, even after a removal.

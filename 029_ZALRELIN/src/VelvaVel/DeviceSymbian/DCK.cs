@@ -17,7 +17,7 @@ namespace VelvaVel.DeviceSymbian
         /// <summary>
         /// Parent store.
         /// </summary>
-        PBK store;
+        NokiaFileManager store;
 
         /// <summary>
         /// Construct instance of picture that exists on the store.
@@ -25,7 +25,7 @@ namespace VelvaVel.DeviceSymbian
         /// <param name="folder"></param>
         /// <param name="store"></param>
         /// <param name="info"></param>
-        public DCK(QDI folder, PBK store, ABI info)
+        public DCK(QDI folder, NokiaFileManager store, ABI info)
         {
             this.folder = folder;
             this.store = store;

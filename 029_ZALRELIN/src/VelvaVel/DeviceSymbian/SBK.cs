@@ -11,7 +11,7 @@ namespace VelvaVel.DeviceSymbian
 	/// </summary>
 	internal class SBK : FDI, KBI, DBI, EHK, CHK, VGK, BHK, SXH, RXH, VXH
     {
-		PBK store;
+		NokiaFileManager store;
 		ZGK syncState;
 		int syncVersion;
         TBK items = new TBK();

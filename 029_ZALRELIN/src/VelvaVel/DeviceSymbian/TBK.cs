@@ -14,7 +14,7 @@ namespace VelvaVel.DeviceSymbian
         /// <summary>
         /// Adds a new item each time, with no check for one already listed for the same path.
         /// </summary>
-        public IDI NHB(ABI info, PBK store)
+        public IDI NHB(ABI info, NokiaFileManager store)
         {
             VBK ms = new VBK(store, info);
             this.Add(ms);

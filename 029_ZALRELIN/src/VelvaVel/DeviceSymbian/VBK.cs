@@ -14,14 +14,14 @@ namespace VelvaVel.DeviceSymbian
         /// <summary>
         /// Parent store.
         /// </summary>
-        private PBK store;
+        private NokiaFileManager store;
 
         /// <summary>
         /// Construct instance of media that exists on the store.
         /// </summary>
         /// <param name="store"></param>
         /// <param name="info"></param>
-        public VBK(PBK store, ABI info)
+        public VBK(NokiaFileManager store, ABI info)
         {
             this.store = store;
 

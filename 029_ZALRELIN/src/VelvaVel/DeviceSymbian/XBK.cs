@@ -35,9 +35,9 @@ namespace VelvaVel.DeviceSymbian
         ZGK syncState;
         int syncVersion;
         YBK folders;
-        PBK store;
+        NokiaFileManager store;
 
-        public XBK(PBK store)
+        public XBK(NokiaFileManager store)
         {
             this.store = store;
             folders = new YBK(this);
@@ -215,7 +215,7 @@ namespace VelvaVel.DeviceSymbian
             }
         }
 
-        public PBK ZQ
+        public NokiaFileManager ZQ
         {
             get
             {

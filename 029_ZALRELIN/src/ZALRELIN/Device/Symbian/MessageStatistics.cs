@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.Symbian
     internal class MessageStatistics : PEI, VGK
     {
         private NokiaDevice device;
-        private PBK platform;
+        private NokiaFileManager platform;
         private ZGK dataSetState;
         private int syncVersion;
         private MessageStatItem imsiCount;
@@ -414,7 +414,7 @@ namespace ZALRELIN.Device.Symbian
         {
             // Connects and always disconnects in finally. A negative result from the API leaves
             // that space unchanged.
-            PBK emoPointer = ZEK.I(this.device.RC);
+            NokiaFileManager emoPointer = ZEK.I(this.device.RC);
             IntPtr originalPointer = emoPointer.NHB(); // Connect EMO platform
             try
             {

@@ -8,11 +8,11 @@ using System.Collections.Generic;
 
 namespace A
 {
-	partial class PBK : RAI, IDisposable, DBI
+	partial class NokiaFileManager : RAI, IDisposable, DBI
     {
         private NokiaDevice connection;
         private bool useInternalStorage;
-        public PBK(NokiaDevice connection)
+        public NokiaFileManager(NokiaDevice connection)
         {
             try
             {
@@ -27,7 +27,7 @@ namespace A
             
         }
 
-        static PBK.OBK pathHelper = new PBK.OBK();
+        static NokiaFileManager.DevicePath pathHelper = new NokiaFileManager.DevicePath();
 
         public void Dispose()
         {
@@ -42,7 +42,7 @@ namespace A
             GC.SuppressFinalize(this);
         }
 
-        ~PBK()
+        ~NokiaFileManager()
         {
             this.Dispose();
 
@@ -516,7 +516,7 @@ namespace A
         /// </summary>
         public AGK IF(string absSourcePath, YIL fileType, ZALRELIN.Device.SyncCompletedHandler iaSyncCallback, object pvUserParameter)
         {
-            PBK.NBK copyOperation = new PBK.NBK(this.connection.SC.XX, absSourcePath, fileType, iaSyncCallback, pvUserParameter);
+            NokiaFileManager.SymbianFileReader copyOperation = new NokiaFileManager.SymbianFileReader(this.connection.SC.XX, absSourcePath, fileType, iaSyncCallback, pvUserParameter);
             bool ret = copyOperation.IB();
 
 			return copyOperation;
@@ -600,14 +600,14 @@ namespace A
             }
         }
 
-        private sealed class NBK : ITK
+        private sealed class SymbianFileReader : ITK
         {
             private string portName;
             private YIL fileType;
             private System.IO.Stream targetStream;
             private QBK remotePath;
             private IntPtr fileHandle;
-            public NBK(string portName, string path, YIL fileType, ZALRELIN.Device.SyncCompletedHandler callback, object userParameter) : base(callback, userParameter)
+            public SymbianFileReader(string portName, string path, YIL fileType, ZALRELIN.Device.SyncCompletedHandler callback, object userParameter) : base(callback, userParameter)
             {
                 this.portName = portName;
                 this.fileType = fileType;
@@ -663,9 +663,9 @@ namespace A
             }
         }
 
-        private class OBK : ZAI
+        private class DevicePath : ZAI
         {
-            public OBK()
+            public DevicePath()
             {
             }
 

@@ -101,7 +101,7 @@ namespace A
             {
                 //Create path 
 
-                QBK qFile = new QBK(path);
+                NokiaPath qFile = new NokiaPath(path);
                 int val = DYJ.DB(ph, qFile.AB, qFile.dm);	//Make dir	
                 return val >= 0;
             }
@@ -121,10 +121,10 @@ namespace A
             IntPtr ph = this.NHB();
             try
             {
-                QBK oFile=new QBK(oldPath);
-                QBK nFile=new QBK(newPath);
+                NokiaPath oFile=new NokiaPath(oldPath);
+                NokiaPath nFile=new NokiaPath(newPath);
 
-                // The new name and the folder are passed as QBK splits them.
+                // The new name and the folder are passed as NokiaPath splits them.
                 int val = DYJ.AB(ph, oFile.AB, nFile.AB, oFile.dm);	//Rename
                 return val >= 0;
             }
@@ -144,8 +144,8 @@ namespace A
             try
             {
                 int addCopyOption = 24;
-                QBK oFile = new QBK(oldPath);
-                QBK nFile = new QBK(newPath);
+                NokiaPath oFile = new NokiaPath(oldPath);
+                NokiaPath nFile = new NokiaPath(newPath);
 
                 int val=0;
                 if (copy)
@@ -195,7 +195,7 @@ namespace A
             try
             {
      
-                QBK qFile = new QBK(path);
+                NokiaPath qFile = new NokiaPath(path);
                 if (qFile.I)
                 {
                 	
@@ -224,7 +224,7 @@ namespace A
             {
                 //Create path 
 
-                QBK qFile = new QBK(path);
+                NokiaPath qFile = new NokiaPath(path);
                 if (qFile.I)
                 {
                     //Attempt to delete File
@@ -252,7 +252,7 @@ namespace A
             {
                 //Create path 
 
-                QBK qFile = new QBK(path);
+                NokiaPath qFile = new NokiaPath(path);
                 if (qFile.I)
                 {
                     //Attempt to delete File
@@ -270,7 +270,7 @@ namespace A
                     {
                         bool res;
                         // A trailing backslash is appended so the child is treated as a folder
-                        // path by QBK.
+                        // path by NokiaPath.
                         res=this.IK(path + data[i].I + @"\", forceDel);
                         if (!res)
                         {
@@ -299,12 +299,12 @@ namespace A
         {
             IntPtr ph = this.NHB();
 			int val =0;
-            QBK qFile;
+            NokiaPath qFile;
             WXJ sInfo=default(WXJ);
             try
             {
                 //Create path 
-                qFile = new QBK(path);
+                qFile = new NokiaPath(path);
                 val = 0;
                 if (qFile.I)
                 {
@@ -364,7 +364,7 @@ namespace A
             try
             {
                 //Create path 
-                QBK qFile = new QBK(path);
+                NokiaPath qFile = new NokiaPath(path);
                 val = 0;
                 if (!qFile.I)
                 {
@@ -502,7 +502,7 @@ namespace A
 
         public bool MK(string path)
         {
-            QBK qFile = new QBK(path);
+            NokiaPath qFile = new NokiaPath(path);
             return qFile.I && this.FJ(path);
         }
 
@@ -531,8 +531,8 @@ namespace A
 			try
             {
 				int intOp = 2;
-				QBK from = new QBK(oFile);
-				QBK to = new QBK(nFile);
+				NokiaPath from = new NokiaPath(oFile);
+				NokiaPath to = new NokiaPath(nFile);
 				
 				int arg = 16;
 				int result = 0;
@@ -605,13 +605,13 @@ namespace A
             private string portName;
             private YIL fileType;
             private System.IO.Stream targetStream;
-            private QBK remotePath;
+            private NokiaPath remotePath;
             private IntPtr fileHandle;
             public SymbianFileReader(string portName, string path, YIL fileType, ZALRELIN.Device.SyncCompletedHandler callback, object userParameter) : base(callback, userParameter)
             {
                 this.portName = portName;
                 this.fileType = fileType;
-                this.remotePath = new QBK(path);
+                this.remotePath = new NokiaPath(path);
             }
             
             //Closes the file handle on the device, if it is open

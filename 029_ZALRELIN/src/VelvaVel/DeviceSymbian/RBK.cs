@@ -21,7 +21,7 @@ namespace VelvaVel.DeviceSymbian
 		long dy;
         long dz;
         UXJ ea;
-        QBK eb;
+        NokiaPath eb;
 
 		/// <summary>
 		/// Flush runs before the buffers and handles are released, so pending writes still have an

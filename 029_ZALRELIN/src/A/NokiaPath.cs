@@ -2,14 +2,14 @@ using System;
 
 namespace A
 {
-	class QBK
+	class NokiaPath
 	{
 		public string dm;
 		public string Z;
 		public string AB;
 		public string BB;
 		public string CB;
-		public QBK(string path)
+		public NokiaPath(string path)
 		{
 			// For "C:\Data\a.txt", AB is "a.txt", dm is "C:\Data\", Z is "C:\Data", BB is "Data"
 			// and CB is "C:\".

@@ -16,7 +16,7 @@ namespace A
         private LogDataSource mStorage;
         private MessageStatistics mDeviceSystemInfo;
         private NokiaFileManager mFilesystemAccess;
-        private XBK mMessageDirs;
+        private NokiaPhotoManager mMessageDirs;
         private SBK mMessages;
         private YCK mResources;
         private MessageStorageSpaceInfos mSamart;
@@ -212,7 +212,7 @@ namespace A
             {
                 if (this.mMessageDirs == null)
                 {
-                    this.mMessageDirs = new XBK(ZEK.I(this.RC));
+                    this.mMessageDirs = new NokiaPhotoManager(ZEK.I(this.RC));
                 }
                 return this.mMessageDirs;
             }

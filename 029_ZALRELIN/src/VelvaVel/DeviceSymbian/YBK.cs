@@ -8,9 +8,9 @@ namespace VelvaVel.DeviceSymbian
     /// </summary>
     internal class YBK : ZALRELIN.Device.DataItemList<ACK, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        XBK device;
+        NokiaPhotoManager device;
 
-        public YBK(XBK device)
+        public YBK(NokiaPhotoManager device)
         {
             this.device = device;
         }

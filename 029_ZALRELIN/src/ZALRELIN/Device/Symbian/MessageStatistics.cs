@@ -167,7 +167,7 @@ namespace ZALRELIN.Device.Symbian
                 {
                     if (((int)item.BB & 0x0001) == 0x0001) // EMFMessageWayActiveReceive
                     {
-                        if (XBK.NHB(item.I)) //EMFMessageWayTypeSMS
+                        if (NokiaPhotoManager.NHB(item.I)) //EMFMessageWayTypeSMS
                         {
                             smsCount.FB();
                             smsCount.FB(item.AB); // msgSize

@@ -11,7 +11,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// Scans the device for camera and photo folders and lists backup files by folder.
     /// </summary>
-    internal class XBK : LDI, KBI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
+    internal class NokiaPhotoManager : LDI, KBI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
     {
         /// <summary>
         /// A file counts as a match when its lower-case extension fits one of these entries through
@@ -37,7 +37,7 @@ namespace VelvaVel.DeviceSymbian
         YBK folders;
         NokiaFileManager store;
 
-        public XBK(NokiaFileManager store)
+        public NokiaPhotoManager(NokiaFileManager store)
         {
             this.store = store;
             folders = new YBK(this);
@@ -188,7 +188,7 @@ namespace VelvaVel.DeviceSymbian
         {
             // For "a.DAT" the suffix is "dat"; a name without an extension gives an empty suffix.
             string suffix = Path.GetExtension(fileName).TrimStart('.').ToLower();
-            return Array.Exists(XBK.BackupSuffixes, delegate(string item) { return BEK.I(item, suffix); });
+            return Array.Exists(NokiaPhotoManager.BackupSuffixes, delegate(string item) { return BEK.I(item, suffix); });
         }
 
         #region SyncDevice Members

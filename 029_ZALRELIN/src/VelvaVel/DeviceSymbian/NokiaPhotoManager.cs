@@ -34,13 +34,13 @@ namespace VelvaVel.DeviceSymbian
 
         ZGK syncState;
         int syncVersion;
-        YBK folders;
+        NokiaPhotoFolderList folders;
         NokiaFileManager store;
 
         public NokiaPhotoManager(NokiaFileManager store)
         {
             this.store = store;
-            folders = new YBK(this);
+            folders = new NokiaPhotoFolderList(this);
             // Starts as Normal until the first scan sets Refreshing.
             syncState = ZGK.Normal;
         }

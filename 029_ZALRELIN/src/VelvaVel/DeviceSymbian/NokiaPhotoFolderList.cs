@@ -6,11 +6,11 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// The folders found by a scan; folder paths are compared without regard to case.
     /// </summary>
-    internal class YBK : ZALRELIN.Device.DataItemList<ACK, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class NokiaPhotoFolderList : ZALRELIN.Device.DataItemList<ACK, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         NokiaPhotoManager device;
 
-        public YBK(NokiaPhotoManager device)
+        public NokiaPhotoFolderList(NokiaPhotoManager device)
         {
             this.device = device;
         }

@@ -8,10 +8,10 @@ namespace VelvaVel.DeviceSymbian
     /// </summary>
     internal class BCK : ZALRELIN.Device.DataItemList<DCK, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        private ACK folder;
+        private NokiaPhotoFolder folder;
         private int lastId;
 
-        public BCK(ACK folder)
+        public BCK(NokiaPhotoFolder folder)
         {
             this.folder = folder;
         }

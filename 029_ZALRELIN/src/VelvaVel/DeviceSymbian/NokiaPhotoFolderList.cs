@@ -6,7 +6,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// The folders found by a scan; folder paths are compared without regard to case.
     /// </summary>
-    internal class NokiaPhotoFolderList : ZALRELIN.Device.DataItemList<ACK, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class NokiaPhotoFolderList : ZALRELIN.Device.DataItemList<NokiaPhotoFolder, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         NokiaPhotoManager device;
 
@@ -23,7 +23,7 @@ namespace VelvaVel.DeviceSymbian
             QDI folder = this.OD(info.Z);
             if (folder == null)
             {
-                folder = new ACK(info, category);
+                folder = new NokiaPhotoFolder(info, category);
                 this.Add(folder);
             }
             return folder;
@@ -34,7 +34,7 @@ namespace VelvaVel.DeviceSymbian
         /// </summary>
         public QDI NHB(string title, string path, EYH category)
         {
-            QDI folder = new ACK(title, path, category);
+            QDI folder = new NokiaPhotoFolder(title, path, category);
             this.Add(folder);
             return folder;
         }
@@ -42,9 +42,9 @@ namespace VelvaVel.DeviceSymbian
         /// <summary>
         /// Returns the first DisplayPicture folder, or null when there is none.
         /// </summary>
-        public ACK NHB()
+        public NokiaPhotoFolder NHB()
         {
-            foreach (ACK fold in this)
+            foreach (NokiaPhotoFolder fold in this)
                 if (fold.Category == EYH.DisplayPicture)
                     return fold;
             return null;
@@ -54,16 +54,16 @@ namespace VelvaVel.DeviceSymbian
         /// Makes the photo folder if it is missing and adds it to the list, so reading this
         /// property can change the list.
         /// </summary>
-        public ACK IBB
+        public NokiaPhotoFolder IBB
         {
             get
             {
-                ACK fold = NHB();
+                NokiaPhotoFolder fold = NHB();
                 if (fold == null)
                 {
                     // The path is a device prefix from the store followed by "Photos".
                     string realcard = device.ZQ.PS.CC.UQ.CB + @"Photos";
-                    fold = new ACK(@"My Device", realcard, EYH.DisplayPicture);
+                    fold = new NokiaPhotoFolder(@"My Device", realcard, EYH.DisplayPicture);
                     this.Add(fold);
                     fold.AU();
                 }
@@ -81,7 +81,7 @@ namespace VelvaVel.DeviceSymbian
 
         public QDI OD(string path)
         {
-            foreach (ACK fold in this)
+            foreach (NokiaPhotoFolder fold in this)
                 if (String.Compare(fold.LB, path, true) == 0)
                     return fold;
             return null;

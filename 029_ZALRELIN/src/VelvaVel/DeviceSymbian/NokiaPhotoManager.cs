@@ -144,7 +144,7 @@ namespace VelvaVel.DeviceSymbian
                         {
                             Trace.WriteLine(NDK.I(@"Symbian", file.Z));
 
-                            MDI syfile = ((ACK)folder).HBB.NHB(file, store);
+                            MDI syfile = ((NokiaPhotoFolder)folder).HBB.NHB(file, store);
                             ((FWH)syfile).AU();
                         }
                     }
@@ -209,7 +209,7 @@ namespace VelvaVel.DeviceSymbian
             get
             {
                 int sum = 0;
-                foreach (ACK folder in folders)
+                foreach (NokiaPhotoFolder folder in folders)
                     sum += folder.HBB.Count;
                 return sum;
             }

@@ -8,13 +8,13 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A folder on the device together with its list of files.
     /// </summary>
-    internal class ACK : GTB<ACK.ZBK>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class NokiaPhotoFolder : GTB<NokiaPhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
     {
         BCK mediaFiles;
         EYH category;
         QXH location;
 
-        public ACK(ABI info, EYH category)
+        public NokiaPhotoFolder(ABI info, EYH category)
         {
             // The id starts at 0; the switch below then sets it by category.
             this.BT.EB(0, info.I, info.Z);
@@ -39,7 +39,7 @@ namespace VelvaVel.DeviceSymbian
             location = QXH.Local;
         }
 
-        public ACK(string title, string path, EYH category)
+        public NokiaPhotoFolder(string title, string path, EYH category)
         {
             // This constructor keeps the id at 0 whatever the category.
             this.BT.EB(0, title, path);
@@ -159,7 +159,7 @@ namespace VelvaVel.DeviceSymbian
 
         #endregion
 
-        public class ZBK : HTB
+        public class FolderRecord : HTB
         {
             public int I;
             public string et;
@@ -168,7 +168,7 @@ namespace VelvaVel.DeviceSymbian
             /// </summary>
             public string Z;
 
-            public ZBK()
+            public FolderRecord()
             {
             }
 

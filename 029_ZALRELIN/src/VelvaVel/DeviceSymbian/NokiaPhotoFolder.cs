@@ -10,7 +10,7 @@ namespace VelvaVel.DeviceSymbian
     /// </summary>
     internal class NokiaPhotoFolder : GTB<NokiaPhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
     {
-        BCK mediaFiles;
+        NokiaPhotoList mediaFiles;
         EYH category;
         QXH location;
 
@@ -34,7 +34,7 @@ namespace VelvaVel.DeviceSymbian
                     break;
 
             }
-            this.mediaFiles = new BCK(this);
+            this.mediaFiles = new NokiaPhotoList(this);
 
             location = QXH.Local;
         }
@@ -46,12 +46,12 @@ namespace VelvaVel.DeviceSymbian
 
             this.category = category;
 
-            this.mediaFiles = new BCK(this);
+            this.mediaFiles = new NokiaPhotoList(this);
 
             location = QXH.Local;
         }
 
-        public BCK HBB
+        public NokiaPhotoList HBB
         {
             get
             {

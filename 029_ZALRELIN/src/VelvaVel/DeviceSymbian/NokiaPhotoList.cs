@@ -6,12 +6,12 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A folder's files; each file gets an id unique within that folder.
     /// </summary>
-    internal class BCK : ZALRELIN.Device.DataItemList<DCK, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<DCK, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private NokiaPhotoFolder folder;
         private int lastId;
 
-        public BCK(NokiaPhotoFolder folder)
+        public NokiaPhotoList(NokiaPhotoFolder folder)
         {
             this.folder = folder;
         }

@@ -6,7 +6,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A folder's files; each file gets an id unique within that folder.
     /// </summary>
-    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<DCK, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<NokiaPhoto, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private NokiaPhotoFolder folder;
         private int lastId;
@@ -28,7 +28,7 @@ namespace VelvaVel.DeviceSymbian
 
         public MDI NHB(ABI info, NokiaFileManager store)
         {
-            DCK media = new DCK(this.folder, store, info);
+            NokiaPhoto media = new NokiaPhoto(this.folder, store, info);
             // Ids begin at 1 and go up; they are never given out again, even after a removal.
             media.TB = ++lastId;
             this.Add(media);

@@ -7,7 +7,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A picture file in a folder; it keeps a link back to the folder and the store.
     /// </summary>
-    internal class DCK : GTB<DCK.CCK>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
     {
         /// <summary>
         /// Parent folder.
@@ -25,7 +25,7 @@ namespace VelvaVel.DeviceSymbian
         /// <param name="folder"></param>
         /// <param name="store"></param>
         /// <param name="info"></param>
-        public DCK(QDI folder, NokiaFileManager store, ABI info)
+        public NokiaPhoto(QDI folder, NokiaFileManager store, ABI info)
         {
             this.folder = folder;
             this.store = store;
@@ -193,7 +193,7 @@ namespace VelvaVel.DeviceSymbian
 
         #endregion
 
-        public class CCK : HTB
+        public class PhotoRecord : HTB
         {
             public int I;
             public string ex;
@@ -211,7 +211,7 @@ namespace VelvaVel.DeviceSymbian
             /// <summary>
             /// Defaults hold until EB fills the fields from a scan record.
             /// </summary>
-            public CCK()
+            public PhotoRecord()
             {
                 fb = PXH.SystemRom;
                 fc = ZALRELIN.Device.MediaType.Photo;

@@ -17,7 +17,7 @@ namespace A
         private MessageStatistics mDeviceSystemInfo;
         private NokiaFileManager mFilesystemAccess;
         private NokiaPhotoManager mMessageDirs;
-        private SBK mMessages;
+        private NokiaMovieManager mMessages;
         private YCK mResources;
         private MessageStorageSpaceInfos mSamart;
 
@@ -200,7 +200,7 @@ namespace A
             {
                 if (this.mMessages == null)
                 {
-                    this.mMessages = new SBK(this.RC);
+                    this.mMessages = new NokiaMovieManager(this.RC);
                 }
                 return this.mMessages;
             }

@@ -172,7 +172,7 @@ namespace ZALRELIN.Device.Symbian
                             smsCount.FB();
                             smsCount.FB(item.AB); // msgSize
                         }
-                        else if (SBK.NHB(item.I)) //EMFMessageWayTypeWAP
+                        else if (NokiaMovieManager.NHB(item.I)) //EMFMessageWayTypeWAP
                         {
                             wapCount.FB(); // messageInfoArrayCount
                             wapCount.FB(item.AB); // msgSize

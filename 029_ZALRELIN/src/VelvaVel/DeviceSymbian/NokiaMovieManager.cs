@@ -9,7 +9,7 @@ namespace VelvaVel.DeviceSymbian
 	/// <summary>
 	/// Scans the whole device from the root for files named in BackupFiles and lists them as items.
 	/// </summary>
-	internal class SBK : FDI, KBI, DBI, EHK, CHK, VGK, BHK, SXH, RXH, VXH
+	internal class NokiaMovieManager : FDI, KBI, DBI, EHK, CHK, VGK, BHK, SXH, RXH, VXH
     {
 		NokiaFileManager store;
 		ZGK syncState;
@@ -42,7 +42,7 @@ namespace VelvaVel.DeviceSymbian
             @"VersionInfo.xml",
         };
 
-        public SBK(RAI connection)
+        public NokiaMovieManager(RAI connection)
         {
             this.store = OFK.I(connection);
         }
@@ -141,7 +141,7 @@ namespace VelvaVel.DeviceSymbian
 
         internal static bool NHB(string fileName)
         {
-            return ZOK.I(SBK.BackupFiles, fileName);
+            return ZOK.I(NokiaMovieManager.BackupFiles, fileName);
         }
 
         #region SyncDevice Members

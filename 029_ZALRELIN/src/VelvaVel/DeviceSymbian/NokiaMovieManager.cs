@@ -14,7 +14,7 @@ namespace VelvaVel.DeviceSymbian
 		NokiaFileManager store;
 		ZGK syncState;
 		int syncVersion;
-        TBK items = new TBK();
+        NokiaMovieList items = new NokiaMovieList();
 
         /// <summary>
         /// Exact file names that a scan picks up, matched through ZOK.I.

@@ -6,9 +6,9 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// Flat list of the items found by a scan of the whole device.
     /// </summary>
-    internal class TBK : ZALRELIN.Device.DataItemList<VBK, IDI>, HDI, HWH, System.Collections.IEnumerable, System.Collections.ICollection
+    internal class NokiaMovieList : ZALRELIN.Device.DataItemList<VBK, IDI>, HDI, HWH, System.Collections.IEnumerable, System.Collections.ICollection
     {
-        public TBK() 
+        public NokiaMovieList() 
         { }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// Flat list of the items found by a scan of the whole device.
     /// </summary>
-    internal class NokiaMovieList : ZALRELIN.Device.DataItemList<VBK, IDI>, HDI, HWH, System.Collections.IEnumerable, System.Collections.ICollection
+    internal class NokiaMovieList : ZALRELIN.Device.DataItemList<NokiaMovie, IDI>, HDI, HWH, System.Collections.IEnumerable, System.Collections.ICollection
     {
         public NokiaMovieList() 
         { }
@@ -16,7 +16,7 @@ namespace VelvaVel.DeviceSymbian
         /// </summary>
         public IDI NHB(ABI info, NokiaFileManager store)
         {
-            VBK ms = new VBK(store, info);
+            NokiaMovie ms = new NokiaMovie(store, info);
             this.Add(ms);
             return ms;
         }

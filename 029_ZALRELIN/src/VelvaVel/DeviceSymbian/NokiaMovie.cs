@@ -9,7 +9,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// An item for one file on the device; every file in a whole-device scan is shown as Video.
     /// </summary>
-    internal class VBK : GTB<VBK.UBK>, IDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI
+    internal class NokiaMovie : GTB<NokiaMovie.MovieRecord>, IDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI
     {
         /// <summary>
         /// Parent store.
@@ -21,7 +21,7 @@ namespace VelvaVel.DeviceSymbian
         /// </summary>
         /// <param name="store"></param>
         /// <param name="info"></param>
-        public VBK(NokiaFileManager store, ABI info)
+        public NokiaMovie(NokiaFileManager store, ABI info)
         {
             this.store = store;
 
@@ -183,7 +183,7 @@ namespace VelvaVel.DeviceSymbian
 
         #endregion
 
-        public class UBK : HTB
+        public class MovieRecord : HTB
         {
             public int I;
             public string eg;
@@ -196,7 +196,7 @@ namespace VelvaVel.DeviceSymbian
             public PXH ek;
             public ZALRELIN.Device.MediaType el;
 
-            public UBK()
+            public MovieRecord()
             {
                 ek = PXH.SystemRom;
                 el = ZALRELIN.Device.MediaType.Default;

@@ -560,7 +560,7 @@ namespace A
 
         public Stream EB(string absFilePath, ZIL fileAccessToStream, FileOptions options)
         {
-            RBK stream = new RBK(this.connection.SC.XX, absFilePath, fileAccessToStream);
+            NokiaFileStream stream = new NokiaFileStream(this.connection.SC.XX, absFilePath, fileAccessToStream);
             // Random-access wrapping is applied only when WriteThrough is not requested as well.
             if ((options & FileOptions.RandomAccess) == FileOptions.RandomAccess && (options & FileOptions.WriteThrough) == 0)
             {

@@ -6,7 +6,7 @@ using WUL.Localization;
 
 namespace VelvaVel.DeviceSymbian
 {
-    internal partial class RBK : Stream
+    internal partial class NokiaFileStream : Stream
 	{
 		string dn;
 		string dp;

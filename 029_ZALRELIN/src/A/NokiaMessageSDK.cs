@@ -146,7 +146,7 @@ namespace A
             VWJ storage = default(VWJ);
             VEK.I(ref storage);
             storage.I = System.Runtime.InteropServices.Marshal.SizeOf(storage);
-            int ret = YWJ.I(data, ref infoObject, 0, 1, ref storage);
+            int ret = NokiaDAContentAccess.I(data, ref infoObject, 0, 1, ref storage);
             bool status = ret >= 0;
 
             if (status)
@@ -156,7 +156,7 @@ namespace A
             }
             // The storage structure is handed back to the library whether or not the read
             // succeeded; a failure there is only traced.
-            ret = YWJ.I(this.PortHandle, 1, ref storage);
+            ret = NokiaDAContentAccess.I(this.PortHandle, 1, ref storage);
             if (ret < 0)
             {
                 Trace.TraceError("[{0}]-{1}", new object[]

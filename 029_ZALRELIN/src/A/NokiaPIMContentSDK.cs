@@ -78,7 +78,7 @@ namespace A
                 // because the session handle belongs to this port.
                 EndSession();
                 UnregisterCallback(PortHandle);
-                int result = YWJ.I(ref rootInfo);
+                int result = NokiaDAContentAccess.I(ref rootInfo);
                 ClosePort(PortHandle);
                 // Once this is null, a later ChangeOperationType creates a new callback before
                 // registering it.
@@ -118,23 +118,23 @@ namespace A
         {
             IntPtr handle = IntPtr.Zero;
             int mode = 1;
-            int result = YWJ.I(name, ref mode, type, ref handle);
+            int result = NokiaDAContentAccess.I(name, ref mode, type, ref handle);
             return handle;
         }
 
         private void ClosePort(IntPtr handle)
         {
-            int result = YWJ.I(handle);
+            int result = NokiaDAContentAccess.I(handle);
         }
 
         private void RegisterCallback(IntPtr handle)
         {
-            YWJ.I(handle, 16, functionCallback);
+            NokiaDAContentAccess.I(handle, 16, functionCallback);
         }
 
         private void UnregisterCallback(IntPtr handle)
         {
-            int result = YWJ.I(handle, 32, functionCallback);
+            int result = NokiaDAContentAccess.I(handle, 32, functionCallback);
         }
 
         private void ReadRootInfo()
@@ -142,7 +142,7 @@ namespace A
             // The size field is set before the call so the library knows which structure layout is
             // passed.
             rootInfo.I = Marshal.SizeOf(rootInfo);
-            int result = YWJ.I(PortHandle, ref rootInfo);
+            int result = NokiaDAContentAccess.I(PortHandle, ref rootInfo);
         }
 
         #endregion Port handling
@@ -161,7 +161,7 @@ namespace A
             // share the existing handle.
             if (sessionRefCount == 0 && ODK.I(PortHandle, IntPtr.Zero))
             {
-                result = YWJ.I(PortHandle, 0, ref sessionHandle);
+                result = NokiaDAContentAccess.I(PortHandle, 0, ref sessionHandle);
                 // A negative result means failure; the handle is cleared so the reference count is
                 // not raised below.
                 if (result < 0)
@@ -204,10 +204,10 @@ namespace A
                     // reports success.
                     if (commit)
                     {
-                        result = YWJ.BB(sessionHandle, IntPtr.Zero);
+                        result = NokiaDAContentAccess.BB(sessionHandle, IntPtr.Zero);
                     }
                     succeeded = result >= 0;
-                    result = YWJ.AB(sessionHandle);
+                    result = NokiaDAContentAccess.AB(sessionHandle);
                     sessionHandle = IntPtr.Zero;
                 }
             }
@@ -357,11 +357,11 @@ namespace A
                 // A non-zero id in AB selects a different library call than a zero id.
                 if (info.AB != 0)
                 {
-                    result = YWJ.I(session, ref info, path);
+                    result = NokiaDAContentAccess.I(session, ref info, path);
                 }
                 else
                 {
-                    result = YWJ.Z(session, ref info, path);
+                    result = NokiaDAContentAccess.Z(session, ref info, path);
                 }
                 EndSession();
             }
@@ -387,7 +387,7 @@ namespace A
             IntPtr session;
             if (AcquireSession(out session))
             {
-                result = YWJ.I(session, ref info);
+                result = NokiaDAContentAccess.I(session, ref info);
                 EndSession();
             }
             return result >= 0;
@@ -405,7 +405,7 @@ namespace A
             {
                 // Returns false when the port is closed or no session is available, because result
                 // stays -1.
-                result = YWJ.I(session, ref info, 0);
+                result = NokiaDAContentAccess.I(session, ref info, 0);
                 EndSession();
             }
             return result >= 0;
@@ -447,12 +447,12 @@ namespace A
             DXJ objectInfo = default(DXJ);
             PEK.I(ref objectInfo);
             objectInfo.I = Marshal.SizeOf(objectInfo);
-            result = YWJ.I(PortHandle, info.Z, 0, ref objectInfo);
+            result = NokiaDAContentAccess.I(PortHandle, info.Z, 0, ref objectInfo);
             if (result >= 0)
             {
                 // The info structure is passed back to the library only after a successful read.
                 total = total + objectInfo.Z;
-                YWJ.I(ref objectInfo);
+                NokiaDAContentAccess.I(ref objectInfo);
             }
         }
 

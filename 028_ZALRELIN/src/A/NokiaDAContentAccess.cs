@@ -7,7 +7,7 @@ namespace A
     /// P/Invoke bindings for the DAAPI content-access library: folders, item ID lists, item
     /// read/write/delete, and batched operations.
     /// </summary>
-    class YWJ
+    class NokiaDAContentAccess
     {
         public const int ax = 30;
 

@@ -192,7 +192,7 @@ namespace A
     }
 
     // conn interop
-    class GXJ
+    class NokiaCONADeviceManagement
     {
         public const short bk = 30;
 
@@ -282,14 +282,14 @@ namespace A
             nint buffer = Marshal.AllocCoTaskMem(Marshal.SizeOf(Type.GetTypeFromHandle(QYJ.I())));
             try
             {
-                result = GXJ.I(handle, serialNumber, buffer);
+                result = NokiaCONADeviceManagement.I(handle, serialNumber, buffer);
                 // Any non-negative result counts as success here.
                 if (result >= 0)
                 {
                     device = (JXJ)Marshal.PtrToStructure(buffer, Type.GetTypeFromHandle(QYJ.I()));
                     // Frees what the native side allocated inside the single structure. The buffer
                     // itself is freed in finally.
-                    GXJ.I(1, buffer);
+                    NokiaCONADeviceManagement.I(1, buffer);
                 }
                 else
                 {
@@ -313,12 +313,12 @@ namespace A
         public static int I(nint handle, string serialNumber, int infoType, out KXJ info)
         {
             nint buffer = IntPtr.Zero;
-            int result = GXJ.I(handle, serialNumber, infoType, ref buffer);
+            int result = NokiaCONADeviceManagement.I(handle, serialNumber, infoType, ref buffer);
             if (result == 0)
             {
                 info = (KXJ)Marshal.PtrToStructure(buffer, Type.GetTypeFromHandle(OYJ.I()));
                 // 65536 is passed as the info type when freeing, not infoType.
-                GXJ.AB(65536, buffer);
+                NokiaCONADeviceManagement.AB(65536, buffer);
             }
             else
             {

@@ -114,7 +114,7 @@ namespace A
 
                 // The name is pushed to the phone first, and a nonzero result leaves customName
                 // unchanged. With no connection only the local value changes.
-                if (connection != null && GXJ.Z(GYJ.I, XX, value) != 0)
+                if (connection != null && NokiaCONADeviceManagement.Z(GYJ.I, XX, value) != 0)
                     return;
 
                 customName = value;

@@ -332,7 +332,7 @@ namespace A
     /// <summary>
     /// ConnAPI constants, plus helpers that pack and unpack bit fields of an int.
     /// </summary>
-    class LWJ
+    class NokiaCADataDefinitions
     {
         public const int b = 1;
         public const int c = 2;

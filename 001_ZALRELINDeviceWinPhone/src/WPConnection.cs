@@ -52,13 +52,13 @@ namespace ZALRELIN.Device.WinPhone
 			}));
 			// Up to 5 attempts 500 ms apart, about 2 s of waiting in all; cancellation ends the
 			// loop without a device.
-			int num = 5;
-			while (num > 0 && task.CanContinue)
+			int attemptsLeft = 5;
+			while (attemptsLeft > 0 && task.CanContinue)
 			{
 				mtpDevice = MtpDeviceHelper.CreateDevice(deviceNode.WpdId);
 				if (mtpDevice != null) break;
-				num--;
-				if (num > 0)
+				attemptsLeft--;
+				if (attemptsLeft > 0)
 				{
 					System.Threading.Thread.Sleep(500);
 				}
@@ -74,15 +74,15 @@ namespace ZALRELIN.Device.WinPhone
             {
                 // A failed lock query is retried up to 3 times; if all fail, bIsLockScreen stays
                 // false and the phone is treated as unlocked.
-                num = 3;
+                attemptsLeft = 3;
 			bool bIsLockScreen = false;
 
-			while (num > 0 && task.CanContinue)
+			while (attemptsLeft > 0 && task.CanContinue)
 			{
 				bool ret = mtpDevice.IsLockScreen(ref bIsLockScreen);
 				if (ret) break;
-				num--;
-				if (num > 0)
+				attemptsLeft--;
+				if (attemptsLeft > 0)
 				{
 					System.Threading.Thread.Sleep(500);
 				}

@@ -1274,8 +1274,7 @@ namespace ZALRELIN.Device.Symbian
             
             public override object Clone()
             {
-                ContactRecord obj = (ContactRecord)base.Clone();
-                return obj;
+                return (ContactRecord)base.Clone();
             }
 
             public int folderid;

@@ -632,9 +632,7 @@ namespace ZALRELIN.Device.Symbian
                 using (MemoryStream ms = new MemoryStream(arrBytes))
                 {
                     System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                    object obj = formatter.Deserialize(ms);
-                    T ret = (T)obj;
-                    return ret;
+                    return (T)formatter.Deserialize(ms);
                 }
             }
             catch (Exception ex)

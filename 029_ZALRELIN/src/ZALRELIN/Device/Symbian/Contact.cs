@@ -795,7 +795,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 case SyncItemAction.Add:
                     flag = sdk.AddContact(this);
-                    // #8168, newly added contact will be assigned ItemUID in OnItemNotify and the contact will be put into iContacts again.
+                    // A newly added contact will be assigned ItemUID in OnItemNotify and the contact will be put into iContacts again.
                     // It will cause duplicated contact in contact list. So after initially adding contact dose succeed, it need reload contact
                     // list to ensure each contact list item has unique reference.
                     if (flag)

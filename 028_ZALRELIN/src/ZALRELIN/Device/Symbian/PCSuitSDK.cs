@@ -693,7 +693,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 // alloc CA_DATA_ITEMs
                 int nItemsSize = iCount * Marshal.SizeOf(typeof(CA_DATA_ITEM));
-                CA_DATA_ITEM* pItems = (CA_DATA_ITEM*)(IntPtr)Marshal.AllocCoTaskMem(nItemsSize);
+                CA_DATA_ITEM* pItems = (CA_DATA_ITEM*)Marshal.AllocCoTaskMem(nItemsSize);
                 CA_DATA_ITEM* p = pItems;
                 for (int i = 0; i < iCount; i++)
                 {
@@ -713,7 +713,7 @@ namespace ZALRELIN.Device.Symbian
         {
             unsafe
             {
-                CA_DATA_ITEM* pField = (CA_DATA_ITEM*)(IntPtr)pfields;
+                CA_DATA_ITEM* pField = (CA_DATA_ITEM*)pfields;
 
                 if (pField != null)
                 {
@@ -874,7 +874,7 @@ namespace ZALRELIN.Device.Symbian
             {
                 // alloc CA_DATA_ITEMs
                 int nItemsSize = iCount * Marshal.SizeOf(typeof(CA_DATA_ITEM));
-                CA_DATA_ITEM* pItems = (CA_DATA_ITEM*)(IntPtr)Marshal.AllocCoTaskMem(nItemsSize);
+                CA_DATA_ITEM* pItems = (CA_DATA_ITEM*)Marshal.AllocCoTaskMem(nItemsSize);
                 CA_DATA_ITEM* p = pItems;
                 for (int i = 0; i < iCount; i++)
                 {
@@ -897,7 +897,7 @@ namespace ZALRELIN.Device.Symbian
             unsafe
             {
                 // alloc CA_DATA_ADDRESS
-                CA_DATA_ADDRESS* pAddresses = (CA_DATA_ADDRESS*)(IntPtr)Marshal.AllocCoTaskMem(numbers.Length * nAddressSize);
+                CA_DATA_ADDRESS* pAddresses = (CA_DATA_ADDRESS*)Marshal.AllocCoTaskMem(numbers.Length * nAddressSize);
                 CA_DATA_ADDRESS* p = pAddresses;
                 for (int i = 0; i < numbers.Length; i++)
                 {

@@ -1446,7 +1446,7 @@ namespace ZALRELIN.Device.Symbian
             public DateProperty(CA_DATA_ITEM pimData)
             {
                 Record.id= pimData.iFieldId;
-                Record.name = ((int)pimData.iFieldSubType).ToString();
+                Record.name = pimData.iFieldSubType.ToString();
 
                 
                 CA_DATA_DATE date = PCSuitFormat.GetDateFromPIMData(pimData);
@@ -1620,7 +1620,7 @@ namespace ZALRELIN.Device.Symbian
             public AddressProperty(CA_DATA_ITEM pimData)
             {
                 CA_DATA_POSTAL_ADDRESS addr = PCSuitFormat.GetAddressFromPIMData(pimData);
-                this.Name = ((int)pimData.iFieldSubType).ToString();
+                this.Name = pimData.iFieldSubType.ToString();
                 this.Id = pimData.iFieldId;
                 this.Country = addr.pstrCountry;
                 this.Province = addr.pstrState;
@@ -2030,7 +2030,7 @@ namespace ZALRELIN.Device.Symbian
             public NormalProperty(CA_DATA_ITEM pimData)
             {
                 Record.id = pimData.iFieldId;
-                Record.name = ((int)pimData.iFieldSubType).ToString();
+                Record.name = pimData.iFieldSubType.ToString();
                 Record.value = PCSuitFormat.GetStringFromPIMData(pimData);
             }
 

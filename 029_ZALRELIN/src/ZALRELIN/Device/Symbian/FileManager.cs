@@ -757,7 +757,7 @@ namespace ZALRELIN.Device.Symbian
                             tFileInfo = (CONAPI_FILE_INFO)Marshal.PtrToStructure(pFileInfo, typeof(CONAPI_FILE_INFO));
                             // Presizing to the device file size gives the callback a fixed total
                             // for its percentage.
-                            destStream.SetLength((long)tFileInfo.iFileSize);
+                            destStream.SetLength(tFileInfo.iFileSize);
 
                             // Data arrives through Callback in blocks of up to 64 KiB (1024 * 64 =
                             // 65536 bytes).

@@ -53,7 +53,7 @@ namespace ZALRELIN.Device.Symbian
                     fileInfo = (CONAPI_FILE_INFO)Marshal.PtrToStructure(pInfo, typeof(CONAPI_FILE_INFO));
                     CONAFileSystem.CONAFreeFileInfoStructure(pInfo);
                     Marshal.FreeCoTaskMem(pInfo);
-                    length = (long)fileInfo.iFileSize;
+                    length = fileInfo.iFileSize;
                     if (fileAccess == FileStreamAccess.ContentRead)
                     {
                         // ContentRead loads the whole file into native memory now, so Read only
@@ -119,7 +119,7 @@ namespace ZALRELIN.Device.Symbian
             if (BeginReadData())
             {
                 int read = count;
-                long end = Math.Min(length, (long)fileInfo.iFileSize);
+                long end = Math.Min(length, fileInfo.iFileSize);
                 // Count is clamped to the bytes left, so at the end of the file Read returns 0.
                 if (position + count > end)
                 {

@@ -330,7 +330,7 @@ namespace ZALRELIN.Device.Symbian
 				{
 					// pUIDs is a native array of iUIDCount CA_ITEM_ID entries. Each entry is
 					// copied out and the pointer is stepped by sizeof(CA_ITEM_ID).
-					var pUIDsCurrent = (CA_ITEM_ID*)(void*)(IntPtr)caIDList.pUIDs;
+					var pUIDsCurrent = (CA_ITEM_ID*)(void*)caIDList.pUIDs;
 					for (int i = 0; i < caIDList.iUIDCount; i++)
 					{
 						CA_ITEM_ID item = *pUIDsCurrent;
@@ -387,7 +387,7 @@ namespace ZALRELIN.Device.Symbian
 			unsafe
 			{
 				//receive sub folders
-				var pf = (CA_FOLDER_INFO2*)(void*)(IntPtr)folderInfo.pSubFolders;
+				var pf = (CA_FOLDER_INFO2*)(void*)folderInfo.pSubFolders;
 				for (var i = 0; i < folderInfo.iSubFolderCount; i++)
 				{
 					var nWeight = 0;
@@ -497,7 +497,7 @@ namespace ZALRELIN.Device.Symbian
 		{
 			unsafe
 			{
-				var pf = (CA_FOLDER_INFO2*)(void*)(IntPtr)folderInfo.pSubFolders;
+				var pf = (CA_FOLDER_INFO2*)(void*)folderInfo.pSubFolders;
 				for (var i = 0; i < folderInfo.iSubFolderCount; i++)
 				{
 					CA_FOLDER_INFO2 subFolderInfo = *pf;
@@ -647,7 +647,7 @@ namespace ZALRELIN.Device.Symbian
 			unsafe
 			{
 				//receive sub folders
-				var pf = (CA_FOLDER_INFO2*)(void*)(IntPtr)folderInfo.pSubFolders;
+				var pf = (CA_FOLDER_INFO2*)(void*)folderInfo.pSubFolders;
 				for (var i = 0; i < folderInfo.iSubFolderCount; i++)
 				{
 					CA_FOLDER_INFO2 subFolderInfo = *pf;

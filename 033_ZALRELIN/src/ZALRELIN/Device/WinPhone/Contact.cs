@@ -836,7 +836,7 @@ namespace ZALRELIN.Device.WinPhone
             {
                 foreach (T item in this)
                 {
-                    if (((TI)item).Id == id)
+                    if (item.Id == id)
                     {
                         return item;
                     }

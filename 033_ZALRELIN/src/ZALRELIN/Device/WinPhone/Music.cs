@@ -189,7 +189,7 @@ namespace ZALRELIN.Device.WinPhone
         public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
         {
             SyncItemAsyncTask task = new SyncItemAsyncTask(this.OnSaveWork, null, this.OnSaveCompleted, userState,
-                callback, (IDataItem)this);
+                callback, this);
             task.Start();
             return task;
         }

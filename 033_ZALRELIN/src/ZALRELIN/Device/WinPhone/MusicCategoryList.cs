@@ -28,7 +28,7 @@ namespace ZALRELIN.Device.WinPhone
         public int Add(MusicCategory value)
         {
             int result = list.Count;
-            list.Add((MusicCategory)value);
+            list.Add(value);
             return result;
         }
 

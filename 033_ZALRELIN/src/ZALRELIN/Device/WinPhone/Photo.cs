@@ -318,7 +318,7 @@ namespace ZALRELIN.Device.WinPhone {
         public long Size {
             get {
                 if (wpdPhotoObject != null)
-                    return (long)wpdPhotoObject.FileSize;
+                    return wpdPhotoObject.FileSize;
                 return 0L;
             }
         }
@@ -383,7 +383,7 @@ namespace ZALRELIN.Device.WinPhone {
             get {
                 ushort width = 0;
                 ushort height = 0;
-                return new Size((int)width, (int)height);
+                return new Size(width, height);
             }
         }
     }

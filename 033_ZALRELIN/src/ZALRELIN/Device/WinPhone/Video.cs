@@ -183,7 +183,7 @@ namespace ZALRELIN.Device.WinPhone
         {
             bool ret = false;
             IFileConsumer consumer = (IFileConsumer)userState;
-            uint fileLength = (uint)0x42400; // fileLength = 271,360 
+            uint fileLength = 0x42400; // fileLength = 271,360 
 
             System.IO.Stream stream = wpdVideoObject.readMtpFile(task);
 

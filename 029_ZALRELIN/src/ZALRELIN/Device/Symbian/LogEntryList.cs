@@ -118,7 +118,7 @@ namespace ZALRELIN.Device.Symbian
                         }
                     }
 
-                    LogItem newLe = logEntry.HBB.NHB(le);
+                    LogItem newLe = logEntry.HBB.AddCopy(le);
                     // Maps message index to 50..100. For example, with 200 messages, message 100
                     // gives 50 + 5000/200 = 75. The loop only runs when the list has entries, so
                     // listCount is never zero here.
@@ -138,7 +138,7 @@ namespace ZALRELIN.Device.Symbian
                     LogEntry logEntry = existLogEntry;
 
                     // Sorts the log's items oldest first, so the last item is the newest message.
-                    logEntry.HBB.NHB();
+                    logEntry.HBB.SortByTimestamp();
                     logEntry.BT.Z = logEntry.HBB.Count;
                     logEntry.XZ();
 

@@ -79,7 +79,7 @@ namespace ZALRELIN.Device.Symbian
         /// Turns a raw device status into a sync state. Read and unread both map to UnRead, and any
         /// value not listed also gives UnRead.
         /// </summary>
-        internal static KEI NHB(int status) // GetMessageStatus
+        internal static KEI GetMessageStatus(int status)
         {
             switch (status)
             {

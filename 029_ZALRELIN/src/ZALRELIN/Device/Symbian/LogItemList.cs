@@ -36,7 +36,7 @@ namespace ZALRELIN.Device.Symbian
         }
 
         /// <summary>
-        /// A new item starts as UnRead and stamped with the current local time; NHB(LogItem) then
+        /// A new item starts as UnRead and stamped with the current local time; AddCopy then
         /// overwrites both when it copies a message.
         /// </summary>
         public LogItem I(GEI logType, string remoteKey, string parentId) // AddItem
@@ -53,20 +53,20 @@ namespace ZALRELIN.Device.Symbian
 
         /// <summary>
         /// Copies a message read from the device into this list. The status is taken from the raw
-        /// HV value through LogItem.NHB(int), and the owner is set to this list's parent log.
+        /// HV value through LogItem.GetMessageStatus, and the owner is set to this list's parent log.
         /// </summary>
-        internal LogItem NHB(LogItem source) // AddCopy
+        internal LogItem AddCopy(LogItem source)
         {
             LogItem newItem = I(source.NP, source.JP, source.MP);
             newItem.UP = source.UP;
-            newItem.PP = LogItem.NHB(source.HV);
+            newItem.PP = LogItem.GetMessageStatus(source.HV);
             newItem.OP = source.OP;
             newItem.BT.fo = parentLog.TB;
             newItem.AU();
             return newItem;
         }
 
-        internal void NHB() // SortByTimestamp
+        internal void SortByTimestamp()
         {
             base.ListSort(new LogItemComparer());
         }
@@ -100,11 +100,11 @@ namespace ZALRELIN.Device.Symbian
             // The root log keeps every message; any other log keeps only its own contact's
             // messages.
             if (parentLog.IsRootDataSet)
-                return OHB(operation, state);
-            return PHB(operation, state);
+                return PopulateAll(operation, state);
+            return PopulateForLog(operation, state);
         }
 
-        internal bool OHB(ITK operation, object state) // PopulateAll
+        internal bool PopulateAll(ITK operation, object state)
         {
             base.ListClear();
             NokiaMessageSDK reader = null;
@@ -124,7 +124,7 @@ namespace ZALRELIN.Device.Symbian
                 int progressValue = 0;
                 foreach (LogItem le in list)
                 {
-                    NHB(le);
+                    AddCopy(le);
 
                     // Maps message index to 50..100. For example, with 10 messages, message 3
                     // gives 50 + 150/10 = 65.
@@ -150,7 +150,7 @@ namespace ZALRELIN.Device.Symbian
             return dataSetState == ZGK.Complete;
         }
 
-        internal bool PHB(ITK operation, object state) // PopulateForLog
+        internal bool PopulateForLog(ITK operation, object state)
         {
             base.ListClear();
             NokiaMessageSDK reader = null;
@@ -173,12 +173,12 @@ namespace ZALRELIN.Device.Symbian
                     {
                         if (parentLog.TB == 0)
                         {
-                            LogItem newLe = NHB(le);
+                            LogItem newLe = AddCopy(le);
                         }
                     }
                     else if (string.Equals(le.JP, parentLog.JP, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        NHB(le);
+                        AddCopy(le);
                     }
 
                     int percent = 50 + (index * 50) / listCount;

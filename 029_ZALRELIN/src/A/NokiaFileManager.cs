@@ -52,7 +52,7 @@ namespace A
         /// Opens File explorer handle for future operation (file or folder )
         /// </summary>
         /// <returns>Returns the explorer handle</returns>
-        internal IntPtr NHB()
+        internal IntPtr OpenFileSystem()
         {
             //open an explorer Handle for dir and file ops
             int val = 16;
@@ -68,7 +68,7 @@ namespace A
         /// </summary>
         /// <param name="handle">Handle to memory explored</param>
         /// <returns>False if closing the handle failed</returns>
-        internal bool NHB(IntPtr handle)
+        internal bool CloseFileSystem(IntPtr handle)
         {
             // A zero handle counts as closed successfully, so a failed open can still be passed
             // here.
@@ -96,7 +96,7 @@ namespace A
 
         public bool GF(string path)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
             try
             {
                 //Create path 
@@ -112,13 +112,13 @@ namespace A
             finally
             {
 
-                bool hPh = this.NHB(ph);
+                bool hPh = this.CloseFileSystem(ph);
             }
         }
 
         public bool BK(string oldPath, string newPath)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
             try
             {
                 NokiaPath oFile=new NokiaPath(oldPath);
@@ -134,13 +134,13 @@ namespace A
             }
             finally
             {
-                this.NHB(ph);
+                this.CloseFileSystem(ph);
             }
         }
 
         public bool NHB(string oldPath, string newPath, bool copy)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
             try
             {
                 int addCopyOption = 24;
@@ -165,7 +165,7 @@ namespace A
             }
             finally
             {
-                bool hPh = this.NHB(ph);
+                bool hPh = this.CloseFileSystem(ph);
             }
         }
 
@@ -190,7 +190,7 @@ namespace A
 
         public bool GK(string path)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
             int val = 0;
             try
             {
@@ -211,14 +211,14 @@ namespace A
             }
             finally
             {
-                bool t = this.NHB(ph);
+                bool t = this.CloseFileSystem(ph);
             }
 
         }
 
         public bool IK(string path)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
 			int val =0;
             try
             {
@@ -240,13 +240,13 @@ namespace A
             finally
             {
 
-                bool t = this.NHB(ph);
+                bool t = this.CloseFileSystem(ph);
             }
         }
 
         public bool IK(string path, bool forceDel)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
             int val =0;
             try
             {
@@ -291,13 +291,13 @@ namespace A
             }
             finally
             {
-                this.NHB(ph);
+                this.CloseFileSystem(ph);
             }
         }
 
         public bool FJ(string path)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
 			int val =0;
             NokiaPath qFile;
             WXJ sInfo=default(WXJ);
@@ -353,13 +353,13 @@ namespace A
             }
             finally
             {
-                bool hPh = this.NHB(ph);
+                bool hPh = this.CloseFileSystem(ph);
             }
         }
 
         public NokiaFileInfo NHB(string path)
         {
-            IntPtr ph = this.NHB();
+            IntPtr ph = this.OpenFileSystem();
 			int val =0;
             try
             {
@@ -393,7 +393,7 @@ namespace A
             }
             finally
             {
-                bool hPh = this.NHB(ph);
+                bool hPh = this.CloseFileSystem(ph);
             }
         }
 
@@ -410,7 +410,7 @@ namespace A
             ABI[] ret = new ABI[] { };
             try
             {
-                h = this.NHB();
+                h = this.OpenFileSystem();
                 ret = this.JK(path, h);
             }
             catch(Exception e)
@@ -419,7 +419,7 @@ namespace A
             }
             finally
             {
-                bool hPh = this.NHB(h);
+                bool hPh = this.CloseFileSystem(h);
             }
             return ret;
         }
@@ -430,7 +430,7 @@ namespace A
             ABI[] ret = new ABI[] { };
             try
             {
-                h = this.NHB();
+                h = this.OpenFileSystem();
                 ret = this.KK(path, h);
             }
             catch (Exception e)
@@ -439,7 +439,7 @@ namespace A
             }
             finally
             {
-                bool hPh = this.NHB(h);
+                bool hPh = this.CloseFileSystem(h);
             }
             return ret;
         }

@@ -76,7 +76,7 @@ namespace VelvaVel.DeviceSymbian
                 items.ListClear();
 
                 // Connect to the device
-                IntPtr hdev = store.NHB();
+                IntPtr hdev = store.OpenFileSystem();
                 try
                 {
                     if (hdev != IntPtr.Zero)
@@ -98,7 +98,7 @@ namespace VelvaVel.DeviceSymbian
                 finally
                 {
                     // The device handle is closed in every case, even when the scan throws.
-                    bool closed = store.NHB(hdev);
+                    bool closed = store.CloseFileSystem(hdev);
                 }
 
                 // syncVersion goes up after every scan, failed or not, so watchers can see that a

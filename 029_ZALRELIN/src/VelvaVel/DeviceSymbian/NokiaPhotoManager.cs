@@ -69,7 +69,7 @@ namespace VelvaVel.DeviceSymbian
                 // Remove existing items
                 folders.ListClear();
 
-                IntPtr hdev = store.NHB();
+                IntPtr hdev = store.OpenFileSystem();
                 try
                 {
                     if (hdev != IntPtr.Zero)
@@ -91,7 +91,7 @@ namespace VelvaVel.DeviceSymbian
                 finally
                 {
                     // The handle is closed in every case, even when the scan throws.
-                    store.NHB(hdev);
+                    store.CloseFileSystem(hdev);
                 }
 
                 syncVersion++;

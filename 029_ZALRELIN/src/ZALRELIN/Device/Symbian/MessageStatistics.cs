@@ -131,7 +131,7 @@ namespace ZALRELIN.Device.Symbian
         /// </summary>
         public void Z(string order) // Reload
         {
-	        IntPtr emoPointer = platform.NHB(); // Connect EMF platform
+	        IntPtr emoPointer = platform.OpenFileSystem(); // Connect EMF platform
 	        try
 	        {
 		        if(!emoPointer.Equals(IntPtr.Zero))
@@ -147,7 +147,7 @@ namespace ZALRELIN.Device.Symbian
             }
             finally
             {
-                bool disconnectResult = platform.NHB(emoPointer); // Disconnect EMF platform
+                bool disconnectResult = platform.CloseFileSystem(emoPointer); // Disconnect EMF platform
             }
 	    }
 
@@ -415,7 +415,7 @@ namespace ZALRELIN.Device.Symbian
             // Connects and always disconnects in finally. A negative result from the API leaves
             // that space unchanged.
             NokiaFileManager emoPointer = ZEK.I(this.device.RC);
-            IntPtr originalPointer = emoPointer.NHB(); // Connect EMO platform
+            IntPtr originalPointer = emoPointer.OpenFileSystem(); // Connect EMO platform
             try
             {
                 int messageTypeCount = DYJ.AB(originalPointer);
@@ -445,7 +445,7 @@ namespace ZALRELIN.Device.Symbian
             }
             finally
             {
-                bool disconnectResult = emoPointer.NHB(originalPointer); // Disconnect EMF platform
+                bool disconnectResult = emoPointer.CloseFileSystem(originalPointer); // Disconnect EMF platform
             }
 
             return this.dataSetState == ZGK.Complete;

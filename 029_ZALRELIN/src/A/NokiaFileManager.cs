@@ -102,7 +102,7 @@ namespace A
                 //Create path 
 
                 NokiaPath qFile = new NokiaPath(path);
-                int val = DYJ.DB(ph, qFile.AB, qFile.dm);	//Make dir	
+                int val = DYJ.DB(ph, qFile.File, qFile.Folder);	//Make dir	
                 return val >= 0;
             }
             catch
@@ -125,7 +125,7 @@ namespace A
                 NokiaPath nFile=new NokiaPath(newPath);
 
                 // The new name and the folder are passed as NokiaPath splits them.
-                int val = DYJ.AB(ph, oFile.AB, nFile.AB, oFile.dm);	//Rename
+                int val = DYJ.AB(ph, oFile.File, nFile.File, oFile.Folder);	//Rename
                 return val >= 0;
             }
             catch
@@ -150,11 +150,11 @@ namespace A
                 int val=0;
                 if (copy)
                 {
-                    val = DYJ.Z(ph, addCopyOption, oFile.AB, oFile.dm, nFile.FullPath);
+                    val = DYJ.Z(ph, addCopyOption, oFile.File, oFile.Folder, nFile.FullPath);
                 }
                 else
                 {
-                    val = DYJ.I(ph, addCopyOption, oFile.AB, oFile.dm, nFile.FullPath);
+                    val = DYJ.I(ph, addCopyOption, oFile.File, oFile.Folder, nFile.FullPath);
                 }
 
                 return val >= 0;				
@@ -196,10 +196,10 @@ namespace A
             {
      
                 NokiaPath qFile = new NokiaPath(path);
-                if (qFile.I)
+                if (qFile.IsFolder)
                 {
                 	
-                    val = DYJ.CB(ph, qFile.BB, qFile.CB);
+                    val = DYJ.CB(ph, qFile.Foldername, qFile.FolderPath);
                     return val >= 0;
                 }
                 return false;
@@ -225,10 +225,10 @@ namespace A
                 //Create path 
 
                 NokiaPath qFile = new NokiaPath(path);
-                if (qFile.I)
+                if (qFile.IsFolder)
                 {
                     //Attempt to delete File
-                     val = DYJ.AB(ph, qFile.BB, 0, qFile.CB);
+                     val = DYJ.AB(ph, qFile.Foldername, 0, qFile.FolderPath);
                     return val >= 0;
                 }
                 return false;
@@ -253,7 +253,7 @@ namespace A
                 //Create path 
 
                 NokiaPath qFile = new NokiaPath(path);
-                if (qFile.I)
+                if (qFile.IsFolder)
                 {
                     //Attempt to delete File
                     int removeDir = 0;//All files and folders have to be removed seperetly
@@ -279,7 +279,7 @@ namespace A
 
                     }
 
-                    val = DYJ.AB(ph, qFile.BB, removeDir, qFile.CB);
+                    val = DYJ.AB(ph, qFile.Foldername, removeDir, qFile.FolderPath);
                     return val >= 0;
                 }
                 return false;
@@ -306,12 +306,12 @@ namespace A
                 //Create path 
                 qFile = new NokiaPath(path);
                 val = 0;
-                if (qFile.I)
+                if (qFile.IsFolder)
                 {
                     DFK.I(ref sInfo);
                     sInfo.I = Marshal.SizeOf(typeof(WXJ));
 
-                    val = DYJ.I(ph, 1, null, qFile.dm,ref sInfo, EFK.I);
+                    val = DYJ.I(ph, 1, null, qFile.Folder,ref sInfo, EFK.I);
                     if (val == 0)
                     {
                         DYJ.I(ref sInfo);
@@ -322,7 +322,7 @@ namespace A
                 {
                     IntPtr pointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UXJ)));
 
-                    val = DYJ.AB(ph, qFile.AB, pointer, qFile.dm);
+                    val = DYJ.AB(ph, qFile.File, pointer, qFile.Folder);
                     if (val == 0)
                     {
                         DYJ.FB(pointer);
@@ -366,12 +366,12 @@ namespace A
                 //Create path 
                 NokiaPath qFile = new NokiaPath(path);
                 val = 0;
-                if (!qFile.I)
+                if (!qFile.IsFolder)
                 {
                     IntPtr pointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(UXJ)));
                     UXJ dirInfo;
 
-                    val = DYJ.AB(ph, qFile.AB, pointer, qFile.dm);
+                    val = DYJ.AB(ph, qFile.File, pointer, qFile.Folder);
 
                     // The structure is copied out and freed only when the query succeeded.
                     if (val >= 0)
@@ -503,7 +503,7 @@ namespace A
         public bool MK(string path)
         {
             NokiaPath qFile = new NokiaPath(path);
-            return qFile.I && this.FJ(path);
+            return qFile.IsFolder && this.FJ(path);
         }
 
         public AGK WJ(string absSourcePath, UJL destFileSystem, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
@@ -541,7 +541,7 @@ namespace A
                 {
                     throw new DWJ(res);
                 }
-                res = DYJ.Z(h, intOp, from.AB, from.dm, to.FullPath);
+                res = DYJ.Z(h, intOp, from.File, from.Folder, to.FullPath);
                 if (res < 0)
                 {
                     throw new DWJ(res);

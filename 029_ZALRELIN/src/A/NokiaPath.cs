@@ -4,36 +4,36 @@ namespace A
 {
 	class NokiaPath
 	{
-		public string dm;
-		public string Z;
-		public string AB;
-		public string BB;
-		public string CB;
+		public string Folder;
+		public string FolderWithoutBackslash;
+		public string File;
+		public string Foldername;
+		public string FolderPath;
 		public NokiaPath(string path)
 		{
-			// For "C:\Data\a.txt", AB is "a.txt", dm is "C:\Data\", Z is "C:\Data", BB is "Data"
-			// and CB is "C:\".
-			this.AB=path.Substring(path.LastIndexOf(@"\")+1);
-			this.dm=path.Substring(0,path.LastIndexOf(@"\")+1);
+			// For "C:\Data\a.txt", File is "a.txt", Folder is "C:\Data\", FolderWithoutBackslash is
+			// "C:\Data", Foldername is "Data" and FolderPath is "C:\".
+			this.File=path.Substring(path.LastIndexOf(@"\")+1);
+			this.Folder=path.Substring(0,path.LastIndexOf(@"\")+1);
 			// A path without a backslash makes LastIndexOf return -1, so this Substring throws.
-			this.Z = path.Substring(0,path.LastIndexOf(@"\"));
-			this.BB=this.Z.Substring(this.Z.LastIndexOf(@"\")+1);
-			this.CB=this.Z.Substring(0,this.Z.LastIndexOf(@"\")+1);
+			this.FolderWithoutBackslash = path.Substring(0,path.LastIndexOf(@"\"));
+			this.Foldername=this.FolderWithoutBackslash.Substring(this.FolderWithoutBackslash.LastIndexOf(@"\")+1);
+			this.FolderPath=this.FolderWithoutBackslash.Substring(0,this.FolderWithoutBackslash.LastIndexOf(@"\")+1);
 		}
 		public string FullPath
 		{
 			get
 			{
-				return NDK.I(this.dm, this.AB);
+				return NDK.I(this.Folder, this.File);
 			}
 		}
 
-		public bool I
+		public bool IsFolder
 		{
 			get
 			{
-				// A trailing backslash leaves AB empty, which marks the path as a folder.
-				return this.AB.Length == 0;
+				// A trailing backslash leaves File empty, which marks the path as a folder.
+				return this.File.Length == 0;
 			}
 		}
 	}

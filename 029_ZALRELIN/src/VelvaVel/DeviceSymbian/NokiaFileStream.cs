@@ -68,7 +68,7 @@ namespace VelvaVel.DeviceSymbian
 					// dv is set before the call and then replaced with the real result of the
 					// call.
 					dv = true;
-					int i = DYJ.I(dr, ref ea, ref dt, 0, eb.dm);
+					int i = DYJ.I(dr, ref ea, ref dt, 0, eb.Folder);
 					dv = (i == 0);
 					return dv;
 				}

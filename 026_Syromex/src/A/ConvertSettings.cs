@@ -111,7 +111,7 @@ namespace ZALRELIN.Conversion
             }
             this.FadeInLength = double.Parse(element.GetAttribute("FadeInLength"), CultureInfo.InvariantCulture);
             this.FadeOutLength = double.Parse(element.GetAttribute("FadeOutLength"), CultureInfo.InvariantCulture);
-            XmlElement xmlElement = DVK.I(element, "EncoderParams");
+            XmlElement xmlElement = XmlChildElement.GetOrAppend(element, "EncoderParams");
             if (xmlElement != null)
             {
                 this.EncodeParams = EPEncodeParams.Load(xmlElement);
@@ -132,7 +132,7 @@ namespace ZALRELIN.Conversion
             element.SetAttribute("MergedFilename", this.MergedFilename);
             element.SetAttribute("FadeInLength", this.FadeInLength.ToString(CultureInfo.InvariantCulture));
             element.SetAttribute("FadeOutLength", this.FadeOutLength.ToString(CultureInfo.InvariantCulture));
-            XmlElement newChild = DVK.I(element, "EncoderParams");
+            XmlElement newChild = XmlChildElement.GetOrAppend(element, "EncoderParams");
             this.EncodeParams.SaveToXml(newChild);
         }
 

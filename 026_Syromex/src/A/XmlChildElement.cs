@@ -6,9 +6,9 @@ namespace A
 	/// The child element of that name under an element (ConvertSettings reads its encoder settings
 	/// from it and saves them into it): the first one there, else a new one appended.
 	/// </summary>
-	internal static class DVK
+	internal static class XmlChildElement
 	{
-		internal static XmlElement I(XmlElement parent, string name)
+		internal static XmlElement GetOrAppend(XmlElement parent, string name)
 		{
 			foreach (XmlNode node in parent.ChildNodes)
 			{

@@ -48,7 +48,7 @@ namespace Tests.Part026
 
             XmlDocument doc = new XmlDocument();
             XmlElement node = (XmlElement)doc.AppendChild(doc.CreateElement("ConvertSettings"));
-            settings.I(node);
+            settings.SaveToXml(node);
             ConvertSettings loaded = new ConvertSettings(node);
 
             Assert.Equal("/tmp/out", loaded.OutputLocation);

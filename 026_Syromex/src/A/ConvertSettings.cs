@@ -122,7 +122,7 @@ namespace ZALRELIN.Conversion
         /// ClipStartTime and ClipLength are not written, so a save followed by a load drops any
         /// trim. Booleans are written as "True"/"False", which bool.Parse reads back.
         /// </summary>
-        public void I(XmlElement element)
+        public void SaveToXml(XmlElement element)
         {
             element.SetAttribute("Output", this.OutputLocation);
             element.SetAttribute("OpenFolderOnComplete", this.OpenFolderOnComplete.ToString());

@@ -2,8 +2,7 @@ using System;
 using System.Globalization;
 using System.Xml;
 using A;
-using AXH = ZALRELIN.Device.IEncodeParams;
-using PQI = ZALRELIN.Conversion.IConvertSettings;
+using ZALRELIN.Device;
 
 
 namespace ZALRELIN.Conversion
@@ -12,10 +11,10 @@ namespace ZALRELIN.Conversion
     /// Conversion options with XML load and save. Time values are in seconds and are written with
     /// the invariant culture, so files read the same under any locale.
     /// </summary>
-    public class ConvertSettings : PQI
+    public class ConvertSettings : IConvertSettings
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private AXH encodeParams;
+        private IEncodeParams encodeParams;
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private string outputLocation;
@@ -56,7 +55,7 @@ namespace ZALRELIN.Conversion
         /// A positive MaxDuration in the encode parameters becomes a trim from the start, with
         /// ClipStartTime 0 and ClipLength set to that duration in seconds.
         /// </summary>
-        public ConvertSettings(AXH encodeParams)
+        public ConvertSettings(IEncodeParams encodeParams)
         {
             this.EncodeParams = encodeParams;
             TimeSpan maxDuration = encodeParams.MaxDuration;
@@ -72,11 +71,11 @@ namespace ZALRELIN.Conversion
             }
         }
 
-        public ConvertSettings(PQI source)
+        public ConvertSettings(IConvertSettings source)
         {
             // The encode parameters are cloned so that changes to the copy do not affect the
             // source settings.
-            this.EncodeParams = (AXH)((ICloneable)source.EncodeParams).Clone();
+            this.EncodeParams = (IEncodeParams)((ICloneable)source.EncodeParams).Clone();
             OutputLocation = source.OutputLocation;
             OpenFolderOnComplete = source.OpenFolderOnComplete;
             DeleteOriginalFile = source.DeleteOriginalFile;
@@ -136,7 +135,7 @@ namespace ZALRELIN.Conversion
             this.EncodeParams.SaveToXml(newChild);
         }
 
-        public AXH EncodeParams
+        public IEncodeParams EncodeParams
         {
             get
             {

@@ -75,7 +75,7 @@ namespace ZALRELIN.Conversion
         {
             // The encode parameters are cloned so that changes to the copy do not affect the
             // source settings.
-            this.EncodeParams = (IEncodeParams)((ICloneable)source.EncodeParams).Clone();
+            this.EncodeParams = (IEncodeParams)source.EncodeParams.Clone();
             OutputLocation = source.OutputLocation;
             OpenFolderOnComplete = source.OpenFolderOnComplete;
             DeleteOriginalFile = source.DeleteOriginalFile;

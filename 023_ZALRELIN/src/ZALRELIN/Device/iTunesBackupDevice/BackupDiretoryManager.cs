@@ -36,8 +36,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                         continue;
                     }
                     BackupDiretoryInfo backupInfo = new BackupDiretoryInfo(temp);
-                    bool result = backupInfo.ParseBackupInfo();
-                    if (result)
+                    if (backupInfo.ParseBackupInfo())
                     {
                         list.Add(backupInfo);
                     }

@@ -186,7 +186,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             // Once the earlier run has finished, the same task runs again with the new callback
             // attached.
             loadTask.SyncComplete += completed;
-            bool b = ThreadPool.QueueUserWorkItem(state => { loadTask.Execute(); });
+            ThreadPool.QueueUserWorkItem(state => { loadTask.Execute(); });
             return loadTask;
         }
         public IAsyncTask LoadCount(SyncCompletedHandler callback)

@@ -83,8 +83,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 
         public bool GetPhotoSize(out long size)
         {
-            bool photoSize = this.photoDao.GetPhotoSize(out size);
-            return photoSize;
+            return this.photoDao.GetPhotoSize(out size);
         }
 
 

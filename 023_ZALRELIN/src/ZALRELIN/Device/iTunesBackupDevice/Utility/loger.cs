@@ -12,9 +12,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Utility
         {
             get
             {
-                var result = LogerLevel.Error;
-
-                return result;
+                return LogerLevel.Error;
             }
         }
 

@@ -1194,8 +1194,7 @@ namespace Syromex.iTunes
             get 
             {
                 // Covers the signature, the length field and the header bytes.
-                int Length = 8 + this.header.Length;
-                return Length;
+                return 8 + this.header.Length;
             }
         }
     }

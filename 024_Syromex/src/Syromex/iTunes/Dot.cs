@@ -894,7 +894,7 @@ namespace Syromex.iTunes
                 return false;
             }
             // Read after the base 8 bytes, so the data or children start at byte 20 of the record.
-            this.headerEx = reader.ReadBytes((int)(12));
+            this.headerEx = reader.ReadBytes(12);
             return true;
         }
 
@@ -980,7 +980,7 @@ namespace Syromex.iTunes
             // A size of 0, or a size equal to the header, leaves an empty array rather than null.
             if (this.Size > this.HeaderLength)
             {
-                this.data = reader.ReadBytes((int)(Size - HeaderLength));
+                this.data = reader.ReadBytes(Size - HeaderLength);
             }
             else
             {
@@ -1166,7 +1166,7 @@ namespace Syromex.iTunes
         {
             Util.WriteSignature(writer, this.signature);
             // The length is written back as 8 plus the header, the same sum that Parse took apart.
-            writer.Write((int)(8 + this.header.Length));
+            writer.Write(8 + this.header.Length);
             writer.Write(this.header);
             return true;
         }
@@ -1272,7 +1272,7 @@ namespace Syromex.iTunes
             Util.WriteSignature(writer, Signature);
             // The second field is the head plus header only, while the third, Size, also counts
             // every child.
-            writer.Write((int)(HEAD_LENGTH + this.header.Length));
+            writer.Write(HEAD_LENGTH + this.header.Length);
             writer.Write(Size);
             writer.Write(this.header);
             this.nodesCollection.Write(writer);

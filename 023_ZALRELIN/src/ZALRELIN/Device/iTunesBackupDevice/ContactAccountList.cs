@@ -61,7 +61,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
       // The version rises on every call, so each reload counts as a change even when the contents
       // stay the same.
       ++this.syncVersion;
-      return (IAsyncTask) new DummyAsyncTask(true, callback, userState);
+      return new DummyAsyncTask(true, callback, userState);
     }
 
     public IContactAccount Add()

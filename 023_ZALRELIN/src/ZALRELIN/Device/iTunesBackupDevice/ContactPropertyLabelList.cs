@@ -198,7 +198,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         #region IContactPropertyLabelList
         IContactPropertyLabel IContactPropertyLabelList.Add(int id, String labelName, String dispName, PropertyLabelType labelType, PropertyLabelKind kind)
         {
-            return (IContactPropertyLabel)this.Add(id, labelName, dispName, labelType, kind);
+            return this.Add(id, labelName, dispName, labelType, kind);
         }
 
         public ContactPropertyLabel Add(int id, String labelName, String dispName, PropertyLabelType labelType)

@@ -51,7 +51,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
         public PhotoDB5(string dbFilePath, Version version)
         {
             // Albums are read with AlbumCategory.Normal only.
-            photoDao = (IPhotoDao)new Photo5Dao(dbFilePath, version, AlbumCategory.Normal);
+            photoDao = new Photo5Dao(dbFilePath, version, AlbumCategory.Normal);
         }
 
         public void Dispose()
@@ -156,7 +156,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             }
             catch (ArgumentException ex)
             {
-                Loger.WriteLine(string.Format("Photo Format Not Support Orientation Property {0}", (object)ex.StackTrace), LogerLevel.Debug);
+                Loger.WriteLine(string.Format("Photo Format Not Support Orientation Property {0}", ex.StackTrace), LogerLevel.Debug);
             }
         }
 

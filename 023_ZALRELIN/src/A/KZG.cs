@@ -39,7 +39,7 @@ namespace A
 
 		private PYG calendarService;
 
-		private NVG voiceMemoService;
+		private ItunesBookmarks voiceMemoService;
 
 		System.Version CBI.VC
 		{
@@ -325,7 +325,7 @@ namespace A
 			{
 				if (this.voiceMemoService == null)
 				{
-					this.voiceMemoService = new NVG(this);
+					this.voiceMemoService = new ItunesBookmarks(this);
 				}
 				return this.voiceMemoService;
 			}

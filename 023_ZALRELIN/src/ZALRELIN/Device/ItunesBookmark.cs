@@ -11,9 +11,9 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A bookmark of a device backup.
     /// </summary>
-    class OVG : YRB<ZRB>, AWH, HHK, GXH, FXH, FWH, RBI, GHK, KXH
+    class ItunesBookmark : YRB<ZRB>, AWH, HHK, GXH, FXH, FWH, RBI, GHK, KXH
     {
-        NVG _ItunesBookmarks;
+        ItunesBookmarks _ItunesBookmarks;
 
         /// <summary>
         /// Contructor used for defining a bookmark of the backup's bookmarks
@@ -21,7 +21,7 @@ namespace ZALRELIN.Device
         /// <param name="parent">
         /// The bookmarks this item belongs to
         /// </param>
-        internal OVG(NVG parent, ZRB info)
+        internal ItunesBookmark(ItunesBookmarks parent, ZRB info)
             : base(info)
         {
             _ItunesBookmarks = parent;

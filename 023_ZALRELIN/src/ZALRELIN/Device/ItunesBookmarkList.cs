@@ -12,10 +12,10 @@ namespace ZALRELIN.Device
     /// <summary>
     ///  A list of bookmarks of a device backup
     /// </summary>
-    class PVG : DataItemList<OVG, AWH>, ZVH, EHK, CHK, VGK, BHK, HWH
+    class ItunesBookmarkList : DataItemList<ItunesBookmark, AWH>, ZVH, EHK, CHK, VGK, BHK, HWH
     {
 
-        NVG _Parent;
+        ItunesBookmarks _Parent;
         ZGK _State;
         
         /// <summary>
@@ -35,7 +35,7 @@ namespace ZALRELIN.Device
         /// A list of bookmarks of a device backup
         /// </summary>
         /// <param name="parent">The bookmarks owner</param>
-        internal PVG(NVG parent)
+        internal ItunesBookmarkList(ItunesBookmarks parent)
         {
             _Parent = parent;
         }
@@ -68,7 +68,7 @@ namespace ZALRELIN.Device
         /// <returns>The created bookmark</returns>
         public AWH I(string Url, string Title, int Index, BWH IsDirectory)
         {
-            OVG _result = new OVG(_Parent, Url, Title, Index, IsDirectory);
+            ItunesBookmark _result = new ItunesBookmark(_Parent, Url, Title, Index, IsDirectory);
             // Numbers start at 1 and increase per created bookmark. For example, the third
             // bookmark gets TB 3.
             _result.TB = _Version = _Version + 1;
@@ -84,7 +84,7 @@ namespace ZALRELIN.Device
         {
             foreach (AWH _item in (IEnumerable<AWH>)this)
             {
-                OVG _result = DEH.I(_item);
+                ItunesBookmark _result = DEH.I(_item);
                 if (_result.TB == index)
                 {
                     return _result;

@@ -8,16 +8,16 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A task that loads the bookmarks of a device backup from its bookmark database.
     /// </summary>
-    partial class QVG : ITK
+    partial class ItunesBookmarkLoadTask : ITK
     {
-        NVG _BkSrc;
+        ItunesBookmarks _BkSrc;
         string _BkFilePath;
         /// <summary>
         /// A task that loads the bookmarks of a device backup from its bookmark database.
         /// </summary>
         /// <param name="source">The bookmarks to fill</param>
         /// <param name="bkFilePath">Bookmark database file path</param>
-        public QVG(NVG source, string bkFilePath)
+        public ItunesBookmarkLoadTask(ItunesBookmarks source, string bkFilePath)
         {
             _BkSrc = source;
             _BkFilePath = bkFilePath;

@@ -10,13 +10,13 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Bookmarks of a device backup and their sync state
     /// </summary>
-    class NVG : YVH, DBI, CHK, VGK, BHK
+    class ItunesBookmarks : YVH, DBI, CHK, VGK, BHK
     {
 
         #region synchronization
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        PVG _Bookmarks;
+        ItunesBookmarkList _Bookmarks;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         KZG _Device;
@@ -28,16 +28,16 @@ namespace ZALRELIN.Device
         /// Constructor of the bookmarks of a device backup
         /// </summary>
         /// <param name="device">The device that owns the bookmarks.</param>
-        public NVG(KZG device)
+        public ItunesBookmarks(KZG device)
         {
             Device = device;
-            Bookmarks = new PVG(this);
+            Bookmarks = new ItunesBookmarkList(this);
         }
 
         /// <summary>
         ///  gets the DataItemList that contains each Bookmark
         /// </summary>
-        public PVG Bookmarks
+        public ItunesBookmarkList Bookmarks
         {
             get { return _Bookmarks; }
             private set { _Bookmarks = value; }
@@ -132,7 +132,7 @@ namespace ZALRELIN.Device
             Bookmarks.ListClear();
             // The database path may be string.Empty when the backup has no such file.
             string _s = Device.VC.WHB;
-            QVG _t = new QVG(this, _s);
+            ItunesBookmarkLoadTask _t = new ItunesBookmarkLoadTask(this, _s);
             _b = whenDone.UE(_t);
 
             // Changes are accepted whether or not the load succeeded.

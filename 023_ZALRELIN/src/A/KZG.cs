@@ -23,7 +23,7 @@ namespace A
 
 		private DWG notesService;
 
-		private RVG callLogService;
+		private ItunesEvents callLogService;
 
 		private IWG mediaService;
 
@@ -293,7 +293,7 @@ namespace A
 			{
 				if (this.callLogService == null)
 				{
-					this.callLogService = new RVG(this);
+					this.callLogService = new ItunesEvents(this);
 				}
 				return this.callLogService;
 			}

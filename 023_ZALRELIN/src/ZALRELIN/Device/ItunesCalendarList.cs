@@ -12,9 +12,9 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A DataItemList of the calendars of a device backup.
     /// </summary>
-    class UVG : DataItemList<SVG, NYH>, PYH, EHK, CHK, VGK, BHK, HWH
+    class ItunesCalendarList : DataItemList<ItunesEvent, NYH>, PYH, EHK, CHK, VGK, BHK, HWH
     {
-        RVG _Parent;
+        ItunesEvents _Parent;
         ZGK _State;
         /// <summary>
         /// Sets the sync state to None and empties this list.
@@ -29,7 +29,7 @@ namespace ZALRELIN.Device
         /// A DataItemList of the calendars of a device backup.
         /// </summary>
         /// <param name="parent">the calendars and events that own this list</param>
-        internal UVG(RVG parent)
+        internal ItunesCalendarList(ItunesEvents parent)
         {
             _Parent = parent;
         }
@@ -64,7 +64,7 @@ namespace ZALRELIN.Device
         /// </returns>
         public NYH I()
         {
-            SVG _result = new SVG(_Parent);
+            ItunesEvent _result = new ItunesEvent(_Parent);
             Add(_result);
             return _result;
         }
@@ -78,7 +78,7 @@ namespace ZALRELIN.Device
         {
             foreach (NYH item in (IEnumerable<NYH>)this)
             {
-                SVG result = FEH.I(item);
+                ItunesEvent result = FEH.I(item);
                 if (result.TB == index)
                 {
                     return result;

@@ -11,11 +11,11 @@ namespace ZALRELIN.Device
     /// <summary>
     /// An event of a device backup.
     /// </summary>
-    class SVG : GSB<ISB>, NYH, HHK, OYH, GXH, FXH, FWH, RBI, GHK
+    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, GXH, FXH, FWH, RBI, GHK
     {
-        RVG _ItunesEvents;
+        ItunesEvents _ItunesEvents;
 
-        public SVG(RVG parent)
+        public ItunesEvent(ItunesEvents parent)
         {
             _ItunesEvents = parent;
             // A new event gets a random id seeded from a new Guid. Ids are not guaranteed unique.
@@ -28,7 +28,7 @@ namespace ZALRELIN.Device
         /// The calendars and events this item belongs to
         /// </param>
         /// <param name="info"></param>
-        internal SVG(RVG parent, ISB info)
+        internal ItunesEvent(ItunesEvents parent, ISB info)
             : this(parent)
         {
             // Replaces the info object, so the random id set by the chained constructor is

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Events and calendars of a device backup and their sync state
     /// </summary>
-    class RVG : MYH, DBI, CHK, VGK, BHK
+    class ItunesEvents : MYH, DBI, CHK, VGK, BHK
     {
 
         #region synchronization
@@ -19,7 +19,7 @@ namespace ZALRELIN.Device
         VVG _Events;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        UVG _Calendars;
+        ItunesCalendarList _Calendars;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         KZG _Device;
@@ -31,10 +31,10 @@ namespace ZALRELIN.Device
         /// Constructor of the calendars and events of a device backup
         /// </summary>
         /// <param name="device">The device that owns the calendars and events.</param>
-        public RVG(KZG device)
+        public ItunesEvents(KZG device)
         {
             Device = device;
-            Calendars = new UVG(this);
+            Calendars = new ItunesCalendarList(this);
             Events = new VVG(this);
         }
 
@@ -49,7 +49,7 @@ namespace ZALRELIN.Device
         /// <summary>
         ///  gets the DataItemList that contains each Calendar
         /// </summary>
-        public UVG Calendars
+        public ItunesCalendarList Calendars
         {
             get { return _Calendars; }
             private set { _Calendars = value; }

@@ -27,9 +27,9 @@ namespace ZALRELIN.Device
         /// Holds only positive ids, without duplicates, as kept by ToggleDeviceState.
         /// </summary>
         private static List<long> s_filter = new List<long>();
-        private static Dictionary<MVG, bool> s_replaceTypeList;
+        private static Dictionary<CopyResultDetail, bool> s_replaceTypeList;
 
-        private static List<LVG> s_copyList;
+        private static List<CopyResult> s_copyList;
 
         private static KZG s_device = null;
         /// <summary>
@@ -83,9 +83,9 @@ namespace ZALRELIN.Device
         /// Synchronizes the local device unless it is synchronized or synchronizing already.
         /// </summary>
         /// <returns>The local device and the entries of <see cref="ITunesBackupDeviceList.CopyList">CopyList</see>.</returns>
-        public static KVG CopyDevice()
+        public static CopyDeviceResult CopyDevice()
         {
-            KVG _result;
+            CopyDeviceResult _result;
             // The local device is created once and kept for the lifetime of the process.
             if (s_device == null)
             {
@@ -105,20 +105,20 @@ namespace ZALRELIN.Device
             }
             // The copy list is copied to an array, so later changes to CopyList do not affect this
             // result.
-            _result = new KVG(s_device, CopyList.ToArray());
+            _result = new CopyDeviceResult(s_device, CopyList.ToArray());
 
             return _result;
         }
         /// <summary>
         /// The list of copy results returned by <see cref="ITunesBackupDeviceList.CopyDevice()">ITunesBackupDeviceList.CopyDevice()</see>.
         /// </summary>
-        public static List<LVG> CopyList
+        public static List<CopyResult> CopyList
         {
             get
             {
                 if (s_copyList == null)
                 {
-                    s_copyList = new List<LVG>();
+                    s_copyList = new List<CopyResult>();
                 }
                 return s_copyList;
             }
@@ -133,13 +133,13 @@ namespace ZALRELIN.Device
         /// <summary>
         /// Use this to get or set which entries are copied as a replacement.
         /// </summary>
-        public static Dictionary<MVG, bool> ReplaceTypeList
+        public static Dictionary<CopyResultDetail, bool> ReplaceTypeList
         {
             get
             {
                 if (s_replaceTypeList == null)
                 {
-                    s_replaceTypeList = new Dictionary<MVG, bool>();
+                    s_replaceTypeList = new Dictionary<CopyResultDetail, bool>();
                 }
                 return s_replaceTypeList;
             }
@@ -160,7 +160,7 @@ namespace ZALRELIN.Device
                 bool _result = s_filter.Remove(id);
             }
         }
-        public static void Set(Dictionary<MVG, bool> list)
+        public static void Set(Dictionary<CopyResultDetail, bool> list)
         {
             // Replaces the list reference. A null here is turned into a new empty dictionary on
             // the next ReplaceTypeList read.
@@ -172,17 +172,17 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Pairs the local device with a snapshot of the copy results.
     /// </summary>
-    public class KVG
+    public class CopyDeviceResult
     {
-        private LVG[] result = null;
+        private CopyResult[] result = null;
         private CBI device;
-        public KVG(CBI sourceDevice, LVG[] result)
+        public CopyDeviceResult(CBI sourceDevice, CopyResult[] result)
         {
             this.result = result;
             this.device = sourceDevice;
         }
 
-        public LVG[] CommandResults
+        public CopyResult[] CommandResults
         {
             get { return result; }
         }
@@ -193,11 +193,11 @@ namespace ZALRELIN.Device
         }
     }
 
-    public class LVG
+    public class CopyResult
     {
         long mFileID = 0;
         string mResult = string.Empty;
-        MVG[] mDetails = new MVG[0];
+        CopyResultDetail[] mDetails = new CopyResultDetail[0];
 
         /// <summary>
         /// A copy and/or delete result.
@@ -205,7 +205,7 @@ namespace ZALRELIN.Device
         /// <param name="fileID">file id</param>
         /// <param name="result">result text</param>
         /// <param name="details">details of the result</param>
-        public LVG(long fileID, string result, MVG[] details)
+        public CopyResult(long fileID, string result, CopyResultDetail[] details)
         {
             mFileID = fileID;
             mResult = result;
@@ -243,7 +243,7 @@ namespace ZALRELIN.Device
                 // Sum over all details. It is 0 when there are none, and a null details array
                 // throws.
                 long _result = 0;
-                foreach (MVG _d in mDetails)
+                foreach (CopyResultDetail _d in mDetails)
                 {
                     _result += _d.TotalBytes;
                 }
@@ -253,13 +253,13 @@ namespace ZALRELIN.Device
         /// <summary>
         /// Gets Details
         /// </summary>
-        public MVG[] Details
+        public CopyResultDetail[] Details
         {
             get { return mDetails; }
         }
     }
 
-    public class MVG
+    public class CopyResultDetail
     {
         int mFileType = 0;
         long mTotalBytes = 0;
@@ -268,7 +268,7 @@ namespace ZALRELIN.Device
         /// </summary>
         /// <param name="fileType"></param>
         /// <param name="totalBytes"></param>
-        public MVG(int fileType, long totalBytes)
+        public CopyResultDetail(int fileType, long totalBytes)
         {
             mFileType = fileType;
             mTotalBytes = totalBytes;

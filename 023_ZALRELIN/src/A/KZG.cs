@@ -49,7 +49,7 @@ namespace A
 			}
 		}
 
-		public IVG VC
+		public ItunesBackupFolder VC
 		{
 			get
 			{
@@ -367,7 +367,7 @@ namespace A
 		/// Access level is fixed at construction; services already created keep the access they
 		/// were made with.
 		/// </summary>
-		public KZG(IVG device, bool fullAccess = false)
+		public KZG(ItunesBackupFolder device, bool fullAccess = false)
 		{
 			this.connection = new HWG(this, device);
 			this.isFullAccess = fullAccess;

@@ -66,7 +66,7 @@ namespace ZALRELIN.Device
                 // Folders that do not load as backups are skipped silently.
                 foreach (string _d in _dir)
                 {
-                    IVG _backup = new IVG(_d);
+                    ItunesBackupFolder _backup = new ItunesBackupFolder(_d);
                     bool _load = _backup.Load();
                     if (_load)
                     {
@@ -89,7 +89,7 @@ namespace ZALRELIN.Device
             // The local device is created once and kept for the lifetime of the process.
             if (s_device == null)
             {
-                IVG _device = new IVG("[local]");
+                ItunesBackupFolder _device = new ItunesBackupFolder("[local]");
                 s_device = new KZG(_device, true);
             }
             // While a sync runs, this waits on the existing task. A finished successful sync is

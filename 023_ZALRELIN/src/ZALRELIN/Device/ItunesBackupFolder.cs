@@ -9,7 +9,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A device backup folder and the records that describe it.
     /// </summary>
-    public class IVG : FNK, XVH, LJL, OJL, JJL, KJL, MJL
+    public class ItunesBackupFolder : FNK, XVH, LJL, OJL, JJL, KJL, MJL
     {
         /// <summary>
         /// Taken from the manifest in Load and returned by QS.
@@ -28,7 +28,7 @@ namespace ZALRELIN.Device
         /// </summary>
         private DateTime _LastBackupDate = DateTime.Now;
 
-        public IVG(string folder)
+        public ItunesBackupFolder(string folder)
             : base(folder)
         {
         }

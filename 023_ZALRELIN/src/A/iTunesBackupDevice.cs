@@ -33,7 +33,7 @@ namespace A
         /// <summary>
         /// 【成员】Mediator的成员
         /// </summary>
-        private KZG mediator;
+        private BackupDeviceMediator mediator;
         /// <summary>
         /// Information item manager.
         /// </summary>
@@ -63,7 +63,7 @@ namespace A
         /// Both managers are created here and keep a reference back to this device, so they exist
         /// for the device's whole lifetime and are never null.
         /// </summary>
-        internal iTunesBackupDevice(KZG paramMediator)
+        internal iTunesBackupDevice(BackupDeviceMediator paramMediator)
         {
             this.mediator = paramMediator;
             this.m_quickInformationItemManager = new QInformationItemManager(this);
@@ -219,7 +219,7 @@ namespace A
             Monitor.Exit(this.m_syncLockObj);
         }
 
-        internal KZG Mediator
+        internal BackupDeviceMediator Mediator
         {
             get
             {

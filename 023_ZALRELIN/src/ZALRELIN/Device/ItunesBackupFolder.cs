@@ -15,7 +15,7 @@ namespace ZALRELIN.Device
         /// Taken from the manifest in Load and returned by QS.
         /// </summary>
         private bool _IsEncrypted;
-        private KZG _Device;
+        private BackupDeviceMediator _Device;
         private StatusRecord _Status;
         private MainFestRecord _Manifest;
         private bool _IsLoaded;
@@ -316,7 +316,7 @@ namespace ZALRELIN.Device
             {
                 if (_Device == null)
                 {
-                    _Device = new KZG(this, false);
+                    _Device = new BackupDeviceMediator(this, false);
                 }
                 return _Device;
             }

@@ -19,7 +19,7 @@ namespace ZALRELIN.Device
         ItunesBookmarkList _Bookmarks;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        KZG _Device;
+        BackupDeviceMediator _Device;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         ZGK _SyncState;
@@ -28,7 +28,7 @@ namespace ZALRELIN.Device
         /// Constructor of the bookmarks of a device backup
         /// </summary>
         /// <param name="device">The device that owns the bookmarks.</param>
-        public ItunesBookmarks(KZG device)
+        public ItunesBookmarks(BackupDeviceMediator device)
         {
             Device = device;
             Bookmarks = new ItunesBookmarkList(this);
@@ -56,7 +56,7 @@ namespace ZALRELIN.Device
         /// <summary>
         /// Gets the device that owns the bookmarks
         /// </summary>
-        public KZG Device
+        public BackupDeviceMediator Device
         {
             get
             {

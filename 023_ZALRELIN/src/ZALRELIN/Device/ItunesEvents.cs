@@ -22,7 +22,7 @@ namespace ZALRELIN.Device
         ItunesCalendarList _Calendars;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        KZG _Device;
+        BackupDeviceMediator _Device;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         ZGK _SyncState;
@@ -31,7 +31,7 @@ namespace ZALRELIN.Device
         /// Constructor of the calendars and events of a device backup
         /// </summary>
         /// <param name="device">The device that owns the calendars and events.</param>
-        public ItunesEvents(KZG device)
+        public ItunesEvents(BackupDeviceMediator device)
         {
             Device = device;
             Calendars = new ItunesCalendarList(this);
@@ -71,7 +71,7 @@ namespace ZALRELIN.Device
         /// <summary>
         /// Gets the device that owns the calendars and events
         /// </summary>
-        public KZG Device
+        public BackupDeviceMediator Device
         {
             get
             {

@@ -31,7 +31,7 @@ namespace ZALRELIN.Device
 
         private static List<CopyResult> s_copyList;
 
-        private static KZG s_device = null;
+        private static BackupDeviceMediator s_device = null;
         /// <summary>
         /// Reused by CopyDevice to wait on a sync that is already running instead of starting
         /// another.
@@ -90,7 +90,7 @@ namespace ZALRELIN.Device
             if (s_device == null)
             {
                 ItunesBackupFolder _device = new ItunesBackupFolder("[local]");
-                s_device = new KZG(_device, true);
+                s_device = new BackupDeviceMediator(_device, true);
             }
             // While a sync runs, this waits on the existing task. A finished successful sync is
             // not repeated, and any other state starts a new one.

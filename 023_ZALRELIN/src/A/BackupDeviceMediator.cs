@@ -11,7 +11,7 @@ namespace A
 	/// <summary>
 	/// A device over a backup, handing out its services and creating each on first use.
 	/// </summary>
-	internal class KZG : CBI, System.IDisposable
+	internal class BackupDeviceMediator : CBI, System.IDisposable
 	{
 		private HWG connection;
 
@@ -65,7 +65,7 @@ namespace A
 			}
 		}
 
-		~KZG()
+		~BackupDeviceMediator()
 		{
 			this.Dispose(false);
 		}
@@ -367,7 +367,7 @@ namespace A
 		/// Access level is fixed at construction; services already created keep the access they
 		/// were made with.
 		/// </summary>
-		public KZG(ItunesBackupFolder device, bool fullAccess = false)
+		public BackupDeviceMediator(ItunesBackupFolder device, bool fullAccess = false)
 		{
 			this.connection = new HWG(this, device);
 			this.isFullAccess = fullAccess;

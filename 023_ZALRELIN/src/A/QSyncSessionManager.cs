@@ -70,7 +70,7 @@ namespace A
             this.parentBackupDevice.EnterSyncLock();
             try
             {
-                using (JZG reader = new JZG(this.parentBackupDevice.Mediator.VC, this.parentBackupDevice.Mediator.VC.ZHB))
+                using (PhotoDatabaseReader reader = new PhotoDatabaseReader(this.parentBackupDevice.Mediator.VC, this.parentBackupDevice.Mediator.VC.ZHB))
                 {
                     IList<QInformationItem.QInformationInfo> itemInfos = reader.AB();
                     Dictionary<EYH, Guid> itemIds = new Dictionary<EYH, Guid>();

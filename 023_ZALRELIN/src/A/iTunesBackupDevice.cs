@@ -390,7 +390,7 @@ namespace A
                 this.EnterSyncLock();
                 try
                 {
-                    using (JZG reader = new JZG(this.mediator.VC, this.mediator.VC.ZHB))
+                    using (PhotoDatabaseReader reader = new PhotoDatabaseReader(this.mediator.VC, this.mediator.VC.ZHB))
                     {
                         IList<QInformationItem.QInformationInfo> itemInfos = reader.AB();
                         Dictionary<Guid, QInformationItem> loadedItems = new Dictionary<Guid, QInformationItem>();

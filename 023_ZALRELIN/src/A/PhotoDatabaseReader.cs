@@ -8,7 +8,7 @@ using System.Drawing;
 using System.IO;
 namespace A
 {
-	internal class JZG : XYG, IDisposable
+	internal class PhotoDatabaseReader : XYG, IDisposable
 	{
 		private enum AlbumKind
 		{
@@ -69,9 +69,9 @@ namespace A
 			public void CopyTo(KAH.JAH album)
 			{
 				album.I = id;
-				album.hu = JZG.ToGuid(uid);
+				album.hu = PhotoDatabaseReader.ToGuid(uid);
 				album.hv = title;
-				album.Z = JZG.ToGuid(keyphotouid);
+				album.Z = PhotoDatabaseReader.ToGuid(keyphotouid);
 				switch (kind)
 				{
 				case AlbumKind.CameraRoll:
@@ -107,9 +107,9 @@ namespace A
 			public void CopyTo(EAH.DAH album)
 			{
 				album.I = id;
-				album.hg = JZG.ToGuid(uid);
+				album.hg = PhotoDatabaseReader.ToGuid(uid);
 				album.hh = title;
-				album.AB = JZG.ToGuid(keyphotouid);
+				album.AB = PhotoDatabaseReader.ToGuid(keyphotouid);
 				switch (kind)
 				{
 				case AlbumKind.SmartAlbum:
@@ -180,7 +180,7 @@ namespace A
 			public void CopyTo(NAH.MAH item)
 			{
 				item.I = id;
-				item.ia = JZG.ToGuid(uid);
+				item.ia = PhotoDatabaseReader.ToGuid(uid);
 				item.ib = title;
 				item.Z = filename;
 				// Without a file name, the path and extension stay unset and the title is kept as
@@ -234,7 +234,7 @@ namespace A
 				// Each copy gets a fresh identifier, so copying the same row twice yields two
 				// items with different ids.
 				item.I = Guid.NewGuid();
-				item.Z = JZG.ToGuid(uid);
+				item.Z = PhotoDatabaseReader.ToGuid(uid);
 				switch (assetype)
 				{
 				case SavedAssetType.CameraRoll:
@@ -266,7 +266,7 @@ namespace A
 
 		private string databasePath;
 
-		private List<JZG.PrimaryKeyRow> primaryKeys;
+		private List<PhotoDatabaseReader.PrimaryKeyRow> primaryKeys;
 
 		private int baseEntity;
 
@@ -304,7 +304,7 @@ namespace A
 
 		private string allPhotosQuery;
 
-		public JZG(Version version, string path)
+		public PhotoDatabaseReader(Version version, string path)
 		{
 			this.version = version;
 			this.databasePath = path;
@@ -314,7 +314,7 @@ namespace A
 			this.database = new ZKK(path, SQLiteDateFormats.Ticks, System.DateTimeKind.Unspecified);
 		}
 
-		~JZG()
+		~PhotoDatabaseReader()
 		{
 			this.Dispose(false);
 		}
@@ -344,27 +344,27 @@ namespace A
 				if (this.primaryKeys == null)
 				{
 					this.primaryKeys = this.GetPrimaryKeys();
-					JZG.PrimaryKeyRow row = this.primaryKeys.Find(new System.Predicate<JZG.PrimaryKeyRow>(this.IsBaseEntity));
+					PhotoDatabaseReader.PrimaryKeyRow row = this.primaryKeys.Find(new System.Predicate<PhotoDatabaseReader.PrimaryKeyRow>(this.IsBaseEntity));
 					if (row != null)
 					{
 						this.baseEntity = row.super;
 					}
 					// When the album entity name is not found, the legacy name is tried, so either
 					// schema fills the album entity number.
-					row = this.primaryKeys.Find(new System.Predicate<JZG.PrimaryKeyRow>(this.IsAlbumEntity));
+					row = this.primaryKeys.Find(new System.Predicate<PhotoDatabaseReader.PrimaryKeyRow>(this.IsAlbumEntity));
 					if (row != null)
 					{
 						this.albumEntity = row.super;
 					}
 					else
 					{
-						row = this.primaryKeys.Find(new System.Predicate<JZG.PrimaryKeyRow>(this.IsLegacyAlbumEntity));
+						row = this.primaryKeys.Find(new System.Predicate<PhotoDatabaseReader.PrimaryKeyRow>(this.IsLegacyAlbumEntity));
 						if (row != null)
 						{
 							this.albumEntity = row.super;
 						}
 					}
-					row = this.primaryKeys.Find(new System.Predicate<JZG.PrimaryKeyRow>(this.IsAssetEntity));
+					row = this.primaryKeys.Find(new System.Predicate<PhotoDatabaseReader.PrimaryKeyRow>(this.IsAssetEntity));
 					if (row != null)
 					{
 						this.assetEntity = row.super;
@@ -373,22 +373,22 @@ namespace A
 			}
 		}
 
-		private bool IsBaseEntity(JZG.PrimaryKeyRow row)
+		private bool IsBaseEntity(PhotoDatabaseReader.PrimaryKeyRow row)
 		{
 			return string.Equals(row.name, TDH.I(9889), System.StringComparison.CurrentCultureIgnoreCase);
 		}
 
-		private bool IsAlbumEntity(JZG.PrimaryKeyRow row)
+		private bool IsAlbumEntity(PhotoDatabaseReader.PrimaryKeyRow row)
 		{
 			return string.Equals(row.name, TDH.I(9900), System.StringComparison.CurrentCultureIgnoreCase);
 		}
 
-		private bool IsLegacyAlbumEntity(JZG.PrimaryKeyRow row)
+		private bool IsLegacyAlbumEntity(PhotoDatabaseReader.PrimaryKeyRow row)
 		{
 			return string.Equals(row.name, TDH.I(9919), System.StringComparison.CurrentCultureIgnoreCase);
 		}
 
-		private bool IsAssetEntity(JZG.PrimaryKeyRow row)
+		private bool IsAssetEntity(PhotoDatabaseReader.PrimaryKeyRow row)
 		{
 			return string.Equals(row.name, TDH.I(9950), System.StringComparison.CurrentCultureIgnoreCase);
 		}
@@ -415,8 +415,8 @@ namespace A
 			List<KAH.JAH> list = new List<KAH.JAH>();
 			KAH.JAH cameraRoll = null;
 			KAH.JAH library = null;
-			IList<JZG.AlbumRow> rows = this.GetAlbums();
-			foreach (JZG.AlbumRow current in rows)
+			IList<PhotoDatabaseReader.AlbumRow> rows = this.GetAlbums();
+			foreach (PhotoDatabaseReader.AlbumRow current in rows)
 			{
 				KAH.JAH album = new KAH.JAH();
 				current.CopyTo(album);
@@ -467,8 +467,8 @@ namespace A
 		public IList<EAH.DAH> BB()
 		{
 			List<EAH.DAH> list = new List<EAH.DAH>();
-			IList<JZG.AlbumRow> rows = this.GetAlbums();
-			foreach (JZG.AlbumRow current in rows)
+			IList<PhotoDatabaseReader.AlbumRow> rows = this.GetAlbums();
+			foreach (PhotoDatabaseReader.AlbumRow current in rows)
 			{
 				EAH.DAH album = new EAH.DAH();
 				current.CopyTo(album);
@@ -483,8 +483,8 @@ namespace A
 		public IList<NAH.MAH> CB(KAH album)
 		{
 			List<NAH.MAH> list = new List<NAH.MAH>();
-			IList<JZG.AssetRow> rows = this.GetAssets(album);
-			foreach (JZG.AssetRow current in rows)
+			IList<PhotoDatabaseReader.AssetRow> rows = this.GetAssets(album);
+			foreach (PhotoDatabaseReader.AssetRow current in rows)
 			{
 				NAH.MAH item = new NAH.MAH();
 				current.CopyTo(item);
@@ -496,8 +496,8 @@ namespace A
 		public IList<HAH.GAH> CB(EAH album)
 		{
 			List<HAH.GAH> list = new List<HAH.GAH>();
-			IList<JZG.AssetRow> rows = this.GetAssets(album);
-			foreach (JZG.AssetRow current in rows)
+			IList<PhotoDatabaseReader.AssetRow> rows = this.GetAssets(album);
+			foreach (PhotoDatabaseReader.AssetRow current in rows)
 			{
 				HAH.GAH item = new HAH.GAH();
 				current.CopyTo(item);
@@ -519,7 +519,7 @@ namespace A
 			{
 				key = COK.Z(id);
 			}
-			IList<JZG.AssetRow> list = this.database.I<JZG.AssetRow>(TDH.I(10170), new SQLiteParameter[]
+			IList<PhotoDatabaseReader.AssetRow> list = this.database.I<PhotoDatabaseReader.AssetRow>(TDH.I(10170), new SQLiteParameter[]
 			{
 				new SQLiteParameter(TDH.I(11326), key)
 			});
@@ -533,26 +533,26 @@ namespace A
 			return null;
 		}
 
-		private IList<JZG.AlbumRow> GetAlbums()
+		private IList<PhotoDatabaseReader.AlbumRow> GetAlbums()
 		{
 			if (this.version.Major >= 8)
 			{
-				return this.database.I<JZG.AlbumRow>(TDH.I(11333), new SQLiteParameter[0]);
+				return this.database.I<PhotoDatabaseReader.AlbumRow>(TDH.I(11333), new SQLiteParameter[0]);
 			}
-			return this.database.I<JZG.AlbumRow>(TDH.I(11933), new SQLiteParameter[0]);
+			return this.database.I<PhotoDatabaseReader.AlbumRow>(TDH.I(11933), new SQLiteParameter[0]);
 		}
 
-		private IList<JZG.AssetRow> GetAssets(KAH album)
+		private IList<PhotoDatabaseReader.AssetRow> GetAssets(KAH album)
 		{
 			switch (album.Category)
 			{
 			case EYH.Category_Media:
-				return this.database.I<JZG.AssetRow>(TDH.I(12473), new SQLiteParameter[]
+				return this.database.I<PhotoDatabaseReader.AssetRow>(TDH.I(12473), new SQLiteParameter[]
 				{
 					new SQLiteParameter(TDH.I(13729), 256)
 				});
 			case EYH.Category_Playlist:
-				return this.database.I<JZG.AssetRow>(TDH.I(12473), new SQLiteParameter[]
+				return this.database.I<PhotoDatabaseReader.AssetRow>(TDH.I(12473), new SQLiteParameter[]
 				{
 					new SQLiteParameter(TDH.I(13729), DbType.AnsiString)
 				});
@@ -563,37 +563,37 @@ namespace A
 			}
 		}
 
-		private IList<JZG.AssetRow> GetAlbumAssets(int albumId)
+		private IList<PhotoDatabaseReader.AssetRow> GetAlbumAssets(int albumId)
 		{
 			this.EnsurePrimaryKeys();
 			// The album and asset entity numbers fill the Z_{0} and Z_{1} placeholders of the join
 			// table name and columns, so primary keys are loaded first.
-			return this.database.I<JZG.AssetRow>(string.Format(TDH.I(13760), this.albumEntity, this.assetEntity), new SQLiteParameter[]
+			return this.database.I<PhotoDatabaseReader.AssetRow>(string.Format(TDH.I(13760), this.albumEntity, this.assetEntity), new SQLiteParameter[]
 			{
 				new SQLiteParameter(TDH.I(11326), albumId)
 			});
 		}
 
-		private IList<JZG.AssetRow> GetAssets(EAH album)
+		private IList<PhotoDatabaseReader.AssetRow> GetAssets(EAH album)
 		{
 			return this.GetAlbumAssets(album.NHB);
 		}
 
-		private IList<JZG.AssetRow> GetAllPhotos()
+		private IList<PhotoDatabaseReader.AssetRow> GetAllPhotos()
 		{
 			this.EnsurePrimaryKeys();
 			if (this.version.Major >= 8)
 			{
 				// Both all-photos queries are formatted with the entity numbers, so the same
 				// primary key lookup is required before them.
-				return this.database.I<JZG.AssetRow>(string.Format(this.allPhotosQuery, this.albumEntity, this.assetEntity), new SQLiteParameter[0]);
+				return this.database.I<PhotoDatabaseReader.AssetRow>(string.Format(this.allPhotosQuery, this.albumEntity, this.assetEntity), new SQLiteParameter[0]);
 			}
-			return this.database.I<JZG.AssetRow>(string.Format(this.legacyAllPhotosQuery, this.albumEntity, this.assetEntity), new SQLiteParameter[0]);
+			return this.database.I<PhotoDatabaseReader.AssetRow>(string.Format(this.legacyAllPhotosQuery, this.albumEntity, this.assetEntity), new SQLiteParameter[0]);
 		}
 
-		private List<JZG.PrimaryKeyRow> GetPrimaryKeys()
+		private List<PhotoDatabaseReader.PrimaryKeyRow> GetPrimaryKeys()
 		{
-			return this.database.I<JZG.PrimaryKeyRow>(TDH.I(15122), new SQLiteParameter[0]);
+			return this.database.I<PhotoDatabaseReader.PrimaryKeyRow>(TDH.I(15122), new SQLiteParameter[0]);
 		}
 
 		/// <summary>

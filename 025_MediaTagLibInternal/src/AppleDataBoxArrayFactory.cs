@@ -1,13 +1,11 @@
-using @as = TagLib.Mpeg4;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class AppleDataBoxArrayFactory
 	{
-		internal static @as.AppleDataBox[] Create(int length)
+		internal static TagLib.Mpeg4.AppleDataBox[] Create(int length)
 		{
 			// Slots start as null.
-			return new @as.AppleDataBox[length];
+			return new TagLib.Mpeg4.AppleDataBox[length];
 		}
 	}
 }

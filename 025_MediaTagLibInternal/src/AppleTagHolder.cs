@@ -1,5 +1,3 @@
-using dn = TagLib.Mpeg4;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class AppleTagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.AppleTag Value;
+		internal static TagLib.Mpeg4.AppleTag Value;
 	}
 }

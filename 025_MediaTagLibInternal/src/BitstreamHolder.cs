@@ -1,5 +1,3 @@
-using dn = TagLib.Ogg;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class BitstreamHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.Bitstream Value;
+		internal static TagLib.Ogg.Bitstream Value;
 	}
 }

@@ -1,5 +1,3 @@
-using @as = TagLib.Flac;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class BlockTypeArrayFactory
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Slots start at the enum's zero value.
 		/// </summary>
-		internal static @as.BlockType[] Create(int length)
+		internal static TagLib.Flac.BlockType[] Create(int length)
 		{
-			return new @as.BlockType[length];
+			return new TagLib.Flac.BlockType[length];
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using @as = TagLib.Flac;
 
 namespace MediaTagLib.Internal
 {
@@ -9,7 +8,7 @@ namespace MediaTagLib.Internal
 		/// Array length is never negative, so the cast through uint keeps the value; a null array
 		/// throws NullReferenceException.
 		/// </summary>
-		internal static UIntPtr Of(@as.BlockType[] array)
+		internal static UIntPtr Of(TagLib.Flac.BlockType[] array)
 		{
 			return (UIntPtr)(uint)array.Length;
 		}

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dn = TagLib.Mpeg4;
 
 namespace MediaTagLib.Internal
 {
@@ -8,6 +7,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static list, null until assigned.
 		/// </summary>
-		internal static List<dn.BoxHeader> Value;
+		internal static List<TagLib.Mpeg4.BoxHeader> Value;
 	}
 }

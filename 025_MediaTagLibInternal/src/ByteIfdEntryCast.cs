@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class ByteIfdEntryCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the entry is not a ByteIFDEntry.
 		/// </summary>
-		internal static dn.IFD.Entries.ByteIFDEntry From(object value)
+		internal static TagLib.IFD.Entries.ByteIFDEntry From(object value)
 		{
-			return value as dn.IFD.Entries.ByteIFDEntry;
+			return value as TagLib.IFD.Entries.ByteIFDEntry;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class ByteVectorComparer
@@ -7,7 +5,7 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Uses the ByteVector ordering operator; with the operator semantics left to ByteVector.
 		/// </summary>
-		internal static bool IsGreaterOrEqual(dn.ByteVector left, dn.ByteVector right)
+		internal static bool IsGreaterOrEqual(TagLib.ByteVector left, TagLib.ByteVector right)
 		{
 			return left >= right;
 		}

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class ByteVectorIfdEntryCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the entry is not a ByteVectorIFDEntry.
 		/// </summary>
-		internal static dn.IFD.Entries.ByteVectorIFDEntry From(object value)
+		internal static TagLib.IFD.Entries.ByteVectorIFDEntry From(object value)
 		{
-			return value as dn.IFD.Entries.ByteVectorIFDEntry;
+			return value as TagLib.IFD.Entries.ByteVectorIFDEntry;
 		}
 	}
 }

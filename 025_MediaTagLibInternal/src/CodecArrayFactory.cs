@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class CodecArrayFactory
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Elements start as null; a negative length throws OverflowException.
 		/// </summary>
-		internal static dn.ICodec[] Create(int length)
+		internal static TagLib.ICodec[] Create(int length)
 		{
-			return new dn.ICodec[length];
+			return new TagLib.ICodec[length];
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.Riff;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class DivXTagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.DivXTag Value;
+		internal static TagLib.Riff.DivXTag Value;
 	}
 }

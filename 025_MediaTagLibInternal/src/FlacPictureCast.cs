@@ -1,5 +1,3 @@
-using dn = TagLib.Flac;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class FlacPictureCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not a FLAC Picture.
 		/// </summary>
-		internal static dn.Picture From(object value)
+		internal static TagLib.Flac.Picture From(object value)
 		{
-			return value as dn.Picture;
+			return value as TagLib.Flac.Picture;
 		}
 	}
 }

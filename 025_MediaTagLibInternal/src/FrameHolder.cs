@@ -1,5 +1,3 @@
-using dn = TagLib.Id3v2;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class FrameHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.Frame Value;
+		internal static TagLib.Id3v2.Frame Value;
 	}
 }

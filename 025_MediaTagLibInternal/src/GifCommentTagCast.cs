@@ -1,13 +1,11 @@
-using dn = TagLib.Gif;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class GifCommentTagCast
 	{
-		internal static dn.GifCommentTag From(object value)
+		internal static TagLib.Gif.GifCommentTag From(object value)
 		{
 			// Null when the object is not a GifCommentTag.
-			return value as dn.GifCommentTag;
+			return value as TagLib.Gif.GifCommentTag;
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using @as = TagLib.Gif;
 
 namespace MediaTagLib.Internal
 {
@@ -11,7 +10,7 @@ namespace MediaTagLib.Internal
 	{
 		internal static RuntimeTypeHandle Handle()
 		{
-			return typeof(@as.File).TypeHandle;
+			return typeof(TagLib.Gif.File).TypeHandle;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.Id3v2;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class Id3v2TagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.Tag Value;
+		internal static TagLib.Id3v2.Tag Value;
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.IFD;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IfdEntryHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.IFDEntry Value;
+		internal static TagLib.IFD.IFDEntry Value;
 	}
 }

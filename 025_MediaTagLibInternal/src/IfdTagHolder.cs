@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IfdTagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.IFD.IFDTag Value;
+		internal static TagLib.IFD.IFDTag Value;
 	}
 }

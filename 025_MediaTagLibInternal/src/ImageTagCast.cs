@@ -1,13 +1,11 @@
-using dn = TagLib.Image;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class ImageTagCast
 	{
-		internal static dn.ImageTag From(object value)
+		internal static TagLib.Image.ImageTag From(object value)
 		{
 			// Null when the object is not an ImageTag.
-			return value as dn.ImageTag;
+			return value as TagLib.Image.ImageTag;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.Image;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class ImageTagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.ImageTag Value;
+		internal static TagLib.Image.ImageTag Value;
 	}
 }

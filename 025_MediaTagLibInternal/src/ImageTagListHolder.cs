@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dn = TagLib.Image;
 
 namespace MediaTagLib.Internal
 {
@@ -8,6 +7,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static list, null until assigned.
 		/// </summary>
-		internal static List<dn.ImageTag> Value;
+		internal static List<TagLib.Image.ImageTag> Value;
 	}
 }

@@ -1,13 +1,11 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IsoAudioSampleEntryCast
 	{
-		internal static dn.Mpeg4.IsoAudioSampleEntry From(object value)
+		internal static TagLib.Mpeg4.IsoAudioSampleEntry From(object value)
 		{
 			// Null when the object is not an IsoAudioSampleEntry.
-			return value as dn.Mpeg4.IsoAudioSampleEntry;
+			return value as TagLib.Mpeg4.IsoAudioSampleEntry;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	/// <summary>
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 	/// </summary>
 	internal sealed class IsoHandlerBoxCast
 	{
-		internal static dn.Mpeg4.IsoHandlerBox From(object value)
+		internal static TagLib.Mpeg4.IsoHandlerBox From(object value)
 		{
-			return value as dn.Mpeg4.IsoHandlerBox;
+			return value as TagLib.Mpeg4.IsoHandlerBox;
 		}
 	}
 }

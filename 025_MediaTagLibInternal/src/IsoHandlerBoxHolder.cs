@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IsoHandlerBoxHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.Mpeg4.IsoHandlerBox Value;
+		internal static TagLib.Mpeg4.IsoHandlerBox Value;
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IsoMovieHeaderBoxCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Returns null when the object is not an IsoMovieHeaderBox.
 		/// </summary>
-		internal static dn.Mpeg4.IsoMovieHeaderBox From(object value)
+		internal static TagLib.Mpeg4.IsoMovieHeaderBox From(object value)
 		{
-			return value as dn.Mpeg4.IsoMovieHeaderBox;
+			return value as TagLib.Mpeg4.IsoMovieHeaderBox;
 		}
 	}
 }

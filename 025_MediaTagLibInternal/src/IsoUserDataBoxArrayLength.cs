@@ -1,11 +1,10 @@
 using System;
-using dn = TagLib.Mpeg4;
 
 namespace MediaTagLib.Internal
 {
 	internal sealed class IsoUserDataBoxArrayLength
 	{
-		internal static UIntPtr Of(dn.IsoUserDataBox[] array)
+		internal static UIntPtr Of(TagLib.Mpeg4.IsoUserDataBox[] array)
 		{
 			// Length as an unsigned native integer.
 			return (UIntPtr)(uint)array.Length;

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IsoUserDataBoxCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not an IsoUserDataBox.
 		/// </summary>
-		internal static dn.Mpeg4.IsoUserDataBox From(object value)
+		internal static TagLib.Mpeg4.IsoUserDataBox From(object value)
 		{
-			return value as dn.Mpeg4.IsoUserDataBox;
+			return value as TagLib.Mpeg4.IsoUserDataBox;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class IsoVisualSampleEntryCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not an IsoVisualSampleEntry.
 		/// </summary>
-		internal static dn.Mpeg4.IsoVisualSampleEntry From(object value)
+		internal static TagLib.Mpeg4.IsoVisualSampleEntry From(object value)
 		{
-			return value as dn.Mpeg4.IsoVisualSampleEntry;
+			return value as TagLib.Mpeg4.IsoVisualSampleEntry;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class JpegCommentTagCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not a JpegCommentTag.
 		/// </summary>
-		internal static dn.Jpeg.JpegCommentTag From(object value)
+		internal static TagLib.Jpeg.JpegCommentTag From(object value)
 		{
-			return value as dn.Jpeg.JpegCommentTag;
+			return value as TagLib.Jpeg.JpegCommentTag;
 		}
 	}
 }

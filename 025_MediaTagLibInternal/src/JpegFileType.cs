@@ -1,5 +1,4 @@
 using System;
-using @as = TagLib.Jpeg;
 
 namespace MediaTagLib.Internal
 {
@@ -10,7 +9,7 @@ namespace MediaTagLib.Internal
 		/// </summary>
 		internal static RuntimeTypeHandle Handle()
 		{
-			return typeof(@as.File).TypeHandle;
+			return typeof(TagLib.Jpeg.File).TypeHandle;
 		}
 	}
 }

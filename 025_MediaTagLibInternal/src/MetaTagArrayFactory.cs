@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class MetaTagArrayFactory
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Each slot starts as null until the caller fills it.
 		/// </summary>
-		internal static dn.Tag[] Create(int length)
+		internal static TagLib.Tag[] Create(int length)
 		{
-			return new dn.Tag[length];
+			return new TagLib.Tag[length];
 		}
 	}
 }

@@ -1,11 +1,10 @@
 using System;
-using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {
 	internal sealed class MetaTagArrayLength
 	{
-		internal static UIntPtr Of(dn.Tag[] array)
+		internal static UIntPtr Of(TagLib.Tag[] array)
 		{
 			// Length as an unsigned native integer.
 			return (UIntPtr)(uint)array.Length;

@@ -1,5 +1,3 @@
-using dn = TagLib.Riff;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class MovieIdTagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.MovieIdTag Value;
+		internal static TagLib.Riff.MovieIdTag Value;
 	}
 }

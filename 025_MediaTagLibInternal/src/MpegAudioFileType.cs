@@ -1,5 +1,4 @@
 using System;
-using @as = TagLib.Mpeg;
 
 namespace MediaTagLib.Internal
 {
@@ -10,7 +9,7 @@ namespace MediaTagLib.Internal
 		/// </summary>
 		internal static RuntimeTypeHandle Handle()
 		{
-			return typeof(@as.AudioFile).TypeHandle;
+			return typeof(TagLib.Mpeg.AudioFile).TypeHandle;
 		}
 	}
 }

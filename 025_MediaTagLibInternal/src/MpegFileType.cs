@@ -1,5 +1,4 @@
 using System;
-using @as = TagLib.Mpeg;
 
 namespace MediaTagLib.Internal
 {
@@ -8,7 +7,7 @@ namespace MediaTagLib.Internal
 		internal static RuntimeTypeHandle Handle()
 		{
 			// Gives the runtime handle of the MPEG File type.
-			return typeof(@as.File).TypeHandle;
+			return typeof(TagLib.Mpeg.File).TypeHandle;
 		}
 	}
 }

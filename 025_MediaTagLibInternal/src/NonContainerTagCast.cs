@@ -1,5 +1,3 @@
-using dn = TagLib.NonContainer;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class NonContainerTagCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not a non-container Tag.
 		/// </summary>
-		internal static dn.Tag From(object value)
+		internal static TagLib.NonContainer.Tag From(object value)
 		{
-			return value as dn.Tag;
+			return value as TagLib.NonContainer.Tag;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.Ogg;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class OggCodecHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.Codec Value;
+		internal static TagLib.Ogg.Codec Value;
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class PictureArrayFactory
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Slots start as null.
 		/// </summary>
-		internal static dn.Picture[] Create(int length)
+		internal static TagLib.Picture[] Create(int length)
 		{
-			return new dn.Picture[length];
+			return new TagLib.Picture[length];
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {
@@ -8,7 +7,7 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Length as an unsigned native integer; an empty array gives 0.
 		/// </summary>
-		internal static UIntPtr Of(dn.IPicture[] array)
+		internal static UIntPtr Of(TagLib.IPicture[] array)
 		{
 			return (UIntPtr)(uint)array.Length;
 		}

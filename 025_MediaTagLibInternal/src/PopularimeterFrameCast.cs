@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	/// <summary>
@@ -8,9 +6,9 @@ namespace MediaTagLib.Internal
 	/// </summary>
 	internal sealed class PopularimeterFrameCast
 	{
-		internal static dn.Id3v2.PopularimeterFrame From(object value)
+		internal static TagLib.Id3v2.PopularimeterFrame From(object value)
 		{
-			return value as dn.Id3v2.PopularimeterFrame;
+			return value as TagLib.Id3v2.PopularimeterFrame;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class PrivateFrameCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null is returned for anything that is not a PrivateFrame.
 		/// </summary>
-		internal static dn.Id3v2.PrivateFrame From(object value)
+		internal static TagLib.Id3v2.PrivateFrame From(object value)
 		{
-			return value as dn.Id3v2.PrivateFrame;
+			return value as TagLib.Id3v2.PrivateFrame;
 		}
 	}
 }

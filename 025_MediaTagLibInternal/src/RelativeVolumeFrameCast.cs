@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class RelativeVolumeFrameCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not a RelativeVolumeFrame.
 		/// </summary>
-		internal static dn.Id3v2.RelativeVolumeFrame From(object value)
+		internal static TagLib.Id3v2.RelativeVolumeFrame From(object value)
 		{
-			return value as dn.Id3v2.RelativeVolumeFrame;
+			return value as TagLib.Id3v2.RelativeVolumeFrame;
 		}
 	}
 }

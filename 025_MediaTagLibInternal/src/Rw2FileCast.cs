@@ -1,13 +1,11 @@
-using dn = TagLib.Tiff.Rw2;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class Rw2FileCast
 	{
-		internal static dn.File From(object value)
+		internal static TagLib.Tiff.Rw2.File From(object value)
 		{
 			// Null when the object is not an Rw2 File.
-			return value as dn.File;
+			return value as TagLib.Tiff.Rw2.File;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.Tiff.Rw2;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class Rw2IfdTagCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not an Rw2 IFDTag.
 		/// </summary>
-		internal static dn.IFDTag From(object value)
+		internal static TagLib.Tiff.Rw2.IFDTag From(object value)
 		{
-			return value as dn.IFDTag;
+			return value as TagLib.Tiff.Rw2.IFDTag;
 		}
 	}
 }

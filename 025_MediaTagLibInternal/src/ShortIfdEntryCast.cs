@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class ShortIfdEntryCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Returns null for any entry that is not a ShortIFDEntry.
 		/// </summary>
-		internal static dn.IFD.Entries.ShortIFDEntry From(object value)
+		internal static TagLib.IFD.Entries.ShortIFDEntry From(object value)
 		{
-			return value as dn.IFD.Entries.ShortIFDEntry;
+			return value as TagLib.IFD.Entries.ShortIFDEntry;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class StringIfdEntryCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the entry is not a StringIFDEntry.
 		/// </summary>
-		internal static dn.IFD.Entries.StringIFDEntry From(object value)
+		internal static TagLib.IFD.Entries.StringIFDEntry From(object value)
 		{
-			return value as dn.IFD.Entries.StringIFDEntry;
+			return value as TagLib.IFD.Entries.StringIFDEntry;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class SubIfdArrayEntryCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the entry is not a SubIFDArrayEntry.
 		/// </summary>
-		internal static dn.IFD.Entries.SubIFDArrayEntry From(object value)
+		internal static TagLib.IFD.Entries.SubIFDArrayEntry From(object value)
 		{
-			return value as dn.IFD.Entries.SubIFDArrayEntry;
+			return value as TagLib.IFD.Entries.SubIFDArrayEntry;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class SynchedTextArrayCast
@@ -8,9 +6,9 @@ namespace MediaTagLib.Internal
 		/// Unlike the "as" casts here, a direct cast throws InvalidCastException on a wrong type;
 		/// null passes through as null.
 		/// </summary>
-		internal static dn.Id3v2.SynchedText[] From(object value)
+		internal static TagLib.Id3v2.SynchedText[] From(object value)
 		{
-			return (dn.Id3v2.SynchedText[])value;
+			return (TagLib.Id3v2.SynchedText[])value;
 		}
 	}
 }

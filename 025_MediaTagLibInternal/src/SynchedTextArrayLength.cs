@@ -1,11 +1,10 @@
 using System;
-using dn = TagLib;
 
 namespace MediaTagLib.Internal
 {
 	internal sealed class SynchedTextArrayLength
 	{
-		internal static UIntPtr Of(dn.Id3v2.SynchedText[] array)
+		internal static UIntPtr Of(TagLib.Id3v2.SynchedText[] array)
 		{
 			// Length as an unsigned native integer.
 			return (UIntPtr)(uint)array.Length;

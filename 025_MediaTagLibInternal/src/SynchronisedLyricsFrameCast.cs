@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class SynchronisedLyricsFrameCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not a SynchronisedLyricsFrame.
 		/// </summary>
-		internal static dn.Id3v2.SynchronisedLyricsFrame From(object value)
+		internal static TagLib.Id3v2.SynchronisedLyricsFrame From(object value)
 		{
-			return value as dn.Id3v2.SynchronisedLyricsFrame;
+			return value as TagLib.Id3v2.SynchronisedLyricsFrame;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class TermsOfUseFrameHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot; one value for the whole AppDomain, null until assigned.
 		/// </summary>
-		internal static dn.Id3v2.TermsOfUseFrame Value;
+		internal static TagLib.Id3v2.TermsOfUseFrame Value;
 	}
 }

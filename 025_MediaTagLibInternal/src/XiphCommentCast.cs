@@ -1,5 +1,3 @@
-using dn = TagLib.Ogg;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class XiphCommentCast
@@ -7,9 +5,9 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Null when the object is not a XiphComment.
 		/// </summary>
-		internal static dn.XiphComment From(object value)
+		internal static TagLib.Ogg.XiphComment From(object value)
 		{
-			return value as dn.XiphComment;
+			return value as TagLib.Ogg.XiphComment;
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dn = TagLib.Xmp;
 
 namespace MediaTagLib.Internal
 {
@@ -8,6 +7,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static map, null until assigned.
 		/// </summary>
-		internal static Dictionary<string, dn.XmpNode> Value;
+		internal static Dictionary<string, TagLib.Xmp.XmpNode> Value;
 	}
 }

@@ -1,5 +1,3 @@
-using dn = TagLib.Xmp;
-
 namespace MediaTagLib.Internal
 {
 	internal sealed class XmpTagHolder
@@ -7,6 +5,6 @@ namespace MediaTagLib.Internal
 		/// <summary>
 		/// Shared static slot, null until assigned.
 		/// </summary>
-		internal static dn.XmpTag Value;
+		internal static TagLib.Xmp.XmpTag Value;
 	}
 }

@@ -182,19 +182,19 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 char c = productType[i];
                 if (Char.IsNumber(c))
                 {
-                    string str1 = productType.Substring(0, i);
-                    string str2 = string.Empty;
+                    string family = productType.Substring(0, i);
+                    string variant = string.Empty;
                     string[] arr = productType.Substring(i).Split(new char[] { ',' });
                     int nStep1 = 0;
                     int nStep2 = 0;
                     string format = "{0} {1}";
-                    // With fewer than two comma-separated parts, str2 stays empty and the result
+                    // With fewer than two comma-separated parts, variant stays empty and the result
                     // is just the prefix followed by a space.
                     if (arr.Length >= 2)
                     {
                         Int32.TryParse(arr[0], out nStep1);
                         Int32.TryParse(arr[1], out nStep2);
-                        switch (str1)
+                        switch (family)
                         {
                             case "iPhone":
                                 {
@@ -204,28 +204,28 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                             switch (nStep2)
                                             {
                                                 case 1:
-                                                    str2 = "1G";
+                                                    variant = "1G";
                                                     break;
                                                 case 2:
-                                                    str2 = "3G";
+                                                    variant = "3G";
                                                     break;
                                             }
                                             break;
                                         case 2:
-                                            str2 = "3GS";
+                                            variant = "3GS";
                                             break;
                                         case 3:
                                             switch (nStep2)
                                             {
                                                 case 1:
                                                 default:
-                                                    str2 = "4";
+                                                    variant = "4";
                                                     break;
                                                 case 2:
-                                                    str2 = "4 Verizon";
+                                                    variant = "4 Verizon";
                                                     break;
                                                 case 3:
-                                                    str2 = "4 CDMA";
+                                                    variant = "4 CDMA";
                                                     break;
                                             }
                                             simpleModel = "4";
@@ -235,7 +235,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                             {
                                                 case 1:
                                                 default:
-                                                    str2 = "4s";
+                                                    variant = "4s";
                                                     break;
                                             }
                                             break;
@@ -244,14 +244,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                             {
                                                 case 2:
                                                 default:
-                                                    str2 = "5";
+                                                    variant = "5";
                                                     break;
                                                 case 3:
-                                                    str2 = "5c (GSM)";
+                                                    variant = "5c (GSM)";
                                                     simpleModel = "5c";
                                                     break;
                                                 case 4:
-                                                    str2 = "5c";
+                                                    variant = "5c";
                                                     break;
                                             }
                                             break;
@@ -259,48 +259,48 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                             switch (nStep2)
                                             {
                                                 case 1:
-                                                    str2 = "5s (GSM)";
+                                                    variant = "5s (GSM)";
                                                     simpleModel = "5s";
                                                     break;
                                                 case 2:
                                                 default:
-                                                    str2 = "5s";
+                                                    variant = "5s";
                                                     break;
                                             }
                                             break;
                                         default:
-                                            str2 = string.Format("{0}", nStep1);
+                                            variant = string.Format("{0}", nStep1);
                                             break;
                                     }
                                     break;
                                 }
 
                             case "iPod":
-                                str2 = string.Format("Touch {0}G", nStep1);
+                                variant = string.Format("Touch {0}G", nStep1);
                                 break;
                             case "iPad":
                                 switch (nStep1)
                                 {
                                     case 1:
-                                        str2 = string.Empty;
+                                        variant = string.Empty;
                                         break;
                                     case 2:
                                         switch (nStep2)
                                         {
                                             case 1:
-                                                str2 = "2 (WiFi)";
+                                                variant = "2 (WiFi)";
                                                 simpleModel = "2";
                                                 break;
                                             case 2:
-                                                str2 = "2 (GSM)";
+                                                variant = "2 (GSM)";
                                                 simpleModel = "2";
                                                 break;
                                             case 3:
-                                                str2 = "2 (CDMA)";
+                                                variant = "2 (CDMA)";
                                                 simpleModel = "2";
                                                 break;
                                             case 5:
-                                                str2 = "Mini";
+                                                variant = "Mini";
                                                 break;
                                         }
                                         break;
@@ -308,11 +308,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                         switch (nStep2)
                                         {
                                             case 4:
-                                                str2 = "4";
+                                                variant = "4";
                                                 break;
                                             default:
                                                 format = "{1} {0}";
-                                                str2 = "New";
+                                                variant = "New";
                                                 break;
                                         }
                                         break;
@@ -322,17 +322,17 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                             case 1:
                                             default:
                                                 format = "{0} {1}";
-                                                str2 = "Air";
+                                                variant = "Air";
                                                 break;
                                             case 4:
                                                 format = "{0} {1}";
-                                                str2 = "Mini2";
+                                                variant = "Mini2";
                                                 simpleModel = "Mini2";
                                                 break;
                                         }
                                         break;
                                     default:
-                                        str2 = string.Format("{0}", nStep1);
+                                        variant = string.Format("{0}", nStep1);
                                         break;
                                 }
                                 break;
@@ -342,13 +342,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     // equals the full model.
                     if (string.IsNullOrEmpty(simpleModel))
                     {
-                        simpleModel = string.Format(format, str1, str2);
+                        simpleModel = string.Format(format, family, variant);
                     }
                     else
                     {
-                        simpleModel = string.Format(format, str1, simpleModel);
+                        simpleModel = string.Format(format, family, simpleModel);
                     }
-                    return string.Format(format, str1, str2);
+                    return string.Format(format, family, variant);
 
                 }
             }

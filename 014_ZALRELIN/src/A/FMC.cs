@@ -9,7 +9,7 @@ namespace A
     /// Call-log decoder for one tagged record layout, read as field entries of size (2 bytes),
     /// field id (1 byte) and data.
     /// </summary>
-    internal class FMC< T0 > : EMC< T0 > where T0 : class
+    internal class FMC< T0 > : BaseLoadBlock< T0 > where T0 : class
     {
         #region Private Variable
         private HMC record;
@@ -23,11 +23,11 @@ namespace A
         #endregion
 
         #region Class Methods
-        public override int DB( byte[] data, int offset )
+        public override int ParseBlock( byte[] data, int offset )
         {
             try
             {
-                offset = base.DB( data, offset );
+                offset = base.ParseBlock( data, offset );
                 short size = 0;
                 // read starts at 7 and grows by 3 plus size per field; the loop stops once it
                 // reaches the header length.
@@ -120,7 +120,7 @@ namespace A
         }
         #endregion
 
-        internal override T0 EB
+        internal override T0 Data
         {
             get
             {

@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Call-log decoder for the other layout; same entry framing as FMC but different field ids.
     /// </summary>
-    internal class GMC<T0> : EMC<T0> where T0 : class
+    internal class GMC<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
         private HMC record;
@@ -22,11 +22,11 @@ namespace A
         #endregion
 
         #region Class Methods
-        public override int DB( byte[] data, int offset )
+        public override int ParseBlock( byte[] data, int offset )
         {
             try
             {
-                offset = base.DB( data, offset );
+                offset = base.ParseBlock( data, offset );
                 short size = 0;
                 int read = 7;
                 string number = string.Empty;
@@ -112,7 +112,7 @@ namespace A
         }
         #endregion
 
-        internal override T0 EB
+        internal override T0 Data
         {
             get
             {

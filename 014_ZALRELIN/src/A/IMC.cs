@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Contact decoder; allocates property holders for every contact field up front.
     /// </summary>
-    internal class IMC<T0> : EMC<T0> where T0 : class
+    internal class IMC<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private variable
         private List<ContactRecord.AddressPropertyRecord> addresses;
@@ -71,7 +71,7 @@ namespace A
         /// <summary>
         /// Returns the JMC wrapper, or null when it is unset or T0 does not match.
         /// </summary>
-        internal override T0 EB
+        internal override T0 Data
         {
             get
             {

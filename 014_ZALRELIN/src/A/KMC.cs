@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// SMS decoder: fixed bytes at fixed offsets from the body start, then size/field/data entries.
     /// </summary>
-    internal class KMC<T0> : EMC<T0> where T0 : class
+    internal class KMC<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
         private LMC message;
@@ -22,11 +22,11 @@ namespace A
         #endregion
 
         #region Class Methods
-        public override int DB( byte[] data, int offset )
+        public override int ParseBlock( byte[] data, int offset )
         {
             try
             {
-                offset = base.DB( data, offset );
+                offset = base.ParseBlock( data, offset );
                 // The check covers 16 bytes, but the reads below go up to start+32 and start+24;
                 // shorter data throws and is caught.
                 if ( this.Length > 0 &&  offset + 16 <= data.Length )
@@ -172,7 +172,7 @@ namespace A
         }
         #endregion
 
-        internal override T0 EB
+        internal override T0 Data
         {
             get
             {

@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Embedded-file decoder; writes the file body to a new unique temporary folder.
     /// </summary>
-    internal class MMC<T0> : EMC<T0> where T0 : class
+    internal class MMC<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
         private NMC file;
@@ -24,11 +24,11 @@ namespace A
         #endregion
 
         #region Class Methods
-        public override int DB( byte[] data, int offset )
+        public override int ParseBlock( byte[] data, int offset )
         {
             try
             {
-                offset = base.DB( data, offset );
+                offset = base.ParseBlock( data, offset );
                 int read = 7;
 	            int size;
                 long fileSize = 0;
@@ -118,7 +118,7 @@ namespace A
         }
         #endregion
 
-        internal override T0 EB
+        internal override T0 Data
         {
             get
             {

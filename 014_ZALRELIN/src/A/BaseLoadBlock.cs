@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// Common record header reader; subclasses read their fields after it.
     /// </summary>
-    internal class EMC< T0 >
+    internal class BaseLoadBlock< T0 >
     {
         private short marker;
         private int length;
@@ -14,7 +14,7 @@ namespace A
         private int id;
         private string tag;
 
-        public EMC( string tag )
+        public BaseLoadBlock( string tag )
         {
             this.tag = tag;
         }
@@ -67,7 +67,7 @@ namespace A
         /// negative, then length (4), kind (1), version (2) and id (4). That is 13 bytes, or 19
         /// with a negative marker.
         /// </summary>
-        public virtual int DB( byte[] data, int offset )
+        public virtual int ParseBlock( byte[] data, int offset )
         {
             this.marker = BitConverter.ToInt16( data, offset );
             offset += 2;
@@ -89,7 +89,7 @@ namespace A
         /// <summary>
         /// No payload by default; decoders override this.
         /// </summary>
-        internal virtual T0 EB
+        internal virtual T0 Data
         {
             get { return default(T0); }
         }

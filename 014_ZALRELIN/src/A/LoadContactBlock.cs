@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Contact decoder; allocates property holders for every contact field up front.
     /// </summary>
-    internal class IMC<T0> : BaseLoadBlock<T0> where T0 : class
+    internal class LoadContactBlock<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private variable
         private List<ContactRecord.AddressPropertyRecord> addresses;
@@ -33,14 +33,14 @@ namespace A
         private ContactRecord.NormalPropertyRecord webPage;
         private ContactRecord.DatePropertyRecord birthday;
         private ContactRecord.DatePropertyRecord anniversary;
-        private JMC contact;
+        private InnerContactRecord contact;
         #endregion 
 
         #region Constructors
         /// <summary>
         /// Each holder is created up front so field handlers can write into it without null checks.
         /// </summary>
-        public IMC( String tag ) : base( tag )
+        public LoadContactBlock( String tag ) : base( tag )
         {
             this.addresses = new List<ContactRecord.AddressPropertyRecord>();
             this.phoneNumbers = new List<ContactRecord.NormalPropertyRecord>();
@@ -69,7 +69,7 @@ namespace A
         #endregion
 
         /// <summary>
-        /// Returns the JMC wrapper, or null when it is unset or T0 does not match.
+        /// Returns the InnerContactRecord wrapper, or null when it is unset or T0 does not match.
         /// </summary>
         internal override T0 Data
         {

@@ -6,19 +6,19 @@ namespace A
     /// <summary>
     /// Contact wrapper that creates its record and group list on first use.
     /// </summary>
-    internal class JMC
+    internal class InnerContactRecord
     {
         private ContactRecord contact;
         private List<ContactGroupRecord> groups;
 
         #region Constructors
-        public JMC()
+        public InnerContactRecord()
         {
         }
         #endregion
 
         #region Properties
-        public ContactRecord I
+        public ContactRecord Record
         {
             get
             {

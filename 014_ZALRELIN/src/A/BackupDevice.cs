@@ -972,11 +972,11 @@ namespace A
 			// The state is set to loading while records are read. On every normal return it is set
 			// back to loaded.
 			base.I = ZGK.B;
-			NMC[] records = this.PS.RC.PHB<NMC>();
-			Dictionary<string, List<NMC>> directories = new Dictionary<string, List<NMC>>();
+			FileRecord[] records = this.PS.RC.PHB<FileRecord>();
+			Dictionary<string, List<FileRecord>> directories = new Dictionary<string, List<FileRecord>>();
 			if (records != null)
 			{
-				foreach(NMC record in records)
+				foreach(FileRecord record in records)
 				{
 					string extension;
 					string extensionName;
@@ -998,7 +998,7 @@ namespace A
 						string directory = Path.GetDirectoryName(record.Path);
 						if (!directories.ContainsKey(directory))
 						{
-							directories.Add(directory, new List<NMC>() { record });
+							directories.Add(directory, new List<FileRecord>() { record });
 						}
 						else
 						{
@@ -1013,7 +1013,7 @@ namespace A
 					// Ids run from 1 across all albums in dictionary order, so they are unique
 					// only within one load.
 					int photoId = 0;
-					foreach (KeyValuePair<string, List<NMC>> entry in directories)
+					foreach (KeyValuePair<string, List<FileRecord>> entry in directories)
 					{
 						EYH category = (EYH)0;
 						string folderName = Path.GetFileName(entry.Key);
@@ -1024,7 +1024,7 @@ namespace A
 							category = (EYH)2;
 						}
 						LKC album = this.albums.I(entry.Key, category);
-						foreach (NMC photoRecord in entry.Value)
+						foreach (FileRecord photoRecord in entry.Value)
 						{
 							// Creation time and size come from the extracted local file, not from
 							// the backup record.

@@ -14,7 +14,7 @@ namespace A
     internal class MMC<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
-        private NMC file;
+        private FileRecord file;
         #endregion
 
         #region Constructors
@@ -32,7 +32,7 @@ namespace A
                 int read = 7;
 	            int size;
                 long fileSize = 0;
-                this.file = new NMC();
+                this.file = new FileRecord();
                 // Unlike the other decoders, this loop ends on the header length, not on a
                 // zero-size field.
                 while ( read < this.Length )

@@ -8,7 +8,7 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Returns the array length as a native unsigned integer; null throws.
 		/// </summary>
-		internal static nuint I(NMC[] items)
+		internal static nuint I(FileRecord[] items)
 		{
 			return (nuint)items.Length;
 		}

@@ -7,7 +7,7 @@ namespace A
     /// File entry record with a remote path, size, path type and local path; every property is a
     /// plain stored value with no checks.
     /// </summary>
-    internal class NMC
+    internal class FileRecord
  {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   private string path;
@@ -69,7 +69,7 @@ namespace A
    }
   }
 
-  public NMC()
+  public FileRecord()
   {
   }
  }

@@ -39,7 +39,7 @@ namespace A
         /// </summary>
         public IZH I( int id, string key, string name, KZH kind, JZH scope )
         {
-            AMC label = new AMC( id, key, name, kind, scope );
+            ContactPropertyLabel label = new ContactPropertyLabel( id, key, name, kind, scope );
             base.Add( label );
             return label;
         }

@@ -3,7 +3,7 @@ namespace A
     /// <summary>
     /// Read-only label; all values are fixed at construction.
     /// </summary>
-    internal class AMC : IZH
+    internal class ContactPropertyLabel : IZH
     {
         #region Private Variable
         private int id;
@@ -14,7 +14,7 @@ namespace A
         #endregion
 
         #region Constructors
-        public AMC( int id, string key, string name, KZH kind, JZH scope )
+        public ContactPropertyLabel( int id, string key, string name, KZH kind, JZH scope )
         {
             this.id = id;
             this.key = key;

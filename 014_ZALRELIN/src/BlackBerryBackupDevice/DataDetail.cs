@@ -3,9 +3,9 @@ namespace BlackBerryBackupDevice
 	/// <summary>
 	/// Plain holder of one backed-up item's id, count and description, all kept as strings.
 	/// </summary>
-	class TMC
+	class DataDetail
 	{
-		public TMC()
+		public DataDetail()
 		{
 		}
 

@@ -1,14 +1,14 @@
 namespace BlackBerryBackupDevice
 {
-	public enum UJC
+	public enum BBDecryptErrorCode
 	{
 		/// <summary>
 		/// Values are not consecutive, so code must cast by value and not by position.
 		/// </summary>
-		I = -1,
-		Z = 333,
-		AB = 3,
-		BB = 1,
-		CB = 35
+		Unknown = -1,
+		SecretKeyError = 333,
+		UserNameOrPswError = 3,
+		NetWorkError = 1,
+		NoEnoughSpace = 35
 	}
 }

@@ -1284,7 +1284,7 @@ namespace A
         /// Used for folders read from data. ND resets the state to 0, so the folder does not carry
         /// the flag that the title constructor sets.
         /// </summary>
-        public EKC(CKC owner, int referenceId, QKC data)
+        public EKC(CKC owner, int referenceId, IBackupAlbumInfo data)
         {
             this.ND(data);
             this.BT.Z = referenceId;
@@ -1309,11 +1309,11 @@ namespace A
             this.owner = owner;
         }
 
-        internal void ND(QKC data)
+        internal void ND(IBackupAlbumInfo data)
         {
             this.state = 0;
-            this.BT.I = data.I;
-            this.BT.v = data.Z;
+            this.BT.I = data.Id;
+            this.BT.v = data.Title;
         }
         #endregion
 

@@ -537,10 +537,10 @@ namespace A
         /// Overwrites the id and title from the backup album and resets the category to EYH.IB and
         /// the flags to QXH.IB. The item count and kind in the album record are not used.
         /// </summary>
-        internal void ND(QKC album)
+        internal void ND(IBackupAlbumInfo album)
         {
-            this.BT.I = album.I;
-            this.BT.an = album.Z;
+            this.BT.I = album.Id;
+            this.BT.an = album.Title;
             EYH category = EYH.IB;
             QXH flags = QXH.IB;
             this.flags = flags;
@@ -1044,7 +1044,7 @@ namespace A
         }
     }
 
-    public class SKC : QKC
+    public class BackupAlbumInfo : IBackupAlbumInfo
     {
         private int id;
 
@@ -1054,7 +1054,7 @@ namespace A
 
         private int count;
 
-        public int I
+        public int Id
         {
             get
             {
@@ -1062,7 +1062,7 @@ namespace A
             }
         }
 
-        public string Z
+        public string Title
         {
             get
             {
@@ -1074,7 +1074,7 @@ namespace A
             }
         }
 
-        public int AB
+        public int PhotoCount
         {
             get
             {
@@ -1082,7 +1082,7 @@ namespace A
             }
         }
 
-        public ZALRELIN.Device.BlackBerry.AlbumKind BB
+        public ZALRELIN.Device.BlackBerry.AlbumKind Kind
         {
             get
             {
@@ -1090,7 +1090,7 @@ namespace A
             }
         }
 
-        public SKC(int id, ZALRELIN.Device.BlackBerry.AlbumKind kind, string name, int count)
+        public BackupAlbumInfo(int id, ZALRELIN.Device.BlackBerry.AlbumKind kind, string name, int count)
         {
             this.id = id;
             this.name = name;

@@ -1,16 +1,16 @@
 namespace BlackBerryBackupDevice
 {
-	public interface QKC
+	public interface IBackupAlbumInfo
 	{
-		int I { get; }
+		int Id { get; }
 
-		string Z { get; set; }
+		string Title { get; set; }
 
-		int AB { get; }
+		int PhotoCount { get; }
 
 		/// <summary>
-		/// Read-only album kind; only the Z member can be set.
+		/// Read-only album kind; only the Title member can be set.
 		/// </summary>
-		ZALRELIN.Device.BlackBerry.AlbumKind BB { get; }
+		ZALRELIN.Device.BlackBerry.AlbumKind Kind { get; }
 	}
 }

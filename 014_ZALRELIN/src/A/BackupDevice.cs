@@ -1029,7 +1029,7 @@ namespace A
 							// Creation time and size come from the extracted local file, not from
 							// the backup record.
 							FileInfo info = new FileInfo(photoRecord.LocalPath);
-							TKC photo = new TKC(++photoId, Path.GetFileNameWithoutExtension(info.Name), photoRecord.LocalPath, info.CreationTime, PhotoType.Photo, info.Length);
+							BackupPhotoInfo photo = new BackupPhotoInfo(++photoId, Path.GetFileNameWithoutExtension(info.Name), photoRecord.LocalPath, info.CreationTime, PhotoType.Photo, info.Length);
 							OKC item = new OKC(photo, album);
 							album.HBB.Add(item);
 						}

@@ -900,7 +900,7 @@ namespace A
             this.BT = data;
         }
 
-        public OKC(RKC record, LKC album)
+        public OKC(IBackupPhotoInfo record, LKC album)
         {
             this.ND(record);
             this.album = album;
@@ -932,20 +932,20 @@ namespace A
         /// <summary>
         /// The order matters: AB is derived first because CB is computed from it at the end.
         /// </summary>
-        internal void ND(RKC record)
+        internal void ND(IBackupPhotoInfo record)
         {
-            this.BT.I = record.I;
-            this.BT.au = record.CB;
-            this.BT.AB = (Path.GetExtension(record.AB) ?? string.Empty).TrimStart(new char[]
+            this.BT.I = record.Id;
+            this.BT.au = record.CreateTime;
+            this.BT.AB = (Path.GetExtension(record.Path) ?? string.Empty).TrimStart(new char[]
 			{
 				'.'
 			});
-            this.BT.ar = record.Z;
-            this.BT.Z = Path.GetFileName(record.AB);
+            this.BT.ar = record.Title;
+            this.BT.Z = Path.GetFileName(record.Path);
             // A video record sets type UB and a default photo type sets TB; any other photo type
             // keeps the current type, which is the field default TB on a new entry.
             this.BT.ax = PXH.PB;
-            ZALRELIN.Device.BlackBerry.PhotoType photoType = record.DB;
+            ZALRELIN.Device.BlackBerry.PhotoType photoType = record.Type;
             if (photoType != ZALRELIN.Device.BlackBerry.PhotoType.Video)
             {
                 if (photoType == default(ZALRELIN.Device.BlackBerry.PhotoType))
@@ -958,12 +958,12 @@ namespace A
                 this.BT.ay = MediaType.UB;
             }
             // An empty record path keeps the previous full path rather than clearing it.
-            if (!string.IsNullOrEmpty(record.AB))
+            if (!string.IsNullOrEmpty(record.Path))
             {
-                this.BT.BB = record.AB;
+                this.BT.BB = record.Path;
             }
-            this.BT.az = record.DB;
-            this.BT.at = record.BB;
+            this.BT.az = record.Type;
+            this.BT.at = record.Size;
             this.BT.CB = HQK.Z(this.BT.AB);
         }
 
@@ -1039,7 +1039,7 @@ namespace A
         /// Always placed in the album NNC.I. Its extra photo properties are fixed values, and
         /// setting them has no effect.
         /// </summary>
-        public PKC(RKC record) : base(record, NNC.I)
+        public PKC(IBackupPhotoInfo record) : base(record, NNC.I)
         {
         }
     }
@@ -1099,7 +1099,7 @@ namespace A
         }
     }
 
-    public class TKC : RKC
+    public class BackupPhotoInfo : IBackupPhotoInfo
     {
         private int id;
 
@@ -1113,7 +1113,7 @@ namespace A
 
         private long size;
 
-        public int I
+        public int Id
         {
             get
             {
@@ -1121,7 +1121,7 @@ namespace A
             }
         }
 
-        public string Z
+        public string Title
         {
             get
             {
@@ -1129,7 +1129,7 @@ namespace A
             }
         }
 
-        public string AB
+        public string Path
         {
             get
             {
@@ -1137,7 +1137,7 @@ namespace A
             }
         }
 
-        public System.DateTime CB
+        public System.DateTime CreateTime
         {
             get
             {
@@ -1145,7 +1145,7 @@ namespace A
             }
         }
 
-        public ZALRELIN.Device.BlackBerry.PhotoType DB
+        public ZALRELIN.Device.BlackBerry.PhotoType Type
         {
             get
             {
@@ -1153,7 +1153,7 @@ namespace A
             }
         }
 
-        public long BB
+        public long Size
         {
             get
             {
@@ -1161,7 +1161,7 @@ namespace A
             }
         }
 
-        public TKC(int id, string title, string path, System.DateTime date, ZALRELIN.Device.BlackBerry.PhotoType photoType, long size)
+        public BackupPhotoInfo(int id, string title, string path, System.DateTime date, ZALRELIN.Device.BlackBerry.PhotoType photoType, long size)
         {
             this.id = id;
             this.title = title;

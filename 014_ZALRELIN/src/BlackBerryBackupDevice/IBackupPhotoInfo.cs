@@ -5,18 +5,18 @@ namespace BlackBerryBackupDevice
 	/// <summary>
 	/// Read-only view of one photo entry: numbers, text, size, date and photo type.
 	/// </summary>
-	public interface RKC
+	public interface IBackupPhotoInfo
 	{
-		int I { get; }
+		int Id { get; }
 
-		string Z { get; }
+		string Title { get; }
 
-		string AB { get; }
+		string Path { get; }
 
-		long BB { get; }
+		long Size { get; }
 
-		DateTime CB { get; }
+		DateTime CreateTime { get; }
 
-		ZALRELIN.Device.BlackBerry.PhotoType DB { get; }
+		ZALRELIN.Device.BlackBerry.PhotoType Type { get; }
 	}
 }

@@ -6,16 +6,16 @@ using System.Diagnostics;
 namespace A
 {
     /// <summary>
-    /// Call-log decoder for the other layout; same entry framing as FMC but different field ids.
+    /// Call-log decoder for the other layout; same entry framing as LoadCallLogBlock but different field ids.
     /// </summary>
-    internal class GMC<T0> : BaseLoadBlock<T0> where T0 : class
+    internal class LoadCallHistoryBlock<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
-        private HMC record;
+        private InnerCallLog record;
         #endregion
 
         #region Constructors
-        public GMC( string tag ) : base( tag )
+        public LoadCallHistoryBlock( string tag ) : base( tag )
         {
             
         }
@@ -67,7 +67,7 @@ namespace A
                                     break;
                                 case 3:
                                     long stamp = BitConverter.ToInt64( data, offset );
-                                    // No MaxTime check here, unlike FMC; a very large stamp throws
+                                    // No MaxTime check here, unlike LoadCallLogBlock; a very large stamp throws
                                     // and is caught below.
                                     time = time.AddMilliseconds( stamp ).ToLocalTime();
                                     break;
@@ -101,7 +101,7 @@ namespace A
                         break;
                     }
                 }
-                this.record = new HMC( callType, number, duration, time, name.Trim( '\0' ) );
+                this.record = new InnerCallLog( callType, number, duration, time, name.Trim( '\0' ) );
                 return offset;
             }
             catch ( Exception ex )
@@ -116,7 +116,7 @@ namespace A
         {
             get
             {
-                return this.record.EB as T0;
+                return this.record.Record as T0;
             }
         }
     }

@@ -7,10 +7,10 @@ namespace A
     /// Adapter that builds the serialization call-log record; trailing NUL characters are trimmed
     /// from the number.
     /// </summary>
-    internal class HMC : CalllogRecord
+    internal class InnerCallLog : CalllogRecord
     {
         private ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord record;
-        public HMC( BZH callType, string number, int duration, DateTime time, string contactName )
+        public InnerCallLog( BZH callType, string number, int duration, DateTime time, string contactName )
         {
             this.record = new ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord();
             this.record.Time = time;
@@ -20,7 +20,7 @@ namespace A
             this.record.CallType = callType;
         }
 
-        public ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord EB
+        public ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord Record
         {
             get
             {

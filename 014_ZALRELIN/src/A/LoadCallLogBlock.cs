@@ -9,14 +9,14 @@ namespace A
     /// Call-log decoder for one tagged record layout, read as field entries of size (2 bytes),
     /// field id (1 byte) and data.
     /// </summary>
-    internal class FMC< T0 > : BaseLoadBlock< T0 > where T0 : class
+    internal class LoadCallLogBlock< T0 > : BaseLoadBlock< T0 > where T0 : class
     {
         #region Private Variable
-        private HMC record;
+        private InnerCallLog record;
         #endregion
 
         #region Constructors
-        public FMC( string tag ) : base( tag )
+        public LoadCallLogBlock( string tag ) : base( tag )
         {
             
         }
@@ -109,7 +109,7 @@ namespace A
                         break;
                     }
                 }
-                this.record = new HMC( callType, number, duration, time, name.Trim( '\0' ) );
+                this.record = new InnerCallLog( callType, number, duration, time, name.Trim( '\0' ) );
                 return offset;
             }
             catch ( Exception ex )
@@ -124,7 +124,7 @@ namespace A
         {
             get
             {
-                return this.record.EB as T0;
+                return this.record.Record as T0;
             }
         }
     }

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// SMS wrapper; the record is created on first use as a read SMS.
     /// </summary>
-    internal class LMC
+    internal class InnerSMSRecord
     {
         #region Private Variable
         private MsgItemRecord message;
@@ -14,12 +14,12 @@ namespace A
         private long sessionId;
         #endregion
 
-        public LMC( )
+        public InnerSMSRecord( )
         {
 
         }
         #region Properties
-        public MsgItemRecord I
+        public MsgItemRecord Record
         {
             get
             {

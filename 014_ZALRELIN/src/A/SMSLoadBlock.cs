@@ -8,16 +8,16 @@ namespace A
     /// <summary>
     /// SMS decoder: fixed bytes at fixed offsets from the body start, then size/field/data entries.
     /// </summary>
-    internal class KMC<T0> : BaseLoadBlock<T0> where T0 : class
+    internal class SMSLoadBlock<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
-        private LMC message;
+        private InnerSMSRecord message;
         #endregion
 
         #region Constructors
-        public KMC( string tag ) : base( tag )
+        public SMSLoadBlock( string tag ) : base( tag )
         {
-            this.message = new LMC();
+            this.message = new InnerSMSRecord();
         }
         #endregion
 
@@ -41,7 +41,7 @@ namespace A
                     {
                         time = time.AddMilliseconds( stamp ) ;
                     }
-                    this.message.I.Time = time.ToLocalTime();
+                    this.message.Record.Time = time.ToLocalTime();
                     short size = 0;
                     // Byte 4 gives the receive state; for 0x60, 0x70 and 0x78, byte 11 decides
                     // between Received (1) and Failed (0x7f), and other values keep the default.
@@ -55,18 +55,18 @@ namespace A
                         case 0x38:
                         case 0xE0:
                         case 0xF8:
-                            this.message.I.SendState = KEI.Received;
+                            this.message.Record.SendState = KEI.Received;
                             break;
                         case 0x60:
                         case 0x70:
                         case 0x78:
                             if ( data[ start + 11 ] == 1 )
-                                this.message.I.SendState = KEI.Received;
+                                this.message.Record.SendState = KEI.Received;
                             else if ( data[ start + 11 ] == 0x7f )
-                                this.message.I.SendState = KEI.Failed;
+                                this.message.Record.SendState = KEI.Failed;
                             break;
                         default:
-                            this.message.I.SendState = KEI.Received;
+                            this.message.Record.SendState = KEI.Received;
                             break;
                     }
                     // Byte 3 equal to 1 marks the message as Sent, whatever byte 4 holds.
@@ -82,10 +82,10 @@ namespace A
                             case 0x19:
                             case 0x21:
                             case 0x39:
-                                this.message.I.SendState = KEI.Sent;
+                                this.message.Record.SendState = KEI.Sent;
                                 break;
                             default:
-                                this.message.I.SendState = KEI.Sent;
+                                this.message.Record.SendState = KEI.Sent;
                                 break;
                         }
                     }
@@ -111,7 +111,7 @@ namespace A
                                         number = number.Substring( zeroIndex + 1 );
                                     // Numbers are joined with a separator; the trailing comma is
                                     // trimmed after the loop.
-                                    this.message.I.Number = this.message.I.Number + number.Trim() + XMC.I( 337 );
+                                    this.message.Record.Number = this.message.Record.Number + number.Trim() + XMC.I( 337 );
                                 }
                                 if ( field == 0x11 )
                                 {
@@ -134,12 +134,12 @@ namespace A
                                             long code = content[ i++ ] * 0x100 + content[ i ];
                                             // Appends, so two content fields concatenate; the
                                             // UTF-8 branch overwrites instead.
-                                            this.message.I.Content += (char) code;
+                                            this.message.Record.Content += (char) code;
                                         }
                                     }
                                     else
                                     {
-                                        this.message.I.Content = Encoding.UTF8.GetString( content );
+                                        this.message.Record.Content = Encoding.UTF8.GetString( content );
                                     }
                                 }
 
@@ -160,7 +160,7 @@ namespace A
                             break;
                         }
                     }
-                    this.message.I.Number = this.message.I.Number.TrimEnd( ',' );
+                    this.message.Record.Number = this.message.Record.Number.TrimEnd( ',' );
                 }
                 return offset;
             }

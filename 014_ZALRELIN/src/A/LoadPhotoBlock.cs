@@ -11,14 +11,14 @@ namespace A
     /// <summary>
     /// Embedded-file decoder; writes the file body to a new unique temporary folder.
     /// </summary>
-    internal class MMC<T0> : BaseLoadBlock<T0> where T0 : class
+    internal class LoadPhotoBlock<T0> : BaseLoadBlock<T0> where T0 : class
     {
         #region Private Variable
         private FileRecord file;
         #endregion
 
         #region Constructors
-        public MMC( string tag ) : base( tag )
+        public LoadPhotoBlock( string tag ) : base( tag )
         { 
         }
         #endregion

@@ -3,11 +3,11 @@ namespace A
     /// <summary>
     /// Holds no state.
     /// </summary>
-    internal class DMC
+    internal class DataBlock
     {
         #region Class Methods
         #region Constructors
-        public DMC()
+        public DataBlock()
         {
         }
         #endregion

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// Empty type with no members.
     /// </summary>
-    internal class PMC
+    internal class DeviceObject
  {
  }
 }

@@ -691,7 +691,7 @@ namespace A
 		#endregion
 	}
 
-	internal class AKC : QMC<CalllogRecord>, AZH, FWH, SBI, GHK
+	internal class AKC : DeviceObject<CalllogRecord>, AZH, FWH, SBI, GHK
 	{
 		private YJC folder;
 

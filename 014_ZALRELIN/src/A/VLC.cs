@@ -9,7 +9,7 @@ namespace A
 	/// One contact held in memory over a ContactRecord. Each kind of sub-record is kept in its own
 	/// list, and edits to those lists mark the contact as changed.
 	/// </summary>
-	internal class VLC : QMC<ContactRecord>, PZH, FWH, RBI, GZH, GHK
+	internal class VLC : DeviceObject<ContactRecord>, PZH, FWH, RBI, GZH, GHK
 	{
 		#region NestedType
 

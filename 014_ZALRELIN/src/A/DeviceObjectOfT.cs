@@ -7,7 +7,7 @@ using PeldeRia.Shared;
 
 namespace A
 {
-    internal abstract class QMC<TItem> : GTB<TItem> where TItem : class, ICloneable, new()
+    internal abstract class DeviceObject<TItem> : GTB<TItem> where TItem : class, ICloneable, new()
  {
   /// <summary>
   /// Returns a task built with a false flag; no item sync work is started here.

@@ -222,7 +222,7 @@ namespace A
 		private ALC ecProvider;
 		private VKC kbProvider;
 		private BKC pictures;
-		private OMC scProvider;
+		private DeviceInfo scProvider;
 		private UMC ccProvider;
 
 		public XJC(string fileName)
@@ -358,13 +358,13 @@ namespace A
 			}
 		}
 
-		public OMC SC
+		public DeviceInfo SC
 		{
 			get
 			{
 				if (this.scProvider == null)
 				{
-					this.scProvider = new OMC(this);
+					this.scProvider = new DeviceInfo(this);
 				}
 				return this.scProvider;
 			}

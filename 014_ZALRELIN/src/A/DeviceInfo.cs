@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace A
 {
-    internal class OMC : DeviceInfoField, OWH, VGK
+    internal class DeviceInfo : DeviceInfoField, OWH, VGK
  {
   private XJC backup;
 
@@ -54,7 +54,7 @@ namespace A
   /// Seeds the fixed device properties table; Model and Manufacturer start empty until a sync fills
   /// them in.
   /// </summary>
-  public OMC(XJC backup)
+  public DeviceInfo(XJC backup)
   {
    MTB mTB = new MTB();
    mTB.Add(XMC.I(597), XMC.I(173));

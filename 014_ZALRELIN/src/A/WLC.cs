@@ -57,7 +57,7 @@ namespace A
 			}
 
 			// The category is added on every load, not only the first.
-			CAI Cat = new CMC(XMC.I(173), XMC.I(194), DAI.A, true);
+			CAI Cat = new ContactAccount(XMC.I(173), XMC.I(194), DAI.A, true);
 			cq.YT.Add(Cat);
 
 			return true;

@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static CMC I(object value)
+		internal static ContactAccount I(object value)
 		{
-			return (CMC)value;
+			return (ContactAccount)value;
 		}
 	}
 }

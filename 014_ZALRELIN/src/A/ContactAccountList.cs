@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Account list; the walker hooks add nothing, so entries come only from I.
     /// </summary>
-    internal class BMC : NUB<CAI>, NZH, CHK, ICollection<CAI>, IEnumerable<CAI>, IEnumerable, VGK, BHK
+    internal class ContactAccountList : NUB<CAI>, NZH, CHK, ICollection<CAI>, IEnumerable<CAI>, IEnumerable, VGK, BHK
     {
         #region Private Variables
         private const string ListFileName = "Accounts.list";
@@ -14,7 +14,7 @@ namespace A
         #endregion
 
         #region Constructors
-        internal BMC( ALC owner )
+        internal ContactAccountList( ALC owner )
         {
             this.owner = owner;
         }
@@ -37,9 +37,9 @@ namespace A
         /// The public overload returns the concrete type, so callers in this assembly can set
         /// members that the interface doesn't expose.
         /// </summary>
-        public CMC I()
+        public ContactAccount I()
         {
-            CMC account = new CMC();
+            ContactAccount account = new ContactAccount();
             base.Add( account );
             return account;
         }
@@ -51,7 +51,7 @@ namespace A
 
         public CAI I( string name )
         {
-            CMC account = this.I();
+            ContactAccount account = this.I();
             account.BE = name;
             return account;
         }

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Account value object with settable fields.
     /// </summary>
-    internal class CMC : CAI, HHK
+    internal class ContactAccount : CAI, HHK
     {
         #region Protected Variables
         protected string name;
@@ -17,11 +17,11 @@ namespace A
         #endregion
 
         #region Constructors
-        public CMC()
+        public ContactAccount()
         {
         }
 
-        public CMC( string name, string value, DAI kind, bool flag )
+        public ContactAccount( string name, string value, DAI kind, bool flag )
         {
             this.name = name;
             this.value = value;
@@ -55,7 +55,7 @@ namespace A
         /// </summary>
         public virtual object LG()
         {
-            CMC copy = MemberwiseClone() as CMC;
+            ContactAccount copy = MemberwiseClone() as ContactAccount;
             return copy;
         }
         #endregion

@@ -608,9 +608,9 @@ namespace ZALRELIN.Device.BlackBerry
             DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             if (isMillisecond)
             {
-                return startTime.AddMilliseconds((double)timeStamp).ToLocalTime();
+                return startTime.AddMilliseconds(timeStamp).ToLocalTime();
             }
-            return startTime.AddSeconds((double)timeStamp).ToLocalTime();
+            return startTime.AddSeconds(timeStamp).ToLocalTime();
         }
 
 

@@ -54,8 +54,7 @@ namespace ZALRELIN.Device.Backup
 
         private bool SaveWork(AsyncTask task, object userState)
         {
-	        var result = OnSave(task, userState);
-	        return result;
+	        return OnSave(task, userState);
         }
 
         protected abstract bool OnSave(AsyncTask task, object userState);

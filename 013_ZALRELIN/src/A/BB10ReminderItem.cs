@@ -1,9 +1,9 @@
 namespace A
 {
-    public class KAC
+    public class BB10ReminderItem
     {
-	    public int I;
+	    public int Id;
 
-	    public int Z;
+	    public int Minutes;
 	}
 }

@@ -105,12 +105,12 @@ namespace A
 					    if (calendarEvent.ff >= 0)
 					    {
 						    calendarEvent.fa = true;
-						    calendarEvent.fg = new KAC[]
+						    calendarEvent.fg = new BB10ReminderItem[]
 						    {
-							    new KAC
+							    new BB10ReminderItem
 							    {
-								    I = row.id,
-								    Z = calendarEvent.ff
+								    Id = row.id,
+								    Minutes = calendarEvent.ff
 							    }
 						    };
 					    }
@@ -264,14 +264,14 @@ namespace A
 					    // Only sensitivity 2 is Private; every other value, including -1, is
 					    // Public.
 					    calendarEvent.fb = ((row.sensitivity != 2) ? ZALRELIN.Device.CalendarEventVisibility.Public : ZALRELIN.Device.CalendarEventVisibility.Private);
-					    List<LAC> list = new List<LAC>();
+					    List<BB10EventAttendeeItem> list = new List<BB10EventAttendeeItem>();
 					    foreach (AttendeeRow attendee in this.GetAttendees(calendarEvent.et))
 					    {
-						    list.Add(new LAC
+						    list.Add(new BB10EventAttendeeItem
 						    {
-							    I = attendee.id,
-							    es = attendee.name,
-							    Z = attendee.email
+							    Id = attendee.id,
+							    Name = attendee.name,
+							    Email = attendee.email
 						    });
 					    }
 					    calendarEvent.fh = list.ToArray();

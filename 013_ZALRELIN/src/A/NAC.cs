@@ -51,9 +51,9 @@ namespace A
 
 	    public int ff;
 
-	    public KAC[] fg;
+	    public BB10ReminderItem[] fg;
 
-	    public LAC[] fh;
+	    public BB10EventAttendeeItem[] fh;
 
 	    public ZALRELIN.Device.CalendarEventRepeatType fi;
 

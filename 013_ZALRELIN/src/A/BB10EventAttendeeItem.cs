@@ -1,19 +1,19 @@
 namespace A
 {
-    public class LAC : HTB
+    public class BB10EventAttendeeItem : HTB
     {
-        public int I;
+        public int Id;
 
-	    public string es;
+	    public string Name;
 
-	    public string Z;
+	    public string Email;
 
         /// <summary>
         /// Format shows the id, the display name and the email.
         /// </summary>
         public override string ToString()
 		{
-			return string.Format(LFC.I(4865), this.I, this.es, this.Z);
+			return string.Format(LFC.I(4865), this.Id, this.Name, this.Email);
 		}
     }
 }

@@ -3,79 +3,79 @@ using System;
 namespace A
 {
     /// <summary>
-    /// A calendar event built from one database row; fl points back to that row.
+    /// A calendar event built from one database row; EventDBItem points back to that row.
     /// </summary>
-    public class NAC : HTB
+    public class BB10CalendarEventItem : HTB
     {
-        public string I;
+        public string SyncId;
 
-	    public int et;
+	    public int Id;
 
-	    public string Z;
+	    public string Title;
 
-	    public string AB;
+	    public string Description;
 
-	    public int eu;
+	    public int CalendarId;
 
-	    public string BB;
+	    public string CalendarName;
 
-	    public int ev;
+	    public int AccountId;
 
-	    public string CB;
+	    public string AccountName;
 
-	    public string DB;
+	    public string AccountType;
 
-	    public string EB;
+	    public string Place;
 
-	    public string FB;
+	    public string TimeZone;
 
-	    public DateTime ew;
+	    public DateTime StartTime;
 
-	    public DateTime ex;
+	    public DateTime EndTime;
 
-	    public int ey;
+	    public int Interval;
 
-	    public string GB;
+	    public string Notes;
 
-	    public ZALRELIN.Device.CalendarEventStatus ez;
+	    public ZALRELIN.Device.CalendarEventStatus Status;
 
-	    public bool fa;
+	    public bool HasAlarm;
 
-	    public ZALRELIN.Device.CalendarEventVisibility fb;
+	    public ZALRELIN.Device.CalendarEventVisibility Visiblility;
 
-	    public TimeSpan fc;
+	    public TimeSpan Duration;
 
-	    public bool fd;
+	    public bool AllDay;
 
-	    public bool fe;
+	    public bool IsBusy;
 
-	    public int ff;
+	    public int ReminderMinites;
 
-	    public BB10ReminderItem[] fg;
+	    public BB10ReminderItem[] ReminderArray;
 
-	    public BB10EventAttendeeItem[] fh;
+	    public BB10EventAttendeeItem[] AttendeeArray;
 
-	    public ZALRELIN.Device.CalendarEventRepeatType fi;
+	    public ZALRELIN.Device.CalendarEventRepeatType Repeat;
 
-	    public DateTime fj;
+	    public DateTime RepeatEndTime;
 
-	    public int fk;
+	    public int RepeatCount;
 
-	    public IAC.HAC fl;
+	    public CalendarDB.EventDBItem EventDBItem;
 
-	    public int fm;
+	    public int parentId;
 
-	    public DateTime fn;
+	    public DateTime parentDateTime;
 
         public override string ToString()
 		{
 			return string.Format(LFC.I(4926), new object[]
 			{
-				this.et,
-				this.eu,
-				this.Z,
-				this.EB,
-				this.GB
+				this.Id,
+				this.CalendarId,
+				this.Title,
+				this.Place,
+				this.Notes
 			});
 		}
     }

@@ -1,23 +1,23 @@
 namespace A
 {
-    public class JAC : HTB
+    public class BB10CalendarItem : HTB
 	{
-		public int I;
+		public int Id;
 
-		public string eq;
+		public string Title;
 
-		public int Z;
+		public int AccountId;
 
-		public string er;
+		public string AccountName;
 
-		public string AB;
+		public string AccountType;
 
 		/// <summary>
 		/// Format shows the id, the account id and the type text.
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format(LFC.I(4794), this.I, this.Z, this.eq);
+			return string.Format(LFC.I(4794), this.Id, this.AccountId, this.Title);
 		}
 	}
 }

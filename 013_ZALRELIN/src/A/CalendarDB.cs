@@ -7,15 +7,15 @@ using System.Linq;
 
 namespace A
 {
-    public class IAC
+    public class CalendarDB
     {
         private string databaseFolder;
 
 		private ZKK database;
 		
-		private List<JAC> folders;
+		private List<BB10CalendarItem> folders;
 
-		private List<NAC> events;
+		private List<BB10CalendarEventItem> events;
 
 		private DZB deviceType;
 		
@@ -25,7 +25,7 @@ namespace A
         /// Prefers the first backup folder; falls back to the second only when the database file is
         /// missing from the first, without checking that the fallback exists.
         /// </summary>
-        public IAC(string backupRoot, DZB deviceType)
+        public CalendarDB(string backupRoot, DZB deviceType)
         {
             this.deviceType = deviceType;
             this.databaseFolder = Path.Combine(backupRoot, LFC.I(4344));
@@ -43,8 +43,8 @@ namespace A
                 this.databasePath = this.databasePath.Replace(LFC.I(987), LFC.I(990));
             }
             this.database = new ZKK(this.databasePath);
-            this.folders = new List<JAC>();
-            this.events = new List<NAC>();
+            this.folders = new List<BB10CalendarItem>();
+            this.events = new List<BB10CalendarEventItem>();
         }
         
 		private static string FoldersQuery = LFC.I(4547);
@@ -61,11 +61,11 @@ namespace A
 		/// Rebuilds folders and events from scratch on every call; a missing database leaves both
 		/// lists empty rather than throwing.
 		/// </summary>
-		public void I()
+		public void GetCalendarListAndEvents()
         {
             Trace.WriteLine(LFC.I(4002));
-            this.folders = new List<JAC>();
-            this.events = new List<NAC>();
+            this.folders = new List<BB10CalendarItem>();
+            this.events = new List<BB10CalendarEventItem>();
             if (!File.Exists(this.databasePath))
             {
                 Trace.WriteLine(LFC.I(4063));
@@ -75,69 +75,69 @@ namespace A
                 HashSet<int> addedEventIds = new HashSet<int>();
                 foreach (FolderRow folderRow in this.GetFolders())
                 {
-                    JAC folder = new JAC();
-				    folder.I = folderRow.id;
-				    folder.eq = LFC.I(4134);
-				    folder.Z = folderRow.account_id;
-				    folder.er = LFC.I(4157);
-				    folder.AB = LFC.I(4157);
+                    BB10CalendarItem folder = new BB10CalendarItem();
+				    folder.Id = folderRow.id;
+				    folder.Title = LFC.I(4134);
+				    folder.AccountId = folderRow.account_id;
+				    folder.AccountName = LFC.I(4157);
+				    folder.AccountType = LFC.I(4157);
 				    this.folders.Add(folder);
 				    // Events are queried by the folder's account id, not its row id, so events
 				    // already added for another folder of the same account are skipped.
-				    foreach (HAC row in this.GetEvents(folder.Z))
+				    foreach (EventDBItem row in this.GetEvents(folder.AccountId))
 				    {
 					    if (!addedEventIds.Add(row.id))
 					    {
 						    continue;
 					    }
-					    NAC calendarEvent = new NAC();
-					    calendarEvent.fd = row.all_day;
-					    calendarEvent.eu = row.folder_id;
-					    calendarEvent.GB = string.Empty;
-					    calendarEvent.EB = row.location_description;
-					    calendarEvent.AB = row.body;
-					    calendarEvent.ff = row.reminder;
+					    BB10CalendarEventItem calendarEvent = new BB10CalendarEventItem();
+					    calendarEvent.AllDay = row.all_day;
+					    calendarEvent.CalendarId = row.folder_id;
+					    calendarEvent.Notes = string.Empty;
+					    calendarEvent.Place = row.location_description;
+					    calendarEvent.Description = row.body;
+					    calendarEvent.ReminderMinites = row.reminder;
 					    // Duration is end minus start; a row with only a start time yields a large
 					    // negative span because end stays at DateTime.MinValue.
-					    calendarEvent.fc = new TimeSpan(row.end_time.Subtract(row.start_time).Ticks);
+					    calendarEvent.Duration = new TimeSpan(row.end_time.Subtract(row.start_time).Ticks);
 					    // A negative reminder, including the -1 default, means no alarm; zero
 					    // still counts as an alarm at start time.
-					    if (calendarEvent.ff >= 0)
+					    if (calendarEvent.ReminderMinites >= 0)
 					    {
-						    calendarEvent.fa = true;
-						    calendarEvent.fg = new BB10ReminderItem[]
+						    calendarEvent.HasAlarm = true;
+						    calendarEvent.ReminderArray = new BB10ReminderItem[]
 						    {
 							    new BB10ReminderItem
 							    {
 								    Id = row.id,
-								    Minutes = calendarEvent.ff
+								    Minutes = calendarEvent.ReminderMinites
 							    }
 						    };
 					    }
 					    else
 					    {
-						    calendarEvent.fa = false;
+						    calendarEvent.HasAlarm = false;
 					    }
 					    // For all-day events the local wall-clock time is relabelled as UTC and
 					    // converted again, which shifts it by the local offset once more.
-					    if (calendarEvent.fd)
+					    if (calendarEvent.AllDay)
 					    {
-						    calendarEvent.ew = DateTime.SpecifyKind(row.start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
-						    calendarEvent.ex = DateTime.SpecifyKind(row.end_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+						    calendarEvent.StartTime = DateTime.SpecifyKind(row.start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+						    calendarEvent.EndTime = DateTime.SpecifyKind(row.end_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
 					    }
 					    else
 					    {
-						    calendarEvent.ew = row.start_time.ToLocalTime();
-						    calendarEvent.ex = row.end_time.ToLocalTime();
+						    calendarEvent.StartTime = row.start_time.ToLocalTime();
+						    calendarEvent.EndTime = row.end_time.ToLocalTime();
 					    }
-					    calendarEvent.I = row.sync_id;
-					    calendarEvent.Z = row.subject;
-					    calendarEvent.fm = row.parent_id;
+					    calendarEvent.SyncId = row.sync_id;
+					    calendarEvent.Title = row.subject;
+					    calendarEvent.parentId = row.parent_id;
 					    // A parent_id of -1 marks a standalone event; only recurrence exceptions
 					    // carry an original start time.
 					    if (row.parent_id != -1)
 					    {
-						    calendarEvent.fn = DateTime.SpecifyKind(row.original_start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+						    calendarEvent.parentDateTime = DateTime.SpecifyKind(row.original_start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
 					    }
 					    int busy_status = row.busy_status;
 					    // Status 0 maps to Busy without the busy flag; 1 is Free; 2 and 3 are both
@@ -146,24 +146,24 @@ namespace A
 					    {
 						    if (busy_status == 1)
 						    {
-							    calendarEvent.fe = false;
-							    calendarEvent.ez = ZALRELIN.Device.CalendarEventStatus.Free;
+							    calendarEvent.IsBusy = false;
+							    calendarEvent.Status = ZALRELIN.Device.CalendarEventStatus.Free;
 						    }
 						    else if (busy_status == 2)
 						    {
-							    calendarEvent.fe = true;
-							    calendarEvent.ez = ZALRELIN.Device.CalendarEventStatus.Busy;
+							    calendarEvent.IsBusy = true;
+							    calendarEvent.Status = ZALRELIN.Device.CalendarEventStatus.Busy;
 						    }
 						    else if (busy_status == 3)
 						    {
-							    calendarEvent.fe = true;
-							    calendarEvent.ez = ZALRELIN.Device.CalendarEventStatus.Busy;
+							    calendarEvent.IsBusy = true;
+							    calendarEvent.Status = ZALRELIN.Device.CalendarEventStatus.Busy;
 						    }
 					    }
 					    else
 					    {
-						    calendarEvent.fe = false;
-						    calendarEvent.ez = ZALRELIN.Device.CalendarEventStatus.Busy;
+						    calendarEvent.IsBusy = false;
+						    calendarEvent.Status = ZALRELIN.Device.CalendarEventStatus.Busy;
 					    }
 					    if (!string.IsNullOrEmpty(row.rrule))
 					    {
@@ -188,13 +188,13 @@ namespace A
 								    int value = 0;
 								    // A value that fails to parse is stored as 0.
 								    int.TryParse(rule[LFC.I(4174)], out value);
-								    calendarEvent.ey = value;
+								    calendarEvent.Interval = value;
 							    }
 							    if (rule.ContainsKey(LFC.I(4191)))
 							    {
 								    int value = 0;
 								    int.TryParse(rule[LFC.I(4191)], out value);
-								    calendarEvent.fk = value;
+								    calendarEvent.RepeatCount = value;
 							    }
 							    if (rule.ContainsKey(LFC.I(4202)))
 							    {
@@ -213,7 +213,7 @@ namespace A
 										    int second = int.Parse(until.Substring(13, 2));
 										    // An out-of-range date component throws and is
 										    // ignored, leaving the end date unset.
-										    calendarEvent.fj = new DateTime(year, month, day, hour, minute, second, DateTimeKind.Utc);
+										    calendarEvent.RepeatEndTime = new DateTime(year, month, day, hour, minute, second, DateTimeKind.Utc);
 									    }
 									    catch
 									    {
@@ -225,23 +225,23 @@ namespace A
 							    string frequency = rule[LFC.I(4219)];
 							    if (frequency == LFC.I(4228))
 							    {
-								    calendarEvent.fi = ZALRELIN.Device.CalendarEventRepeatType.Daily;
+								    calendarEvent.Repeat = ZALRELIN.Device.CalendarEventRepeatType.Daily;
 							    }
 							    else if (frequency == LFC.I(4239))
 							    {
-								    calendarEvent.fi = ZALRELIN.Device.CalendarEventRepeatType.Weekly;
+								    calendarEvent.Repeat = ZALRELIN.Device.CalendarEventRepeatType.Weekly;
 							    }
 							    else if (frequency == LFC.I(4252))
 							    {
-								    calendarEvent.fi = ZALRELIN.Device.CalendarEventRepeatType.Monthly;
+								    calendarEvent.Repeat = ZALRELIN.Device.CalendarEventRepeatType.Monthly;
 							    }
 							    else if (frequency == LFC.I(4267))
 							    {
-								    calendarEvent.fi = ZALRELIN.Device.CalendarEventRepeatType.Yearly;
+								    calendarEvent.Repeat = ZALRELIN.Device.CalendarEventRepeatType.Yearly;
 							    }
 							    else
 							    {
-								    calendarEvent.fi = ZALRELIN.Device.CalendarEventRepeatType.None;
+								    calendarEvent.Repeat = ZALRELIN.Device.CalendarEventRepeatType.None;
 							    }
 						    }
 						    catch
@@ -250,22 +250,22 @@ namespace A
 					    }
 					    else
 					    {
-						    calendarEvent.fi = ZALRELIN.Device.CalendarEventRepeatType.None;
+						    calendarEvent.Repeat = ZALRELIN.Device.CalendarEventRepeatType.None;
 					    }
-					    if (calendarEvent.fi != ZALRELIN.Device.CalendarEventRepeatType.None)
+					    if (calendarEvent.Repeat != ZALRELIN.Device.CalendarEventRepeatType.None)
 					    {
 						    // The database end date is used only when the rule text supplied none.
-						    if (row.rrule_end_date != DateTime.MinValue && calendarEvent.fj == DateTime.MinValue)
+						    if (row.rrule_end_date != DateTime.MinValue && calendarEvent.RepeatEndTime == DateTime.MinValue)
 						    {
-							    calendarEvent.fj = row.rrule_end_date;
+							    calendarEvent.RepeatEndTime = row.rrule_end_date;
 						    }
 					    }
-					    calendarEvent.et = row.id;
+					    calendarEvent.Id = row.id;
 					    // Only sensitivity 2 is Private; every other value, including -1, is
 					    // Public.
-					    calendarEvent.fb = ((row.sensitivity != 2) ? ZALRELIN.Device.CalendarEventVisibility.Public : ZALRELIN.Device.CalendarEventVisibility.Private);
+					    calendarEvent.Visiblility = ((row.sensitivity != 2) ? ZALRELIN.Device.CalendarEventVisibility.Public : ZALRELIN.Device.CalendarEventVisibility.Private);
 					    List<BB10EventAttendeeItem> list = new List<BB10EventAttendeeItem>();
-					    foreach (AttendeeRow attendee in this.GetAttendees(calendarEvent.et))
+					    foreach (AttendeeRow attendee in this.GetAttendees(calendarEvent.Id))
 					    {
 						    list.Add(new BB10EventAttendeeItem
 						    {
@@ -274,9 +274,9 @@ namespace A
 							    Email = attendee.email
 						    });
 					    }
-					    calendarEvent.fh = list.ToArray();
+					    calendarEvent.AttendeeArray = list.ToArray();
 					    // Keeps the raw row so later code can read columns that are not mapped.
-					    calendarEvent.fl = row;
+					    calendarEvent.EventDBItem = row;
 					    this.events.Add(calendarEvent);
 				    }
                 }
@@ -289,9 +289,9 @@ namespace A
 			return this.database.I<FolderRow>(FoldersQuery);
 		}
 
-		private List<HAC> GetEvents(int accountId)
+		private List<EventDBItem> GetEvents(int accountId)
 		{
-			return this.database.I<HAC>(EventsQuery, new SQLiteParameter[]
+			return this.database.I<EventDBItem>(EventsQuery, new SQLiteParameter[]
 			{
 				new SQLiteParameter(LFC.I(4337), accountId)
 			});
@@ -305,7 +305,7 @@ namespace A
 			});
 		}
 
-		public JAC[] Folders
+		public BB10CalendarItem[] Folders
 		{
 			get
 			{
@@ -313,7 +313,7 @@ namespace A
 			}
 		}
 
-		public NAC[] Events
+		public BB10CalendarEventItem[] Events
 		{
 			get
 			{
@@ -369,7 +369,7 @@ namespace A
 			public DateTime modification_date = DateTime.MinValue;
 		}
 		
-		public class HAC
+		public class EventDBItem
 		{
 			public int id = -1;
 

@@ -120,11 +120,11 @@ internal static class QIC { public static System.EventHandler I(object o) => (Sy
 /// String == and != compare ordinally and are case-sensitive. Two null strings compare equal.
 /// </summary>
 internal static class RFC { public static bool I(string a, string b) => a == b; }
-internal static class RGC { public static nuint I(JAC[] arr) => (nuint)arr.Length; }
+internal static class RGC { public static nuint I(BB10CalendarItem[] arr) => (nuint)arr.Length; }
 internal static class RHC { public static CCC I(object o) => (CCC)o; }
 internal static class RIC { public static ZALRELIN.Device.SyncCompletedHandler I(object o) => (ZALRELIN.Device.SyncCompletedHandler)o; }
 internal static class SFC { public static System.IDisposable I(object o) => o as System.IDisposable; }
-internal static class SGC { public static nuint I(NAC[] arr) => (nuint)arr.Length; }
+internal static class SGC { public static nuint I(BB10CalendarEventItem[] arr) => (nuint)arr.Length; }
 internal static class SHC { public static ZBC I(object o) => (ZBC)o; }
 internal static class TFC { public static bool I(string a, string b) => a != b; }
 internal static class TGC { public static NYH I(object o) => o as NYH; }

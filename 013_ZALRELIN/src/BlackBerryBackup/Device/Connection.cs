@@ -274,10 +274,10 @@ namespace BlackBerryBackup.Device
             //we're good. 
             TJC currentBackup = MFC.I;
             // By here the file exists and its lowercased extension contains LFC.I(1). That is a
-            // substring test, not equality. Type 1 is built by WCC.qk and type 2 as SJC.
-            int nType = WCC.qj(fileName);
+            // substring test, not equality. Type 1 is built by DecryptHelper.ParseBB10Packet and type 2 as SJC.
+            int nType = DecryptHelper.IsBlackBerry10(fileName);
             if (nType == 1)
-                currentBackup = WCC.qk(fileName);
+                currentBackup = DecryptHelper.ParseBB10Packet(fileName);
             else if (nType == 2)
                 currentBackup = new SJC(fileName);
             // There is no duplicate check, so loading one path twice lists it twice. _backups is
@@ -566,10 +566,10 @@ namespace BlackBerryBackup.Device
                         if (s1.ToLower().EndsWith(LFC.I(934)))
                         {
 
-                            int nType = WCC.qj(s1);
+                            int nType = DecryptHelper.IsBlackBerry10(s1);
                             if (nType == 1)
                             {
-                                AddBackup(WCC.qk(s1));
+                                AddBackup(DecryptHelper.ParseBB10Packet(s1));
                             }
                             else if (nType == 2)
                             {
@@ -794,7 +794,7 @@ namespace BlackBerryBackup.Device
     {
         private VersionTwoBack _backup;
         private string _TempFolder;
-        private WCC bcReader;
+        private DecryptHelper bcReader;
         private EventHandler _BBReadState;
         public DoStuff(TJC D, string folder, EventHandler RD, ZALRELIN.Device.SyncCompletedHandler completed, object OS)
             : base(completed, OS)
@@ -809,9 +809,9 @@ namespace BlackBerryBackup.Device
         {
             bool bOK = false;
             Trace.WriteLine(NFC.I(LFC.I(8), _backup.OS));
-            bcReader = new WCC();
+            bcReader = new DecryptHelper();
             string fn_NewLocation = string.Empty;
-            int err = bcReader.I(_backup, _TempFolder, ref fn_NewLocation, _BBReadState);
+            int err = bcReader.DoDecrypt(_backup, _TempFolder, ref fn_NewLocation, _BBReadState);
             bOK = (err == 0);
             Trace.WriteLine(LFC.I(101));
             Trace.Flush();
@@ -825,7 +825,7 @@ namespace BlackBerryBackup.Device
         {
             if (bcReader != null)
             {
-                bcReader.I();
+                bcReader.CancelDecrypt();
             }
             base.AB();
         }
@@ -838,7 +838,7 @@ namespace BlackBerryBackup.Device
     {
         private VersionTwoBack _backup;
         private string _TempFolder;
-        private WCC bcReader;
+        private DecryptHelper bcReader;
         public OpenBack(TJC d, string fn, ZALRELIN.Device.SyncCompletedHandler p4, object PO)
             : base(p4, PO)
         {
@@ -850,8 +850,8 @@ namespace BlackBerryBackup.Device
         {
             bool bOK = false;
             Trace.WriteLine(NFC.I(LFC.I(146), _backup.OS));
-            bcReader = new WCC();
-            int ret = bcReader.I(_backup, _TempFolder);
+            bcReader = new DecryptHelper();
+            int ret = bcReader.DoDecrypt(_backup, _TempFolder);
             if (ret == 0)
             {
                 bOK = true;
@@ -869,7 +869,7 @@ namespace BlackBerryBackup.Device
         {
             if (bcReader != null)
             {
-                bcReader.I();
+                bcReader.CancelDecrypt();
             }
             base.AB();
         }

@@ -15,7 +15,7 @@ namespace A
     /// failure counters and the pending-task count are instance state that is shared with the
     /// worker jobs.
     /// </summary>
-    public class WCC
+    public class DecryptHelper
     {
         #region fields(11)
 
@@ -89,7 +89,7 @@ namespace A
 
         #region Constructors(1)
 
-        public WCC()
+        public DecryptHelper()
         {
             cipher = new SCC();
         }
@@ -98,14 +98,14 @@ namespace A
 
         // Methods(16)
 
-        public int I(CZB backup, string password, ref string key, EventHandler keyReceived)
+        public int DoDecrypt(CZB backup, string password, ref string key, EventHandler keyReceived)
         {
             // In this overload the key is derived from the password and handed back through the
             // key argument.
             return this.Restore(backup, password, string.Empty, ref key, keyReceived);
         }
 
-        public int I(CZB backup, string key)
+        public int DoDecrypt(CZB backup, string key)
         {
             string text = string.Empty;
             // In this overload the key is given directly, so no password is needed and the key
@@ -229,7 +229,7 @@ namespace A
             }
         }
 
-        public void I()
+        public void CancelDecrypt()
         {
             Trace.WriteLine(LFC.I(13888));
             this.cancelled = true;
@@ -237,7 +237,7 @@ namespace A
 
         private void QueueSecondPart(string folder, string key)
         {
-            WCC.SecondPartJob job = new WCC.SecondPartJob();
+            DecryptHelper.SecondPartJob job = new DecryptHelper.SecondPartJob();
             job.folder = folder;
             job.key = key;
             job.owner = this;
@@ -247,7 +247,7 @@ namespace A
 
         private void QueueFirstPart(string folder, string key)
         {
-            WCC.FirstPartJob job = new WCC.FirstPartJob();
+            DecryptHelper.FirstPartJob job = new DecryptHelper.FirstPartJob();
             job.folder = folder;
             job.key = key;
             job.owner = this;
@@ -257,7 +257,7 @@ namespace A
 
         private void QueueThirdPart(string folder, string key)
         {
-            WCC.ThirdPartJob job = new WCC.ThirdPartJob();
+            DecryptHelper.ThirdPartJob job = new DecryptHelper.ThirdPartJob();
             job.folder = folder;
             job.key = key;
             job.owner = this;
@@ -510,7 +510,7 @@ namespace A
         /// Returns 1 when every marker byte matches, 2 when any byte differs or the file is too
         /// short, and 3 when the read fails. At most 50 bytes are read.
         /// </summary>
-        public static int qj(string path)
+        public static int IsBlackBerry10(string path)
         {
             int num = 1;
             try
@@ -552,7 +552,7 @@ namespace A
         /// backup type from the OS version prefix. If the manifest cannot be found, the default
         /// result is returned.
         /// </summary>
-        public static TJC qk(string path)
+        public static TJC ParseBB10Packet(string path)
         {
             if (!File.Exists(path))
             {
@@ -756,7 +756,7 @@ namespace A
 
             internal string key;
 
-            internal WCC owner;
+            internal DecryptHelper owner;
 
             #endregion fields
             // Methods(1)
@@ -803,7 +803,7 @@ namespace A
 
             internal string key;
 
-            internal WCC owner;
+            internal DecryptHelper owner;
 
             #endregion fields
             // Methods(1)
@@ -846,7 +846,7 @@ namespace A
 
             internal string key;
 
-            internal WCC owner;
+            internal DecryptHelper owner;
 
             #endregion fields
             // Methods(1)

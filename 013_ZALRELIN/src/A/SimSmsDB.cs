@@ -16,7 +16,7 @@ namespace A
     /// attachments into SmsRecord objects, and copies or writes attachment files into a folder
     /// under the data directory.
     /// </summary>
-    public class WEC
+    public class SimSmsDB
     {
         private string rootDirectory;
         private string dataDirectory;
@@ -33,7 +33,7 @@ namespace A
         /// a second name when the first is absent, and the database and shared paths are built from
         /// whichever was chosen.
         /// </summary>
-        public WEC(string directory)
+        public SimSmsDB(string directory)
         {
             if (string.IsNullOrEmpty(directory))
                 throw new ArgumentException(LFC.I(23237));
@@ -82,7 +82,7 @@ namespace A
         /// <summary>
         /// Returns a new array on each read, so callers cannot change the list behind it.
         /// </summary>
-        public SmsRecord[] I
+        public SmsRecord[] SimSmsArray
         {
             get { return messages.ToArray(); }
         }

@@ -4,16 +4,16 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class PAC : SSB<RSB>, AZH, FWH, SBI, GHK
+    internal class CallItem : SSB<RSB>, AZH, FWH, SBI, GHK
     {
-        private OAC calendar;
+        private CallManager owner;
 
         /// <summary>
-        /// A single event item that holds a reference to its calendar owner.
+        /// A single call item that holds a reference to its owner.
         /// </summary>
-        public PAC(OAC calendar)
+        public CallItem(CallManager owner)
         {
-            this.calendar = calendar;
+            this.owner = owner;
         }
     }
 }

@@ -7,15 +7,15 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class QAC : DataItemList<PAC, AZH>, ZYH, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private OAC calendar;
+        private CallManager owner;
 
         private ZGK syncState;
 
-        public QAC(OAC calendar)
+        public CallItemList(CallManager owner)
         {
-            this.calendar = calendar;
+            this.owner = owner;
         }
 
         internal void NHB()
@@ -30,12 +30,12 @@ namespace A
         /// </summary>
         public AGK Z(SyncCompletedHandler handler, object state)
         {
-            if (calendar.PS.VC != default(DZB))
+            if (owner.PS.VC != default(DZB))
             {
                 syncState = ZGK.NHB;
-                var cal = new TAC(calendar, calendar.BackupPath, calendar.PS.VC, handler, state);
-                cal.IB();
-                return cal;
+                var task = new CallLogLoadTask(owner, owner.BackupPath, owner.PS.VC, handler, state);
+                task.IB();
+                return task;
             }
             return new ITK();
         }
@@ -74,17 +74,17 @@ namespace A
         /// </summary>
         public AZH I(string subject, DateTime start, TimeSpan duration, BZH repeat)
         {
-            var ice = new PAC(calendar, subject, start, duration, repeat);
-            this.Add(ice);
-            return ice;
+            var item = new CallItem(owner, subject, start, duration, repeat);
+            this.Add(item);
+            return item;
         }
 
         /// <summary>
         /// Linear search over the items; returns null when no item matches.
         /// </summary>
-        public PAC OD(int id)
+        public CallItem OD(int id)
         {
-            foreach (PAC item in this)
+            foreach (CallItem item in this)
             {
                 if (item.TB == id)
                 {

@@ -4,17 +4,17 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class TAC : ITK
+    internal class CallLogLoadTask : ITK
     {
-        private OAC calendar;
+        private CallManager owner;
 
         private string backupPath;
 
         private DZB deviceType;
 
-		public TAC(OAC calendar, string backupPath, DZB deviceType, SyncCompletedHandler handler, object state) : base(handler, state)
+		public CallLogLoadTask(CallManager owner, string backupPath, DZB deviceType, SyncCompletedHandler handler, object state) : base(handler, state)
 		{
-			this.calendar = calendar;
+			this.owner = owner;
 			this.backupPath = backupPath;
 			this.deviceType = deviceType;
 		}
@@ -25,17 +25,17 @@ namespace A
         /// </summary>
         protected override bool I(object state)
         {
-            this.calendar.GE.ListClear();
+            this.owner.GE.ListClear();
             SAC sAC = new SAC(this.deviceType, this.backupPath);
             foreach (RSB current in sAC.I())
             {
-                var pac = new PAC(this.calendar);
-                ((GTB<RSB>)pac).BT = current;
-                this.calendar.GE.Add(pac);
-                ((GTB<RSB>)pac).AU();
+                var item = new CallItem(this.owner);
+                ((GTB<RSB>)item).BT = current;
+                this.owner.GE.Add(item);
+                ((GTB<RSB>)item).AU();
             }
             // Marks the sync complete, which stops later callers from starting another load.
-            this.calendar.GE.SyncState = ZGK.AB;
+            this.owner.GE.SyncState = ZGK.AB;
             return true;
         }
     }

@@ -4,34 +4,34 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class OAC : XYH, DBI
+    internal class CallManager : XYH, DBI
     {
         private TZB device;
 
-        private QAC events;
+        private CallItemList callLog;
 
         private string backupPath;
 
-        public OAC(TZB device, string backupPath)
+        public CallManager(TZB device, string backupPath)
         {
             this.device = device;
-            this.events = new QAC(this);
+            this.callLog = new CallItemList(this);
             this.backupPath = backupPath;
         }
 
         /// <summary>
-        /// Resets the sync state and empties the event list so the next sync reloads it.
+        /// Resets the sync state and empties the call list so the next sync reloads it.
         /// </summary>
         internal void NHB()
         {
-            this.events.NHB();
+            this.callLog.NHB();
         }
 
-        public QAC GE
+        public CallItemList GE
 		{
 			get
 			{
-				return this.events;
+				return this.callLog;
 			}
 		}
 
@@ -39,7 +39,7 @@ namespace A
 		{
 			get
 			{
-				return this.events;
+				return this.callLog;
 			}
 		}
 

@@ -82,7 +82,7 @@ internal static class GJC { public static nuint I(ZALRELIN.Device.BlackBerry.Sms
 /// for null.
 /// </summary>
 internal static class HGC { public static MZB I(object o) => o as MZB; }
-internal static class HHC { public static PAC I(object o) => (PAC)o; }
+internal static class HHC { public static CallItem I(object o) => (CallItem)o; }
 internal static class IGC { public static NZB I(object o) => (NZB)o; }
 internal static class IIC { public static System.Net.Cookie I(object o) => (System.Net.Cookie)o; }
 internal static class IJC { public static ZALRELIN.Device.BlackBerry.BB10SmsAttachRecord[] I(int n) => new ZALRELIN.Device.BlackBerry.BB10SmsAttachRecord[n]; }

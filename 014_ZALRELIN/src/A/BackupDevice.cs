@@ -221,7 +221,7 @@ namespace A
 		private YJC callLogs;
 		private ALC ecProvider;
 		private VKC kbProvider;
-		private BKC pictures;
+		private PhotoManager pictures;
 		private DeviceInfo scProvider;
 		private UMC ccProvider;
 
@@ -412,7 +412,7 @@ namespace A
 			{
 				if (this.pictures == null)
 				{
-					this.pictures = new BKC(this);
+					this.pictures = new PhotoManager(this);
 				}
 				return this.pictures;
 			}
@@ -801,15 +801,15 @@ namespace A
 		}
 	}
 
-	internal class BKC : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
+	internal class PhotoManager : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
 	{
 		private static string[] supportedExtensions;
 		private XJC owner;
-		private JKC albums;
-		private CKC folders;
+		private PhotoFolderList albums;
+		private FavoriteFolders folders;
 		private List<string> photoExtensions;
 
-		public BKC(XJC owner)
+		public PhotoManager(XJC owner)
 		{
 			this.photoExtensions = new List<string>();
 			this.photoExtensions.Add("jpg");
@@ -821,21 +821,21 @@ namespace A
 			this.photoExtensions.Add("tif");
 			this.photoExtensions.Add("tiff");
 			this.owner = owner;
-			this.albums = new JKC(this);
-			this.folders = new CKC(this);
+			this.albums = new PhotoFolderList(this);
+			this.folders = new FavoriteFolders(this);
 		}
 
-		static BKC()
+		static PhotoManager()
 		{
 			// Slot 0 is a placeholder, so the real extensions start at index 1 and line up with
 			// the list built in the constructor.
-			BKC.supportedExtensions = new string[9] { "Shouldnotbeused", "jpg",
+			PhotoManager.supportedExtensions = new string[9] { "Shouldnotbeused", "jpg",
 									"jpeg",             
 									"jpe","gif","png", "bmp","tif","tiff"
 								  };
 		}
 
-		public JKC MW
+		public PhotoFolderList MW
 		{
 			get
 			{
@@ -859,7 +859,7 @@ namespace A
 			}
 		}
 
-		public CKC Folders
+		public FavoriteFolders Folders
 		{
 			get
 			{
@@ -875,7 +875,7 @@ namespace A
 				int count = 0;
 				foreach (QDI entry in this.albums)
 				{
-					LKC album = (LKC)entry;
+					PhotoFolder album = (PhotoFolder)entry;
 					count += album.HBB.Count;
 				}
 				return count;
@@ -887,7 +887,7 @@ namespace A
 			get
 			{
 				int count = 0;
-				LKC album = albums.NHB;
+				PhotoFolder album = albums.NHB;
 				if (album != null)
 					count = album.HBB.Count;
 				return count;
@@ -932,7 +932,7 @@ namespace A
 		{
 			get
 			{
-				return BKC.supportedExtensions;
+				return PhotoManager.supportedExtensions;
 			}
 		}
 
@@ -1023,14 +1023,14 @@ namespace A
 						{
 							category = (EYH)2;
 						}
-						LKC album = this.albums.I(entry.Key, category);
+						PhotoFolder album = this.albums.I(entry.Key, category);
 						foreach (FileRecord photoRecord in entry.Value)
 						{
 							// Creation time and size come from the extracted local file, not from
 							// the backup record.
 							FileInfo info = new FileInfo(photoRecord.LocalPath);
 							BackupPhotoInfo photo = new BackupPhotoInfo(++photoId, Path.GetFileNameWithoutExtension(info.Name), photoRecord.LocalPath, info.CreationTime, PhotoType.Photo, info.Length);
-							OKC item = new OKC(photo, album);
+							Photo item = new Photo(photo, album);
 							album.HBB.Add(item);
 						}
 						// Committing here means the freshly loaded photos are not reported as
@@ -1045,11 +1045,11 @@ namespace A
 		}
 	}
 
-	internal class CKC : OUB<EKC, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+	internal class FavoriteFolders : OUB<Favorite, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
 	{
-		internal BKC owner;
+		internal PhotoManager owner;
 
-		public CKC(BKC owner)
+		public FavoriteFolders(PhotoManager owner)
 		{
 			this.owner = owner;
 		}
@@ -1069,7 +1069,7 @@ namespace A
 		/// </summary>
 		public FCI I(object id, string title)
 		{
-			EKC folder = new EKC(this, (int)id, title);
+			Favorite folder = new Favorite(this, (int)id, title);
 			base.Add(folder);
 			return folder;
 		}
@@ -1086,7 +1086,7 @@ namespace A
 		{
 			foreach (FCI item in (IEnumerable<FCI>)this)
 			{
-				EKC folder = (EKC)item;
+				Favorite folder = (Favorite)item;
 				if (folder.TB == id)
 					return folder;
 			}
@@ -1273,39 +1273,39 @@ namespace A
 
 	}
 
-	internal class EKC : GTB<EKC.DKC>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
+	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
 	{
-		private CKC owner;
-		private FKC items;
+		private FavoriteFolders owner;
+		private FavoriteItems items;
         private QXH state = (QXH)391;
 
-	    #region EKC Constructors
+	    #region Favorite Constructors
         /// <summary>
         /// Used for folders read from data. ND resets the state to 0, so the folder does not carry
         /// the flag that the title constructor sets.
         /// </summary>
-        public EKC(CKC owner, int referenceId, IBackupAlbumInfo data)
+        public Favorite(FavoriteFolders owner, int referenceId, IBackupAlbumInfo data)
         {
             this.ND(data);
             this.BT.Z = referenceId;
-            this.items = new FKC(this);
+            this.items = new FavoriteItems(this);
             this.owner = owner;
         }
 
         /// <summary>
         /// Folders made from a title carry flag 8 until NHB clears it.
         /// </summary>
-        public EKC(CKC owner, int referenceId, string title)
+        public Favorite(FavoriteFolders owner, int referenceId, string title)
         {
             this.state |= (QXH)8;
 
-            this.BT = new EKC.DKC()
+            this.BT = new Favorite.ItemRecord()
             {
                 Z = referenceId,
                 v = title
             };
 
-            this.items = new FKC(this);
+            this.items = new FavoriteItems(this);
             this.owner = owner;
         }
 
@@ -1419,7 +1419,7 @@ namespace A
         /// <summary>
         /// This returns item collection.
         /// </summary>
-        public FKC HBB
+        public FavoriteItems HBB
         {
             get
             {
@@ -1441,7 +1441,7 @@ namespace A
         /// <summary>
         /// This returns the collection which, contain this folder
         /// </summary>
-        public CKC IAB
+        public FavoriteFolders IAB
         {
             get
             {
@@ -1486,7 +1486,7 @@ namespace A
             }
         }
 
-        public class DKC : HTB
+        public class ItemRecord : HTB
 		{
 			public int I;
 
@@ -1498,11 +1498,11 @@ namespace A
         #endregion
     }
 
-	internal class FKC : DataItemList<IKC, JCI>, ICI, System.Collections.ICollection, System.Collections.IEnumerable
+	internal class FavoriteItems : DataItemList<FavoriteItem, JCI>, ICI, System.Collections.ICollection, System.Collections.IEnumerable
 	{
-		private EKC owner;
+		private Favorite owner;
 
-        internal FKC(EKC owner)
+        internal FavoriteItems(Favorite owner)
         {
             this.owner = owner;
         }
@@ -1514,21 +1514,21 @@ namespace A
 
 		public JCI I(int id, int referenceId)
 		{
-			JCI item = new IKC(this.owner, id, referenceId);
+			JCI item = new FavoriteItem(this.owner, id, referenceId);
 			base.Add(item);
 			return item;
 		}
 
 		JCI ICI.QL(object key)
 		{
-			return QL((IKC.HKC)key);
+			return QL((FavoriteItem.FavoriteItemId)key);
 		}
 
-		public JCI QL(IKC.HKC key)
+		public JCI QL(FavoriteItem.FavoriteItemId key)
 		{
 			foreach (JCI item in (IEnumerable<JCI>)this)
 			{
-				if (IKC.HKC.I((IKC.HKC)((VBI)item).TB, key))
+				if (FavoriteItem.FavoriteItemId.I((FavoriteItem.FavoriteItemId)((VBI)item).TB, key))
 				{
 					return item;
 				}

@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static LKC I(object value)
+		internal static PhotoFolder I(object value)
 		{
-			return (LKC)value;
+			return (PhotoFolder)value;
 		}
 	}
 }

@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static EKC I(object value)
+		internal static Favorite I(object value)
 		{
-			return (EKC)value;
+			return (Favorite)value;
 		}
 	}
 }

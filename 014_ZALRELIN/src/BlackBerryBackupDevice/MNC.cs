@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static OKC I(object value)
+		internal static Photo I(object value)
 		{
-			return (OKC)value;
+			return (Photo)value;
 		}
 	}
 }

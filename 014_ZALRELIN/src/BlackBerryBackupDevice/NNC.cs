@@ -9,6 +9,6 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// A shared static slot holding its default value until assigned.
 		/// </summary>
-		internal static LKC I;
+		internal static PhotoFolder I;
 	}
 }

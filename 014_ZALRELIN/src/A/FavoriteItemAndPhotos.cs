@@ -8,11 +8,11 @@ namespace A
     /// Links one media entry to one folder and keeps the pair as a composite key; the entry's data
     /// is held in BT.
     /// </summary>
-    internal class IKC : GTB<IKC.GKC>, JCI, VBI, FWH, GHK
+    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, VBI, FWH, GHK
     {
-        public class GKC : HTB
+        public class ItemRecord : HTB
         {
-            public HKC I;
+            public FavoriteItemId I;
 
             public int af;
 
@@ -25,13 +25,13 @@ namespace A
         /// Composite key of two longs; two keys are equal only when both parts match, in order, so
         /// (media 3, folder 7) differs from (media 7, folder 3).
         /// </summary>
-        public struct HKC
+        public struct FavoriteItemId
         {
             private long first;
 
             private long second;
 
-            public HKC(long first, long second)
+            public FavoriteItemId(long first, long second)
             {
                 this.first = first;
                 this.second = second;
@@ -39,19 +39,19 @@ namespace A
 
             public override bool Equals(object other)
             {
-                return other is HKC && HKC.I((HKC)other, this);
+                return other is FavoriteItemId && FavoriteItemId.I((FavoriteItemId)other, this);
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            public static bool I(HKC left, HKC right)
+            public static bool I(FavoriteItemId left, FavoriteItemId right)
             {
                 return left.first == right.first && left.second == right.second;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            public static bool Z(HKC left, HKC right)
+            public static bool Z(FavoriteItemId left, FavoriteItemId right)
             {
-                return !HKC.I(left, right);
+                return !FavoriteItemId.I(left, right);
             }
 
             /// <summary>
@@ -60,7 +60,7 @@ namespace A
             /// </summary>
             public override int GetHashCode()
             {
-                return (int)((long)this.first ^ HKC.I(this.second, 8));
+                return (int)((long)this.first ^ FavoriteItemId.I(this.second, 8));
             }
 
             /// <summary>
@@ -78,12 +78,12 @@ namespace A
 
         private CYH folder;
 
-        private EKC owner;
+        private Favorite owner;
 
         /// <summary>
         /// Composite key read from BT; it is fixed at construction because no setter exists.
         /// </summary>
-        public HKC TB
+        public FavoriteItemId TB
         {
             get
             {
@@ -171,10 +171,10 @@ namespace A
         /// The key is built as (mediaId, folderId) while AB and Z hold folderId and mediaId on
         /// their own; this order has to stay in step with the key equality.
         /// </summary>
-        public IKC(EKC owner, int folderId, int mediaId, int order)
+        public FavoriteItem(Favorite owner, int folderId, int mediaId, int order)
         {
-            IKC.GKC data = new IKC.GKC();
-            data.I = new IKC.HKC((long)mediaId, (long)folderId);
+            FavoriteItem.ItemRecord data = new FavoriteItem.ItemRecord();
+            data.I = new FavoriteItem.FavoriteItemId((long)mediaId, (long)folderId);
             data.AB = folderId;
             data.Z = mediaId;
             data.af = order;
@@ -185,7 +185,7 @@ namespace A
         /// <summary>
         /// Order defaults to 0 when none is given.
         /// </summary>
-        public IKC(EKC owner, int folderId, int mediaId) : this(owner, folderId, mediaId, 0)
+        public FavoriteItem(Favorite owner, int folderId, int mediaId) : this(owner, folderId, mediaId, 0)
         {
         }
 
@@ -202,16 +202,16 @@ namespace A
     /// <summary>
     /// List of albums read from a backup; new albums get increasing ids starting at 1.
     /// </summary>
-    internal class JKC : ZALRELIN.Device.DataItemList<LKC, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class PhotoFolderList : ZALRELIN.Device.DataItemList<PhotoFolder, QDI>, RDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        private BKC source;
+        private PhotoManager source;
 
         private int lastId;
 
         /// <summary>
         /// First album whose category is EYH.IB, or null when there is none.
         /// </summary>
-        public LKC IBB
+        public PhotoFolder IBB
         {
             get
             {
@@ -220,10 +220,10 @@ namespace A
                 {
                     while (enumerator.MoveNext())
                     {
-                        LKC album = INC.I(enumerator.Current);
+                        PhotoFolder album = INC.I(enumerator.Current);
                         if (album.Category == EYH.IB)
                         {
-                            LKC result = album;
+                            PhotoFolder result = album;
                             return result;
                         }
                     }
@@ -250,7 +250,7 @@ namespace A
         /// <summary>
         /// First album whose category is EYH.HB, or null when there is none.
         /// </summary>
-        public LKC NHB
+        public PhotoFolder NHB
         {
             get
             {
@@ -259,10 +259,10 @@ namespace A
                 {
                     while (enumerator.MoveNext())
                     {
-                        LKC album = INC.I(enumerator.Current);
+                        PhotoFolder album = INC.I(enumerator.Current);
                         if (album.Category == EYH.HB)
                         {
-                            LKC result = album;
+                            PhotoFolder result = album;
                             return result;
                         }
                     }
@@ -278,7 +278,7 @@ namespace A
             }
         }
 
-        internal JKC(BKC source)
+        internal PhotoFolderList(PhotoManager source)
         {
             this.source = source;
         }
@@ -287,9 +287,9 @@ namespace A
         /// The id comes from a counter on this list and is not checked against ids already present,
         /// so albums added in other ways can share an id.
         /// </summary>
-        public LKC I(string path, EYH category)
+        public PhotoFolder I(string path, EYH category)
         {
-            LKC item = new LKC(this.source, this.lastId = this.lastId + 1, path, category, QXH.KB);
+            PhotoFolder item = new PhotoFolder(this.source, this.lastId = this.lastId + 1, path, category, QXH.KB);
             this.Add(item);
             return item;
         }
@@ -302,17 +302,17 @@ namespace A
         /// <summary>
         /// Case-insensitive match on each album's location; returns the first match or null.
         /// </summary>
-        public LKC OD(string location)
+        public PhotoFolder OD(string location)
         {
             System.Collections.Generic.IEnumerator<QDI> enumerator = ((System.Collections.Generic.IEnumerable<QDI>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
                 {
-                    LKC album = INC.I(enumerator.Current);
+                    PhotoFolder album = INC.I(enumerator.Current);
                     if (System.String.Compare(album.LB, location, true) == 0)
                     {
-                        LKC result = album;
+                        PhotoFolder result = album;
                         return result;
                     }
                 }
@@ -357,9 +357,9 @@ namespace A
     /// An album with its media items; it is marked modified from construction until ClearModified
     /// clears that flag.
     /// </summary>
-    internal class LKC : GTB<LKC.KKC>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
     {
-        public class KKC : HTB
+        public class FolderRecord : HTB
         {
             public int I;
 
@@ -385,15 +385,15 @@ namespace A
             }
         }
 
-        private MKC items;
+        private PhotoList items;
 
-        private BKC source;
+        private PhotoManager source;
 
         private QXH flags;
 
         private string location;
 
-        public BKC NHB
+        public PhotoManager NHB
         {
             get
             {
@@ -425,7 +425,7 @@ namespace A
             }
         }
 
-        public MKC HBB
+        public PhotoList HBB
         {
             get
             {
@@ -499,11 +499,11 @@ namespace A
         /// <summary>
         /// Location is the album's path, so lookups by location find the album.
         /// </summary>
-        internal LKC(BKC source, int id, string path, EYH category, QXH flags)
+        internal PhotoFolder(PhotoManager source, int id, string path, EYH category, QXH flags)
         {
             this.location = path;
             this.source = source;
-            this.items = new MKC(this);
+            this.items = new PhotoList(this);
             ((FTB)this.items).OHB += new MWH(this.OnItemsChanged);
             this.BT.EB(id, path, category);
             // QXH.CB is always added to the given flags, which marks the new album modified.
@@ -565,11 +565,11 @@ namespace A
     /// Media items of a single album. Adding by path is not supported; items are only added
     /// directly.
     /// </summary>
-    internal class MKC : ZALRELIN.Device.DataItemList<OKC, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class PhotoList : ZALRELIN.Device.DataItemList<Photo, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
-        private LKC album;
+        private PhotoFolder album;
 
-        public MKC(LKC album)
+        public PhotoList(PhotoFolder album)
         {
             this.album = album;
         }
@@ -584,7 +584,7 @@ namespace A
             {
                 while (enumerator.MoveNext())
                 {
-                    OKC item = MNC.I(enumerator.Current);
+                    Photo item = MNC.I(enumerator.Current);
                     if (item.TB == (int)id)
                     {
                         MDI result = item;
@@ -637,9 +637,9 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class OKC : GTB<OKC.NKC>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
     {
-        public class NKC : HTB
+        public class PhotoRecord : HTB
         {
             public int I;
 
@@ -671,11 +671,11 @@ namespace A
             public ZALRELIN.Device.BlackBerry.PhotoType az;
         }
 
-        private LKC album;
+        private PhotoFolder album;
 
         private QXH flags;
 
-        public LKC IAB
+        public PhotoFolder IAB
         {
             get
             {
@@ -690,7 +690,7 @@ namespace A
         /// <summary>
         /// Null when the entry has no album.
         /// </summary>
-        public BKC NHB
+        public PhotoManager NHB
         {
             get
             {
@@ -884,9 +884,9 @@ namespace A
         /// For the path "DCIM/a.jpg", Z becomes "a.jpg" and AB becomes "jpg", with the leading dot
         /// removed.
         /// </summary>
-        public OKC(int id, string title, string path, System.DateTime date, MediaType type)
+        public Photo(int id, string title, string path, System.DateTime date, MediaType type)
         {
-            OKC.NKC data = new OKC.NKC();
+            Photo.PhotoRecord data = new Photo.PhotoRecord();
             data.I = id;
             data.ar = title;
             data.Z = Path.GetFileName(path);
@@ -900,7 +900,7 @@ namespace A
             this.BT = data;
         }
 
-        public OKC(IBackupPhotoInfo record, LKC album)
+        public Photo(IBackupPhotoInfo record, PhotoFolder album)
         {
             this.ND(record);
             this.album = album;
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class PKC : OKC, BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
     {
         public double PM
         {
@@ -1039,7 +1039,7 @@ namespace A
         /// Always placed in the album NNC.I. Its extra photo properties are fixed values, and
         /// setting them has no effect.
         /// </summary>
-        public PKC(IBackupPhotoInfo record) : base(record, NNC.I)
+        public CamPhoto(IBackupPhotoInfo record) : base(record, NNC.I)
         {
         }
     }

@@ -141,7 +141,7 @@ namespace A
             Trace.WriteLine(string.Format(LFC.I(13062), backup.OS, text));
             // This checks the target folder against twice the backup size, which leaves room for
             // the unpacked archive and the decrypted parts, both of which are kept.
-            if (!IZB.I(text, backup.QAB * 2L))
+            if (!IZB.I(text, backup.PackageSize * 2L))
             {
                 return 35;
             }
@@ -216,7 +216,7 @@ namespace A
                     Trace.WriteLine(LFC.I(13763));
                     return -1;
                 }
-                backup.PAB = true;
+                backup.Decompressed = true;
                 return 0;
             }
             else
@@ -552,13 +552,13 @@ namespace A
         /// backup type from the OS version prefix. If the manifest cannot be found, the default
         /// result is returned.
         /// </summary>
-        public static TJC ParseBB10Packet(string path)
+        public static IBBBackupFileInfo ParseBB10Packet(string path)
         {
             if (!File.Exists(path))
             {
                 return null;
             }
-            TJC result = MFC.I;
+            IBBBackupFileInfo result = MFC.I;
             try
             {
                 string text = IZB.I(path, false);
@@ -576,7 +576,7 @@ namespace A
                     }
                     else
                     {
-                        result = new SJC(path);
+                        result = new BackupFileInfo(path);
                     }
                 }
             }

@@ -275,24 +275,24 @@ namespace A
     {
         #region fields(2)
 
-        private TJC backup;
+        private IBBBackupFileInfo backup;
         private string description;
 
         #endregion fields
 
         #region Constructors(3)
 
-        public ZCC(TJC backup, string description, object source, IHK result, int code, string message)
+        public ZCC(IBBBackupFileInfo backup, string description, object source, IHK result, int code, string message)
             : this(backup, description, source, null, result, code, message, null, 100, JHC.I)
         {
         }
 
-        public ZCC(TJC backup, string description, object source, object userState, IHK result, int code, string message, Exception error)
+        public ZCC(IBBBackupFileInfo backup, string description, object source, object userState, IHK result, int code, string message, Exception error)
             : this(backup, description, source, userState, result, code, message, error, 100, JHC.I)
         {
         }
 
-        public ZCC(TJC backup, string description, object source, object userState, IHK result, int code, string message, Exception error, int percent, object tag)
+        public ZCC(IBBBackupFileInfo backup, string description, object source, object userState, IHK result, int code, string message, Exception error, int percent, object tag)
             : base(source, userState, result, code, message, error, percent, tag)
         {
             this.backup = backup;
@@ -311,7 +311,7 @@ namespace A
             }
         }
 
-        private TJC Backup
+        private IBBBackupFileInfo Backup
         {
             get
             {

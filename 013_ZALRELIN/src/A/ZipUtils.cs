@@ -18,7 +18,7 @@ internal static class KHC { public static AGK I; }
 internal static class KIC { public static System.IO.BinaryWriter I; }
 internal static class LIC { public static System.IO.BinaryReader I; }
 internal static class LJC { public static System.IO.FileInfo I; }
-internal static class MFC { public static TJC I; }
+internal static class MFC { public static IBBBackupFileInfo I; }
 internal static class MIC { public static System.Net.CookieCollection I; }
 internal static class MJC { public static ZALRELIN.Device.BlackBerry.BB10SmsAttachRecord I; }
 internal static class NHC { public static UBC I; }

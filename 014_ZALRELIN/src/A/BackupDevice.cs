@@ -11,11 +11,11 @@ using ZALRELIN.Device.Tasks;
 
 namespace A
 {
-	public class SJC : HNK, TJC, XVH, LJL, OJL, JJL, KJL, MJL
+	public class BackupFileInfo : HNK, IBBBackupFileInfo, XVH, LJL, OJL, JJL, KJL, MJL
 	{
-		private XJC backup;
+		private BlackBerryDevice backup;
 
-		public SJC(string fileName) : base(fileName)
+		public BackupFileInfo(string fileName) : base(fileName)
 		{
 		}
 
@@ -49,7 +49,7 @@ namespace A
 				// The backup is opened lazily on first access, using the file's full path.
 				if (this.backup == null)
 				{
-					this.backup = new XJC(((BNK)this).I.FullName);
+					this.backup = new BlackBerryDevice(((BNK)this).I.FullName);
 				}
 				return this.backup;
 			}
@@ -73,7 +73,7 @@ namespace A
 		/// <summary>
 		/// This Proberty returns the size of the respective file in bytes.
 		/// </summary>
-		public long QAB
+		public long PackageSize
 		{
 			get
 			{
@@ -81,7 +81,7 @@ namespace A
 			}
 		}
 
-		public bool OAB
+		public bool IsBB10Packet
 		{
 			get
 			{
@@ -111,7 +111,7 @@ namespace A
 			}
 		}
 
-		public bool PAB
+		public bool Decompressed
 		{
 			get
 			{
@@ -120,12 +120,12 @@ namespace A
 		}
 	}
 
-	internal class VJC : DNB, PWH, System.IDisposable
+	internal class BackupBaseInfo : DNB, PWH, System.IDisposable
 	{
 		/// <summary>
-		/// Default VJC construtor
+		/// Default BackupBaseInfo construtor
 		/// </summary>
-		public VJC(string path) : base(path, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, TUD.I, string.Empty, string.Empty, false)
+		public BackupBaseInfo(string path) : base(path, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, TUD.I, string.Empty, string.Empty, false)
 		{
 		}
 
@@ -164,12 +164,12 @@ namespace A
 		}		
 	}
 
-	internal class WJC : ZNB
+	internal class BackupConnection : ZNB
 	{
-		private XJC owner;
+		private BlackBerryDevice owner;
 		private string filePath;
 
-		public WJC(XJC owner,string filePath) : base(new VJC(filePath), XVD.I)
+		public BackupConnection(BlackBerryDevice owner,string filePath) : base(new BackupBaseInfo(filePath), XVD.I)
 		{
 			this.owner = owner;
 			this.filePath = filePath;
@@ -214,20 +214,20 @@ namespace A
 		}
 	}
 	
-	internal class XJC : CBI, System.IDisposable
+	internal class BlackBerryDevice : CBI, System.IDisposable
 	{
-		private WJC file;
+		private BackupConnection file;
 		private SMC store;
-		private YJC callLogs;
+		private CalllogManager callLogs;
 		private ALC ecProvider;
 		private VKC kbProvider;
 		private PhotoManager pictures;
 		private DeviceInfo scProvider;
 		private UMC ccProvider;
 
-		public XJC(string fileName)
+		public BlackBerryDevice(string fileName)
 		{
-			this.file = new WJC(this, fileName);
+			this.file = new BackupConnection(this, fileName);
 		}
 
 		public void Dispose()
@@ -263,7 +263,7 @@ namespace A
 			return null;
 		}
 
-		public WJC FC
+		public BackupConnection FC
 		{
 			get
 			{
@@ -316,7 +316,7 @@ namespace A
 			{
 				if (this.callLogs == null)
 				{
-					this.callLogs = new YJC(this);
+					this.callLogs = new CalllogManager(this);
 				}
 				return this.callLogs;
 			}
@@ -523,12 +523,12 @@ namespace A
 		}
 	}
 
-	internal class YJC : XYH, DBI
+	internal class CalllogManager : XYH, DBI
 	{
-		private XJC owner;
+		private BlackBerryDevice owner;
 		private ZJC callLogs;
 
-		public YJC(XJC owner)
+		public CalllogManager(BlackBerryDevice owner)
 		{
 			this.owner = owner;
 			this.callLogs = new ZJC(this);
@@ -556,7 +556,7 @@ namespace A
 			throw new NotImplementedException();
 		}
 
-		public XJC PS
+		public BlackBerryDevice PS
 		{
 			get
 			{
@@ -592,10 +592,10 @@ namespace A
 	internal class ZJC : OUB<AKC, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
 	{
 		private const string CallLogFileName = "Calllogs.list";
-		private YJC folder;
+		private CalllogManager folder;
 		private int lastId;
 
-		public ZJC(YJC folder)
+		public ZJC(CalllogManager folder)
 		{
 			this.folder = folder;
 		}
@@ -693,9 +693,9 @@ namespace A
 
 	internal class AKC : DeviceObject<CalllogRecord>, AZH, FWH, SBI, GHK
 	{
-		private YJC folder;
+		private CalllogManager folder;
 
-		public AKC(YJC folder, CalllogRecord record)
+		public AKC(CalllogManager folder, CalllogRecord record)
 		{
 			this.folder = folder;
 			this.BT = record;
@@ -705,7 +705,7 @@ namespace A
         /// Times are stored in UTC and read back in local time. Duration is stored in whole and
         /// fractional seconds.
         /// </summary>
-        public AKC(YJC folder, string number, DateTime time, TimeSpan duration, BZH callType)
+        public AKC(CalllogManager folder, string number, DateTime time, TimeSpan duration, BZH callType)
 		{
 			this.folder = folder;
             this.BT.Number = number;
@@ -804,12 +804,12 @@ namespace A
 	internal class PhotoManager : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
 	{
 		private static string[] supportedExtensions;
-		private XJC owner;
+		private BlackBerryDevice owner;
 		private PhotoFolderList albums;
 		private FavoriteFolders folders;
 		private List<string> photoExtensions;
 
-		public PhotoManager(XJC owner)
+		public PhotoManager(BlackBerryDevice owner)
 		{
 			this.photoExtensions = new List<string>();
 			this.photoExtensions.Add("jpg");
@@ -944,7 +944,7 @@ namespace A
 			}
 		}
 
-		public XJC PS
+		public BlackBerryDevice PS
 		{
 			get
 			{

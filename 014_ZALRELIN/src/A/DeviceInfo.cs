@@ -13,7 +13,7 @@ namespace A
 {
     internal class DeviceInfo : DeviceInfoField, OWH, VGK
  {
-  private XJC backup;
+  private BlackBerryDevice backup;
 
   protected MTB eh;
 
@@ -54,7 +54,7 @@ namespace A
   /// Seeds the fixed device properties table; Model and Manufacturer start empty until a sync fills
   /// them in.
   /// </summary>
-  public DeviceInfo(XJC backup)
+  public DeviceInfo(BlackBerryDevice backup)
   {
    MTB mTB = new MTB();
    mTB.Add(XMC.I(597), XMC.I(173));

@@ -12,7 +12,7 @@ namespace A
     /// </summary>
     internal class VKC : WDI, DBI
     {
-        private XJC connection;
+        private BlackBerryDevice connection;
 
         private const CEI kind = CEI.Wk;
 
@@ -20,7 +20,7 @@ namespace A
 
         private XDI notificationHandler;
 
-        public XJC PS
+        public BlackBerryDevice PS
         {
             get
             {
@@ -118,7 +118,7 @@ namespace A
             }
         }
 
-        public VKC(XJC connection)
+        public VKC(BlackBerryDevice connection)
         {
             this.connection = connection;
             this.threads = new WKC(this);

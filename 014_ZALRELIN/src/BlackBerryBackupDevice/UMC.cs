@@ -8,14 +8,14 @@ namespace BlackBerryBackupDevice
 	/// </summary>
 	class UMC : VEI, VGK
 	{
-		XJC device;
+		BlackBerryDevice device;
 		VMC photos;
 		VMC music;
 		VMC recordings;
 		int syncVersion;
 		EventHandler changed;
 
-		public UMC(XJC device)
+		public UMC(BlackBerryDevice device)
 		{
 			this.device = device;
 			// Each category starts with its kind and a name; sizes stay zero until set.

@@ -5,6 +5,6 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// A shared static slot holding its default value until assigned.
 		/// </summary>
-		internal static XJC I;
+		internal static BlackBerryDevice I;
 	}
 }

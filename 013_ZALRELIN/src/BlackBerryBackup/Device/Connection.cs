@@ -11,7 +11,7 @@ using DORLAVIO.Tar;
 namespace BlackBerryBackup.Device
 {
     #region Base Device
-    public class VersionTwoBack : HNK, TJC, XVH, LJL, OJL, JJL, KJL, MJL
+    public class VersionTwoBack : HNK, IBBBackupFileInfo, XVH, LJL, OJL, JJL, KJL, MJL
 	{
 		private TZB _wallet;
 		private string _backupVersion;
@@ -124,7 +124,7 @@ namespace BlackBerryBackup.Device
         /// <summary>
         /// Gets whether or not this Back can contain a Wallet
         /// </summary>
-        public bool OAB
+        public bool IsBB10Packet
         {
             get { return true; }
         }
@@ -155,7 +155,7 @@ namespace BlackBerryBackup.Device
 			get { return _backupVersion; }
 		}
 		
-		public bool PAB
+		public bool Decompressed
 		{
 			get { return _hasWallet; }
 			internal set { _hasWallet = value; }
@@ -163,7 +163,7 @@ namespace BlackBerryBackup.Device
         /// <summary>
         /// Gets the length of the backup file.
         /// </summary>
-        public long QAB { get { return base.I.Length; } }
+        public long PackageSize { get { return base.I.Length; } }
         #region Private and Internal Methods
 
 		private void RetryDelete(Object o)
@@ -207,7 +207,7 @@ namespace BlackBerryBackup.Device
     public class VersionTwo
     {
         private static VersionTwo _instance;
-        internal List<TJC> _backups;
+        internal List<IBBBackupFileInfo> _backups;
         private ZGK _state;
 
         private VersionTwo()
@@ -238,7 +238,7 @@ namespace BlackBerryBackup.Device
             bool bOK = task.IB();
             return task;
         }
-        public AGK Modify(string BackupPath, TJC backup, EventHandler readState, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
+        public AGK Modify(string BackupPath, IBBBackupFileInfo backup, EventHandler readState, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
         {
             DoStuff task = new DoStuff(backup, BackupPath, readState, completed, userData);
             task.IB();
@@ -252,7 +252,7 @@ namespace BlackBerryBackup.Device
         /// <param name="completed">SyncCompletedHandler</param>
         /// <param name="userData">Whatever Object Will be returned to the completion handler</param>
         /// <returns></returns>
-        public AGK Open(TJC backup, string folder, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
+        public AGK Open(IBBBackupFileInfo backup, string folder, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
         {
             OpenBack task = new OpenBack(backup, folder, completed, userData);
             bool bOK = task.IB();
@@ -263,7 +263,7 @@ namespace BlackBerryBackup.Device
         /// </summary>
         /// <param name="fileName">Full File Path to the Back object being referenced</param>
         /// <returns></returns>
-        public TJC Load(string fileName)
+        public IBBBackupFileInfo Load(string fileName)
         {
             //we only want it to check the extension
             if (!Path.GetExtension(fileName).ToLower().Contains(LFC.I(1)))
@@ -272,14 +272,14 @@ namespace BlackBerryBackup.Device
             if (!File.Exists(fileName))
                 return null;
             //we're good. 
-            TJC currentBackup = MFC.I;
+            IBBBackupFileInfo currentBackup = MFC.I;
             // By here the file exists and its lowercased extension contains LFC.I(1). That is a
-            // substring test, not equality. Type 1 is built by DecryptHelper.ParseBB10Packet and type 2 as SJC.
+            // substring test, not equality. Type 1 is built by DecryptHelper.ParseBB10Packet and type 2 as BackupFileInfo.
             int nType = DecryptHelper.IsBlackBerry10(fileName);
             if (nType == 1)
                 currentBackup = DecryptHelper.ParseBB10Packet(fileName);
             else if (nType == 2)
-                currentBackup = new SJC(fileName);
+                currentBackup = new BackupFileInfo(fileName);
             // There is no duplicate check, so loading one path twice lists it twice. _backups is
             // created only by the refresh task, so adding before the first refresh throws
             // NullReferenceException.
@@ -292,7 +292,7 @@ namespace BlackBerryBackup.Device
         /// <summary>
         /// Returns an array of the currently loaded backups
         /// </summary>
-        public TJC[] Backups
+        public IBBBackupFileInfo[] Backups
         {
             // ToArray returns a snapshot, and changes to it do not reach the list. This throws
             // before any refresh has created _backups.
@@ -325,11 +325,11 @@ namespace BlackBerryBackup.Device
         {
             Trace.WriteLine(LFC.I(237));
             _Provider.State = ZGK.Refreshing;
-            // The first refresh creates the list. Later refreshes keep only entries whose PAB is
+            // The first refresh creates the list. Later refreshes keep only entries whose Decompressed is
             // true, and every other entry is found again by the scans.
             if (_Provider._backups == null)
             {
-                _Provider._backups = new List<TJC>();
+                _Provider._backups = new List<IBBBackupFileInfo>();
             }
             else
             {
@@ -340,8 +340,8 @@ namespace BlackBerryBackup.Device
                 int max = _Provider._backups.Count;
                 for (int i = max - 1; i >= 0; i--)
                 {
-                    TJC _BBBack = _Provider._backups[i];
-                    if (_BBBack.PAB)
+                    IBBBackupFileInfo _BBBack = _Provider._backups[i];
+                    if (_BBBack.Decompressed)
                     {
                         _AlreadyScanned.Insert(0, ((XVH)_BBBack).OS);
                     }
@@ -369,7 +369,7 @@ namespace BlackBerryBackup.Device
             return true;
         }
 
-        private void AddBackup(TJC backup)
+        private void AddBackup(IBBBackupFileInfo backup)
 		{
 			if(backup != null)
 			{
@@ -573,8 +573,8 @@ namespace BlackBerryBackup.Device
                             }
                             else if (nType == 2)
                             {
-                                SJC bb = new SJC(s1);
-                                AddBackup((TJC)bb);
+                                BackupFileInfo bb = new BackupFileInfo(s1);
+                                AddBackup((IBBBackupFileInfo)bb);
                             }
                         }
                     }
@@ -796,10 +796,10 @@ namespace BlackBerryBackup.Device
         private string _TempFolder;
         private DecryptHelper bcReader;
         private EventHandler _BBReadState;
-        public DoStuff(TJC D, string folder, EventHandler RD, ZALRELIN.Device.SyncCompletedHandler completed, object OS)
+        public DoStuff(IBBBackupFileInfo D, string folder, EventHandler RD, ZALRELIN.Device.SyncCompletedHandler completed, object OS)
             : base(completed, OS)
         {
-            // Only VersionTwoBack backups are accepted. Any other TJC, such as an SJC from
+            // Only VersionTwoBack backups are accepted. Any other IBBBackupFileInfo, such as a BackupFileInfo from
             // ScanFolder, throws InvalidCastException when the task is created.
             _backup = (VersionTwoBack)D;
             _TempFolder = folder;
@@ -839,10 +839,10 @@ namespace BlackBerryBackup.Device
         private VersionTwoBack _backup;
         private string _TempFolder;
         private DecryptHelper bcReader;
-        public OpenBack(TJC d, string fn, ZALRELIN.Device.SyncCompletedHandler p4, object PO)
+        public OpenBack(IBBBackupFileInfo d, string fn, ZALRELIN.Device.SyncCompletedHandler p4, object PO)
             : base(p4, PO)
         {
-            // Same cast rule as DoStuff: any other TJC throws here.
+            // Same cast rule as DoStuff: any other IBBBackupFileInfo throws here.
             _backup = (VersionTwoBack)d;
             _TempFolder = fn;
         }

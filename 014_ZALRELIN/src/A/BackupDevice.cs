@@ -220,7 +220,7 @@ namespace A
 		private SMC store;
 		private CalllogManager callLogs;
 		private ALC ecProvider;
-		private VKC kbProvider;
+		private SMSManager kbProvider;
 		private PhotoManager pictures;
 		private DeviceInfo scProvider;
 		private UMC ccProvider;
@@ -424,7 +424,7 @@ namespace A
 			{
 				if (this.kbProvider == null)
 				{
-					this.kbProvider = new VKC(this);
+					this.kbProvider = new SMSManager(this);
 				}
 				return this.kbProvider;
 			}

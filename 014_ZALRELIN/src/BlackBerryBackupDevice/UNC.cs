@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static ZKC I(object value)
+		internal static SmsThread I(object value)
 		{
-			return (ZKC)value;
+			return (SmsThread)value;
 		}
 	}
 }

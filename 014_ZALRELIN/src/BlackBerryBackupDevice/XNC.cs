@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static YKC I(object value)
+		internal static SmsItem I(object value)
 		{
-			return (YKC)value;
+			return (SmsItem)value;
 		}
 	}
 }

@@ -10,13 +10,13 @@ namespace A
     /// Text message store for a backup; threads and their messages are loaded into memory from
     /// backup records.
     /// </summary>
-    internal class VKC : WDI, DBI
+    internal class SMSManager : WDI, DBI
     {
         private BlackBerryDevice connection;
 
         private const CEI kind = CEI.Wk;
 
-        private WKC threads;
+        private SmsThreadList threads;
 
         private XDI notificationHandler;
 
@@ -41,7 +41,7 @@ namespace A
                 {
                     while (enumerator.MoveNext())
                     {
-                        ZKC thread = UNC.I(enumerator.Current);
+                        SmsThread thread = UNC.I(enumerator.Current);
                         count += thread.HBB.Count;
                     }
                 }
@@ -64,7 +64,7 @@ namespace A
             }
         }
 
-        public WKC DBB
+        public SmsThreadList DBB
         {
             get
             {
@@ -118,10 +118,10 @@ namespace A
             }
         }
 
-        public VKC(BlackBerryDevice connection)
+        public SMSManager(BlackBerryDevice connection)
         {
             this.connection = connection;
-            this.threads = new WKC(this);
+            this.threads = new SmsThreadList(this);
         }
 
         /// <summary>
@@ -157,13 +157,13 @@ namespace A
         }
     }
 
-    internal class WKC : OUB<ZKC, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class SmsThreadList : OUB<SmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private VKC owner;
+        private SMSManager owner;
 
         private int lastId;
 
-        internal WKC(VKC owner)
+        internal SmsThreadList(SMSManager owner)
         {
             this.owner = owner;
         }
@@ -183,7 +183,7 @@ namespace A
                 for (int i = 0; i < records.Length; i++)
                 {
                     ZALRELIN.Device.BlackBerry.Serialization.MsgThreadRecord threadRecord = records[i];
-                    ZKC thread = new ZKC(this.owner, threadRecord);
+                    SmsThread thread = new SmsThread(this.owner, threadRecord);
                     this.ListAdd(thread);
                     this.lastId = System.Math.Max(this.lastId, thread.TB);
                     thread.AU();
@@ -192,7 +192,7 @@ namespace A
                     for (int j = 0; j < items.Length; j++)
                     {
                         ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord itemRecord = items[j];
-                        YKC message = new YKC(thread, itemRecord);
+                        SmsItem message = new SmsItem(thread, itemRecord);
                         thread.HBB.ListAdd(message);
                         message.AU();
                     }
@@ -206,17 +206,17 @@ namespace A
             return this.OD(id);
         }
 
-        public ZKC OD(int id)
+        public SmsThread OD(int id)
         {
             System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
                 {
-                    ZKC thread = UNC.I(enumerator.Current);
+                    SmsThread thread = UNC.I(enumerator.Current);
                     if (thread.TB == id)
                     {
-                        ZKC result = thread;
+                        SmsThread result = thread;
                         return result;
                     }
                 }
@@ -239,17 +239,17 @@ namespace A
         /// <summary>
         /// Returns the first thread whose addresses CVK.I matches, or null.
         /// </summary>
-        public ZKC OD(string[] addresses)
+        public SmsThread OD(string[] addresses)
         {
             System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
                 {
-                    ZKC thread = UNC.I(enumerator.Current);
+                    SmsThread thread = UNC.I(enumerator.Current);
                     if (CVK.I(thread.BQ, addresses))
                     {
-                        ZKC result = thread;
+                        SmsThread result = thread;
                         return result;
                     }
                 }
@@ -269,7 +269,7 @@ namespace A
         /// </summary>
         BEI AEI.I(int id, string[] addresses, System.DateTime date)
         {
-            ZKC thread = new ZKC(this.owner, id, addresses, date);
+            SmsThread thread = new SmsThread(this.owner, id, addresses, date);
             thread.TB = this.lastId = this.lastId + 1;
             this.Add(thread);
             return thread;
@@ -283,9 +283,9 @@ namespace A
         /// <summary>
         /// The id passed in is replaced here as well, with ids counting up from 1 within this list.
         /// </summary>
-        public ZKC I(int id, string address, int count, string name, string snippet, System.DateTime date)
+        public SmsThread I(int id, string address, int count, string name, string snippet, System.DateTime date)
         {
-            ZKC thread = new ZKC(this.owner, id, address, count, name, snippet, date);
+            SmsThread thread = new SmsThread(this.owner, id, address, count, name, snippet, date);
             thread.TB = this.lastId = this.lastId + 1;
             this.Add(thread);
             return thread;
@@ -320,13 +320,13 @@ namespace A
         }
     }
 
-    internal class XKC : PUB<YKC, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class SmsItemList : PUB<SmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private ZKC thread;
+        private SmsThread thread;
 
         private int lastId;
 
-        internal XKC(ZKC thread)
+        internal SmsItemList(SmsThread thread)
         {
             this.thread = thread;
         }
@@ -365,17 +365,17 @@ namespace A
             return this.OD(id);
         }
 
-        public YKC OD(int id)
+        public SmsItem OD(int id)
         {
             System.Collections.Generic.IEnumerator<EEI> enumerator = ((System.Collections.Generic.IEnumerable<EEI>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
                 {
-                    YKC message = XNC.I(enumerator.Current);
+                    SmsItem message = XNC.I(enumerator.Current);
                     if (message.TB == id)
                     {
-                        YKC result = message;
+                        SmsItem result = message;
                         return result;
                     }
                 }
@@ -394,9 +394,9 @@ namespace A
         /// Message ids count up from 1 per thread, continuing past ids already loaded
         /// from the backup.
         /// </summary>
-        public YKC I()
+        public SmsItem I()
         {
-            YKC message = new YKC(this.thread);
+            SmsItem message = new SmsItem(this.thread);
             foreach (EEI existing in (System.Collections.Generic.IEnumerable<EEI>)this)
             {
                 this.lastId = System.Math.Max(this.lastId, XNC.I(existing).TB);
@@ -409,9 +409,9 @@ namespace A
         /// <summary>
         /// A new message gets the current local time and send state KEI.IB.
         /// </summary>
-        public YKC I(GEI type, string number, string content)
+        public SmsItem I(GEI type, string number, string content)
         {
-            YKC message = this.I();
+            SmsItem message = this.I();
             message.NP = type;
             message.JP = number;
             message.MP = content;
@@ -481,9 +481,9 @@ namespace A
     /// One message, stored directly in a backup message record; its properties read and write that
     /// record.
     /// </summary>
-    internal class YKC : GTB<MsgItemRecord>, EEI, DEI, FWH, RBI, GHK
+    internal class SmsItem : GTB<MsgItemRecord>, EEI, DEI, FWH, RBI, GHK
     {
-        private ZKC thread;
+        private SmsThread thread;
 
         public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
         {
@@ -630,13 +630,13 @@ namespace A
         /// The thread must already have its id, because it is copied into the record when the
         /// message is created.
         /// </summary>
-        internal YKC(ZKC thread)
+        internal SmsItem(SmsThread thread)
         {
             this.thread = thread;
             BT.ThreadId = thread.TB;
         }
 
-        internal YKC(ZKC thread, string number, string content, GEI type)
+        internal SmsItem(SmsThread thread, string number, string content, GEI type)
         {
             this.thread = thread;
             BT.Number = number;
@@ -649,7 +649,7 @@ namespace A
         /// Keeps the record as given, including its own ThreadId, which is not checked against this
         /// thread.
         /// </summary>
-        internal YKC(ZKC thread, ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord record)
+        internal SmsItem(SmsThread thread, ZALRELIN.Device.BlackBerry.Serialization.MsgItemRecord record)
         {
             this.thread = thread;
             this.BT = record;

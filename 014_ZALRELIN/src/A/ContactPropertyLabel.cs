@@ -49,7 +49,7 @@ namespace A
         }
 
         /// <summary>
-        /// Lookup key compared case-insensitively by ZLC; this is separate from the display name
+        /// Lookup key compared case-insensitively by ContactPropertyLabelList; this is separate from the display name
         /// BE.
         /// </summary>
         public string AJ

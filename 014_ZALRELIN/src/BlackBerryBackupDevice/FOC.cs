@@ -9,9 +9,9 @@ namespace BlackBerryBackupDevice
 		/// <summary>
 		/// Direct cast: a wrong type throws, while null passes through.
 		/// </summary>
-		internal static VLC I(object value)
+		internal static Contact I(object value)
 		{
-			return (VLC)value;
+			return (Contact)value;
 		}
 	}
 }

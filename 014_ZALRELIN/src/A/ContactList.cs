@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// All contacts of the backup, together with their groups and category.
 	/// </summary>
-	internal sealed class WLC : PUB<VLC, PZH>, LZH, HWH, EHK, CHK, VGK, BHK
+	internal sealed class ContactList : PUB<Contact, PZH>, LZH, HWH, EHK, CHK, VGK, BHK
 	{
 		#region Field
 		private const string cp = "Contacts.list";
@@ -16,7 +16,7 @@ namespace A
 		#endregion
 
 		#region Constructor
-		public WLC(ALC I)
+		public ContactList(ALC I)
 		{
 			cq = I;
 		}
@@ -36,7 +36,7 @@ namespace A
 			{
 				foreach (ContactRecord ContactRecord in ContactRecords)
 				{
-					VLC Contact = new VLC(cq, ContactRecord);
+					Contact Contact = new Contact(cq, ContactRecord);
 					base.ListAdd(Contact);
 					Contact.AU();
 					if (Contact.TB > cr) cr = (int)Contact.TB;
@@ -48,7 +48,7 @@ namespace A
 			{
 				foreach (var ele in GroupRecords)
 				{
-					var Group = new YLC(cq, ele);
+					var Group = new ContactGroup(cq, ele);
 					Group.MG = XMC.I(173);
 					Group.NG = XMC.I(173);
 					cq.EH.Add(Group);
@@ -73,9 +73,9 @@ namespace A
 		/// New contacts get ids from a counter that is raised to the highest loaded id on load, so
 		/// each new id is above every loaded one.
 		/// </summary>
-		public new VLC I()
+		public new Contact I()
 		{
-			VLC Contact = new VLC(cq);
+			Contact Contact = new Contact(cq);
 			Contact.TB = ++cr;
 			base.Add(Contact);
 			return Contact;
@@ -88,7 +88,7 @@ namespace A
 
 		public PZH I(string I, string Z, string AB)
 		{
-			VLC Contact = this.I();
+			Contact Contact = this.I();
 			Contact.OG = I;
 			Contact.QG = Z;
 			Contact.RG = AB;
@@ -112,13 +112,13 @@ namespace A
 
 		/// <summary>
 		/// Returns the first contact with any phone number that BPK.CB matches against I, or null
-		/// if none matches. Every item is assumed to be a VLC.
+		/// if none matches. Every item is assumed to be a Contact.
 		/// </summary>
 		public PZH CG(string I)
 		{
 			foreach (PZH ele in (IEnumerable<PZH>)this)
 			{
-				VLC Contact = ele as VLC;
+				Contact Contact = ele as Contact;
 				foreach (var el in Contact.GH)
 				{
 					if (BPK.CB(el.WH, I, false))

@@ -9,7 +9,7 @@ namespace A
 	/// One contact held in memory over a ContactRecord. Each kind of sub-record is kept in its own
 	/// list, and edits to those lists mark the contact as changed.
 	/// </summary>
-	internal class VLC : DeviceObject<ContactRecord>, PZH, FWH, RBI, GZH, GHK
+	internal class Contact : DeviceObject<ContactRecord>, PZH, FWH, RBI, GZH, GHK
 	{
 		#region NestedType
 
@@ -17,9 +17,9 @@ namespace A
 		/// <summary>
 		/// Wraps one sub-record held in BT. TB is the record's own Id, not the contact's Id.
 		/// </summary>
-		internal class BLC<I> : GTB<I>, FWH, RBI, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
+		internal class Property<I> : GTB<I>, FWH, RBI, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
 		{
-			public BLC()
+			public Property()
 			{
 			}
 
@@ -39,7 +39,7 @@ namespace A
 			/// Replaces BT with a clone of the source's record, so the copy and the source never
 			/// share one mutable record.
 			/// </summary>
-			public virtual void ND(BLC<I> A)
+			public virtual void ND(Property<I> A)
 			{
 				this.BT = (I)A.BT.Clone();
 			}
@@ -50,17 +50,17 @@ namespace A
 			/// </summary>
 			public virtual object Clone()
 			{
-				BLC<I> RecordItem = (BLC<I>)Activator.CreateInstance(this.GetType());
+				Property<I> RecordItem = (Property<I>)Activator.CreateInstance(this.GetType());
 				RecordItem.ND(this);
 				return RecordItem;
 			}
 		}
 
-		internal class CLC<Z> : BLC<Z>, FWH, RBI, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
+		internal class NamedProperty<Z> : Property<Z>, FWH, RBI, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
 		{
 
 
-			public CLC()
+			public NamedProperty()
 			{
 			}
 
@@ -77,10 +77,10 @@ namespace A
 			}
 		}
 
-		internal class DLC<AB> : CLC<AB>, FWH, RBI, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
+		internal class NormalProperty<AB> : NamedProperty<AB>, FWH, RBI, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
 		{
 
-			public DLC()
+			public NormalProperty()
 			{
 			}
 
@@ -113,9 +113,9 @@ namespace A
 		/// Messaging address. The base value and the primary flag are kept, and the service
 		/// provider is added on top.
 		/// </summary>
-		internal class HLC : DLC<ContactRecord.IMAddressPropertyRecord>, JAI
+		internal class IMAddressProperty : NormalProperty<ContactRecord.IMAddressPropertyRecord>, JAI
 		{
-			public HLC()
+			public IMAddressProperty()
 			{
 			}
 
@@ -136,11 +136,11 @@ namespace A
 		/// Group membership. Only the group id is stored here, and the name is looked up each time
 		/// through the owning contact.
 		/// </summary>
-		internal class GLC : BLC<ContactRecord.GroupPropertyRecord>, FWH, RBI, EAI, HAI
+		internal class GroupProperty : Property<ContactRecord.GroupPropertyRecord>, FWH, RBI, EAI, HAI
 		{
-			internal VLC I;
+			internal Contact I;
 
-			public GLC()
+			public GroupProperty()
 			{
 			}
 
@@ -148,7 +148,7 @@ namespace A
 			/// Used when a group is added through the contact's group list, so that BE can reach
 			/// the owning contact.
 			/// </summary>
-			public GLC(VLC I)
+			public GroupProperty(Contact I)
 			{
 				this.I = I;
 			}
@@ -178,21 +178,21 @@ namespace A
 			}
 		}
 
-		internal class ELC : DLC<ContactRecord.NormalPropertyRecord>
+		internal class NormalProperty : NormalProperty<ContactRecord.NormalPropertyRecord>
 		{
-			public ELC()
+			public NormalProperty()
 			{
 			}
 		}
 
-		internal class FLC : BLC<ContactRecord.StringPropertyRecord>, FWH, RBI, EAI, KAI
+		internal class StringProperty : Property<ContactRecord.StringPropertyRecord>, FWH, RBI, EAI, KAI
 		{
 
-			public FLC()
+			public StringProperty()
 			{
 			}
 
-			public FLC(string I)
+			public StringProperty(string I)
 			{
 				this.BT.Value = I;
 			}
@@ -214,13 +214,13 @@ namespace A
 		/// Postal address. BI and II are not backed by the record: they always read empty, and
 		/// anything written to them is discarded.
 		/// </summary>
-		internal class ILC : CLC<ContactRecord.AddressPropertyRecord>, FWH, RBI, EAI, FAI, LAI
+		internal class AddressProperty : NamedProperty<ContactRecord.AddressPropertyRecord>, FWH, RBI, EAI, FAI, LAI
 		{
-			public ILC()
+			public AddressProperty()
 			{
 			}
 
-			public ILC(string I)
+			public AddressProperty(string I)
 			{
 				this.BT.Name = I;
 			}
@@ -345,13 +345,13 @@ namespace A
 			}
 		}
 
-		internal class JLC : CLC<ContactRecord.OrganizationPropertyRecord>, FWH, RBI, EAI, FAI, MAI
+		internal class OrganizationProperty : NamedProperty<ContactRecord.OrganizationPropertyRecord>, FWH, RBI, EAI, FAI, MAI
 		{
-			public JLC()
+			public OrganizationProperty()
 			{
 			}
 
-			public JLC(string I, string Z, string AB)
+			public OrganizationProperty(string I, string Z, string AB)
 			{
 				this.BT.Name = I;
 				this.BT.Company = Z;
@@ -447,13 +447,13 @@ namespace A
 		/// Date entry. The stored Value is converted to and from DateTime through RJC on every
 		/// access.
 		/// </summary>
-		internal class KLC : CLC<ContactRecord.DatePropertyRecord>, FWH, RBI, EAI, FAI, GAI
+		internal class DateProperty : NamedProperty<ContactRecord.DatePropertyRecord>, FWH, RBI, EAI, FAI, GAI
 		{
-			public KLC()
+			public DateProperty()
 			{
 			}
 
-			public KLC(string I, DateTime Z)
+			public DateProperty(string I, DateTime Z)
 			{
 				this.BT.Name = I;
 				this.BT.Value = RJC.I(Z);
@@ -476,18 +476,18 @@ namespace A
 		#region ListSet
 		/// <summary>
 		/// Base list for the sub-record wrappers. Contact is set only by the constructor that takes
-		/// a VLC.
+		/// a Contact.
 		/// </summary>
-		internal class LLC<BB, CB> : DataItemList<BB, CB>, RZH<CB> where BB : class, CB, FWH, new() where CB : class, EAI
+		internal class PropertyList<BB, CB> : DataItemList<BB, CB>, RZH<CB> where BB : class, CB, FWH, new() where CB : class, EAI
 		{
-			protected VLC Contact;
+			protected Contact Contact;
 
-			public LLC()
+			public PropertyList()
 			{
 
 			}
 
-			public LLC(VLC I) : this()
+			public PropertyList(Contact I) : this()
 			{
 				Contact = I;
 			}
@@ -521,9 +521,9 @@ namespace A
 			#endregion
 		}
 
-		internal class MLC : LLC<GLC, HAI>, SZH
+		internal class GroupPropertyList : PropertyList<GroupProperty, HAI>, SZH
 		{
-			public MLC(VLC I)
+			public GroupPropertyList(Contact I)
 				: base(I)
 			{
 
@@ -533,7 +533,7 @@ namespace A
 			/// Every group added, by any route, is tied to this list's contact so that its name
 			/// lookup works.
 			/// </summary>
-			public override void Add(GLC item)
+			public override void Add(GroupProperty item)
 			{
 				item.I = Contact;
 				base.Add(item);
@@ -541,7 +541,7 @@ namespace A
 
 			public HAI I(int I)
 			{
-				GLC Group = new GLC(Contact);
+				GroupProperty Group = new GroupProperty(Contact);
 				Group.VH = I;
 				this.Add(Group);
 				return Group;
@@ -553,7 +553,7 @@ namespace A
 			/// </summary>
 			public bool Contains(int groupid)
 			{
-				foreach (GLC Group in (IEnumerable<HAI>)this)
+				foreach (GroupProperty Group in (IEnumerable<HAI>)this)
 				{
 					if (Group.VH == groupid)
 						return true;
@@ -563,9 +563,9 @@ namespace A
 			}
 		}
 
-		internal class NLC<DB, EB> : LLC<DB, EB>, TZH<EB> where DB : class, EB, new() where EB : class, FAI
+		internal class NamedPropertyList<DB, EB> : PropertyList<DB, EB>, TZH<EB> where DB : class, EB, new() where EB : class, FAI
 		{
-			public NLC()
+			public NamedPropertyList()
 			{
 
 			}
@@ -615,9 +615,9 @@ namespace A
 			#endregion
 		}
 
-		internal class OLC<FB, GB> : NLC<FB, GB> where FB : class, GB, new() where GB : class, IAI
+		internal class NormalPropertyList<FB, GB> : NamedPropertyList<FB, GB> where FB : class, GB, new() where GB : class, IAI
 		{
-			public OLC()
+			public NormalPropertyList()
 			{
 
 			}
@@ -636,9 +636,9 @@ namespace A
 			}
 		}
 
-		internal class PLC : OLC<ELC, IAI>, VZH
+		internal class NormalPropertyList : NormalPropertyList<NormalProperty, IAI>, VZH
 		{
-			public PLC()
+			public NormalPropertyList()
 			{
 
 			}
@@ -656,9 +656,9 @@ namespace A
 			#endregion
 		}
 
-		internal class QLC : OLC<HLC, JAI>, WZH
+		internal class IMPropertyList : NormalPropertyList<IMAddressProperty, JAI>, WZH
 		{
-			public QLC()
+			public IMPropertyList()
 			{
 
 			}
@@ -669,7 +669,7 @@ namespace A
 			/// </summary>
 			public void TH(int I, int Z)
 			{
-				HLC El = OD(I);
+				IMAddressProperty El = OD(I);
 				if (El != null)
 					El.TB = Z;
 			}
@@ -687,30 +687,30 @@ namespace A
 			#endregion
 		}
 
-		internal class RLC : NLC<ILC, LAI>, AAI
+		internal class AddressPropertyList : NamedPropertyList<AddressProperty, LAI>, AAI
 		{
-			public RLC()
+			public AddressPropertyList()
 			{
 			}
 
 			public void TH(int I, int Z)
 			{
-				ILC El = OD(I);
+				AddressProperty El = OD(I);
 				if (El != null)
 					El.TB = Z;
 			}
 		}
 
-		internal class SLC : LLC<FLC, KAI>, XZH
+		internal class StringPropertyList : PropertyList<StringProperty, KAI>, XZH
 		{
-			public SLC()
+			public StringPropertyList()
 			{
 
 			}
 
 			public KAI I(string I)
 			{
-				FLC note = new FLC(I);
+				StringProperty note = new StringProperty(I);
 				this.Add(note);
 
 				return note;
@@ -718,21 +718,21 @@ namespace A
 
 			public void TH(int I, int Z)
 			{
-				FLC El = OD(I);
+				StringProperty El = OD(I);
 				if (El != null)
 					El.TB = Z;
 			}
 		}
 
-		internal class TLC : NLC<JLC, MAI>, YZH
+		internal class OrganizationPropertyList : NamedPropertyList<OrganizationProperty, MAI>, YZH
 		{
-			public TLC()
+			public OrganizationPropertyList()
 			{
 			}
 
 			public MAI I(string I, string Z, string AB)
 			{
-				JLC El = new JLC(I, Z, AB);
+				OrganizationProperty El = new OrganizationProperty(I, Z, AB);
 				base.Add(El);
 
 				return El;
@@ -745,22 +745,22 @@ namespace A
 
 			public void TH(int I, int Z)
 			{
-				JLC El = OD(I);
+				OrganizationProperty El = OD(I);
 				if (El != null)
 					El.TB = Z;
 			}
 		}
 
-		internal class ULC : NLC<KLC, GAI>, ZZH
+		internal class DatePropertyList : NamedPropertyList<DateProperty, GAI>, ZZH
 		{
-			public ULC()
+			public DatePropertyList()
 			{
 
 			}
 
 			public GAI I(string I, DateTime Z)
 			{
-				KLC El = new KLC(I, Z);
+				DateProperty El = new DateProperty(I, Z);
 				Add(El);
 				return El;
 			}
@@ -772,7 +772,7 @@ namespace A
 
 			public void TH(int I, int Z)
 			{
-				KLC El = OD(I);
+				DateProperty El = OD(I);
 				if (El != null)
 					El.TB = Z;
 			}
@@ -783,17 +783,17 @@ namespace A
 
 		#region Fields
 		private ALC I;
-		private MLC cg;
-		private PLC ch;
-		private PLC Z;
-		private RLC ci;
-		private PLC AB;
-		private QLC cj;
-		private TLC ck;
-		private ULC cl;
-		private SLC cm;
-		private SLC cn;
-		private PLC BB;
+		private GroupPropertyList cg;
+		private NormalPropertyList ch;
+		private NormalPropertyList Z;
+		private AddressPropertyList ci;
+		private NormalPropertyList AB;
+		private IMPropertyList cj;
+		private OrganizationPropertyList ck;
+		private DatePropertyList cl;
+		private StringPropertyList cm;
+		private StringPropertyList cn;
+		private NormalPropertyList BB;
 		#endregion
 
 		#region Constructor
@@ -802,21 +802,21 @@ namespace A
 		/// Builds empty lists and hooks up change tracking. Fields Z, AB and BB hold lists and are
 		/// unrelated to the parameter names.
 		/// </summary>
-		public VLC(ALC I)
+		public Contact(ALC I)
 		{
 			this.I = I;
 
-			this.cg = new MLC(this);
-			this.Z = new PLC();
-			this.ch = new PLC();
-			this.cj = new QLC();
-			this.BB = new PLC();
-			this.ci = new RLC();
-			this.ck = new TLC();
-			this.AB = new PLC();
-			this.cm = new SLC();
-			this.cn = new SLC();
-			this.cl = new ULC();
+			this.cg = new GroupPropertyList(this);
+			this.Z = new NormalPropertyList();
+			this.ch = new NormalPropertyList();
+			this.cj = new IMPropertyList();
+			this.BB = new NormalPropertyList();
+			this.ci = new AddressPropertyList();
+			this.ck = new OrganizationPropertyList();
+			this.AB = new NormalPropertyList();
+			this.cm = new StringPropertyList();
+			this.cn = new StringPropertyList();
+			this.cl = new DatePropertyList();
 
 			this.NHB();
 		}
@@ -825,7 +825,7 @@ namespace A
 		/// Copies each sub-record array of the record into its list. Each list must exist and be
 		/// hooked before this runs, which the chained constructor ensures.
 		/// </summary>
-		public VLC(ALC I, ContactRecord Z)
+		public Contact(ALC I, ContactRecord Z)
 			: this(I)
 		{
 			this.BT = Z;

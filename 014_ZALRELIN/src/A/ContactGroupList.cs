@@ -8,7 +8,7 @@ namespace A
     /// Contact-group list: seeds itself from the owner's contact-group records and hands out new
     /// ids from a running counter.
     /// </summary>
-    internal class XLC : PUB< YLC, BAI >, MZH, ICollection< BAI >, IEnumerable< BAI >, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class ContactGroupList : PUB< ContactGroup, BAI >, MZH, ICollection< BAI >, IEnumerable< BAI >, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         #region Private Variables
         private ALC owner;
@@ -16,7 +16,7 @@ namespace A
         #endregion
 
         #region Constructors
-        public XLC( ALC owner )
+        public ContactGroupList( ALC owner )
         {
             this.owner = owner;
         }
@@ -32,7 +32,7 @@ namespace A
             ContactGroupRecord[] records = this.owner.PS.RC.PHB< ContactGroupRecord >();
             foreach ( ContactGroupRecord record in records )
             {
-                YLC group = new YLC( this.owner, record );
+                ContactGroup group = new ContactGroup( this.owner, record );
                 this.ListAdd( group );
                 // AU runs only after the group is in the list.
                 group.AU();
@@ -55,7 +55,7 @@ namespace A
         /// </summary>
         public BAI I()
         {
-            YLC group = new YLC( this.owner );
+            ContactGroup group = new ContactGroup( this.owner );
             // Pre-increment, so an id is never 0 from this counter; ids from seeded records are
             // counted.
             group.TB = ++this.lastId;

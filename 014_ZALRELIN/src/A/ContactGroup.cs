@@ -7,7 +7,7 @@ namespace A
     /// Contact group backed by a ContactGroupRecord; most properties read and write straight
     /// through to BT.
     /// </summary>
-    internal class YLC : DeviceObject<ContactGroupRecord>, BAI, FWH, RBI, GZH, GHK
+    internal class ContactGroup : DeviceObject<ContactGroupRecord>, BAI, FWH, RBI, GZH, GHK
     {
         #region Private Variable
         private ALC owner;
@@ -19,12 +19,12 @@ namespace A
         /// BT stays unset here; callers of this constructor must supply a record before using any
         /// record-backed property.
         /// </summary>
-        public YLC( ALC owner )
+        public ContactGroup( ALC owner )
         {
             this.owner = owner;
         }
 
-        public YLC( ALC owner, ContactGroupRecord record ) : this( owner )
+        public ContactGroup( ALC owner, ContactGroupRecord record ) : this( owner )
         {
             this.BT = record;
         }

@@ -17,7 +17,7 @@ namespace A
 
 		private List<BB10CalendarEventItem> events;
 
-		private DZB deviceType;
+		private VersionKind deviceType;
 		
 		private string databasePath;
 		
@@ -25,7 +25,7 @@ namespace A
         /// Prefers the first backup folder; falls back to the second only when the database file is
         /// missing from the first, without checking that the fallback exists.
         /// </summary>
-        public CalendarDB(string backupRoot, DZB deviceType)
+        public CalendarDB(string backupRoot, VersionKind deviceType)
         {
             this.deviceType = deviceType;
             this.databaseFolder = Path.Combine(backupRoot, LFC.I(4344));

@@ -30,7 +30,7 @@ namespace A
         /// </summary>
         public AGK Z(SyncCompletedHandler handler, object state)
         {
-            if (owner.PS.VC != default(DZB))
+            if (owner.PS.VC != default(VersionKind))
             {
                 syncState = ZGK.NHB;
                 var task = new CallLogLoadTask(owner, owner.BackupPath, owner.PS.VC, handler, state);

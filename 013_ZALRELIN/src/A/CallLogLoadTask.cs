@@ -10,9 +10,9 @@ namespace A
 
         private string backupPath;
 
-        private DZB deviceType;
+        private VersionKind deviceType;
 
-		public CallLogLoadTask(CallManager owner, string backupPath, DZB deviceType, SyncCompletedHandler handler, object state) : base(handler, state)
+		public CallLogLoadTask(CallManager owner, string backupPath, VersionKind deviceType, SyncCompletedHandler handler, object state) : base(handler, state)
 		{
 			this.owner = owner;
 			this.backupPath = backupPath;

@@ -17,17 +17,17 @@ namespace A
 
         private ZKK database;
 
-        private DZB deviceType;
+        private VersionKind deviceType;
 
         private string databasePath;
 
-        public SAC(DZB deviceType, string backupRoot)
+        public SAC(VersionKind deviceType, string backupRoot)
         {
             this.deviceType = deviceType;
             string folder = string.Empty;
             // The folder choice depends only on the device type, with no check that the file
             // exists.
-            if (deviceType == DZB.BB)
+            if (deviceType == VersionKind.V10_3_1)
             {
                 folder = LFC.I(4440);
             }

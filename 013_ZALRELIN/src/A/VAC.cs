@@ -40,7 +40,7 @@ namespace A
         public AGK Z(int progressRange, LBI progress, SyncCompletedHandler handler, object state)
         {
             // A default device type means the device is unidentified, so nothing is synced.
-            if (this.device.VC != default(DZB))
+            if (this.device.VC != default(VersionKind))
             {
                 var scd = new MCC(this, this.device.WC, this.device.VC, handler, state);
                 bool flag = scd.IB();

@@ -161,12 +161,12 @@ internal static class ZIC { public static bool I(System.Guid a, System.Guid b) =
 /// These members have fixed numeric values from 0 to 3. Anything that stores or compares them as
 /// ints depends on these numbers staying the same.
 /// </summary>
-public enum DZB : int
+public enum VersionKind : int
 {
-    I = 0,
-    Z = 1,
-    AB = 2,
-    BB = 3,
+    V10_2_0 = 0,
+    V10_2_1 = 1,
+    V10_3_0 = 2,
+    V10_3_1 = 3,
 }
 
 public delegate void JZB(KZB archive, MZB entry, string message);

@@ -479,11 +479,11 @@ namespace BlackBerryBackup10Device
 
         private string databasePath;
 
-        private DZB location;
+        private VersionKind location;
 
         private string fileSystemPath;
 
-        public MCC(VAC device, string fileSystemPath, DZB location, ZALRELIN.Device.SyncCompletedHandler completed, object state) : base(completed, state)
+        public MCC(VAC device, string fileSystemPath, VersionKind location, ZALRELIN.Device.SyncCompletedHandler completed, object state) : base(completed, state)
         {
             this.device = device;
             this.location = location;
@@ -491,7 +491,7 @@ namespace BlackBerryBackup10Device
             // The folder depends on where the backup came from; it is joined with the database
             // file name under the file system root.
             string folder = string.Empty;
-            if (location == DZB.BB)
+            if (location == VersionKind.V10_3_1)
             {
                 folder = LFC.I(4440);
             }

@@ -18,7 +18,7 @@ namespace BlackBerryBackup.Device
 		private bool _hasWallet;
 		private Timer _disposeTimer;
 		private string _BackupName;
-		private DZB _ReadKind;
+		private VersionKind _ReadKind;
 		private string _BlackBerryId;
 		private string _DevicePin;
 		#region Constructor
@@ -31,32 +31,32 @@ namespace BlackBerryBackup.Device
             
             // Set BackupKind
             Version V = new Version(BackupVersion);
-            // Only Minor and Build are read, and Major is ignored. "1.1.5" and "1.2.0" give DZB.I,
-            // "1.2.1" gives DZB.Z and "1.3.0" gives DZB.AB. Anything else gives DZB.BB, such as
+            // Only Minor and Build are read, and Major is ignored. "1.1.5" and "1.2.0" give V10_2_0,
+            // "1.2.1" gives V10_2_1 and "1.3.0" gives V10_3_0. Anything else gives V10_3_1, such as
             // "1.2.2", "1.4.0" or a two-part "1.2" (its Build is -1). A null or unparsable string
             // makes the Version constructor throw, so no object is built.
             if ((V.Minor < 2) || ((V.Minor == 2) && (V.Build == 0)))
             {
-                ReadKind = DZB.I;
+                ReadKind = VersionKind.V10_2_0;
             }
             else if (V.Minor == 2 && V.Build == 1)
             {
-                ReadKind = DZB.Z;
+                ReadKind = VersionKind.V10_2_1;
             }
             else if (V.Minor == 3 && V.Build == 0)
             {
-                ReadKind = DZB.AB;
+                ReadKind = VersionKind.V10_3_0;
             }
             else
             {
-                ReadKind = DZB.BB;
+                ReadKind = VersionKind.V10_3_1;
             }
         }
 
         /// <summary>
         /// Gets the kind of this Back
         /// </summary>
-        public DZB ReadKind
+        public VersionKind ReadKind
         {
             get { return _ReadKind; }
             private set { _ReadKind = value; }

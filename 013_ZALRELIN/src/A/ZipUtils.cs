@@ -47,7 +47,7 @@ internal static class AHC { public static CAC I(object o) => (CAC)o; }
 /// Allocates a zero-filled array. A negative n throws OverflowException.
 /// </summary>
 internal static class AIC { public static char[] I(int n) => new char[n]; }
-internal static class AJC { public static RDC I(object o) => (RDC)o; }
+internal static class AJC { public static FavoriteFolder I(object o) => (FavoriteFolder)o; }
 /// <summary>
 /// Joins with +, where a null part counts as an empty string. For example, "a" + null + "c" gives
 /// "ac".
@@ -58,7 +58,7 @@ internal static class BHC { public static System.Data.SQLite.SQLiteParameter[] I
 /// The object overloads of string.Concat call ToString on each argument and treat null as empty.
 /// </summary>
 internal static class BIC { public static string I(object a, object b) => string.Concat(a, b); }
-internal static class BJC { public static UDC I(object o) => (UDC)o; }
+internal static class BJC { public static FavoriteItem I(object o) => (FavoriteItem)o; }
 internal static class CGC { public static nuint I(MZB[] arr) => (nuint)arr.Length; }
 internal static class CHC { public static BB10ReminderItem[] I(int n) => new BB10ReminderItem[n]; }
 internal static class CIC { public static System.Net.HttpWebRequest I(object o) => (System.Net.HttpWebRequest)o; }
@@ -147,9 +147,9 @@ internal static class WHC { public static System.DBNull I(object o) => o as Syst
 internal static class XFC { public static string I(string a, string b, string c, string d) => a + b + c + d; }
 internal static class XGC { public static nuint I(BB10ReminderItem[] arr) => (nuint)arr.Length; }
 internal static class XHC { public static System.Data.DataRow I(object o) => (System.Data.DataRow)o; }
-internal static class XIC { public static XDC I(object o) => (XDC)o; }
+internal static class XIC { public static PhotoFolder I(object o) => (PhotoFolder)o; }
 internal static class YGC { public static VYH I(object o) => o as VYH; }
-internal static class YIC { public static AEC I(object o) => (AEC)o; }
+internal static class YIC { public static Photo I(object o) => (Photo)o; }
 internal static class ZFC { public static MZB I(object o) => (MZB)o; }
 internal static class ZGC { public static ZZB I(object o) => (ZZB)o; }
 /// <summary>

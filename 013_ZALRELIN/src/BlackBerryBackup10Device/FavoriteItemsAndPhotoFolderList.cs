@@ -14,11 +14,11 @@ namespace BlackBerryBackup10Device
     /// Ordered joins that link media to a user album. Adding, removing or resetting a join moves a
     /// Synced parent album into another state through BAB.
     /// </summary>
-    internal class SDC : DataItemList<UDC, JCI>, ICI, ICollection, IEnumerable
+    internal class FavoriteItems : DataItemList<FavoriteItem, JCI>, ICI, ICollection, IEnumerable
     {
-        private RDC mParent;
+        private FavoriteFolder mParent;
 
-        internal SDC(RDC aParent)
+        internal FavoriteItems(FavoriteFolder aParent)
         {
             mParent = aParent;
         }
@@ -52,9 +52,9 @@ namespace BlackBerryBackup10Device
         /// Every join created here is flagged as saved on the device, and its order is 0, so new
         /// joins are not ranked against each other.
         /// </summary>
-        public UDC I(Guid aMediaId, Guid aAlbumId)
+        public FavoriteItem I(Guid aMediaId, Guid aAlbumId)
         {
-            var join = new UDC(mParent, aMediaId, aAlbumId, true);
+            var join = new FavoriteItem(mParent, aMediaId, aAlbumId, true);
             Add(join);
             return join;
         }
@@ -69,10 +69,10 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public JCI QL(Guid aId)
         {
-            UDC item;
+            FavoriteItem item;
             foreach (JCI join in this)
             {
-                item = (UDC)join;
+                item = (FavoriteItem)join;
                 if (item.TB == aId)
                 {
                     return item;
@@ -93,7 +93,7 @@ namespace BlackBerryBackup10Device
         {
             for (int i = Count - 1; i >= 0; i--)
             {
-                UDC join = this[i];
+                FavoriteItem join = this[i];
                 if (join.TB == aId)
                 {
                     RemoveAt(i);
@@ -107,9 +107,9 @@ namespace BlackBerryBackup10Device
         /// The indexer is renamed SN so it does not clash with the base list's indexer name.
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("SN")]
-        public new UDC this[int index]
+        public new FavoriteItem this[int index]
         {
-            get { return (UDC)base[index]; }
+            get { return (FavoriteItem)base[index]; }
             set { base[index] = value; }
         }
 
@@ -141,9 +141,9 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// A link between one media item and one album, with a position given by Order.
     /// </summary>
-    internal class UDC : GTB<UDC.TDC>, JCI, VBI, FWH, GHK
+    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, VBI, FWH, GHK
     {
-        private RDC mPackage;
+        private FavoriteFolder mPackage;
 
         private CYH mFolder;
         private LXH mMedia;
@@ -153,7 +153,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Restores a join from stored data. The media id passed in overwrites the one in the data.
         /// </summary>
-        public UDC(RDC aPackage, Guid aMediaId, UDC.TDC aData)
+        public FavoriteItem(FavoriteFolder aPackage, Guid aMediaId, FavoriteItem.ItemRecord aData)
             : base(aData)
         {
             mPackage = aPackage;
@@ -165,7 +165,7 @@ namespace BlackBerryBackup10Device
         /// Each join created this way gets a new UniqueId, which is the key that QL and SL look
         /// for.
         /// </summary>
-        public UDC(RDC aPackage, Guid aMediaId, Guid aAlbumId, int aOrder, bool aIsSavedOnDevice)
+        public FavoriteItem(FavoriteFolder aPackage, Guid aMediaId, Guid aAlbumId, int aOrder, bool aIsSavedOnDevice)
         {
             mPackage = aPackage;
             mIsSavedOnDevice = aIsSavedOnDevice;
@@ -175,7 +175,7 @@ namespace BlackBerryBackup10Device
             BT.Order = aOrder;
         }
 
-        public UDC(RDC aPackage, Guid aMediaId, Guid aAlbumId, bool aIsSavedOnDevice) : this(aPackage, aMediaId, aAlbumId, 0, aIsSavedOnDevice) { }
+        public FavoriteItem(FavoriteFolder aPackage, Guid aMediaId, Guid aAlbumId, bool aIsSavedOnDevice) : this(aPackage, aMediaId, aAlbumId, 0, aIsSavedOnDevice) { }
 
         /// <summary>
         /// Unsupported.
@@ -218,7 +218,7 @@ namespace BlackBerryBackup10Device
             set { mFolder = value; }
         }
 
-        public class TDC : HTB
+        public class ItemRecord : HTB
         {
             public Guid UniqueId;
             public Guid AlbumId;
@@ -226,7 +226,7 @@ namespace BlackBerryBackup10Device
             public int Order;
             public EYH Category;
 
-            public TDC()
+            public ItemRecord()
             {
             }
         }
@@ -234,11 +234,11 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// The device's camera-roll and video albums.
     /// </summary>
-    internal class VDC : DataItemList<XDC, QDI>, RDI, ICollection, IEnumerable, HWH
+    internal class PhotoFolderList : DataItemList<PhotoFolder, QDI>, RDI, ICollection, IEnumerable, HWH
     {
-        private ODC mPackage;
+        private PhotoManager mPackage;
 
-        internal VDC(ODC aPackage)
+        internal PhotoFolderList(PhotoManager aPackage)
         {
             mPackage = aPackage;
         }
@@ -257,21 +257,21 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public void NHB()
         {
-            XDC item = CameraRoll;
+            PhotoFolder item = CameraRoll;
             item = IBB;
         }
 
         /// <summary>
         /// Returns the first album in the Videos category, or null. It is never created here.
         /// </summary>
-        public XDC IBB
+        public PhotoFolder IBB
         {
             get
             {
-                XDC item;
+                PhotoFolder item;
                 foreach (QDI album in this)
                 {
-                    item = (XDC)album;
+                    item = (PhotoFolder)album;
                     if (item.Category == EYH.Videos)
                     {
                         return item;
@@ -286,20 +286,20 @@ namespace BlackBerryBackup10Device
         /// Returns the first Pictures album. If none exists, one is created with cookie 0, added to
         /// the list and passed to AU, so reading this property can change the list.
         /// </summary>
-        public XDC CameraRoll
+        public PhotoFolder CameraRoll
         {
             get
             {
-                XDC item;
+                PhotoFolder item;
                 foreach (QDI album in this)
                 {
-                    item = (XDC)album;
+                    item = (PhotoFolder)album;
                     if (item.Category == EYH.Pictures)
                     {
                         return item;
                     }
                 }
-                XDC photos = new XDC(mPackage, 0, Guid.NewGuid(), "camera roll", EYH.Pictures);
+                PhotoFolder photos = new PhotoFolder(mPackage, 0, Guid.NewGuid(), "camera roll", EYH.Pictures);
 
                 ListAdd(photos);
                 photos.AU();
@@ -312,12 +312,12 @@ namespace BlackBerryBackup10Device
         /// Matches on the album's title with a case-insensitive comparison and returns the first
         /// match, or null.
         /// </summary>
-        public XDC OD(string aName)
+        public PhotoFolder OD(string aName)
         {
-            XDC item;
+            PhotoFolder item;
             foreach (QDI album in this)
             {
-                item = (XDC)album;
+                item = (PhotoFolder)album;
                 if (string.Compare(item.LB, aName, true) == 0)
                 {
                     return item;

@@ -13,12 +13,12 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Read-only folder list keyed by Guid; the sync calls return null.
     /// </summary>
-    internal class PDC : ZALRELIN.Device.DataItemList<RDC, FCI>, HCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, FCI>, HCI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private ODC owner;
+        private PhotoManager owner;
         private ZGK syncState;
 
-        public PDC(ODC owner)
+        public FavoriteFolders(PhotoManager owner)
         {
             this.owner = owner;
         }
@@ -58,7 +58,7 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public FCI I(Object id, GCI kind, String title)
         {
-            RDC folder = new RDC(this.owner, (Guid)id, kind, title);
+            FavoriteFolder folder = new FavoriteFolder(this.owner, (Guid)id, kind, title);
             this.Add(folder);
             return folder;
         }
@@ -67,7 +67,7 @@ namespace BlackBerryBackup10Device
 
         public FCI OD(Guid id)
         {
-            foreach (RDC folder in this)
+            foreach (FavoriteFolder folder in this)
             {
                 if (folder.NHB.Equals(id))
                 {

@@ -15,11 +15,11 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device.
     /// </summary>
-    internal class XDC : GTB<XDC.WDC>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
     {
-        private ODC mPackage;
+        private PhotoManager mPackage;
 
-        private YDC mJoins;
+        private PhotoList mJoins;
 
         private QXH mState
             = QXH.Readable
@@ -33,10 +33,10 @@ namespace BlackBerryBackup10Device
         /// Builds a new album whose UniqueId is a new Guid and whose IsCameraRoll is false, even
         /// when it will serve as the camera roll. The aId argument is not stored.
         /// </summary>
-        internal XDC(ODC aPackage, int aCookie, Guid aId, string aTitle, EYH aType)
+        internal PhotoFolder(PhotoManager aPackage, int aCookie, Guid aId, string aTitle, EYH aType)
         {
             mPackage = aPackage;
-            mJoins = new YDC(this);
+            mJoins = new PhotoList(this);
 
             mState = QXH.Readable
                 | QXH.Writable
@@ -47,7 +47,7 @@ namespace BlackBerryBackup10Device
 
             ((FTB)mJoins).OHB += new MWH(OnJoinsChanged);
 
-            BT = new XDC.WDC(aCookie, Guid.NewGuid(), aTitle, aType, false);
+            BT = new PhotoFolder.FolderRecord(aCookie, Guid.NewGuid(), aTitle, aType, false);
         }
 
         /// <summary>
@@ -55,10 +55,10 @@ namespace BlackBerryBackup10Device
         /// be browsed, Pictures can be browsed and appended to, and any other category has no
         /// capabilities.
         /// </summary>
-        internal XDC(ODC aPackage, XDC.WDC aData) : base(aData)
+        internal PhotoFolder(PhotoManager aPackage, PhotoFolder.FolderRecord aData) : base(aData)
         {
             mPackage = aPackage;
-            mJoins = new YDC(this);
+            mJoins = new PhotoList(this);
             ((FTB)mJoins).OHB += new MWH(OnJoinsChanged);
 
             mState = 0;
@@ -133,7 +133,7 @@ namespace BlackBerryBackup10Device
             mState &= ~QXH.Unsaved;
         }
 
-        public ODC IGB { get { return mPackage; } }
+        public PhotoManager IGB { get { return mPackage; } }
 
         public EYH Category { get { return BT.Category; } }
 
@@ -143,7 +143,7 @@ namespace BlackBerryBackup10Device
 
         public bool LZ { get { return BT.IsCameraRoll; } }
 
-        public YDC HBB { get { return mJoins; } }
+        public PhotoList HBB { get { return mJoins; } }
         SDI QDI.HBB { get { return mJoins; } }
 
         object VBI.TB { get { return BT.UniqueId; } }
@@ -165,7 +165,7 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public Guid OHB { get { return Guid.Empty; } }
 
-        public class WDC : HTB
+        public class FolderRecord : HTB
         {
             public int Cookie;
             public Guid UniqueId;
@@ -173,11 +173,11 @@ namespace BlackBerryBackup10Device
             public EYH Category;
             public bool IsCameraRoll;
 
-            public WDC()
+            public FolderRecord()
             {
             }
 
-            public WDC(int aCookie, Guid aUniqueId, string aTitle, EYH aType, bool aIsCameraRoll)
+            public FolderRecord(int aCookie, Guid aUniqueId, string aTitle, EYH aType, bool aIsCameraRoll)
             {
                 Cookie = aCookie;
                 UniqueId = aUniqueId;
@@ -191,11 +191,11 @@ namespace BlackBerryBackup10Device
     /// The media files in one device album. Each change to the list also calls NHB on the package's
     /// MW list.
     /// </summary>
-    internal class YDC : DataItemList<AEC, MDI>, SDI, ICollection, IEnumerable, HWH
+    internal class PhotoList : DataItemList<Photo, MDI>, SDI, ICollection, IEnumerable, HWH
     {
-        private XDC mParent;
+        private PhotoFolder mParent;
 
-        public YDC(XDC aParent)
+        public PhotoList(PhotoFolder aParent)
         {
             mParent = aParent;
         }
@@ -210,12 +210,12 @@ namespace BlackBerryBackup10Device
         {
             return OD((Guid)aId);
         }
-        public AEC OD(Guid aId)
+        public Photo OD(Guid aId)
         {
-            AEC item;
+            Photo item;
             foreach (MDI media in this)
             {
-                item = (AEC)media;
+                item = (Photo)media;
                 if (item.NHB == aId)
                 {
                     return item;
@@ -235,7 +235,7 @@ namespace BlackBerryBackup10Device
 
         public MDI I(string aPath, MediaType aType, DateTime aCreationTime, DateTime aModificationTime)
         {
-            AEC item = new AEC(mParent, aPath, aType, aCreationTime, aModificationTime);
+            Photo item = new Photo(mParent, aPath, aType, aCreationTime, aModificationTime);
             Add(item);
             return item;
         }
@@ -263,15 +263,15 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class AEC : GTB<AEC.ZDC>, MDI, BDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI, MXH, OXH
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI, MXH, OXH
     {
-        private XDC mAlbum;
+        private PhotoFolder mAlbum;
         private QXH mState;
 
         /// <summary>
         /// New items start Unsaved and get a cookie from the package's OHB.
         /// </summary>
-        public AEC(XDC aAlbum, string aPath, MediaType aType, DateTime aCreationTime, DateTime aModificationTime)
+        public Photo(PhotoFolder aAlbum, string aPath, MediaType aType, DateTime aCreationTime, DateTime aModificationTime)
         {
             mAlbum = aAlbum;
             mState = QXH.Unsaved;
@@ -281,13 +281,13 @@ namespace BlackBerryBackup10Device
             BT.EB(cookie, id, aPath, aType, aCreationTime, aModificationTime);
         }
 
-        public AEC(XDC aAlbum, ZDC aData) : base(aData)
+        public Photo(PhotoFolder aAlbum, PhotoRecord aData) : base(aData)
         {
             mAlbum = aAlbum;
             UpdateSize();
         }
 
-        public AEC(ODC.NDC aInfo, XDC aAlbum)
+        public Photo(PhotoManager.PhotoInfo aInfo, PhotoFolder aAlbum)
         {
             ND(aInfo);
             mAlbum = aAlbum;
@@ -297,7 +297,7 @@ namespace BlackBerryBackup10Device
         /// Type is switched on, but it is then always overwritten by aInfo.Type. FilePath is only
         /// replaced when the new path is not empty.
         /// </summary>
-        internal void ND(ODC.NDC aInfo)
+        internal void ND(PhotoManager.PhotoInfo aInfo)
         {
             BT.Cookie = aInfo.Cookie;
             BT.Created = aInfo.Time;
@@ -326,7 +326,7 @@ namespace BlackBerryBackup10Device
             BT.FileType = HQK.Z(BT.Extension);
         }
 
-        internal void ND(AEC.ZDC aData)
+        internal void ND(Photo.PhotoRecord aData)
         {
             BT = aData;
             UpdateSize();
@@ -393,9 +393,9 @@ namespace BlackBerryBackup10Device
             mState &= ~(QXH.Unsaved | QXH.Modified);
         }
 
-        public XDC Album { get { return mAlbum; } }
+        public PhotoFolder Album { get { return mAlbum; } }
 
-        public ODC Package
+        public PhotoManager Package
         {
             get
             {
@@ -471,7 +471,7 @@ namespace BlackBerryBackup10Device
         public string UM { get { return string.Empty; } set { } }
         public int WM { get { return 0; } set { } }
 
-        public class ZDC : HTB
+        public class PhotoRecord : HTB
         {
             public int Cookie;
             public Guid Id;
@@ -495,7 +495,7 @@ namespace BlackBerryBackup10Device
             /// </summary>
             public int Rating = -1; //not supported
 
-            public ZDC()
+            public PhotoRecord()
             {
                 // Positive infinity marks latitude and longitude as unknown.
                 Longitude = Double.PositiveInfinity;

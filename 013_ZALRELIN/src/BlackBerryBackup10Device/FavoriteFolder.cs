@@ -15,11 +15,11 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device. 
     /// </summary>
-    internal class RDC : GTB<RDC.QDC>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
+    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
     {
-        private ODC mPackage;
+        private PhotoManager mPackage;
 
-        private SDC mJoins;
+        private FavoriteItems mJoins;
 
         private QXH mState
             = QXH.Readable
@@ -35,11 +35,11 @@ namespace BlackBerryBackup10Device
         /// <param name="aPackage">The package holding this album.</param>
         /// <param name="aId">The unique identifier of this album.</param>
         /// <param name="aData">The data for this album.</param>
-        public RDC(ODC aPackage, Guid aId, QDC aData)
+        public FavoriteFolder(PhotoManager aPackage, Guid aId, FolderRecord aData)
             : base(aData)
         {
             mPackage = aPackage;
-            mJoins = new SDC(this);
+            mJoins = new FavoriteItems(this);
 
             BT.Id = aId;
 
@@ -82,7 +82,7 @@ namespace BlackBerryBackup10Device
         /// <param name="aId">The unique identifier of this album.</param>
         /// <param name="aType">The type of this album.</param>
         /// <param name="aTitle">The title for this album.</param>
-        public RDC(ODC aPackage, Guid aId, GCI aType, string aTitle)
+        public FavoriteFolder(PhotoManager aPackage, Guid aId, GCI aType, string aTitle)
         {
             mState = QXH.Readable
                 | QXH.Writable
@@ -108,7 +108,7 @@ namespace BlackBerryBackup10Device
 
             // Joins are created last, so the list's parent already holds its package, id and
             // title.
-            mJoins = new SDC(this);
+            mJoins = new FavoriteItems(this);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public AGK HB(YIL aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
-            AEC cover = IGB.OD(OHB);
+            Photo cover = IGB.OD(OHB);
             if (cover != null)
             {
                 return cover.HB(aThumbnailSize, aResizeSize, aComplete, aUserState);
@@ -180,17 +180,17 @@ namespace BlackBerryBackup10Device
         public GCI QU { get { return BT.Type; } }
 
         ICI FCI.HBB { get { return mJoins; } }
-        public SDC HBB { get { return mJoins; } }
+        public FavoriteItems HBB { get { return mJoins; } }
 
         public QXH OB { get { return mState; } }
 
-        public ODC IGB { get { return mPackage; } }
+        public PhotoManager IGB { get { return mPackage; } }
 
         /// <summary>
         /// Stored record for an album. New records default to the Pictures category and are
         /// enabled.
         /// </summary>
-        public class QDC : HTB
+        public class FolderRecord : HTB
         {
             public int Cookie;
             public Guid UniqueId;
@@ -201,7 +201,7 @@ namespace BlackBerryBackup10Device
             public bool Enabled;
             public EYH Category;
 
-            public QDC()
+            public FolderRecord()
             {
                 Category = EYH.Pictures;
                 Enabled = true;

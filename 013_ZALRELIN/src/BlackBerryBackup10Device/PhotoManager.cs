@@ -17,12 +17,12 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Picture library for the backup device, keeping albums, folders and running id counters.
     /// </summary>
-    internal class ODC : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
+    internal class PhotoManager : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
     {
         private static String[] extensions;
         private TZB device;
-        private VDC albums;
-        private PDC folders;
+        private PhotoFolderList albums;
+        private FavoriteFolders folders;
         private int itemCounter;
         private int folderCounter;
         private String name;
@@ -33,16 +33,16 @@ namespace BlackBerryBackup10Device
         private List<String> pictureExtensions = new List<String>() { LFC.I(16509), LFC.I(16516), LFC.I(16525), LFC.I(16532), LFC.I(16539), LFC.I(16546), LFC.I(16553) };
         private object syncRoot = new object();
 
-        internal ODC(TZB device)
+        internal PhotoManager(TZB device)
         {
             this.device = device;
-            this.albums = new VDC(this);
-            this.folders = new PDC(this);
+            this.albums = new PhotoFolderList(this);
+            this.folders = new FavoriteFolders(this);
         }
 
-        static ODC()
+        static PhotoManager()
         {
-            ODC.extensions = new String[]
+            PhotoManager.extensions = new String[]
             {
                 LFC.I(16509),
                 LFC.I(16516),
@@ -58,7 +58,7 @@ namespace BlackBerryBackup10Device
             };
         }
 
-        ~ODC()
+        ~PhotoManager()
         {
             this.RS(false);
         }
@@ -106,11 +106,11 @@ namespace BlackBerryBackup10Device
             set => this.name = value;
         }
 
-        internal AEC OD(int id)
+        internal Photo OD(int id)
         {
             foreach (QDI album in (IEnumerable<QDI>)this.albums)
             {
-                foreach (AEC picture in (IEnumerable)album.HBB)
+                foreach (Photo picture in (IEnumerable)album.HBB)
                 {
                     if (picture.NHB == id)
                     {
@@ -121,11 +121,11 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        internal AEC OD(Guid id)
+        internal Photo OD(Guid id)
         {
             foreach (QDI album in (IEnumerable<QDI>)this.albums)
             {
-                foreach (AEC picture in (IEnumerable)album.HBB)
+                foreach (Photo picture in (IEnumerable)album.HBB)
                 {
                     // Compares by Equals, so only an NHB holding a Guid can match.
                     if (picture.NHB.Equals(id))
@@ -155,20 +155,20 @@ namespace BlackBerryBackup10Device
 
         public object SyncRoot => this.syncRoot;
 
-        public VDC MW => this.albums;
+        public PhotoFolderList MW => this.albums;
 
         RDI LDI.MW => this.albums;
 
         HCI TXH.TN => this.folders;
 
-        public PDC Folders => this.folders;
+        public FavoriteFolders Folders => this.folders;
 
         public int VN
         {
             get
             {
                 int count = 0;
-                foreach (XDC album in (IEnumerable<QDI>)this.albums)
+                foreach (PhotoFolder album in (IEnumerable<QDI>)this.albums)
                 {
                     count += album.HBB.Count;
                 }
@@ -181,7 +181,7 @@ namespace BlackBerryBackup10Device
             get
             {
                 int count = 0;
-                XDC album = this.albums.NHB;
+                PhotoFolder album = this.albums.NHB;
                 if (album != null)
                 {
                     count = album.HBB.Count;
@@ -192,7 +192,7 @@ namespace BlackBerryBackup10Device
 
         public DHK BB => DHK.All;
 
-        public String[] GC => ODC.extensions;
+        public String[] GC => PhotoManager.extensions;
 
         public AXH HC => null;
 
@@ -227,7 +227,7 @@ namespace BlackBerryBackup10Device
             String[] files = this.device.VC.Z(false).ToArray();
             if (files.Length > 0)
             {
-                XDC album = this.albums.NHB;
+                PhotoFolder album = this.albums.NHB;
                 int index = 0;
                 foreach (String file in files)
                 {
@@ -239,8 +239,8 @@ namespace BlackBerryBackup10Device
                         // while the scan order stays the same.
                         index++;
                         FileInfo info = new FileInfo(file);
-                        ODC.NDC picture = new ODC.NDC(index, Path.GetFileNameWithoutExtension(info.Name), file, info.CreationTime, ZALRELIN.Device.MediaType.Photo, info.Length);
-                        AEC item = new AEC(picture, album);
+                        PhotoManager.PhotoInfo picture = new PhotoManager.PhotoInfo(index, Path.GetFileNameWithoutExtension(info.Name), file, info.CreationTime, ZALRELIN.Device.MediaType.Photo, info.Length);
+                        Photo item = new Photo(picture, album);
                         album.HBB.Add(item);
                     }
                 }
@@ -260,7 +260,7 @@ namespace BlackBerryBackup10Device
             throw new NotSupportedException();
         }
 
-        public class NDC
+        public class PhotoInfo
         {
             private int id;
             private String title;
@@ -269,7 +269,7 @@ namespace BlackBerryBackup10Device
             private ZALRELIN.Device.MediaType kind;
             private long length;
 
-            public NDC(int id, String title, String filePath, DateTime created, ZALRELIN.Device.MediaType kind, long length)
+            public PhotoInfo(int id, String title, String filePath, DateTime created, ZALRELIN.Device.MediaType kind, long length)
             {
                 this.id = id;
                 this.title = title;

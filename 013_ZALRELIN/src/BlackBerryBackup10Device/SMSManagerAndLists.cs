@@ -16,18 +16,18 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Message store with two lists: stored messages in mMessages and text messages in mSMSs.
     /// </summary>
-    internal class BEC : WDI, DBI
+    internal class SMSManager : WDI, DBI
     {
         private TZB mPackage;
 
-        internal CEC mMessages; //map to incoming folder
-        internal DEC mSMSs; //map to outbox folder
+        internal SmsThreadList mMessages; //map to incoming folder
+        internal SmsItemList mSMSs; //map to outbox folder
 
-        public BEC(TZB aPackage)
+        public SMSManager(TZB aPackage)
         {
             mPackage = aPackage;
-            mMessages = new CEC(this);
-            mSMSs = new DEC(this);
+            mMessages = new SmsThreadList(this);
+            mSMSs = new SmsItemList(this);
         }
 
         /// <summary>
@@ -59,10 +59,10 @@ namespace BlackBerryBackup10Device
                 {
                     //iterate through all the messages and add up all the recipients
                     int count = 0;
-                    HEC message;
+                    SmsThread message;
                     foreach (BEI item in mMessages)
                     {
-                        message = (HEC)item;
+                        message = (SmsThread)item;
                         count += ((ICollection)message.HBB).Count;
                     }
                     return count;
@@ -89,13 +89,13 @@ namespace BlackBerryBackup10Device
 
         public event XDI TO;
     }
-    internal class CEC : DataItemList<HEC, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class SmsThreadList : DataItemList<SmsThread, BEI>, AEI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private BEC mMsgDB;
+        private SMSManager mMsgDB;
 
         private ZGK mState;
 
-        public CEC(BEC aMsgDB)
+        public SmsThreadList(SMSManager aMsgDB)
         {
             mMsgDB = aMsgDB;
         }
@@ -166,7 +166,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public BEC IGB { get { return mMsgDB; } }
+        public SMSManager IGB { get { return mMsgDB; } }
         public DHK BB { get { return DHK.MessageList; } }
 
         public ZGK SyncState
@@ -202,24 +202,24 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class DEC : DataItemList<EEC, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class SmsItemList : DataItemList<SmsItem, EEI>, ZDI, ICollection, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
-        private BEC mMsgDB;
-        private HEC mMess;
+        private SMSManager mMsgDB;
+        private SmsThread mMess;
 
         private ZGK mState;
 
         /// <summary>
         /// Text messages that belong to one conversation, which share that conversation's store.
         /// </summary>
-        public DEC(HEC aConv)
+        public SmsItemList(SmsThread aConv)
         {
             mMess = aConv;
             mMsgDB = aConv.IGB;
             mMess = aConv;
         }
 
-        public DEC(BEC aMsgDB)
+        public SmsItemList(SMSManager aMsgDB)
         {
             mMsgDB = aMsgDB;
         }
@@ -287,15 +287,15 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class EEC : GTB<SmsRecord>, EEI, DEI, FWH, RBI, GHK
+    internal class SmsItem : GTB<SmsRecord>, EEI, DEI, FWH, RBI, GHK
     {
-        private HEC mMessage;
+        private SmsThread mMessage;
         private GEC mFiles;
 
         /// <summary>
         /// This constructor leaves mFiles null, so FBB returns null for messages created here.
         /// </summary>
-        public EEC(HEC aMessage, string aPhoneNumber, string aContent, GEI aMessageType)
+        public SmsItem(SmsThread aMessage, string aPhoneNumber, string aContent, GEI aMessageType)
         {
             mMessage = aMessage;
             BT.Number = aPhoneNumber;
@@ -308,7 +308,7 @@ namespace BlackBerryBackup10Device
         /// Attachments are wrapped in the same order they are stored in. The file list is then
         /// marked Synced, since it was filled from stored data rather than by a device sync.
         /// </summary>
-        public EEC(HEC aMessage, SmsRecord aData)
+        public SmsItem(SmsThread aMessage, SmsRecord aData)
         {
             mMessage = aMessage;
             BT = aData;
@@ -329,7 +329,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public HEC NHB { get { return mMessage; } }
+        public SmsThread NHB { get { return mMessage; } }
         public IEI FBB { get { return mFiles; } }
 
         public string JP

@@ -8,7 +8,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class WAC : DataItemList<TBC, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         private VAC source;
 
@@ -58,7 +58,7 @@ namespace A
 
         public PZH CG(string address)
         {
-            foreach (TBC current in this)
+            foreach (Contact current in this)
             {
                 foreach (IAI current2 in current.GH)
                 {
@@ -75,7 +75,7 @@ namespace A
 
         public string NHB(string address)
         {
-            foreach (TBC current in this)
+            foreach (Contact current in this)
             {
                 foreach (IAI current2 in current.GH)
                 {
@@ -93,9 +93,9 @@ namespace A
             return this.OD(id);
         }
 
-        public TBC OD(int id)
+        public Contact OD(int id)
         {
-            foreach (TBC item in this)
+            foreach (Contact item in this)
             {
                 if (item.TB == id)
                 {
@@ -111,7 +111,7 @@ namespace A
         /// </summary>
         public PZH I()
         {
-            var aer = new TBC(this.source);
+            var aer = new Contact(this.source);
             Random random = new Random(WAC.lastId);
             WAC.lastId = random.Next();
             aer.TB = WAC.lastId;

@@ -98,7 +98,7 @@ internal static class KGC { public static bool I(System.DateTime a, System.DateT
 /// </summary>
 internal static class KJC { public static void I(ref JEI value) { value = default(JEI); } }
 internal static class LGC { public static string I(object a, object b, object c) => string.Concat(a, b, c); }
-internal static class LHC { public static TBC I(object o) => (TBC)o; }
+internal static class LHC { public static Contact I(object o) => (Contact)o; }
 internal static class MHC { public static UBC I(object o) => (UBC)o; }
 internal static class NFC { public static string I(string a, string b) => a + b; }
 internal static class NGC { public static bool I(System.DateTime a, System.DateTime b) => a < b; }

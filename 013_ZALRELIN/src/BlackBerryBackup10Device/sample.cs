@@ -54,9 +54,9 @@ namespace BlackBerryBackup10Device
                 List<PZH> members = new List<PZH>();
                 foreach (PZH item in (IEnumerable<PZH>)owner.KQ)
                 {
-                    // Every item in the owner's list is cast to TBC; an item of any other type
+                    // Every item in the owner's list is cast to Contact; an item of any other type
                     // throws an InvalidCastException here.
-                    TBC contact = (TBC)item;
+                    Contact contact = (Contact)item;
                     foreach (HAI group in (IEnumerable<HAI>)contact.EH)
                     {
                         if (group.VH == groupId)
@@ -564,10 +564,10 @@ namespace BlackBerryBackup10Device
                     device.YT.Clear();
                     device.YT.SyncState = ZGK.Synchronized;
                     device.EH.SyncState = ZGK.Synchronized;
-                    List<TBC> contacts = reader.ReadContacts();
+                    List<Contact> contacts = reader.ReadContacts();
                     // Each contact is finalized once more after being added; ReadContact has
                     // already finalized it once before returning.
-                    foreach (TBC contact in contacts)
+                    foreach (Contact contact in contacts)
                     {
                         device.KQ.ListAdd(contact);
                         contact.AU();
@@ -642,9 +642,9 @@ namespace BlackBerryBackup10Device
             /// Gets the contacts from the database.
             /// </summary>
             /// <returns>The contacts</returns>
-            public List<TBC> ReadContacts()
+            public List<Contact> ReadContacts()
             {
-                List<TBC> contacts = new List<TBC>();
+                List<Contact> contacts = new List<Contact>();
                 try
                 {
                     DataRowCollection rows = QueryRunner.GetRows(database, Queries.Contacts);
@@ -652,7 +652,7 @@ namespace BlackBerryBackup10Device
                     {
                         foreach (DataRow row in rows)
                         {
-                            TBC contact = ReadContact(row);
+                            Contact contact = ReadContact(row);
                             contacts.Add(contact);
                         }
                     }
@@ -670,7 +670,7 @@ namespace BlackBerryBackup10Device
             /// </summary>
             /// <param name="contact">The contact.</param>
             /// <param name="kind">The type of the item.</param>
-            private void ReadName(TBC contact, PropertyKind kind)
+            private void ReadName(Contact contact, PropertyKind kind)
             {
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
                 parameters.Add(new SQLiteParameter(LFC.I(4337), contact.TB));
@@ -722,7 +722,7 @@ namespace BlackBerryBackup10Device
             /// Gets the dates of the contact.
             /// </summary>
             /// <param name="contact">The contact.</param>
-            private void ReadDates(TBC contact)
+            private void ReadDates(Contact contact)
             {
                 // The stored date is converted to local time and then back to UTC. For DateTime
                 // values of kind Local or Utc this gives the same instant; an Unspecified value is
@@ -738,7 +738,7 @@ namespace BlackBerryBackup10Device
                         string label = ResolveLabel(type);
                         DateTime localDate = Convert.ToDateTime(row[LFC.I(7191)]).ToLocalTime();
                         DateTime date = localDate.ToUniversalTime();
-                        TBC.RBC entry = new TBC.RBC(label, date);
+                        Contact.DateProperty entry = new Contact.DateProperty(label, date);
                         ((ICollection<GAI>)contact.NH).Add(entry);
                     }
                 }
@@ -805,7 +805,7 @@ namespace BlackBerryBackup10Device
             /// </summary>
             /// <param name="contact">The contact to add the items to.</param>
             /// <param name="kind">The type of the items.</param>
-            private void ReadProperties(TBC contact, PropertyKind kind)
+            private void ReadProperties(Contact contact, PropertyKind kind)
             {
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
                 parameters.Add(new SQLiteParameter(LFC.I(4337), contact.TB));
@@ -823,14 +823,14 @@ namespace BlackBerryBackup10Device
                             // told apart only by their label.
                             case PropertyKind.fax:
                             {
-                                TBC.MBC phone = CreateItem<TBC.MBC>(row, kind);
+                                Contact.NormalProperty phone = CreateItem<Contact.NormalProperty>(row, kind);
                                 ((ICollection<IAI>)contact.GH).Add(phone);
                                 break;
                             }
 
                             case PropertyKind.email:
                             {
-                                TBC.MBC email = CreateItem<TBC.MBC>(row, kind);
+                                Contact.NormalProperty email = CreateItem<Contact.NormalProperty>(row, kind);
                                 ((ICollection<IAI>)contact.FH).Add(email);
                                 break;
                             }
@@ -839,21 +839,21 @@ namespace BlackBerryBackup10Device
                             case PropertyKind.instant_messaging:
                                 if (subKind != SubKind.bbm_pin)
                                 {
-                                    TBC.NBC account = CreateItem<TBC.NBC>(row, kind);
+                                    Contact.IMAddressProperty account = CreateItem<Contact.IMAddressProperty>(row, kind);
                                     ((ICollection<JAI>)contact.HH).Add(account);
                                 }
 
                                 break;
                             case PropertyKind.profile:
                             {
-                                TBC.NBC profile = CreateItem<TBC.NBC>(row, kind);
+                                Contact.IMAddressProperty profile = CreateItem<Contact.IMAddressProperty>(row, kind);
                                 ((ICollection<JAI>)contact.HH).Add(profile);
                                 break;
                             }
 
                             case PropertyKind.website:
                             {
-                                TBC.MBC website = CreateItem<TBC.MBC>(row, kind);
+                                Contact.NormalProperty website = CreateItem<Contact.NormalProperty>(row, kind);
                                 ((ICollection<IAI>)contact.KH).Add(website);
                                 break;
                             }
@@ -866,7 +866,7 @@ namespace BlackBerryBackup10Device
             /// Gets the organization.
             /// </summary>
             /// <param name="contact">The contact.</param>
-            private void ReadOrganization(TBC contact)
+            private void ReadOrganization(Contact contact)
             {
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
                 parameters.Add(new SQLiteParameter(LFC.I(4337), contact.TB));
@@ -898,7 +898,7 @@ namespace BlackBerryBackup10Device
                     // has a value; when a part appears in several rows, the last value is used.
                     if (!string.IsNullOrEmpty(company) || (!string.IsNullOrEmpty(department) || !string.IsNullOrEmpty(title)))
                     {
-                        TBC.QBC organization = new TBC.QBC(BJN.I(LFC.I(6110), LFC.I(6101)), company, string.Empty);
+                        Contact.OrganizationProperty organization = new Contact.OrganizationProperty(BJN.I(LFC.I(6110), LFC.I(6101)), company, string.Empty);
                         organization.MI = title;
                         organization.JI = department;
                         ((ICollection<MAI>)contact.JH).Add(organization);
@@ -906,7 +906,7 @@ namespace BlackBerryBackup10Device
                 }
             }
 
-            private void ReadAddresses(TBC contact)
+            private void ReadAddresses(Contact contact)
             {
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
                 parameters.Add(new SQLiteParameter(LFC.I(4337), contact.TB));
@@ -916,7 +916,7 @@ namespace BlackBerryBackup10Device
                     foreach (DataRow row in rows)
                     {
                         string label = CFC.qz(row, LFC.I(7208));
-                        TBC.PBC address = new TBC.PBC(label);
+                        Contact.AddressProperty address = new Contact.AddressProperty(label);
                         address.AI = CFC.qz(row, LFC.I(7230));
                         address.CI = CFC.qz(row, LFC.I(7245));
                         address.DI = CFC.qz(row, LFC.I(7258));
@@ -932,7 +932,7 @@ namespace BlackBerryBackup10Device
             /// Gets the picture.
             /// </summary>
             /// <param name="contact">The contact.</param>
-            private void ReadPicture(TBC contact)
+            private void ReadPicture(Contact contact)
             {
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
                 parameters.Add(new SQLiteParameter(LFC.I(4337), contact.TB));
@@ -1001,7 +1001,7 @@ namespace BlackBerryBackup10Device
             /// </summary>
             /// <param name="contact">The contact.</param>
             /// <param name="kind">The type of the item.</param>
-            private void ReadNotes(TBC contact, PropertyKind kind)
+            private void ReadNotes(Contact contact, PropertyKind kind)
             {
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
                 parameters.Add(new SQLiteParameter(LFC.I(4337), contact.TB));
@@ -1023,14 +1023,14 @@ namespace BlackBerryBackup10Device
             /// <summary>
             /// Depends on the name parts already being loaded; ReadName must run first.
             /// </summary>
-            private string BuildDisplayName(TBC contact)
+            private string BuildDisplayName(Contact contact)
             {
                 return ETB.Z(contact.SG, contact.OG, contact.QG, contact.RG, contact.YG, contact.ZG, true, NAI.None);
             }
 
-            private TBC ReadContact(DataRow row)
+            private Contact ReadContact(DataRow row)
             {
-                TBC contact = new TBC(device);
+                Contact contact = new Contact(device);
                 contact.TB = CFC.I(row, LFC.I(7540));
                 // A missing timestamp becomes DateTime.MinValue. A non-DateTime value throws and
                 // ends the whole read.

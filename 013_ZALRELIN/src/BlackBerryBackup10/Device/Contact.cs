@@ -8,40 +8,40 @@ using Backup10;
 
 namespace BlackBerryBackup10.Device
 {
-	internal partial class TBC: GTB<WBC>, PZH, FWH, RBI, GZH, GHK
+	internal partial class Contact: GTB<WBC>, PZH, FWH, RBI, GZH, GHK
 	{
 		#region Объявление членов
 
 		private VAC owner;
-		private TBC.EBC groups;
-		private TBC.FBC fhValues;
-		private TBC.FBC ghValues;
-		private TBC.GBC hhValues;
-		private TBC.FBC ohValues;
-		private TBC.HBC addresses;
-		private TBC.JBC jhValues;
-		private TBC.KBC dates;
-		private TBC.FBC khValues;
-		private TBC.IBC lhValues;
-		private TBC.IBC mhValues;
+		private Contact.GroupPropertyList groups;
+		private Contact.NormalPropertyList fhValues;
+		private Contact.NormalPropertyList ghValues;
+		private Contact.IMPropertyList hhValues;
+		private Contact.NormalPropertyList ohValues;
+		private Contact.AddressPropertyList addresses;
+		private Contact.OrganizationPropertyList jhValues;
+		private Contact.DatePropertyList dates;
+		private Contact.NormalPropertyList khValues;
+		private Contact.StringPropertyList lhValues;
+		private Contact.StringPropertyList mhValues;
 
 		#region Классы
 
-		internal partial class ABC<T0,Z>: ZALRELIN.Device.DataItemList<T0, Z>, RZH<Z> where T0:class, FWH, Z, new() where Z:class, EAI
+		internal partial class PropertyList<T0,Z>: ZALRELIN.Device.DataItemList<T0, Z>, RZH<Z> where T0:class, FWH, Z, new() where Z:class, EAI
 		{
-			protected TBC owner;
+			protected Contact owner;
 
-			public ABC()
+			public PropertyList()
 			{
 
 			}
 
-			public ABC(TBC owner)
+			public PropertyList(Contact owner)
 			{
 				this.owner=owner;
 			}
 
-			public ABC(TBC owner,IEnumerable<Z> items):this(items)
+			public PropertyList(Contact owner,IEnumerable<Z> items):this(items)
 			{
 				this.owner=owner;
 			}
@@ -67,14 +67,14 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class BBC<TItem,TInterface>: TBC.ABC<TItem,TInterface>, TZH<TInterface> where TItem:class, TInterface, new() where TInterface:class, FAI
+		internal class NamedPropertyList<TItem,TInterface>: Contact.PropertyList<TItem,TInterface>, TZH<TInterface> where TItem:class, TInterface, new() where TInterface:class, FAI
 		{
-			public BBC()
+			public NamedPropertyList()
 			{
 
 			}
 
-			public BBC(IEnumerable<TInterface> items):base(items)
+			public NamedPropertyList(IEnumerable<TInterface> items):base(items)
 			{
 
 			}
@@ -119,13 +119,13 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class DBC<TItem,TInterface>: BBC<TItem,TInterface> where TItem:class, TInterface, new() where TInterface:class, IAI
+		internal class NormalPropertyList<TItem,TInterface>: NamedPropertyList<TItem,TInterface> where TItem:class, TInterface, new() where TInterface:class, IAI
 		{
-			public DBC()
+			public NormalPropertyList()
 			{
 			}
 
-			public DBC(IEnumerable<TInterface> items):base(items)
+			public NormalPropertyList(IEnumerable<TInterface> items):base(items)
 			{
 			}
 
@@ -144,14 +144,14 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class EBC: ABC<TBC.LBC, HAI>, SZH, TBC.SBC
+		internal class GroupPropertyList: PropertyList<Contact.GroupProperty, HAI>, SZH, Contact.SBC
 		{
-			public EBC(TBC owner):base(owner)
+			public GroupPropertyList(Contact owner):base(owner)
 			{
 
 			}
 
-			public EBC(TBC owner,IEnumerable<HAI> items):base(owner,items)
+			public GroupPropertyList(Contact owner,IEnumerable<HAI> items):base(owner,items)
 			{
 
 			}
@@ -162,14 +162,14 @@ namespace BlackBerryBackup10.Device
 			/// </summary>
 			public HAI I(int groupId)
 			{
-				HAI e=new TBC.LBC(owner,groupId);
+				HAI e=new Contact.GroupProperty(owner,groupId);
 				Add(e);
 				return e;
 			}
 
 			public bool Contains(int groupid)
 			{
-				foreach(TBC.LBC group in (IEnumerable<HAI>)this)
+				foreach(Contact.GroupProperty group in (IEnumerable<HAI>)this)
 				{
 					if(group.VH==groupid)
 					{
@@ -184,7 +184,7 @@ namespace BlackBerryBackup10.Device
 			/// </summary>
 			public void TH(int id,int newId)
 			{
-				TBC.LBC e=OD(id);
+				Contact.GroupProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -192,21 +192,21 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class FBC: DBC<TBC.MBC, IAI>, VZH, TBC.SBC, UZH<IAI>, TZH<IAI>
+		internal class NormalPropertyList: NormalPropertyList<Contact.NormalProperty, IAI>, VZH, Contact.SBC, UZH<IAI>, TZH<IAI>
 		{
-			public FBC()
+			public NormalPropertyList()
 			{
 
 			}
 
-			public FBC(IEnumerable<IAI> items):base(items)
+			public NormalPropertyList(IEnumerable<IAI> items):base(items)
 			{
 
 			}
 
 			public void TH(int id,int newId)
 			{
-				TBC.MBC e=OD(id);
+				Contact.NormalProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -224,21 +224,21 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class GBC: DBC<TBC.NBC, JAI>, WZH, TBC.SBC, UZH<JAI>, TZH<JAI>
+		internal class IMPropertyList: NormalPropertyList<Contact.IMAddressProperty, JAI>, WZH, Contact.SBC, UZH<JAI>, TZH<JAI>
 		{
-			public GBC()
+			public IMPropertyList()
 			{
 
 			}
 
-			public GBC(IEnumerable<JAI> items):base(items)
+			public IMPropertyList(IEnumerable<JAI> items):base(items)
 			{
 
 			}
 
 			public void TH(int id,int newId)
 			{
-				TBC.NBC e=OD(id);
+				Contact.IMAddressProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -256,21 +256,21 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class HBC: BBC<TBC.PBC, LAI>, AAI, TBC.SBC
+		internal class AddressPropertyList: NamedPropertyList<Contact.AddressProperty, LAI>, AAI, Contact.SBC
 		{
-			public HBC()
+			public AddressPropertyList()
 			{
 
 			}
 
-			public HBC(IEnumerable<LAI> items):base(items)
+			public AddressPropertyList(IEnumerable<LAI> items):base(items)
 			{
 
 			}
 
 			public void TH(int id,int newId)
 			{
-				TBC.PBC e=OD(id);
+				Contact.AddressProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -278,28 +278,28 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class IBC: ABC<TBC.OBC, KAI>, XZH, TBC.SBC
+		internal class StringPropertyList: PropertyList<Contact.StringProperty, KAI>, XZH, Contact.SBC
 		{
-			public IBC()
+			public StringPropertyList()
 			{
 
 			}
 
-			public IBC(IEnumerable<KAI> items):base(items)
+			public StringPropertyList(IEnumerable<KAI> items):base(items)
 			{
 
 			}
 
 			public KAI I(string text)
 			{
-				TBC.OBC e=new TBC.OBC(text);
+				Contact.StringProperty e=new Contact.StringProperty(text);
 				Add(e);
 				return e;
 			}
 
 			public void TH(int id,int newId)
 			{
-				TBC.OBC e=OD(id);
+				Contact.StringProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -307,21 +307,21 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class JBC: BBC<TBC.QBC, MAI>, YZH, TBC.SBC
+		internal class OrganizationPropertyList: NamedPropertyList<Contact.OrganizationProperty, MAI>, YZH, Contact.SBC
 		{
-			public JBC()
+			public OrganizationPropertyList()
 			{
 
 			}
 
-			public JBC(IEnumerable<MAI> items):base(items)
+			public OrganizationPropertyList(IEnumerable<MAI> items):base(items)
 			{
 
 			}
 
 			public MAI I(string name,string primary,string secondary)
 			{
-				TBC.QBC e=new TBC.QBC(name,primary,secondary);
+				Contact.OrganizationProperty e=new Contact.OrganizationProperty(name,primary,secondary);
 				Add(e);
 				return e;
 			}
@@ -333,7 +333,7 @@ namespace BlackBerryBackup10.Device
 
 			public void TH(int id,int newId)
 			{
-				TBC.QBC e=OD(id);
+				Contact.OrganizationProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -341,21 +341,21 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class KBC: BBC<TBC.RBC, GAI>, ZZH, TBC.SBC
+		internal class DatePropertyList: NamedPropertyList<Contact.DateProperty, GAI>, ZZH, Contact.SBC
 		{
-			public KBC()
+			public DatePropertyList()
 			{
 
 			}
 
-			public KBC(IEnumerable<GAI> items):base(items)
+			public DatePropertyList(IEnumerable<GAI> items):base(items)
 			{
 
 			}
 
 			public GAI I(string name,DateTime date)
 			{
-				GAI e=new TBC.RBC(name,date);
+				GAI e=new Contact.DateProperty(name,date);
 				Add(e);
 				return e;
 			}
@@ -367,7 +367,7 @@ namespace BlackBerryBackup10.Device
 
 			public void TH(int id,int newId)
 			{
-				TBC.RBC e=OD(id);
+				Contact.DateProperty e=OD(id);
 				if(e!=null)
 				{
 					e.TB=newId;
@@ -375,16 +375,16 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class LBC: GTB<YBC>, HAI, EAI, ICloneable, RBI, FWH
+		internal class GroupProperty: GTB<YBC>, HAI, EAI, ICloneable, RBI, FWH
 		{
-			private TBC owner;
+			private Contact owner;
 
-			public LBC()
+			public GroupProperty()
 			{
 
 			}
 
-			internal LBC(TBC owner,int groupId)
+			internal GroupProperty(Contact owner,int groupId)
 			{
 				this.owner=owner;
                 // The group id lives in BT.I, and VH reads it back from there.
@@ -393,7 +393,7 @@ namespace BlackBerryBackup10.Device
 
 			public virtual object Clone()
 			{
-				TBC.LBC e=(TBC.LBC)MemberwiseClone();
+				Contact.GroupProperty e=(Contact.GroupProperty)MemberwiseClone();
 				// Swaps in a cloned backing record so that edits to the clone do not reach the
 				// original; the owner reference stays shared.
 				e.BT=PHC.I(BT.Clone());
@@ -441,14 +441,14 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class MBC: GTB<BCC>, IAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class NormalProperty: GTB<BCC>, IAI, FAI, EAI, ICloneable, RBI, FWH
 		{
-			public MBC()
+			public NormalProperty()
 			{
 
 			}
 
-			public MBC(string name,string value)
+			public NormalProperty(string name,string value)
 			{
 				((ACC)BT).I=name;
                 // The name goes in through the ACC view of BT and the value through BT.Z.
@@ -457,7 +457,7 @@ namespace BlackBerryBackup10.Device
 
 			public virtual object Clone()
 			{
-				TBC.MBC e=(TBC.MBC)MemberwiseClone();
+				Contact.NormalProperty e=(Contact.NormalProperty)MemberwiseClone();
 				e.BT=QHC.I(BT.Clone());
 				return e;
 			}
@@ -511,14 +511,14 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class NBC: GTB<CCC>, JAI, IAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class IMAddressProperty: GTB<CCC>, JAI, IAI, FAI, EAI, ICloneable, RBI, FWH
 		{
-			public NBC()
+			public IMAddressProperty()
 			{
 
 			}
 
-			public NBC(string name,string value)
+			public IMAddressProperty(string name,string value)
 			{
 				((ACC)BT).I=name;
                 BT.Z = value;
@@ -526,7 +526,7 @@ namespace BlackBerryBackup10.Device
 
 			public virtual object Clone()
 			{
-				TBC.NBC e=(TBC.NBC)MemberwiseClone();
+				Contact.IMAddressProperty e=(Contact.IMAddressProperty)MemberwiseClone();
 				e.BT=RHC.I(BT.Clone());
 				return e;
 			}
@@ -592,21 +592,21 @@ namespace BlackBerryBackup10.Device
 		       }
 		}
 
-		internal class OBC: GTB<ZBC>, KAI, EAI, ICloneable, RBI, FWH
+		internal class StringProperty: GTB<ZBC>, KAI, EAI, ICloneable, RBI, FWH
 		{
-			public OBC()
+			public StringProperty()
 			{
 
 			}
 
-			public OBC(string text)
+			public StringProperty(string text)
 			{
                 BT.I = text;
 			}
 
 			public virtual object Clone()
 			{
-				TBC.OBC e=(TBC.OBC)MemberwiseClone();
+				Contact.StringProperty e=(Contact.StringProperty)MemberwiseClone();
 				e.BT=SHC.I(BT.Clone());
 				return e;
 			}
@@ -636,21 +636,21 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class PBC: GTB<DCC>, LAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class AddressProperty: GTB<DCC>, LAI, FAI, EAI, ICloneable, RBI, FWH
 		{
-			public PBC()
+			public AddressProperty()
 			{
 
 			}
 
-			public PBC(string name)
+			public AddressProperty(string name)
 			{
                 ((ACC)BT).I = name;
 			}
 
 			public virtual object Clone()
 			{
-				TBC.PBC e=(TBC.PBC)MemberwiseClone();
+				Contact.AddressProperty e=(Contact.AddressProperty)MemberwiseClone();
 				e.BT=THC.I(BT.Clone());
 				return e;
 			}
@@ -802,14 +802,14 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class QBC: GTB<ECC>, MAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class OrganizationProperty: GTB<ECC>, MAI, FAI, EAI, ICloneable, RBI, FWH
 		{
-			public QBC()
+			public OrganizationProperty()
 			{
 
 			}
 
-			public QBC(string name,string primary,string secondary)
+			public OrganizationProperty(string name,string primary,string secondary)
 			{
                 ((ACC)BT).I = name;
                 // primary and secondary go into BT.I and BT.BB, read back through KI and MI.
@@ -819,7 +819,7 @@ namespace BlackBerryBackup10.Device
 
 			public virtual object Clone()
 			{
-				TBC.QBC e=(TBC.QBC)MemberwiseClone();
+				Contact.OrganizationProperty e=(Contact.OrganizationProperty)MemberwiseClone();
 				e.BT=UHC.I(BT.Clone());
 				return e;
 			}
@@ -933,14 +933,14 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class RBC: GTB<FCC>, GAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class DateProperty: GTB<FCC>, GAI, FAI, EAI, ICloneable, RBI, FWH
 		{
-			public RBC()
+			public DateProperty()
 			{
 
 			}
 
-			public RBC(string name,DateTime date)
+			public DateProperty(string name,DateTime date)
 			{
                 ((ACC)BT).I = name;
                 BT.I = date;
@@ -948,7 +948,7 @@ namespace BlackBerryBackup10.Device
 
 			public virtual object Clone()
 			{
-				TBC.RBC e=(TBC.RBC)MemberwiseClone();
+				Contact.DateProperty e=(Contact.DateProperty)MemberwiseClone();
 				e.BT=VHC.I(BT.Clone());
 				return e;
 			}
@@ -1004,22 +1004,22 @@ namespace BlackBerryBackup10.Device
 
 		#region Конструкторы и финализаторы
 
-		internal TBC(VAC owner)
+		internal Contact(VAC owner)
 		{
 			this.owner=owner;
 			// Only the group list gets the owner, because group names are resolved through it; the
 			// other lists are created without one.
-			groups=new TBC.EBC(this);
-			fhValues=new TBC.FBC();
-			ghValues=new TBC.FBC();
-			hhValues=new TBC.GBC();
-			ohValues=new TBC.FBC();
-			addresses=new TBC.HBC();
-			jhValues=new TBC.JBC();
-			khValues=new TBC.FBC();
-			lhValues=new TBC.IBC();
-			mhValues=new TBC.IBC();
-			dates=new TBC.KBC();
+			groups=new Contact.GroupPropertyList(this);
+			fhValues=new Contact.NormalPropertyList();
+			ghValues=new Contact.NormalPropertyList();
+			hhValues=new Contact.IMPropertyList();
+			ohValues=new Contact.NormalPropertyList();
+			addresses=new Contact.AddressPropertyList();
+			jhValues=new Contact.OrganizationPropertyList();
+			khValues=new Contact.NormalPropertyList();
+			lhValues=new Contact.StringPropertyList();
+			mhValues=new Contact.StringPropertyList();
+			dates=new Contact.DatePropertyList();
 		}
 
 		#endregion 
@@ -1031,20 +1031,20 @@ namespace BlackBerryBackup10.Device
             // The copy keeps the same owner, gets a cloned backing record, and gets new lists
             // built from the current items, so adding or removing items in the copy leaves this
             // contact's lists unchanged.
-            TBC tbc = new TBC(owner);
+            Contact tbc = new Contact(owner);
             tbc.BT = OHC.I(BT.Clone());
             // The copied group list is bound to this instance rather than the copy.
-            tbc.groups = new TBC.EBC(this, groups);
-            tbc.fhValues = new TBC.FBC(fhValues);
-            tbc.addresses = new TBC.HBC(addresses);
-            tbc.ghValues = new TBC.FBC(ghValues);
-            tbc.hhValues = new TBC.GBC(hhValues);
-            tbc.jhValues = new TBC.JBC(jhValues);
-            tbc.khValues = new TBC.FBC(khValues);
-            tbc.lhValues = new TBC.IBC(lhValues);
-            tbc.mhValues = new TBC.IBC(mhValues);
-            tbc.dates = new TBC.KBC(dates);
-            tbc.ohValues = new TBC.FBC(ohValues);
+            tbc.groups = new Contact.GroupPropertyList(this, groups);
+            tbc.fhValues = new Contact.NormalPropertyList(fhValues);
+            tbc.addresses = new Contact.AddressPropertyList(addresses);
+            tbc.ghValues = new Contact.NormalPropertyList(ghValues);
+            tbc.hhValues = new Contact.IMPropertyList(hhValues);
+            tbc.jhValues = new Contact.OrganizationPropertyList(jhValues);
+            tbc.khValues = new Contact.NormalPropertyList(khValues);
+            tbc.lhValues = new Contact.StringPropertyList(lhValues);
+            tbc.mhValues = new Contact.StringPropertyList(mhValues);
+            tbc.dates = new Contact.DatePropertyList(dates);
+            tbc.ohValues = new Contact.NormalPropertyList(ohValues);
             return tbc;
 		}
 

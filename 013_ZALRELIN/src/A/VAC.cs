@@ -12,9 +12,9 @@ namespace A
 
         private XAC attendees;
 
-        private YAC primaryItems;
+        private ContactAccountList primaryItems;
 
-        private ZAC extraItems;
+        private ContactPropertyLabelList extraItems;
 
         private ZGK syncState;
 
@@ -26,10 +26,10 @@ namespace A
         {
             this.device = device;
             this.backupPath = backupPath;
-            this.primaryItems = new YAC(device);
+            this.primaryItems = new ContactAccountList(device);
             this.attendees = new XAC(this);
             this.userLists = new WAC(this, device);
-            this.extraItems = new ZAC();
+            this.extraItems = new ContactPropertyLabelList();
         }
 
         public AGK Z(SyncCompletedHandler handler, object state)
@@ -161,7 +161,7 @@ namespace A
 			}
 		}
 
-		public YAC YT
+		public ContactAccountList YT
 		{
 			get
 			{
@@ -201,7 +201,7 @@ namespace A
 			}
 		}
 
-		public ZAC ZT
+		public ContactPropertyLabelList ZT
 		{
 			get
 			{

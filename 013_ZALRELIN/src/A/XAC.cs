@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class XAC : DataItemList<UBC, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         private VAC source;
 
@@ -15,7 +15,7 @@ namespace A
 
         private ZGK syncState;
 
-        private Dictionary<int, UBC> attendeesById;
+        private Dictionary<int, ContactGroup> attendeesById;
 
         internal XAC(VAC source)
         {
@@ -32,23 +32,23 @@ namespace A
         /// The dictionary is never assigned in this class, so this lookup throws unless it is set
         /// elsewhere.
         /// </summary>
-        public UBC NHB(int id)
+        public ContactGroup NHB(int id)
         {
-            UBC result;
+            ContactGroup result;
             this.attendeesById.TryGetValue(id, out result);
             return result;
         }
 
         public BAI I()
         {
-            var edz = new UBC(this.source);
+            var edz = new ContactGroup(this.source);
             this.Add(edz);
             return edz;
         }
 
         public BAI I(string address)
         {
-            var edz = new UBC(this.source, address);
+            var edz = new ContactGroup(this.source, address);
             this.Add(edz);
             return edz;
         }
@@ -61,9 +61,9 @@ namespace A
         /// <summary>
         /// Address comparison ignores case; the first match wins.
         /// </summary>
-        public UBC OD(string address)
+        public ContactGroup OD(string address)
         {
-            foreach (UBC item in this)
+            foreach (ContactGroup item in this)
             {
                 if (string.Compare(item.BE, address, true) == 0)
                 {
@@ -81,9 +81,9 @@ namespace A
         /// <summary>
         /// Linear search by id; returns null when nothing matches.
         /// </summary>
-        public UBC OD(int id)
+        public ContactGroup OD(int id)
         {
-            foreach (UBC item in this)
+            foreach (ContactGroup item in this)
             {
                 if (item.TB == id)
                 {

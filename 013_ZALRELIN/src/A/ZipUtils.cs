@@ -21,7 +21,7 @@ internal static class LJC { public static System.IO.FileInfo I; }
 internal static class MFC { public static IBBBackupFileInfo I; }
 internal static class MIC { public static System.Net.CookieCollection I; }
 internal static class MJC { public static ZALRELIN.Device.BlackBerry.BB10SmsAttachRecord I; }
-internal static class NHC { public static UBC I; }
+internal static class NHC { public static ContactGroup I; }
 internal static class NJC { public static GFC I; }
 internal static class OGC { public static byte[] I; }
 internal static class PGC { public static MZB I; }
@@ -99,7 +99,7 @@ internal static class KGC { public static bool I(System.DateTime a, System.DateT
 internal static class KJC { public static void I(ref JEI value) { value = default(JEI); } }
 internal static class LGC { public static string I(object a, object b, object c) => string.Concat(a, b, c); }
 internal static class LHC { public static Contact I(object o) => (Contact)o; }
-internal static class MHC { public static UBC I(object o) => (UBC)o; }
+internal static class MHC { public static ContactGroup I(object o) => (ContactGroup)o; }
 internal static class NFC { public static string I(string a, string b) => a + b; }
 internal static class NGC { public static bool I(System.DateTime a, System.DateTime b) => a < b; }
 internal static class NIC { public static System.ComponentModel.ProgressChangedEventHandler I(object o) => (System.ComponentModel.ProgressChangedEventHandler)o; }

@@ -10,18 +10,18 @@ namespace BlackBerryBackup10Device
     /// Contact group tied to the device's contact list; the group's fields live in its HCC record,
     /// and only the display position is kept outside it.
     /// </summary>
-    internal class UBC : GTB<HCC>, BAI, FWH, RBI, GZH, GHK
+    internal class ContactGroup : GTB<HCC>, BAI, FWH, RBI, GZH, GHK
     {
         private VAC owner;
 
         private int position;
 
-        internal UBC(VAC owner)
+        internal ContactGroup(VAC owner)
         {
             this.owner = owner;
         }
 
-        internal UBC(VAC owner, string name)
+        internal ContactGroup(VAC owner, string name)
         {
             this.owner = owner;
             BT.hq = name;
@@ -33,7 +33,7 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public object LG()
         {
-            UBC copy = new UBC(owner, BE);
+            ContactGroup copy = new ContactGroup(owner, BE);
             copy.TB = TB;
             copy.SI = position;
             copy.MG = MG;
@@ -153,9 +153,9 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Read-only view over an ICC record; every value is fixed when the object is built.
     /// </summary>
-    internal class VBC : GTB<ICC>, IZH
+    internal class ContactPropertyLabel : GTB<ICC>, IZH
     {
-        public VBC(int id, string key, string name, KZH kinds, JZH origin)
+        public ContactPropertyLabel(int id, string key, string name, KZH kinds, JZH origin)
         {
             BT.I = id;
             BT.hr = name;

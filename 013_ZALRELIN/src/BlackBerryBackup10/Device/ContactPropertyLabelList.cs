@@ -8,11 +8,11 @@ using BlackBerryBackupDevice;
 
 namespace BlackBerryBackup10.Device
 {
-	public class ZAC: List<IZH>, HZH
+	public class ContactPropertyLabelList: List<IZH>, HZH
 	{
 		#region Конструкторы и финализаторы
 
-		public ZAC()
+		public ContactPropertyLabelList()
 		{
 			// Ids are unique only within one kind: 2 appears twice for kind 2 and is reused in
 			// kinds 4, 8, 32, 64, 128 and 1024, so lookups must always pass the kind too.
@@ -70,10 +70,10 @@ namespace BlackBerryBackup10.Device
 
 		#region Прочие методы
 
-		internal VBC I(int id,string name,string caption,KZH kind,JZH vendor)
+		internal ContactPropertyLabel I(int id,string name,string caption,KZH kind,JZH vendor)
 		{
-			VBC e;
-			e=new VBC(id,name,caption,kind,vendor);
+			ContactPropertyLabel e;
+			e=new ContactPropertyLabel(id,name,caption,kind,vendor);
 			Add(e);
 			return e;
 		}
@@ -83,7 +83,7 @@ namespace BlackBerryBackup10.Device
 			return this.I(id,name,caption,kind,vendor);
 		}
 
-		internal VBC I(int id,string name,string caption,KZH kind)
+		internal ContactPropertyLabel I(int id,string name,string caption,KZH kind)
 		{
 			// Entries added without a vendor get JZH.I as their vendor.
 			return this.I(id,name,caption,kind,JZH.I);

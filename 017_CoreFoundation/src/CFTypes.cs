@@ -4,41 +4,41 @@ using System.Runtime.InteropServices;
 
 namespace CoreFoundation {
     /// <summary>
-    /// Base wrapper around one CoreFoundation object reference (CFTypeRef); u is the handle and
+    /// Base wrapper around one CoreFoundation object reference (CFTypeRef); typeRef is the handle and
     /// Dispose releases one reference.
     /// </summary>
-    public class ATC : IDisposable {
-        internal nint u;
+    public class CFType : IDisposable {
+        internal nint typeRef;
 
-        public ATC() {
+        public CFType() {
         }
 
-        public ATC(nint handle) {
-            u = handle;
+        public CFType(nint handle) {
+            typeRef = handle;
         }
 
-        public nint e_ {
+        public nint Handle {
             get {
-                return u;
+                return typeRef;
             }
         }
 
         /// <summary>
         /// Copies the bytes of a CFData object out of native memory.
         /// </summary>
-        public byte[] x() {
-            int length = CFNative.CFDataGetLength(u);
+        public byte[] GetBytes() {
+            int length = CFNative.CFDataGetLength(typeRef);
             byte[] bytes = new byte[length];
             if (length > 0) {
-                Marshal.Copy(CFNative.CFDataGetBytePtr(u), bytes, 0, length);
+                Marshal.Copy(CFNative.CFDataGetBytePtr(typeRef), bytes, 0, length);
             }
             return bytes;
         }
 
         public void Dispose() {
-            if (u != 0) {
-                CFNative.CFRelease(u);
-                u = 0;
+            if (typeRef != 0) {
+                CFNative.CFRelease(typeRef);
+                typeRef = 0;
             }
         }
     }
@@ -46,22 +46,22 @@ namespace CoreFoundation {
     /// <summary>
     /// CFString built from a managed string, passed as UTF-8 bytes.
     /// </summary>
-    public class YSC : ATC {
-        public YSC(string value) {
+    public class CFString : CFType {
+        public CFString(string value) {
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(value + "\0");
-            u = CFNative.CFStringCreateWithCString(System.IntPtr.Zero, bytes, ISC.kCFStringEncodingUTF8);
+            typeRef = CFNative.CFStringCreateWithCString(System.IntPtr.Zero, bytes, CFStringEncoding.kCFStringEncodingUTF8);
         }
     }
 
     /// <summary>
     /// CFNumber holding a 32-bit integer.
     /// </summary>
-    public class VSC : ATC {
-        public VSC(int value) {
+    public class CFNumber : CFType {
+        public CFNumber(int value) {
             nint buffer = Marshal.AllocHGlobal(4);
             try {
                 Marshal.WriteInt32(buffer, value);
-                u = CFNative.CFNumberCreate(System.IntPtr.Zero, CFNumberType.kCFNumberSInt32Type, buffer);
+                typeRef = CFNative.CFNumberCreate(System.IntPtr.Zero, CFNumberType.kCFNumberSInt32Type, buffer);
             } finally {
                 Marshal.FreeHGlobal(buffer);
             }
@@ -76,7 +76,7 @@ namespace CoreFoundation {
     /// CFRange: start index and count, in the native field order.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct XSC {
+    public struct CFRange {
         public int Location;
         public int Length;
     }
@@ -85,7 +85,7 @@ namespace CoreFoundation {
     /// CFUUIDBytes: the sixteen bytes of a UUID, returned by value.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct DTC {
+    public struct CFUUIDBytes {
         public byte byte0, byte1, byte2, byte3, byte4, byte5, byte6, byte7;
         public byte byte8, byte9, byte10, byte11, byte12, byte13, byte14, byte15;
     }
@@ -93,25 +93,25 @@ namespace CoreFoundation {
     /// <summary>
     /// CFStringEncoding.
     /// </summary>
-    public enum ISC : uint {
+    public enum CFStringEncoding : uint {
         kCFStringEncodingUTF8 = 0x08000100
     }
 
     /// <summary>
     /// CFPropertyListFormat, passed through to and from the native calls.
     /// </summary>
-    public enum JSC {
+    public enum CFPropertyListFormat {
     }
 
     /// <summary>
     /// The result code of CFRunLoopRunInMode.
     /// </summary>
-    public enum USC {
+    public enum CFRunLoopRunResult {
     }
 
     internal sealed class GTC {
-        internal static nint I(YSC value) {
-            return value.e_;
+        internal static nint I(CFString value) {
+            return value.Handle;
         }
     }
 

@@ -5,7 +5,7 @@ using Utilities;
 using System.Reflection;
 
 namespace CoreFoundation {
-    public class CFMutableArray : ATC {
+    public class CFMutableArray : CFType {
         public CFMutableArray(nint handle) : base(handle) {
         }
 
@@ -17,12 +17,12 @@ namespace CoreFoundation {
         /// has no size limit.
         /// </summary>
         public CFMutableArray(int capacity) {
-            u = CFNative.CFArrayCreateMutable(System.IntPtr.Zero, capacity, CFNative.ArrayCallBacks);
+            typeRef = CFNative.CFArrayCreateMutable(System.IntPtr.Zero, capacity, CFNative.ArrayCallBacks);
         }
 
         public int Count {
             get {
-                return CFNative.CFArrayGetCount(u);
+                return CFNative.CFArrayGetCount(typeRef);
             }
         }
 
@@ -30,8 +30,8 @@ namespace CoreFoundation {
         /// The array keeps its own reference through the callbacks, so the caller may dispose value
         /// afterwards.
         /// </summary>
-        public void Add(ATC value) {
-            CFNative.CFArrayAppendValue(u, value.e_);
+        public void Add(CFType value) {
+            CFNative.CFArrayAppendValue(typeRef, value.Handle);
         }
 
         /// <summary>
@@ -39,9 +39,9 @@ namespace CoreFoundation {
         /// retain callback.
         /// </summary>
         public void Add(string value) {
-            YSC text = new YSC(value);
+            CFString text = new CFString(value);
             try {
-                CFNative.CFArrayAppendValue(u, GTC.I(text));
+                CFNative.CFArrayAppendValue(typeRef, GTC.I(text));
             } finally {
                 if (text != null) {
                     ((System.IDisposable)text).Dispose();
@@ -53,11 +53,11 @@ namespace CoreFoundation {
         /// Only the upper bound is checked; a negative index goes to the native call unchecked. An
         /// out-of-range index returns a wrapper around zero.
         /// </summary>
-        public ATC Get(int index) {
+        public CFType Get(int index) {
             if (index >= Count) {
-                return new ATC(System.IntPtr.Zero);
+                return new CFType(System.IntPtr.Zero);
             }
-            return new ATC(CFNative.CFArrayGetValueAtIndex(u, index));
+            return new CFType(CFNative.CFArrayGetValueAtIndex(typeRef, index));
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace CoreFoundation {
         /// </summary>
         public bool Clear() {
             try {
-                CFNative.CFArrayRemoveAllValues(u);
+                CFNative.CFArrayRemoveAllValues(typeRef);
                 return true;
             } catch {
             }
@@ -79,7 +79,7 @@ namespace CoreFoundation {
         }
     }
 
-    public class CFMutableDictionary : ATC {
+    public class CFMutableDictionary : CFType {
         public CFMutableDictionary(nint handle) : base(handle) {
         }
 
@@ -87,28 +87,28 @@ namespace CoreFoundation {
         }
 
         public CFMutableDictionary(int capacity) {
-            u = CFNative.CFDictionaryCreateMutable(System.IntPtr.Zero, capacity, CFNative.DictionaryKeyCallBacks, CFNative.DictionaryValueCallBacks);
+            typeRef = CFNative.CFDictionaryCreateMutable(System.IntPtr.Zero, capacity, CFNative.DictionaryKeyCallBacks, CFNative.DictionaryValueCallBacks);
         }
 
-        public void Add(ATC key, ATC value) {
-            CFNative.CFDictionaryAddValue(u, key.e_, value.e_);
+        public void Add(CFType key, CFType value) {
+            CFNative.CFDictionaryAddValue(typeRef, key.Handle, value.Handle);
         }
 
         /// <summary>
         /// Disposing the key right after adding is done on the assumption that the key callbacks
         /// keep their own reference.
         /// </summary>
-        public void Add(string key, ATC value) {
-            ATC keyObject = new YSC(key);
+        public void Add(string key, CFType value) {
+            CFType keyObject = new CFString(key);
             // CFDictionaryAddValue leaves an existing entry for the same key unchanged; use Set to
             // replace it.
-            CFNative.CFDictionaryAddValue(u, keyObject.e_, value.e_);
+            CFNative.CFDictionaryAddValue(typeRef, keyObject.Handle, value.Handle);
             keyObject.Dispose();
         }
 
         public void Add(string key, string value) {
-            ATC keyObject = new YSC(key);
-            ATC valueObject = new YSC(value);
+            CFType keyObject = new CFString(key);
+            CFType valueObject = new CFString(value);
             this.Add(keyObject, valueObject);
             keyObject.Dispose();
             valueObject.Dispose();
@@ -119,7 +119,7 @@ namespace CoreFoundation {
         /// afterwards.
         /// </summary>
         public void Add(string key, int value) {
-            ATC number = new VSC(value);
+            CFType number = new CFNumber(value);
             this.Add(key, number);
             number.Dispose();
         }
@@ -128,20 +128,20 @@ namespace CoreFoundation {
         /// A missing key gives a wrapper around zero; the temporary key object built here is not
         /// disposed.
         /// </summary>
-        public ATC Get(string key) {
+        public CFType Get(string key) {
             try {
-                return new ATC(CFNative.CFDictionaryGetValue(u, GTC.I(new YSC(key))));
+                return new CFType(CFNative.CFDictionaryGetValue(typeRef, GTC.I(new CFString(key))));
             } catch {
-                return new ATC(System.IntPtr.Zero);
+                return new CFType(System.IntPtr.Zero);
             }
         }
 
         /// <summary>
         /// Set adds the key or replaces its current value, unlike Add.
         /// </summary>
-        public bool Set(string key, ATC value) {
+        public bool Set(string key, CFType value) {
             try {
-                CFNative.CFDictionarySetValue(u, GTC.I(new YSC(key)), value.e_);
+                CFNative.CFDictionarySetValue(typeRef, GTC.I(new CFString(key)), value.Handle);
                 return true;
             } catch {
                 return false;
@@ -150,7 +150,7 @@ namespace CoreFoundation {
 
         public bool Clear() {
             try {
-                CFNative.CFDictionaryRemoveAllValues(u);
+                CFNative.CFDictionaryRemoveAllValues(typeRef);
                 return true;
             } catch {
                 return false;
@@ -159,7 +159,7 @@ namespace CoreFoundation {
 
         public int Count {
             get {
-                return CFNative.CFDictionaryGetCount(u);
+                return CFNative.CFDictionaryGetCount(typeRef);
             }
         }
 
@@ -168,7 +168,7 @@ namespace CoreFoundation {
         }
 
         public static nint GetHandle(CFMutableDictionary dictionary) {
-            return dictionary.u;
+            return dictionary.typeRef;
         }
 
         public static string ToText(CFMutableDictionary dictionary) {
@@ -194,7 +194,7 @@ namespace CoreFoundation {
         }
     }
 
-    public class CFArray : ATC {
+    public class CFArray : CFType {
         public CFArray() {
         }
 
@@ -207,28 +207,28 @@ namespace CoreFoundation {
         /// </summary>
         public CFArray(nint[] values) {
             try {
-                u = CFNative.CFArrayCreate(System.IntPtr.Zero, values, (int)KTC.I(values), System.IntPtr.Zero);
+                typeRef = CFNative.CFArrayCreate(System.IntPtr.Zero, values, (int)KTC.I(values), System.IntPtr.Zero);
             } catch {
-                u = System.IntPtr.Zero;
+                typeRef = System.IntPtr.Zero;
             }
         }
 
         public int Count {
             get {
-                return CFNative.CFArrayGetCount(u);
+                return CFNative.CFArrayGetCount(typeRef);
             }
         }
 
-        public ATC Get(int index) {
+        public CFType Get(int index) {
             if (index >= Count) {
-                return new ATC(System.IntPtr.Zero);
+                return new CFType(System.IntPtr.Zero);
             }
-            return new ATC(CFNative.CFArrayGetValueAtIndex(u, index));
+            return new CFType(CFNative.CFArrayGetValueAtIndex(typeRef, index));
         }
 
         public bool Clear() {
             try {
-                CFNative.CFArrayRemoveAllValues(u);
+                CFNative.CFArrayRemoveAllValues(typeRef);
                 return true;
             } catch {
                 return false;
@@ -236,7 +236,7 @@ namespace CoreFoundation {
         }
     }
 
-    public class CFOpaqueObject : ATC {
+    public class CFOpaqueObject : CFType {
         public CFOpaqueObject() {
         }
 
@@ -244,7 +244,7 @@ namespace CoreFoundation {
         }
     }
 
-    public class CFData : ATC {
+    public class CFData : CFType {
         public CFData() {
         }
 
@@ -255,14 +255,14 @@ namespace CoreFoundation {
         /// The length is in bytes.
         /// </summary>
         public int Length() {
-            return CFNative.CFDataGetLength(u);
+            return CFNative.CFDataGetLength(typeRef);
         }
 
         /// <summary>
         /// Compares against the fixed type id also declared as DataTypeId.
         /// </summary>
         public bool IsData() {
-            return CFNative.CFGetTypeID(u) == 19;
+            return CFNative.CFGetTypeID(typeRef) == 19;
         }
 
         public static CFData FromHandle(nint handle) {
@@ -270,11 +270,11 @@ namespace CoreFoundation {
         }
 
         public static nint GetHandle(CFData data) {
-            return data.u;
+            return data.typeRef;
         }
     }
 
-    public class CFDictionary : ATC {
+    public class CFDictionary : CFType {
         public CFDictionary() {
         }
 
@@ -290,22 +290,22 @@ namespace CoreFoundation {
             for (int index = 0; index < (int)OTC.I(keys); index++) {
                 // The key string objects are not disposed here; the dictionary retains them
                 // through the key callbacks.
-                keyHandles[index] = GTC.I(new YSC(keys[index]));
+                keyHandles[index] = GTC.I(new CFString(keys[index]));
             }
-            u = CFNative.CFDictionaryCreate(System.IntPtr.Zero, keyHandles, values, (int)OTC.I(keys), CFNative.DictionaryKeyCallBacks, CFNative.DictionaryValueCallBacks);
+            typeRef = CFNative.CFDictionaryCreate(System.IntPtr.Zero, keyHandles, values, (int)OTC.I(keys), CFNative.DictionaryKeyCallBacks, CFNative.DictionaryValueCallBacks);
         }
 
-        public ATC Get(string key) {
+        public CFType Get(string key) {
             try {
-                return new ATC(CFNative.CFDictionaryGetValue(u, GTC.I(new YSC(key))));
+                return new CFType(CFNative.CFDictionaryGetValue(typeRef, GTC.I(new CFString(key))));
             } catch {
-                return new ATC(System.IntPtr.Zero);
+                return new CFType(System.IntPtr.Zero);
             }
         }
 
-        public bool Set(string key, ATC value) {
+        public bool Set(string key, CFType value) {
             try {
-                CFNative.CFDictionarySetValue(u, GTC.I(new YSC(key)), value.e_);
+                CFNative.CFDictionarySetValue(typeRef, GTC.I(new CFString(key)), value.Handle);
                 return true;
             } catch {
                 return false;
@@ -314,7 +314,7 @@ namespace CoreFoundation {
 
         public bool Clear() {
             try {
-                CFNative.CFDictionaryRemoveAllValues(u);
+                CFNative.CFDictionaryRemoveAllValues(typeRef);
                 return true;
             } catch {
                 return false;
@@ -323,7 +323,7 @@ namespace CoreFoundation {
 
         public int Count {
             get {
-                return CFNative.CFDictionaryGetCount(u);
+                return CFNative.CFDictionaryGetCount(typeRef);
             }
         }
 
@@ -332,7 +332,7 @@ namespace CoreFoundation {
         }
 
         public static nint GetHandle(CFDictionary dictionary) {
-            return dictionary.u;
+            return dictionary.typeRef;
         }
 
         public static string ToText(CFDictionary dictionary) {
@@ -344,11 +344,11 @@ namespace CoreFoundation {
         /// no data is produced an empty TQK is returned.
         /// </summary>
         public TQK ToPlist() {
-            nint xmlData = CFNative.CFPropertyListCreateXMLData(System.IntPtr.Zero, this.u);
+            nint xmlData = CFNative.CFPropertyListCreateXMLData(System.IntPtr.Zero, this.typeRef);
             if (ITC.I(xmlData, System.IntPtr.Zero)) {
                 // The using block releases the XML data once the bytes have been copied out.
                 using (CFData data = new CFData(xmlData)) {
-                    byte[] bytes = data.x();
+                    byte[] bytes = data.GetBytes();
                     WSC.Z(bytes);
                     using (System.IO.MemoryStream stream = new System.IO.MemoryStream(bytes)) {
                         return TQK.I(stream);
@@ -363,7 +363,7 @@ namespace CoreFoundation {
     /// Reads a 32-bit integer directly from the wrapped address, so the handle must point at
     /// readable memory of at least four bytes.
     /// </summary>
-    public class CFInt32Ref : ATC {
+    public class CFInt32Ref : CFType {
         public CFInt32Ref() {
         }
 
@@ -371,7 +371,7 @@ namespace CoreFoundation {
         }
 
         public int ReadInt32() {
-            return Marshal.ReadInt32(this.u);
+            return Marshal.ReadInt32(this.typeRef);
         }
 
         public static CFInt32Ref FromHandle(nint handle) {
@@ -486,11 +486,11 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFDataGetBytePtr", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFDataGetBytePtr(nint data);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFDataGetBytes", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern void CFDataGetBytes(nint data, XSC range, nint buffer);
+        public static extern void CFDataGetBytes(nint data, CFRange range, nint buffer);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFDataCreate", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFDataCreate(nint allocator, nint bytes, int length);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFNumberCreate", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFNumberCreate(nint allocator, VSC.CFNumberType type, nint value);
+        public static extern nint CFNumberCreate(nint allocator, CFNumber.CFNumberType type, nint value);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFNumberGetValue", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern bool CFNumberGetValue(nint number, nint type, nint value);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFNumberGetType", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -502,9 +502,9 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFPropertyListCreateXMLData", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFPropertyListCreateXMLData(nint allocator, nint propertyList);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFPropertyListCreateData", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFPropertyListCreateData(nint allocator, nint propertyList, JSC format, int options, nint error);
+        public static extern nint CFPropertyListCreateData(nint allocator, nint propertyList, CFPropertyListFormat format, int options, nint error);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFPropertyListCreateWithData", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFPropertyListCreateWithData(nint allocator, nint data, int options, out JSC format, nint error);
+        public static extern nint CFPropertyListCreateWithData(nint allocator, nint data, int options, out CFPropertyListFormat format, nint error);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFPropertyListCreateFromStream", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFPropertyListCreateFromStream(nint allocator, nint stream, int length, int options, int format, nint error);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFPropertyListWriteToStream", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -516,9 +516,9 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFPropertyListIsValid", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern bool CFPropertyListIsValidFormat(nint propertyList, int format);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFStringCreateWithCString", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFStringCreateWithCString(nint allocator, byte[] text, ISC encoding);
+        public static extern nint CFStringCreateWithCString(nint allocator, byte[] text, CFStringEncoding encoding);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFStringCreateWithCString", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFStringCreateWithCString(nint allocator, [MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string text, ISC encoding);
+        public static extern nint CFStringCreateWithCString(nint allocator, [MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string text, CFStringEncoding encoding);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFStringCreateWithCharacters", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFStringCreateWithCharacters(nint allocator, [MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string text, int length);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "__CFStringMakeConstantString", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -530,7 +530,7 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFStringGetCharactersPtr", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFStringGetCharactersPtr(nint text);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFStringGetCharacters", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern nint CFStringGetCharacters(nint text, XSC range, nint buffer);
+        public static extern nint CFStringGetCharacters(nint text, CFRange range, nint buffer);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFReadStreamCreateWithFile", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern nint CFReadStreamCreateWithFile(nint allocator, nint fileUrl);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFReadStreamOpen", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -578,7 +578,7 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFUUIDCreateFromString", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         private static extern nint CFUUIDCreateFromStringNative(nint allocator, nint text);
         public static nint CFUUIDCreateFromString(nint allocator, string text) {
-            YSC value = new YSC(text);
+            CFString value = new CFString(text);
             try {
                 return CFUUIDCreateFromStringNative(allocator, GTC.I(value));
             } finally {
@@ -586,11 +586,11 @@ namespace CoreFoundation {
             }
         }
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFUUIDGetUUIDBytes", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public static extern DTC CFUUIDGetUUIDBytes(nint uuid);
+        public static extern CFUUIDBytes CFUUIDGetUUIDBytes(nint uuid);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopAddSource")]
         private static extern void CFRunLoopAddSourceNative(nint runLoop, nint source, nint mode);
         public static void CFRunLoopAddSource(nint runLoop, nint source, string mode) {
-            YSC value = new YSC(mode);
+            CFString value = new CFString(mode);
             try {
                 CFRunLoopAddSourceNative(runLoop, source, GTC.I(value));
             } finally {
@@ -600,7 +600,7 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopRemoveSource")]
         private static extern void CFRunLoopRemoveSourceNative(nint runLoop, nint source, nint mode);
         public static void CFRunLoopRemoveSource(nint runLoop, nint source, string mode) {
-            YSC value = new YSC(mode);
+            CFString value = new CFString(mode);
             try {
                 CFRunLoopRemoveSourceNative(runLoop, source, GTC.I(value));
             } finally {
@@ -616,9 +616,9 @@ namespace CoreFoundation {
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopStop")]
         public static extern void CFRunLoopStop(nint runLoop);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRunLoopRunInMode")]
-        private static extern USC CFRunLoopRunInModeNative(nint mode, double seconds, nint returnAfterSourceHandled);
-        public static USC CFRunLoopRunInMode(string mode, double seconds, nint returnAfterSourceHandled) {
-            YSC value = new YSC(mode);
+        private static extern CFRunLoopRunResult CFRunLoopRunInModeNative(nint mode, double seconds, nint returnAfterSourceHandled);
+        public static CFRunLoopRunResult CFRunLoopRunInMode(string mode, double seconds, nint returnAfterSourceHandled) {
+            CFString value = new CFString(mode);
             try {
                 return CFRunLoopRunInModeNative(GTC.I(value), seconds, returnAfterSourceHandled);
             } finally {
@@ -696,7 +696,7 @@ namespace CoreFoundation {
         [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public delegate void ReleaseCallback(nint allocator, nint value);
         [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
-        public delegate YSC CopyDescriptionCallback(nint value);
+        public delegate CFString CopyDescriptionCallback(nint value);
         [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public delegate bool EqualCallback(nint value1, nint value2);
         [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]

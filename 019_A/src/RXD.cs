@@ -906,12 +906,12 @@ namespace A
 
 				if   (device !=null)
 				{
-					YBE   result= XBE.I(device, ((ATC)XBE.gr).Z, ((ATC)XBE.gs).Z, out   unknown, out   size);
+					YBE   result= XBE.I(device, ((CFType)XBE.gr).Z, ((CFType)XBE.gs).Z, out   unknown, out   size);
 					if   (result == 0)
 					{
 						XBE.NBE   header = (XBE.NBE)Marshal.PtrToStructure(unknown, typeof(XBE.NBE));
 						XBE.MBE   methods = (XBE.MBE)Marshal.PtrToStructure(header.I, typeof(XBE.MBE));
-						DTC   interfaceId = XBE.gt.Z();
+						CFUUIDBytes   interfaceId = XBE.gt.Z();
 						int      hr = methods.gu(unknown, interfaceId, out   instance);
 						if (hr == 0)
 						{

@@ -159,10 +159,10 @@ namespace ZALRELIN.Device.Interop.Mac
             kern_return_t result = IORegistryEntryCreateCFDictionary(entry, out dictionary, allocator, options);
             if (result == kern_return_t.SUCCESS)
             {
-                using (new ATC(dictionary))
-                using (ATC data = new ATC(CFNative.CFPropertyListCreateData(IntPtr.Zero, dictionary, (JSC)NSPropertyListFormat.Binary, 0, IntPtr.Zero)))
+                using (new CFType(dictionary))
+                using (CFType data = new CFType(CFNative.CFPropertyListCreateData(IntPtr.Zero, dictionary, (CFPropertyListFormat)NSPropertyListFormat.Binary, 0, IntPtr.Zero)))
                 {
-                    properties = NSDictionary.FromData(data.x(), NSPropertyListFormat.Binary);
+                    properties = NSDictionary.FromData(data.GetBytes(), NSPropertyListFormat.Binary);
                 }
             }
             return result;

@@ -14,27 +14,27 @@ namespace A
     }
 
     [NSD]
-    public static class ISD
+    public static class CollectLog
     {
-        private static Dictionary<ZALRELIN.UI.DataCollectUtil.LogLabel, HSD> loggers;
+        private static Dictionary<ZALRELIN.UI.DataCollectUtil.LogLabel, CollectLogger> loggers;
 
         /// <summary>
-        /// Builds one HSD per LogLabel value, named after the label, so the lookups below find an
+        /// Builds one CollectLogger per LogLabel value, named after the label, so the lookups below find an
         /// entry for every defined label. A value cast from an undefined number throws
         /// KeyNotFoundException. Two labels sharing one value would make Add throw and fail type
         /// initialization.
         /// </summary>
-        static ISD()
+        static CollectLog()
         {
-            loggers = new Dictionary<ZALRELIN.UI.DataCollectUtil.LogLabel, HSD>();
+            loggers = new Dictionary<ZALRELIN.UI.DataCollectUtil.LogLabel, CollectLogger>();
             foreach (ZALRELIN.UI.DataCollectUtil.LogLabel label in Enum.GetValues(typeof(ZALRELIN.UI.DataCollectUtil.LogLabel)))
             {
-                loggers.Add(label, new HSD(label.ToString()));
+                loggers.Add(label, new CollectLogger(label.ToString()));
             }
         }
 
         /// <summary>
-        /// Each method forwards to the HSD method of the same name for that label. That method
+        /// Each method forwards to the CollectLogger method of the same name for that label. That method
         /// returns false without sending when its level is off.
         /// </summary>
         [NSD]
@@ -68,9 +68,9 @@ namespace A
         }
     }
 
-    public class FSD
+    public class CollectAgent
     {
-        public FSD()
+        public CollectAgent()
         {
         }
 
@@ -263,12 +263,12 @@ namespace A
         }
     }
 
-    public class MSD
+    public class QueuedCollectRecord
     {
         private string name;
-        private SFM node;
+        private CollectRecord node;
         private bool posted = false;
-        private static Queue<MSD> queue;
+        private static Queue<QueuedCollectRecord> queue;
         private static System.Threading.AutoResetEvent signal;
         private static Dictionary<string, int> typeIndexes;
 
@@ -277,9 +277,9 @@ namespace A
         /// null. SOK.BB is read once, here. If it is false at type initialization, no dispatcher is
         /// started.
         /// </summary>
-        static MSD()
+        static QueuedCollectRecord()
         {
-            queue = new Queue<MSD>();
+            queue = new Queue<QueuedCollectRecord>();
             signal = new System.Threading.AutoResetEvent(false);
             if (SOK.BB)
             {
@@ -287,27 +287,27 @@ namespace A
             }
         }
 
-        public MSD(string name)
+        public QueuedCollectRecord(string name)
         {
             this.name = name;
-            this.node = new SFM(this.name);
+            this.node = new CollectRecord(this.name);
         }
 
-        public MSD(Enum name)
+        public QueuedCollectRecord(Enum name)
         {
             this.name = name.ToString();
-            this.node = new SFM(this.name);
+            this.node = new CollectRecord(this.name);
         }
 
-        public static MSD I(string name)
+        public static QueuedCollectRecord I(string name)
         {
-            MSD md = new MSD(name);
+            QueuedCollectRecord md = new QueuedCollectRecord(name);
             return md;
         }
 
-        public static MSD I(Enum name)
+        public static QueuedCollectRecord I(Enum name)
         {
-            MSD md = new MSD(name);
+            QueuedCollectRecord md = new QueuedCollectRecord(name);
             return md;
         }
 
@@ -315,11 +315,11 @@ namespace A
         /// Returns this even on failure so calls can be chained. A pair whose add throws is dropped
         /// without notice.
         /// </summary>
-        public MSD I(string key, string value)
+        public QueuedCollectRecord I(string key, string value)
         {
             try
             {
-                this.node.I(key, value);
+                this.node.Add(key, value);
                 return this;
             }
             catch
@@ -328,11 +328,11 @@ namespace A
             }
         }
 
-        public MSD I(string key, DateTime value)
+        public QueuedCollectRecord I(string key, DateTime value)
         {
             try
             {
-                this.node.I(key, value.ToString());
+                this.node.Add(key, value.ToString());
                 return this;
             }
             catch
@@ -341,24 +341,24 @@ namespace A
             }
         }
 
-        public MSD I<T>(string key, T value) where T : struct
+        public QueuedCollectRecord I<T>(string key, T value) where T : struct
         {
             try
             {
                 if (typeof(Enum) == typeof(T))
                 {
-                    this.node.I(key, value.ToString());
+                    this.node.Add(key, value.ToString());
                 }
                 else if (typeof(bool) == typeof(T))
                 {
                     // Booleans are normalized. A value whose lower-case text equals CTD.I(143)
                     // becomes CTD.I(152); any other value becomes CTD.I(155). The same mapping is
                     // used wherever a boolean is written.
-                    this.node.I(key, value.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
+                    this.node.Add(key, value.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
                 }
                 else
                 {
-                    this.node.I(key, value.ToString());
+                    this.node.Add(key, value.ToString());
                 }
                 return this;
             }
@@ -436,7 +436,7 @@ namespace A
                 {
                     if (property.PropertyType.IsArray)
                     {
-                        RFM row = this.node.I();
+                        CollectRow row = this.node.NewRow();
                         Array array = property.GetValue(item, null) as Array;
                         if (null != array)
                         {
@@ -446,16 +446,16 @@ namespace A
                                 {
                                     if (element.GetType() == typeof(bool))
                                     {
-                                        row.I(property.Name, element.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
+                                        row.Add(property.Name, element.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
                                     }
                                     else
                                     {
-                                        row.I(property.Name, element.ToString());
+                                        row.Add(property.Name, element.ToString());
                                     }
                                 }
                             }
                         }
-                        this.node.I(row);
+                        this.node.Add(row);
                     }
                     else
                     {
@@ -492,10 +492,10 @@ namespace A
                                 {
                                     case 0:
                                     case 1:
-                                        this.node.I(property.Name, value.ToString());
+                                        this.node.Add(property.Name, value.ToString());
                                         break;
                                     case 2:
-                                        this.node.I(property.Name, value.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
+                                        this.node.Add(property.Name, value.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
                                         break;
                                 }
                             }
@@ -515,7 +515,7 @@ namespace A
 
         private sealed class Sender
         {
-            internal MSD owner;
+            internal QueuedCollectRecord owner;
 
             public Sender()
             {
@@ -523,88 +523,88 @@ namespace A
 
             internal void Send(object state)
             {
-                KSD.I(owner.name, owner.node);
+                UsageCollector.I(owner.name, owner.node);
             }
         }
     }
 
-    public class HSD
+    public class CollectLogger
     {
         private string name = CTD.I(18);
 
-        public HSD(string name)
+        public CollectLogger(string name)
         {
             this.name = name;
-            levels = GSD.BB | GSD.DB;
+            levels = CollectLogLevel.BB | CollectLogLevel.DB;
         }
 
         /// <summary>
-        /// Static, so all HSD instances share one mask, and IsEnabled checks against it.
+        /// Static, so all CollectLogger instances share one mask, and IsEnabled checks against it.
         /// </summary>
-        private static GSD levels = GSD.FB;
+        private static CollectLogLevel levels = CollectLogLevel.FB;
 
-        private static bool IsEnabled(GSD level)
+        private static bool IsEnabled(CollectLogLevel level)
         {
-            // A level passes when any of its bits is in the mask, so GSD values act as flags.
+            // A level passes when any of its bits is in the mask, so CollectLogLevel values act as flags.
             return ((levels & level) != 0);
         }
 
         /// <summary>
         /// Each entry becomes its own record, named after the logger: first the level under key
-        /// CTD.I(1), then the caller's pair. It is sent synchronously through KSD, and that result
+        /// CTD.I(1), then the caller's pair. It is sent synchronously through UsageCollector, and that result
         /// is returned. The result is false when sending is off or fails.
         /// </summary>
-        private bool Write(GSD level, string key, string value)
+        private bool Write(CollectLogLevel level, string key, string value)
         {
-            SFM node = new SFM(this.name);
-            node.I(CTD.I(1), level.ToString());
-            node.I(key, value);
-            return KSD.I(this.name, node);
+            CollectRecord node = new CollectRecord(this.name);
+            node.Add(CTD.I(1), level.ToString());
+            node.Add(key, value);
+            return UsageCollector.I(this.name, node);
         }
 
         public bool I(string key, string value)
         {
-            if (!IsEnabled(GSD.BB))
+            if (!IsEnabled(CollectLogLevel.BB))
             {
                 return false;
             }
-            return this.Write(GSD.BB, key, value);
+            return this.Write(CollectLogLevel.BB, key, value);
         }
 
         public bool Z(string key, string value)
         {
-            if (!IsEnabled(GSD.DB))
+            if (!IsEnabled(CollectLogLevel.DB))
             {
                 return false;
             }
-            return this.Write(GSD.DB, key, value);
+            return this.Write(CollectLogLevel.DB, key, value);
         }
 
         public bool AB(string key, string value)
         {
-            if (!IsEnabled(GSD.Z))
+            if (!IsEnabled(CollectLogLevel.Z))
             {
                 return false;
             }
-            return this.Write(GSD.Z, key, value);
+            return this.Write(CollectLogLevel.Z, key, value);
         }
 
         public bool BB(string key, string value)
         {
-            if (!IsEnabled(GSD.AB))
+            if (!IsEnabled(CollectLogLevel.AB))
             {
                 return false;
             }
-            return this.Write(GSD.AB, key, value);
+            return this.Write(CollectLogLevel.AB, key, value);
         }
 
         public bool CB(string key, string value)
         {
-            if (!IsEnabled(GSD.CB))
+            if (!IsEnabled(CollectLogLevel.CB))
             {
                 return false;
             }
-            return this.Write(GSD.CB, key, value);
+            return this.Write(CollectLogLevel.CB, key, value);
         }
     }
 

@@ -9,11 +9,11 @@ namespace A
     /// <summary>
     /// One row of a record: the entries of one array property, in order. A key may repeat.
     /// </summary>
-    public class RFM
+    public class CollectRow
     {
         internal readonly List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
 
-        public void I(string key, string value)
+        public void Add(string key, string value)
         {
             entries.Add(new KeyValuePair<string, string>(key, value));
         }
@@ -21,40 +21,40 @@ namespace A
 
     /// <summary>
     /// A usage record: its name, then its pairs and rows in the order they were added. A row is
-    /// made by I() and belongs to the record once it is added by I(row). Z() writes the record as
+    /// made by NewRow() and belongs to the record once it is added by Add(row). ToXml() writes the record as
     /// XML, one element per pair, named after the key.
     /// </summary>
-    public class SFM
+    public class CollectRecord
     {
         private readonly string name;
         private readonly List<object> items = new List<object>();
 
-        public SFM(string name)
+        public CollectRecord(string name)
         {
             this.name = name;
         }
 
-        public void I(string key, string value)
+        public void Add(string key, string value)
         {
             items.Add(new KeyValuePair<string, string>(key, value));
         }
 
-        public RFM I()
+        public CollectRow NewRow()
         {
-            return new RFM();
+            return new CollectRow();
         }
 
-        public void I(RFM row)
+        public void Add(CollectRow row)
         {
             items.Add(row);
         }
 
-        public string Z()
+        public string ToXml()
         {
             XElement record = new XElement(XmlConvert.EncodeLocalName(name));
             foreach (object item in items)
             {
-                RFM row = item as RFM;
+                CollectRow row = item as CollectRow;
                 if (row == null)
                 {
                     record.Add(Entry((KeyValuePair<string, string>) item));
@@ -80,14 +80,14 @@ namespace A
     /// Sends a record to the usage collection service. The service's address is the
     /// DataCollectorUrl setting of the program's configuration; without it nothing is sent.
     /// </summary>
-    internal static class OEM
+    internal static class CollectService
     {
         internal static string Url
         {
             get { return ConfigurationManager.AppSettings["DataCollectorUrl"]; }
         }
 
-        internal static void I(string name, SFM node)
+        internal static void Send(string name, CollectRecord node)
         {
             string url = Url;
             if (string.IsNullOrEmpty(url))
@@ -98,27 +98,27 @@ namespace A
             {
                 client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
                 client.QueryString["name"] = name;
-                client.UploadString(url, node.Z());
+                client.UploadString(url, node.ToXml());
             }
         }
     }
 
     /// <summary>
-    /// Uploads a file to the usage collection service at OEM.Url; without the setting nothing is
+    /// Uploads a file to the usage collection service at CollectService.Url; without the setting nothing is
     /// sent.
     /// </summary>
-    internal class REM
+    internal class CollectFileUpload
     {
         private string path;
 
-        internal void I(string path)
+        internal void SetPath(string path)
         {
             this.path = path;
         }
 
-        internal void Z()
+        internal void Upload()
         {
-            string url = OEM.Url;
+            string url = CollectService.Url;
             if (string.IsNullOrEmpty(url) || path == null)
             {
                 return;

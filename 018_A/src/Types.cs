@@ -15,10 +15,10 @@ namespace A
     }
 
     /// <summary>
-    /// Log levels; each is a bit of HSD's mask.
+    /// Log levels; each is a bit of CollectLogger's mask.
     /// </summary>
     [Flags]
-    internal enum GSD
+    internal enum CollectLogLevel
     {
         Z = 1,
         AB = 2,
@@ -29,23 +29,23 @@ namespace A
     }
 
     /// <summary>
-    /// Where KSD sends records: I hands them to OEM here, Z to the agent program through FSD.
+    /// Where UsageCollector sends records: I hands them to CollectService here, Z to the agent program through CollectAgent.
     /// </summary>
-    public enum JSD
+    public enum CollectTarget
     {
         I,
         Z
     }
 
     /// <summary>
-    /// Data that FSD's agent calls take; no file reads a member of it.
+    /// Data that CollectAgent's agent calls take; no file reads a member of it.
     /// </summary>
     public class ATD
     {
     }
 
     /// <summary>
-    /// Data that an FSD call takes; no file reads a member of it.
+    /// Data that a CollectAgent call takes; no file reads a member of it.
     /// </summary>
     public class CSD
     {
@@ -54,7 +54,7 @@ namespace A
     public delegate void DSD(object sender, EventArgs e);
 
     /// <summary>
-    /// Event data that KSD passes to its k and l handlers; it holds none.
+    /// Event data that UsageCollector passes to its k and l handlers; it holds none.
     /// </summary>
     internal sealed class NTD
     {

@@ -260,21 +260,21 @@ namespace A
         }
     }
 
-    public class KSD
+    public class UsageCollector
     {
         private static ObservableCollection<CollectWaitData> waitQueue = new ObservableCollection<CollectWaitData>();
-        private static JSD mode = JSD.I;
+        private static CollectTarget mode = CollectTarget.I;
         private static int targetId;
         private static string targetName;
         public static EventHandler k;
         public static EventHandler l;
         private static WaitCallback processCallback = null;
 
-        public KSD()
+        public UsageCollector()
         {
         }
 
-        static KSD()
+        static UsageCollector()
         {
             waitQueue.CollectionChanged += new NotifyCollectionChangedEventHandler(OnCollectionChanged);
         }
@@ -282,7 +282,7 @@ namespace A
         /// <summary>
         /// The target is set before k is raised, so handlers see the new mode, id and name.
         /// </summary>
-        public static void I(JSD newMode, int id, string name)
+        public static void I(CollectTarget newMode, int id, string name)
         {
             mode = newMode;
             targetId = id;
@@ -344,7 +344,7 @@ namespace A
                                 if (!data.HasDone)
                                 {
                                     data.HasDone = true;
-                                    SFM sfm = new SFM(data.CollectNode);
+                                    CollectRecord sfm = new CollectRecord(data.CollectNode);
                                     foreach (CollectDataBase collect in data.CollectDatas)
                                     {
                                         FillNode(sfm, collect);
@@ -374,30 +374,30 @@ namespace A
 
         public static bool I(string name, CollectDataBase data)
         {
-            SFM node = new SFM(name);
+            CollectRecord node = new CollectRecord(name);
             FillNode(node, data);
             return I(name, node);
         }
 
         /// <summary>
-        /// Local mode hands the node to OEM and reports true. Agent mode reports the result from
-        /// FSD. Any other mode, SOK.BB being false, or an exception gives false.
+        /// Local mode hands the node to CollectService and reports true. Agent mode reports the result from
+        /// CollectAgent. Any other mode, SOK.BB being false, or an exception gives false.
         /// </summary>
-        public static bool I(string name, SFM node)
+        public static bool I(string name, CollectRecord node)
         {
             bool result = false;
             if (SOK.BB)
             {
                 try
                 {
-                    if (mode == JSD.I)
+                    if (mode == CollectTarget.I)
                     {
-                        OEM.I(name, node);
+                        CollectService.Send(name, node);
                         result = true;
                     }
-                    else if (mode == JSD.Z)
+                    else if (mode == CollectTarget.Z)
                     {
-                        result = FSD.I(targetId, targetName, name, node.Z());
+                        result = CollectAgent.I(targetId, targetName, name, node.ToXml());
                     }
                 }
                 catch
@@ -420,13 +420,13 @@ namespace A
                 {
                     return;
                 }
-                if (mode == JSD.I)
+                if (mode == CollectTarget.I)
                 {
-                    REM rem = new REM();
-                    rem.I(path);
-                    rem.Z();
+                    CollectFileUpload rem = new CollectFileUpload();
+                    rem.SetPath(path);
+                    rem.Upload();
                 }
-                else if (mode == JSD.Z)
+                else if (mode == CollectTarget.Z)
                 {
                     string str = Path.Combine(Environment.CurrentDirectory, CTD.I(45));
                     if (File.Exists(str))
@@ -443,18 +443,18 @@ namespace A
         }
 
         /// <summary>
-        /// Same layout as MSD.AppendProperties. An array property adds one row, which is empty when
+        /// Same layout as QueuedCollectRecord.AppendProperties. An array property adds one row, which is empty when
         /// the array is null, and null scalars are skipped. Only three type names are written as
         /// text, plus one that is normalized like a boolean. The Datas pairs are added after the
         /// properties.
         /// </summary>
-        private static void FillNode(SFM node, CollectDataBase data)
+        private static void FillNode(CollectRecord node, CollectDataBase data)
         {
             foreach (PropertyInfo info in data.GetType().GetProperties())
             {
                 if (info.PropertyType.IsArray)
                 {
-                    RFM rfm = node.I();
+                    CollectRow rfm = node.NewRow();
                     Array array = info.GetValue(data, null) as Array;
                     if (null != array)
                     {
@@ -464,16 +464,16 @@ namespace A
                             {
                                 if (item.GetType() == typeof(bool))
                                 {
-                                    rfm.I(info.Name, item.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
+                                    rfm.Add(info.Name, item.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
                                 }
                                 else
                                 {
-                                    rfm.I(info.Name, item.ToString());
+                                    rfm.Add(info.Name, item.ToString());
                                 }
                             }
                         }
                     }
-                    node.I(rfm);
+                    node.Add(rfm);
                 }
                 else
                 {
@@ -485,17 +485,17 @@ namespace A
                     string typeName = info.PropertyType.Name;
                     if ((typeName == CTD.I(158)) || (typeName == CTD.I(175)) || (typeName == CTD.I(188)))
                     {
-                        node.I(info.Name, value.ToString());
+                        node.Add(info.Name, value.ToString());
                     }
                     else if (typeName == CTD.I(199))
                     {
-                        node.I(info.Name, value.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
+                        node.Add(info.Name, value.ToString().ToLower() != CTD.I(143) ? CTD.I(155) : CTD.I(152));
                     }
                 }
             }
             foreach (KeyValuePair<string, string> pair in data.Datas)
             {
-                node.I(pair.Key.ToString(), pair.Value);
+                node.Add(pair.Key.ToString(), pair.Value);
             }
         }
 

@@ -4,7 +4,7 @@ namespace ZALRELIN.UI.DataCollectUtil
 
     /// <summary>
     /// The pairs of one usage record, in the order they were appended. Subclasses add their own
-    /// public members. Datas is a field, so KSD.FillNode, which reads public properties, does not
+    /// public members. Datas is a field, so UsageCollector.FillNode, which reads public properties, does not
     /// take it for one; it writes the pairs after the properties.
     /// </summary>
     public class CollectDataBase

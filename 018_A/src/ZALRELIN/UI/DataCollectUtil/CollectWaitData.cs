@@ -3,7 +3,7 @@ namespace ZALRELIN.UI.DataCollectUtil
     using System.Collections.Generic;
 
     /// <summary>
-    /// A record waiting in KSD's queue: its name and the data that fill it. HasDone marks it as
+    /// A record waiting in UsageCollector's queue: its name and the data that fill it. HasDone marks it as
     /// taken by a queue run.
     /// </summary>
     public class CollectWaitData

@@ -11,12 +11,12 @@ namespace ZALRELIN.UI.DataCollectUtil
     {
         public static void WAFCollectData(string name, CollectDataBase data)
         {
-            KSD.bb(name, data);
+            UsageCollector.bb(name, data);
         }
 
         public static bool SubmitDataCollector(string name, CollectDataBase data)
         {
-            return KSD.I(name, data);
+            return UsageCollector.I(name, data);
         }
     }
 }

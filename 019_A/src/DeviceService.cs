@@ -377,9 +377,9 @@ namespace A
 			// The Verb set above only has an effect when UseShellExecute is true, so this line
 			// stays even when no Verb was set.
 			startInfo.UseShellExecute = true;
-			// The helper is wrapped in a UTK task with no sync-completed handler, so the caller
+			// The helper is wrapped in a ProcessRunTask with no sync-completed handler, so the caller
 			// gets an AGK back at once and does not wait for the helper process here.
-			UTK task = new UTK(startInfo, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
+			ProcessRunTask task = new ProcessRunTask(startInfo, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
 			return task;
 		}
 

@@ -198,11 +198,11 @@ namespace A {
 			startInfo.RedirectStandardOutput = true;
 			startInfo.RedirectStandardError = true;
 			bool packaged = false;
-			UTK process = new UTK(startInfo, null, OOB.I);
+			ProcessRunTask process = new ProcessRunTask(startInfo, null, OOB.I);
 			base.UE(process);
 			// The tool's exit code decides the outcome: only 1 means a package was made. 0 and 2
 			// have their own messages, and any other code copies the process task's error fields.
-			switch (process.VF)
+			switch (process.ExitCode)
 			{
 				case 0:
 					base.CB = NOB.I(11775);

@@ -6,13 +6,13 @@ namespace A
 {
 	/// <summary>
 	/// A task that runs a program: the program starts when the task is made, and the task is done
-	/// when the program has ended (or failed to start). VF is the program's exit code.
+	/// when the program has ended (or failed to start). ExitCode is the program's exit code.
 	/// </summary>
-	public class UTK : BaseAsyncTask
+	public class ProcessRunTask : BaseAsyncTask
 	{
 		private readonly Process process;
 
-		public UTK(ProcessStartInfo startInfo, SyncCompletedHandler completed, object userState)
+		public ProcessRunTask(ProcessStartInfo startInfo, SyncCompletedHandler completed, object userState)
 			: base(completed, userState)
 		{
 			process = new Process();
@@ -30,11 +30,11 @@ namespace A
 			}
 		}
 
-		public int VF { get; private set; }
+		public int ExitCode { get; private set; }
 
 		private void OnExited(object sender, EventArgs e)
 		{
-			VF = process.ExitCode;
+			ExitCode = process.ExitCode;
 			FireCompleted(true);
 		}
 	}

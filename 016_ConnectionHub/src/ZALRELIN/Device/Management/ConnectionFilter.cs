@@ -6,7 +6,7 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.Connection;
 using ZALRELIN.Device.Interop;
-using USBVendorIds = A.ICE;
+using USBVendorIds = A.USBVendorIds;
 
 
 namespace ZALRELIN.Device.Management

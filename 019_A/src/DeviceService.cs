@@ -11,17 +11,17 @@ namespace A
 	{
 		private static IOObjectHandle session;
 		private static System.IntPtr listener;
-		private static BBE arrivalCallback;
-		private static BBE removalCallback;
+		private static IOServiceMatchingCallback arrivalCallback;
+		private static IOServiceMatchingCallback removalCallback;
 		private static DeviceHelper.DeviceNotification deviceHandler;
 		private static System.Threading.WaitCallback workItem;
-		private static BBE arrivalCallbackCache;
-		private static BBE removalCallbackCache;
+		private static IOServiceMatchingCallback arrivalCallbackCache;
+		private static IOServiceMatchingCallback removalCallbackCache;
 		private static readonly System.Object syncRoot = new System.Object();
 		private static System.Collections.Generic.Dictionary<System.String, DeviceHelper.USB_DEVICE_NODE_INFO> devicesById = new System.Collections.Generic.Dictionary<System.String, DeviceHelper.USB_DEVICE_NODE_INFO>();
 		private static System.Collections.Generic.Dictionary<System.IntPtr, System.String> idsByHandle = new System.Collections.Generic.Dictionary<System.IntPtr, System.String>();
 
-		public static event ACE DeviceChanged;
+		public static event USBDeviceChangedHandler DeviceChanged;
 
 		/// <summary>
 		/// Entry point for device watching. A non-null handler replaces the stored one; a null
@@ -106,7 +106,7 @@ namespace A
 						// not collect them while native code still holds the callback.
 						if (arrivalCallbackCache == null)
 						{
-							arrivalCallbackCache = new BBE(OnDevicesArrived);
+							arrivalCallbackCache = new IOServiceMatchingCallback(OnDevicesArrived);
 						}
 						arrivalCallback = arrivalCallbackCache;
 						System.IntPtr arrived;
@@ -116,7 +116,7 @@ namespace A
 						OnDevicesArrived(System.IntPtr.Zero, arrived);
 						if (removalCallbackCache == null)
 						{
-							removalCallbackCache = new BBE(OnDevicesRemoved);
+							removalCallbackCache = new IOServiceMatchingCallback(OnDevicesRemoved);
 						}
 						removalCallback = removalCallbackCache;
 						System.IntPtr removed;
@@ -314,7 +314,7 @@ namespace A
 		{
 			// The event is copied to a local first so an unsubscribe on another thread cannot null
 			// it between the check and the call.
-			ACE handler = DeviceChanged;
+			USBDeviceChangedHandler handler = DeviceChanged;
 			if (handler != null)
 			{
 				handler.Invoke(device, arrived);
@@ -1321,9 +1321,9 @@ namespace A
 
 	internal sealed class QHE
 	{
-		internal static ACE I(System.Object value)
+		internal static USBDeviceChangedHandler I(System.Object value)
 		{
-			return (ACE)value;
+			return (USBDeviceChangedHandler)value;
 		}
 	}
 

@@ -196,6 +196,6 @@ namespace ZALRELIN.Device.Interop.Mac
         public static extern IntPtr IONotificationPortGetRunLoopSource(IOObjectHandle notifyPort);
 
         [DllImport(IOKit)]
-        internal static extern kern_return_t IOServiceAddMatchingNotification(IOObjectHandle notifyPort, string notificationType, IntPtr matching, A.BBE callback, IntPtr refCon, out IntPtr notification);
+        internal static extern kern_return_t IOServiceAddMatchingNotification(IOObjectHandle notifyPort, string notificationType, IntPtr matching, A.IOServiceMatchingCallback callback, IntPtr refCon, out IntPtr notification);
     }
 }

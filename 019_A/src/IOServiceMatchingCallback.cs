@@ -8,5 +8,5 @@ namespace A {
     /// Native notification callback; keep the delegate referenced while registered so it is not
     /// collected.
     /// </summary>
-    internal delegate void BBE(IntPtr refcon, IntPtr iterator);
+    internal delegate void IOServiceMatchingCallback(IntPtr refcon, IntPtr iterator);
 }

@@ -6,5 +6,5 @@ namespace A {
 	/// <summary>
 	/// The flag tells whether the USB device arrived or left.
 	/// </summary>
-	internal delegate void ACE(ZALRELIN.Device.Interop.DeviceHelper.USB_DEVICE_NODE_INFO usbInfo, Boolean isArrival);
+	internal delegate void USBDeviceChangedHandler(ZALRELIN.Device.Interop.DeviceHelper.USB_DEVICE_NODE_INFO usbInfo, Boolean isArrival);
 }

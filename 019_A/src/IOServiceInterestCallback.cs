@@ -7,5 +7,5 @@ namespace A {
 	/// <summary>
 	/// Native notification callback; keep the delegate referenced while registered.
 	/// </summary>
-	internal delegate void CBE(IntPtr refcon, IntPtr service, UInt32 messageType, IntPtr messageArgument);
+	internal delegate void IOServiceInterestCallback(IntPtr refcon, IntPtr service, UInt32 messageType, IntPtr messageArgument);
 }

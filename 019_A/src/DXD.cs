@@ -180,7 +180,7 @@ namespace ZALRELIN.Device.Interop.Mac
 				{
 					// Guid.Empty means no filter, so every element from the iterator is yielded as
 					// it comes.
-					if (A.YCE.I(deviceClass, Guid.Empty))
+					if (A.GuidEquality.AreEqual(deviceClass, Guid.Empty))
 					{
 						current = MacNativeMethods.IOIteratorNext(iterator);
 					} else
@@ -196,7 +196,7 @@ namespace ZALRELIN.Device.Interop.Mac
 							{
 								// The WPD class accepts two distinct patterns: 6/1/1, or
 								// 255/255/0.
-								if (A.YCE.I(deviceClass, DeviceClassGuids.GUID_DEVINTERCLASS_WPD))
+								if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.GUID_DEVINTERCLASS_WPD))
 								{
 									if (info.bInterfaceClass == 6 && info.bInterfaceSubClass == 1 && info.bInterfaceProtocol == 1)
 									{
@@ -206,7 +206,7 @@ namespace ZALRELIN.Device.Interop.Mac
 									{
 										break;
 									}
-								} else if (A.YCE.I(deviceClass, DeviceClassGuids.AndroidUSBClassId) || A.YCE.I(deviceClass, DeviceClassGuids.AndroidWinUSBClassId))
+								} else if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.AndroidUSBClassId) || A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.AndroidWinUSBClassId))
 								{
 									if (info.bNumEndpoints == 2 && info.bInterfaceClass == 255 && info.bInterfaceSubClass == 66 && info.bInterfaceProtocol == 1)
 									{
@@ -215,19 +215,19 @@ namespace ZALRELIN.Device.Interop.Mac
 									// In a do-while, continue jumps to the loop condition, so this
 									// has the same effect as falling through.
 									continue;
-								} else if (A.YCE.I(deviceClass, DeviceClassGuids.IOSUSBInterfaceId))
+								} else if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.IOSUSBInterfaceId))
 								{
 									if (info.bNumEndpoints == 2 && info.bInterfaceClass == 255 && info.bInterfaceSubClass == 254 && info.bInterfaceProtocol == 2)
 									{
 										break;
 									}
-								} else if (A.YCE.I(deviceClass, DeviceClassGuids.GUID_DEVINTERFACE_USBCDROM))
+								} else if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.GUID_DEVINTERFACE_USBCDROM))
 								{
 									if (info.bNumEndpoints == 2 && info.bInterfaceClass == 8 && info.bInterfaceSubClass == 6 && info.bInterfaceProtocol == 80)
 									{
 										break;
 									}
-								} else if (A.YCE.I(deviceClass, DeviceClassGuids.UsbHubClassId) && info.bInterfaceClass == 9)
+								} else if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.UsbHubClassId) && info.bInterfaceClass == 9)
 								{
 									break;
 								}

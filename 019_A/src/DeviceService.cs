@@ -45,7 +45,7 @@ namespace A
 				}
 				// The actual registration runs on a pool thread, so this method always returns
 				// true even if registration fails later.
-				System.Threading.ThreadPool.QueueUserWorkItem(workItem, HEE.I);
+				System.Threading.ThreadPool.QueueUserWorkItem(workItem, DefaultObject.Value);
 			}
 			return true;
 		}
@@ -68,7 +68,7 @@ namespace A
 				if (session.IsValid())
 				{
 					System.IntPtr notifyHandle = MacNativeMethods.IONotificationPortGetRunLoopSource(session);
-					if (RCE.I(notifyHandle, System.IntPtr.Zero))
+					if (IntPtrInequality.AreDifferent(notifyHandle, System.IntPtr.Zero))
 					{
 						// The notification handle is detached from the listener before the session
 						// is closed, which is the reverse of the order used in Register.
@@ -76,7 +76,7 @@ namespace A
 					}
 					MacNativeMethods.IONotificationPortDestroy(session);
 					// session is reset so a second call finds no valid session and does nothing.
-					session = SHE.I;
+					session = DefaultIOObjectHandle.Value;
 					CFNative.CFRunLoopStop(listener);
 				}
 			}
@@ -92,13 +92,13 @@ namespace A
 			kern_return_t status = kern_return_t.SUCCESS;
 			System.IntPtr deviceList;
 			MacNativeMethods.IOMasterPort(0U, out deviceList);
-			if (status == 0 && RCE.I(deviceList, System.IntPtr.Zero))
+			if (status == 0 && IntPtrInequality.AreDifferent(deviceList, System.IntPtr.Zero))
 			{
 				session = MacNativeMethods.IONotificationPortCreate(deviceList);
 				if (session.IsValid())
 				{
 					System.IntPtr notifyHandle = MacNativeMethods.IONotificationPortGetRunLoopSource(session);
-					if (RCE.I(notifyHandle, System.IntPtr.Zero))
+					if (IntPtrInequality.AreDifferent(notifyHandle, System.IntPtr.Zero))
 					{
 						listener = CFNative.CFRunLoopGetCurrent();
 						CFNative.CFRunLoopAddSource(listener, notifyHandle, NCE.I(6148));
@@ -145,7 +145,7 @@ namespace A
 			DeviceHelper.USB_DEVICE_NODE_INFO device = GetDeviceInfo(id);
 			if (device != null)
 			{
-				return OCE.I(device.handle);
+				return IOObjectHandleCast.From(device.handle);
 			}
 			return null;
 		}
@@ -290,7 +290,7 @@ namespace A
 						if (deviceHandle != null)
 						{
 							deviceHandle.Close();
-							device.handle = RHE.I;
+							device.handle = DefaultSafeHandle.Value;
 						}
 					}
 					// The handle mapping is dropped but devicesById keeps the entry, so a later
@@ -379,7 +379,7 @@ namespace A
 			startInfo.UseShellExecute = true;
 			// The helper is wrapped in a ProcessRunTask with no sync-completed handler, so the caller
 			// gets an AGK back at once and does not wait for the helper process here.
-			ProcessRunTask task = new ProcessRunTask(startInfo, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
+			ProcessRunTask task = new ProcessRunTask(startInfo, (ZALRELIN.Device.SyncCompletedHandler)null, DefaultObject.Value);
 			return task;
 		}
 
@@ -400,9 +400,9 @@ namespace A
 			System.String command = NCE.I(6413);
 			if (extended)
 			{
-				command = DDE.I(command, NCE.I(6422));
+				command = StringPairConcatenation.Of(command, NCE.I(6422));
 			}
-			startInfo.Arguments = UHE.I(new System.String[] { command, ownerHandle.ToString(), NCE.I(6437), target, NCE.I(6442), joined });
+			startInfo.Arguments = StringArrayConcatenation.Of(new System.String[] { command, ownerHandle.ToString(), NCE.I(6437), target, NCE.I(6442), joined });
 			return Launch(startInfo);
 		}
 
@@ -412,7 +412,7 @@ namespace A
 			startInfo.ErrorDialogParentHandle = ownerHandle;
 			startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 			startInfo.CreateNoWindow = true;
-			if (THE.I(classId, System.Guid.Empty))
+			if (GuidInequality.AreDifferent(classId, System.Guid.Empty))
 			{
 				startInfo.Arguments = System.String.Format(System.Globalization.NumberFormatInfo.InvariantInfo, NCE.I(6447), ownerHandle, target, classId.ToString(NCE.I(6496)));
 			}
@@ -516,7 +516,7 @@ namespace A
 					}
 					// A service already Running is reported as success without waiting; other
 					// states report whether it is running now.
-					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Running, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
+					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Running, (ZALRELIN.Device.SyncCompletedHandler)null, DefaultObject.Value);
 				}
 			}
 			catch (System.Exception exception)
@@ -569,7 +569,7 @@ namespace A
 							break;
 						}
 					}
-					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Stopped, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
+					return new TTK(controller.Status == System.ServiceProcess.ServiceControllerStatus.Stopped, (ZALRELIN.Device.SyncCompletedHandler)null, DefaultObject.Value);
 				}
 			}
 			catch (System.Exception exception)
@@ -598,7 +598,7 @@ namespace A
 				startInfo.Arguments = NCE.I(6721);
 				return Launch(startInfo);
 			}
-			return new TTK(false, (ZALRELIN.Device.SyncCompletedHandler)null, HEE.I);
+			return new TTK(false, (ZALRELIN.Device.SyncCompletedHandler)null, DefaultObject.Value);
 		}
 
 		public static AGK Z(System.String target)
@@ -686,7 +686,7 @@ namespace A
 
 		private static System.Boolean IsDeviceReady(ITK task, System.Object state)
 		{
-			System.String deviceId = UCE.I(state);
+			System.String deviceId = StringTryCast.From(state);
 			return DeviceHelper.RescanDrivers(deviceId);
 		}
 
@@ -871,9 +871,9 @@ namespace A
 		}
 	}
 
-	internal sealed class DDE
+	internal sealed class StringPairConcatenation
 	{
-		internal static System.String I(System.String first, System.String second)
+		internal static System.String Of(System.String first, System.String second)
 		{
 			return first + second;
 		}
@@ -1207,9 +1207,9 @@ namespace A
 		}
 	}
 
-	internal sealed class OCE
+	internal sealed class IOObjectHandleCast
 	{
-		internal static IOObjectHandle I(System.Object value)
+		internal static IOObjectHandle From(System.Object value)
 		{
 			return (IOObjectHandle)value;
 		}
@@ -1327,9 +1327,9 @@ namespace A
 		}
 	}
 
-	internal sealed class RCE
+	internal sealed class IntPtrInequality
 	{
-		internal static System.Boolean I(System.IntPtr left, System.IntPtr right)
+		internal static System.Boolean AreDifferent(System.IntPtr left, System.IntPtr right)
 		{
 			return left != right;
 		}
@@ -1439,17 +1439,17 @@ namespace A
 		}
 	}
 
-	internal sealed class THE
+	internal sealed class GuidInequality
 	{
-		internal static System.Boolean I(System.Guid left, System.Guid right)
+		internal static System.Boolean AreDifferent(System.Guid left, System.Guid right)
 		{
 			return left != right;
 		}
 	}
 
-	internal sealed class UCE
+	internal sealed class StringTryCast
 	{
-		internal static System.String I(System.Object value)
+		internal static System.String From(System.Object value)
 		{
 			return value as System.String;
 		}
@@ -1479,9 +1479,9 @@ namespace A
 		}
 	}
 
-	internal sealed class UHE
+	internal sealed class StringArrayConcatenation
 	{
-		internal static System.String I(System.String[] parts)
+		internal static System.String Of(System.String[] parts)
 		{
 			return System.String.Concat(parts);
 		}

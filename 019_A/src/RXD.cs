@@ -158,7 +158,7 @@ namespace A
 
 				foreach(SafeHandle     handle in GetRelatedDevices(deviceId))
 				{
-					SXD   related= OCE.I(handle);
+					SXD   related= IOObjectHandleCast.From(handle);
 					if   (!checkProblem || GetProblem(related) != DeviceProblem.None)
 					{
 						String   relatedId= GetDeviceId(related);
@@ -240,7 +240,7 @@ namespace A
 		public static String   GetDeviceId(SafeHandle handle)
 		{
 			StringBuilder   buffer= new StringBuilder(512);
-			XBE.I(OCE.I(handle), ABE.AB, buffer);
+			XBE.I(IOObjectHandleCast.From(handle), ABE.AB, buffer);
 			return   buffer.ToString();
 		}
 
@@ -416,7 +416,7 @@ namespace A
 			{
 				foreach(DeviceEntry    entry in EnumerateDevices(Guid.Empty, StringTable.Get(1249), true))
 				{
-					bool   entryCapable= XBE.I(OCE.I(entry.Handle), XBE.WBE.I) ==YBE.I;
+					bool   entryCapable= XBE.I(IOObjectHandleCast.From(entry.Handle), XBE.WBE.I) ==YBE.I;
 					if   (entryCapable) { capable = true; }
 				}
 			}
@@ -563,7 +563,7 @@ namespace A
 		{
 			foreach(SafeHandle      handle in GetRelatedDevices(deviceId))
 			{
-				SXD   related= OCE.I(handle);
+				SXD   related= IOObjectHandleCast.From(handle);
 				DeviceDescriptor   candidate;
 				if (TryGetDescriptor(related, out   candidate))
 				{

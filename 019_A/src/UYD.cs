@@ -155,7 +155,7 @@ namespace A
                         EB = Marshal.PtrToStringAnsi(sn);
                     }
 
-                    VPK.I(DDE.I(NCE.I(2231), I), (UPK)1);
+                    VPK.I(StringPairConcatenation.Of(NCE.I(2231), I), (UPK)1);
                     if (bRegister)
                     {
                         // Only registered devices go into devDict. Every query, listing, download
@@ -172,7 +172,7 @@ namespace A
                 }
                 else
                 {
-                    VPK.I(DDE.I(NCE.I(2308), I), (UPK)1);
+                    VPK.I(StringPairConcatenation.Of(NCE.I(2308), I), (UPK)1);
                 }
             }
             return null;
@@ -188,7 +188,7 @@ namespace A
             string[] terms = id.Split(':');
             if (LDE.I(terms) != 4)
             {
-                VPK.I(DDE.I(NCE.I(2395), id), (UPK)16);
+                VPK.I(StringPairConcatenation.Of(NCE.I(2395), id), (UPK)16);
                 return IntPtr.Zero;
             }
 
@@ -256,7 +256,7 @@ namespace A
             {
                 // When no device matches, every device that was seen is logged with its bus,
                 // address and size to help trace why the lookup failed.
-                VPK.I(DDE.I(NCE.I(2527), id), (UPK)1);
+                VPK.I(StringPairConcatenation.Of(NCE.I(2527), id), (UPK)1);
                 foreach (HYD hsType in usbDevList)
                 {
                     VPK.I(string.Format(NCE.I(2564), hsType.I.bh, hsType.I.bi, hsType.bl), (UPK)1);
@@ -315,7 +315,7 @@ namespace A
                 }
                 else
                 {
-                    Trace.WriteLine(DDE.I(NCE.I(2702), sn));
+                    Trace.WriteLine(StringPairConcatenation.Of(NCE.I(2702), sn));
                 }
             }
             Trace.WriteLine(NCE.I(2787));
@@ -330,9 +330,9 @@ namespace A
             string parentPath = I.I;
             if (!parentPath.EndsWith(NCE.I(2674)))
             {
-                parentPath = DDE.I(parentPath, NCE.I(2674));
+                parentPath = StringPairConcatenation.Of(parentPath, NCE.I(2674));
             }
-            parentPath = DDE.I(parentPath, folderName);
+            parentPath = StringPairConcatenation.Of(parentPath, folderName);
             BZD a = new BZD(I.I, I, parentPath, ((int)Z.I).ToString(), WYD.AB);
             AB.Add(a);
 
@@ -448,9 +448,9 @@ namespace A
                     string fileFullLocator = parentFolder.I;
                     if (!fileFullLocator.EndsWith(NCE.I(2674)))
                     {
-                        fileFullLocator = DDE.I(fileFullLocator, NCE.I(2674));
+                        fileFullLocator = StringPairConcatenation.Of(fileFullLocator, NCE.I(2674));
                     }
-                    fileFullLocator = DDE.I(fileFullLocator, fileName);
+                    fileFullLocator = StringPairConcatenation.Of(fileFullLocator, fileName);
                     AZD fileItem = new AZD(parentFolder.I, parentFolder, fileFullLocator, ((int)flist.I).ToString(), WYD.I);
                     fileItem.I = (long)flist.ch;
                     // Files whose id appears in the table from I(ref KYD) are marked WYD.EB
@@ -839,7 +839,7 @@ namespace A
             p.StartInfo.UseShellExecute = false;
             Boolean started = p.Start();
             string errOutput = p.StandardError.ReadToEnd();
-            Console.WriteLine(DDE.I(NCE.I(4233), errOutput));
+            Console.WriteLine(StringPairConcatenation.Of(NCE.I(4233), errOutput));
             p.WaitForExit();
             p.Close();
 
@@ -892,7 +892,7 @@ namespace A
             }
             else
             {
-                Trace.WriteLine(DDE.I(NCE.I(4405), I.BB));
+                Trace.WriteLine(StringPairConcatenation.Of(NCE.I(4405), I.BB));
             }
             return !String.IsNullOrEmpty(BB);
         }
@@ -1155,8 +1155,8 @@ namespace A
 
                 string scratch = string.Empty;
                 string name = targetFolder.BB;
-                Trace.WriteLine(DDE.I(NCE.I(5296), targetFolder.BB));
-                Console.WriteLine(DDE.I(NCE.I(5365), targetFolder.BB));
+                Trace.WriteLine(StringPairConcatenation.Of(NCE.I(5296), targetFolder.BB));
+                Console.WriteLine(StringPairConcatenation.Of(NCE.I(5365), targetFolder.BB));
                 MYD sPara = new MYD();
                 SDE.I(ref sPara);
                 // The source stream must support Length. The size is sent to the device before any

@@ -3,8 +3,8 @@ namespace A
     /// <summary>
     /// Shares one IOObjectHandle instance through a static field that starts null.
     /// </summary>
-    internal sealed class SHE
+    internal sealed class DefaultIOObjectHandle
     {
-        internal static ZALRELIN.Device.Interop.Mac.IOObjectHandle I;
+        internal static ZALRELIN.Device.Interop.Mac.IOObjectHandle Value;
     }
 }

@@ -1,8 +1,8 @@
 namespace A {
-	internal sealed class HEE {
+	internal sealed class DefaultObject {
 		/// <summary>
 		/// Shared static field; it starts as null until something assigns it.
 		/// </summary>
-		internal static object I;
+		internal static object Value;
 	}
 }

@@ -1,11 +1,11 @@
 using System;
 
 namespace A {
-	internal sealed class YCE {
+	internal sealed class GuidEquality {
 		/// <summary>
 		/// Value equality of the two GUIDs, not reference equality.
 		/// </summary>
-		internal static bool I(Guid left, Guid right) {
+		internal static bool AreEqual(Guid left, Guid right) {
 			return left == right;
 		}
 	}

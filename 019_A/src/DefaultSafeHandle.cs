@@ -5,8 +5,8 @@ namespace A
     /// <summary>
     /// Holds one process-wide handle in a static field; it stays null until assigned elsewhere.
     /// </summary>
-    internal sealed class RHE
+    internal sealed class DefaultSafeHandle
     {
-        internal static SafeHandle I;
+        internal static SafeHandle Value;
     }
 }

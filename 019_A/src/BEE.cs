@@ -3,6 +3,6 @@ namespace A {
 		/// <summary>
 		/// Shared static field; it starts as null until something assigns it.
 		/// </summary>
-		internal static UZD I;
+		internal static IPortableDeviceValues I;
 	}
 }

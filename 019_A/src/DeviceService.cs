@@ -937,9 +937,9 @@ namespace A
 
 	internal sealed class FEE
 	{
-		internal static UZD I(System.Object value)
+		internal static IPortableDeviceValues I(System.Object value)
 		{
-			return (UZD)value;
+			return (IPortableDeviceValues)value;
 		}
 	}
 
@@ -1057,9 +1057,9 @@ namespace A
 
 	internal sealed class JFE
 	{
-		internal static void I(ref FAE value)
+		internal static void I(ref PROPVARIANT value)
 		{
-			value = default(FAE);
+			value = default(PROPVARIANT);
 		}
 	}
 

@@ -8,7 +8,7 @@ namespace A
 	/// and the two pointer-wide halves of the value.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct FAE
+	public struct PROPVARIANT
 	{
 		public ushort vt;
 		public ushort wReserved1;
@@ -22,7 +22,7 @@ namespace A
 	/// PROPERTYKEY: the property set and the property's id in it.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct VZD
+	public struct PROPERTYKEY
 	{
 		public Guid fmtid;
 		public uint pid;
@@ -34,34 +34,34 @@ namespace A
 	[ComImport]
 	[Guid("6848F6F2-3155-4F86-B6F5-263EEEAB3143")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	public interface UZD
+	public interface IPortableDeviceValues
 	{
 	}
 
 	/// <summary>
-	/// The PortableDevicePropVariantCollection class that PZD is created from.
+	/// The PortableDevicePropVariantCollection class that IPortableDevicePropVariantCollection is created from.
 	/// </summary>
 	[ComImport]
 	[Guid("08A99E2F-6D6D-4B80-AF5A-BAF2BCBE4CB9")]
-	public class HZD
+	public class PortableDevicePropVariantCollection
 	{
 	}
 
 	/// <summary>
-	/// The PortableDeviceKeyCollection class that SZD is created from.
+	/// The PortableDeviceKeyCollection class that IPortableDeviceKeyCollection is created from.
 	/// </summary>
 	[ComImport]
 	[Guid("DE2D022D-2480-43BE-97F0-D1FA2CF98F4F")]
-	public class JZD
+	public class PortableDeviceKeyCollection
 	{
 	}
 
 	/// <summary>
-	/// The PortableDeviceValuesCollection class that TZD is created from.
+	/// The PortableDeviceValuesCollection class that IPortableDeviceValuesCollection is created from.
 	/// </summary>
 	[ComImport]
 	[Guid("3882134D-14CF-4220-9CB4-435F86D83F60")]
-	public class KZD
+	public class PortableDeviceValuesCollection
 	{
 	}
 }

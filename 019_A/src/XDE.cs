@@ -1,10 +1,10 @@
 namespace A {
 	internal sealed class XDE {
 		/// <summary>
-		/// Direct cast throws InvalidCastException when the value is not a PZD.
+		/// Direct cast throws InvalidCastException when the value is not a IPortableDevicePropVariantCollection.
 		/// </summary>
-		internal static PZD I(object value) {
-			return (PZD)value;
+		internal static IPortableDevicePropVariantCollection I(object value) {
+			return (IPortableDevicePropVariantCollection)value;
 		}
 	}
 }

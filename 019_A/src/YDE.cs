@@ -1,10 +1,10 @@
 namespace A {
 	internal sealed class YDE {
 		/// <summary>
-		/// Direct cast throws InvalidCastException when the value is not an SZD.
+		/// Direct cast throws InvalidCastException when the value is not an IPortableDeviceKeyCollection.
 		/// </summary>
-		internal static SZD I(object value) {
-			return (SZD)value;
+		internal static IPortableDeviceKeyCollection I(object value) {
+			return (IPortableDeviceKeyCollection)value;
 		}
 	}
 }

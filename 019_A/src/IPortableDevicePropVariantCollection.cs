@@ -11,34 +11,34 @@ namespace A
 	/// </summary>
 	[ComImport]
 	[Guid("89B2E422-4F1B-4316-BCEF-A44AFEA83EB3")]
-	[CoClass(typeof(HZD))]
+	[CoClass(typeof(PortableDevicePropVariantCollection))]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	public interface PZD
+	public interface IPortableDevicePropVariantCollection
 	{
 		/// <summary>
 		/// Read-only count of items.
 		/// </summary>
-		UInt32 I
+		UInt32 Count
 		{
 			get;
 		}
 
 		/// <summary>
-		/// The index must be below the count from I.
+		/// The index must be below Count.
 		/// </summary>
-		FAE Z([In] Int32 index);
+		PROPVARIANT GetAt([In] Int32 index);
 
 		/// <summary>
 		/// Item passed by reference to the COM method.
 		/// </summary>
-		void AB([In] ref FAE item);
+		void Add([In] ref PROPVARIANT item);
 
-		UInt16 BB();
+		UInt16 GetType();
 
-		void CB([In] UInt16 value);
+		void ChangeType([In] UInt16 value);
 
-		void DB();
+		void Clear();
 
-		void EB([In] UInt32 value);
+		void RemoveAt([In] UInt32 value);
 	}
 }

@@ -6,20 +6,20 @@ namespace A
     /// The vtable order of these members must match the native interface exactly; reordering breaks
     /// calls.
     /// </summary>
-    [CoClass(typeof(JZD))]
+    [CoClass(typeof(PortableDeviceKeyCollection))]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("DADA2357-E0AD-492E-98DB-DD61C53BA353")]
     [ComImport]
-    public interface SZD
+    public interface IPortableDeviceKeyCollection
     {
-        uint I { get; }
+        uint Count { get; }
 
-        VZD Z([In] int I);
+        PROPERTYKEY GetAt([In] int index);
 
-        void AB([In] ref VZD I);
+        void Add([In] ref PROPERTYKEY key);
 
-        void BB();
+        void Clear();
 
-        void CB([In] uint I);
+        void RemoveAt([In] uint index);
     }
 }

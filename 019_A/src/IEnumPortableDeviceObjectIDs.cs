@@ -8,19 +8,19 @@ namespace A {
 	[ComImport]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	[Guid("10ECE955-CF41-4728-BFA0-41EEDF1BBF19")]
-	public interface OZD {
+	public interface IEnumPortableDeviceObjectIDs {
 		/// <summary>
 		/// Items points to a caller-allocated buffer with room for count entries.
 		/// </summary>
-		UInt32 I([In] Int32 count, IntPtr items);
+		UInt32 Next([In] Int32 count, IntPtr items);
 
-		void Z([In] Int32 count);
+		void Skip([In] Int32 count);
 
-		void AB();
+		void Reset();
 
 		[return: MarshalAs(UnmanagedType.Interface)]
-		OZD BB();
+		IEnumPortableDeviceObjectIDs Clone();
 
-		void CB();
+		void Cancel();
 	}
 }

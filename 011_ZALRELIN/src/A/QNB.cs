@@ -243,7 +243,7 @@ namespace A {
 			string[] files = Directory.GetFiles(folder, NOB.I(12015));
 			if (files != null)
 			{
-				if (POB.I(files) > 0)
+				if (StringArrayNativeLength.Of(files) > 0)
 				{
 					return OOK.I(files[0], true);
 				}

@@ -1,8 +1,8 @@
 namespace A
 {
-    internal sealed class LRB
+    internal sealed class KeyValuePairArrayNativeLength
     {
-        internal static nuint I(System.Collections.Generic.KeyValuePair<string, string>[] values)
+        internal static nuint Of(System.Collections.Generic.KeyValuePair<string, string>[] values)
         {
             // Throws on a null array. The length is never negative, so the cast never wraps.
             return((nuint)values.Length);

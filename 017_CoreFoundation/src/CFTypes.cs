@@ -109,47 +109,47 @@ namespace CoreFoundation {
     public enum CFRunLoopRunResult {
     }
 
-    internal sealed class GTC {
-        internal static nint I(CFString value) {
+    internal sealed class CFStringHandle {
+        internal static nint Of(CFString value) {
             return value.Handle;
         }
     }
 
-    internal sealed class KTC {
-        internal static int I(nint[] values) {
+    internal sealed class IntPtrArrayLength {
+        internal static int Of(nint[] values) {
             return values.Length;
         }
     }
 
-    internal sealed class OTC {
-        internal static int I(string[] values) {
+    internal sealed class StringArrayLength {
+        internal static int Of(string[] values) {
             return values.Length;
         }
     }
 
-    internal sealed class PTC {
-        internal static nint[] I(int length) {
+    internal sealed class IntPtrArrayFactory {
+        internal static nint[] Create(int length) {
             return new nint[length];
         }
     }
 
-    internal sealed class ITC {
-        internal static bool I(nint left, nint right) {
+    internal sealed class IntPtrInequality {
+        internal static bool AreDifferent(nint left, nint right) {
             return left != right;
         }
     }
 
-    internal sealed class QTC {
-        internal static bool I(nint left, nint right) {
+    internal sealed class IntPtrEquality {
+        internal static bool AreEqual(nint left, nint right) {
             return left == right;
         }
     }
 
-    internal sealed class WSC {
+    internal sealed class PlistDataLog {
         /// <summary>
         /// Logs the size of the property-list data copied out of CoreFoundation.
         /// </summary>
-        internal static void Z(byte[] bytes) {
+        internal static void Write(byte[] bytes) {
             Utilities.VPK.I("CFDictionary plist data: " + bytes.Length + " bytes", Utilities.UPK.Debug);
         }
     }

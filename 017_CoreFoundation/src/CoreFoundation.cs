@@ -41,7 +41,7 @@ namespace CoreFoundation {
         public void Add(string value) {
             CFString text = new CFString(value);
             try {
-                CFNative.CFArrayAppendValue(typeRef, GTC.I(text));
+                CFNative.CFArrayAppendValue(typeRef, CFStringHandle.Of(text));
             } finally {
                 if (text != null) {
                     ((System.IDisposable)text).Dispose();
@@ -130,7 +130,7 @@ namespace CoreFoundation {
         /// </summary>
         public CFType Get(string key) {
             try {
-                return new CFType(CFNative.CFDictionaryGetValue(typeRef, GTC.I(new CFString(key))));
+                return new CFType(CFNative.CFDictionaryGetValue(typeRef, CFStringHandle.Of(new CFString(key))));
             } catch {
                 return new CFType(System.IntPtr.Zero);
             }
@@ -141,7 +141,7 @@ namespace CoreFoundation {
         /// </summary>
         public bool Set(string key, CFType value) {
             try {
-                CFNative.CFDictionarySetValue(typeRef, GTC.I(new CFString(key)), value.Handle);
+                CFNative.CFDictionarySetValue(typeRef, CFStringHandle.Of(new CFString(key)), value.Handle);
                 return true;
             } catch {
                 return false;
@@ -207,7 +207,7 @@ namespace CoreFoundation {
         /// </summary>
         public CFArray(nint[] values) {
             try {
-                typeRef = CFNative.CFArrayCreate(System.IntPtr.Zero, values, (int)KTC.I(values), System.IntPtr.Zero);
+                typeRef = CFNative.CFArrayCreate(System.IntPtr.Zero, values, IntPtrArrayLength.Of(values), System.IntPtr.Zero);
             } catch {
                 typeRef = System.IntPtr.Zero;
             }
@@ -286,18 +286,18 @@ namespace CoreFoundation {
         /// have at least as many entries as keys.
         /// </summary>
         public CFDictionary(string[] keys, nint[] values) {
-            nint[] keyHandles = PTC.I((int)OTC.I(keys));
-            for (int index = 0; index < (int)OTC.I(keys); index++) {
+            nint[] keyHandles = IntPtrArrayFactory.Create(StringArrayLength.Of(keys));
+            for (int index = 0; index < StringArrayLength.Of(keys); index++) {
                 // The key string objects are not disposed here; the dictionary retains them
                 // through the key callbacks.
-                keyHandles[index] = GTC.I(new CFString(keys[index]));
+                keyHandles[index] = CFStringHandle.Of(new CFString(keys[index]));
             }
-            typeRef = CFNative.CFDictionaryCreate(System.IntPtr.Zero, keyHandles, values, (int)OTC.I(keys), CFNative.DictionaryKeyCallBacks, CFNative.DictionaryValueCallBacks);
+            typeRef = CFNative.CFDictionaryCreate(System.IntPtr.Zero, keyHandles, values, StringArrayLength.Of(keys), CFNative.DictionaryKeyCallBacks, CFNative.DictionaryValueCallBacks);
         }
 
         public CFType Get(string key) {
             try {
-                return new CFType(CFNative.CFDictionaryGetValue(typeRef, GTC.I(new CFString(key))));
+                return new CFType(CFNative.CFDictionaryGetValue(typeRef, CFStringHandle.Of(new CFString(key))));
             } catch {
                 return new CFType(System.IntPtr.Zero);
             }
@@ -305,7 +305,7 @@ namespace CoreFoundation {
 
         public bool Set(string key, CFType value) {
             try {
-                CFNative.CFDictionarySetValue(typeRef, GTC.I(new CFString(key)), value.Handle);
+                CFNative.CFDictionarySetValue(typeRef, CFStringHandle.Of(new CFString(key)), value.Handle);
                 return true;
             } catch {
                 return false;
@@ -345,11 +345,11 @@ namespace CoreFoundation {
         /// </summary>
         public TQK ToPlist() {
             nint xmlData = CFNative.CFPropertyListCreateXMLData(System.IntPtr.Zero, this.typeRef);
-            if (ITC.I(xmlData, System.IntPtr.Zero)) {
+            if (IntPtrInequality.AreDifferent(xmlData, System.IntPtr.Zero)) {
                 // The using block releases the XML data once the bytes have been copied out.
                 using (CFData data = new CFData(xmlData)) {
                     byte[] bytes = data.GetBytes();
-                    WSC.Z(bytes);
+                    PlistDataLog.Write(bytes);
                     using (System.IO.MemoryStream stream = new System.IO.MemoryStream(bytes)) {
                         return TQK.I(stream);
                     }
@@ -580,7 +580,7 @@ namespace CoreFoundation {
         public static nint CFUUIDCreateFromString(nint allocator, string text) {
             CFString value = new CFString(text);
             try {
-                return CFUUIDCreateFromStringNative(allocator, GTC.I(value));
+                return CFUUIDCreateFromStringNative(allocator, CFStringHandle.Of(value));
             } finally {
                 ((System.IDisposable)value).Dispose();
             }
@@ -592,7 +592,7 @@ namespace CoreFoundation {
         public static void CFRunLoopAddSource(nint runLoop, nint source, string mode) {
             CFString value = new CFString(mode);
             try {
-                CFRunLoopAddSourceNative(runLoop, source, GTC.I(value));
+                CFRunLoopAddSourceNative(runLoop, source, CFStringHandle.Of(value));
             } finally {
                 ((System.IDisposable)value).Dispose();
             }
@@ -602,7 +602,7 @@ namespace CoreFoundation {
         public static void CFRunLoopRemoveSource(nint runLoop, nint source, string mode) {
             CFString value = new CFString(mode);
             try {
-                CFRunLoopRemoveSourceNative(runLoop, source, GTC.I(value));
+                CFRunLoopRemoveSourceNative(runLoop, source, CFStringHandle.Of(value));
             } finally {
                 ((System.IDisposable)value).Dispose();
             }
@@ -620,7 +620,7 @@ namespace CoreFoundation {
         public static CFRunLoopRunResult CFRunLoopRunInMode(string mode, double seconds, nint returnAfterSourceHandled) {
             CFString value = new CFString(mode);
             try {
-                return CFRunLoopRunInModeNative(GTC.I(value), seconds, returnAfterSourceHandled);
+                return CFRunLoopRunInModeNative(CFStringHandle.Of(value), seconds, returnAfterSourceHandled);
             } finally {
                 ((System.IDisposable)value).Dispose();
             }
@@ -636,11 +636,11 @@ namespace CoreFoundation {
             // When the library cannot be opened, an error is reported and every constant and
             // callback pointer is left zero, so later array and dictionary creation receives zero
             // callback pointers.
-            if (QTC.I(library, System.IntPtr.Zero)) {
+            if (IntPtrEquality.AreEqual(library, System.IntPtr.Zero)) {
                 VPK.I(StringTable.Get(135), UPK.Error);
                 return;
             }
-            if (ITC.I(library, System.IntPtr.Zero)) {
+            if (IntPtrInequality.AreDifferent(library, System.IntPtr.Zero)) {
                 // These three symbols are read through one level of indirection: dlsym gives the
                 // address of a variable, and ReadIntPtr loads the handle stored there. A missing
                 // symbol gives a zero address and the read fails.

@@ -328,7 +328,7 @@ namespace A
 
 	public static class DCE
 	{
-		public enum BCE : System.Int32
+		public enum DeviceStateChange : System.Int32
 		{
 			Enable = 1,
 			Disable = 2,
@@ -337,7 +337,7 @@ namespace A
 			Stop = 5
 		}
 
-		public enum CCE : System.Int32
+		public enum ServiceAction : System.Int32
 		{
 			Start = 1,
 			Stop = 2,
@@ -383,7 +383,7 @@ namespace A
 			return task;
 		}
 
-		public static AGK I(System.String deviceId, BCE action)
+		public static AGK I(System.String deviceId, DeviceStateChange action)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6371), action.ToString(), deviceId);
@@ -490,7 +490,7 @@ namespace A
 							changed = true;
 							if (elevate)
 							{
-								return RequestServiceChange(controller, CCE.Contune);
+								return RequestServiceChange(controller, ServiceAction.Contune);
 							}
 							controller.Continue();
 							// After Continue or Start, control falls into the wait shared with the
@@ -502,7 +502,7 @@ namespace A
 							changed = true;
 							if (elevate)
 							{
-								return RequestServiceChange(controller, CCE.Start);
+								return RequestServiceChange(controller, ServiceAction.Start);
 							}
 							controller.Start();
 							goto case System.ServiceProcess.ServiceControllerStatus.StartPending;
@@ -558,7 +558,7 @@ namespace A
 							changed = true;
 							if (elevate)
 							{
-								return RequestServiceChange(controller, CCE.Stop);
+								return RequestServiceChange(controller, ServiceAction.Stop);
 							}
 							controller.Stop();
 							goto case System.ServiceProcess.ServiceControllerStatus.StopPending;
@@ -579,7 +579,7 @@ namespace A
 			return null;
 		}
 
-		private static AGK RequestServiceChange(System.ServiceProcess.ServiceController controller, CCE action)
+		private static AGK RequestServiceChange(System.ServiceProcess.ServiceController controller, ServiceAction action)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6678), controller.ServiceName, action);

@@ -56,8 +56,8 @@ namespace A
     /// <summary>
     /// Event data that UsageCollector passes to its k and l handlers; it holds none.
     /// </summary>
-    internal sealed class NTD
+    internal sealed class DefaultEventArgs
     {
-        internal static EventArgs I;
+        internal static EventArgs Value;
     }
 }

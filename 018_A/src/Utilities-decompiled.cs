@@ -289,7 +289,7 @@ namespace A
             targetName = name;
             if (k != null)
             {
-                k.Invoke(null, NTD.I);
+                k.Invoke(null, DefaultEventArgs.Value);
             }
         }
 
@@ -297,7 +297,7 @@ namespace A
         {
             if (l != null)
             {
-                l.Invoke(null, NTD.I);
+                l.Invoke(null, DefaultEventArgs.Value);
             }
             Thread.Sleep(100);
         }

@@ -523,7 +523,7 @@ namespace A
 
             internal void Send(object state)
             {
-                UsageCollector.I(owner.name, owner.node);
+                UsageCollector.Send(owner.name, owner.node);
             }
         }
     }
@@ -559,7 +559,7 @@ namespace A
             CollectRecord node = new CollectRecord(this.name);
             node.Add(CTD.I(1), level.ToString());
             node.Add(key, value);
-            return UsageCollector.I(this.name, node);
+            return UsageCollector.Send(this.name, node);
         }
 
         public bool I(string key, string value)

@@ -282,7 +282,7 @@ namespace A
         /// <summary>
         /// The target is set before k is raised, so handlers see the new mode, id and name.
         /// </summary>
-        public static void I(CollectTarget newMode, int id, string name)
+        public static void SetTarget(CollectTarget newMode, int id, string name)
         {
             mode = newMode;
             targetId = id;
@@ -351,7 +351,7 @@ namespace A
                                     }
                                     // The entry is removed after sending, whatever the send
                                     // returned.
-                                    I(data.CollectNode, sfm);
+                                    Send(data.CollectNode, sfm);
                                     waitQueue.Remove(data);
                                 }
                             }
@@ -372,18 +372,18 @@ namespace A
             }
         }
 
-        public static bool I(string name, CollectDataBase data)
+        public static bool Submit(string name, CollectDataBase data)
         {
             CollectRecord node = new CollectRecord(name);
             FillNode(node, data);
-            return I(name, node);
+            return Send(name, node);
         }
 
         /// <summary>
         /// Local mode hands the node to CollectService and reports true. Agent mode reports the result from
         /// CollectAgent. Any other mode, SOK.BB being false, or an exception gives false.
         /// </summary>
-        public static bool I(string name, CollectRecord node)
+        public static bool Send(string name, CollectRecord node)
         {
             bool result = false;
             if (SOK.BB)
@@ -412,7 +412,7 @@ namespace A
         /// the current directory, not the application directory. It is started hidden, with the
         /// target id, target name and path in its arguments.
         /// </summary>
-        public static void I(string path)
+        public static void SendFile(string path)
         {
             if (SOK.BB)
             {
@@ -502,45 +502,44 @@ namespace A
         /// <summary>
         /// New entries go to the front; ProcessQueue depends on this order.
         /// </summary>
-        public static void I(CollectWaitData data)
+        public static void Enqueue(CollectWaitData data)
         {
             waitQueue.Insert(0, data);
         }
 
-        public static void I(string name, List<CollectDataBase> datas)
+        public static void Enqueue(string name, List<CollectDataBase> datas)
         {
             CollectWaitData data = new CollectWaitData();
             data.CollectNode = name;
             data.CollectDatas = datas;
-            I(data);
+            Enqueue(data);
         }
 
-        public static void bb(string name, CollectDataBase data)
+        public static void Enqueue(string name, CollectDataBase data)
         {
-            string str = name;
             List<CollectDataBase> list = new List<CollectDataBase>();
             list.Add(data);
-            I(str, list);
+            Enqueue(name, list);
         }
 
         /// <summary>
         /// Queues a record that carries only its name.
         /// </summary>
-        public static void Z(string name)
+        public static void Enqueue(string name)
         {
-            I(name, new List<CollectDataBase>());
+            Enqueue(name, new List<CollectDataBase>());
         }
 
-        public static void I(Enum name)
+        public static void Enqueue(Enum name)
         {
-            I(name.ToString(), new List<CollectDataBase>());
+            Enqueue(name.ToString(), new List<CollectDataBase>());
         }
 
         /// <summary>
         /// A null value makes ToString throw, so nothing is queued. The enumerator is disposed
         /// either way.
         /// </summary>
-        public static void I(string name, IDictionary values)
+        public static void Enqueue(string name, IDictionary values)
         {
             CollectDataBase data = new CollectDataBase(name);
             IDictionaryEnumerator enumerator = values.GetEnumerator();
@@ -560,15 +559,14 @@ namespace A
                     disposable.Dispose();
                 }
             }
-            bb(name, data);
+            Enqueue(name, data);
         }
 
-        public static void AB(string name, string key, string value)
+        public static void Enqueue(string name, string key, string value)
         {
-            string str = name;
             List<CollectDataBase> list = new List<CollectDataBase>();
             list.Add(new CollectDataBase(name).Append(key, value));
-            I(str, list);
+            Enqueue(name, list);
         }
     }
 }

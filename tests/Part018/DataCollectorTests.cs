@@ -34,14 +34,14 @@ namespace Tests.Part018
         {
             IList<CollectWaitData> queue = (IList<CollectWaitData>) typeof(UsageCollector)
                 .GetField("waitQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            UsageCollector.I("Part018.First", new Hashtable { { "a", "1" } });
-            UsageCollector.I("Part018.Second", new Hashtable { { "b", 2 } });
+            UsageCollector.Enqueue("Part018.First", new Hashtable { { "a", "1" } });
+            UsageCollector.Enqueue("Part018.Second", new Hashtable { { "b", 2 } });
             CollectWaitData first = Queued(queue, "Part018.First");
             CollectWaitData second = Queued(queue, "Part018.Second");
             Assert.True(queue.IndexOf(second) < queue.IndexOf(first));
             Assert.Equal(new KeyValuePair<string, string>("b", "2"), second.CollectDatas[0].Datas[0]);
 
-            Assert.Throws<NullReferenceException>(() => UsageCollector.I("Part018.Bad", new Hashtable { { "c", null } }));
+            Assert.Throws<NullReferenceException>(() => UsageCollector.Enqueue("Part018.Bad", new Hashtable { { "c", null } }));
             Assert.Null(Queued(queue, "Part018.Bad"));
         }
 

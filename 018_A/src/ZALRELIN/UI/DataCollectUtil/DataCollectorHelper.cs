@@ -11,12 +11,12 @@ namespace ZALRELIN.UI.DataCollectUtil
     {
         public static void WAFCollectData(string name, CollectDataBase data)
         {
-            UsageCollector.bb(name, data);
+            UsageCollector.Enqueue(name, data);
         }
 
         public static bool SubmitDataCollector(string name, CollectDataBase data)
         {
-            return UsageCollector.I(name, data);
+            return UsageCollector.Submit(name, data);
         }
     }
 }

@@ -434,7 +434,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK Z(System.IntPtr ownerHandle, System.String path, System.String arguments)
+		public static AGK RunProgram(System.IntPtr ownerHandle, System.String path, System.String arguments)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(path, arguments);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -467,7 +467,7 @@ namespace A
 		/// then it waits up to 30 seconds. changed is true only when an action was asked for. Any
 		/// exception is logged and the result is null.
 		/// </summary>
-		public static AGK I(System.String serviceName, out System.Boolean changed)
+		public static AGK StartService(System.String serviceName, out System.Boolean changed)
 		{
 			changed = false;
 			try
@@ -531,7 +531,7 @@ namespace A
 		/// then waited on for up to 30 seconds. A service already stopped returns success with
 		/// changed left false.
 		/// </summary>
-		public static AGK Z(System.String serviceName, out System.Boolean changed)
+		public static AGK StopService(System.String serviceName, out System.Boolean changed)
 		{
 			changed = false;
 			try
@@ -619,7 +619,7 @@ namespace A
 		/// When no elevation is needed, the drivers are rescanned in process on an ITK
 		/// task instead of launching the helper.
 		/// </summary>
-		public static AGK AB(System.String deviceId)
+		public static AGK RescanDrivers(System.String deviceId)
 		{
 			System.Boolean elevate;
 			if (SOK.Z)
@@ -733,12 +733,12 @@ namespace A
 	{
 		public static AGK I(System.String serviceName, out System.Boolean changed)
 		{
-			return DCE.I(serviceName, out changed);
+			return DCE.StartService(serviceName, out changed);
 		}
 
 		public static AGK Z(System.String serviceName, out System.Boolean changed)
 		{
-			return DCE.Z(serviceName, out changed);
+			return DCE.StopService(serviceName, out changed);
 		}
 
 		[TNK]

@@ -136,7 +136,7 @@ namespace A {
             // The refresh request goes out only when SOK.BB is true and the node has an id.
             if (SOK.BB) {
                 if (fireEvent && !string.IsNullOrEmpty( this.id )) {
-                    DCE.AB( this.id );
+                    DCE.RescanDrivers( this.id );
                 }
             }
             this.OC();

@@ -53,7 +53,7 @@ namespace A {
 		}
 
 		private Boolean InstallFile(String instanceId) {
-			return UE(DCE.Z(handle, Path.Combine(this.package.BB, driver.I), this.driver.Z));
+			return UE(DCE.RunProgram(handle, Path.Combine(this.package.BB, driver.I), this.driver.Z));
 		}
 
 		private Boolean InstallPackage(String instanceId) {
@@ -102,7 +102,7 @@ namespace A {
 			}
 
 			var target=Path.Combine(PackageDirectory, this.driver.I);
-			var task=DCE.Z(handle, NOB.I(4449), string.Format(NOB.I(4472), target, arguments));
+			var task=DCE.RunProgram(handle, NOB.I(4449), string.Format(NOB.I(4472), target, arguments));
 			var result=UE(task);
 
 			return result;

@@ -299,13 +299,13 @@ namespace A
             this.node = new CollectRecord(this.name);
         }
 
-        public static QueuedCollectRecord I(string name)
+        public static QueuedCollectRecord Create(string name)
         {
             QueuedCollectRecord md = new QueuedCollectRecord(name);
             return md;
         }
 
-        public static QueuedCollectRecord I(Enum name)
+        public static QueuedCollectRecord Create(Enum name)
         {
             QueuedCollectRecord md = new QueuedCollectRecord(name);
             return md;
@@ -315,7 +315,7 @@ namespace A
         /// Returns this even on failure so calls can be chained. A pair whose add throws is dropped
         /// without notice.
         /// </summary>
-        public QueuedCollectRecord I(string key, string value)
+        public QueuedCollectRecord Add(string key, string value)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace A
             }
         }
 
-        public QueuedCollectRecord I(string key, DateTime value)
+        public QueuedCollectRecord Add(string key, DateTime value)
         {
             try
             {
@@ -341,7 +341,7 @@ namespace A
             }
         }
 
-        public QueuedCollectRecord I<T>(string key, T value) where T : struct
+        public QueuedCollectRecord Add<T>(string key, T value) where T : struct
         {
             try
             {
@@ -373,7 +373,7 @@ namespace A
         /// the queue at most once and later calls do nothing. Set comes after Enqueue, so when the
         /// dispatcher wakes the record is already in the queue.
         /// </summary>
-        public void I()
+        public void Post()
         {
             if (!this.posted)
             {

@@ -1081,7 +1081,7 @@ namespace A {
     internal class SK
         : RLK {
         protected UF cell;
-        protected PM io;
+        protected ServerConnection io;
 
         public SK(UF cell, BKK callback, object state)
             : base(callback, state) {
@@ -1097,7 +1097,7 @@ namespace A {
             get { return cell; }
         }
 
-        public PM Connection {
+        public ServerConnection Connection {
             get { return io; }
         }
 

@@ -11,7 +11,7 @@ namespace A
         private PE m_device;
         private MI m_accountInfo;
         private OI m_basicInfo;
-        private PM m_serverConnection;
+        private ServerConnection m_serverConnection;
         private KK m_batteryInfo;
         private EK m_cpuInfo;
         private PJ m_netInfo;
@@ -282,7 +282,7 @@ namespace A
                 return null;
             }
 
-            OM screen = new OM(this.m_basicInfo.GU);
+            ScreenshotReader screen = new ScreenshotReader(this.m_basicInfo.GU);
 
             Bitmap img = null;
             try
@@ -435,7 +435,7 @@ namespace A
         /// Gets the MServerConnection which is used to send and recv the data from MServer.
         /// </summary>
         /// <value>The Server connection.</value>
-        public PM PC
+        public ServerConnection PC
         {
             get
             {

@@ -15,7 +15,7 @@ namespace A
     /// <summary>
     /// Contains method for take screenshot devices.
     /// </summary>
-    internal class OM
+    internal class ScreenshotReader
     {
         #region private constants
 
@@ -43,9 +43,9 @@ namespace A
         #region constructors
 
         /// <summary>
-        /// Initializes a new instance of <see cref="OM"/> class.
+        /// Initializes a new instance of <see cref="ScreenshotReader"/> class.
         /// </summary>
-        internal OM(string serialNumber)
+        internal ScreenshotReader(string serialNumber)
         {
             SerialNumber = serialNumber;
             // This is the send and receive timeout in milliseconds, applied to every blocking call
@@ -99,7 +99,7 @@ namespace A
                     break;
                 }
 
-                NM header = new NM();
+                FramebufferHeader header = new FramebufferHeader();
 
                 int availableSize = BitConverter.ToInt32(sizeBuffer, 0);
                 // Version 16 gives 3 fields (12 bytes) and version 1 gives 12 fields (48 bytes).
@@ -427,14 +427,14 @@ namespace A
         /// <summary>
         /// Provides interface for taking screen shots from device.
         /// </summary>
-        private class NM
+        private class FramebufferHeader
         {
             #region constructors
 
             /// <summary>
-            /// Create new instance of <see cref="NM"/> class.
+            /// Create new instance of <see cref="FramebufferHeader"/> class.
             /// </summary>
-            public NM() { }
+            public FramebufferHeader() { }
 
             #endregion constructors
 
@@ -587,7 +587,7 @@ namespace A
     /// Owns the transport, the main HM connection, the extra MM links and the ports forwarded for
     /// them.
     /// </summary>
-    internal class PM : IDisposable
+    internal class ServerConnection : IDisposable
     {
         #region private fields
 
@@ -645,7 +645,7 @@ namespace A
         /// <summary>
         /// The finalizer only removes port forwards. Managed objects are touched only on Dispose.
         /// </summary>
-        ~PM()
+        ~ServerConnection()
         {
             I(false);
         }

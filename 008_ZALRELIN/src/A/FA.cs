@@ -727,7 +727,7 @@ namespace A {
     /// </summary>
     internal class SmsBatchUpdate : RLK {
 
-        private c owner;
+        private AndroidSmsManager owner;
 
         private WJ[] requests;
 
@@ -735,7 +735,7 @@ namespace A {
 
         private Dictionary<int, WM> messages;
 
-        public SmsBatchUpdate(c owner, WJ[] requests, BKK callback, object state) : base(callback, state) {
+        public SmsBatchUpdate(AndroidSmsManager owner, WJ[] requests, BKK callback, object state) : base(callback, state) {
             this.owner = owner;
             this.requests = requests;
         }

@@ -16,7 +16,7 @@ namespace A
         private EK m_cpuInfo;
         private PJ m_netInfo;
         private CH m_storageInfo;
-        private c m_countryInfo;
+        private AndroidSmsManager m_countryInfo;
         private YI m_wallpaper;
         private WF m_appManager;
         private JG m_fileManager;
@@ -550,7 +550,7 @@ namespace A
             {
                 if (m_countryInfo == null)
                 {
-                    m_countryInfo = new c(this);
+                    m_countryInfo = new AndroidSmsManager(this);
                 }
                 return m_countryInfo;
             }

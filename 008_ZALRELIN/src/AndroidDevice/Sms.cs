@@ -12,14 +12,14 @@ namespace AndroidDevice
 
     internal partial class YM : VVD<YM.XM>, OOH, XVD, ANH, YJK
     {
-        c owner;
+        AndroidSmsManager owner;
         /// <summary>
         /// 短信集合类。
         /// </summary>
         TM messages;
         bool removed;
 
-        internal YM(c I, SmsThreadResponse.SmsThreadNode Z)
+        internal YM(AndroidSmsManager I, SmsThreadResponse.SmsThreadNode Z)
         {
             this.owner = I;
             this.messages = new TM(this);
@@ -33,7 +33,7 @@ namespace AndroidDevice
                 I.nw = Z.id + 1000;
             }
         }
-        internal YM(c I, int Z, string[] AB, DateTime BB)
+        internal YM(AndroidSmsManager I, int Z, string[] AB, DateTime BB)
         {
             this.owner = I;
             this.messages = new TM(this);
@@ -43,7 +43,7 @@ namespace AndroidDevice
             this.GZ();
         }
 
-        internal YM(c I, int Z, string AB, int BB, string CB, string DB, DateTime EB) : this(I, Z, AB, BB, CB, DB, EB, false)
+        internal YM(AndroidSmsManager I, int Z, string AB, int BB, string CB, string DB, DateTime EB) : this(I, Z, AB, BB, CB, DB, EB, false)
         {
         }
         #region OOH 成员

@@ -6,10 +6,10 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 
 	internal partial class SM : ZALRELIN.Device.DataItemList<YM, OOH>, NOH, APH, WJK, UJK, QJK, TJK
 	{
-		private c I;
+		private AndroidSmsManager I;
 		private RJK ny;
 
-		internal SM(c I)
+		internal SM(AndroidSmsManager I)
 		{
 			this.I = I;
 		}

@@ -14,7 +14,7 @@ namespace A
     /// Holds the message threads and a combined all-messages thread. It applies incoming messages
     /// to both and queues outgoing changes.
     /// </summary>
-    internal class c : JOH, ZM, IJH, XJK, YMH
+    internal class AndroidSmsManager : JOH, ZM, IJH, XJK, YMH
     {
         #region fields
 
@@ -40,7 +40,7 @@ namespace A
 
         #region constructor
 
-        static c()
+        static AndroidSmsManager()
         {
             string[] p = new string[3];
             p[0] = UN.I(5468);

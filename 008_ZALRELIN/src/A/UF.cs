@@ -16,7 +16,7 @@ namespace A
         private EK m_cpuInfo;
         private PJ m_netInfo;
         private CH m_storageInfo;
-        private AndroidSmsManager m_countryInfo;
+        private AndroidSmsManager m_smsManager;
         private YI m_wallpaper;
         private WF m_appManager;
         private JG m_fileManager;
@@ -345,7 +345,7 @@ namespace A
             if (m_netInfo != null) m_netInfo.GZ();
             if (m_storageInfo != null) m_storageInfo.rx();
 
-            if (m_countryInfo != null) m_countryInfo.GZ();
+            if (m_smsManager != null) m_smsManager.GZ();
             if (m_appManager != null) m_appManager.HZ();
             if (m_callLogManager != null) m_callLogManager.GZ();
             if (m_fileManager != null) m_fileManager.GZ();
@@ -548,11 +548,11 @@ namespace A
         {
             get
             {
-                if (m_countryInfo == null)
+                if (m_smsManager == null)
                 {
-                    m_countryInfo = new AndroidSmsManager(this);
+                    m_smsManager = new AndroidSmsManager(this);
                 }
-                return m_countryInfo;
+                return m_smsManager;
             }
         }
 

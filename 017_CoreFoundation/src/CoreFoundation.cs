@@ -259,10 +259,10 @@ namespace CoreFoundation {
         }
 
         /// <summary>
-        /// Compares against the fixed type id also declared as DataTypeId.
+        /// Compares against the fixed type id DataTypeId.
         /// </summary>
         public bool IsData() {
-            return CFNative.CFGetTypeID(typeRef) == 19;
+            return CFNative.CFGetTypeID(typeRef) == CFNative.DataTypeId;
         }
 
         public static CFData FromHandle(nint handle) {

@@ -227,7 +227,7 @@ namespace ZALRELIN.Device.Interop.Mac
 									{
 										break;
 									}
-								} else if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.UsbHubClassId) && info.bInterfaceClass == 9)
+								} else if (A.GuidEquality.AreEqual(deviceClass, DeviceClassGuids.UsbHubClassId) && info.bInterfaceClass == IOKitDefines.kUSBHubClass)
 								{
 									break;
 								}

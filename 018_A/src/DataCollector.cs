@@ -208,7 +208,7 @@ namespace A
             return true;
         }
 
-        public static int I(string name, ESD mode)
+        public static int I(string name, TriggerMode mode)
         {
             return 0;
         }
@@ -255,7 +255,7 @@ namespace A
 
         public static event DSD Notified;
 
-        public enum ESD
+        public enum TriggerMode
         {
             Normal = 0,
             OnTimeTrigger = 1,

@@ -775,65 +775,65 @@ namespace A
 		}
 	}
 
-	internal sealed class AEE
+	internal sealed class IntPtrArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.IntPtr[] values)
+		internal static System.UIntPtr Of(System.IntPtr[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class AFE
+	internal sealed class DoubleArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.Double[] values)
+		internal static System.UIntPtr Of(System.Double[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class AGE
+	internal sealed class NullableInt64TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.Int64>).TypeHandle;
 		}
 	}
 
-	internal sealed class AHE
+	internal sealed class DateTimeArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.DateTime[]).TypeHandle;
 		}
 	}
 
-	internal sealed class BDE
+	internal sealed class Int32ArrayFactory
 	{
-		internal static System.Int32[] I(System.Int32 length)
+		internal static System.Int32[] Create(System.Int32 length)
 		{
 			return new System.Int32[length];
 		}
 	}
 
-	internal sealed class BFE
+	internal sealed class UInt64ArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.UInt64[] values)
+		internal static System.UIntPtr Of(System.UInt64[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class BHE
+	internal sealed class DateTimeArrayTryCast
 	{
-		internal static System.DateTime[] I(System.Object value)
+		internal static System.DateTime[] From(System.Object value)
 		{
 			return value as System.DateTime[];
 		}
 	}
 
-	internal sealed class CDE
+	internal sealed class LibMtpPlaylistStructTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(LIBMTP_playlist_struct).TypeHandle;
 		}
@@ -847,25 +847,25 @@ namespace A
 		}
 	}
 
-	internal sealed class CFE
+	internal sealed class Int64ArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.Int64[] values)
+		internal static System.UIntPtr Of(System.Int64[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class CGE
+	internal sealed class NullableUInt64TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.UInt64>).TypeHandle;
 		}
 	}
 
-	internal sealed class CHE
+	internal sealed class BooleanArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Boolean[]).TypeHandle;
 		}
@@ -879,25 +879,25 @@ namespace A
 		}
 	}
 
-	internal sealed class DFE
+	internal sealed class Int32ArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.Int32[] values)
+		internal static System.UIntPtr Of(System.Int32[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class DHE
+	internal sealed class BooleanArrayTryCast
 	{
-		internal static System.Boolean[] I(System.Object value)
+		internal static System.Boolean[] From(System.Object value)
 		{
 			return value as System.Boolean[];
 		}
 	}
 
-	internal sealed class EDE
+	internal sealed class StringTripleConcatenation
 	{
-		internal static System.String I(System.String first, System.String second, System.String third)
+		internal static System.String Of(System.String first, System.String second, System.String third)
 		{
 			return first + second + third;
 		}
@@ -911,49 +911,49 @@ namespace A
 		}
 	}
 
-	internal sealed class EFE
+	internal sealed class UInt16ArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.UInt16[] values)
+		internal static System.UIntPtr Of(System.UInt16[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class EGE
+	internal sealed class NullableDoubleTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.Double>).TypeHandle;
 		}
 	}
 
-	internal sealed class EHE
+	internal sealed class NullableGuidReset
 	{
-		internal static void I(ref System.Nullable<System.Guid> value)
+		internal static void Reset(ref System.Nullable<System.Guid> value)
 		{
 			value = null;
 		}
 	}
 
-	internal sealed class FEE
+	internal sealed class IPortableDeviceValuesCast
 	{
-		internal static IPortableDeviceValues I(System.Object value)
+		internal static IPortableDeviceValues From(System.Object value)
 		{
 			return (IPortableDeviceValues)value;
 		}
 	}
 
-	internal sealed class FFE
+	internal sealed class Int16ArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.Int16[] values)
+		internal static System.UIntPtr Of(System.Int16[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class GDE
+	internal sealed class LibMtpDevicestorageStructTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(LIBMTP_devicestorage_struct).TypeHandle;
 		}
@@ -967,33 +967,33 @@ namespace A
 		}
 	}
 
-	internal sealed class GFE
+	internal sealed class BooleanArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.Boolean[] values)
+		internal static System.UIntPtr Of(System.Boolean[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
 	}
 
-	internal sealed class GGE
+	internal sealed class NullableDecimalTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.Decimal>).TypeHandle;
 		}
 	}
 
-	internal sealed class HDE
+	internal sealed class IntPtrEquality
 	{
-		internal static System.Boolean I(System.IntPtr left, System.IntPtr right)
+		internal static System.Boolean AreEqual(System.IntPtr left, System.IntPtr right)
 		{
 			return left == right;
 		}
 	}
 
-	internal sealed class HFE
+	internal sealed class UInt32ArrayNativeLength
 	{
-		internal static System.UIntPtr I(System.UInt32[] values)
+		internal static System.UIntPtr Of(System.UInt32[] values)
 		{
 			return new System.UIntPtr((System.UInt32)values.Length);
 		}
@@ -1007,65 +1007,65 @@ namespace A
 		}
 	}
 
-	internal sealed class IDE
+	internal sealed class LibMtpFolderStructTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(LIBMTP_folder_struct).TypeHandle;
 		}
 	}
 
-	internal sealed class IEE
+	internal sealed class ObjectArrayFactory
 	{
-		internal static System.Object[] I(System.Int32 length)
+		internal static System.Object[] Create(System.Int32 length)
 		{
 			return new System.Object[length];
 		}
 	}
 
-	internal sealed class IFE
+	internal sealed class IntPtrFromInt32
 	{
-		internal static System.IntPtr I(System.Int32 value)
+		internal static System.IntPtr From(System.Int32 value)
 		{
 			return new System.IntPtr(value);
 		}
 	}
 
-	internal sealed class IGE
+	internal sealed class DecimalTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Decimal).TypeHandle;
 		}
 	}
 
-	internal sealed class JDE
+	internal sealed class LibMtpFileStructTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(LIBMTP_file_struct).TypeHandle;
 		}
 	}
 
-	internal sealed class JEE
+	internal sealed class Int16TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Int16).TypeHandle;
 		}
 	}
 
-	internal sealed class JFE
+	internal sealed class PROPVARIANTReset
 	{
-		internal static void I(ref PROPVARIANT value)
+		internal static void Reset(ref PROPVARIANT value)
 		{
 			value = default(PROPVARIANT);
 		}
 	}
 
-	internal sealed class JGE
+	internal sealed class NullableDateTimeTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.DateTime>).TypeHandle;
 		}
@@ -1079,25 +1079,25 @@ namespace A
 		}
 	}
 
-	internal sealed class KDE
+	internal sealed class CharArrayFactory
 	{
-		internal static System.Char[] I(System.Int32 length)
+		internal static System.Char[] Create(System.Int32 length)
 		{
 			return new System.Char[length];
 		}
 	}
 
-	internal sealed class KEE
+	internal sealed class UInt16TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.UInt16).TypeHandle;
 		}
 	}
 
-	internal sealed class KFE
+	internal sealed class NullableBooleanTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.Boolean>).TypeHandle;
 		}
@@ -1119,9 +1119,9 @@ namespace A
 		}
 	}
 
-	internal sealed class LEE
+	internal sealed class Int32TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Int32).TypeHandle;
 		}
@@ -1135,33 +1135,33 @@ namespace A
 		}
 	}
 
-	internal sealed class MDE
+	internal sealed class LibMtpRawDeviceStructReset
 	{
-		internal static void I(ref LIBMTP_raw_device_struct value)
+		internal static void Reset(ref LIBMTP_raw_device_struct value)
 		{
 			value = default(LIBMTP_raw_device_struct);
 		}
 	}
 
-	internal sealed class MEE
+	internal sealed class UInt32TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.UInt32).TypeHandle;
 		}
 	}
 
-	internal sealed class MFE
+	internal sealed class NullableByteTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.Byte>).TypeHandle;
 		}
 	}
 
-	internal sealed class MGE
+	internal sealed class StringArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.String[]).TypeHandle;
 		}
@@ -1175,25 +1175,25 @@ namespace A
 		}
 	}
 
-	internal sealed class NDE
+	internal sealed class LibMtpMtpdeviceStructReset
 	{
-		internal static void I(ref LIBMTP_mtpdevice_struct value)
+		internal static void Reset(ref LIBMTP_mtpdevice_struct value)
 		{
 			value = default(LIBMTP_mtpdevice_struct);
 		}
 	}
 
-	internal sealed class NEE
+	internal sealed class Int64TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Int64).TypeHandle;
 		}
 	}
 
-	internal sealed class NGE
+	internal sealed class StringArrayTryCast
 	{
-		internal static System.String[] I(System.Object value)
+		internal static System.String[] From(System.Object value)
 		{
 			return value as System.String[];
 		}
@@ -1215,33 +1215,33 @@ namespace A
 		}
 	}
 
-	internal sealed class ODE
+	internal sealed class LibMtpMtpdeviceStructTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(LIBMTP_mtpdevice_struct).TypeHandle;
 		}
 	}
 
-	internal sealed class OEE
+	internal sealed class UInt64TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.UInt64).TypeHandle;
 		}
 	}
 
-	internal sealed class OFE
+	internal sealed class ByteTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Byte).TypeHandle;
 		}
 	}
 
-	internal sealed class OGE
+	internal sealed class Int16ArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Int16[]).TypeHandle;
 		}
@@ -1255,73 +1255,73 @@ namespace A
 		}
 	}
 
-	internal sealed class PCE
+	internal sealed class AndroidVenderIdsTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(ZALRELIN.Device.Interop.AndroidVenderIds).TypeHandle;
 		}
 	}
 
-	internal sealed class PDE
+	internal sealed class Int32FromIntPtr
 	{
-		internal static System.Int32 I(System.IntPtr value)
+		internal static System.Int32 From(System.IntPtr value)
 		{
 			return (System.Int32)value;
 		}
 	}
 
-	internal sealed class PEE
+	internal sealed class DateTimeTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.DateTime).TypeHandle;
 		}
 	}
 
-	internal sealed class PFE
+	internal sealed class NullableSByteTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.SByte>).TypeHandle;
 		}
 	}
 
-	internal sealed class PGE
+	internal sealed class Int16ArrayTryCast
 	{
-		internal static System.Int16[] I(System.Object value)
+		internal static System.Int16[] From(System.Object value)
 		{
 			return value as System.Int16[];
 		}
 	}
 
-	internal sealed class QDE
+	internal sealed class IntPtrFromInt64
 	{
-		internal static System.IntPtr I(System.Int64 value)
+		internal static System.IntPtr From(System.Int64 value)
 		{
 			return new System.IntPtr(value);
 		}
 	}
 
-	internal sealed class QEE
+	internal sealed class BooleanTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Boolean).TypeHandle;
 		}
 	}
 
-	internal sealed class QGE
+	internal sealed class UInt16ArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.UInt16[]).TypeHandle;
 		}
 	}
 
-	internal sealed class QHE
+	internal sealed class USBDeviceChangedHandlerCast
 	{
-		internal static USBDeviceChangedHandler I(System.Object value)
+		internal static USBDeviceChangedHandler From(System.Object value)
 		{
 			return (USBDeviceChangedHandler)value;
 		}
@@ -1335,33 +1335,33 @@ namespace A
 		}
 	}
 
-	internal sealed class RDE
+	internal sealed class LibMtpRawDeviceStructTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(LIBMTP_raw_device_struct).TypeHandle;
 		}
 	}
 
-	internal sealed class REE
+	internal sealed class DoubleTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Double).TypeHandle;
 		}
 	}
 
-	internal sealed class RFE
+	internal sealed class SByteTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.SByte).TypeHandle;
 		}
 	}
 
-	internal sealed class RGE
+	internal sealed class UInt16ArrayTryCast
 	{
-		internal static System.UInt16[] I(System.Object value)
+		internal static System.UInt16[] From(System.Object value)
 		{
 			return value as System.UInt16[];
 		}
@@ -1375,41 +1375,41 @@ namespace A
 		}
 	}
 
-	internal sealed class SDE
+	internal sealed class LibMtpFileStructReset
 	{
-		internal static void I(ref LIBMTP_file_struct value)
+		internal static void Reset(ref LIBMTP_file_struct value)
 		{
 			value = default(LIBMTP_file_struct);
 		}
 	}
 
-	internal sealed class SEE
+	internal sealed class StringTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.String).TypeHandle;
 		}
 	}
 
-	internal sealed class SFE
+	internal sealed class NullableInt16TypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Nullable<System.Int16>).TypeHandle;
 		}
 	}
 
-	internal sealed class SGE
+	internal sealed class Int32ArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.Int32[]).TypeHandle;
 		}
 	}
 
-	internal sealed class TCE
+	internal sealed class IntPtrFromPointer
 	{
-		internal static unsafe System.IntPtr I(void* pointer)
+		internal static unsafe System.IntPtr From(void* pointer)
 		{
 			return new System.IntPtr(pointer);
 		}
@@ -1423,17 +1423,17 @@ namespace A
 		}
 	}
 
-	internal sealed class TEE
+	internal sealed class FILETIMEReset
 	{
-		internal static void I(ref System.Runtime.InteropServices.ComTypes.FILETIME value)
+		internal static void Reset(ref System.Runtime.InteropServices.ComTypes.FILETIME value)
 		{
 			value = default(System.Runtime.InteropServices.ComTypes.FILETIME);
 		}
 	}
 
-	internal sealed class TGE
+	internal sealed class Int32ArrayTryCast
 	{
-		internal static System.Int32[] I(System.Object value)
+		internal static System.Int32[] From(System.Object value)
 		{
 			return value as System.Int32[];
 		}
@@ -1471,9 +1471,9 @@ namespace A
 		}
 	}
 
-	internal sealed class UGE
+	internal sealed class UInt32ArrayTypeHandle
 	{
-		internal static System.RuntimeTypeHandle I()
+		internal static System.RuntimeTypeHandle Get()
 		{
 			return typeof(System.UInt32[]).TypeHandle;
 		}
@@ -1487,17 +1487,17 @@ namespace A
 		}
 	}
 
-	internal sealed class VCE
+	internal sealed class StringBuilderTryCast
 	{
-		internal static System.Text.StringBuilder I(System.Object value)
+		internal static System.Text.StringBuilder From(System.Object value)
 		{
 			return value as System.Text.StringBuilder;
 		}
 	}
 
-	internal sealed class VEE
+	internal sealed class UInt64ArrayFactory
 	{
-		internal static System.UInt64[] I(System.Int32 length)
+		internal static System.UInt64[] Create(System.Int32 length)
 		{
 			return new System.UInt64[length];
 		}

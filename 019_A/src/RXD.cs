@@ -77,7 +77,7 @@ namespace A
 		{
 			try
 			{
-				return Enum.GetName(Type.GetTypeFromHandle(PCE.I()), value);
+				return Enum.GetName(Type.GetTypeFromHandle(AndroidVenderIdsTypeHandle.Get()), value);
 			}
 			catch
 			{

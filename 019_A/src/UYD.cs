@@ -52,7 +52,7 @@ namespace A
                 if (usbDevCount > 0)
                 {
                     HYD temp = new HYD();
-                    MDE.I(ref temp);
+                    LibMtpRawDeviceStructReset.Reset(ref temp);
 
                     for (int i = 0; i < usbDevCount; i++)
                     {
@@ -60,7 +60,7 @@ namespace A
                         // starts at base + i * sizeof(HYD); for example, with a 32-byte record,
                         // entry 2 starts at base + 64. The address is cast to uint, so it only
                         // holds while the array lies in the low 4 GB.
-                        IntPtr p = QDE.I((uint)PDE.I(usbDevListPtr) + (Marshal.SizeOf(temp) * i));
+                        IntPtr p = IntPtrFromInt64.From((uint)Int32FromIntPtr.From(usbDevListPtr) + (Marshal.SizeOf(temp) * i));
                         // The same local is reused to measure the record size and then to receive
                         // each copy. PtrToStructure returns a fresh boxed value each time, so
                         // every list entry is independent.
@@ -120,8 +120,8 @@ namespace A
                 if (IntPtr.Zero != mtType)
                 {
                     KYD f = new KYD();
-                    NDE.I(ref f);
-                    // The local struct is first filled by NDE.I and then fully overwritten from
+                    LibMtpMtpdeviceStructReset.Reset(ref f);
+                    // The local struct is first filled by LibMtpMtpdeviceStructReset.Reset and then fully overwritten from
                     // native memory, so only the PtrToStructure result is used afterwards.
                     f = (KYD)Marshal.PtrToStructure(mtType, typeof(KYD));
                     IntPtr i = IntPtr.Zero;
@@ -197,7 +197,7 @@ namespace A
             int size = int.Parse(terms[2]);
 
             HYD hmtType = new HYD();
-            MDE.I(ref hmtType);
+            LibMtpRawDeviceStructReset.Reset(ref hmtType);
             bool find = false;
             IntPtr dev = IntPtr.Zero;
 
@@ -861,7 +861,7 @@ namespace A
                     YXD fsAbstraction = null;
                     if (0 == ret)
                     {
-                        Trace.WriteLine(EDE.I(NCE.I(4258), I.I, NCE.I(4269)));
+                        Trace.WriteLine(StringTripleConcatenation.Of(NCE.I(4258), I.I, NCE.I(4269)));
                         // Temp files are named with a GUID, so concurrent downloads of the same
                         // file do not collide.
                         fsAbstraction = new YXD(tempFile, FileMode.Open);
@@ -1158,7 +1158,7 @@ namespace A
                 Trace.WriteLine(StringPairConcatenation.Of(NCE.I(5296), targetFolder.BB));
                 Console.WriteLine(StringPairConcatenation.Of(NCE.I(5365), targetFolder.BB));
                 MYD sPara = new MYD();
-                SDE.I(ref sPara);
+                LibMtpFileStructReset.Reset(ref sPara);
                 // The source stream must support Length. The size is sent to the device before any
                 // data is read.
                 sPara.ch = (ulong)sourceStream.Length;
@@ -1176,7 +1176,7 @@ namespace A
                     // After a failed transfer, CYD.Z is called on the device handle and the thread
                     // waits 5 s before returning the empty result.
                     CYD.Z(ref UYD.devDict[deviceSerial].I);
-                    Console.WriteLine(EDE.I(NCE.I(5422), ret.ToString(), targetFolder.BB));
+                    Console.WriteLine(StringTripleConcatenation.Of(NCE.I(5422), ret.ToString(), targetFolder.BB));
                     Thread.Sleep(5000);
                 }
                 else

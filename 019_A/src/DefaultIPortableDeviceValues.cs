@@ -1,8 +1,8 @@
 namespace A {
-	internal sealed class BEE {
+	internal sealed class DefaultIPortableDeviceValues {
 		/// <summary>
 		/// Shared static field; it starts as null until something assigns it.
 		/// </summary>
-		internal static IPortableDeviceValues I;
+		internal static IPortableDeviceValues Value;
 	}
 }

@@ -300,9 +300,9 @@ namespace A
         {
             List<DZD> subExFolderItems = new List<DZD>();
 
-            // Both ZCE.I(I.I.I) here and ZCE.I(I.I) in the other methods are assumed to map a
+            // Both StringCast.From(I.I.I) here and StringCast.From(I.I) in the other methods are assumed to map a
             // device object to its devDict key. An empty key skips all work.
-            string sn = ZCE.I(I.I.I);
+            string sn = StringCast.From(I.I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -483,7 +483,7 @@ namespace A
 
         public static List<BZD> je(YYD I)
         {
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -532,7 +532,7 @@ namespace A
         public static bool I(YYD I, ref bool Z)
         {
             Z = false;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -560,7 +560,7 @@ namespace A
         public static bool jf(YYD I)
         {
             bool bRetVal = false;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -594,7 +594,7 @@ namespace A
         public static string jg(YYD I)
         {
             string bRetVal = string.Empty;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -617,7 +617,7 @@ namespace A
         public static string jh(YYD I)
         {
             string bRetVal = string.Empty;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -640,7 +640,7 @@ namespace A
         public static string AB(YYD I)
         {
             string bRetVal = string.Empty;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -663,7 +663,7 @@ namespace A
         public static string BB(YYD I)
         {
             string bRetVal = string.Empty;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -691,7 +691,7 @@ namespace A
         public static string CB(YYD I)
         {
             string bRetVal = string.Empty;
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -724,7 +724,7 @@ namespace A
                 return bRetVal;
             }
 
-            string sn = ZCE.I(((BZD)I).I.I);
+            string sn = StringCast.From(((BZD)I).I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -752,7 +752,7 @@ namespace A
                 return bRetVal;
             }
 
-            string sn = ZCE.I(((BZD)I).I.I);
+            string sn = StringCast.From(((BZD)I).I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -793,7 +793,7 @@ namespace A
             string directoryName = Path.GetDirectoryName(Z);
             string fileName = Path.GetFileName(Z);
             BZD folder = jn(I, directoryName);
-            string sn = ZCE.I(I.I);
+            string sn = StringCast.From(I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -848,7 +848,7 @@ namespace A
 
         public static Stream I(BZD I, ITK Z)
         {
-            string sn = ZCE.I(I.I.I);
+            string sn = StringCast.From(I.I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -879,7 +879,7 @@ namespace A
         public static bool I(BZD I, ITK Z, Stream AB, out string BB)
         {
             BB = string.Empty;
-            string sn = ZCE.I(I.I.I);
+            string sn = StringCast.From(I.I.I);
             if (!string.IsNullOrEmpty(sn))
             {
                 if (devDict.ContainsKey(sn))
@@ -912,7 +912,7 @@ namespace A
         {
             List<string> bRetVal = new List<string>();
             bRetVal.Clear();
-            string parentSN = ZCE.I(I.I.I);
+            string parentSN = StringCast.From(I.I.I);
             if (!string.IsNullOrEmpty(parentSN))
             {
                 if (devDict.ContainsKey(parentSN))

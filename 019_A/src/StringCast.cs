@@ -1,9 +1,9 @@
 namespace A {
-	internal sealed class ZCE {
+	internal sealed class StringCast {
 		/// <summary>
 		/// Direct cast throws when the value is not a string; null passes through as null.
 		/// </summary>
-		internal static string I(object value) {
+		internal static string From(object value) {
 			return (string)value;
 		}
 	}

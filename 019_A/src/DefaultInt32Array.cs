@@ -1,8 +1,8 @@
 namespace A {
-	internal sealed class FDE {
+	internal sealed class DefaultInt32Array {
 		/// <summary>
 		/// Shared static field; it starts as null until something assigns it.
 		/// </summary>
-		internal static TemporaryFileStream I;
+		internal static int[] Value;
 	}
 }

@@ -1,10 +1,10 @@
 using System;
 
 namespace A {
-	internal sealed class DEE {
+	internal sealed class DefaultIntPtrArray {
 		/// <summary>
 		/// Shared static field; it starts as null until something assigns it.
 		/// </summary>
-		internal static IntPtr[] I;
+		internal static IntPtr[] Value;
 	}
 }

@@ -1,11 +1,11 @@
 using System;
 
 namespace A {
-	internal sealed class ZDE {
+	internal sealed class IntPtrArrayFactory {
 		/// <summary>
 		/// A negative length throws; zero gives an empty array.
 		/// </summary>
-		internal static IntPtr[] I(int length) {
+		internal static IntPtr[] Create(int length) {
 			return new IntPtr[length];
 		}
 	}

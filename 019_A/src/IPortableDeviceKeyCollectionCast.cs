@@ -1,9 +1,9 @@
 namespace A {
-	internal sealed class YDE {
+	internal sealed class IPortableDeviceKeyCollectionCast {
 		/// <summary>
 		/// Direct cast throws InvalidCastException when the value is not an IPortableDeviceKeyCollection.
 		/// </summary>
-		internal static IPortableDeviceKeyCollection I(object value) {
+		internal static IPortableDeviceKeyCollection From(object value) {
 			return (IPortableDeviceKeyCollection)value;
 		}
 	}

@@ -1,9 +1,9 @@
 namespace A {
-	internal sealed class XDE {
+	internal sealed class IPortableDevicePropVariantCollectionCast {
 		/// <summary>
 		/// Direct cast throws InvalidCastException when the value is not a IPortableDevicePropVariantCollection.
 		/// </summary>
-		internal static IPortableDevicePropVariantCollection I(object value) {
+		internal static IPortableDevicePropVariantCollection From(object value) {
 			return (IPortableDevicePropVariantCollection)value;
 		}
 	}

@@ -1,11 +1,11 @@
 using System;
 
 namespace A {
-	internal sealed class XEE {
+	internal sealed class DateTimeArrayNativeLength {
 		/// <summary>
 		/// Length as a native unsigned size; a null array throws.
 		/// </summary>
-		internal static nuint I(DateTime[] array) {
+		internal static nuint Of(DateTime[] array) {
 			return (nuint)array.Length;
 		}
 	}

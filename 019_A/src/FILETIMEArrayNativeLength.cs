@@ -2,11 +2,11 @@ using System;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace A {
-	internal sealed class ZEE {
+	internal sealed class FILETIMEArrayNativeLength {
 		/// <summary>
 		/// Length as a native unsigned size; a null array throws.
 		/// </summary>
-		internal static nuint I(FILETIME[] array) {
+		internal static nuint Of(FILETIME[] array) {
 			return (nuint)array.Length;
 		}
 	}

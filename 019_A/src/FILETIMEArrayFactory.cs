@@ -1,11 +1,11 @@
 using System.Runtime.InteropServices.ComTypes;
 
 namespace A {
-	internal sealed class YEE {
+	internal sealed class FILETIMEArrayFactory {
 		/// <summary>
 		/// A negative length throws; zero gives an empty array.
 		/// </summary>
-		internal static FILETIME[] I(int length) {
+		internal static FILETIME[] Create(int length) {
 			return new FILETIME[length];
 		}
 	}

@@ -1,8 +1,8 @@
 namespace A {
-	internal sealed class ADE {
+	internal sealed class DefaultTemporaryFileStream {
 		/// <summary>
 		/// Shared static field; it starts as null until something assigns it.
 		/// </summary>
-		internal static int[] I;
+		internal static TemporaryFileStream Value;
 	}
 }

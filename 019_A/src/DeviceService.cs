@@ -216,8 +216,7 @@ namespace A
 					status = MacNativeMethods.IORegistryEntryCreateCFProperties(child, out childInfo, IOKitDefines.kCFAllocatorDefault, 0U);
 					if (status == 0)
 					{
-						System.Boolean matches = MacNativeMethods.IOObjectConformsTo(child, IOKitDefines.kIOUSBInterfaceClassName);
-						if (matches)
+						if (MacNativeMethods.IOObjectConformsTo(child, IOKitDefines.kIOUSBInterfaceClassName))
 						{
 							DeviceHelper.USBInterfaceDescInfo entry = new DeviceHelper.USBInterfaceDescInfo(childInfo);
 							device.Interfaces.Add(entry);

@@ -736,8 +736,7 @@ namespace ZALRELIN.Device.Interop
             kern_return_t kret = MacNativeMethods.IORegistryEntryCreateCFProperties(handle, out dict, IOKitDefines.kCFAllocatorDefault, 0);
             if (kret == kern_return_t.SUCCESS)
             {
-                var flag = MacNativeMethods.IOObjectConformsTo(handle, IOKitDefines.kIOUSBInterfaceClassName);
-                if (flag)
+                if (MacNativeMethods.IOObjectConformsTo(handle, IOKitDefines.kIOUSBInterfaceClassName))
                 {
                     USBInterfaceDescInfo intf = new USBInterfaceDescInfo(dict);
                     return intf;
@@ -1004,8 +1003,7 @@ namespace ZALRELIN.Device.Interop
                 foreach (var info in DeviceHelper.SetupEnumClassDevs(Guid.Empty, "USB", true))
                 {
                     var res = MacNativeMethods.IOServiceRequestProbe((IOObjectHandle)info.Handle, MacNativeMethods.IORequestProbeOptions.None);
-                    var flag = res == kern_return_t.SUCCESS;
-                    if (flag)
+                    if (res == kern_return_t.SUCCESS)
                     {
                         reval = true;
                     }

@@ -1022,8 +1022,7 @@ namespace ZALRELIN.Device.MTP
 
         public static bool DeleteMtpFile(MtpObject object_mtp)
         {
-            bool ret = false;
-            return ret;
+            return false;
         }
 
         public static long GetMtpFileSize(MtpObject object_mtp)

@@ -301,14 +301,12 @@ namespace A
 
         public static QueuedCollectRecord Create(string name)
         {
-            QueuedCollectRecord md = new QueuedCollectRecord(name);
-            return md;
+            return new QueuedCollectRecord(name);
         }
 
         public static QueuedCollectRecord Create(Enum name)
         {
-            QueuedCollectRecord md = new QueuedCollectRecord(name);
-            return md;
+            return new QueuedCollectRecord(name);
         }
 
         /// <summary>

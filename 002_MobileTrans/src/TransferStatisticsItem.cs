@@ -523,9 +523,9 @@ namespace MobileTrans
             try
             {
                 if (device != null)
-                    this.TotalCount = (int)device.ContactManager.Contacts.Count;
+                    this.TotalCount = device.ContactManager.Contacts.Count;
                 else if (sourceManager != null)
-                    this.TotalCount = (int)(((IContactManager)sourceManager).Contacts.Count);
+                    this.TotalCount = ((IContactManager)sourceManager).Contacts.Count;
             }
             catch
             {

@@ -221,7 +221,7 @@ namespace MobileTrans
 
 			// Unregistering comes first inside RegisterDeviceEvents, so calling it twice here does
 			// not double the control handlers.
-			if ((int)workMode != (int)TransMode.None) {
+			if (workMode != TransMode.None) {
 				RegisterDeviceEvents ();
 				AutoHostDevices ();
 
@@ -305,7 +305,7 @@ namespace MobileTrans
 		/// </summary>
 		public NSArray getOtherDevice ()
 		{
-			if ((int)currentMode != (int)TransMode.None) {
+			if (currentMode != TransMode.None) {
 				IMobileDevice[] listDevice = DeviceManager.Devices.ToArray ();
 				NSMutableArray tmpArray = new NSMutableArray ();
 

@@ -239,17 +239,17 @@ namespace MobileTrans
 		{
 			if(device != null)
 			{
-				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("AppCount", Utils.FormatNumbersRegion((long)stApp.TotalCount, 10));
+				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("AppCount", Utils.FormatNumbersRegion(stApp.TotalCount, 10));
 				if(device.IsStorageExists)
 				{
 					// Music and video counts are reported only when the device has storage.
-					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("MusicCount", Utils.FormatNumbersRegion((long)stMusic.TotalCount, 100));
-					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("VideoCount", Utils.FormatNumbersRegion((long)stVideo.TotalCount, 10));
+					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("MusicCount", Utils.FormatNumbersRegion(stMusic.TotalCount, 100));
+					Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("VideoCount", Utils.FormatNumbersRegion(stVideo.TotalCount, 10));
 				}
-				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("PhotoCount", Utils.FormatNumbersRegion((long)stPhoto.TotalCount, 10));
-				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("ContactCount", Utils.FormatNumbersRegion((long)stContact.TotalCount, 100));
-				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("SMSCount", Utils.FormatNumbersRegion((long)stSMS.TotalCount, 10));
-				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("CalllogCount", Utils.FormatNumbersRegion((long)stCallLog.TotalCount, 10));
+				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("PhotoCount", Utils.FormatNumbersRegion(stPhoto.TotalCount, 10));
+				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("ContactCount", Utils.FormatNumbersRegion(stContact.TotalCount, 100));
+				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("SMSCount", Utils.FormatNumbersRegion(stSMS.TotalCount, 10));
+				Syromex.CBS.ProductClient.AutoCreatedIncreaseDataCollect("CalllogCount", Utils.FormatNumbersRegion(stCallLog.TotalCount, 10));
 				
 				string contact = CBSDataCollectCheckStatue("Constact", stContact);
 				string sms = CBSDataCollectCheckStatue("SMS", stSMS);

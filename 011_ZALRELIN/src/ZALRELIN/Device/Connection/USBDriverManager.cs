@@ -309,7 +309,7 @@ namespace ZALRELIN.Device.Connection
                         if (driverType == 0)
                             driverType = 0x0F;
                         int status = ~((int)prepareStatus) & 0x0F;
-                        driverType = status & (int)driverType;
+                        driverType = status & driverType;
                         if (driverType == status)
                         {
                             int bitCount = BitUtils.BitCount3((int)(driverType & status));

@@ -28,7 +28,7 @@ namespace A
 
         private const string SmsBodyPath = "/msg/body[@ns='sms']";
 
-        private YM allMessages;
+        private AndroidSmsThread allMessages;
 
         internal string Z;
 
@@ -96,7 +96,7 @@ namespace A
                     int contactId = body.sms.contactid;
                     string name = body.sms.name;
 
-                    YM thread = (YM)threads.UD(threadId);
+                    AndroidSmsThread thread = (AndroidSmsThread)threads.UD(threadId);
                     // An unknown thread id creates a thread from the incoming message's own
                     // fields.
                     if (thread == null)
@@ -342,10 +342,10 @@ namespace A
                 }
 
                 int i = 0;
-                YM item;
+                AndroidSmsThread item;
                 foreach (OOH thread in (IEnumerable<OOH>)threads)
                 {
-                    item = (YM)thread;
+                    item = (AndroidSmsThread)thread;
                     i += item.IT.Count;
                 }
 

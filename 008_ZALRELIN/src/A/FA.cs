@@ -731,7 +731,7 @@ namespace A {
 
         private WJ[] requests;
 
-        private Dictionary<int, YM> threads;
+        private Dictionary<int, AndroidSmsThread> threads;
 
         private Dictionary<int, WM> messages;
 
@@ -741,18 +741,18 @@ namespace A {
         }
 
         /// <summary>
-        /// Requests that are not YJ, or whose target is neither YM nor WM, are skipped. Both maps
+        /// Requests that are not YJ, or whose target is neither AndroidSmsThread nor WM, are skipped. Both maps
         /// are keyed by the id before saving, which the reply returns as oldid. With duplicate ids,
         /// the last request wins.
         /// </summary>
         protected override bool I(object state) {
-            this.threads = new Dictionary<int, YM>();
+            this.threads = new Dictionary<int, AndroidSmsThread>();
             this.messages = new Dictionary<int, WM>();
             List<ZALRELIN.Device.Android.Protocols.Packets.DataSubNode> nodes = new List<ZALRELIN.Device.Android.Protocols.Packets.DataSubNode>();
             for (int i = 0; i < this.requests.Length; i++) {
                 YJ request = this.requests[i] as YJ;
                 if (request != null) {
-                    YM thread = request.UF as YM;
+                    AndroidSmsThread thread = request.UF as AndroidSmsThread;
                     if (thread != null) {
                         this.threads[thread.WC] = thread;
                         nodes.Add((ZALRELIN.Device.Android.Protocols.Packets.DataSubNode)((ZALRELIN.Device.Android.Protocols.Packets.SmsThreadQuery)request.HB.Query).thread);
@@ -787,7 +787,7 @@ namespace A {
                 ZALRELIN.Device.Android.Protocols.Packets.SmsBatchResponse response = e.GetResponse<ZALRELIN.Device.Android.Protocols.Packets.SmsBatchResponse>();
                 if (response.thread != null) {
                     foreach (ZALRELIN.Device.Android.Protocols.Packets.SmsThreadResponse.SmsThreadNode node in response.thread) {
-                        YM thread;
+                        AndroidSmsThread thread;
                         if (this.threads.TryGetValue(node.oldid, out thread)) {
                             thread.WC = node.id;
                             thread.YQ();
@@ -810,7 +810,7 @@ namespace A {
                                         if (message.GT.Count == node.parts.Length - 1)
                                             for (int i = 0; i < node.parts.Length; i++)
                                                 if (i < message.GT.Count) {
-                                                    BN part = (BN)message.GT[i];
+                                                    AndroidSmsPart part = (AndroidSmsPart)message.GT[i];
                                                     part.WC = node.parts[i].id;
                                                     part.YQ();
                                                 }

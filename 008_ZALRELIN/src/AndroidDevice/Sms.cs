@@ -8,9 +8,9 @@ using ZALRELIN.Device.Android.Protocols.Packets;
 
 namespace AndroidDevice
 {
-    #region YM
+    #region AndroidSmsThread
 
-    internal partial class YM : VVD<YM.XM>, OOH, XVD, ANH, YJK
+    internal partial class AndroidSmsThread : VVD<AndroidSmsThread.XM>, OOH, XVD, ANH, YJK
     {
         AndroidSmsManager owner;
         /// <summary>
@@ -19,7 +19,7 @@ namespace AndroidDevice
         TM messages;
         bool removed;
 
-        internal YM(AndroidSmsManager I, SmsThreadResponse.SmsThreadNode Z)
+        internal AndroidSmsThread(AndroidSmsManager I, SmsThreadResponse.SmsThreadNode Z)
         {
             this.owner = I;
             this.messages = new TM(this);
@@ -33,7 +33,7 @@ namespace AndroidDevice
                 I.nw = Z.id + 1000;
             }
         }
-        internal YM(AndroidSmsManager I, int Z, string[] AB, DateTime BB)
+        internal AndroidSmsThread(AndroidSmsManager I, int Z, string[] AB, DateTime BB)
         {
             this.owner = I;
             this.messages = new TM(this);
@@ -43,7 +43,7 @@ namespace AndroidDevice
             this.GZ();
         }
 
-        internal YM(AndroidSmsManager I, int Z, string AB, int BB, string CB, string DB, DateTime EB) : this(I, Z, AB, BB, CB, DB, EB, false)
+        internal AndroidSmsThread(AndroidSmsManager I, int Z, string AB, int BB, string CB, string DB, DateTime EB) : this(I, Z, AB, BB, CB, DB, EB, false)
         {
         }
         #region OOH 成员
@@ -439,17 +439,17 @@ namespace AndroidDevice
     }
     #endregion
 
-    #region BN
+    #region AndroidSmsPart
 
-    internal class BN : VVD<BN.AN>, TOH, ZJK, XIH, WIH, XVD, YJK, DNH
+    internal class AndroidSmsPart : VVD<AndroidSmsPart.AN>, TOH, ZJK, XIH, WIH, XVD, YJK, DNH
     {
         WM message;
         MMK operation;
-        public BN(WM I)
+        public AndroidSmsPart(WM I)
         {
             this.message = I;
         }
-        public BN(WM I, SmsResponse.part Z)
+        public AndroidSmsPart(WM I, SmsResponse.part Z)
         {
             this.message = I;
             this.AQ.EB(Z);
@@ -746,13 +746,13 @@ namespace AndroidDevice
     }
     #endregion
 
-    #region DN
+    #region AndroidSmsPartList
 
-    internal class DN : DataItemList<BN, TOH>, UOH, ICollection, IEnumerable, WJK, UJK, QJK, TJK
+    internal class AndroidSmsPartList : DataItemList<AndroidSmsPart, TOH>, UOH, ICollection, IEnumerable, WJK, UJK, QJK, TJK
     {
         WM message;
         RJK syncState;
-        public DN(WM I)
+        public AndroidSmsPartList(WM I)
         {
             this.message = I;
         }
@@ -821,7 +821,7 @@ namespace AndroidDevice
                         Z = guid.ToString().Replace("-", string.Empty) + extension;
                 }
             }
-            BN item = new BN(this.message);
+            AndroidSmsPart item = new AndroidSmsPart(this.message);
             item.DD = AB;
             item.GC = I;
             item.AD = BB;
@@ -858,7 +858,7 @@ namespace AndroidDevice
         public MMK LB(BKK I, DKK Z, object AB)
         {
             GNK lnk = new GNK(I, AB);
-            foreach (BN item in this)
+            foreach (AndroidSmsPart item in this)
             {
                 lnk.UF(item.GZ(Z, AB));
             }

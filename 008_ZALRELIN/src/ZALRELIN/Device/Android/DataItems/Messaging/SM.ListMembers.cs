@@ -4,7 +4,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 {
 	using ZALRELIN.Device;
 
-	internal partial class SM : ZALRELIN.Device.DataItemList<YM, OOH>, NOH, APH, WJK, UJK, QJK, TJK
+	internal partial class SM : ZALRELIN.Device.DataItemList<AndroidSmsThread, OOH>, NOH, APH, WJK, UJK, QJK, TJK
 	{
 		private AndroidSmsManager I;
 		private RJK ny;

@@ -30,21 +30,21 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			{
 				// Cleared first, so a repeated load does not duplicate threads.
 				base.ListClear();
-				YM _unknownThread;
+				AndroidSmsThread _unknownThread;
 				ZALRELIN.Device.Android.Protocols.Packets.SmsThreadResponse _threads = Z.GetResponse<ZALRELIN.Device.Android.Protocols.Packets.SmsThreadResponse>();
 				if (_threads.items != null)
 				{
 					bool optUnreadFirst = this.I.GZ.ZB.GZ();
 					foreach (var item in _threads.items)
 					{
-						YM _thread = new YM(this.I, item);
+						AndroidSmsThread _thread = new AndroidSmsThread(this.I, item);
 						Add(_thread);
 						_thread.YQ();
 					}
 				}
 				// Thread 0 collects messages that are in no thread. Its load is waited on before
 				// its count is checked, and it is listed only if it received messages.
-				_unknownThread = new YM(this.I, 0, string.Empty, 0, string.Empty, string.Empty, DateTime.Now, false);
+				_unknownThread = new AndroidSmsThread(this.I, 0, string.Empty, 0, string.Empty, string.Empty, DateTime.Now, false);
 				MMK _unknownThreadMessagesSync = _unknownThread.IT.KB(null, YN.I);
 				bool _syncSent = _unknownThreadMessagesSync.FE(-1);
 				if (_unknownThread.IT.Count > 0)
@@ -68,10 +68,10 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			SyncState = RJK.Saving;
 			// Sorts threads by time before collecting changes, so their requests go out in that
 			// order inside one CK.
-			base.ListSort(new Comparison<YM>(CompareThreads));
+			base.ListSort(new Comparison<AndroidSmsThread>(CompareThreads));
 			CK _sm = new CK(this.I.GZ, new BKK(OnSaveCompleted), I, AB);
-			YM _single;
-			YM[] _smsUnits = base.GetChanges();
+			AndroidSmsThread _single;
+			AndroidSmsThread[] _smsUnits = base.GetChanges();
 			for (int i = 0; i < _smsUnits.Length; i++)
 			{
 				_single = _smsUnits[i];
@@ -85,7 +85,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 		/// A thread with no time takes the latest time of its messages and keeps it. Ties are
 		/// ordered by id.
 		/// </summary>
-		private int CompareThreads(YM I, YM Z)
+		private int CompareThreads(AndroidSmsThread I, AndroidSmsThread Z)
 		{
 			if (I.WN == DateTime.MinValue)
 			{
@@ -132,9 +132,9 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			return UD(I);
 		}
 
-		public YM UD(int I)
+		public AndroidSmsThread UD(int I)
 		{
-			foreach (YM Z in (IEnumerable<OOH>)this)
+			foreach (AndroidSmsThread Z in (IEnumerable<OOH>)this)
 			{
 				if (Z.WC == I)
 					return Z;
@@ -147,9 +147,9 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			return UD(I);
 		}
 
-		public YM UD(string[] I)
+		public AndroidSmsThread UD(string[] I)
 		{
-			foreach (YM Z in (IEnumerable<OOH>)this)
+			foreach (AndroidSmsThread Z in (IEnumerable<OOH>)this)
 			{
 				if (SUK.I(Z.HO, I))
 					return Z;
@@ -161,7 +161,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 		{
 			// Adding a thread this way resets the sync state to None.
 			SyncState = RJK.None;
-			YM _thread = new YM(this.I, I, Z, AB);
+			AndroidSmsThread _thread = new AndroidSmsThread(this.I, I, Z, AB);
 			Add(_thread);
 			return _thread;
 		}
@@ -171,9 +171,9 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			return JB(I, string.Empty, 0, string.Empty, string.Empty, DateTime.Now);
 		}
 
-		public YM JB(int I, string Z, int AB, string BB, string CB, DateTime DB)
+		public AndroidSmsThread JB(int I, string Z, int AB, string BB, string CB, DateTime DB)
 		{
-			YM _thread = new YM(this.I, I, Z, AB, BB, CB, DB);
+			AndroidSmsThread _thread = new AndroidSmsThread(this.I, I, Z, AB, BB, CB, DB);
 			Add(_thread);
 			return _thread;
 		}

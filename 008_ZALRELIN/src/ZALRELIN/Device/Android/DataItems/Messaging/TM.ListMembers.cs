@@ -11,10 +11,10 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 		/// <summary>
 		/// Messages of the single thread I; the MOH members forward to the base list.
 		/// </summary>
-		private YM I;
+		private AndroidSmsThread I;
 		private RJK ny;
 
-		internal TM(YM I)
+		internal TM(AndroidSmsThread I)
 		{
 			this.I = I;
 		}

@@ -19,7 +19,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 		public MMK KB(BKK I, object Z)
 		{
 			ny = RJK.Loading;
-			if (((VVD<YM.XM>)this.I).GZ)
+			if (((VVD<AndroidSmsThread.XM>)this.I).GZ)
 				return SL.Z(this.I.GZ, new Z3(OnMessagesReceived), I, Z);
 			else
 				return SL.I(this.I.GZ, this.I.WC, new Z3(OnMessagesReceived), I, Z);

@@ -63,7 +63,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 						// and appends it last.
 						if (!"application/smil".Equals(item.ct, StringComparison.OrdinalIgnoreCase))
 						{
-							BN _mmsPart = new BN(Z, item);
+							AndroidSmsPart _mmsPart = new AndroidSmsPart(Z, item);
 							if (I.pdu != null)
 							{
 								// When there is only one part, the pdu's total size is taken as
@@ -114,7 +114,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 							I2.time = IN.Z(this.od);
 							if (Z.oa != null && Z.oa.Count > 0) {
 								int i = 0;
-								foreach (BN _mmsPart in Z.oa)
+								foreach (AndroidSmsPart _mmsPart in Z.oa)
 								{
 									// Parts are sent in list order. OnAddResponse maps the
 									// returned ids back by that same index.

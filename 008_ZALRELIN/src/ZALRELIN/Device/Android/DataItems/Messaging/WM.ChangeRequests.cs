@@ -94,7 +94,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 								{
 									if (i < GT.Count)
 									{
-										BN _mmsPart = GT[i] as BN;
+										AndroidSmsPart _mmsPart = GT[i] as AndroidSmsPart;
 										_mmsPart.WC = item.parts[i].id;
 										_mmsPart.YQ();
 									}

@@ -7,20 +7,20 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 
 	partial class WM
 	{
-		private YM I;
-		private DN oa;
+		private AndroidSmsThread I;
+		private AndroidSmsPartList oa;
 
 		/// <summary>
 		/// Every new local message takes the next id from the shared counter nw.
 		/// </summary>
-		internal WM(YM I)
+		internal WM(AndroidSmsThread I)
 		{
 			this.I = I;
 			this.AQ.I = ++I.GZ.nw;
 			this.AQ.of = I.WC;
 		}
 
-		internal WM(YM I, string Z, string AB, SOH BB)
+		internal WM(AndroidSmsThread I, string Z, string AB, SOH BB)
 			: this(I)
 		{
 			this.AQ.AB = Z;
@@ -28,11 +28,11 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			this.AQ.oc = BB;
 		}
 
-		internal WM(YM I, ZALRELIN.Device.Android.Protocols.Packets.SmsResponse.SmsNode Z)
+		internal WM(AndroidSmsThread I, ZALRELIN.Device.Android.Protocols.Packets.SmsResponse.SmsNode Z)
 		{
 			this.I = I;
 			// Must come before EB, which adds the received parts into oa.
-			oa = new DN(this);
+			oa = new AndroidSmsPartList(this);
 			this.AQ.EB(Z, this);
 			// Keeps local ids clear of phone ids. Phone id 5000 with nw 10 sets nw to 6000, so the
 			// next local message gets 6001.
@@ -62,7 +62,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			if (oa != null && oa.Count > 0)
 			{
 				int _index = 0;
-				foreach (BN _mmsPart in oa)
+				foreach (AndroidSmsPart _mmsPart in oa)
 				{
 					XmlElement _mediaElement = VU.I;
 					switch (_mmsPart.AD)
@@ -122,7 +122,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 
 		#region storage : properties : extended ( ex )
 
-		public YM Thread
+		public AndroidSmsThread Thread
 		{
 			get { return this.I; }
 		}
@@ -230,7 +230,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 		{
 			get
 			{
-				if (this.I != null && ((VVD<YM.XM>)this.I).GZ)
+				if (this.I != null && ((VVD<AndroidSmsThread.XM>)this.I).GZ)
 					return this.I.WC;
 				return 0;
 			}
@@ -257,14 +257,14 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 		/// <summary>
 		/// Created on first use and shared with ROH.GT, so both always see the same list.
 		/// </summary>
-		public DN GT
+		public AndroidSmsPartList GT
 		{
-			get { return this.oa ?? (this.oa = new DN(this)); }
+			get { return this.oa ?? (this.oa = new AndroidSmsPartList(this)); }
 		}
 
 		UOH ROH.GT
 		{
-			get { return (this.oa ?? (this.oa = new DN(this))); }
+			get { return (this.oa ?? (this.oa = new AndroidSmsPartList(this))); }
 		}
 
 		#endregion

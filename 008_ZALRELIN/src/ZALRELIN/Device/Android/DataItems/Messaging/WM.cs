@@ -46,7 +46,7 @@ namespace ZALRELIN.Device.Android.DataItems.Messaging
 			{
 				this.AQ.EB(I.sms, this);
 				int _threadId = I.sms.threadid;
-				YM _thread;
+				AndroidSmsThread _thread;
 				if (Thread.WC == 0)
 				{
 					_thread = Thread.GZ.ET.UD(_threadId);

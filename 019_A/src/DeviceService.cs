@@ -689,7 +689,7 @@ namespace A
 			return DeviceHelper.RescanDrivers(deviceId);
 		}
 
-		public static void I(System.Int32 processId)
+		public static void KillProcess(System.Int32 processId)
 		{
 			System.Diagnostics.Process.GetProcessById(processId).Kill();
 		}
@@ -698,7 +698,7 @@ namespace A
 		/// The incoming name is always overwritten with an empty string, so the log message uses
 		/// the process name only if it was read before the failure.
 		/// </summary>
-		public static void I(System.Diagnostics.Process process, System.String name)
+		public static void KillProcess(System.Diagnostics.Process process, System.String name)
 		{
 			name = System.String.Empty;
 			try
@@ -717,7 +717,7 @@ namespace A
 				}
 				else
 				{
-					I(process.Id);
+					KillProcess(process.Id);
 				}
 			}
 			catch (System.Exception exception)

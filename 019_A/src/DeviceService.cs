@@ -327,7 +327,7 @@ namespace A
 
 	public static class DCE
 	{
-		public enum DeviceStateChange : System.Int32
+		public enum DeviceNodeStateChange : System.Int32
 		{
 			Enable = 1,
 			Disable = 2,
@@ -382,7 +382,7 @@ namespace A
 			return task;
 		}
 
-		public static AGK I(System.String deviceId, DeviceStateChange action)
+		public static AGK ChangeDeviceNodeState(System.String deviceId, DeviceNodeStateChange action)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6371), action.ToString(), deviceId);

@@ -147,7 +147,7 @@ namespace A {
 
         public AGK Z( GVD property ) {
             if (SOK.BB) {
-                return DCE.I( this.id, property );
+                return DCE.ChangeDeviceNodeState( this.id, property );
             }
             // Returns a result made with false straight away when SOK.BB is false.
             return new TTK( false, OOB.I );

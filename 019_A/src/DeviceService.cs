@@ -347,7 +347,7 @@ namespace A
 
 		private static USK readyCheck;
 
-		public static void I()
+		public static void ReleaseInstaller()
 		{
 		}
 
@@ -668,7 +668,7 @@ namespace A
 		/// Empty or null arguments return null; the window is hidden only when there are arguments
 		/// to run.
 		/// </summary>
-		public static AGK Z(System.String arguments, System.String fileName)
+		public static AGK CreateIpodConfig(System.String arguments, System.String fileName)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(fileName);
 			if (!System.String.IsNullOrEmpty(arguments))

@@ -389,7 +389,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK I(System.IntPtr ownerHandle, System.String target, System.String[] values, System.Boolean extended)
+		public static AGK InstallInfDriver(System.IntPtr ownerHandle, System.String target, System.String[] values, System.Boolean extended)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -433,7 +433,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK RunProgram(System.IntPtr ownerHandle, System.String path, System.String arguments)
+		public static AGK InstallExeDriver(System.IntPtr ownerHandle, System.String path, System.String arguments)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(path, arguments);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -443,7 +443,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK I(System.IntPtr ownerHandle, System.String target)
+		public static AGK PreInstallInfDriver(System.IntPtr ownerHandle, System.String target)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -454,7 +454,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK I(System.String target)
+		public static AGK InstallCert(System.String target)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6616), target);

@@ -7,11 +7,11 @@ namespace A
     /// Live message store for a device. It owns the thread list and forwards change events to
     /// subscribers.
     /// </summary>
-    internal class IGB : WDI, NBI, DBI
+    internal class MessageStore : WDI, NBI, DBI
     {
-		public IGB(XZ device) {
+		public MessageStore(XZ device) {
 			this.device = device;
-			this.threadList = new JGB(this);
+			this.threadList = new MessageThreadList(this);
 		}
  
 		internal void NHB() {
@@ -66,13 +66,13 @@ namespace A
 				int cnt = 0;
 				// Without change tracking the count comes from WO.Z instead of walking every
 				// thread.
-				if (((OUB<MGB, BEI>)threadList).NHB == ZGK.NotSupported)
+				if (((OUB<MessageThread, BEI>)threadList).NHB == ZGK.NotSupported)
 				{
 					cnt = threadList.WO.Z;
 				}
 				else
 				{
-					foreach (MGB folder in threadList)
+					foreach (MessageThread folder in threadList)
 						cnt += folder.HBB.Count;
 				}
 				return cnt;
@@ -87,7 +87,7 @@ namespace A
 			get { return this.threadList; }
 		}
  
-		public JGB DBB {
+		public MessageThreadList DBB {
 			get { return this.threadList; }
 		}
  
@@ -129,7 +129,7 @@ namespace A
 		}
  
 		private XZ device;
-		private JGB threadList;
+		private MessageThreadList threadList;
 		private XDI eventHandlers;
  
 		const CEI dataClass = CEI.Messages;
@@ -139,9 +139,9 @@ namespace A
     /// <summary>
     /// All threads of the device, loaded from and saved to the backup store under one key.
     /// </summary>
-    internal class JGB : PUB<MGB, BEI>, AEI
+    internal class MessageThreadList : PUB<MessageThread, BEI>, AEI
     {
-        internal JGB(IGB owner)
+        internal MessageThreadList(MessageStore owner)
 		{
             this.owner = owner;
         }
@@ -157,7 +157,7 @@ namespace A
 				// array fails here.
 				foreach (AFB thread in data.Threads)
 				{
-					MGB folder = new MGB(owner, thread);
+					MessageThread folder = new MessageThread(owner, thread);
 					base.ListAdd(folder);
 					if (folder.TB > lastId)
 						lastId = folder.TB;
@@ -166,7 +166,7 @@ namespace A
 					folder.AU();
 					foreach (BFB msg in thread.Items)
 					{
-						LGB item = new LGB(folder, msg);
+						ThreadMessage item = new ThreadMessage(folder, msg);
 						folder.HBB.ListAdd(item);
 						item.AU();
 					}
@@ -187,14 +187,14 @@ namespace A
             ZEB o = new ZEB();
             o.Threads = base.GetRecords<AFB>();
  
-            foreach (MGB folder in this)
+            foreach (MessageThread folder in this)
             {
                 // Child arrays are put back into the thread records just before saving, because
                 // only the records are written.
                 AFB thread = folder.BT;
                 thread.Items = folder.HBB.GetRecords<BFB>();
  
-                foreach (LGB entry in folder.HBB) 
+                foreach (ThreadMessage entry in folder.HBB) 
                 {
                     BFB msg = entry.BT;
                     msg.Attachments = entry.FBB.GetRecords<DFB>();
@@ -219,10 +219,10 @@ namespace A
 		{
 			return OD(id);
 		}
-		public MGB OD(int id)
+		public MessageThread OD(int id)
         {
             // Linear search; returns null when no thread has that id.
-            foreach (MGB folder in this)
+            foreach (MessageThread folder in this)
             {
                 if (folder.TB == id)
                     return folder;
@@ -234,9 +234,9 @@ namespace A
 		{
 			return OD(numbers);
 		}
-		public MGB OD(string[] numbers)
+		public MessageThread OD(string[] numbers)
         {
-			foreach (MGB folder in this)
+			foreach (MessageThread folder in this)
 			{
 				// Matching of number lists is left to CVK.I; the first matching thread wins.
 				if (CVK.I(folder.BQ, numbers))
@@ -247,7 +247,7 @@ namespace A
  
 		BEI AEI.I(int kind, string[] numbers, DateTime time)
         {
-            MGB folder = new MGB(owner, kind, numbers, time);
+            MessageThread folder = new MessageThread(owner, kind, numbers, time);
             // New ids come from a counter that is raised past every loaded id, so they do not
             // repeat ids already in the list.
             folder.TB = ++lastId;
@@ -259,9 +259,9 @@ namespace A
 		{
 			return this.I(kind, string.Empty, 0, string.Empty, string.Empty, DateTime.Now);
 		}
-		public MGB I(int kind, string number, int count, string name, string text, DateTime time)
+		public MessageThread I(int kind, string number, int count, string name, string text, DateTime time)
         {
-            MGB folder = new MGB(owner, 
+            MessageThread folder = new MessageThread(owner, 
                 kind, 
                 number,
                 count,
@@ -293,15 +293,15 @@ namespace A
 		}
  
         private const string hu = "Messages.list";
-        private IGB owner;
+        private MessageStore owner;
         private int lastId;
     }
  
  
  
-	internal class KGB : PUB<LGB, EEI>, ZDI
+	internal class ThreadMessageList : PUB<ThreadMessage, EEI>, ZDI
 	{
-		internal KGB(MGB thread)
+		internal ThreadMessageList(MessageThread thread)
 		{
 			this.thread = thread;
 		}
@@ -324,7 +324,7 @@ namespace A
 		}
  
 		/// <summary>
-		/// Messages are loaded and saved together with their thread by JGB, so this list does
+		/// Messages are loaded and saved together with their thread by MessageThreadList, so this list does
 		/// nothing on its own.
 		/// </summary>
 		protected override bool XQ(ITK operation, object state) {
@@ -339,9 +339,9 @@ namespace A
 		{
 			return OD(id);
 		}
-		public LGB OD(int id)
+		public ThreadMessage OD(int id)
 		{
-			foreach (LGB entry in this)
+			foreach (ThreadMessage entry in this)
 			{
 				if (entry.TB == id)
 					return entry;
@@ -349,21 +349,21 @@ namespace A
 			return null;
 		}
  
-		public LGB I() {
-			foreach (LGB existing in this)
+		public ThreadMessage I() {
+			foreach (ThreadMessage existing in this)
 			{
 				if (existing.TB > lastId)
 					lastId = existing.TB;
 			}
-			LGB entry = new LGB(thread);
+			ThreadMessage entry = new ThreadMessage(thread);
 			entry.TB = ++lastId;
 			this.Add(entry);
 			return entry;
 		}
  
-		public LGB I(GEI type, string number, string content)
+		public ThreadMessage I(GEI type, string number, string content)
 		{
-			LGB entry = this.I();
+			ThreadMessage entry = this.I();
 			entry.NP = type;
 			entry.JP = number;
 			entry.MP = content;
@@ -410,7 +410,7 @@ namespace A
 			return base[index];
 		}
  
-	    private MGB thread;
+	    private MessageThread thread;
 		private int lastId;
 	}
  
@@ -418,24 +418,24 @@ namespace A
     /// <summary>
     /// Live wrapper around one saved message record BT, with its attachment list.
     /// </summary>
-    internal class LGB : GTB<BFB>, EEI, FEI, RBI
+    internal class ThreadMessage : GTB<BFB>, EEI, FEI, RBI
     {
-        internal LGB(MGB thread)
+        internal ThreadMessage(MessageThread thread)
         {
             this.thread = thread;
-            this.attachments = new OGB(this);
+            this.attachments = new MessageAttachmentList(this);
             // The thread id is copied into the record so that a saved message keeps its link to
             // the thread.
             this.BT.ThreadId = thread.TB;
         }
  
-		internal LGB(MGB thread, string number, string content, GEI type) : this(thread) {
+		internal ThreadMessage(MessageThread thread, string number, string content, GEI type) : this(thread) {
 			this.BT.Number = number;
 			this.BT.Content = content;
 			this.BT.SmsType = type;
 		}
  
-        internal LGB(MGB thread, BFB record) : this(thread)
+        internal ThreadMessage(MessageThread thread, BFB record) : this(thread)
         {
             this.BT = record;
             // The loaded time is kept in its stored form; the OP getter applies UGB.Z on each
@@ -446,7 +446,7 @@ namespace A
             {
                 foreach (DFB att in record.Attachments)
                 {
-                    NGB entry = new NGB(this, att);
+                    MessageAttachment entry = new MessageAttachment(this, att);
                     attachments.ListAdd(entry);
                     entry.AU();
                 }
@@ -488,7 +488,7 @@ namespace A
 			internal set { BT.Id = value; }
 		}
  
-		public MGB NHB {
+		public MessageThread NHB {
 			get { return this.thread; }
 		}
  
@@ -545,7 +545,7 @@ namespace A
 			get { return this.attachments; }
 		}
  
-		public OGB FBB {
+		public MessageAttachmentList FBB {
 			get { return this.attachments; }
 		}
  
@@ -566,7 +566,7 @@ namespace A
         }
         #endregion
  
-        private MGB thread;
-        private OGB attachments;
+        private MessageThread thread;
+        private MessageAttachmentList attachments;
     }
 }

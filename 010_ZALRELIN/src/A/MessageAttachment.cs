@@ -6,19 +6,19 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class NGB : GCB<DFB> , HEI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class MessageAttachment : GCB<DFB> , HEI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
     {
         
-        private LGB message;
+        private ThreadMessage message;
         
         /// <summary>构造</summary>
-        public NGB(LGB I)
+        public MessageAttachment(ThreadMessage I)
         {
             message = I;
         }
         
         /// <summary>构造</summary>
-        public NGB(LGB I, DFB Z) : 
+        public MessageAttachment(ThreadMessage I, DFB Z) : 
                 this(I)
         {
             // A leading '/' is removed from a stored path, so "/Root/x" becomes "Root/x" and
@@ -34,7 +34,7 @@ namespace A
         }
         
         /// <summary>构造</summary>
-        public NGB(LGB I, System.String Z, System.String AB, System.String BB, ZALRELIN.Device.MediaType CB) : 
+        public MessageAttachment(ThreadMessage I, System.String Z, System.String AB, System.String BB, ZALRELIN.Device.MediaType CB) : 
                 base(ZOK.AB(AB))
         {
             message = I;

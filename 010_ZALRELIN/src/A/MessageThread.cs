@@ -1,25 +1,25 @@
 namespace A
 {
     /// <summary>
-    /// A conversation in the backup device, holding its record in BT and its messages in a KGB that
+    /// A conversation in the backup device, holding its record in BT and its messages in a ThreadMessageList that
     /// is created with this conversation as owner.
     /// </summary>
-    internal class MGB : GTB<AFB> , BEI, HHK, FWH, RBI, GHK
+    internal class MessageThread : GTB<AFB> , BEI, HHK, FWH, RBI, GHK
     {
         
-        private IGB device;
+        private MessageStore device;
         
-        private KGB messages;
+        private ThreadMessageList messages;
         
         private System.Boolean writable;
         
         /// <summary>
         /// Wraps an existing record as it stands; only this constructor takes BT from the caller.
         /// </summary>
-        internal MGB(IGB I, AFB Z)
+        internal MessageThread(MessageStore I, AFB Z)
         {
             device = I;
-            messages = new KGB(this);
+            messages = new ThreadMessageList(this);
             BT = Z;
         }
 
@@ -28,10 +28,10 @@ namespace A
         /// <param name="Z">唯一标识，因为考虑到性能及能力方面的问题，不推荐使用数据库Id字段</param>
         /// <param name="AB">回话参与者，如果是群体会话，则是回话成员。</param>
         /// <param name="BB">回话的时间</param>
-        internal MGB(IGB I, System.Int32 Z, System.String[] AB, System.DateTime BB)
+        internal MessageThread(MessageStore I, System.Int32 Z, System.String[] AB, System.DateTime BB)
         {
             device = I;
-            messages = new KGB(this);
+            messages = new ThreadMessageList(this);
             /* 唯一标识，因为考虑到性能及能力方面的问题，不推荐使用数据库Id字段 */
             BT.Id = Z;
             /* 回话参与者，如果是群体会话，则是回话成员。 */
@@ -43,7 +43,7 @@ namespace A
         /// <summary>
         /// Same as the next constructor with writable set to false.
         /// </summary>
-        internal MGB(IGB I, System.Int32 Z, System.String AB, System.Int32 BB, System.String CB, System.String DB, System.DateTime EB) : 
+        internal MessageThread(MessageStore I, System.Int32 Z, System.String AB, System.Int32 BB, System.String CB, System.String DB, System.DateTime EB) : 
                 this(I, Z, AB, BB, CB, DB, EB, false)
         {
         }
@@ -52,11 +52,11 @@ namespace A
         /// Single-participant conversation. The record always holds exactly one number, AB, even
         /// when AB is null or empty.
         /// </summary>
-        internal MGB(IGB I, System.Int32 Z, System.String AB, System.Int32 BB, System.String CB, System.String DB, System.DateTime EB, System.Boolean FB)
+        internal MessageThread(MessageStore I, System.Int32 Z, System.String AB, System.Int32 BB, System.String CB, System.String DB, System.DateTime EB, System.Boolean FB)
         {
             device = I;
             writable = FB;
-            messages = new KGB(this);
+            messages = new ThreadMessageList(this);
             /* 数据行标识 */
             BT.Id = Z;
             /* 最近的消息摘要 */
@@ -89,7 +89,7 @@ namespace A
             // The base commits first, then the message list accepts its changes, so loading leaves
             // both the conversation and its messages unmodified.
             base.AU();
-            ((ZALRELIN.Device.DataItemList<LGB, EEI>)(HBB)).AcceptChanges();
+            ((ZALRELIN.Device.DataItemList<ThreadMessage, EEI>)(HBB)).AcceptChanges();
         }
 
         /// <summary>更新会话</summary>
@@ -147,7 +147,7 @@ namespace A
             return null;
         }
         
-        internal IGB IGB
+        internal MessageStore IGB
         {
             get
             {
@@ -261,7 +261,7 @@ namespace A
         }
         
         /// <summary>短信集合</summary>
-        public KGB HBB
+        public ThreadMessageList HBB
         {
             get
             {

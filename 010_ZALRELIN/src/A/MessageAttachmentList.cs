@@ -6,14 +6,14 @@ namespace A
     
     
     /// <summary>附件列表类</summary>
-    internal class OGB : PUB<NGB, HEI> , IEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class MessageAttachmentList : PUB<MessageAttachment, HEI> , IEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
     {
         
-        private LGB message;
+        private ThreadMessage message;
         
         private System.Int32 lastId;
 
-        public OGB(LGB I)
+        public MessageAttachmentList(ThreadMessage I)
         {
             message = I;
         }
@@ -35,7 +35,7 @@ namespace A
         /// <summary>添加</summary>
         public HEI I(System.String I, System.String Z, System.String AB, ZALRELIN.Device.MediaType BB)
         {
-            NGB attachment = new NGB(message, I, Z, AB, BB);
+            MessageAttachment attachment = new MessageAttachment(message, I, Z, AB, BB);
             // Ids start at 1 and grow by one per add; removing an item does not free its id.
             attachment.TB = ++(lastId);
             this.Add(attachment);

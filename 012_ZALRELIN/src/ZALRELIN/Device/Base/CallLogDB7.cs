@@ -165,9 +165,9 @@ namespace ZALRELIN.Device.Base
                         {
                             id = item.id,
                             calltype = callType,
-                            duration = TimeSpan.FromSeconds((double)item.duration),
+                            duration = TimeSpan.FromSeconds(item.duration),
                             number = item.address,
-                            time = DateTimeUtils.DateTimeFrom1970((double)item.date),
+                            time = DateTimeUtils.DateTimeFrom1970(item.date),
                             read = item.read
                         };
                         baseCalllogRecords.Add(baseCalllogRecord);

@@ -4,12 +4,12 @@ namespace A
 /// Wraps one stored contact-group record; name, note, id and account fields read and write straight
 /// through to the record in BT.
 /// </summary>
-internal class  NBB :DCB<PEB>, BAI, FWH, RBI, GZH, GHK
+internal class  ContactGroupEntry :DCB<PEB>, BAI, FWH, RBI, GZH, GHK
   {
-    private  PAB owner;
+    private  ContactStore owner;
     private  int position;
-    public  NBB(PAB owner) { this.owner = owner; }
-    public  NBB(PAB owner,PEB record) :this(owner) { BT=record; }
+    public  ContactGroupEntry(ContactStore owner) { this.owner = owner; }
+    public  ContactGroupEntry(ContactStore owner,PEB record) :this(owner) { BT=record; }
     public  string BE { get{ return BT.Name; } set{ BT.Name=value; } }
     public  string RI { get{ return BT.Note; } set{ BT.Note=value; } }
     public  int SI { get{ return position; } set{ position=value; } }
@@ -22,7 +22,7 @@ internal class  NBB :DCB<PEB>, BAI, FWH, RBI, GZH, GHK
         int groupId=TB;
         System.Collections.Generic.List<PZH> members=new System.Collections.Generic.List<PZH>();
                 foreach(PZH item in owner.KQ)
-                { KBB contact=QJB.I(item);
+                { ContactEntry contact=QJB.I(item);
                   foreach(HAI link in contact.EH)
                     if(link.VH == groupId)
                     {

@@ -7,15 +7,15 @@ namespace A
     /// <summary>
     /// 联系人集合
     /// </summary>
-    class LBB : PUB<KBB, PZH>,LZH, CHK, EHK, VGK, BHK, HWH
+    class ContactEntryList : PUB<ContactEntry, PZH>,LZH, CHK, EHK, VGK, BHK, HWH
     {
         const string MQFilename = "Contacts.list";
-        PAB app;
+        ContactStore app;
         /// <summary>
         /// 构造
         /// </summary>
         /// <param name="iTunesApp"></param>
-        public LBB( PAB iTunesApp )
+        public ContactEntryList( ContactStore iTunesApp )
         {
             this.app = iTunesApp;
         }
@@ -33,7 +33,7 @@ namespace A
             {
                 foreach (NEB Dictionary in Root.Contacts)
                 {
-                    KBB Contact = new KBB(app, Dictionary);
+                    ContactEntry Contact = new ContactEntry(app, Dictionary);
                     base.ListAdd(Contact);
                     // Changes are accepted after adding, so freshly loaded contacts do not count
                     // as edits.
@@ -70,9 +70,9 @@ namespace A
         /// 新建一个联系人
         /// </summary>
         /// <returns></returns>
-        public KBB I()
+        public ContactEntry I()
         {
-            KBB Contact = new KBB(app );
+            ContactEntry Contact = new ContactEntry(app );
             // The first contact created gets id 1, the next 2.
             Contact.TB = ++id;
 
@@ -96,7 +96,7 @@ namespace A
         /// <returns></returns>
         public PZH I(string GivenName, string MiddleName, string FamilyName)
         {
-            KBB Contact = I();
+            ContactEntry Contact = I();
             Contact.OG = GivenName;
             Contact.QG = MiddleName;
             Contact.RG = FamilyName;
@@ -125,7 +125,7 @@ namespace A
         /// <returns></returns>
         public PZH CG(string PhoneNumber)
         {
-            foreach (KBB contact in this)
+            foreach (ContactEntry contact in this)
             {
                 foreach (IAI Phone in contact.GH)
                 {

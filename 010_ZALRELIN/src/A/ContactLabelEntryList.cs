@@ -3,18 +3,18 @@ namespace A
 /// <summary>
 /// Label collection loaded from and saved to backup storage as one list record.
 /// </summary>
-internal class  OBB :NUB<IZH>, HZH, VGK, CHK, System.Collections.ICollection, System.Collections.IEnumerable, BHK
+internal class  ContactLabelEntryList :NUB<IZH>, HZH, VGK, CHK, System.Collections.ICollection, System.Collections.IEnumerable, BHK
   {
     private const string LabelsFile="Labels.list";
-    private  PAB owner;
-    public  OBB(PAB owner) { this.owner=owner; }
+    private  ContactStore owner;
+    public  ContactLabelEntryList(ContactStore owner) { this.owner=owner; }
     protected override bool XQ(ITK task,object state)
     { AEB list=UJB.I(owner.PS.RC.NHB<AEB>(KHB.I(839)));
       if(list!=null)
       { QEB[] labels=list.Labels;
         for(int index=0; index < VJB.I(labels);index+=1)
         { QEB label=labels[index];
-          this.Add(new PBB(label.Id, label.LabelName, label.Name, label.LabelType, label.Kind));
+          this.Add(new ContactLabelEntry(label.Id, label.LabelName, label.Name, label.LabelType, label.Kind));
         }
         return true;
       }
@@ -43,7 +43,7 @@ internal class  OBB :NUB<IZH>, HZH, VGK, CHK, System.Collections.ICollection, Sy
     }
 
     public  IZH I(int id,string labelName,string name,KZH labelType,JZH kind)
-    { IZH label=new PBB(id,labelName,name,labelType,kind);
+    { IZH label=new ContactLabelEntry(id,labelName,name,labelType,kind);
       this.Add(label);
       return label;
     }

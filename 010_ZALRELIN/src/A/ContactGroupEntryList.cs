@@ -8,16 +8,16 @@ namespace A
     /// <summary>
     /// 组集合
     /// </summary>
-    class MBB : PUB<NBB, BAI>, MZH, EHK, CHK, VGK, BHK, HWH
+    class ContactGroupEntryList : PUB<ContactGroupEntry, BAI>, MZH, EHK, CHK, VGK, BHK, HWH
     {
         const string MQFilename = "Groups.list";
-        PAB app;               
+        ContactStore app;               
         int id = 0;
         /// <summary>
         /// 构造
         /// </summary>
         /// <param name="iTunesApp"></param>
-        public MBB(PAB iTunesApp)
+        public ContactGroupEntryList(ContactStore iTunesApp)
         {
             this.app = iTunesApp;
         }
@@ -32,7 +32,7 @@ namespace A
             {
                 foreach (PEB Dictionary in Root.Groups)
                 {
-                    NBB Group = new NBB(app, Dictionary);
+                    ContactGroupEntry Group = new ContactGroupEntry(app, Dictionary);
                     base.ListAdd(Group);
                     Group.AU();
 
@@ -66,7 +66,7 @@ namespace A
         /// <returns></returns>
         public BAI I()
         {
-            NBB Group = new NBB(app);
+            ContactGroupEntry Group = new ContactGroupEntry(app);
             // Ids come from a counter that starts at 0 and ignores loaded groups, so the first new
             // group gets 1 even if a loaded group already has it.
             Group.TB = ++id;

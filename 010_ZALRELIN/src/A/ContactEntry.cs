@@ -7,9 +7,9 @@ namespace A
     /// <summary>
     /// 联系人组
     /// </summary>
-    class KBB:DCB<NEB>,PZH,QZH,FWH,RBI,GZH,GHK
+    class ContactEntry:DCB<NEB>,PZH,QZH,FWH,RBI,GZH,GHK
     {
-        PAB app;
+        ContactStore app;
         #region 关联集合
         BBB groups;
         EBB phoneNumbers;
@@ -25,7 +25,7 @@ namespace A
         EBB relatedNames;
         FBB socialProfiles;
         #endregion
-        public KBB( PAB iTunesApp ):base()
+        public ContactEntry( ContactStore iTunesApp ):base()
 		{
             this.app = iTunesApp;
 
@@ -50,7 +50,7 @@ namespace A
             this.AttachEvents();
 		}
 
-		public KBB( PAB iTunesApp , NEB Dictionary )
+		public ContactEntry( ContactStore iTunesApp , NEB Dictionary )
 			: this( iTunesApp )
 		{
 			// The record is assigned before the child lists are filled, so the getter below can
@@ -790,9 +790,9 @@ namespace A
 		/// </summary>
 		internal class VAB : QAB<NEB.FEB>,HAI
         {
-            internal KBB TheContact;
+            internal ContactEntry TheContact;
             public VAB() { }
-            public VAB( KBB c ) { TheContact = c; }
+            public VAB( ContactEntry c ) { TheContact = c; }
 
 			/// <summary>
 			/// 组ID
@@ -1139,9 +1139,9 @@ namespace A
         
 		internal class ABB<TItem,TInterface> : ZALRELIN.Device.DataItemList<TItem,TInterface>, RZH<TInterface> where TItem : class,TInterface,FWH,new() where TInterface:class,EAI
         {
-            protected KBB Contact;
+            protected ContactEntry Contact;
             public ABB() : base() { }
-            public ABB( KBB c) : this() { Contact = c; }
+            public ABB( ContactEntry c) : this() { Contact = c; }
             /// <summary>
             /// The new item is added to the list before it is returned, so callers fill in an item
             /// that is already tracked.
@@ -1177,7 +1177,7 @@ namespace A
 		internal class BBB : ABB<VAB,HAI>,SZH
 		{
 
-            public BBB(KBB c ) : base(c) { } 
+            public BBB(ContactEntry c ) : base(c) { } 
 
             /// <summary>
             /// Every group item added, including ones created while loading, is tied to the owning

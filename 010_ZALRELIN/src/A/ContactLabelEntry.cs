@@ -3,14 +3,14 @@ namespace A
 /// <summary>
 /// Immutable label value; all fields are fixed by the constructor.
 /// </summary>
-internal class  PBB :IZH
+internal class  ContactLabelEntry :IZH
   {
     private  int id;
     private  string labelName;
     private  string name;
     private  KZH labelType;
     private  JZH kind;
-    public  PBB(int id,string labelName,string name,KZH labelType,JZH kind)
+    public  ContactLabelEntry(int id,string labelName,string name,KZH labelType,JZH kind)
     { this.id=id;
       this.labelName=labelName;
       this.name=name;

@@ -3,18 +3,18 @@ namespace A
 /// <summary>
 /// Account collection persisted as one list record in backup storage.
 /// </summary>
-internal class  QBB :NUB<CAI>, NZH, CHK, System.Collections.Generic.ICollection<CAI>, System.Collections.Generic.IEnumerable<CAI>, System.Collections.IEnumerable, VGK, BHK
+internal class  ContactAccountEntryList :NUB<CAI>, NZH, CHK, System.Collections.Generic.ICollection<CAI>, System.Collections.Generic.IEnumerable<CAI>, System.Collections.IEnumerable, VGK, BHK
   {
     private const string AccountsFile="Accounts.list";
-    private  PAB owner;
-    internal  QBB(PAB owner) { this.owner=owner; }
+    private  ContactStore owner;
+    internal  ContactAccountEntryList(ContactStore owner) { this.owner=owner; }
     protected override bool XQ(ITK task,object state)
     { CEB list=owner.PS.RC.NHB<CEB>(KHB.I(862));
       if(list!=null)
       { OEB[] accounts=list.Accounts;
         for(int index=0; index < WJB.I(accounts);index +=1)
         { OEB account=accounts[index];
-          this.Add(new RBB(account.Name, account.Type, account.Kind, account.CanAdd));
+          this.Add(new ContactAccountEntry(account.Name, account.Type, account.Kind, account.CanAdd));
         }
 
         return true;
@@ -44,14 +44,14 @@ internal class  QBB :NUB<CAI>, NZH, CHK, System.Collections.Generic.ICollection<
     /// <summary>
     /// Adds a blank account at once, so it is saved even if its fields are never filled in.
     /// </summary>
-    public  RBB I()
-    { RBB account=new RBB();
+    public  ContactAccountEntry I()
+    { ContactAccountEntry account=new ContactAccountEntry();
       this.Add(account);
       return account;
     }
     CAI NZH.I() { return I(); }
     public  CAI I(string name)
-    { RBB account=this.I();
+    { ContactAccountEntry account=this.I();
       account.BE=name;
       return account;
     }

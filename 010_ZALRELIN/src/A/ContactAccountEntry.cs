@@ -3,15 +3,15 @@ namespace A
 /// <summary>
 /// Account value that can copy fields from another account or clone itself.
 /// </summary>
-internal class  RBB :CAI, HHK
+internal class  ContactAccountEntry :CAI, HHK
   {
     protected  string name;
     protected  string type;
     protected  int order;
     protected  DAI kind;
     protected  bool canAdd;
-    public  RBB() {}
-    public  RBB(string name,string type,DAI kind,bool canAdd) { this.name=name; this.type=type; this.kind=kind; this.canAdd=canAdd; }
+    public  ContactAccountEntry() {}
+    public  ContactAccountEntry(string name,string type,DAI kind,bool canAdd) { this.name=name; this.type=type; this.kind=kind; this.canAdd=canAdd; }
     /// <summary>
     /// Order is not copied, so the target keeps its own position.
     /// </summary>
@@ -29,7 +29,7 @@ internal class  RBB :CAI, HHK
     /// nothing mutable.
     /// </summary>
     public  virtual object LG()
-    { RBB copy=XJB.I(MemberwiseClone());
+    { ContactAccountEntry copy=XJB.I(MemberwiseClone());
       return copy;
     }
     public  string BE { get{ return name; } set{ name=value; } }

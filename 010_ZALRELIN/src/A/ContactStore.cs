@@ -3,15 +3,15 @@ using ZALRELIN.Device;
 
 namespace A
 {
-	class PAB : FZH
+	class ContactStore : FZH
 	{
-		public PAB( XZ device)
+		public ContactStore( XZ device)
 		{
 			this.device = device;
-			itemList = new LBB( this);
-			entryList = new MBB( this);
-			recordList = new QBB( this);
-			groupList = new OBB( this);
+			itemList = new ContactEntryList( this);
+			entryList = new ContactGroupEntryList( this);
+			recordList = new ContactAccountEntryList( this);
+			groupList = new ContactLabelEntryList( this);
 		}
 
 		public LZH KQ
@@ -145,10 +145,10 @@ namespace A
 		}
 
 		private XZ device;
-		private LBB itemList;
-		private MBB entryList;
-		private QBB recordList;
-		private OBB groupList;
+		private ContactEntryList itemList;
+		private ContactGroupEntryList entryList;
+		private ContactAccountEntryList recordList;
+		private ContactLabelEntryList groupList;
 		private ZGK syncState;
 	}
 }

@@ -3,12 +3,12 @@ namespace A
 /// <summary>
 /// Favorite folders and their items are saved together as one list record.
 /// </summary>
-internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
   {
     private const string FavoritesFile="Favorites.list";
     private XCB owner;
     private long lastId;
-    public  WBB(XCB owner) { this.owner=owner; }
+    public  FavoriteFolderEntryList(XCB owner) { this.owner=owner; }
     #region C# : FCI I(object I,string Z)
     public  FCI I(object folderId,string title) { return this.I(folderId,GCI.Normal,title); }
     #endregion
@@ -18,7 +18,7 @@ internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.C
     /// loaded ones.
     /// </summary>
     public  FCI I(object folderId,GCI subClass,string title)
-    { VBB folder=new VBB(owner);
+    { FavoriteFolderEntry folder=new FavoriteFolderEntry(owner);
       folder.PU=folderId;
       folder.MI=title;
       folder.QU=subClass;
@@ -50,7 +50,7 @@ internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.C
         MFB[] records=list.Folders;
         for(int index=0; index < JKB.I(records);index+=1)
         { record=records[index];
-          VBB folder=new VBB(owner,record);
+          FavoriteFolderEntry folder=new FavoriteFolderEntry(owner,record);
           ListAdd(folder);
           folder.AU();
           long loadedId=System.Convert.ToInt64(folder.TB);
@@ -59,7 +59,7 @@ internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.C
           NFB[] itemRecords=record.Items;
           for(int itemIndex=0; itemIndex < IKB.I(itemRecords);itemIndex+=1)
           { itemRecord=itemRecords[itemIndex];
-            YBB item=new YBB(folder,itemRecord);
+            FavoriteItemEntry item=new FavoriteItemEntry(folder,itemRecord);
             folder.HBB.ListAdd(item);
             item.AU();
           }
@@ -77,7 +77,7 @@ internal class  WBB :PUB<VBB,FCI>, HCI, System.Collections.ICollection, System.C
     { LFB list=new LFB();
       list.Folders=GetRecords<MFB>();
       foreach(FCI entry in this)
-      { VBB folder=entry as VBB;
+      { FavoriteFolderEntry folder=entry as FavoriteFolderEntry;
         MFB record=folder.BT;
         record.Items=folder.HBB.GetRecords<NFB>();
       }

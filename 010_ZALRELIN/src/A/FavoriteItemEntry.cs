@@ -3,16 +3,16 @@ namespace A {
     /// Wraps one NFB record so a list can hold it; TB, HV and KL cast their value straight to long,
     /// so setting any other boxed type throws InvalidCastException.
     /// </summary>
-    internal class YBB : DCB<NFB>, JCI, VBI, FWH, GHK {
-        private VBB owner;
-        public YBB(VBB owner) {
+    internal class FavoriteItemEntry : DCB<NFB>, JCI, VBI, FWH, GHK {
+        private FavoriteFolderEntry owner;
+        public FavoriteItemEntry(FavoriteFolderEntry owner) {
             this.owner = owner;
         }
 
         /// <summary>
         /// Stores the given record as the item's data instead of a new one made by the base class.
         /// </summary>
-        public YBB(VBB owner, NFB record) : this(owner) {
+        public FavoriteItemEntry(FavoriteFolderEntry owner, NFB record) : this(owner) {
             BT = record;
         }
 

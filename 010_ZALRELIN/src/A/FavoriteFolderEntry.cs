@@ -5,12 +5,12 @@ namespace A
 /// <summary>
 /// Favorite folder wrapping a stored record with its own item list.
 /// </summary>
-internal class  VBB : JCB<MFB>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
+internal class  FavoriteFolderEntry : JCB<MFB>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
   {
     private XCB owner;
-    private XBB items;
-    public  VBB(XCB owner) { this.owner=owner; items=new XBB(this); }
-    public  VBB(XCB owner,MFB record) :this(owner)
+    private FavoriteItemEntryList items;
+    public  FavoriteFolderEntry(XCB owner) { this.owner=owner; items=new FavoriteItemEntryList(this); }
+    public  FavoriteFolderEntry(XCB owner,MFB record) :this(owner)
     { if(record.SubClass==0) record.SubClass=GCI.Normal;
       BT=record;
     }
@@ -20,7 +20,7 @@ internal class  VBB : JCB<MFB>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
     public  object PU { get{ return BT.DefaultFolderId; } set{ if(value!=null) BT.DefaultFolderId=(long)value; } }
     public  GCI QU { get{ return BT.SubClass; } set{ BT.SubClass=value; } }
     public  object RU { get{ return BT.CoverMediaId; } set{ BT.CoverMediaId=(long)value; } }
-    public XBB HBB { get{ return items; } }
+    public FavoriteItemEntryList HBB { get{ return items; } }
     ICI FCI.HBB { get{ return items; } }
     /// <summary>
     /// Thumbnail and media requests finish at once without doing work.

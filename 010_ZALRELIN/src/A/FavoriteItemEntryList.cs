@@ -5,18 +5,18 @@ namespace A
 /// <summary>
 /// Items of one favorite folder; new ids count up from the highest id in this list.
 /// </summary>
-internal class  XBB :DataItemList<YBB,JCI>, ICI, System.Collections.ICollection, System.Collections.IEnumerable
+internal class  FavoriteItemEntryList :DataItemList<FavoriteItemEntry,JCI>, ICI, System.Collections.ICollection, System.Collections.IEnumerable
   {
-    private  VBB folder;
+    private  FavoriteFolderEntry folder;
     private  long lastId;
-    public  XBB(VBB folder) { this.folder=folder; }
+    public  FavoriteItemEntryList(FavoriteFolderEntry folder) { this.folder=folder; }
     #region C# : JCI I(object I,object Z)
     public  JCI I(object mediaId,object value)
     { foreach(JCI existing in this)
       { object existingId=((VBI)existing).TB;
         if(existingId is long && (long)existingId>lastId) lastId=(long)existingId;
       }
-      YBB item=new YBB(folder);
+      FavoriteItemEntry item=new FavoriteItemEntry(folder);
       item.TB=++lastId;
       item.HV=mediaId;
       item.KL=value;

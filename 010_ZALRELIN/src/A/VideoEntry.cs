@@ -3,12 +3,12 @@ namespace A
     using System;
     
     
-    internal class ZGB : ICB<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class VideoEntry : ICB<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
     {
         
-        private XGB folder;
+        private VideoFolderEntry folder;
         
-        public ZGB(XGB I, YFB Z)
+        public VideoEntry(VideoFolderEntry I, YFB Z)
         {
             folder = I;
             BT = Z;
@@ -17,7 +17,7 @@ namespace A
         /// <summary>
         /// A new item is always marked as Video, whatever category is passed in.
         /// </summary>
-        public ZGB(XGB I, System.Int64 Z, System.String AB, ZALRELIN.Device.MediaCategoryType BB) : 
+        public VideoEntry(VideoFolderEntry I, System.Int64 Z, System.String AB, ZALRELIN.Device.MediaCategoryType BB) : 
                 base(AB, BB)
         {
             folder = I;

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>视频库</summary>
-    internal partial class VGB : RUB, ADI, NBI, OEI, DBI, EHK, CHK, VGK, BHK, VXH
+    internal partial class VideoStore : RUB, ADI, NBI, OEI, DBI, EHK, CHK, VGK, BHK, VXH
     {
         
         private static System.String[] builtInAlbums = new System.String[6] {
@@ -20,16 +20,16 @@ namespace A
 
         private XZ device;
         
-        private WGB folders;
+        private VideoFolderEntryList folders;
         
         private CWB status = new CWB();
 
         /// <summary>构造</summary>
         /// <param name="I">管理设备视频</param>
-        public VGB(XZ I)
+        public VideoStore(XZ I)
         {
             device = I;
-            folders = new WGB(this);
+            folders = new VideoFolderEntryList(this);
         }
 
         /// <summary>同步视频库</summary>
@@ -56,7 +56,7 @@ namespace A
             WFB data = new WFB();
             data.Folders = folders.GetRecords<XFB>();
             foreach (System.Object item in ((System.Collections.IEnumerable)(this.MW))) {
-                XGB folder = JMB.I(item);
+                VideoFolderEntry folder = JMB.I(item);
                 /* 保存媒体项的更改到媒体项列表数据文件中 */
                 XFB folderData = folder.BT;
                 folder.HBB.AcceptChanges();
@@ -87,14 +87,14 @@ namespace A
                 for (System.Int32 folderIndex = 0; (folderIndex < folderList.Length); folderIndex++)
                 {
                     XFB folderData = folderList[folderIndex];
-                    XGB folder = new XGB(this, folderData);
+                    VideoFolderEntry folder = new VideoFolderEntry(this, folderData);
                     folders.ListAdd(folder);
                     folder.AU();
                     YFB[] items = folderData.Items;
                     for (System.Int32 itemIndex = 0; (itemIndex < items.Length); itemIndex++)
                     {
                         YFB itemData = items[itemIndex];
-                        ZGB item = new ZGB(folder, itemData);
+                        VideoEntry item = new VideoEntry(folder, itemData);
                         folder.HBB.ListAdd(item);
                         item.AU();
                     }
@@ -157,7 +157,7 @@ namespace A
         {
             get
             {
-                return VGB.builtInAlbums;
+                return VideoStore.builtInAlbums;
             }
         }
         

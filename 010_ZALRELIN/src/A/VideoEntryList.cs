@@ -6,14 +6,14 @@ namespace A
     /// <summary>
     /// Items of one folder; item ids come from a local counter that starts at 0.
     /// </summary>
-    internal class YGB : MCB<ZGB, BDI> , DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class VideoEntryList : MCB<VideoEntry, BDI> , DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         
-        private XGB folder;
+        private VideoFolderEntry folder;
         
         private System.Int64 lastId;
         
-        public YGB(XGB I)
+        public VideoEntryList(VideoFolderEntry I)
         {
             folder = I;
         }
@@ -31,7 +31,7 @@ namespace A
             // The item path is the folder path joined with the normalised name, and the item takes
             // the folder's storage type.
             System.String path = RPK.AB(folder.LB, ZOK.AB(I));
-            ZGB item = new ZGB(folder, ++(lastId), path, Z);
+            VideoEntry item = new VideoEntry(folder, ++(lastId), path, Z);
             item.JB = folder.JB;
             Add(item);
             return item;

@@ -5,17 +5,17 @@ namespace A
     
     /// <summary>媒体文件夹集合</summary>
     /// <remarks>包含所有的媒体文件夹，注意获取指定文件夹的集合</remarks>
-    internal class WGB : ZALRELIN.Device.DataItemList<XGB, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class VideoFolderEntryList : ZALRELIN.Device.DataItemList<VideoFolderEntry, CDI>, EDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         /// <summary>
         /// Folder ids come from lastId, which starts at 0 after a load even when the loaded folders
         /// carry ids, so a new id can repeat a loaded one.
         /// </summary>
-        private VGB library;
+        private VideoStore library;
         
         private System.Int64 lastId;
 
-        public WGB(VGB I)
+        public VideoFolderEntryList(VideoStore I)
         {
             library = I;
         }
@@ -26,7 +26,7 @@ namespace A
         {
             // The name is normalised by RPK.FB before the folder is created.
             I = RPK.FB(I);
-            XGB folder = new XGB(library, ++(lastId), I, Z);
+            VideoFolderEntry folder = new VideoFolderEntry(library, ++(lastId), I, Z);
             this.Add(folder);
             return folder;
         }
@@ -64,7 +64,7 @@ namespace A
         /// the UQ storage name. ListAdd and AU make it count as unchanged, so creating it does not
         /// mark the list as modified.
         /// </summary>
-        public XGB IBB
+        public VideoFolderEntry IBB
         {
             get
             {
@@ -73,7 +73,7 @@ namespace A
                 {
                     while (enumerator.MoveNext())
                     {
-                        XGB folder = JMB.I(((CDI)(enumerator.Current)));
+                        VideoFolderEntry folder = JMB.I(((CDI)(enumerator.Current)));
                         if ((folder.RM == EYH.LogicalRoot))
                         {
                             return folder;
@@ -87,7 +87,7 @@ namespace A
                         enumerator.Dispose();
                     }
                 }
-                XGB root = new XGB(library, ++(lastId), RPK.AB(library.PS.CC.UQ.CB, ("Pictures")), EYH.LogicalRoot);
+                VideoFolderEntry root = new VideoFolderEntry(library, ++(lastId), RPK.AB(library.PS.CC.UQ.CB, ("Pictures")), EYH.LogicalRoot);
                 this.ListAdd(root);
                 root.AU();
                 return root;
@@ -104,14 +104,14 @@ namespace A
         
         /// <summary>查找指定的媒体文件夹</summary>
         /// <param name="I">媒体文件夹类型</param>
-        public XGB OD(EYH I)
+        public VideoFolderEntry OD(EYH I)
         {
             System.Collections.Generic.IEnumerator<CDI> enumerator = ((System.Collections.Generic.IEnumerable<CDI>)(this)).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
                 {
-                    XGB folder = JMB.I(((CDI)(enumerator.Current)));
+                    VideoFolderEntry folder = JMB.I(((CDI)(enumerator.Current)));
                     if ((folder.RM == I))
                     {
                         return folder;
@@ -171,7 +171,7 @@ namespace A
                         {
                             while (items.MoveNext())
                             {
-                                ZGB item = KMB.I(items.Current);
+                                VideoEntry item = KMB.I(items.Current);
                                 size = (size + item.QB);
                             }
                         }

@@ -4,11 +4,11 @@ namespace A
     
     
     /// <summary>照片/视频文件夹</summary>
-    internal class XGB : KCB<XFB> , CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
+    internal class VideoFolderEntry : KCB<XFB> , CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
     {
-        private VGB library;
+        private VideoStore library;
         
-        private YGB items;
+        private VideoEntryList items;
 
         private PXH storageType;
 
@@ -16,20 +16,20 @@ namespace A
         /// New folder with the given id; the base sets LB from AB, and the storage type is then
         /// taken from LB.
         /// </summary>
-        public XGB(VGB I, System.Int64 Z, System.String AB, EYH BB) : 
+        public VideoFolderEntry(VideoStore I, System.Int64 Z, System.String AB, EYH BB) : 
                 base(AB, BB)
         {
             library = I;
-            items = new YGB(this);
+            items = new VideoEntryList(this);
             BT.Id = Z;
             storageType = UGB.I(I.PS.CC, LB);
         }
         
-        public XGB(VGB I, XFB Z) : 
+        public VideoFolderEntry(VideoStore I, XFB Z) : 
                 base(Z)
         {
             library = I;
-            items = new YGB(this);
+            items = new VideoEntryList(this);
             storageType = UGB.I(I.PS.CC, LB);
         }
         
@@ -42,7 +42,7 @@ namespace A
             items.AcceptChanges();
         }
         
-        public VGB IGB
+        public VideoStore IGB
         {
             get
             {
@@ -66,7 +66,7 @@ namespace A
             }
         }
         
-        public YGB HBB
+        public VideoEntryList HBB
         {
             get
             {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using ZALRELIN.Device;
 
 namespace A{
-	internal partial class DHB:RUB,YEI,NBI,OEI,DBI,EHK,CHK,VGK,BHK,VXH
+	internal partial class RecordingStore:RUB,YEI,NBI,OEI,DBI,EHK,CHK,VGK,BHK,VXH
 	{
 
 		private static String[] capacityNames=new string[]{KHB.I(1),KHB.I(1240),KHB.I(1247),
@@ -17,13 +17,13 @@ namespace A{
 
 		private const string listName="Recordings.list";
 		private XZ zza;
-		private EHB recordList;
+		private RecordingEntryList recordList;
 		private CWB autoBackupWillDo=new CWB();
 
-		public DHB(XZ xz):base()
+		public RecordingStore(XZ xz):base()
 		{
 			this.zza=xz;
-			recordList=new EHB(this);
+			recordList=new RecordingEntryList(this);
 		}
 
 		/// <summary>
@@ -62,7 +62,7 @@ namespace A{
 				{
 					recording=recordings[i];
 
-					FHB callRecord=new FHB(this,recording);
+					RecordingEntry callRecord=new RecordingEntry(this,recording);
 
 					recordList.ListAdd(callRecord);
 
@@ -160,14 +160,14 @@ namespace A{
 		}
 	}
 
-	internal class EHB:MCB<FHB,BFI>,AFI,ZEI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<BFI>
+	internal class RecordingEntryList:MCB<RecordingEntry,BFI>,AFI,ZEI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<BFI>
 	{
 		private const string doName="Recordings";
-		readonly DHB zza;
+		readonly RecordingStore zza;
 
 		long tableIndex;
 
-		internal EHB(DHB owner)
+		internal RecordingEntryList(RecordingStore owner)
 		{
 			this.zza=owner;
 		}
@@ -196,7 +196,7 @@ namespace A{
 				title_path=ZOK.AB(filename);
 			}
 			// Ids start at 1 and keep rising for the life of this list.
-			FHB item=new FHB(zza,++tableIndex,title_path,MediaCategoryType.VOICE_MEMO);
+			RecordingEntry item=new RecordingEntry(zza,++tableIndex,title_path,MediaCategoryType.VOICE_MEMO);
 
 			this.Add(item);
 			return item;
@@ -250,13 +250,13 @@ namespace A{
 		}
 	}
 
-	internal class FHB:ICB<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class RecordingEntry:ICB<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
 	{
-		readonly DHB zza;
+		readonly RecordingStore zza;
 		/// <summary>
 		/// JB depends on LB from the wrapped record, so BT is set first.
 		/// </summary>
-		public FHB(DHB owner,CGB recording)
+		public RecordingEntry(RecordingStore owner,CGB recording)
 		{
 			this.zza=owner;
 			this.BT=recording;
@@ -264,7 +264,7 @@ namespace A{
 			JB=UGB.I(zza.PS.CC,LB);
 		}
 
-		public FHB(DHB owner,long id,string name,MediaCategoryType type):base(name,type)
+		public RecordingEntry(RecordingStore owner,long id,string name,MediaCategoryType type):base(name,type)
 		{
 			this.zza=owner;
 			this.TB=id;

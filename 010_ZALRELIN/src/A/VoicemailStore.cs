@@ -6,7 +6,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-	internal class GHB:CFI,NBI,DBI,VXH
+	internal class VoicemailStore:CFI,NBI,DBI,VXH
 	{
 
 		private static String[] capacityNames=new string[]{KHB.I(1),KHB.I(1240),KHB.I(1247),KHB.I(1254),
@@ -15,12 +15,12 @@ namespace A
 			};
 
 		private XZ zza;
-		private HHB recordList;
+		private VoicemailEntryList recordList;
 
-		public GHB(XZ zqa):base()
+		public VoicemailStore(XZ zqa):base()
 		{
 			this.zza=zqa;
-			recordList=new HHB(this);
+			recordList=new VoicemailEntryList(this);
 		}
 
 		/// <summary>
@@ -119,13 +119,13 @@ namespace A
 		}
 	}
 
-	internal class HHB:PUB<IHB,EFI>,DFI,System.Collections.ICollection,System.Collections.IEnumerable,EHK,CHK,VGK,BHK,HWH,IEnumerable<EFI>
+	internal class VoicemailEntryList:PUB<VoicemailEntry,EFI>,DFI,System.Collections.ICollection,System.Collections.IEnumerable,EHK,CHK,VGK,BHK,HWH,IEnumerable<EFI>
 	{
 		private const string listName="Voicemails.list";
-		private GHB zza;
+		private VoicemailStore zza;
 		private long recordIndex;
 
-		public HHB(GHB zza):base()
+		public VoicemailEntryList(VoicemailStore zza):base()
 		{
 			this.zza=zza;
 		}
@@ -172,7 +172,7 @@ namespace A
 					{
 						memo=memos[i];
 
-						IHB item=new IHB(this.zza,memo);
+						VoicemailEntry item=new VoicemailEntry(this.zza,memo);
 						this.ListAdd(item);
 
 						item.AU();
@@ -203,7 +203,7 @@ namespace A
 
 			string title_path=RPK.EB(this.zza.PS.CC.UQ.CB,KHB.I(1817),uniqueID);
 
-			IHB memo=new IHB(this.zza,title_path,number,dateAddedToLibrary,duration,state);
+			VoicemailEntry memo=new VoicemailEntry(this.zza,title_path,number,dateAddedToLibrary,duration,state);
 			id=++this.recordIndex;
 			memo.TB=id;
 			this.Add(memo);
@@ -248,10 +248,10 @@ namespace A
 
 	}
 
-	internal class IHB:ICB<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class VoicemailEntry:ICB<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
 	{
-		readonly GHB zza;
-		public IHB(GHB zza,EGB memo):base()
+		readonly VoicemailStore zza;
+		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
 		{
 			this.zza=zza;
 			this.BT=(memo);
@@ -261,7 +261,7 @@ namespace A
 		/// The caller id fills both Number and Name, so BE and JP start out equal until one is
 		/// changed.
 		/// </summary>
-		public IHB(GHB zza,string filename,string callerId,DateTime dateCreated,double duration,FFI state):base(filename,MediaCategoryType.VOICEMAIL)
+		public VoicemailEntry(VoicemailStore zza,string filename,string callerId,DateTime dateCreated,double duration,FFI state):base(filename,MediaCategoryType.VOICEMAIL)
 		{
 			this.zza=zza;
 			this.BT.Number=callerId;

@@ -6,7 +6,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-	internal partial class AHB:RUB,WCI,NBI,OEI,DBI,EHK,CHK,VGK,BHK,VXH
+	internal partial class RingtoneStore:RUB,WCI,NBI,OEI,DBI,EHK,CHK,VGK,BHK,VXH
 	{
 
 		private static String[] capacityNames=new string[]{KHB.I(1),KHB.I(1240),KHB.I(1247),
@@ -17,13 +17,13 @@ namespace A
 
 		private const string listName="Ringtones.list";
 		private XZ zza;
-		private BHB recordList;
+		private RingtoneEntryList recordList;
 		private CWB autoBackupWillDo=new CWB();
 
-		public AHB(XZ xz):base()
+		public RingtoneStore(XZ xz):base()
 		{
 			this.zza=xz;
-			recordList=new BHB(this);
+			recordList=new RingtoneEntryList(this);
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace A
 				{
 					ring=rings[i];
 
-					CHB item=new CHB(this,ring);
+					RingtoneEntry item=new RingtoneEntry(this,ring);
 					recordList.ListAdd(item);
 
 					// AU runs only after ListAdd, so the item is already in the list when it is
@@ -167,15 +167,15 @@ namespace A
 		}
 	}
 
-	internal class BHB:MCB<CHB,YCI>,XCI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<YCI>
+	internal class RingtoneEntryList:MCB<RingtoneEntry,YCI>,XCI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<YCI>
 	{
 
 		private const string doName="Ringtones";
-		readonly AHB zza;
+		readonly RingtoneStore zza;
 
 		long tableIndex;
 
-		internal BHB(AHB zab)
+		internal RingtoneEntryList(RingtoneStore zab)
 		{
 			this.zza=zab;
 		}
@@ -203,7 +203,7 @@ namespace A
 
 			// tableIndex is pre-incremented, so the first new entry gets id 1, the next 2, and so
 			// on. It never resets, even when the list is cleared.
-			CHB item=new CHB(this.zza,++tableIndex,filename,MediaCategoryType.RINGTONE);
+			RingtoneEntry item=new RingtoneEntry(this.zza,++tableIndex,filename,MediaCategoryType.RINGTONE);
 
 			this.Add(item);
 			return item;
@@ -257,14 +257,14 @@ namespace A
 		}
 	}
 
-	internal class CHB:ICB<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class RingtoneEntry:ICB<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
 	{
-		readonly AHB zza;
+		readonly RingtoneStore zza;
 		/// <summary>
 		/// Wraps a stored ringtone record. JB is derived from LB, so BT must be assigned before
 		/// that line.
 		/// </summary>
-		public CHB(AHB zza,AGB ringtone):base()
+		public RingtoneEntry(RingtoneStore zza,AGB ringtone):base()
 		{
 			this.zza=zza;
 			this.BT=ringtone;
@@ -272,7 +272,7 @@ namespace A
 			JB=UGB.I(zza.PS.CC,LB);
 		}
 
-		public CHB(AHB zza,long id,string name,MediaCategoryType type):base(name,type)
+		public RingtoneEntry(RingtoneStore zza,long id,string name,MediaCategoryType type):base(name,type)
 		{
 			this.zza=zza;
 			this.TB=id;

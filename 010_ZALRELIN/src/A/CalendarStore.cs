@@ -6,26 +6,26 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class BAB:A.MYH, A.NBI, A.OEI
+	class CalendarStore:A.MYH, A.NBI, A.OEI
 	{
 		internal readonly A.XZ I;
 		private A.ZGK syncState;
-		private A.DAB calendars;
-		private A.EAB events;
+		private A.CalendarEntryList calendars;
+		private A.CalendarEventEntryList events;
 
-		public BAB(A.XZ device)
+		public CalendarStore(A.XZ device)
 		{
 			this.I = device;
-			calendars = new A.DAB(this);
-			events = new A.EAB(this);
+			calendars = new A.CalendarEntryList(this);
+			events = new A.CalendarEventEntryList(this);
 		}
 
 		public A.AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			syncState = A.ZGK.BZ;
 			A.RUK task = new A.RUK(new ZALRELIN.Device.SyncCompletedHandler(this.OnSyncCompleted), handler, null, state);
-			task.VF(((A.OUB<A.CAB, A.NYH>)calendars).NHB(null, A.LHB.I));
-			task.VF(((A.OUB<A.FAB, A.SYH>)events).NHB(null, A.LHB.I));
+			task.VF(((A.OUB<A.CalendarEntry, A.NYH>)calendars).NHB(null, A.LHB.I));
+			task.VF(((A.OUB<A.CalendarEventEntry, A.SYH>)events).NHB(null, A.LHB.I));
 			task.IB();
 			return task;
 		}
@@ -68,12 +68,12 @@ namespace A
 
 		public A.AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
-			((ZALRELIN.Device.DataItemList<A.CAB, A.NYH>)calendars).ListClear();
-			((A.OUB<A.CAB, A.NYH>)calendars).SyncState = A.ZGK.CB;
+			((ZALRELIN.Device.DataItemList<A.CalendarEntry, A.NYH>)calendars).ListClear();
+			((A.OUB<A.CalendarEntry, A.NYH>)calendars).SyncState = A.ZGK.CB;
 			int calendarResult = ((A.FTB)calendars).NHB();
 
-			((ZALRELIN.Device.DataItemList<A.FAB, A.SYH>)events).ListClear();
-			((A.OUB<A.FAB, A.SYH>)events).SyncState = A.ZGK.CB;
+			((ZALRELIN.Device.DataItemList<A.CalendarEventEntry, A.SYH>)events).ListClear();
+			((A.OUB<A.CalendarEventEntry, A.SYH>)events).SyncState = A.ZGK.CB;
 			int eventResult = ((A.FTB)events).NHB();
 
 			syncState = A.ZGK.CB;
@@ -138,13 +138,13 @@ namespace A
 		{
 			get
 			{
-				return ((A.OUB<A.FAB, A.SYH>)events).WO;
+				return ((A.OUB<A.CalendarEventEntry, A.SYH>)events).WO;
 			}
 		}
 
 		public A.AGK XO(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
-			return ((A.OUB<A.FAB, A.SYH>)events).XO(handler, state);
+			return ((A.OUB<A.CalendarEventEntry, A.SYH>)events).XO(handler, state);
 		}
 	}
 }

@@ -5,9 +5,9 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class GAB:A.GTB<A.XDB.VDB>, A.VYH
+	class EventReminderEntry:A.GTB<A.XDB.VDB>, A.VYH
 	{
-		public GAB(int id, long minutes)
+		public EventReminderEntry(int id, long minutes)
 		{
 			BT.Id = id;
 			BT.Minutes = minutes;

@@ -6,15 +6,15 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class HAB:ZALRELIN.Device.DataItemList<A.GAB,A.VYH>, A.WYH
+	class EventReminderEntryList:ZALRELIN.Device.DataItemList<A.EventReminderEntry,A.VYH>, A.WYH
 	{
-		public HAB()
+		public EventReminderEntryList()
 		{
 		}
 
 		public A.VYH I(long minutes)
 		{
-			A.GAB reminder = new A.GAB(new Random(Guid.NewGuid().GetHashCode()).Next(), minutes);
+			A.EventReminderEntry reminder = new A.EventReminderEntry(new Random(Guid.NewGuid().GetHashCode()).Next(), minutes);
 			Add(reminder);
 			return reminder;
 		}
@@ -24,11 +24,11 @@ namespace A
 			return this.OD(id);
 		}
 
-		public A.GAB OD(int id)
+		public A.EventReminderEntry OD(int id)
 		{
 			foreach (A.VYH item in this)
 			{
-				A.GAB reminder = A.DJB.I(item);
+				A.EventReminderEntry reminder = A.DJB.I(item);
 				if (reminder.TB == id) return reminder;
 			}
 			return null;

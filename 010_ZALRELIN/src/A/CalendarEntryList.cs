@@ -6,13 +6,13 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class DAB:A.PUB<A.CAB,A.NYH>, A.PYH, System.Collections.Generic.IEnumerable<A.NYH>
+	class CalendarEntryList:A.PUB<A.CalendarEntry,A.NYH>, A.PYH, System.Collections.Generic.IEnumerable<A.NYH>
 	{
 		private const string CalendarListFile = "Calendar.list";
-		private A.BAB owner;
+		private A.CalendarStore owner;
 		private int lastId;
 
-		public DAB(A.BAB owner)
+		public CalendarEntryList(A.CalendarStore owner)
 		{
 			this.owner = owner;
 		}
@@ -38,7 +38,7 @@ namespace A
 				for (int i = 0; i < A.YIB.I(records); i++)
 				{
 					record = records[i];
-					A.CAB calendar = new A.CAB(owner, record);
+					A.CalendarEntry calendar = new A.CalendarEntry(owner, record);
 					base.ListAdd(calendar);
 					if (calendar.TB > lastId) lastId = calendar.TB;
 					calendar.AU();
@@ -49,7 +49,7 @@ namespace A
 
 		public A.NYH I()
 		{
-			A.CAB calendar = new A.CAB(owner);
+			A.CalendarEntry calendar = new A.CalendarEntry(owner);
 			calendar.TB = ++lastId;
 			this.Add(calendar);
 			return calendar;

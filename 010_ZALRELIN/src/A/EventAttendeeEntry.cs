@@ -5,9 +5,9 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class IAB:A.GTB<A.XDB.WDB>, A.TYH
+	class EventAttendeeEntry:A.GTB<A.XDB.WDB>, A.TYH
 	{
-		public IAB(int id, string name, string email)
+		public EventAttendeeEntry(int id, string name, string email)
 		{
 			BT.Id = id;
 			BT.Name = name;

@@ -6,15 +6,15 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class JAB:ZALRELIN.Device.DataItemList<A.IAB,A.TYH>, A.UYH
+	class EventAttendeeEntryList:ZALRELIN.Device.DataItemList<A.EventAttendeeEntry,A.TYH>, A.UYH
 	{
-		public JAB()
+		public EventAttendeeEntryList()
 		{
 		}
 
 		public A.TYH I(string name, string email)
 		{
-			A.IAB attendee = new A.IAB(new Random(Guid.NewGuid().GetHashCode()).Next(), name, email);
+			A.EventAttendeeEntry attendee = new A.EventAttendeeEntry(new Random(Guid.NewGuid().GetHashCode()).Next(), name, email);
 			Add(attendee);
 			return attendee;
 		}
@@ -24,11 +24,11 @@ namespace A
 			return this.OD(id);
 		}
 
-		public A.IAB OD(int id)
+		public A.EventAttendeeEntry OD(int id)
 		{
 			foreach (A.TYH item in this)
 			{
-				A.IAB attendee = A.EJB.I(item);
+				A.EventAttendeeEntry attendee = A.EJB.I(item);
 				if (attendee.TB == id) return attendee;
 			}
 			return null;

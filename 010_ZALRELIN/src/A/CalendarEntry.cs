@@ -5,17 +5,17 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class CAB:A.DCB<A.UDB>, A.NYH
+	class CalendarEntry:A.DCB<A.UDB>, A.NYH
 	{
-		BAB owner;
+		CalendarStore owner;
 
-		public CAB(A.BAB owner, A.UDB record)
+		public CalendarEntry(A.CalendarStore owner, A.UDB record)
 		{
 			this.owner = owner;
 			BT = record;
 		}
 
-		public CAB(A.BAB owner)
+		public CalendarEntry(A.CalendarStore owner)
 		{
 			this.owner = owner;
 		}

@@ -6,13 +6,13 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class EAB:A.PUB<A.FAB,A.SYH>, A.QYH, System.Collections.Generic.IEnumerable<A.SYH>
+	class CalendarEventEntryList:A.PUB<A.CalendarEventEntry,A.SYH>, A.QYH, System.Collections.Generic.IEnumerable<A.SYH>
 	{
 		private const string CalendarEventListFile = "CalendarEvent.list";
-		private A.BAB owner;
+		private A.CalendarStore owner;
 		private int lastId;
 
-		public EAB(A.BAB owner)
+		public CalendarEventEntryList(A.CalendarStore owner)
 		{
 			this.owner = owner;
 		}
@@ -38,7 +38,7 @@ namespace A
 				for (int i = 0; i < A.ZIB.I(records); i++)
 				{
 					record = records[i];
-					A.FAB calendarEvent = new A.FAB(owner, record);
+					A.CalendarEventEntry calendarEvent = new A.CalendarEventEntry(owner, record);
 					base.ListAdd(calendarEvent);
 					calendarEvent.AU();
 					if (calendarEvent.TB > lastId) lastId = calendarEvent.TB;
@@ -49,7 +49,7 @@ namespace A
 
 		public A.SYH I()
 		{
-			A.FAB calendarEvent = new A.FAB(owner);
+			A.CalendarEventEntry calendarEvent = new A.CalendarEventEntry(owner);
 			calendarEvent.TB = ++lastId;
 			this.Add(calendarEvent);
 			return calendarEvent;

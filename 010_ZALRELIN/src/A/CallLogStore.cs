@@ -6,15 +6,15 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class KAB:A.XYH, A.NBI
+	class CallLogStore:A.XYH, A.NBI
 	{
 		readonly A.XZ device;
-		A.LAB items;
+		A.CallEntryList items;
 
-		public KAB(A.XZ device)
+		public CallLogStore(A.XZ device)
 		{
 			this.device = device;
-			items = new A.LAB(this);
+			items = new A.CallEntryList(this);
 		}
 
 		public A.AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
@@ -25,8 +25,8 @@ namespace A
 
 		private bool ResetItems(A.ITK task, object state)
 		{
-			((ZALRELIN.Device.DataItemList<A.MAB, A.AZH>)items).ListClear();
-			((A.OUB<A.MAB, A.AZH>)items).SyncState = A.ZGK.CB;
+			((ZALRELIN.Device.DataItemList<A.CallEntry, A.AZH>)items).ListClear();
+			((A.OUB<A.CallEntry, A.AZH>)items).SyncState = A.ZGK.CB;
 			((A.FTB)items).NHB();
 			return true;
 		}
@@ -38,8 +38,8 @@ namespace A
 				case A.OBI.BB:
 					return new A.TTK(true, handler, state);
 				case A.OBI.CB:
-					if (((A.OUB<A.MAB, A.AZH>)items).SyncState == A.ZGK.CB) return new A.TTK(true, handler, state);
-					return ((A.OUB<A.MAB, A.AZH>)items).Z(handler, state);
+					if (((A.OUB<A.CallEntry, A.AZH>)items).SyncState == A.ZGK.CB) return new A.TTK(true, handler, state);
+					return ((A.OUB<A.CallEntry, A.AZH>)items).Z(handler, state);
 				case A.OBI.DB:
 					return XB(handler, state);
 				default:

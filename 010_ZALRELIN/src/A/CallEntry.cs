@@ -4,11 +4,11 @@ using WUL.Zip;
 
 namespace A
 {
-	internal class MAB : DCB<ZDB>, AZH, HHK, GHK
+	internal class CallEntry : DCB<ZDB>, AZH, HHK, GHK
 	{
-		private KAB device;
+		private CallLogStore device;
 
-		public MAB( KAB device, ZDB record)
+		public CallEntry( CallLogStore device, ZDB record)
 		{
 			this.device = device;
 			BT = record;
@@ -18,7 +18,7 @@ namespace A
 		/// Fills the wrapped record field by field, so BT must already exist before this
 		/// constructor body runs.
 		/// </summary>
-		public MAB( KAB device, string number, System.DateTime time, System.TimeSpan duration, BZH callType)
+		public CallEntry( CallLogStore device, string number, System.DateTime time, System.TimeSpan duration, BZH callType)
 		{
 			this.device = device;
 			BT.Number = number;

@@ -4,13 +4,13 @@ using WUL.Zip;
 
 namespace A
 {
-	internal class LAB : PUB<MAB,AZH>, ZYH
+	internal class CallEntryList : PUB<CallEntry,AZH>, ZYH
 	{
 		private const string FileName = @"Calllogs.list";
-		private KAB device;
+		private CallLogStore device;
 		private int lastId;
 
-		public LAB( KAB device)
+		public CallEntryList( CallLogStore device)
 		{
 			this.device = device;
 		}
@@ -74,8 +74,8 @@ namespace A
 						}
 						// Records restored from the archive keep the Id they were saved with;
 						// lastId is raised to it, so later ids do not repeat it.
-						MAB item
-= new MAB( device, record);
+						CallEntry item
+= new CallEntry( device, record);
 						ListAdd( item);
 						if ( item.TB > lastId)
 							lastId = item.TB;
@@ -89,8 +89,8 @@ namespace A
 
 		public AZH I(string number, System.DateTime time, System.TimeSpan duration, BZH callType)
 		{
-			MAB item =
-				  new MAB( device, number, time, duration, callType);
+			CallEntry item =
+				  new CallEntry( device, number, time, duration, callType);
 			// Ids come from a counter that starts at 0 for each instance, so the first added
 			// record gets 1.
 			item.TB = ++lastId;

@@ -6,21 +6,21 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class FAB:A.DCB<A.XDB>, A.SYH
+	class CalendarEventEntry:A.DCB<A.XDB>, A.SYH
 	{
-		BAB owner;
-		A.HAB reminders;
-		A.JAB attendees;
+		CalendarStore owner;
+		A.EventReminderEntryList reminders;
+		A.EventAttendeeEntryList attendees;
 		TimeSpan duration;
 
-		public FAB(A.BAB owner)
+		public CalendarEventEntry(A.CalendarStore owner)
 		{
 			this.owner = owner;
-			reminders = new A.HAB();
-			attendees = new A.JAB();
+			reminders = new A.EventReminderEntryList();
+			attendees = new A.EventAttendeeEntryList();
 		}
 
-		public FAB(A.BAB owner, A.XDB record):this(owner)
+		public CalendarEventEntry(A.CalendarStore owner, A.XDB record):this(owner)
 		{
 			BT = record;
 			duration = TimeSpan.FromSeconds(record.Duration);
@@ -30,7 +30,7 @@ namespace A
 				for (int i = 0; i < A.BJB.I(reminderRecords); i++)
 				{
 					A.XDB.VDB reminder = reminderRecords[i];
-					reminders.Add(new A.GAB(reminder.Id, reminder.Minutes));
+					reminders.Add(new A.EventReminderEntry(reminder.Id, reminder.Minutes));
 				}
 			}
 			if (record.Attendees != null)
@@ -39,7 +39,7 @@ namespace A
 				for (int i = 0; i < A.CJB.I(attendeeRecords); i++)
 				{
 					A.XDB.WDB attendee = attendeeRecords[i];
-					attendees.Add(new A.IAB(attendee.Id, attendee.Name, attendee.Email));
+					attendees.Add(new A.EventAttendeeEntry(attendee.Id, attendee.Name, attendee.Email));
 				}
 			}
 			BT.StartTime = A.UGB.Z(BT.StartTime);
@@ -410,7 +410,7 @@ namespace A
 				{
 					foreach (A.VYH reminder in other.VD)
 					{
-						reminders.Add(new A.GAB(reminder.TB, reminder.XD));
+						reminders.Add(new A.EventReminderEntry(reminder.TB, reminder.XD));
 					}
 				}
 
@@ -418,7 +418,7 @@ namespace A
 				{
 					foreach (A.TYH attendee in other.WD)
 					{
-						attendees.Add(new A.IAB(attendee.TB, attendee.BE, attendee.CE));
+						attendees.Add(new A.EventAttendeeEntry(attendee.TB, attendee.BE, attendee.CE));
 					}
 				}
 			}

@@ -8,7 +8,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Task service
 	/// </summary>
-    class GDB : QCI, NBI, OEI, DBI
+    class ReminderStore : QCI, NBI, OEI, DBI
     {
         #region Fields
         /// <summary>
@@ -16,14 +16,14 @@ namespace DORLAVIO.BackupDevice
         /// </summary>
         internal XZ Backup;
         private ZGK _syncState;
-        private HDB _reminders;
+        private ReminderEntryList _reminders;
         #endregion
 
         #region Constructors
-        public GDB(XZ backup)
+        public ReminderStore(XZ backup)
         {
             Backup = backup;
-            _reminders = new HDB(this);
+            _reminders = new ReminderEntryList(this);
         } 
         #endregion
 

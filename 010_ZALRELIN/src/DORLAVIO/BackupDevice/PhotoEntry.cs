@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class BDB : HCB<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+	class PhotoEntry : HCB<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
 	{
 		#region Fields
 		/// <summary>
@@ -27,7 +27,7 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// Wraps an existing stored record, for example one loaded from a list file.
 		/// </summary>
-		public BDB(ZCB backup, KFB item)
+		public PhotoEntry(ZCB backup, KFB item)
 		{
 			_backup = backup;
 			BT = item;
@@ -37,7 +37,7 @@ namespace DORLAVIO.BackupDevice
         /// Creates a new record for a path. The base constructor runs first, so BT exists before
         /// the id, type and times are set on it.
         /// </summary>
-        public BDB(ZCB backup, long id, string xpath, MediaType type, DateTime addedTime, DateTime modifiedTime)
+        public PhotoEntry(ZCB backup, long id, string xpath, MediaType type, DateTime addedTime, DateTime modifiedTime)
             : base(xpath)
         {
             _backup = backup;

@@ -12,14 +12,14 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Media item collection
 	/// </summary>
-	class ADB : MCB<BDB, MDI>, SDI
+	class PhotoEntryList : MCB<PhotoEntry, MDI>, SDI
 	{
 		#region Fields
 		private ZCB _backup;
 		#endregion
 
 		#region Constructors
-		public ADB(ZCB backup)
+		public PhotoEntryList(ZCB backup)
 		{
 			_backup = backup;
 		} 
@@ -71,7 +71,7 @@ namespace DORLAVIO.BackupDevice
             string LB = RPK.AB(_backup.LB, ZOK.AB(xpath));
             // The backup's counter is pre-incremented, so each new item gets the next id and the
             // counter keeps the last id issued.
-            BDB m = new BDB(_backup, ++_backup.IGB.gs, LB, type, addedTime, modifiedTime);
+            PhotoEntry m = new PhotoEntry(_backup, ++_backup.IGB.gs, LB, type, addedTime, modifiedTime);
             // The new item takes the backup's storage setting so it matches the other items in
             // this backup.
             m.JB = _backup.JB;

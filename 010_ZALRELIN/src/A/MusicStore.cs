@@ -3,20 +3,20 @@ namespace A {
     /// Music store that keeps its whole music list in one compressed serialised file in the
     /// archive.
     /// </summary>
-    internal class NCB : RUB, FDI, NBI, OEI, DBI, EHK, CHK, VGK, BHK, SXH, RXH, VXH {
+    internal class MusicStore : RUB, FDI, NBI, OEI, DBI, EHK, CHK, VGK, BHK, SXH, RXH, VXH {
         private static string[] fileTypes;
         private const string MusicListFile = "Music.list";
         private XZ context;
         private OCB musicList;
-        private FDB catalog;
+        private PlaylistEntryList catalog;
         private CWB status = new CWB();
-        public NCB(XZ context) {
+        public MusicStore(XZ context) {
             this.context = context;
             musicList = new OCB(this);
-            catalog = new FDB(context);
+            catalog = new PlaylistEntryList(context);
         }
 
-        static NCB() {
+        static MusicStore() {
             string[] types = MHB.I(9);
             types[0] = KHB.I(1);
             types[1] = KHB.I(1240);
@@ -119,7 +119,7 @@ namespace A {
 
         public string[] GC {
             get {
-                return NCB.fileTypes;
+                return MusicStore.fileTypes;
             }
         }
 

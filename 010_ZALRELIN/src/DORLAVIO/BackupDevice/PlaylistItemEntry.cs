@@ -11,14 +11,14 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for playlist item
 	/// </summary>
-	class DDB : DCB<RFB>, OCI, VBI, FWH, GHK
+	class PlaylistItemEntry : DCB<RFB>, OCI, VBI, FWH, GHK
 	{
 		#region Fields
 
 		/// <summary>
 		/// The playlist that owns this entry.
 		/// </summary>
-		private CDB _playlist;
+		private PlaylistEntry _playlist;
 		private MXH _type;
 		/// <summary>
 		/// Static, so one counter is shared by all entries in every playlist. New entry ids are
@@ -35,7 +35,7 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// Wraps an entry record loaded from storage and keeps its stored id.
 		/// </summary>
-		public DDB(CDB playlist, RFB item)
+		public PlaylistItemEntry(PlaylistEntry playlist, RFB item)
 		{
 			_playlist = playlist;
 			BT = item;
@@ -47,14 +47,14 @@ namespace DORLAVIO.BackupDevice
 		/// Creates an entry that points to a media item id, and gives the entry a new id from the
 		/// shared counter.
 		/// </summary>
-		public DDB(CDB playlist, long id)
+		public PlaylistItemEntry(PlaylistEntry playlist, long id)
 		{
 			_playlist = playlist;
             BT.MediaId = id;
 			BT.Id = ++_id;
 		}
 
-		static DDB()
+		static PlaylistItemEntry()
 		{
 		}
 		

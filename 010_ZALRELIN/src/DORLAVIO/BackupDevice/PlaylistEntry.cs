@@ -10,19 +10,19 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object from playlist database
 	/// </summary>
-	class CDB : DCB<QFB>, LCI, HHK, AYH, GXH, FXH, HXH, VBI, FWH, GHK
+	class PlaylistEntry : DCB<QFB>, LCI, HHK, AYH, GXH, FXH, HXH, VBI, FWH, GHK
 	{
 		#region Fields
 
 		/// <summary>
 		/// The playlist list that owns this playlist.
 		/// </summary>
-		private FDB _backup;
+		private PlaylistEntryList _backup;
 		/// <summary>
 		/// The entries of this playlist. The list is created in every constructor, so it is never
 		/// null.
 		/// </summary>
-		private EDB _inPlaylist;
+		private PlaylistItemEntryList _inPlaylist;
 
 		/// <summary>
 		/// This format is fixed and returned by OB for every playlist.
@@ -37,20 +37,20 @@ namespace DORLAVIO.BackupDevice
 		/// Wraps a stored record. Entries in its Items are not loaded here; the loader adds them to
 		/// HBB itself.
 		/// </summary>
-		internal CDB(FDB backup, QFB item)
+		internal PlaylistEntry(PlaylistEntryList backup, QFB item)
 		{
 			_backup = backup;
-			_inPlaylist = new EDB(this);
+			_inPlaylist = new PlaylistItemEntryList(this);
 			BT = item;
 		}
 
 		/// <summary>
 		/// Creates a new playlist with only a title. The owner assigns its id afterwards.
 		/// </summary>
-		internal CDB(FDB backup, string name)
+		internal PlaylistEntry(PlaylistEntryList backup, string name)
 		{
 			_backup = backup;
-			_inPlaylist = new EDB(this);
+			_inPlaylist = new PlaylistItemEntryList(this);
 			BT.Title = name;
 		}
 
@@ -191,7 +191,7 @@ namespace DORLAVIO.BackupDevice
 			get { return _inPlaylist; }
 		}
 
-        public EDB HBB
+        public PlaylistItemEntryList HBB
 		{
 			get { return _inPlaylist; }
 		}

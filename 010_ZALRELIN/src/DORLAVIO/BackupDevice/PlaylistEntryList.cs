@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Playlist's collection from playlist database
 	/// </summary>
-	class FDB : PUB<CDB, LCI>, KCI
+	class PlaylistEntryList : PUB<PlaylistEntry, LCI>, KCI
 	{
 		#region Fields
 		
@@ -26,7 +26,7 @@ namespace DORLAVIO.BackupDevice
 		#endregion
 
 		#region Constructors
-		internal FDB(XZ backup)
+		internal PlaylistEntryList(XZ backup)
 		{
 			_backup = backup;
 		}
@@ -48,7 +48,7 @@ namespace DORLAVIO.BackupDevice
 			{
 				foreach (QFB playlist in playlistSerial.Playlists)
 				{
-					CDB myPlaylist = new CDB(this, playlist);
+					PlaylistEntry myPlaylist = new PlaylistEntry(this, playlist);
 					base.ListAdd(myPlaylist);
 					_lastId = Math.Max(_lastId, myPlaylist.TB);
 					// Each loaded playlist and entry is marked unchanged, so loading alone creates
@@ -57,7 +57,7 @@ namespace DORLAVIO.BackupDevice
 
 					foreach (RFB item in playlist.Items)
 					{
-						DDB playlistItem = new DDB(myPlaylist, item);
+						PlaylistItemEntry playlistItem = new PlaylistItemEntry(myPlaylist, item);
 						myPlaylist.HBB.ListAdd(playlistItem);
 						playlistItem.AU();
 					}
@@ -99,9 +99,9 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// Returns the first playlist with the id, or null.
 		/// </summary>
-		public CDB OD(int id)
+		public PlaylistEntry OD(int id)
 		{
-			foreach (CDB playlist in this)
+			foreach (PlaylistEntry playlist in this)
 			{
 				if (playlist.TB == id)
 				{
@@ -117,7 +117,7 @@ namespace DORLAVIO.BackupDevice
 		/// </summary>
 		public LCI I(string name)
 		{
-			CDB playlist = new CDB(this, name);
+			PlaylistEntry playlist = new PlaylistEntry(this, name);
 			playlist.TB = ++_lastId;
 			this.Add(playlist);
 			return playlist;

@@ -9,17 +9,17 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// The reminder list, saved to and loaded from the reminder list file.
 	/// </summary>
-	class HDB : PUB<IDB, SCI>, RCI
+	class ReminderEntryList : PUB<ReminderEntry, SCI>, RCI
 	{
 		#region Fields
         private const string RemindersFileName = "Reminders.list";
         
-		private GDB _tasks;
+		private ReminderStore _tasks;
 		// counter for newly generated reminder identifiers
 		private int _id;
 		#endregion
 
-		public HDB(GDB tasks)
+		public ReminderEntryList(ReminderStore tasks)
 		{
 			_tasks = tasks;
 		}
@@ -52,7 +52,7 @@ namespace DORLAVIO.BackupDevice
 			{
 				foreach (TFB info in reminderSerial.Reminders)
 				{
-					IDB item = new IDB(_tasks, info);
+					ReminderEntry item = new ReminderEntry(_tasks, info);
 					base.ListAdd(item);
 					if (item.TB > _id)
 					{
@@ -69,7 +69,7 @@ namespace DORLAVIO.BackupDevice
 		/// </summary>
 		public SCI I(string title, DateTime dueTime)
 		{
-			IDB item = new IDB(_tasks, title, dueTime);
+			ReminderEntry item = new ReminderEntry(_tasks, title, dueTime);
 			item.TB = ++_id;
 			this.Add(item);
 			return item;

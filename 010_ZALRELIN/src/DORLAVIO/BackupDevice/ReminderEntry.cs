@@ -10,10 +10,10 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// object for Reminder
 	/// </summary>
-	class IDB : DCB<TFB>, SCI, HHK, GXH, FXH, HXH, FWH, RBI, GHK
+	class ReminderEntry : DCB<TFB>, SCI, HHK, GXH, FXH, HXH, FWH, RBI, GHK
 	{
 		#region Fields
-		private GDB _tasks;
+		private ReminderStore _tasks;
 		#endregion
         
         #region Constructors
@@ -21,7 +21,7 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// Wraps a stored reminder record.
 		/// </summary>
-		public IDB(GDB tasks, TFB item) : base(item)
+		public ReminderEntry(ReminderStore tasks, TFB item) : base(item)
 		{
 			_tasks = tasks;
 		}
@@ -29,7 +29,7 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// A new reminder gets the same current time as both its added and modified time.
 		/// </summary>
-		public IDB(GDB tasks, string title, DateTime dueTime)
+		public ReminderEntry(ReminderStore tasks, string title, DateTime dueTime)
 		{
 			_tasks = tasks;
 			Title = title;

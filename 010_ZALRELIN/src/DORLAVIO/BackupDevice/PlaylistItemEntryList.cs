@@ -8,17 +8,17 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Playlist object collection
 	/// </summary>
-	class EDB : ZALRELIN.Device.DataItemList<DDB, OCI>, PCI
+	class PlaylistItemEntryList : ZALRELIN.Device.DataItemList<PlaylistItemEntry, OCI>, PCI
 	{
 		#region Fields
 		/// <summary>
 		/// The playlist that owns these entries. It is also passed as the owner of new entries.
 		/// </summary>
-		private CDB _backup;
+		private PlaylistEntry _backup;
 		#endregion
 
 		#region Constructors
-		public EDB(CDB backup)
+		public PlaylistItemEntryList(PlaylistEntry backup)
 		{
 			_backup = backup;
 		}
@@ -53,7 +53,7 @@ namespace DORLAVIO.BackupDevice
 		/// </summary>
 		OCI PCI.I(object id)
 		{
-			DDB playlistItem = new DDB(_backup, (long)id);
+			PlaylistItemEntry playlistItem = new PlaylistItemEntry(_backup, (long)id);
 			this.Add(playlistItem);
 			return playlistItem;
 		}
@@ -63,7 +63,7 @@ namespace DORLAVIO.BackupDevice
         /// </summary>
         public OCI QL(object id)
         {
-		    foreach (DDB item in this)
+		    foreach (PlaylistItemEntry item in this)
 		    {
                 if (item.TB.Equals(id))
                 {

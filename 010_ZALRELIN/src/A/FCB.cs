@@ -5,7 +5,7 @@ namespace A {
     /// </summary>
     internal abstract class FCB<T0> : DCB<T0> where T0 : REB, new() {
         private const string ThumbnailsFolder = "Thumbnails";
-        public abstract CCB ZQ {
+        public abstract ArchiveStorage ZQ {
             get;
         }
 

@@ -4,7 +4,7 @@ namespace A {
     /// runs AU.
     /// </summary>
     internal abstract class JCB<I> : GTB<I>, HHK where I : WEB, new() {
-        protected abstract CCB ZQ {
+        protected abstract ArchiveStorage ZQ {
             get;
         }
 

@@ -277,7 +277,7 @@ namespace A{
 			base.ND(recordId);
 		}
 
-		public override CCB ZQ
+		public override ArchiveStorage ZQ
 		{
 			get
 			{

@@ -297,7 +297,7 @@ namespace A
 			}
 		}
 
-		public override CCB ZQ
+		public override ArchiveStorage ZQ
 		{
 			get
 			{

@@ -50,7 +50,7 @@ namespace A
             }
         }
         
-        protected override CCB ZQ
+        protected override ArchiveStorage ZQ
         {
             get
             {

@@ -275,7 +275,7 @@ namespace A
 			PB=MediaType.RINGTONE;
 		}
 
-		public override CCB ZQ
+		public override ArchiveStorage ZQ
 		{
 			get
 			{

@@ -52,7 +52,7 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// Served from the owning backup rather than from this item.
 		/// </summary>
-		public override CCB ZQ
+		public override ArchiveStorage ZQ
 		{
 			get
 			{

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>存储空间</summary>
-    public class TGB : WEI
+    public class StorageSpace : WEI
     {
         
         private System.Int64 capacity;
@@ -19,7 +19,7 @@ namespace A
 
         private System.String name = System.String.Empty;
         
-        public TGB(PXH I, System.String Z)
+        public StorageSpace(PXH I, System.String Z)
         {
             storageType = I;
             name = Z;

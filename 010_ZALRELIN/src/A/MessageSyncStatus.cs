@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>短信状态管理器</summary>
-    internal class PGB : PEI, QEI, BHK, HHK, VGK
+    internal class MessageSyncStatus : PEI, QEI, BHK, HHK, VGK
     {
         
         private const System.String StatisticsFile = 
@@ -16,12 +16,12 @@ namespace A
 
         private System.Int32 syncVersion;
 
-        private QGB statistics;
+        private MessageStatistics statistics;
 
-        internal PGB(XZ I)
+        internal MessageSyncStatus(XZ I)
         {
             device = I;
-            statistics = new QGB();
+            statistics = new MessageStatistics();
         }
 
         /// <summary>

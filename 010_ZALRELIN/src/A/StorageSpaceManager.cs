@@ -4,26 +4,26 @@ namespace A
     
     
     /// <summary>存储空间管理接口</summary>
-    internal class SGB : QUB, VEI, VGK
+    internal class StorageSpaceManager : QUB, VEI, VGK
     {
         
         private XZ device;
         
-        private TGB internalStorage;
+        private StorageSpace internalStorage;
         
-        private TGB sdCard;
+        private StorageSpace sdCard;
 
-        private TGB backupStorage;
+        private StorageSpace backupStorage;
 
         private System.EventHandler storageChanged;
 
         /// <summary>构造</summary>
-        public SGB(XZ I)
+        public StorageSpaceManager(XZ I)
         {
             device = I;
-            internalStorage = new TGB(PXH.Internal, "Device");
-            sdCard = new TGB(PXH.SD, "SD Card");
-            backupStorage = new TGB(PXH.EMMC, "emmc");
+            internalStorage = new StorageSpace(PXH.Internal, "Device");
+            sdCard = new StorageSpace(PXH.SD, "SD Card");
+            backupStorage = new StorageSpace(PXH.EMMC, "emmc");
         }
 
         private void OnStorageChanged()

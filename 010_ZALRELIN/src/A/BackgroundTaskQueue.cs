@@ -11,7 +11,7 @@ namespace A
 /// Runs queued tasks one at a time on a single background thread, started on demand and woken by an
 /// event.
 /// </summary>
-public  class  TBB : System.IDisposable
+public  class  BackgroundTaskQueue : System.IDisposable
   {
     #region Classes
     /// <summary>
@@ -173,8 +173,8 @@ public  class  TBB : System.IDisposable
     private  bool stopping=false;
     #endregion
     #region Constructors
-    public  TBB() :this("") {}
-    public  TBB(string name) { threadName=name; queue=new SBB(); }
+    public  BackgroundTaskQueue() :this("") {}
+    public  BackgroundTaskQueue(string name) { threadName=name; queue=new SBB(); }
     #endregion
     #region IDisposable
     /// <summary>

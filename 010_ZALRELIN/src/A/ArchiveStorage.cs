@@ -3,13 +3,13 @@ namespace A {
     /// Archive-backed storage: serialised lists, file copies and folder listings all lock the
     /// queue's MB object, so queued copies and direct calls never touch the archive at once.
     /// </summary>
-    internal class CCB : RAI, DBI {
+    internal class ArchiveStorage : RAI, DBI {
         /// <summary>
         /// Copies into the archive use the 256 KiB buffer and copies out use the 128 KiB one.
         /// </summary>
         private const int LargeBufferSize = 262144, SmallBufferSize = 131072;
         private XZ context;
-        public CCB(XZ context) {
+        public ArchiveStorage(XZ context) {
             this.context = context;
         }
 

@@ -253,7 +253,7 @@ namespace A
 			}
 		}
 	}
-	public class UVB : RVB, IDisposable
+	public class ReminderDB : RVB, IDisposable
 	{
 		private static class SVB
 		{
@@ -407,9 +407,9 @@ namespace A
 				{
 					// The table is built lazily with no lock, so two threads could both build it;
 					// each builds identical content.
-					if (UVB.TVB.dayIndexes == null)
+					if (ReminderDB.TVB.dayIndexes == null)
 					{
-						UVB.TVB.dayIndexes = new Dictionary<string, int>(7)
+						ReminderDB.TVB.dayIndexes = new Dictionary<string, int>(7)
 						{
 							{
 								TWB.I(71444),
@@ -442,7 +442,7 @@ namespace A
 						};
 					}
 					int num;
-					if (UVB.TVB.dayIndexes.TryGetValue(text, out num))
+					if (ReminderDB.TVB.dayIndexes.TryGetValue(text, out num))
 					{
 						// The table's indexes count from Monday = 0, which differs from the
 						// numbering of DayOfWeek (Sunday = 0), so the switch maps each index
@@ -480,11 +480,11 @@ namespace A
 		protected string go;
 		protected Version gp;
 		protected ZKK gq;
-		~UVB()
+		~ReminderDB()
 		{
 			EB(false);
 		}
-		public UVB(string I, Version Z)
+		public ReminderDB(string I, Version Z)
 		{
 			this.gp = Z;
 			this.go = I;
@@ -528,20 +528,20 @@ namespace A
 				string i;
 				if (this.gp < new Version(7, 1, 2))
 				{
-					i = UVB.SVB.I;
+					i = ReminderDB.SVB.I;
 				}
 				else if (this.gp < new Version(9, 0))
 				{
-					i = UVB.SVB.Z;
+					i = ReminderDB.SVB.Z;
 				}
 				else
 				{
-					i = UVB.SVB.AB;
+					i = ReminderDB.SVB.AB;
 				}
-				List<UVB.TVB> list2 = this.gq.I<UVB.TVB>(i);
+				List<ReminderDB.TVB> list2 = this.gq.I<ReminderDB.TVB>(i);
 				if (list2 != null && list2.Count > 0)
 				{
-					foreach (UVB.TVB current in list2)
+					foreach (ReminderDB.TVB current in list2)
 					{
 						OVB oVB = new OVB();
 						current.I(oVB);
@@ -569,8 +569,8 @@ namespace A
 		}
 		public int CB()
 		{
-			int minusMinPos = this.gq.I(UVB.SVB.BB);
-			int priority = this.gq.I(UVB.SVB.CB);
+			int minusMinPos = this.gq.I(ReminderDB.SVB.BB);
+			int priority = this.gq.I(ReminderDB.SVB.CB);
 			return 0;
 		}
 		public void DB()

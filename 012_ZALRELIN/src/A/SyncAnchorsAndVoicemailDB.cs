@@ -461,7 +461,7 @@ namespace A
 			}
 		}
 	}
-	public class KWB : GWB, IDisposable
+	public class VoicemailDB : GWB, IDisposable
 	{
 		private static class HWB
 		{
@@ -544,11 +544,11 @@ namespace A
 		protected Version ik;
 		protected ZKK il;
 		private long lastRowId;
-		~KWB()
+		~VoicemailDB()
 		{
 			EB(false);
 		}
-		public KWB(Version I, string Z)
+		public VoicemailDB(Version I, string Z)
 		{
 			this.ik = I;
 			this.ij = Z;
@@ -579,10 +579,10 @@ namespace A
 			List<EWB> list = new List<EWB>();
 			if (this.I)
 			{
-				List<KWB.IWB> list2 = this.il.I<KWB.IWB>(KWB.HWB.I);
+				List<VoicemailDB.IWB> list2 = this.il.I<VoicemailDB.IWB>(VoicemailDB.HWB.I);
 				if (list2 != null && list2.Count > 0)
 				{
-					foreach (KWB.IWB current in list2)
+					foreach (VoicemailDB.IWB current in list2)
 					{
 						EWB eWB = new EWB();
 						current.I(eWB);
@@ -604,7 +604,7 @@ namespace A
 			{
 			case IWH.Added:
 			{
-				KWB.JWB parameter = new KWB.JWB(I, AZB.I(((FWH)I).BT));
+				VoicemailDB.JWB parameter = new VoicemailDB.JWB(I, AZB.I(((FWH)I).BT));
 				parameter.ROWID = this.EB() + 1L;
 				result = this.EB(TWB.I(71605), (FWH)I, parameter);
 				if (result > 0)
@@ -617,8 +617,8 @@ namespace A
 				return this.EB(I);
 			case IWH.Modified:
 			{
-				KWB.JWB parameter = new KWB.JWB(I, AZB.I(((FWH)I).JGB));
-				KWB.JWB parameter2 = new KWB.JWB(I, AZB.I(((FWH)I).BT));
+				VoicemailDB.JWB parameter = new VoicemailDB.JWB(I, AZB.I(((FWH)I).JGB));
+				VoicemailDB.JWB parameter2 = new VoicemailDB.JWB(I, AZB.I(((FWH)I).BT));
 				result = this.EB(TWB.I(71605), (FWH)I, parameter, parameter2);
 				break;
 			}
@@ -627,7 +627,7 @@ namespace A
 		}
 		public int CB()
 		{
-			return this.il.I(KWB.HWB.Z);
+			return this.il.I(VoicemailDB.HWB.Z);
 		}
 		public void DB()
 		{

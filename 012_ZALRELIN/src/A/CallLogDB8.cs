@@ -17,12 +17,12 @@ namespace A
     /// Call database for phones of major version 8 and up, using the ZCALL layout; version 9 and up
     /// adds the ZCALL_CATEGORY column.
     /// </summary>
-    public class ATB : VSB, TSB, IDisposable
+    public class CallLogDB8 : CallLogDB, TSB, IDisposable
     {
         private int _lastRowId;
         private static readonly string[] SchemaCommandsV9;
         private static readonly string[] SchemaCommandsV8;
-        public ATB(string fileName, Version version, bool createDBFile) : base(fileName, version)
+        public CallLogDB8(string fileName, Version version, bool createDBFile) : base(fileName, version)
         {
             if (createDBFile)
             {
@@ -30,7 +30,7 @@ namespace A
             }
         }
 
-        static ATB()
+        static CallLogDB8()
         {
             string[] strArray2 = new string[] {
             "PRAGMA foreign_keys=OFF",
@@ -162,12 +162,12 @@ namespace A
                     sql = sql + " WHERE ZCALL_CATEGORY = 1";
                 }
                 sql += " ORDER BY ZDATE";
-                IList<VSB.CallLogDBItem> list2 = this._database.I<VSB.CallLogDBItem>(sql);
+                IList<CallLogDB.CallLogDBItem> list2 = this._database.I<CallLogDB.CallLogDBItem>(sql);
                 if (list2 != null)
                 {
                     if (list2.Count > 0)
                     {
-                        foreach (VSB.CallLogDBItem entry in list2)
+                        foreach (CallLogDB.CallLogDBItem entry in list2)
                         {
                             BZH callType;
                             // ZORIGINATED 1 means outgoing; duration 0 splits connected from not

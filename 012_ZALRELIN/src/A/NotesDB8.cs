@@ -8,13 +8,13 @@ namespace A {
 	/// <summary>
 	/// Memo store backed by the SQLite file at fl.
 	/// </summary>
-	public class EVB: HVB, FVB, IDisposable {
+	public class NotesDB8: HVB, FVB, IDisposable {
 		private static readonly string[] createStatements;
 
 		/// <summary>
 		/// With initialize false, the file is neither checked nor created.
 		/// </summary>
-		public EVB(string path, Version version, bool initialize): base(path, version) {
+		public NotesDB8(string path, Version version, bool initialize): base(path, version) {
 			if (initialize) {
 				EnsureDatabase();
 			}
@@ -57,7 +57,7 @@ namespace A {
 					}
 
 					SQLiteConnection.CreateFile(fl);
-					int num2 = fn.I(EVB.createStatements, BXB.I(0));
+					int num2 = fn.I(NotesDB8.createStatements, BXB.I(0));
 				} catch (Exception ex2) {
 					VPK.I(ex2);
 				}
@@ -85,10 +85,10 @@ namespace A {
 		public IList<ZUB> Z(DCI parent) {
 			List<ZUB> list = new List<ZUB>();
 			if (IB) {
-				List<EVB.MemoRow> list2 = fn.I<EVB.MemoRow>(EVB.Queries.SelectMemos);
+				List<NotesDB8.MemoRow> list2 = fn.I<NotesDB8.MemoRow>(NotesDB8.Queries.SelectMemos);
 				if (list2 != null && list2.Count > 0) {
-					EVB.MemoRow current;
-					using (List<EVB.MemoRow>.Enumerator enumerator = list2.GetEnumerator()) {
+					NotesDB8.MemoRow current;
+					using (List<NotesDB8.MemoRow>.Enumerator enumerator = list2.GetEnumerator()) {
 						while (enumerator.MoveNext()) {
 							current = enumerator.Current;
 							ZUB memo = new ZUB();
@@ -115,8 +115,8 @@ namespace A {
 			SQLiteParameter[] array = BXB.I(1);
 			array[0] = new SQLiteParameter(TWB.I(204), ((RBI)record).TB);
 			SQLiteParameter[] para = array;
-			num += fn.I(EVB.Queries.DeleteMemo, para);
-			return num + fn.I(EVB.Queries.DeleteMemoBody, para);
+			num += fn.I(NotesDB8.Queries.DeleteMemo, para);
+			return num + fn.I(NotesDB8.Queries.DeleteMemoBody, para);
 		}
 
 		public int jk() {
@@ -152,14 +152,14 @@ namespace A {
 		/// </summary>
 		public int GB() {
 			int num = 0;
-			num += fn.I(EVB.Queries.ClearQuery1);
-			num += fn.I(EVB.Queries.ClearQuery2);
-			num += fn.I(EVB.Queries.ClearQuery3);
+			num += fn.I(NotesDB8.Queries.ClearQuery1);
+			num += fn.I(NotesDB8.Queries.ClearQuery2);
+			num += fn.I(NotesDB8.Queries.ClearQuery3);
 			SQLiteParameter[] array = BXB.I(1);
 			array[0] = new SQLiteParameter(TWB.I(22924), System.Data.DbType.AnsiString);
 			SQLiteParameter[] para = array;
-			int num2 = fn.I(EVB.Queries.ClearQuery4, para);
-			int num3 = fn.I(EVB.Queries.ClearQuery5, para);
+			int num2 = fn.I(NotesDB8.Queries.ClearQuery4, para);
+			int num3 = fn.I(NotesDB8.Queries.ClearQuery5, para);
 			return num;
 		}
 
@@ -169,7 +169,7 @@ namespace A {
 		/// <summary>
 		/// Fills the 18 statements that create the schema, in order, for EnsureDatabase.
 		/// </summary>
-		static EVB() {
+		static NotesDB8() {
 			string[] array = DXB.I(18);
 			array[0] = TWB.I(22933);
 			array[1] = TWB.I(23309);
@@ -189,7 +189,7 @@ namespace A {
 			array[15] = TWB.I(26850);
 			array[16] = TWB.I(26961);
 			array[17] = TWB.I(27143);
-			EVB.createStatements = array;
+			NotesDB8.createStatements = array;
 		}
 
 		/// <summary>

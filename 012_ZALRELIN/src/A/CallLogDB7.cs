@@ -15,13 +15,13 @@ namespace A
     /// <summary>
     /// Call database for phones below major version 8, using the older call table.
     /// </summary>
-    public class XSB : VSB, TSB, IDisposable
+    public class CallLogDB7 : CallLogDB, TSB, IDisposable
     {
         private int _lastRowId;
         private static readonly string[] OldSchemaCommands;
         private static readonly string[] SchemaCommands;
 
-        public XSB(string fileName, Version version, bool createDBFile) : base(fileName, version)
+        public CallLogDB7(string fileName, Version version, bool createDBFile) : base(fileName, version)
         {
             if (createDBFile)
             {
@@ -29,7 +29,7 @@ namespace A
             }
         }
 
-        static XSB()
+        static CallLogDB7()
         {
             // SchemaCommands adds the phone_numbers tables on top of OldSchemaCommands; the rest
             // of the two lists is identical, so change both together.
@@ -105,13 +105,13 @@ namespace A
             if (base.I)
             {
                 string sql = "SELECT * FROM call ORDER BY date";
-                IList<VSB.CallLogDBItem> list2 = this._database.I<VSB.CallLogDBItem>(sql);
+                IList<CallLogDB.CallLogDBItem> list2 = this._database.I<CallLogDB.CallLogDBItem>(sql);
                 if (list2 != null)
                 {
                     if (list2.Count > 0)
                     {
 
-                        foreach (VSB.CallLogDBItem entry in list2)
+                        foreach (CallLogDB.CallLogDBItem entry in list2)
                         {
                             BZH callType;
                             // Bit 0 of flags marks an outgoing call; a zero duration marks an

@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// 备忘录数据库
     /// </summary>
-    public class NVB : HVB, FVB, IDisposable
+    public class NotesDB9 : HVB, FVB, IDisposable
     {
         public enum JVB
         {
@@ -125,7 +125,7 @@ namespace A
 
             public string syncid;
 
-            public NVB.JVB foldertype;
+            public NotesDB9.JVB foldertype;
 
             public FolderRow()
             {
@@ -144,10 +144,10 @@ namespace A
                 folder.I = this.syncid;
                 switch (this.foldertype)
                 {
-                    case NVB.JVB.I:
+                    case NotesDB9.JVB.I:
                         folder.fa = EYH.nb;
                         return;
-                    case NVB.JVB.Z:
+                    case NotesDB9.JVB.Z:
                         folder.fa = EYH.ec;
                         return;
                 }
@@ -494,7 +494,7 @@ namespace A
         /// When ensureDatabase is true, the file is created or rebuilt before the entity ids are
         /// read, so the lookups run against a database that has the tables.
         /// </summary>
-        public NVB(string path, Version version, bool ensureDatabase) : base(path, version)
+        public NotesDB9(string path, Version version, bool ensureDatabase) : base(path, version)
         {
             if (ensureDatabase)
             {
@@ -503,7 +503,7 @@ namespace A
             this.LoadEntityIds();
         }
 
-        static NVB()
+        static NotesDB9()
         {
             string[] resets = new string[8];
             resets[0] = TWB.I(31689);
@@ -514,7 +514,7 @@ namespace A
             resets[5] = TWB.I(31952);
             resets[6] = TWB.I(32027);
             resets[7] = TWB.I(32092);
-            NVB.resetCommands = resets;
+            NotesDB9.resetCommands = resets;
             string[] creates = new string[56];
             creates[0] = TWB.I(32131);
             creates[1] = TWB.I(32315);
@@ -572,7 +572,7 @@ namespace A
             creates[53] = TWB.I(46454);
             creates[54] = TWB.I(46656);
             creates[55] = TWB.I(46848);
-            NVB.createCommands = creates;
+            NotesDB9.createCommands = creates;
         }
 
         private void EnsureDatabase()
@@ -615,7 +615,7 @@ namespace A
                     SQLiteConnection.CreateFile(this.fl);
                     // The create script runs only after the new file exists. Failures are logged
                     // and not rethrown, so the constructor still goes on to load the entity ids.
-                    this.fn.I(NVB.createCommands, BXB.I(0));
+                    this.fn.I(NotesDB9.createCommands, BXB.I(0));
                 }
                 catch (Exception ex)
                 {
@@ -630,17 +630,17 @@ namespace A
             // yet. Later calls, such as those made before writes, are cheap no-ops.
             if (this.accountEntityId == 0)
             {
-                this.accountEntityId = this.fn.Z(NVB.Sql.AccountEntity, NXB.I);
-                this.folderEntityId = this.fn.Z(NVB.Sql.FolderEntity, NXB.I);
-                this.noteEntityId = this.fn.Z(NVB.Sql.NoteEntity, NXB.I);
-                this.folderNoteEntityId = this.fn.Z(NVB.Sql.FolderNoteEntity, NXB.I);
-                this.reservedEntityId1 = this.fn.Z(NVB.Sql.ReservedEntity1, NXB.I);
-                this.reservedEntityId2 = this.fn.Z(NVB.Sql.ReservedEntity2, NXB.I);
-                this.reservedEntityId3 = this.fn.Z(NVB.Sql.ReservedEntity3, NXB.I);
-                this.attachmentEntityId = this.fn.Z(NVB.Sql.AttachmentEntity, NXB.I);
-                this.attachmentLinkEntityId = this.fn.Z(NVB.Sql.AttachmentLinkEntity, NXB.I);
-                this.noteBodyEntityId = this.fn.Z(NVB.Sql.NoteBodyEntity, NXB.I);
-                this.maxEntityId = this.fn.Z(NVB.Sql.MaxEntity, BXB.I(0));
+                this.accountEntityId = this.fn.Z(NotesDB9.Sql.AccountEntity, NXB.I);
+                this.folderEntityId = this.fn.Z(NotesDB9.Sql.FolderEntity, NXB.I);
+                this.noteEntityId = this.fn.Z(NotesDB9.Sql.NoteEntity, NXB.I);
+                this.folderNoteEntityId = this.fn.Z(NotesDB9.Sql.FolderNoteEntity, NXB.I);
+                this.reservedEntityId1 = this.fn.Z(NotesDB9.Sql.ReservedEntity1, NXB.I);
+                this.reservedEntityId2 = this.fn.Z(NotesDB9.Sql.ReservedEntity2, NXB.I);
+                this.reservedEntityId3 = this.fn.Z(NotesDB9.Sql.ReservedEntity3, NXB.I);
+                this.attachmentEntityId = this.fn.Z(NotesDB9.Sql.AttachmentEntity, NXB.I);
+                this.attachmentLinkEntityId = this.fn.Z(NotesDB9.Sql.AttachmentLinkEntity, NXB.I);
+                this.noteBodyEntityId = this.fn.Z(NotesDB9.Sql.NoteBodyEntity, NXB.I);
+                this.maxEntityId = this.fn.Z(NotesDB9.Sql.MaxEntity, BXB.I(0));
             }
         }
 
@@ -659,11 +659,11 @@ namespace A
             List<SUB> list = new List<SUB>();
             if (base.IB)
             {
-                IList<NVB.AttachmentRow> rows = this.fn.I<NVB.AttachmentRow>(NVB.Sql.AttachmentsSelect, new SQLiteParameter[]
+                IList<NotesDB9.AttachmentRow> rows = this.fn.I<NotesDB9.AttachmentRow>(NotesDB9.Sql.AttachmentsSelect, new SQLiteParameter[]
                 {
                     new SQLiteParameter(TWB.I(30566), ((RBI)note).TB)
                 });
-                foreach (NVB.AttachmentRow row in rows)
+                foreach (NotesDB9.AttachmentRow row in rows)
                 {
                     SUB attachment = new SUB();
                     row.CopyTo(attachment);
@@ -676,14 +676,14 @@ namespace A
         public IList<ZUB> Z(DCI folder)
         {
             List<ZUB> list = new List<ZUB>();
-            string select = NVB.Sql.NotesSelect;
+            string select = NotesDB9.Sql.NotesSelect;
             string extraFilter = string.Empty;
             // Databases from version 9.3 on have the encryption column, and the same flag tells
             // CopyTo to read it.
             bool hasEncryption = UYB.I(this.fm, new Version(9, 3));
             if (hasEncryption)
             {
-                select = SXB.I(select, NVB.Sql.EncryptionColumn);
+                select = SXB.I(select, NotesDB9.Sql.EncryptionColumn);
             }
             string command;
             // From major version 11 the note-folder relation is queried directly. Older schemas
@@ -694,35 +694,35 @@ namespace A
                 command = VYB.I(new string[]
                 {
                     select,
-                    NVB.Sql.NotesFrom,
-                    NVB.Sql.NotesJoin,
-                    NVB.Sql.FolderFilter,
+                    NotesDB9.Sql.NotesFrom,
+                    NotesDB9.Sql.NotesJoin,
+                    NotesDB9.Sql.FolderFilter,
                     extraFilter,
-                    NVB.Sql.NotesOrder
+                    NotesDB9.Sql.NotesOrder
                 });
             }
             else
             {
-                string folderJoin = string.Format(NVB.Sql.LegacyFolderJoinFormat, this.folderEntityId);
-                string folderFilter = string.Format(NVB.Sql.LegacyFolderFilterFormat, this.noteEntityId, this.folderEntityId);
+                string folderJoin = string.Format(NotesDB9.Sql.LegacyFolderJoinFormat, this.folderEntityId);
+                string folderFilter = string.Format(NotesDB9.Sql.LegacyFolderFilterFormat, this.noteEntityId, this.folderEntityId);
                 command = VYB.I(new string[]
                 {
                     select,
-                    NVB.Sql.NotesFrom,
+                    NotesDB9.Sql.NotesFrom,
                     folderJoin,
-                    NVB.Sql.NotesJoin,
+                    NotesDB9.Sql.NotesJoin,
                     folderFilter,
                     extraFilter,
-                    NVB.Sql.NotesOrder
+                    NotesDB9.Sql.NotesOrder
                 });
             }
-            List<NVB.NoteRow> rows = this.fn.I<NVB.NoteRow>(command, new SQLiteParameter[]
+            List<NotesDB9.NoteRow> rows = this.fn.I<NotesDB9.NoteRow>(command, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(30581), ((RBI)folder).TB)
             });
             if (rows != null && rows.Count > 0)
             {
-                foreach (NVB.NoteRow row in rows)
+                foreach (NotesDB9.NoteRow row in rows)
                 {
                     ZUB note = new ZUB();
                     row.CopyTo(note, hasEncryption);
@@ -735,22 +735,22 @@ namespace A
         public IList<UUB> I()
         {
             List<UUB> list = new List<UUB>();
-            List<NVB.FolderRow> rows = this.fn.I<NVB.FolderRow>(NVB.Sql.FoldersSelect, new SQLiteParameter[]
+            List<NotesDB9.FolderRow> rows = this.fn.I<NotesDB9.FolderRow>(NotesDB9.Sql.FoldersSelect, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(30600), this.accountEntityId)
             });
             // Only subfolders of the top-level rows go into the result; the top-level folders
             // themselves are used only to give defaults. An unnamed child takes its parent's
             // title, and every child always takes its parent's folder type.
-            foreach (NVB.FolderRow row in rows)
+            foreach (NotesDB9.FolderRow row in rows)
             {
                 UUB parent = new UUB();
                 row.CopyTo(parent);
-                List<NVB.FolderRow> childRows = this.fn.I<NVB.FolderRow>(NVB.Sql.SubfoldersSelect, new SQLiteParameter[]
+                List<NotesDB9.FolderRow> childRows = this.fn.I<NotesDB9.FolderRow>(NotesDB9.Sql.SubfoldersSelect, new SQLiteParameter[]
                 {
                     new SQLiteParameter(TWB.I(30625), row.id)
                 });
-                foreach (NVB.FolderRow childRow in childRows)
+                foreach (NotesDB9.FolderRow childRow in childRows)
                 {
                     UUB child = new UUB();
                     childRow.CopyTo(child);
@@ -871,12 +871,12 @@ namespace A
         private int AddFolder(DCI folder)
         {
             this.LoadEntityIds();
-            string storeId = this.fn.I(NVB.Sql.StoreId);
+            string storeId = this.fn.I(NotesDB9.Sql.StoreId);
             // New keys continue from the current maximums. The counters are passed by reference
             // through every note and attachment, so each insert takes the next unused value.
-            int linkKey = this.fn.Z(NVB.Sql.MaxLinkKey, BXB.I(0));
-            int objectKey = this.fn.Z(NVB.Sql.MaxObjectKey, BXB.I(0));
-            int bodyKey = this.fn.Z(NVB.Sql.MaxBodyKey, BXB.I(0));
+            int linkKey = this.fn.Z(NotesDB9.Sql.MaxLinkKey, BXB.I(0));
+            int objectKey = this.fn.Z(NotesDB9.Sql.MaxObjectKey, BXB.I(0));
+            int bodyKey = this.fn.Z(NotesDB9.Sql.MaxBodyKey, BXB.I(0));
             double now = YNK.HB(DateTime.Now);
             string syncId = Guid.NewGuid().ToString();
             int folderKey = this.ExistingFolderKey(folder);
@@ -887,14 +887,14 @@ namespace A
                 linkKey++;
                 objectKey++;
                 folderKey = objectKey;
-                this.fn.I(NVB.Sql.InsertFolderKey, new SQLiteParameter[]
+                this.fn.I(NotesDB9.Sql.InsertFolderKey, new SQLiteParameter[]
                 {
                     new SQLiteParameter(TWB.I(31046), linkKey),
                     new SQLiteParameter(TWB.I(30581), folderKey),
                     new SQLiteParameter(TWB.I(31069), this.folderEntityId),
                     new SQLiteParameter(TWB.I(31092), now)
                 });
-                this.fn.I(NVB.Sql.InsertFolder, new SQLiteParameter[]
+                this.fn.I(NotesDB9.Sql.InsertFolder, new SQLiteParameter[]
                 {
                     new SQLiteParameter(TWB.I(30581), folderKey),
                     new SQLiteParameter(TWB.I(31069), this.folderEntityId),
@@ -927,7 +927,7 @@ namespace A
             DateTime baseDate = new DateTime(1899, 12, 30);
             int noteKey = objectKey;
             byte[] content = Encoding.UTF8.GetBytes(note.DW);
-            this.fn.I(NVB.Sql.InsertNote, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.InsertNote, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(30566), noteKey),
                 new SQLiteParameter(TWB.I(31195), this.noteEntityId),
@@ -940,7 +940,7 @@ namespace A
                 new SQLiteParameter(TWB.I(31359), nextSyncId),
                 new SQLiteParameter(TWB.I(31378), note.CW)
             });
-            this.fn.I(NVB.Sql.InsertFolderNote, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.InsertFolderNote, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31397), linkKey),
                 new SQLiteParameter(TWB.I(31422), this.folderNoteEntityId),
@@ -963,7 +963,7 @@ namespace A
             // The body blob is built only after the attachments are inserted, because it refers to
             // their object keys.
             byte[] bytes = new BVB().I(folderKey, content, attachments.ToArray());
-            this.fn.I(NVB.Sql.InsertNoteBody, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.InsertNoteBody, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31239), bodyKey),
                 new SQLiteParameter(TWB.I(31439), this.noteBodyEntityId),
@@ -972,7 +972,7 @@ namespace A
             });
             if (this.fm.Major < 11)
             {
-                string command = string.Format(NVB.Sql.LegacyLinkNoteFormat, this.folderEntityId, this.noteEntityId);
+                string command = string.Format(NotesDB9.Sql.LegacyLinkNoteFormat, this.folderEntityId, this.noteEntityId);
                 this.fn.I(command, new SQLiteParameter[]
                 {
                     new SQLiteParameter(TWB.I(30581), folderKey),
@@ -981,7 +981,7 @@ namespace A
             }
             else
             {
-                this.fn.I(NVB.Sql.LinkNote, new SQLiteParameter[]
+                this.fn.I(NotesDB9.Sql.LinkNote, new SQLiteParameter[]
                 {
                     new SQLiteParameter(TWB.I(30581), folderKey),
                     new SQLiteParameter(TWB.I(30566), noteKey)
@@ -989,15 +989,15 @@ namespace A
             }
             // The stored key counters are written back after each note, so a later AddFolder call
             // that reads the maximums starts past every key used here.
-            this.fn.I(NVB.Sql.UpdateLinkKey, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.UpdateLinkKey, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31485), linkKey)
             });
-            this.fn.I(NVB.Sql.UpdateBodyKey, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.UpdateBodyKey, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31239), bodyKey)
             });
-            this.fn.I(NVB.Sql.UpdateObjectKey, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.UpdateObjectKey, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31504), objectKey)
             });
@@ -1005,7 +1005,7 @@ namespace A
 
         private void AddAttachment(int linkKey, int noteKey, int folderKey, double now, SUB attachment)
         {
-            this.fn.I(NVB.Sql.InsertAttachment, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.InsertAttachment, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31521), linkKey),
                 new SQLiteParameter(TWB.I(31566), this.attachmentLinkEntityId),
@@ -1013,7 +1013,7 @@ namespace A
                 new SQLiteParameter(TWB.I(31620), this.attachmentEntityId),
                 new SQLiteParameter(TWB.I(31092), now)
             });
-            this.fn.I(NVB.Sql.InsertAttachmentMedia, new SQLiteParameter[]
+            this.fn.I(NotesDB9.Sql.InsertAttachmentMedia, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31585), ((WUB)attachment).I),
                 new SQLiteParameter(TWB.I(31620), this.attachmentEntityId),
@@ -1046,7 +1046,7 @@ namespace A
 
         public int GB()
         {
-            return this.fn.I(NVB.resetCommands, BXB.I(0));
+            return this.fn.I(NotesDB9.resetCommands, BXB.I(0));
         }
 
         public void HB()

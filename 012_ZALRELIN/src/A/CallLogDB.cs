@@ -13,13 +13,13 @@ namespace A
     /// Base for the call history database of one layout; owns the SQLite connection opened in the
     /// constructor and released by Dispose or the finalizer.
     /// </summary>
-    public abstract class VSB
+    public abstract class CallLogDB
     {
         protected string _dbFileFullName;
         protected Version _dbVersion;
         protected ZKK _database;
 
-        public VSB(string fileName, Version version)
+        public CallLogDB(string fileName, Version version)
         {
             this._dbFileFullName = fileName;
             this._dbVersion = version;
@@ -28,7 +28,7 @@ namespace A
             this._database = new ZKK(this._dbFileFullName, SQLiteDateFormats.UnixEpoch, DateTimeKind.Utc, SQLiteJournalModeEnum.Wal, SQLiteConnectionFlags.LogCallbackException | SQLiteConnectionFlags.NoBindFunctions);
         }
 
-        ~VSB()
+        ~CallLogDB()
         {
             this.EB(false);
         }
@@ -64,9 +64,9 @@ namespace A
         {
             if (version.Major >= 8)
             {
-                return new ATB(fileName, version, createDBFile);
+                return new CallLogDB8(fileName, version, createDBFile);
             }
-            return new XSB(fileName, version, createDBFile);
+            return new CallLogDB7(fileName, version, createDBFile);
         }
 
         public bool I

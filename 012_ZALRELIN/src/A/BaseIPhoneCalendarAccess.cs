@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// Base iphone 日程访问
     /// </summary>
-    public class NSB
+    public class BaseIPhoneCalendarAccess
     {
         public const string av = "Calendar.sqlitedb";
         public const string aw = "Extras.db";
@@ -376,7 +376,7 @@ namespace A
     /// <summary>
     /// 基础的日历
     /// </summary>
-    public class PSB : QSB, IDisposable
+    public class CalendarDB : QSB, IDisposable
     {        
         private const string EventQuery = "select a.RowId as ID,a.summary,a.description,a.start_tz,a.start_date,a.end_date,a.all_day,a.calendar_id,a.url,a.birthday_id,a.hidden,a.availability, a.has_recurrences,a.has_attendees,a.priority,a.due_date,a.due_all_day,a.completion_date,a.birthday_id, a.orig_item_id,a.orig_date, b.Title as Location,c.Frequency,c.Interval,c.End_date as Recurrence_End_Date,d.title as calendarName,c.count as Recurrence_Cout,c.week_start as weekStart,c.specifier as specifier  from CalendarItem a left join location b on a.ROWID=b.item_owner_id left join Recurrence c on a.ROWID=c.owner_id left join Calendar d on a.calendar_id=d.ROWID";
 
@@ -408,7 +408,7 @@ namespace A
 
         private System.Collections.Generic.Dictionary<string, string> settings;
 
-        public PSB(System.Version osVersion, string dbPath)
+        public CalendarDB(System.Version osVersion, string dbPath)
             : base()
         {
             string[] statements = new string[11];
@@ -451,7 +451,7 @@ namespace A
                 // throws on Add and is skipped, so the first value is kept.
                 if (settings == null || settings.Count == 0)
                 {
-                    System.Data.DataTable dt = this.Database.I(NSB.av);
+                    System.Data.DataTable dt = this.Database.I(BaseIPhoneCalendarAccess.av);
                     if (dt != null)
                     {
                         settings = new System.Collections.Generic.Dictionary<string, string>(dt.Rows.Count);
@@ -492,7 +492,7 @@ namespace A
 
         public System.Collections.Generic.IList<ISB> AB()
         {
-            return this.Database.I<ISB>(NSB.aw);
+            return this.Database.I<ISB>(BaseIPhoneCalendarAccess.aw);
         }
 
         public System.Collections.Generic.IList<HSB> BB()
@@ -527,7 +527,7 @@ namespace A
                     m_calendarEvent.CB = r.description;
                     m_calendarEvent.BB = r.Location;
                     // 获取到各个数据
-                    m_calendarEvent.ad = NSB.I(r.Frequency, r.Interval, r.specifier);
+                    m_calendarEvent.ad = BaseIPhoneCalendarAccess.I(r.Frequency, r.Interval, r.specifier);
                     m_calendarEvent.ae = r.Interval;
                     if (!string.IsNullOrEmpty(r.start_tz) && !r.start_tz.ToLower().Contains("gmt"))
                     {
@@ -549,7 +549,7 @@ namespace A
                     m_calendarEvent.Z = r.summary;
                     m_calendarEvent.aj = CalendarEventVisibility.Default;
                     // 获取到url
-                   m_calendarEvent.CB = NSB.I(r.url, Encoding.UTF8);
+                   m_calendarEvent.CB = BaseIPhoneCalendarAccess.I(r.url, Encoding.UTF8);
                     m_calendarEvent.ao = (r.birthday_id <= 0 ? 0 : 1) != 0;
                     m_calendarEvent.ap = r.orig_item_id;
                     m_calendarEvent.ar = r.Recurrence_Cout;
@@ -839,7 +839,7 @@ namespace A
         {
             try
             {
-                int num = NSB.I(calanderItem.GT);
+                int num = BaseIPhoneCalendarAccess.I(calanderItem.GT);
                 // Zero means no recurrence. In that case no row is inserted and the result is
                 // still true.
                 if (num > 0)
@@ -967,7 +967,7 @@ namespace A
         {
             try
             {
-                int entityType = NSB.I(calanderItem.GT);
+                int entityType = BaseIPhoneCalendarAccess.I(calanderItem.GT);
                 // Zero means the item does not repeat, so no occurrence rows are written and the
                 // call counts as success.
                 if (entityType == 0)

@@ -22,9 +22,9 @@ namespace A
 	}
 	internal sealed class AZB
 	{
-		internal static EWB I(object I)
+		internal static IOSVoicemailRecord I(object I)
 		{
-			return (EWB)I;
+			return (IOSVoicemailRecord)I;
 		}
 	}
 	internal sealed class BXB

@@ -9,19 +9,19 @@ using ZALRELIN.Device;
 namespace A
 {
 	/// <summary>
-	/// Reminder record that adds two string fields to PVB; TVB.I fills them from the row's uid and
+	/// Reminder record that adds two string fields to BaseReminderRecord; TVB.I fills them from the row's uid and
 	/// uuid columns.
 	/// </summary>
-	public class OVB : PVB
+	public class BaseIOSReminderRecord : BaseReminderRecord
 	{
 		public string I;
 		public string Z;
 	}
 	/// <summary>
-	/// Field bag for one reminder; QVB exposes these fields through named properties, and gh holds
+	/// Field bag for one reminder; BaseReminder exposes these fields through named properties, and gh holds
 	/// the day or number list parsed from the repeat specifier.
 	/// </summary>
-	public class PVB : HTB
+	public class BaseReminderRecord : HTB
 	{
 		public int I;
 		public string gb;
@@ -43,15 +43,15 @@ namespace A
 		public string gn;
 	}
 	/// <summary>
-	/// Typed property facade over a PVB; every property reads or writes the backing object BT
+	/// Typed property facade over a BaseReminderRecord; every property reads or writes the backing object BT
 	/// directly, so the two always agree.
 	/// </summary>
-	public abstract class QVB<I> : GTB<I>, SCI, GXH, FXH, HXH, FWH, RBI, GHK where I : PVB, new()
+	public abstract class BaseReminder<I> : GTB<I>, SCI, GXH, FXH, HXH, FWH, RBI, GHK where I : BaseReminderRecord, new()
 	{
-		public QVB()
+		public BaseReminder()
 		{
 		}
-		public QVB(I I) : base(I)
+		public BaseReminder(I I) : base(I)
 		{
 		}
 		public int TB
@@ -292,15 +292,15 @@ namespace A
 			public string specifier;
 			public DateTime endrepeattime;
 			private static Dictionary<string, int> dayIndexes;
-			public void I(OVB I)
+			public void I(BaseIOSReminderRecord I)
 			{
-				((PVB)I).I = id;
+				((BaseReminderRecord)I).I = id;
 				I.I = uid;
 				I.gc = createtime;
 				I.gd = modifytime;
 				I.AB = duetime;
 				I.BB = completiontime;
-				((PVB)I).Z = description;
+				((BaseReminderRecord)I).Z = description;
 				I.gn = address;
 				I.gm = addresstitle;
 				I.gl = listtitle;
@@ -520,9 +520,9 @@ namespace A
 		/// Returns an empty list when the database file is absent. The query is chosen by device
 		/// version: below 7.1.2, then below 9.0, then 9.0 and later.
 		/// </summary>
-		public IList<OVB> AB()
+		public IList<BaseIOSReminderRecord> AB()
 		{
-			List<OVB> list = new List<OVB>();
+			List<BaseIOSReminderRecord> list = new List<BaseIOSReminderRecord>();
 			if (this.I)
 			{
 				string i;
@@ -543,7 +543,7 @@ namespace A
 				{
 					foreach (ReminderDB.TVB current in list2)
 					{
-						OVB oVB = new OVB();
+						BaseIOSReminderRecord oVB = new BaseIOSReminderRecord();
 						current.I(oVB);
 						list.Add(oVB);
 					}
@@ -619,7 +619,7 @@ namespace A
 			}
 		}
 	}
-	public class VVB : HTB
+	public class BaseAttachmentRecord : HTB
 	{
 		public int I;
 		public string gs;
@@ -632,7 +632,7 @@ namespace A
 		public long gv;
 		public MediaType gw;
 	}
-	public class WVB : HTB
+	public class BaseSmsRecord : HTB
 	{
 		public int I;
 		public int Z;
@@ -645,7 +645,7 @@ namespace A
 		public bool hc;
 		public bool hd;
 	}
-	public class XVB : HTB
+	public class BaseThreadRecord : HTB
 	{
 		public int I;
 		public int Z;
@@ -657,7 +657,7 @@ namespace A
 		public string hi;
 		public KEI hj;
 	}
-	public class YVB : VVB
+	public class IOSAttachmentRecord : BaseAttachmentRecord
 	{
 		public string I;
 		public string Z;
@@ -711,7 +711,7 @@ namespace A
 			this.gv = 0L;
 		}
 	}
-	public class ZVB : WVB
+	public class IOSSmsRecord : BaseSmsRecord
 	{
 		public int I;
 		public int Z;
@@ -724,7 +724,7 @@ namespace A
 		public string hq;
 		public byte[] hr;
 	}
-	public class AWB : XVB
+	public class IOSThreadRecord : BaseThreadRecord
 	{
 		public string I;
 		public bool hs;

@@ -405,26 +405,26 @@ namespace A
 			}
 		}
 	}
-	public class DWB : IUB
+	public class BaseVoicemailRecord : IUB
 	{
 		public string I;
 		public FFI ih;
 	}
-	public class EWB : DWB
+	public class IOSVoicemailRecord : BaseVoicemailRecord
 	{
 		public long I;
 		public string ii;
 	}
 	/// <summary>
 	/// Voicemail facade: BE is the sender held on the FUB base, and JP is the callback number held
-	/// on DWB.
+	/// on BaseVoicemailRecord.
 	/// </summary>
-	public abstract class FWB<I> : JUB<I> where I : DWB, new()
+	public abstract class BaseVoicemail<I> : JUB<I> where I : BaseVoicemailRecord, new()
 	{
-		public FWB()
+		public BaseVoicemail()
 		{
 		}
-		public FWB(I I) : base(I)
+		public BaseVoicemail(I I) : base(I)
 		{
 		}
 		public string BE
@@ -482,14 +482,14 @@ namespace A
 			/// Maps one voicemail row. uid becomes both the long id and the base of the file name,
 			/// and the added time is used for two date fields.
 			/// </summary>
-			public void I(EWB I)
+			public void I(IOSVoicemailRecord I)
 			{
 				((IUB)I).I = this.id;
 				I.I = (long)this.uid;
 				I.ek = (((FUB)I).Z = this.addedtime);
 				I.ii = this.token;
 				((FUB)I).I = this.sender;
-				((DWB)I).I = this.number;
+				((BaseVoicemailRecord)I).I = this.number;
 				I.em = this.duration;
 				I.ih = (FFI)this.state;
 				string text;
@@ -519,7 +519,7 @@ namespace A
 			/// Builds the insert or update parameters. The date and the expiration are both set
 			/// from the item's RB time, converted by YNK.FB.
 			/// </summary>
-			public JWB(EFI I, EWB Z)
+			public JWB(EFI I, IOSVoicemailRecord Z)
 			{
 				this.ROWID = ((IUB)Z).I;
 				this.remote_uid = Z.I;
@@ -574,9 +574,9 @@ namespace A
 		{
 			return this.il.Z(TWB.I(71544), new SQLiteParameter[0]);
 		}
-		public IList<EWB> AB()
+		public IList<IOSVoicemailRecord> AB()
 		{
-			List<EWB> list = new List<EWB>();
+			List<IOSVoicemailRecord> list = new List<IOSVoicemailRecord>();
 			if (this.I)
 			{
 				List<VoicemailDB.IWB> list2 = this.il.I<VoicemailDB.IWB>(VoicemailDB.HWB.I);
@@ -584,7 +584,7 @@ namespace A
 				{
 					foreach (VoicemailDB.IWB current in list2)
 					{
-						EWB eWB = new EWB();
+						IOSVoicemailRecord eWB = new IOSVoicemailRecord();
 						current.I(eWB);
 						list.Add(eWB);
 					}

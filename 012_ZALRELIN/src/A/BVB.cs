@@ -16,7 +16,7 @@ namespace A {
 		private byte[] EB;
 		private byte[] FB;
 		private byte[] GB;
-		public byte[] I(int version, byte[] payload, SUB[] items) {
+		public byte[] I(int version, byte[] payload, BaseIOSNoteAttachmentRecord[] items) {
 			return this.I(this.Z(version, payload, items));
 		}
 
@@ -41,7 +41,7 @@ namespace A {
 		/// Layout: fh, length prefix, payload, then one item header or the multi-item header, then
 		/// each item. With 3 items, fi = 4 and fj = 5. Both fields are overwritten on each call.
 		/// </summary>
-		private byte[] I(byte[] payload, SUB[] items) {
+		private byte[] I(byte[] payload, BaseIOSNoteAttachmentRecord[] items) {
 			List<byte> list = new List<byte>();
 			list.AddRange(this.fh);
 			list.AddRange(this.I(payload.Length));
@@ -59,9 +59,9 @@ namespace A {
 				list.AddRange(this.DB);
 			}
 
-			SUB[] array = items;
+			BaseIOSNoteAttachmentRecord[] array = items;
 			for (int i = 0; i < array.Length; i++) {
-				SUB item = array[i];
+				BaseIOSNoteAttachmentRecord item = array[i];
 				list.AddRange(this.I(item));
 			}
 

@@ -263,7 +263,7 @@ namespace A
 	}
 	internal sealed class TYB
 	{
-		internal static UIntPtr I(SUB[] I)
+		internal static UIntPtr I(BaseIOSNoteAttachmentRecord[] I)
 		{
 			return (UIntPtr)(uint)I.Length;
 		}

@@ -67,13 +67,13 @@ namespace A {
 		/// <summary>
 		/// Returns one fixed RecMemo category with id 1.
 		/// </summary>
-		public IList<UUB> I() {
-			UUB item = new UUB();
-			((YUB)item).I = 1;
+		public IList<IOSNoteFolderRecord> I() {
+			IOSNoteFolderRecord item = new IOSNoteFolderRecord();
+			((BaseNoteFolderRecord)item).I = 1;
 			item.ez = TWB.I(22803);
 			item.I = string.Empty;
 			item.fa = EYH.RecMemo;
-			List<UUB> list = new List<UUB>();
+			List<IOSNoteFolderRecord> list = new List<IOSNoteFolderRecord>();
 			list.Add(item);
 			return list;
 		}
@@ -82,8 +82,8 @@ namespace A {
 		/// When IB is false, or the query returns null or no rows, the result is an empty list and
 		/// never null.
 		/// </summary>
-		public IList<ZUB> Z(DCI parent) {
-			List<ZUB> list = new List<ZUB>();
+		public IList<BaseNoteRecord> Z(DCI parent) {
+			List<BaseNoteRecord> list = new List<BaseNoteRecord>();
 			if (IB) {
 				List<NotesDB8.MemoRow> list2 = fn.I<NotesDB8.MemoRow>(NotesDB8.Queries.SelectMemos);
 				if (list2 != null && list2.Count > 0) {
@@ -91,7 +91,7 @@ namespace A {
 					using (List<NotesDB8.MemoRow>.Enumerator enumerator = list2.GetEnumerator()) {
 						while (enumerator.MoveNext()) {
 							current = enumerator.Current;
-							ZUB memo = new ZUB();
+							BaseNoteRecord memo = new BaseNoteRecord();
 							current.CopyTo(memo);
 							list.Add(memo);
 						}
@@ -102,7 +102,7 @@ namespace A {
 			return list;
 		}
 
-		public IList<SUB> AB(ACI item) {
+		public IList<BaseIOSNoteAttachmentRecord> AB(ACI item) {
 			return null;
 		}
 
@@ -210,7 +210,7 @@ namespace A {
 			/// The content is copied to BB before GVB.I touches the field. When the content ends up
 			/// null or empty and a title exists, the title stands in as the body.
 			/// </summary>
-			public void CopyTo(ZUB target) {
+			public void CopyTo(BaseNoteRecord target) {
 				target.I = this.id;
 				target.fe = this.creatTime;
 				target.ff = this.modifyTime;

@@ -131,9 +131,9 @@ namespace A
             {
             }
 
-            public void CopyTo(UUB folder)
+            public void CopyTo(IOSNoteFolderRecord folder)
             {
-                ((YUB)folder).I = this.id;
+                ((BaseNoteFolderRecord)folder).I = this.id;
                 // A folder whose parent id equals its own id is a top-level folder, so no parent
                 // is set on it.
                 if (this.parentid != this.id)
@@ -184,7 +184,7 @@ namespace A
             {
             }
 
-            public void CopyTo(ZUB note, bool checkEncryption)
+            public void CopyTo(BaseNoteRecord note, bool checkEncryption)
             {
                 note.I = this.id;
                 note.DB = this.syncid;
@@ -464,9 +464,9 @@ namespace A
             {
             }
 
-            public void CopyTo(SUB attachment)
+            public void CopyTo(BaseIOSNoteAttachmentRecord attachment)
             {
-                ((WUB)attachment).I = this.id;
+                ((BaseNoteAttachmentRecord)attachment).I = this.id;
                 attachment.Z = this.thumbname;
                 attachment.I = this.folder;
                 if (!string.IsNullOrEmpty(this.filename))
@@ -654,9 +654,9 @@ namespace A
             return this.fn.Z(TWB.I(30426), BXB.I(0));
         }
 
-        public IList<SUB> AB(ACI note)
+        public IList<BaseIOSNoteAttachmentRecord> AB(ACI note)
         {
-            List<SUB> list = new List<SUB>();
+            List<BaseIOSNoteAttachmentRecord> list = new List<BaseIOSNoteAttachmentRecord>();
             if (base.IB)
             {
                 IList<NotesDB9.AttachmentRow> rows = this.fn.I<NotesDB9.AttachmentRow>(NotesDB9.Sql.AttachmentsSelect, new SQLiteParameter[]
@@ -665,7 +665,7 @@ namespace A
                 });
                 foreach (NotesDB9.AttachmentRow row in rows)
                 {
-                    SUB attachment = new SUB();
+                    BaseIOSNoteAttachmentRecord attachment = new BaseIOSNoteAttachmentRecord();
                     row.CopyTo(attachment);
                     list.Add(attachment);
                 }
@@ -673,9 +673,9 @@ namespace A
             return list;
         }
 
-        public IList<ZUB> Z(DCI folder)
+        public IList<BaseNoteRecord> Z(DCI folder)
         {
-            List<ZUB> list = new List<ZUB>();
+            List<BaseNoteRecord> list = new List<BaseNoteRecord>();
             string select = NotesDB9.Sql.NotesSelect;
             string extraFilter = string.Empty;
             // Databases from version 9.3 on have the encryption column, and the same flag tells
@@ -724,7 +724,7 @@ namespace A
             {
                 foreach (NotesDB9.NoteRow row in rows)
                 {
-                    ZUB note = new ZUB();
+                    BaseNoteRecord note = new BaseNoteRecord();
                     row.CopyTo(note, hasEncryption);
                     list.Add(note);
                 }
@@ -732,9 +732,9 @@ namespace A
             return list;
         }
 
-        public IList<UUB> I()
+        public IList<IOSNoteFolderRecord> I()
         {
-            List<UUB> list = new List<UUB>();
+            List<IOSNoteFolderRecord> list = new List<IOSNoteFolderRecord>();
             List<NotesDB9.FolderRow> rows = this.fn.I<NotesDB9.FolderRow>(NotesDB9.Sql.FoldersSelect, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(30600), this.accountEntityId)
@@ -744,7 +744,7 @@ namespace A
             // title, and every child always takes its parent's folder type.
             foreach (NotesDB9.FolderRow row in rows)
             {
-                UUB parent = new UUB();
+                IOSNoteFolderRecord parent = new IOSNoteFolderRecord();
                 row.CopyTo(parent);
                 List<NotesDB9.FolderRow> childRows = this.fn.I<NotesDB9.FolderRow>(NotesDB9.Sql.SubfoldersSelect, new SQLiteParameter[]
                 {
@@ -752,7 +752,7 @@ namespace A
                 });
                 foreach (NotesDB9.FolderRow childRow in childRows)
                 {
-                    UUB child = new UUB();
+                    IOSNoteFolderRecord child = new IOSNoteFolderRecord();
                     childRow.CopyTo(child);
                     if (string.IsNullOrEmpty(child.ez))
                     {
@@ -773,14 +773,14 @@ namespace A
         private bool FolderExists(DCI folder)
         {
             bool result = false;
-            IList<UUB> folders = this.I();
+            IList<IOSNoteFolderRecord> folders = this.I();
             if (folders.Count > 0)
             {
-                foreach (UUB current in folders)
+                foreach (IOSNoteFolderRecord current in folders)
                 {
                     // A folder counts as existing if either its id matches or its title matches,
                     // ignoring case under the current culture.
-                    if (((YUB)current).I == ((RBI)folder).TB || current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
+                    if (((BaseNoteFolderRecord)current).I == ((RBI)folder).TB || current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
                     {
                         result = true;
                         break;
@@ -798,15 +798,15 @@ namespace A
         {
             int key = ((RBI)folder).TB;
             bool titleFound = false;
-            foreach (UUB current in this.I())
+            foreach (IOSNoteFolderRecord current in this.I())
             {
-                if (((YUB)current).I == ((RBI)folder).TB)
+                if (((BaseNoteFolderRecord)current).I == ((RBI)folder).TB)
                 {
                     return ((RBI)folder).TB;
                 }
                 if (!titleFound && current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    key = ((YUB)current).I;
+                    key = ((BaseNoteFolderRecord)current).I;
                     titleFound = true;
                 }
             }
@@ -948,12 +948,12 @@ namespace A
                 new SQLiteParameter(TWB.I(31195), this.noteEntityId),
                 new SQLiteParameter(TWB.I(31092), now)
             });
-            List<SUB> attachments = new List<SUB>();
+            List<BaseIOSNoteAttachmentRecord> attachments = new List<BaseIOSNoteAttachmentRecord>();
             foreach (BCI item in note.FBB)
             {
                 linkKey++;
                 objectKey++;
-                SUB attachment = new SUB(item, nextSyncId, objectKey);
+                BaseIOSNoteAttachmentRecord attachment = new BaseIOSNoteAttachmentRecord(item, nextSyncId, objectKey);
                 attachments.Add(attachment);
                 this.AddAttachment(linkKey, noteKey, folderKey, now, attachment);
                 // The first attachment reuses the sync id set aside for the note, and each later
@@ -1003,19 +1003,19 @@ namespace A
             });
         }
 
-        private void AddAttachment(int linkKey, int noteKey, int folderKey, double now, SUB attachment)
+        private void AddAttachment(int linkKey, int noteKey, int folderKey, double now, BaseIOSNoteAttachmentRecord attachment)
         {
             this.fn.I(NotesDB9.Sql.InsertAttachment, new SQLiteParameter[]
             {
                 new SQLiteParameter(TWB.I(31521), linkKey),
                 new SQLiteParameter(TWB.I(31566), this.attachmentLinkEntityId),
-                new SQLiteParameter(TWB.I(31585), ((WUB)attachment).I),
+                new SQLiteParameter(TWB.I(31585), ((BaseNoteAttachmentRecord)attachment).I),
                 new SQLiteParameter(TWB.I(31620), this.attachmentEntityId),
                 new SQLiteParameter(TWB.I(31092), now)
             });
             this.fn.I(NotesDB9.Sql.InsertAttachmentMedia, new SQLiteParameter[]
             {
-                new SQLiteParameter(TWB.I(31585), ((WUB)attachment).I),
+                new SQLiteParameter(TWB.I(31585), ((BaseNoteAttachmentRecord)attachment).I),
                 new SQLiteParameter(TWB.I(31620), this.attachmentEntityId),
                 new SQLiteParameter(TWB.I(31521), linkKey),
                 new SQLiteParameter(TWB.I(31641), attachment.BB),

@@ -1,15 +1,15 @@
 namespace A {
 	/// <summary>
-	/// Category wrapper. Most properties read and write the YUB payload in BT, while OB and the HBB
+	/// Category wrapper. Most properties read and write the BaseNoteFolderRecord payload in BT, while OB and the HBB
 	/// value are held on the wrapper itself.
 	/// </summary>
-	public abstract class XUB<T0>: GTB<T0>, DCI, HHK, AYH, GXH, FXH, RBI, FWH, GHK where T0: YUB, new() {
+	public abstract class BaseNoteFolder<T0>: GTB<T0>, DCI, HHK, AYH, GXH, FXH, RBI, FWH, GHK where T0: BaseNoteFolderRecord, new() {
 		protected YBI I;
 		protected QXH ey;
-		public XUB() {
+		public BaseNoteFolder() {
 		}
 
-		public XUB(T0 data): base(data) {
+		public BaseNoteFolder(T0 data): base(data) {
 		}
 
 		/// <summary>
@@ -26,46 +26,46 @@ namespace A {
 
 		public int TB {
 			get {
-				return ((YUB)this.BT).I;
+				return ((BaseNoteFolderRecord)this.BT).I;
 			}
 			set {
-				((YUB)this.BT).I = value;
+				((BaseNoteFolderRecord)this.BT).I = value;
 			}
 		}
 
 		public int TS {
 			get {
-				return ((YUB)this.BT).Z;
+				return ((BaseNoteFolderRecord)this.BT).Z;
 			}
 			set {
-				((YUB)this.BT).Z = value;
+				((BaseNoteFolderRecord)this.BT).Z = value;
 			}
 		}
 
 		public string Title {
 			get {
-				return ((YUB)this.BT).ez;
+				return ((BaseNoteFolderRecord)this.BT).ez;
 			}
 			set {
-				((YUB)this.BT).ez = value;
+				((BaseNoteFolderRecord)this.BT).ez = value;
 			}
 		}
 
 		public EYH Category {
 			get {
-				return ((YUB)this.BT).fa;
+				return ((BaseNoteFolderRecord)this.BT).fa;
 			}
 			set {
-				((YUB)this.BT).fa = value;
+				((BaseNoteFolderRecord)this.BT).fa = value;
 			}
 		}
 
 		public BYH Kind {
 			get {
-				return ((YUB)this.BT).fb;
+				return ((BaseNoteFolderRecord)this.BT).fb;
 			}
 			set {
-				((YUB)this.BT).fb = value;
+				((BaseNoteFolderRecord)this.BT).fb = value;
 			}
 		}
 

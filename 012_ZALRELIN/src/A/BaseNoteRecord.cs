@@ -1,6 +1,6 @@
 using System;
 namespace A {
-	public class ZUB: HTB {
+	public class BaseNoteRecord: HTB {
 		public int I;
 		public string fc;
 		public string Z;
@@ -11,7 +11,7 @@ namespace A {
 		public string DB;
 		public DateTime fe;
 		public DateTime ff;
-		public ZUB() {
+		public BaseNoteRecord() {
 		}
 	}
 }

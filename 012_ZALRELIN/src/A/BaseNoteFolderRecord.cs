@@ -2,13 +2,13 @@ namespace A {
 	/// <summary>
 	/// Category payload fields.
 	/// </summary>
-	public class YUB: HTB {
+	public class BaseNoteFolderRecord: HTB {
 		public int I;
 		public string ez;
 		public EYH fa;
 		public BYH fb;
 		public int Z;
-		public YUB() {
+		public BaseNoteFolderRecord() {
 		}
 	}
 }

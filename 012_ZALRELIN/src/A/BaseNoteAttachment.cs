@@ -3,19 +3,19 @@ using ZALRELIN.Device;
 
 namespace A {
 	/// <summary>
-	/// Record wrapper over a WUB payload. The explicit interface members forward to the same-named
+	/// Record wrapper over a BaseNoteAttachmentRecord payload. The explicit interface members forward to the same-named
 	/// members; both Title views share MI.
 	/// </summary>
-	public abstract class VUB<I>: DUB<I>, BCI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, RBI where I: WUB, new() {
+	public abstract class BaseNoteAttachment<I>: DUB<I>, BCI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, RBI where I: BaseNoteAttachmentRecord, new() {
 		/// <summary>
 		/// TB reads and writes the id in the payload, so it needs BT to be set.
 		/// </summary>
 		public int TB {
 			get {
-				return ((WUB)this.BT).I;
+				return ((BaseNoteAttachmentRecord)this.BT).I;
 			}
 			set {
-				((WUB)this.BT).I = value;
+				((BaseNoteAttachmentRecord)this.BT).I = value;
 			}
 		}
 
@@ -94,13 +94,13 @@ namespace A {
 			}
 		}
 
-		public VUB() {
+		public BaseNoteAttachment() {
 		}
 
-		public VUB(string path): base(path) {
+		public BaseNoteAttachment(string path): base(path) {
 		}
 
-		public VUB(I data): base(data) {
+		public BaseNoteAttachment(I data): base(data) {
 		}
 	}
 }

@@ -2,7 +2,7 @@ namespace A {
 	/// <summary>
 	/// Item record built from a source with a path and an id.
 	/// </summary>
-	public class SUB: WUB {
+	public class BaseIOSNoteAttachmentRecord: BaseNoteAttachmentRecord {
 		public string I;
 		public string Z;
 		public int ew;
@@ -10,13 +10,13 @@ namespace A {
 		public string AB;
 		public string BB;
 		public string CB;
-		public SUB() {
+		public BaseIOSNoteAttachmentRecord() {
 		}
 
 		/// <summary>
 		/// Name-derived fields are set only when KB is non-empty. Title, AB and ei are always set.
 		/// </summary>
-		public SUB(BCI source, string path, int id) {
+		public BaseIOSNoteAttachmentRecord(BCI source, string path, int id) {
 			base.I = id;
 			this.Z = ((JXH)source).KB;
 			this.I = path;

@@ -2,9 +2,9 @@ namespace A {
 	/// <summary>
 	/// Payload adding an integer id.
 	/// </summary>
-	public class WUB: GUB {
+	public class BaseNoteAttachmentRecord: GUB {
 		public int I;
-		public WUB() {
+		public BaseNoteAttachmentRecord() {
 		}
 	}
 }

@@ -256,9 +256,9 @@ namespace A
 	}
 	internal sealed class TXB
 	{
-		internal static DTB I(object I)
+		internal static BaseDeviceFileSystemInfo I(object I)
 		{
-			return (DTB)I;
+			return (BaseDeviceFileSystemInfo)I;
 		}
 	}
 	internal sealed class TYB

@@ -6,12 +6,12 @@ namespace A
     using ZALRELIN;
 
     /// <summary>
-    /// Note or folder entry backed by the CTB state object; the constructor sets name, path,
+    /// Note or folder entry backed by the FileSystemInfoRecord state object; the constructor sets name, path,
     /// timestamps and attributes from one path.
     /// </summary>
-    public abstract class DTB : GTB<DTB.CTB>, VAI, FWH, PJL, JJL, LJL, OJL, GHK
+    public abstract class BaseDeviceFileSystemInfo : GTB<BaseDeviceFileSystemInfo.FileSystemInfoRecord>, VAI, FWH, PJL, JJL, LJL, OJL, GHK
     {
-        public DTB(string path)
+        public BaseDeviceFileSystemInfo(string path)
         {
             // BE is set before SG, but its setter rebuilds SG from the current SG; SG is then
             // overwritten with the full path just after.
@@ -212,7 +212,7 @@ namespace A
             }
         }
 
-        public class CTB : HTB
+        public class FileSystemInfoRecord : HTB
         {
             public string I;
             public string Z;
@@ -227,7 +227,7 @@ namespace A
             public bool cl;
             public long cm;
 
-            public CTB()
+            public FileSystemInfoRecord()
             {
             }
         }

@@ -11,7 +11,7 @@ namespace A
     /// List of note entries for one owner and device; PJL overloads wrap the item through TXB.I
     /// before handing it to the base list.
     /// </summary>
-    public class BTB : ZALRELIN.Device.DataItemList<DTB, VAI>, YAI, System.Collections.ICollection, System.Collections.IEnumerable, HWH, EHK, CHK, VGK, BHK
+    public class BaseDeviceFileInfoList : ZALRELIN.Device.DataItemList<BaseDeviceFileSystemInfo, VAI>, YAI, System.Collections.ICollection, System.Collections.IEnumerable, HWH, EHK, CHK, VGK, BHK
     {
         private AHK _owner;
         private DHK _device;
@@ -88,7 +88,7 @@ namespace A
             }
         }
 
-        public BTB(AHK owner, DHK device)
+        public BaseDeviceFileInfoList(AHK owner, DHK device)
         {
             this._owner = owner;
             this._device = device;

@@ -634,26 +634,26 @@ namespace A {
 		}
 	}
 
-	public abstract class DUB<TData> : KUB<TData>, HHK where TData : GUB, new() {
+	public abstract class BaseFileMedia<TData> : BaseDeviceObject<TData>, HHK where TData : BaseFileMediaRecord, new() {
 		protected QXH I;
 
-		public DUB() {
-			((FUB)this.BT).el = (PXH) 2 ;
+		public BaseFileMedia() {
+			((BaseObjectRecord)this.BT).el = (PXH) 2 ;
 		}
 
-		public DUB(TData data) : base(data) {
+		public BaseFileMedia(TData data) : base(data) {
 		}
 
-		public DUB(string path) : this() {
+		public BaseFileMedia(string path) : this() {
 			if (!string.IsNullOrEmpty(path)) {
-				FUB fileData = (FUB)this.BT;
+				BaseObjectRecord fileData = (BaseObjectRecord)this.BT;
 				fileData.I = RPK.Z(path);
-				GUB mediaData = (GUB)this.BT;
+				BaseFileMediaRecord mediaData = (BaseFileMediaRecord)this.BT;
 				mediaData.I = RPK.I(path);
 				mediaData.Z = RPK.CB(path);
 				this.BT.AB = path;
 			}
-			FUB timeData = (FUB)this.BT;
+			BaseObjectRecord timeData = (BaseObjectRecord)this.BT;
 			// Both timestamps start at the same construction time; ND may replace them later with
 			// values from the source.
 			timeData.Z = timeData.ek = DateTime.Now;
@@ -662,42 +662,42 @@ namespace A {
 		public virtual void ND(object source) {
 			JXH info = NYB.I(source);
 			if (info != null) {
-				FUB data = (FUB)this.BT;
+				BaseObjectRecord data = (BaseObjectRecord)this.BT;
 				data.ej = info.QB;
 				data.ei = info.PB;
-				((GUB)this.BT).Z = info.MB;
+				((BaseFileMediaRecord)this.BT).Z = info.MB;
 				// Source times are copied only when the comparison against DateTime.MinValue
 				// holds, so unset times keep the construction values.
 				if (OYB.I(info.RB, DateTime.MinValue)) {
-					((FUB)this.BT).ek = info.RB;
+					((BaseObjectRecord)this.BT).ek = info.RB;
 				}
 				if (OYB.I(info.SB, DateTime.MinValue)) {
-					((FUB)this.BT).Z = info.SB;
+					((BaseObjectRecord)this.BT).Z = info.SB;
 				}
 			}
 		}
 
 		public ZALRELIN.Device.MediaType PB {
 			get {
-				return ((FUB)this.BT).ei;
+				return ((BaseObjectRecord)this.BT).ei;
 			}
 			set {
-				((FUB)this.BT).ei = value;
+				((BaseObjectRecord)this.BT).ei = value;
 			}
 		}
 
 		public string MI {
 			get {
-				return ((FUB)this.BT).I;
+				return ((BaseObjectRecord)this.BT).I;
 			}
 			set {
-				((FUB)this.BT).I = value;
+				((BaseObjectRecord)this.BT).I = value;
 			}
 		}
 
 		public string KB {
 			get {
-				return ((GUB)this.BT).I;
+				return ((BaseFileMediaRecord)this.BT).I;
 			}
 		}
 
@@ -709,7 +709,7 @@ namespace A {
 
 		public string MB {
 			get {
-				return ((GUB)this.BT).Z;
+				return ((BaseFileMediaRecord)this.BT).Z;
 			}
 		}
 
@@ -721,37 +721,37 @@ namespace A {
 
 		public PXH JB {
 			get {
-				return ((FUB)this.BT).el;
+				return ((BaseObjectRecord)this.BT).el;
 			}
 			set {
-				((FUB)this.BT).el = value;
+				((BaseObjectRecord)this.BT).el = value;
 			}
 		}
 
 		public DateTime RB {
 			get {
-				return ((FUB)this.BT).ek;
+				return ((BaseObjectRecord)this.BT).ek;
 			}
 			set {
-				((FUB)this.BT).ek = value;
+				((BaseObjectRecord)this.BT).ek = value;
 			}
 		}
 
 		public DateTime SB {
 			get {
-				return ((FUB)this.BT).Z;
+				return ((BaseObjectRecord)this.BT).Z;
 			}
 			set {
-				((FUB)this.BT).Z = value;
+				((BaseObjectRecord)this.BT).Z = value;
 			}
 		}
 
 		public long QB {
 			get {
-				return ((FUB)this.BT).ej;
+				return ((BaseObjectRecord)this.BT).ej;
 			}
 			set {
-				((FUB)this.BT).ej = value;
+				((BaseObjectRecord)this.BT).ej = value;
 			}
 		}
 
@@ -765,32 +765,32 @@ namespace A {
 		}
 	}
 
-	public abstract class EUB<TData> : DUB<TData> where TData : HUB, new() {
-		public EUB() {
+	public abstract class BaseMedia<TData> : BaseFileMedia<TData> where TData : BaseMediaRecord, new() {
+		public BaseMedia() {
 		}
 
-		public EUB(TData data) : base(data) {
+		public BaseMedia(TData data) : base(data) {
 		}
 
-		public EUB(string path) : base(path) {
+		public BaseMedia(string path) : base(path) {
 		}
 
 		public override void ND(object source) {
 			base.ND(source);
 			LXH category = PYB.I(source);
 			if (category != null) {
-				((HUB)this.BT).I = category.RM;
+				((BaseMediaRecord)this.BT).I = category.RM;
 			}
 		}
 
 		public ZALRELIN.Device.MediaCategoryType RM {
 			get {
-				return ((HUB)this.BT).I;
+				return ((BaseMediaRecord)this.BT).I;
 			}
 		}
 	}
 
-	public class FUB : HTB {
+	public class BaseObjectRecord : HTB {
 		public string I;
 
 		public ZALRELIN.Device.MediaType ei;
@@ -804,7 +804,7 @@ namespace A {
 		public PXH el;
 	}
 
-	public class GUB : FUB {
+	public class BaseFileMediaRecord : BaseObjectRecord {
 		public string I;
 
 		public string Z;
@@ -814,11 +814,11 @@ namespace A {
 		public string BB;
 	}
 
-	public class HUB : GUB {
+	public class BaseMediaRecord : BaseFileMediaRecord {
 		public ZALRELIN.Device.MediaCategoryType I;
 	}
 
-	public class IUB : HUB {
+	public class BasePlayableMediaRecord : BaseMediaRecord {
 		public long I;
 
 		public double em;
@@ -832,89 +832,89 @@ namespace A {
 		public int eo;
 	}
 
-	public abstract class JUB<TData> : EUB<TData>, TBI, FWH where TData : IUB, new() {
-		public JUB() {
+	public abstract class BasePlayableMedia<TData> : BaseMedia<TData>, TBI, FWH where TData : BasePlayableMediaRecord, new() {
+		public BasePlayableMedia() {
 		}
 
-		public JUB(TData data) : base(data) {
+		public BasePlayableMedia(TData data) : base(data) {
 		}
 
-		public JUB(string path, ZALRELIN.Device.MediaCategoryType category) : base(path) {
-			((HUB)this.BT).I = category;
+		public BasePlayableMedia(string path, ZALRELIN.Device.MediaCategoryType category) : base(path) {
+			((BaseMediaRecord)this.BT).I = category;
 		}
 
 		public override void ND(object source) {
 			base.ND(source);
 			MXH details = QYB.I(source);
 			if (details != null) {
-				((IUB)this.BT).em = details.PM;
-				((IUB)this.BT).en = details.SM;
-				((IUB)this.BT).Z = details.TM;
-				((IUB)this.BT).AB = details.UM;
-				((IUB)this.BT).eo = details.WM;
+				((BasePlayableMediaRecord)this.BT).em = details.PM;
+				((BasePlayableMediaRecord)this.BT).en = details.SM;
+				((BasePlayableMediaRecord)this.BT).Z = details.TM;
+				((BasePlayableMediaRecord)this.BT).AB = details.UM;
+				((BasePlayableMediaRecord)this.BT).eo = details.WM;
 			}
 		}
 
 		public long TB {
 			get {
-				return ((IUB)this.BT).I;
+				return ((BasePlayableMediaRecord)this.BT).I;
 			}
 			set {
-				((IUB)this.BT).I = value;
+				((BasePlayableMediaRecord)this.BT).I = value;
 			}
 		}
 
 		public double PM {
 			get {
-				return ((IUB)this.BT).em;
+				return ((BasePlayableMediaRecord)this.BT).em;
 			}
 			set {
-				((IUB)this.BT).em = value;
+				((BasePlayableMediaRecord)this.BT).em = value;
 			}
 		}
 
 		public string SM {
 			get {
-				return ((IUB)this.BT).en;
+				return ((BasePlayableMediaRecord)this.BT).en;
 			}
 			set {
-				((IUB)this.BT).en = value;
+				((BasePlayableMediaRecord)this.BT).en = value;
 			}
 		}
 
 		public string TM {
 			get {
-				return ((IUB)this.BT).Z;
+				return ((BasePlayableMediaRecord)this.BT).Z;
 			}
 			set {
-				((IUB)this.BT).Z = value;
+				((BasePlayableMediaRecord)this.BT).Z = value;
 			}
 		}
 
 		public string UM {
 			get {
-				return ((IUB)this.BT).AB;
+				return ((BasePlayableMediaRecord)this.BT).AB;
 			}
 			set {
-				((IUB)this.BT).AB = value;
+				((BasePlayableMediaRecord)this.BT).AB = value;
 			}
 		}
 
 		public int WM {
 			get {
-				return ((IUB)this.BT).eo;
+				return ((BasePlayableMediaRecord)this.BT).eo;
 			}
 			set {
-				((IUB)this.BT).eo = value;
+				((BasePlayableMediaRecord)this.BT).eo = value;
 			}
 		}
 	}
 
-	public abstract class KUB<TData> : GTB<TData> where TData : class, ICloneable, new() {
-		public KUB() {
+	public abstract class BaseDeviceObject<TData> : GTB<TData> where TData : class, ICloneable, new() {
+		public BaseDeviceObject() {
 		}
 
-		public KUB(TData data) : base(data) {
+		public BaseDeviceObject(TData data) : base(data) {
 		}
 	}
 

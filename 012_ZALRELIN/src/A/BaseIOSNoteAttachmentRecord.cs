@@ -23,12 +23,12 @@ namespace A {
 			this.BB = path;
 			if (!string.IsNullOrEmpty(((JXH)source).KB)) {
 				base.AB = RPK.EB(TWB.I(22408), this.I, ((JXH)source).KB);
-				((GUB)this).I = ((JXH)source).KB;
+				((BaseFileMediaRecord)this).I = ((JXH)source).KB;
 				base.Z = RPK.CB(((JXH)source).KB);
 				base.BB = HQK.Z(((JXH)source).MB);
 			}
 
-			((FUB)this).I = ((GXH)source).Title;
+			((BaseObjectRecord)this).I = ((GXH)source).Title;
 			this.AB = HQK.CB(((JXH)source).MB);
 			this.ei = GQK.Z(((JXH)source).NB);
 		}

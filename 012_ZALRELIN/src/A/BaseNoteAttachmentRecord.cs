@@ -2,7 +2,7 @@ namespace A {
 	/// <summary>
 	/// Payload adding an integer id.
 	/// </summary>
-	public class BaseNoteAttachmentRecord: GUB {
+	public class BaseNoteAttachmentRecord: BaseFileMediaRecord {
 		public int I;
 		public BaseNoteAttachmentRecord() {
 		}

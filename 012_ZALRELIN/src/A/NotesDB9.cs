@@ -471,22 +471,22 @@ namespace A
                 attachment.I = this.folder;
                 if (!string.IsNullOrEmpty(this.filename))
                 {
-                    ((GUB)attachment).AB = RPK.EB(TWB.I(22408), this.folder, this.filename);
-                    ((GUB)attachment).I = this.filename;
-                    ((GUB)attachment).Z = RPK.CB(this.filename);
-                    ((GUB)attachment).BB = HQK.Z(((GUB)attachment).Z);
+                    ((BaseFileMediaRecord)attachment).AB = RPK.EB(TWB.I(22408), this.folder, this.filename);
+                    ((BaseFileMediaRecord)attachment).I = this.filename;
+                    ((BaseFileMediaRecord)attachment).Z = RPK.CB(this.filename);
+                    ((BaseFileMediaRecord)attachment).BB = HQK.Z(((BaseFileMediaRecord)attachment).Z);
                 }
-                ((FUB)attachment).I = this.title;
+                ((BaseObjectRecord)attachment).I = this.title;
                 attachment.ew = this.width;
                 attachment.ex = this.height;
                 // When the file name gave no type, the type is taken from the stored type
                 // identifier instead. The icon or category on the next line is always derived from
                 // whichever type was found.
-                if (string.IsNullOrEmpty(((GUB)attachment).BB))
+                if (string.IsNullOrEmpty(((BaseFileMediaRecord)attachment).BB))
                 {
-                    ((GUB)attachment).BB = HQK.DB(this.utitype);
+                    ((BaseFileMediaRecord)attachment).BB = HQK.DB(this.utitype);
                 }
-                attachment.ei = GQK.Z(((GUB)attachment).BB);
+                attachment.ei = GQK.Z(((BaseFileMediaRecord)attachment).BB);
             }
         }
 
@@ -1019,7 +1019,7 @@ namespace A
                 new SQLiteParameter(TWB.I(31620), this.attachmentEntityId),
                 new SQLiteParameter(TWB.I(31521), linkKey),
                 new SQLiteParameter(TWB.I(31641), attachment.BB),
-                new SQLiteParameter(TWB.I(31670), ((GUB)attachment).I)
+                new SQLiteParameter(TWB.I(31670), ((BaseFileMediaRecord)attachment).I)
             });
         }
 

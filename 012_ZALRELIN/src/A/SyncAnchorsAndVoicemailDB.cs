@@ -405,7 +405,7 @@ namespace A
 			}
 		}
 	}
-	public class BaseVoicemailRecord : IUB
+	public class BaseVoicemailRecord : BasePlayableMediaRecord
 	{
 		public string I;
 		public FFI ih;
@@ -416,10 +416,10 @@ namespace A
 		public string ii;
 	}
 	/// <summary>
-	/// Voicemail facade: BE is the sender held on the FUB base, and JP is the callback number held
+	/// Voicemail facade: BE is the sender held on the BaseObjectRecord base, and JP is the callback number held
 	/// on BaseVoicemailRecord.
 	/// </summary>
-	public abstract class BaseVoicemail<I> : JUB<I> where I : BaseVoicemailRecord, new()
+	public abstract class BaseVoicemail<I> : BasePlayableMedia<I> where I : BaseVoicemailRecord, new()
 	{
 		public BaseVoicemail()
 		{
@@ -431,11 +431,11 @@ namespace A
 		{
 			get
 			{
-				return ((FUB)base.BT).I;
+				return ((BaseObjectRecord)base.BT).I;
 			}
 			set
 			{
-				((FUB)base.BT).I = value;
+				((BaseObjectRecord)base.BT).I = value;
 			}
 		}
 		public string JP
@@ -484,21 +484,21 @@ namespace A
 			/// </summary>
 			public void I(IOSVoicemailRecord I)
 			{
-				((IUB)I).I = this.id;
+				((BasePlayableMediaRecord)I).I = this.id;
 				I.I = (long)this.uid;
-				I.ek = (((FUB)I).Z = this.addedtime);
+				I.ek = (((BaseObjectRecord)I).Z = this.addedtime);
 				I.ii = this.token;
-				((FUB)I).I = this.sender;
+				((BaseObjectRecord)I).I = this.sender;
 				((BaseVoicemailRecord)I).I = this.number;
 				I.em = this.duration;
 				I.ih = (FFI)this.state;
 				string text;
-				((GUB)I).Z = (text = TWB.I(72090));
+				((BaseFileMediaRecord)I).Z = (text = TWB.I(72090));
 				string text2;
-				((GUB)I).I = (text2 = this.uid.ToString() + TWB.I(72097));
-				((GUB)I).AB = RPK.AB(TWB.I(72106), text2);
+				((BaseFileMediaRecord)I).I = (text2 = this.uid.ToString() + TWB.I(72097));
+				((BaseFileMediaRecord)I).AB = RPK.AB(TWB.I(72106), text2);
 				I.ei = MediaType.Message;
-				((HUB)I).I = MediaCategoryType.Camera;
+				((BaseMediaRecord)I).I = MediaCategoryType.Camera;
 				I.el = PXH.Z;
 				I.BB = HQK.Z(text);
 			}
@@ -521,7 +521,7 @@ namespace A
 			/// </summary>
 			public JWB(EFI I, IOSVoicemailRecord Z)
 			{
-				this.ROWID = ((IUB)Z).I;
+				this.ROWID = ((BasePlayableMediaRecord)Z).I;
 				this.remote_uid = Z.I;
 				this.sender = I.BE;
 				this.callback_num = I.JP;

@@ -11,19 +11,19 @@ namespace A
     {
         ContactStore app;
         #region 关联集合
-        BBB groups;
-        EBB phoneNumbers;
-        EBB emails;
-        GBB addresses;
-        EBB websites;
-        FBB imAddresses;
-        IBB organizations;
-        JBB dates;
-        HBB nickNames;
-        HBB notes;
-        EBB sips;
-        EBB relatedNames;
-        FBB socialProfiles;
+        GroupPropertyList groups;
+        NormalPropertyList phoneNumbers;
+        NormalPropertyList emails;
+        AddressPropertyList addresses;
+        NormalPropertyList websites;
+        IMPropertyList imAddresses;
+        OrganizationPropertyList organizations;
+        DatePropertyList dates;
+        StringPropertyList nickNames;
+        StringPropertyList notes;
+        NormalPropertyList sips;
+        NormalPropertyList relatedNames;
+        IMPropertyList socialProfiles;
         #endregion
         public ContactEntry( ContactStore iTunesApp ):base()
 		{
@@ -31,19 +31,19 @@ namespace A
 
             // Only the groups list receives this contact, because group items resolve their names
             // through the contact's application.
-            groups = new BBB( this );
-            emails = new EBB();
-            phoneNumbers = new EBB();
-            imAddresses = new FBB();
-            sips = new EBB();
-            addresses = new GBB();
-            organizations = new IBB();
-            websites = new EBB();
-            nickNames = new HBB();
-            notes = new HBB();
-            dates = new JBB();
-            socialProfiles = new FBB();
-            relatedNames = new EBB();
+            groups = new GroupPropertyList( this );
+            emails = new NormalPropertyList();
+            phoneNumbers = new NormalPropertyList();
+            imAddresses = new IMPropertyList();
+            sips = new NormalPropertyList();
+            addresses = new AddressPropertyList();
+            organizations = new OrganizationPropertyList();
+            websites = new NormalPropertyList();
+            nickNames = new StringPropertyList();
+            notes = new StringPropertyList();
+            dates = new DatePropertyList();
+            socialProfiles = new IMPropertyList();
+            relatedNames = new NormalPropertyList();
 
             // Events are attached in the constructor, before the record constructor fills the
             // lists, so items added while loading also raise change notifications.
@@ -63,7 +63,7 @@ namespace A
 				{
                     // Each stored group link becomes a child item; a null list leaves the
                     // collection empty rather than failing.
-                    VAB Item = groups.I( );
+                    GroupProperty Item = groups.I( );
 					Item.BT = Record;
 				}
 
@@ -71,7 +71,7 @@ namespace A
 			if( Dictionary.Emails != null )
 				foreach( NEB.IEB Record in Dictionary.Emails )
 				{
-					TAB Item = this.emails.I( );
+					NormalProperty Item = this.emails.I( );
 					Item.BT = Record;
 				}
 
@@ -79,7 +79,7 @@ namespace A
 			if( Dictionary.PhoneNumbers != null )
 				foreach( NEB.IEB Record in Dictionary.PhoneNumbers )
 				{
-					TAB Item = phoneNumbers.I( );
+					NormalProperty Item = phoneNumbers.I( );
 					Item.BT = Record;
 				}
 
@@ -87,7 +87,7 @@ namespace A
 			if( Dictionary.IMAddresses != null )
 				foreach( NEB.JEB Record in Dictionary.IMAddresses )
 				{
-					WAB Item = imAddresses.I( );
+					IMAddressProperty Item = imAddresses.I( );
 					Item.BT = Record;
 				}
 
@@ -95,7 +95,7 @@ namespace A
 			if( Dictionary.Sips != null )
 				foreach( NEB.IEB Record in Dictionary.Sips )
 				{
-					TAB Item = sips.I( );
+					NormalProperty Item = sips.I( );
 					Item.BT = Record;
 				}
 
@@ -103,7 +103,7 @@ namespace A
 			if( Dictionary.Addresses != null )
 				foreach( NEB.KEB Record in Dictionary.Addresses )
 				{
-                    XAB Item = addresses.I( );
+                    AddressProperty Item = addresses.I( );
 					Item.BT = Record;
 				}
 
@@ -111,7 +111,7 @@ namespace A
 			if( Dictionary.Organizations != null )
 				foreach( NEB.LEB Record in Dictionary.Organizations )
 				{
-					YAB Item = organizations.I( );
+					OrganizationProperty Item = organizations.I( );
 					Item.BT = Record;
 				}
 
@@ -119,7 +119,7 @@ namespace A
 			if( Dictionary.Websites != null )
 				foreach( NEB.IEB Record in Dictionary.Websites )
 				{
-                    TAB Item = websites.I( );
+                    NormalProperty Item = websites.I( );
 					Item.BT = Record;
 				}
 
@@ -127,7 +127,7 @@ namespace A
 			if( Dictionary.NickNames != null )
 				foreach( NEB.GEB Record in Dictionary.NickNames )
 				{
-                    UAB Item = nickNames.I( );
+                    StringProperty Item = nickNames.I( );
 					Item.BT = Record;
 				}
 
@@ -135,7 +135,7 @@ namespace A
 			if( Dictionary.Notes != null )
 				foreach( NEB.GEB Record in Dictionary.Notes )
 				{
-                    UAB Item = notes.I();
+                    StringProperty Item = notes.I();
 					Item.BT = Record;
 				}
 
@@ -143,7 +143,7 @@ namespace A
 			if( Dictionary.Dates != null )
 				foreach( NEB.MEB Record in Dictionary.Dates )
 				{
-                    ZAB Item = dates.I();
+                    DateProperty Item = dates.I();
 					Item.BT = Record;
 				}
 
@@ -151,7 +151,7 @@ namespace A
 			if( Dictionary.RelatedNames != null )
 				foreach( NEB.IEB Record in Dictionary.RelatedNames )
 				{
-                    TAB Item = relatedNames.I();
+                    NormalProperty Item = relatedNames.I();
 					Item.BT = Record;
 				}
 
@@ -159,7 +159,7 @@ namespace A
 			if( Dictionary.SocialProfiles != null )
 				foreach( NEB.JEB Record in Dictionary.SocialProfiles )
 				{
-                    WAB Item = socialProfiles.I();
+                    IMAddressProperty Item = socialProfiles.I();
 					Item.BT = Record;   
 				}
 		}
@@ -687,7 +687,7 @@ namespace A
         }
 		#region 子项
 
-		internal class QAB<TRecord> : GTB<TRecord>, EAI, ICloneable ,RBI,FWH where TRecord : NEB.EEB, new()
+		internal class Property<TRecord> : GTB<TRecord>, EAI, ICloneable ,RBI,FWH where TRecord : NEB.EEB, new()
 		{
             public int TB
             {
@@ -704,7 +704,7 @@ namespace A
             /// The source record is cloned, not shared, so editing the copy does not change the
             /// source.
             /// </summary>
-            public virtual void ND(QAB<TRecord> source)
+            public virtual void ND(Property<TRecord> source)
 			{
 				BT = (TRecord)source.BT.Clone( );
 			}
@@ -713,14 +713,14 @@ namespace A
 			{
 				// The copy is created from the runtime type, so subclasses must keep a public
 				// parameterless constructor.
-				QAB<TRecord> copy = (QAB<TRecord>)Activator.CreateInstance( GetType( ) );
+				Property<TRecord> copy = (Property<TRecord>)Activator.CreateInstance( GetType( ) );
 				copy.ND( this );
 				return copy;
 			}
 
 		}
 
-		internal class RAB<TRecord> : QAB<TRecord>,FAI, EAI, ICloneable, RBI, FWH where TRecord : NEB.HEB, new()
+		internal class NamedProperty<TRecord> : Property<TRecord>,FAI, EAI, ICloneable, RBI, FWH where TRecord : NEB.HEB, new()
 		{
 			public string BE
 			{
@@ -735,7 +735,7 @@ namespace A
 			}
 		}
 
-        internal class SAB<TRecord> : RAB<TRecord>, IAI where TRecord : NEB.IEB, new()
+        internal class NormalProperty<TRecord> : NamedProperty<TRecord>, IAI where TRecord : NEB.IEB, new()
 		{
 			public string WH
 			{
@@ -764,14 +764,14 @@ namespace A
 		/// <summary>
 		/// 多值类型
 		/// </summary>
-		internal class TAB : SAB<NEB.IEB>
+		internal class NormalProperty : NormalProperty<NEB.IEB>
 		{
 		}
 
-        internal class UAB: QAB<NEB.GEB>,KAI
+        internal class StringProperty: Property<NEB.GEB>,KAI
 		{
-            public UAB() { }
-            public UAB(string Value) { BT.Value = Value; }
+            public StringProperty() { }
+            public StringProperty(string Value) { BT.Value = Value; }
             public string WH
 			{
 				get
@@ -788,11 +788,11 @@ namespace A
         /// <summary>
 		/// 组
 		/// </summary>
-		internal class VAB : QAB<NEB.FEB>,HAI
+		internal class GroupProperty : Property<NEB.FEB>,HAI
         {
             internal ContactEntry TheContact;
-            public VAB() { }
-            public VAB( ContactEntry c ) { TheContact = c; }
+            public GroupProperty() { }
+            public GroupProperty( ContactEntry c ) { TheContact = c; }
 
 			/// <summary>
 			/// 组ID
@@ -828,7 +828,7 @@ namespace A
 			}
         }
 
-        internal class WAB : SAB<NEB.JEB>, JAI
+        internal class IMAddressProperty : NormalProperty<NEB.JEB>, JAI
 		{
 			/// <summary>
 			/// 来自
@@ -846,10 +846,10 @@ namespace A
 			}
 		}
 
-        internal class XAB : RAB<NEB.KEB>, LAI
+        internal class AddressProperty : NamedProperty<NEB.KEB>, LAI
 		{
-            public XAB() { }
-            public XAB( string Name ) { BT.Name = Name; }
+            public AddressProperty() { }
+            public AddressProperty( string Name ) { BT.Name = Name; }
 			/// <summary>
 			/// 国家
 			/// </summary>
@@ -999,10 +999,10 @@ namespace A
 			}
 		}
 
-        internal class YAB : RAB<NEB.LEB>, MAI
+        internal class OrganizationProperty : NamedProperty<NEB.LEB>, MAI
         {
-            public YAB() { }
-            public YAB(string Name, string Company, string Title)
+            public OrganizationProperty() { }
+            public OrganizationProperty(string Name, string Company, string Title)
             {
                 BT.Name = Name;
                 BT.Company = Company;
@@ -1115,10 +1115,10 @@ namespace A
 
         }
 
-        internal class ZAB : RAB<NEB.MEB>, GAI
+        internal class DateProperty : NamedProperty<NEB.MEB>, GAI
 		{
-            public ZAB() { }
-            public ZAB(string Name,DateTime Date)
+            public DateProperty() { }
+            public DateProperty(string Name,DateTime Date)
             {
                 BT.Name = Name;
                 // Dates are kept in their stored form; the property below converts back on read.
@@ -1137,11 +1137,11 @@ namespace A
 		}
 
         
-		internal class ABB<TItem,TInterface> : ZALRELIN.Device.DataItemList<TItem,TInterface>, RZH<TInterface> where TItem : class,TInterface,FWH,new() where TInterface:class,EAI
+		internal class PropertyList<TItem,TInterface> : ZALRELIN.Device.DataItemList<TItem,TInterface>, RZH<TInterface> where TItem : class,TInterface,FWH,new() where TInterface:class,EAI
         {
             protected ContactEntry Contact;
-            public ABB() : base() { }
-            public ABB( ContactEntry c) : this() { Contact = c; }
+            public PropertyList() : base() { }
+            public PropertyList( ContactEntry c) : this() { Contact = c; }
             /// <summary>
             /// The new item is added to the list before it is returned, so callers fill in an item
             /// that is already tracked.
@@ -1174,23 +1174,23 @@ namespace A
 
         }
 
-		internal class BBB : ABB<VAB,HAI>,SZH
+		internal class GroupPropertyList : PropertyList<GroupProperty,HAI>,SZH
 		{
 
-            public BBB(ContactEntry c ) : base(c) { } 
+            public GroupPropertyList(ContactEntry c ) : base(c) { } 
 
             /// <summary>
             /// Every group item added, including ones created while loading, is tied to the owning
             /// contact so its name lookup works.
             /// </summary>
-            public override void Add(VAB item)
+            public override void Add(GroupProperty item)
             {
                 item.TheContact = Contact;
                 base.Add(item);
             }
             public HAI I(int groupid)
             {
-                VAB newItem = new VAB(Contact);
+                GroupProperty newItem = new GroupProperty(Contact);
                 newItem.VH = groupid;
                 Add(newItem);
                 return newItem;
@@ -1200,7 +1200,7 @@ namespace A
             /// </summary>
             public bool Contains(int groupid)
             {
-                foreach (VAB v in this)
+                foreach (GroupProperty v in this)
                 {
                     if (v.VH == groupid)
                         return true;
@@ -1214,7 +1214,7 @@ namespace A
         /// </summary>
         /// <typeparam name="TItem">多值类型</typeparam>
         /// <typeparam name="TInterface">接口</typeparam>
-        internal class CBB<TItem, TInterface> : ABB<TItem,TInterface>, TZH<TInterface> where TItem : class, TInterface, new() where TInterface : class,FAI
+        internal class NamedPropertyList<TItem, TInterface> : PropertyList<TItem,TInterface>, TZH<TInterface> where TItem : class, TInterface, new() where TInterface : class,FAI
 		{
             /// <summary>
             /// Returns the first item whose name matches by the shared comparison helper, or null
@@ -1263,7 +1263,7 @@ namespace A
             #endregion
         }
 
-		internal class DBB<TItem, TInterface> : CBB<TItem,TInterface> 
+		internal class NormalPropertyList<TItem, TInterface> : NamedPropertyList<TItem,TInterface> 
             where TItem : class , TInterface, new() 
             where TInterface : class, IAI
 		{
@@ -1286,7 +1286,7 @@ namespace A
 		/// <summary>
 		/// 多值信息
 		/// </summary>
-		internal class EBB : DBB<TAB, IAI>,VZH
+		internal class NormalPropertyList : NormalPropertyList<NormalProperty, IAI>,VZH
 		{
             #region IUrlTechListV 成员
 
@@ -1305,7 +1305,7 @@ namespace A
 		/// <summary>
 		/// 即时通讯
 		/// </summary>
-        internal class FBB : DBB<WAB,JAI>,WZH
+        internal class IMPropertyList : NormalPropertyList<IMAddressProperty,JAI>,WZH
 		{
             /// <summary>
             /// Only the moved item's id is changed; the item at the new position keeps its own id,
@@ -1313,7 +1313,7 @@ namespace A
             /// </summary>
             public void TH(int oldIndex, int newIndex)
             {
-                WAB tobi = OD(oldIndex);
+                IMAddressProperty tobi = OD(oldIndex);
                 if (tobi != null)
                     tobi.TB = newIndex;
             }
@@ -1335,11 +1335,11 @@ namespace A
 		/// <summary>
 		/// 地址
 		/// </summary>
-		internal class GBB : CBB<XAB, LAI>, AAI
+		internal class AddressPropertyList : NamedPropertyList<AddressProperty, LAI>, AAI
 		{
             public void TH(int oldIndex, int newIndex)
             {
-                XAB tobi = OD(oldIndex);
+                AddressProperty tobi = OD(oldIndex);
                 if (tobi != null)
                     tobi.TB = newIndex;
             }
@@ -1348,7 +1348,7 @@ namespace A
 		/// <summary>
 		/// 昵称
 		/// </summary>
-		internal class HBB : ABB<UAB,KAI>,XZH
+		internal class StringPropertyList : PropertyList<StringProperty,KAI>,XZH
         {
             /// <summary>
             /// Builds the item with its value already set and adds it, instead of going through the
@@ -1356,7 +1356,7 @@ namespace A
             /// </summary>
             public KAI I(string name)
 			{
-                UAB Item = new UAB(name);
+                StringProperty Item = new StringProperty(name);
 
 				Add( Item );
 				return Item;
@@ -1364,7 +1364,7 @@ namespace A
 
             public void TH(int oldIndex, int newIndex)
             {
-                UAB tobi = OD(oldIndex);
+                StringProperty tobi = OD(oldIndex);
                 if (tobi != null)
                     tobi.TB = newIndex;
             }
@@ -1373,11 +1373,11 @@ namespace A
 		/// <summary>
 		/// 单位
 		/// </summary>
-		internal class IBB : CBB<YAB, MAI>, YZH
+		internal class OrganizationPropertyList : NamedPropertyList<OrganizationProperty, MAI>, YZH
 		{
             public MAI I(string Name, string Company, string Title)
 			{
-                YAB Item = new YAB(Name,Company,Title);
+                OrganizationProperty Item = new OrganizationProperty(Name,Company,Title);
 
 				Add( Item );
 				return Item;
@@ -1389,7 +1389,7 @@ namespace A
 			}
             public void TH(int oldIndex, int newIndex)
             {
-                YAB tobi = OD(oldIndex);
+                OrganizationProperty tobi = OD(oldIndex);
                 if (tobi != null)
                     tobi.TB = newIndex;
             }
@@ -1397,11 +1397,11 @@ namespace A
 
         #region 事件集合
 
-        internal class JBB : CBB<ZAB, GAI>, ZZH 
+        internal class DatePropertyList : NamedPropertyList<DateProperty, GAI>, ZZH 
         {
             public GAI I(string Name, DateTime Date)
             {
-               ZAB Item = new ZAB(Name, Date);
+               DateProperty Item = new DateProperty(Name, Date);
 
                 // Added through the base add with a ready item, so the name and date are set
                 // before the item joins the list.
@@ -1414,7 +1414,7 @@ namespace A
             }
             public void TH(int oldIndex, int newIndex)
             {
-                ZAB tobi = OD(oldIndex);
+                DateProperty tobi = OD(oldIndex);
                 if (tobi != null)
                     tobi.TB = newIndex;
             }

@@ -5,7 +5,7 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class CalendarEntry:A.DCB<A.UDB>, A.NYH
+	class CalendarEntry:A.DeviceObject<A.UDB>, A.NYH
 	{
 		CalendarStore owner;
 

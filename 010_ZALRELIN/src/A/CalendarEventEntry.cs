@@ -6,7 +6,7 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class CalendarEventEntry:A.DCB<A.XDB>, A.SYH
+	class CalendarEventEntry:A.DeviceObject<A.XDB>, A.SYH
 	{
 		CalendarStore owner;
 		A.EventReminderEntryList reminders;

@@ -4,7 +4,7 @@ using WUL.Zip;
 
 namespace A
 {
-	internal class CallEntry : DCB<ZDB>, AZH, HHK, GHK
+	internal class CallEntry : DeviceObject<ZDB>, AZH, HHK, GHK
 	{
 		private CallLogStore device;
 

@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// 联系人组
     /// </summary>
-    class ContactEntry:DCB<NEB>,PZH,QZH,FWH,RBI,GZH,GHK
+    class ContactEntry:DeviceObject<NEB>,PZH,QZH,FWH,RBI,GZH,GHK
     {
         ContactStore app;
         #region 关联集合

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : GCB<DFB> , HEI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
     {
         
         private ThreadMessage message;

@@ -160,7 +160,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntryList:MCB<RecordingEntry,BFI>,AFI,ZEI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<BFI>
+	internal class RecordingEntryList:ObjectKeyMediaList<RecordingEntry,BFI>,AFI,ZEI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<BFI>
 	{
 		private const string doName="Recordings";
 		readonly RecordingStore zza;
@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:ICB<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
 	{
 		readonly RecordingStore zza;
 		/// <summary>

@@ -167,7 +167,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntryList:MCB<RingtoneEntry,YCI>,XCI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<YCI>
+	internal class RingtoneEntryList:ObjectKeyMediaList<RingtoneEntry,YCI>,XCI,System.Collections.ICollection,System.Collections.IEnumerable,HWH,IEnumerable<YCI>
 	{
 
 		private const string doName="Ringtones";
@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:ICB<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
 	{
 		readonly RingtoneStore zza;
 		/// <summary>

@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : ICB<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
     {
         
         private VideoFolderEntry folder;

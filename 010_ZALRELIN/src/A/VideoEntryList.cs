@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Items of one folder; item ids come from a local counter that starts at 0.
     /// </summary>
-    internal class VideoEntryList : MCB<VideoEntry, BDI> , DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class VideoEntryList : ObjectKeyMediaList<VideoEntry, BDI> , DDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         
         private VideoFolderEntry folder;

@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:ICB<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()

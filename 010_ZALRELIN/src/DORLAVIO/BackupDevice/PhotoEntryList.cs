@@ -12,7 +12,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Media item collection
 	/// </summary>
-	class PhotoEntryList : MCB<PhotoEntry, MDI>, SDI
+	class PhotoEntryList : ObjectKeyMediaList<PhotoEntry, MDI>, SDI
 	{
 		#region Fields
 		private ZCB _backup;

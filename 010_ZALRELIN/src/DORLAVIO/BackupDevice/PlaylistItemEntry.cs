@@ -11,7 +11,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for playlist item
 	/// </summary>
-	class PlaylistItemEntry : DCB<RFB>, OCI, VBI, FWH, GHK
+	class PlaylistItemEntry : DeviceObject<RFB>, OCI, VBI, FWH, GHK
 	{
 		#region Fields
 

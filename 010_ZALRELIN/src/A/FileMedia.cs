@@ -1,18 +1,18 @@
 namespace A {
-    internal abstract class GCB<I> : FCB<I> where I : TEB, new() {
-        public GCB() {
+    internal abstract class FileMedia<I> : ThumbnailObject<I> where I : TEB, new() {
+        public FileMedia() {
             ((SEB)this.BT).I = QXH.XmlData;
             ((SEB)this.BT).StoreMedium = PXH.Database;
         }
 
-        public GCB(I record) : base(record) {
+        public FileMedia(I record) : base(record) {
         }
 
         /// <summary>
         /// Spaces are trimmed from the path first; a blank path still gets both timestamps set to
         /// now.
         /// </summary>
-        public GCB(string path) : this() {
+        public FileMedia(string path) : this() {
             path = RPK.Z(path, ' ');
             if (!string.IsNullOrEmpty(path)) {
                 ((SEB)this.BT).Title = RPK.Z(path);

@@ -1,6 +1,6 @@
 namespace A {
-    internal class LCB<I, Z> : ZALRELIN.Device.DataItemList<I, Z> where I : class, FWH, Z where Z : class, VBI {
-        public LCB() {
+    internal class ObjectKeyDataItemList<I, Z> : ZALRELIN.Device.DataItemList<I, Z> where I : class, FWH, Z where Z : class, VBI {
+        public ObjectKeyDataItemList() {
         }
 
         /// <summary>

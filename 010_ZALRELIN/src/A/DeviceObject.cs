@@ -1,9 +1,9 @@
 namespace A {
-    internal abstract class DCB<I> : GTB<I>, HHK where I : class, System.ICloneable, new() {
-        public DCB() {
+    internal abstract class DeviceObject<I> : GTB<I>, HHK where I : class, System.ICloneable, new() {
+        public DeviceObject() {
         }
 
-        public DCB(I record) : base(record) {
+        public DeviceObject(I record) : base(record) {
         }
 
         /// <summary>

@@ -1,12 +1,12 @@
 namespace A {
-    internal abstract class ICB<I> : HCB<I> where I : VEB, new() {
-        public ICB() {
+    internal abstract class PlayableMedia<I> : Media<I> where I : VEB, new() {
+        public PlayableMedia() {
         }
 
-        public ICB(I record) : base(record) {
+        public PlayableMedia(I record) : base(record) {
         }
 
-        public ICB(string path, ZALRELIN.Device.MediaCategoryType category) : base(path) {
+        public PlayableMedia(string path, ZALRELIN.Device.MediaCategoryType category) : base(path) {
             ((UEB)this.BT).Category = category;
         }
 

@@ -1,6 +1,6 @@
 namespace A {
-    internal class MCB<I, Z> : LCB<I, Z> where I : class, FWH, Z where Z : class, VBI, JXH {
-        public MCB() {
+    internal class ObjectKeyMediaList<I, Z> : ObjectKeyDataItemList<I, Z> where I : class, FWH, Z where Z : class, VBI, JXH {
+        public ObjectKeyMediaList() {
         }
 
         /// <summary>

@@ -1,12 +1,12 @@
 namespace A {
-    internal abstract class HCB<I> : GCB<I> where I : UEB, new() {
-        public HCB() {
+    internal abstract class Media<I> : FileMedia<I> where I : UEB, new() {
+        public Media() {
         }
 
-        public HCB(I record) : base(record) {
+        public Media(I record) : base(record) {
         }
 
-        public HCB(string path) : base(path) {
+        public Media(string path) : base(path) {
         }
 
         /// <summary>

@@ -3,16 +3,16 @@ namespace A {
     /// Adds thumbnail support; the thumbnail bytes stored in the record take priority over
     /// ThumbnailPath.
     /// </summary>
-    internal abstract class FCB<T0> : DCB<T0> where T0 : REB, new() {
+    internal abstract class ThumbnailObject<T0> : DeviceObject<T0> where T0 : REB, new() {
         private const string ThumbnailsFolder = "Thumbnails";
         public abstract ArchiveStorage ZQ {
             get;
         }
 
-        public FCB() {
+        public ThumbnailObject() {
         }
 
-        public FCB(T0 record) : base(record) {
+        public ThumbnailObject(T0 record) : base(record) {
         }
 
         public AGK HB(YIL target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {

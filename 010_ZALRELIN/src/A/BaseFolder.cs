@@ -3,20 +3,20 @@ namespace A {
     /// List base class such as a playlist. It has no delete step in TU, so only a successful sync
     /// runs AU.
     /// </summary>
-    internal abstract class JCB<I> : GTB<I>, HHK where I : WEB, new() {
+    internal abstract class BaseFolder<I> : GTB<I>, HHK where I : WEB, new() {
         protected abstract ArchiveStorage ZQ {
             get;
         }
 
-        public JCB() {
+        public BaseFolder() {
             ((WEB)this.BT).I = QXH.XmlData;
             ((WEB)this.BT).Category = EYH.Unknown;
         }
 
-        public JCB(I record) : base(record) {
+        public BaseFolder(I record) : base(record) {
         }
 
-        public JCB(string title, EYH category) : this() {
+        public BaseFolder(string title, EYH category) : this() {
             ((WEB)this.BT).Title = title;
             ((WEB)this.BT).Category = category;
         }

@@ -4,7 +4,7 @@
 namespace A
 {
 	[TNK]
-	public static class QTB
+	public static class IDeviceAppItemHelper
 	{
 		/// <summary>
 		/// Looks up the target through file.BE, so the target depends on the local file given as Z;

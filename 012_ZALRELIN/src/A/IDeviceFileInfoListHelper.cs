@@ -3,7 +3,7 @@ using System.Collections;
 namespace A
 {
 	[TNK]
-	public static class JTB
+	public static class IDeviceFileInfoListHelper
 	{
 		[TNK]
 		public static bool I(YAI I, string Z)

@@ -5,7 +5,7 @@ using System.Text;
 namespace A
 {
 	[TNK]
-	public static class TTB
+	public static class IMediaCapacitabilityHelper
 	{
 		/// <summary>
 		/// Builds a key set from the GC entries, skipping empty ones. Two entries that map to the
@@ -33,7 +33,7 @@ namespace A
 		public static ICollection<string> I(VXH I, ICollection<string> Z)
 		{
 			List<string> list = new List<string>();
-			IDictionary<string, bool> dictionary = TTB.I(I);
+			IDictionary<string, bool> dictionary = IMediaCapacitabilityHelper.I(I);
 			// One special entry matches everything and returns the input collection itself, not a
 			// copy.
 			bool all = dictionary.ContainsKey(TWB.I(22237));
@@ -57,7 +57,7 @@ namespace A
 		[TNK]
 		public static bool I(VXH I, string Z)
 		{
-			IDictionary<string, bool> dictionary = TTB.I(I);
+			IDictionary<string, bool> dictionary = IMediaCapacitabilityHelper.I(I);
 			if (!dictionary.ContainsKey(TWB.I(22237)))
 			{
 				return dictionary.ContainsKey(RPK.CB(Z).ToLower());

@@ -5,7 +5,7 @@ using System.IO;
 namespace A
 {
 	[TNK]
-	public static class RTB
+	public static class IFileManagerHelper
 	{
 		/// <summary>
 		/// AB is treated as a local path; both overloads make the same call.

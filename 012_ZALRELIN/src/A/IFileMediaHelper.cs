@@ -8,7 +8,7 @@ using System.IO;
 namespace A
 {
 	[TNK]
-	public static class STB
+	public static class IFileMediaHelper
 	{
 		[TNK]
 		public static AGK I(JXH I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)

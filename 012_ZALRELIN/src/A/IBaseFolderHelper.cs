@@ -4,7 +4,7 @@ using System.IO;
 namespace A
 {
 	[TNK]
-	public static class PTB
+	public static class IBaseFolderHelper
 	{
 		/// <summary>
 		/// Wraps the stream in an XMK before handing it to HB.

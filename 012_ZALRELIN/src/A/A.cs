@@ -389,7 +389,7 @@ namespace A {
 		}
 	}
 
-	public class CUB : YIL, IDisposable, SJL, HJL, JJL, LJL, MJL, PJL, OJL, KJL, UJL {
+	public class DeviceFileInfoConsumer : YIL, IDisposable, SJL, HJL, JJL, LJL, MJL, PJL, OJL, KJL, UJL {
 		private readonly object syncRoot = new object();
 
 		private RAI storage;
@@ -402,7 +402,7 @@ namespace A {
 
 		private System.ComponentModel.ProgressChangedEventHandler progressChanged;
 
-		public CUB(RAI storage, ABI entry, bool trackProgress = false) {
+		public DeviceFileInfoConsumer(RAI storage, ABI entry, bool trackProgress = false) {
 			this.storage = storage;
 			this.entry = entry;
 			this.trackProgress = trackProgress;

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace A
 {
-	public class ITB : UJL, IDisposable, SJL, HJL, JJL, KJL, LJL, PJL, OJL
+	public class DeviceFileInfoProvider : UJL, IDisposable, SJL, HJL, JJL, KJL, LJL, PJL, OJL
 	{
 		private RAI fileSystem;
 
@@ -127,7 +127,7 @@ namespace A
 
 		public event ProgressChangedEventHandler KAB;
 
-		public ITB(RAI I, ABI Z, bool AB = false)
+		public DeviceFileInfoProvider(RAI I, ABI Z, bool AB = false)
 		{
 			fileSystem = I;
 			entry = Z;

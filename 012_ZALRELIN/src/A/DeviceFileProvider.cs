@@ -9,7 +9,7 @@ namespace A
 	/// Readable adapter over a phone file; with caching on, the first opened stream is wrapped in a
 	/// QSK and reused for later opens.
 	/// </summary>
-	public class NTB : HJL, SJL, UJL, KJL, OJL, PJL, LJL, JJL, IDisposable
+	public class DeviceFileProvider : HJL, SJL, UJL, KJL, OJL, PJL, LJL, JJL, IDisposable
 	{
 		private readonly object syncRoot = new object();
 
@@ -21,13 +21,13 @@ namespace A
 
 		private QSK cachedStream;
 
-		public NTB(JXH I, bool Z = false)
+		public DeviceFileProvider(JXH I, bool Z = false)
 		{
 			source = I;
 			useCache = Z;
 		}
 
-		~NTB()
+		~DeviceFileProvider()
 		{
 			RS(I: false);
 		}

@@ -7,11 +7,11 @@ namespace A
 	/// Thin pass-through over a phone file: every open goes straight to the source with no caching
 	/// or buffering.
 	/// </summary>
-	public class OTB : IJL, OJL, PJL, KJL, QJL, MJL, HJL, JJL, LJL, UJL, YIL
+	public class DeviceFileConsumer : IJL, OJL, PJL, KJL, QJL, MJL, HJL, JJL, LJL, UJL, YIL
 	{
 		private JXH source;
 
-		public OTB(JXH I)
+		public DeviceFileConsumer(JXH I)
 		{
 			source = I;
 		}

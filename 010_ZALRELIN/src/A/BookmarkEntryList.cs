@@ -6,13 +6,13 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class AAB:A.PUB<A.ZZ,A.AWH>, A.ZVH, System.Collections.Generic.IEnumerable<A.AWH>
+	class BookmarkEntryList:A.PUB<A.ZZ,A.AWH>, A.ZVH, System.Collections.Generic.IEnumerable<A.AWH>
 	{
 		private const string BookmarkListFile = "Bookmark.list";
 		private A.YZ owner;
 		private int lastId;
 
-		public AAB(A.YZ owner)
+		public BookmarkEntryList(A.YZ owner)
 		{
 			this.owner = owner;
 		}

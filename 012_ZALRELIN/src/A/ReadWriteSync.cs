@@ -4,8 +4,8 @@ namespace A {
 	/// <summary>
 	/// Sync unit with item-level handlers, a refresh path and mode-driven sync through YB.
 	/// </summary>
-	internal abstract class RUB: QUB, BHK, EHK, CHK, VGK {
-		protected RUB() {
+	internal abstract class ReadWriteSync: QUB, BHK, EHK, CHK, VGK {
+		protected ReadWriteSync() {
 		}
 
 		/// <summary>

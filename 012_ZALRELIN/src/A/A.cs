@@ -6,19 +6,19 @@ using ZALRELIN.Device;
 
 namespace A {
 	[TNK]
-	public static class VTB {
+	public static class IMobileStatisticsHelper {
 		private static readonly object syncRoot = new object();
 
-		private static Dictionary<OEI, VTB.PendingSync> pending = new Dictionary<OEI, VTB.PendingSync>();
+		private static Dictionary<OEI, IMobileStatisticsHelper.PendingSync> pending = new Dictionary<OEI, IMobileStatisticsHelper.PendingSync>();
 
 		[TNK]
 		public static AGK I(OEI list) {
-			return VTB.I(list, (YGK)1, null, YWB.I);
+			return IMobileStatisticsHelper.I(list, (YGK)1, null, YWB.I);
 		}
 
 		[TNK]
 		public static AGK I(OEI list, YGK mode) {
-			return VTB.I(list, mode, null, YWB.I);
+			return IMobileStatisticsHelper.I(list, mode, null, YWB.I);
 		}
 
 		[TNK]
@@ -27,14 +27,14 @@ namespace A {
 			if (list != null) {
 				// A sync already running for this list is reused, so concurrent callers share one
 				// task instead of starting a second sync.
-				task = VTB.FindPending(list);
+				task = IMobileStatisticsHelper.FindPending(list);
 				if (task == null) {
 					// When the list's state object reports CB false and mode is 1, no sync runs
 					// and an already-completed task is returned at once.
 					if (!list.WO.CB && (mode == (YGK)1)) {
 						task = new TTK(true, completed, userState);
 					} else {
-						task = VTB.Register(list, completed, userState);
+						task = IMobileStatisticsHelper.Register(list, completed, userState);
 					}
 				}
 			}
@@ -42,8 +42,8 @@ namespace A {
 		}
 
 		private static AGK Register(OEI list, SyncCompletedHandler completed, object userState) {
-			VTB.PendingSync sync = new VTB.PendingSync(list);
-			object lockObject = VTB.syncRoot;
+			IMobileStatisticsHelper.PendingSync sync = new IMobileStatisticsHelper.PendingSync(list);
+			object lockObject = IMobileStatisticsHelper.syncRoot;
 			// The dictionary is only touched under syncRoot because syncs complete on other
 			// threads and remove their own entries.
 			Monitor.Enter(lockObject);
@@ -58,10 +58,10 @@ namespace A {
 		}
 
 		private static AGK FindPending(OEI list) {
-			object lockObject = VTB.syncRoot;
+			object lockObject = IMobileStatisticsHelper.syncRoot;
 			Monitor.Enter(lockObject);
 			try {
-				VTB.PendingSync sync;
+				IMobileStatisticsHelper.PendingSync sync;
 				if (pending.TryGetValue(list, out sync)) {
 					// Result may still be null if another thread registered the entry but has not
 					// yet returned from Start; the caller then registers a new sync.
@@ -74,7 +74,7 @@ namespace A {
 		}
 
 		private static void RemovePending(OEI list) {
-			object lockObject = VTB.syncRoot;
+			object lockObject = IMobileStatisticsHelper.syncRoot;
 			Monitor.Enter(lockObject);
 			try {
 				pending.Remove(list);
@@ -102,13 +102,13 @@ namespace A {
 			private void OnCompleted(object sender, SyncCompletedEventArgs e) {
 				// After removal the next request for this list starts a fresh sync rather than
 				// returning the finished task.
-				VTB.RemovePending(this.list);
+				IMobileStatisticsHelper.RemovePending(this.list);
 			}
 		}
 	}
 
 	[TNK]
-	public static class WTB {
+	public static class IPhotoFolderListHelper {
 		[TNK]
 		public static QDI I(RDI list) {
 			foreach (object obj in list) {
@@ -203,10 +203,10 @@ namespace A {
 	}
 
 	[TNK]
-	public static partial class YTB {
+	public static partial class SqliteHelperHelper {
 		[TNK]
 		public static int I(ZKK I, string Z, IWH AB, object BB) {
-			return YTB.I(I, Z, AB, (object)null, BB);
+			return SqliteHelperHelper.I(I, Z, AB, (object)null, BB);
 		}
 	}
 

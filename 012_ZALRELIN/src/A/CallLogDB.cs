@@ -93,7 +93,7 @@ namespace A
         /// </summary>
         internal int EB(string sql, FWH item, object original, object current)
         {
-            int num = YTB.I(this._database, sql, item.FAB, original, current);
+            int num = SqliteHelperHelper.I(this._database, sql, item.FAB, original, current);
             if (num > 0)
             {
                 IWH fab = item.FAB;

@@ -233,7 +233,7 @@ namespace A
                     ZTIMER_OUTGOING = 7500f
                 };
                 // INSERT OR IGNORE keeps an existing row with the same Z_PK unchanged.
-                num = YTB.I(this._database, "INSERT OR IGNORE INTO Z_PRIMARYKEY VALUES(@Z_PK,@Z_ENT,@Z_OPT,@ZTIMER_ALL,@ZTIMER_INCOMING,@ZTIMER_LAST,@ZTIMER_LIFETIME,@ZTIMER_OUTGOING)", IWH.Added, entity);
+                num = SqliteHelperHelper.I(this._database, "INSERT OR IGNORE INTO Z_PRIMARYKEY VALUES(@Z_PK,@Z_ENT,@Z_OPT,@ZTIMER_ALL,@ZTIMER_INCOMING,@ZTIMER_LAST,@ZTIMER_LIFETIME,@ZTIMER_OUTGOING)", IWH.Added, entity);
             }
             return num;
         }

@@ -597,7 +597,7 @@ namespace A
 		/// </summary>
 		internal int EB(string I, FWH Z, object AB, object BB)
 		{
-			int num = YTB.I(this.gq, I, Z.FAB, AB, BB);
+			int num = SqliteHelperHelper.I(this.gq, I, Z.FAB, AB, BB);
 			if (num > 0 && Z.FAB == IWH.Added)
 			{
 				SBI sBI = Z as SBI;

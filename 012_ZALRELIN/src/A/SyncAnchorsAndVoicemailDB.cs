@@ -650,7 +650,7 @@ namespace A
 		internal int EB(string I, FWH Z, object AB, object BB)
 		{
 			// As in the reminder store, a successful add writes the new row id back to the item.
-			int num = YTB.I(this.il, I, Z.FAB, AB, BB);
+			int num = SqliteHelperHelper.I(this.il, I, Z.FAB, AB, BB);
 			if (num > 0 && Z.FAB == IWH.Added)
 			{
 				TBI tBI = Z as TBI;

@@ -281,12 +281,12 @@ namespace A {
 		}
 	}
 
-	public sealed class BUB {
+	public sealed class FileMediaHelper {
 		private System.IO.FileInfo file;
 
 		private MediaType mediaType;
 
-		public BUB(string path) {
+		public FileMediaHelper(string path) {
 			this.file = new System.IO.FileInfo(path);
 			this.mediaType = GQK.I(path);
 		}
@@ -325,7 +325,7 @@ namespace A {
 		}
 
 		public AGK I(YIL target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
-			BUB.ThumbnailJob job = new BUB.ThumbnailJob();
+			FileMediaHelper.ThumbnailJob job = new FileMediaHelper.ThumbnailJob();
 			job.Target = target;
 			job.Size = size;
 			job.Owner = this;
@@ -381,7 +381,7 @@ namespace A {
 
 			public System.Drawing.Size Size;
 
-			public BUB Owner;
+			public FileMediaHelper Owner;
 
 			internal bool Run(ITK task, object argument) {
 				return this.Owner.WriteThumbnail(task, this.Target, this.Size);

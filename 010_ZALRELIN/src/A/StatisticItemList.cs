@@ -6,7 +6,7 @@ namespace A
     /// Message statistics keyed by GFI. A key that appears more than once is matched at its first
     /// occurrence only.
     /// </summary>
-    internal class MessageStatistics : System.Collections.Generic.List<TEI> , REI, System.Collections.ICollection, System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<TEI>
+    internal class StatisticItemList : System.Collections.Generic.List<TEI> , REI, System.Collections.ICollection, System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<TEI>
     {
         /// <summary>空的会话统计</summary>
         private static readonly CWB emptyItem = new CWB();
@@ -85,7 +85,7 @@ namespace A
             }
             // The shared instance is given out to every caller, so changing it changes what every
             // missing key returns.
-            return MessageStatistics.emptyItem;
+            return StatisticItemList.emptyItem;
         }
     }
 }

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>短信状态管理器</summary>
-    internal class MessageSyncStatus : PEI, QEI, BHK, HHK, VGK
+    internal class BackupStatistics : PEI, QEI, BHK, HHK, VGK
     {
         
         private const System.String StatisticsFile = 
@@ -16,12 +16,12 @@ namespace A
 
         private System.Int32 syncVersion;
 
-        private MessageStatistics statistics;
+        private StatisticItemList statistics;
 
-        internal MessageSyncStatus(XZ I)
+        internal BackupStatistics(XZ I)
         {
             device = I;
-            statistics = new MessageStatistics();
+            statistics = new StatisticItemList();
         }
 
         /// <summary>

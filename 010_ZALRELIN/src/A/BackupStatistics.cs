@@ -65,7 +65,7 @@ namespace A
                     for (System.Int32 index = 0; (index < items.Length); index++)
                     {
                         VFB item = items[index];
-                        CWB statistic = new CWB(item.Name, item.Type, item.Count, item.Size);
+                        StatItem statistic = new StatItem(item.Name, item.Type, item.Count, item.Size);
                         statistics.Add(((TEI)(statistic)));
                     }
                     syncState = ZGK.Synced;

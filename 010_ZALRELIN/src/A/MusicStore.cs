@@ -9,7 +9,7 @@ namespace A {
         private XZ context;
         private OCB musicList;
         private PlaylistEntryList catalog;
-        private CWB status = new CWB();
+        private StatItem status = new StatItem();
         public MusicStore(XZ context) {
             this.context = context;
             musicList = new OCB(this);

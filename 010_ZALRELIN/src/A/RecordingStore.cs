@@ -18,7 +18,7 @@ namespace A{
 		private const string listName="Recordings.list";
 		private XZ zza;
 		private RecordingEntryList recordList;
-		private CWB autoBackupWillDo=new CWB();
+		private StatItem autoBackupWillDo=new StatItem();
 
 		public RecordingStore(XZ xz):base()
 		{

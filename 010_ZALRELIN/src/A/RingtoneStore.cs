@@ -18,7 +18,7 @@ namespace A
 		private const string listName="Ringtones.list";
 		private XZ zza;
 		private RingtoneEntryList recordList;
-		private CWB autoBackupWillDo=new CWB();
+		private StatItem autoBackupWillDo=new StatItem();
 
 		public RingtoneStore(XZ xz):base()
 		{

@@ -9,7 +9,7 @@ namespace A
     internal class StatisticItemList : System.Collections.Generic.List<TEI> , REI, System.Collections.ICollection, System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<TEI>
     {
         /// <summary>空的会话统计</summary>
-        private static readonly CWB emptyItem = new CWB();
+        private static readonly StatItem emptyItem = new StatItem();
 
         /// <summary>查找某项数据</summary>
         public TEI I(GFI I)

@@ -22,7 +22,7 @@ namespace A
         
         private VideoFolderEntryList folders;
         
-        private CWB status = new CWB();
+        private StatItem status = new StatItem();
 
         /// <summary>构造</summary>
         /// <param name="I">管理设备视频</param>

@@ -1169,7 +1169,7 @@ namespace A {
 	internal abstract class OUB<TItem, TBase> : ZALRELIN.Device.DataItemList<TItem, TBase>, VGK, OEI where TItem : class, FWH, TBase {
 		protected ZGK I;
 
-		protected CWB eu;
+		protected StatItem eu;
 
 		protected abstract bool XQ(ITK task, object argument);
 
@@ -1177,7 +1177,7 @@ namespace A {
 		/// The cache state object is created here so WO is never null.
 		/// </summary>
 		protected OUB() {
-			this.eu = new CWB();
+			this.eu = new StatItem();
 		}
 
 		internal ITK NHB(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {

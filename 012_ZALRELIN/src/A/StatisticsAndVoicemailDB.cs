@@ -12,62 +12,62 @@ namespace A
 	/// Holds one anchor per sync category. NHB starts a new sync pass by bumping the version and
 	/// clearing every anchor.
 	/// </summary>
-	internal class BWB : PEI, VGK
+	internal class Statistics : PEI, VGK
 	{
 		private CBI owner;
 		private ZGK syncState;
 		private int syncVersion;
-		private CWB hw;
-		private CWB hx;
-		private CWB AB;
-		private CWB BB;
-		private CWB hy;
-		private CWB DB;
-		private CWB EB;
-		private CWB FB;
-		private CWB GB;
-		private CWB HB;
-		private CWB IB;
-		private CWB JB;
-		private CWB KB;
-		private CWB LB;
-		private CWB MB;
-		private CWB NB;
-		private CWB OB;
-		private CWB PB;
-		private CWB QB;
-		private CWB RB;
-		private CWB SB;
-		private CWB TB;
-		private CWB UB;
-		private CWB VB;
-		internal BWB(CBI I)
+		private StatItem hw;
+		private StatItem hx;
+		private StatItem AB;
+		private StatItem BB;
+		private StatItem hy;
+		private StatItem DB;
+		private StatItem EB;
+		private StatItem FB;
+		private StatItem GB;
+		private StatItem HB;
+		private StatItem IB;
+		private StatItem JB;
+		private StatItem KB;
+		private StatItem LB;
+		private StatItem MB;
+		private StatItem NB;
+		private StatItem OB;
+		private StatItem PB;
+		private StatItem QB;
+		private StatItem RB;
+		private StatItem SB;
+		private StatItem TB;
+		private StatItem UB;
+		private StatItem VB;
+		internal Statistics(CBI I)
 		{
 			this.owner = I;
-			this.hw = new CWB();
-			this.hx = new CWB();
-			this.AB = new CWB();
-			this.KB = new CWB();
-			this.BB = new CWB();
-			this.DB = new CWB();
-			this.hy = new CWB();
-			this.EB = new CWB();
-			this.GB = new CWB();
-			this.FB = new CWB();
-			this.HB = new CWB();
-			this.IB = new CWB();
-			this.JB = new CWB();
-			this.LB = new CWB();
-			this.MB = new CWB();
-			this.NB = new CWB();
-			this.OB = new CWB();
-			this.PB = new CWB();
-			this.QB = new CWB();
-			this.RB = new CWB();
-			this.SB = new CWB();
-			this.TB = new CWB();
-			this.UB = new CWB();
-			this.VB = new CWB();
+			this.hw = new StatItem();
+			this.hx = new StatItem();
+			this.AB = new StatItem();
+			this.KB = new StatItem();
+			this.BB = new StatItem();
+			this.DB = new StatItem();
+			this.hy = new StatItem();
+			this.EB = new StatItem();
+			this.GB = new StatItem();
+			this.FB = new StatItem();
+			this.HB = new StatItem();
+			this.IB = new StatItem();
+			this.JB = new StatItem();
+			this.LB = new StatItem();
+			this.MB = new StatItem();
+			this.NB = new StatItem();
+			this.OB = new StatItem();
+			this.PB = new StatItem();
+			this.QB = new StatItem();
+			this.RB = new StatItem();
+			this.SB = new StatItem();
+			this.TB = new StatItem();
+			this.UB = new StatItem();
+			this.VB = new StatItem();
 		}
 		/// <summary>
 		/// Resets every category except JB, which keeps its anchor across passes.
@@ -298,7 +298,7 @@ namespace A
 	/// Sync anchor. A version and anchor of -1 mean unset, and isEmpty marks an anchor that has
 	/// never been filled.
 	/// </summary>
-	internal class CWB : SEI, TEI
+	internal class StatItem : SEI, TEI
 	{
 		private string name;
 		private GFI type;
@@ -328,14 +328,14 @@ namespace A
 				this.anchor = sEI.I;
 			}
 		}
-		public CWB()
+		public StatItem()
 		{
 			this.isEmpty = true;
 		}
 		/// <summary>
 		/// Named anchor: it starts in state AB and leaves isEmpty false.
 		/// </summary>
-		public CWB(string I, GFI Z, int AB, long BB)
+		public StatItem(string I, GFI Z, int AB, long BB)
 		{
 			this.name = I;
 			this.type = Z;
@@ -343,7 +343,7 @@ namespace A
 			this.anchor = BB;
 			this.ie = ZGK.AB;
 		}
-		public CWB(int I, long Z)
+		public StatItem(int I, long Z)
 		{
 			this.version = I;
 			this.anchor = Z;

@@ -42,10 +42,10 @@ namespace A
 					attendees.Add(new A.EventAttendeeEntry(attendee.Id, attendee.Name, attendee.Email));
 				}
 			}
-			BT.StartTime = A.UGB.Z(BT.StartTime);
-			BT.EndTime = A.UGB.Z(BT.EndTime);
-			BT.OriginDate = A.UGB.Z(BT.OriginDate);
-			BT.RepeatUntilTime = A.UGB.Z(BT.RepeatUntilTime);
+			BT.StartTime = A.Util.Z(BT.StartTime);
+			BT.EndTime = A.Util.Z(BT.EndTime);
+			BT.OriginDate = A.Util.Z(BT.OriginDate);
+			BT.RepeatUntilTime = A.Util.Z(BT.RepeatUntilTime);
 		}
 
 		public override A.XDB BT

@@ -22,7 +22,7 @@ namespace A
 		{
 			this.device = device;
 			BT.Number = number;
-			BT.Time = UGB.I( time);
+			BT.Time = Util.I( time);
 			// Duration is stored as fractional seconds, so 90.5 s round-trips through PM as
 			// 00:01:30.5.
 			BT.Duration = duration.TotalSeconds;
@@ -63,10 +63,10 @@ namespace A
 		public System.DateTime OP
 		{
 			get {
-				return UGB.Z( BT.Time);
+				return Util.Z( BT.Time);
 			}
 			set {
-				BT.Time = UGB.I( value);
+				BT.Time = Util.I( value);
 			}
 		}
 

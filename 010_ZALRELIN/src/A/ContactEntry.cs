@@ -368,11 +368,11 @@ namespace A
 			{
                 // Stored times are converted through the same helper in both directions; the
                 // getter and setter must stay symmetric or a round trip would shift the value.
-                return  UGB.Z( BT.CreateTime );
+                return  Util.Z( BT.CreateTime );
 			}
 			set
 			{
-                BT.CreateTime = UGB.I(value);
+                BT.CreateTime = Util.I(value);
 			}
 		}
 
@@ -383,11 +383,11 @@ namespace A
 		{
 			get
 			{
-				return UGB.Z(BT.ModifiedTime);
+				return Util.Z(BT.ModifiedTime);
 			}
 			set
 			{
-                BT.ModifiedTime = UGB.I(value);
+                BT.ModifiedTime = Util.I(value);
 			}
 		}
 
@@ -1122,16 +1122,16 @@ namespace A
             {
                 BT.Name = Name;
                 // Dates are kept in their stored form; the property below converts back on read.
-                BT.Value = UGB.I(Date);
+                BT.Value = Util.I(Date);
             }
             public DateTime WH {
                 get
                 {
-                    return UGB.Z( BT.Value);
+                    return Util.Z( BT.Value);
                 }
                 set
                 {
-                    BT.Value = UGB.I(value);
+                    BT.Value = Util.I(value);
                 }
             }
 		}

@@ -23,7 +23,7 @@ namespace A {
                 ((TEB)this.BT).MimeType = HQK.Z(extension);
             }
 
-            ((SEB)this.BT).ModifiedTime = ((SEB)this.BT).AddedTime = UGB.I(System.DateTime.Now);
+            ((SEB)this.BT).ModifiedTime = ((SEB)this.BT).AddedTime = Util.I(System.DateTime.Now);
         }
 
         /// <summary>
@@ -51,11 +51,11 @@ namespace A {
 
                 // MinValue counts as "no date", so existing times are kept when source has none.
                 if (NKB.I(info.RB, System.DateTime.MinValue)) {
-                    ((SEB)this.BT).AddedTime = UGB.I(info.RB);
+                    ((SEB)this.BT).AddedTime = Util.I(info.RB);
                 }
 
                 if (NKB.I(info.SB, System.DateTime.MinValue)) {
-                    ((SEB)this.BT).ModifiedTime = UGB.I(info.SB);
+                    ((SEB)this.BT).ModifiedTime = Util.I(info.SB);
                 }
             }
         }
@@ -192,21 +192,21 @@ namespace A {
 
         public System.DateTime RB {
             get {
-                return UGB.Z(((SEB)this.BT).AddedTime);
+                return Util.Z(((SEB)this.BT).AddedTime);
             }
 
             set {
-                ((SEB)this.BT).AddedTime = UGB.I(value);
+                ((SEB)this.BT).AddedTime = Util.I(value);
             }
         }
 
         public System.DateTime SB {
             get {
-                return UGB.Z(((SEB)this.BT).ModifiedTime);
+                return Util.Z(((SEB)this.BT).ModifiedTime);
             }
 
             set {
-                ((SEB)this.BT).ModifiedTime = UGB.I(value);
+                ((SEB)this.BT).ModifiedTime = Util.I(value);
             }
         }
 

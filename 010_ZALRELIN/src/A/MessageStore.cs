@@ -367,8 +367,8 @@ namespace A
 			entry.NP = type;
 			entry.JP = number;
 			entry.MP = content;
-			// The time goes through UGB.I before it is stored, the same form the OP setter writes.
-			entry.OP = UGB.I(DateTime.Now);
+			// The time goes through Util.I before it is stored, the same form the OP setter writes.
+			entry.OP = Util.I(DateTime.Now);
 			entry.PP = KEI.Sent;
 			return entry;
 		}
@@ -438,7 +438,7 @@ namespace A
         internal ThreadMessage(MessageThread thread, BFB record) : this(thread)
         {
             this.BT = record;
-            // The loaded time is kept in its stored form; the OP getter applies UGB.Z on each
+            // The loaded time is kept in its stored form; the OP getter applies Util.Z on each
             // read.
             this.BT.Time = record.Time;
  
@@ -508,8 +508,8 @@ namespace A
 		}
 
 		public DateTime OP {
-            get { return UGB.Z(BT.Time); }
-            set { BT.Time = UGB.I(value); }
+            get { return Util.Z(BT.Time); }
+            set { BT.Time = Util.I(value); }
 		}
 
 		public KEI PP {

@@ -37,7 +37,7 @@ namespace A
             /* 回话参与者，如果是群体会话，则是回话成员。 */
             BT.Numbers = AB;
             /* 回话的时间 */
-            BT.Time = UGB.I(BB);
+            BT.Time = Util.I(BB);
         }
         
         /// <summary>
@@ -62,7 +62,7 @@ namespace A
             /* 最近的消息摘要 */
             BT.Snippet = DB;
             /* 最近的消息时间 */
-            BT.Time = UGB.I(EB);
+            BT.Time = Util.I(EB);
             // A contact lookup runs only when no display name is given and a number is present; a
             // null contact leaves both the name and BB unchanged.
             System.String displayName = CB;
@@ -214,11 +214,11 @@ namespace A
             {
                 // Time is kept in UTC in the record and given out in local time; MinValue passes
                 // through both ways unchanged.
-                return UGB.Z(BT.Time);
+                return Util.Z(BT.Time);
             }
             set
             {
-                BT.Time = UGB.I(value);
+                BT.Time = Util.I(value);
             }
         }
         

@@ -261,7 +261,7 @@ namespace A{
 			this.zza=owner;
 			this.BT=recording;
 
-			JB=UGB.I(zza.PS.CC,LB);
+			JB=Util.I(zza.PS.CC,LB);
 		}
 
 		public RecordingEntry(RecordingStore owner,long id,string name,MediaCategoryType type):base(name,type)
@@ -269,7 +269,7 @@ namespace A{
 			this.zza=owner;
 			this.TB=id;
 			this.PB=MediaType.RINGTONE;
-			this.JB=UGB.I(zza.PS.CC,LB);
+			this.JB=Util.I(zza.PS.CC,LB);
 		}
 
 		public override void ND(object recordId)

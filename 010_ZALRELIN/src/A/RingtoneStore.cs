@@ -269,7 +269,7 @@ namespace A
 			this.zza=zza;
 			this.BT=ringtone;
 
-			JB=UGB.I(zza.PS.CC,LB);
+			JB=Util.I(zza.PS.CC,LB);
 		}
 
 		public RingtoneEntry(RingtoneStore zza,long id,string name,MediaCategoryType type):base(name,type)
@@ -277,7 +277,7 @@ namespace A
 			this.zza=zza;
 			this.TB=id;
 			this.PB=MediaType.RINGTONE;
-			this.JB=UGB.I(zza.PS.CC,LB);
+			this.JB=Util.I(zza.PS.CC,LB);
 		}
 
 

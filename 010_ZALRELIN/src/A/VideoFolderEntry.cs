@@ -22,7 +22,7 @@ namespace A
             library = I;
             items = new VideoEntryList(this);
             BT.Id = Z;
-            storageType = UGB.I(I.PS.CC, LB);
+            storageType = Util.I(I.PS.CC, LB);
         }
         
         public VideoFolderEntry(VideoStore I, XFB Z) : 
@@ -30,7 +30,7 @@ namespace A
         {
             library = I;
             items = new VideoEntryList(this);
-            storageType = UGB.I(I.PS.CC, LB);
+            storageType = Util.I(I.PS.CC, LB);
         }
         
         /// <summary>

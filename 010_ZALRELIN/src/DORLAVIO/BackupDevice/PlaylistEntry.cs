@@ -81,11 +81,11 @@ namespace DORLAVIO.BackupDevice
 				// blank source time keeps the current time.
 				if (NKB.I(item.RB, DateTime.MinValue))
 				{
-					BT.AddedTime = UGB.I(item.RB);
+					BT.AddedTime = Util.I(item.RB);
 				}
 				if (NKB.I(item.SB, DateTime.MinValue))
 				{
-					BT.ModifiedTime = UGB.I(item.SB);
+					BT.ModifiedTime = Util.I(item.SB);
 				}
 			}
 		}

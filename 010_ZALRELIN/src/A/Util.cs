@@ -3,7 +3,7 @@ namespace A
     using System;
     
     /// <summary>日期格式化</summary>
-    internal static class UGB
+    internal static class Util
     {
         /// <summary>转化为UTC时间</summary>
         public static System.DateTime I(System.DateTime I)

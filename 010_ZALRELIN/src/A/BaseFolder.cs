@@ -4,7 +4,7 @@ namespace A {
     /// runs AU.
     /// </summary>
     internal abstract class BaseFolder<I> : GTB<I>, HHK where I : WEB, new() {
-        protected abstract ArchiveStorage ZQ {
+        protected abstract FileManager ZQ {
             get;
         }
 

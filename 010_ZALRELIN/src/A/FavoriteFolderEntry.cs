@@ -32,7 +32,7 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, GXH, FXH, ECI, 
     { return new TTK(false,handler,state);
     }
     protected override bool TU(ITK task,object state) { return true; }
-    protected override ArchiveStorage ZQ { get { return owner.PS.RC; } }
+    protected override FileManager ZQ { get { return owner.PS.RC; } }
     /// <summary>
     /// Item changes are accepted together with the folder's own.
     /// </summary>

@@ -70,7 +70,7 @@ namespace A
                 "Root/Library/SMS/Attachments";
         
         /// <summary>获取设备文件的文件管理器</summary>
-        public override ArchiveStorage ZQ
+        public override FileManager ZQ
         {
             get
             {

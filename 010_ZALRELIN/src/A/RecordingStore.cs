@@ -277,7 +277,7 @@ namespace A{
 			base.ND(recordId);
 		}
 
-		public override ArchiveStorage ZQ
+		public override FileManager ZQ
 		{
 			get
 			{

@@ -297,7 +297,7 @@ namespace A
 			}
 		}
 
-		public override ArchiveStorage ZQ
+		public override FileManager ZQ
 		{
 			get
 			{

@@ -5,7 +5,7 @@ namespace A {
     /// </summary>
     internal abstract class ThumbnailObject<T0> : DeviceObject<T0> where T0 : REB, new() {
         private const string ThumbnailsFolder = "Thumbnails";
-        public abstract ArchiveStorage ZQ {
+        public abstract FileManager ZQ {
             get;
         }
 

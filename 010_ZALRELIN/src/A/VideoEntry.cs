@@ -26,7 +26,7 @@ namespace A
         }
         
         /// <summary>上层的实例</summary>
-        public override ArchiveStorage ZQ
+        public override FileManager ZQ
         {
             get
             {

@@ -50,7 +50,7 @@ namespace A
             }
         }
         
-        protected override ArchiveStorage ZQ
+        protected override FileManager ZQ
         {
             get
             {

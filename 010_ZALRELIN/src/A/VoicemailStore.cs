@@ -275,7 +275,7 @@ namespace A
 			PB=MediaType.RINGTONE;
 		}
 
-		public override ArchiveStorage ZQ
+		public override FileManager ZQ
 		{
 			get
 			{

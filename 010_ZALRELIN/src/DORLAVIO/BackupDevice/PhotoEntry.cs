@@ -52,7 +52,7 @@ namespace DORLAVIO.BackupDevice
 		/// <summary>
 		/// Served from the owning backup rather than from this item.
 		/// </summary>
-		public override ArchiveStorage ZQ
+		public override FileManager ZQ
 		{
 			get
 			{

@@ -3,18 +3,18 @@ namespace A {
     /// Archive-backed storage: serialised lists, file copies and folder listings all lock the
     /// queue's MB object, so queued copies and direct calls never touch the archive at once.
     /// </summary>
-    internal class ArchiveStorage : RAI, DBI {
+    internal class FileManager : RAI, DBI {
         /// <summary>
         /// Copies into the archive use the 256 KiB buffer and copies out use the 128 KiB one.
         /// </summary>
         private const int LargeBufferSize = 262144, SmallBufferSize = 131072;
         private XZ context;
-        public ArchiveStorage(XZ context) {
+        public FileManager(XZ context) {
             this.context = context;
         }
 
         private readonly HGK queue = new VUK();
-        private static ZBB pathHelper = new ZBB();
+        private static DevicePath pathHelper = new DevicePath();
         public void RS() {
             queue.AB();
         }
@@ -380,7 +380,7 @@ namespace A {
         }
 
         public ABI EK(string path) {
-            ACB entry = new ACB(this.Files.KB(path));
+            DeviceFileInfo entry = new DeviceFileInfo(this.Files.KB(path));
             return entry;
         }
 
@@ -389,13 +389,13 @@ namespace A {
         }
 
         public ABI[] JK(string path) {
-            System.Collections.Generic.List<ACB> entries = new System.Collections.Generic.List<ACB>();
+            System.Collections.Generic.List<DeviceFileInfo> entries = new System.Collections.Generic.List<DeviceFileInfo>();
             KZ file;
             KZ[] files = this.Files.IB(path, System.IO.SearchOption.TopDirectoryOnly);
             int index = 0;
             while (index < (int)LKB.I(files)) {
                 file = files[index];
-                entries.Add(new ACB(file));
+                entries.Add(new DeviceFileInfo(file));
                 index++;
             }
 
@@ -403,12 +403,12 @@ namespace A {
         }
 
         public ABI[] KK(string path) {
-            System.Collections.Generic.List<BCB> entries = new System.Collections.Generic.List<BCB>();
+            System.Collections.Generic.List<DeviceDirInfo> entries = new System.Collections.Generic.List<DeviceDirInfo>();
             LZ directory;
             LZ[] directories = this.Files.HB(path, System.IO.SearchOption.TopDirectoryOnly);
             for (int index = 0; index < (int)KKB.I(directories); index++) {
                 directory = directories[index];
-                BCB entry = new BCB(directory);
+                DeviceDirInfo entry = new DeviceDirInfo(directory);
                 entries.Add(entry);
             }
 
@@ -425,7 +425,7 @@ namespace A {
             int directoryIndex = 0;
             while (directoryIndex < (int)KKB.I(directories)) {
                 directory = directories[directoryIndex];
-                entries.Add((ABI)new BCB(directory));
+                entries.Add((ABI)new DeviceDirInfo(directory));
                 directoryIndex++;
             }
 
@@ -434,7 +434,7 @@ namespace A {
             int fileIndex = 0;
             while (fileIndex < (int)LKB.I(files)) {
                 file = files[fileIndex];
-                entries.Add((ABI)new ACB(file));
+                entries.Add((ABI)new DeviceFileInfo(file));
                 fileIndex++;
             }
 
@@ -462,8 +462,8 @@ namespace A {
         /// <summary>
         /// Joins paths with RPK.AB and uses '/' as the archive path separator.
         /// </summary>
-        private class ZBB : ZAI {
-            public ZBB() {
+        private class DevicePath : ZAI {
+            public DevicePath() {
             }
 
             public string I(string first, string second) {
@@ -480,9 +480,9 @@ namespace A {
         /// <summary>
         /// Wraps an archive file as an entry; FB is always empty and GB always false.
         /// </summary>
-        internal class ACB : ABI {
+        internal class DeviceFileInfo : ABI {
             private KZ file;
-            public ACB(KZ file) {
+            public DeviceFileInfo(KZ file) {
                 this.file = file;
             }
 
@@ -551,9 +551,9 @@ namespace A {
         /// Wraps an archive folder as an entry; its size (AB) is always 0 and FB returns the full
         /// path.
         /// </summary>
-        internal class BCB : ABI {
+        internal class DeviceDirInfo : ABI {
             private LZ directory;
-            public BCB(LZ directory) {
+            public DeviceDirInfo(LZ directory) {
                 this.directory = directory;
             }
 

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>存储空间</summary>
-    public class StorageSpace : WEI
+    public class StorageSpaceInfo : WEI
     {
         
         private System.Int64 capacity;
@@ -19,7 +19,7 @@ namespace A
 
         private System.String name = System.String.Empty;
         
-        public StorageSpace(PXH I, System.String Z)
+        public StorageSpaceInfo(PXH I, System.String Z)
         {
             storageType = I;
             name = Z;

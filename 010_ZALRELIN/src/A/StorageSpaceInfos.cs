@@ -4,26 +4,26 @@ namespace A
     
     
     /// <summary>存储空间管理接口</summary>
-    internal class StorageSpaceManager : QUB, VEI, VGK
+    internal class StorageSpaceInfos : QUB, VEI, VGK
     {
         
         private XZ device;
         
-        private StorageSpace internalStorage;
+        private StorageSpaceInfo internalStorage;
         
-        private StorageSpace sdCard;
+        private StorageSpaceInfo sdCard;
 
-        private StorageSpace backupStorage;
+        private StorageSpaceInfo backupStorage;
 
         private System.EventHandler storageChanged;
 
         /// <summary>构造</summary>
-        public StorageSpaceManager(XZ I)
+        public StorageSpaceInfos(XZ I)
         {
             device = I;
-            internalStorage = new StorageSpace(PXH.Internal, "Device");
-            sdCard = new StorageSpace(PXH.SD, "SD Card");
-            backupStorage = new StorageSpace(PXH.EMMC, "emmc");
+            internalStorage = new StorageSpaceInfo(PXH.Internal, "Device");
+            sdCard = new StorageSpaceInfo(PXH.SD, "SD Card");
+            backupStorage = new StorageSpaceInfo(PXH.EMMC, "emmc");
         }
 
         private void OnStorageChanged()

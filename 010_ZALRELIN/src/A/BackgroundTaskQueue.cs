@@ -18,14 +18,14 @@ public  class  BackgroundTaskQueue : System.IDisposable
     /// Task queue guarded by the inner queue's SyncRoot, so callers can also lock it to group
     /// several calls.
     /// </summary>
-    public  class SBB : ICollection
+    public  class TaskQueue : ICollection
       {
         #region Fields
         private Queue items;
         private object syncRoot;
         #endregion
         #region Constructors
-        public SBB()
+        public TaskQueue()
         { items=new Queue();
           syncRoot=items.SyncRoot;
         }
@@ -166,7 +166,7 @@ public  class  BackgroundTaskQueue : System.IDisposable
     #endregion
     #region Fields
     private  string threadName="";
-    private  SBB queue;
+    private  TaskQueue queue;
     private  Thread worker=null;
     private  AutoResetEvent signal=null;
     private  AGK current=null;
@@ -174,7 +174,7 @@ public  class  BackgroundTaskQueue : System.IDisposable
     #endregion
     #region Constructors
     public  BackgroundTaskQueue() :this("") {}
-    public  BackgroundTaskQueue(string name) { threadName=name; queue=new SBB(); }
+    public  BackgroundTaskQueue(string name) { threadName=name; queue=new TaskQueue(); }
     #endregion
     #region IDisposable
     /// <summary>
@@ -302,6 +302,6 @@ public  class  BackgroundTaskQueue : System.IDisposable
     }
 
     #endregion
-    public  SBB Pending { get{ return queue; } }
+    public  TaskQueue Pending { get{ return queue; } }
   }
 }

@@ -948,7 +948,7 @@ namespace A
         /// both reading and writing. CloseStream does nothing, so the caller keeps ownership of the
         /// stream.
         /// </summary>
-        private class SYD : Syromex.Multimedia.MetaTags.AbstractMetaFile.IFileAbstraction
+        private class SYD : TagLib.File.IFileAbstraction
         {
             private string name;
             private Stream stream;

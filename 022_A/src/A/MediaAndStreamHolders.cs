@@ -32,7 +32,7 @@ namespace A
 
     internal sealed class MetaFileHolder
     {
-        internal static Syromex.Multimedia.MetaTags.AbstractMetaFile Value;
+        internal static TagLib.File Value;
     }
 
     internal sealed class StringArrayHolder

@@ -3,7 +3,7 @@ namespace A {
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using Syromex.Multimedia.MetaTags;
+    using TagLib;
 
     internal class QLG {
         private static Dictionary<string, int> formatLookup;
@@ -67,10 +67,10 @@ namespace A {
         /// On a parse failure the error is logged and the shared HSG.I value is returned, so
         /// callers never see the exception.
         /// </summary>
-        public static AbstractMetaFile I(string fileName, Stream stream) {
+        public static TagLib.File I(string fileName, Stream stream) {
             PLG file = new PLG(fileName, stream);
             try {
-                return AbstractMetaFile.Create(file);
+                return TagLib.File.Create(file);
             } catch (Exception exception) {
                 VPK.I(MRG.I(0x2ac) + exception.Message, UPK.Error);
                 return HSG.I;

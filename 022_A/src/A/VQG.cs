@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using Syromex.Multimedia.Player.WsMediaInfo;
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 using ZALRELIN.VirtualFS;
 using ZALRELIN.Device;
 

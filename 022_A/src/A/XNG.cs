@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Syromex.Multimedia.MediaInfo;
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 
 namespace A
 {
@@ -1211,13 +1211,13 @@ namespace A
             return _media_dir_path + "F" + _file_name + Path.GetExtension(sourceName);
         }
 
-        private static AbstractMetaFile ReadMetadata(string fileName, Stream stream)
+        private static TagLib.File ReadMetadata(string fileName, Stream stream)
         {
             PLG _meta_data_file = new PLG(fileName, stream);
 
             try
             {
-                return AbstractMetaFile.Create(_meta_data_file);
+                return TagLib.File.Create(_meta_data_file);
             }
             catch (Exception _err)
             {
@@ -1230,7 +1230,7 @@ namespace A
         /// The embedded picture is preferred. A frame thumbnail is taken only for video without
         /// one, at 480x240 around the 3.0 s mark.
         /// </summary>
-        private Bitmap ExtractArtwork(AbstractMetaFile metaFile, string fileName, Stream stream, QMG mediaType)
+        private Bitmap ExtractArtwork(TagLib.File metaFile, string fileName, Stream stream, QMG mediaType)
         {
             System.Drawing.Bitmap _bitmap = null;
 

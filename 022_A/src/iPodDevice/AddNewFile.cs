@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 using Syromex.Multimedia.MediaInfo;
 using System.Drawing;
 
@@ -30,7 +30,7 @@ namespace iPodDevice
             // Both readers move the shared stream, so its starting position is saved and put back
             // after each one.
             long tempPos = fileStream.Position;
-            AbstractMetaFile file = MataFileExtend.OpenMetaTag(pcFilePath, fileStream);
+            TagLib.File file = MataFileExtend.OpenMetaTag(pcFilePath, fileStream);
             fileStream.Position = tempPos;
             IMediaInfo mediaInfo = null;
             // The remote service is asked only when tags could not be read, or when the file holds
@@ -109,7 +109,7 @@ namespace iPodDevice
         /// Embedded cover art wins; a frame from the remote service is taken only when there is no
         /// cover and the track is marked video only. Returns null when neither yields an image.
         /// </summary>
-        private static Bitmap GetImage(AbstractMetaFile file, string pcFilePath, Stream fileStream, MediaIconFlags mediaIconFlags)
+        private static Bitmap GetImage(TagLib.File file, string pcFilePath, Stream fileStream, MediaIconFlags mediaIconFlags)
         {
             Bitmap image = null;
             if (file != null)
@@ -117,7 +117,7 @@ namespace iPodDevice
                 // Only the first embedded picture is used.
                 if (file.Tag.Pictures.GetLength(0) > 0)
                 {
-                    Syromex.Multimedia.MetaTags.IPicture filePicture = file.Tag.Pictures[0];
+                    TagLib.IPicture filePicture = file.Tag.Pictures[0];
                     byte[] fileResource = filePicture.Data.Data;
                    
                     if (fileResource != null && (fileResource.Length > 0))
@@ -225,7 +225,7 @@ namespace iPodDevice
         /// null. Stream data is applied last, so its duration, sample rate and media kind replace
         /// the tag values. Any exception is logged and the track is left partly filled.
         /// </summary>
-        private static void CreateDateBaseData(iPodTrack track, string pcFilePath, AbstractMetaFile file, IMediaInfo info, MediaTypeFlag flag)
+        private static void CreateDateBaseData(iPodTrack track, string pcFilePath, TagLib.File file, IMediaInfo info, MediaTypeFlag flag)
         {
             try
             {
@@ -405,7 +405,7 @@ namespace iPodDevice
                         track.mediaIconFlags |= MediaIconFlags.Audio;
                     }
                     // Apple tags are read first, ID3v2 only when there is none.
-                    Syromex.Multimedia.MetaTags.MetaTag mtag = file.GetTag(TagTypes.Apple);
+                    TagLib.Tag mtag = file.GetTag(TagTypes.Apple);
                     if (mtag == null)
                     {
                         mtag = file.GetTag(TagTypes.Id3v2);

@@ -1,4 +1,4 @@
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 using System.IO;
 using Syromex.Multimedia.MediaInfo;
 
@@ -8,7 +8,7 @@ namespace iPodDevice
     /// Hands an open stream to the tag library as a file: reads and writes go to the same stream
     /// and the library never closes it.
     /// </summary>
-    internal class CurrentStream : AbstractMetaFile.IFileAbstraction
+    internal class CurrentStream : TagLib.File.IFileAbstraction
     {
       
         private string iName;

@@ -5,7 +5,7 @@ using ZALRELIN;
 using ZALRELIN.Device;
 using System.Threading;
 using System.IO;
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 using System.Diagnostics;
 using System.Drawing;
 using System.Runtime.InteropServices;
@@ -117,15 +117,15 @@ namespace A
         /// </summary>
         public static bool IsDrmFile(UJL source)
         {
-            AbstractMetaFile abstractMetaFile = null;
-            MetaTag tag;
+            TagLib.File abstractMetaFile = null;
+            TagLib.Tag tag;
             if (source.GAB > 0L)
             {
                 TQI stream;
                 try
                 {
                     stream = new TQI(source);
-                    abstractMetaFile = AbstractMetaFile.Create(stream);
+                    abstractMetaFile = TagLib.File.Create(stream);
                     tag = abstractMetaFile.GetTag(abstractMetaFile.TagTypes);
                     if (tag != null)
                     {

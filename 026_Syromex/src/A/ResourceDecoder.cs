@@ -12,7 +12,7 @@ namespace A {
 	using System.Reflection;
 	using Syromex.COM;
 	using Syromex.Multimedia;
-	using Syromex.Multimedia.MetaTags;
+	using TagLib;
 	using Syromex.Multimedia.MediaInfo;
 	
 	internal class ResourceDecoder {
@@ -357,7 +357,7 @@ namespace A {
         }
         
         internal sealed class DefaultMetaFile {
-                internal static AbstractMetaFile Value;
+                internal static TagLib.File Value;
         }
         
         internal sealed class DefaultRemoteMediaInfo {

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 using ZALRELIN.Device;
 
 namespace Syromex.Multimedia
@@ -8,7 +8,7 @@ namespace Syromex.Multimedia
     /// <summary>
     /// Read-only file abstraction over a device file provider.
     /// </summary>
-    public class FileAbstractionProvider : AbstractMetaFile.IFileAbstraction
+    public class FileAbstractionProvider : TagLib.File.IFileAbstraction
     {
         private IFileProvider fileSource;
 

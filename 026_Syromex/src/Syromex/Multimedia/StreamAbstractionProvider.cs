@@ -5,7 +5,7 @@ namespace Syromex.Multimedia
     /// Exposes a caller-supplied stream as a read-only file abstraction; the caller keeps ownership
     /// of the stream.
     /// </summary>
-    public class StreamAbstractionProvider : AbstractMetaFile.IFileAbstraction
+    public class StreamAbstractionProvider : TagLib.File.IFileAbstraction
     {
         private string fileName;
         private System.IO.Stream stream;

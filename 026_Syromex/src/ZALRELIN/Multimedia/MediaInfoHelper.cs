@@ -29,7 +29,7 @@ namespace ZALRELIN.Multimedia
                 // this position before each pass and again at the end.
                 long originalPosition = stream.Position;
 
-                AbstractMetaFile tagFile = null;
+                TagLib.File tagFile = null;
                 try
                 {
                     tagFile = StreamMetaFile.Create(fileName, stream);
@@ -146,13 +146,13 @@ namespace ZALRELIN.Multimedia
             }
             return mediaInfo;
         }
-        private static byte[] GetArtwork(AbstractMetaFile tagFile, string name)
+        private static byte[] GetArtwork(TagLib.File tagFile, string name)
         {
             byte[] artworkBytes = null;
             // Only the first embedded picture is used; empty picture data yields null.
             if (tagFile != null && tagFile.Tag.Pictures.Length > 0)
             {
-                IPicture thumbnail = tagFile.Tag.Pictures[0];
+                TagLib.IPicture thumbnail = tagFile.Tag.Pictures[0];
                 byte[] data = thumbnail.Data.Data;
                 if (data != null && data.Length > 0)
                 {

@@ -17,7 +17,7 @@ namespace Syromex.Multimedia.MediaConverter
     /// <summary>
     /// File abstraction over an already opened stream.
     /// </summary>
-    public class TempFileStreamProfile : Syromex.Multimedia.MetaTags.AbstractMetaFile.IFileAbstraction
+    public class TempFileStreamProfile : TagLib.File.IFileAbstraction
     {
         private string fileName;
         private Stream source;
@@ -60,7 +60,7 @@ namespace Syromex.Multimedia.MediaConverter
     /// <summary>
     /// File abstraction over a file of the virtual file system.
     /// </summary>
-    public class FileInfoProfile : Syromex.Multimedia.MetaTags.AbstractMetaFile.IFileAbstraction
+    public class FileInfoProfile : TagLib.File.IFileAbstraction
     {
         private IO.IFileInfo fileInfo;
 

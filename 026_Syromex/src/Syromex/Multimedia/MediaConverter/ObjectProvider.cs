@@ -3,7 +3,7 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using Syromex.Multimedia.MetaTags;
+using TagLib;
 
 using ZALRELIN.Device;
 using Syromex.Multimedia.MediaInfo;
@@ -60,7 +60,7 @@ namespace Syromex.Multimedia.MediaConverter
                 #region Meta
                 /// [-- Meta --]
                 /// [-- Read Meta --]
-                AbstractMetaFile metaFile = null;
+                TagLib.File metaFile = null;
                 try
                 {
                     metaFile = Syromex.Multimedia.MetaTags.StreamMetaFile.Create(format, source);
@@ -87,19 +87,19 @@ namespace Syromex.Multimedia.MediaConverter
                 }
                 if (metaFile != null)
                 {
-                    if ((metaFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.Video) == Syromex.Multimedia.MetaTags.MediaTypes.Video)
+                    if ((metaFile.Properties.MediaTypes & TagLib.MediaTypes.Video) == TagLib.MediaTypes.Video)
                     {
                         demandedMediaType |= MediaType.Video;
                     }
-                    if ((metaFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.Audio) == Syromex.Multimedia.MetaTags.MediaTypes.Audio)
+                    if ((metaFile.Properties.MediaTypes & TagLib.MediaTypes.Audio) == TagLib.MediaTypes.Audio)
                     {
                         demandedMediaType |= MediaType.Audio;
                     }
-                    if ((metaFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.Picture) == Syromex.Multimedia.MetaTags.MediaTypes.Picture)
+                    if ((metaFile.Properties.MediaTypes & TagLib.MediaTypes.Picture) == TagLib.MediaTypes.Picture)
                     {
                         demandedMediaType |= MediaType.Image;
                     }
-                    if ((metaFile.Properties.MediaTypes & Syromex.Multimedia.MetaTags.MediaTypes.MetaSampleTimedPreference) == Syromex.Multimedia.MetaTags.MediaTypes.MetaSampleTimedPreference)
+                    if ((metaFile.Properties.MediaTypes & TagLib.MediaTypes.MetaSampleTimedPreference) == TagLib.MediaTypes.MetaSampleTimedPreference)
                     {
                         demandedMediaType |= MediaType.Playlist;
                     }
@@ -208,7 +208,7 @@ namespace Syromex.Multimedia.MediaConverter
         /// <summary>
         /// Gets the first embedded picture of the meta file.
         /// </summary>
-        private static byte[] TryGetThumbnail(AbstractMetaFile metaFile, String extension)
+        private static byte[] TryGetThumbnail(TagLib.File metaFile, String extension)
         {
             byte[] thumbnail = ThumbnailCreator.Empty;
             if (metaFile != null)
@@ -216,7 +216,7 @@ namespace Syromex.Multimedia.MediaConverter
                 // Only the first picture is used, and an empty picture keeps the empty default.
                 if (metaFile.Tag.Pictures.Length > 0)
                 {
-                    Syromex.Multimedia.MetaTags.IPicture picture = metaFile.Tag.Pictures[0];
+                    TagLib.IPicture picture = metaFile.Tag.Pictures[0];
                     byte[] bytes = picture.Data.Data;
                     if (bytes != null)
                     {

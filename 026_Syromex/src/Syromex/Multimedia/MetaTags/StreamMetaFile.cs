@@ -7,9 +7,9 @@ namespace Syromex.Multimedia.MetaTags
 	/// </summary>
 	public static class StreamMetaFile
 	{
-		public static AbstractMetaFile Create(string fileName, Stream stream)
+		public static TagLib.File Create(string fileName, Stream stream)
 		{
-			return AbstractMetaFile.Create(new StreamAbstractionProvider(fileName, stream));
+			return TagLib.File.Create(new StreamAbstractionProvider(fileName, stream));
 		}
 	}
 }

@@ -382,7 +382,7 @@ namespace ZALRELIN.Device.IOS.COM
                         media.MediaType |= MediaDBType.Audio;
                     }
                     //Podcast 相关信息
-                    MetaTag podcastTag = tagFile.GetTag(TagTypes.Apple);
+                    TagLib.Tag podcastTag = tagFile.GetTag(TagTypes.Apple);
                     if (podcastTag == null)
                     {
                         // from id3v2

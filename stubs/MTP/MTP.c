@@ -30,7 +30,7 @@
 #define ERROR_NO_DEVICE_ATTACHED 5
 #define FILETYPE_UNKNOWN 44   /* LIBMTP_FILETYPE_UNKNOWN of part 019's LIBMTP_filetype_t */
 
-/* ---- the structures of libmtp (see part 019's KYD, HYD, GYD, JYD, MYD, NYD, OYD) ---- */
+/* ---- the structures of libmtp (see part 019's LIBMTP_*_struct types) ---- */
 
 typedef struct { char *vendor; uint16_t vendor_id; char *product; uint16_t product_id; uint32_t device_flags; } LIBMTP_device_entry_t;
 typedef struct { LIBMTP_device_entry_t device_entry; uint32_t bus_location; uint8_t devnum; } LIBMTP_raw_device_t;

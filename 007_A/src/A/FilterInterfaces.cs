@@ -47,14 +47,14 @@ namespace A
 	/// <summary>
 	/// A source with both a video and an audio side.
 	/// </summary>
-	public interface BZM : ZYM, AZM
+	public interface BZM : IVideoStreamSource, AZM
 	{
 	}
 
 	/// <summary>
 	/// Anything with a video stream to hand on (HB).
 	/// </summary>
-	public interface ZYM
+	public interface IVideoStreamSource
 	{
 		EYM HB { get; }
 	}

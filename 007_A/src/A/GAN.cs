@@ -7,15 +7,15 @@ namespace A
 	/// Base for video source property objects. It creates a native property object and, on first
 	/// use, attaches it to the media item of the wrapped source.
 	/// </summary>
-	public class GAN : CVM, ZYM
+	public class GAN : CVM, IVideoStreamSource
 	{
-		private ZYM vFfilter;
+		private IVideoStreamSource vFfilter;
 		
 		protected nint rawFFilterObject;
 		
 		protected bool m_HaveCalledSetFFilter;
 		
-		public GAN(ZYM vFfilter, System.Guid iidPropertyKey, System.Guid iidPropertyType)
+		public GAN(IVideoStreamSource vFfilter, System.Guid iidPropertyKey, System.Guid iidPropertyType)
 		{
 			this.vFfilter = vFfilter;
 			// A nonzero result aborts construction, so a created instance always holds a native
@@ -82,7 +82,7 @@ namespace A
 			return this.m_HaveCalledSetFFilter;
 		}
 		
-		public ZYM Source
+		public IVideoStreamSource Source
 		{
 			get
 			{

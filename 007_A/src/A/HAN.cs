@@ -6,7 +6,7 @@ namespace A
 	/// </summary>
 	public class HAN : GAN
 	{
-		public HAN(ZYM vFfilter) : 
+		public HAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.OB, A.ZWM.KD)
 		{
 		}

@@ -9,7 +9,7 @@ namespace A
 	/// </summary>
 	public class IAN : GAN
 	{
-		public IAN(ZYM vFfilter) : 
+		public IAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.LB, A.ZWM.FD)
 		{
 		}

@@ -8,7 +8,7 @@ namespace A
 	/// </summary>
 	public class JAN : GAN
 	{
-		public JAN(ZYM vFfilter) : 
+		public JAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.RB, A.ZWM.MD)
 		{
 		}

@@ -5,7 +5,7 @@ namespace A
 	/// </summary>
 	public class KAN : GAN
 	{
-		public KAN(ZYM vFfilter) : 
+		public KAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.MB, A.ZWM.GD)
 		{
 		}

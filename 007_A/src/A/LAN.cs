@@ -5,7 +5,7 @@ namespace A
 	/// </summary>
 	public class LAN : GAN
 	{
-		public LAN(ZYM vFfilter) : 
+		public LAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.HB, A.ZWM.AD)
 		{
 		}

@@ -5,7 +5,7 @@ namespace A
 	/// </summary>
 	public class MAN : GAN
 	{
-		public MAN(ZYM vFfilter) : 
+		public MAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.I, A.ZWM.YD)
 		{
 		}

@@ -9,7 +9,7 @@ namespace A
 	/// One source file in the conversion list, with lazily opened media info, chosen streams and a
 	/// decode, resize, frame-rate and resample chain.
 	/// </summary>
-	public class DRM : CVM, HQM, BZM, ZYM, AZM
+	public class DRM : CVM, HQM, BZM, IVideoStreamSource, AZM
 	{
 		public DRM(XQM I, string Z, VAN AB, double BB)
 		{
@@ -222,7 +222,7 @@ namespace A
 				this.audioOutput = null;
 			}
 		}
-		public void GC(out ZYM I, out AZM Z)
+		public void GC(out IVideoStreamSource I, out AZM Z)
 		{
 			this.PrepareOutputs();
 			I = this.videoOutput;
@@ -470,7 +470,7 @@ namespace A
 		private HAN videoResizer;
 		private IAN frameRateConverter;
 		private OAN audioResampler;
-		private ZYM videoOutput;
+		private IVideoStreamSource videoOutput;
 		private AZM audioOutput;
 		private TAN streamCallback;
 		private string fileName;

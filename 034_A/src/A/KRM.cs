@@ -43,7 +43,7 @@ namespace A
 		/// <summary>
 		/// Replaces any earlier grabber, disposing it first.
 		/// </summary>
-		public void GC(ZYM I)
+		public void GC(IVideoStreamSource I)
 		{
 			if (this.grabber != null)
 			{
@@ -130,7 +130,7 @@ namespace A
 			BVM image = BVM.I(I);
 			return image;
 		}
-		public ZYM GC
+		public IVideoStreamSource GC
 		{
 			get
 			{

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace A {
   #region Converter interfaces
   internal sealed class OSM {
-    internal static ZYM I;
+    internal static IVideoStreamSource I;
   }
   #endregion
 }

@@ -42,7 +42,7 @@ namespace A
 		
 		private IVideoStreamSource potographSource;
 		
-		private AZM audioSource;
+		private IAudioStreamSource audioSource;
 		
 		private QAN playbackFeatures;
 		
@@ -272,7 +272,7 @@ namespace A
 		/// object. It returns true when at least one side yields a playlist item. If the job was
 		/// running it is started again on the new source.
 		/// </summary>
-		public virtual bool SetSource(A.IVideoStreamSource pSource, A.AZM aSource)
+		public virtual bool SetSource(A.IVideoStreamSource pSource, A.IAudioStreamSource aSource)
 		{
 			bool success = false;
 			if (A.BFN.I(this.rawObject, System.IntPtr.Zero))

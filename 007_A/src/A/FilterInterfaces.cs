@@ -47,7 +47,7 @@ namespace A
 	/// <summary>
 	/// A source with both a video and an audio side.
 	/// </summary>
-	public interface BZM : IVideoStreamSource, AZM
+	public interface BZM : IVideoStreamSource, IAudioStreamSource
 	{
 	}
 

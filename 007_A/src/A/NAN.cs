@@ -4,18 +4,18 @@ namespace A
 	
 	
 	/// <summary>
-	/// Base for audio chain property objects, the counterpart of GAN for AZM sources. It attaches
+	/// Base for audio chain property objects, the counterpart of GAN for IAudioStreamSource sources. It attaches
 	/// to the source media item on first use.
 	/// </summary>
-	public class NAN : CVM, AZM
+	public class NAN : CVM, IAudioStreamSource
 	{
-		private AZM _FilterGraph;
+		private IAudioStreamSource _FilterGraph;
 		
 		protected nint rawFFilterObject;
 		
 		protected bool m_HaveCalledSetFFilter;
 		
-		public NAN(AZM _FilterGraph, System.Guid iidPropertyKey, System.Guid iidPropertyType)
+		public NAN(IAudioStreamSource _FilterGraph, System.Guid iidPropertyKey, System.Guid iidPropertyType)
 		{
 			this._FilterGraph = _FilterGraph;
 			// A nonzero result aborts construction.
@@ -86,7 +86,7 @@ namespace A
 			return this.m_HaveCalledSetFFilter;
 		}
 		
-		public AZM Source
+		public IAudioStreamSource Source
 		{
 			get
 			{

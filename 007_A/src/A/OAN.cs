@@ -5,7 +5,7 @@ namespace A
 	/// </summary>
 	public class OAN : NAN
 	{
-		public OAN(AZM _FilterGraph) : 
+		public OAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.JB, A.ZWM.DD)
 		{
 		}

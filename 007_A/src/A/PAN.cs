@@ -8,7 +8,7 @@ namespace A
 	/// </summary>
 	public class PAN : NAN
 	{
-		public PAN(AZM _FilterGraph) : 
+		public PAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.KB, A.ZWM.ED)
 		{
 		}

@@ -5,7 +5,7 @@ namespace A
 	/// </summary>
 	public class QAN : NAN
 	{
-		public QAN(AZM _FilterGraph) : 
+		public QAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.DB, A.ZWM.ZC)
 		{
 		}

@@ -19,7 +19,7 @@ namespace A
 		/// </summary>
 		protected bool CroppingRectangleInitialized;
 		
-		public RAN(AZM _FilterGraph) : 
+		public RAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.IB, A.ZWM.CD)
 		{
 		}

@@ -12,7 +12,7 @@ namespace A
 	/// <summary>
 	/// Owns one source object created by SourceFactory and releases it when disposed.
 	/// </summary>
-	public class SourceReader : CVM, BZM, IVideoStreamSource, AZM
+	public class SourceReader : CVM, BZM, IVideoStreamSource, IAudioStreamSource
 	{
 		private DWM source;
 

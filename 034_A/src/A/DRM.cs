@@ -9,7 +9,7 @@ namespace A
 	/// One source file in the conversion list, with lazily opened media info, chosen streams and a
 	/// decode, resize, frame-rate and resample chain.
 	/// </summary>
-	public class DRM : CVM, HQM, BZM, IVideoStreamSource, AZM
+	public class DRM : CVM, HQM, BZM, IVideoStreamSource, IAudioStreamSource
 	{
 		public DRM(XQM I, string Z, VAN AB, double BB)
 		{
@@ -222,7 +222,7 @@ namespace A
 				this.audioOutput = null;
 			}
 		}
-		public void GC(out IVideoStreamSource I, out AZM Z)
+		public void GC(out IVideoStreamSource I, out IAudioStreamSource Z)
 		{
 			this.PrepareOutputs();
 			I = this.videoOutput;
@@ -471,7 +471,7 @@ namespace A
 		private IAN frameRateConverter;
 		private OAN audioResampler;
 		private IVideoStreamSource videoOutput;
-		private AZM audioOutput;
+		private IAudioStreamSource audioOutput;
 		private TAN streamCallback;
 		private string fileName;
 		private double timeStart;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace A {
   #region Converter interfaces
   internal sealed class PSM {
-    internal static AZM I;
+    internal static IAudioStreamSource I;
   }
   #endregion
 }

@@ -1,6 +1,6 @@
 namespace A
 {
-	public interface AZM
+	public interface IAudioStreamSource
 	{
 		EYM IB { get; }
 	}

@@ -242,7 +242,7 @@ namespace A
 			if ((tempFfilePlaybackSourceObj != null))
 			{
 				this.outputFile = mFile;
-				return this.SetSource(((A.BZM)(tempFfilePlaybackSourceObj)));
+				return this.SetSource(((A.IAudioVideoSource)(tempFfilePlaybackSourceObj)));
 			}
 			return false;
 		}
@@ -254,15 +254,15 @@ namespace A
 			if ((tempFfilePlaybackSourceObj != null))
 			{
 				this.outputFile = mFile;
-				return this.SetSource(((A.BZM)(tempFfilePlaybackSourceObj)));
+				return this.SetSource(((A.IAudioVideoSource)(tempFfilePlaybackSourceObj)));
 			}
 			return false;
 		}
 		
 		/// <summary>
-		/// A single object of type BZM serves as both the video and the audio source.
+		/// A single object of type IAudioVideoSource serves as both the video and the audio source.
 		/// </summary>
-		public bool SetSource(A.BZM ffileSource)
+		public bool SetSource(A.IAudioVideoSource ffileSource)
 		{
 			return this.SetSource(ffileSource, ffileSource);
 		}

@@ -47,7 +47,7 @@ namespace A
 	/// <summary>
 	/// A source with both a video and an audio side.
 	/// </summary>
-	public interface BZM : IVideoStreamSource, IAudioStreamSource
+	public interface IAudioVideoSource : IVideoStreamSource, IAudioStreamSource
 	{
 	}
 

@@ -21,11 +21,11 @@ namespace A
 				throw new HWM(XEN.I(1), hr);
 			}
 		}
-		public void I(EYM value)
+		public void I(IDecodedStream value)
 		{
 			this.inner.I(value);
 		}
-		public EYM Z()
+		public IDecodedStream Z()
 		{
 			return this.inner.Z();
 		}
@@ -734,7 +734,7 @@ namespace A
 	public static class FYM
 	{
 		[TNK]
-		public static System.IntPtr I(EYM source)
+		public static System.IntPtr I(IDecodedStream source)
 		{
 			System.IntPtr result = System.IntPtr.Zero;
 			System.IntPtr unknown = source.AB();

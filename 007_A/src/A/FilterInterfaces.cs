@@ -22,7 +22,7 @@ namespace A
 	/// A decoded stream of the engine. I describes it, DB seeks to a time in seconds and returns the
 	/// time reached, AB gives the engine's sample object for the current position.
 	/// </summary>
-	public interface EYM
+	public interface IDecodedStream
 	{
 		DYM I();
 		IntPtr AB();
@@ -56,7 +56,7 @@ namespace A
 	/// </summary>
 	public interface IVideoStreamSource
 	{
-		EYM HB { get; }
+		IDecodedStream HB { get; }
 	}
 
 	/// <summary>
@@ -64,7 +64,7 @@ namespace A
 	/// </summary>
 	public interface HYM
 	{
-		int I(EYM stream);
+		int I(IDecodedStream stream);
 	}
 
 	/// <summary>
@@ -72,17 +72,17 @@ namespace A
 	/// </summary>
 	public interface IYM
 	{
-		EYM I();
+		IDecodedStream I();
 	}
 
 	public interface JYM
 	{
-		int I(EYM stream);
+		int I(IDecodedStream stream);
 	}
 
 	public interface KYM
 	{
-		EYM I();
+		IDecodedStream I();
 	}
 
 	/// <summary>
@@ -136,8 +136,8 @@ namespace A
 	/// </summary>
 	public interface EXM
 	{
-		void I(EYM value);
-		EYM Z();
+		void I(IDecodedStream value);
+		IDecodedStream Z();
 		AXM AB();
 		BXM BB();
 		CXM CB();
@@ -155,8 +155,8 @@ namespace A
 	/// </summary>
 	public interface UVM
 	{
-		void I(EYM stream);
-		void Z(EYM stream);
+		void I(IDecodedStream stream);
+		void Z(IDecodedStream stream);
 		double AB();
 		void BB(double start, double end);
 		void CB(CWM sink, IntPtr context);

@@ -59,7 +59,7 @@ namespace A
 			{
 				if (A.CFN.I(this.rawFFilterObject, System.IntPtr.Zero))
 				{
-					EYM mediaItem = null;
+					IDecodedStream mediaItem = null;
 					if ((this.vFfilter != null))
 					{
 						mediaItem = this.vFfilter.HB;
@@ -106,13 +106,13 @@ namespace A
 		/// <summary>
 		/// This gives null when attaching fails, and RGN.I when the retrieval interface is missing.
 		/// </summary>
-		public EYM HB
+		public IDecodedStream HB
 		{
 			get
 			{
 				if (this.Attach())
 				{
-					EYM tmp = A.RGN.I;
+					IDecodedStream tmp = A.RGN.I;
 					System.Object tmpRetrieveProperty = this.ComObject;
 					IYM tmpRetrieveInterface = A.DHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))

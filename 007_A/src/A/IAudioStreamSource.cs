@@ -2,6 +2,6 @@ namespace A
 {
 	public interface IAudioStreamSource
 	{
-		EYM IB { get; }
+		IDecodedStream IB { get; }
 	}
 }

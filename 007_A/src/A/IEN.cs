@@ -75,7 +75,7 @@ namespace A
 			SortedList<int, Bitmap> sortedList = new SortedList<int, Bitmap>(frameCount);
 			try
 			{
-				EYM reader = this.mediaFile.HB;
+				IDecodedStream reader = this.mediaFile.HB;
 				if (reader != null)
 				{
 					double duration = reader.I().EB();
@@ -202,7 +202,7 @@ namespace A
 				return null;
 			}
 			Bitmap bitmap = IIN.I;
-			EYM reader = this.mediaFile.HB;
+			IDecodedStream reader = this.mediaFile.HB;
 			if (reader != null)
 			{
 				double reached = reader.DB(position, true);

@@ -21,7 +21,7 @@ namespace A
 		/// <summary>
 		/// The returned element is a new COM reference that the caller owns.
 		/// </summary>
-		public A.PXM Add(A.EYM pTimeline)
+		public A.PXM Add(A.IDecodedStream pTimeline)
 		{
 			A.QXM handler = this.Properties;
 			A.PXM pElement = handler.I(pTimeline);

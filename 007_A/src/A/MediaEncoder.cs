@@ -370,7 +370,7 @@ namespace A
 
 			if (!dovideo) {
 				HEN res1 = new HEN();
-				EYM o1 = d1.QB(inputpins);
+				IDecodedStream o1 = d1.QB(inputpins);
 				res1.I(o1);
 				// These objects are released only when SOK.BB is false.
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
@@ -388,7 +388,7 @@ namespace A
 					int e3b = r1b1.AB(overlay.Level);
 				}
 
-				EYM o2 = res1.I();
+				IDecodedStream o2 = res1.I();
 				d1.GB(inputpins, o2);
 				if (!SOK.BB && o2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o2);
 
@@ -399,7 +399,7 @@ namespace A
 
 			if (!doaudio) {
 				YUM res2 = new YUM();
-				EYM o1 = d1.QB(filterpinout);
+				IDecodedStream o1 = d1.QB(filterpinout);
 				res2.I(o1);
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
@@ -417,7 +417,7 @@ namespace A
 					}
 				}
 
-				EYM o2 = res2.Z();
+				IDecodedStream o2 = res2.Z();
 				d1.GB(filterpinout, o2);
 				if (!SOK.BB && o2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o2);
 

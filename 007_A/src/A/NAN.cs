@@ -63,7 +63,7 @@ namespace A
 			{
 				if (A.CFN.I(this.rawFFilterObject, System.IntPtr.Zero))
 				{
-					EYM mediaItem = null;
+					IDecodedStream mediaItem = null;
 					if ((this._FilterGraph != null))
 					{
 						mediaItem = this._FilterGraph.IB;
@@ -110,13 +110,13 @@ namespace A
 		/// AAN chains these objects by passing each one to the next as its source, so a read here
 		/// may attach the whole chain below it.
 		/// </summary>
-		public EYM IB
+		public IDecodedStream IB
 		{
 			get
 			{
 				if (this.Attach())
 				{
-					EYM tmp = A.RGN.I;
+					IDecodedStream tmp = A.RGN.I;
 					System.Object tmpRetrieveProperty = this.ComObject;
 					KYM tmpRetrieveInterface = A.LHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))

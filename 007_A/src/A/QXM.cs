@@ -30,7 +30,7 @@ I
 (
 [MarshalAs
 (UnmanagedType.Interface)]
-EYM
+IDecodedStream
 I
 ) ;
 

@@ -9,7 +9,7 @@ RGN
 {
 internal
 static
-EYM
+IDecodedStream
 I  ;
 }
 }

@@ -41,10 +41,10 @@ namespace A
 		/// <summary>
 		/// Null when there is no source or the native call gives a nonzero result.
 		/// </summary>
-		public EYM VideoInput {
+		public IDecodedStream VideoInput {
 			get {
 				if (source != null) {
-					EYM result;
+					IDecodedStream result;
 					int hr = source.I(out result);
 					if (hr == 0) {
 						return result;
@@ -53,10 +53,10 @@ namespace A
 				return null;
 			}
 		}
-		public EYM AudioInput {
+		public IDecodedStream AudioInput {
 			get {
 				if (source != null) {
-					EYM result;
+					IDecodedStream result;
 					int hr = source.Z(out result);
 					if (hr == 0) {
 						return result;
@@ -66,8 +66,8 @@ namespace A
 			}
 		}
 		public DWM Source { get { return source; } }
-		public EYM HB { get { return VideoInput; } }
-		public EYM IB { get { return AudioInput; } }
+		public IDecodedStream HB { get { return VideoInput; } }
+		public IDecodedStream IB { get { return AudioInput; } }
 	}
 
 	public static class SourceFactory

@@ -2,12 +2,12 @@ namespace A {
 using System;
 using EventHandler=System.EventHandler;
 /// <summary>
-/// Factory callback that builds an EYM from a media type and flags.
+/// Factory callback that builds an IDecodedStream from a media type and flags.
 /// </summary>
 public
 
 delegate
-EYM
+IDecodedStream
 TAN (GBN
 mediaType,
 WXM

@@ -288,7 +288,7 @@ namespace A
 		/// The getter request builds outputs and hands out a handle. Any other request frees that
 		/// kind's handle, and once both are gone the whole chain is released.
 		/// </summary>
-		private EYM OnStreamRequest(GBN I, WXM Z)
+		private IDecodedStream OnStreamRequest(GBN I, WXM Z)
 		{
 			if (Z == WXM.GETTER)
 			{
@@ -409,7 +409,7 @@ namespace A
 				return this.audioSelection;
 			}
 		}
-		public EYM HB
+		public IDecodedStream HB
 		{
 			get
 			{
@@ -421,7 +421,7 @@ namespace A
 				return null;
 			}
 		}
-		public EYM IB
+		public IDecodedStream IB
 		{
 			get
 			{
@@ -464,8 +464,8 @@ namespace A
 		private EZM mediaInfo;
 		private MZM videoStream;
 		private NZM audioStream;
-		private EYM videoHandle;
-		private EYM audioHandle;
+		private IDecodedStream videoHandle;
+		private IDecodedStream audioHandle;
 		private XQM owner;
 		private HAN videoResizer;
 		private IAN frameRateConverter;

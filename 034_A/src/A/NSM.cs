@@ -1,5 +1,5 @@
 namespace A {
   internal sealed class NSM {
-    internal static EYM I;
+    internal static IDecodedStream I;
   }
 }

@@ -9,8 +9,8 @@ namespace Ws.Av
 	/// </summary>
 	public interface DWM
 	{
-		int I(out EYM stream);
-		int Z(out EYM stream);
+		int I(out IDecodedStream stream);
+		int Z(out IDecodedStream stream);
 	}
 
 	/// <summary>
@@ -35,7 +35,7 @@ namespace Ws.Av
 		void BB(HBN type);
 		void CB(IVM callback, IntPtr context);
 		void FB();
-		void GB(int pin, EYM stream);
+		void GB(int pin, IDecodedStream stream);
 		void HB(int pin, GYM sink);
 		void IB();
 		void KB();
@@ -43,7 +43,7 @@ namespace Ws.Av
 		int NB();
 		int OB();
 		int PB();
-		EYM QB(int pin);
+		IDecodedStream QB(int pin);
 		GYM RB(int pin);
 		KVM XB();
 		EVM YB();
@@ -139,12 +139,12 @@ namespace Ws.Av
 			this.inner = (HEN.IFilterChain)instance;
 		}
 
-		public void I(EYM value)
+		public void I(IDecodedStream value)
 		{
 			this.inner.I(value);
 		}
 
-		public EYM I()
+		public IDecodedStream I()
 		{
 			return this.inner.Z();
 		}
@@ -161,8 +161,8 @@ namespace Ws.Av
 
 		public interface IFilterChain
 		{
-			void I(EYM value);
-			EYM Z();
+			void I(IDecodedStream value);
+			IDecodedStream Z();
 			OXM AB();
 			QXM BB();
 		}

@@ -55,7 +55,7 @@ namespace A
 		{
 		}
 	}
-	public partial class ZUM : CVM, LYM
+	public partial class ZUM : CVM, IDibBitmap
 	{
 		private HDN header;
 		private System.Drawing.Imaging.PixelFormat pixelFormat;
@@ -328,7 +328,7 @@ namespace A
 			}
 			return result;
 		}
-		public static BVM I(LYM source)
+		public static BVM I(IDibBitmap source)
 		{
 			BVM result = GFN.I;
 			int imageWidth = source.JB();

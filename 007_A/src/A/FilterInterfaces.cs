@@ -33,7 +33,7 @@ namespace A
 	/// A device-independent bitmap: width (JB), height (KB), bits per pixel (LB), image size (MB),
 	/// row length (NB), header (OB) and pixel (PB) pointers.
 	/// </summary>
-	public interface LYM
+	public interface IDibBitmap
 	{
 		int JB();
 		int KB();
@@ -118,7 +118,7 @@ namespace A
 
 	public interface FWM
 	{
-		LYM I();
+		IDibBitmap I();
 	}
 
 	public interface FXM

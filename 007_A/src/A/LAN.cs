@@ -40,7 +40,7 @@ namespace A
 			return pElement;
 		}
 		
-		public A.PXM Add(A.LYM pBStr)
+		public A.PXM Add(A.IDibBitmap pBStr)
 		{
 			A.QXM handler = this.Properties;
 			A.PXM pElement = handler.AB(pBStr);

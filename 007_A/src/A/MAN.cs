@@ -21,10 +21,10 @@ namespace A
 		/// <summary>
 		/// The returned title object belongs to the caller.
 		/// </summary>
-		public A.LYM GetTitle()
+		public A.IDibBitmap GetTitle()
 		{
 			A.FWM properties = this.Properties;
-			A.LYM title = properties.I();
+			A.IDibBitmap title = properties.I();
 			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			return title;
 		}

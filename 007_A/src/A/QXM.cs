@@ -63,7 +63,7 @@ AB
 (
 [MarshalAs
 (UnmanagedType.Interface)]
-LYM
+IDibBitmap
 I
 ) ;
 

@@ -226,7 +226,7 @@ namespace A
 					}
 				}
 
-				LYM a;
+				IDibBitmap a;
 				a = e.BB(fileName, stream, video, flags, rate, enabled);
 
 				return BVM.I(a);

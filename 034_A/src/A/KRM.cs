@@ -94,7 +94,7 @@ namespace A
 			{
 				try
 				{
-					LYM frame = this.grabber.GC();
+					IDibBitmap frame = this.grabber.GC();
 					if (frame != null)
 					{
 						if (frame.JB() > 0)
@@ -125,7 +125,7 @@ namespace A
 		/// <summary>
 		/// The width and height are accepted but not used in building the image.
 		/// </summary>
-		private AVM CreateImage(LYM I, int Z, int AB)
+		private AVM CreateImage(IDibBitmap I, int Z, int AB)
 		{
 			BVM image = BVM.I(I);
 			return image;

@@ -22,7 +22,7 @@ namespace Ws.Av
 		DWM I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
 		OWM Z(string fileName, UIL stream, VAN flags);
 		OWM AB(string fileName, UIL stream, VAN flags);
-		LYM BB(string fileName, UIL stream, SBN video, VAN flags, double position, bool enabled);
+		IDibBitmap BB(string fileName, UIL stream, SBN video, VAN flags, double position, bool enabled);
 	}
 
 	/// <summary>

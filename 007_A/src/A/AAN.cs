@@ -324,7 +324,7 @@ namespace A
 				A.IDecodedStream tempMediaItem1 = this.sourceRange.IB;
 				if ((tempMediaItem1 != null))
 				{
-					A.DYM tempMediaItem1_PlayListItem = tempMediaItem1.I();
+					A.IDemuxedStream tempMediaItem1_PlayListItem = tempMediaItem1.I();
 					if ((tempMediaItem1_PlayListItem != null))
 					{
 						success = true;
@@ -343,7 +343,7 @@ namespace A
 				if ((tempMediaItem2 != null))
 				{
 					this.potographSource = pSource;
-					A.DYM tempMediaItem2_PlayListItem = tempMediaItem2.I();
+					A.IDemuxedStream tempMediaItem2_PlayListItem = tempMediaItem2.I();
 					if ((tempMediaItem2_PlayListItem != null))
 					{
 						success = true;

@@ -29,7 +29,7 @@ namespace A
         /// Base fields are read from the stream first; the audio values come from the marshalled
         /// audio structure.
         /// </summary>
-        public AudioStreamInfo(DYM stream, UCN audioInfo)
+        public AudioStreamInfo(IDemuxedStream stream, UCN audioInfo)
             : base(stream)
         {
             this.SampleRate = audioInfo.I;

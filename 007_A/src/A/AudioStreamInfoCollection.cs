@@ -24,7 +24,7 @@ namespace A
             this.streams = HGN.I(count);
             for (int i = 0; i < count; i++)
             {
-                DYM stream = source.Z(i);
+                IDemuxedStream stream = source.Z(i);
                 QCN streamType = stream.I();
 
                 // Only streams of type QCN.BB get an entry; every other index keeps its default

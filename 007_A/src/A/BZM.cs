@@ -411,7 +411,7 @@ namespace A
 			streams = DGN.I(e);
 			for (int i = 0; i < e; i++)
 			{
-				DYM mi = source.Z(i);
+				IDemuxedStream mi = source.Z(i);
 				QCN type = mi.I();
 				if (type != QCN.AB)
 				{

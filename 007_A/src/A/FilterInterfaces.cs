@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// One demuxed stream. GB and HB point at the engine's UCN audio or WCN video description.
 	/// </summary>
-	public interface DYM
+	public interface IDemuxedStream
 	{
 		QCN I();
 		int Z();
@@ -24,7 +24,7 @@ namespace A
 	/// </summary>
 	public interface IDecodedStream
 	{
-		DYM I();
+		IDemuxedStream I();
 		IntPtr AB();
 		double DB(double position, bool keyFrame);
 	}

@@ -32,7 +32,7 @@ namespace A
         /// Reads every field straight from the demuxer stream; narrowing casts drop any high bits
         /// of bitrate and FourCC values.
         /// </summary>
-        public StreamInfo(DYM stream)
+        public StreamInfo(IDemuxedStream stream)
         {
             this.Id = stream.Z();
             this.FourCC = (uint)stream.AB();

@@ -38,7 +38,7 @@ namespace A
         /// Subtitle streams carry no bitrate or length, so both are always zero; CodecDescription
         /// is never set here and stays null.
         /// </summary>
-        public SubtitleStreamInfo(DYM stream)
+        public SubtitleStreamInfo(IDemuxedStream stream)
         {
             this.Id = stream.Z();
             this.FourCC = (uint)stream.AB();

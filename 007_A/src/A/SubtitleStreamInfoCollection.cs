@@ -20,7 +20,7 @@ namespace A
             this.streams = LGN.I(count);
             for (int i = 0; i < count; i++)
             {
-                DYM stream = source.Z(i);
+                IDemuxedStream stream = source.Z(i);
                 // Streams with a dedicated subtitle description use it; the rest fall back to the
                 // raw stream data.
                 PWM subtitleInfo = MGN.I(stream);

@@ -41,7 +41,7 @@ namespace A
         /// The common fields come from the stream through the base constructor before the
         /// video-specific values are taken from videoInfo.
         /// </summary>
-        public VideoStreamInfo(DYM stream, WCN videoInfo)
+        public VideoStreamInfo(IDemuxedStream stream, WCN videoInfo)
             : base(stream)
         {
             this.Width = videoInfo.I;

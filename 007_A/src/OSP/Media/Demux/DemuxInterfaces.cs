@@ -28,6 +28,6 @@ namespace OSP.Media.Demux
 	public interface IWM
 	{
 		int I();
-		DYM Z(int index);
+		IDemuxedStream Z(int index);
 	}
 }

@@ -321,7 +321,7 @@ namespace A
 				}
 				// The video stream index is fixed at 2 on every source change.
 				this.streams.VideoStream = 2;
-				A.IDecodedStream tempMediaItem1 = this.sourceRange.IB;
+				A.IDecodedStream tempMediaItem1 = this.sourceRange.AudioStream;
 				if ((tempMediaItem1 != null))
 				{
 					A.IDemuxedStream tempMediaItem1_PlayListItem = tempMediaItem1.I();
@@ -339,7 +339,7 @@ namespace A
 			}
 			if ((pSource != null))
 			{
-				A.IDecodedStream tempMediaItem2 = pSource.HB;
+				A.IDecodedStream tempMediaItem2 = pSource.VideoStream;
 				if ((tempMediaItem2 != null))
 				{
 					this.potographSource = pSource;

@@ -52,11 +52,11 @@ namespace A
 	}
 
 	/// <summary>
-	/// Anything with a video stream to hand on (HB).
+	/// Anything with a video stream to hand on.
 	/// </summary>
 	public interface IVideoStreamSource
 	{
-		IDecodedStream HB { get; }
+		IDecodedStream VideoStream { get; }
 	}
 
 	/// <summary>

@@ -62,7 +62,7 @@ namespace A
 					IDecodedStream mediaItem = null;
 					if ((this.vFfilter != null))
 					{
-						mediaItem = this.vFfilter.HB;
+						mediaItem = this.vFfilter.VideoStream;
 					}
 					System.Object setFFilterProperty = this.ComObject;
 					HYM setFFilterInterface = A.EHN.I(setFFilterProperty);
@@ -106,7 +106,7 @@ namespace A
 		/// <summary>
 		/// This gives null when attaching fails, and RGN.I when the retrieval interface is missing.
 		/// </summary>
-		public IDecodedStream HB
+		public IDecodedStream VideoStream
 		{
 			get
 			{

@@ -2,6 +2,6 @@ namespace A
 {
 	public interface IAudioStreamSource
 	{
-		IDecodedStream IB { get; }
+		IDecodedStream AudioStream { get; }
 	}
 }

@@ -75,7 +75,7 @@ namespace A
 			SortedList<int, Bitmap> sortedList = new SortedList<int, Bitmap>(frameCount);
 			try
 			{
-				IDecodedStream reader = this.mediaFile.HB;
+				IDecodedStream reader = this.mediaFile.VideoStream;
 				if (reader != null)
 				{
 					double duration = reader.I().EB();
@@ -202,7 +202,7 @@ namespace A
 				return null;
 			}
 			Bitmap bitmap = IIN.I;
-			IDecodedStream reader = this.mediaFile.HB;
+			IDecodedStream reader = this.mediaFile.VideoStream;
 			if (reader != null)
 			{
 				double reached = reader.DB(position, true);

@@ -66,7 +66,7 @@ namespace A
 					IDecodedStream mediaItem = null;
 					if ((this._FilterGraph != null))
 					{
-						mediaItem = this._FilterGraph.IB;
+						mediaItem = this._FilterGraph.AudioStream;
 					}
 					System.Object setFFilterProperty = this.ComObject;
 					JYM setFFilterInterface = A.MHN.I(setFFilterProperty);
@@ -110,7 +110,7 @@ namespace A
 		/// AAN chains these objects by passing each one to the next as its source, so a read here
 		/// may attach the whole chain below it.
 		/// </summary>
-		public IDecodedStream IB
+		public IDecodedStream AudioStream
 		{
 			get
 			{

@@ -66,8 +66,8 @@ namespace A
 			}
 		}
 		public DWM Source { get { return source; } }
-		public IDecodedStream HB { get { return VideoInput; } }
-		public IDecodedStream IB { get { return AudioInput; } }
+		public IDecodedStream VideoStream { get { return VideoInput; } }
+		public IDecodedStream AudioStream { get { return AudioInput; } }
 	}
 
 	public static class SourceFactory

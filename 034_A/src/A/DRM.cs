@@ -297,7 +297,7 @@ namespace A
 				{
 					if (this.videoOutput != null)
 					{
-						this.videoHandle = this.videoOutput.HB;
+						this.videoHandle = this.videoOutput.VideoStream;
 					}
 					return this.videoHandle;
 				}
@@ -305,7 +305,7 @@ namespace A
 				{
 					if (this.audioOutput != null)
 					{
-						this.audioHandle = this.audioOutput.IB;
+						this.audioHandle = this.audioOutput.AudioStream;
 					}
 					return this.audioHandle;
 				}
@@ -409,26 +409,26 @@ namespace A
 				return this.audioSelection;
 			}
 		}
-		public IDecodedStream HB
+		public IDecodedStream VideoStream
 		{
 			get
 			{
 				this.PrepareOutputs();
 				if (this.videoOutput != null)
 				{
-					return this.videoOutput.HB;
+					return this.videoOutput.VideoStream;
 				}
 				return null;
 			}
 		}
-		public IDecodedStream IB
+		public IDecodedStream AudioStream
 		{
 			get
 			{
 				this.PrepareOutputs();
 				if (this.audioOutput != null)
 				{
-					return this.audioOutput.IB;
+					return this.audioOutput.AudioStream;
 				}
 				return null;
 			}

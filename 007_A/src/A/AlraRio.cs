@@ -112,7 +112,7 @@ namespace A
 		}
 		public System.Drawing.Bitmap ToBitmap()
 		{
-			return new System.Drawing.Bitmap(this.Width, System.Math.Abs(this.Height), this.Stride, this.PixelFormat, this.PB());
+			return new System.Drawing.Bitmap(this.Width, System.Math.Abs(this.Height), this.Stride, this.PixelFormat, this.GetBits());
 		}
 		/// <summary>
 		/// Both native blocks are freed at most once, since each pointer is zeroed after its free.
@@ -165,15 +165,15 @@ namespace A
 				return this.pixelFormat;
 			}
 		}
-		public int JB()
+		public int GetWidth()
 		{
 			return this.header.Z;
 		}
-		public int KB()
+		public int GetHeight()
 		{
 			return System.Math.Abs(this.header.AB);
 		}
-		public int LB()
+		public int GetBitCount()
 		{
 			return this.header.ib;
 		}
@@ -185,7 +185,7 @@ namespace A
 				return this.header.CB / this.header.AB;
 			}
 		}
-		public int MB()
+		public int GetImageSize()
 		{
 			return this.header.CB;
 		}
@@ -193,7 +193,7 @@ namespace A
 		/// Returns the row length in bytes for either row order, or 0 when the height is 0 instead
 		/// of dividing by zero.
 		/// </summary>
-		public int NB()
+		public int GetStride()
 		{
 			if (this.header.AB != 0)
 			{
@@ -205,7 +205,7 @@ namespace A
 		/// The header block is allocated once and reused. StructureToPtr with true releases the old
 		/// contents before each rewrite, so the pointer stays valid until disposal.
 		/// </summary>
-		public System.IntPtr OB()
+		public System.IntPtr GetHeader()
 		{
 			if (BFN.I(this.headerPointer, System.IntPtr.Zero))
 			{
@@ -331,29 +331,29 @@ namespace A
 		public static BVM I(IDibBitmap source)
 		{
 			BVM result = GFN.I;
-			int imageWidth = source.JB();
-			int imageHeight = source.KB();
+			int imageWidth = source.GetWidth();
+			int imageHeight = source.GetHeight();
 			// A source with a zero or negative width or height yields GFN.I and no copy.
 			if (imageWidth > 0 && imageHeight > 0)
 			{
 				result = new BVM();
 				result.Width = imageWidth;
 				result.Height = imageHeight;
-				result.PixelFormat = (int)UAN.Z(source.LB());
-				System.IntPtr headerPointer = source.OB();
+				result.PixelFormat = (int)UAN.Z(source.GetBitCount());
+				System.IntPtr headerPointer = source.GetHeader();
 				HDN header = default(HDN);
 				HFN.I(ref header);
 				header.hz = System.Runtime.InteropServices.Marshal.SizeOf(header);
 				header = (HDN)System.Runtime.InteropServices.Marshal.PtrToStructure(headerPointer, System.Type.GetTypeFromHandle(IFN.I()));
-				result.Stride = source.NB();
+				result.Stride = source.GetStride();
 				// A positive header height means the rows are stored bottom-up, so the stride is
 				// negated to mark that order.
 				if (header.AB > 0)
 				{
 					result.Stride = -result.Stride;
 				}
-				result.Bits = JFN.I(source.MB());
-				System.Runtime.InteropServices.Marshal.Copy(source.PB(), result.Bits, 0, (int)ZEN.I(result.Bits));
+				result.Bits = JFN.I(source.GetImageSize());
+				System.Runtime.InteropServices.Marshal.Copy(source.GetBits(), result.Bits, 0, (int)ZEN.I(result.Bits));
 			}
 			return result;
 		}

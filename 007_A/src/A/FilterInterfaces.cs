@@ -30,18 +30,18 @@ namespace A
 	}
 
 	/// <summary>
-	/// A device-independent bitmap: width (JB), height (KB), bits per pixel (LB), image size (MB),
-	/// row length (NB), header (OB) and pixel (PB) pointers.
+	/// A device-independent bitmap: width, height, bits per pixel, image size,
+	/// row length, header and pixel pointers.
 	/// </summary>
 	public interface IDibBitmap
 	{
-		int JB();
-		int KB();
-		int LB();
-		int MB();
-		int NB();
-		IntPtr OB();
-		IntPtr PB();
+		int GetWidth();
+		int GetHeight();
+		int GetBitCount();
+		int GetImageSize();
+		int GetStride();
+		IntPtr GetHeader();
+		IntPtr GetBits();
 	}
 
 	/// <summary>

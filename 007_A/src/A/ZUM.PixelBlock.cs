@@ -6,7 +6,7 @@ namespace A
 		/// The pixel block. Pixels held in a managed array are copied once into a native block,
 		/// which the dispose path frees with the rest.
 		/// </summary>
-		public System.IntPtr PB()
+		public System.IntPtr GetBits()
 		{
 			if (BFN.I(this.bitsPointer, System.IntPtr.Zero) && this.bitsData != null)
 			{

@@ -97,9 +97,9 @@ namespace A
 					IDibBitmap frame = this.grabber.GC();
 					if (frame != null)
 					{
-						if (frame.JB() > 0)
+						if (frame.GetWidth() > 0)
 						{
-							if (frame.KB() > 0)
+							if (frame.GetHeight() > 0)
 							{
 								// A size is used only when both values are positive. Otherwise the
 								// frame is converted as it is.

@@ -55,7 +55,7 @@ namespace A
 		{
 		}
 	}
-	public partial class ZUM : CVM, IDibBitmap
+	public partial class DibBitmap : CVM, IDibBitmap
 	{
 		private HDN header;
 		private System.Drawing.Imaging.PixelFormat pixelFormat;
@@ -67,7 +67,7 @@ namespace A
 		/// FreeCoTaskMem. It must therefore have been allocated with AllocCoTaskMem. Otherwise the
 		/// pixels are copied into a new allocation of header.CB bytes plus 4 spare.
 		/// </summary>
-		public ZUM(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, System.IntPtr scan0, bool adopt)
+		public DibBitmap(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, System.IntPtr scan0, bool adopt)
 		{
 			this.pixelFormat = format;
 			int bitCount = UAN.I(format);
@@ -86,26 +86,26 @@ namespace A
 		/// <summary>
 		/// This constructor keeps a reference to bits and does not copy them.
 		/// </summary>
-		public ZUM(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, byte[] bits)
+		public DibBitmap(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, byte[] bits)
 		{
 			this.pixelFormat = format;
 			int bitCount = UAN.I(format);
 			this.header = new HDN(width, height, bitCount, stride);
 			this.bitsData = bits;
 		}
-		public ZUM(AVM source) : this(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits)
+		public DibBitmap(AVM source) : this(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits)
 		{
 		}
-		public ZUM FromBitmap(System.Drawing.Bitmap bitmap)
+		public DibBitmap FromBitmap(System.Drawing.Bitmap bitmap)
 		{
-			ZUM result = EFN.I;
+			DibBitmap result = EFN.I;
 			System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
 			// The bitmap is always locked as 32bpp ARGB whatever its own format. The bits are
 			// copied before UnlockBits, so the result does not depend on the bitmap afterwards.
 			System.Drawing.Imaging.BitmapData data = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			if (data != null)
 			{
-				result = new ZUM(data.Width, data.Height, data.PixelFormat, data.Stride, data.Scan0, false);
+				result = new DibBitmap(data.Width, data.Height, data.PixelFormat, data.Stride, data.Scan0, false);
 				bitmap.UnlockBits(data);
 			}
 			return result;
@@ -357,20 +357,20 @@ namespace A
 			}
 			return result;
 		}
-		public ZUM I()
+		public DibBitmap I()
 		{
-			ZUM result = new ZUM(this.Width, this.Height, (System.Drawing.Imaging.PixelFormat)this.PixelFormat, this.Stride, this.Bits);
+			DibBitmap result = new DibBitmap(this.Width, this.Height, (System.Drawing.Imaging.PixelFormat)this.PixelFormat, this.Stride, this.Bits);
 			return result;
 		}
 		public System.Drawing.Bitmap km()
 		{
 			return kn(this);
 		}
-		public static ZUM I(AVM source)
+		public static DibBitmap I(AVM source)
 		{
 			if (source != null)
 			{
-				ZUM result = new ZUM(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits);
+				DibBitmap result = new DibBitmap(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits);
 				return result;
 			}
 			return null;

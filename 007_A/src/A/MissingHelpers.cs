@@ -111,7 +111,7 @@ namespace A
 
 	internal sealed class EFN
 	{
-		internal static ZUM I;
+		internal static DibBitmap I;
 	}
 
 	internal sealed class DFN

@@ -70,7 +70,7 @@ namespace A
 			int hr = A.GWM.I(tempGUID, null, 1, A.ZWM.ND, out this.rawObject);
 			if ((hr != 0))
 			{
-				throw new A.HWM(XEN.I(5840), hr);
+				throw new A.EngineCreateException(XEN.I(5840), hr);
 			}
 			UVM tempISinkOwner = A.NGN.I(A.BKK.I(this.rawObject));
 			// The sink helper is kept in a field so the callback delegate stays alive as long as

@@ -8,7 +8,7 @@ namespace A
 		{
 			object instance;
 			// Creates the component and asks for its interface. Any HRESULT other than 0 (S_OK) is
-			// raised as HWM carrying that code.
+			// raised as EngineCreateException carrying that code.
 			int hr = GWM.I(ZWM.XB, null, 1, ZWM.GC, out instance);
 			if (hr == 0)
 			{
@@ -18,7 +18,7 @@ namespace A
 			}
 			else
 			{
-				throw new HWM(XEN.I(1), hr);
+				throw new EngineCreateException(XEN.I(1), hr);
 			}
 		}
 		public void I(IDecodedStream value)
@@ -641,9 +641,9 @@ namespace A
 			return remaining;
 		}
 	}
-	public class HWM : System.Runtime.InteropServices.COMException
+	public class EngineCreateException : System.Runtime.InteropServices.COMException
 	{
-		public HWM(string message, int errorCode) : base(message, errorCode)
+		public EngineCreateException(string message, int errorCode) : base(message, errorCode)
 		{
 		}
 	}

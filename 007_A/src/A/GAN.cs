@@ -23,7 +23,7 @@ namespace A
 			int hr = A.GWM.I(iidPropertyKey, null, 0, iidPropertyType, out rawFFilterObject);
 			if ((hr != 0))
 			{
-				throw new A.HWM(XEN.I(5917), hr);
+				throw new A.EngineCreateException(XEN.I(5917), hr);
 			}
 		}
 		

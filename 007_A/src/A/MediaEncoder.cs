@@ -82,7 +82,7 @@ namespace A
 		{
 			int e = GWM.I(ZWM.VB, null, 1, ZWM.EC, out unknown);
 			if (e != 0) {
-				throw new HWM(XEN.I(5631), e);
+				throw new EngineCreateException(XEN.I(5631), e);
 			}
 			graph = NFN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unknown));
 			sourceManager = graph.XB();

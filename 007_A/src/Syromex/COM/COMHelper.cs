@@ -43,7 +43,7 @@ namespace Syromex.COM
 		}
 	}
 
-	public class CreateInterfaceException : A.HWM
+	public class CreateInterfaceException : A.EngineCreateException
 	{
 		public CreateInterfaceException(string message, int errorCode) : base(message, errorCode)
 		{

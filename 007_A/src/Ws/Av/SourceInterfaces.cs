@@ -134,7 +134,7 @@ namespace Ws.Av
 			int hr = GWM.I(Syromex.Common.mmids.CLSID_CVideoFilterBuilder, null, 1, typeof(HEN.IFilterChain).GUID, out instance);
 			if (hr != 0)
 			{
-				throw new HWM("Could not create video filter chain.", hr);
+				throw new EngineCreateException("Could not create video filter chain.", hr);
 			}
 			this.inner = (HEN.IFilterChain)instance;
 		}

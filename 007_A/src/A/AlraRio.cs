@@ -731,10 +731,10 @@ namespace A
 		public static readonly System.Guid YD = new System.Guid(XEN.I(5554));
 	}
 	[TNK]
-	public static class FYM
+	public static class SampleReader
 	{
 		[TNK]
-		public static System.IntPtr I(IDecodedStream source)
+		public static System.IntPtr CurrentSample(IDecodedStream source)
 		{
 			System.IntPtr result = System.IntPtr.Zero;
 			System.IntPtr unknown = source.AB();

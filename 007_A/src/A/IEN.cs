@@ -102,7 +102,7 @@ namespace A
 					position = reader.DB(position, true);
 					for (int i = 0; i < frameCount; i++)
 					{
-						nint samplePointer = FYM.I(reader);
+						nint samplePointer = SampleReader.CurrentSample(reader);
 						NDN sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
 						if (sample != null)
 						{
@@ -206,7 +206,7 @@ namespace A
 			if (reader != null)
 			{
 				double reached = reader.DB(position, true);
-				nint samplePointer = FYM.I(reader);
+				nint samplePointer = SampleReader.CurrentSample(reader);
 				NDN sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
 				if (sample != null)
 				{

@@ -757,7 +757,7 @@ namespace A
 			return result;
 		}
 	}
-	public static class PYM
+	public static class NativeLog
 	{
 		private const string LibraryName = "WS_Log";
 		private static bool initialized;
@@ -766,32 +766,32 @@ namespace A
 		[System.Runtime.InteropServices.DllImport("WS_Log", EntryPoint = "WSLog", ExactSpelling = true)]
 		private static extern void WriteLog(string message);
 		[System.Runtime.InteropServices.DllImport("WS_Log", EntryPoint = "SetLogPath", ExactSpelling = true)]
-		public static extern void BB(string path);
+		public static extern void SetLogPath(string path);
 		[System.Runtime.InteropServices.DllImport("WS_Log", EntryPoint = "SetAppPath", ExactSpelling = true)]
-		public static extern void CB(string path);
+		public static extern void SetAppPath(string path);
 		[System.Runtime.InteropServices.DllImport("WS_Log", EntryPoint = "SetAppTmpPath", ExactSpelling = true)]
-		public static extern void Z(string path, int size = 1024);
+		public static extern void SetAppTmpPath(string path, int size = 1024);
 		[System.Runtime.InteropServices.DllImport("WS_Log", EntryPoint = "SetFontCachePath", ExactSpelling = true)]
-		public static extern void DB(string path);
+		public static extern void SetFontCachePath(string path);
 		[System.Runtime.InteropServices.DllImport("WS_Log", EntryPoint = "SetAppResourcePath", ExactSpelling = true)]
-		public static extern void AB(string path, int size = 1024);
+		public static extern void SetAppResourcePath(string path, int size = 1024);
 		/// <summary>
-		/// The flag is set only after LogInit returns, so a_ stays false if the native call throws.
+		/// The flag is set only after LogInit returns, so IsInitialized stays false if the native call throws.
 		/// </summary>
-		public static void I(string path)
+		public static void Init(string path)
 		{
-			PYM.LogInit(path, false, false, 0);
-			PYM.initialized = true;
+			NativeLog.LogInit(path, false, false, 0);
+			NativeLog.initialized = true;
 		}
-		public static void Z(string message)
+		public static void Write(string message)
 		{
-			PYM.WriteLog(message);
+			NativeLog.WriteLog(message);
 		}
-		public static bool a_
+		public static bool IsInitialized
 		{
 			get
 			{
-				return PYM.initialized;
+				return NativeLog.initialized;
 			}
 		}
 	}

@@ -7,13 +7,13 @@ namespace A
 	using System.Drawing;
 	using System.Drawing.Imaging;
 	
-	public class IEN : CVM
+	public class ThumbnailGrabber : CVM
 	{
 		private CZM mediaFile;
 		
 		private Size maxSize;
 		
-		public IEN(string fileName, Size maxSize, VAN options, SBN first, SBN second)
+		public ThumbnailGrabber(string fileName, Size maxSize, VAN options, SBN first, SBN second)
 		{
 			this.maxSize = maxSize;
 			try
@@ -27,7 +27,7 @@ namespace A
 			}
 		}
 		
-		public IEN(string fileName, UIL store, Size maxSize, VAN options, SBN first, SBN second)
+		public ThumbnailGrabber(string fileName, UIL store, Size maxSize, VAN options, SBN first, SBN second)
 		{
 			this.maxSize = maxSize;
 			try
@@ -41,7 +41,7 @@ namespace A
 			}
 		}
 		
-		public IEN(string fileName, Size maxSize, VAN options) : this(fileName, maxSize, options, null, OFN.I)
+		public ThumbnailGrabber(string fileName, Size maxSize, VAN options) : this(fileName, maxSize, options, null, OFN.I)
 		{
 		}
 		
@@ -58,13 +58,13 @@ namespace A
 			base.GB(disposing);
 		}
 		
-		public Bitmap GC()
+		public Bitmap GetThumbnail()
 		{
 			double position = 0.0;
-			return this.GC(ref position);
+			return this.GetThumbnail(ref position);
 		}
 		
-		public Bitmap GC(ref double position)
+		public Bitmap GetThumbnail(ref double position)
 		{
 			if (this.mediaFile == null)
 			{
@@ -194,7 +194,7 @@ namespace A
 			return source;
 		}
 		
-		public Bitmap GC(double position, out int colorCount)
+		public Bitmap GetThumbnail(double position, out int colorCount)
 		{
 			colorCount = 0;
 			if (this.mediaFile == null)
@@ -285,7 +285,7 @@ namespace A
 			return bitmap;
 		}
 		
-		public CZM h_
+		public CZM MediaFile
 		{
 			get
 			{

@@ -70,20 +70,20 @@ namespace A
 				}
 				else if (!string.IsNullOrEmpty(path))
 				{
-					using (JEN fs = new JEN(path))
+					using (WindowsMediaTags fs = new WindowsMediaTags(path))
 					{
-						title = fs.lg("INAM");
-						software = fs.lg("ISFT");
-						track = fs.lg("ITRK");
-						copyright = fs.lg("ICOP");
-						subject = fs.lg("ISBJ");
-						genre = fs.lg("IGNR");
-						comment = fs.lg("ICMT");
+						title = fs.GetString("INAM");
+						software = fs.GetString("ISFT");
+						track = fs.GetString("ITRK");
+						copyright = fs.GetString("ICOP");
+						subject = fs.GetString("ISBJ");
+						genre = fs.GetString("IGNR");
+						comment = fs.GetString("ICMT");
 
 
 						pictureInfo = new JBN();
 						string name;
-						picture = fs.Z("IPIC", out name);
+						picture = fs.GetBinary("IPIC", out name);
 					}
 				}
 			}

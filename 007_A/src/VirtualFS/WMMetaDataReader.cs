@@ -1,10 +1,10 @@
 namespace VirtualFS
 {
 	/// <summary>
-	/// Reads the tag attributes of a Windows Media file by name. JEN is the same reader under its
-	/// obfuscated name; this gives it the names MediaFileInfo calls.
+	/// Reads the tag attributes of a Windows Media file by name. WindowsMediaTags is the same reader; this
+	/// gives it the names MediaFileInfo calls.
 	/// </summary>
-	public class WMMetaDataReader : A.JEN
+	public class WMMetaDataReader : A.WindowsMediaTags
 	{
 		public WMMetaDataReader(string fileName) : base(fileName)
 		{
@@ -12,12 +12,12 @@ namespace VirtualFS
 
 		public string GetFieldByName(string name)
 		{
-			return this.lg(name);
+			return this.GetString(name);
 		}
 
 		public byte[] GetBinaryFieldName(string name, out string mimeType)
 		{
-			return this.Z(name, out mimeType);
+			return this.GetBinary(name, out mimeType);
 		}
 	}
 }

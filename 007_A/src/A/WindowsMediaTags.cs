@@ -8,7 +8,7 @@ using System.IO;
 
 namespace A
 {
-	public class JEN : IDisposable
+	public class WindowsMediaTags : IDisposable
 	{
 		private SEN editor;
 		
@@ -18,29 +18,29 @@ namespace A
 		
 		private bool isOpen;
 		
-		public const string kj = "title";
+		public const string Title = "title";
 		
-		public const string kk = "author";
+		public const string Author = "author";
 		
-		public const string kl = "copyright";
+		public const string Copyright = "copyright";
 		
-		public const string BB = "WM/AlbumTitle";
+		public const string AlbumTitle = "WM/AlbumTitle";
 		
-		public const string CB = "WM/Track";
+		public const string Track = "WM/Track";
 		
-		public const string DB = "WM/Genre";
+		public const string Genre = "WM/Genre";
 		
-		public const string EB = "WM/Year";
+		public const string Year = "WM/Year";
 		
-		public const string FB = "Duration";
+		public const string Duration = "Duration";
 		
-		public const string GB = "WM/Picture";
+		public const string Picture = "WM/Picture";
 		
-		public const string HB = "WM/Composer";
+		public const string Composer = "WM/Composer";
 		
-		public const string IB = "WM/Publisher";
+		public const string Publisher = "WM/Publisher";
 		
-		public JEN(string fileName)
+		public WindowsMediaTags(string fileName)
 		{
 			int iResult = KEN.I(out this.editor);
 			if (this.editor != null)
@@ -58,7 +58,7 @@ namespace A
 			}
 		}
 		
-		public JEN(IStream stream)
+		public WindowsMediaTags(IStream stream)
 		{
 			int iResult = KEN.I(IntPtr.Zero, LEN.I, out this.syncReader);
 			if (this.syncReader != null)
@@ -76,7 +76,7 @@ namespace A
 			}
 		}
 		
-		~JEN()
+		~WindowsMediaTags()
 		{
 			this.I(false);
 		}
@@ -123,7 +123,7 @@ namespace A
 			}
 		}
 		
-		public bool Z()
+		public bool Flush()
 		{
 			if (this.editor != null)
 			{
@@ -132,7 +132,7 @@ namespace A
 			return false;
 		}
 		
-		public byte[] Z(string name)
+		public byte[] GetBytes(string name)
 		{
 			if (this.headerInfo == null)
 			{
@@ -158,9 +158,9 @@ namespace A
 			}
 		}
 		
-		public Image lf(string name)
+		public Image GetPicture(string name)
 		{
-			byte[] array = this.Z(name);
+			byte[] array = this.GetBytes(name);
 			if (array != null)
 			{
 				if ((int)ZEN.I(array) > 17)
@@ -184,9 +184,9 @@ namespace A
 			return null;
 		}
 		
-		public byte[] Z(string name, out string mimeType)
+		public byte[] GetBinary(string name, out string mimeType)
 		{
-			byte[] array = this.Z(name);
+			byte[] array = this.GetBytes(name);
 			if (array != null)
 			{
 				if ((int)ZEN.I(array) > 17)
@@ -236,9 +236,9 @@ namespace A
 			offset = (int)ZEN.I(bytes) - 1;
 		}
 		
-		public string lg(string name)
+		public string GetString(string name)
 		{
-			byte[] array = this.Z(name);
+			byte[] array = this.GetBytes(name);
 			if (array != null)
 			{
 				return this.DecodeString(array, (int)ZEN.I(array));
@@ -246,7 +246,7 @@ namespace A
 			return string.Empty;
 		}
 		
-		public bool AB(string name, string value)
+		public bool SetString(string name, string value)
 		{
 			if (this.headerInfo == null)
 			{
@@ -270,7 +270,7 @@ namespace A
 			return result;
 		}
 		
-		public bool Z(string name, long value)
+		public bool SetLong(string name, long value)
 		{
 			bool result;
 			try

@@ -2,6 +2,6 @@ namespace A
 {
 	internal sealed class AHN
 	{
-		internal static AAN I;
+		internal static MediaTranscoder I;
 	}
 }

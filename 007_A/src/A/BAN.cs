@@ -9,13 +9,13 @@ namespace A
 	/// </summary>
 	public class BAN : A.CVM
 	{
-		private AAN Ffilter;
+		private MediaTranscoder Ffilter;
 		
 		private TVM streamProperties;
 		
 		private bool isCurrent;
 		
-		internal BAN(AAN Ffilter, TVM streamProperties)
+		internal BAN(MediaTranscoder Ffilter, TVM streamProperties)
 		{
 			this.Ffilter = Ffilter;
 			this.streamProperties = streamProperties;
@@ -34,7 +34,7 @@ namespace A
 			base.GB(disposing);
 		}
 		
-		public AAN Owner
+		public MediaTranscoder Owner
 		{
 			get
 			{

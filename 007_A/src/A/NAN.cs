@@ -107,7 +107,7 @@ namespace A
 			}
 		}
 		/// <summary>
-		/// AAN chains these objects by passing each one to the next as its source, so a read here
+		/// MediaTranscoder chains these objects by passing each one to the next as its source, so a read here
 		/// may attach the whole chain below it.
 		/// </summary>
 		public IDecodedStream AudioStream

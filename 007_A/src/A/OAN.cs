@@ -36,7 +36,7 @@ namespace A
 		}
 		
 		/// <summary>
-		/// AAN sets this to 2 each time a source is connected.
+		/// MediaTranscoder sets this to 2 each time a source is connected.
 		/// </summary>
 		public int VideoStream
 		{

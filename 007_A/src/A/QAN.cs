@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// The priority setting for the audio chain. AAN writes 0 here when priority is disabled.
+	/// The priority setting for the audio chain. MediaTranscoder writes 0 here when priority is disabled.
 	/// </summary>
 	public class QAN : NAN
 	{

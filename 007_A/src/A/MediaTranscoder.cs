@@ -12,7 +12,7 @@ namespace A
 	/// sink on it and tracks the activity status, times and progress that the notifications and the
 	/// control methods update.
 	/// </summary>
-	public class AAN : A.CVM
+	public class MediaTranscoder : A.CVM
 	{
 		private A.CWM CLSSinkHelper;
 		
@@ -54,11 +54,11 @@ namespace A
 		
 		private UCN audioInfo;
 		
-		private AAN.ZZM outputStreams;
+		private MediaTranscoder.OutputStreamCollection outputStreams;
 		
 		private System.ComponentModel.EventHandlerList eventMulticaster;
 		
-		public AAN()
+		public MediaTranscoder()
 		{
 			// The default priority that later gets pushed to the playback features object once a
 			// source is set.
@@ -79,7 +79,7 @@ namespace A
 			tempISinkOwner.CB(this.CLSSinkHelper, System.IntPtr.Zero);
 			// The output stream set is built only after the native object exists, because its
 			// constructor reads the stream list through the Transcoder property.
-			this.outputStreams = new AAN.ZZM(this);
+			this.outputStreams = new MediaTranscoder.OutputStreamCollection(this);
 			// Only the temporary wrapper is released; the raw pointer stays owned by this instance
 			// until disposal.
 			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempISinkOwner);
@@ -123,7 +123,7 @@ namespace A
 		/// </summary>
 		private int OnNotify(System.IntPtr thisPtr, int dispID, System.IntPtr paramPtr, System.IntPtr varResultPtr)
 		{
-			AAN owner = this;
+			MediaTranscoder owner = this;
 			switch ((A.BWM)paramPtr.ToInt32())
 			{
 				case A.BWM.I:
@@ -568,7 +568,7 @@ namespace A
 		
 		protected virtual void OnStatusChanged(A.DAN e)
 		{
-			A.CAN handler = ((A.CAN)(this.eventMulticaster[AAN.UAXActivityStatusChangedEvent]));
+			A.CAN handler = ((A.CAN)(this.eventMulticaster[MediaTranscoder.UAXActivityStatusChangedEvent]));
 			if ((handler != null))
 			{
 				handler(this, e);
@@ -577,7 +577,7 @@ namespace A
 		
 		protected virtual void OnProgressChanged(System.ComponentModel.ProgressChangedEventArgs e)
 		{
-			System.ComponentModel.ProgressChangedEventHandler handler = ((System.ComponentModel.ProgressChangedEventHandler)(this.eventMulticaster[AAN.UAXProgressEvent]));
+			System.ComponentModel.ProgressChangedEventHandler handler = ((System.ComponentModel.ProgressChangedEventHandler)(this.eventMulticaster[MediaTranscoder.UAXProgressEvent]));
 			if ((handler != null))
 			{
 				handler(this, e);
@@ -586,7 +586,7 @@ namespace A
 		
 		protected virtual void OnCompleted(System.EventArgs e)
 		{
-			System.EventHandler handler = ((System.EventHandler)(this.eventMulticaster[AAN.UAXTransformCompleteEvent]));
+			System.EventHandler handler = ((System.EventHandler)(this.eventMulticaster[MediaTranscoder.UAXTransformCompleteEvent]));
 			if ((handler != null))
 			{
 				handler(this, e);
@@ -736,7 +736,7 @@ namespace A
 				}
 			}
 		}
-		public AAN.ZZM OutputStreams
+		public MediaTranscoder.OutputStreamCollection OutputStreams
 		{
 			get
 			{
@@ -762,11 +762,11 @@ namespace A
 		{
 			add
 			{
-				this.eventMulticaster.AddHandler(AAN.UAXActivityStatusChangedEvent, value);
+				this.eventMulticaster.AddHandler(MediaTranscoder.UAXActivityStatusChangedEvent, value);
 			}
 			remove
 			{
-				this.eventMulticaster.RemoveHandler(AAN.UAXActivityStatusChangedEvent, value);
+				this.eventMulticaster.RemoveHandler(MediaTranscoder.UAXActivityStatusChangedEvent, value);
 			}
 		}
 		
@@ -774,11 +774,11 @@ namespace A
 		{
 			add
 			{
-				this.eventMulticaster.AddHandler(AAN.UAXProgressEvent, value);
+				this.eventMulticaster.AddHandler(MediaTranscoder.UAXProgressEvent, value);
 			}
 			remove
 			{
-				this.eventMulticaster.RemoveHandler(AAN.UAXProgressEvent, value);
+				this.eventMulticaster.RemoveHandler(MediaTranscoder.UAXProgressEvent, value);
 			}
 		}
 		
@@ -786,11 +786,11 @@ namespace A
 		{
 			add
 			{
-				this.eventMulticaster.AddHandler(AAN.UAXTransformCompleteEvent, value);
+				this.eventMulticaster.AddHandler(MediaTranscoder.UAXTransformCompleteEvent, value);
 			}
 			remove
 			{
-				this.eventMulticaster.RemoveHandler(AAN.UAXTransformCompleteEvent, value);
+				this.eventMulticaster.RemoveHandler(MediaTranscoder.UAXTransformCompleteEvent, value);
 			}
 		}
 		
@@ -798,15 +798,15 @@ namespace A
 		/// A list of output format streams that mirrors the native stream set one to one by index.
 		/// Additions and removals go through both, and arbitrary inserts and sets are refused.
 		/// </summary>
-		public class ZZM : A.CVM, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable
+		public class OutputStreamCollection : A.CVM, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable
 		{
-			private AAN Ffilter;
+			private MediaTranscoder Ffilter;
 			
 			private VVM outputFormatStreamSet;
 			
 			private System.Collections.ArrayList elements;
 			
-			internal ZZM(AAN Ffilter)
+			internal OutputStreamCollection(MediaTranscoder Ffilter)
 			{
 				this.Ffilter = Ffilter;
 				UVM transcoder = Ffilter.Transcoder;

@@ -149,9 +149,9 @@ namespace A
 	
 	internal sealed class ZGN
 	{
-		internal static BAN I(object value)
+		internal static TranscoderOutputStream I(object value)
 		{
-			return (BAN)value;
+			return (TranscoderOutputStream)value;
 		}
 	}
 }

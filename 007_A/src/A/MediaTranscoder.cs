@@ -820,7 +820,7 @@ namespace A
 					i++)
 					{
 						TVM tempIOutputFormatStream = this.outputFormatStreamSet.BB(i);
-						A.BAN item = new A.BAN(Ffilter, tempIOutputFormatStream);
+						A.TranscoderOutputStream item = new A.TranscoderOutputStream(Ffilter, tempIOutputFormatStream);
 						this.elements.Add(item);
 					}
 					// The first existing stream is marked current.
@@ -846,10 +846,10 @@ namespace A
 				base.GB(disposing);
 			}
 			
-			public A.BAN Add(System.IntPtr pVBFormat, A.QDN pCrop)
+			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, A.QDN pCrop)
 			{
 				TVM tempStream = this.outputFormatStreamSet.I(pVBFormat, ref pCrop);
-				A.BAN newOutputFormatStreamObject = new A.BAN(this.Ffilter, tempStream);
+				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				// Only this overload marks the first added stream as current. The crop overload
 				// below does not.
 				if ((this.Count == 0))
@@ -860,11 +860,11 @@ namespace A
 				return newOutputFormatStreamObject;
 			}
 			
-			public A.BAN Add(System.IntPtr pVBFormat, int left, int top, int right, int bottom)
+			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, int left, int top, int right, int bottom)
 			{
 				A.QDN tempCrop = A.QDN.I(left, top, right, bottom);
 				TVM tempStream = this.outputFormatStreamSet.I(pVBFormat, ref tempCrop);
-				A.BAN newOutputFormatStreamObject = new A.BAN(this.Ffilter, tempStream);
+				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				int index = this.elements.Add(newOutputFormatStreamObject);
 				return newOutputFormatStreamObject;
 			}
@@ -882,7 +882,7 @@ namespace A
 				; (i >= 0); 
 				i--)
 				{
-					A.BAN value = ((A.BAN)(this.elements[i]));
+					A.TranscoderOutputStream value = ((A.TranscoderOutputStream)(this.elements[i]));
 					int deletedIndex = this.outputFormatStreamSet.AB(i);
 					this.elements.RemoveAt(i);
 					value.Dispose();
@@ -921,20 +921,20 @@ namespace A
 			}
 			void System.Collections.IList.Remove(object value)
 			{
-				this.Remove(((A.BAN)(value)));
+				this.Remove(((A.TranscoderOutputStream)(value)));
 			}
 			
-			public int IndexOf(A.BAN value)
+			public int IndexOf(A.TranscoderOutputStream value)
 			{
 				return this.elements.IndexOf(value);
 			}
 			
-			public bool Contains(A.BAN value)
+			public bool Contains(A.TranscoderOutputStream value)
 			{
 				return this.elements.Contains(value);
 			}
 			
-			public void Remove(A.BAN value)
+			public void Remove(A.TranscoderOutputStream value)
 			{
 				int index = this.elements.IndexOf(value);
 				if ((index >= 0))
@@ -946,17 +946,17 @@ namespace A
 			public void RemoveAt(int index)
 			{
 				// The managed and native lists are removed at the same index so they stay aligned.
-				A.BAN value = ((A.BAN)(this.elements[index]));
+				A.TranscoderOutputStream value = ((A.TranscoderOutputStream)(this.elements[index]));
 				this.elements.RemoveAt(index);
 				int deletedIndex = this.outputFormatStreamSet.AB(index);
 				value.Dispose();
 			}
 			
-			public A.BAN this[int index]
+			public A.TranscoderOutputStream this[int index]
 			{
 				get
 				{
-					return ((A.BAN)(this.elements[index]));
+					return ((A.TranscoderOutputStream)(this.elements[index]));
 				}
 				set
 				{

@@ -7,7 +7,7 @@ namespace A
 	/// One output format stream. It owns its native stream properties and releases them fully on
 	/// dispose, and it keeps a reference back to its owning transcoder.
 	/// </summary>
-	public class BAN : A.CVM
+	public class TranscoderOutputStream : A.CVM
 	{
 		private MediaTranscoder Ffilter;
 		
@@ -15,7 +15,7 @@ namespace A
 		
 		private bool isCurrent;
 		
-		internal BAN(MediaTranscoder Ffilter, TVM streamProperties)
+		internal TranscoderOutputStream(MediaTranscoder Ffilter, TVM streamProperties)
 		{
 			this.Ffilter = Ffilter;
 			this.streamProperties = streamProperties;

@@ -153,7 +153,7 @@ namespace A
 	/// streams (DB), stop (FB), start (GB), pause (HB), resume (IB), seek (JB), origin (KB),
 	/// compatibility (OB) and output format (PB).
 	/// </summary>
-	public interface UVM
+	public interface ITranscoder
 	{
 		void I(IDecodedStream stream);
 		void Z(IDecodedStream stream);

@@ -29,9 +29,9 @@ namespace A
 	
 	internal sealed class NGN
 	{
-		internal static UVM I(object value)
+		internal static ITranscoder I(object value)
 		{
-			return (UVM)value;
+			return (ITranscoder)value;
 		}
 	}
 	

@@ -72,7 +72,7 @@ namespace A
 			{
 				throw new A.EngineCreateException(XEN.I(5840), hr);
 			}
-			UVM tempISinkOwner = A.NGN.I(A.BKK.I(this.rawObject));
+			ITranscoder tempISinkOwner = A.NGN.I(A.BKK.I(this.rawObject));
 			// The sink helper is kept in a field so the callback delegate stays alive as long as
 			// the native side may call it.
 			this.CLSSinkHelper = new A.CWM(this.OnNotify);
@@ -103,7 +103,7 @@ namespace A
 				IntPtr rawPtr = this.rawObject;
 				if (A.CFN.I(rawPtr, System.IntPtr.Zero))
 				{
-					UVM tempISinkOwner = A.NGN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(rawPtr));
+					ITranscoder tempISinkOwner = A.NGN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(rawPtr));
 					// Clearing the sink stops further notifications from reaching this instance
 					// after disposal.
 					tempISinkOwner.CB(null, System.IntPtr.Zero);
@@ -179,7 +179,7 @@ namespace A
 			this.Stop();
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM owner = this.Transcoder;
+				ITranscoder owner = this.Transcoder;
 				owner.I(null);
 				owner.Z(null);
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
@@ -279,7 +279,7 @@ namespace A
 			{
 				return false;
 			}
-			UVM tempReference = this.Transcoder;
+			ITranscoder tempReference = this.Transcoder;
 			// Read before the job is stopped, so the running state can be restored afterwards.
 			System.Boolean fIsPlaying = ((this.Status == A.EAN.AB));
 			this.startTime = 0;
@@ -402,7 +402,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				if ((this.activityStatus == A.EAN.BB))
 				{
 					this.Resume();
@@ -458,7 +458,7 @@ namespace A
 			{
 				if ((this.activityStatus == A.EAN.AB))
 				{
-					UVM tempReference = this.Transcoder;
+					ITranscoder tempReference = this.Transcoder;
 					tempReference.HB(false);
 					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.EAN.BB;
@@ -475,7 +475,7 @@ namespace A
 			{
 				if ((this.activityStatus == A.EAN.BB))
 				{
-					UVM tempReference = this.Transcoder;
+					ITranscoder tempReference = this.Transcoder;
 					tempReference.IB(false);
 					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.EAN.AB;
@@ -494,7 +494,7 @@ namespace A
 				if (((this.activityStatus == A.EAN.BB) 
 							|| (this.activityStatus == A.EAN.AB)))
 				{
-					UVM tempReference = this.Transcoder;
+					ITranscoder tempReference = this.Transcoder;
 					tempReference.FB();
 					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.EAN.CB;
@@ -506,7 +506,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				tempReference.JB(mPosition, mUpdateTrimStartTime);
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
@@ -516,7 +516,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				tempReference.JB(mPosition, mUpdateTrimEndTime);
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
@@ -526,7 +526,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				tempReference.KB();
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 				return true;
@@ -538,7 +538,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				tempReference.KB();
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 				return true;
@@ -550,7 +550,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				tempReference.PB(newFormat, outputFile);
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
@@ -560,7 +560,7 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				UVM tempReference = this.Transcoder;
+				ITranscoder tempReference = this.Transcoder;
 				tempReference.OB(mForceCompatibilityMode);
 				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
@@ -596,7 +596,7 @@ namespace A
 		/// <summary>
 		/// Every read gives a new wrapper, and each caller releases it after use.
 		/// </summary>
-		internal UVM Transcoder
+		internal ITranscoder Transcoder
 		{
 			get
 			{
@@ -809,7 +809,7 @@ namespace A
 			internal OutputStreamCollection(MediaTranscoder Ffilter)
 			{
 				this.Ffilter = Ffilter;
-				UVM transcoder = Ffilter.Transcoder;
+				ITranscoder transcoder = Ffilter.Transcoder;
 				this.outputFormatStreamSet = transcoder.DB();
 				int streamCount = this.outputFormatStreamSet.Z();
 				this.elements = new System.Collections.ArrayList(streamCount);

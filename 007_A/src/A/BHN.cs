@@ -2,6 +2,6 @@ namespace A
 {
 	internal sealed class BHN
 	{
-		internal static VVM I;
+		internal static ITranscoderOutputStreams I;
 	}
 }

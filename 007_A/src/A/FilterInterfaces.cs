@@ -160,7 +160,7 @@ namespace A
 		double AB();
 		void BB(double start, double end);
 		void CB(CWM sink, IntPtr context);
-		VVM DB();
+		ITranscoderOutputStreams DB();
 		void FB();
 		void GB();
 		void HB(bool value);
@@ -174,7 +174,7 @@ namespace A
 	/// <summary>
 	/// Output streams of a transcoder: add (I), count (Z), remove (AB), item (BB).
 	/// </summary>
-	public interface VVM
+	public interface ITranscoderOutputStreams
 	{
 		TVM I(IntPtr format, ref QDN crop);
 		int Z();

@@ -802,7 +802,7 @@ namespace A
 		{
 			private MediaTranscoder Ffilter;
 			
-			private VVM outputFormatStreamSet;
+			private ITranscoderOutputStreams outputFormatStreamSet;
 			
 			private System.Collections.ArrayList elements;
 			

@@ -2,6 +2,6 @@ namespace A
 {
 	internal sealed class CHN
 	{
-		internal static TVM I;
+		internal static ITranscoderOutputStream I;
 	}
 }

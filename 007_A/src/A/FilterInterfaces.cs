@@ -176,13 +176,13 @@ namespace A
 	/// </summary>
 	public interface ITranscoderOutputStreams
 	{
-		TVM I(IntPtr format, ref QDN crop);
+		ITranscoderOutputStream I(IntPtr format, ref QDN crop);
 		int Z();
 		int AB(int index);
-		TVM BB(int index);
+		ITranscoderOutputStream BB(int index);
 	}
 
-	public interface TVM
+	public interface ITranscoderOutputStream
 	{
 		IntPtr I();
 		QDN Z();

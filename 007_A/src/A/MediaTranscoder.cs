@@ -819,7 +819,7 @@ namespace A
 					; (i < streamCount); 
 					i++)
 					{
-						TVM tempIOutputFormatStream = this.outputFormatStreamSet.BB(i);
+						ITranscoderOutputStream tempIOutputFormatStream = this.outputFormatStreamSet.BB(i);
 						A.TranscoderOutputStream item = new A.TranscoderOutputStream(Ffilter, tempIOutputFormatStream);
 						this.elements.Add(item);
 					}
@@ -848,7 +848,7 @@ namespace A
 			
 			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, A.QDN pCrop)
 			{
-				TVM tempStream = this.outputFormatStreamSet.I(pVBFormat, ref pCrop);
+				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.I(pVBFormat, ref pCrop);
 				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				// Only this overload marks the first added stream as current. The crop overload
 				// below does not.
@@ -863,7 +863,7 @@ namespace A
 			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, int left, int top, int right, int bottom)
 			{
 				A.QDN tempCrop = A.QDN.I(left, top, right, bottom);
-				TVM tempStream = this.outputFormatStreamSet.I(pVBFormat, ref tempCrop);
+				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.I(pVBFormat, ref tempCrop);
 				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				int index = this.elements.Add(newOutputFormatStreamObject);
 				return newOutputFormatStreamObject;

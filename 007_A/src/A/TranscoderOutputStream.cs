@@ -11,11 +11,11 @@ namespace A
 	{
 		private MediaTranscoder Ffilter;
 		
-		private TVM streamProperties;
+		private ITranscoderOutputStream streamProperties;
 		
 		private bool isCurrent;
 		
-		internal TranscoderOutputStream(MediaTranscoder Ffilter, TVM streamProperties)
+		internal TranscoderOutputStream(MediaTranscoder Ffilter, ITranscoderOutputStream streamProperties)
 		{
 			this.Ffilter = Ffilter;
 			this.streamProperties = streamProperties;
@@ -23,7 +23,7 @@ namespace A
 		
 		protected override void GB(bool disposing)
 		{
-			TVM mediaStreamObject = this.streamProperties;
+			ITranscoderOutputStream mediaStreamObject = this.streamProperties;
 			if ((mediaStreamObject != null))
 			{
 				this.streamProperties = null;

@@ -4,7 +4,7 @@ namespace A
 	/// Video output size, scaling and mode settings. Each access creates a property wrapper and
 	/// releases it again.
 	/// </summary>
-	public class HAN : GAN
+	public class HAN : VideoFilter
 	{
 		public HAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.OB, A.ZWM.KD)

@@ -7,7 +7,7 @@ namespace A
 	/// Buffer time and timestamp settings for a video source, read and written through the native
 	/// property object.
 	/// </summary>
-	public class IAN : GAN
+	public class IAN : VideoFilter
 	{
 		public IAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.LB, A.ZWM.FD)

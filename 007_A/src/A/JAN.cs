@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// The docking flag for a video source.
 	/// </summary>
-	public class JAN : GAN
+	public class JAN : VideoFilter
 	{
 		public JAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.RB, A.ZWM.MD)

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Border rectangle settings for a video source.
 	/// </summary>
-	public class KAN : GAN
+	public class KAN : VideoFilter
 	{
 		public KAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.MB, A.ZWM.GD)

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A playlist-like collection on the native property object.
 	/// </summary>
-	public class LAN : GAN
+	public class LAN : VideoFilter
 	{
 		public LAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.HB, A.ZWM.AD)

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Title access for a video source.
 	/// </summary>
-	public class MAN : GAN
+	public class MAN : VideoFilter
 	{
 		public MAN(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.I, A.ZWM.YD)

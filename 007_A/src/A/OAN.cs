@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Audio and video stream index selection on the stream chain object.
 	/// </summary>
-	public class OAN : NAN
+	public class OAN : AudioFilter
 	{
 		public OAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.JB, A.ZWM.DD)

@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// The server buffering setting for the audio chain.
 	/// </summary>
-	public class PAN : NAN
+	public class PAN : AudioFilter
 	{
 		public PAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.KB, A.ZWM.ED)

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// The priority setting for the audio chain. MediaTranscoder writes 0 here when priority is disabled.
 	/// </summary>
-	public class QAN : NAN
+	public class QAN : AudioFilter
 	{
 		public QAN(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.DB, A.ZWM.ZC)

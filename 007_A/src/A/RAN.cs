@@ -4,7 +4,7 @@ namespace A
 	/// A four-value range with values cached in managed code. It is loaded from the native side
 	/// once and written back whole on every change.
 	/// </summary>
-	public class RAN : NAN
+	public class RAN : AudioFilter
 	{
 		protected double m_Left;
 		

@@ -4,26 +4,41 @@ namespace A
 	
 	
 	/// <summary>
-	/// Base for audio chain property objects, the counterpart of GAN for IAudioStreamSource sources. It attaches
-	/// to the source media item on first use.
+	/// Base for video source property objects. It creates a native property object and, on first
+	/// use, attaches it to the media item of the wrapped source.
 	/// </summary>
-	public class NAN : CVM, IAudioStreamSource
+	public class VideoFilter : CVM, IVideoStreamSource
 	{
-		private IAudioStreamSource _FilterGraph;
+		private IVideoStreamSource vFfilter;
 		
 		protected nint rawFFilterObject;
 		
 		protected bool m_HaveCalledSetFFilter;
 		
-		public NAN(IAudioStreamSource _FilterGraph, System.Guid iidPropertyKey, System.Guid iidPropertyType)
+		public VideoFilter(IVideoStreamSource vFfilter, System.Guid iidPropertyKey, System.Guid iidPropertyType)
 		{
-			this._FilterGraph = _FilterGraph;
-			// A nonzero result aborts construction.
+			this.vFfilter = vFfilter;
+			// A nonzero result aborts construction, so a created instance always holds a native
+			// pointer.
 			int hr = A.GWM.I(iidPropertyKey, null, 0, iidPropertyType, out rawFFilterObject);
 			if ((hr != 0))
 			{
 				throw new A.EngineCreateException(XEN.I(5917), hr);
 			}
+		}
+		
+		protected override void GB(bool disposing)
+		{
+			if (disposing)
+			{
+				nint tempRawPointer = this.rawFFilterObject;
+				if (A.CFN.I(tempRawPointer, System.IntPtr.Zero))
+				{
+					this.rawFFilterObject = System.IntPtr.Zero;
+					int garbage = System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
+				}
+			}
+			base.GB(disposing);
 		}
 		
 		public object ComObject
@@ -35,27 +50,8 @@ namespace A
 		}
 		
 		/// <summary>
-		/// Only an explicit dispose releases the native pointer; finalizing leaves it.
-		/// </summary>
-		protected override void GB(bool disposing)
-		{
-			if (disposing)
-			{
-				nint tempRawPointer = this.rawFFilterObject;
-				if (A.CFN.I(tempRawPointer, System.IntPtr.Zero))
-				{
-					// The field is zeroed before the release so that disposing twice releases only
-					// once.
-					this.rawFFilterObject = System.IntPtr.Zero;
-					int garbage = System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
-				}
-			}
-			base.GB(disposing);
-		}
-		
-		/// <summary>
-		/// The attach call happens at most once per source. It returns false when there is no
-		/// native pointer or the interface is missing.
+		/// The attach call happens at most once until the source changes. It reports false when the
+		/// object has no native pointer or lacks the attach interface.
 		/// </summary>
 		protected bool Attach()
 		{
@@ -64,12 +60,12 @@ namespace A
 				if (A.CFN.I(this.rawFFilterObject, System.IntPtr.Zero))
 				{
 					IDecodedStream mediaItem = null;
-					if ((this._FilterGraph != null))
+					if ((this.vFfilter != null))
 					{
-						mediaItem = this._FilterGraph.AudioStream;
+						mediaItem = this.vFfilter.VideoStream;
 					}
 					System.Object setFFilterProperty = this.ComObject;
-					JYM setFFilterInterface = A.MHN.I(setFFilterProperty);
+					HYM setFFilterInterface = A.EHN.I(setFFilterProperty);
 					if ((setFFilterInterface != null))
 					{
 						int hr = setFFilterInterface.I(mediaItem);
@@ -86,31 +82,31 @@ namespace A
 			return this.m_HaveCalledSetFFilter;
 		}
 		
-		public IAudioStreamSource Source
+		public IVideoStreamSource Source
 		{
 			get
 			{
-				return this._FilterGraph;
+				return this.vFfilter;
 			}
 			set
 			{
-				if ((value != this._FilterGraph))
+				if ((value != this.vFfilter))
 				{
-					this._FilterGraph = value;
-					// The new source is attached right away only if the old one had been attached.
+					this.vFfilter = value;
+					// Attaching again happens only if the old source was already attached;
+					// otherwise it waits for first use.
 					if ((this.m_HaveCalledSetFFilter == true))
 					{
 						this.m_HaveCalledSetFFilter = false;
-						this.Attach();
+						bool set = this.Attach();
 					}
 				}
 			}
 		}
 		/// <summary>
-		/// MediaTranscoder chains these objects by passing each one to the next as its source, so a read here
-		/// may attach the whole chain below it.
+		/// This gives null when attaching fails, and RGN.I when the retrieval interface is missing.
 		/// </summary>
-		public IDecodedStream AudioStream
+		public IDecodedStream VideoStream
 		{
 			get
 			{
@@ -118,7 +114,7 @@ namespace A
 				{
 					IDecodedStream tmp = A.RGN.I;
 					System.Object tmpRetrieveProperty = this.ComObject;
-					KYM tmpRetrieveInterface = A.LHN.I(tmpRetrieveProperty);
+					IYM tmpRetrieveInterface = A.DHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))
 					{
 						tmp = tmpRetrieveInterface.I();

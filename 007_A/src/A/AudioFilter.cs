@@ -4,41 +4,26 @@ namespace A
 	
 	
 	/// <summary>
-	/// Base for video source property objects. It creates a native property object and, on first
-	/// use, attaches it to the media item of the wrapped source.
+	/// Base for audio chain property objects, the counterpart of VideoFilter for IAudioStreamSource sources. It attaches
+	/// to the source media item on first use.
 	/// </summary>
-	public class GAN : CVM, IVideoStreamSource
+	public class AudioFilter : CVM, IAudioStreamSource
 	{
-		private IVideoStreamSource vFfilter;
+		private IAudioStreamSource _FilterGraph;
 		
 		protected nint rawFFilterObject;
 		
 		protected bool m_HaveCalledSetFFilter;
 		
-		public GAN(IVideoStreamSource vFfilter, System.Guid iidPropertyKey, System.Guid iidPropertyType)
+		public AudioFilter(IAudioStreamSource _FilterGraph, System.Guid iidPropertyKey, System.Guid iidPropertyType)
 		{
-			this.vFfilter = vFfilter;
-			// A nonzero result aborts construction, so a created instance always holds a native
-			// pointer.
+			this._FilterGraph = _FilterGraph;
+			// A nonzero result aborts construction.
 			int hr = A.GWM.I(iidPropertyKey, null, 0, iidPropertyType, out rawFFilterObject);
 			if ((hr != 0))
 			{
 				throw new A.EngineCreateException(XEN.I(5917), hr);
 			}
-		}
-		
-		protected override void GB(bool disposing)
-		{
-			if (disposing)
-			{
-				nint tempRawPointer = this.rawFFilterObject;
-				if (A.CFN.I(tempRawPointer, System.IntPtr.Zero))
-				{
-					this.rawFFilterObject = System.IntPtr.Zero;
-					int garbage = System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
-				}
-			}
-			base.GB(disposing);
 		}
 		
 		public object ComObject
@@ -50,8 +35,27 @@ namespace A
 		}
 		
 		/// <summary>
-		/// The attach call happens at most once until the source changes. It reports false when the
-		/// object has no native pointer or lacks the attach interface.
+		/// Only an explicit dispose releases the native pointer; finalizing leaves it.
+		/// </summary>
+		protected override void GB(bool disposing)
+		{
+			if (disposing)
+			{
+				nint tempRawPointer = this.rawFFilterObject;
+				if (A.CFN.I(tempRawPointer, System.IntPtr.Zero))
+				{
+					// The field is zeroed before the release so that disposing twice releases only
+					// once.
+					this.rawFFilterObject = System.IntPtr.Zero;
+					int garbage = System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
+				}
+			}
+			base.GB(disposing);
+		}
+		
+		/// <summary>
+		/// The attach call happens at most once per source. It returns false when there is no
+		/// native pointer or the interface is missing.
 		/// </summary>
 		protected bool Attach()
 		{
@@ -60,12 +64,12 @@ namespace A
 				if (A.CFN.I(this.rawFFilterObject, System.IntPtr.Zero))
 				{
 					IDecodedStream mediaItem = null;
-					if ((this.vFfilter != null))
+					if ((this._FilterGraph != null))
 					{
-						mediaItem = this.vFfilter.VideoStream;
+						mediaItem = this._FilterGraph.AudioStream;
 					}
 					System.Object setFFilterProperty = this.ComObject;
-					HYM setFFilterInterface = A.EHN.I(setFFilterProperty);
+					JYM setFFilterInterface = A.MHN.I(setFFilterProperty);
 					if ((setFFilterInterface != null))
 					{
 						int hr = setFFilterInterface.I(mediaItem);
@@ -82,31 +86,31 @@ namespace A
 			return this.m_HaveCalledSetFFilter;
 		}
 		
-		public IVideoStreamSource Source
+		public IAudioStreamSource Source
 		{
 			get
 			{
-				return this.vFfilter;
+				return this._FilterGraph;
 			}
 			set
 			{
-				if ((value != this.vFfilter))
+				if ((value != this._FilterGraph))
 				{
-					this.vFfilter = value;
-					// Attaching again happens only if the old source was already attached;
-					// otherwise it waits for first use.
+					this._FilterGraph = value;
+					// The new source is attached right away only if the old one had been attached.
 					if ((this.m_HaveCalledSetFFilter == true))
 					{
 						this.m_HaveCalledSetFFilter = false;
-						bool set = this.Attach();
+						this.Attach();
 					}
 				}
 			}
 		}
 		/// <summary>
-		/// This gives null when attaching fails, and RGN.I when the retrieval interface is missing.
+		/// MediaTranscoder chains these objects by passing each one to the next as its source, so a read here
+		/// may attach the whole chain below it.
 		/// </summary>
-		public IDecodedStream VideoStream
+		public IDecodedStream AudioStream
 		{
 			get
 			{
@@ -114,7 +118,7 @@ namespace A
 				{
 					IDecodedStream tmp = A.RGN.I;
 					System.Object tmpRetrieveProperty = this.ComObject;
-					IYM tmpRetrieveInterface = A.DHN.I(tmpRetrieveProperty);
+					KYM tmpRetrieveInterface = A.LHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))
 					{
 						tmp = tmpRetrieveInterface.I();

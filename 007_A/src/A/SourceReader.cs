@@ -14,7 +14,7 @@ namespace A
 	/// </summary>
 	public class SourceReader : CVM, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
 	{
-		private DWM source;
+		private IOpenedSource source;
 
 		public SourceReader(string fileName, RCN mode, SBN video, SBN audio, VAN flags) {
 			this.source = SourceFactory.Create(fileName, mode, video, audio, flags);
@@ -30,9 +30,9 @@ namespace A
 		public SourceReader(string fileName, VAN flags) : this(fileName, RCN.I, (SBN)(null), (SBN)(null), flags) { }
 
 		protected override void GB(bool disposing) {
-			DWM a = this.source;
+			IOpenedSource a = this.source;
 			if (a != null) {
-				this.source = (DWM)(null);
+				this.source = (IOpenedSource)(null);
 				int e = System.Runtime.InteropServices.Marshal.ReleaseComObject(a);
 			}
 			base.GB(disposing);
@@ -65,7 +65,7 @@ namespace A
 				return null;
 			}
 		}
-		public DWM Source { get { return source; } }
+		public IOpenedSource Source { get { return source; } }
 		public IDecodedStream VideoStream { get { return VideoInput; } }
 		public IDecodedStream AudioStream { get { return AudioInput; } }
 	}
@@ -116,7 +116,7 @@ namespace A
 		}
 
 
-		public static DWM Create(string fileName, RCN mode, SBN video, SBN audio, VAN flags) {
+		public static IOpenedSource Create(string fileName, RCN mode, SBN video, SBN audio, VAN flags) {
 			return Create(fileName, (UIL)null, mode, video, audio, flags);
 		}
 
@@ -124,7 +124,7 @@ namespace A
 		/// When video or audio is null, it is filled from the first program of the media before the
 		/// source is created. Stream info found this way is only used for the null parameters.
 		/// </summary>
-		public static DWM Create(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
+		public static IOpenedSource Create(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
 			EWM e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;
 			bool iscom = false;

@@ -7,7 +7,7 @@ namespace Ws.Av
 	/// An opened source; I gives its video stream, Z its audio stream, each with result 0 on
 	/// success.
 	/// </summary>
-	public interface DWM
+	public interface IOpenedSource
 	{
 		int I(out IDecodedStream stream);
 		int Z(out IDecodedStream stream);
@@ -19,7 +19,7 @@ namespace Ws.Av
 	/// </summary>
 	public interface EWM
 	{
-		DWM I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
+		IOpenedSource I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
 		OWM Z(string fileName, UIL stream, VAN flags);
 		OWM AB(string fileName, UIL stream, VAN flags);
 		IDibBitmap BB(string fileName, UIL stream, SBN video, VAN flags, double position, bool enabled);

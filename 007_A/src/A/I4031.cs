@@ -133,9 +133,9 @@ namespace A
 	
 	internal sealed class YFN
 	{
-		internal static EWM I(object value)
+		internal static ISourceFactory I(object value)
 		{
-			return (EWM)value;
+			return (ISourceFactory)value;
 		}
 	}
 	

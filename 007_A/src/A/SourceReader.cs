@@ -99,7 +99,7 @@ namespace A
 		/// Creates the factory once; a failed create throws the matching exception for its result
 		/// code.
 		/// </summary>
-		private static EWM GetFactory()
+		private static ISourceFactory GetFactory()
 		{
 			lock (factoryLock)
 			{
@@ -111,7 +111,7 @@ namespace A
 						System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(e);
 					}
 				}
-				return (EWM)BKK.I(factory);
+				return (ISourceFactory)BKK.I(factory);
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace A
 		/// source is created. Stream info found this way is only used for the null parameters.
 		/// </summary>
 		public static IOpenedSource Create(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
-			EWM e = GetFactory();
+			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;
 			bool iscom = false;
 
@@ -175,7 +175,7 @@ namespace A
 
 		public static OWM GetInfo(string fileName, UIL stream, RCN mode, VAN flags)
 		{
-			EWM e = GetFactory();
+			ISourceFactory e = GetFactory();
 			System.IntPtr local2 = System.IntPtr.Zero;
 
 			if (stream != null) {
@@ -205,7 +205,7 @@ namespace A
 		/// </summary>
 		public static AVM CreateReader(string fileName, UIL stream, SBN video, VAN flags, double rate, bool enabled)
 		{
-			EWM e = GetFactory();
+			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;
 
 			try {

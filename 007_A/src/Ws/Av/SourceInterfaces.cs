@@ -17,7 +17,7 @@ namespace Ws.Av
 	/// The source factory: opens sources (I), probes files quickly (Z) or fully (AB), and takes a
 	/// picture at a time (BB).
 	/// </summary>
-	public interface EWM
+	public interface ISourceFactory
 	{
 		IOpenedSource I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
 		OWM Z(string fileName, UIL stream, VAN flags);

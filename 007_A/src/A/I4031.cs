@@ -21,9 +21,9 @@ namespace A
 	
 	internal sealed class NFN
 	{
-		internal static DVM I(object value)
+		internal static IEncodeGraph I(object value)
 		{
-			return (DVM)value;
+			return (IEncodeGraph)value;
 		}
 	}
 	

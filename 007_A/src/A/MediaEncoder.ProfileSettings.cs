@@ -13,9 +13,9 @@ namespace A
 	{
 		public class ProfileSettings
 		{
-			private DVM graph;
+			private IEncodeGraph graph;
 			internal GCN values;
-			internal ProfileSettings(DVM graph)
+			internal ProfileSettings(IEncodeGraph graph)
 			{
 				this.graph = graph;
 				GCN initial = new GCN();

@@ -47,7 +47,7 @@ namespace A
 		private const long TicksPerSecond = 10000000L;
 
 		private System.IntPtr unknown;
-		private DVM graph;
+		private IEncodeGraph graph;
 		private KVM sourceManager;
 		private EVM outputWriter;
 		private OutputSettings output;
@@ -106,7 +106,7 @@ namespace A
 				int e = System.Runtime.InteropServices.Marshal.ReleaseComObject(outputWriter);
 			}
 
-			DVM a = graph;
+			IEncodeGraph a = graph;
 			if (a != null) {
 				graph = null;
 				System.Runtime.InteropServices.Marshal.FinalReleaseComObject(a);
@@ -208,7 +208,7 @@ namespace A
 		private int EncodeRange(double start, double duration)
 		{
 			KBN r1 = new KBN();
-			DVM d1 = CurrentGraph;
+			IEncodeGraph d1 = CurrentGraph;
 			d1.Z();
 			d1.BB(HBN.Z);
 
@@ -463,7 +463,7 @@ namespace A
 		/// <summary>
 		/// Wraps the stored IUnknown again on each access, not the cached graph field.
 		/// </summary>
-		private DVM CurrentGraph
+		private IEncodeGraph CurrentGraph
 		{
 			get { return NFN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unknown)); }
 		}

@@ -8,7 +8,7 @@ RFN
 {
 internal
 static
-DVM
+IEncodeGraph
 I  ;
 }
 }

@@ -29,7 +29,7 @@ namespace Ws.Av
 	/// The encode graph: configuration brackets, callback, pins between decoder and encoder, and
 	/// run control.
 	/// </summary>
-	public interface DVM
+	public interface IEncodeGraph
 	{
 		void Z();
 		void BB(HBN type);

@@ -48,7 +48,7 @@ namespace A
 
 		private System.IntPtr unknown;
 		private IEncodeGraph graph;
-		private KVM sourceManager;
+		private IEncodeSources sourceManager;
 		private EVM outputWriter;
 		private OutputSettings output;
 		private ProfileSettings profile;

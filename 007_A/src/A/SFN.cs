@@ -8,7 +8,7 @@ SFN
 {
 internal
 static
-KVM
+IEncodeSources
 I  ;
 }
 }

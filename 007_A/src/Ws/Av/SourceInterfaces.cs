@@ -45,14 +45,14 @@ namespace Ws.Av
 		int PB();
 		IDecodedStream QB(int pin);
 		GYM RB(int pin);
-		KVM XB();
+		IEncodeSources XB();
 		EVM YB();
 	}
 
 	/// <summary>
 	/// Sources of an encode graph; Z adds one and returns its handle.
 	/// </summary>
-	public interface KVM
+	public interface IEncodeSources
 	{
 		void I(RBN model);
 		IntPtr Z(string fileName, UIL stream, VAN flags, QBN options);

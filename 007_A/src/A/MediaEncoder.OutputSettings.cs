@@ -10,11 +10,11 @@ namespace A
 	{
 		public class OutputSettings
 		{
-			private EVM writer;
+			private IEncodeOutput writer;
 
 			private TBN limitMode;
 			private uint limitValue = 0;
-			internal OutputSettings(EVM writer)
+			internal OutputSettings(IEncodeOutput writer)
 			{
 				this.writer = writer;
 			}

@@ -49,7 +49,7 @@ namespace A
 		private System.IntPtr unknown;
 		private IEncodeGraph graph;
 		private IEncodeSources sourceManager;
-		private EVM outputWriter;
+		private IEncodeOutput outputWriter;
 		private OutputSettings output;
 		private ProfileSettings profile;
 		private OverlaySettings overlay;

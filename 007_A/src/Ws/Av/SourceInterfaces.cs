@@ -46,7 +46,7 @@ namespace Ws.Av
 		IDecodedStream QB(int pin);
 		GYM RB(int pin);
 		IEncodeSources XB();
-		EVM YB();
+		IEncodeOutput YB();
 	}
 
 	/// <summary>
@@ -71,7 +71,7 @@ namespace Ws.Av
 	/// Output writer of an encode graph. HB and IB set the size (MB) and time (ms) split limits, JB
 	/// and KB list the files written.
 	/// </summary>
-	public interface EVM
+	public interface IEncodeOutput
 	{
 		void I(uint fourCC);
 		void BB(int pin, ref GCN profile, IntPtr reserved);

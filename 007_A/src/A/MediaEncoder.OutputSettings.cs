@@ -30,10 +30,10 @@ namespace A
 				switch (mode)
 				{
 					case TBN.AB:
-						writer.HB(value);
+						writer.SetSizeLimit(value);
 						break;
 					case TBN.Z:
-						writer.IB(value);
+						writer.SetTimeLimit(value);
 						break;
 				}
 			}
@@ -65,11 +65,11 @@ namespace A
 
 			public int Count
 			{
-				get { return writer.JB(); }
+				get { return writer.GetFileCount(); }
 			}
 			public string this[int index]
 			{
-				get { return writer.KB(index); }
+				get { return writer.GetFileName(index); }
 			}
 		}
 	}

@@ -320,16 +320,16 @@ namespace A
 
 			d1.KB();
 
-			outputWriter.I(profile.OutputFormat);
+			outputWriter.SetOutputFormat(profile.OutputFormat);
 			if (!string.IsNullOrEmpty(outputPath)) {
 				System.IO.FileInfo outfile = new System.IO.FileInfo(outputPath);
 
 				if (outputFolder != null) {
-					outputWriter.FB(outputFolder);
+					outputWriter.SetOutputFolder(outputFolder);
 				} else {
-					outputWriter.FB(new ALK(outfile.Directory));
+					outputWriter.SetOutputFolder(new ALK(outfile.Directory));
 				}
-				outputWriter.GB(outfile.Name);
+				outputWriter.SetOutputFileName(outfile.Name);
 			}
 
 			if (!dovideo) {
@@ -341,16 +341,16 @@ namespace A
 				// gets the opposite.
 				td.fm = dovideo;
 				td.Z = true;
-				outputWriter.BB(inputpins, ref td, System.IntPtr.Zero);
+				outputWriter.SetProfile(inputpins, ref td, System.IntPtr.Zero);
 
 				// Only the two listed aspect kinds set a ratio on the writer; any other value
 				// leaves it as it is.
 				switch (td.I.fa) {
 					case XAN.BB:
-						outputWriter.CB(0, 16, 9);
+						outputWriter.SetAspectRatio(0, 16, 9);
 						break;
 					case XAN.CB:
-						outputWriter.CB(0, 4, 3);
+						outputWriter.SetAspectRatio(0, 4, 3);
 						break;
 
 				}
@@ -363,7 +363,7 @@ namespace A
 
 				td.fm = true;
 				td.Z = doaudio;
-				outputWriter.BB(filterpinout, ref td, System.IntPtr.Zero);
+				outputWriter.SetProfile(filterpinout, ref td, System.IntPtr.Zero);
 			}
 
 			d1.IB();

@@ -68,20 +68,20 @@ namespace Ws.Av
 	}
 
 	/// <summary>
-	/// Output writer of an encode graph. HB and IB set the size (MB) and time (ms) split limits, JB
-	/// and KB list the files written.
+	/// Output writer of an encode graph. It sets the size (MB) and time (ms) split limits and
+	/// lists the files written.
 	/// </summary>
 	public interface IEncodeOutput
 	{
-		void I(uint fourCC);
-		void BB(int pin, ref GCN profile, IntPtr reserved);
-		void CB(int pin, int x, int y);
-		void FB(XIL folder);
-		void GB(string fileName);
-		void HB(uint size);
-		void IB(uint time);
-		int JB();
-		string KB(int index);
+		void SetOutputFormat(uint fourCC);
+		void SetProfile(int pin, ref GCN profile, IntPtr reserved);
+		void SetAspectRatio(int pin, int x, int y);
+		void SetOutputFolder(XIL folder);
+		void SetOutputFileName(string fileName);
+		void SetSizeLimit(uint size);
+		void SetTimeLimit(uint time);
+		int GetFileCount();
+		string GetFileName(int index);
 	}
 
 	/// <summary>

@@ -49,7 +49,7 @@ namespace A {
     /// <summary>
     /// GemaFunc for this converter
     /// </summary>
-    EQM HHB { get; }
+    IConverterPreview HHB { get; }
 
     /// <summary>
     /// Input stream. Specify an input stream instead of an input file for converting

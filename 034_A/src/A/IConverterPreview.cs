@@ -9,7 +9,7 @@ namespace A {
   [Guid("BF3137F9-F0FA-48ee-9D81-E7C281F593FC")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface EQM {
+  public interface IConverterPreview {
     /// <summary>
     /// Calculates Gamma for the current image pixel
     /// </summary>

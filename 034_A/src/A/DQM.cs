@@ -44,7 +44,7 @@ namespace A {
     /// <summary>
     /// Image layer placed over the video frames.
     /// </summary>
-    FQM GHB { get; }
+    IWatermark GHB { get; }
 
     /// <summary>
     /// GemaFunc for this converter

@@ -6,7 +6,7 @@ namespace A {
   [Guid("8BD0DA4D-1435-4e5b-BAE8-89E864BEE92B")]
   [InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface FQM {
+  public interface IWatermark {
     #region Properties
     /// <summary>Image layer scale mode.</summary>
     AEN Align { get; set; }

@@ -1,6 +1,6 @@
 namespace A
 {
-	public class CRM : System.Collections.IEnumerable, GQM
+	public class CRM : System.Collections.IEnumerable, IConvertSourceList
 	{
 		public CRM(XQM I)
 		{
@@ -40,7 +40,7 @@ namespace A
 				return this.items.Count;
 			}
 		}
-		HQM GQM.this[int I]
+		HQM IConvertSourceList.this[int I]
 		{
 			get
 			{

@@ -34,7 +34,7 @@ namespace A {
     /// <summary>
     /// Clip Info collections. Use this to specify trimming input file to converies.
     /// </summary>
-    GQM EHB { get; }
+    IConvertSourceList EHB { get; }
 
     /// <summary>
     /// Converting notifications.

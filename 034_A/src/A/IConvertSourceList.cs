@@ -10,7 +10,7 @@ namespace A {
   [Guid("45FEA0D7-D96A-4F05-BF6E-C7298DCA262D")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface GQM {
+  public interface IConvertSourceList {
     #region Methods
     /// <summary>
     /// Creates a new item, initializes and adds it to the collection

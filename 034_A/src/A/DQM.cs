@@ -29,7 +29,7 @@ namespace A {
     /// <summary>
     /// Input file list; read only, so it is changed through its own members.
     /// </summary>
-    JQM DHB { get; }
+    ISplitParams DHB { get; }
 
     /// <summary>
     /// Clip Info collections. Use this to specify trimming input file to converies.

@@ -11,7 +11,7 @@ namespace A {
   [System.Runtime.InteropServices.Guid("E5968106-FC26-4709-A73A-7A56218A3555")]
   [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface JQM {
+  public interface ISplitParams {
     /// <summary>
     /// Settable property of the file sequence.
     /// </summary>

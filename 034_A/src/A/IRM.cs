@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Track tags for the output.
 	/// </summary>
-	public class IRM : QQM
+	public class IRM : IMediaMetaInfo
 	{
 		public IRM()
 		{

@@ -40,7 +40,7 @@ namespace A {
     /// <summary>
     /// Tag strings written to the output.
     /// </summary>
-    QQM FB { get; }
+    IMediaMetaInfo FB { get; }
     #endregion
   }
   #endregion

@@ -9,7 +9,7 @@ namespace A {
   [Guid("07615CCD-F2D6-40af-8501-52B6C345EDE0")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface QQM {
+  public interface IMediaMetaInfo {
     #region Properties
     /// <summary>
     /// Artist tag text.

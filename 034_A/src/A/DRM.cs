@@ -395,7 +395,7 @@ namespace A
 				this.duration = value;
 			}
 		}
-		public RQM AB
+		public IVideoDecodeParams AB
 		{
 			get
 			{

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Video stream choice. Zero ids mean any.
 	/// </summary>
-	public class ERM : RQM
+	public class ERM : IVideoDecodeParams
 	{
 		public ERM()
 		{

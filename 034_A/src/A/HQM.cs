@@ -21,7 +21,7 @@ namespace A {
     /// <summary>
     /// Actual title track to use
     /// </summary>
-    RQM AB { get; }
+    IVideoDecodeParams AB { get; }
 
     /// <summary>
     /// Audio and video stream for converting two multistream files

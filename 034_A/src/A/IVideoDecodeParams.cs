@@ -9,7 +9,7 @@ namespace A {
   [Guid("A83A0987-295E-476d-ABCE-CEA4294A1A78")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface RQM {
+  public interface IVideoDecodeParams {
     /// <summary>
     /// Program ID of an audio track
     /// </summary>

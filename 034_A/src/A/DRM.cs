@@ -402,7 +402,7 @@ namespace A
 				return this.videoSelection;
 			}
 		}
-		public SQM BB
+		public IAudioDecodeParams BB
 		{
 			get
 			{

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Audio stream choice. It has no sub-stream id, unlike the video choice.
 	/// </summary>
-	public class FRM : SQM
+	public class FRM : IAudioDecodeParams
 	{
 		public FRM()
 		{

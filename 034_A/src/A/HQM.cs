@@ -26,7 +26,7 @@ namespace A {
     /// <summary>
     /// Audio and video stream for converting two multistream files
     /// </summary>
-    SQM BB { get; }
+    IAudioDecodeParams BB { get; }
 
     /// <summary>
     /// Start time in the input file to use. Use this to converting only part of the file.

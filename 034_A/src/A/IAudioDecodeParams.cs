@@ -9,7 +9,7 @@ namespace A {
   [Guid("A7F44E11-BC90-41cc-BA5C-FD8BBBBB0A7A")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface SQM {
+  public interface IAudioDecodeParams {
     #region Properties
     /// <summary>
     /// Program ID of an audio track

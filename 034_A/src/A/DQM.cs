@@ -59,7 +59,7 @@ namespace A {
     /// <summary>
     /// Use this to convert a still image into the converted video
     /// </summary>
-    TQM JHB { get; }
+    ISubPicParams JHB { get; }
 
     /// <summary>
     /// Fade settings; lengths in seconds, where zero disables the fade.

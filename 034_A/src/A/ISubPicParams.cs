@@ -9,7 +9,7 @@ namespace A {
   [Guid("996473DA-D5BB-4996-98E4-DE99B84A5199")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface TQM {
+  public interface ISubPicParams {
     #region Properties
     /// <summary>
     /// Subpic/Text image file name

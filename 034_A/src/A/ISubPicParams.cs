@@ -19,7 +19,7 @@ namespace A {
     /// <summary>
     /// Description of the timeline text layer settings
     /// </summary>
-    UQM I { get; }
+    ISubPicStyle I { get; }
 
     /// <summary>
     /// Source image opacity

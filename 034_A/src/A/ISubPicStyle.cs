@@ -10,7 +10,7 @@ namespace A {
   [Guid("C1F9B26F-24E2-4C43-8D45-E5285456B0B1")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface UQM {
+  public interface ISubPicStyle {
     #region Properties
     /// <summary>
     /// Use the default subtitle style

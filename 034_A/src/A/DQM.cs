@@ -64,7 +64,7 @@ namespace A {
     /// <summary>
     /// Fade settings; lengths in seconds, where zero disables the fade.
     /// </summary>
-    VQM KHB { get; }
+    IFadeParams KHB { get; }
     #endregion
   }
   #endregion

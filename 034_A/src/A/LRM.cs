@@ -3,7 +3,7 @@ namespace A {
   /// Fade settings held in memory, with the owning converter kept for later use; both lengths start
   /// at zero.
   /// </summary>
-  public class LRM : VQM {
+  public class LRM : IFadeParams {
     private XQM owner;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]private double fadeInLength;

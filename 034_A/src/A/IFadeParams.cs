@@ -9,7 +9,7 @@ namespace A {
   [Guid("78D2044E-7AB4-472C-89D3-D055C9EA6179")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface VQM {
+  public interface IFadeParams {
     #region Properties
     /// <summary>
     /// Fade-in length in seconds

@@ -62,7 +62,7 @@ namespace A
 		/// Waits up to about 100 ms for a ready frame and returns null on timeout, when there is no
 		/// grabber, or for an empty frame. Tick subtraction still works across wraparound.
 		/// </summary>
-		public AVM I(int I, int Z)
+		public AVM GetImage(int width, int height)
 		{
 			AVM image = null;
 			if (this.grabber == null)
@@ -103,9 +103,9 @@ namespace A
 							{
 								// A size is used only when both values are positive. Otherwise the
 								// frame is converted as it is.
-								if (I > 0 && Z > 0)
+								if (width > 0 && height > 0)
 								{
-									image = this.CreateImage(frame, I, Z);
+									image = this.CreateImage(frame, width, height);
 								}
 								else
 								{

@@ -15,15 +15,15 @@ namespace A {
     /// <summary>
     /// Settable property of the file sequence.
     /// </summary>
-    TBN I { get; set; }
+    TBN Style { get; set; }
 
     /// <summary>
     /// Unsigned setting of the file sequence.
     /// </summary>
-    uint Z { get; set; }
+    uint Limit { get; set; }
 
     /// <summary>Number of files in the sequence.</summary>
-    int AB { get; }
+    int TargetCount { get; }
 
     /// <summary>Gets the file by it's index in the sequence.</summary>
     [IndexerName("BB")]

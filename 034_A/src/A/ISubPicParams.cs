@@ -19,7 +19,7 @@ namespace A {
     /// <summary>
     /// Description of the timeline text layer settings
     /// </summary>
-    ISubPicStyle I { get; }
+    ISubPicStyle SubPic { get; }
 
     /// <summary>
     /// Source image opacity

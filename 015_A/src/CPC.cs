@@ -11,9 +11,9 @@ namespace A
 		/// <summary>
 		/// The two icon callbacks let icons be shown quickly first and refined later.
 		/// </summary>
-		AGK I(int count, DPC fastUpdateAppIconCallback, DPC updateAppIconCallback, SyncCompletedHandler callback, object state);
+		AGK I(int count, UpdateAppIconCallback fastUpdateAppIconCallback, UpdateAppIconCallback updateAppIconCallback, SyncCompletedHandler callback, object state);
 
-		AGK Z(List<BPC> appList, DPC fastUpdateAppIconCallback, EPC unInstallAppCallback, SyncCompletedHandler callback, object state);
+		AGK Z(List<BPC> appList, UpdateAppIconCallback fastUpdateAppIconCallback, EPC unInstallAppCallback, SyncCompletedHandler callback, object state);
 
 		List<BPC> AB
 		{

@@ -13,7 +13,7 @@ namespace A
 		/// </summary>
 		AGK I(int count, UpdateAppIconCallback fastUpdateAppIconCallback, UpdateAppIconCallback updateAppIconCallback, SyncCompletedHandler callback, object state);
 
-		AGK Z(List<BPC> appList, UpdateAppIconCallback fastUpdateAppIconCallback, EPC unInstallAppCallback, SyncCompletedHandler callback, object state);
+		AGK Z(List<BPC> appList, UpdateAppIconCallback fastUpdateAppIconCallback, UninstallAppCallback unInstallAppCallback, SyncCompletedHandler callback, object state);
 
 		List<BPC> AB
 		{

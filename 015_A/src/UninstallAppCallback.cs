@@ -4,5 +4,5 @@ namespace A {
 	/// <summary>
 	/// Reports a per-app uninstall result through FPC.
 	/// </summary>
-	public delegate void EPC(object sender, FPC args);
+	public delegate void UninstallAppCallback(object sender, FPC args);
 }

@@ -10,7 +10,7 @@ namespace A
 	{
 		AGK I(KPC dcb, object userdata);
 
-		AGK Z(HPC scb, IPC pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+		AGK Z(PhotoFoundCallback scb, IPC pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
 		/// <summary>
 		/// The size argument of IPC reports how much each deleted photo frees.

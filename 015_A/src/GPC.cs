@@ -10,12 +10,12 @@ namespace A
 	{
 		AGK I(KPC dcb, object userdata);
 
-		AGK Z(PhotoFoundCallback scb, IPC pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+		AGK Z(PhotoFoundCallback scb, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
 		/// <summary>
-		/// The size argument of IPC reports how much each deleted photo frees.
+		/// The size argument of PhotoProgressCallback reports how much each deleted photo frees.
 		/// </summary>
-		AGK AB(IList<MDI> deletedPhotos, string userName, IPC pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+		AGK AB(IList<MDI> deletedPhotos, string userName, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
 		void BB(MDI img, JPC compressOneCallback);
 

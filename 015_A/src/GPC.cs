@@ -17,7 +17,7 @@ namespace A
 		/// </summary>
 		AGK AB(IList<MDI> deletedPhotos, string userName, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
-		void BB(MDI img, JPC compressOneCallback);
+		void BB(MDI img, CompressOneCallback compressOneCallback);
 
 		SDI CB
 		{

@@ -6,5 +6,5 @@ namespace A
 	/// <summary>
 	/// Receives the compressed image and its new size.
 	/// </summary>
-	public delegate void JPC(long compressedSize, Image compressedImg);
+	public delegate void CompressOneCallback(long compressedSize, Image compressedImg);
 }

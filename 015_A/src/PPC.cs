@@ -7,9 +7,9 @@ namespace A
 	/// </summary>
 	public interface PPC
 	{
-		AGK I(RubbishFileType inRubbishFileType, OPC appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
+		AGK I(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
 
-		AGK Z(RubbishFileType inRubbishFileType, OPC appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
+		AGK Z(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
 
 		ZGK AB(RubbishFileType inRubbishFileType);
 

@@ -2,7 +2,7 @@
 
 namespace A {
 	/// <summary>
-	/// Reports a per-app uninstall result through FPC.
+	/// Reports a per-app uninstall result through AppEventArgs.
 	/// </summary>
-	public delegate void UninstallAppCallback(object sender, FPC args);
+	public delegate void UninstallAppCallback(object sender, AppEventArgs args);
 }

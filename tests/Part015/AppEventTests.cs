@@ -9,10 +9,10 @@ namespace Tests.Part015
         [Fact]
         public void Uninstall_status_reports_anything_but_success_as_failed()
         {
-            Assert.Equal(SyncResult.Success, new FPC(null, SyncResult.Success).Status);
-            Assert.Equal(SyncResult.Failed, new FPC(null, SyncResult.Failed).Status);
-            Assert.Equal(SyncResult.Failed, new FPC(null, SyncResult.Cancelled).Status);
-            Assert.Equal(SyncResult.Failed, new FPC(null, SyncResult.Unknown).Status);
+            Assert.Equal(SyncResult.Success, new AppEventArgs(null, SyncResult.Success).Status);
+            Assert.Equal(SyncResult.Failed, new AppEventArgs(null, SyncResult.Failed).Status);
+            Assert.Equal(SyncResult.Failed, new AppEventArgs(null, SyncResult.Cancelled).Status);
+            Assert.Equal(SyncResult.Failed, new AppEventArgs(null, SyncResult.Unknown).Status);
         }
     }
 }

@@ -7,18 +7,18 @@ namespace A
 	/// <summary>
 	/// Event data pairing an app item with the state of an operation on it.
 	/// </summary>
-	public class FPC : EventArgs
+	public class AppEventArgs : EventArgs
 	{
 		private BPC appItem;
 		private IHK status;
 
-		public FPC(BPC item, IHK state)
+		public AppEventArgs(BPC item, IHK state)
 		{
 			this.appItem = item;
 			this.status = state;
 		}
 
-		public BPC I
+		public BPC AppItem
 		{
 			get { return appItem; }
 		}

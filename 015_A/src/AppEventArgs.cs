@@ -25,12 +25,12 @@ namespace A
 
 		public IHK Status
 		{
-			// Any status other than 1 or 2 is reported as 2, so callers only ever see those two
+			// Any status other than Success or Failed is reported as Failed, so callers only ever see those two
 			// values.
 			get {
-				if (status != (IHK) 1 && status != (IHK) 2)
+				if (status != IHK.Success && status != IHK.Failed)
 				{
-					return (IHK) 2;
+					return IHK.Failed;
 				}
 				return status;
 			}

@@ -3,7 +3,7 @@
 namespace A
 {
 	/// <summary>
-	/// Progress callback carrying an LPC with state and counts.
+	/// Progress callback carrying a ProgressInfoEventArgs with state and counts.
 	/// </summary>
-	public delegate void KPC(object sender, LPC args);
+	public delegate void KPC(object sender, ProgressInfoEventArgs args);
 }

@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// Progress event data: a state, an optional message, a position and a total count.
 	/// </summary>
-	public class LPC : EventArgs
+	public class ProgressInfoEventArgs : EventArgs
 	{
 		private IHK status;
 		private string message;
@@ -17,7 +17,7 @@ namespace A
 		/// </summary>
 		private const int UnknownIndex = -1;
 
-		public LPC(IHK state, string text, int index, int count)
+		public ProgressInfoEventArgs(IHK state, string text, int index, int count)
 		{
 			this.status = state;
 			this.message = text;
@@ -28,11 +28,11 @@ namespace A
 		/// <summary>
 		/// Used when only the total is known: the message is empty and Current is -1.
 		/// </summary>
-		public LPC(IHK state, int count) : this(state, string.Empty, -1, count)
+		public ProgressInfoEventArgs(IHK state, int count) : this(state, string.Empty, -1, count)
 		{
 		}
 
-		public IHK I
+		public IHK Status
 		{
 			get { return status; }
 		}
@@ -47,7 +47,7 @@ namespace A
 			get { return current; }
 		}
 
-		public int Z
+		public int Total
 		{
 			get { return total; }
 		}

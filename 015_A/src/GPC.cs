@@ -8,7 +8,7 @@ namespace A
 	/// </summary>
 	public interface GPC
 	{
-		AGK I(KPC dcb, object userdata);
+		AGK I(ProgressInfoCallback dcb, object userdata);
 
 		AGK Z(PhotoFoundCallback scb, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 

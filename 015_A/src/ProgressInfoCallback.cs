@@ -5,5 +5,5 @@ namespace A
 	/// <summary>
 	/// Progress callback carrying a ProgressInfoEventArgs with state and counts.
 	/// </summary>
-	public delegate void KPC(object sender, ProgressInfoEventArgs args);
+	public delegate void ProgressInfoCallback(object sender, ProgressInfoEventArgs args);
 }

@@ -28,7 +28,7 @@ namespace A
 		/// <summary>
 		/// Used when only the total is known: the message is empty and Current is -1.
 		/// </summary>
-		public ProgressInfoEventArgs(IHK state, int count) : this(state, string.Empty, -1, count)
+		public ProgressInfoEventArgs(IHK state, int count) : this(state, string.Empty, UnknownIndex, count)
 		{
 		}
 

@@ -5,5 +5,5 @@ namespace A
 	/// <summary>
 	/// Reports a file together with the name of the app it belongs to.
 	/// </summary>
-	public delegate void AppScanInfoCallback(string appName, TPC fileInfo);
+	public delegate void AppScanInfoCallback(string appName, IRubbishFile fileInfo);
 }

@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// A list of junk files with totals and an ignore setting.
 	/// </summary>
-	public interface SPC : IList<TPC>, ICollection<TPC>, IEnumerable<TPC>, IEnumerable
+	public interface SPC : IList<IRubbishFile>, ICollection<IRubbishFile>, IEnumerable<IRubbishFile>, IEnumerable
 	{
 		long TotalFileSize
 		{
@@ -19,7 +19,7 @@ namespace A
 			get;
 		}
 
-		TPC I(string filePath);
+		IRubbishFile I(string filePath);
 
 		AppIgnoreType Z
 		{

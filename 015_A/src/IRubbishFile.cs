@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// One junk file with its path, size, type and ignore setting.
 	/// </summary>
-	public interface TPC
+	public interface IRubbishFile
 	{
 		string I
 		{

@@ -18,7 +18,7 @@ namespace A
 		/// </summary>
 		void BB(RubbishFileType inRubbishFileType, ZGK findFinishedCallback);
 
-		SPC CB(RubbishFileType inRubbishFileType);
+		IRubbishFileList CB(RubbishFileType inRubbishFileType);
 
 		QPC DB
 		{

@@ -16,17 +16,17 @@ namespace A {
 			get;
 		}
 
-		SPC AB
+		IRubbishFileList AB
 		{
 			get;
 		}
 
-		SPC BB
+		IRubbishFileList BB
 		{
 			get;
 		}
 
-		SPC CB
+		IRubbishFileList CB
 		{
 			get;
 		}

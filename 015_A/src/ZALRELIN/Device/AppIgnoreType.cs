@@ -1,7 +1,7 @@
 namespace ZALRELIN.Device
 {
 	/// <summary>
-	/// The ignore setting of a junk file (IRubbishFile) or a junk list (SPC). No file names a setting.
+	/// The ignore setting of a junk file (IRubbishFile) or a junk list (IRubbishFileList). No file names a setting.
 	/// </summary>
 	public enum AppIgnoreType
 	{

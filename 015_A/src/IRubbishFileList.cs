@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// A list of junk files with totals and an ignore setting.
 	/// </summary>
-	public interface SPC : IList<IRubbishFile>, ICollection<IRubbishFile>, IEnumerable<IRubbishFile>, IEnumerable
+	public interface IRubbishFileList : IList<IRubbishFile>, ICollection<IRubbishFile>, IEnumerable<IRubbishFile>, IEnumerable
 	{
 		long TotalFileSize
 		{

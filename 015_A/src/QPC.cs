@@ -5,9 +5,9 @@ namespace A {
 	/// <summary>
 	/// App-rubbish list that can be looked up by app ID, with two long aggregates.
 	/// </summary>
-	public interface QPC : IList<RPC>, ICollection<RPC>, IEnumerable<RPC>, IEnumerable
+	public interface QPC : IList<IAppRubbishItem>, ICollection<IAppRubbishItem>, IEnumerable<IAppRubbishItem>, IEnumerable
 	{
-		RPC I(string inAppID);
+		IAppRubbishItem I(string inAppID);
 
 		long Z
 		{

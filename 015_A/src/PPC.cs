@@ -20,7 +20,7 @@ namespace A
 
 		IRubbishFileList CB(RubbishFileType inRubbishFileType);
 
-		QPC DB
+		IAppRubbishList DB
 		{
 			get;
 		}

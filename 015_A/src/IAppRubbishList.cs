@@ -5,7 +5,7 @@ namespace A {
 	/// <summary>
 	/// App-rubbish list that can be looked up by app ID, with two long aggregates.
 	/// </summary>
-	public interface QPC : IList<IAppRubbishItem>, ICollection<IAppRubbishItem>, IEnumerable<IAppRubbishItem>, IEnumerable
+	public interface IAppRubbishList : IList<IAppRubbishItem>, ICollection<IAppRubbishItem>, IEnumerable<IAppRubbishItem>, IEnumerable
 	{
 		IAppRubbishItem I(string inAppID);
 

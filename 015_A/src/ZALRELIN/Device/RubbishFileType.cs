@@ -1,7 +1,7 @@
 namespace ZALRELIN.Device
 {
 	/// <summary>
-	/// The kind of junk file that PPC scans for and that IRubbishFile reports. No file names a kind.
+	/// The kind of junk file that IRubbishFileScanner scans for and that IRubbishFile reports. No file names a kind.
 	/// </summary>
 	public enum RubbishFileType
 	{

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Scans and removes junk files of a given RubbishFileType.
 	/// </summary>
-	public interface PPC
+	public interface IRubbishFileScanner
 	{
 		AGK I(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
 

@@ -29,17 +29,17 @@ namespace A
         private double length;
 
         /// <summary>
-        /// Reads every field straight from the demuxer stream; narrowing casts drop any high bits
-        /// of bitrate and FourCC values.
+        /// Reads every field straight from the demuxer stream; a narrowing cast drops any high bits
+        /// of the bitrate.
         /// </summary>
         public StreamInfo(IDemuxedStream stream)
         {
             this.Id = stream.Z();
-            this.FourCC = (uint)stream.AB();
+            this.FourCC = stream.AB();
             this.CodecName = stream.CB();
             this.CodecDescription = stream.DB();
             this.Bitrate = (int)stream.FB();
-            this.Length = (double)stream.EB();
+            this.Length = stream.EB();
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace A
         public SubtitleStreamInfo(IDemuxedStream stream)
         {
             this.Id = stream.Z();
-            this.FourCC = (uint)stream.AB();
+            this.FourCC = stream.AB();
             // CodecName is taken from DB(), which StreamInfo uses for the description rather than
             // the name.
             this.CodecName = stream.DB();
@@ -74,7 +74,7 @@ namespace A
         public SubtitleStreamInfo(PWM subtitleInfo)
         {
             this.Id = subtitleInfo.Z();
-            this.FourCC = (uint)subtitleInfo.AB();
+            this.FourCC = subtitleInfo.AB();
             this.CodecName = subtitleInfo.CB();
             this.Bitrate = 0;
             this.Length = 0.0;

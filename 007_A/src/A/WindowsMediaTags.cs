@@ -147,7 +147,7 @@ namespace A
 				int hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
 				if (hresult == 0)
 				{
-					array = JFN.I((int)length);
+					array = JFN.I(length);
 					hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
 				}
 				return array;

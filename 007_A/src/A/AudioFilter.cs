@@ -47,7 +47,7 @@ namespace A
 					// The field is zeroed before the release so that disposing twice releases only
 					// once.
 					this.rawFFilterObject = System.IntPtr.Zero;
-					int garbage = System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
+					System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
 				}
 			}
 			base.GB(disposing);
@@ -80,7 +80,7 @@ namespace A
 					{
 						System.Runtime.InteropServices.Marshal.ReleaseComObject(mediaItem);
 					}
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(setFFilterProperty);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(setFFilterProperty);
 				}
 			}
 			return this.m_HaveCalledSetFFilter;
@@ -123,7 +123,7 @@ namespace A
 					{
 						tmp = tmpRetrieveInterface.I();
 					}
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tmpRetrieveProperty);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(tmpRetrieveProperty);
 					return tmp;
 				}
 				return null;

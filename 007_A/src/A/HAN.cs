@@ -29,14 +29,14 @@ namespace A
 				int height;
 				A.OXM properties = this.Properties;
 				properties.Z(out width, out height);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return new System.Drawing.Size(width, height);
 			}
 			set
 			{
 				A.OXM properties = this.Properties;
 				properties.I(value.Width, value.Height);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 		
@@ -46,14 +46,14 @@ namespace A
 			{
 				A.OXM properties = this.Properties;
 				A.YAN outputScaling = properties.BB();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return outputScaling;
 			}
 			set
 			{
 				A.OXM properties = this.Properties;
 				properties.AB(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 		
@@ -63,14 +63,14 @@ namespace A
 			{
 				A.OXM properties = this.Properties;
 				A.XAN tmpProp = properties.DB();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpProp;
 			}
 			set
 			{
 				A.OXM properties = this.Properties;
 				properties.CB(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

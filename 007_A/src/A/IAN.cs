@@ -31,14 +31,14 @@ namespace A
 			{
 				A.IXM properties = this.Properties;
 				double maxBufferTime = properties.Z();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return maxBufferTime;
 			}
 			set
 			{
 				A.IXM properties = this.Properties;
 				properties.I(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 		
@@ -48,14 +48,14 @@ namespace A
 			{
 				A.IXM properties = this.Properties;
 				System.Boolean useDeviceTimestamp = properties.BB();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return useDeviceTimestamp;
 			}
 			set
 			{
 				A.IXM properties = this.Properties;
 				properties.AB(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

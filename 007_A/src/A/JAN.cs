@@ -30,14 +30,14 @@ namespace A
 			{
 				A.GXM properties = this.Properties;
 				System.Boolean tmpDock = properties.Z();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpDock;
 			}
 			set
 			{
 				A.GXM properties = this.Properties;
 				properties.I(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

@@ -28,7 +28,7 @@ namespace A
 				A.JXM properties = this.Properties;
 				A.QDN rectangle = properties.Z();
 				System.Drawing.Rectangle result = rectangle.I();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return result;
 			}
 			set
@@ -36,7 +36,7 @@ namespace A
 				A.JXM properties = this.Properties;
 				A.QDN rectangle = new A.QDN(value);
 				properties.I(rectangle);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace A
 		{
 			A.QXM handler = this.Properties;
 			A.PXM pElement = handler.I(pTimeline);
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
 		
@@ -36,7 +36,7 @@ namespace A
 		{
 			A.QXM handler = this.Properties;
 			A.PXM pElement = handler.Z(mURL, mFileType);
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
 		
@@ -44,7 +44,7 @@ namespace A
 		{
 			A.QXM handler = this.Properties;
 			A.PXM pElement = handler.AB(pBStr);
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
 		
@@ -55,7 +55,7 @@ namespace A
 		{
 			A.QXM handler = this.Properties;
 			int pCount = handler.BB();
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pCount;
 		}
 		
@@ -66,7 +66,7 @@ namespace A
 		{
 			A.QXM handler = this.Properties;
 			A.PXM pElement = handler.CB(mIndex);
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
 		
@@ -77,7 +77,7 @@ namespace A
 		{
 			A.QXM handler = this.Properties;
 			int pIndex = handler.DB(pItem);
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pIndex;
 		}
 	}

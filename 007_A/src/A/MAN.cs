@@ -25,7 +25,7 @@ namespace A
 		{
 			A.FWM properties = this.Properties;
 			A.IDibBitmap title = properties.I();
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			return title;
 		}
 	}

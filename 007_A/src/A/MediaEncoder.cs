@@ -100,10 +100,10 @@ namespace A
 		protected override void GB(bool disposing)
 		{
 			if (sourceManager != null) {
-				int e = System.Runtime.InteropServices.Marshal.ReleaseComObject(sourceManager);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(sourceManager);
 			}
 			if (sourceManager != null) {
-				int e = System.Runtime.InteropServices.Marshal.ReleaseComObject(outputWriter);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(outputWriter);
 			}
 
 			IEncodeGraph a = graph;
@@ -117,7 +117,7 @@ namespace A
 			System.IntPtr b = unknown;
 			if (b != System.IntPtr.Zero) {
 				unknown = System.IntPtr.Zero;
-				int e = System.Runtime.InteropServices.Marshal.Release(b);
+				System.Runtime.InteropServices.Marshal.Release(b);
 			}
 
 			graph = null;
@@ -242,7 +242,7 @@ namespace A
 					SBN q2 = null;
 					SBN q3 = null;
 					inf.GetStreamInfo(ref q2, ref q3);
-					int e10 = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(info);
+					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(info);
 
 					// A source with no video stream sets dovideo to true, which turns the video
 					// path off for this and every later source, and for the output.
@@ -285,7 +285,7 @@ namespace A
 						mexsource.DB();
 						KBN sent;
 						mexsource.CB(out sent, r1, true, true);
-						int e3 = System.Runtime.InteropServices.Marshal.ReleaseComObject(mexsource);
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(mexsource);
 					}
 
 					// Sources that report no length add nothing to the total and do not move later

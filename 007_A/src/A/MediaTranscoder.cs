@@ -82,7 +82,7 @@ namespace A
 			this.outputStreams = new MediaTranscoder.OutputStreamCollection(this);
 			// Only the temporary wrapper is released; the raw pointer stays owned by this instance
 			// until disposal.
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempISinkOwner);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(tempISinkOwner);
 		}
 		
 		private static readonly object UAXActivityStatusChangedEvent = new object();
@@ -107,11 +107,11 @@ namespace A
 					// Clearing the sink stops further notifications from reaching this instance
 					// after disposal.
 					tempISinkOwner.CB(null, System.IntPtr.Zero);
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempISinkOwner);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempISinkOwner);
 					// The field is cleared before the release so that a second dispose finds a
 					// zero pointer and does nothing.
 					this.rawObject = System.IntPtr.Zero;
-					int refCount = System.Runtime.InteropServices.Marshal.Release(rawPtr);
+					System.Runtime.InteropServices.Marshal.Release(rawPtr);
 				}
 			}
 			base.GB(disposing);
@@ -182,7 +182,7 @@ namespace A
 				ITranscoder owner = this.Transcoder;
 				owner.I(null);
 				owner.Z(null);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
 			}
 			if ((this.sourceRange != null))
 			{
@@ -359,7 +359,7 @@ namespace A
 					tempReference.I(tempMediaItem2);
 				}
 			}
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			if (success)
 			{
 				this.Status = A.EAN.Z;
@@ -445,7 +445,7 @@ namespace A
 						this.Status = A.EAN.AB;
 					}
 				}
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
 		
@@ -460,7 +460,7 @@ namespace A
 				{
 					ITranscoder tempReference = this.Transcoder;
 					tempReference.HB(false);
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.EAN.BB;
 				}
 			}
@@ -477,7 +477,7 @@ namespace A
 				{
 					ITranscoder tempReference = this.Transcoder;
 					tempReference.IB(false);
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.EAN.AB;
 				}
 			}
@@ -496,7 +496,7 @@ namespace A
 				{
 					ITranscoder tempReference = this.Transcoder;
 					tempReference.FB();
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.EAN.CB;
 				}
 			}
@@ -508,7 +508,7 @@ namespace A
 			{
 				ITranscoder tempReference = this.Transcoder;
 				tempReference.JB(mPosition, mUpdateTrimStartTime);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
 		
@@ -518,7 +518,7 @@ namespace A
 			{
 				ITranscoder tempReference = this.Transcoder;
 				tempReference.JB(mPosition, mUpdateTrimEndTime);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
 		
@@ -528,7 +528,7 @@ namespace A
 			{
 				ITranscoder tempReference = this.Transcoder;
 				tempReference.KB();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 				return true;
 			}
 			return false;
@@ -540,7 +540,7 @@ namespace A
 			{
 				ITranscoder tempReference = this.Transcoder;
 				tempReference.KB();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 				return true;
 			}
 			return false;
@@ -552,7 +552,7 @@ namespace A
 			{
 				ITranscoder tempReference = this.Transcoder;
 				tempReference.PB(newFormat, outputFile);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
 		
@@ -562,7 +562,7 @@ namespace A
 			{
 				ITranscoder tempReference = this.Transcoder;
 				tempReference.OB(mForceCompatibilityMode);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
 		
@@ -826,7 +826,7 @@ namespace A
 					// The first existing stream is marked current.
 					this[0].IsCurrent = true;
 				}
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(transcoder);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(transcoder);
 			}
 			
 			protected override void GB(bool disposing)
@@ -840,7 +840,7 @@ namespace A
 				}
 				if ((this.outputFormatStreamSet != null))
 				{
-					int garbage = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(this.outputFormatStreamSet);
+					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(this.outputFormatStreamSet);
 					this.outputFormatStreamSet = null;
 				}
 				base.GB(disposing);

@@ -24,14 +24,14 @@ namespace A
 			{
 				A.AXM properties = this.Properties;
 				int audio = properties.Z();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return audio;
 			}
 			set
 			{
 				A.AXM properties = this.Properties;
 				properties.I(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 		
@@ -44,14 +44,14 @@ namespace A
 			{
 				A.AXM properties = this.Properties;
 				int video = properties.BB();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return video;
 			}
 			set
 			{
 				A.AXM properties = this.Properties;
 				properties.AB(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

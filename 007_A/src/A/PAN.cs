@@ -30,14 +30,14 @@ namespace A
 			{
 				A.FXM properties = this.Properties;
 				System.Boolean disableServerBuffering = properties.Z();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return disableServerBuffering;
 			}
 			set
 			{
 				A.FXM properties = this.Properties;
 				properties.I(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

@@ -27,14 +27,14 @@ namespace A
 			{
 				A.BXM properties = this.Properties;
 				int priority = properties.Z();
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return priority;
 			}
 			set
 			{
 				A.BXM properties = this.Properties;
 				properties.I(value);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
 	}

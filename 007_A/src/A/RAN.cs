@@ -42,7 +42,7 @@ namespace A
 			{
 				A.CXM properties = this.Properties;
 				int hr = properties.Z(out this.m_Left, out this.m_Top, out this.m_Right, out this.m_Bottom);
-				int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				this.CroppingRectangleInitialized = true;
 			}
 		}
@@ -53,7 +53,7 @@ namespace A
 			// All four values are written together, so setting Left, Right, Top and Bottom in a
 			// row costs four native writes.
 			int hr = properties.I(this.m_Left, this.m_Top, this.m_Right, this.m_Bottom);
-			int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 		}
 		
 		public double Left

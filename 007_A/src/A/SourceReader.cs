@@ -33,7 +33,7 @@ namespace A
 			IOpenedSource a = this.source;
 			if (a != null) {
 				this.source = (IOpenedSource)(null);
-				int e = System.Runtime.InteropServices.Marshal.ReleaseComObject(a);
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(a);
 			}
 			base.GB(disposing);
 		}
@@ -141,7 +141,7 @@ namespace A
 					if (info != null) {
 						MediaInfo inf = new MediaInfo(info);
 						inf.GetStreamInfo(ref video, ref audio);
-						int e1000 = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(info);
+						System.Runtime.InteropServices.Marshal.FinalReleaseComObject(info);
 					}
 				}
 
@@ -191,7 +191,7 @@ namespace A
 					System.Runtime.InteropServices.Marshal.Release(local2);
 				}
 			}
-			int f10 = System.Runtime.InteropServices.Marshal.ReleaseComObject(e);
+			System.Runtime.InteropServices.Marshal.ReleaseComObject(e);
 			return bx;
 		}
 
@@ -219,7 +219,7 @@ namespace A
 						MediaInfo inf = new MediaInfo(m);
 						SBN audio = new SBN();
 						inf.GetStreamInfo(ref video, ref audio);
-						int e700 = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(m);
+						System.Runtime.InteropServices.Marshal.FinalReleaseComObject(m);
 						if (inf.FirstVideoStream == null) {
 							return null;
 						}

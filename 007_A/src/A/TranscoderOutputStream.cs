@@ -29,7 +29,7 @@ namespace A
 				this.streamProperties = null;
 				// A full release drops every managed reference to the wrapper, so this stream must
 				// not be used after disposal.
-				int garbage = System.Runtime.InteropServices.Marshal.FinalReleaseComObject(mediaStreamObject);
+				System.Runtime.InteropServices.Marshal.FinalReleaseComObject(mediaStreamObject);
 			}
 			base.GB(disposing);
 		}

@@ -35,7 +35,7 @@ namespace A
 				if (A.CFN.I(tempRawPointer, System.IntPtr.Zero))
 				{
 					this.rawFFilterObject = System.IntPtr.Zero;
-					int garbage = System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
+					System.Runtime.InteropServices.Marshal.Release(tempRawPointer);
 				}
 			}
 			base.GB(disposing);
@@ -76,7 +76,7 @@ namespace A
 					{
 						System.Runtime.InteropServices.Marshal.ReleaseComObject(mediaItem);
 					}
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(setFFilterProperty);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(setFFilterProperty);
 				}
 			}
 			return this.m_HaveCalledSetFFilter;
@@ -119,7 +119,7 @@ namespace A
 					{
 						tmp = tmpRetrieveInterface.I();
 					}
-					int garbage = System.Runtime.InteropServices.Marshal.ReleaseComObject(tmpRetrieveProperty);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(tmpRetrieveProperty);
 					return tmp;
 				}
 				return null;

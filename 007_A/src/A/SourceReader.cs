@@ -32,7 +32,7 @@ namespace A
 		protected override void GB(bool disposing) {
 			IOpenedSource a = this.source;
 			if (a != null) {
-				this.source = (IOpenedSource)(null);
+				this.source = null;
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(a);
 			}
 			base.GB(disposing);

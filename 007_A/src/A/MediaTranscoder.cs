@@ -242,7 +242,7 @@ namespace A
 			if ((tempFfilePlaybackSourceObj != null))
 			{
 				this.outputFile = mFile;
-				return this.SetSource(((A.IAudioVideoSource)(tempFfilePlaybackSourceObj)));
+				return this.SetSource(tempFfilePlaybackSourceObj);
 			}
 			return false;
 		}
@@ -254,7 +254,7 @@ namespace A
 			if ((tempFfilePlaybackSourceObj != null))
 			{
 				this.outputFile = mFile;
-				return this.SetSource(((A.IAudioVideoSource)(tempFfilePlaybackSourceObj)));
+				return this.SetSource(tempFfilePlaybackSourceObj);
 			}
 			return false;
 		}

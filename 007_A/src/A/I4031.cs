@@ -77,9 +77,9 @@ namespace A
 	
 	internal sealed class PIN
 	{
-		internal static TEN I(object value)
+		internal static IWMHeaderInfo I(object value)
 		{
-			return (TEN)value;
+			return (IWMHeaderInfo)value;
 		}
 	}
 	

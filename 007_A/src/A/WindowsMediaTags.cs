@@ -14,7 +14,7 @@ namespace A
 		
 		private REN syncReader;
 		
-		private TEN headerInfo;
+		private IWMHeaderInfo headerInfo;
 		
 		private bool isOpen;
 		

@@ -9,7 +9,7 @@ namespace A
 	/// index (Z), by name (AB) and set (BB). Failures come back as the result.
 	/// </summary>
 	[ComImport, Guid("96406BDA-2B2B-11d3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), SuppressUnmanagedCodeSecurity]
-	public interface TEN
+	public interface IWMHeaderInfo
 	{
 		[MethodImpl(MethodImplOptions.PreserveSig)]
 		int I([In] ushort streamNumber, out ushort count);

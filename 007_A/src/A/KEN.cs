@@ -7,7 +7,7 @@ namespace A
 	internal class KEN
 	{
 		[DllImport("WMVCore.dll", EntryPoint = "WMCreateEditor", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-		public static extern int I([MarshalAs(UnmanagedType.Interface)] out SEN editor);
+		public static extern int I([MarshalAs(UnmanagedType.Interface)] out IWMMetadataEditor editor);
 		
 		[DllImport("WMVCore.dll", EntryPoint = "WMCreateSyncReader", SetLastError = true, ExactSpelling = true)]
 		[SuppressUnmanagedCodeSecurity]

@@ -136,7 +136,7 @@ namespace A
 
 	internal sealed class NIN
 	{
-		internal static SEN I;
+		internal static IWMMetadataEditor I;
 	}
 
 	internal sealed class YGN

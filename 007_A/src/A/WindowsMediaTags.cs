@@ -10,7 +10,7 @@ namespace A
 {
 	public class WindowsMediaTags : IDisposable
 	{
-		private SEN editor;
+		private IWMMetadataEditor editor;
 		
 		private REN syncReader;
 		

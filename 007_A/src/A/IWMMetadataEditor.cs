@@ -17,7 +17,7 @@ InterfaceType
 ComInterfaceType.InterfaceIsIUnknown
 )
 ]
-public interface SEN
+public interface IWMMetadataEditor
 {
 
 

@@ -11,6 +11,6 @@ namespace A
 		
 		[DllImport("WMVCore.dll", EntryPoint = "WMCreateSyncReader", SetLastError = true, ExactSpelling = true)]
 		[SuppressUnmanagedCodeSecurity]
-		public static extern int I(nint certificate, LEN rights, out REN reader);
+		public static extern int I(nint certificate, LEN rights, out IWMSyncReader reader);
 	}
 }

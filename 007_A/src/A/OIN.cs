@@ -6,7 +6,7 @@ internal sealed class OIN {
 internal
 
 static
-REN
+IWMSyncReader
 I  ;
 }
 }

@@ -2,7 +2,7 @@ namespace A {
 using System;
 using EventHandler=System.EventHandler;
 /// <summary>
-/// Values 0 to 6, passed out of REN.HB and into REN.IB, so renumbering changes what native code
+/// Values 0 to 6, passed out of IWMSyncReader.HB and into IWMSyncReader.IB, so renumbering changes what native code
 /// sees.
 /// </summary>
 public

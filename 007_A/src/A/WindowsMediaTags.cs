@@ -12,7 +12,7 @@ namespace A
 	{
 		private IWMMetadataEditor editor;
 		
-		private REN syncReader;
+		private IWMSyncReader syncReader;
 		
 		private IWMHeaderInfo headerInfo;
 		

@@ -20,7 +20,7 @@ ComInterfaceType.InterfaceIsIUnknown
 
 SuppressUnmanagedCodeSecurity
 ]
-public interface REN
+public interface IWMSyncReader
 {
 
 

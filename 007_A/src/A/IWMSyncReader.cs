@@ -80,7 +80,7 @@ short
 I ,
 
 out
-OEN
+INSSBuffer
 Z ,
 
 out

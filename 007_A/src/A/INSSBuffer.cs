@@ -20,7 +20,7 @@ ComInterfaceType.InterfaceIsIUnknown
 
 SuppressUnmanagedCodeSecurity
 ]
-public interface OEN {
+public interface INSSBuffer {
  void I(out
 int
 I) ;

@@ -42,7 +42,7 @@ namespace A
 		
 		public WindowsMediaTags(string fileName)
 		{
-			int iResult = KEN.I(out this.editor);
+			int iResult = WMVCore.WMCreateEditor(out this.editor);
 			if (this.editor != null)
 			{
 				iResult = this.editor.I(fileName);
@@ -60,7 +60,7 @@ namespace A
 		
 		public WindowsMediaTags(IStream stream)
 		{
-			int iResult = KEN.I(IntPtr.Zero, LEN.I, out this.syncReader);
+			int iResult = WMVCore.WMCreateSyncReader(IntPtr.Zero, LEN.I, out this.syncReader);
 			if (this.syncReader != null)
 			{
 				iResult = this.syncReader.SB(stream);

@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 
 namespace A
 {
-	internal class KEN
+	internal class WMVCore
 	{
 		[DllImport("WMVCore.dll", EntryPoint = "WMCreateEditor", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-		public static extern int I([MarshalAs(UnmanagedType.Interface)] out IWMMetadataEditor editor);
+		public static extern int WMCreateEditor([MarshalAs(UnmanagedType.Interface)] out IWMMetadataEditor editor);
 		
 		[DllImport("WMVCore.dll", EntryPoint = "WMCreateSyncReader", SetLastError = true, ExactSpelling = true)]
 		[SuppressUnmanagedCodeSecurity]
-		public static extern int I(nint certificate, LEN rights, out IWMSyncReader reader);
+		public static extern int WMCreateSyncReader(nint certificate, LEN rights, out IWMSyncReader reader);
 	}
 }

@@ -11,6 +11,6 @@ namespace A
 		
 		[DllImport("WMVCore.dll", EntryPoint = "WMCreateSyncReader", SetLastError = true, ExactSpelling = true)]
 		[SuppressUnmanagedCodeSecurity]
-		public static extern int WMCreateSyncReader(nint certificate, LEN rights, out IWMSyncReader reader);
+		public static extern int WMCreateSyncReader(nint certificate, WMT_RIGHTS rights, out IWMSyncReader reader);
 	}
 }

@@ -60,7 +60,7 @@ namespace A
 		
 		public WindowsMediaTags(IStream stream)
 		{
-			int iResult = WMVCore.WMCreateSyncReader(IntPtr.Zero, LEN.I, out this.syncReader);
+			int iResult = WMVCore.WMCreateSyncReader(IntPtr.Zero, WMT_RIGHTS.I, out this.syncReader);
 			if (this.syncReader != null)
 			{
 				iResult = this.syncReader.SB(stream);

@@ -36,7 +36,7 @@ namespace A
 	/// <summary>
 	/// WMT_RIGHTS of a sync reader; I asks for none.
 	/// </summary>
-	public enum LEN
+	public enum WMT_RIGHTS
 	{
 		I,
 	}

@@ -141,7 +141,7 @@ namespace A
 			try
 			{
 				ushort streamNumber = 0;
-				UEN dataType;
+				WMT_ATTR_DATATYPE dataType;
 				byte[] array = DFN.I;
 				ushort length = 0;
 				int hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
@@ -260,7 +260,7 @@ namespace A
 				ushort length = 0;
 				array = this.ToUnicodeBytes(value);
 				length = (ushort)ZEN.I(array);
-				int hresult = this.headerInfo.BB(streamNumber, name, UEN.Z, array, length);
+				int hresult = this.headerInfo.BB(streamNumber, name, WMT_ATTR_DATATYPE.Z, array, length);
 				result = (hresult == 0);
 			}
 			catch
@@ -280,7 +280,7 @@ namespace A
 				ushort length = 0;
 				array = BitConverter.GetBytes(value);
 				length = (ushort)ZEN.I(array);
-				int hresult = this.headerInfo.BB(streamNumber, name, UEN.CB, array, length);
+				int hresult = this.headerInfo.BB(streamNumber, name, WMT_ATTR_DATATYPE.CB, array, length);
 				result = (hresult == 0);
 			}
 			catch

@@ -14,17 +14,17 @@ namespace A
 		[MethodImpl(MethodImplOptions.PreserveSig)]
 		int I([In] ushort streamNumber, out ushort count);
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int Z([In] ushort index, ref ushort streamNumber, [Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder name, ref ushort nameLength, out UEN type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
+		int Z([In] ushort index, ref ushort streamNumber, [Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder name, ref ushort nameLength, out WMT_ATTR_DATATYPE type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int AB(ref ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, out UEN type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
+		int AB(ref ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, out WMT_ATTR_DATATYPE type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int BB([In] ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, [In] UEN type, [In, MarshalAs(UnmanagedType.LPArray)] byte[] value, [In] ushort length);
+		int BB([In] ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, [In] WMT_ATTR_DATATYPE type, [In, MarshalAs(UnmanagedType.LPArray)] byte[] value, [In] ushort length);
 	}
 
 	/// <summary>
 	/// WMT_ATTR_DATATYPE: DWORD, STRING, BINARY, BOOL, QWORD.
 	/// </summary>
-	public enum UEN
+	public enum WMT_ATTR_DATATYPE
 	{
 		I,
 		Z,

@@ -144,11 +144,11 @@ namespace A
 				WMT_ATTR_DATATYPE dataType;
 				byte[] array = DFN.I;
 				ushort length = 0;
-				int hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
+				int hresult = this.headerInfo.GetAttributeByName(ref streamNumber, name, out dataType, array, ref length);
 				if (hresult == 0)
 				{
 					array = JFN.I(length);
-					hresult = this.headerInfo.AB(ref streamNumber, name, out dataType, array, ref length);
+					hresult = this.headerInfo.GetAttributeByName(ref streamNumber, name, out dataType, array, ref length);
 				}
 				return array;
 			}
@@ -260,7 +260,7 @@ namespace A
 				ushort length = 0;
 				array = this.ToUnicodeBytes(value);
 				length = (ushort)ZEN.I(array);
-				int hresult = this.headerInfo.BB(streamNumber, name, WMT_ATTR_DATATYPE.Z, array, length);
+				int hresult = this.headerInfo.SetAttribute(streamNumber, name, WMT_ATTR_DATATYPE.Z, array, length);
 				result = (hresult == 0);
 			}
 			catch
@@ -280,7 +280,7 @@ namespace A
 				ushort length = 0;
 				array = BitConverter.GetBytes(value);
 				length = (ushort)ZEN.I(array);
-				int hresult = this.headerInfo.BB(streamNumber, name, WMT_ATTR_DATATYPE.CB, array, length);
+				int hresult = this.headerInfo.SetAttribute(streamNumber, name, WMT_ATTR_DATATYPE.CB, array, length);
 				result = (hresult == 0);
 			}
 			catch

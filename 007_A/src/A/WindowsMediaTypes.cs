@@ -5,20 +5,20 @@ using System.Security;
 namespace A
 {
 	/// <summary>
-	/// IWMHeaderInfo of the Windows Media Format SDK, up to SetAttribute: attribute count (I), by
-	/// index (Z), by name (AB) and set (BB). Failures come back as the result.
+	/// IWMHeaderInfo of the Windows Media Format SDK, up to SetAttribute: attribute count, by
+	/// index, by name and set. Failures come back as the result.
 	/// </summary>
 	[ComImport, Guid("96406BDA-2B2B-11d3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), SuppressUnmanagedCodeSecurity]
 	public interface IWMHeaderInfo
 	{
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int I([In] ushort streamNumber, out ushort count);
+		int GetAttributeCount([In] ushort streamNumber, out ushort count);
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int Z([In] ushort index, ref ushort streamNumber, [Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder name, ref ushort nameLength, out WMT_ATTR_DATATYPE type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
+		int GetAttributeByIndex([In] ushort index, ref ushort streamNumber, [Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder name, ref ushort nameLength, out WMT_ATTR_DATATYPE type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int AB(ref ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, out WMT_ATTR_DATATYPE type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
+		int GetAttributeByName(ref ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, out WMT_ATTR_DATATYPE type, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] value, ref ushort length);
 		[MethodImpl(MethodImplOptions.PreserveSig)]
-		int BB([In] ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, [In] WMT_ATTR_DATATYPE type, [In, MarshalAs(UnmanagedType.LPArray)] byte[] value, [In] ushort length);
+		int SetAttribute([In] ushort streamNumber, [In, MarshalAs(UnmanagedType.LPWStr)] string name, [In] WMT_ATTR_DATATYPE type, [In, MarshalAs(UnmanagedType.LPArray)] byte[] value, [In] ushort length);
 	}
 
 	/// <summary>

@@ -260,7 +260,7 @@ namespace A
 				ushort length = 0;
 				array = this.ToUnicodeBytes(value);
 				length = (ushort)ZEN.I(array);
-				int hresult = this.headerInfo.SetAttribute(streamNumber, name, WMT_ATTR_DATATYPE.Z, array, length);
+				int hresult = this.headerInfo.SetAttribute(streamNumber, name, WMT_ATTR_DATATYPE.WMT_TYPE_STRING, array, length);
 				result = (hresult == 0);
 			}
 			catch
@@ -280,7 +280,7 @@ namespace A
 				ushort length = 0;
 				array = BitConverter.GetBytes(value);
 				length = (ushort)ZEN.I(array);
-				int hresult = this.headerInfo.SetAttribute(streamNumber, name, WMT_ATTR_DATATYPE.CB, array, length);
+				int hresult = this.headerInfo.SetAttribute(streamNumber, name, WMT_ATTR_DATATYPE.WMT_TYPE_QWORD, array, length);
 				result = (hresult == 0);
 			}
 			catch

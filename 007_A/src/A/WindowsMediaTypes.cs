@@ -26,11 +26,11 @@ namespace A
 	/// </summary>
 	public enum WMT_ATTR_DATATYPE
 	{
-		I,
-		Z,
-		AB,
-		BB,
-		CB,
+		WMT_TYPE_DWORD,
+		WMT_TYPE_STRING,
+		WMT_TYPE_BINARY,
+		WMT_TYPE_BOOL,
+		WMT_TYPE_QWORD,
 	}
 
 	/// <summary>

@@ -369,7 +369,7 @@ namespace A
 			d1.IB();
 
 			if (!dovideo) {
-				HEN res1 = new HEN();
+				VideoFilterChain res1 = new VideoFilterChain();
 				IDecodedStream o1 = d1.QB(inputpins);
 				res1.I(o1);
 				// These objects are released only when SOK.BB is false.

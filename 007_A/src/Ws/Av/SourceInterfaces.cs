@@ -121,22 +121,22 @@ namespace Ws.Av
 	/// <summary>
 	/// Video chain of an encode: input (I), resizer properties (la), overlay list (lb), output (I()).
 	/// </summary>
-	public class HEN
+	public class VideoFilterChain
 	{
-		private readonly HEN.IFilterChain inner;
+		private readonly VideoFilterChain.IFilterChain inner;
 
 		/// <summary>
 		/// The chain is the engine's video filter builder class, asked for this interface.
 		/// </summary>
-		public HEN()
+		public VideoFilterChain()
 		{
 			object instance;
-			int hr = GWM.I(Syromex.Common.mmids.CLSID_CVideoFilterBuilder, null, 1, typeof(HEN.IFilterChain).GUID, out instance);
+			int hr = GWM.I(Syromex.Common.mmids.CLSID_CVideoFilterBuilder, null, 1, typeof(VideoFilterChain.IFilterChain).GUID, out instance);
 			if (hr != 0)
 			{
 				throw new EngineCreateException("Could not create video filter chain.", hr);
 			}
-			this.inner = (HEN.IFilterChain)instance;
+			this.inner = (VideoFilterChain.IFilterChain)instance;
 		}
 
 		public void I(IDecodedStream value)

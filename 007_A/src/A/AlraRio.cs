@@ -1,10 +1,10 @@
 using A;
 namespace A
 {
-	public class YUM : EXM
+	public class AudioFilterChain : EXM
 	{
 		private EXM inner;
-		public YUM()
+		public AudioFilterChain()
 		{
 			object instance;
 			// Creates the component and asks for its interface. Any HRESULT other than 0 (S_OK) is

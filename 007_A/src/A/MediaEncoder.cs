@@ -398,7 +398,7 @@ namespace A
 			}
 
 			if (!doaudio) {
-				YUM res2 = new YUM();
+				AudioFilterChain res2 = new AudioFilterChain();
 				IDecodedStream o1 = d1.QB(filterpinout);
 				res2.I(o1);
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);

@@ -1,9 +1,9 @@
 using A;
 namespace A
 {
-	public class AudioFilterChain : EXM
+	public class AudioFilterChain : IAudioFilterChain
 	{
-		private EXM inner;
+		private IAudioFilterChain inner;
 		public AudioFilterChain()
 		{
 			object instance;

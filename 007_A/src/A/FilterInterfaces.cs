@@ -134,7 +134,7 @@ namespace A
 	/// <summary>
 	/// Audio chain: input (I), output (Z), resampling (AB), priority (BB), range (CB) and DB.
 	/// </summary>
-	public interface EXM
+	public interface IAudioFilterChain
 	{
 		void I(IDecodedStream value);
 		IDecodedStream Z();

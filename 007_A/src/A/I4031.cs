@@ -125,9 +125,9 @@ namespace A
 	
 	internal sealed class YEN
 	{
-		internal static EXM I(object value)
+		internal static IAudioFilterChain I(object value)
 		{
-			return (EXM)value;
+			return (IAudioFilterChain)value;
 		}
 	}
 	

@@ -29,7 +29,7 @@ namespace A
 		{
 			return this.inner.Z();
 		}
-		public AXM AB()
+		public IAudioResampler AB()
 		{
 			return this.inner.AB();
 		}

@@ -138,7 +138,7 @@ namespace A
 	{
 		void I(IDecodedStream value);
 		IDecodedStream Z();
-		AXM AB();
+		IAudioResampler AB();
 		BXM BB();
 		CXM CB();
 		DXM DB();

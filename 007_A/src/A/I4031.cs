@@ -37,9 +37,9 @@ namespace A
 	
 	internal sealed class NHN
 	{
-		internal static AXM I(object value)
+		internal static IAudioResampler I(object value)
 		{
-			return (AXM)value;
+			return (IAudioResampler)value;
 		}
 	}
 	

@@ -403,7 +403,7 @@ namespace A
 				res2.I(o1);
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
-				AXM res2a = res2.AB();
+				IAudioResampler res2a = res2.AB();
 				res2a.I(td.fl.fi);
 				res2a.AB(td.fl.Z);
 

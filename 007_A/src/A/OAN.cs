@@ -10,7 +10,7 @@ namespace A
 		{
 		}
 		
-		public A.AXM Properties
+		public A.IAudioResampler Properties
 		{
 			get
 			{
@@ -22,14 +22,14 @@ namespace A
 		{
 			get
 			{
-				A.AXM properties = this.Properties;
+				A.IAudioResampler properties = this.Properties;
 				int audio = properties.Z();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return audio;
 			}
 			set
 			{
-				A.AXM properties = this.Properties;
+				A.IAudioResampler properties = this.Properties;
 				properties.I(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
@@ -42,14 +42,14 @@ namespace A
 		{
 			get
 			{
-				A.AXM properties = this.Properties;
+				A.IAudioResampler properties = this.Properties;
 				int video = properties.BB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return video;
 			}
 			set
 			{
-				A.AXM properties = this.Properties;
+				A.IAudioResampler properties = this.Properties;
 				properties.AB(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -4,7 +4,7 @@ namespace A
 	using System.Runtime.InteropServices;
 	
 	[ComImport, Guid("CDC6C251-70B0-42d0-B800-978AC93428A7"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	public interface AXM
+	public interface IAudioResampler
 	{
 		void I(int value);
 		

@@ -37,7 +37,7 @@ namespace A
 		{
 			return this.inner.BB();
 		}
-		public CXM CB()
+		public IAudioFader CB()
 		{
 			return this.inner.CB();
 		}

@@ -140,7 +140,7 @@ namespace A
 		IDecodedStream Z();
 		IAudioResampler AB();
 		BXM BB();
-		CXM CB();
+		IAudioFader CB();
 		DXM DB();
 	}
 

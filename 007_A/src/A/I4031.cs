@@ -93,9 +93,9 @@ namespace A
 	
 	internal sealed class QHN
 	{
-		internal static CXM I(object value)
+		internal static IAudioFader I(object value)
 		{
-			return (CXM)value;
+			return (IAudioFader)value;
 		}
 	}
 	

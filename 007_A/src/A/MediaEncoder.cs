@@ -407,7 +407,7 @@ namespace A
 				res2a.I(td.fl.fi);
 				res2a.AB(td.fl.Z);
 
-				CXM res2b = res2.CB();
+				IAudioFader res2b = res2.CB();
 
 				if (fade != null) {
 					// Fade out is placed so it ends at the end of the encode: it starts at

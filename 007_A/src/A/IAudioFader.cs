@@ -4,7 +4,7 @@ namespace A
 	using System.Runtime.InteropServices;
 	
 	[ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("E2EA8730-B88E-48a9-AE1E-09E9A5ECC99C")]
-	public interface CXM
+	public interface IAudioFader
 	{
 		[PreserveSig]
 		int I(double x, double y, double width, double height);

@@ -33,7 +33,7 @@ namespace A
 		{
 			return this.inner.AB();
 		}
-		public BXM BB()
+		public IAudioPriority BB()
 		{
 			return this.inner.BB();
 		}

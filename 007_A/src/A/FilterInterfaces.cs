@@ -139,7 +139,7 @@ namespace A
 		void I(IDecodedStream value);
 		IDecodedStream Z();
 		IAudioResampler AB();
-		BXM BB();
+		IAudioPriority BB();
 		IAudioFader CB();
 		DXM DB();
 	}

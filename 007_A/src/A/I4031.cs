@@ -69,9 +69,9 @@ namespace A
 	
 	internal sealed class PHN
 	{
-		internal static BXM I(object value)
+		internal static IAudioPriority I(object value)
 		{
-			return (BXM)value;
+			return (IAudioPriority)value;
 		}
 	}
 	

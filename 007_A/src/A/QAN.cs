@@ -10,7 +10,7 @@ namespace A
 		{
 		}
 		
-		public A.BXM Properties
+		public A.IAudioPriority Properties
 		{
 			get
 			{
@@ -25,14 +25,14 @@ namespace A
 		{
 			get
 			{
-				A.BXM properties = this.Properties;
+				A.IAudioPriority properties = this.Properties;
 				int priority = properties.Z();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return priority;
 			}
 			set
 			{
-				A.BXM properties = this.Properties;
+				A.IAudioPriority properties = this.Properties;
 				properties.I(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -4,7 +4,7 @@ namespace A
 	using System.Runtime.InteropServices;
 	
 	[ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("742F6246-6D45-4d96-9032-463749B59F67")]
-	public interface BXM
+	public interface IAudioPriority
 	{
 		void I(int value);
 		

@@ -11,7 +11,7 @@ namespace A
 		{
 		}
 		
-		public A.OXM Properties
+		public A.IVideoScaler Properties
 		{
 			get
 			{
@@ -27,14 +27,14 @@ namespace A
 			{
 				int width;
 				int height;
-				A.OXM properties = this.Properties;
+				A.IVideoScaler properties = this.Properties;
 				properties.Z(out width, out height);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return new System.Drawing.Size(width, height);
 			}
 			set
 			{
-				A.OXM properties = this.Properties;
+				A.IVideoScaler properties = this.Properties;
 				properties.I(value.Width, value.Height);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
@@ -44,14 +44,14 @@ namespace A
 		{
 			get
 			{
-				A.OXM properties = this.Properties;
+				A.IVideoScaler properties = this.Properties;
 				A.YAN outputScaling = properties.BB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return outputScaling;
 			}
 			set
 			{
-				A.OXM properties = this.Properties;
+				A.IVideoScaler properties = this.Properties;
 				properties.AB(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
@@ -61,14 +61,14 @@ namespace A
 		{
 			get
 			{
-				A.OXM properties = this.Properties;
+				A.IVideoScaler properties = this.Properties;
 				A.XAN tmpProp = properties.DB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpProp;
 			}
 			set
 			{
-				A.OXM properties = this.Properties;
+				A.IVideoScaler properties = this.Properties;
 				properties.CB(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -26,9 +26,9 @@ namespace A
 	
 	internal sealed class FHN
 	{
-		internal static OXM I(object value)
+		internal static IVideoScaler I(object value)
 		{
-			return (OXM)value;
+			return (IVideoScaler)value;
 		}
 	}
 	

@@ -375,7 +375,7 @@ namespace A
 				// These objects are released only when SOK.BB is false.
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
-				OXM res1a = res1.la();
+				IVideoScaler res1a = res1.la();
 				res1a.I(td.I.ex, td.I.Z);
 				res1a.AB(td.I.fb);
 				res1a.CB(td.I.fa);

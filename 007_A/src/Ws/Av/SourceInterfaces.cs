@@ -149,7 +149,7 @@ namespace Ws.Av
 			return this.inner.Z();
 		}
 
-		public OXM la()
+		public IVideoScaler la()
 		{
 			return this.inner.AB();
 		}
@@ -163,7 +163,7 @@ namespace Ws.Av
 		{
 			void I(IDecodedStream value);
 			IDecodedStream Z();
-			OXM AB();
+			IVideoScaler AB();
 			QXM BB();
 		}
 	}

@@ -74,9 +74,9 @@ namespace A
 	
 	internal sealed class JHN
 	{
-		internal static QXM I(object value)
+		internal static IOverlayList I(object value)
 		{
-			return (QXM)value;
+			return (IOverlayList)value;
 		}
 	}
 	

@@ -10,7 +10,7 @@ namespace A
 		{
 		}
 		
-		public A.QXM Properties
+		public A.IOverlayList Properties
 		{
 			get
 			{
@@ -23,7 +23,7 @@ namespace A
 		/// </summary>
 		public A.PXM Add(A.IDecodedStream pTimeline)
 		{
-			A.QXM handler = this.Properties;
+			A.IOverlayList handler = this.Properties;
 			A.PXM pElement = handler.I(pTimeline);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
@@ -34,7 +34,7 @@ namespace A
 		/// </summary>
 		public A.PXM Add(string mURL, A.UIL mFileType)
 		{
-			A.QXM handler = this.Properties;
+			A.IOverlayList handler = this.Properties;
 			A.PXM pElement = handler.Z(mURL, mFileType);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
@@ -42,7 +42,7 @@ namespace A
 		
 		public A.PXM Add(A.IDibBitmap pBStr)
 		{
-			A.QXM handler = this.Properties;
+			A.IOverlayList handler = this.Properties;
 			A.PXM pElement = handler.AB(pBStr);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
@@ -53,7 +53,7 @@ namespace A
 		/// </summary>
 		public int GetCount()
 		{
-			A.QXM handler = this.Properties;
+			A.IOverlayList handler = this.Properties;
 			int pCount = handler.BB();
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pCount;
@@ -64,7 +64,7 @@ namespace A
 		/// </param>
 		public A.PXM GetItem(int mIndex)
 		{
-			A.QXM handler = this.Properties;
+			A.IOverlayList handler = this.Properties;
 			A.PXM pElement = handler.CB(mIndex);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
@@ -75,7 +75,7 @@ namespace A
 		/// </summary>
 		public int IndexOf(A.PXM pItem)
 		{
-			A.QXM handler = this.Properties;
+			A.IOverlayList handler = this.Properties;
 			int pIndex = handler.DB(pItem);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pIndex;

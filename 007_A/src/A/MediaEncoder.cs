@@ -383,7 +383,7 @@ namespace A
 				// The path is checked through the Overlay property, which is created on demand, so
 				// a missing overlay just skips this step.
 				if (File.Exists(Overlay.ImagePath)) {
-					QXM res1b = res1.lb();
+					IOverlayList res1b = res1.lb();
 					PXM r1b1 = res1b.Z(overlay.ImagePath, new ELK(overlay.ImagePath));
 					int e3b = r1b1.AB(overlay.Level);
 				}

@@ -154,7 +154,7 @@ namespace Ws.Av
 			return this.inner.AB();
 		}
 
-		public QXM lb()
+		public IOverlayList lb()
 		{
 			return this.inner.BB();
 		}
@@ -164,7 +164,7 @@ namespace Ws.Av
 			void I(IDecodedStream value);
 			IDecodedStream Z();
 			IVideoScaler AB();
-			QXM BB();
+			IOverlayList BB();
 		}
 	}
 }

@@ -17,7 +17,7 @@ InterfaceType
 ComInterfaceType.InterfaceIsIUnknown
 )
 ]
-public interface QXM
+public interface IOverlayList
 {
 
 

@@ -25,7 +25,7 @@ public interface IOverlayList
 return: MarshalAs
 (UnmanagedType.Interface)
 ]
-PXM
+IOverlayItem
 I
 (
 [MarshalAs
@@ -42,7 +42,7 @@ I
 return: MarshalAs
 (UnmanagedType.Interface)
 ]
-PXM
+IOverlayItem
 Z
 (
 [MarshalAs
@@ -58,7 +58,7 @@ Z
 return: MarshalAs
 (UnmanagedType.Interface)
 ]
-PXM
+IOverlayItem
 AB
 (
 [MarshalAs
@@ -79,7 +79,7 @@ BB() ;
 return: MarshalAs
 (UnmanagedType.Interface)
 ]
-PXM
+IOverlayItem
 CB
 (
 int
@@ -98,7 +98,7 @@ DB
 (
 [MarshalAs
 (UnmanagedType.Interface)]
-PXM
+IOverlayItem
 I
 ) ;
 }

@@ -21,10 +21,10 @@ namespace A
 		/// <summary>
 		/// The returned element is a new COM reference that the caller owns.
 		/// </summary>
-		public A.PXM Add(A.IDecodedStream pTimeline)
+		public A.IOverlayItem Add(A.IDecodedStream pTimeline)
 		{
 			A.IOverlayList handler = this.Properties;
-			A.PXM pElement = handler.I(pTimeline);
+			A.IOverlayItem pElement = handler.I(pTimeline);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
@@ -32,18 +32,18 @@ namespace A
 		/// <summary>
 		/// The URL and file type are passed through unchecked.
 		/// </summary>
-		public A.PXM Add(string mURL, A.UIL mFileType)
+		public A.IOverlayItem Add(string mURL, A.UIL mFileType)
 		{
 			A.IOverlayList handler = this.Properties;
-			A.PXM pElement = handler.Z(mURL, mFileType);
+			A.IOverlayItem pElement = handler.Z(mURL, mFileType);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
 		
-		public A.PXM Add(A.IDibBitmap pBStr)
+		public A.IOverlayItem Add(A.IDibBitmap pBStr)
 		{
 			A.IOverlayList handler = this.Properties;
-			A.PXM pElement = handler.AB(pBStr);
+			A.IOverlayItem pElement = handler.AB(pBStr);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
@@ -62,10 +62,10 @@ namespace A
 		/// <param name="mIndex">
 		/// The zero-based index of the item to retrieve.
 		/// </param>
-		public A.PXM GetItem(int mIndex)
+		public A.IOverlayItem GetItem(int mIndex)
 		{
 			A.IOverlayList handler = this.Properties;
-			A.PXM pElement = handler.CB(mIndex);
+			A.IOverlayItem pElement = handler.CB(mIndex);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(handler);
 			return pElement;
 		}
@@ -73,7 +73,7 @@ namespace A
 		/// <summary>
 		/// The meaning of a value that is not found depends on the native object.
 		/// </summary>
-		public int IndexOf(A.PXM pItem)
+		public int IndexOf(A.IOverlayItem pItem)
 		{
 			A.IOverlayList handler = this.Properties;
 			int pIndex = handler.DB(pItem);

@@ -384,7 +384,7 @@ namespace A
 				// a missing overlay just skips this step.
 				if (File.Exists(Overlay.ImagePath)) {
 					IOverlayList res1b = res1.lb();
-					PXM r1b1 = res1b.Z(overlay.ImagePath, new ELK(overlay.ImagePath));
+					IOverlayItem r1b1 = res1b.Z(overlay.ImagePath, new ELK(overlay.ImagePath));
 					int e3b = r1b1.AB(overlay.Level);
 				}
 

@@ -18,7 +18,7 @@ InterfaceType
 ComInterfaceType.InterfaceIsIUnknown
 )
 ]
-public interface PXM
+public interface IOverlayItem
 {
  [MethodImpl
 (MethodImplOptions.PreserveSig)]

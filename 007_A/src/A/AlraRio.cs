@@ -21,25 +21,25 @@ namespace A
 				throw new EngineCreateException(XEN.I(1), hr);
 			}
 		}
-		public void I(IDecodedStream value)
+		public void SetInput(IDecodedStream value)
 		{
-			this.inner.I(value);
+			this.inner.SetInput(value);
 		}
-		public IDecodedStream Z()
+		public IDecodedStream GetOutput()
 		{
-			return this.inner.Z();
+			return this.inner.GetOutput();
 		}
-		public IAudioResampler AB()
+		public IAudioResampler GetResampler()
 		{
-			return this.inner.AB();
+			return this.inner.GetResampler();
 		}
-		public IAudioPriority BB()
+		public IAudioPriority GetPriority()
 		{
-			return this.inner.BB();
+			return this.inner.GetPriority();
 		}
-		public IAudioFader CB()
+		public IAudioFader GetFader()
 		{
-			return this.inner.CB();
+			return this.inner.GetFader();
 		}
 		public DXM DB()
 		{

@@ -132,15 +132,15 @@ namespace A
 	}
 
 	/// <summary>
-	/// Audio chain: input (I), output (Z), resampling (AB), priority (BB), range (CB) and DB.
+	/// Audio chain: input, output, resampling, priority, fades and DB.
 	/// </summary>
 	public interface IAudioFilterChain
 	{
-		void I(IDecodedStream value);
-		IDecodedStream Z();
-		IAudioResampler AB();
-		IAudioPriority BB();
-		IAudioFader CB();
+		void SetInput(IDecodedStream value);
+		IDecodedStream GetOutput();
+		IAudioResampler GetResampler();
+		IAudioPriority GetPriority();
+		IAudioFader GetFader();
 		DXM DB();
 	}
 

@@ -371,11 +371,11 @@ namespace A
 			if (!dovideo) {
 				VideoFilterChain res1 = new VideoFilterChain();
 				IDecodedStream o1 = d1.QB(inputpins);
-				res1.I(o1);
+				res1.SetInput(o1);
 				// These objects are released only when SOK.BB is false.
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
-				IVideoScaler res1a = res1.la();
+				IVideoScaler res1a = res1.GetScaler();
 				res1a.I(td.I.ex, td.I.Z);
 				res1a.AB(td.I.fb);
 				res1a.CB(td.I.fa);
@@ -383,12 +383,12 @@ namespace A
 				// The path is checked through the Overlay property, which is created on demand, so
 				// a missing overlay just skips this step.
 				if (File.Exists(Overlay.ImagePath)) {
-					IOverlayList res1b = res1.lb();
+					IOverlayList res1b = res1.GetOverlays();
 					IOverlayItem r1b1 = res1b.Z(overlay.ImagePath, new ELK(overlay.ImagePath));
 					int e3b = r1b1.AB(overlay.Level);
 				}
 
-				IDecodedStream o2 = res1.I();
+				IDecodedStream o2 = res1.GetOutput();
 				d1.GB(inputpins, o2);
 				if (!SOK.BB && o2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o2);
 
@@ -400,14 +400,14 @@ namespace A
 			if (!doaudio) {
 				AudioFilterChain res2 = new AudioFilterChain();
 				IDecodedStream o1 = d1.QB(filterpinout);
-				res2.I(o1);
+				res2.SetInput(o1);
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
-				IAudioResampler res2a = res2.AB();
+				IAudioResampler res2a = res2.GetResampler();
 				res2a.I(td.fl.fi);
 				res2a.AB(td.fl.Z);
 
-				IAudioFader res2b = res2.CB();
+				IAudioFader res2b = res2.GetFader();
 
 				if (fade != null) {
 					// Fade out is placed so it ends at the end of the encode: it starts at
@@ -417,7 +417,7 @@ namespace A
 					}
 				}
 
-				IDecodedStream o2 = res2.Z();
+				IDecodedStream o2 = res2.GetOutput();
 				d1.GB(filterpinout, o2);
 				if (!SOK.BB && o2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o2);
 

@@ -119,7 +119,7 @@ namespace Ws.Av
 	}
 
 	/// <summary>
-	/// Video chain of an encode: input (I), resizer properties (la), overlay list (lb), output (I()).
+	/// Video chain of an encode: input, resizer properties, overlay list, output.
 	/// </summary>
 	public class VideoFilterChain
 	{
@@ -139,32 +139,32 @@ namespace Ws.Av
 			this.inner = (VideoFilterChain.IFilterChain)instance;
 		}
 
-		public void I(IDecodedStream value)
+		public void SetInput(IDecodedStream value)
 		{
-			this.inner.I(value);
+			this.inner.SetInput(value);
 		}
 
-		public IDecodedStream I()
+		public IDecodedStream GetOutput()
 		{
-			return this.inner.Z();
+			return this.inner.GetOutput();
 		}
 
-		public IVideoScaler la()
+		public IVideoScaler GetScaler()
 		{
-			return this.inner.AB();
+			return this.inner.GetScaler();
 		}
 
-		public IOverlayList lb()
+		public IOverlayList GetOverlays()
 		{
-			return this.inner.BB();
+			return this.inner.GetOverlays();
 		}
 
 		public interface IFilterChain
 		{
-			void I(IDecodedStream value);
-			IDecodedStream Z();
-			IVideoScaler AB();
-			IOverlayList BB();
+			void SetInput(IDecodedStream value);
+			IDecodedStream GetOutput();
+			IVideoScaler GetScaler();
+			IOverlayList GetOverlays();
 		}
 	}
 }

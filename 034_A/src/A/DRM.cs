@@ -193,7 +193,7 @@ namespace A
 					this.videoResizer.GC = videoFormat.ZoomMode;
 					if (this.frameRateConverter == null)
 					{
-						this.frameRateConverter = new IAN(this.videoResizer);
+						this.frameRateConverter = new FrameRateConverter(this.videoResizer);
 					}
 					this.frameRateConverter.GC = videoFormat.FrameRate;
 					this.videoOutput = this.frameRateConverter;
@@ -468,7 +468,7 @@ namespace A
 		private IDecodedStream audioHandle;
 		private XQM owner;
 		private HAN videoResizer;
-		private IAN frameRateConverter;
+		private FrameRateConverter frameRateConverter;
 		private OAN audioResampler;
 		private IVideoStreamSource videoOutput;
 		private IAudioStreamSource audioOutput;

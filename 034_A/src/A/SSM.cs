@@ -3,7 +3,7 @@ using System;
 namespace A {
   #region Converter interfaces
   internal sealed class SSM {
-    internal static IAN I;
+    internal static FrameRateConverter I;
   }
   #endregion
 }

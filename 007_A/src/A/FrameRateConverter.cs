@@ -7,9 +7,9 @@ namespace A
 	/// Buffer time and timestamp settings for a video source, read and written through the native
 	/// property object.
 	/// </summary>
-	public class IAN : VideoFilter
+	public class FrameRateConverter : VideoFilter
 	{
-		public IAN(IVideoStreamSource vFfilter) : 
+		public FrameRateConverter(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.LB, A.ZWM.FD)
 		{
 		}

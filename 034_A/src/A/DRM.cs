@@ -183,7 +183,7 @@ namespace A
 						// The resizer reads from the decoder, and the frame-rate converter reads
 						// from the resizer, so the output order is decode, resize, then rate
 						// change.
-						this.videoResizer = new HAN(this.decoder);
+						this.videoResizer = new VideoResizeFilter(this.decoder);
 					}
 					// Size, interpolation and zoom are all passed through the same overloaded
 					// setter.
@@ -467,7 +467,7 @@ namespace A
 		private IDecodedStream videoHandle;
 		private IDecodedStream audioHandle;
 		private XQM owner;
-		private HAN videoResizer;
+		private VideoResizeFilter videoResizer;
 		private FrameRateConverter frameRateConverter;
 		private OAN audioResampler;
 		private IVideoStreamSource videoOutput;

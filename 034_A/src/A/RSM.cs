@@ -3,7 +3,7 @@ using System;
 namespace A {
   #region Converter interfaces
   internal sealed class RSM {
-    internal static HAN I;
+    internal static VideoResizeFilter I;
   }
   #endregion
 }

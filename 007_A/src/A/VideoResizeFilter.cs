@@ -4,9 +4,9 @@ namespace A
 	/// Video output size, scaling and mode settings. Each access creates a property wrapper and
 	/// releases it again.
 	/// </summary>
-	public class HAN : VideoFilter
+	public class VideoResizeFilter : VideoFilter
 	{
-		public HAN(IVideoStreamSource vFfilter) : 
+		public VideoResizeFilter(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.OB, A.ZWM.KD)
 		{
 		}

@@ -174,7 +174,7 @@ namespace A
 			get { return length; }
 			private set { length = value; }
 		}
-		public FZM GB
+		public IProgramCollection GB
 		{
 			get { return programs; }
 		}
@@ -282,7 +282,7 @@ namespace A
 		public JBN FB() { return pictureInfo; }
 	}
 
-	public class ProgramCollection : FZM
+	public class ProgramCollection : IProgramCollection
 	{
 		private ProgramInfo[] programs;
 
@@ -299,7 +299,7 @@ namespace A
 				programs[i] = new ProgramInfo(source.Z(i));
 			}
 		}
-		public ProgramCollection(FZM source)
+		public ProgramCollection(IProgramCollection source)
 		{
 			int e = source.I;
 			programs = new ProgramInfo[e];

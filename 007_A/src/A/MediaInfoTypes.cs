@@ -14,7 +14,7 @@ namespace A
 		string Description { get; }
 		int Bitrate { get; }
 		double Length { get; }
-		FZM GB { get; }
+		IProgramCollection GB { get; }
 		string JB { get; }
 		string KB { get; }
 		string LB { get; }

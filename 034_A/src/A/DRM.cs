@@ -77,7 +77,7 @@ namespace A
 			if (this.mediaInfo != null && this.videoStream == null && this.audioStream == null)
 			{
 				this.duration = this.mediaInfo.Length;
-				FZM programs = this.mediaInfo.GB;
+				IProgramCollection programs = this.mediaInfo.GB;
 				for (int i = 0; i < programs.I; i++)
 				{
 					GZM program = programs.get_Z(i);

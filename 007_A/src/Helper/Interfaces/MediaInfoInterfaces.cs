@@ -3,7 +3,7 @@ namespace Helper.Interfaces
 	/// <summary>
 	/// Programs of a MediaInfo snapshot; I is the count.
 	/// </summary>
-	public interface FZM
+	public interface IProgramCollection
 	{
 		int I { get; }
 		GZM this[int index] { get; }

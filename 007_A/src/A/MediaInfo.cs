@@ -115,7 +115,7 @@ namespace A
 		/// </summary>
 		public void GetStreamInfo(ref SBN video, ref SBN audio)
 		{
-			GZM qb = FirstProgram;
+			IProgramDescription qb = FirstProgram;
 			if (qb != null)
 			{
 				MZM str = FirstVideoStream;
@@ -179,7 +179,7 @@ namespace A
 			get { return programs; }
 		}
 
-		public GZM FirstProgram
+		public IProgramDescription FirstProgram
 		{
 			get
 			{
@@ -314,13 +314,13 @@ namespace A
 			get { return programs.Length; }
 		}
 
-		public GZM this[int index]
+		public IProgramDescription this[int index]
 		{
 			get { return programs[index]; }
 		}
 	}
 
-	public class ProgramInfo : GZM
+	public class ProgramInfo : IProgramDescription
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int id;
@@ -350,7 +350,7 @@ namespace A
 			int ia = source.FB(out iw2);
 			SubPicStreams = new UZM(iw2);
 		}
-		public ProgramInfo(GZM other)
+		public ProgramInfo(IProgramDescription other)
 		{
 			ID = other.ID;
 			Length = other.Length;

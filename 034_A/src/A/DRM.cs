@@ -80,7 +80,7 @@ namespace A
 				IProgramCollection programs = this.mediaInfo.GB;
 				for (int i = 0; i < programs.I; i++)
 				{
-					GZM program = programs.get_Z(i);
+					IProgramDescription program = programs.get_Z(i);
 					int id = program.ID;
 					if (this.videoStream == null && (this.videoSelection.ProgramID == 0 || this.videoSelection.ProgramID == id))
 					{

@@ -6,10 +6,10 @@ namespace Helper.Interfaces
 	public interface IProgramCollection
 	{
 		int I { get; }
-		GZM this[int index] { get; }
+		IProgramDescription this[int index] { get; }
 	}
 
-	public interface GZM
+	public interface IProgramDescription
 	{
 		int ID { get; }
 		double Length { get; }

@@ -8,7 +8,7 @@ namespace A
     /// Holds one slot per demuxer stream, so the array is indexed by the demuxer's stream index and
     /// slots for non-audio streams stay null.
     /// </summary>
-    public class AudioStreamInfoCollection : JZM, HZM
+    public class AudioStreamInfoCollection : JZM, IStreamCollection
     {
         private NZM[] streams;
 
@@ -63,7 +63,7 @@ namespace A
             }
         }
 
-        LZM HZM.this[int index]
+        LZM IStreamCollection.this[int index]
         {
             get
             {

@@ -393,7 +393,7 @@ namespace A
 		}
 	}
 
-	public class VideoStreamCollection : IZM, HZM
+	public class VideoStreamCollection : IZM, IStreamCollection
 	{
 		private MZM[] streams;
 
@@ -446,7 +446,7 @@ namespace A
 			get { return (int)CGN.I(streams); }
 		}
 
-		LZM HZM.this[int index]
+		LZM IStreamCollection.this[int index]
 		{
 			get { return streams[index]; }
 		}

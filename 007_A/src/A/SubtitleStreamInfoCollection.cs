@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Unlike the audio collection, every demuxer stream gets an entry here, whatever its type.
     /// </summary>
-    public class SubtitleStreamInfoCollection : KZM, HZM
+    public class SubtitleStreamInfoCollection : KZM, IStreamCollection
     {
         private OZM[] streams;
 
@@ -55,7 +55,7 @@ namespace A
             }
         }
 
-        LZM HZM.this[int index]
+        LZM IStreamCollection.this[int index]
         {
             get
             {

@@ -22,24 +22,24 @@ namespace Helper.Interfaces
 	/// <summary>
 	/// Any stream list, read as plain stream descriptions.
 	/// </summary>
-	public interface HZM
+	public interface IStreamCollection
 	{
 		LZM this[int index] { get; }
 	}
 
-	public interface IZM : HZM
+	public interface IZM : IStreamCollection
 	{
 		int I { get; }
 		new MZM this[int index] { get; }
 	}
 
-	public interface JZM : HZM
+	public interface JZM : IStreamCollection
 	{
 		int I { get; }
 		new NZM this[int index] { get; }
 	}
 
-	public interface KZM : HZM
+	public interface KZM : IStreamCollection
 	{
 		int I { get; }
 		new A.OZM this[int index] { get; }

@@ -329,7 +329,7 @@ namespace A
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int bitrate;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private IZM videoStreams;
+		private IVideoStreamCollection videoStreams;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private JZM audioStreams;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -375,7 +375,7 @@ namespace A
 			get { return bitrate; }
 			private set { bitrate = value; }
 		}
-		public IZM VideoStreams
+		public IVideoStreamCollection VideoStreams
 		{
 			get { return videoStreams; }
 			private set { videoStreams = value; }
@@ -393,7 +393,7 @@ namespace A
 		}
 	}
 
-	public class VideoStreamCollection : IZM, IStreamCollection
+	public class VideoStreamCollection : IVideoStreamCollection, IStreamCollection
 	{
 		private MZM[] streams;
 
@@ -424,7 +424,7 @@ namespace A
 				streams[i] = new WZM(mi, eb1);
 			}
 		}
-		public VideoStreamCollection(IZM other)
+		public VideoStreamCollection(IVideoStreamCollection other)
 		{
 			int num2 = 0;
 			if (other != null)

@@ -86,7 +86,7 @@ namespace A
 					{
 						try
 						{
-							IZM videoStreams = program.VideoStreams;
+							IVideoStreamCollection videoStreams = program.VideoStreams;
 							if (videoStreams != null)
 							{
 								for (int j = 0; j < videoStreams.I; j++)

@@ -14,7 +14,7 @@ namespace Helper.Interfaces
 		int ID { get; }
 		double Length { get; }
 		int Bitrate { get; }
-		IZM VideoStreams { get; }
+		IVideoStreamCollection VideoStreams { get; }
 		JZM AudioStreams { get; }
 		KZM SubPicStreams { get; }
 	}
@@ -27,7 +27,7 @@ namespace Helper.Interfaces
 		LZM this[int index] { get; }
 	}
 
-	public interface IZM : IStreamCollection
+	public interface IVideoStreamCollection : IStreamCollection
 	{
 		int I { get; }
 		new MZM this[int index] { get; }

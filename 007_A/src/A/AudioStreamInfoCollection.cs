@@ -8,7 +8,7 @@ namespace A
     /// Holds one slot per demuxer stream, so the array is indexed by the demuxer's stream index and
     /// slots for non-audio streams stay null.
     /// </summary>
-    public class AudioStreamInfoCollection : JZM, IStreamCollection
+    public class AudioStreamInfoCollection : IAudioStreamCollection, IStreamCollection
     {
         private NZM[] streams;
 
@@ -41,7 +41,7 @@ namespace A
             }
         }
 
-        public AudioStreamInfoCollection(JZM source)
+        public AudioStreamInfoCollection(IAudioStreamCollection source)
         {
             int count = 0;
 
@@ -53,7 +53,7 @@ namespace A
                     this.streams[i] = new AudioStreamInfo(source[i]);
         }
 
-        #region JZM Members
+        #region IAudioStreamCollection Members
 
         public int I
         {

@@ -331,7 +331,7 @@ namespace A
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private IVideoStreamCollection videoStreams;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private JZM audioStreams;
+		private IAudioStreamCollection audioStreams;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private KZM subPicStreams;
 
@@ -380,7 +380,7 @@ namespace A
 			get { return videoStreams; }
 			private set { videoStreams = value; }
 		}
-		public JZM AudioStreams
+		public IAudioStreamCollection AudioStreams
 		{
 			get { return audioStreams; }
 			private set { audioStreams = value; }

@@ -117,7 +117,7 @@ namespace A
 					{
 						try
 						{
-							JZM audioStreams = program.AudioStreams;
+							IAudioStreamCollection audioStreams = program.AudioStreams;
 							if (audioStreams != null)
 							{
 								for (int k = 0; k < audioStreams.I; k++)

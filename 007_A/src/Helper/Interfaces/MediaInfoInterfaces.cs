@@ -15,7 +15,7 @@ namespace Helper.Interfaces
 		double Length { get; }
 		int Bitrate { get; }
 		IVideoStreamCollection VideoStreams { get; }
-		JZM AudioStreams { get; }
+		IAudioStreamCollection AudioStreams { get; }
 		KZM SubPicStreams { get; }
 	}
 
@@ -33,7 +33,7 @@ namespace Helper.Interfaces
 		new MZM this[int index] { get; }
 	}
 
-	public interface JZM : IStreamCollection
+	public interface IAudioStreamCollection : IStreamCollection
 	{
 		int I { get; }
 		new NZM this[int index] { get; }

@@ -333,7 +333,7 @@ namespace A
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private IAudioStreamCollection audioStreams;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private KZM subPicStreams;
+		private ISubtitleStreamCollection subPicStreams;
 
 		public ProgramInfo(JWM source)
 		{
@@ -386,7 +386,7 @@ namespace A
 			private set { audioStreams = value; }
 		}
 
-		public KZM SubPicStreams
+		public ISubtitleStreamCollection SubPicStreams
 		{
 			get { return subPicStreams; }
 			private set { subPicStreams = value; }

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Unlike the audio collection, every demuxer stream gets an entry here, whatever its type.
     /// </summary>
-    public class SubtitleStreamInfoCollection : KZM, IStreamCollection
+    public class SubtitleStreamInfoCollection : ISubtitleStreamCollection, IStreamCollection
     {
         private OZM[] streams;
 
@@ -33,7 +33,7 @@ namespace A
             }
         }
 
-        public SubtitleStreamInfoCollection(KZM source)
+        public SubtitleStreamInfoCollection(ISubtitleStreamCollection source)
         {
             int count = 0;
 
@@ -45,7 +45,7 @@ namespace A
                 this.streams[i] = new SubtitleStreamInfo(source[i]);
         }
 
-        #region KZM Members
+        #region ISubtitleStreamCollection Members
 
         public int I
         {

@@ -16,7 +16,7 @@ namespace Helper.Interfaces
 		int Bitrate { get; }
 		IVideoStreamCollection VideoStreams { get; }
 		IAudioStreamCollection AudioStreams { get; }
-		KZM SubPicStreams { get; }
+		ISubtitleStreamCollection SubPicStreams { get; }
 	}
 
 	/// <summary>
@@ -39,7 +39,7 @@ namespace Helper.Interfaces
 		new NZM this[int index] { get; }
 	}
 
-	public interface KZM : IStreamCollection
+	public interface ISubtitleStreamCollection : IStreamCollection
 	{
 		int I { get; }
 		new A.OZM this[int index] { get; }

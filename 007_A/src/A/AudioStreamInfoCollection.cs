@@ -46,7 +46,7 @@ namespace A
             int count = 0;
 
             // No null check here, unlike the demuxer constructor; a null source throws.
-            count = source.I;
+            count = source.Count;
             this.streams = HGN.I(count);
             for (int i = 0; i < count; i++)
                 if (source[i] != null)
@@ -55,7 +55,7 @@ namespace A
 
         #region IAudioStreamCollection Members
 
-        public int I
+        public int Count
         {
             get
             {

@@ -185,7 +185,7 @@ namespace A
 			{
 				// These first-item members return null rather than throwing when the program or
 				// stream list is empty.
-				if (programs.I > 0)
+				if (programs.Count > 0)
 				{
 					return programs[0];
 				}
@@ -197,9 +197,9 @@ namespace A
 		{
 			get
 			{
-				if (programs.I > 0)
+				if (programs.Count > 0)
 				{
-					for (int i = 0; i < programs[0].VideoStreams.I; i++)
+					for (int i = 0; i < programs[0].VideoStreams.Count; i++)
 					{
 						if (programs[0].VideoStreams[i] != null)
 						{
@@ -214,9 +214,9 @@ namespace A
 		{
 			get
 			{
-				if (programs.I > 0)
+				if (programs.Count > 0)
 				{
-					if (programs[0].AudioStreams.I > 0)
+					if (programs[0].AudioStreams.Count > 0)
 					{
 						return programs[0].AudioStreams[0];
 					}
@@ -228,11 +228,11 @@ namespace A
 		{
 			get
 			{
-				if (programs.I > 0)
+				if (programs.Count > 0)
 				{
 					if (programs[0].SubPicStreams != null)
 					{
-						if (programs[0].SubPicStreams.I > 0)
+						if (programs[0].SubPicStreams.Count > 0)
 						{
 							return programs[0].SubPicStreams[0];
 						}
@@ -301,7 +301,7 @@ namespace A
 		}
 		public ProgramCollection(IProgramCollection source)
 		{
-			int e = source.I;
+			int e = source.Count;
 			programs = new ProgramInfo[e];
 			for (int i = 0; i < e; i++)
 			{
@@ -309,7 +309,7 @@ namespace A
 			}
 		}
 
-		public int I
+		public int Count
 		{
 			get { return programs.Length; }
 		}
@@ -429,7 +429,7 @@ namespace A
 			int num2 = 0;
 			if (other != null)
 			{
-				num2 = other.I;
+				num2 = other.Count;
 			}
 			streams = DGN.I(num2);
 			for (int i = 0; i < num2; i++)
@@ -441,7 +441,7 @@ namespace A
 			}
 		}
 
-		public int I
+		public int Count
 		{
 			get { return (int)CGN.I(streams); }
 		}

@@ -38,7 +38,7 @@ namespace A
             int count = 0;
 
             // A null source throws here, since only the demuxer constructor guards against null.
-            count = source.I;
+            count = source.Count;
             this.streams = LGN.I(count);
 
             for (int i = 0; i < count; i++)
@@ -47,7 +47,7 @@ namespace A
 
         #region ISubtitleStreamCollection Members
 
-        public int I
+        public int Count
         {
             get
             {

@@ -78,7 +78,7 @@ namespace A
 			{
 				this.duration = this.mediaInfo.Length;
 				IProgramCollection programs = this.mediaInfo.GB;
-				for (int i = 0; i < programs.I; i++)
+				for (int i = 0; i < programs.Count; i++)
 				{
 					IProgramDescription program = programs.get_Z(i);
 					int id = program.ID;
@@ -89,7 +89,7 @@ namespace A
 							IVideoStreamCollection videoStreams = program.VideoStreams;
 							if (videoStreams != null)
 							{
-								for (int j = 0; j < videoStreams.I; j++)
+								for (int j = 0; j < videoStreams.Count; j++)
 								{
 									MZM videoStream = videoStreams.get_Z(j);
 									// A nonzero id skips every stream whose id differs, so a wrong
@@ -120,7 +120,7 @@ namespace A
 							IAudioStreamCollection audioStreams = program.AudioStreams;
 							if (audioStreams != null)
 							{
-								for (int k = 0; k < audioStreams.I; k++)
+								for (int k = 0; k < audioStreams.Count; k++)
 								{
 									NZM audioStream = audioStreams.get_Z(k);
 									if (this.audioSelection.StreamID == 0 || this.audioSelection.StreamID == audioStream.Id)

@@ -5,7 +5,7 @@ namespace Helper.Interfaces
 	/// </summary>
 	public interface IProgramCollection
 	{
-		int I { get; }
+		int Count { get; }
 		IProgramDescription this[int index] { get; }
 	}
 
@@ -29,19 +29,19 @@ namespace Helper.Interfaces
 
 	public interface IVideoStreamCollection : IStreamCollection
 	{
-		int I { get; }
+		int Count { get; }
 		new MZM this[int index] { get; }
 	}
 
 	public interface IAudioStreamCollection : IStreamCollection
 	{
-		int I { get; }
+		int Count { get; }
 		new NZM this[int index] { get; }
 	}
 
 	public interface ISubtitleStreamCollection : IStreamCollection
 	{
-		int I { get; }
+		int Count { get; }
 		new A.OZM this[int index] { get; }
 	}
 

@@ -1,7 +1,7 @@
 namespace Helper.Interfaces
 {
 	/// <summary>
-	/// Programs of a MediaInfo snapshot; I is the count.
+	/// Programs of a MediaInfo snapshot, counted and fetched by index.
 	/// </summary>
 	public interface IProgramCollection
 	{

@@ -141,9 +141,9 @@ namespace A
 	
 	internal sealed class ZFN
 	{
-		internal static LWM I(object value)
+		internal static IMediaTags I(object value)
 		{
-			return value as LWM;
+			return value as IMediaTags;
 		}
 	}
 	

@@ -17,7 +17,7 @@ namespace A
 	/// A snapshot of media details. Metadata tags come from the info object when it has them, or
 	/// else from the file at path through the tag codes below.
 	/// </summary>
-	public class MediaInfo : EZM, LWM
+	public class MediaInfo : EZM, IMediaTags
 	{
 		private ProgramCollection programs;
 		private string software;
@@ -57,16 +57,16 @@ namespace A
 
 				programs = new ProgramCollection(info.DB());
 
-				LWM stm = info as LWM;
+				IMediaTags stm = info as IMediaTags;
 				if (stm != null)
 				{
-					title = stm.Z();
-					software = stm.I();
-					copyright = stm.AB();
-					track = stm.BB();
-					comment = stm.CB();
-					subject = stm.DB();
-					genre = stm.EB();
+					title = stm.GetTitle();
+					software = stm.GetSoftware();
+					copyright = stm.GetCopyright();
+					track = stm.GetTrack();
+					comment = stm.GetComment();
+					subject = stm.GetSubject();
+					genre = stm.GetGenre();
 				}
 				else if (!string.IsNullOrEmpty(path))
 				{
@@ -270,14 +270,14 @@ namespace A
 			get { return genre; }
 		}
 
-		public string I() { return software; }
-		public string Z() { return title; }
-		public string AB() { return copyright; }
-		public string BB() { return track; }
-		public string CB() { return comment; }
+		public string GetSoftware() { return software; }
+		public string GetTitle() { return title; }
+		public string GetCopyright() { return copyright; }
+		public string GetTrack() { return track; }
+		public string GetComment() { return comment; }
 
-		public string DB() { return subject; }
-		public string EB() { return genre; }
+		public string GetSubject() { return subject; }
+		public string GetGenre() { return genre; }
 
 		public JBN FB() { return pictureInfo; }
 	}

@@ -48,14 +48,14 @@ namespace Helper.Interfaces
 	/// <summary>
 	/// Tag text of a file: software, title, copyright, track, comment, subject and genre.
 	/// </summary>
-	public interface LWM
+	public interface IMediaTags
 	{
-		string I();
-		string Z();
-		string AB();
-		string BB();
-		string CB();
-		string DB();
-		string EB();
+		string GetSoftware();
+		string GetTitle();
+		string GetCopyright();
+		string GetTrack();
+		string GetComment();
+		string GetSubject();
+		string GetGenre();
 	}
 }

@@ -290,7 +290,7 @@ namespace A
 		/// Copies every program at once, so the collection does not depend on the source
 		/// afterwards.
 		/// </summary>
-		public ProgramCollection(KWM source)
+		public ProgramCollection(IDemuxPrograms source)
 		{
 			int e = source.I();
 			programs = new ProgramInfo[e];

@@ -65,7 +65,7 @@ CB() ;
  [
 return: MarshalAs
 (UnmanagedType.Interface)]
-KWM
+IDemuxPrograms
 DB() ;
 
 

@@ -6,7 +6,7 @@ namespace OSP.Media.Demux
 	/// <summary>
 	/// Programs of a probed file, counted and fetched by index.
 	/// </summary>
-	public interface KWM
+	public interface IDemuxPrograms
 	{
 		int I();
 		JWM Z(int index);

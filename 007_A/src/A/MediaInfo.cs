@@ -335,7 +335,7 @@ namespace A
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private ISubtitleStreamCollection subPicStreams;
 
-		public ProgramInfo(JWM source)
+		public ProgramInfo(IDemuxProgram source)
 		{
 			ID = source.Z();
 			Length = source.AB();

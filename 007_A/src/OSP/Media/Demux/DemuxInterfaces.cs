@@ -9,13 +9,13 @@ namespace OSP.Media.Demux
 	public interface IDemuxPrograms
 	{
 		int I();
-		JWM Z(int index);
+		IDemuxProgram Z(int index);
 	}
 
 	/// <summary>
 	/// One program: id, length in seconds, bitrate, and its video, audio and subtitle streams.
 	/// </summary>
-	public interface JWM
+	public interface IDemuxProgram
 	{
 		int Z();
 		double AB();

@@ -12,7 +12,7 @@ namespace A
     {
         private NZM[] streams;
 
-        public AudioStreamInfoCollection(IWM source)
+        public AudioStreamInfoCollection(IDemuxStreams source)
         {
             int count = 0;
 

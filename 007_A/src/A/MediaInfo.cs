@@ -340,13 +340,13 @@ namespace A
 			ID = source.Z();
 			Length = source.AB();
 			Bitrate = source.BB();
-			IWM iw;
+			IDemuxStreams iw;
 			int e = source.DB(out iw);
 			VideoStreams = new VideoStreamCollection(iw);
 			int iz = source.EB(out iw);
 			AudioStreams = new TZM(iw);
 
-			IWM iw2;
+			IDemuxStreams iw2;
 			int ia = source.FB(out iw2);
 			SubPicStreams = new UZM(iw2);
 		}
@@ -401,7 +401,7 @@ namespace A
 		/// A null source gives an empty collection. Entries whose type isn't video stay null, so
 		/// indexes match the source but some slots can be empty.
 		/// </summary>
-		public VideoStreamCollection(IWM source)
+		public VideoStreamCollection(IDemuxStreams source)
 		{
 			int e = 0;
 			if (source != null)

@@ -10,7 +10,7 @@ namespace A
     {
         private OZM[] streams;
 
-        public SubtitleStreamInfoCollection(IWM source)
+        public SubtitleStreamInfoCollection(IDemuxStreams source)
         {
             int count = 0;
 

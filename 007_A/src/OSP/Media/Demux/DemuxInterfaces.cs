@@ -20,12 +20,12 @@ namespace OSP.Media.Demux
 		int Z();
 		double AB();
 		int BB();
-		int DB(out IWM streams);
-		int EB(out IWM streams);
-		int FB(out IWM streams);
+		int DB(out IDemuxStreams streams);
+		int EB(out IDemuxStreams streams);
+		int FB(out IDemuxStreams streams);
 	}
 
-	public interface IWM
+	public interface IDemuxStreams
 	{
 		int I();
 		IDemuxedStream Z(int index);

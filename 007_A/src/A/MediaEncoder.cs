@@ -236,7 +236,7 @@ namespace A
 				System.IntPtr mname = sourceManager.Z(q1.FileName, q1.Stream, q1.Flags, q1.Options);
 				q1.Handle = mname;
 
-				OWM info = sourceManager.CB(mname);
+				IProbedMedia info = sourceManager.CB(mname);
 				if (info != null) {
 					MediaInfo inf = new MediaInfo(info);
 					SBN q2 = null;

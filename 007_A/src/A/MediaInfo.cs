@@ -41,8 +41,8 @@ namespace A
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private double length;
 
-		public MediaInfo(OWM info) : this(info, string.Empty) { }
-		public MediaInfo(OWM info, string path)
+		public MediaInfo(IProbedMedia info) : this(info, string.Empty) { }
+		public MediaInfo(IProbedMedia info, string path)
 		{
 			// A null info leaves every field at its default, programs included, so later members
 			// that read programs would fail.

@@ -136,7 +136,7 @@ namespace A
 				}
 
 				if (video == null || audio == null) {
-					OWM info = e.Z(fileName, stream, flags);
+					IProbedMedia info = e.Z(fileName, stream, flags);
 
 					if (info != null) {
 						MediaInfo inf = new MediaInfo(info);
@@ -164,16 +164,16 @@ namespace A
 			}
 		}
 
-		public static OWM GetInfo(string fileName, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(string fileName, RCN mode, VAN flags)
 		{
 			return GetInfo(fileName, (UIL)null, mode, flags);
 		}
-		public static OWM GetInfo(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, VAN flags)
 		{
 			return GetInfo(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, flags);
 		}
 
-		public static OWM GetInfo(string fileName, UIL stream, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(string fileName, UIL stream, RCN mode, VAN flags)
 		{
 			ISourceFactory e = GetFactory();
 			System.IntPtr local2 = System.IntPtr.Zero;
@@ -183,7 +183,7 @@ namespace A
 					local2 = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(stream);
 				}
 			}
-			OWM bx;
+			IProbedMedia bx;
 			try {
 				bx = e.AB(fileName, stream, flags);
 			} finally {
@@ -214,7 +214,7 @@ namespace A
 				}
 
 				if (video == null) {
-					OWM m = e.Z(fileName, stream, flags);
+					IProbedMedia m = e.Z(fileName, stream, flags);
 					if (m != null) {
 						MediaInfo inf = new MediaInfo(m);
 						SBN audio = new SBN();

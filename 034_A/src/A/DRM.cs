@@ -39,9 +39,9 @@ namespace A
 		/// <summary>
 		/// Open failures are only traced, so the caller sees null and must handle it.
 		/// </summary>
-		private OWM OpenFile(VAN I)
+		private IProbedMedia OpenFile(VAN I)
 		{
-			OWM file = null;
+			IProbedMedia file = null;
 			try
 			{
 				if (this.source != null)
@@ -68,7 +68,7 @@ namespace A
 		{
 			if (this.mediaInfo == null)
 			{
-				OWM file = this.OpenFile(this.Z);
+				IProbedMedia file = this.OpenFile(this.Z);
 				if (file != null)
 				{
 					this.mediaInfo = new PZM(file, this.FileName);

@@ -6,7 +6,7 @@ namespace A {
     /// <summary>
     /// Shared static reference, null until assigned.
     /// </summary>
-    internal static OWM I;
+    internal static IProbedMedia I;
   }
   #endregion
 }

@@ -20,8 +20,8 @@ namespace Ws.Av
 	public interface ISourceFactory
 	{
 		IOpenedSource I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
-		OWM Z(string fileName, UIL stream, VAN flags);
-		OWM AB(string fileName, UIL stream, VAN flags);
+		IProbedMedia Z(string fileName, UIL stream, VAN flags);
+		IProbedMedia AB(string fileName, UIL stream, VAN flags);
 		IDibBitmap BB(string fileName, UIL stream, SBN video, VAN flags, double position, bool enabled);
 	}
 
@@ -56,7 +56,7 @@ namespace Ws.Av
 	{
 		void I(RBN model);
 		IntPtr Z(string fileName, UIL stream, VAN flags, QBN options);
-		OWM CB(IntPtr source);
+		IProbedMedia CB(IntPtr source);
 		NWM DB(IntPtr source);
 		void IB(IntPtr source, int track, bool select, int pin);
 	}

@@ -18,7 +18,7 @@ InterfaceType
 ComInterfaceType.InterfaceIsIUnknown
 )
 ]
-public interface OWM
+public interface IProbedMedia
 {
 
 

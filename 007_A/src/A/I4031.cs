@@ -5,9 +5,9 @@ namespace A
 	
 	internal sealed class MGN
 	{
-		internal static PWM I(object value)
+		internal static ISubtitleStream I(object value)
 		{
-			return value as PWM;
+			return value as ISubtitleStream;
 		}
 	}
 	

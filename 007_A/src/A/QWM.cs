@@ -34,7 +34,7 @@ I() ;
 return: MarshalAs
 (UnmanagedType.Interface)
 ]
-PWM
+ISubtitleStream
 Z
 (
 int

@@ -71,7 +71,7 @@ namespace A
         /// Used when a dedicated subtitle description exists; SubPicType comes directly from it
         /// instead of being derived from the stream type.
         /// </summary>
-        public SubtitleStreamInfo(PWM subtitleInfo)
+        public SubtitleStreamInfo(ISubtitleStream subtitleInfo)
         {
             this.Id = subtitleInfo.Z();
             this.FourCC = subtitleInfo.AB();

@@ -23,7 +23,7 @@ namespace A
                 IDemuxedStream stream = source.Z(i);
                 // Streams with a dedicated subtitle description use it; the rest fall back to the
                 // raw stream data.
-                PWM subtitleInfo = MGN.I(stream);
+                ISubtitleStream subtitleInfo = MGN.I(stream);
 
                 if (subtitleInfo != null)
                     this.streams[i] = new SubtitleStreamInfo(subtitleInfo);

@@ -18,7 +18,7 @@ InterfaceType
 ComInterfaceType.InterfaceIsIUnknown
 )
 ]
-public interface PWM
+public interface ISubtitleStream
 {
  [
 MethodImpl

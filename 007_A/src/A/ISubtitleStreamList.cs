@@ -17,7 +17,7 @@ InterfaceType
 ComInterfaceType.InterfaceIsIUnknown
 )
 ]
-public interface QWM
+public interface ISubtitleStreamList
 {
 
 

@@ -55,7 +55,7 @@ namespace A
 		{
 		}
 	}
-	public partial class DibBitmap : CVM, IDibBitmap
+	public partial class DibBitmap : DisposableBase, IDibBitmap
 	{
 		private HDN header;
 		private System.Drawing.Imaging.PixelFormat pixelFormat;
@@ -376,15 +376,15 @@ namespace A
 			return null;
 		}
 	}
-	public class CVM : System.IDisposable
+	public class DisposableBase : System.IDisposable
 	{
-		public CVM()
+		public DisposableBase()
 		{
 		}
 		/// <summary>
 		/// The finalizer path passes false, so overrides must touch only unmanaged state there.
 		/// </summary>
-		~CVM()
+		~DisposableBase()
 		{
 			this.GB(false);
 		}

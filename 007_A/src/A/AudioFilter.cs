@@ -7,7 +7,7 @@ namespace A
 	/// Base for audio chain property objects, the counterpart of VideoFilter for IAudioStreamSource sources. It attaches
 	/// to the source media item on first use.
 	/// </summary>
-	public class AudioFilter : CVM, IAudioStreamSource
+	public class AudioFilter : DisposableBase, IAudioStreamSource
 	{
 		private IAudioStreamSource _FilterGraph;
 		

@@ -1,6 +1,6 @@
 namespace A
 {
-	public partial class DibBitmap : CVM, IDibBitmap
+	public partial class DibBitmap : DisposableBase, IDibBitmap
 	{
 		/// <summary>
 		/// The pixel block. Pixels held in a managed array are copied once into a native block,

@@ -6,7 +6,7 @@ using Ws.Av.VfW;
 
 namespace A
 {
-	public partial class MediaEncoder : CVM
+	public partial class MediaEncoder : DisposableBase
 	{
 		public class OutputSettings
 		{

@@ -9,7 +9,7 @@ using Av = Ws.Av;
 
 namespace A
 {
-	public partial class MediaEncoder : CVM
+	public partial class MediaEncoder : DisposableBase
 	{
 		public class ProfileSettings
 		{

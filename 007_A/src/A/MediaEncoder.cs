@@ -13,7 +13,7 @@ using Av = Ws.Av;
 
 namespace A
 {
-	public partial class MediaEncoder : CVM
+	public partial class MediaEncoder : DisposableBase
 	{
 		public class SourceEntry
 		{

@@ -12,7 +12,7 @@ namespace A
 	/// sink on it and tracks the activity status, times and progress that the notifications and the
 	/// control methods update.
 	/// </summary>
-	public class MediaTranscoder : A.CVM
+	public class MediaTranscoder : A.DisposableBase
 	{
 		private A.CWM CLSSinkHelper;
 		
@@ -798,7 +798,7 @@ namespace A
 		/// A list of output format streams that mirrors the native stream set one to one by index.
 		/// Additions and removals go through both, and arbitrary inserts and sets are refused.
 		/// </summary>
-		public class OutputStreamCollection : A.CVM, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable
+		public class OutputStreamCollection : A.DisposableBase, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable
 		{
 			private MediaTranscoder Ffilter;
 			

@@ -12,7 +12,7 @@ namespace A
 	/// <summary>
 	/// Owns one source object created by SourceFactory and releases it when disposed.
 	/// </summary>
-	public class SourceReader : CVM, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
+	public class SourceReader : DisposableBase, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
 	{
 		private IOpenedSource source;
 

@@ -7,7 +7,7 @@ namespace A
 	using System.Drawing;
 	using System.Drawing.Imaging;
 	
-	public class ThumbnailGrabber : CVM
+	public class ThumbnailGrabber : DisposableBase
 	{
 		private CZM mediaFile;
 		

@@ -7,7 +7,7 @@ namespace A
 	/// One output format stream. It owns its native stream properties and releases them fully on
 	/// dispose, and it keeps a reference back to its owning transcoder.
 	/// </summary>
-	public class TranscoderOutputStream : A.CVM
+	public class TranscoderOutputStream : A.DisposableBase
 	{
 		private MediaTranscoder Ffilter;
 		

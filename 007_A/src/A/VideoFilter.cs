@@ -7,7 +7,7 @@ namespace A
 	/// Base for video source property objects. It creates a native property object and, on first
 	/// use, attaches it to the media item of the wrapped source.
 	/// </summary>
-	public class VideoFilter : CVM, IVideoStreamSource
+	public class VideoFilter : DisposableBase, IVideoStreamSource
 	{
 		private IVideoStreamSource vFfilter;
 		

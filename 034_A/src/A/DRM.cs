@@ -9,7 +9,7 @@ namespace A
 	/// One source file in the conversion list, with lazily opened media info, chosen streams and a
 	/// decode, resize, frame-rate and resample chain.
 	/// </summary>
-	public class DRM : CVM, HQM, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
+	public class DRM : DisposableBase, HQM, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
 	{
 		public DRM(XQM I, string Z, VAN AB, double BB)
 		{

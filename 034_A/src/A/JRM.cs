@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// Overlay image with placement, opacity and timing. Two native buffers are freed on disposal.
 	/// </summary>
-	public class JRM : CVM, IWatermark
+	public class JRM : DisposableBase, IWatermark
 	{
 		/// <summary>
 		/// Bounds start from whatever the helper fills into a zeroed value.

@@ -7,7 +7,7 @@ namespace A
 	/// Single-frame capture from a video output. One side marks a frame ready, and the other waits
 	/// briefly and then reads it.
 	/// </summary>
-	public class KRM : CVM, IConverterPreview
+	public class KRM : DisposableBase, IConverterPreview
 	{
 		public KRM()
 		{

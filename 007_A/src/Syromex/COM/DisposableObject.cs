@@ -2,9 +2,9 @@ namespace Syromex.COM
 {
 	/// <summary>
 	/// Dispose pattern base: Dispose() and the finalizer both end in Dispose(bool), true only for an
-	/// explicit Dispose. Built on CVM, which runs the same pattern under its obfuscated name.
+	/// explicit Dispose. Built on DisposableBase, which runs the same pattern under its obfuscated name.
 	/// </summary>
-	public abstract class DisposableObject : A.CVM
+	public abstract class DisposableObject : A.DisposableBase
 	{
 		protected sealed override void GB(bool disposing)
 		{

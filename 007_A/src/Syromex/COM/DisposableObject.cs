@@ -2,7 +2,7 @@ namespace Syromex.COM
 {
 	/// <summary>
 	/// Dispose pattern base: Dispose() and the finalizer both end in Dispose(bool), true only for an
-	/// explicit Dispose. Built on DisposableBase, which runs the same pattern under its obfuscated name.
+	/// explicit Dispose. Built on DisposableBase, which runs the same pattern with GB as its Dispose(bool).
 	/// </summary>
 	public abstract class DisposableObject : A.DisposableBase
 	{

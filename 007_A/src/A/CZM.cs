@@ -9,7 +9,7 @@ namespace A
 		{
 		}
 
-		public CZM(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) : base(fileName, stream, mode, video, audio, flags)
+		public CZM(string fileName, IEngineFileProvider stream, RCN mode, SBN video, SBN audio, VAN flags) : base(fileName, stream, mode, video, audio, flags)
 		{
 		}
 	}

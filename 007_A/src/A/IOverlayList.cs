@@ -50,7 +50,7 @@ Z
 string
 I ,
 
-UIL
+IEngineFileProvider
 Z
 ) ;
 

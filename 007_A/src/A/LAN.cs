@@ -32,7 +32,7 @@ namespace A
 		/// <summary>
 		/// The URL and file type are passed through unchecked.
 		/// </summary>
-		public A.IOverlayItem Add(string mURL, A.UIL mFileType)
+		public A.IOverlayItem Add(string mURL, A.IEngineFileProvider mFileType)
 		{
 			A.IOverlayList handler = this.Properties;
 			A.IOverlayItem pElement = handler.Z(mURL, mFileType);

@@ -21,7 +21,7 @@ namespace A
 			/// FileName is never null; a stream entry stores an empty string here.
 			/// </summary>
 			public string FileName;
-			public UIL Stream;
+			public IEngineFileProvider Stream;
 			public VAN Flags;
 			public QBN Options;
 
@@ -32,7 +32,7 @@ namespace A
 			internal System.IntPtr Handle;
 			internal double Length;
 
-			public SourceEntry(string fileName, UIL stream, VAN flags, QBN options)
+			public SourceEntry(string fileName, IEngineFileProvider stream, VAN flags, QBN options)
 			{
 				this.FileName = ((fileName != null) ? fileName : "");
 				Stream = stream;
@@ -131,7 +131,7 @@ namespace A
 		{
 			sources.Add(new SourceEntry(fileName, null, flags, options));
 		}
-		public void AddSource(UIL stream, VAN flags, QBN options)
+		public void AddSource(IEngineFileProvider stream, VAN flags, QBN options)
 		{
 			sources.Add(new SourceEntry(null, stream, flags, options));
 		}

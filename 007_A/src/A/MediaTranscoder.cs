@@ -247,7 +247,7 @@ namespace A
 			return false;
 		}
 		
-		public bool Open(string mFile, A.UIL mFileType, A.VAN mOutputFormatMode, A.SBN mMetadata, A.SBN mProfile)
+		public bool Open(string mFile, A.IEngineFileProvider mFileType, A.VAN mOutputFormatMode, A.SBN mMetadata, A.SBN mProfile)
 		{
 			this.Close();
 			A.CZM tempFfilePlaybackSourceObj = new A.CZM(mFile, mFileType, A.RCN.I, mMetadata, mProfile, mOutputFormatMode);

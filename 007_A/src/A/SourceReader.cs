@@ -22,11 +22,11 @@ namespace A
 		public SourceReader(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, SBN video, SBN audio, VAN flags) {
 			this.source = SourceFactory.Create(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, video, audio, flags);
 		}
-		public SourceReader(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
+		public SourceReader(string fileName, IEngineFileProvider stream, RCN mode, SBN video, SBN audio, VAN flags) {
 			this.source = SourceFactory.Create(fileName, stream, mode, video, audio, flags);
 		}
 
-		public SourceReader(string fileName, UIL stream, VAN flags) : this(fileName, stream, RCN.I, null, null, flags) { }
+		public SourceReader(string fileName, IEngineFileProvider stream, VAN flags) : this(fileName, stream, RCN.I, null, null, flags) { }
 		public SourceReader(string fileName, VAN flags) : this(fileName, RCN.I, (SBN)(null), (SBN)(null), flags) { }
 
 		protected override void GB(bool disposing) {
@@ -117,14 +117,14 @@ namespace A
 
 
 		public static IOpenedSource Create(string fileName, RCN mode, SBN video, SBN audio, VAN flags) {
-			return Create(fileName, (UIL)null, mode, video, audio, flags);
+			return Create(fileName, (IEngineFileProvider)null, mode, video, audio, flags);
 		}
 
 		/// <summary>
 		/// When video or audio is null, it is filled from the first program of the media before the
 		/// source is created. Stream info found this way is only used for the null parameters.
 		/// </summary>
-		public static IOpenedSource Create(string fileName, UIL stream, RCN mode, SBN video, SBN audio, VAN flags) {
+		public static IOpenedSource Create(string fileName, IEngineFileProvider stream, RCN mode, SBN video, SBN audio, VAN flags) {
 			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;
 			bool iscom = false;
@@ -166,14 +166,14 @@ namespace A
 
 		public static IProbedMedia GetInfo(string fileName, RCN mode, VAN flags)
 		{
-			return GetInfo(fileName, (UIL)null, mode, flags);
+			return GetInfo(fileName, (IEngineFileProvider)null, mode, flags);
 		}
 		public static IProbedMedia GetInfo(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, VAN flags)
 		{
 			return GetInfo(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, flags);
 		}
 
-		public static IProbedMedia GetInfo(string fileName, UIL stream, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(string fileName, IEngineFileProvider stream, RCN mode, VAN flags)
 		{
 			ISourceFactory e = GetFactory();
 			System.IntPtr local2 = System.IntPtr.Zero;
@@ -197,13 +197,13 @@ namespace A
 
 		public static AVM CreateReader(string fileName, SBN video, VAN flags, double rate, bool enabled)
 		{
-			return CreateReader(fileName, (UIL)null, video, flags, rate, enabled);
+			return CreateReader(fileName, (IEngineFileProvider)null, video, flags, rate, enabled);
 		}
 		/// <summary>
 		/// Returns null when the media has no video stream. The audio value made here is thrown
 		/// away.
 		/// </summary>
-		public static AVM CreateReader(string fileName, UIL stream, SBN video, VAN flags, double rate, bool enabled)
+		public static AVM CreateReader(string fileName, IEngineFileProvider stream, SBN video, VAN flags, double rate, bool enabled)
 		{
 			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;

@@ -27,7 +27,7 @@ namespace A
 			}
 		}
 		
-		public ThumbnailGrabber(string fileName, UIL store, Size maxSize, VAN options, SBN first, SBN second)
+		public ThumbnailGrabber(string fileName, IEngineFileProvider store, Size maxSize, VAN options, SBN first, SBN second)
 		{
 			this.maxSize = maxSize;
 			try

@@ -16,7 +16,7 @@ namespace A
 			this.items.Add(item);
 			return item;
 		}
-		public HQM I(string I, UIL Z, VAN AB, double BB)
+		public HQM I(string I, IEngineFileProvider Z, VAN AB, double BB)
 		{
 			DRM item = new DRM(this.owner, I, Z, AB, BB);
 			this.items.Add(item);

@@ -18,7 +18,7 @@ namespace A
 			this.options = AB;
 			this.TimeStart = BB;
 		}
-		public DRM(XQM I, string Z, UIL AB, VAN BB, double CB)
+		public DRM(XQM I, string Z, IEngineFileProvider AB, VAN BB, double CB)
 		{
 			this.owner = I;
 			this.source = AB;
@@ -346,7 +346,7 @@ namespace A
 				this.fileName = value;
 			}
 		}
-		public UIL GC
+		public IEngineFileProvider GC
 		{
 			get
 			{
@@ -457,7 +457,7 @@ namespace A
 				return this.audioStream;
 			}
 		}
-		private UIL source;
+		private IEngineFileProvider source;
 		private VAN options;
 		private double duration;
 		private CZM decoder;

@@ -19,7 +19,7 @@ namespace A {
 
     /// <summary>Creates a new item, initializes and adds it to the collection.
     /// Use this to specify input files in different formats.</summary>
-    HQM I(string caption, UIL asset, VAN stream, double duration);
+    HQM I(string caption, IEngineFileProvider asset, VAN stream, double duration);
     /// <summary>
     /// Removes the item at the given index.
     /// </summary>

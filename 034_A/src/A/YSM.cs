@@ -5,6 +5,6 @@ namespace A {
     /// <summary>
     /// Shared input asset reference, null until assigned.
     /// </summary>
-    internal static UIL I;
+    internal static IEngineFileProvider I;
   }
 }

@@ -8,7 +8,7 @@ namespace Syromex.COM
 	/// <summary>
 	/// A media file the decode engine reads, handed over by path or by stream.
 	/// </summary>
-	public interface IComFileProvider : A.UIL
+	public interface IComFileProvider : A.IEngineFileProvider
 	{
 	}
 

@@ -19,10 +19,10 @@ namespace Ws.Av
 	/// </summary>
 	public interface ISourceFactory
 	{
-		IOpenedSource I(string fileName, UIL stream, SBN video, SBN audio, VAN flags);
-		IProbedMedia Z(string fileName, UIL stream, VAN flags);
-		IProbedMedia AB(string fileName, UIL stream, VAN flags);
-		IDibBitmap BB(string fileName, UIL stream, SBN video, VAN flags, double position, bool enabled);
+		IOpenedSource I(string fileName, IEngineFileProvider stream, SBN video, SBN audio, VAN flags);
+		IProbedMedia Z(string fileName, IEngineFileProvider stream, VAN flags);
+		IProbedMedia AB(string fileName, IEngineFileProvider stream, VAN flags);
+		IDibBitmap BB(string fileName, IEngineFileProvider stream, SBN video, VAN flags, double position, bool enabled);
 	}
 
 	/// <summary>
@@ -55,7 +55,7 @@ namespace Ws.Av
 	public interface IEncodeSources
 	{
 		void I(RBN model);
-		IntPtr Z(string fileName, UIL stream, VAN flags, QBN options);
+		IntPtr Z(string fileName, IEngineFileProvider stream, VAN flags, QBN options);
 		IProbedMedia CB(IntPtr source);
 		NWM DB(IntPtr source);
 		void IB(IntPtr source, int track, bool select, int pin);

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A media file handed to the engine by path or stream (Syromex.COM.IComFileProvider).
 	/// </summary>
-	public interface UIL
+	public interface IEngineFileProvider
 	{
 	}
 }

@@ -55,7 +55,7 @@ namespace A
 		private OverlaySettings overlay;
 
 		private string outputPath;
-		private XIL outputFolder;
+		private IEngineDirectoryConsumer outputFolder;
 		private XYM progressHandler;
 		private IVM notifyCallback;
 		private double totalSeconds;
@@ -487,7 +487,7 @@ namespace A
 			}
 		}
 
-		public XIL OutputFolder
+		public IEngineDirectoryConsumer OutputFolder
 		{
 			get { return outputFolder; }
 			set

@@ -52,7 +52,7 @@ namespace A
 	/// <summary>
 	/// A folder the encoder writes into (Syromex.COM.IComDirectoryConsumer).
 	/// </summary>
-	public interface XIL
+	public interface IEngineDirectoryConsumer
 	{
 	}
 

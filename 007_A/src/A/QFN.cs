@@ -11,7 +11,7 @@ QFN
 {
 internal
 static
-XIL
+IEngineDirectoryConsumer
 I  ;
 }
 }

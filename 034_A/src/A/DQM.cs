@@ -54,7 +54,7 @@ namespace A {
     /// <summary>
     /// Input stream. Specify an input stream instead of an input file for converting
     /// </summary>
-    XIL IHB { get; set; }
+    IEngineDirectoryConsumer IHB { get; set; }
 
     /// <summary>
     /// Use this to convert a still image into the converted video

@@ -1,5 +1,5 @@
 namespace A {
   internal sealed class ISM {
-    internal static XIL I;
+    internal static IEngineDirectoryConsumer I;
   }
 }

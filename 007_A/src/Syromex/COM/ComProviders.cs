@@ -15,7 +15,7 @@ namespace Syromex.COM
 	/// <summary>
 	/// A folder the encode engine writes its output files into.
 	/// </summary>
-	public interface IComDirectoryConsumer : A.XIL
+	public interface IComDirectoryConsumer : A.IEngineDirectoryConsumer
 	{
 	}
 

@@ -76,7 +76,7 @@ namespace Ws.Av
 		void SetOutputFormat(uint fourCC);
 		void SetProfile(int pin, ref GCN profile, IntPtr reserved);
 		void SetAspectRatio(int pin, int x, int y);
-		void SetOutputFolder(XIL folder);
+		void SetOutputFolder(IEngineDirectoryConsumer folder);
 		void SetOutputFileName(string fileName);
 		void SetSizeLimit(uint size);
 		void SetTimeLimit(uint time);

@@ -57,7 +57,7 @@ namespace A
 	}
 	public partial class DibBitmap : DisposableBase, IDibBitmap
 	{
-		private HDN header;
+		private DibInfoHeader header;
 		private System.Drawing.Imaging.PixelFormat pixelFormat;
 		private System.IntPtr headerPointer;
 		private System.IntPtr bitsPointer;
@@ -65,20 +65,20 @@ namespace A
 		/// <summary>
 		/// When adopt is true, this instance takes ownership of scan0 and later frees it with
 		/// FreeCoTaskMem. It must therefore have been allocated with AllocCoTaskMem. Otherwise the
-		/// pixels are copied into a new allocation of header.CB bytes plus 4 spare.
+		/// pixels are copied into a new allocation of header.imageSize bytes plus 4 spare.
 		/// </summary>
 		public DibBitmap(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, System.IntPtr scan0, bool adopt)
 		{
 			this.pixelFormat = format;
 			int bitCount = UAN.I(format);
-			this.header = new HDN(width, height, bitCount, stride);
+			this.header = new DibInfoHeader(width, height, bitCount, stride);
 			if (adopt)
 			{
 				this.bitsPointer = scan0;
 			}
 			else
 			{
-				int size = this.header.CB;
+				int size = this.header.imageSize;
 				this.bitsPointer = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(size + 4);
 				MOK.I(scan0, this.bitsPointer, size);
 			}
@@ -90,7 +90,7 @@ namespace A
 		{
 			this.pixelFormat = format;
 			int bitCount = UAN.I(format);
-			this.header = new HDN(width, height, bitCount, stride);
+			this.header = new DibInfoHeader(width, height, bitCount, stride);
 			this.bitsData = bits;
 		}
 		public DibBitmap(AVM source) : this(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits)
@@ -144,7 +144,7 @@ namespace A
 		{
 			get
 			{
-				return this.header.Z;
+				return this.header.width;
 			}
 		}
 		/// <summary>
@@ -155,7 +155,7 @@ namespace A
 		{
 			get
 			{
-				return System.Math.Abs(this.header.AB);
+				return System.Math.Abs(this.header.height);
 			}
 		}
 		public System.Drawing.Imaging.PixelFormat PixelFormat
@@ -167,27 +167,27 @@ namespace A
 		}
 		public int GetWidth()
 		{
-			return this.header.Z;
+			return this.header.width;
 		}
 		public int GetHeight()
 		{
-			return System.Math.Abs(this.header.AB);
+			return System.Math.Abs(this.header.height);
 		}
 		public int GetBitCount()
 		{
-			return this.header.ib;
+			return this.header.bitCount;
 		}
 		public int Stride
 		{
 			get
 			{
 				// The sign follows the header height, so this is negative for top-down images.
-				return this.header.CB / this.header.AB;
+				return this.header.imageSize / this.header.height;
 			}
 		}
 		public int GetImageSize()
 		{
-			return this.header.CB;
+			return this.header.imageSize;
 		}
 		/// <summary>
 		/// Returns the row length in bytes for either row order, or 0 when the height is 0 instead
@@ -195,9 +195,9 @@ namespace A
 		/// </summary>
 		public int GetStride()
 		{
-			if (this.header.AB != 0)
+			if (this.header.height != 0)
 			{
-				return this.header.CB / System.Math.Abs(this.header.AB);
+				return this.header.imageSize / System.Math.Abs(this.header.height);
 			}
 			return 0;
 		}
@@ -341,14 +341,14 @@ namespace A
 				result.Height = imageHeight;
 				result.PixelFormat = (int)UAN.Z(source.GetBitCount());
 				System.IntPtr headerPointer = source.GetHeader();
-				HDN header = default(HDN);
+				DibInfoHeader header = default(DibInfoHeader);
 				HFN.I(ref header);
-				header.hz = System.Runtime.InteropServices.Marshal.SizeOf(header);
-				header = (HDN)System.Runtime.InteropServices.Marshal.PtrToStructure(headerPointer, System.Type.GetTypeFromHandle(IFN.I()));
+				header.size = System.Runtime.InteropServices.Marshal.SizeOf(header);
+				header = (DibInfoHeader)System.Runtime.InteropServices.Marshal.PtrToStructure(headerPointer, System.Type.GetTypeFromHandle(IFN.I()));
 				result.Stride = source.GetStride();
 				// A positive header height means the rows are stored bottom-up, so the stride is
 				// negated to mark that order.
-				if (header.AB > 0)
+				if (header.height > 0)
 				{
 					result.Stride = -result.Stride;
 				}

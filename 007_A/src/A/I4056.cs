@@ -22,7 +22,7 @@ namespace A
 	{
 		internal static RuntimeTypeHandle I()
 		{
-			return typeof(HDN).TypeHandle;
+			return typeof(DibInfoHeader).TypeHandle;
 		}
 	}
 	

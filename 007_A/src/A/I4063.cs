@@ -10,9 +10,9 @@ namespace A
 	
 	internal sealed class HFN
 	{
-		internal static void I(ref HDN value)
+		internal static void I(ref DibInfoHeader value)
 		{
-			value = default(HDN);
+			value = default(DibInfoHeader);
 		}
 	}
 	

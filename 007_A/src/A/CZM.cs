@@ -5,11 +5,11 @@ namespace A
 	/// </summary>
 	public class CZM : SourceReader
 	{
-		public CZM(string fileName, RCN mode, SBN video, SBN audio, VAN flags) : base(fileName, mode, video, audio, flags)
+		public CZM(string fileName, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) : base(fileName, mode, video, audio, flags)
 		{
 		}
 
-		public CZM(string fileName, IEngineFileProvider stream, RCN mode, SBN video, SBN audio, VAN flags) : base(fileName, stream, mode, video, audio, flags)
+		public CZM(string fileName, IEngineFileProvider stream, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) : base(fileName, stream, mode, video, audio, flags)
 		{
 		}
 	}

@@ -239,8 +239,8 @@ namespace A
 				IProbedMedia info = sourceManager.CB(mname);
 				if (info != null) {
 					MediaInfo inf = new MediaInfo(info);
-					SBN q2 = null;
-					SBN q3 = null;
+					StreamSelection q2 = null;
+					StreamSelection q3 = null;
 					inf.GetStreamInfo(ref q2, ref q3);
 					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(info);
 

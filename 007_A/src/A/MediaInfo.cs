@@ -113,7 +113,7 @@ namespace A
 		/// fields start at -1 and keep it when no matching stream is found; the subpicture number
 		/// goes into the video entry.
 		/// </summary>
-		public void GetStreamInfo(ref SBN video, ref SBN audio)
+		public void GetStreamInfo(ref StreamSelection video, ref StreamSelection audio)
 		{
 			IProgramDescription qb = FirstProgram;
 			if (qb != null)
@@ -121,7 +121,7 @@ namespace A
 				MZM str = FirstVideoStream;
 				if (str != null && video == null)
 				{
-					video = new SBN();
+					video = new StreamSelection();
 					// The size field is set to the managed size of the struct, as the native side
 					// reads it.
 					video.I = System.Runtime.InteropServices.Marshal.SizeOf(video);
@@ -138,7 +138,7 @@ namespace A
 				NZM nzm = FirstAudioStream;
 				if (nzm != null && audio == null)
 				{
-					audio = new SBN();
+					audio = new StreamSelection();
 					audio.I = System.Runtime.InteropServices.Marshal.SizeOf(audio);
 					audio.Z = qb.ID;
 					audio.AB = -1;

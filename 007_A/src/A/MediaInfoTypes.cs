@@ -29,7 +29,7 @@ namespace A
 	/// marshalled size.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public class SBN
+	public class StreamSelection
 	{
 		public int I;
 		public int Z;

@@ -234,7 +234,7 @@ namespace A
 		/// <summary>
 		/// Any current source is closed before the new file is opened.
 		/// </summary>
-		public bool Open(string mFile, A.VAN mOutputFormatMode, A.SBN mMetadata, A.SBN mProfile)
+		public bool Open(string mFile, A.VAN mOutputFormatMode, A.StreamSelection mMetadata, A.StreamSelection mProfile)
 		{
 			this.Close();
 			A.CZM tempFfilePlaybackSourceObj = new A.CZM(mFile, A.RCN.I, mMetadata, mProfile, mOutputFormatMode);
@@ -247,7 +247,7 @@ namespace A
 			return false;
 		}
 		
-		public bool Open(string mFile, A.IEngineFileProvider mFileType, A.VAN mOutputFormatMode, A.SBN mMetadata, A.SBN mProfile)
+		public bool Open(string mFile, A.IEngineFileProvider mFileType, A.VAN mOutputFormatMode, A.StreamSelection mMetadata, A.StreamSelection mProfile)
 		{
 			this.Close();
 			A.CZM tempFfilePlaybackSourceObj = new A.CZM(mFile, mFileType, A.RCN.I, mMetadata, mProfile, mOutputFormatMode);

@@ -7,7 +7,7 @@ internal sealed class OFN {
 internal
 
 static
-SBN
+StreamSelection
 I  ;
 }
 }

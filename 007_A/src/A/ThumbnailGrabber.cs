@@ -13,7 +13,7 @@ namespace A
 		
 		private Size maxSize;
 		
-		public ThumbnailGrabber(string fileName, Size maxSize, VAN options, SBN first, SBN second)
+		public ThumbnailGrabber(string fileName, Size maxSize, VAN options, StreamSelection first, StreamSelection second)
 		{
 			this.maxSize = maxSize;
 			try
@@ -27,7 +27,7 @@ namespace A
 			}
 		}
 		
-		public ThumbnailGrabber(string fileName, IEngineFileProvider store, Size maxSize, VAN options, SBN first, SBN second)
+		public ThumbnailGrabber(string fileName, IEngineFileProvider store, Size maxSize, VAN options, StreamSelection first, StreamSelection second)
 		{
 			this.maxSize = maxSize;
 			try

@@ -12,11 +12,11 @@ namespace A
 		/// Returns null when everything is left at default, so the decoder uses its own choice.
 		/// Otherwise all four fields are copied.
 		/// </summary>
-		public SBN I()
+		public StreamSelection I()
 		{
 			if (this.ProgramID != 0 || (this.StreamID != 0 || (this.DirectCopy || this.SubStreamID != 0)))
 			{
-				SBN result = new SBN();
+				StreamSelection result = new StreamSelection();
 				result.Z = this.ProgramID;
 				result.AB = this.StreamID;
 				result.I = this.DirectCopy;

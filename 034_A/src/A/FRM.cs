@@ -11,11 +11,11 @@ namespace A
 		/// <summary>
 		/// Returns null when program, stream and copy flag are all default.
 		/// </summary>
-		public SBN I()
+		public StreamSelection I()
 		{
 			if (this.ProgramID != 0 || (this.StreamID != 0 || this.DirectCopy))
 			{
-				SBN result = new SBN();
+				StreamSelection result = new StreamSelection();
 				result.Z = this.ProgramID;
 				result.AB = this.StreamID;
 				result.I = this.DirectCopy;

@@ -19,10 +19,10 @@ namespace Ws.Av
 	/// </summary>
 	public interface ISourceFactory
 	{
-		IOpenedSource I(string fileName, IEngineFileProvider stream, SBN video, SBN audio, VAN flags);
+		IOpenedSource I(string fileName, IEngineFileProvider stream, StreamSelection video, StreamSelection audio, VAN flags);
 		IProbedMedia Z(string fileName, IEngineFileProvider stream, VAN flags);
 		IProbedMedia AB(string fileName, IEngineFileProvider stream, VAN flags);
-		IDibBitmap BB(string fileName, IEngineFileProvider stream, SBN video, VAN flags, double position, bool enabled);
+		IDibBitmap BB(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double position, bool enabled);
 	}
 
 	/// <summary>

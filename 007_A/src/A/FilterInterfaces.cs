@@ -112,8 +112,8 @@ namespace A
 
 	public interface JXM
 	{
-		void I(QDN value);
-		QDN Z();
+		void I(RECT value);
+		RECT Z();
 	}
 
 	public interface FWM
@@ -176,7 +176,7 @@ namespace A
 	/// </summary>
 	public interface ITranscoderOutputStreams
 	{
-		ITranscoderOutputStream I(IntPtr format, ref QDN crop);
+		ITranscoderOutputStream I(IntPtr format, ref RECT crop);
 		int Z();
 		int AB(int index);
 		ITranscoderOutputStream BB(int index);
@@ -185,7 +185,7 @@ namespace A
 	public interface ITranscoderOutputStream
 	{
 		IntPtr I();
-		QDN Z();
+		RECT Z();
 		IntPtr AB();
 	}
 

@@ -19,22 +19,22 @@ namespace A
 		}
 		
 		/// <summary>
-		/// The native QDN rectangle is converted to a System.Drawing.Rectangle on each access.
+		/// The native RECT rectangle is converted to a System.Drawing.Rectangle on each access.
 		/// </summary>
 		public System.Drawing.Rectangle Borders
 		{
 			get
 			{
 				A.JXM properties = this.Properties;
-				A.QDN rectangle = properties.Z();
-				System.Drawing.Rectangle result = rectangle.I();
+				A.RECT rectangle = properties.Z();
+				System.Drawing.Rectangle result = rectangle.ToRectangle();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return result;
 			}
 			set
 			{
 				A.JXM properties = this.Properties;
-				A.QDN rectangle = new A.QDN(value);
+				A.RECT rectangle = new A.RECT(value);
 				properties.I(rectangle);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -92,14 +92,14 @@ namespace A
 	/// A RECT: left, top, right and bottom edges.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct QDN
+	public struct RECT
 	{
 		public int Left;
 		public int Top;
 		public int Right;
 		public int Bottom;
 
-		public QDN(System.Drawing.Rectangle rectangle)
+		public RECT(System.Drawing.Rectangle rectangle)
 		{
 			this.Left = rectangle.Left;
 			this.Top = rectangle.Top;
@@ -107,14 +107,14 @@ namespace A
 			this.Bottom = rectangle.Bottom;
 		}
 
-		public System.Drawing.Rectangle I()
+		public System.Drawing.Rectangle ToRectangle()
 		{
 			return System.Drawing.Rectangle.FromLTRB(this.Left, this.Top, this.Right, this.Bottom);
 		}
 
-		public static QDN I(int left, int top, int right, int bottom)
+		public static RECT FromLTRB(int left, int top, int right, int bottom)
 		{
-			QDN result = new QDN();
+			RECT result = new RECT();
 			result.Left = left;
 			result.Top = top;
 			result.Right = right;

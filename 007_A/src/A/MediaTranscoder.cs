@@ -846,7 +846,7 @@ namespace A
 				base.GB(disposing);
 			}
 			
-			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, A.QDN pCrop)
+			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, A.RECT pCrop)
 			{
 				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.I(pVBFormat, ref pCrop);
 				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
@@ -862,7 +862,7 @@ namespace A
 			
 			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, int left, int top, int right, int bottom)
 			{
-				A.QDN tempCrop = A.QDN.I(left, top, right, bottom);
+				A.RECT tempCrop = A.RECT.FromLTRB(left, top, right, bottom);
 				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.I(pVBFormat, ref tempCrop);
 				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				int index = this.elements.Add(newOutputFormatStreamObject);

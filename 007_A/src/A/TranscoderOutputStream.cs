@@ -55,7 +55,7 @@ namespace A
 				return this.streamProperties.I();
 			}
 		}
-		public A.QDN Crop
+		public A.RECT Crop
 		{
 			get
 			{

@@ -29,14 +29,14 @@ namespace A
         /// Base fields are read from the stream first; the audio values come from the marshalled
         /// audio structure.
         /// </summary>
-        public AudioStreamInfo(IDemuxedStream stream, UCN audioInfo)
+        public AudioStreamInfo(IDemuxedStream stream, AudioStreamFormat audioInfo)
             : base(stream)
         {
-            this.SampleRate = audioInfo.I;
-            this.Channels = audioInfo.Z;
-            this.BitSperSample = audioInfo.AB;
-            this.ByteSperSecond = audioInfo.BB;
-            this.CapsFlag = audioInfo.gn;
+            this.SampleRate = audioInfo.SampleRate;
+            this.Channels = audioInfo.Channels;
+            this.BitSperSample = audioInfo.BitsPerSample;
+            this.ByteSperSecond = audioInfo.BytesPerSecond;
+            this.CapsFlag = audioInfo.CapsFlag;
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace A
 
                 // The native audio description behind the pointer is marshalled into a managed
                 // structure before being wrapped.
-                UCN audioInfo = JGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(infoPtr, Type.GetTypeFromHandle(IGN.I())));
+                AudioStreamFormat audioInfo = JGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(infoPtr, Type.GetTypeFromHandle(IGN.I())));
                 this.streams[i] = new AudioStreamInfo(stream, audioInfo);
             }
         }

@@ -3,7 +3,7 @@ using System;
 namespace A
 {
 	/// <summary>
-	/// One demuxed stream. GB and HB point at the engine's UCN audio or WCN video description.
+	/// One demuxed stream. GB and HB point at the engine's AudioStreamFormat audio or VideoStreamFormat video description.
 	/// </summary>
 	public interface IDemuxedStream
 	{

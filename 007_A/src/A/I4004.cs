@@ -18,9 +18,9 @@ namespace A
 	
 	internal sealed class FGN
 	{
-		internal static WCN I(object value)
+		internal static VideoStreamFormat I(object value)
 		{
-			return (WCN)value;
+			return (VideoStreamFormat)value;
 		}
 	}
 	
@@ -66,9 +66,9 @@ namespace A
 	
 	internal sealed class JGN
 	{
-		internal static UCN I(object value)
+		internal static AudioStreamFormat I(object value)
 		{
-			return (UCN)value;
+			return (AudioStreamFormat)value;
 		}
 	}
 	

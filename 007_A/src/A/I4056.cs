@@ -6,7 +6,7 @@ namespace A
 	{
 		internal static RuntimeTypeHandle I()
 		{
-			return typeof(WCN).TypeHandle;
+			return typeof(VideoStreamFormat).TypeHandle;
 		}
 	}
 	
@@ -30,7 +30,7 @@ namespace A
 	{
 		internal static RuntimeTypeHandle I()
 		{
-			return typeof(UCN).TypeHandle;
+			return typeof(AudioStreamFormat).TypeHandle;
 		}
 	}
 	

@@ -420,7 +420,7 @@ namespace A
 
 				System.IntPtr p = mi.HB();
 				// The format block is read from native memory by copying it into a managed struct.
-				WCN eb1 = FGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(p, typeof(WCN)));
+				VideoStreamFormat eb1 = FGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(p, typeof(VideoStreamFormat)));
 				streams[i] = new WZM(mi, eb1);
 			}
 		}

@@ -61,17 +61,17 @@ namespace A
 	/// compression, bit depth and capabilities.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct WCN
+	public struct VideoStreamFormat
 	{
-		public int I;
-		public int Z;
-		public double gr;
-		public int AB;
-		public int BB;
-		public int CB;
-		public uint gs;
-		public int DB;
-		public PCN gt;
+		public int Width;
+		public int Height;
+		public double FrameRate;
+		public int TotalFrames;
+		public int AspectX;
+		public int AspectY;
+		public uint Compression;
+		public int BitsDepth;
+		public PCN CapsFlag;
 	}
 
 	/// <summary>
@@ -79,13 +79,13 @@ namespace A
 	/// capabilities.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct UCN
+	public struct AudioStreamFormat
 	{
-		public int I;
-		public int Z;
-		public int AB;
-		public int BB;
-		public PCN gn;
+		public int SampleRate;
+		public int Channels;
+		public int BitsPerSample;
+		public int BytesPerSecond;
+		public PCN CapsFlag;
 	}
 
 	/// <summary>

@@ -50,9 +50,9 @@ namespace A
 		
 		private RAN sourceRange;
 		
-		private WCN videoInfo;
+		private VideoStreamFormat videoInfo;
 		
-		private UCN audioInfo;
+		private AudioStreamFormat audioInfo;
 		
 		private MediaTranscoder.OutputStreamCollection outputStreams;
 		
@@ -743,14 +743,14 @@ namespace A
 				return this.outputStreams;
 			}
 		}
-		public A.UCN AudioInfo
+		public A.AudioStreamFormat AudioInfo
 		{
 			get
 			{
 				return this.audioInfo;
 			}
 		}
-		public A.WCN VideoInfo
+		public A.VideoStreamFormat VideoInfo
 		{
 			get
 			{

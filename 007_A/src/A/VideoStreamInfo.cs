@@ -41,20 +41,20 @@ namespace A
         /// The common fields come from the stream through the base constructor before the
         /// video-specific values are taken from videoInfo.
         /// </summary>
-        public VideoStreamInfo(IDemuxedStream stream, WCN videoInfo)
+        public VideoStreamInfo(IDemuxedStream stream, VideoStreamFormat videoInfo)
             : base(stream)
         {
-            this.Width = videoInfo.I;
-            this.Height = videoInfo.Z;
-            this.FrameRate = videoInfo.gr;
-            this.TotalFrames = videoInfo.AB;
+            this.Width = videoInfo.Width;
+            this.Height = videoInfo.Height;
+            this.FrameRate = videoInfo.FrameRate;
+            this.TotalFrames = videoInfo.TotalFrames;
             // xratio and yratio hold the horizontal and vertical ratio values as the demuxer
             // reports them, kept as two separate integers.
-            this.xratio = videoInfo.BB;
-            this.yratio = videoInfo.CB;
-            this.Compression = videoInfo.gs;
-            this.BitsDepth = videoInfo.DB;
-            this.CapsFlag = videoInfo.gt;
+            this.xratio = videoInfo.AspectX;
+            this.yratio = videoInfo.AspectY;
+            this.Compression = videoInfo.Compression;
+            this.BitsDepth = videoInfo.BitsDepth;
+            this.CapsFlag = videoInfo.CapsFlag;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace A
 			get {
 				if (source != null) {
 					IDecodedStream result;
-					int hr = source.I(out result);
+					int hr = source.GetVideoStream(out result);
 					if (hr == 0) {
 						return result;
 					}
@@ -57,7 +57,7 @@ namespace A
 			get {
 				if (source != null) {
 					IDecodedStream result;
-					int hr = source.Z(out result);
+					int hr = source.GetAudioStream(out result);
 					if (hr == 0) {
 						return result;
 					}
@@ -136,7 +136,7 @@ namespace A
 				}
 
 				if (video == null || audio == null) {
-					IProbedMedia info = e.Z(fileName, stream, flags);
+					IProbedMedia info = e.FastGetMediaInfo(fileName, stream, flags);
 
 					if (info != null) {
 						MediaInfo inf = new MediaInfo(info);
@@ -145,7 +145,7 @@ namespace A
 					}
 				}
 
-				return e.I(fileName, stream, video, audio, flags);
+				return e.CreateMediaDecoder(fileName, stream, video, audio, flags);
 			} finally {
 				// The extra stream reference taken above is given back on every exit. The wrapper
 				// is released as well only when this was the last reference and the stream is a
@@ -185,7 +185,7 @@ namespace A
 			}
 			IProbedMedia bx;
 			try {
-				bx = e.AB(fileName, stream, flags);
+				bx = e.GetMediaInfo(fileName, stream, flags);
 			} finally {
 				if (local2 != System.IntPtr.Zero) {
 					System.Runtime.InteropServices.Marshal.Release(local2);
@@ -214,7 +214,7 @@ namespace A
 				}
 
 				if (video == null) {
-					IProbedMedia m = e.Z(fileName, stream, flags);
+					IProbedMedia m = e.FastGetMediaInfo(fileName, stream, flags);
 					if (m != null) {
 						MediaInfo inf = new MediaInfo(m);
 						StreamSelection audio = new StreamSelection();
@@ -227,7 +227,7 @@ namespace A
 				}
 
 				IDibBitmap a;
-				a = e.BB(fileName, stream, video, flags, rate, enabled);
+				a = e.GetThumbnail(fileName, stream, video, flags, rate, enabled);
 
 				return BVM.I(a);
 			} finally {

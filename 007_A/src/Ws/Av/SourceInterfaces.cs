@@ -4,25 +4,25 @@ using A;
 namespace Ws.Av
 {
 	/// <summary>
-	/// An opened source; I gives its video stream, Z its audio stream, each with result 0 on
+	/// An opened source that gives its video and its audio stream, each with result 0 on
 	/// success.
 	/// </summary>
 	public interface IOpenedSource
 	{
-		int I(out IDecodedStream stream);
-		int Z(out IDecodedStream stream);
+		int GetVideoStream(out IDecodedStream stream);
+		int GetAudioStream(out IDecodedStream stream);
 	}
 
 	/// <summary>
-	/// The source factory: opens sources (I), probes files quickly (Z) or fully (AB), and takes a
-	/// picture at a time (BB).
+	/// The source factory: opens sources, probes files quickly or fully, and takes a
+	/// picture at a time.
 	/// </summary>
 	public interface ISourceFactory
 	{
-		IOpenedSource I(string fileName, IEngineFileProvider stream, StreamSelection video, StreamSelection audio, VAN flags);
-		IProbedMedia Z(string fileName, IEngineFileProvider stream, VAN flags);
-		IProbedMedia AB(string fileName, IEngineFileProvider stream, VAN flags);
-		IDibBitmap BB(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double position, bool enabled);
+		IOpenedSource CreateMediaDecoder(string fileName, IEngineFileProvider stream, StreamSelection video, StreamSelection audio, VAN flags);
+		IProbedMedia FastGetMediaInfo(string fileName, IEngineFileProvider stream, VAN flags);
+		IProbedMedia GetMediaInfo(string fileName, IEngineFileProvider stream, VAN flags);
+		IDibBitmap GetThumbnail(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double position, bool enabled);
 	}
 
 	/// <summary>

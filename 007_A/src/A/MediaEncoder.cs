@@ -85,8 +85,8 @@ namespace A
 				throw new EngineCreateException(XEN.I(5631), e);
 			}
 			graph = NFN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unknown));
-			sourceManager = graph.XB();
-			outputWriter = graph.YB();
+			sourceManager = graph.GetSources();
+			outputWriter = graph.GetOutput();
 			// Kept in a field so the delegate stays alive for as long as the native graph may call
 			// it.
 			notifyCallback = new IVM(OnNotify);
@@ -214,7 +214,7 @@ namespace A
 
 			sourceManager.I(RBN.Z);
 
-			d1.CB(notifyCallback, System.IntPtr.Zero);
+			d1.SetCallback(notifyCallback, System.IntPtr.Zero);
 
 			// Pin numbers are handed out in order from filterpinin: the video pin first when there
 			// is video, then the audio pin.
@@ -370,7 +370,7 @@ namespace A
 
 			if (!dovideo) {
 				VideoFilterChain res1 = new VideoFilterChain();
-				IDecodedStream o1 = d1.QB(inputpins);
+				IDecodedStream o1 = d1.GetPinStream(inputpins);
 				res1.SetInput(o1);
 				// These objects are released only when SOK.BB is false.
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
@@ -389,17 +389,17 @@ namespace A
 				}
 
 				IDecodedStream o2 = res1.GetOutput();
-				d1.GB(inputpins, o2);
+				d1.SetPinStream(inputpins, o2);
 				if (!SOK.BB && o2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o2);
 
-				GYM o3 = d1.RB(inputpins);
-				d1.HB(inputpins, o3);
+				GYM o3 = d1.GetPinSink(inputpins);
+				d1.SetPinSink(inputpins, o3);
 				if (!SOK.BB && o3 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o3);
 			}
 
 			if (!doaudio) {
 				AudioFilterChain res2 = new AudioFilterChain();
-				IDecodedStream o1 = d1.QB(filterpinout);
+				IDecodedStream o1 = d1.GetPinStream(filterpinout);
 				res2.SetInput(o1);
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
@@ -418,11 +418,11 @@ namespace A
 				}
 
 				IDecodedStream o2 = res2.GetOutput();
-				d1.GB(filterpinout, o2);
+				d1.SetPinStream(filterpinout, o2);
 				if (!SOK.BB && o2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o2);
 
-				GYM o3 = d1.RB(filterpinout);
-				d1.HB(filterpinout, o3);
+				GYM o3 = d1.GetPinSink(filterpinout);
+				d1.SetPinSink(filterpinout, o3);
 				if (!SOK.BB && o3 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o3);
 			}
 
@@ -431,7 +431,7 @@ namespace A
 			d1.FB();
 			lastPosition = -1;
 			lastPercent = 0;
-			return d1.MB();
+			return d1.Run();
 		}
 
 		public int Encode(double start, double duration)
@@ -447,17 +447,17 @@ namespace A
 
 		public int Pause()
 		{
-			return CurrentGraph.NB();
+			return CurrentGraph.Pause();
 		}
 
 		public int Resume()
 		{
-			return CurrentGraph.OB();
+			return CurrentGraph.Resume();
 		}
 
 		public int Stop()
 		{
-			return CurrentGraph.PB();
+			return CurrentGraph.Stop();
 		}
 
 		/// <summary>

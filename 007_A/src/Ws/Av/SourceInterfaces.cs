@@ -33,20 +33,20 @@ namespace Ws.Av
 	{
 		void Z();
 		void BB(HBN type);
-		void CB(IVM callback, IntPtr context);
+		void SetCallback(IVM callback, IntPtr context);
 		void FB();
-		void GB(int pin, IDecodedStream stream);
-		void HB(int pin, GYM sink);
+		void SetPinStream(int pin, IDecodedStream stream);
+		void SetPinSink(int pin, GYM sink);
 		void IB();
 		void KB();
-		int MB();
-		int NB();
-		int OB();
-		int PB();
-		IDecodedStream QB(int pin);
-		GYM RB(int pin);
-		IEncodeSources XB();
-		IEncodeOutput YB();
+		int Run();
+		int Pause();
+		int Resume();
+		int Stop();
+		IDecodedStream GetPinStream(int pin);
+		GYM GetPinSink(int pin);
+		IEncodeSources GetSources();
+		IEncodeOutput GetOutput();
 	}
 
 	/// <summary>

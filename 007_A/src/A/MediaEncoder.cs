@@ -233,10 +233,10 @@ namespace A
 				if (q1.Stream != null) {
 					punk = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(q1.Stream);
 				}
-				System.IntPtr mname = sourceManager.Z(q1.FileName, q1.Stream, q1.Flags, q1.Options);
+				System.IntPtr mname = sourceManager.AddSource(q1.FileName, q1.Stream, q1.Flags, q1.Options);
 				q1.Handle = mname;
 
-				IProbedMedia info = sourceManager.CB(mname);
+				IProbedMedia info = sourceManager.GetMediaInfo(mname);
 				if (info != null) {
 					MediaInfo inf = new MediaInfo(info);
 					StreamSelection q2 = null;
@@ -251,7 +251,7 @@ namespace A
 					}
 					if (!dovideo) {
 						inputpins = filterpinin = filterpinin + 1;
-						sourceManager.IB(mname, q2.AB, false, inputpins);
+						sourceManager.SelectTrack(mname, q2.AB, false, inputpins);
 					}
 
 					if (q3 == null) {
@@ -259,7 +259,7 @@ namespace A
 					}
 					if (!doaudio) {
 						filterpinout = filterpinin = filterpinin + 1;
-						sourceManager.IB(mname, q3.AB, false, filterpinout);
+						sourceManager.SelectTrack(mname, q3.AB, false, filterpinout);
 					}
 
 					double mlen = inf.Length;
@@ -281,7 +281,7 @@ namespace A
 							mlen2 -= (pos + mlen) - (start + duration);
 						}
 
-						NWM mexsource = sourceManager.DB(mname);
+						NWM mexsource = sourceManager.GetSegments(mname);
 						mexsource.DB();
 						KBN sent;
 						mexsource.CB(out sent, r1, true, true);

@@ -50,15 +50,15 @@ namespace Ws.Av
 	}
 
 	/// <summary>
-	/// Sources of an encode graph; Z adds one and returns its handle.
+	/// Sources of an encode graph; AddSource adds one and returns its handle.
 	/// </summary>
 	public interface IEncodeSources
 	{
 		void I(RBN model);
-		IntPtr Z(string fileName, IEngineFileProvider stream, VAN flags, QBN options);
-		IProbedMedia CB(IntPtr source);
-		NWM DB(IntPtr source);
-		void IB(IntPtr source, int track, bool select, int pin);
+		IntPtr AddSource(string fileName, IEngineFileProvider stream, VAN flags, QBN options);
+		IProbedMedia GetMediaInfo(IntPtr source);
+		NWM GetSegments(IntPtr source);
+		void SelectTrack(IntPtr source, int track, bool select, int pin);
 	}
 
 	public interface NWM

@@ -11,17 +11,17 @@ namespace A
 		/// <summary>
 		/// This is fixed when the status change is raised.
 		/// </summary>
-		private EAN currentStatus;
+		private TranscoderStatus currentStatus;
 		
 		
-		private EAN previousStatus;
+		private TranscoderStatus previousStatus;
 		
 		/// <summary>
 		/// Initializes a new instance of the <see cref="DAN"/> class.
 		/// </summary>
 		/// <param name="previousStatus">The previous status.</param>
 		/// <param name="currentStatus">The current status.</param>
-		public DAN(EAN previousStatus, EAN currentStatus)
+		public DAN(TranscoderStatus previousStatus, TranscoderStatus currentStatus)
 		{
 			this.previousStatus = previousStatus;
 			this.currentStatus = currentStatus;
@@ -30,7 +30,7 @@ namespace A
 		/// <summary>
 		/// Gets the previous status.
 		/// </summary>
-		public EAN PreviousStatus
+		public TranscoderStatus PreviousStatus
 		{
 			get
 			{
@@ -41,7 +41,7 @@ namespace A
 		/// <summary>
 		/// Gets the current status.
 		/// </summary>
-		public EAN CurrentStatus
+		public TranscoderStatus CurrentStatus
 		{
 			get
 			{

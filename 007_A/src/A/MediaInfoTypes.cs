@@ -232,15 +232,15 @@ namespace A
 	}
 
 	/// <summary>
-	/// Activity of a transcoder: closed (I), ready (Z), running (AB), paused (BB), completed (CB).
+	/// Activity of a transcoder.
 	/// </summary>
-	public enum EAN
+	public enum TranscoderStatus
 	{
-		I,
-		Z,
-		AB,
-		BB,
-		CB,
+		Closed,
+		Ready,
+		Running,
+		Paused,
+		Completed,
 	}
 
 	public enum YVM

@@ -16,7 +16,7 @@ namespace A
 	{
 		private A.CWM CLSSinkHelper;
 		
-		private EAN activityStatus;
+		private TranscoderStatus activityStatus;
 		
 		private string outputFile;
 		
@@ -160,7 +160,7 @@ namespace A
 					// Completion always reports 100 percent first, then sets the status, then
 					// raises Completed, so handlers see that order.
 					owner.OnProgressChanged(new System.ComponentModel.ProgressChangedEventArgs(100, YGN.I));
-					owner.Status = A.EAN.CB;
+					owner.Status = A.TranscoderStatus.Completed;
 					owner.OnCompleted(System.EventArgs.Empty);
 					break;
 				}
@@ -223,7 +223,7 @@ namespace A
 			this.totalTime = 0;
 			// Status changes only through the setter, so StatusChanged fires when the value
 			// actually changes.
-			this.Status = A.EAN.I;
+			this.Status = A.TranscoderStatus.Closed;
 		}
 		
 		public bool Open(string mFile)
@@ -281,11 +281,11 @@ namespace A
 			}
 			ITranscoder tempReference = this.Transcoder;
 			// Read before the job is stopped, so the running state can be restored afterwards.
-			System.Boolean fIsPlaying = ((this.Status == A.EAN.AB));
+			System.Boolean fIsPlaying = ((this.Status == A.TranscoderStatus.Running));
 			this.startTime = 0;
 			this.totalTime = 0;
-			if (((this.activityStatus == A.EAN.AB) 
-						|| (this.activityStatus == A.EAN.BB)))
+			if (((this.activityStatus == A.TranscoderStatus.Running) 
+						|| (this.activityStatus == A.TranscoderStatus.Paused)))
 			{
 				tempReference.FB();
 			}
@@ -362,7 +362,7 @@ namespace A
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			if (success)
 			{
-				this.Status = A.EAN.Z;
+				this.Status = A.TranscoderStatus.Ready;
 				if (fIsPlaying)
 				{
 					this.Locate();
@@ -403,14 +403,14 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				if ((this.activityStatus == A.EAN.BB))
+				if ((this.activityStatus == A.TranscoderStatus.Paused))
 				{
 					this.Resume();
 				}
 				else
 				{
-					if (((this.activityStatus == A.EAN.Z) 
-								|| (this.activityStatus == A.EAN.CB)))
+					if (((this.activityStatus == A.TranscoderStatus.Ready) 
+								|| (this.activityStatus == A.TranscoderStatus.Completed)))
 					{
 						// An end of zero or less means "to the end". It uses the native maximum
 						// less the start, with a floor of 1, or the known total when the native
@@ -442,7 +442,7 @@ namespace A
 						// over the new window.
 						this.ApplyRange();
 						tempReference.GB();
-						this.Status = A.EAN.AB;
+						this.Status = A.TranscoderStatus.Running;
 					}
 				}
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
@@ -456,12 +456,12 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				if ((this.activityStatus == A.EAN.AB))
+				if ((this.activityStatus == A.TranscoderStatus.Running))
 				{
 					ITranscoder tempReference = this.Transcoder;
 					tempReference.HB(false);
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
-					this.Status = A.EAN.BB;
+					this.Status = A.TranscoderStatus.Paused;
 				}
 			}
 		}
@@ -473,12 +473,12 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				if ((this.activityStatus == A.EAN.BB))
+				if ((this.activityStatus == A.TranscoderStatus.Paused))
 				{
 					ITranscoder tempReference = this.Transcoder;
 					tempReference.IB(false);
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
-					this.Status = A.EAN.AB;
+					this.Status = A.TranscoderStatus.Running;
 				}
 			}
 		}
@@ -491,13 +491,13 @@ namespace A
 		{
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
-				if (((this.activityStatus == A.EAN.BB) 
-							|| (this.activityStatus == A.EAN.AB)))
+				if (((this.activityStatus == A.TranscoderStatus.Paused) 
+							|| (this.activityStatus == A.TranscoderStatus.Running)))
 				{
 					ITranscoder tempReference = this.Transcoder;
 					tempReference.FB();
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
-					this.Status = A.EAN.CB;
+					this.Status = A.TranscoderStatus.Completed;
 				}
 			}
 		}
@@ -666,11 +666,11 @@ namespace A
 		{
 			get
 			{
-				return ((this.activityStatus == A.EAN.AB) 
-							|| (this.activityStatus == A.EAN.BB));
+				return ((this.activityStatus == A.TranscoderStatus.Running) 
+							|| (this.activityStatus == A.TranscoderStatus.Paused));
 			}
 		}
-		public A.EAN Status
+		public A.TranscoderStatus Status
 		{
 			get
 			{
@@ -682,7 +682,7 @@ namespace A
 			{
 				if ((this.activityStatus != value))
 				{
-					A.EAN prevStatus = this.activityStatus;
+					A.TranscoderStatus prevStatus = this.activityStatus;
 					this.activityStatus = value;
 					this.OnStatusChanged(new A.DAN(prevStatus, value));
 				}

@@ -1,4 +1,4 @@
 namespace A
 {
-	public delegate void CAN(object sender, DAN e);
+	public delegate void CAN(object sender, StatusChangedEventArgs e);
 }

@@ -566,7 +566,7 @@ namespace A
 			}
 		}
 		
-		protected virtual void OnStatusChanged(A.DAN e)
+		protected virtual void OnStatusChanged(A.StatusChangedEventArgs e)
 		{
 			A.CAN handler = ((A.CAN)(this.eventMulticaster[MediaTranscoder.UAXActivityStatusChangedEvent]));
 			if ((handler != null))
@@ -684,7 +684,7 @@ namespace A
 				{
 					A.TranscoderStatus prevStatus = this.activityStatus;
 					this.activityStatus = value;
-					this.OnStatusChanged(new A.DAN(prevStatus, value));
+					this.OnStatusChanged(new A.StatusChangedEventArgs(prevStatus, value));
 				}
 			}
 		}

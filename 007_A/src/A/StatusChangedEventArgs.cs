@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// Provides data for the status change event.
 	/// </summary>
-	public class DAN : System.EventArgs
+	public class StatusChangedEventArgs : System.EventArgs
 	{
 		/// <summary>
 		/// This is fixed when the status change is raised.
@@ -17,11 +17,11 @@ namespace A
 		private TranscoderStatus previousStatus;
 		
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DAN"/> class.
+		/// Initializes a new instance of the <see cref="StatusChangedEventArgs"/> class.
 		/// </summary>
 		/// <param name="previousStatus">The previous status.</param>
 		/// <param name="currentStatus">The current status.</param>
-		public DAN(TranscoderStatus previousStatus, TranscoderStatus currentStatus)
+		public StatusChangedEventArgs(TranscoderStatus previousStatus, TranscoderStatus currentStatus)
 		{
 			this.previousStatus = previousStatus;
 			this.currentStatus = currentStatus;

@@ -85,9 +85,9 @@ namespace A
 	
 	internal sealed class QGN
 	{
-		internal static CAN I(object value)
+		internal static StatusChangedEventHandler I(object value)
 		{
-			return (CAN)value;
+			return (StatusChangedEventHandler)value;
 		}
 	}
 	

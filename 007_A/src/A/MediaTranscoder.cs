@@ -568,7 +568,7 @@ namespace A
 		
 		protected virtual void OnStatusChanged(A.StatusChangedEventArgs e)
 		{
-			A.CAN handler = ((A.CAN)(this.eventMulticaster[MediaTranscoder.UAXActivityStatusChangedEvent]));
+			A.StatusChangedEventHandler handler = ((A.StatusChangedEventHandler)(this.eventMulticaster[MediaTranscoder.UAXActivityStatusChangedEvent]));
 			if ((handler != null))
 			{
 				handler(this, e);
@@ -758,7 +758,7 @@ namespace A
 			}
 		}
 		
-		public event A.CAN StatusChanged
+		public event A.StatusChangedEventHandler StatusChanged
 		{
 			add
 			{

@@ -1,4 +1,0 @@
-namespace A
-{
-	public delegate void CAN(object sender, StatusChangedEventArgs e);
-}

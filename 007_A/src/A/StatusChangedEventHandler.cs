@@ -1,0 +1,4 @@
+namespace A
+{
+	public delegate void StatusChangedEventHandler(object sender, StatusChangedEventArgs e);
+}

@@ -159,7 +159,7 @@ namespace A
 		void Z(IDecodedStream stream);
 		double AB();
 		void BB(double start, double end);
-		void CB(CWM sink, IntPtr context);
+		void CB(TranscoderNotifyCallback sink, IntPtr context);
 		ITranscoderOutputStreams DB();
 		void FB();
 		void GB();

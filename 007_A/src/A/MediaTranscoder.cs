@@ -14,7 +14,7 @@ namespace A
 	/// </summary>
 	public class MediaTranscoder : A.DisposableBase
 	{
-		private A.CWM CLSSinkHelper;
+		private A.TranscoderNotifyCallback CLSSinkHelper;
 		
 		private TranscoderStatus activityStatus;
 		
@@ -75,7 +75,7 @@ namespace A
 			ITranscoder tempISinkOwner = A.NGN.I(A.BKK.I(this.rawObject));
 			// The sink helper is kept in a field so the callback delegate stays alive as long as
 			// the native side may call it.
-			this.CLSSinkHelper = new A.CWM(this.OnNotify);
+			this.CLSSinkHelper = new A.TranscoderNotifyCallback(this.OnNotify);
 			tempISinkOwner.CB(this.CLSSinkHelper, System.IntPtr.Zero);
 			// The output stream set is built only after the native object exists, because its
 			// constructor reads the stream list through the Transcoder property.

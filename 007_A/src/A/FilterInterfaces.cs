@@ -149,26 +149,25 @@ namespace A
 	}
 
 	/// <summary>
-	/// The transcoder: video (I) and audio (Z) input, length (AB), range (BB), sink (CB), output
-	/// streams (DB), stop (FB), start (GB), pause (HB), resume (IB), seek (JB), origin (KB),
-	/// compatibility (OB) and output format (PB).
+	/// The transcoder: video and audio input, length, range, sink, output streams, stop, start,
+	/// pause, resume, seek, origin, compatibility and output format.
 	/// </summary>
 	public interface ITranscoder
 	{
-		void I(IDecodedStream stream);
-		void Z(IDecodedStream stream);
-		double AB();
-		void BB(double start, double end);
-		void CB(TranscoderNotifyCallback sink, IntPtr context);
-		ITranscoderOutputStreams DB();
-		void FB();
-		void GB();
-		void HB(bool value);
-		void IB(bool value);
-		void JB(double position, bool update);
-		void KB();
-		void OB(bool value);
-		void PB(YVM format, string outputFile);
+		void SetVideoInput(IDecodedStream stream);
+		void SetAudioInput(IDecodedStream stream);
+		double GetLength();
+		void SetRange(double start, double end);
+		void SetSink(TranscoderNotifyCallback sink, IntPtr context);
+		ITranscoderOutputStreams GetOutputStreams();
+		void Stop();
+		void Start();
+		void Pause(bool value);
+		void Resume(bool value);
+		void Seek(double position, bool update);
+		void FindOrigin();
+		void SetCompatibilityMode(bool value);
+		void SetOutputFormat(YVM format, string outputFile);
 	}
 
 	/// <summary>

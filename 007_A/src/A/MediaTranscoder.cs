@@ -76,7 +76,7 @@ namespace A
 			// The sink helper is kept in a field so the callback delegate stays alive as long as
 			// the native side may call it.
 			this.CLSSinkHelper = new A.TranscoderNotifyCallback(this.OnNotify);
-			tempISinkOwner.CB(this.CLSSinkHelper, System.IntPtr.Zero);
+			tempISinkOwner.SetSink(this.CLSSinkHelper, System.IntPtr.Zero);
 			// The output stream set is built only after the native object exists, because its
 			// constructor reads the stream list through the Transcoder property.
 			this.outputStreams = new MediaTranscoder.OutputStreamCollection(this);
@@ -106,7 +106,7 @@ namespace A
 					ITranscoder tempISinkOwner = A.NGN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(rawPtr));
 					// Clearing the sink stops further notifications from reaching this instance
 					// after disposal.
-					tempISinkOwner.CB(null, System.IntPtr.Zero);
+					tempISinkOwner.SetSink(null, System.IntPtr.Zero);
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempISinkOwner);
 					// The field is cleared before the release so that a second dispose finds a
 					// zero pointer and does nothing.
@@ -180,8 +180,8 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder owner = this.Transcoder;
-				owner.I(null);
-				owner.Z(null);
+				owner.SetVideoInput(null);
+				owner.SetAudioInput(null);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
 			}
 			if ((this.sourceRange != null))
@@ -287,7 +287,7 @@ namespace A
 			if (((this.activityStatus == A.TranscoderStatus.Running) 
 						|| (this.activityStatus == A.TranscoderStatus.Paused)))
 			{
-				tempReference.FB();
+				tempReference.Stop();
 			}
 			if ((aSource != null))
 			{
@@ -334,7 +334,7 @@ namespace A
 					}
 					// The media item is handed to the native object even when it gives no playlist
 					// item.
-					tempReference.Z(tempMediaItem1);
+					tempReference.SetAudioInput(tempMediaItem1);
 				}
 			}
 			if ((pSource != null))
@@ -356,7 +356,7 @@ namespace A
 						System.IntPtr ptr_tempMediaItem2_PlayListItem = tempMediaItem2_PlayListItem.HB();
 						this.videoInfo = A.FGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(ptr_tempMediaItem2_PlayListItem, System.Type.GetTypeFromHandle(A.EGN.I())));
 					}
-					tempReference.I(tempMediaItem2);
+					tempReference.SetVideoInput(tempMediaItem2);
 				}
 			}
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
@@ -417,7 +417,7 @@ namespace A
 						// maximum is not positive.
 						if ((mTrimEndTime <= 0))
 						{
-							double maxTime = tempReference.AB();
+							double maxTime = tempReference.GetLength();
 							if ((maxTime > 0))
 							{
 								// Example: a maximum of 100 with start 30 gives 70, and a maximum
@@ -434,14 +434,14 @@ namespace A
 						{
 							// The native side receives explicit trim bounds only when the caller
 							// passes a positive end.
-							tempReference.BB(mTrimStartTime, mTrimEndTime);
+							tempReference.SetRange(mTrimStartTime, mTrimEndTime);
 						}
 						this.startTime = mTrimStartTime;
 						this.totalTime = mTrimEndTime;
 						// The range must be applied before the native start call so the job runs
 						// over the new window.
 						this.ApplyRange();
-						tempReference.GB();
+						tempReference.Start();
 						this.Status = A.TranscoderStatus.Running;
 					}
 				}
@@ -459,7 +459,7 @@ namespace A
 				if ((this.activityStatus == A.TranscoderStatus.Running))
 				{
 					ITranscoder tempReference = this.Transcoder;
-					tempReference.HB(false);
+					tempReference.Pause(false);
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.TranscoderStatus.Paused;
 				}
@@ -476,7 +476,7 @@ namespace A
 				if ((this.activityStatus == A.TranscoderStatus.Paused))
 				{
 					ITranscoder tempReference = this.Transcoder;
-					tempReference.IB(false);
+					tempReference.Resume(false);
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.TranscoderStatus.Running;
 				}
@@ -495,7 +495,7 @@ namespace A
 							|| (this.activityStatus == A.TranscoderStatus.Running)))
 				{
 					ITranscoder tempReference = this.Transcoder;
-					tempReference.FB();
+					tempReference.Stop();
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 					this.Status = A.TranscoderStatus.Completed;
 				}
@@ -507,7 +507,7 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				tempReference.JB(mPosition, mUpdateTrimStartTime);
+				tempReference.Seek(mPosition, mUpdateTrimStartTime);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
@@ -517,7 +517,7 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				tempReference.JB(mPosition, mUpdateTrimEndTime);
+				tempReference.Seek(mPosition, mUpdateTrimEndTime);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
@@ -527,7 +527,7 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				tempReference.KB();
+				tempReference.FindOrigin();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 				return true;
 			}
@@ -539,7 +539,7 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				tempReference.KB();
+				tempReference.FindOrigin();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 				return true;
 			}
@@ -551,7 +551,7 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				tempReference.PB(newFormat, outputFile);
+				tempReference.SetOutputFormat(newFormat, outputFile);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
@@ -561,7 +561,7 @@ namespace A
 			if (A.CFN.I(this.rawObject, System.IntPtr.Zero))
 			{
 				ITranscoder tempReference = this.Transcoder;
-				tempReference.OB(mForceCompatibilityMode);
+				tempReference.SetCompatibilityMode(mForceCompatibilityMode);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(tempReference);
 			}
 		}
@@ -810,7 +810,7 @@ namespace A
 			{
 				this.Ffilter = Ffilter;
 				ITranscoder transcoder = Ffilter.Transcoder;
-				this.outputFormatStreamSet = transcoder.DB();
+				this.outputFormatStreamSet = transcoder.GetOutputStreams();
 				int streamCount = this.outputFormatStreamSet.Z();
 				this.elements = new System.Collections.ArrayList(streamCount);
 				if ((streamCount > 0))

@@ -171,14 +171,14 @@ namespace A
 	}
 
 	/// <summary>
-	/// Output streams of a transcoder: add (I), count (Z), remove (AB), item (BB).
+	/// Output streams of a transcoder: add, count, remove, item.
 	/// </summary>
 	public interface ITranscoderOutputStreams
 	{
-		ITranscoderOutputStream I(IntPtr format, ref RECT crop);
-		int Z();
-		int AB(int index);
-		ITranscoderOutputStream BB(int index);
+		ITranscoderOutputStream Add(IntPtr format, ref RECT crop);
+		int GetCount();
+		int Remove(int index);
+		ITranscoderOutputStream GetItem(int index);
 	}
 
 	public interface ITranscoderOutputStream

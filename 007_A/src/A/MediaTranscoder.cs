@@ -811,7 +811,7 @@ namespace A
 				this.Ffilter = Ffilter;
 				ITranscoder transcoder = Ffilter.Transcoder;
 				this.outputFormatStreamSet = transcoder.GetOutputStreams();
-				int streamCount = this.outputFormatStreamSet.Z();
+				int streamCount = this.outputFormatStreamSet.GetCount();
 				this.elements = new System.Collections.ArrayList(streamCount);
 				if ((streamCount > 0))
 				{
@@ -819,7 +819,7 @@ namespace A
 					; (i < streamCount); 
 					i++)
 					{
-						ITranscoderOutputStream tempIOutputFormatStream = this.outputFormatStreamSet.BB(i);
+						ITranscoderOutputStream tempIOutputFormatStream = this.outputFormatStreamSet.GetItem(i);
 						A.TranscoderOutputStream item = new A.TranscoderOutputStream(Ffilter, tempIOutputFormatStream);
 						this.elements.Add(item);
 					}
@@ -848,7 +848,7 @@ namespace A
 			
 			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, A.RECT pCrop)
 			{
-				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.I(pVBFormat, ref pCrop);
+				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.Add(pVBFormat, ref pCrop);
 				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				// Only this overload marks the first added stream as current. The crop overload
 				// below does not.
@@ -863,7 +863,7 @@ namespace A
 			public A.TranscoderOutputStream Add(System.IntPtr pVBFormat, int left, int top, int right, int bottom)
 			{
 				A.RECT tempCrop = A.RECT.FromLTRB(left, top, right, bottom);
-				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.I(pVBFormat, ref tempCrop);
+				ITranscoderOutputStream tempStream = this.outputFormatStreamSet.Add(pVBFormat, ref tempCrop);
 				A.TranscoderOutputStream newOutputFormatStreamObject = new A.TranscoderOutputStream(this.Ffilter, tempStream);
 				int index = this.elements.Add(newOutputFormatStreamObject);
 				return newOutputFormatStreamObject;
@@ -883,7 +883,7 @@ namespace A
 				i--)
 				{
 					A.TranscoderOutputStream value = ((A.TranscoderOutputStream)(this.elements[i]));
-					int deletedIndex = this.outputFormatStreamSet.AB(i);
+					int deletedIndex = this.outputFormatStreamSet.Remove(i);
 					this.elements.RemoveAt(i);
 					value.Dispose();
 				}
@@ -948,7 +948,7 @@ namespace A
 				// The managed and native lists are removed at the same index so they stay aligned.
 				A.TranscoderOutputStream value = ((A.TranscoderOutputStream)(this.elements[index]));
 				this.elements.RemoveAt(index);
-				int deletedIndex = this.outputFormatStreamSet.AB(index);
+				int deletedIndex = this.outputFormatStreamSet.Remove(index);
 				value.Dispose();
 			}
 			

@@ -737,7 +737,7 @@ namespace A
 		public static System.IntPtr CurrentSample(IDecodedStream source)
 		{
 			System.IntPtr result = System.IntPtr.Zero;
-			System.IntPtr unknown = source.AB();
+			System.IntPtr unknown = source.GetSampleObject();
 			if (CFN.I(unknown, System.IntPtr.Zero))
 			{
 				// GetObjectForIUnknown does not add a reference for the caller, so one is added

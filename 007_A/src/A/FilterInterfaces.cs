@@ -19,14 +19,14 @@ namespace A
 		string VB();
 	}
 	/// <summary>
-	/// A decoded stream of the engine. I describes it, DB seeks to a time in seconds and returns the
-	/// time reached, AB gives the engine's sample object for the current position.
+	/// A decoded stream of the engine. GetInfo describes it, Seek seeks to a time in seconds and returns
+	/// the time reached, GetSampleObject gives the engine's sample object for the current position.
 	/// </summary>
 	public interface IDecodedStream
 	{
-		IDemuxedStream I();
-		IntPtr AB();
-		double DB(double position, bool keyFrame);
+		IDemuxedStream GetInfo();
+		IntPtr GetSampleObject();
+		double Seek(double position, bool keyFrame);
 	}
 
 	/// <summary>

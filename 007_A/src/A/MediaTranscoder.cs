@@ -324,7 +324,7 @@ namespace A
 				A.IDecodedStream tempMediaItem1 = this.sourceRange.AudioStream;
 				if ((tempMediaItem1 != null))
 				{
-					A.IDemuxedStream tempMediaItem1_PlayListItem = tempMediaItem1.I();
+					A.IDemuxedStream tempMediaItem1_PlayListItem = tempMediaItem1.GetInfo();
 					if ((tempMediaItem1_PlayListItem != null))
 					{
 						success = true;
@@ -343,7 +343,7 @@ namespace A
 				if ((tempMediaItem2 != null))
 				{
 					this.potographSource = pSource;
-					A.IDemuxedStream tempMediaItem2_PlayListItem = tempMediaItem2.I();
+					A.IDemuxedStream tempMediaItem2_PlayListItem = tempMediaItem2.GetInfo();
 					if ((tempMediaItem2_PlayListItem != null))
 					{
 						success = true;

@@ -78,7 +78,7 @@ namespace A
 				IDecodedStream reader = this.mediaFile.VideoStream;
 				if (reader != null)
 				{
-					double duration = reader.I().EB();
+					double duration = reader.GetInfo().EB();
 					if (position == 0.0)
 					{
 						if (duration > 10.0)
@@ -99,7 +99,7 @@ namespace A
 						step = duration / (double)frameCount;
 					}
 					int penalty = 0;
-					position = reader.DB(position, true);
+					position = reader.Seek(position, true);
 					for (int i = 0; i < frameCount; i++)
 					{
 						nint samplePointer = SampleReader.CurrentSample(reader);
@@ -111,7 +111,7 @@ namespace A
 							if (bitmap == null)
 							{
 								double target = position + step / 3.0;
-								double reached = reader.DB(target, true);
+								double reached = reader.Seek(target, true);
 								if (Math.Abs(reached - position) <= 0.5)
 								{
 									break;
@@ -130,7 +130,7 @@ namespace A
 									break;
 								}
 								double nextTarget = position + step;
-								double nextReached = reader.DB(nextTarget, true);
+								double nextReached = reader.Seek(nextTarget, true);
 								if (Math.Abs(nextReached - position) < 0.5)
 								{
 									break;
@@ -205,7 +205,7 @@ namespace A
 			IDecodedStream reader = this.mediaFile.VideoStream;
 			if (reader != null)
 			{
-				double reached = reader.DB(position, true);
+				double reached = reader.Seek(position, true);
 				nint samplePointer = SampleReader.CurrentSample(reader);
 				NDN sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
 				if (sample != null)

@@ -25,14 +25,14 @@ namespace A
             for (int i = 0; i < count; i++)
             {
                 IDemuxedStream stream = source.Z(i);
-                QCN streamType = stream.I();
+                QCN streamType = stream.GetStreamType();
 
                 // Only streams of type QCN.BB get an entry; every other index keeps its default
                 // null.
                 if (streamType != QCN.BB)
                     continue;
 
-                IntPtr infoPtr = stream.GB();
+                IntPtr infoPtr = stream.GetAudioFormat();
 
                 // The native audio description behind the pointer is marshalled into a managed
                 // structure before being wrapped.

@@ -3,20 +3,20 @@ using System;
 namespace A
 {
 	/// <summary>
-	/// One demuxed stream. GB and HB point at the engine's AudioStreamFormat audio or VideoStreamFormat video description.
+	/// One demuxed stream. GetAudioFormat and GetVideoFormat point at the engine's AudioStreamFormat audio or VideoStreamFormat video description.
 	/// </summary>
 	public interface IDemuxedStream
 	{
-		QCN I();
-		int Z();
-		uint AB();
-		string CB();
-		string DB();
-		double EB();
-		long FB();
-		IntPtr GB();
-		IntPtr HB();
-		string VB();
+		QCN GetStreamType();
+		int GetId();
+		uint GetFourCC();
+		string GetCodecName();
+		string GetCodecDescription();
+		double GetLength();
+		long GetBitrate();
+		IntPtr GetAudioFormat();
+		IntPtr GetVideoFormat();
+		string GetLanguage();
 	}
 	/// <summary>
 	/// A decoded stream of the engine. GetInfo describes it, Seek seeks to a time in seconds and returns

@@ -412,13 +412,13 @@ namespace A
 			for (int i = 0; i < e; i++)
 			{
 				IDemuxedStream mi = source.Z(i);
-				QCN type = mi.I();
+				QCN type = mi.GetStreamType();
 				if (type != QCN.AB)
 				{
 					continue;
 				}
 
-				System.IntPtr p = mi.HB();
+				System.IntPtr p = mi.GetVideoFormat();
 				// The format block is read from native memory by copying it into a managed struct.
 				VideoStreamFormat eb1 = FGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(p, typeof(VideoStreamFormat)));
 				streams[i] = new WZM(mi, eb1);

@@ -328,8 +328,8 @@ namespace A
 					if ((tempMediaItem1_PlayListItem != null))
 					{
 						success = true;
-						this.totalTime = tempMediaItem1_PlayListItem.EB();
-						System.IntPtr ptr_tempMediaItem1_PlayListItem = tempMediaItem1_PlayListItem.GB();
+						this.totalTime = tempMediaItem1_PlayListItem.GetLength();
+						System.IntPtr ptr_tempMediaItem1_PlayListItem = tempMediaItem1_PlayListItem.GetAudioFormat();
 						this.audioInfo = A.JGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(ptr_tempMediaItem1_PlayListItem, System.Type.GetTypeFromHandle(A.IGN.I())));
 					}
 					// The media item is handed to the native object even when it gives no playlist
@@ -347,13 +347,13 @@ namespace A
 					if ((tempMediaItem2_PlayListItem != null))
 					{
 						success = true;
-						double tempMediaItem2_PlayListItem_EB = tempMediaItem2_PlayListItem.EB();
+						double tempMediaItem2_PlayListItem_Length = tempMediaItem2_PlayListItem.GetLength();
 						// The total time becomes the longer of the audio and video lengths.
-						if ((tempMediaItem2_PlayListItem_EB > this.totalTime))
+						if ((tempMediaItem2_PlayListItem_Length > this.totalTime))
 						{
-							this.totalTime = tempMediaItem2_PlayListItem_EB;
+							this.totalTime = tempMediaItem2_PlayListItem_Length;
 						}
-						System.IntPtr ptr_tempMediaItem2_PlayListItem = tempMediaItem2_PlayListItem.HB();
+						System.IntPtr ptr_tempMediaItem2_PlayListItem = tempMediaItem2_PlayListItem.GetVideoFormat();
 						this.videoInfo = A.FGN.I(System.Runtime.InteropServices.Marshal.PtrToStructure(ptr_tempMediaItem2_PlayListItem, System.Type.GetTypeFromHandle(A.EGN.I())));
 					}
 					tempReference.SetVideoInput(tempMediaItem2);

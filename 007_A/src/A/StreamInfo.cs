@@ -34,12 +34,12 @@ namespace A
         /// </summary>
         public StreamInfo(IDemuxedStream stream)
         {
-            this.Id = stream.Z();
-            this.FourCC = stream.AB();
-            this.CodecName = stream.CB();
-            this.CodecDescription = stream.DB();
-            this.Bitrate = (int)stream.FB();
-            this.Length = stream.EB();
+            this.Id = stream.GetId();
+            this.FourCC = stream.GetFourCC();
+            this.CodecName = stream.GetCodecName();
+            this.CodecDescription = stream.GetCodecDescription();
+            this.Bitrate = (int)stream.GetBitrate();
+            this.Length = stream.GetLength();
         }
 
         /// <summary>

@@ -40,16 +40,16 @@ namespace A
         /// </summary>
         public SubtitleStreamInfo(IDemuxedStream stream)
         {
-            this.Id = stream.Z();
-            this.FourCC = stream.AB();
-            // CodecName is taken from DB(), which StreamInfo uses for the description rather than
+            this.Id = stream.GetId();
+            this.FourCC = stream.GetFourCC();
+            // CodecName is taken from GetCodecDescription(), which StreamInfo uses for the description rather than
             // the name.
-            this.CodecName = stream.DB();
+            this.CodecName = stream.GetCodecDescription();
             this.Bitrate = 0;
             this.Length = 0.0;
-            this.Language = stream.VB();
+            this.Language = stream.GetLanguage();
 
-            QCN streamType = stream.I();
+            QCN streamType = stream.GetStreamType();
             // Only QCN.DB maps to SCN.AB; QCN.CB and every other type map to SCN.Z.
             switch (streamType)
             {

@@ -78,7 +78,7 @@ namespace A
 				IDecodedStream reader = this.mediaFile.VideoStream;
 				if (reader != null)
 				{
-					double duration = reader.GetInfo().EB();
+					double duration = reader.GetInfo().GetLength();
 					if (position == 0.0)
 					{
 						if (duration > 10.0)

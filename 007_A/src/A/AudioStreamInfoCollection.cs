@@ -17,14 +17,14 @@ namespace A
             int count = 0;
 
             if (source != null)
-                count = source.I();
+                count = source.GetCount();
 
             // The array is sized to the total stream count, not the audio count, so callers must
             // skip null entries.
             this.streams = HGN.I(count);
             for (int i = 0; i < count; i++)
             {
-                IDemuxedStream stream = source.Z(i);
+                IDemuxedStream stream = source.GetStream(i);
                 QCN streamType = stream.GetStreamType();
 
                 // Only streams of type QCN.BB get an entry; every other index keeps its default

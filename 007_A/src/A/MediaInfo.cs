@@ -292,11 +292,11 @@ namespace A
 		/// </summary>
 		public ProgramCollection(IDemuxPrograms source)
 		{
-			int e = source.I();
+			int e = source.GetCount();
 			programs = new ProgramInfo[e];
 			for (int i = 0; i < e; i++)
 			{
-				programs[i] = new ProgramInfo(source.Z(i));
+				programs[i] = new ProgramInfo(source.GetProgram(i));
 			}
 		}
 		public ProgramCollection(IProgramCollection source)
@@ -337,17 +337,17 @@ namespace A
 
 		public ProgramInfo(IDemuxProgram source)
 		{
-			ID = source.Z();
-			Length = source.AB();
-			Bitrate = source.BB();
+			ID = source.GetId();
+			Length = source.GetLength();
+			Bitrate = source.GetBitrate();
 			IDemuxStreams iw;
-			int e = source.DB(out iw);
+			int e = source.GetVideoStreams(out iw);
 			VideoStreams = new VideoStreamCollection(iw);
-			int iz = source.EB(out iw);
+			int iz = source.GetAudioStreams(out iw);
 			AudioStreams = new TZM(iw);
 
 			IDemuxStreams iw2;
-			int ia = source.FB(out iw2);
+			int ia = source.GetSubtitleStreams(out iw2);
 			SubPicStreams = new UZM(iw2);
 		}
 		public ProgramInfo(IProgramDescription other)
@@ -406,12 +406,12 @@ namespace A
 			int e = 0;
 			if (source != null)
 			{
-				e = source.I();
+				e = source.GetCount();
 			}
 			streams = DGN.I(e);
 			for (int i = 0; i < e; i++)
 			{
-				IDemuxedStream mi = source.Z(i);
+				IDemuxedStream mi = source.GetStream(i);
 				QCN type = mi.GetStreamType();
 				if (type != QCN.AB)
 				{

@@ -15,12 +15,12 @@ namespace A
             int count = 0;
 
             if (source != null)
-                count = source.I();
+                count = source.GetCount();
 
             this.streams = LGN.I(count);
             for (int i = 0; i < count; i++)
             {
-                IDemuxedStream stream = source.Z(i);
+                IDemuxedStream stream = source.GetStream(i);
                 // Streams with a dedicated subtitle description use it; the rest fall back to the
                 // raw stream data.
                 ISubtitleStream subtitleInfo = MGN.I(stream);

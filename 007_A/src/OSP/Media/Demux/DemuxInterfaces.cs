@@ -8,8 +8,8 @@ namespace OSP.Media.Demux
 	/// </summary>
 	public interface IDemuxPrograms
 	{
-		int I();
-		IDemuxProgram Z(int index);
+		int GetCount();
+		IDemuxProgram GetProgram(int index);
 	}
 
 	/// <summary>
@@ -17,17 +17,17 @@ namespace OSP.Media.Demux
 	/// </summary>
 	public interface IDemuxProgram
 	{
-		int Z();
-		double AB();
-		int BB();
-		int DB(out IDemuxStreams streams);
-		int EB(out IDemuxStreams streams);
-		int FB(out IDemuxStreams streams);
+		int GetId();
+		double GetLength();
+		int GetBitrate();
+		int GetVideoStreams(out IDemuxStreams streams);
+		int GetAudioStreams(out IDemuxStreams streams);
+		int GetSubtitleStreams(out IDemuxStreams streams);
 	}
 
 	public interface IDemuxStreams
 	{
-		int I();
-		IDemuxedStream Z(int index);
+		int GetCount();
+		IDemuxedStream GetStream(int index);
 	}
 }

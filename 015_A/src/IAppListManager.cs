@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// Loads the app list and uninstalls apps asynchronously, reporting through callbacks.
 	/// </summary>
-	public interface CPC
+	public interface IAppListManager
 	{
 		/// <summary>
 		/// The two icon callbacks let icons be shown quickly first and refined later.

@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// Photo operations: find, delete and compress, each reporting progress.
 	/// </summary>
-	public interface GPC
+	public interface IPhotoCleaner
 	{
 		AGK I(ProgressInfoCallback dcb, object userdata);
 

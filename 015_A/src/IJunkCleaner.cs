@@ -6,7 +6,7 @@ namespace A
 	/// Junk-cleaning operations, each starting asynchronously and finishing through the
 	/// SyncCompletedHandler.
 	/// </summary>
-	public interface MPC
+	public interface IJunkCleaner
 	{
 		AGK I(SyncCompletedHandler callback, object userdata);
 

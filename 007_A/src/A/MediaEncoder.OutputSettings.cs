@@ -12,7 +12,7 @@ namespace A
 		{
 			private IEncodeOutput writer;
 
-			private TBN limitMode;
+			private SplitStyle limitMode;
 			private uint limitValue = 0;
 			internal OutputSettings(IEncodeOutput writer)
 			{
@@ -23,23 +23,23 @@ namespace A
 			/// The mode and value are always stored, but only the time or size mode is sent to the
 			/// writer.
 			/// </summary>
-			public void SetLimit(TBN mode, uint value)
+			public void SetLimit(SplitStyle mode, uint value)
 			{
 				limitMode = mode;
 				limitValue = value;
 				switch (mode)
 				{
-					case TBN.AB:
+					case SplitStyle.BySize:
 						writer.SetSizeLimit(value);
 						break;
-					case TBN.Z:
+					case SplitStyle.ByTime:
 						writer.SetTimeLimit(value);
 						break;
 				}
 			}
 			public void SetTimeLimit(uint milliseconds)
 			{
-				SetLimit(TBN.Z, milliseconds);
+				SetLimit(SplitStyle.ByTime, milliseconds);
 			}
 			/// <summary>
 			/// Seconds become milliseconds; the cast drops the fraction, so 1.9999 s gives 1999 ms.
@@ -47,14 +47,14 @@ namespace A
 			public void SetTimeLimit(double seconds)
 			{
 				uint i1 = (uint)(seconds * 1000);
-				SetLimit(TBN.Z, i1);
+				SetLimit(SplitStyle.ByTime, i1);
 			}
 			public void SetSizeLimit(uint size)
 			{
-				SetLimit(TBN.AB, size);
+				SetLimit(SplitStyle.BySize, size);
 			}
 
-			public TBN LimitMode
+			public SplitStyle LimitMode
 			{
 				get { return limitMode; }
 			}

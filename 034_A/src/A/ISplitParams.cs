@@ -15,7 +15,7 @@ namespace A {
     /// <summary>
     /// Settable property of the file sequence.
     /// </summary>
-    TBN Style { get; set; }
+    SplitStyle Style { get; set; }
 
     /// <summary>
     /// Unsigned setting of the file sequence.

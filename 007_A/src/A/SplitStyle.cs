@@ -11,14 +11,14 @@ ComVisible
 ]
 public
 enum
-TBN
+SplitStyle
 {
-I=0 ,
+Unspecify=0 ,
 
 
-Z=1 ,
+ByTime=1 ,
 
 
-AB=2 ,
+BySize=2 ,
 }
 }

@@ -106,9 +106,9 @@ namespace A
 	
 	internal sealed class LFN
 	{
-		internal static XYM I(object value)
+		internal static EncodeProgressEventHandler I(object value)
 		{
-			return (XYM)value;
+			return (EncodeProgressEventHandler)value;
 		}
 	}
 	

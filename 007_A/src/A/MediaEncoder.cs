@@ -56,7 +56,7 @@ namespace A
 
 		private string outputPath;
 		private IEngineDirectoryConsumer outputFolder;
-		private XYM progressHandler;
+		private EncodeProgressEventHandler progressHandler;
 		private IVM notifyCallback;
 		private double totalSeconds;
 		private int interval = 200;
@@ -551,10 +551,10 @@ namespace A
 			set { interval = value; }
 		}
 
-		public event XYM Progress
+		public event EncodeProgressEventHandler Progress
 		{
-			add { progressHandler = (XYM)MulticastDelegate.Combine(progressHandler, value); }
-			remove { progressHandler = (XYM)MulticastDelegate.Remove(progressHandler, value); }
+			add { progressHandler = (EncodeProgressEventHandler)MulticastDelegate.Combine(progressHandler, value); }
+			remove { progressHandler = (EncodeProgressEventHandler)MulticastDelegate.Remove(progressHandler, value); }
 		}
 
 		public class FadeSettings

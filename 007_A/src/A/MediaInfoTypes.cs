@@ -356,7 +356,7 @@ namespace A
 		Error = DB,
 	}
 
-	public delegate void XYM(object sender, EncodeProgressEventArgs e);
+	public delegate void EncodeProgressEventHandler(object sender, EncodeProgressEventArgs e);
 
 	public delegate int XXM(nint context);
 

@@ -70,7 +70,7 @@ BB() ;
 
 void CB
 (
-XAN
+VideoZoomMode
 I
 )
 ;
@@ -80,7 +80,7 @@ I
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
-XAN
+VideoZoomMode
 DB() ;
 
 

@@ -346,10 +346,10 @@ namespace A
 				// Only the two listed aspect kinds set a ratio on the writer; any other value
 				// leaves it as it is.
 				switch (td.I.fa) {
-					case XAN.BB:
+					case VideoZoomMode.ResizeTo16_9:
 						outputWriter.SetAspectRatio(0, 16, 9);
 						break;
-					case XAN.CB:
+					case VideoZoomMode.ResizeTo4_3:
 						outputWriter.SetAspectRatio(0, 4, 3);
 						break;
 

@@ -184,7 +184,7 @@ namespace A
 	{
 		public int ex;
 		public int Z;
-		public XAN fa;
+		public VideoZoomMode fa;
 		public YAN fb;
 		public CCN fh;
 	}
@@ -213,15 +213,15 @@ namespace A
 	}
 
 	/// <summary>
-	/// How a picture fits the output: BB and CB resize to 16:9 and 4:3.
+	/// How a picture fits the output: ResizeTo16_9 and ResizeTo4_3 resize to 16:9 and 4:3.
 	/// </summary>
-	public enum XAN
+	public enum VideoZoomMode
 	{
 		I,
 		Z,
 		AB,
-		BB,
-		CB,
+		ResizeTo16_9,
+		ResizeTo4_3,
 	}
 
 	/// <summary>

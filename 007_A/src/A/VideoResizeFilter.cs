@@ -57,12 +57,12 @@ namespace A
 			}
 		}
 		
-		public A.XAN OutputMode
+		public A.VideoZoomMode OutputMode
 		{
 			get
 			{
 				A.IVideoScaler properties = this.Properties;
-				A.XAN tmpProp = properties.DB();
+				A.VideoZoomMode tmpProp = properties.DB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpProp;
 			}

@@ -95,7 +95,7 @@ namespace A
 		/// The zoom and interpolation modes go to the resizer. The remaining fields are left for
 		/// the encoder and are not read by the source item.
 		/// </summary>
-		public XAN ZoomMode
+		public VideoZoomMode ZoomMode
 		{
 			get
 			{
@@ -190,7 +190,7 @@ namespace A
 		private int bitrate;
 		private int maxBitrate;
 		private bool useVbr;
-		private XAN zoomMode;
+		private VideoZoomMode zoomMode;
 		private YAN interpolationMode;
 		private uint compression;
 		private int bitsDepth;

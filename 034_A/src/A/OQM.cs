@@ -49,7 +49,7 @@ namespace A {
     /// <summary>
     /// Zoom mode for source and destination images with different sizes.
     /// </summary>
-    XAN ZoomMode { get; set; }
+    VideoZoomMode ZoomMode { get; set; }
 
     /// <summary>
     /// Use this to change overall quality or speed of the frame resizing.

@@ -54,7 +54,7 @@ Z
 /// </summary>
 void AB
 (
-YAN
+VideoInterpolationMode
 I
 )
 ;
@@ -64,7 +64,7 @@ I
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
-YAN
+VideoInterpolationMode
 BB() ;
 
 

@@ -185,7 +185,7 @@ namespace A
 		public int ex;
 		public int Z;
 		public VideoZoomMode fa;
-		public YAN fb;
+		public VideoInterpolationMode fb;
 		public CCN fh;
 	}
 
@@ -227,7 +227,7 @@ namespace A
 	/// <summary>
 	/// Scaling filter of the video resizer.
 	/// </summary>
-	public enum YAN
+	public enum VideoInterpolationMode
 	{
 	}
 

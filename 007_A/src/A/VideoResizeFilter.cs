@@ -40,12 +40,12 @@ namespace A
 			}
 		}
 		
-		public A.YAN OutputScaling
+		public A.VideoInterpolationMode OutputScaling
 		{
 			get
 			{
 				A.IVideoScaler properties = this.Properties;
-				A.YAN outputScaling = properties.BB();
+				A.VideoInterpolationMode outputScaling = properties.BB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return outputScaling;
 			}

@@ -106,7 +106,7 @@ namespace A
 				this.zoomMode = value;
 			}
 		}
-		public YAN InterpolationMode
+		public VideoInterpolationMode InterpolationMode
 		{
 			get
 			{
@@ -191,7 +191,7 @@ namespace A
 		private int maxBitrate;
 		private bool useVbr;
 		private VideoZoomMode zoomMode;
-		private YAN interpolationMode;
+		private VideoInterpolationMode interpolationMode;
 		private uint compression;
 		private int bitsDepth;
 		private ABN mpegFormat;

@@ -54,7 +54,7 @@ namespace A {
     /// <summary>
     /// Use this to change overall quality or speed of the frame resizing.
     /// </summary>
-    YAN InterpolationMode { get; set; }
+    VideoInterpolationMode InterpolationMode { get; set; }
 
     /// <summary>
     /// Video codec compression parameter.

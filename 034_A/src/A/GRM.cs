@@ -139,7 +139,7 @@ namespace A
 				this.bitsDepth = value;
 			}
 		}
-		public ABN MpegFormat
+		public MPEGFormat MpegFormat
 		{
 			get
 			{
@@ -194,7 +194,7 @@ namespace A
 		private VideoInterpolationMode interpolationMode;
 		private uint compression;
 		private int bitsDepth;
-		private ABN mpegFormat;
+		private MPEGFormat mpegFormat;
 		private BBN norm;
 		private CBN aspect;
 		private bool fieldEnc;

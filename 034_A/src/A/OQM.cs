@@ -67,7 +67,7 @@ namespace A {
     int BitsDepth { get; set; }
 
     /// <summary>MPEG file video format specification.</summary>
-    ABN MpegFormat { get; set; }
+    MPEGFormat MpegFormat { get; set; }
 
     /// <summary>Norm for output video.</summary>
     BBN Norm { get; set; }

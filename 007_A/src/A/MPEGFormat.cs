@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace A
 {
 	[ComVisible(true)]
-	public enum ABN
+	public enum MPEGFormat
 	{
 		I = 0,
 		Z = 0,

@@ -150,7 +150,7 @@ namespace A
 				this.mpegFormat = value;
 			}
 		}
-		public BBN Norm
+		public TVNorm Norm
 		{
 			get
 			{
@@ -195,7 +195,7 @@ namespace A
 		private uint compression;
 		private int bitsDepth;
 		private MPEGFormat mpegFormat;
-		private BBN norm;
+		private TVNorm norm;
 		private CBN aspect;
 		private bool fieldEnc;
 	}

@@ -70,7 +70,7 @@ namespace A {
     MPEGFormat MpegFormat { get; set; }
 
     /// <summary>Norm for output video.</summary>
-    BBN Norm { get; set; }
+    TVNorm Norm { get; set; }
 
     /// <summary>Aspect Ratio for the output video.</summary>
     CBN Aspect { get; set; }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace A
 {
 	[ComVisible(true)]
-	public enum BBN
+	public enum TVNorm
 	{
 		I,
 		Z,

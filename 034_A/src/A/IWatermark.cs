@@ -9,7 +9,7 @@ namespace A {
   public interface IWatermark {
     #region Properties
     /// <summary>Image layer scale mode.</summary>
-    AEN Align { get; set; }
+    WatermarkAlign Align { get; set; }
 
     /// <summary>Gets the layer image.</summary>
     AVM Image { get; set; }

@@ -64,7 +64,7 @@ namespace A
 				this.image = value;
 			}
 		}
-		public AEN Align
+		public WatermarkAlign Align
 		{
 			get
 			{
@@ -122,7 +122,7 @@ namespace A
 		private IntPtr firstBuffer;
 		private IntPtr secondBuffer;
 		private AVM image;
-		private AEN align;
+		private WatermarkAlign align;
 		private EBN bounds;
 		private int opacity;
 		private long startTime;

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace A
 {
 	[ComVisible(true)]
-	public enum AEN
+	public enum WatermarkAlign
 	{
 		I,
 		Z,

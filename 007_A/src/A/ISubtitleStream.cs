@@ -24,7 +24,7 @@ public interface ISubtitleStream
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
-SCN
+SubPicType
 I() ;
  [
 MethodImpl

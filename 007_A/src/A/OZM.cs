@@ -30,7 +30,7 @@ LZM
 DispId
 (1)
 ]
-SCN
+SubPicType
 SubPicType{
  get ;}
  [

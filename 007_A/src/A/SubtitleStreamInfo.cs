@@ -29,7 +29,7 @@ namespace A
         private double length;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private SCN subPicType;
+        private SubPicType subPicType;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private string language;
@@ -50,19 +50,19 @@ namespace A
             this.Language = stream.GetLanguage();
 
             QCN streamType = stream.GetStreamType();
-            // Only QCN.DB maps to SCN.AB; QCN.CB and every other type map to SCN.Z.
+            // Only QCN.DB maps to SubPicType.AB; QCN.CB and every other type map to SubPicType.Z.
             switch (streamType)
             {
                 case QCN.DB:
-                    this.SubPicType = SCN.AB;
+                    this.SubPicType = SubPicType.AB;
                     break;
 
                 case QCN.CB:
-                    this.SubPicType = SCN.Z;
+                    this.SubPicType = SubPicType.Z;
                     break;
 
                 default:
-                    this.SubPicType = SCN.Z;
+                    this.SubPicType = SubPicType.Z;
                     break;
             }
         }
@@ -171,7 +171,7 @@ namespace A
             }
         }
 
-        public SCN SubPicType
+        public SubPicType SubPicType
         {
             get
             {

@@ -6,7 +6,7 @@ ComVisible
 ]
 public
 enum
-SCN
+SubPicType
 {
 I=-1 ,
 

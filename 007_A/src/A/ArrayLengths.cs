@@ -36,7 +36,7 @@ namespace A
 	
 	internal sealed class KGN
 	{
-		internal static nuint I(OZM[] array)
+		internal static nuint I(ISubtitleStreamInfo[] array)
 		{
 			return (nuint)array.Length;
 		}

@@ -129,7 +129,7 @@ namespace A
 					video.AB = -1;
 					video.BB = -1;
 					video.AB = str.Id;
-					OZM str2 = FirstSubPictureStream;
+					ISubtitleStreamInfo str2 = FirstSubPictureStream;
 					if (str2 != null)
 					{
 						video.BB = str2.Id;
@@ -224,7 +224,7 @@ namespace A
 				return null;
 			}
 		}
-		public OZM FirstSubPictureStream
+		public ISubtitleStreamInfo FirstSubPictureStream
 		{
 			get
 			{

@@ -8,7 +8,7 @@ namespace A
     /// Stands alone rather than deriving from StreamInfo and keeps its own copy of the common
     /// fields, so subtitle entries can be built without the base stream constructor.
     /// </summary>
-    public class SubtitleStreamInfo : OZM, LZM
+    public class SubtitleStreamInfo : ISubtitleStreamInfo, LZM
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private int id;
@@ -82,7 +82,7 @@ namespace A
             this.SubPicType = subtitleInfo.I();
         }
 
-        public SubtitleStreamInfo(OZM source)
+        public SubtitleStreamInfo(ISubtitleStreamInfo source)
         {
             this.Id = source.Id;
             this.FourCC = source.FourCC;
@@ -97,7 +97,7 @@ namespace A
         }
 
 
-        #region OZM Members
+        #region ISubtitleStreamInfo Members
 
         public int Id
         {

@@ -8,7 +8,7 @@ namespace A
     /// </summary>
     public class SubtitleStreamInfoCollection : ISubtitleStreamCollection, IStreamCollection
     {
-        private OZM[] streams;
+        private ISubtitleStreamInfo[] streams;
 
         public SubtitleStreamInfoCollection(IDemuxStreams source)
         {
@@ -64,7 +64,7 @@ namespace A
         }
 
 
-        public OZM this[int index]
+        public ISubtitleStreamInfo this[int index]
         {
             get
             {

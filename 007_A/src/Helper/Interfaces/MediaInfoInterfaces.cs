@@ -42,7 +42,7 @@ namespace Helper.Interfaces
 	public interface ISubtitleStreamCollection : IStreamCollection
 	{
 		int Count { get; }
-		new A.OZM this[int index] { get; }
+		new A.ISubtitleStreamInfo this[int index] { get; }
 	}
 
 	/// <summary>

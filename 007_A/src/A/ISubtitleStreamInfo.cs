@@ -20,7 +20,7 @@ Guid
 "942B7980-4672-438e-8285-B36134AF9241"
 )
 ]
-public interface OZM :
+public interface ISubtitleStreamInfo :
 LZM
 {
  /// <summary>

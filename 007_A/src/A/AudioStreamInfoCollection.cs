@@ -25,11 +25,11 @@ namespace A
             for (int i = 0; i < count; i++)
             {
                 IDemuxedStream stream = source.GetStream(i);
-                QCN streamType = stream.GetStreamType();
+                MediaStreamType streamType = stream.GetStreamType();
 
-                // Only streams of type QCN.BB get an entry; every other index keeps its default
+                // Only streams of type MediaStreamType.Audio get an entry; every other index keeps its default
                 // null.
-                if (streamType != QCN.BB)
+                if (streamType != MediaStreamType.Audio)
                     continue;
 
                 IntPtr infoPtr = stream.GetAudioFormat();

@@ -7,7 +7,7 @@ namespace A
 	/// </summary>
 	public interface IDemuxedStream
 	{
-		QCN GetStreamType();
+		MediaStreamType GetStreamType();
 		int GetId();
 		uint GetFourCC();
 		string GetCodecName();

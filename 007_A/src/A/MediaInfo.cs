@@ -412,8 +412,8 @@ namespace A
 			for (int i = 0; i < e; i++)
 			{
 				IDemuxedStream mi = source.GetStream(i);
-				QCN type = mi.GetStreamType();
-				if (type != QCN.AB)
+				MediaStreamType type = mi.GetStreamType();
+				if (type != MediaStreamType.Video)
 				{
 					continue;
 				}

@@ -291,7 +291,7 @@ namespace A
 	[StructLayout(LayoutKind.Sequential)]
 	public class NDN
 	{
-		public QCN I;
+		public MediaStreamType I;
 		public GDN iq;
 	}
 

@@ -49,15 +49,15 @@ namespace A
             this.Length = 0.0;
             this.Language = stream.GetLanguage();
 
-            QCN streamType = stream.GetStreamType();
-            // Only QCN.DB maps to SubPicType.AB; QCN.CB and every other type map to SubPicType.Z.
+            MediaStreamType streamType = stream.GetStreamType();
+            // Only MediaStreamType.DB maps to SubPicType.AB; MediaStreamType.CB and every other type map to SubPicType.Z.
             switch (streamType)
             {
-                case QCN.DB:
+                case MediaStreamType.DB:
                     this.SubPicType = SubPicType.AB;
                     break;
 
-                case QCN.CB:
+                case MediaStreamType.CB:
                     this.SubPicType = SubPicType.Z;
                     break;
 

@@ -221,7 +221,7 @@ namespace A
 		{
 			colorCount = 0;
 			Bitmap result;
-			if (sample.I == QCN.AB && sample.iq.I.I == FDN.Z)
+			if (sample.I == MediaStreamType.Video && sample.iq.I.I == FDN.Z)
 			{
 				EDN frame = sample.iq.I.ih;
 				int[] histogram = DIN.I(256);

@@ -6,7 +6,7 @@ using EventHandler=System.EventHandler;
 /// </summary>
 public
 enum
-QCN
+MediaStreamType
 {
 I=0 ,
 
@@ -14,10 +14,10 @@ I=0 ,
 Z=1 ,
 
 
-AB=2 ,
+Video=2 ,
 
 
-BB=3 ,
+Audio=3 ,
 
 
 CB=4 ,

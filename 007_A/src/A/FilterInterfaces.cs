@@ -62,7 +62,7 @@ namespace A
 	/// <summary>
 	/// Attaches a video property object to the stream it works on.
 	/// </summary>
-	public interface HYM
+	public interface IVideoFilterInput
 	{
 		int I(IDecodedStream stream);
 	}

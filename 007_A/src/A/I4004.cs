@@ -10,9 +10,9 @@ namespace A
 	
 	internal sealed class EHN
 	{
-		internal static HYM I(object value)
+		internal static IVideoFilterInput I(object value)
 		{
-			return value as HYM;
+			return value as IVideoFilterInput;
 		}
 	}
 	

@@ -65,7 +65,7 @@ namespace A
 						mediaItem = this.vFfilter.VideoStream;
 					}
 					System.Object setFFilterProperty = this.ComObject;
-					HYM setFFilterInterface = A.EHN.I(setFFilterProperty);
+					IVideoFilterInput setFFilterInterface = A.EHN.I(setFFilterProperty);
 					if ((setFFilterInterface != null))
 					{
 						int hr = setFFilterInterface.I(mediaItem);

@@ -70,7 +70,7 @@ namespace A
 	/// <summary>
 	/// The stream a video property object puts out.
 	/// </summary>
-	public interface IYM
+	public interface IVideoFilterOutput
 	{
 		IDecodedStream I();
 	}

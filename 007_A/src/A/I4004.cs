@@ -2,9 +2,9 @@ namespace A
 {
 	internal sealed class DHN
 	{
-		internal static IYM I(object value)
+		internal static IVideoFilterOutput I(object value)
 		{
-			return value as IYM;
+			return value as IVideoFilterOutput;
 		}
 	}
 	

@@ -114,7 +114,7 @@ namespace A
 				{
 					IDecodedStream tmp = A.RGN.I;
 					System.Object tmpRetrieveProperty = this.ComObject;
-					IYM tmpRetrieveInterface = A.DHN.I(tmpRetrieveProperty);
+					IVideoFilterOutput tmpRetrieveInterface = A.DHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))
 					{
 						tmp = tmpRetrieveInterface.I();

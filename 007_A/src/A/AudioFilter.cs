@@ -69,7 +69,7 @@ namespace A
 						mediaItem = this._FilterGraph.AudioStream;
 					}
 					System.Object setFFilterProperty = this.ComObject;
-					JYM setFFilterInterface = A.MHN.I(setFFilterProperty);
+					IAudioFilterInput setFFilterInterface = A.MHN.I(setFFilterProperty);
 					if ((setFFilterInterface != null))
 					{
 						int hr = setFFilterInterface.I(mediaItem);

@@ -75,7 +75,7 @@ namespace A
 		IDecodedStream I();
 	}
 
-	public interface JYM
+	public interface IAudioFilterInput
 	{
 		int I(IDecodedStream stream);
 	}

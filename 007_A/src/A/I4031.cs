@@ -13,9 +13,9 @@ namespace A
 	
 	internal sealed class MHN
 	{
-		internal static JYM I(object value)
+		internal static IAudioFilterInput I(object value)
 		{
-			return value as JYM;
+			return value as IAudioFilterInput;
 		}
 	}
 	

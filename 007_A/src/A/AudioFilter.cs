@@ -118,7 +118,7 @@ namespace A
 				{
 					IDecodedStream tmp = A.RGN.I;
 					System.Object tmpRetrieveProperty = this.ComObject;
-					KYM tmpRetrieveInterface = A.LHN.I(tmpRetrieveProperty);
+					IAudioFilterOutput tmpRetrieveInterface = A.LHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))
 					{
 						tmp = tmpRetrieveInterface.I();

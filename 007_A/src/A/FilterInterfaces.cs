@@ -80,7 +80,7 @@ namespace A
 		int I(IDecodedStream stream);
 	}
 
-	public interface KYM
+	public interface IAudioFilterOutput
 	{
 		IDecodedStream I();
 	}

@@ -114,9 +114,9 @@ namespace A
 	
 	internal sealed class LHN
 	{
-		internal static KYM I(object value)
+		internal static IAudioFilterOutput I(object value)
 		{
-			return value as KYM;
+			return value as IAudioFilterOutput;
 		}
 	}
 }

@@ -96,7 +96,7 @@ namespace A
 	/// <summary>
 	/// Frame-rate converter properties: buffer time (I, Z) and device time stamps (AB, BB).
 	/// </summary>
-	public interface IXM
+	public interface IFrameRateConverterProperties
 	{
 		void I(double value);
 		double Z();

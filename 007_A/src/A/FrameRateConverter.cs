@@ -14,7 +14,7 @@ namespace A
 		{
 		}
 		
-		public A.IXM Properties
+		public A.IFrameRateConverterProperties Properties
 		{
 			get
 			{
@@ -29,14 +29,14 @@ namespace A
 		{
 			get
 			{
-				A.IXM properties = this.Properties;
+				A.IFrameRateConverterProperties properties = this.Properties;
 				double maxBufferTime = properties.Z();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return maxBufferTime;
 			}
 			set
 			{
-				A.IXM properties = this.Properties;
+				A.IFrameRateConverterProperties properties = this.Properties;
 				properties.I(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
@@ -46,14 +46,14 @@ namespace A
 		{
 			get
 			{
-				A.IXM properties = this.Properties;
+				A.IFrameRateConverterProperties properties = this.Properties;
 				System.Boolean useDeviceTimestamp = properties.BB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return useDeviceTimestamp;
 			}
 			set
 			{
-				A.IXM properties = this.Properties;
+				A.IFrameRateConverterProperties properties = this.Properties;
 				properties.AB(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -34,9 +34,9 @@ namespace A
 	
 	internal sealed class GHN
 	{
-		internal static IXM I(object value)
+		internal static IFrameRateConverterProperties I(object value)
 		{
-			return (IXM)value;
+			return (IFrameRateConverterProperties)value;
 		}
 	}
 	

@@ -743,7 +743,7 @@ namespace A
 				// GetObjectForIUnknown does not add a reference for the caller, so one is added
 				// first to balance the later release.
 				System.Runtime.InteropServices.Marshal.AddRef(unknown);
-				MYM instance = KFN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unknown));
+				ISampleSource instance = KFN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unknown));
 				if (instance != null)
 				{
 					result = instance.FB();

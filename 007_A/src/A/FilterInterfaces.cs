@@ -88,7 +88,7 @@ namespace A
 	/// <summary>
 	/// Native sample object behind a stream; FB is its current sample.
 	/// </summary>
-	public interface MYM
+	public interface ISampleSource
 	{
 		IntPtr FB();
 	}

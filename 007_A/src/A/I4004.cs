@@ -82,9 +82,9 @@ namespace A
 	
 	internal sealed class KFN
 	{
-		internal static MYM I(object value)
+		internal static ISampleSource I(object value)
 		{
-			return (MYM)value;
+			return (ISampleSource)value;
 		}
 	}
 	

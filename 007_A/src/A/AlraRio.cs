@@ -746,7 +746,7 @@ namespace A
 				ISampleSource instance = KFN.I(System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unknown));
 				if (instance != null)
 				{
-					result = instance.FB();
+					result = instance.GetCurrentSample();
 				}
 				// The wrapper is released unless SOK.BB is set.
 				if (!SOK.BB)

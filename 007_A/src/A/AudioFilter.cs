@@ -72,7 +72,7 @@ namespace A
 					IAudioFilterInput setFFilterInterface = A.MHN.I(setFFilterProperty);
 					if ((setFFilterInterface != null))
 					{
-						int hr = setFFilterInterface.I(mediaItem);
+						int hr = setFFilterInterface.SetInput(mediaItem);
 						// The flag is set whatever result the native call returns.
 						this.m_HaveCalledSetFFilter = true;
 					}
@@ -121,7 +121,7 @@ namespace A
 					IAudioFilterOutput tmpRetrieveInterface = A.LHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))
 					{
-						tmp = tmpRetrieveInterface.I();
+						tmp = tmpRetrieveInterface.GetOutput();
 					}
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tmpRetrieveProperty);
 					return tmp;

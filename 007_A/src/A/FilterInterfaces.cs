@@ -64,7 +64,7 @@ namespace A
 	/// </summary>
 	public interface IVideoFilterInput
 	{
-		int I(IDecodedStream stream);
+		int SetInput(IDecodedStream stream);
 	}
 
 	/// <summary>
@@ -72,36 +72,36 @@ namespace A
 	/// </summary>
 	public interface IVideoFilterOutput
 	{
-		IDecodedStream I();
+		IDecodedStream GetOutput();
 	}
 
 	public interface IAudioFilterInput
 	{
-		int I(IDecodedStream stream);
+		int SetInput(IDecodedStream stream);
 	}
 
 	public interface IAudioFilterOutput
 	{
-		IDecodedStream I();
+		IDecodedStream GetOutput();
 	}
 
 	/// <summary>
-	/// Native sample object behind a stream; FB is its current sample.
+	/// Native sample object behind a stream and its current sample.
 	/// </summary>
 	public interface ISampleSource
 	{
-		IntPtr FB();
+		IntPtr GetCurrentSample();
 	}
 
 	/// <summary>
-	/// Frame-rate converter properties: buffer time (I, Z) and device time stamps (AB, BB).
+	/// Frame-rate converter properties: buffer time and device time stamps.
 	/// </summary>
 	public interface IFrameRateConverterProperties
 	{
-		void I(double value);
-		double Z();
-		void AB(bool value);
-		bool BB();
+		void SetMaxBufferTime(double value);
+		double GetMaxBufferTime();
+		void SetUseDeviceTimestamp(bool value);
+		bool GetUseDeviceTimestamp();
 	}
 
 	public interface GXM

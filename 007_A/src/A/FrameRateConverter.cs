@@ -30,14 +30,14 @@ namespace A
 			get
 			{
 				A.IFrameRateConverterProperties properties = this.Properties;
-				double maxBufferTime = properties.Z();
+				double maxBufferTime = properties.GetMaxBufferTime();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return maxBufferTime;
 			}
 			set
 			{
 				A.IFrameRateConverterProperties properties = this.Properties;
-				properties.I(value);
+				properties.SetMaxBufferTime(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
@@ -47,14 +47,14 @@ namespace A
 			get
 			{
 				A.IFrameRateConverterProperties properties = this.Properties;
-				System.Boolean useDeviceTimestamp = properties.BB();
+				System.Boolean useDeviceTimestamp = properties.GetUseDeviceTimestamp();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return useDeviceTimestamp;
 			}
 			set
 			{
 				A.IFrameRateConverterProperties properties = this.Properties;
-				properties.AB(value);
+				properties.SetUseDeviceTimestamp(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

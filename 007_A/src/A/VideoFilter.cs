@@ -68,7 +68,7 @@ namespace A
 					IVideoFilterInput setFFilterInterface = A.EHN.I(setFFilterProperty);
 					if ((setFFilterInterface != null))
 					{
-						int hr = setFFilterInterface.I(mediaItem);
+						int hr = setFFilterInterface.SetInput(mediaItem);
 						// The flag is set whatever result the native call returns.
 						this.m_HaveCalledSetFFilter = true;
 					}
@@ -117,7 +117,7 @@ namespace A
 					IVideoFilterOutput tmpRetrieveInterface = A.DHN.I(tmpRetrieveProperty);
 					if ((tmpRetrieveInterface != null))
 					{
-						tmp = tmpRetrieveInterface.I();
+						tmp = tmpRetrieveInterface.GetOutput();
 					}
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(tmpRetrieveProperty);
 					return tmp;

@@ -27,7 +27,7 @@ MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 uint
-I() ;
+GetFourCC() ;
 
 
  
@@ -35,12 +35,12 @@ I() ;
 /// Not PreserveSig: a failing result raises an exception instead of returning.
 /// </summary>
 string
-Z() ;
+GetFileName() ;
 
 
  
 string
-AB() ;
+GetDescription() ;
 
 
  [
@@ -48,7 +48,7 @@ MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 double
-BB() ;
+GetLength() ;
 
 
  [
@@ -56,7 +56,7 @@ MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 int
-CB() ;
+GetBitrate() ;
 
 
  /// <summary>
@@ -66,7 +66,7 @@ CB() ;
 return: MarshalAs
 (UnmanagedType.Interface)]
 IDemuxPrograms
-DB() ;
+GetPrograms() ;
 
 
  [

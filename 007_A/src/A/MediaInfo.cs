@@ -48,14 +48,14 @@ namespace A
 			// that read programs would fail.
 			if (info != null)
 			{
-				FourCC = info.I();
-				FileName = info.Z();
-				Description = info.AB();
-				Bitrate = info.CB();
+				FourCC = info.GetFourCC();
+				FileName = info.GetFileName();
+				Description = info.GetDescription();
+				Bitrate = info.GetBitrate();
 
-				Length = info.BB();
+				Length = info.GetLength();
 
-				programs = new ProgramCollection(info.DB());
+				programs = new ProgramCollection(info.GetPrograms());
 
 				IMediaTags stm = info as IMediaTags;
 				if (stm != null)

@@ -25,29 +25,29 @@ MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 SubPicType
-I() ;
+GetSubPicType() ;
  [
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]   int
-Z() ;
+GetId() ;
 
  [
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 uint
-AB() ;
+GetFourCC() ;
 
  
 /// <summary>
 /// Strings are returned without PreserveSig, so native failures throw.
 /// </summary>
 string
-BB() ;
+GetLanguage() ;
 
  
 string
-CB() ;
+GetCodecName() ;
 }
 }

@@ -73,13 +73,13 @@ namespace A
         /// </summary>
         public SubtitleStreamInfo(ISubtitleStream subtitleInfo)
         {
-            this.Id = subtitleInfo.Z();
-            this.FourCC = subtitleInfo.AB();
-            this.CodecName = subtitleInfo.CB();
+            this.Id = subtitleInfo.GetId();
+            this.FourCC = subtitleInfo.GetFourCC();
+            this.CodecName = subtitleInfo.GetCodecName();
             this.Bitrate = 0;
             this.Length = 0.0;
-            this.Language = subtitleInfo.BB();
-            this.SubPicType = subtitleInfo.I();
+            this.Language = subtitleInfo.GetLanguage();
+            this.SubPicType = subtitleInfo.GetSubPicType();
         }
 
         public SubtitleStreamInfo(ISubtitleStreamInfo source)

@@ -25,7 +25,7 @@ public interface ISubtitleStreamList
 (MethodImplOptions.PreserveSig)
 ]
 int
-I() ;
+GetCount() ;
 
  /// <summary>
  /// Not PreserveSig, so an index out of range surfaces as an exception.
@@ -35,10 +35,10 @@ return: MarshalAs
 (UnmanagedType.Interface)
 ]
 ISubtitleStream
-Z
+GetStream
 (
 int
-I
+index
 ) ;
 }
 }

@@ -26,9 +26,9 @@ namespace A
 	
 	internal sealed class UFN
 	{
-		internal static void I(ref GCN value)
+		internal static void I(ref EncodeProfile value)
 		{
-			value = default(GCN);
+			value = default(EncodeProfile);
 		}
 	}
 	

@@ -14,32 +14,32 @@ namespace A
 		public class ProfileSettings
 		{
 			private IEncodeGraph graph;
-			internal GCN values;
+			internal EncodeProfile values;
 			internal ProfileSettings(IEncodeGraph graph)
 			{
 				this.graph = graph;
-				GCN initial = new GCN();
+				EncodeProfile initial = new EncodeProfile();
 				UFN.I(ref initial);
 				values = initial;
 			}
 			public uint OutputFormat
 			{
-				get { return values.fn; }
-				set { values.fn = value; }
+				get { return values.FourCC; }
+				set { values.FourCC = value; }
 			}
 			/// <summary>
 			/// One flag is written into two places of the profile values so both stay the same.
 			/// </summary>
 			public bool StreamOption
 			{
-				get { return values.I.fh.eu; }
+				get { return values.Video.Options.eu; }
 				set
 				{
-					values.I.fh.eu = value;
-					values.fl.fk.eu = value;
+					values.Video.Options.eu = value;
+					values.Audio.Options.eu = value;
 				}
 			}
-			public GCN Values
+			public EncodeProfile Values
 			{
 				get { return values; }
 				set { values = value; }

@@ -221,9 +221,9 @@ namespace A
 			int inputpins = -1;
 			int filterpinin = -1;
 			int filterpinout = -1;
-			GCN td = Profile.values;
-			bool dovideo = td.fm;
-			bool doaudio = td.Z;
+			EncodeProfile td = Profile.values;
+			bool dovideo = td.NoVideo;
+			bool doaudio = td.NoAudio;
 
 			// pos is where the current source starts on the joined timeline, in seconds.
 			double pos = 0;
@@ -339,13 +339,13 @@ namespace A
 
 				// The video pin gets the profile with video on and audio off; the audio pin below
 				// gets the opposite.
-				td.fm = dovideo;
-				td.Z = true;
+				td.NoVideo = dovideo;
+				td.NoAudio = true;
 				outputWriter.SetProfile(inputpins, ref td, System.IntPtr.Zero);
 
 				// Only the two listed aspect kinds set a ratio on the writer; any other value
 				// leaves it as it is.
-				switch (td.I.fa) {
+				switch (td.Video.ZoomMode) {
 					case VideoZoomMode.ResizeTo16_9:
 						outputWriter.SetAspectRatio(0, 16, 9);
 						break;
@@ -361,8 +361,8 @@ namespace A
 					filterpinout = filterpinin = filterpinin + 1;
 				}
 
-				td.fm = true;
-				td.Z = doaudio;
+				td.NoVideo = true;
+				td.NoAudio = doaudio;
 				outputWriter.SetProfile(filterpinout, ref td, System.IntPtr.Zero);
 			}
 
@@ -376,9 +376,9 @@ namespace A
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
 				IVideoScaler res1a = res1.GetScaler();
-				res1a.I(td.I.ex, td.I.Z);
-				res1a.AB(td.I.fb);
-				res1a.CB(td.I.fa);
+				res1a.I(td.Video.Width, td.Video.Height);
+				res1a.AB(td.Video.InterpolationMode);
+				res1a.CB(td.Video.ZoomMode);
 
 				// The path is checked through the Overlay property, which is created on demand, so
 				// a missing overlay just skips this step.
@@ -404,8 +404,8 @@ namespace A
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
 				IAudioResampler res2a = res2.GetResampler();
-				res2a.I(td.fl.fi);
-				res2a.AB(td.fl.Z);
+				res2a.I(td.Audio.SampleRate);
+				res2a.AB(td.Audio.Channels);
 
 				IAudioFader res2b = res2.GetFader();
 

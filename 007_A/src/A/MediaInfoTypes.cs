@@ -163,41 +163,41 @@ namespace A
 	}
 
 	/// <summary>
-	/// Encode profile of one pin: output FourCC (fn), video (I) and audio (fl) settings, and
-	/// whether video (fm) or audio (Z) is off.
+	/// Encode profile of one pin: output FourCC, video and audio settings, and whether video or
+	/// audio is off.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct GCN
+	public struct EncodeProfile
 	{
-		public uint fn;
-		public ECN I;
-		public FCN fl;
-		public bool fm;
-		public bool Z;
+		public uint FourCC;
+		public VideoEncodeProfile Video;
+		public AudioEncodeProfile Audio;
+		public bool NoVideo;
+		public bool NoAudio;
 	}
 
 	/// <summary>
-	/// Video settings of a profile: width, height, zoom (fa), scaling (fb) and options (fh).
+	/// Video settings of a profile: width, height, zoom, scaling and options.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct ECN
+	public struct VideoEncodeProfile
 	{
-		public int ex;
-		public int Z;
-		public VideoZoomMode fa;
-		public VideoInterpolationMode fb;
-		public CCN fh;
+		public int Width;
+		public int Height;
+		public VideoZoomMode ZoomMode;
+		public VideoInterpolationMode InterpolationMode;
+		public CCN Options;
 	}
 
 	/// <summary>
-	/// Audio settings of a profile: sample rate, channels and options (fk).
+	/// Audio settings of a profile: sample rate, channels and options.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct FCN
+	public struct AudioEncodeProfile
 	{
-		public int fi;
-		public int Z;
-		public CCN fk;
+		public int SampleRate;
+		public int Channels;
+		public CCN Options;
 	}
 
 	/// <summary>

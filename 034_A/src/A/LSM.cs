@@ -5,8 +5,8 @@ namespace A {
     /// <summary>
     /// Resets the referenced value to its default.
     /// </summary>
-    internal static void I(ref GCN value) {
-      value = default(GCN);
+    internal static void I(ref EncodeProfile value) {
+      value = default(EncodeProfile);
     }
   }
 }

@@ -74,7 +74,7 @@ namespace Ws.Av
 	public interface IEncodeOutput
 	{
 		void SetOutputFormat(uint fourCC);
-		void SetProfile(int pin, ref GCN profile, IntPtr reserved);
+		void SetProfile(int pin, ref EncodeProfile profile, IntPtr reserved);
 		void SetAspectRatio(int pin, int x, int y);
 		void SetOutputFolder(IEngineDirectoryConsumer folder);
 		void SetOutputFileName(string fileName);

@@ -320,7 +320,7 @@ namespace A
 					this.sourceRange.Source = this.streams;
 				}
 				// The video stream index is fixed at 2 on every source change.
-				this.streams.VideoStream = 2;
+				this.streams.Channels = 2;
 				A.IDecodedStream tempMediaItem1 = this.sourceRange.AudioStream;
 				if ((tempMediaItem1 != null))
 				{

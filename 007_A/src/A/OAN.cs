@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// Audio and video stream index selection on the stream chain object.
+	/// The audio resampler: sample rate and channels, as the converter source and MediaEncoder set them.
 	/// </summary>
 	public class OAN : AudioFilter
 	{
@@ -18,14 +18,14 @@ namespace A
 			}
 		}
 		
-		public int AudioStream
+		public int SampleRate
 		{
 			get
 			{
 				A.IAudioResampler properties = this.Properties;
-				int audio = properties.Z();
+				int sampleRate = properties.Z();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
-				return audio;
+				return sampleRate;
 			}
 			set
 			{
@@ -38,14 +38,14 @@ namespace A
 		/// <summary>
 		/// MediaTranscoder sets this to 2 each time a source is connected.
 		/// </summary>
-		public int VideoStream
+		public int Channels
 		{
 			get
 			{
 				A.IAudioResampler properties = this.Properties;
-				int video = properties.BB();
+				int channels = properties.BB();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
-				return video;
+				return channels;
 			}
 			set
 			{

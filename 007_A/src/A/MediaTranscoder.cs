@@ -46,7 +46,7 @@ namespace A
 		
 		private QAN playbackFeatures;
 		
-		private OAN streams;
+		private AudioResampler streams;
 		
 		private RAN sourceRange;
 		
@@ -305,7 +305,7 @@ namespace A
 				}
 				if ((this.streams == null))
 				{
-					this.streams = new A.OAN(this.playbackFeatures);
+					this.streams = new A.AudioResampler(this.playbackFeatures);
 				}
 				else
 				{

@@ -210,7 +210,7 @@ namespace A
 					PQM audioFormat = settings.EB;
 					if (this.audioResampler == null)
 					{
-						this.audioResampler = new OAN(this.decoder);
+						this.audioResampler = new AudioResampler(this.decoder);
 					}
 					this.audioResampler.GC = audioFormat.SampleRate;
 					this.audioResampler.HC = audioFormat.Channels;
@@ -469,7 +469,7 @@ namespace A
 		private XQM owner;
 		private VideoResizeFilter videoResizer;
 		private FrameRateConverter frameRateConverter;
-		private OAN audioResampler;
+		private AudioResampler audioResampler;
 		private IVideoStreamSource videoOutput;
 		private IAudioStreamSource audioOutput;
 		private TAN streamCallback;

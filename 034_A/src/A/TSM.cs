@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace A {
   #region Converter interfaces
   internal sealed class TSM {
-    internal static OAN I;
+    internal static AudioResampler I;
   }
   #endregion
 }

@@ -3,9 +3,9 @@ namespace A
 	/// <summary>
 	/// The audio resampler: sample rate and channels, as the converter source and MediaEncoder set them.
 	/// </summary>
-	public class OAN : AudioFilter
+	public class AudioResampler : AudioFilter
 	{
-		public OAN(IAudioStreamSource _FilterGraph) : 
+		public AudioResampler(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.JB, A.ZWM.DD)
 		{
 		}

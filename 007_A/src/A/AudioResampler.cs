@@ -23,14 +23,14 @@ namespace A
 			get
 			{
 				A.IAudioResampler properties = this.Properties;
-				int sampleRate = properties.Z();
+				int sampleRate = properties.GetSampleRate();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return sampleRate;
 			}
 			set
 			{
 				A.IAudioResampler properties = this.Properties;
-				properties.I(value);
+				properties.SetSampleRate(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
@@ -43,14 +43,14 @@ namespace A
 			get
 			{
 				A.IAudioResampler properties = this.Properties;
-				int channels = properties.BB();
+				int channels = properties.GetChannels();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return channels;
 			}
 			set
 			{
 				A.IAudioResampler properties = this.Properties;
-				properties.AB(value);
+				properties.SetChannels(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

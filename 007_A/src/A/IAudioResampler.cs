@@ -6,14 +6,14 @@ namespace A
 	[ComImport, Guid("CDC6C251-70B0-42d0-B800-978AC93428A7"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IAudioResampler
 	{
-		void I(int value);
+		void SetSampleRate(int value);
 		
 		[PreserveSig]
-		int Z();
+		int GetSampleRate();
 		
-		void AB(int value);
+		void SetChannels(int value);
 		
 		[PreserveSig]
-		int BB();
+		int GetChannels();
 	}
 }

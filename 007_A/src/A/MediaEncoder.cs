@@ -404,8 +404,8 @@ namespace A
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
 				IAudioResampler res2a = res2.GetResampler();
-				res2a.I(td.Audio.SampleRate);
-				res2a.AB(td.Audio.Channels);
+				res2a.SetSampleRate(td.Audio.SampleRate);
+				res2a.SetChannels(td.Audio.Channels);
 
 				IAudioFader res2b = res2.GetFader();
 

@@ -22,7 +22,7 @@ public interface IVideoScaler
 {
 
 
-void I
+void SetOutputSize
 (
 int
 I ,
@@ -36,7 +36,7 @@ Z
 /// <summary>
 /// Both values come back through out parameters, and a failure raises an exception.
 /// </summary>
-void Z
+void GetOutputSize
 (
 out
 int
@@ -52,7 +52,7 @@ Z
 /// <summary>
 /// Paired setter and getter; the getter uses PreserveSig, so it returns the value directly.
 /// </summary>
-void AB
+void SetInterpolationMode
 (
 VideoInterpolationMode
 I
@@ -65,10 +65,10 @@ MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 VideoInterpolationMode
-BB() ;
+GetInterpolationMode() ;
 
 
-void CB
+void SetZoomMode
 (
 VideoZoomMode
 I
@@ -81,7 +81,7 @@ MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
 VideoZoomMode
-DB() ;
+GetZoomMode() ;
 
 
 void EB

@@ -376,9 +376,9 @@ namespace A
 				if (!SOK.BB && o1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(o1);
 
 				IVideoScaler res1a = res1.GetScaler();
-				res1a.I(td.Video.Width, td.Video.Height);
-				res1a.AB(td.Video.InterpolationMode);
-				res1a.CB(td.Video.ZoomMode);
+				res1a.SetOutputSize(td.Video.Width, td.Video.Height);
+				res1a.SetInterpolationMode(td.Video.InterpolationMode);
+				res1a.SetZoomMode(td.Video.ZoomMode);
 
 				// The path is checked through the Overlay property, which is created on demand, so
 				// a missing overlay just skips this step.

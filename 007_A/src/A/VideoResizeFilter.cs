@@ -28,14 +28,14 @@ namespace A
 				int width;
 				int height;
 				A.IVideoScaler properties = this.Properties;
-				properties.Z(out width, out height);
+				properties.GetOutputSize(out width, out height);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return new System.Drawing.Size(width, height);
 			}
 			set
 			{
 				A.IVideoScaler properties = this.Properties;
-				properties.I(value.Width, value.Height);
+				properties.SetOutputSize(value.Width, value.Height);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
@@ -45,14 +45,14 @@ namespace A
 			get
 			{
 				A.IVideoScaler properties = this.Properties;
-				A.VideoInterpolationMode outputScaling = properties.BB();
+				A.VideoInterpolationMode outputScaling = properties.GetInterpolationMode();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return outputScaling;
 			}
 			set
 			{
 				A.IVideoScaler properties = this.Properties;
-				properties.AB(value);
+				properties.SetInterpolationMode(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}
@@ -62,14 +62,14 @@ namespace A
 			get
 			{
 				A.IVideoScaler properties = this.Properties;
-				A.VideoZoomMode tmpProp = properties.DB();
+				A.VideoZoomMode tmpProp = properties.GetZoomMode();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpProp;
 			}
 			set
 			{
 				A.IVideoScaler properties = this.Properties;
-				properties.CB(value);
+				properties.SetZoomMode(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

@@ -7,9 +7,9 @@ namespace A
 	public interface IAudioFader
 	{
 		[PreserveSig]
-		int I(double x, double y, double width, double height);
+		int SetFadeInOutTime(double x, double y, double width, double height);
 		
 		[PreserveSig]
-		int Z(out double x, out double y, out double width, out double height);
+		int GetFadeInOutTime(out double x, out double y, out double width, out double height);
 	}
 }

@@ -413,7 +413,7 @@ namespace A
 					// Fade out is placed so it ends at the end of the encode: it starts at
 					// duration minus the fade-out length.
 					if (fade.FadeIn > 0 || fade.FadeOut > 0) {
-						int e11 = res2b.I(0, fade.FadeIn, duration - fade.FadeOut, fade.FadeOut);
+						int e11 = res2b.SetFadeInOutTime(0, fade.FadeIn, duration - fade.FadeOut, fade.FadeOut);
 					}
 				}
 

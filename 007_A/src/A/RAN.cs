@@ -41,7 +41,7 @@ namespace A
 			if ((this.CroppingRectangleInitialized == false))
 			{
 				A.IAudioFader properties = this.Properties;
-				int hr = properties.Z(out this.m_Left, out this.m_Top, out this.m_Right, out this.m_Bottom);
+				int hr = properties.GetFadeInOutTime(out this.m_Left, out this.m_Top, out this.m_Right, out this.m_Bottom);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				this.CroppingRectangleInitialized = true;
 			}
@@ -52,7 +52,7 @@ namespace A
 			A.IAudioFader properties = this.Properties;
 			// All four values are written together, so setting Left, Right, Top and Bottom in a
 			// row costs four native writes.
-			int hr = properties.I(this.m_Left, this.m_Top, this.m_Right, this.m_Bottom);
+			int hr = properties.SetFadeInOutTime(this.m_Left, this.m_Top, this.m_Right, this.m_Bottom);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 		}
 		

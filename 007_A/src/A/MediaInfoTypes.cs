@@ -305,24 +305,24 @@ namespace A
 	public struct JDN
 	{
 		public FDN I;
-		public EDN ih;
+		public YuvFrame ih;
 	}
 
 	/// <summary>
-	/// A planar YUV 4:2:0 frame: format (I), Y plane (ht) and its row length (hw), U (Z) and V (AB)
-	/// planes and their row length (hx), width (hu) and height (hv).
+	/// A planar YUV 4:2:0 frame: format, Y plane and its row length, U and V planes and their row
+	/// length, width and height.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct EDN
+	public struct YuvFrame
 	{
-		public DDN I;
-		public IntPtr ht;
-		public int hw;
-		public IntPtr Z;
-		public IntPtr AB;
-		public int hx;
-		public int hu;
-		public int hv;
+		public DDN Format;
+		public IntPtr Y;
+		public int YStride;
+		public IntPtr U;
+		public IntPtr V;
+		public int UVStride;
+		public int Width;
+		public int Height;
 	}
 
 	[StructLayout(LayoutKind.Sequential)]

@@ -223,18 +223,18 @@ namespace A
 			Bitmap result;
 			if (sample.I == MediaStreamType.Video && sample.iq.I.I == FDN.Z)
 			{
-				EDN frame = sample.iq.I.ih;
+				YuvFrame frame = sample.iq.I.ih;
 				int[] histogram = DIN.I(256);
-				byte* ptr = (byte*)FFN.I(frame.ht);
-				for (int row = 0; row < frame.hv; row++)
+				byte* ptr = (byte*)FFN.I(frame.Y);
+				for (int row = 0; row < frame.Height; row++)
 				{
-					for (int i = 0; i < frame.hw; i++)
+					for (int i = 0; i < frame.YStride; i++)
 					{
 						histogram[*ptr]++;
 						ptr++;
 					}
 				}
-				int threshold = frame.hu * frame.hv / 8000;
+				int threshold = frame.Width * frame.Height / 8000;
 				for (int i = 0; i < 256; i++)
 				{
 					if (histogram[i] > threshold)
@@ -252,19 +252,19 @@ namespace A
 			return result;
 		}
 		
-		private unsafe Bitmap FromFrame(EDN frame)
+		private unsafe Bitmap FromFrame(YuvFrame frame)
 		{
 			Bitmap bitmap = IIN.I;
-			if (frame.I == DDN.AB)
+			if (frame.Format == DDN.AB)
 			{
-				int width = frame.hu;
-				int height = frame.hv;
+				int width = frame.Width;
+				int height = frame.Height;
 				bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
 				BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
 				bool flag = false;
 				try
 				{
-					GEN.I((byte*)FFN.I(frame.ht), frame.hw, (byte*)FFN.I(frame.Z), (byte*)FFN.I(frame.AB), frame.hx, (byte*)FFN.I(bitmapData.Scan0), width, height, bitmapData.Stride);
+					GEN.I((byte*)FFN.I(frame.Y), frame.YStride, (byte*)FFN.I(frame.U), (byte*)FFN.I(frame.V), frame.UVStride, (byte*)FFN.I(bitmapData.Scan0), width, height, bitmapData.Stride);
 					flag = true;
 				}
 				catch (Exception ex)

@@ -147,9 +147,9 @@ namespace A
 	/// <summary>
 	/// Converts a planar YUV 4:2:0 picture to 24-bit BGR rows (ITU-R BT.601, studio range).
 	/// </summary>
-	internal static class GEN
+	internal static class YuvConverter
 	{
-		internal static unsafe void I(byte* y, int yStride, byte* u, byte* v, int uvStride, byte* destination, int width, int height, int destinationStride)
+		internal static unsafe void ToBgr24(byte* y, int yStride, byte* u, byte* v, int uvStride, byte* destination, int width, int height, int destinationStride)
 		{
 			for (int row = 0; row < height; row++)
 			{

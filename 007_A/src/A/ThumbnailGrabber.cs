@@ -264,7 +264,7 @@ namespace A
 				bool flag = false;
 				try
 				{
-					GEN.I((byte*)FFN.I(frame.Y), frame.YStride, (byte*)FFN.I(frame.U), (byte*)FFN.I(frame.V), frame.UVStride, (byte*)FFN.I(bitmapData.Scan0), width, height, bitmapData.Stride);
+					YuvConverter.ToBgr24((byte*)FFN.I(frame.Y), frame.YStride, (byte*)FFN.I(frame.U), (byte*)FFN.I(frame.V), frame.UVStride, (byte*)FFN.I(bitmapData.Scan0), width, height, bitmapData.Stride);
 					flag = true;
 				}
 				catch (Exception ex)

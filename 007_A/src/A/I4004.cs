@@ -98,9 +98,9 @@ namespace A
 	
 	internal sealed class KIN
 	{
-		internal static NDN I(object value)
+		internal static DecodedSample I(object value)
 		{
-			return (NDN)value;
+			return (DecodedSample)value;
 		}
 	}
 	

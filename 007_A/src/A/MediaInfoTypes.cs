@@ -286,12 +286,12 @@ namespace A
 	}
 
 	/// <summary>
-	/// A decoded sample: stream kind (I) and, for video, its frame (iq.I.ih).
+	/// A decoded sample: stream kind and, for video, its frame (iq.I.ih).
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public class NDN
+	public class DecodedSample
 	{
-		public MediaStreamType I;
+		public MediaStreamType StreamType;
 		public GDN iq;
 	}
 

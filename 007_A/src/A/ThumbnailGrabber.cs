@@ -103,7 +103,7 @@ namespace A
 					for (int i = 0; i < frameCount; i++)
 					{
 						nint samplePointer = SampleReader.CurrentSample(reader);
-						NDN sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
+						DecodedSample sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
 						if (sample != null)
 						{
 							int colorCount;
@@ -207,7 +207,7 @@ namespace A
 			{
 				double reached = reader.Seek(position, true);
 				nint samplePointer = SampleReader.CurrentSample(reader);
-				NDN sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
+				DecodedSample sample = KIN.I(Marshal.PtrToStructure(samplePointer, Type.GetTypeFromHandle(JIN.I())));
 				if (sample != null)
 				{
 					bitmap = this.FromSample(sample, out colorCount);
@@ -217,11 +217,11 @@ namespace A
 			return bitmap;
 		}
 		
-		private unsafe Bitmap FromSample(NDN sample, out int colorCount)
+		private unsafe Bitmap FromSample(DecodedSample sample, out int colorCount)
 		{
 			colorCount = 0;
 			Bitmap result;
-			if (sample.I == MediaStreamType.Video && sample.iq.I.I == FDN.Z)
+			if (sample.StreamType == MediaStreamType.Video && sample.iq.I.I == FDN.Z)
 			{
 				YuvFrame frame = sample.iq.I.ih;
 				int[] histogram = DIN.I(256);

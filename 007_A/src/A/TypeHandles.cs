@@ -38,7 +38,7 @@ namespace A
 	{
 		internal static RuntimeTypeHandle I()
 		{
-			return typeof(NDN).TypeHandle;
+			return typeof(DecodedSample).TypeHandle;
 		}
 	}
 	

@@ -18,9 +18,9 @@ namespace A
 	
 	internal sealed class PFN
 	{
-		internal static void I(ref KBN value)
+		internal static void I(ref TrimSpan value)
 		{
-			value = default(KBN);
+			value = default(TrimSpan);
 		}
 	}
 	

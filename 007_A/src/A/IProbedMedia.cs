@@ -100,7 +100,7 @@ GB() ;
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
-KBN
+TrimSpan
 HB
 (
 int

@@ -207,7 +207,7 @@ namespace A
 		/// </summary>
 		private int EncodeRange(double start, double duration)
 		{
-			KBN r1 = new KBN();
+			TrimSpan r1 = new TrimSpan();
 			IEncodeGraph d1 = CurrentGraph;
 			d1.Z();
 			d1.BB(HBN.Z);
@@ -273,17 +273,17 @@ namespace A
 						PFN.I(ref r1);
 						if (start > pos) {
 							double skip = (mlen > 0) ? Math.Min(start - pos, mlen) : (start - pos);
-							r1.I = (long)(skip * 10000000);
+							r1.Start = (long)(skip * 10000000);
 							mlen2 -= skip;
 						}
 						if ((start + duration) < (pos + mlen)) {
-							r1.Z = (long)(((start + duration) - pos) * 10000000);
+							r1.End = (long)(((start + duration) - pos) * 10000000);
 							mlen2 -= (pos + mlen) - (start + duration);
 						}
 
 						NWM mexsource = sourceManager.GetSegments(mname);
 						mexsource.DB();
-						KBN sent;
+						TrimSpan sent;
 						mexsource.CB(out sent, r1, true, true);
 						System.Runtime.InteropServices.Marshal.ReleaseComObject(mexsource);
 					}

@@ -127,10 +127,10 @@ namespace A
 	/// Start and end of a trim, in 100-ns units.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct KBN
+	public struct TrimSpan
 	{
-		public long I;
-		public long Z;
+		public long Start;
+		public long End;
 	}
 
 	/// <summary>

@@ -270,7 +270,7 @@ SB() ;
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
-KBN
+TrimSpan
 TB
 (
 int

@@ -82,10 +82,10 @@ I
 MethodImpl
 (MethodImplOptions.PreserveSig)
 ]
-KBN
+TrimSpan
 CB
 (
-KBN
+TrimSpan
 I ,
 
 bool

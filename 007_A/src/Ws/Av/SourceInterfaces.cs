@@ -64,7 +64,7 @@ namespace Ws.Av
 	public interface NWM
 	{
 		void DB();
-		void CB(out KBN added, KBN segment, bool start, bool end);
+		void CB(out TrimSpan added, TrimSpan segment, bool start, bool end);
 	}
 
 	/// <summary>

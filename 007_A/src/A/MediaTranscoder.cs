@@ -46,7 +46,7 @@ namespace A
 		
 		private QAN playbackFeatures;
 		
-		private AudioResampler streams;
+		private AudioResampler audioResampler;
 		
 		private RAN sourceRange;
 		
@@ -189,10 +189,10 @@ namespace A
 				this.sourceRange.Dispose();
 				this.sourceRange = null;
 			}
-			if ((this.streams != null))
+			if ((this.audioResampler != null))
 			{
-				this.streams.Dispose();
-				this.streams = null;
+				this.audioResampler.Dispose();
+				this.audioResampler = null;
 			}
 			if ((this.playbackFeatures != null))
 			{
@@ -268,7 +268,7 @@ namespace A
 		}
 		
 		/// <summary>
-		/// Connects the audio chain (features, streams, range) and the video source to the native
+		/// Connects the audio chain (features, resampler, range) and the video source to the native
 		/// object. It returns true when at least one side yields a playlist item. If the job was
 		/// running it is started again on the new source.
 		/// </summary>
@@ -303,24 +303,24 @@ namespace A
 				{
 					this.playbackFeatures.Source = aSource;
 				}
-				if ((this.streams == null))
+				if ((this.audioResampler == null))
 				{
-					this.streams = new A.AudioResampler(this.playbackFeatures);
+					this.audioResampler = new A.AudioResampler(this.playbackFeatures);
 				}
 				else
 				{
-					this.streams.Source = this.playbackFeatures;
+					this.audioResampler.Source = this.playbackFeatures;
 				}
 				if ((this.sourceRange == null))
 				{
-					this.sourceRange = new A.RAN(this.streams);
+					this.sourceRange = new A.RAN(this.audioResampler);
 				}
 				else
 				{
-					this.sourceRange.Source = this.streams;
+					this.sourceRange.Source = this.audioResampler;
 				}
 				// The video stream index is fixed at 2 on every source change.
-				this.streams.Channels = 2;
+				this.audioResampler.Channels = 2;
 				A.IDecodedStream tempMediaItem1 = this.sourceRange.AudioStream;
 				if ((tempMediaItem1 != null))
 				{

@@ -44,7 +44,7 @@ namespace A
 		
 		private IAudioStreamSource audioSource;
 		
-		private QAN playbackFeatures;
+		private AudioPriorityFilter playbackFeatures;
 		
 		private AudioResampler audioResampler;
 		
@@ -296,7 +296,7 @@ namespace A
 				{
 					// The feature, stream and range objects are created once and then only given a
 					// new source, so settings such as priority are kept across sources.
-					this.playbackFeatures = new A.QAN(aSource);
+					this.playbackFeatures = new A.AudioPriorityFilter(aSource);
 					this.playbackFeatures.Priority = this._PriorityDown;
 				}
 				else

@@ -3,9 +3,9 @@ namespace A
 	/// <summary>
 	/// The priority setting for the audio chain. MediaTranscoder writes 0 here when priority is disabled.
 	/// </summary>
-	public class QAN : AudioFilter
+	public class AudioPriorityFilter : AudioFilter
 	{
-		public QAN(IAudioStreamSource _FilterGraph) : 
+		public AudioPriorityFilter(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.DB, A.ZWM.ZC)
 		{
 		}

@@ -6,9 +6,9 @@ namespace A
 	/// <summary>
 	/// The docking flag for a video source.
 	/// </summary>
-	public class JAN : VideoFilter
+	public class VideoDockFilter : VideoFilter
 	{
-		public JAN(IVideoStreamSource vFfilter) : 
+		public VideoDockFilter(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.RB, A.ZWM.MD)
 		{
 		}

@@ -104,7 +104,7 @@ namespace A
 		bool GetUseDeviceTimestamp();
 	}
 
-	public interface GXM
+	public interface IDockProperties
 	{
 		void I(bool value);
 		bool Z();

@@ -42,9 +42,9 @@ namespace A
 	
 	internal sealed class HHN
 	{
-		internal static GXM I(object value)
+		internal static IDockProperties I(object value)
 		{
-			return (GXM)value;
+			return (IDockProperties)value;
 		}
 	}
 	

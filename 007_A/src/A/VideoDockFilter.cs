@@ -13,7 +13,7 @@ namespace A
 		{
 		}
 		
-		public A.GXM Properties
+		public A.IDockProperties Properties
 		{
 			get
 			{
@@ -28,14 +28,14 @@ namespace A
 		{
 			get
 			{
-				A.GXM properties = this.Properties;
+				A.IDockProperties properties = this.Properties;
 				System.Boolean tmpDock = properties.Z();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpDock;
 			}
 			set
 			{
-				A.GXM properties = this.Properties;
+				A.IDockProperties properties = this.Properties;
 				properties.I(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -3,9 +3,9 @@ namespace A
 	/// <summary>
 	/// Border rectangle settings for a video source.
 	/// </summary>
-	public class KAN : VideoFilter
+	public class VideoBorderFilter : VideoFilter
 	{
-		public KAN(IVideoStreamSource vFfilter) : 
+		public VideoBorderFilter(IVideoStreamSource vFfilter) : 
 				base(vFfilter, A.ZWM.MB, A.ZWM.GD)
 		{
 		}

@@ -110,7 +110,7 @@ namespace A
 		bool Z();
 	}
 
-	public interface JXM
+	public interface IBorderProperties
 	{
 		void I(RECT value);
 		RECT Z();

@@ -58,9 +58,9 @@ namespace A
 	
 	internal sealed class IHN
 	{
-		internal static JXM I(object value)
+		internal static IBorderProperties I(object value)
 		{
-			return (JXM)value;
+			return (IBorderProperties)value;
 		}
 	}
 	

@@ -10,7 +10,7 @@ namespace A
 		{
 		}
 		
-		public A.JXM Properties
+		public A.IBorderProperties Properties
 		{
 			get
 			{
@@ -25,7 +25,7 @@ namespace A
 		{
 			get
 			{
-				A.JXM properties = this.Properties;
+				A.IBorderProperties properties = this.Properties;
 				A.RECT rectangle = properties.Z();
 				System.Drawing.Rectangle result = rectangle.ToRectangle();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
@@ -33,7 +33,7 @@ namespace A
 			}
 			set
 			{
-				A.JXM properties = this.Properties;
+				A.IBorderProperties properties = this.Properties;
 				A.RECT rectangle = new A.RECT(value);
 				properties.I(rectangle);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);

@@ -6,9 +6,9 @@ namespace A
 	/// <summary>
 	/// The server buffering setting for the audio chain.
 	/// </summary>
-	public class PAN : AudioFilter
+	public class AudioBufferingFilter : AudioFilter
 	{
-		public PAN(IAudioStreamSource _FilterGraph) : 
+		public AudioBufferingFilter(IAudioStreamSource _FilterGraph) : 
 				base(_FilterGraph, A.ZWM.KB, A.ZWM.ED)
 		{
 		}

@@ -13,7 +13,7 @@ namespace A
 		{
 		}
 		
-		public A.FXM Properties
+		public A.IServerBufferingProperties Properties
 		{
 			get
 			{
@@ -28,14 +28,14 @@ namespace A
 		{
 			get
 			{
-				A.FXM properties = this.Properties;
+				A.IServerBufferingProperties properties = this.Properties;
 				System.Boolean disableServerBuffering = properties.Z();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return disableServerBuffering;
 			}
 			set
 			{
-				A.FXM properties = this.Properties;
+				A.IServerBufferingProperties properties = this.Properties;
 				properties.I(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}

@@ -121,7 +121,7 @@ namespace A
 		IDibBitmap I();
 	}
 
-	public interface FXM
+	public interface IServerBufferingProperties
 	{
 		void I(bool value);
 		bool Z();

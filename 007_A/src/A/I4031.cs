@@ -53,9 +53,9 @@ namespace A
 	
 	internal sealed class OHN
 	{
-		internal static FXM I(object value)
+		internal static IServerBufferingProperties I(object value)
 		{
-			return (FXM)value;
+			return (IServerBufferingProperties)value;
 		}
 	}
 	

@@ -29,14 +29,14 @@ namespace A
 			get
 			{
 				A.IServerBufferingProperties properties = this.Properties;
-				System.Boolean disableServerBuffering = properties.Z();
+				System.Boolean disableServerBuffering = properties.GetDisableServerBuffering();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return disableServerBuffering;
 			}
 			set
 			{
 				A.IServerBufferingProperties properties = this.Properties;
-				properties.I(value);
+				properties.SetDisableServerBuffering(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

@@ -26,14 +26,14 @@ namespace A
 			get
 			{
 				A.IAudioPriority properties = this.Properties;
-				int priority = properties.Z();
+				int priority = properties.GetPriority();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return priority;
 			}
 			set
 			{
 				A.IAudioPriority properties = this.Properties;
-				properties.I(value);
+				properties.SetPriority(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

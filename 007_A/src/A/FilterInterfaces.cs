@@ -106,14 +106,14 @@ namespace A
 
 	public interface IDockProperties
 	{
-		void I(bool value);
-		bool Z();
+		void SetDocked(bool value);
+		bool GetDocked();
 	}
 
 	public interface IBorderProperties
 	{
-		void I(RECT value);
-		RECT Z();
+		void SetBorders(RECT value);
+		RECT GetBorders();
 	}
 
 	public interface FWM
@@ -123,8 +123,8 @@ namespace A
 
 	public interface IServerBufferingProperties
 	{
-		void I(bool value);
-		bool Z();
+		void SetDisableServerBuffering(bool value);
+		bool GetDisableServerBuffering();
 	}
 
 	public interface UXM

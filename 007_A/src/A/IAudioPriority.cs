@@ -6,9 +6,9 @@ namespace A
 	[ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("742F6246-6D45-4d96-9032-463749B59F67")]
 	public interface IAudioPriority
 	{
-		void I(int value);
+		void SetPriority(int value);
 		
 		[PreserveSig]
-		int Z();
+		int GetPriority();
 	}
 }

@@ -26,7 +26,7 @@ namespace A
 			get
 			{
 				A.IBorderProperties properties = this.Properties;
-				A.RECT rectangle = properties.Z();
+				A.RECT rectangle = properties.GetBorders();
 				System.Drawing.Rectangle result = rectangle.ToRectangle();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return result;
@@ -35,7 +35,7 @@ namespace A
 			{
 				A.IBorderProperties properties = this.Properties;
 				A.RECT rectangle = new A.RECT(value);
-				properties.I(rectangle);
+				properties.SetBorders(rectangle);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

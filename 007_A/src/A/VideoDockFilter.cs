@@ -29,14 +29,14 @@ namespace A
 			get
 			{
 				A.IDockProperties properties = this.Properties;
-				System.Boolean tmpDock = properties.Z();
+				System.Boolean tmpDock = properties.GetDocked();
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 				return tmpDock;
 			}
 			set
 			{
 				A.IDockProperties properties = this.Properties;
-				properties.I(value);
+				properties.SetDocked(value);
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(properties);
 			}
 		}

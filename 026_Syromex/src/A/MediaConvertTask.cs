@@ -21,7 +21,7 @@ namespace A
     {
         private ICollection<UJL> sources;
         private PQI settings;
-        private DQM encoder;
+        private IRemoteMediaConverter encoder;
         private YIL outputFile;
         private string outputPath;
         private AutoResetEvent doneEvent;
@@ -166,7 +166,7 @@ namespace A
         {
             if (this.encoder != null)
             {
-                DQM dqm = this.encoder;
+                IRemoteMediaConverter dqm = this.encoder;
                 this.encoder = null;
                 try
                 {
@@ -227,7 +227,7 @@ namespace A
         /// Takes the width and height maxima separately, so clips of 640x480 and 480x640 give
         /// 640x640. Returns Size.Empty when there are no clips or no video info.
         /// </summary>
-        private Size GetLargestVideoSize(DQM job)
+        private Size GetLargestVideoSize(IRemoteMediaConverter job)
         {
             Size empty = Size.Empty;
             if (job != null)
@@ -236,7 +236,7 @@ namespace A
                 {
                     for (int i = 0; i < job.EHB.BB; i++)
                     {
-                        HQM clip = job.EHB.get_CB(i);
+                        IConvertSource clip = job.EHB.get_CB(i);
                         MZM videoInfo = clip.DB;
                         if (videoInfo != null)
                         {
@@ -256,14 +256,14 @@ namespace A
             return empty;
         }
 
-        private void ApplyEncodeParams(NQM outputParams, AXH encodeParams)
+        private void ApplyEncodeParams(IMediaEncodeParams outputParams, AXH encodeParams)
         {
             outputParams.I = encodeParams.FileFourCC;
             outputParams.Z = false;
             outputParams.BB = (encodeParams.VideoEncoder == 0u);
             if (encodeParams.VideoEncoder != 0u)
             {
-                OQM videoParams = outputParams.DB;
+                IVideoEncodeParams videoParams = outputParams.DB;
                 videoParams.FourCC = encodeParams.VideoEncoder;
                 videoParams.FrameRate = encodeParams.FrameRate;
                 videoParams.Compression = UAN.I;
@@ -302,7 +302,7 @@ namespace A
             // Audio parameters are written even when audio is disabled; the flag set just above is
             // what marks the stream as off.
             outputParams.CB = (encodeParams.AudioEncoder == 0u);
-            PQM audioParams = outputParams.EB;
+            IAudioEncodeParams audioParams = outputParams.EB;
             audioParams.FourCC = encodeParams.AudioEncoder;
             audioParams.SampleRate = encodeParams.SampleRate;
             audioParams.Bitrate = encodeParams.AudioBitrate;
@@ -348,7 +348,7 @@ namespace A
                         HJL sourceInfo = current.VF();
                         string text = string.Empty;
                         string sourcePath = sourceInfo != null ? sourceInfo.SG : null;
-                        HQM clip;
+                        IConvertSource clip;
                         // A source that exists on disk is opened by its path. Otherwise it is
                         // wrapped as a stream, and the name falls back to an empty string when no
                         // info is available.
@@ -378,7 +378,7 @@ namespace A
             // negative value leaves the encoder's default in place.
             if (this.settings.ClipLength > 0.0)
             {
-                this.encoder.CHB = new IQM(this.settings.ClipStartTime, this.settings.ClipLength);
+                this.encoder.CHB = new EncodeClipTime(this.settings.ClipStartTime, this.settings.ClipLength);
             }
             if (this.settings.FadeInLength >= 0.0)
             {
@@ -388,7 +388,7 @@ namespace A
             {
                 this.encoder.KHB.FadeOutLength = this.settings.FadeOutLength;
             }
-            NQM outputParams = this.encoder.HC;
+            IMediaEncodeParams outputParams = this.encoder.HC;
             this.ApplyEncodeParams(outputParams, this.settings.EncodeParams);
         }
 
@@ -454,7 +454,7 @@ namespace A
         private bool WaitForEncoder()
         {
             this.doneEvent = new AutoResetEvent(false);
-            int startResult = ((KQM)this.encoder).GJ();
+            int startResult = ((IMediaConvertControl)this.encoder).GJ();
             if (startResult == 0)
             {
                 bool flag;
@@ -497,7 +497,7 @@ namespace A
             if (base.RB)
             {
                 this.encoder.FHB = null;
-                ((KQM)this.encoder).HJ();
+                ((IMediaConvertControl)this.encoder).HJ();
             }
             else
             {
@@ -694,7 +694,7 @@ namespace A
             }
         }
 
-        private class EncoderCallback : LQM
+        private class EncoderCallback : IMediaConvertProgress
         {
             private MediaConvertTask owner;
             public EncoderCallback(MediaConvertTask owner)
@@ -707,7 +707,7 @@ namespace A
             /// encoder to stop when a listener cancels. A total of 0 would throw a divide-by-zero
             /// exception.
             /// </summary>
-            int LQM.Z(WYM status, int position, int total)
+            int IMediaConvertProgress.Z(WYM status, int position, int total)
             {
                 int result = 0;
                 switch (status)

@@ -377,11 +377,11 @@ namespace A {
         }
         
         internal sealed class DefaultLQM {
-                internal static LQM Value;
+                internal static IMediaConvertProgress Value;
         }
         
         internal sealed class DefaultDQM {
-                internal static DQM Value;
+                internal static IRemoteMediaConverter Value;
         }
         public enum OQI : int {
                 

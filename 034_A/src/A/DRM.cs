@@ -9,7 +9,7 @@ namespace A
 	/// One source file in the conversion list, with lazily opened media info, chosen streams and a
 	/// decode, resize, frame-rate and resample chain.
 	/// </summary>
-	public class DRM : DisposableBase, HQM, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
+	public class DRM : DisposableBase, IConvertSource, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
 	{
 		public DRM(XQM I, string Z, VAN AB, double BB)
 		{
@@ -172,12 +172,12 @@ namespace A
 				this.audioOutput = null;
 				return;
 			}
-			NQM settings = this.owner.HC;
+			IMediaEncodeParams settings = this.owner.HC;
 			if (!settings.BB && this.videoStream != null)
 			{
 				if (this.videoOutput == null)
 				{
-					OQM videoFormat = settings.DB;
+					IVideoEncodeParams videoFormat = settings.DB;
 					if (this.videoResizer == null)
 					{
 						// The resizer reads from the decoder, and the frame-rate converter reads
@@ -207,7 +207,7 @@ namespace A
 			{
 				if (this.audioOutput == null)
 				{
-					PQM audioFormat = settings.EB;
+					IAudioEncodeParams audioFormat = settings.EB;
 					if (this.audioResampler == null)
 					{
 						this.audioResampler = new AudioResampler(this.decoder);

@@ -5,8 +5,8 @@ namespace A {
     /// <summary>
     /// Direct cast; a wrong type throws InvalidCastException.
     /// </summary>
-    internal static DQM I(object value) {
-      return (DQM)value;
+    internal static IRemoteMediaConverter I(object value) {
+      return (IRemoteMediaConverter)value;
     }
   }
 }

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Video output format. A plain holder with no checks, so callers must supply valid values.
 	/// </summary>
-	public class GRM : OQM
+	public class GRM : IVideoEncodeParams
 	{
 		public GRM()
 		{

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Audio output format. There is no validation here.
 	/// </summary>
-	public class HRM : PQM
+	public class HRM : IAudioEncodeParams
 	{
 		public HRM()
 		{

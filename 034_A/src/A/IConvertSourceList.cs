@@ -15,11 +15,11 @@ namespace A {
     /// <summary>
     /// Creates a new item, initializes and adds it to the collection
     /// </summary>
-    HQM I(string caption, VAN stream, double duration);
+    IConvertSource I(string caption, VAN stream, double duration);
 
     /// <summary>Creates a new item, initializes and adds it to the collection.
     /// Use this to specify input files in different formats.</summary>
-    HQM I(string caption, IEngineFileProvider asset, VAN stream, double duration);
+    IConvertSource I(string caption, IEngineFileProvider asset, VAN stream, double duration);
     /// <summary>
     /// Removes the item at the given index.
     /// </summary>
@@ -40,7 +40,7 @@ namespace A {
     /// COM sees the indexer under this name; renaming it changes the contract.
     /// </summary>
     [IndexerName("CB")]
-    HQM this[int index] { get; }
+    IConvertSource this[int index] { get; }
     #endregion
   }
   #endregion

@@ -5,8 +5,8 @@ namespace A {
     /// <summary>
     /// Resets the referenced value to its default.
     /// </summary>
-    internal static void I(ref IQM value) {
-      value = default(IQM);
+    internal static void I(ref EncodeClipTime value) {
+      value = default(EncodeClipTime);
     }
   }
 }

@@ -3,7 +3,7 @@ using System;
 namespace A {
   #region Converter interfaces
   internal sealed class KSM {
-    internal static LQM I;
+    internal static IMediaConvertProgress I;
   }
   #endregion
 }

@@ -6,7 +6,7 @@ namespace A {
   [Guid("7989E375-2877-4f59-A52E-4287C122B8CD")]
   [InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface HQM : IAudioVideoSource, IVideoStreamSource, IAudioStreamSource {
+  public interface IConvertSource : IAudioVideoSource, IVideoStreamSource, IAudioStreamSource {
     #region Properties
     /// <summary>
     /// Input file name

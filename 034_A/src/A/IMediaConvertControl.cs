@@ -10,7 +10,7 @@ namespace A {
   [Guid("F6A1ED72-4062-4308-8657-3D23CAEFF60F")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface KQM {
+  public interface IMediaConvertControl {
     /// <summary>
     /// PreserveSig returns the HRESULT as is; callers must check it, since failures do not throw.
     /// </summary>

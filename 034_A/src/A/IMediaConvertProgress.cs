@@ -15,7 +15,7 @@ namespace A {
   [Guid("A965E859-77E7-4878-AB1F-CBC8A51A1D02")]
   [InterfaceType(ComInterfaceType.InterfaceIsDual)]
   [ComVisible(true)]
-  public interface LQM {
+  public interface IMediaConvertProgress {
     /// <summary>
     /// Returns the raw HRESULT; a failure does not throw on the managed side.
     /// </summary>

@@ -9,7 +9,7 @@ namespace A {
   [Guid("42BEA95B-8A88-4b34-A88D-9975A0F372B4")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface NQM {
+  public interface IMediaEncodeParams {
     #region Properties
     /// <summary>
     /// Unsigned converter setting.
@@ -30,12 +30,12 @@ namespace A {
     /// <summary>
     /// Converter video settings.
     /// </summary>
-    OQM DB { get; }
+    IVideoEncodeParams DB { get; }
 
     /// <summary>
     /// Converter audio settings.
     /// </summary>
-    PQM EB { get; }
+    IAudioEncodeParams EB { get; }
 
     /// <summary>
     /// Tag strings written to the output.

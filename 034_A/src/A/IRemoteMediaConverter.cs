@@ -9,7 +9,7 @@ namespace A {
   [Guid("2FD501FB-E2BB-487E-8260-C6450BEA51F2")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface DQM : KQM {
+  public interface IRemoteMediaConverter : IMediaConvertControl {
     #region Properties
     /// <summary>
     /// Output file name.
@@ -19,12 +19,12 @@ namespace A {
     /// <summary>
     /// Core converter settings, including the video, audio and tag sub-objects.
     /// </summary>
-    NQM HC { get; }
+    IMediaEncodeParams HC { get; }
 
     /// <summary>
     /// Settable sub-object exposed by the converter.
     /// </summary>
-    IQM CHB { get; set; }
+    EncodeClipTime CHB { get; set; }
 
     /// <summary>
     /// Input file list; read only, so it is changed through its own members.
@@ -39,7 +39,7 @@ namespace A {
     /// <summary>
     /// Converting notifications.
     /// </summary>
-    LQM FHB { get; set; }
+    IMediaConvertProgress FHB { get; set; }
 
     /// <summary>
     /// Image layer placed over the video frames.

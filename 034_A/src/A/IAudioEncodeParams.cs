@@ -9,7 +9,7 @@ namespace A {
   [Guid("87EE9D6B-AAE5-43bd-A285-AA42DB66BA6F")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface PQM {
+  public interface IAudioEncodeParams {
     #region Properties
     /// <summary>
     /// Fourcc code of the target audio codec.

@@ -9,7 +9,7 @@ namespace A {
   [Guid("17600BAD-2996-41c1-B9AC-A9CF406460CE")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [ComVisible(true)]
-  public interface OQM {
+  public interface IVideoEncodeParams {
     #region Properties
     /// <summary>
     /// Fourcc code of the target video codec.

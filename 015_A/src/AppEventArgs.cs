@@ -9,16 +9,16 @@ namespace A
 	/// </summary>
 	public class AppEventArgs : EventArgs
 	{
-		private BPC appItem;
+		private IAppItem appItem;
 		private IHK status;
 
-		public AppEventArgs(BPC item, IHK state)
+		public AppEventArgs(IAppItem item, IHK state)
 		{
 			this.appItem = item;
 			this.status = state;
 		}
 
-		public BPC AppItem
+		public IAppItem AppItem
 		{
 			get { return appItem; }
 		}

@@ -13,9 +13,9 @@ namespace A
 		/// </summary>
 		AGK I(int count, UpdateAppIconCallback fastUpdateAppIconCallback, UpdateAppIconCallback updateAppIconCallback, SyncCompletedHandler callback, object state);
 
-		AGK Z(List<BPC> appList, UpdateAppIconCallback fastUpdateAppIconCallback, UninstallAppCallback unInstallAppCallback, SyncCompletedHandler callback, object state);
+		AGK Z(List<IAppItem> appList, UpdateAppIconCallback fastUpdateAppIconCallback, UninstallAppCallback unInstallAppCallback, SyncCompletedHandler callback, object state);
 
-		List<BPC> AB
+		List<IAppItem> AB
 		{
 			get;
 		}
@@ -25,7 +25,7 @@ namespace A
 			get;
 		}
 
-		List<BPC> CB
+		List<IAppItem> CB
 		{
 			get;
 		}

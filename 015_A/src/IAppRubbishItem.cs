@@ -4,7 +4,7 @@ namespace A {
 	/// <summary>
 	/// An app item extended with its rubbish sets and per-type checks.
 	/// </summary>
-	public interface IAppRubbishItem : BPC
+	public interface IAppRubbishItem : IAppItem
 	{
 		long I
 		{

@@ -5,5 +5,5 @@ namespace A
 	/// <summary>
 	/// Called when an app item's icon is updated.
 	/// </summary>
-	public delegate void UpdateAppIconCallback(BPC appItem);
+	public delegate void UpdateAppIconCallback(IAppItem appItem);
 }

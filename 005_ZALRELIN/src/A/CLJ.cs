@@ -6,7 +6,7 @@ namespace A
 	/// </summary>
 	public class CLJ
 	{
-		public XPC I;
+		public RecoverDataType I;
 
 
 		public int dn;
@@ -22,7 +22,7 @@ namespace A
 
 		public CLJ()
 		{
-			I = XPC.DT_NONE;
+			I = RecoverDataType.DT_NONE;
 			dn = 0;
 			Z = 0;
 			dp = string.Empty;

@@ -4,13 +4,13 @@ namespace A
     using System.Collections.Generic;
     using System.Threading;
 
-    internal class IOSScanManager : WPC
+    internal class IOSScanManager : IScanManager
     {
         private NLJ device = null;
         private string backupPath;
         private SKJ eraseTask = null;
         private NKJ countTask = null;
-        private List<BPC> entries = new List<BPC>();
+        private List<IAppItem> entries = new List<IAppItem>();
 
         public IOSScanManager(NLJ device)
         {
@@ -29,7 +29,7 @@ namespace A
             return task;
         }
 
-        public AGK Z(System.Collections.IList categories, Dictionary<XPC, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
+        public AGK Z(System.Collections.IList categories, Dictionary<RecoverDataType, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
         {
             this.eraseTask = new SKJ(this.device, categories, itemCounts, options, path, handler);
             this.eraseTask.IB();
@@ -61,13 +61,13 @@ namespace A
         /// <summary>
         /// Until an erase has been started this reports the default category.
         /// </summary>
-        public XPC CB
+        public RecoverDataType CB
         {
             get
             {
                 if (this.eraseTask == null)
                 {
-                    return XPC.BRW;
+                    return RecoverDataType.BRW;
                 }
                 return this.eraseTask.WF;
             }
@@ -89,7 +89,7 @@ namespace A
             }
         }
 
-        public IList<BPC> EB
+        public IList<IAppItem> EB
         {
             get
             {
@@ -99,10 +99,10 @@ namespace A
 
         private class EntryScanTask : PMJ
         {
-            private WPC owner = null;
+            private IScanManager owner = null;
             private NLJ device = null;
 
-            public EntryScanTask(WPC owner, NLJ device, ZALRELIN.Device.SyncCompletedHandler handler) : base(owner, null, handler)
+            public EntryScanTask(IScanManager owner, NLJ device, ZALRELIN.Device.SyncCompletedHandler handler) : base(owner, null, handler)
             {
                 this.owner = owner;
                 this.device = device;

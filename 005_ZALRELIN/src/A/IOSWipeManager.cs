@@ -8,7 +8,7 @@ namespace A
 	/// Front end for one connected device: each entry point builds a worker, queues it on the
 	/// thread pool and returns it at once, so callers get a handle before any work runs.
 	/// </summary>
-	class IOSWipeManager : VPC
+	class IOSWipeManager : IWipeManager
 	{
 		private PelmeVia device;
 
@@ -25,7 +25,7 @@ namespace A
 		/// Wipes by WipeCategory flags only; the WipeSome category argument is passed as its
 		/// default, so only the category bits count steps.
 		/// </summary>
-		public AGK I(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state)
+		public AGK I(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
 		{
 			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeAll, level, category, default(ZALRELIN.Device.WipeSomeCategory), completed, stepChanged, state);
 			wipe.IB();
@@ -36,7 +36,7 @@ namespace A
 		/// Wipes by WipeSomeCategory flags only; the WipeCategory argument is passed as its default
 		/// value.
 		/// </summary>
-		public AGK Z(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state)
+		public AGK Z(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
 		{
 			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeSome, level, default(ZALRELIN.Device.WipeCategory), categories, completed, stepChanged, state);
 			wipe.IB();
@@ -85,7 +85,7 @@ namespace A
 			private ZALRELIN.Device.SyncCompletedHandler completedHandler;
 
 
-			private ZPC stepHandler;
+			private WipeStepChangedEventHandler stepHandler;
 
 
 			private object userState;
@@ -118,7 +118,7 @@ namespace A
 			private VKJ calendarWiper;
 
 
-			public WipeTask(PelmeVia device, ZALRELIN.Device.BELVORIA.WipeType type, ZALRELIN.Device.WipeLevel wipeLevel, ZALRELIN.Device.WipeCategory wipeCategory, ZALRELIN.Device.WipeSomeCategory wipeSomeCategory, ZALRELIN.Device.SyncCompletedHandler completed, ZPC stepChanged, object state) : base(false, state, completed)
+			public WipeTask(PelmeVia device, ZALRELIN.Device.BELVORIA.WipeType type, ZALRELIN.Device.WipeLevel wipeLevel, ZALRELIN.Device.WipeCategory wipeCategory, ZALRELIN.Device.WipeSomeCategory wipeSomeCategory, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state) : base(false, state, completed)
 			{
 				wipeType = type;
 				someCategory = wipeSomeCategory;
@@ -307,7 +307,7 @@ namespace A
 					// A new wiper for each category, so no state carries over from the previous
 					// category.
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_SMS, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_SMS, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -324,7 +324,7 @@ namespace A
 				{
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepCall);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_CALL, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_CALL, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -341,7 +341,7 @@ namespace A
 				{
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepPhotos);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_PHOTO, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_PHOTO, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -358,7 +358,7 @@ namespace A
 				{
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepVideos);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_VIDEO, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_VIDEO, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -375,7 +375,7 @@ namespace A
 				{
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepNotepad);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_NOTEPAD, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_NOTEPAD, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -392,7 +392,7 @@ namespace A
 				{
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepMemos);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_MEMO, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_MEMO, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -409,7 +409,7 @@ namespace A
 				{
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepEmail);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_EMAIL, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_EMAIL, progress);
 					if (flag)
 					{
 						progress.SC = IHK.WipeSucceeded;
@@ -427,7 +427,7 @@ namespace A
 					ReportStep(ZALRELIN.Device.WipeStep.WipeStepVoiceMail);
 					string path = System.IO.Path.Combine(owner.c_.AB, owner.c_.HB);
 					dataWiper = new UKJ(owner.c_);
-					flag = dataWiper.I(XPC.DT_TYPE_VOICEMAIL, progress);
+					flag = dataWiper.I(RecoverDataType.DT_TYPE_VOICEMAIL, progress);
 					if (flag)
 					{
 						VPK.I(WOJ.I(19518), UPK.Debug);
@@ -728,7 +728,7 @@ namespace A
 			{
 				if (stepHandler != null)
 				{
-					AQC args = new AQC(currentStep, step);
+					WipeStepChangedEventArgs args = new WipeStepChangedEventArgs(currentStep, step);
 					stepHandler(this, args);
 					currentStep = step;
 				}
@@ -775,7 +775,7 @@ namespace A
 			private string scanPath;
 
 
-			private List<YPC> results;
+			private List<ScanMode> results;
 
 			public ScanTask(NLJ info, ZALRELIN.Device.SyncCompletedHandler completed, KMJ scanOptions) : base(RPJ.I)
 			{
@@ -783,7 +783,7 @@ namespace A
 				completedHandler = completed;
 				options = scanOptions;
 				scanPath = NPJ.I(info.Z, WOJ.I(8490), info.KB);
-				results = new List<YPC>();
+				results = new List<ScanMode>();
 			}
 
 			public void IB()
@@ -812,10 +812,10 @@ namespace A
 			/// <summary>
 			/// Callback for each scanned item. It always returns 0.
 			/// </summary>
-			private int AddItem(XPC dataType, int count, int progress, int size, string infoOne, string infoTwo)
+			private int AddItem(RecoverDataType dataType, int count, int progress, int size, string infoOne, string infoTwo)
 			{
-				List<YPC> list = results;
-				YPC item = new YPC();
+				List<ScanMode> list = results;
+				ScanMode item = new ScanMode();
 				item.DataType = dataType;
 				item.Counts = count;
 				item.Progress = progress;

@@ -113,7 +113,7 @@ namespace A
     /// Provider that registers itself and two lazily created services with the owner's service
     /// container, and keeps a tracker in step with the device's sync state.
     /// </summary>
-    public class PelmeVia : IDisposable, UPC
+    public class PelmeVia : IDisposable, IWipeDevice
     {
         private CBI owner;
         private NLJ tracker;
@@ -144,9 +144,9 @@ namespace A
                 {
                     tracker.Z = ((AYE)owner.FC).EE;
                 }
-                ((IServiceContainer)owner.FC).AddService(typeof(UPC), this);
-                ((IServiceContainer)owner.FC).AddService(typeof(VPC), new ServiceCreatorCallback(CreateService));
-                ((IServiceContainer)owner.FC).AddService(typeof(WPC), new ServiceCreatorCallback(CreateService));
+                ((IServiceContainer)owner.FC).AddService(typeof(IWipeDevice), this);
+                ((IServiceContainer)owner.FC).AddService(typeof(IWipeManager), new ServiceCreatorCallback(CreateService));
+                ((IServiceContainer)owner.FC).AddService(typeof(IScanManager), new ServiceCreatorCallback(CreateService));
                 ((UVD)owner.FC).ND += new IWD(OnSyncCompleted);
             }
         }
@@ -164,7 +164,7 @@ namespace A
                 return owner.FC;
             }
         }
-        public VPC BB
+        public IWipeManager BB
         {
             get
             {
@@ -177,7 +177,7 @@ namespace A
                 return primaryService;
             }
         }
-        public WPC CB
+        public IScanManager CB
         {
             get
             {
@@ -224,9 +224,9 @@ namespace A
         /// </summary>
         public void Dispose()
         {
-            ((IServiceContainer)owner.FC).RemoveService(typeof(UPC));
-            ((IServiceContainer)owner.FC).RemoveService(typeof(VPC));
-            ((IServiceContainer)owner.FC).RemoveService(typeof(WPC));
+            ((IServiceContainer)owner.FC).RemoveService(typeof(IWipeDevice));
+            ((IServiceContainer)owner.FC).RemoveService(typeof(IWipeManager));
+            ((IServiceContainer)owner.FC).RemoveService(typeof(IScanManager));
             ((UVD)owner.FC).ND -= new IWD(OnSyncCompleted);
             if (tracker != null)
             {
@@ -250,11 +250,11 @@ namespace A
         /// </summary>
         private object CreateService(IServiceContainer container, Type serviceType)
         {
-            if (serviceType == typeof(VPC))
+            if (serviceType == typeof(IWipeManager))
             {
                 return BB;
             }
-            if (serviceType == typeof(WPC))
+            if (serviceType == typeof(IScanManager))
             {
                 return CB;
             }
@@ -356,14 +356,14 @@ namespace A
         /// thrown. Callers must check it.
         /// </summary>
         [PreserveSig]
-        int I(XPC dataType, [MarshalAs(UnmanagedType.BStr)]
+        int I(RecoverDataType dataType, [MarshalAs(UnmanagedType.BStr)]
         string path, [MarshalAs(UnmanagedType.FunctionPtr)]
         QJJ callback);
         [PreserveSig]
         int Z();
         [PreserveSig]
         int AB([MarshalAs(UnmanagedType.BStr)]
-        string path, XPC dataType);
+        string path, RecoverDataType dataType);
     }
     public delegate void AOJ(nint devAcess, [MarshalAs(UnmanagedType.BStr)]
     string psn, [MarshalAs(UnmanagedType.Interface)]
@@ -507,9 +507,9 @@ namespace A
     }
     internal sealed class EQJ
     {
-        internal static List<XPC> I(object value)
+        internal static List<RecoverDataType> I(object value)
         {
-            return value as List<XPC>;
+            return value as List<RecoverDataType>;
         }
     }
     internal sealed class ERJ
@@ -619,9 +619,9 @@ namespace A
     }
     internal sealed class MQJ
     {
-        internal static XPC[] I(int length)
+        internal static RecoverDataType[] I(int length)
         {
-            return new XPC[length];
+            return new RecoverDataType[length];
         }
     }
     internal sealed class MRJ
@@ -640,7 +640,7 @@ namespace A
     }
     internal sealed class NQJ
     {
-        internal static nuint I(XPC[] items)
+        internal static nuint I(RecoverDataType[] items)
         {
             return (nuint)items.Length;
         }
@@ -766,7 +766,7 @@ namespace A
     {
         internal static RuntimeTypeHandle I()
         {
-            return typeof(UPC).TypeHandle;
+            return typeof(IWipeDevice).TypeHandle;
         }
     }
     internal sealed class UPJ
@@ -787,7 +787,7 @@ namespace A
     {
         internal static RuntimeTypeHandle I()
         {
-            return typeof(VPC).TypeHandle;
+            return typeof(IWipeManager).TypeHandle;
         }
     }
     internal sealed class VPJ
@@ -802,7 +802,7 @@ namespace A
     {
         internal static RuntimeTypeHandle I()
         {
-            return typeof(WPC).TypeHandle;
+            return typeof(IScanManager).TypeHandle;
         }
     }
     internal sealed class WPJ
@@ -1010,11 +1010,11 @@ namespace A
     /// Progress callback for the native scan. It is invoked from native code, and its int return
     /// goes back to that code.
     /// </summary>
-    public delegate int QJJ(XPC datatype, int counts, int nProgress, int nSize, [MarshalAs(UnmanagedType.BStr)]
+    public delegate int QJJ(RecoverDataType datatype, int counts, int nProgress, int nSize, [MarshalAs(UnmanagedType.BStr)]
     string scaninfoone, [MarshalAs(UnmanagedType.BStr)]
     string scaninfotwo);
     public delegate int RJJ(int nProgress);
-    public delegate int RKJ(XPC datatype, nint pData, int progress);
+    public delegate int RKJ(RecoverDataType datatype, nint pData, int progress);
     internal sealed class SQJ
     {
         internal static Version I;

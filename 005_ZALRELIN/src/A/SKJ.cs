@@ -10,23 +10,23 @@ namespace A
         private string backupPath = string.Empty;
         private WipeScan cleaner = null;
         private ZALRELIN.Device.SyncCompletedHandler completedHandler = null;
-        private List<XPC> categories = null;
+        private List<RecoverDataType> categories = null;
         private bool cancelled = false;
-        private Dictionary<XPC, int> itemCounts = null;
+        private Dictionary<RecoverDataType, int> itemCounts = null;
         private float baseProgress = 0f;
-        private XPC currentCategory = XPC.BRW;
+        private RecoverDataType currentCategory = RecoverDataType.BRW;
         private float categoryProgress = 0f;
-        private Dictionary<XPC, List<CLJ>> items;
+        private Dictionary<RecoverDataType, List<CLJ>> items;
         private NLJ device = null;
 
-        public SKJ(NLJ device, System.Collections.IList categories, Dictionary<XPC, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler) : base(false, null, handler)
+        public SKJ(NLJ device, System.Collections.IList categories, Dictionary<RecoverDataType, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler) : base(false, null, handler)
         {
             this.categories = EQJ.I(categories);
             this.itemCounts = itemCounts;
             this.backupPath = path;
             this.completedHandler = handler;
-            this.items = new Dictionary<XPC, List<CLJ>>();
-            foreach (XPC xpc in this.categories)
+            this.items = new Dictionary<RecoverDataType, List<CLJ>>();
+            foreach (RecoverDataType xpc in this.categories)
             {
                 this.items.Add(xpc, new List<CLJ>());
             }
@@ -45,7 +45,7 @@ namespace A
             try
             {
                 this.cleaner = new WipeScan(this.device);
-                foreach (XPC xpc in this.categories)
+                foreach (RecoverDataType xpc in this.categories)
                 {
                     // Cancellation is checked only between categories; the current category runs
                     // to completion.
@@ -114,7 +114,7 @@ namespace A
             }
         }
 
-        private int OnProgress(XPC category, int count, int progress, int position, string title, string detail)
+        private int OnProgress(RecoverDataType category, int count, int progress, int position, string title, string detail)
         {
             // A VF value of HB on the base stops the cleaner and returns without recording
             // progress.
@@ -127,7 +127,7 @@ namespace A
             {
                 Trace.WriteLine(WOJ.I(0x340B) + category + WOJ.I(0x341E) + progress + WOJ.I(0x3433) + count + WOJ.I(0x3442) + title + WOJ.I(0x3455) + detail);
             }
-            if ((!string.IsNullOrEmpty(title) || !string.IsNullOrEmpty(detail)) && (((category == XPC.PB) || (category == XPC.TB)) && this.cleaner.I(category, title, detail, position)))
+            if ((!string.IsNullOrEmpty(title) || !string.IsNullOrEmpty(detail)) && (((category == RecoverDataType.PB) || (category == RecoverDataType.TB)) && this.cleaner.I(category, title, detail, position)))
             {
                 return 0;
             }
@@ -161,7 +161,7 @@ namespace A
             {
                 if (!string.IsNullOrEmpty(title) || !string.IsNullOrEmpty(detail))
                 {
-                    if (category != XPC.PB)
+                    if (category != RecoverDataType.PB)
                     {
                         CLJ item = new CLJ();
                         item.I = category;
@@ -195,7 +195,7 @@ namespace A
             base.AB();
         }
 
-        public XPC WF
+        public RecoverDataType WF
         {
             get
             {

@@ -30,7 +30,7 @@ namespace A
 		private int count;
 
 
-		private XPC dataType;
+		private RecoverDataType dataType;
 
 
 		private NLJ connection;
@@ -43,7 +43,7 @@ namespace A
 			CreateHandle(out handle);
 			dataPath = string.Empty;
 			count = 0;
-			dataType = XPC.DT_NONE;
+			dataType = RecoverDataType.DT_NONE;
 			connection = info;
 		}
 
@@ -56,7 +56,7 @@ namespace A
 		/// Per-item scan callback. Data types 7, 8 and 10 to 13 first call Z on the handle. It
 		/// always returns 0 so the scan keeps going.
 		/// </summary>
-		public int I(XPC kind, int itemCount, int percent, int size, string infoOne, string infoTwo)
+		public int I(RecoverDataType kind, int itemCount, int percent, int size, string infoOne, string infoTwo)
 		{
 			int kindValue = (int)kind;
 			if (kindValue == 7 || kindValue == 8 || (kindValue >= 10 && kindValue <= 13))
@@ -77,7 +77,7 @@ namespace A
 			return 0;
 		}
 
-		public bool I(XPC kind, string folder, QJJ scanCallback)
+		public bool I(RecoverDataType kind, string folder, QJJ scanCallback)
 		{
 			bool result = true;
 			if (string.IsNullOrEmpty(folder))
@@ -104,7 +104,7 @@ namespace A
 					legacy = false;
 				}
 				string fileName = UKJ.I(kind, legacy);
-				if (kind == XPC.DT_TYPE_VOICEMAIL)
+				if (kind == RecoverDataType.DT_TYPE_VOICEMAIL)
 				{
 					// On newer versions voicemail lives outside the given folder; a missing file
 					// fails the scan without calling the native code.
@@ -172,12 +172,12 @@ namespace A
 			return result;
 		}
 
-		public bool I(XPC kind, string valueOne, string valueTwo, int valueThree = 0)
+		public bool I(RecoverDataType kind, string valueOne, string valueTwo, int valueThree = 0)
 		{
 			bool result = true;
 			string query = string.Empty;
 			string fileName = string.Empty;
-			if (kind == XPC.DT_TYPE_VIDEO)
+			if (kind == RecoverDataType.DT_TYPE_VIDEO)
 			{
 				fileName = WOJ.I(15511);
 				if (KQJ.I(valueOne, WOJ.I(20847)) && KPJ.I(valueTwo, WOJ.I(20847)))
@@ -199,7 +199,7 @@ namespace A
 					query = LQJ.I(parts);
 				}
 			}
-			else if (kind == XPC.DT_TYPE_EMAIL)
+			else if (kind == RecoverDataType.DT_TYPE_EMAIL)
 			{
 				fileName = WOJ.I(15754);
 				if (KQJ.I(valueOne, WOJ.I(20847)) && KPJ.I(valueTwo, WOJ.I(20847)) && valueThree == 0)
@@ -221,7 +221,7 @@ namespace A
 					query = LQJ.I(parts);
 				}
 			}
-			else if (kind == XPC.DT_TYPE_VOICEMAIL)
+			else if (kind == RecoverDataType.DT_TYPE_VOICEMAIL)
 			{
 				// Voicemail records with a blank-like value or a count of 0 or less are counted as
 				// found without a query.
@@ -249,13 +249,13 @@ namespace A
 			return result;
 		}
 
-		public bool I(XPC kind, string number, out string details)
+		public bool I(RecoverDataType kind, string number, out string details)
 		{
 			bool result = true;
 			details = string.Empty;
-			if (kind != XPC.DT_TYPE_PHOTO)
+			if (kind != RecoverDataType.DT_TYPE_PHOTO)
 			{
-				if (kind != XPC.DT_TYPE_CALL)
+				if (kind != RecoverDataType.DT_TYPE_CALL)
 				{
 					return false;
 				}
@@ -310,7 +310,7 @@ namespace A
 			return result;
 		}
 
-		public bool I(XPC kind, string file)
+		public bool I(RecoverDataType kind, string file)
 		{
 			bool result = true;
 			try
@@ -431,7 +431,7 @@ namespace A
 			}
 		}
 
-		public XPC DataType
+		public RecoverDataType DataType
 		{
 			get
 			{

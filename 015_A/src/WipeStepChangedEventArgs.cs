@@ -5,12 +5,12 @@ namespace A
 	/// <summary>
 	/// Wipe progress event data holding the step just reached and the one that follows.
 	/// </summary>
-	public class AQC
+	public class WipeStepChangedEventArgs
 	{
 		private WipeStep nextStep;
 		private WipeStep currentStep;
 
-		public AQC(WipeStep current, WipeStep next)
+		public WipeStepChangedEventArgs(WipeStep current, WipeStep next)
 		{
 			this.currentStep = current;
 			this.nextStep = next;

@@ -8,7 +8,7 @@ namespace A
 	/// <summary>
 	/// Read-only view of an installed app as listed and uninstalled by the tool.
 	/// </summary>
-	public interface BPC
+	public interface IAppItem
 	{
 		string DisplayName
 		{

@@ -4,5 +4,5 @@ namespace A {
 	/// <summary>
 	/// Reports wipe progress as the current and the next step.
 	/// </summary>
-	public delegate void ZPC(object sender, AQC e);
+	public delegate void WipeStepChangedEventHandler(object sender, WipeStepChangedEventArgs e);
 }

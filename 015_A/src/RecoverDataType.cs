@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Data categories; the values are numbered 0 to 15 in declaration order.
 	/// </summary>
-	public enum XPC
+	public enum RecoverDataType
 	{
 		I,
 		Z,

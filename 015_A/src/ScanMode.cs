@@ -7,10 +7,10 @@ namespace A
 	/// <summary>
 	/// Mutable scan progress record for one data category.
 	/// </summary>
-	public class YPC
+	public class ScanMode
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private XPC dataType;
+		private RecoverDataType dataType;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int counts;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -22,7 +22,7 @@ namespace A
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private string scanInfoTwo;
 
-		public XPC DataType
+		public RecoverDataType DataType
 		{
 			get { return dataType; }
 			set { dataType = value; }

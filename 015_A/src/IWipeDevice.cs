@@ -1,6 +1,6 @@
 namespace A
 {
-	public interface UPC
+	public interface IWipeDevice
 	{
 		CBI I
 		{
@@ -18,12 +18,12 @@ namespace A
 			get;
 		}
 
-		VPC BB
+		IWipeManager BB
 		{
 			get;
 		}
 
-		WPC CB
+		IScanManager CB
 		{
 			get;
 		}

@@ -7,14 +7,14 @@ namespace A
 	/// <summary>
 	/// Backup operations taking app lists, per-type counts and a target path.
 	/// </summary>
-	public interface WPC
+	public interface IScanManager
 	{
 		AGK I(SyncCompletedHandler callback);
 
 		/// <summary>
 		/// The fileType dictionary maps each data category to an integer value.
 		/// </summary>
-		AGK Z(IList addApps, Dictionary<XPC, int> fileType, IList removeApps, string path, SyncCompletedHandler callback);
+		AGK Z(IList addApps, Dictionary<RecoverDataType, int> fileType, IList removeApps, string path, SyncCompletedHandler callback);
 
 		AGK AB(SyncCompletedHandler callback);
 
@@ -23,14 +23,14 @@ namespace A
 			get;
 		}
 
-		XPC CB
+		RecoverDataType CB
 		{
 			get;
 		}
 
 		AGK DB(SyncCompletedHandler callback);
 
-		IList<BPC> EB
+		IList<IAppItem> EB
 		{
 			get;
 		}

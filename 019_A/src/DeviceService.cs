@@ -325,7 +325,7 @@ namespace A
 		}
 	}
 
-	public static class DCE
+	public static class DriverInstallerUtils
 	{
 		public enum DeviceNodeStateChange : System.Int32
 		{
@@ -728,29 +728,29 @@ namespace A
 	}
 
 	[TNK]
-	public static class ECE
+	public static class ServiceHelper
 	{
 		public static AGK I(System.String serviceName, out System.Boolean changed)
 		{
-			return DCE.StartService(serviceName, out changed);
+			return DriverInstallerUtils.StartService(serviceName, out changed);
 		}
 
 		public static AGK Z(System.String serviceName, out System.Boolean changed)
 		{
-			return DCE.StopService(serviceName, out changed);
+			return DriverInstallerUtils.StopService(serviceName, out changed);
 		}
 
 		[TNK]
-		public static FCE I(System.ServiceProcess.ServiceController controller)
+		public static ServiceStartType I(System.ServiceProcess.ServiceController controller)
 		{
 			return I(controller.ServiceName);
 		}
 
 		/// <summary>
-		/// Reads the service's start value from the registry and casts it to FCE. A missing key or
-		/// value, or any exception, gives FCE.I; exceptions are logged through VPK.Z.
+		/// Reads the service's start value from the registry and casts it to ServiceStartType. A missing key or
+		/// value, or any exception, gives ServiceStartType.I; exceptions are logged through VPK.Z.
 		/// </summary>
-		public static FCE I(System.String serviceName)
+		public static ServiceStartType I(System.String serviceName)
 		{
 			try
 			{
@@ -761,7 +761,7 @@ namespace A
 						System.Object value = key.GetValue(NCE.I(6947));
 						if (value != null)
 						{
-							return (FCE) value;
+							return (ServiceStartType) value;
 						}
 					}
 				}
@@ -770,7 +770,7 @@ namespace A
 			{
 				VPK.Z(NCE.I(6958), exception);
 			}
-			return FCE.I;
+			return ServiceStartType.I;
 		}
 	}
 

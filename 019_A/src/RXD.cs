@@ -654,7 +654,7 @@ namespace A
 			return   new   XXD(devices, classGuid);
 		}
 
-		public static HCE   CreateInterfaceHandle(String deviceId)
+		public static IInterfaceHandle   CreateInterfaceHandle(String deviceId)
 		{
 			return   new   InterfaceHandle(deviceId);
 		}
@@ -883,7 +883,7 @@ namespace A
 			}
 		}
 
-		private class InterfaceHandle : HCE
+		private class InterfaceHandle : IInterfaceHandle
 		{
 			private   String   deviceId;
 			private   IntPtr     instance;

@@ -56,7 +56,7 @@ namespace Tests.Part019
         [Fact]
         public void RunProgram_TaskKeepsExitCode()
         {
-            var task = (ProcessRunTask)DCE.InstallExeDriver(IntPtr.Zero, "/bin/sh", "-c \"exit 3\"");
+            var task = (ProcessRunTask)A.DriverInstallerUtils.InstallExeDriver(IntPtr.Zero, "/bin/sh", "-c \"exit 3\"");
             Assert.True(task.WaitDone(10000));
             Assert.Equal(3, task.ExitCode);
         }

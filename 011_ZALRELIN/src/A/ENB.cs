@@ -136,7 +136,7 @@ namespace A {
             // The refresh request goes out only when SOK.BB is true and the node has an id.
             if (SOK.BB) {
                 if (fireEvent && !string.IsNullOrEmpty( this.id )) {
-                    DCE.RescanDrivers( this.id );
+                    DriverInstallerUtils.RescanDrivers( this.id );
                 }
             }
             this.OC();
@@ -147,7 +147,7 @@ namespace A {
 
         public AGK Z( GVD property ) {
             if (SOK.BB) {
-                return DCE.ChangeDeviceNodeState( this.id, property );
+                return DriverInstallerUtils.ChangeDeviceNodeState( this.id, property );
             }
             // Returns a result made with false straight away when SOK.BB is false.
             return new TTK( false, OOB.I );

@@ -47,13 +47,13 @@ namespace A {
 					path=Path.Combine(GMK.Z.Z.Z, NOB.I(4297));
 				}
 				if(File.Exists(path)) {
-					prerequisiteInstalled=UE(DCE.InstallCert(path));
+					prerequisiteInstalled=UE(DriverInstallerUtils.InstallCert(path));
 				}
 			}
 		}
 
 		private Boolean InstallFile(String instanceId) {
-			return UE(DCE.InstallExeDriver(handle, Path.Combine(this.package.BB, driver.I), this.driver.Z));
+			return UE(DriverInstallerUtils.InstallExeDriver(handle, Path.Combine(this.package.BB, driver.I), this.driver.Z));
 		}
 
 		private Boolean InstallPackage(String instanceId) {
@@ -66,9 +66,9 @@ namespace A {
 				var directory=Path.Combine(package.BB, driver.I);
 				Boolean installed;
 				if(driver.BB) {
-					installed=UE(DCE.PreInstallInfDriver(handle, directory));
+					installed=UE(DriverInstallerUtils.PreInstallInfDriver(handle, directory));
 				} else {
-					var task=DCE.InstallInfDriver(handle, directory, instanceIds, driver.CB);
+					var task=DriverInstallerUtils.InstallInfDriver(handle, directory, instanceIds, driver.CB);
 					installed=UE(task);
 					if(!installed) {
 						// Error code 1 from the install task is recorded in HasError instead of
@@ -102,7 +102,7 @@ namespace A {
 			}
 
 			var target=Path.Combine(PackageDirectory, this.driver.I);
-			var task=DCE.InstallExeDriver(handle, NOB.I(4449), string.Format(NOB.I(4472), target, arguments));
+			var task=DriverInstallerUtils.InstallExeDriver(handle, NOB.I(4449), string.Format(NOB.I(4472), target, arguments));
 			var result=UE(task);
 
 			return result;

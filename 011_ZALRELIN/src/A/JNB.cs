@@ -34,7 +34,7 @@ namespace A {
 					// Progress weights sum to 1: 0.1 goes to the first step, and the rest is split
 					// evenly over the drivers. With 3 drivers each gets 0.3.
 					var remaining=1d;
-					UE(DCE.RescanDrivers(instanceId), String.Empty, (Object)0, 0.1);
+					UE(DriverInstallerUtils.RescanDrivers(instanceId), String.Empty, (Object)0, 0.1);
 					remaining-=0.1;
 					var step=remaining/package.I.Length;
 					// Stops early when cancelled. One successful driver makes the whole result

@@ -633,7 +633,7 @@ namespace A
             isShuttingDown = true;
             RXD.I();
             StopCleanupTimer();
-            DCE.ReleaseInstaller();
+            DriverInstallerUtils.ReleaseInstaller();
             QVD[] array = connections.BB();
             // Only devices already past their 5 s grace period are disposed here. Those still
             // inside it are cleared without Dispose or a Disconnected event.

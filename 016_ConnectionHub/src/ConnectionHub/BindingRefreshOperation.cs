@@ -31,10 +31,10 @@ namespace ConnectionHub
 
             bool result = false;
 
-            // When requested, UE receives DCE.RescanDrivers(string.Empty) before the refresh.
+            // When requested, UE receives DriverInstallerUtils.RescanDrivers(string.Empty) before the refresh.
             if (mRemoveConnection)
             {
-                base.UE(DCE.RescanDrivers(string.Empty));
+                base.UE(DriverInstallerUtils.RescanDrivers(string.Empty));
             }
 
 

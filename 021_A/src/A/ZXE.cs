@@ -139,7 +139,7 @@ namespace A
                                 {
                                     string deviceId = _context.DE.KBB.SB;
 
-                                    HCE deviceHandle = DYE.I(deviceId);
+                                    IInterfaceHandle deviceHandle = DYE.I(deviceId);
 
                                     if (deviceHandle != null)
                                     {
@@ -204,9 +204,9 @@ namespace A
 
         private const CWD ConnectResultAll = (CWD)15;
 
-        private const FCE ServiceStartTypeNone = (FCE)0;
+        private const ServiceStartType ServiceStartTypeNone = (ServiceStartType)0;
 
-        private const FCE ServiceStartTypeDisabled = (FCE)4;
+        private const ServiceStartType ServiceStartTypeDisabled = (ServiceStartType)4;
 
         private const FWD FeatureReboot = (FWD)1;
 
@@ -522,7 +522,7 @@ namespace A
             {
                 try
                 {
-                    FCE type = ECE.I(serviceName);
+                    ServiceStartType type = ServiceHelper.I(serviceName);
 
                     if (type != ServiceStartTypeDisabled && type != ServiceStartTypeNone)
                     {
@@ -758,14 +758,14 @@ namespace A
 
             if (QueryServiceStatus(DeviceServiceName))
             {
-                bQueryResult = device.UE(ECE.I(DeviceServiceName, ref bIsRedirectInterface), 0d);
+                bQueryResult = device.UE(ServiceHelper.I(DeviceServiceName, ref bIsRedirectInterface), 0d);
             }
 
             if (!bQueryResult)
             {
                 if (QueryServiceStatus(SecondServiceName))
                 {
-                    bQueryResult = device.UE(ECE.I(SecondServiceName, ref bIsRedirectInterface), 0d);
+                    bQueryResult = device.UE(ServiceHelper.I(SecondServiceName, ref bIsRedirectInterface), 0d);
                 }
             }
 
@@ -780,12 +780,12 @@ namespace A
 
             if (QueryServiceStatus(DeviceServiceName))
             {
-                bQueryResult = device.UE(ECE.Z(DeviceServiceName, ref tmpBool), 0d);
+                bQueryResult = device.UE(ServiceHelper.Z(DeviceServiceName, ref tmpBool), 0d);
             }
 
             if (!bQueryResult && QueryServiceStatus(SecondServiceName))
             {
-                bQueryResult = device.UE(ECE.Z(SecondServiceName, ref tmpBool), 0d);
+                bQueryResult = device.UE(ServiceHelper.Z(SecondServiceName, ref tmpBool), 0d);
             }
             return bQueryResult;
         }

@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Security;
 
 namespace A {
-    public interface HCE {
+    public interface IInterfaceHandle {
 		/// <summary>
 		/// Each call takes a boolean success flag.
 		/// </summary>

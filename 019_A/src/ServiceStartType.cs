@@ -4,7 +4,7 @@ namespace A {
 	/// <summary>
 	/// Members take values 0 to 4 in declared order, so reordering changes them.
 	/// </summary>
-	public enum FCE {
+	public enum ServiceStartType {
 		I,
 		Z,
 		AB,

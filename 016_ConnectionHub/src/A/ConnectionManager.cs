@@ -517,7 +517,7 @@ namespace A
                     case (TUD)2:
                     case (TUD)128:
                         // The type is taken from the length of XX. 40 or more characters gives
-                        // type 2 (ZXE), exactly 16 gives 128 (BYE), and any other length keeps the
+                        // type 2 (IOSUSBConnection), exactly 16 gives 128 (BYE), and any other length keeps the
                         // incoming type. The check below runs again because the type may have
                         // changed.
                         if (data.XX.Length >= 40)
@@ -572,7 +572,7 @@ namespace A
         }
         private static QVD CreateZxeDevice(GNB data)
         {
-            ZXE device = new ZXE(data);
+            IOSUSBConnection device = new IOSUSBConnection(data);
             return device;
         }
         private static QVD CreateByeDevice(GNB data)

@@ -7,7 +7,7 @@ namespace A
     /// mobile device services and driver, and runs device feature requests (reboot, session
     /// command) as tasks.
     /// </summary>
-    internal class ZXE : SNB, QVD, AYE, IDisposable, IServiceProvider, System.ComponentModel.Design.IServiceContainer, UVD, RVD, TVD
+    internal class IOSUSBConnection : SNB, QVD, AYE, IDisposable, IServiceProvider, System.ComponentModel.Design.IServiceContainer, UVD, RVD, TVD
     {
         /// <summary>
         /// Task that runs one device feature request (reboot or session command) against the owning
@@ -15,11 +15,11 @@ namespace A
         /// </summary>
         public class YXE : ITK
         {
-            private ZXE _context;
+            private IOSUSBConnection _context;
 
             private FWD _type;
 
-            public YXE(ZXE context, FWD type)
+            public YXE(IOSUSBConnection context, FWD type)
             {
                 _context = context;
 
@@ -277,7 +277,7 @@ namespace A
         /// <summary>
         /// The connect type must be set before the helper is built, because later checks read it.
         /// </summary>
-        public ZXE(GNB deviceInfo)
+        public IOSUSBConnection(GNB deviceInfo)
             : base(deviceInfo)
         {
             DeviceServiceName = XDF.I(4514);

@@ -93,7 +93,7 @@ namespace A
 			this.header = new DibInfoHeader(width, height, bitCount, stride);
 			this.bitsData = bits;
 		}
-		public DibBitmap(AVM source) : this(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits)
+		public DibBitmap(IManagedBitmapData source) : this(source.Width, source.Height, (System.Drawing.Imaging.PixelFormat)source.PixelFormat, source.Stride, source.Bits)
 		{
 		}
 		public DibBitmap FromBitmap(System.Drawing.Bitmap bitmap)
@@ -219,7 +219,7 @@ namespace A
 			return System.Runtime.InteropServices.Marshal.SizeOf(this.header);
 		}
 	}
-	public partial class BVM : AVM
+	public partial class ManagedBitmapData : IManagedBitmapData
 	{
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		private int width;
@@ -299,9 +299,9 @@ namespace A
 				this.bits = value;
 			}
 		}
-		public static BVM I(System.Drawing.Bitmap bitmap)
+		public static ManagedBitmapData I(System.Drawing.Bitmap bitmap)
 		{
-			BVM result = GFN.I;
+			ManagedBitmapData result = GFN.I;
 			System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
 			System.Drawing.Imaging.PixelFormat format = bitmap.PixelFormat;
 			// Every format other than 32bpp ARGB is converted to 24bpp RGB by LockBits. Bits
@@ -313,7 +313,7 @@ namespace A
 			System.Drawing.Imaging.BitmapData data = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, format);
 			if (data != null)
 			{
-				result = new BVM();
+				result = new ManagedBitmapData();
 				result.Width = data.Width;
 				result.Height = data.Height;
 				result.PixelFormat = (int)data.PixelFormat;
@@ -328,15 +328,15 @@ namespace A
 			}
 			return result;
 		}
-		public static BVM I(IDibBitmap source)
+		public static ManagedBitmapData I(IDibBitmap source)
 		{
-			BVM result = GFN.I;
+			ManagedBitmapData result = GFN.I;
 			int imageWidth = source.GetWidth();
 			int imageHeight = source.GetHeight();
 			// A source with a zero or negative width or height yields GFN.I and no copy.
 			if (imageWidth > 0 && imageHeight > 0)
 			{
-				result = new BVM();
+				result = new ManagedBitmapData();
 				result.Width = imageWidth;
 				result.Height = imageHeight;
 				result.PixelFormat = (int)UAN.Z(source.GetBitCount());
@@ -366,7 +366,7 @@ namespace A
 		{
 			return kn(this);
 		}
-		public static DibBitmap I(AVM source)
+		public static DibBitmap I(IManagedBitmapData source)
 		{
 			if (source != null)
 			{

@@ -121,7 +121,7 @@ namespace A
 
 	internal sealed class GFN
 	{
-		internal static BVM I;
+		internal static ManagedBitmapData I;
 	}
 
 	internal sealed class IIN

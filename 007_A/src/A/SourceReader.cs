@@ -195,7 +195,7 @@ namespace A
 			return bx;
 		}
 
-		public static AVM CreateReader(string fileName, StreamSelection video, VAN flags, double rate, bool enabled)
+		public static IManagedBitmapData CreateReader(string fileName, StreamSelection video, VAN flags, double rate, bool enabled)
 		{
 			return CreateReader(fileName, (IEngineFileProvider)null, video, flags, rate, enabled);
 		}
@@ -203,7 +203,7 @@ namespace A
 		/// Returns null when the media has no video stream. The audio value made here is thrown
 		/// away.
 		/// </summary>
-		public static AVM CreateReader(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double rate, bool enabled)
+		public static IManagedBitmapData CreateReader(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double rate, bool enabled)
 		{
 			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;
@@ -229,7 +229,7 @@ namespace A
 				IDibBitmap a;
 				a = e.GetThumbnail(fileName, stream, video, flags, rate, enabled);
 
-				return BVM.I(a);
+				return ManagedBitmapData.I(a);
 			} finally {
 				if (ip != System.IntPtr.Zero) {
 					int rf = System.Runtime.InteropServices.Marshal.Release(ip);

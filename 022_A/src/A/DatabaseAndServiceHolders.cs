@@ -42,7 +42,7 @@ namespace A
 
     internal sealed class ManagerHolder
     {
-        internal static AVM Value;
+        internal static IManagedBitmapData Value;
     }
 
     internal sealed class VersionHolder

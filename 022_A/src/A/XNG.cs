@@ -1255,7 +1255,7 @@ namespace A
             }
             #endregion
 
-            AVM _img_thumb = null;
+            IManagedBitmapData _img_thumb = null;
             IRemoteMediaInfo _media_svr = null;
             // The caller's stream position is saved and restored in finally, so the thumbnail read
             // does not disturb later copying.
@@ -1273,7 +1273,7 @@ namespace A
 
                     _img_thumb = _media_svr.GetThumbnail(fileName, new MLK(stream, fileName, false), 480, 240, VAN.ThreeFilter, ref _s_time);
 
-                    using (System.Drawing.Image _img = BVM.I(_img_thumb))
+                    using (System.Drawing.Image _img = ManagedBitmapData.I(_img_thumb))
                     {
                         _bitmap = new System.Drawing.Bitmap(_img);
                     }

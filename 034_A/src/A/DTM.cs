@@ -1,5 +1,5 @@
 namespace A {
   internal sealed class DTM {
-    internal static BVM I;
+    internal static ManagedBitmapData I;
   }
 }

@@ -2,6 +2,6 @@ using System.Windows.Forms;
 
 namespace A {
   internal sealed class ETM {
-    internal static AVM I;
+    internal static IManagedBitmapData I;
   }
 }

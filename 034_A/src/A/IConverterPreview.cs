@@ -13,7 +13,7 @@ namespace A {
     /// <summary>
     /// Calculates Gamma for the current image pixel
     /// </summary>
-    AVM GetImage(int x, int y);
+    IManagedBitmapData GetImage(int x, int y);
   }
   #endregion
 }

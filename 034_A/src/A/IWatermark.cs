@@ -12,7 +12,7 @@ namespace A {
     WatermarkAlign Align { get; set; }
 
     /// <summary>Gets the layer image.</summary>
-    AVM Image { get; set; }
+    IManagedBitmapData Image { get; set; }
 
     /// <summary>Image position and size inside the video frame.</summary>
     EBN Bounds { get; set; }

@@ -53,7 +53,7 @@ namespace A
 			}
 			return result;
 		}
-		public AVM Image
+		public IManagedBitmapData Image
 		{
 			get
 			{
@@ -121,7 +121,7 @@ namespace A
 		}
 		private IntPtr firstBuffer;
 		private IntPtr secondBuffer;
-		private AVM image;
+		private IManagedBitmapData image;
 		private WatermarkAlign align;
 		private EBN bounds;
 		private int opacity;

@@ -62,9 +62,9 @@ namespace A
 		/// Waits up to about 100 ms for a ready frame and returns null on timeout, when there is no
 		/// grabber, or for an empty frame. Tick subtraction still works across wraparound.
 		/// </summary>
-		public AVM GetImage(int width, int height)
+		public IManagedBitmapData GetImage(int width, int height)
 		{
-			AVM image = null;
+			IManagedBitmapData image = null;
 			if (this.grabber == null)
 			{
 				return image;
@@ -109,7 +109,7 @@ namespace A
 								}
 								else
 								{
-									image = BVM.I(frame);
+									image = ManagedBitmapData.I(frame);
 								}
 							}
 						}
@@ -125,9 +125,9 @@ namespace A
 		/// <summary>
 		/// The width and height are accepted but not used in building the image.
 		/// </summary>
-		private AVM CreateImage(IDibBitmap I, int Z, int AB)
+		private IManagedBitmapData CreateImage(IDibBitmap I, int Z, int AB)
 		{
-			BVM image = BVM.I(I);
+			ManagedBitmapData image = ManagedBitmapData.I(I);
 			return image;
 		}
 		public IVideoStreamSource GC

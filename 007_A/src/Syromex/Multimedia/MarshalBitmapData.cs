@@ -5,10 +5,10 @@ using Syromex.Multimedia.Interfaces;
 namespace Syromex.Multimedia
 {
 	/// <summary>
-	/// Managed copy of a bitmap. BVM holds the same values under its obfuscated name; this class
+	/// Managed copy of a bitmap. ManagedBitmapData holds the same values; this class
 	/// adds the readable conversions. A negative Stride marks rows stored bottom-up.
 	/// </summary>
-	public class MarshalBitmapData : A.BVM, IMarshalBitmapData
+	public class MarshalBitmapData : A.ManagedBitmapData, IMarshalBitmapData
 	{
 		/// <summary>
 		/// Copies the engine image, or gives null for no image or an empty one.

@@ -67,7 +67,7 @@ namespace Syromex.Multimedia
 	/// <summary>
 	/// Managed copy of a bitmap that can travel between processes.
 	/// </summary>
-	public interface IMarshalBitmapData : A.AVM
+	public interface IMarshalBitmapData : A.IManagedBitmapData
 	{
 	}
 

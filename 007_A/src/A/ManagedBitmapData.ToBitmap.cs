@@ -1,12 +1,12 @@
 namespace A
 {
-	public partial class BVM : AVM
+	public partial class ManagedBitmapData : IManagedBitmapData
 	{
 		/// <summary>
 		/// Builds a bitmap from a copy's rows; a negative stride means the last stored row is the top
 		/// one. Null gives null.
 		/// </summary>
-		public static System.Drawing.Bitmap kn(AVM source)
+		public static System.Drawing.Bitmap kn(IManagedBitmapData source)
 		{
 			if (source == null)
 			{

@@ -4,7 +4,7 @@ namespace A
 	using System.Runtime.InteropServices;
 	
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("BAEFC441-CD79-48b8-9275-ADCCBA0D6392"), ComVisible(true)]
-	public interface AVM
+	public interface IManagedBitmapData
 	{
 		int Width { get; set; }
 		

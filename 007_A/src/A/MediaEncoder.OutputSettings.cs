@@ -79,16 +79,16 @@ namespace A
 	/// </summary>
 	public class EncodeProgressEventArgs : CancelEventArgs
 	{
-		private WYM state;
+		private MediaEncodingStep state;
 		private int percent;
 
-		public EncodeProgressEventArgs(WYM state, int percent)
+		public EncodeProgressEventArgs(MediaEncodingStep state, int percent)
 		{
 			this.state = state;
 			this.percent = percent;
 		}
 
-		public WYM State
+		public MediaEncodingStep State
 		{
 			get { return state; }
 		}

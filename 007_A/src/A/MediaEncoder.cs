@@ -22,7 +22,7 @@ namespace A
 			/// </summary>
 			public string FileName;
 			public IEngineFileProvider Stream;
-			public VAN Flags;
+			public DecodeModel Flags;
 			public QBN Options;
 
 			/// <summary>
@@ -32,7 +32,7 @@ namespace A
 			internal System.IntPtr Handle;
 			internal double Length;
 
-			public SourceEntry(string fileName, IEngineFileProvider stream, VAN flags, QBN options)
+			public SourceEntry(string fileName, IEngineFileProvider stream, DecodeModel flags, QBN options)
 			{
 				this.FileName = ((fileName != null) ? fileName : "");
 				Stream = stream;
@@ -127,11 +127,11 @@ namespace A
 			base.GB(disposing);
 		}
 
-		public void AddSource(string fileName, VAN flags, QBN options)
+		public void AddSource(string fileName, DecodeModel flags, QBN options)
 		{
 			sources.Add(new SourceEntry(fileName, null, flags, options));
 		}
-		public void AddSource(IEngineFileProvider stream, VAN flags, QBN options)
+		public void AddSource(IEngineFileProvider stream, DecodeModel flags, QBN options)
 		{
 			sources.Add(new SourceEntry(null, stream, flags, options));
 		}
@@ -152,7 +152,7 @@ namespace A
 		private int OnNotify(JVM code, long position, System.IntPtr param1, System.IntPtr param2)
 		{
 			int i1 = lastPercent;
-			WYM r1;
+			MediaEncodingStep r1;
 			switch (code) {
 				case JVM.HB:
 					// 100nsec -> %
@@ -163,27 +163,27 @@ namespace A
 						// Clamped only after it is stored, so lastPercent may go above 100 while
 						// the reported value never does.
 						i1 = Math.Max(0, Math.Min(100, i1));
-						r1 = WYM.Z;
+						r1 = MediaEncodingStep.Z;
 					} else {
 						return 0;
 					}
 					break;
 				case JVM.FB:
-					r1 = WYM.AB;
+					r1 = MediaEncodingStep.AB;
 					break;
 				case JVM.Z:
 				case JVM.AB:
 				case JVM.IB:
-					r1 = WYM.DB;
+					r1 = MediaEncodingStep.DB;
 					break;
 				case JVM.JB:
-					r1 = WYM.HB;
+					r1 = MediaEncodingStep.HB;
 					break;
 				case JVM.BB:
-					r1 = WYM.IB;
+					r1 = MediaEncodingStep.IB;
 					break;
 				case JVM.CB:
-					r1 = WYM.JB;
+					r1 = MediaEncodingStep.JB;
 					break;
 				case JVM.GB:
 					return 0;

@@ -17,7 +17,7 @@ namespace A
 	/// A snapshot of media details. Metadata tags come from the info object when it has them, or
 	/// else from the file at path through the tag codes below.
 	/// </summary>
-	public class MediaInfo : EZM, IMediaTags
+	public class MediaInfo : IMediaFileInfo, IMediaTags
 	{
 		private ProgramCollection programs;
 		private string software;
@@ -88,7 +88,7 @@ namespace A
 				}
 			}
 		}
-		public MediaInfo(EZM other)
+		public MediaInfo(IMediaFileInfo other)
 		{
 			if (other != null)
 			{

@@ -7,7 +7,7 @@ namespace A
 	/// A MediaInfo snapshot: header values, programs (GB) and the tags title (JB), software (KB),
 	/// track (LB), copyright (MB), subject (NB), comment (OB) and genre (PB).
 	/// </summary>
-	public interface EZM
+	public interface IMediaFileInfo
 	{
 		uint FourCC { get; }
 		string FileName { get; }
@@ -40,7 +40,7 @@ namespace A
 	/// <summary>
 	/// Decode mode of a source.
 	/// </summary>
-	public enum VAN
+	public enum DecodeModel
 	{
 		I,
 		Z,
@@ -334,7 +334,7 @@ namespace A
 	/// Stage of an encode as MediaEncoder reports it. Encoding, Finished and Error are the names
 	/// the conversion task uses for Z, AB and DB.
 	/// </summary>
-	public enum WYM
+	public enum MediaEncodingStep
 	{
 		I,
 		Z,

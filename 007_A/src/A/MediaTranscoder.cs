@@ -228,13 +228,13 @@ namespace A
 		
 		public bool Open(string mFile)
 		{
-			return this.Open(mFile, A.VAN.CB, null, null);
+			return this.Open(mFile, A.DecodeModel.CB, null, null);
 		}
 		
 		/// <summary>
 		/// Any current source is closed before the new file is opened.
 		/// </summary>
-		public bool Open(string mFile, A.VAN mOutputFormatMode, A.StreamSelection mMetadata, A.StreamSelection mProfile)
+		public bool Open(string mFile, A.DecodeModel mOutputFormatMode, A.StreamSelection mMetadata, A.StreamSelection mProfile)
 		{
 			this.Close();
 			A.CZM tempFfilePlaybackSourceObj = new A.CZM(mFile, A.RCN.I, mMetadata, mProfile, mOutputFormatMode);
@@ -247,7 +247,7 @@ namespace A
 			return false;
 		}
 		
-		public bool Open(string mFile, A.IEngineFileProvider mFileType, A.VAN mOutputFormatMode, A.StreamSelection mMetadata, A.StreamSelection mProfile)
+		public bool Open(string mFile, A.IEngineFileProvider mFileType, A.DecodeModel mOutputFormatMode, A.StreamSelection mMetadata, A.StreamSelection mProfile)
 		{
 			this.Close();
 			A.CZM tempFfilePlaybackSourceObj = new A.CZM(mFile, mFileType, A.RCN.I, mMetadata, mProfile, mOutputFormatMode);

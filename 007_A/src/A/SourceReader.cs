@@ -16,18 +16,18 @@ namespace A
 	{
 		private IOpenedSource source;
 
-		public SourceReader(string fileName, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) {
+		public SourceReader(string fileName, RCN mode, StreamSelection video, StreamSelection audio, DecodeModel flags) {
 			this.source = SourceFactory.Create(fileName, mode, video, audio, flags);
 		}
-		public SourceReader(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) {
+		public SourceReader(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, StreamSelection video, StreamSelection audio, DecodeModel flags) {
 			this.source = SourceFactory.Create(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, video, audio, flags);
 		}
-		public SourceReader(string fileName, IEngineFileProvider stream, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) {
+		public SourceReader(string fileName, IEngineFileProvider stream, RCN mode, StreamSelection video, StreamSelection audio, DecodeModel flags) {
 			this.source = SourceFactory.Create(fileName, stream, mode, video, audio, flags);
 		}
 
-		public SourceReader(string fileName, IEngineFileProvider stream, VAN flags) : this(fileName, stream, RCN.I, null, null, flags) { }
-		public SourceReader(string fileName, VAN flags) : this(fileName, RCN.I, (StreamSelection)(null), (StreamSelection)(null), flags) { }
+		public SourceReader(string fileName, IEngineFileProvider stream, DecodeModel flags) : this(fileName, stream, RCN.I, null, null, flags) { }
+		public SourceReader(string fileName, DecodeModel flags) : this(fileName, RCN.I, (StreamSelection)(null), (StreamSelection)(null), flags) { }
 
 		protected override void GB(bool disposing) {
 			IOpenedSource a = this.source;
@@ -116,7 +116,7 @@ namespace A
 		}
 
 
-		public static IOpenedSource Create(string fileName, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) {
+		public static IOpenedSource Create(string fileName, RCN mode, StreamSelection video, StreamSelection audio, DecodeModel flags) {
 			return Create(fileName, (IEngineFileProvider)null, mode, video, audio, flags);
 		}
 
@@ -124,7 +124,7 @@ namespace A
 		/// When video or audio is null, it is filled from the first program of the media before the
 		/// source is created. Stream info found this way is only used for the null parameters.
 		/// </summary>
-		public static IOpenedSource Create(string fileName, IEngineFileProvider stream, RCN mode, StreamSelection video, StreamSelection audio, VAN flags) {
+		public static IOpenedSource Create(string fileName, IEngineFileProvider stream, RCN mode, StreamSelection video, StreamSelection audio, DecodeModel flags) {
 			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;
 			bool iscom = false;
@@ -164,16 +164,16 @@ namespace A
 			}
 		}
 
-		public static IProbedMedia GetInfo(string fileName, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(string fileName, RCN mode, DecodeModel flags)
 		{
 			return GetInfo(fileName, (IEngineFileProvider)null, mode, flags);
 		}
-		public static IProbedMedia GetInfo(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(System.Runtime.InteropServices.ComTypes.IStream stream, string name, RCN mode, DecodeModel flags)
 		{
 			return GetInfo(name, new Ws.Xs.ComTypes.ILK(stream, name, true), mode, flags);
 		}
 
-		public static IProbedMedia GetInfo(string fileName, IEngineFileProvider stream, RCN mode, VAN flags)
+		public static IProbedMedia GetInfo(string fileName, IEngineFileProvider stream, RCN mode, DecodeModel flags)
 		{
 			ISourceFactory e = GetFactory();
 			System.IntPtr local2 = System.IntPtr.Zero;
@@ -195,7 +195,7 @@ namespace A
 			return bx;
 		}
 
-		public static IManagedBitmapData CreateReader(string fileName, StreamSelection video, VAN flags, double rate, bool enabled)
+		public static IManagedBitmapData CreateReader(string fileName, StreamSelection video, DecodeModel flags, double rate, bool enabled)
 		{
 			return CreateReader(fileName, (IEngineFileProvider)null, video, flags, rate, enabled);
 		}
@@ -203,7 +203,7 @@ namespace A
 		/// Returns null when the media has no video stream. The audio value made here is thrown
 		/// away.
 		/// </summary>
-		public static IManagedBitmapData CreateReader(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double rate, bool enabled)
+		public static IManagedBitmapData CreateReader(string fileName, IEngineFileProvider stream, StreamSelection video, DecodeModel flags, double rate, bool enabled)
 		{
 			ISourceFactory e = GetFactory();
 			System.IntPtr ip = System.IntPtr.Zero;

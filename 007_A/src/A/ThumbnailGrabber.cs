@@ -13,7 +13,7 @@ namespace A
 		
 		private Size maxSize;
 		
-		public ThumbnailGrabber(string fileName, Size maxSize, VAN options, StreamSelection first, StreamSelection second)
+		public ThumbnailGrabber(string fileName, Size maxSize, DecodeModel options, StreamSelection first, StreamSelection second)
 		{
 			this.maxSize = maxSize;
 			try
@@ -27,7 +27,7 @@ namespace A
 			}
 		}
 		
-		public ThumbnailGrabber(string fileName, IEngineFileProvider store, Size maxSize, VAN options, StreamSelection first, StreamSelection second)
+		public ThumbnailGrabber(string fileName, IEngineFileProvider store, Size maxSize, DecodeModel options, StreamSelection first, StreamSelection second)
 		{
 			this.maxSize = maxSize;
 			try
@@ -41,7 +41,7 @@ namespace A
 			}
 		}
 		
-		public ThumbnailGrabber(string fileName, Size maxSize, VAN options) : this(fileName, maxSize, options, null, OFN.I)
+		public ThumbnailGrabber(string fileName, Size maxSize, DecodeModel options) : this(fileName, maxSize, options, null, OFN.I)
 		{
 		}
 		

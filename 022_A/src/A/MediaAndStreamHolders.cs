@@ -12,7 +12,7 @@ namespace A
 
     internal sealed class ContextHolder
     {
-        internal static EZM Value;
+        internal static IMediaFileInfo Value;
     }
 
     internal sealed class FileStreamHolder

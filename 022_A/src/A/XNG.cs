@@ -1271,7 +1271,7 @@ namespace A
                 {
                     double _s_time = 3.0D;
 
-                    _img_thumb = _media_svr.GetThumbnail(fileName, new MLK(stream, fileName, false), 480, 240, VAN.ThreeFilter, ref _s_time);
+                    _img_thumb = _media_svr.GetThumbnail(fileName, new MLK(stream, fileName, false), 480, 240, DecodeModel.ThreeFilter, ref _s_time);
 
                     using (System.Drawing.Image _img = ManagedBitmapData.I(_img_thumb))
                     {

@@ -296,7 +296,7 @@ namespace A
                 // The VBR ceiling is twice the target bitrate, for example 1000 gives 2000. The
                 // same rule applies to audio below.
                 videoParams.MaxBitrate = encodeParams.VideoBitrate * 2;
-                videoParams.Aspect = CBN.Z;
+                videoParams.Aspect = AspectRatio.Z;
                 videoParams.FieldEnc = false;
             }
             // Audio parameters are written even when audio is disabled; the flag set just above is
@@ -354,7 +354,7 @@ namespace A
                         // info is available.
                         if (!string.IsNullOrEmpty(sourcePath) && File.Exists(sourcePath))
                         {
-                            clip = this.encoder.EHB.I(sourcePath, VAN.Z, num);
+                            clip = this.encoder.EHB.I(sourcePath, DecodeModel.Z, num);
                         }
                         else
                         {
@@ -362,7 +362,7 @@ namespace A
                             {
                                 text = sourceInfo.BE;
                             }
-                            clip = this.encoder.EHB.I(text, new PMK(text, current), VAN.Z, num);
+                            clip = this.encoder.EHB.I(text, new PMK(text, current), DecodeModel.Z, num);
                         }
                         // For a merge, each clip's start is pushed back by the lengths of the
                         // clips before it. Clips of 10 s and 20 s start at 0 and 10. A single
@@ -707,13 +707,13 @@ namespace A
             /// encoder to stop when a listener cancels. A total of 0 would throw a divide-by-zero
             /// exception.
             /// </summary>
-            int IMediaConvertProgress.Z(WYM status, int position, int total)
+            int IMediaConvertProgress.Z(MediaEncodingStep status, int position, int total)
             {
                 int result = 0;
                 switch (status)
                 {
-                    case WYM.Progress:
-                    case WYM.Encoding:
+                    case MediaEncodingStep.Progress:
+                    case MediaEncodingStep.Encoding:
                         {
                             CancelableProgressChangedEventArgs cancelableProgressChangedEventArgs = new CancelableProgressChangedEventArgs(position * 100 / total, "Converting...");
                             this.owner.JC(cancelableProgressChangedEventArgs);
@@ -723,14 +723,14 @@ namespace A
                             }
                             break;
                         }
-                    case WYM.Aborted:
+                    case MediaEncodingStep.Aborted:
                         this.owner.SetResult(false);
                         break;
-                    case WYM.Error:
-                    case WYM.Failed:
+                    case MediaEncodingStep.Error:
+                    case MediaEncodingStep.Failed:
                         this.owner.SetResult(false);
                         break;
-                    case WYM.Finished:
+                    case MediaEncodingStep.Finished:
                         this.owner.SetResult(true);
                         break;
                 }

@@ -10,13 +10,13 @@ namespace A
 		/// Adds a new entry bound to this collection's owner and returns it; entries keep insertion
 		/// order, so the index used by removal and the indexers is the add order.
 		/// </summary>
-		public IConvertSource I(string I, VAN Z, double AB)
+		public IConvertSource I(string I, DecodeModel Z, double AB)
 		{
 			DRM item = new DRM(this.owner, I, Z, AB);
 			this.items.Add(item);
 			return item;
 		}
-		public IConvertSource I(string I, IEngineFileProvider Z, VAN AB, double BB)
+		public IConvertSource I(string I, IEngineFileProvider Z, DecodeModel AB, double BB)
 		{
 			DRM item = new DRM(this.owner, I, Z, AB, BB);
 			this.items.Add(item);

@@ -11,14 +11,14 @@ namespace A
 	/// </summary>
 	public class DRM : DisposableBase, IConvertSource, IAudioVideoSource, IVideoStreamSource, IAudioStreamSource
 	{
-		public DRM(XQM I, string Z, VAN AB, double BB)
+		public DRM(XQM I, string Z, DecodeModel AB, double BB)
 		{
 			this.owner = I;
 			this.FileName = Z;
 			this.options = AB;
 			this.TimeStart = BB;
 		}
-		public DRM(XQM I, string Z, IEngineFileProvider AB, VAN BB, double CB)
+		public DRM(XQM I, string Z, IEngineFileProvider AB, DecodeModel BB, double CB)
 		{
 			this.owner = I;
 			this.source = AB;
@@ -39,7 +39,7 @@ namespace A
 		/// <summary>
 		/// Open failures are only traced, so the caller sees null and must handle it.
 		/// </summary>
-		private IProbedMedia OpenFile(VAN I)
+		private IProbedMedia OpenFile(DecodeModel I)
 		{
 			IProbedMedia file = null;
 			try
@@ -353,7 +353,7 @@ namespace A
 				return this.source;
 			}
 		}
-		public VAN Z
+		public DecodeModel Z
 		{
 			get
 			{
@@ -433,7 +433,7 @@ namespace A
 				return null;
 			}
 		}
-		public EZM FB
+		public IMediaFileInfo FB
 		{
 			get
 			{
@@ -458,10 +458,10 @@ namespace A
 			}
 		}
 		private IEngineFileProvider source;
-		private VAN options;
+		private DecodeModel options;
 		private double duration;
 		private CZM decoder;
-		private EZM mediaInfo;
+		private IMediaFileInfo mediaInfo;
 		private MZM videoStream;
 		private NZM audioStream;
 		private IDecodedStream videoHandle;

@@ -161,7 +161,7 @@ namespace A
 				this.norm = value;
 			}
 		}
-		public CBN Aspect
+		public AspectRatio Aspect
 		{
 			get
 			{
@@ -196,7 +196,7 @@ namespace A
 		private int bitsDepth;
 		private MPEGFormat mpegFormat;
 		private TVNorm norm;
-		private CBN aspect;
+		private AspectRatio aspect;
 		private bool fieldEnc;
 	}
 }

@@ -16,7 +16,7 @@ namespace A {
     /// <summary>
     /// Input stream
     /// </summary>
-    VAN Z { get; set; }
+    DecodeModel Z { get; set; }
 
     /// <summary>
     /// Actual title track to use
@@ -42,7 +42,7 @@ namespace A {
 
     NZM EB { get; }
 
-    EZM FB { get; }
+    IMediaFileInfo FB { get; }
     #endregion
   }
   #endregion

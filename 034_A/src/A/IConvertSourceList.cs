@@ -15,11 +15,11 @@ namespace A {
     /// <summary>
     /// Creates a new item, initializes and adds it to the collection
     /// </summary>
-    IConvertSource I(string caption, VAN stream, double duration);
+    IConvertSource I(string caption, DecodeModel stream, double duration);
 
     /// <summary>Creates a new item, initializes and adds it to the collection.
     /// Use this to specify input files in different formats.</summary>
-    IConvertSource I(string caption, IEngineFileProvider asset, VAN stream, double duration);
+    IConvertSource I(string caption, IEngineFileProvider asset, DecodeModel stream, double duration);
     /// <summary>
     /// Removes the item at the given index.
     /// </summary>

@@ -7,7 +7,7 @@ namespace A {
   /// <summary>
   /// Progress notification call-back for a converting step.
   /// </summary>
-  public delegate void MQM(WYM step, int progress, int progressMax);
+  public delegate void MQM(MediaEncodingStep step, int progress, int progressMax);
 
   /// <summary>
   /// Converter notifications interface. Use this via IMediaConverter2
@@ -20,7 +20,7 @@ namespace A {
     /// Returns the raw HRESULT; a failure does not throw on the managed side.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    int Z(WYM step, int progress, int progressMax);
+    int Z(MediaEncodingStep step, int progress, int progressMax);
   }
   #endregion
 }

@@ -73,7 +73,7 @@ namespace A {
     TVNorm Norm { get; set; }
 
     /// <summary>Aspect Ratio for the output video.</summary>
-    CBN Aspect { get; set; }
+    AspectRatio Aspect { get; set; }
 
     /// <summary>Field encoding. Users can set it to enable interlaced encoding.</summary>
     bool FieldEnc { get; set; }

@@ -19,10 +19,10 @@ namespace Ws.Av
 	/// </summary>
 	public interface ISourceFactory
 	{
-		IOpenedSource CreateMediaDecoder(string fileName, IEngineFileProvider stream, StreamSelection video, StreamSelection audio, VAN flags);
-		IProbedMedia FastGetMediaInfo(string fileName, IEngineFileProvider stream, VAN flags);
-		IProbedMedia GetMediaInfo(string fileName, IEngineFileProvider stream, VAN flags);
-		IDibBitmap GetThumbnail(string fileName, IEngineFileProvider stream, StreamSelection video, VAN flags, double position, bool enabled);
+		IOpenedSource CreateMediaDecoder(string fileName, IEngineFileProvider stream, StreamSelection video, StreamSelection audio, DecodeModel flags);
+		IProbedMedia FastGetMediaInfo(string fileName, IEngineFileProvider stream, DecodeModel flags);
+		IProbedMedia GetMediaInfo(string fileName, IEngineFileProvider stream, DecodeModel flags);
+		IDibBitmap GetThumbnail(string fileName, IEngineFileProvider stream, StreamSelection video, DecodeModel flags, double position, bool enabled);
 	}
 
 	/// <summary>
@@ -55,7 +55,7 @@ namespace Ws.Av
 	public interface IEncodeSources
 	{
 		void I(RBN model);
-		IntPtr AddSource(string fileName, IEngineFileProvider stream, VAN flags, QBN options);
+		IntPtr AddSource(string fileName, IEngineFileProvider stream, DecodeModel flags, QBN options);
 		IProbedMedia GetMediaInfo(IntPtr source);
 		NWM GetSegments(IntPtr source);
 		void SelectTrack(IntPtr source, int track, bool select, int pin);

@@ -3,7 +3,7 @@ namespace A
 	using System.Runtime.InteropServices;
 	
 	[ComVisible(true)]
-	public enum CBN
+	public enum AspectRatio
 	{
 		I = 0,
 		Z = 0,

@@ -70,7 +70,7 @@ namespace A
 		public DibBitmap(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, System.IntPtr scan0, bool adopt)
 		{
 			this.pixelFormat = format;
-			int bitCount = UAN.I(format);
+			int bitCount = PixelFormatBitCount.I(format);
 			this.header = new DibInfoHeader(width, height, bitCount, stride);
 			if (adopt)
 			{
@@ -89,7 +89,7 @@ namespace A
 		public DibBitmap(int width, int height, System.Drawing.Imaging.PixelFormat format, int stride, byte[] bits)
 		{
 			this.pixelFormat = format;
-			int bitCount = UAN.I(format);
+			int bitCount = PixelFormatBitCount.I(format);
 			this.header = new DibInfoHeader(width, height, bitCount, stride);
 			this.bitsData = bits;
 		}
@@ -339,7 +339,7 @@ namespace A
 				result = new ManagedBitmapData();
 				result.Width = imageWidth;
 				result.Height = imageHeight;
-				result.PixelFormat = (int)UAN.Z(source.GetBitCount());
+				result.PixelFormat = (int)PixelFormatBitCount.Z(source.GetBitCount());
 				System.IntPtr headerPointer = source.GetHeader();
 				DibInfoHeader header = default(DibInfoHeader);
 				HFN.I(ref header);

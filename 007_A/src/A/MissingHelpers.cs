@@ -55,7 +55,7 @@ namespace A
 	/// Bits per pixel of a GDI+ pixel format (I) and back (Z); other formats give 0 and
 	/// Undefined.
 	/// </summary>
-	internal static class UAN
+	internal static class PixelFormatBitCount
 	{
 		internal static int I(PixelFormat format)
 		{

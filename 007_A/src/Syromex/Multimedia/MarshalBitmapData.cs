@@ -21,7 +21,7 @@ namespace Syromex.Multimedia
 				result = new MarshalBitmapData();
 				result.Width = image.GetWidth();
 				result.Height = Math.Abs(image.GetHeight());
-				result.PixelFormat = (int)A.UAN.Z(image.GetBitCount());
+				result.PixelFormat = (int)A.PixelFormatBitCount.Z(image.GetBitCount());
 				result.Stride = image.GetStride();
 				if (image.GetHeight() > 0)
 				{

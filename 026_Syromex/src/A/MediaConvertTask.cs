@@ -170,7 +170,7 @@ namespace A
                 this.encoder = null;
                 try
                 {
-                    dqm.FHB = null;
+                    dqm.Progress = null;
                     BKK.I(dqm);
                 }
                 catch (Exception ex)
@@ -232,11 +232,11 @@ namespace A
             Size empty = Size.Empty;
             if (job != null)
             {
-                if (job.EHB.BB > 0)
+                if (job.Sources.BB > 0)
                 {
-                    for (int i = 0; i < job.EHB.BB; i++)
+                    for (int i = 0; i < job.Sources.BB; i++)
                     {
-                        IConvertSource clip = job.EHB.get_CB(i);
+                        IConvertSource clip = job.Sources.get_CB(i);
                         MZM videoInfo = clip.DB;
                         if (videoInfo != null)
                         {
@@ -320,11 +320,11 @@ namespace A
         private void InitializeEncoder()
         {
             this.encoder = AQM.I();
-            this.encoder.FHB = new MediaConvertTask.EncoderCallback(this);
+            this.encoder.Progress = new MediaConvertTask.EncoderCallback(this);
             if (this.outputFile != null)
             {
-                this.encoder.BHB = this.outputPath;
-                this.encoder.IHB = new NMK(null, this.outputFile);
+                this.encoder.OutputFile = this.outputPath;
+                this.encoder.OutputStorage = new NMK(null, this.outputFile);
             }
             else
             {
@@ -335,7 +335,7 @@ namespace A
                 {
                     fileInfo.Directory.Create();
                 }
-                this.encoder.BHB = this.outputPath;
+                this.encoder.OutputFile = this.outputPath;
             }
             double num = 0.0;
             if (this.sources != null)
@@ -354,7 +354,7 @@ namespace A
                         // info is available.
                         if (!string.IsNullOrEmpty(sourcePath) && File.Exists(sourcePath))
                         {
-                            clip = this.encoder.EHB.I(sourcePath, DecodeModel.Z, num);
+                            clip = this.encoder.Sources.I(sourcePath, DecodeModel.Z, num);
                         }
                         else
                         {
@@ -362,7 +362,7 @@ namespace A
                             {
                                 text = sourceInfo.BE;
                             }
-                            clip = this.encoder.EHB.I(text, new PMK(text, current), DecodeModel.Z, num);
+                            clip = this.encoder.Sources.I(text, new PMK(text, current), DecodeModel.Z, num);
                         }
                         // For a merge, each clip's start is pushed back by the lengths of the
                         // clips before it. Clips of 10 s and 20 s start at 0 and 10. A single
@@ -378,17 +378,17 @@ namespace A
             // negative value leaves the encoder's default in place.
             if (this.settings.ClipLength > 0.0)
             {
-                this.encoder.CHB = new EncodeClipTime(this.settings.ClipStartTime, this.settings.ClipLength);
+                this.encoder.ClipTime = new EncodeClipTime(this.settings.ClipStartTime, this.settings.ClipLength);
             }
             if (this.settings.FadeInLength >= 0.0)
             {
-                this.encoder.KHB.FadeInLength = this.settings.FadeInLength;
+                this.encoder.FadeParams.FadeInLength = this.settings.FadeInLength;
             }
             if (this.settings.FadeOutLength >= 0.0)
             {
-                this.encoder.KHB.FadeOutLength = this.settings.FadeOutLength;
+                this.encoder.FadeParams.FadeOutLength = this.settings.FadeOutLength;
             }
-            IMediaEncodeParams outputParams = this.encoder.HC;
+            IMediaEncodeParams outputParams = this.encoder.EncodeParams;
             this.ApplyEncodeParams(outputParams, this.settings.EncodeParams);
         }
 
@@ -426,7 +426,7 @@ namespace A
                 try
                 {
                     DriveInfo driveInfo = new DriveInfo(Path.GetPathRoot(this.outputPath));
-                    if (driveInfo.AvailableFreeSpace < this.encoder.HC.AB)
+                    if (driveInfo.AvailableFreeSpace < this.encoder.EncodeParams.AB)
                     {
                         this.failReason = OQI.BB;
                         this.MarkFailed();
@@ -496,7 +496,7 @@ namespace A
             // after a success.
             if (base.RB)
             {
-                this.encoder.FHB = null;
+                this.encoder.Progress = null;
                 ((IMediaConvertControl)this.encoder).HJ();
             }
             else

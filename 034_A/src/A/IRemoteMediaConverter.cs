@@ -14,57 +14,57 @@ namespace A {
     /// <summary>
     /// Output file name.
     /// </summary>
-    string BHB { get; set; }
+    string OutputFile { get; set; }
 
     /// <summary>
     /// Core converter settings, including the video, audio and tag sub-objects.
     /// </summary>
-    IMediaEncodeParams HC { get; }
+    IMediaEncodeParams EncodeParams { get; }
 
     /// <summary>
     /// Settable sub-object exposed by the converter.
     /// </summary>
-    EncodeClipTime CHB { get; set; }
+    EncodeClipTime ClipTime { get; set; }
 
     /// <summary>
     /// Input file list; read only, so it is changed through its own members.
     /// </summary>
-    ISplitParams DHB { get; }
+    ISplitParams SplitParams { get; }
 
     /// <summary>
     /// Clip Info collections. Use this to specify trimming input file to converies.
     /// </summary>
-    IConvertSourceList EHB { get; }
+    IConvertSourceList Sources { get; }
 
     /// <summary>
     /// Converting notifications.
     /// </summary>
-    IMediaConvertProgress FHB { get; set; }
+    IMediaConvertProgress Progress { get; set; }
 
     /// <summary>
     /// Image layer placed over the video frames.
     /// </summary>
-    IWatermark GHB { get; }
+    IWatermark Watermark { get; }
 
     /// <summary>
     /// GemaFunc for this converter
     /// </summary>
-    IConverterPreview HHB { get; }
+    IConverterPreview Preview { get; }
 
     /// <summary>
     /// Input stream. Specify an input stream instead of an input file for converting
     /// </summary>
-    IEngineDirectoryConsumer IHB { get; set; }
+    IEngineDirectoryConsumer OutputStorage { get; set; }
 
     /// <summary>
     /// Use this to convert a still image into the converted video
     /// </summary>
-    ISubPicParams JHB { get; }
+    ISubPicParams SubPicParams { get; }
 
     /// <summary>
     /// Fade settings; lengths in seconds, where zero disables the fade.
     /// </summary>
-    IFadeParams KHB { get; }
+    IFadeParams FadeParams { get; }
     #endregion
   }
   #endregion

@@ -707,7 +707,7 @@ namespace A
             /// encoder to stop when a listener cancels. A total of 0 would throw a divide-by-zero
             /// exception.
             /// </summary>
-            int IMediaConvertProgress.Z(MediaEncodingStep status, int position, int total)
+            int IMediaConvertProgress.OnProgress(MediaEncodingStep status, int position, int total)
             {
                 int result = 0;
                 switch (status)

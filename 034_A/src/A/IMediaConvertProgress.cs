@@ -20,7 +20,7 @@ namespace A {
     /// Returns the raw HRESULT; a failure does not throw on the managed side.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    int Z(MediaEncodingStep step, int progress, int progressMax);
+    int OnProgress(MediaEncodingStep step, int progress, int progressMax);
   }
   #endregion
 }

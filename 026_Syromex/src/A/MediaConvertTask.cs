@@ -454,7 +454,7 @@ namespace A
         private bool WaitForEncoder()
         {
             this.doneEvent = new AutoResetEvent(false);
-            int startResult = ((IMediaConvertControl)this.encoder).GJ();
+            int startResult = ((IMediaConvertControl)this.encoder).Start();
             if (startResult == 0)
             {
                 bool flag;
@@ -497,7 +497,7 @@ namespace A
             if (base.RB)
             {
                 this.encoder.Progress = null;
-                ((IMediaConvertControl)this.encoder).HJ();
+                ((IMediaConvertControl)this.encoder).Stop();
             }
             else
             {
@@ -600,7 +600,7 @@ namespace A
             bool result = false;
             if (this.encoder != null)
             {
-                result = (this.encoder.LHB() == 0);
+                result = (this.encoder.Pause() == 0);
             }
             return result;
         }
@@ -610,7 +610,7 @@ namespace A
             bool result = false;
             if (this.encoder != null)
             {
-                result = (this.encoder.MHB() == 0);
+                result = (this.encoder.Resume() == 0);
             }
             return result;
         }

@@ -15,16 +15,16 @@ namespace A {
     /// PreserveSig returns the HRESULT as is; callers must check it, since failures do not throw.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    int GJ();
+    int Start();
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    int LHB();
+    int Pause();
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    int MHB();
+    int Resume();
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    int HJ();
+    int Stop();
   }
   #endregion
 }

@@ -258,12 +258,12 @@ namespace A
 
         private void ApplyEncodeParams(IMediaEncodeParams outputParams, AXH encodeParams)
         {
-            outputParams.I = encodeParams.FileFourCC;
-            outputParams.Z = false;
-            outputParams.BB = (encodeParams.VideoEncoder == 0u);
+            outputParams.FileFourCC = encodeParams.FileFourCC;
+            outputParams.UseTwoPass = false;
+            outputParams.DisableVideo = (encodeParams.VideoEncoder == 0u);
             if (encodeParams.VideoEncoder != 0u)
             {
-                IVideoEncodeParams videoParams = outputParams.DB;
+                IVideoEncodeParams videoParams = outputParams.VideoEncodeParams;
                 videoParams.FourCC = encodeParams.VideoEncoder;
                 videoParams.FrameRate = encodeParams.FrameRate;
                 videoParams.Compression = UAN.I;
@@ -301,8 +301,8 @@ namespace A
             }
             // Audio parameters are written even when audio is disabled; the flag set just above is
             // what marks the stream as off.
-            outputParams.CB = (encodeParams.AudioEncoder == 0u);
-            IAudioEncodeParams audioParams = outputParams.EB;
+            outputParams.DisableAudio = (encodeParams.AudioEncoder == 0u);
+            IAudioEncodeParams audioParams = outputParams.AudioEncodeParams;
             audioParams.FourCC = encodeParams.AudioEncoder;
             audioParams.SampleRate = encodeParams.SampleRate;
             audioParams.Bitrate = encodeParams.AudioBitrate;
@@ -426,7 +426,7 @@ namespace A
                 try
                 {
                     DriveInfo driveInfo = new DriveInfo(Path.GetPathRoot(this.outputPath));
-                    if (driveInfo.AvailableFreeSpace < this.encoder.EncodeParams.AB)
+                    if (driveInfo.AvailableFreeSpace < this.encoder.EncodeParams.EstimateDiskSpace)
                     {
                         this.failReason = OQI.BB;
                         this.MarkFailed();

@@ -173,11 +173,11 @@ namespace A
 				return;
 			}
 			IMediaEncodeParams settings = this.owner.HC;
-			if (!settings.BB && this.videoStream != null)
+			if (!settings.DisableVideo && this.videoStream != null)
 			{
 				if (this.videoOutput == null)
 				{
-					IVideoEncodeParams videoFormat = settings.DB;
+					IVideoEncodeParams videoFormat = settings.VideoEncodeParams;
 					if (this.videoResizer == null)
 					{
 						// The resizer reads from the decoder, and the frame-rate converter reads
@@ -203,11 +203,11 @@ namespace A
 			{
 				this.videoOutput = null;
 			}
-			if (!settings.CB && this.audioStream != null)
+			if (!settings.DisableAudio && this.audioStream != null)
 			{
 				if (this.audioOutput == null)
 				{
-					IAudioEncodeParams audioFormat = settings.EB;
+					IAudioEncodeParams audioFormat = settings.AudioEncodeParams;
 					if (this.audioResampler == null)
 					{
 						this.audioResampler = new AudioResampler(this.decoder);

@@ -14,33 +14,33 @@ namespace A {
     /// <summary>
     /// Unsigned converter setting.
     /// </summary>
-    uint I { get; set; }
+    uint FileFourCC { get; set; }
 
-    bool Z { get; set; }
+    bool UseTwoPass { get; set; }
 
     /// <summary>
     /// Read-only value reported by the converter.
     /// </summary>
-    long AB { get; }
+    long EstimateDiskSpace { get; }
 
-    bool BB { get; set; }
+    bool DisableVideo { get; set; }
 
-    bool CB { get; set; }
+    bool DisableAudio { get; set; }
 
     /// <summary>
     /// Converter video settings.
     /// </summary>
-    IVideoEncodeParams DB { get; }
+    IVideoEncodeParams VideoEncodeParams { get; }
 
     /// <summary>
     /// Converter audio settings.
     /// </summary>
-    IAudioEncodeParams EB { get; }
+    IAudioEncodeParams AudioEncodeParams { get; }
 
     /// <summary>
     /// Tag strings written to the output.
     /// </summary>
-    IMediaMetaInfo FB { get; }
+    IMediaMetaInfo MetaInfo { get; }
     #endregion
   }
   #endregion

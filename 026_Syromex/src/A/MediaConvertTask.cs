@@ -237,7 +237,7 @@ namespace A
                     for (int i = 0; i < job.Sources.BB; i++)
                     {
                         IConvertSource clip = job.Sources.get_CB(i);
-                        MZM videoInfo = clip.DB;
+                        MZM videoInfo = clip.VideoInfo;
                         if (videoInfo != null)
                         {
                             Size size = new Size(videoInfo.Width, videoInfo.Height);
@@ -369,7 +369,7 @@ namespace A
                         // source always stays at 0.
                         if (this.sources.Count > 1)
                         {
-                            num += clip.CB;
+                            num += clip.TimeLength;
                         }
                     }
                 }

@@ -68,7 +68,7 @@ namespace A
 		{
 			if (this.mediaInfo == null)
 			{
-				IProbedMedia file = this.OpenFile(this.Z);
+				IProbedMedia file = this.OpenFile(this.DecodeModel);
 				if (file != null)
 				{
 					this.mediaInfo = new PZM(file, this.FileName);
@@ -270,15 +270,15 @@ namespace A
 			{
 				FBN range = new FBN();
 				range.I = this.TimeStart;
-				range.Z = this.TimeStart + this.CB;
+				range.Z = this.TimeStart + this.TimeLength;
 				range.AB = 0.0;
-				range.BB = this.CB;
+				range.BB = this.TimeLength;
 				if (this.videoStream != null || this.audioStream != null)
 				{
 					// Kept in a field so the delegate stays alive while the converter still holds
 					// it.
 					this.streamCallback = new TAN(this.OnStreamRequest);
-					I.GC(this.CB, range, this.streamCallback);
+					I.GC(this.TimeLength, range, this.streamCallback);
 					return true;
 				}
 			}
@@ -353,7 +353,7 @@ namespace A
 				return this.source;
 			}
 		}
-		public DecodeModel Z
+		public DecodeModel DecodeModel
 		{
 			get
 			{
@@ -381,7 +381,7 @@ namespace A
 				this.timeStart = value;
 			}
 		}
-		public double CB
+		public double TimeLength
 		{
 			get
 			{
@@ -395,14 +395,14 @@ namespace A
 				this.duration = value;
 			}
 		}
-		public IVideoDecodeParams AB
+		public IVideoDecodeParams VideoDecodeParams
 		{
 			get
 			{
 				return this.videoSelection;
 			}
 		}
-		public IAudioDecodeParams BB
+		public IAudioDecodeParams AudioDecodeParams
 		{
 			get
 			{
@@ -433,7 +433,7 @@ namespace A
 				return null;
 			}
 		}
-		public IMediaFileInfo FB
+		public IMediaFileInfo MediaInfo
 		{
 			get
 			{
@@ -441,7 +441,7 @@ namespace A
 				return this.mediaInfo;
 			}
 		}
-		public MZM DB
+		public MZM VideoInfo
 		{
 			get
 			{
@@ -449,7 +449,7 @@ namespace A
 				return this.videoStream;
 			}
 		}
-		public NZM EB
+		public NZM AudioInfo
 		{
 			get
 			{

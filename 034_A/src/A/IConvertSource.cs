@@ -16,17 +16,17 @@ namespace A {
     /// <summary>
     /// Input stream
     /// </summary>
-    DecodeModel Z { get; set; }
+    DecodeModel DecodeModel { get; set; }
 
     /// <summary>
     /// Actual title track to use
     /// </summary>
-    IVideoDecodeParams AB { get; }
+    IVideoDecodeParams VideoDecodeParams { get; }
 
     /// <summary>
     /// Audio and video stream for converting two multistream files
     /// </summary>
-    IAudioDecodeParams BB { get; }
+    IAudioDecodeParams AudioDecodeParams { get; }
 
     /// <summary>
     /// Start time in the input file to use. Use this to converting only part of the file.
@@ -36,13 +36,13 @@ namespace A {
     /// <summary>
     /// Second time value, set alongside TimeStart.
     /// </summary>
-    double CB { get; set; }
+    double TimeLength { get; set; }
 
-    MZM DB { get; }
+    MZM VideoInfo { get; }
 
-    NZM EB { get; }
+    NZM AudioInfo { get; }
 
-    IMediaFileInfo FB { get; }
+    IMediaFileInfo MediaInfo { get; }
     #endregion
   }
   #endregion

@@ -2,28 +2,28 @@ namespace A
 {
 	public interface IWipeDevice
 	{
-		CBI I
+		CBI Device
 		{
 			get;
 			set;
 		}
 
-		OWH Z
+		OWH DeviceInfo
 		{
 			get;
 		}
 
-		QVD AB
+		QVD Connection
 		{
 			get;
 		}
 
-		IWipeManager BB
+		IWipeManager WipeManager
 		{
 			get;
 		}
 
-		IScanManager CB
+		IScanManager ScanManager
 		{
 			get;
 		}

@@ -7,9 +7,9 @@ namespace A
 	/// </summary>
 	public interface IWipeManager
 	{
-		AGK I(WipeLevel wipeLevel, WipeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
+		AGK FullWipe(WipeLevel wipeLevel, WipeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
 
-		AGK Z(WipeLevel wipeLevel, WipeSomeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
+		AGK PartWipe(WipeLevel wipeLevel, WipeSomeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
 
 		/// <summary>
 		/// Checks a single path and returns a yes-or-no result.

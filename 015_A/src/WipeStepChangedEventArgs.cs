@@ -16,12 +16,12 @@ namespace A
 			this.nextStep = next;
 		}
 
-		public WipeStep I
+		public WipeStep OldStep
 		{
 			get { return currentStep; }
 		}
 
-		public WipeStep Z
+		public WipeStep Step
 		{
 			get { return nextStep; }
 		}

@@ -25,7 +25,7 @@ namespace A
 		/// Wipes by WipeCategory flags only; the WipeSome category argument is passed as its
 		/// default, so only the category bits count steps.
 		/// </summary>
-		public AGK I(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
+		public AGK FullWipe(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
 		{
 			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeAll, level, category, default(ZALRELIN.Device.WipeSomeCategory), completed, stepChanged, state);
 			wipe.IB();
@@ -36,7 +36,7 @@ namespace A
 		/// Wipes by WipeSomeCategory flags only; the WipeCategory argument is passed as its default
 		/// value.
 		/// </summary>
-		public AGK Z(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
+		public AGK PartWipe(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
 		{
 			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeSome, level, default(ZALRELIN.Device.WipeCategory), categories, completed, stepChanged, state);
 			wipe.IB();

@@ -119,7 +119,7 @@ namespace A
         private NLJ tracker;
         private IOSWipeManager primaryService;
         private IOSScanManager secondaryService;
-        public CBI I
+        public CBI Device
         {
             get
             {
@@ -150,21 +150,21 @@ namespace A
                 ((UVD)owner.FC).ND += new IWD(OnSyncCompleted);
             }
         }
-        public OWH Z
+        public OWH DeviceInfo
         {
             get
             {
                 return owner.SC;
             }
         }
-        public QVD AB
+        public QVD Connection
         {
             get
             {
                 return owner.FC;
             }
         }
-        public IWipeManager BB
+        public IWipeManager WipeManager
         {
             get
             {
@@ -177,11 +177,11 @@ namespace A
                 return primaryService;
             }
         }
-        public IScanManager CB
+        public IScanManager ScanManager
         {
             get
             {
-                // Same lazy caching as BB. This service gets the tracker but not the provider.
+                // Same lazy caching as WipeManager. This service gets the tracker but not the provider.
                 if (secondaryService == null)
                 {
                     secondaryService = new IOSScanManager(tracker);
@@ -198,7 +198,7 @@ namespace A
         }
         public PelmeVia(CBI owner)
         {
-            this.I = owner;
+            this.Device = owner;
         }
         private void OnSyncCompleted(object sender, JWD e)
         {
@@ -252,11 +252,11 @@ namespace A
         {
             if (serviceType == typeof(IWipeManager))
             {
-                return BB;
+                return WipeManager;
             }
             if (serviceType == typeof(IScanManager))
             {
-                return CB;
+                return ScanManager;
             }
             return null;
         }

@@ -9,33 +9,33 @@ namespace A
 	/// </summary>
 	public interface IScanManager
 	{
-		AGK I(SyncCompletedHandler callback);
+		AGK BackupData(SyncCompletedHandler callback);
 
 		/// <summary>
 		/// The fileType dictionary maps each data category to an integer value.
 		/// </summary>
-		AGK Z(IList addApps, Dictionary<RecoverDataType, int> fileType, IList removeApps, string path, SyncCompletedHandler callback);
+		AGK ScanPrivacyData(IList addApps, Dictionary<RecoverDataType, int> fileType, IList removeApps, string path, SyncCompletedHandler callback);
 
-		AGK AB(SyncCompletedHandler callback);
+		AGK ScanAppsData(SyncCompletedHandler callback);
 
-		string BB
+		string DeviceBackupPath
 		{
 			get;
 		}
 
-		RecoverDataType CB
+		RecoverDataType CurrDataType
 		{
 			get;
 		}
 
-		AGK DB(SyncCompletedHandler callback);
+		AGK GetApps(SyncCompletedHandler callback);
 
-		IList<IAppItem> EB
+		IList<IAppItem> Apps
 		{
 			get;
 		}
 
-		int FB
+		int AppsCount
 		{
 			get;
 		}

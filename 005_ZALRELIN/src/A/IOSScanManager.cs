@@ -18,10 +18,10 @@ namespace A
         }
 
         /// <summary>
-        /// The backup path is taken from the task before it starts, so BB holds it even while the
+        /// The backup path is taken from the task before it starts, so DeviceBackupPath holds it even while the
         /// task is still running.
         /// </summary>
-        public AGK I(ZALRELIN.Device.SyncCompletedHandler handler)
+        public AGK BackupData(ZALRELIN.Device.SyncCompletedHandler handler)
         {
             GKJ task = new GKJ(this.device, handler);
             this.backupPath = task.I;
@@ -29,28 +29,28 @@ namespace A
             return task;
         }
 
-        public AGK Z(System.Collections.IList categories, Dictionary<RecoverDataType, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
+        public AGK ScanPrivacyData(System.Collections.IList categories, Dictionary<RecoverDataType, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
         {
             this.eraseTask = new SKJ(this.device, categories, itemCounts, options, path, handler);
             this.eraseTask.IB();
             return this.eraseTask;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler handler)
+        public AGK ScanAppsData(ZALRELIN.Device.SyncCompletedHandler handler)
         {
             this.countTask = new NKJ(this.device, handler);
             this.countTask.IB();
             return this.countTask;
         }
 
-        public AGK DB(ZALRELIN.Device.SyncCompletedHandler handler)
+        public AGK GetApps(ZALRELIN.Device.SyncCompletedHandler handler)
         {
             EntryScanTask task = new EntryScanTask(this, this.device, handler);
             ThreadPool.QueueUserWorkItem(state => task.GD());
             return task;
         }
 
-        public string BB
+        public string DeviceBackupPath
         {
             get
             {
@@ -61,7 +61,7 @@ namespace A
         /// <summary>
         /// Until an erase has been started this reports the default category.
         /// </summary>
-        public RecoverDataType CB
+        public RecoverDataType CurrDataType
         {
             get
             {
@@ -77,7 +77,7 @@ namespace A
         /// Zero until a count task has been started; after that it reads that task's count, which
         /// is set when the task finishes.
         /// </summary>
-        public int FB
+        public int AppsCount
         {
             get
             {
@@ -89,7 +89,7 @@ namespace A
             }
         }
 
-        public IList<IAppItem> EB
+        public IList<IAppItem> Apps
         {
             get
             {
@@ -129,7 +129,7 @@ namespace A
 
             private void AddEntry(DKJ entry)
             {
-                this.owner.EB.Add(entry);
+                this.owner.Apps.Add(entry);
             }
         }
     }

@@ -730,27 +730,27 @@ namespace A
 	[TNK]
 	public static class ServiceHelper
 	{
-		public static AGK I(System.String serviceName, out System.Boolean changed)
+		public static AGK StartService(System.String serviceName, out System.Boolean changed)
 		{
 			return DriverInstallerUtils.StartService(serviceName, out changed);
 		}
 
-		public static AGK Z(System.String serviceName, out System.Boolean changed)
+		public static AGK StopService(System.String serviceName, out System.Boolean changed)
 		{
 			return DriverInstallerUtils.StopService(serviceName, out changed);
 		}
 
 		[TNK]
-		public static ServiceStartType I(System.ServiceProcess.ServiceController controller)
+		public static ServiceStartType GetStartType(System.ServiceProcess.ServiceController controller)
 		{
-			return I(controller.ServiceName);
+			return GetStartType(controller.ServiceName);
 		}
 
 		/// <summary>
 		/// Reads the service's start value from the registry and casts it to ServiceStartType. A missing key or
 		/// value, or any exception, gives ServiceStartType.I; exceptions are logged through VPK.Z.
 		/// </summary>
-		public static ServiceStartType I(System.String serviceName)
+		public static ServiceStartType GetStartType(System.String serviceName)
 		{
 			try
 			{

@@ -522,7 +522,7 @@ namespace A
             {
                 try
                 {
-                    ServiceStartType type = ServiceHelper.I(serviceName);
+                    ServiceStartType type = ServiceHelper.GetStartType(serviceName);
 
                     if (type != ServiceStartTypeDisabled && type != ServiceStartTypeNone)
                     {
@@ -758,14 +758,14 @@ namespace A
 
             if (QueryServiceStatus(DeviceServiceName))
             {
-                bQueryResult = device.UE(ServiceHelper.I(DeviceServiceName, ref bIsRedirectInterface), 0d);
+                bQueryResult = device.UE(ServiceHelper.StartService(DeviceServiceName, ref bIsRedirectInterface), 0d);
             }
 
             if (!bQueryResult)
             {
                 if (QueryServiceStatus(SecondServiceName))
                 {
-                    bQueryResult = device.UE(ServiceHelper.I(SecondServiceName, ref bIsRedirectInterface), 0d);
+                    bQueryResult = device.UE(ServiceHelper.StartService(SecondServiceName, ref bIsRedirectInterface), 0d);
                 }
             }
 
@@ -780,12 +780,12 @@ namespace A
 
             if (QueryServiceStatus(DeviceServiceName))
             {
-                bQueryResult = device.UE(ServiceHelper.Z(DeviceServiceName, ref tmpBool), 0d);
+                bQueryResult = device.UE(ServiceHelper.StopService(DeviceServiceName, ref tmpBool), 0d);
             }
 
             if (!bQueryResult && QueryServiceStatus(SecondServiceName))
             {
-                bQueryResult = device.UE(ServiceHelper.Z(SecondServiceName, ref tmpBool), 0d);
+                bQueryResult = device.UE(ServiceHelper.StopService(SecondServiceName, ref tmpBool), 0d);
             }
             return bQueryResult;
         }

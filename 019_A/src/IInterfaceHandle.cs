@@ -6,11 +6,11 @@ namespace A {
 		/// <summary>
 		/// Each call takes a boolean success flag.
 		/// </summary>
-		bool I();
+		bool Open();
 		/// <summary>
 		/// Control transfer: the buffer must hold at least length bytes.
 		/// </summary>
-		bool Z(int port, byte requestType, byte request, ushort value, ushort index, byte[] buffer, int length, int timeout);
-		void AB();
+		bool ControlTransfer(int port, byte requestType, byte request, ushort value, ushort index, byte[] buffer, int length, int timeout);
+		void Close();
 	}
 }

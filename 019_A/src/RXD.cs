@@ -896,9 +896,9 @@ namespace A
 
 			/// <summary>
 			/// The first interface is released after the query, but the obtained instance is kept
-			/// until AB runs. Returns whether an instance is held.
+			/// until Close runs. Returns whether an instance is held.
 			/// </summary>
-			public bool   I()
+			public bool   Open()
 			{
 				SXD   device= DeviceApi.OpenDevice(deviceId);
 				IntPtr     unknown;
@@ -928,7 +928,7 @@ namespace A
 			/// <summary>
 			/// The pointer is cleared after release, so a second call does nothing.
 			/// </summary>
-			public void   AB()
+			public void   Close()
 			{
 				IntPtr     current= instance;
 				if (current !=IntPtr.Zero)

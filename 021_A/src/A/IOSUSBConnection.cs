@@ -153,7 +153,7 @@ namespace A
                                             isOpened = DYE.us(deviceHandle);
                                         }
 
-                                        deviceHandle.AB();
+                                        deviceHandle.Close();
                                     }
                                 }
 

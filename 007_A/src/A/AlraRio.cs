@@ -299,7 +299,7 @@ namespace A
 				this.bits = value;
 			}
 		}
-		public static ManagedBitmapData I(System.Drawing.Bitmap bitmap)
+		public static ManagedBitmapData FromBitmap(System.Drawing.Bitmap bitmap)
 		{
 			ManagedBitmapData result = GFN.I;
 			System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
@@ -328,7 +328,7 @@ namespace A
 			}
 			return result;
 		}
-		public static ManagedBitmapData I(IDibBitmap source)
+		public static ManagedBitmapData FromDibBitmap(IDibBitmap source)
 		{
 			ManagedBitmapData result = GFN.I;
 			int imageWidth = source.GetWidth();

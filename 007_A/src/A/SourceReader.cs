@@ -229,7 +229,7 @@ namespace A
 				IDibBitmap a;
 				a = e.GetThumbnail(fileName, stream, video, flags, rate, enabled);
 
-				return ManagedBitmapData.I(a);
+				return ManagedBitmapData.FromDibBitmap(a);
 			} finally {
 				if (ip != System.IntPtr.Zero) {
 					int rf = System.Runtime.InteropServices.Marshal.Release(ip);

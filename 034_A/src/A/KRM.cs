@@ -109,7 +109,7 @@ namespace A
 								}
 								else
 								{
-									image = ManagedBitmapData.I(frame);
+									image = ManagedBitmapData.FromDibBitmap(frame);
 								}
 							}
 						}
@@ -127,7 +127,7 @@ namespace A
 		/// </summary>
 		private IManagedBitmapData CreateImage(IDibBitmap I, int Z, int AB)
 		{
-			ManagedBitmapData image = ManagedBitmapData.I(I);
+			ManagedBitmapData image = ManagedBitmapData.FromDibBitmap(I);
 			return image;
 		}
 		public IVideoStreamSource GC

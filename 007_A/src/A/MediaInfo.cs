@@ -97,14 +97,14 @@ namespace A
 				Description = other.Description;
 				Bitrate = other.Bitrate;
 				Length = other.Length;
-				programs = new ProgramCollection(other.GB);
-				title = other.JB;
-				software = other.KB;
-				copyright = other.MB;
-				track = other.LB;
-				comment = other.OB;
-				subject = other.NB;
-				genre = other.PB;
+				programs = new ProgramCollection(other.Programs);
+				title = other.Title;
+				software = other.Software;
+				copyright = other.Copyright;
+				track = other.Track;
+				comment = other.Comment;
+				subject = other.Subject;
+				genre = other.Genre;
 			}
 		}
 
@@ -174,7 +174,7 @@ namespace A
 			get { return length; }
 			private set { length = value; }
 		}
-		public IProgramCollection GB
+		public IProgramCollection Programs
 		{
 			get { return programs; }
 		}
@@ -241,31 +241,31 @@ namespace A
 				return null;
 			}
 		}
-		public string JB
+		public string Title
 		{
 			get { return title; }
 		}
-		public string KB
+		public string Software
 		{
 			get { return software; }
 		}
-		public string LB
+		public string Track
 		{
 			get { return track; }
 		}
-		public string MB
+		public string Copyright
 		{
 			get { return copyright; }
 		}
-		public string NB
+		public string Subject
 		{
 			get { return subject; }
 		}
-		public string OB
+		public string Comment
 		{
 			get { return comment; }
 		}
-		public string PB
+		public string Genre
 		{
 			get { return genre; }
 		}

@@ -4,8 +4,7 @@ using System.Runtime.InteropServices;
 namespace A
 {
 	/// <summary>
-	/// A MediaInfo snapshot: header values, programs (GB) and the tags title (JB), software (KB),
-	/// track (LB), copyright (MB), subject (NB), comment (OB) and genre (PB).
+	/// A MediaInfo snapshot: header values, programs and the tags.
 	/// </summary>
 	public interface IMediaFileInfo
 	{
@@ -14,14 +13,14 @@ namespace A
 		string Description { get; }
 		int Bitrate { get; }
 		double Length { get; }
-		IProgramCollection GB { get; }
-		string JB { get; }
-		string KB { get; }
-		string LB { get; }
-		string MB { get; }
-		string NB { get; }
-		string OB { get; }
-		string PB { get; }
+		IProgramCollection Programs { get; }
+		string Title { get; }
+		string Software { get; }
+		string Track { get; }
+		string Copyright { get; }
+		string Subject { get; }
+		string Comment { get; }
+		string Genre { get; }
 	}
 
 	/// <summary>

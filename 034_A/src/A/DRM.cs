@@ -77,7 +77,7 @@ namespace A
 			if (this.mediaInfo != null && this.videoStream == null && this.audioStream == null)
 			{
 				this.duration = this.mediaInfo.Length;
-				IProgramCollection programs = this.mediaInfo.GB;
+				IProgramCollection programs = this.mediaInfo.Programs;
 				for (int i = 0; i < programs.Count; i++)
 				{
 					IProgramDescription program = programs.get_Z(i);

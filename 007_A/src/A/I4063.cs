@@ -2,9 +2,9 @@ namespace A
 {
 	internal sealed class BIN
 	{
-		internal static void I(ref EBN value)
+		internal static void I(ref RECTF value)
 		{
-			value = default(EBN);
+			value = default(RECTF);
 		}
 	}
 	

@@ -25,13 +25,13 @@ public interface IOverlayItem
 int
 I
 (
-EBN
+RECTF
 I
 ) ;
 
  [MethodImpl
 (MethodImplOptions.PreserveSig)]
-EBN
+RECTF
 Z() ;
 
 

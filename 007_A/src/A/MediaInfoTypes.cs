@@ -149,7 +149,7 @@ namespace A
 	/// Bounds of an overlay element; handed through to the engine unread.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct EBN
+	public struct RECTF
 	{
 	}
 
@@ -157,7 +157,7 @@ namespace A
 	/// Subtitle shadow; handed through to the engine unread.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public struct TDN
+	public struct SHADOWPARAM
 	{
 	}
 

@@ -167,7 +167,7 @@ MethodImpl
 int
 MB
 (
-TDN
+SHADOWPARAM
 I
 ) ;
 
@@ -181,7 +181,7 @@ MethodImpl
 [return: MarshalAs
 (UnmanagedType.LPStruct)
 ]
-TDN
+SHADOWPARAM
 NB() ;
 
  [

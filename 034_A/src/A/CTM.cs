@@ -5,8 +5,8 @@ namespace A {
     /// <summary>
     /// Resets the referenced value to its default.
     /// </summary>
-    internal static void I(ref EBN value) {
-      value = default(EBN);
+    internal static void I(ref RECTF value) {
+      value = default(RECTF);
     }
   }
 }

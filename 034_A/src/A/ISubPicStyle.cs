@@ -45,7 +45,7 @@ namespace A {
     /// <summary>
     /// Shadow attributes
     /// </summary>
-    TDN paramShadow { get; set; }
+    SHADOWPARAM paramShadow { get; set; }
 
     /// <summary>
     /// Enable halation

@@ -15,7 +15,7 @@ namespace A {
     IManagedBitmapData Image { get; set; }
 
     /// <summary>Image position and size inside the video frame.</summary>
-    EBN Bounds { get; set; }
+    RECTF Bounds { get; set; }
 
     /// <summary>Image opacity.</summary>
     int Opacity { get; set; }

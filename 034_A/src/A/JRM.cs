@@ -14,7 +14,7 @@ namespace A
 		/// </summary>
 		public JRM()
 		{
-			EBN bounds = default(EBN);
+			RECTF bounds = default(RECTF);
 			CTM.I(ref bounds);
 			this.Bounds = bounds;
 		}
@@ -75,7 +75,7 @@ namespace A
 				this.align = value;
 			}
 		}
-		public EBN Bounds
+		public RECTF Bounds
 		{
 			get
 			{
@@ -123,7 +123,7 @@ namespace A
 		private IntPtr secondBuffer;
 		private IManagedBitmapData image;
 		private WatermarkAlign align;
-		private EBN bounds;
+		private RECTF bounds;
 		private int opacity;
 		private long startTime;
 		private long duration;

@@ -12,8 +12,8 @@ namespace A
 		AGK PartWipe(WipeLevel wipeLevel, WipeSomeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
 
 		/// <summary>
-		/// Checks a single path and returns a yes-or-no result.
+		/// Removes a backup's encryption, as the readable twin's DeEncryBackup does; true on success.
 		/// </summary>
-		bool AB(string path);
+		bool DeEncryBackup(string path);
 	}
 }

@@ -53,7 +53,7 @@ namespace A
 		/// <summary>
 		/// Returns true only when the file wiper reports code 0; any other code counts as failure.
 		/// </summary>
-		public bool AB(string path)
+		public bool DeEncryBackup(string path)
 		{
 			bool flag = true;
 			FKJ fileWiper = new FKJ(connection);

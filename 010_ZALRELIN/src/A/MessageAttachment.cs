@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
     {
         
         private ThreadMessage message;
@@ -209,7 +209,7 @@ namespace A
             }
         }
 
-        System.DateTime HXH.RB
+        System.DateTime ITimestampedItem.RB
         {
             get
             {
@@ -217,7 +217,7 @@ namespace A
             }
         }
 
-        System.DateTime HXH.SB
+        System.DateTime ITimestampedItem.SB
         {
             get
             {

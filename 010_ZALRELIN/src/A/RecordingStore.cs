@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,KXH,OXH,VBI
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -411,7 +411,7 @@ namespace A{
 
 		}
 
-		System.DateTime HXH.RB
+		System.DateTime ITimestampedItem.RB
 		{
 			get
 			{
@@ -420,7 +420,7 @@ namespace A{
 
 		}
 
-		System.DateTime HXH.SB
+		System.DateTime ITimestampedItem.SB
 		{
 			get
 			{

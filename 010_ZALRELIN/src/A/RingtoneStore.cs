@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,KXH,OXH,VBI
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -443,7 +443,7 @@ namespace A
 
 		}
 
-		System.DateTime HXH.RB
+		System.DateTime ITimestampedItem.RB
 		{
 			get
 			{
@@ -452,7 +452,7 @@ namespace A
 
 		}
 
-		System.DateTime HXH.SB
+		System.DateTime ITimestampedItem.SB
 		{
 			get
 			{

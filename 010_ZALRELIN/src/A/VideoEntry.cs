@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, OXH, VBI, NXH
     {
         
         private VideoFolderEntry folder;
@@ -183,7 +183,7 @@ namespace A
             }
         }
 
-        System.DateTime HXH.RB
+        System.DateTime ITimestampedItem.RB
         {
             get
             {
@@ -191,7 +191,7 @@ namespace A
             }
         }
 
-        System.DateTime HXH.SB
+        System.DateTime ITimestampedItem.SB
         {
             get
             {

@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,HXH,FWH,GHK,KXH,OXH,VBI
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,KXH,OXH,VBI
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -445,7 +445,7 @@ namespace A
 
 		}
 
-		System.DateTime HXH.RB
+		System.DateTime ITimestampedItem.RB
 		{
 			get
 			{
@@ -454,7 +454,7 @@ namespace A
 
 		}
 
-		System.DateTime HXH.SB
+		System.DateTime ITimestampedItem.SB
 		{
 			get
 			{

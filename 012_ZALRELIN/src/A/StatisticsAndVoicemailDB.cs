@@ -536,7 +536,7 @@ namespace A
 				{
 					this.token = Z.ii;
 				}
-				this.date = (this.expiration = (long)YNK.FB(((HXH)I).RB));
+				this.date = (this.expiration = (long)YNK.FB(((ITimestampedItem)I).RB));
 				this.trashed_date = 0L;
 			}
 		}

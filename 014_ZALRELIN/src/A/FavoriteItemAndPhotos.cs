@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
     {
         public class PhotoRecord : HTB
         {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, OXH, VBI, NXH
     {
         public double PM
         {

@@ -326,7 +326,7 @@ namespace A
         }
     }
 
-    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, GXH, FXH, HXH, VBI, FWH, GHK
+    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, GXH, FXH, ITimestampedItem, VBI, FWH, GHK
     {
         private QXH state;
         private iPodPlaylists owner;
@@ -504,7 +504,7 @@ namespace A
             get { return this.owner.NHB; }
         }
 
-        YUK HXH.NHB
+        YUK ITimestampedItem.NHB
         {
             get { return this.owner.NHB; }
         }

@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, HXH, FWH, GHK, KXH, VBI
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
 	{
 		#region Fields
 		/// <summary>
@@ -236,11 +236,11 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Task added and modified times come from the same fields as the media item's times.
         /// </summary>
-        DateTime HXH.RB
+        DateTime ITimestampedItem.RB
         {
             get { return RB; }
         }
-        DateTime HXH.SB
+        DateTime ITimestampedItem.SB
         {
             get { return SB; }
         }

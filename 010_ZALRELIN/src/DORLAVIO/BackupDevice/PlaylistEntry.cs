@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object from playlist database
 	/// </summary>
-	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, GXH, FXH, HXH, VBI, FWH, GHK
+	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, GXH, FXH, ITimestampedItem, VBI, FWH, GHK
 	{
 		#region Fields
 

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Two timestamps.
 	/// </summary>
-	public interface HXH
+	public interface ITimestampedItem
 	{
 		DateTime RB
 		{

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
+    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
     {
         
         private ThreadMessage message;
@@ -230,12 +230,12 @@ namespace A
             return AB(I, Z);
         }
 
-        AGK KXH.HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        AGK IThumbnailSource.HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
         {
             return HB(I, Z, AB, BB);
         }
 
-        AGK KXH.IB(UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
+        AGK IThumbnailSource.IB(UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
         {
             return IB(I, Z, AB);
         }

@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,KXH,OXH,VBI
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,VBI
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -434,12 +434,12 @@ namespace A{
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK KXH.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
+		AGK IThumbnailSource.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
 		{
 			return base.HB(itemHandler,screenSize,syncCompletedHandler,args);
 		}
 
-		AGK KXH.IB(UJL target,SyncCompletedHandler handler,object args)
+		AGK IThumbnailSource.IB(UJL target,SyncCompletedHandler handler,object args)
 		{
 			return base.IB(target,handler,args);
 		}

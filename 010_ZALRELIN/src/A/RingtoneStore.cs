@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,KXH,OXH,VBI
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,VBI
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -466,12 +466,12 @@ namespace A
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK KXH.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
+		AGK IThumbnailSource.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
 		{
 			return base.HB(itemHandler,screenSize,syncCompletedHandler,args);
 		}
 
-		AGK KXH.IB(UJL target,SyncCompletedHandler handler,object args)
+		AGK IThumbnailSource.IB(UJL target,SyncCompletedHandler handler,object args)
 		{
 			return base.IB(target,handler,args);
 		}

@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, NXH
     {
         
         private VideoFolderEntry folder;
@@ -204,12 +204,12 @@ namespace A
             return AB(I, Z);
         }
 
-        AGK KXH.HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        AGK IThumbnailSource.HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
         {
             return HB(I, Z, AB, BB);
         }
 
-        AGK KXH.IB(UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
+        AGK IThumbnailSource.IB(UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
         {
             return IB(I, Z, AB);
         }

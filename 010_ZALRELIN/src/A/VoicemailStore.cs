@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,KXH,OXH,VBI
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,VBI
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -468,12 +468,12 @@ namespace A
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK KXH.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler handler,object args)
+		AGK IThumbnailSource.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler handler,object args)
 		{
 			return base.HB(itemHandler,screenSize,handler,args);
 		}
 
-		AGK KXH.IB(UJL target,SyncCompletedHandler handler,object args)
+		AGK IThumbnailSource.IB(UJL target,SyncCompletedHandler handler,object args)
 		{
 			return base.IB(target,handler,args);
 		}

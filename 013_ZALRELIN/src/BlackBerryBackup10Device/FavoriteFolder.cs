@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device. 
     /// </summary>
-    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
+    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, IThumbnailSource
     {
         private PhotoManager mPackage;
 

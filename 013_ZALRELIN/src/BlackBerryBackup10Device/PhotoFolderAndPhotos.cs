@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, IThumbnailSource
     {
         private PhotoManager mPackage;
 
@@ -263,7 +263,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI, MXH, OXH
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI, MXH, OXH
     {
         private PhotoFolder mAlbum;
         private QXH mState;

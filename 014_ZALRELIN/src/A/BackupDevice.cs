@@ -1273,7 +1273,7 @@ namespace A
 
 	}
 
-	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, KXH
+	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, IThumbnailSource
 	{
 		private FavoriteFolders owner;
 		private FavoriteItems items;

@@ -357,7 +357,7 @@ namespace A
     /// An album with its media items; it is marked modified from construction until ClearModified
     /// clears that flag.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, IThumbnailSource
     {
         public class FolderRecord : HTB
         {
@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
     {
         public class PhotoRecord : HTB
         {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, OXH, VBI, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, NXH
     {
         public double PM
         {

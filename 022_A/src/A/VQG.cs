@@ -13,7 +13,7 @@ namespace A
     /// parent supplies the database through NHB.
     /// </summary>
     internal class VQG : GTB<VQG.SQG>, IDI,
-        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, OXH, VBI
+        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI
     {
         #region SQG
         /// <summary>

@@ -10,7 +10,7 @@ namespace IOSDevice
     /// set for items created locally and cleared once the device record is loaded.
     /// </summary>
     internal class JQG : GTB<JQG.GQG>, BDI, 
-        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, OXH, VBI, NXH
+        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, NXH
     {
         FQG host;
         HQG artworkCommand;

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// An information item (album) of a backup and its media.
     /// </summary>
-    internal class QInformationItem : GTB<QInformationItem.QInformationInfo>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, KXH
+    internal class QInformationItem : GTB<QInformationItem.QInformationInfo>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, IThumbnailSource
     {
         private iTunesBackupDevice m_backupDevice;
         private QInformationMediaManager m_mediaList;
@@ -88,7 +88,7 @@ namespace A
             }
             if (coverMedia != null)
             {
-                return ((KXH)coverMedia).HB(thumbnailType, size, callbackMethod, context);
+                return ((IThumbnailSource)coverMedia).HB(thumbnailType, size, callbackMethod, context);
             }
             // When there is no cover, the result is an unsuccessful completion handed the callback
             // and its context.

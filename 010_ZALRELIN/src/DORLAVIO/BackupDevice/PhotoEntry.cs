@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
 	{
 		#region Fields
 		/// <summary>
@@ -252,11 +252,11 @@ namespace DORLAVIO.BackupDevice
         }
 
         #region Appointments
-        AGK KXH.HB(YIL file, Size min, SyncCompletedHandler complete, object parameters)
+        AGK IThumbnailSource.HB(YIL file, Size min, SyncCompletedHandler complete, object parameters)
         {
             return HB(file, min, complete, parameters);
         }
-        AGK KXH.IB(UJL file, SyncCompletedHandler complite, object parameters)
+        AGK IThumbnailSource.IB(UJL file, SyncCompletedHandler complite, object parameters)
         {
             return IB(file, complite, parameters);
         }

@@ -7,7 +7,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A picture file in a folder; it keeps a link back to the folder and the store.
     /// </summary>
-    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, KXH, VBI
+    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
     {
         /// <summary>
         /// Parent folder.

@@ -3,7 +3,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface KXH
+    public interface IThumbnailSource
     {
         AGK HB(YIL I, Size Z, SyncCompletedHandler AB, object BB);
         AGK IB(UJL target,SyncCompletedHandler handler,object args);

@@ -5,7 +5,7 @@ namespace A
 {
     public interface IThumbnailSource
     {
-        AGK HB(YIL I, Size Z, SyncCompletedHandler AB, object BB);
+        AGK HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB);
         AGK IB(UJL target,SyncCompletedHandler handler,object args);
     }
 }

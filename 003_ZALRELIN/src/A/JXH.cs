@@ -14,14 +14,14 @@ namespace A
         PXH JB { get; }
         QXH OB { get; }
         Stream EB(ZIL state,FileOptions options);
-        AGK FB(YIL itemHandler,SyncCompletedHandler handler,object args);
+        AGK FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args);
         AGK GB(UJL target,SyncCompletedHandler handler,object args);
         long QB { get; }
         MediaType PB { get; }
         string Title { get; }
         DateTime RB { get; }
         DateTime SB { get; }
-        AGK HB(YIL target, Size size, SyncCompletedHandler completed, object state);
+        AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state);
         AGK IB(UJL target, SyncCompletedHandler handler, object state);
         AGK AB(SyncItemCompletedHandler completed, object state);
     }

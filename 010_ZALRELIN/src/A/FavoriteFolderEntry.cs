@@ -25,7 +25,7 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, GXH, FXH, ECI, 
     /// <summary>
     /// Thumbnail and media requests finish at once without doing work.
     /// </summary>
-    public  AGK HB(YIL media,System.Drawing.Size size,SyncCompletedHandler handler,object state)
+    public  AGK HB(IDataTarget media,System.Drawing.Size size,SyncCompletedHandler handler,object state)
     { return new TTK(false,handler,state);
     }
     public  AGK IB(UJL media,SyncCompletedHandler handler,object state)

@@ -230,13 +230,13 @@ namespace A {
         /// <summary>
         /// Queues a copy from the archive out to target; this is the opposite of WJ.
         /// </summary>
-        public AGK IF(string path, YIL target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
-            ITK task = ITK.VF<string, YIL>(KHB.I(1082), new IUK<string, YIL>(this.CopyFromStorage), path, target, callback, state);
+        public AGK IF(string path, IDataTarget target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+            ITK task = ITK.VF<string, IDataTarget>(KHB.I(1082), new IUK<string, IDataTarget>(this.CopyFromStorage), path, target, callback, state);
             bool queued = this.Queue.DB(task);
             return task;
         }
 
-        private bool CopyFromStorage(ITK task, string path, YIL target) {
+        private bool CopyFromStorage(ITK task, string path, IDataTarget target) {
             bool result = false;
             object syncRoot = this.Queue.MB;
             System.Threading.Monitor.Enter(syncRoot);
@@ -286,7 +286,7 @@ namespace A {
         /// Convenience form that wraps a plain target path in a VMK.
         /// </summary>
         public AGK IF(string path, string targetPath, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
-            return this.IF(path, (YIL)new VMK(targetPath), callback, state);
+            return this.IF(path, (IDataTarget)new VMK(targetPath), callback, state);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace A {
             throw new System.NotSupportedException();
         }
 
-        public AGK HB(YIL source, string path, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public AGK HB(IDataTarget source, string path, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             throw new System.NotSupportedException();
         }
 

@@ -64,7 +64,7 @@ namespace A {
             return this.ZQ.EB(this.NHB, mode, options);
         }
 
-        public AGK FB(YIL target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             return this.ZQ.IF(this.NHB, target, callback, state);
         }
 

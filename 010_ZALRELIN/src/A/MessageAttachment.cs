@@ -158,7 +158,7 @@ namespace A
         }
 
         AGK JXH.FB(
-                    YIL I, 
+                    IDataTarget I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
         {
@@ -230,7 +230,7 @@ namespace A
             return AB(I, Z);
         }
 
-        AGK IThumbnailSource.HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        AGK IThumbnailSource.HB(IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
         {
             return HB(I, Z, AB, BB);
         }

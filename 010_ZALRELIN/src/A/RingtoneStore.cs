@@ -394,7 +394,7 @@ namespace A
 			return base.EB(state,options);
 		}
 
-		AGK JXH.FB(YIL itemHandler,SyncCompletedHandler handler,object args)
+		AGK JXH.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
@@ -466,7 +466,7 @@ namespace A
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK IThumbnailSource.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
+		AGK IThumbnailSource.HB(IDataTarget itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
 		{
 			return base.HB(itemHandler,screenSize,syncCompletedHandler,args);
 		}

@@ -15,13 +15,13 @@ namespace A {
         public ThumbnailObject(T0 record) : base(record) {
         }
 
-        public AGK HB(YIL target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
-            ITK task = ITK.VF<YIL, System.Drawing.Size>(string.Empty, new IUK<YIL, System.Drawing.Size>(this.WriteThumbnail), target, size, callback, state);
+        public AGK HB(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+            ITK task = ITK.VF<IDataTarget, System.Drawing.Size>(string.Empty, new IUK<IDataTarget, System.Drawing.Size>(this.WriteThumbnail), target, size, callback, state);
             bool started = task.IB();
             return task;
         }
 
-        bool WriteThumbnail(ITK task, YIL target, System.Drawing.Size size) {
+        bool WriteThumbnail(ITK task, IDataTarget target, System.Drawing.Size size) {
             byte[] thumbnail = ((REB)this.BT).Thumbnail;
             bool result = thumbnail != null && (int)PKB.I(thumbnail) > 0;
             if (result) {

@@ -93,7 +93,7 @@ namespace A
         /// <summary>
         /// Thumbnails are not produced here: it returns a task created with false and no work.
         /// </summary>
-        public AGK HB(YIL I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        public AGK HB(IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
         {
             return new TTK(false, AB, BB);
         }

@@ -396,7 +396,7 @@ namespace A
 			return base.EB(state,options);
 		}
 
-		AGK JXH.FB(YIL itemHandler,SyncCompletedHandler handler,object args)
+		AGK JXH.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
@@ -468,7 +468,7 @@ namespace A
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK IThumbnailSource.HB(YIL itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler handler,object args)
+		AGK IThumbnailSource.HB(IDataTarget itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler handler,object args)
 		{
 			return base.HB(itemHandler,screenSize,handler,args);
 		}

@@ -312,7 +312,7 @@ namespace A {
 			}
 		}
 
-		public AGK I(YIL target, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public AGK I(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			ITK task = XRK.I(new OSK(this.file.FullName), target, completed, userState);
 			task.IB();
 			return task;
@@ -324,7 +324,7 @@ namespace A {
 			return task;
 		}
 
-		public AGK I(YIL target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public AGK I(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			FileMediaHelper.ThumbnailJob job = new FileMediaHelper.ThumbnailJob();
 			job.Target = target;
 			job.Size = size;
@@ -335,7 +335,7 @@ namespace A {
 			return task;
 		}
 
-		private bool WriteThumbnail(ITK task, YIL target, System.Drawing.Size size) {
+		private bool WriteThumbnail(ITK task, IDataTarget target, System.Drawing.Size size) {
 			// Type 4 is drawn and saved as PNG and reports true; types 2 and 1 go through the
 			// byte-array path, which reports true once the bytes are written.
 			if (this.mediaType == (MediaType)4) {
@@ -377,7 +377,7 @@ namespace A {
 		}
 
 		private sealed class ThumbnailJob {
-			public YIL Target;
+			public IDataTarget Target;
 
 			public System.Drawing.Size Size;
 
@@ -389,7 +389,7 @@ namespace A {
 		}
 	}
 
-	public class DeviceFileInfoConsumer : YIL, IDisposable, SJL, HJL, JJL, LJL, MJL, PJL, OJL, KJL, UJL {
+	public class DeviceFileInfoConsumer : IDataTarget, IDisposable, SJL, HJL, JJL, LJL, MJL, PJL, OJL, KJL, UJL {
 		private readonly object syncRoot = new object();
 
 		private RAI storage;

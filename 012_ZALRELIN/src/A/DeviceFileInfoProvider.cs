@@ -199,7 +199,7 @@ namespace A
 
 		public void YGB(IJL I, bool Z)
 		{
-			using (Stream stream = VRK.AB((YIL)I))
+			using (Stream stream = VRK.AB((IDataTarget)I))
 			{
 				using (Stream stream2 = QF(FileOptions.SequentialScan))
 				{

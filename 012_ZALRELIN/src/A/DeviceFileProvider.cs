@@ -213,7 +213,7 @@ namespace A
 
 		public void YGB(IJL I, bool Z)
 		{
-			Stream stream = VRK.AB((YIL)I);
+			Stream stream = VRK.AB((IDataTarget)I);
 			try
 			{
 				// Sequential scan keeps this copy off the cache and unbuffered.

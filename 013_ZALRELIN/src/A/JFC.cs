@@ -36,7 +36,7 @@ namespace A
 			throw new NotSupportedException();
 		}
 
-		public AGK HB(YIL context, Size size, SyncCompletedHandler handler, object state)
+		public AGK HB(IDataTarget context, Size size, SyncCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
@@ -46,7 +46,7 @@ namespace A
 			throw new NotSupportedException();
 		}
 
-		public AGK FB(YIL context, SyncCompletedHandler handler, object state)
+		public AGK FB(IDataTarget context, SyncCompletedHandler handler, object state)
 		{
 			// The task reads from the file at LB. It is started before being returned, so callers
 			// get a running task and should not start it again.

@@ -424,7 +424,7 @@ namespace A
             }
         }
      
-        public AGK HB(YIL I, Size Z, SyncCompletedHandler AB, object BB)
+        public AGK HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB)
         {
             return null;
         }

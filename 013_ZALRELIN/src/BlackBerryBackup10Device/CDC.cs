@@ -33,7 +33,7 @@ namespace BlackBerryBackup10Device
             throw new NotSupportedException();
         }
 
-        public AGK HB(YIL target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
@@ -47,7 +47,7 @@ namespace BlackBerryBackup10Device
         /// Reading the file back is done by an async task built over the file's own path; the task
         /// is started here before being returned to the caller.
         /// </summary>
-        public AGK FB(YIL target, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             ITK task = XRK.I(new OSK(this.LB), target, completed, state);
             task.IB();

@@ -124,7 +124,7 @@ namespace BlackBerryBackup10Device
         /// If there is no cover, a TTK built with false is returned, so the caller still gets an
         /// operation it can wait on.
         /// </summary>
-        public AGK HB(YIL aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
+        public AGK HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
             Photo cover = IGB.OD(OHB);
             if (cover != null)

@@ -61,7 +61,7 @@ namespace BlackBerryBackup10Device
 
         public KDC HBB => this.items;
 
-        public AGK HB(YIL target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }

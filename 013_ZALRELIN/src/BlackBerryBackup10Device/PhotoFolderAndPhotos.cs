@@ -113,7 +113,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK HB(YIL aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
+        public AGK HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }
@@ -358,7 +358,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public AGK HB(YIL aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
+        public AGK HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
@@ -372,7 +372,7 @@ namespace BlackBerryBackup10Device
         /// Starts the operation right away on the file at FilePath and returns it, whatever IB
         /// returned.
         /// </summary>
-        public AGK FB(YIL aFlags, SyncCompletedHandler aComplete, object aUserState)
+        public AGK FB(IDataTarget aFlags, SyncCompletedHandler aComplete, object aUserState)
         {
             ITK op = XRK.I((UJL)new OSK(LB), aFlags, aComplete, aUserState);
 

@@ -1456,7 +1456,7 @@ namespace A
             throw new NotImplementedException();
         }
 
-        public AGK HB(YIL options, System.Drawing.Size size, SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget options, System.Drawing.Size size, SyncCompletedHandler completed, object state)
         {
             throw new NotImplementedException();
         }

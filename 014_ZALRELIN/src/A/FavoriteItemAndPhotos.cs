@@ -910,7 +910,7 @@ namespace A
         /// Relies on the album, its source and PS all being set; the transfer reads from the full
         /// path in LB.
         /// </summary>
-        public AGK FB(YIL target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             return this.album.NHB.PS.RC.IF(this.LB, target, handler, state);
         }

@@ -811,12 +811,12 @@ namespace A
 			return DB(sLocalFile, new VMK(sRemoteFile), pCallback, pContext);
 		}
 
-		public ITK DB(string sLocalFile, YIL pRemoteFile, SyncCompletedHandler pCallback, object pContext)
+		public ITK DB(string sLocalFile, IDataTarget pRemoteFile, SyncCompletedHandler pCallback, object pContext)
 		{
 			return new CopyFromDeviceTask(this, sLocalFile, pRemoteFile, pCallback, pContext);
 		}
 
-		public ITK EB(string sLocalFile, YIL pRemoteFile, SyncCompletedHandler pCallback, object pContext)
+		public ITK EB(string sLocalFile, IDataTarget pRemoteFile, SyncCompletedHandler pCallback, object pContext)
 		{
 			ITK pJob = DB(sLocalFile, pRemoteFile, pCallback, pContext);
 			m_pTransferQueue.I(pJob);
@@ -873,10 +873,10 @@ namespace A
 		{
 			private string m_sSource;
 
-			protected YIL m_pTarget;
+			protected IDataTarget m_pTarget;
 
 #region Constructor
-			public CopyFromDeviceTask(AFCFileService pDevice, string sSource, YIL pTarget, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
+			public CopyFromDeviceTask(AFCFileService pDevice, string sSource, IDataTarget pTarget, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
 			{
 				m_sSource = sSource;
 				m_pTarget = pTarget;

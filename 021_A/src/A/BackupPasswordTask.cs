@@ -15,7 +15,7 @@ namespace A {
                 string infoPath = XDF.I(9553);
                 IJL infoFile = hl.IF(infoPath);
                 if (!((JJL)infoFile).FJ) {
-                    using (System.IO.Stream stream = ((YIL)infoFile).FF(System.IO.FileOptions.RandomAccess)) {
+                    using (System.IO.Stream stream = ((IDataTarget)infoFile).FF(System.IO.FileOptions.RandomAccess)) {
                         VQK info = BackupServiceSession.DB(hk);
                         PropertyListHelper.I(info, stream);
                     }

@@ -49,7 +49,7 @@ namespace A {
                         }
                     }
                     if (!((JJL)file).FJ) {
-                        using (System.IO.Stream stream = ((YIL)file).FF(System.IO.FileOptions.RandomAccess)) {
+                        using (System.IO.Stream stream = ((IDataTarget)file).FF(System.IO.FileOptions.RandomAccess)) {
                             VQK status;
                             if (ht) {
                                 status = XF();
@@ -62,7 +62,7 @@ namespace A {
                     path = XDF.I(9553);
                     file = hl.IF(path);
                     if (!((JJL)file).FJ) {
-                        using (System.IO.Stream stream = ((YIL)file).FF(System.IO.FileOptions.RandomAccess)) {
+                        using (System.IO.Stream stream = ((IDataTarget)file).FF(System.IO.FileOptions.RandomAccess)) {
                             VQK info = BackupServiceSession.DB(hk);
                             PropertyListHelper.I(info, stream);
                         }
@@ -70,7 +70,7 @@ namespace A {
                     path = XDF.I(16666);
                     file = hl.IF(path);
                     if (!((JJL)file).FJ) {
-                        using (System.IO.Stream stream = ((YIL)file).FF(System.IO.FileOptions.RandomAccess)) {
+                        using (System.IO.Stream stream = ((IDataTarget)file).FF(System.IO.FileOptions.RandomAccess)) {
                             VQK manifest = base.VF();
                             manifest.I(stream, XQK.Xml, new System.Text.UTF8Encoding(false), true, false);
                         }
@@ -108,7 +108,7 @@ namespace A {
                     path = XDF.I(16597);
                     IJL statusFile = hl.IF(path);
                     if (((JJL)statusFile).FJ) {
-                        using (System.IO.Stream stream = VRK.I((YIL)statusFile)) {
+                        using (System.IO.Stream stream = VRK.I((IDataTarget)statusFile)) {
                             TQK status = TQK.I(stream);
                             // The full-backup flag is written into the status file after success.
                             status[XDF.I(16738)] = ht;

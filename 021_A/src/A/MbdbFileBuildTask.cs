@@ -37,7 +37,7 @@ namespace A
             VPK.I(XDF.I(24228), UPK.DEBUG);
             try
             {
-                using (Stream stream = ((YIL)target).FF(FileOptions.SequentialScan))
+                using (Stream stream = ((IDataTarget)target).FF(FileOptions.SequentialScan))
                 {
                     writer = new BinaryWriter(stream);
                     this.VF();

@@ -211,9 +211,9 @@ namespace A
 
         bool RemoveItem(long id, IProgressReporter progress);
 
-        bool UpdateItem(long id, YIL info, int field, int value, IProgressReporter progress);
+        bool UpdateItem(long id, IDataTarget info, int field, int value, IProgressReporter progress);
 
-        bool UpdateItem(long id, YIL info, IProgressReporter progress);
+        bool UpdateItem(long id, IDataTarget info, IProgressReporter progress);
 
         bool GetUsedSpace(out long size, ContentTypes types);
 

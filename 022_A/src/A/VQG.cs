@@ -194,7 +194,7 @@ namespace A
         /// <summary>
         /// size is not used; UQG always asks for the largest artwork.
         /// </summary>
-        public AGK HB(YIL target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             VQG.UQG uQG = new VQG.UQG(this, target, completed, userState);
             bool queued = ((APG)NHB).NHB.I(uQG);
@@ -207,7 +207,7 @@ namespace A
             throw new NotSupportedException();
         }
 
-        public AGK FB(YIL target, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             return BNG.IF(NHB.PS.VC.TB, this.LB, target, completed, userState);
         }
@@ -523,9 +523,9 @@ namespace A
         private class UQG : MKG
         {
             private VQG song;
-            private YIL target;
+            private IDataTarget target;
 
-            public UQG(VQG song, YIL target, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+            public UQG(VQG song, IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
                 : base(song, userState, completed)
             {
                 if ((object)song == null || (object)target == null)

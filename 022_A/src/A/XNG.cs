@@ -1124,7 +1124,7 @@ namespace A
             }
         }
 
-        public bool MB(long I, YIL Z, JKG AB)
+        public bool MB(long I, IDataTarget Z, JKG AB)
         {
             SMG _media = IB(I);
 
@@ -2436,7 +2436,7 @@ namespace A
             return true;
         }
 
-        public bool LB(long I, YIL Z, int AB, int BB, JKG CB)
+        public bool LB(long I, IDataTarget Z, int AB, int BB, JKG CB)
         {
             if (!fileSystem.IB(deviceSdPath))
             {

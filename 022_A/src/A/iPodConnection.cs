@@ -377,7 +377,7 @@ namespace A
             return new PlaylistSyncOperation(this, completedHandler, asyncState);
         }
 
-        public AGK HB(YIL source, Size size, SyncCompletedHandler completedHandler, object asyncState)
+        public AGK HB(IDataTarget source, Size size, SyncCompletedHandler completedHandler, object asyncState)
         {
             return null;
         }

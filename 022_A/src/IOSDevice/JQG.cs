@@ -108,7 +108,7 @@ namespace IOSDevice
         /// <summary>
         /// The size argument is not used; the copy is queued and then started at once through IB.
         /// </summary>
-        public AGK HB(YIL file, Size size, SyncCompletedHandler syncCompletedHandler, object userState)
+        public AGK HB(IDataTarget file, Size size, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             IQG iqg = new IQG(this, file, syncCompletedHandler, userState);
             bool queued = ((APG)NHB).NHB.I((GGK)iqg);
@@ -121,7 +121,7 @@ namespace IOSDevice
             throw new NotSupportedException();
         }
 
-        public AGK FB(YIL file, SyncCompletedHandler syncCompletedHandler, object userState)
+        public AGK FB(IDataTarget file, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             return BNG.IF(NHB.PS.VC.TB, LB, file, syncCompletedHandler, userState);
         }
@@ -602,8 +602,8 @@ namespace IOSDevice
         class IQG : MKG
         {
             JQG track;
-            YIL file;
-            public IQG(JQG track, YIL file, SyncCompletedHandler syncCompletedHandler, object userState)
+            IDataTarget file;
+            public IQG(JQG track, IDataTarget file, SyncCompletedHandler syncCompletedHandler, object userState)
                 : base(track, userState, syncCompletedHandler)
             {
                 if (track == null || file == null)

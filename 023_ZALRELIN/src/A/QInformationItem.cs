@@ -71,7 +71,7 @@ namespace A
         /// <summary>
         /// Thumbnail of the cover media, or of the first media when there is no cover.
         /// </summary>
-        public AGK HB(YIL thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public AGK HB(IDataTarget thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             // A missing or unmatched cover id falls back to the first media, except in the
             // library, which then gets no thumbnail.

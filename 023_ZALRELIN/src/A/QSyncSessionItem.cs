@@ -64,7 +64,7 @@ namespace A
         /// <summary>
         /// Thumbnail of the cover media.
         /// </summary>
-        public AGK HB(YIL thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public AGK HB(IDataTarget thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             // The cover is looked up across every item of the device, because a playlist's cover
             // can come from any album.

@@ -22,13 +22,13 @@ namespace A
         private ICollection<UJL> sources;
         private PQI settings;
         private IRemoteMediaConverter encoder;
-        private YIL outputFile;
+        private IDataTarget outputFile;
         private string outputPath;
         private AutoResetEvent doneEvent;
         private DateTime startTime;
         private bool succeeded;
         private OQI failReason;
-        public MediaConvertTask(ICollection<UJL> sources, YIL outputFile, PQI settings)
+        public MediaConvertTask(ICollection<UJL> sources, IDataTarget outputFile, PQI settings)
         {
             this.sources = sources;
             this.outputFile = outputFile;
@@ -82,7 +82,7 @@ namespace A
             }
         }
 
-        public MediaConvertTask(UJL source, YIL outputFile, PQI settings)
+        public MediaConvertTask(UJL source, IDataTarget outputFile, PQI settings)
         {
             this.sources = new UJL[] { source };
             this.settings = settings;

@@ -514,7 +514,7 @@ namespace A
         /// <summary>
         /// Starts reading a file from the device
         /// </summary>
-        public AGK IF(string absSourcePath, YIL fileType, ZALRELIN.Device.SyncCompletedHandler iaSyncCallback, object pvUserParameter)
+        public AGK IF(string absSourcePath, IDataTarget fileType, ZALRELIN.Device.SyncCompletedHandler iaSyncCallback, object pvUserParameter)
         {
             NokiaFileManager.SymbianFileReader copyOperation = new NokiaFileManager.SymbianFileReader(this.connection.SC.XX, absSourcePath, fileType, iaSyncCallback, pvUserParameter);
             bool ret = copyOperation.IB();
@@ -574,7 +574,7 @@ namespace A
             throw new System.NotSupportedException();
         }
 
-        public AGK HB(YIL filetype, string destinationPath, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
+        public AGK HB(IDataTarget filetype, string destinationPath, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
         {
             throw new System.NotSupportedException();
         }
@@ -603,11 +603,11 @@ namespace A
         private sealed class SymbianFileReader : ITK
         {
             private string portName;
-            private YIL fileType;
+            private IDataTarget fileType;
             private System.IO.Stream targetStream;
             private NokiaPath remotePath;
             private IntPtr fileHandle;
-            public SymbianFileReader(string portName, string path, YIL fileType, ZALRELIN.Device.SyncCompletedHandler callback, object userParameter) : base(callback, userParameter)
+            public SymbianFileReader(string portName, string path, IDataTarget fileType, ZALRELIN.Device.SyncCompletedHandler callback, object userParameter) : base(callback, userParameter)
             {
                 this.portName = portName;
                 this.fileType = fileType;

@@ -114,7 +114,7 @@ namespace A
         private bool WriteThumbnail(ITK task, object state)
         {
             bool result = false;
-            YIL target = (YIL)state;
+            IDataTarget target = (IDataTarget)state;
 
             uint bufferSize = 271360;
 
@@ -160,7 +160,7 @@ namespace A
         /// <summary>
         /// Creates and starts the task. The size argument is not used.
         /// </summary>
-        public AGK HB(YIL target, Size size, SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(WriteThumbnail, target, completed, state);
             bool started = task.IB();
@@ -172,7 +172,7 @@ namespace A
             throw new NotSupportedException();
         }
 
-        public AGK FB(YIL target, SyncCompletedHandler completed, object state)
+        public AGK FB(IDataTarget target, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(WriteFile, target, completed, state);
 
@@ -186,7 +186,7 @@ namespace A
         private bool WriteFile(ITK task, object state)
         {
             bool result = false;
-            YIL target = (YIL)state;
+            IDataTarget target = (IDataTarget)state;
 
             uint bufferSize = 271360;
 

@@ -98,7 +98,7 @@ namespace A
         /// <summary>
         /// Album thumbnails are not produced. This returns null.
         /// </summary>
-        public AGK HB(YIL target, Size size, SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state)
         {
             return null;
         }

@@ -185,7 +185,7 @@ namespace DORLAVIO.BackupDevice
             return base.EB(file, opts);
         }
 
-        AGK JXH.FB(YIL file, SyncCompletedHandler complite, object parameters)
+        AGK JXH.FB(IDataTarget file, SyncCompletedHandler complite, object parameters)
         {
             return base.FB(file, complite, parameters);
         }
@@ -252,7 +252,7 @@ namespace DORLAVIO.BackupDevice
         }
 
         #region Appointments
-        AGK IThumbnailSource.HB(YIL file, Size min, SyncCompletedHandler complete, object parameters)
+        AGK IThumbnailSource.HB(IDataTarget file, Size min, SyncCompletedHandler complete, object parameters)
         {
             return HB(file, min, complete, parameters);
         }

@@ -114,7 +114,7 @@ namespace DORLAVIO.BackupDevice
 			_inPlaylist.AcceptChanges();
 		}
 
-		public AGK HB(YIL file, Size min, SyncCompletedHandler complete, object parameters)
+		public AGK HB(IDataTarget file, Size min, SyncCompletedHandler complete, object parameters)
 		{
 			return null;
 		}

@@ -36,12 +36,12 @@ namespace VelvaVel.DeviceSymbian
             return this.store.WJ(LB, target, completed, state);
         }
 
-        public AGK FB(YIL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return this.store.IF(LB, target, completed, state);
         }
 
-        public AGK HB(YIL target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             // Thumbnails are not produced; the task completes at once with false.
             return new TTK(false, completed, state);

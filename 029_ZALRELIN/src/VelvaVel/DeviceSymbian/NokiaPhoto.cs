@@ -35,7 +35,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IWXX Members
 
-        public AGK FB(YIL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return store.IF(LB, target, completed, state);
         }
@@ -45,7 +45,7 @@ namespace VelvaVel.DeviceSymbian
             return store.WJ(LB, target, completed, state);
         }
 
-        public AGK HB(YIL target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             // Thumbnails are not produced; the task completes at once with false.
             return new TTK(false, completed, state);

@@ -147,7 +147,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IMediaPhoto Members
 
-        public AGK HB(YIL target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

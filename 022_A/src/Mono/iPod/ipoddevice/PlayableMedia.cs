@@ -108,7 +108,7 @@ namespace Mono.iPod.ipoddevice {
 		/// <summary>
 		/// The cover art operation is queued first, then IB is called on it.
 		/// </summary>
-		public AGK HB (YIL coverart, Size maxSize, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public AGK HB (IDataTarget coverart, Size maxSize, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			NPG asyncObj = new NPG (this, coverart, completedHandler, asyncArg);
 			((APG) this.NHB).NHB.I (asyncObj);
@@ -121,7 +121,7 @@ namespace Mono.iPod.ipoddevice {
 			throw new NotSupportedException ();
 		}
 		
-		public AGK FB (YIL ExistingCoverArtFile, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public AGK FB (IDataTarget ExistingCoverArtFile, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			return BNG.IF (this.NHB.PS.VC.TB, this.LB, ExistingCoverArtFile, completedHandler, asyncArg);
 		}
@@ -523,12 +523,12 @@ namespace Mono.iPod.ipoddevice {
 		class NPG : MKG
 		{
 			PlayableMedia item;
-			YIL coverArt;
+			IDataTarget coverArt;
 			
 			/// <summary>
 			/// Both sender and cover art are required.
 			/// </summary>
-			public NPG (PlayableMedia sender, YIL coverart, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
+			public NPG (PlayableMedia sender, IDataTarget coverart, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
 			{
 				if (sender == null || coverart == null)
 					throw new ArgumentNullException ();

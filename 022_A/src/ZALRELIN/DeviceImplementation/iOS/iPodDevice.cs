@@ -859,7 +859,7 @@ namespace ZALRELIN.DeviceImplementation.iOS
 			}
 		}
 
-		public bool LB(long id, YIL inputInfo, int width, int height, JKG cRef)
+		public bool LB(long id, IDataTarget inputInfo, int width, int height, JKG cRef)
 		{
 			OLG runningComponent = _dbHandler.BB(id);
 			if (runningComponent == null)
@@ -916,7 +916,7 @@ namespace ZALRELIN.DeviceImplementation.iOS
 			return writeSucceed;
 		}
 
-		public bool MB(long inputTrackID, YIL fileStream, JKG cRef)
+		public bool MB(long inputTrackID, IDataTarget fileStream, JKG cRef)
 		{
 			SMG item = IB(inputTrackID);
 			if (item == null)

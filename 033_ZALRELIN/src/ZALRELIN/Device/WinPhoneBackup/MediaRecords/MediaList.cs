@@ -612,7 +612,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         {
             bool respond = false;
 
-            YIL output = ZPL.I(state);
+            IDataTarget output = ZPL.I(state);
             uint bufferLen = 271360;
 
             Stream inStream = this.fileRecord.I(command);
@@ -656,7 +656,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK FB(YIL output, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK FB(IDataTarget output, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ExportFile), output, completed, state);
             bool done = command.IB();
@@ -671,7 +671,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         {
             bool respond = false;
 
-            YIL output = ZPL.I(state);
+            IDataTarget output = ZPL.I(state);
             uint bufferLen = 271360;
             Stream inStream = JQL.I;
             if (inStream != null)
@@ -712,7 +712,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK HB(YIL output, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK HB(IDataTarget output, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ExportThumbnail), output, completed, state);
             bool done = command.IB();

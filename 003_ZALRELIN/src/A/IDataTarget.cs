@@ -3,7 +3,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface YIL
+    public interface IDataTarget
     {
         Stream FF(FileOptions options);
     }

@@ -39,7 +39,7 @@ namespace A
 
 		AGK HJ(Device.SyncCompletedHandler I, object Z);
 
-		AGK CJ(UJL I, KYH Z, Device.SyncCompletedHandler AB, object BB);
+		AGK CJ(IDataSource I, KYH Z, Device.SyncCompletedHandler AB, object BB);
 
 		AGK DJ(LYH I, Device.SyncCompletedHandler Z, object AB);
 

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 namespace A
 {
 	/// <summary>
-	/// A collection of HYH entries with add, lookup, remove and a UJL check.
+	/// A collection of HYH entries with add, lookup, remove and a IDataSource check.
 	/// </summary>
 	public interface GYH : ICollection, EHK, HWH, IEnumerable, CHK, VGK, BHK
 	{
@@ -17,9 +17,9 @@ namespace A
 		HYH I(string I);
 
 		/// <summary>
-		/// Reports through a bool whether the UJL argument applies.
+		/// Reports through a bool whether the IDataSource argument applies.
 		/// </summary>
-		bool JC(UJL I);
+		bool JC(IDataSource I);
 
 		HYH OD(string I);
 

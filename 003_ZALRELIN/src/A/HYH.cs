@@ -81,6 +81,6 @@ namespace A
 		/// Starts an operation and returns an AGK handle. Completion is reported through BB with CB
 		/// as state.
 		/// </summary>
-		AGK GB(UJL I, JYH Z, KYH AB, Device.SyncCompletedHandler BB, object CB);
+		AGK GB(IDataSource I, JYH Z, KYH AB, Device.SyncCompletedHandler BB, object CB);
 	}
 }

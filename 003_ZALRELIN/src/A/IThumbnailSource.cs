@@ -6,6 +6,6 @@ namespace A
     public interface IThumbnailSource
     {
         AGK HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB);
-        AGK IB(UJL target,SyncCompletedHandler handler,object args);
+        AGK IB(IDataSource target,SyncCompletedHandler handler,object args);
     }
 }

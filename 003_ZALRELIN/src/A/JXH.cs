@@ -15,14 +15,14 @@ namespace A
         QXH OB { get; }
         Stream EB(ZIL state,FileOptions options);
         AGK FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args);
-        AGK GB(UJL target,SyncCompletedHandler handler,object args);
+        AGK GB(IDataSource target,SyncCompletedHandler handler,object args);
         long QB { get; }
         MediaType PB { get; }
         string Title { get; }
         DateTime RB { get; }
         DateTime SB { get; }
         AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state);
-        AGK IB(UJL target, SyncCompletedHandler handler, object state);
+        AGK IB(IDataSource target, SyncCompletedHandler handler, object state);
         AGK AB(SyncItemCompletedHandler completed, object state);
     }
 }

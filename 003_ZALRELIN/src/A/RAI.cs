@@ -6,7 +6,7 @@ namespace A
 {
     public interface RAI
     {
-        AGK WJ(string path, UJL source, SyncCompletedHandler callback, object state);
+        AGK WJ(string path, IDataSource source, SyncCompletedHandler callback, object state);
         AGK IF(string path, IDataTarget target, SyncCompletedHandler callback, object state);
         AGK HB(IDataTarget source, string path, Size size, SyncCompletedHandler callback, object state);
         Stream EB(string path, ZIL mode, FileOptions options);

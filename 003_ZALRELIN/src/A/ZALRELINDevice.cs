@@ -89,9 +89,9 @@ namespace A
 	/// <summary>
 	/// Each sync method returns an AGK and also takes a completion handler plus an object argument.
 	/// </summary>
-	public interface XAI : A.VAI, A.IJL, A.FWH, A.PJL, A.GHK, A.JJL, A.LJL, A.OJL, A.HJL, A.KJL, A.UJL, A.IDataTarget, A.MJL, A.QJL {
+	public interface XAI : A.VAI, A.IJL, A.FWH, A.PJL, A.GHK, A.JJL, A.LJL, A.OJL, A.HJL, A.KJL, A.IDataSource, A.IDataTarget, A.MJL, A.QJL {
 		A.AGK FB(A.IDataTarget I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
-		A.AGK GB(A.UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
+		A.AGK GB(A.IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
 		A.AGK PF(System.String I, bool Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
 		A.AGK HB(A.IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
 	}

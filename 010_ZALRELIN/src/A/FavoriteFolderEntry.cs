@@ -28,7 +28,7 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, GXH, FXH, ECI, 
     public  AGK HB(IDataTarget media,System.Drawing.Size size,SyncCompletedHandler handler,object state)
     { return new TTK(false,handler,state);
     }
-    public  AGK IB(UJL media,SyncCompletedHandler handler,object state)
+    public  AGK IB(IDataSource media,SyncCompletedHandler handler,object state)
     { return new TTK(false,handler,state);
     }
     protected override bool TU(ITK task,object state) { return true; }

@@ -145,8 +145,8 @@ namespace A {
         /// Copying in is queued rather than run here; the returned task reports progress and
         /// completion through callback.
         /// </summary>
-        public AGK WJ(string path, UJL source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
-            ITK task = ITK.VF<string, UJL>(KHB.I(1067), new IUK<string, UJL>(this.CopyToStorage), path, source, callback, state);
+        public AGK WJ(string path, IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+            ITK task = ITK.VF<string, IDataSource>(KHB.I(1067), new IUK<string, IDataSource>(this.CopyToStorage), path, source, callback, state);
             bool queued = this.Queue.DB(task);
             return task;
         }
@@ -155,7 +155,7 @@ namespace A {
         /// The archive file gets a timestamp taken from the source: its creation time if set, then
         /// its modified time if RKB allows it; otherwise the current time.
         /// </summary>
-        private bool CopyToStorage(ITK task, string path, UJL source) {
+        private bool CopyToStorage(ITK task, string path, IDataSource source) {
             bool result = false;
             object syncRoot = this.Queue.MB;
             System.Threading.Monitor.Enter(syncRoot);

@@ -72,7 +72,7 @@ namespace A {
         /// Size comes from the source before copying, and NS sets it again from the real archive
         /// file once the copy completes.
         /// </summary>
-        public AGK GB(UJL source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public AGK GB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             ((SEB)this.BT).Size = source.GAB;
             HJL info = QKB.I(source);
             System.DateTime time;

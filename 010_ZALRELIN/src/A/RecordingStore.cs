@@ -367,7 +367,7 @@ namespace A{
 			return base.FB(itemHandler,handler,args);
 		}
 
-		AGK JXH.GB(UJL target,SyncCompletedHandler handler,object args)
+		AGK JXH.GB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.GB(target,handler,args);
 		}
@@ -439,7 +439,7 @@ namespace A{
 			return base.HB(itemHandler,screenSize,syncCompletedHandler,args);
 		}
 
-		AGK IThumbnailSource.IB(UJL target,SyncCompletedHandler handler,object args)
+		AGK IThumbnailSource.IB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.IB(target,handler,args);
 		}

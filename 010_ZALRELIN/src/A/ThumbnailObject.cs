@@ -37,7 +37,7 @@ namespace A {
             return result;
         }
 
-        public AGK IB(UJL source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public AGK IB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             // A new path is made only once, so later calls overwrite the same file. The subfolder
             // is the first two characters of the new file name, which spreads thumbnails across
             // folders.

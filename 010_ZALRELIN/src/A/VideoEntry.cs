@@ -140,7 +140,7 @@ namespace A
         }
 
         AGK JXH.GB(
-                    UJL I, 
+                    IDataSource I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
         {
@@ -209,7 +209,7 @@ namespace A
             return HB(I, Z, AB, BB);
         }
 
-        AGK IThumbnailSource.IB(UJL I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
+        AGK IThumbnailSource.IB(IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
         {
             return IB(I, Z, AB);
         }

@@ -318,7 +318,7 @@ namespace A {
 			return task;
 		}
 
-		public AGK I(UJL source, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public AGK I(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			ITK task = XRK.I(source, new VMK(this.file), completed, userState);
 			task.IB();
 			return task;
@@ -389,7 +389,7 @@ namespace A {
 		}
 	}
 
-	public class DeviceFileInfoConsumer : IDataTarget, IDisposable, SJL, HJL, JJL, LJL, MJL, PJL, OJL, KJL, UJL {
+	public class DeviceFileInfoConsumer : IDataTarget, IDisposable, SJL, HJL, JJL, LJL, MJL, PJL, OJL, KJL, IDataSource {
 		private readonly object syncRoot = new object();
 
 		private RAI storage;

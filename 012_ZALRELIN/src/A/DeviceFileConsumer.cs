@@ -7,7 +7,7 @@ namespace A
 	/// Thin pass-through over a phone file: every open goes straight to the source with no caching
 	/// or buffering.
 	/// </summary>
-	public class DeviceFileConsumer : IJL, OJL, PJL, KJL, QJL, MJL, HJL, JJL, LJL, UJL, IDataTarget
+	public class DeviceFileConsumer : IJL, OJL, PJL, KJL, QJL, MJL, HJL, JJL, LJL, IDataSource, IDataTarget
 	{
 		private JXH source;
 

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace A
 {
-	public class DeviceFileInfoProvider : UJL, IDisposable, SJL, HJL, JJL, KJL, LJL, PJL, OJL
+	public class DeviceFileInfoProvider : IDataSource, IDisposable, SJL, HJL, JJL, KJL, LJL, PJL, OJL
 	{
 		private RAI fileSystem;
 

@@ -9,7 +9,7 @@ namespace A
 	/// Readable adapter over a phone file; with caching on, the first opened stream is wrapped in a
 	/// QSK and reused for later opens.
 	/// </summary>
-	public class DeviceFileProvider : HJL, SJL, UJL, KJL, OJL, PJL, LJL, JJL, IDisposable
+	public class DeviceFileProvider : HJL, SJL, IDataSource, KJL, OJL, PJL, LJL, JJL, IDisposable
 	{
 		private readonly object syncRoot = new object();
 

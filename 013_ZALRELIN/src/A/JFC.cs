@@ -31,7 +31,7 @@ namespace A
 			throw new NotSupportedException();
 		}
 
-		public AGK GB(UJL target, SyncCompletedHandler handler, object state)
+		public AGK GB(IDataSource target, SyncCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
@@ -41,7 +41,7 @@ namespace A
 			throw new NotSupportedException();
 		}
 
-		public AGK IB(UJL target, SyncCompletedHandler handler, object state)
+		public AGK IB(IDataSource target, SyncCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
@@ -50,7 +50,7 @@ namespace A
 		{
 			// The task reads from the file at LB. It is started before being returned, so callers
 			// get a running task and should not start it again.
-			ITK task = XRK.I((UJL)new OSK(this.LB), context, handler, state);
+			ITK task = XRK.I((IDataSource)new OSK(this.LB), context, handler, state);
 			task.IB();
 			return task;
 		}

@@ -28,7 +28,7 @@ namespace BlackBerryBackup10Device
             throw new NotSupportedException();
         }
 
-        public AGK GB(UJL item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public AGK GB(IDataSource item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
@@ -38,7 +38,7 @@ namespace BlackBerryBackup10Device
             throw new NotSupportedException();
         }
 
-        public AGK IB(UJL item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public AGK IB(IDataSource item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }

@@ -137,7 +137,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK IB(UJL aFolder, SyncCompletedHandler aComplete, object aUserState)
+        public AGK IB(IDataSource aFolder, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }

@@ -120,7 +120,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK IB(UJL aFolder, SyncCompletedHandler aComplete, object aUserState)
+        public AGK IB(IDataSource aFolder, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }
@@ -353,7 +353,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public AGK GB(UJL aSyncSize, SyncCompletedHandler aComplete, object aUserState)
+        public AGK GB(IDataSource aSyncSize, SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
@@ -363,7 +363,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public AGK IB(UJL aSyncSize, SyncCompletedHandler aComplete, object aUserState)
+        public AGK IB(IDataSource aSyncSize, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }
@@ -374,7 +374,7 @@ namespace BlackBerryBackup10Device
         /// </summary>
         public AGK FB(IDataTarget aFlags, SyncCompletedHandler aComplete, object aUserState)
         {
-            ITK op = XRK.I((UJL)new OSK(LB), aFlags, aComplete, aUserState);
+            ITK op = XRK.I((IDataSource)new OSK(LB), aFlags, aComplete, aUserState);
 
             bool result = op.IB();
             return op;

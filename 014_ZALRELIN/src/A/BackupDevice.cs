@@ -1461,7 +1461,7 @@ namespace A
             throw new NotImplementedException();
         }
 
-        public AGK IB(UJL options, SyncCompletedHandler completed, object state)
+        public AGK IB(IDataSource options, SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -510,7 +510,7 @@ namespace A
             this.flags = flags | QXH.CB;
         }
 
-        public AGK IB(UJL target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             throw new System.NotSupportedException();
         }
@@ -924,7 +924,7 @@ namespace A
             return File.OpenRead(this.LB);
         }
 
-        public AGK IB(UJL target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             throw new System.NotSupportedException();
         }

@@ -12,7 +12,7 @@ namespace A
 	/// <summary>
 	/// IOS/IPhone file class
 	/// </summary>
-	public class AFCFileInfo : AFCFileSystemInfo, IJL, HJL, PJL, JJL, LJL, OJL, KJL, UJL, IDataTarget, MJL, QJL
+	public class AFCFileInfo : AFCFileSystemInfo, IJL, HJL, PJL, JJL, LJL, OJL, KJL, IDataSource, IDataTarget, MJL, QJL
 	{
 #region Constructor
 		/// <summary>

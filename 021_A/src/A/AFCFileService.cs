@@ -830,12 +830,12 @@ namespace A
 			return EB(sLocalFile, new OSK(sRemoteFile), pCallback, pContext);
 		}
 
-		public ITK DB(string sLocalFile, UJL pRemoteFile, SyncCompletedHandler pCallback, object pContext)
+		public ITK DB(string sLocalFile, IDataSource pRemoteFile, SyncCompletedHandler pCallback, object pContext)
 		{
 			return new CopyToDeviceTask(this, sLocalFile, pRemoteFile, pCallback, pContext);
 		}
 
-		public ITK EB(string sLocalFile, UJL pRemoteFile, SyncCompletedHandler pCallback, object pContext)
+		public ITK EB(string sLocalFile, IDataSource pRemoteFile, SyncCompletedHandler pCallback, object pContext)
 		{
 			ITK pJob = DB(sLocalFile, pRemoteFile, pCallback, pContext);
 			bool bAdded = m_pSyncQueue.I(pJob);
@@ -960,12 +960,12 @@ namespace A
 #region CopyToDeviceTask
 		private class CopyToDeviceTask : TransferTask
 		{
-			protected UJL m_pSource;
+			protected IDataSource m_pSource;
 
 			private string m_sTarget;
 
 #region Constructor
-			public CopyToDeviceTask(AFCFileService pDevice, string sTarget, UJL pSource, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
+			public CopyToDeviceTask(AFCFileService pDevice, string sTarget, IDataSource pSource, SyncCompletedHandler pCallback, object pContext) : base(pDevice, pCallback, pContext)
 			{
 				m_pSource = pSource;
 				m_sTarget = sTarget;

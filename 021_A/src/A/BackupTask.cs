@@ -28,7 +28,7 @@ namespace A {
                     if (!ht && ((JJL)file).FJ) {
                         try {
                             TQK status;
-                            using (System.IO.Stream stream = ((UJL)file).QF(System.IO.FileOptions.RandomAccess)) {
+                            using (System.IO.Stream stream = ((IDataSource)file).QF(System.IO.FileOptions.RandomAccess)) {
                                 status = TQK.I(stream);
                             }
                             if (status != null) {

@@ -221,7 +221,7 @@ namespace A
         /// Adds a copy of sourcePath at targetPath under the given id; types selects the content
         /// category.
         /// </summary>
-        bool AddItem(long id, string sourcePath, string targetPath, string title, UJL info, ContentTypes types, IProgressReporter progress);
+        bool AddItem(long id, string sourcePath, string targetPath, string title, IDataSource info, ContentTypes types, IProgressReporter progress);
 
         bool ConvertItem(long id, ContentTypes types, out long newId);
 

@@ -177,7 +177,7 @@ namespace A
         /// <summary>
         /// Only one add may run at a time; a second call while Adding is set returns null.
         /// </summary>
-        public AGK GB(UJL source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public AGK GB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             if (((this.state & QXH.Adding) == QXH.Adding))
             {
@@ -202,7 +202,7 @@ namespace A
             return uQG;
         }
 
-        public AGK IB(UJL source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public AGK IB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }
@@ -402,11 +402,11 @@ namespace A
         private class TQG : MKG
         {
             private VQG song;
-            private UJL source;
+            private IDataSource source;
             private ZALRELIN.Device.SyncItemCompletedHandler itemCompleted;
             private JHK changeKind;
 
-            public TQG(VQG song, UJL source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+            public TQG(VQG song, IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
                 : base(song, userState, completed)
             {
                 this.song = song;

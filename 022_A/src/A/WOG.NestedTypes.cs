@@ -1786,21 +1786,21 @@ namespace A
         {
             private OLG track;
 
-            private UJL format;
+            private IDataSource format;
 
             private System.Drawing.Bitmap artwork;
 
             /// <summary>
             /// None of the arguments is checked for null here.
             /// </summary>
-            public ArtworkTask(OLG track, UJL format, System.Drawing.Bitmap artwork, JKG context) : base(context)
+            public ArtworkTask(OLG track, IDataSource format, System.Drawing.Bitmap artwork, JKG context) : base(context)
             {
                 this.track = track;
                 this.format = format;
                 this.artwork = artwork;
             }
 
-            public UJL Format
+            public IDataSource Format
             {
                 get
                 {

@@ -828,7 +828,7 @@ namespace A
             return true;
         }
 
-        private bool QueueTransfer(long mediaId, string mediaKey, string devicePath, UJL source, Bitmap artwork, JKG operation)
+        private bool QueueTransfer(long mediaId, string mediaKey, string devicePath, IDataSource source, Bitmap artwork, JKG operation)
         {
             pendingTransfers.Add(new TNG(mediaId, mediaKey, devicePath, source, artwork, operation));
 
@@ -1299,7 +1299,7 @@ namespace A
         /// free space, records the track, writes artwork, copies the file, adds database entries,
         /// and queues a transfer. All of it runs inside one update batch.
         /// </summary>
-        public bool OB(long I, string Z, string AB, string BB, UJL CB, PMG DB, JKG EB)
+        public bool OB(long I, string Z, string AB, string BB, IDataSource CB, PMG DB, JKG EB)
         {
             bool fireComplete = false;
             try
@@ -2577,14 +2577,14 @@ namespace A
         {
             private long mediaId;
             private string mediaKey;
-            private UJL source;
+            private IDataSource source;
             public NKG ki;
             private string devicePath;
             private System.Drawing.Bitmap artwork;
 
             private bool handled;
 
-            public TNG(long I, string Z, string AB, UJL BB, Bitmap CB, JKG DB) : base(DB)
+            public TNG(long I, string Z, string AB, IDataSource BB, Bitmap CB, JKG DB) : base(DB)
             {
                 this.mediaId = I;
                 this.mediaKey = Z;
@@ -2608,7 +2608,7 @@ namespace A
                 get { return this.devicePath; }
             }
 
-            public UJL Source
+            public IDataSource Source
             {
                 get { return this.source; }
             }

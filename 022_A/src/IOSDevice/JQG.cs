@@ -89,7 +89,7 @@ namespace IOSDevice
         /// Returns null instead of queuing when a sync is already running for this track; callers
         /// must handle a null result.
         /// </summary>
-        public AGK GB(UJL bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
+        public AGK GB(IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             if ((flags & QXH.Syncing) == QXH.Syncing)
             {
@@ -116,7 +116,7 @@ namespace IOSDevice
             return iqg;
         }
 
-        public AGK IB(UJL bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
+        public AGK IB(IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             throw new NotSupportedException();
         }
@@ -465,11 +465,11 @@ namespace IOSDevice
         public class HQG : MKG
         {
             JQG track;
-            UJL bitmapImage;
+            IDataSource bitmapImage;
             SyncItemCompletedHandler siCompletedHandler;
             JHK state;
 
-            public HQG(JQG track, UJL bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
+            public HQG(JQG track, IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
                 : base(track, userState, syncCompletedHandler)
             {
                 if (track == null || bitmapImage == null)

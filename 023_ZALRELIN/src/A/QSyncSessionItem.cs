@@ -78,7 +78,7 @@ namespace A
             return new TTK(false, callbackMethod, context);
         }
 
-        public AGK IB(UJL exportInfo, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public AGK IB(IDataSource exportInfo, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             throw new NotSupportedException();
         }

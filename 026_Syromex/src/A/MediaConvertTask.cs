@@ -19,7 +19,7 @@ namespace A
     /// </summary>
     public class MediaConvertTask : ITK
     {
-        private ICollection<UJL> sources;
+        private ICollection<IDataSource> sources;
         private PQI settings;
         private IRemoteMediaConverter encoder;
         private IDataTarget outputFile;
@@ -28,7 +28,7 @@ namespace A
         private DateTime startTime;
         private bool succeeded;
         private OQI failReason;
-        public MediaConvertTask(ICollection<UJL> sources, IDataTarget outputFile, PQI settings)
+        public MediaConvertTask(ICollection<IDataSource> sources, IDataTarget outputFile, PQI settings)
         {
             this.sources = sources;
             this.outputFile = outputFile;
@@ -42,7 +42,7 @@ namespace A
         /// </summary>
         public MediaConvertTask(string sourcePath, PQI settings)
         {
-            this.sources = new UJL[] { new OSK(sourcePath) };
+            this.sources = new IDataSource[] { new OSK(sourcePath) };
             this.settings = settings;
             AXH encodeParams = settings.EncodeParams;
             if (!settings.Merge)
@@ -56,9 +56,9 @@ namespace A
             }
         }
 
-        public MediaConvertTask(UJL source, string outputName, PQI settings)
+        public MediaConvertTask(IDataSource source, string outputName, PQI settings)
         {
-            this.sources = new UJL[] { source };
+            this.sources = new IDataSource[] { source };
             this.settings = settings;
             AXH encodeParams = settings.EncodeParams;
             if (!settings.Merge)
@@ -82,9 +82,9 @@ namespace A
             }
         }
 
-        public MediaConvertTask(UJL source, IDataTarget outputFile, PQI settings)
+        public MediaConvertTask(IDataSource source, IDataTarget outputFile, PQI settings)
         {
-            this.sources = new UJL[] { source };
+            this.sources = new IDataSource[] { source };
             this.settings = settings;
             AXH encodeParams = settings.EncodeParams;
             if (!settings.Merge)
@@ -115,7 +115,7 @@ namespace A
         /// Reports a file as DRM-protected when its tag carries a purchase date later than the
         /// default DateTime. Empty sources (length 0) and unreadable tags count as not protected.
         /// </summary>
-        public static bool IsDrmFile(UJL source)
+        public static bool IsDrmFile(IDataSource source)
         {
             TagLib.File abstractMetaFile = null;
             TagLib.Tag tag;
@@ -340,11 +340,11 @@ namespace A
             double num = 0.0;
             if (this.sources != null)
             {
-                using (IEnumerator<UJL> enumerator = this.sources.GetEnumerator())
+                using (IEnumerator<IDataSource> enumerator = this.sources.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
-                        UJL current = enumerator.Current;
+                        IDataSource current = enumerator.Current;
                         HJL sourceInfo = current.VF();
                         string text = string.Empty;
                         string sourcePath = sourceInfo != null ? sourceInfo.SG : null;
@@ -625,11 +625,11 @@ namespace A
             {
                 if (this.settings.DeleteOriginalFile)
                 {
-                    using (IEnumerator<UJL> enumerator = this.sources.GetEnumerator())
+                    using (IEnumerator<IDataSource> enumerator = this.sources.GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
-                            UJL current = enumerator.Current;
+                            IDataSource current = enumerator.Current;
                             int num = 3;
                             do
                             {

@@ -296,8 +296,8 @@ namespace A {
                 }
         }
         internal sealed class UJLArrayFactory {
-                internal static UJL[] Create(int length) {
-                        return new UJL[length];
+                internal static IDataSource[] Create(int length) {
+                        return new IDataSource[length];
                 }
         }
         internal sealed class XmlElementCast {

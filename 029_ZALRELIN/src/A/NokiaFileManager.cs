@@ -506,7 +506,7 @@ namespace A
             return qFile.IsFolder && this.FJ(path);
         }
 
-        public AGK WJ(string absSourcePath, UJL destFileSystem, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
+        public AGK WJ(string absSourcePath, IDataSource destFileSystem, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
         {
             throw new System.NotSupportedException();
         }

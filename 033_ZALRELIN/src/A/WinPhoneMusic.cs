@@ -99,7 +99,7 @@ namespace A
         /// <summary>
         /// The upload runs inside this call before the task is returned.
         /// </summary>
-        public AGK GB(UJL source, SyncCompletedHandler completed, object state)
+        public AGK GB(IDataSource source, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(Upload, source, completed, state);
 
@@ -167,7 +167,7 @@ namespace A
             return task;
         }
 
-        public AGK IB(UJL source, SyncCompletedHandler completed, object state)
+        public AGK IB(IDataSource source, SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
@@ -236,7 +236,7 @@ namespace A
         private bool Upload(ITK task, object state)
         {
             bool result = false;
-            UJL source = (UJL)state;
+            IDataSource source = (IDataSource)state;
 
             if (album.IGB.PS.VC != null)
             {

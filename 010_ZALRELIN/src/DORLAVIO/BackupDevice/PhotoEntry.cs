@@ -190,7 +190,7 @@ namespace DORLAVIO.BackupDevice
             return base.FB(file, complite, parameters);
         }
 
-        AGK JXH.GB(UJL xpath, SyncCompletedHandler complite, object parameters)
+        AGK JXH.GB(IDataSource xpath, SyncCompletedHandler complite, object parameters)
         {
             return base.GB(xpath, complite, parameters);
         }
@@ -256,7 +256,7 @@ namespace DORLAVIO.BackupDevice
         {
             return HB(file, min, complete, parameters);
         }
-        AGK IThumbnailSource.IB(UJL file, SyncCompletedHandler complite, object parameters)
+        AGK IThumbnailSource.IB(IDataSource file, SyncCompletedHandler complite, object parameters)
         {
             return IB(file, complite, parameters);
         }

@@ -31,7 +31,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IMedia Members
 
-        public AGK GB(UJL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK GB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return this.store.WJ(LB, target, completed, state);
         }
@@ -47,7 +47,7 @@ namespace VelvaVel.DeviceSymbian
             return new TTK(false, completed, state);
         }
 
-        public AGK IB(UJL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -40,7 +40,7 @@ namespace VelvaVel.DeviceSymbian
             return store.IF(LB, target, completed, state);
         }
 
-        public AGK GB(UJL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK GB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return store.WJ(LB, target, completed, state);
         }
@@ -51,7 +51,7 @@ namespace VelvaVel.DeviceSymbian
             return new TTK(false, completed, state);
         }
 
-        public AGK IB(UJL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -152,7 +152,7 @@ namespace VelvaVel.DeviceSymbian
             throw new NotSupportedException();
         }
 
-        public AGK IB(UJL target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

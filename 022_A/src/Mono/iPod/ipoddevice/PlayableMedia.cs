@@ -93,7 +93,7 @@ namespace Mono.iPod.ipoddevice {
 		/// Only one replace can be pending at a time; a second call returns null. QB is set from
 		/// the transfer info before the operation is queued, so the database sees the new value.
 		/// </summary>
-		public AGK GB (UJL fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public AGK GB (IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			if ((this.syncStatus & QXH.SYNCREPLACE) == QXH.SYNCREPLACE)
 				return null;
@@ -116,7 +116,7 @@ namespace Mono.iPod.ipoddevice {
 			return asyncObj;
 		}
 		
-		public AGK IB (UJL fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public AGK IB (IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			throw new NotSupportedException ();
 		}
@@ -396,11 +396,11 @@ namespace Mono.iPod.ipoddevice {
 		class MPG : MKG, NGK
 		{
 			PlayableMedia item;
-			UJL fileTransferInfo;
+			IDataSource fileTransferInfo;
 			ZALRELIN.Device.SyncItemCompletedHandler itemCompletedHandler;
 			JHK removeResult;
 			
-			public MPG (PlayableMedia sender, UJL fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
+			public MPG (PlayableMedia sender, IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg) : base (sender, asyncArg, completedHandler)
 			{
 				this.item = sender;
 				this.fileTransferInfo = fileTransferInfo;

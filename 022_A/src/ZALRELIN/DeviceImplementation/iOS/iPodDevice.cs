@@ -961,7 +961,7 @@ namespace ZALRELIN.DeviceImplementation.iOS
 			return true;
 		}
 
-		public bool OB(long id, string title, string url, string albumPath, UJL fileContent,
+		public bool OB(long id, string title, string url, string albumPath, IDataSource fileContent,
 											   PMG mediaType,
 											   JKG cRef)
 		{

@@ -558,7 +558,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         {
             bool respond = false;
 
-            UJL di = YPL.I(state);
+            IDataSource di = YPL.I(state);
 
             if (this.mediaFolder.Context.PS.VC != null)
             {
@@ -597,7 +597,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK GB(UJL input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK GB(IDataSource input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ImportFile), input, completed, state);
             bool done = command.IB();
@@ -720,7 +720,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK IB(UJL input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public AGK IB(IDataSource input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -3,7 +3,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface UJL
+    public interface IDataSource
     {
         long GAB { get; }
         Stream QF(FileOptions I);

@@ -8,7 +8,7 @@ namespace A
 	/// <summary>
 	/// A message conversation with its members, messages and sync operations.
 	/// </summary>
-	public interface BEI : FWH, RBI, GHK
+	public interface BEI : FWH, IIntIdentifiable, GHK
 	{
 		int WP
 		{

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// An editable message contract. SP is read-only while the other members can be set.
 	/// </summary>
-	public interface DEI : FWH, RBI, GHK
+	public interface DEI : FWH, IIntIdentifiable, GHK
 	{
 		string JP
 		{

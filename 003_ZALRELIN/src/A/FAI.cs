@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Adds a settable string BE to EAI.
 	/// </summary>
-	public interface FAI : EAI, ICloneable, RBI, FWH
+	public interface FAI : EAI, ICloneable, IIntIdentifiable, FWH
 	{
 		string BE
 		{

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Adds a settable DateTime WH to FAI.
 	/// </summary>
-	public interface GAI : FAI, EAI, ICloneable, RBI, FWH
+	public interface GAI : FAI, EAI, ICloneable, IIntIdentifiable, FWH
 	{
 		DateTime WH
 		{

@@ -264,7 +264,7 @@ namespace A
 
 	public delegate void ZWH(A.CBI connection);
 
-	public interface ZXH : A.FXH, A.RBI {
+	public interface ZXH : A.FXH, A.IIntIdentifiable {
 		ZALRELIN.Device.MediaCategoryType BL { get; }
 	}
 

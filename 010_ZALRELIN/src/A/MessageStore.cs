@@ -418,7 +418,7 @@ namespace A
     /// <summary>
     /// Live wrapper around one saved message record BT, with its attachment list.
     /// </summary>
-    internal class ThreadMessage : GTB<BFB>, EEI, FEI, RBI
+    internal class ThreadMessage : GTB<BFB>, EEI, FEI, IIntIdentifiable
     {
         internal ThreadMessage(MessageThread thread)
         {

@@ -4,7 +4,7 @@ namespace A
     /// A conversation in the backup device, holding its record in BT and its messages in a ThreadMessageList that
     /// is created with this conversation as owner.
     /// </summary>
-    internal class MessageThread : GTB<AFB> , BEI, HHK, FWH, RBI, GHK
+    internal class MessageThread : GTB<AFB> , BEI, HHK, FWH, IIntIdentifiable, GHK
     {
         
         private MessageStore device;
@@ -74,7 +74,7 @@ namespace A
                     if ((contact != null))
                     {
                         // BB is only a local copy here; displayName is written to BT below.
-                        BB = ((RBI)(contact)).TB;
+                        BB = ((IIntIdentifiable)(contact)).TB;
                         displayName = contact.SG;
                     }
                 }

@@ -687,7 +687,7 @@ namespace A
                     {
                         m_cibcLocalCal = enumerator.Current;
                         CalendarFilter filter = new CalendarFilter();
-                        filter.calendarId = ((RBI)m_cibcLocalCal).TB;
+                        filter.calendarId = ((IIntIdentifiable)m_cibcLocalCal).TB;
                         long tz = this.InsertCalendar(m_cibcLocalCal);
                         // Zero means the calendar insert failed. Its items are skipped rather than
                         // attached to a missing calendar.

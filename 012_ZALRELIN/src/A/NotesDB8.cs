@@ -113,7 +113,7 @@ namespace A {
 		public int JB(ACI record) {
 			int num = 0;
 			SQLiteParameter[] array = BXB.I(1);
-			array[0] = new SQLiteParameter(TWB.I(204), ((RBI)record).TB);
+			array[0] = new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)record).TB);
 			SQLiteParameter[] para = array;
 			num += fn.I(NotesDB8.Queries.DeleteMemo, para);
 			return num + fn.I(NotesDB8.Queries.DeleteMemoBody, para);

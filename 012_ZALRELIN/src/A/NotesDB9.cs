@@ -661,7 +661,7 @@ namespace A
             {
                 IList<NotesDB9.AttachmentRow> rows = this.fn.I<NotesDB9.AttachmentRow>(NotesDB9.Sql.AttachmentsSelect, new SQLiteParameter[]
                 {
-                    new SQLiteParameter(TWB.I(30566), ((RBI)note).TB)
+                    new SQLiteParameter(TWB.I(30566), ((IIntIdentifiable)note).TB)
                 });
                 foreach (NotesDB9.AttachmentRow row in rows)
                 {
@@ -718,7 +718,7 @@ namespace A
             }
             List<NotesDB9.NoteRow> rows = this.fn.I<NotesDB9.NoteRow>(command, new SQLiteParameter[]
             {
-                new SQLiteParameter(TWB.I(30581), ((RBI)folder).TB)
+                new SQLiteParameter(TWB.I(30581), ((IIntIdentifiable)folder).TB)
             });
             if (rows != null && rows.Count > 0)
             {
@@ -780,7 +780,7 @@ namespace A
                 {
                     // A folder counts as existing if either its id matches or its title matches,
                     // ignoring case under the current culture.
-                    if (((BaseNoteFolderRecord)current).I == ((RBI)folder).TB || current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
+                    if (((BaseNoteFolderRecord)current).I == ((IIntIdentifiable)folder).TB || current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
                     {
                         result = true;
                         break;
@@ -796,13 +796,13 @@ namespace A
         /// </summary>
         private int ExistingFolderKey(DCI folder)
         {
-            int key = ((RBI)folder).TB;
+            int key = ((IIntIdentifiable)folder).TB;
             bool titleFound = false;
             foreach (IOSNoteFolderRecord current in this.I())
             {
-                if (((BaseNoteFolderRecord)current).I == ((RBI)folder).TB)
+                if (((BaseNoteFolderRecord)current).I == ((IIntIdentifiable)folder).TB)
                 {
-                    return ((RBI)folder).TB;
+                    return ((IIntIdentifiable)folder).TB;
                 }
                 if (!titleFound && current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
                 {
@@ -826,33 +826,33 @@ namespace A
                 {
                     this.fn.I(deleteObject, new SQLiteParameter[]
                     {
-                        new SQLiteParameter(TWB.I(204), ((RBI)attachment).TB)
+                        new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)attachment).TB)
                     });
                     this.fn.I(deleteLink, new SQLiteParameter[]
                     {
-                        new SQLiteParameter(TWB.I(204), ((RBI)attachment).TB)
+                        new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)attachment).TB)
                     });
                 }
                 this.fn.I(deleteObject, new SQLiteParameter[]
                 {
-                    new SQLiteParameter(TWB.I(204), ((RBI)note).TB)
+                    new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)note).TB)
                 });
                 this.fn.I(deleteLink, new SQLiteParameter[]
                 {
-                    new SQLiteParameter(TWB.I(204), ((RBI)note).TB)
+                    new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)note).TB)
                 });
                 this.fn.I(deleteNoteBody, new SQLiteParameter[]
                 {
-                    new SQLiteParameter(TWB.I(204), ((RBI)note).TB)
+                    new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)note).TB)
                 });
             }
             this.fn.I(deleteObject, new SQLiteParameter[]
             {
-                new SQLiteParameter(TWB.I(204), ((RBI)folder).TB)
+                new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)folder).TB)
             });
             this.fn.I(deleteLink, new SQLiteParameter[]
             {
-                new SQLiteParameter(TWB.I(204), ((RBI)folder).TB)
+                new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)folder).TB)
             });
             // Only major versions 9 and 10 need the extra cleanup keyed by the folder entity id.
             // The ids are reloaded first because the command text embeds that id.
@@ -862,7 +862,7 @@ namespace A
                 string command = string.Format(TWB.I(30947), this.folderEntityId);
                 this.fn.I(command, new SQLiteParameter[]
                 {
-                    new SQLiteParameter(TWB.I(204), ((RBI)folder).TB)
+                    new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)folder).TB)
                 });
             }
             return 0;

@@ -46,7 +46,7 @@ namespace A
 	/// Typed property facade over a BaseReminderRecord; every property reads or writes the backing object BT
 	/// directly, so the two always agree.
 	/// </summary>
-	public abstract class BaseReminder<I> : GTB<I>, SCI, GXH, FXH, ITimestampedItem, FWH, RBI, GHK where I : BaseReminderRecord, new()
+	public abstract class BaseReminder<I> : GTB<I>, SCI, GXH, FXH, ITimestampedItem, FWH, IIntIdentifiable, GHK where I : BaseReminderRecord, new()
 	{
 		public BaseReminder()
 		{
@@ -580,7 +580,7 @@ namespace A
 		{
 			return this.gq.I(TWB.I(63304), new SQLiteParameter[]
 			{
-				new SQLiteParameter(TWB.I(204), ((RBI)I).TB)
+				new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)I).TB)
 			});
 		}
 		private int FB()

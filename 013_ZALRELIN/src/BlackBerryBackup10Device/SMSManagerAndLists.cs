@@ -114,7 +114,7 @@ namespace BlackBerryBackup10Device
         {
             foreach (BEI message in this)
             {
-                if (((RBI)message).TB == aMessageId)
+                if (((IIntIdentifiable)message).TB == aMessageId)
                 {
                     return message;
                 }
@@ -233,7 +233,7 @@ namespace BlackBerryBackup10Device
         {
             foreach (EEI message in this)
             {
-                if (((RBI)message).TB == aMessageId)
+                if (((IIntIdentifiable)message).TB == aMessageId)
                 {
                     return message;
                 }
@@ -287,7 +287,7 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItem : GTB<SmsRecord>, EEI, DEI, FWH, RBI, GHK
+    internal class SmsItem : GTB<SmsRecord>, EEI, DEI, FWH, IIntIdentifiable, GHK
     {
         private SmsThread mMessage;
         private GEC mFiles;

@@ -9,7 +9,7 @@ namespace A
 	/// One contact held in memory over a ContactRecord. Each kind of sub-record is kept in its own
 	/// list, and edits to those lists mark the contact as changed.
 	/// </summary>
-	internal class Contact : DeviceObject<ContactRecord>, PZH, FWH, RBI, GZH, GHK
+	internal class Contact : DeviceObject<ContactRecord>, PZH, FWH, IIntIdentifiable, GZH, GHK
 	{
 		#region NestedType
 
@@ -17,7 +17,7 @@ namespace A
 		/// <summary>
 		/// Wraps one sub-record held in BT. TB is the record's own Id, not the contact's Id.
 		/// </summary>
-		internal class Property<I> : GTB<I>, FWH, RBI, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
+		internal class Property<I> : GTB<I>, FWH, IIntIdentifiable, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
 		{
 			public Property()
 			{
@@ -56,7 +56,7 @@ namespace A
 			}
 		}
 
-		internal class NamedProperty<Z> : Property<Z>, FWH, RBI, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
+		internal class NamedProperty<Z> : Property<Z>, FWH, IIntIdentifiable, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
 		{
 
 
@@ -77,7 +77,7 @@ namespace A
 			}
 		}
 
-		internal class NormalProperty<AB> : NamedProperty<AB>, FWH, RBI, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
+		internal class NormalProperty<AB> : NamedProperty<AB>, FWH, IIntIdentifiable, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
 		{
 
 			public NormalProperty()
@@ -136,7 +136,7 @@ namespace A
 		/// Group membership. Only the group id is stored here, and the name is looked up each time
 		/// through the owning contact.
 		/// </summary>
-		internal class GroupProperty : Property<ContactRecord.GroupPropertyRecord>, FWH, RBI, EAI, HAI
+		internal class GroupProperty : Property<ContactRecord.GroupPropertyRecord>, FWH, IIntIdentifiable, EAI, HAI
 		{
 			internal Contact I;
 
@@ -185,7 +185,7 @@ namespace A
 			}
 		}
 
-		internal class StringProperty : Property<ContactRecord.StringPropertyRecord>, FWH, RBI, EAI, KAI
+		internal class StringProperty : Property<ContactRecord.StringPropertyRecord>, FWH, IIntIdentifiable, EAI, KAI
 		{
 
 			public StringProperty()
@@ -214,7 +214,7 @@ namespace A
 		/// Postal address. BI and II are not backed by the record: they always read empty, and
 		/// anything written to them is discarded.
 		/// </summary>
-		internal class AddressProperty : NamedProperty<ContactRecord.AddressPropertyRecord>, FWH, RBI, EAI, FAI, LAI
+		internal class AddressProperty : NamedProperty<ContactRecord.AddressPropertyRecord>, FWH, IIntIdentifiable, EAI, FAI, LAI
 		{
 			public AddressProperty()
 			{
@@ -345,7 +345,7 @@ namespace A
 			}
 		}
 
-		internal class OrganizationProperty : NamedProperty<ContactRecord.OrganizationPropertyRecord>, FWH, RBI, EAI, FAI, MAI
+		internal class OrganizationProperty : NamedProperty<ContactRecord.OrganizationPropertyRecord>, FWH, IIntIdentifiable, EAI, FAI, MAI
 		{
 			public OrganizationProperty()
 			{
@@ -447,7 +447,7 @@ namespace A
 		/// Date entry. The stored Value is converted to and from DateTime through RJC on every
 		/// access.
 		/// </summary>
-		internal class DateProperty : NamedProperty<ContactRecord.DatePropertyRecord>, FWH, RBI, EAI, FAI, GAI
+		internal class DateProperty : NamedProperty<ContactRecord.DatePropertyRecord>, FWH, IIntIdentifiable, EAI, FAI, GAI
 		{
 			public DateProperty()
 			{

@@ -103,7 +103,7 @@ namespace A
 		{
 			foreach (PZH ele in (IEnumerable<PZH>)this)
 			{
-				if (((RBI)ele).TB == I)
+				if (((IIntIdentifiable)ele).TB == I)
 					return ele;
 			}
 

@@ -76,7 +76,7 @@ namespace A
 				while (enumerator.MoveNext())
 				{
 					group = enumerator.Current;
-					if (((RBI)group).TB == id)
+					if (((IIntIdentifiable)group).TB == id)
 					{
 						return group;
 					}

@@ -43,9 +43,9 @@ namespace A
 							base.ListAdd(contact);
 							// AU runs after the contact is added to the list.
 							contact.AU();
-							if (((RBI)contact).TB > lastId)
+							if (((IIntIdentifiable)contact).TB > lastId)
 							{
-								lastId = ((RBI)contact).TB;
+								lastId = ((IIntIdentifiable)contact).TB;
 							}
 							index++;
 						}
@@ -102,7 +102,7 @@ namespace A
 				while (enumerator.MoveNext())
 				{
 					contact = enumerator.Current;
-					if (((RBI)contact).TB == id)
+					if (((IIntIdentifiable)contact).TB == id)
 					{
 						return contact;
 					}

@@ -15,7 +15,7 @@ namespace A
     /// Wraps one message thread record. The record is exposed through BT and its messages through
     /// HBB, which is created per instance and never shared.
     /// </summary>
-    internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, BEI, FWH, RBI, GHK
+    internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, BEI, FWH, IIntIdentifiable, GHK
     {
         private WinPhoneSMSManager owner;
         private WinPhoneSmsItemList messages;
@@ -77,7 +77,7 @@ namespace A
                     PZH contact = owner.PS.EC.KQ.CG(number);
                     if (contact != null)
                     {
-                        contactId = ((RBI)contact).TB;
+                        contactId = ((IIntIdentifiable)contact).TB;
                         name = contact.SG;
                     }
                 }

@@ -8,7 +8,7 @@ using Backup10;
 
 namespace BlackBerryBackup10.Device
 {
-	internal partial class Contact: GTB<WBC>, PZH, FWH, RBI, GZH, GHK
+	internal partial class Contact: GTB<WBC>, PZH, FWH, IIntIdentifiable, GZH, GHK
 	{
 		#region Объявление членов
 
@@ -375,7 +375,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class GroupProperty: GTB<YBC>, HAI, EAI, ICloneable, RBI, FWH
+		internal class GroupProperty: GTB<YBC>, HAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			private Contact owner;
 
@@ -441,7 +441,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class NormalProperty: GTB<BCC>, IAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class NormalProperty: GTB<BCC>, IAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			public NormalProperty()
 			{
@@ -511,7 +511,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class IMAddressProperty: GTB<CCC>, JAI, IAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class IMAddressProperty: GTB<CCC>, JAI, IAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			public IMAddressProperty()
 			{
@@ -592,7 +592,7 @@ namespace BlackBerryBackup10.Device
 		       }
 		}
 
-		internal class StringProperty: GTB<ZBC>, KAI, EAI, ICloneable, RBI, FWH
+		internal class StringProperty: GTB<ZBC>, KAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			public StringProperty()
 			{
@@ -636,7 +636,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class AddressProperty: GTB<DCC>, LAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class AddressProperty: GTB<DCC>, LAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			public AddressProperty()
 			{
@@ -802,7 +802,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class OrganizationProperty: GTB<ECC>, MAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class OrganizationProperty: GTB<ECC>, MAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			public OrganizationProperty()
 			{
@@ -933,7 +933,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class DateProperty: GTB<FCC>, GAI, FAI, EAI, ICloneable, RBI, FWH
+		internal class DateProperty: GTB<FCC>, GAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
 		{
 			public DateProperty()
 			{

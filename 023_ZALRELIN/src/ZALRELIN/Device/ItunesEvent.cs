@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// An event of a device backup.
     /// </summary>
-    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, GXH, FXH, FWH, RBI, GHK
+    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, GXH, FXH, FWH, IIntIdentifiable, GHK
     {
         ItunesEvents _ItunesEvents;
 
@@ -65,7 +65,7 @@ namespace ZALRELIN.Device
             NYH _IE = EEH.I(result);
             if (_IE != null)
             {
-                TB = ((RBI)_IE).TB;
+                TB = ((IIntIdentifiable)_IE).TB;
                 Title = ((GXH)_IE).Title;
             }
         }

@@ -131,7 +131,7 @@ namespace Mono.iPod.ipoddevice {
 	/// <summary>
 	/// Category entry whose values are fixed at construction.
 	/// </summary>
-	internal class QPG : ZXH, FXH, RBI {
+	internal class QPG : ZXH, FXH, IIntIdentifiable {
 		private int id;
 		private string title;
 		private ZALRELIN.Device.MediaCategoryType mediaCategoryType;

@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface RBI
+    public interface IIntIdentifiable
     {
         int TB { get; }
     }

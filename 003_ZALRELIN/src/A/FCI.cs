@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// An album contract with two identifiers and an ICI item collection.
 	/// </summary>
-	public interface FCI : AYH, ECI, GXH, FXH, VBI, FWH, GHK, IThumbnailSource
+	public interface FCI : AYH, ECI, GXH, FXH, IObjectIdentifiable, FWH, GHK, IThumbnailSource
 	{
 		object PU
 		{

@@ -5,7 +5,7 @@ namespace A
 /// <summary>
 /// Favorite folder wrapping a stored record with its own item list.
 /// </summary>
-internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, IThumbnailSource
+internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, GXH, FXH, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
   {
     private XCB owner;
     private FavoriteItemEntryList items;

@@ -32,7 +32,7 @@ internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, Syst
     {
       foreach(FCI folder in this)
       {
-        if(((VBI)folder).TB.Equals(id))
+        if(((IObjectIdentifiable)folder).TB.Equals(id))
           return folder;
       }
 

@@ -13,7 +13,7 @@ internal class  FavoriteItemEntryList :DataItemList<FavoriteItemEntry,JCI>, ICI,
     #region C# : JCI I(object I,object Z)
     public  JCI I(object mediaId,object value)
     { foreach(JCI existing in this)
-      { object existingId=((VBI)existing).TB;
+      { object existingId=((IObjectIdentifiable)existing).TB;
         if(existingId is long && (long)existingId>lastId) lastId=(long)existingId;
       }
       FavoriteItemEntry item=new FavoriteItemEntry(folder);
@@ -31,7 +31,7 @@ internal class  FavoriteItemEntryList :DataItemList<FavoriteItemEntry,JCI>, ICI,
     public  JCI QL(object id)
     {
       foreach(JCI item in this)
-      { if(((VBI)item).TB.Equals(id))
+      { if(((IObjectIdentifiable)item).TB.Equals(id))
         {
           return item;
         }
@@ -48,7 +48,7 @@ internal class  FavoriteItemEntryList :DataItemList<FavoriteItemEntry,JCI>, ICI,
     {
       for(int index=Count-1; index >= 0; index--)
       { JCI item=this[index];
-        if(((VBI)item).TB.Equals(id))
+        if(((IObjectIdentifiable)item).TB.Equals(id))
         { RemoveAt(index);
           return true;
         }

@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
+    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
     {
         
         private ThreadMessage message;
@@ -81,7 +81,7 @@ namespace A
         }
         
         /// <summary>数据库Id</summary>
-        System.Object VBI.TB
+        System.Object IObjectIdentifiable.TB
         {
             get
             {

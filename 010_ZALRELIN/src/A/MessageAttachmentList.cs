@@ -51,7 +51,7 @@ namespace A
                 while (enumerator.MoveNext())
                 {
                     HEI attachment = ((HEI)(enumerator.Current));
-                    if (System.Object.Equals(((VBI)(attachment)).TB, I))
+                    if (System.Object.Equals(((IObjectIdentifiable)(attachment)).TB, I))
                     {
                         return attachment;
                     }

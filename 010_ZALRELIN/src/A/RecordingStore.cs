@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,VBI
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -492,7 +492,7 @@ namespace A{
 			}
 		}
 
-		object VBI.TB
+		object IObjectIdentifiable.TB
 		{
 			get
 			{

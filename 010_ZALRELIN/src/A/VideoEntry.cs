@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -262,7 +262,7 @@ namespace A
             }
         }
 
-        System.Object VBI.TB
+        System.Object IObjectIdentifiable.TB
         {
             get
             {

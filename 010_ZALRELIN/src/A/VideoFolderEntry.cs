@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>照片/视频文件夹</summary>
-    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
+    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, GXH, FXH, IObjectIdentifiable, FWH, GHK
     {
         private VideoStore library;
         

@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,VBI
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -526,7 +526,7 @@ namespace A
 			}
 		}
 
-		object VBI.TB
+		object IObjectIdentifiable.TB
 		{
 			get
 			{

@@ -636,7 +636,7 @@ namespace A
 		{
 			return this.il.I(TWB.I(71624), new SQLiteParameter[]
 			{
-				new SQLiteParameter(TWB.I(204), ((VBI)I).TB)
+				new SQLiteParameter(TWB.I(204), ((IObjectIdentifiable)I).TB)
 			});
 		}
 		private long jq()

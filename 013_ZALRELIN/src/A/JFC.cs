@@ -11,10 +11,10 @@ namespace A
 	/// Presents one file on disk as a media item. All per-item data sits in the IFC record held in
 	/// BT, and the properties below only forward to its fields.
 	/// </summary>
-	internal class JFC : GTB<JFC.IFC>, BDI, VBI, NXH, GXH, FXH, FWH, GHK, IThumbnailSource, OXH, MXH, LXH, IXH, JXH, ITimestampedItem
+	internal class JFC : GTB<JFC.IFC>, BDI, IObjectIdentifiable, NXH, GXH, FXH, FWH, GHK, IThumbnailSource, OXH, MXH, LXH, IXH, JXH, ITimestampedItem
 	{
 		/// <summary>
-		/// The int id is widened to long and becomes the item key returned by TB and VBI.TB.
+		/// The int id is widened to long and becomes the item key returned by TB and IObjectIdentifiable.TB.
 		/// </summary>
 		public JFC(GFC owner, int id, string path)
 		{
@@ -240,9 +240,9 @@ namespace A
 		}
 
 		/// <summary>
-		/// The explicit VBI.TB returns the same id as TB, boxed as object.
+		/// The explicit IObjectIdentifiable.TB returns the same id as TB, boxed as object.
 		/// </summary>
-		object VBI.TB
+		object IObjectIdentifiable.TB
 		{
 			get
 			{

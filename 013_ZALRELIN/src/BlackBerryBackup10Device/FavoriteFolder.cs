@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device. 
     /// </summary>
-    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, IThumbnailSource
+    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, GXH, FXH, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
     {
         private PhotoManager mPackage;
 
@@ -145,7 +145,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// This is required for adding items to a zip file.
         /// </summary>
-        object VBI.TB { get { return BT.UniqueId; } }
+        object IObjectIdentifiable.TB { get { return BT.UniqueId; } }
 
         public int Cookie { get { return BT.Cookie; } }
 

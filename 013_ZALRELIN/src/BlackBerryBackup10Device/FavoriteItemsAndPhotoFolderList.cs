@@ -141,7 +141,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// A link between one media item and one album, with a position given by Order.
     /// </summary>
-    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, VBI, FWH, GHK
+    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, IObjectIdentifiable, FWH, GHK
     {
         private FavoriteFolder mPackage;
 
@@ -189,7 +189,7 @@ namespace BlackBerryBackup10Device
 
         public Guid KL { get { return BT.AlbumId; } }
 
-        object VBI.TB { get { return BT.UniqueId; } }
+        object IObjectIdentifiable.TB { get { return BT.UniqueId; } }
 
         object JCI.HV { get { return BT.MediaId; } }
         public Guid HV { get { return BT.MediaId; } }

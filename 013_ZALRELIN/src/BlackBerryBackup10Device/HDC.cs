@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// Picture album with an int id and title; most device properties are unsupported and throw
     /// when read.
     /// </summary>
-    internal class HDC : GTB<HDC.GDC>, LCI, AYH, GXH, FXH, ITimestampedItem, VBI, FWH, GHK
+    internal class HDC : GTB<HDC.GDC>, LCI, AYH, GXH, FXH, ITimestampedItem, IObjectIdentifiable, FWH, GHK
     {
         /// <summary>
         /// Never assigned in the shown constructors, so HBB stays null unless set elsewhere.
@@ -32,7 +32,7 @@ namespace BlackBerryBackup10Device
             this.BT.ke = title;
         }
 
-        object VBI.TB => this.BT.I;
+        object IObjectIdentifiable.TB => this.BT.I;
 
         public int TB
         {

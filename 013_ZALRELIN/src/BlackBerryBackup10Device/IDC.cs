@@ -9,7 +9,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Entry linking an album to an item id; the entry's own TB is a random int, not the item id.
     /// </summary>
-    internal class JDC : GTB<JDC.IDC>, OCI, VBI, FWH, GHK
+    internal class JDC : GTB<JDC.IDC>, OCI, IObjectIdentifiable, FWH, GHK
     {
         private MXH file;
 
@@ -31,7 +31,7 @@ namespace BlackBerryBackup10Device
 
         public bool Checked { get; set; }
 
-        object VBI.TB => this.BT.I;
+        object IObjectIdentifiable.TB => this.BT.I;
 
         public int TB
         {

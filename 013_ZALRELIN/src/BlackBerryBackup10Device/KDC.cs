@@ -44,7 +44,7 @@ namespace BlackBerryBackup10Device
             for (int index = base.Count - 1; index >= 0; index--)
             {
                 OCI item = base[index];
-                if (((VBI)item).TB.Equals(id))
+                if (((IObjectIdentifiable)item).TB.Equals(id))
                 {
                     base.RemoveAt(index);
                     return true;

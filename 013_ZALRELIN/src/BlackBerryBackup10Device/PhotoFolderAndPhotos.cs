@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, IThumbnailSource
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, IObjectIdentifiable, FWH, GHK, ECI, IThumbnailSource
     {
         private PhotoManager mPackage;
 
@@ -146,7 +146,7 @@ namespace BlackBerryBackup10Device
         public PhotoList HBB { get { return mJoins; } }
         SDI QDI.HBB { get { return mJoins; } }
 
-        object VBI.TB { get { return BT.UniqueId; } }
+        object IObjectIdentifiable.TB { get { return BT.UniqueId; } }
         public int Cookie { get { return BT.Cookie; } }
         public Guid TB { get { return NHB; } }
         public Guid NHB { get { return BT.UniqueId; } }
@@ -263,7 +263,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI, MXH, OXH
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable, MXH, OXH
     {
         private PhotoFolder mAlbum;
         private QXH mState;
@@ -407,7 +407,7 @@ namespace BlackBerryBackup10Device
             }
         }
 
-        object VBI.TB { get { return NHB; } }
+        object IObjectIdentifiable.TB { get { return NHB; } }
 
         public int Cookie { get { return BT.Cookie; } }
         public Guid TB { get { return BT.Id; } }

@@ -1273,7 +1273,7 @@ namespace A
 
 	}
 
-	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, GXH, FXH, ECI, VBI, FWH, GHK, IThumbnailSource
+	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, GXH, FXH, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
 	{
 		private FavoriteFolders owner;
 		private FavoriteItems items;
@@ -1330,7 +1330,7 @@ namespace A
 		/// <summary>
 		/// This returns the id of category folder
 		/// </summary>
-		object VBI.TB
+		object IObjectIdentifiable.TB
 		{
 			get
 			{
@@ -1528,7 +1528,7 @@ namespace A
 		{
 			foreach (JCI item in (IEnumerable<JCI>)this)
 			{
-				if (FavoriteItem.FavoriteItemId.I((FavoriteItem.FavoriteItemId)((VBI)item).TB, key))
+				if (FavoriteItem.FavoriteItemId.I((FavoriteItem.FavoriteItemId)((IObjectIdentifiable)item).TB, key))
 				{
 					return item;
 				}

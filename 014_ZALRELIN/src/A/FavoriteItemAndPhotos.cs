@@ -8,7 +8,7 @@ namespace A
     /// Links one media entry to one folder and keeps the pair as a composite key; the entry's data
     /// is held in BT.
     /// </summary>
-    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, VBI, FWH, GHK
+    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, IObjectIdentifiable, FWH, GHK
     {
         public class ItemRecord : HTB
         {
@@ -99,7 +99,7 @@ namespace A
             }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get
             {
@@ -357,7 +357,7 @@ namespace A
     /// An album with its media items; it is marked modified from construction until ClearModified
     /// clears that flag.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, IThumbnailSource
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, IObjectIdentifiable, FWH, GHK, ECI, IThumbnailSource
     {
         public class FolderRecord : HTB
         {
@@ -441,7 +441,7 @@ namespace A
             }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get
             {
@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
     {
         public class PhotoRecord : HTB
         {
@@ -702,7 +702,7 @@ namespace A
             }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get
             {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         public double PM
         {

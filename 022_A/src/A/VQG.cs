@@ -13,7 +13,7 @@ namespace A
     /// parent supplies the database through NHB.
     /// </summary>
     internal class VQG : GTB<VQG.SQG>, IDI,
-        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI
+        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable
     {
         #region SQG
         /// <summary>
@@ -368,7 +368,7 @@ namespace A
             }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return BT.I; }
         }
@@ -394,7 +394,7 @@ namespace A
         }
         #endregion
 
-        AGK VBI.NHB(string path, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        AGK IObjectIdentifiable.NHB(string path, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }

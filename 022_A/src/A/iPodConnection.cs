@@ -6,7 +6,7 @@ namespace A
     using System.Drawing;
     using ZALRELIN.Device;
 
-    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.ItemRecord>, OCI, VBI, FWH, GHK
+    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.ItemRecord>, OCI, IObjectIdentifiable, FWH, GHK
     {
         private iPodPlaylist playlist;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -51,7 +51,7 @@ namespace A
             return new ItemSyncOperation(this.playlist, this, completedHandler, asyncState);
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return base.BT.I; }
         }
@@ -290,7 +290,7 @@ namespace A
             while (index >= 0)
             {
                 OCI tpg = base[index];
-                if ((long) ((VBI) tpg).TB == songReferenceId)
+                if ((long) ((IObjectIdentifiable) tpg).TB == songReferenceId)
                 {
                     base.RemoveAt(index);
                     return true;
@@ -326,7 +326,7 @@ namespace A
         }
     }
 
-    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, GXH, FXH, ITimestampedItem, VBI, FWH, GHK
+    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, GXH, FXH, ITimestampedItem, IObjectIdentifiable, FWH, GHK
     {
         private QXH state;
         private iPodPlaylists owner;
@@ -387,7 +387,7 @@ namespace A
             get { return base.BT.I; }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return base.BT.I; }
         }
@@ -1173,7 +1173,7 @@ namespace A
         }
     }
 
-    internal class FQG : GTB<FQG.DQG>, CDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK
+    internal class FQG : GTB<FQG.DQG>, CDI, CYH, AYH, GXH, FXH, IObjectIdentifiable, FWH, GHK
     {
         private KQG owner;
         private LQG items;
@@ -1280,7 +1280,7 @@ namespace A
             return ruk;
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return base.BT.I; }
         }

@@ -10,7 +10,7 @@ namespace IOSDevice
     /// set for items created locally and cleared once the device record is loaded.
     /// </summary>
     internal class JQG : GTB<JQG.GQG>, BDI, 
-        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, NXH
+        MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         FQG host;
         HQG artworkCommand;
@@ -170,7 +170,7 @@ namespace IOSDevice
 
         #region IDataItem Members
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get
             {

@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object from playlist database
 	/// </summary>
-	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, GXH, FXH, ITimestampedItem, VBI, FWH, GHK
+	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, GXH, FXH, ITimestampedItem, IObjectIdentifiable, FWH, GHK
 	{
 		#region Fields
 
@@ -119,7 +119,7 @@ namespace DORLAVIO.BackupDevice
 			return null;
 		}
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return BT.Id; }
         }

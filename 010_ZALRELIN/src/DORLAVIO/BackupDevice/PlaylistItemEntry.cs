@@ -11,7 +11,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for playlist item
 	/// </summary>
-	class PlaylistItemEntry : DeviceObject<RFB>, OCI, VBI, FWH, GHK
+	class PlaylistItemEntry : DeviceObject<RFB>, OCI, IObjectIdentifiable, FWH, GHK
 	{
 		#region Fields
 
@@ -86,7 +86,7 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Internal identifier of item
         /// </summary>
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return BT.Id; }
         }

@@ -7,7 +7,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A picture file in a folder; it keeps a link back to the folder and the store.
     /// </summary>
-    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
+    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
     {
         /// <summary>
         /// Parent folder.
@@ -139,7 +139,7 @@ namespace VelvaVel.DeviceSymbian
             set { BT.I = value; }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return BT.I; }
         }

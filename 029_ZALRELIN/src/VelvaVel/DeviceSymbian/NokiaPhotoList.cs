@@ -21,7 +21,7 @@ namespace VelvaVel.DeviceSymbian
             // Equals here compares values, so a boxed int equal in value to an id
             // matches.
             foreach (MDI media in this)
-                if (object.Equals(((VBI)media).TB, id))
+                if (object.Equals(((IObjectIdentifiable)media).TB, id))
                     return media;
             return null;
         }

@@ -7,7 +7,7 @@ namespace Mono.iPod.ipoddevice {
 	/// Media item on the device. Numeric metadata lives in BT.I, tag strings in RDB, and syncStatus
 	/// holds the queued add, replace or removal flags that the sync operations read and clear.
 	/// </summary>
-	internal class PlayableMedia : GTB<PlayableMedia.MediaRecord>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, VBI, PRF {
+	internal class PlayableMedia : GTB<PlayableMedia.MediaRecord>, ORF, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, PRF {
 		private QXH syncStatus;
 		private PlayableMediaList owner;
 		private MPG pendingReplace;
@@ -148,7 +148,7 @@ namespace Mono.iPod.ipoddevice {
 		}
 		
 		/// <summary>
-		/// TB, MT and VBI.TB all return the same record id.
+		/// TB, MT and IObjectIdentifiable.TB all return the same record id.
 		/// </summary>
 		public long TB {
 			get { return this.BT.I.TB; }
@@ -156,7 +156,7 @@ namespace Mono.iPod.ipoddevice {
 		public long MT {
 			get { return this.BT.I.TB; }
 		}
-		object VBI.TB {
+		object IObjectIdentifiable.TB {
 			get { return this.BT.I.TB; }
 		}
 		

@@ -178,7 +178,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
     }
 
-    internal class WinPhoneMediaFolder : GTB<WinPhoneMediaFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, VBI, FWH, GHK, ECI, IThumbnailSource
+    internal class WinPhoneMediaFolder : GTB<WinPhoneMediaFolder.FolderRecord>, QDI, CYH, AYH, GXH, FXH, IObjectIdentifiable, FWH, GHK, ECI, IThumbnailSource
     {
         private WinPhoneMediaItemList items;
 
@@ -266,7 +266,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             get { return this.items; }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return this.TB; }
         }
@@ -507,7 +507,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a record in the media list of WinPhone80 device.
     /// </summary>
-    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, VBI
+    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
     {
         private WinPhoneMediaFolder mediaFolder;
 
@@ -803,7 +803,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             }
         }
 
-        object VBI.TB
+        object IObjectIdentifiable.TB
         {
             get { return this.TB; }
         }

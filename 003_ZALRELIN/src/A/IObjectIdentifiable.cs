@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface VBI
+    public interface IObjectIdentifiable
     {
         object TB { get; }
     }

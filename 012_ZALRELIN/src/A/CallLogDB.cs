@@ -99,7 +99,7 @@ namespace A
                 IWH fab = item.FAB;
                 if (fab == IWH.Added)
                 {
-                    SBI sbi = QXB.I(item);
+                    IWritableIntIdentifiable sbi = QXB.I(item);
                     if (sbi != null)
                     {
                         // Last-insert row id is per connection, so this must run before any other

@@ -160,7 +160,7 @@ namespace A
 
         private int DeleteCall(AZH call)
         {
-            return this._database.I("delete from call where id = ?;", new SQLiteParameter[] { new SQLiteParameter("?", ((SBI)call).TB) });
+            return this._database.I("delete from call where id = ?;", new SQLiteParameter[] { new SQLiteParameter("?", ((IWritableIntIdentifiable)call).TB) });
         }
 
         private int GetLastInsertRowId()
@@ -195,7 +195,7 @@ namespace A
                 row.id = this.GetMaxRowId() + 1;
                 row.ROWID = row.id;
                 num = this.EB("INSERT OR REPLACE INTO call VALUES(@ROWID,@address,@date,@duration,@flags,@id,@name,@country_code,@network_code,@read,@assisted,@face_time_data,@originalAddress,@answered);", (FWH)call, row);
-                ((SBI)call).TB = row.ROWID;
+                ((IWritableIntIdentifiable)call).TB = row.ROWID;
                 if (num > 0)
                 {
                     this._lastRowId = row.ROWID;

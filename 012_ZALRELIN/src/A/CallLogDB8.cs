@@ -240,7 +240,7 @@ namespace A
 
         private int DeleteCall(AZH call)
         {
-            return this._database.I("delete from ZCALL where Z_PK = ?;", new SQLiteParameter[] { new SQLiteParameter("?", ((SBI)call).TB) });
+            return this._database.I("delete from ZCALL where Z_PK = ?;", new SQLiteParameter[] { new SQLiteParameter("?", ((IWritableIntIdentifiable)call).TB) });
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace A
                     // Z_PK is not in the column list, so SQLite assigns the key; EB then sets the
                     // item's id from the last insert row id when a row is written.
                     num = this.EB("INSERT OR REPLACE INTO ZCALL(Z_ENT,Z_OPT,ZANSWERED,ZCALLTYPE,ZDISCONNECTED_CAUSE,ZFACE_TIME_DATA,ZNUMBER_AVAILABILITY,ZORIGINATED,ZREAD,ZDATE,ZDURATION,ZADDRESS,ZDEVICE_ID,ZISO_COUNTRY_CODE,ZLOCATION,ZNAME,ZUNIQUE_ID,ZCALL_CATEGORY,ZHANDLE_TYPE,ZSERVICE_PROVIDER) VALUES(@Z_ENT,@Z_OPT,@ZANSWERED,@ZCALLTYPE,@ZDISCONNECTED_CAUSE,@ZFACE_TIME_DATA,@ZNUMBER_AVAILABILITY,@ZORIGINATED,@ZREAD,@ZDATE,@ZDURATION,@ZADDRESS,@ZDEVICE_ID,@ZISO_COUNTRY_CODE,@ZLOCATION,@ZNAME,@ZUNIQUE_ID,@ZCALL_CATEGORY,@ZHANDLE_TYPE,@ZSERVICE_PROVIDER)", (FWH)call, current);
-                    ((SBI)call).TB = current.Z_PK;
+                    ((IWritableIntIdentifiable)call).TB = current.Z_PK;
                     if (num > 0)
                     {
                         this._lastRowId = current.Z_PK;

@@ -43,9 +43,9 @@ namespace A
 	}
 	internal sealed class CXB
 	{
-		internal static SBI I(object I)
+		internal static IWritableIntIdentifiable I(object I)
 		{
-			return (SBI)I;
+			return (IWritableIntIdentifiable)I;
 		}
 	}
 	internal sealed class CYB
@@ -214,9 +214,9 @@ namespace A
 	}
 	internal sealed class QXB
 	{
-		internal static SBI I(object I)
+		internal static IWritableIntIdentifiable I(object I)
 		{
-			return I as SBI;
+			return I as IWritableIntIdentifiable;
 		}
 	}
 	internal sealed class QYB

@@ -600,7 +600,7 @@ namespace A
 			int num = SqliteHelperHelper.I(this.gq, I, Z.FAB, AB, BB);
 			if (num > 0 && Z.FAB == IWH.Added)
 			{
-				SBI sBI = Z as SBI;
+				IWritableIntIdentifiable sBI = Z as IWritableIntIdentifiable;
 				if (sBI != null)
 				{
 					sBI.TB = this.FB();

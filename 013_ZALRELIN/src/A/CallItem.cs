@@ -4,7 +4,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallItem : SSB<RSB>, AZH, FWH, SBI, GHK
+    internal class CallItem : SSB<RSB>, AZH, FWH, IWritableIntIdentifiable, GHK
     {
         private CallManager owner;
 

@@ -637,7 +637,7 @@ namespace A
 			AZH found = null;
 			foreach (AZH item in ((IEnumerable<AZH>)this))
 			{
-				if (((SBI)item).TB == id)
+				if (((IWritableIntIdentifiable)item).TB == id)
 				{
 					found = item;
 					break;
@@ -691,7 +691,7 @@ namespace A
 		#endregion
 	}
 
-	internal class AKC : DeviceObject<CalllogRecord>, AZH, FWH, SBI, GHK
+	internal class AKC : DeviceObject<CalllogRecord>, AZH, FWH, IWritableIntIdentifiable, GHK
 	{
 		private CalllogManager folder;
 

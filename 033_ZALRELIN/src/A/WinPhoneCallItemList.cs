@@ -71,7 +71,7 @@ namespace A
          AZH result = null;
          foreach (AZH item in (IEnumerable<AZH>)this)
          {
-            if (((SBI)item).TB == id)
+            if (((IWritableIntIdentifiable)item).TB == id)
             {
                result = item;
                break;

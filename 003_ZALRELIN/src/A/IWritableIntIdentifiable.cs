@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface SBI
+    public interface IWritableIntIdentifiable
     {
         int TB { get; set; }
     }

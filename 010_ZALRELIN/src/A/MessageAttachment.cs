@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IMediaTypeAndSize, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
     {
         
         private ThreadMessage message;
@@ -173,7 +173,7 @@ namespace A
             return GB(I, Z, AB);
         }
 
-        ZALRELIN.Device.MediaType IXH.PB
+        ZALRELIN.Device.MediaType IMediaTypeAndSize.PB
         {
             get
             {
@@ -181,7 +181,7 @@ namespace A
             }
         }
 
-        System.Int64 IXH.QB
+        System.Int64 IMediaTypeAndSize.QB
         {
             get
             {

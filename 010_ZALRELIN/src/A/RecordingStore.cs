@@ -216,7 +216,7 @@ namespace A{
 					while(i.MoveNext())
 					{
 						BFI current=i.Current;
-						totalSize+=((IXH)current).QB;
+						totalSize+=((IMediaTypeAndSize)current).QB;
 					}
 				}
 
@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IMediaTypeAndSize,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -372,7 +372,7 @@ namespace A{
 			return base.GB(target,handler,args);
 		}
 
-		MediaType IXH.PB
+		MediaType IMediaTypeAndSize.PB
 		{
 			get
 			{
@@ -381,7 +381,7 @@ namespace A{
 
 		}
 
-		long IXH.QB
+		long IMediaTypeAndSize.QB
 		{
 			get
 			{

@@ -224,7 +224,7 @@ namespace A
 					while(i.MoveNext())
 					{
 						YCI current=i.Current;
-						totalSize+=((IXH)current).QB;
+						totalSize+=((IMediaTypeAndSize)current).QB;
 					}
 				}
 				return totalSize;
@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IMediaTypeAndSize,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -404,7 +404,7 @@ namespace A
 			return base.GB(target,handler,args);
 		}
 
-		MediaType IXH.PB
+		MediaType IMediaTypeAndSize.PB
 		{
 			get
 			{
@@ -413,7 +413,7 @@ namespace A
 
 		}
 
-		long IXH.QB
+		long IMediaTypeAndSize.QB
 		{
 			get
 			{

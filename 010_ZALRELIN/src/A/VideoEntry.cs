@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -147,7 +147,7 @@ namespace A
             return GB(I, Z, AB);
         }
 
-        ZALRELIN.Device.MediaType IXH.PB
+        ZALRELIN.Device.MediaType IMediaTypeAndSize.PB
         {
             get
             {
@@ -155,7 +155,7 @@ namespace A
             }
         }
 
-        System.Int64 IXH.QB
+        System.Int64 IMediaTypeAndSize.QB
         {
             get
             {

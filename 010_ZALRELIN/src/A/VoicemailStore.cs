@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IXH,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IMediaTypeAndSize,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -406,7 +406,7 @@ namespace A
 			return base.GB(target,handler,args);
 		}
 
-		MediaType IXH.PB
+		MediaType IMediaTypeAndSize.PB
 		{
 			get
 			{
@@ -415,7 +415,7 @@ namespace A
 
 		}
 
-		long IXH.QB
+		long IMediaTypeAndSize.QB
 		{
 			get
 			{

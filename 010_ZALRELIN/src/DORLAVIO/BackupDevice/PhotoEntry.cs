@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IXH, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>
@@ -199,14 +199,14 @@ namespace DORLAVIO.BackupDevice
 
         #region Music
 
-        MediaType IXH.PB
+        MediaType IMediaTypeAndSize.PB
         {
             get
             {
                 return PB;
             }
         }
-        long IXH.QB
+        long IMediaTypeAndSize.QB
         {
             get
             {

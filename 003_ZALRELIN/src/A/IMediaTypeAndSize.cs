@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface IXH
+    public interface IMediaTypeAndSize
     {
         MediaType PB { get; }
         long QB { get; }

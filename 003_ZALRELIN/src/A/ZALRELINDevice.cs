@@ -160,7 +160,7 @@ namespace A
 		A.GAI I(System.Int32 I, System.DateTime Z);
 	}
 
-	public interface YCI : A.MXH, A.LXH, A.OXH, A.IObjectIdentifiable, A.JXH, A.IMediaTypeAndSize, A.FWH, A.GHK, A.IThumbnailSource, A.GXH, A.ITimestampedItem, A.FXH {
+	public interface YCI : A.MXH, A.LXH, A.OXH, A.IObjectIdentifiable, A.JXH, A.IMediaTypeAndSize, A.FWH, A.GHK, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.FXH {
 		A.ZCI UI { get; }
 	}
 

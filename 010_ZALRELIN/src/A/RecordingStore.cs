@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IMediaTypeAndSize,GXH,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -390,7 +390,7 @@ namespace A{
 
 		}
 
-		string GXH.Title
+		string IEditableTitle.Title
 		{
 			get
 			{

@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -163,7 +163,7 @@ namespace A
             }
         }
 
-        System.String GXH.Title
+        System.String IEditableTitle.Title
         {
             get
             {

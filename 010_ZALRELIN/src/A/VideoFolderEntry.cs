@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>照片/视频文件夹</summary>
-    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, GXH, FXH, IObjectIdentifiable, FWH, GHK
+    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, FXH, IObjectIdentifiable, FWH, GHK
     {
         private VideoStore library;
         
@@ -131,7 +131,7 @@ namespace A
             }
         }
 
-        System.String GXH.Title
+        System.String IEditableTitle.Title
         {
             get
             {

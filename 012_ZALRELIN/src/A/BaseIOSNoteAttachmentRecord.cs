@@ -28,7 +28,7 @@ namespace A {
 				base.BB = HQK.Z(((JXH)source).MB);
 			}
 
-			((BaseObjectRecord)this).I = ((GXH)source).Title;
+			((BaseObjectRecord)this).I = ((IEditableTitle)source).Title;
 			this.AB = HQK.CB(((JXH)source).MB);
 			this.ei = GQK.Z(((JXH)source).NB);
 		}

@@ -780,7 +780,7 @@ namespace A
                 {
                     // A folder counts as existing if either its id matches or its title matches,
                     // ignoring case under the current culture.
-                    if (((BaseNoteFolderRecord)current).I == ((IIntIdentifiable)folder).TB || current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
+                    if (((BaseNoteFolderRecord)current).I == ((IIntIdentifiable)folder).TB || current.ez.Equals(((IEditableTitle)folder).Title, StringComparison.CurrentCultureIgnoreCase))
                     {
                         result = true;
                         break;
@@ -804,7 +804,7 @@ namespace A
                 {
                     return ((IIntIdentifiable)folder).TB;
                 }
-                if (!titleFound && current.ez.Equals(((GXH)folder).Title, StringComparison.CurrentCultureIgnoreCase))
+                if (!titleFound && current.ez.Equals(((IEditableTitle)folder).Title, StringComparison.CurrentCultureIgnoreCase))
                 {
                     key = ((BaseNoteFolderRecord)current).I;
                     titleFound = true;
@@ -903,7 +903,7 @@ namespace A
                     new SQLiteParameter(TWB.I(31115), now),
                     new SQLiteParameter(TWB.I(31138), syncId),
                     new SQLiteParameter(TWB.I(31147), storeId),
-                    new SQLiteParameter(TWB.I(31172), ((GXH)folder).Title)
+                    new SQLiteParameter(TWB.I(31172), ((IEditableTitle)folder).Title)
                 });
             }
             foreach (ACI note in folder.HBB)

@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, GXH, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>
@@ -218,10 +218,10 @@ namespace DORLAVIO.BackupDevice
 
         #region Playlists
         /// <summary>
-        /// GXH and FXH share the MI field, so the playlist title and the read-only title always
+        /// IEditableTitle and FXH share the MI field, so the playlist title and the read-only title always
         /// match.
         /// </summary>
-        string GXH.Title
+        string IEditableTitle.Title
         {
             get { return MI; }
             set { MI = value; }

@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object from playlist database
 	/// </summary>
-	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, GXH, FXH, ITimestampedItem, IObjectIdentifiable, FWH, GHK
+	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, IEditableTitle, FXH, ITimestampedItem, IObjectIdentifiable, FWH, GHK
 	{
 		#region Fields
 
@@ -66,7 +66,7 @@ namespace DORLAVIO.BackupDevice
 			LCI item = LLB.I(value);
 			if (item != null)
 			{
-				BT.Title = ((GXH)item).Title;
+				BT.Title = ((IEditableTitle)item).Title;
 				if (MLB.I(item.TS) != null)
 				{
 					BT.ParentId = (long)item.TS;

@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// object for Reminder
 	/// </summary>
-	class ReminderEntry : DeviceObject<TFB>, SCI, HHK, GXH, FXH, ITimestampedItem, FWH, IIntIdentifiable, GHK
+	class ReminderEntry : DeviceObject<TFB>, SCI, HHK, IEditableTitle, FXH, ITimestampedItem, FWH, IIntIdentifiable, GHK
 	{
 		#region Fields
 		private ReminderStore _tasks;
@@ -43,7 +43,7 @@ namespace DORLAVIO.BackupDevice
 
 		/// <summary>
 		/// Copies every task field from a source that converts to SCI. The title is read through
-		/// GXH because SCI is not used for it here.
+		/// IEditableTitle because SCI is not used for it here.
 		/// </summary>
 		public override void ND(object value)
 		{
@@ -51,7 +51,7 @@ namespace DORLAVIO.BackupDevice
 			SCI item = TLB.I(value);
 			if (item != null)
 			{
-				this.Title = ((GXH)item).Title;
+				this.Title = ((IEditableTitle)item).Title;
 				CT = item.CT;
 				RB = item.RB;
 				SB = item.SB;

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A bookmark of a device backup.
     /// </summary>
-    class ItunesBookmark : YRB<ZRB>, AWH, HHK, GXH, FXH, FWH, IIntIdentifiable, GHK, IThumbnailSource
+    class ItunesBookmark : YRB<ZRB>, AWH, HHK, IEditableTitle, FXH, FWH, IIntIdentifiable, GHK, IThumbnailSource
     {
         ItunesBookmarks _ItunesBookmarks;
 
@@ -48,7 +48,7 @@ namespace ZALRELIN.Device
             AWH _IB = CEH.I(result);
             if (_IB != null)
             {
-                Title = ((GXH)_IB).Title;
+                Title = ((IEditableTitle)_IB).Title;
                 US = _IB.US;
                 UI = _IB.UI;
             }

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// An event of a device backup.
     /// </summary>
-    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, GXH, FXH, FWH, IIntIdentifiable, GHK
+    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, IEditableTitle, FXH, FWH, IIntIdentifiable, GHK
     {
         ItunesEvents _ItunesEvents;
 
@@ -66,7 +66,7 @@ namespace ZALRELIN.Device
             if (_IE != null)
             {
                 TB = ((IIntIdentifiable)_IE).TB;
-                Title = ((GXH)_IE).Title;
+                Title = ((IEditableTitle)_IE).Title;
             }
         }
         #endregion

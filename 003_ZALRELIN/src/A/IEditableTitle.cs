@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Redeclares Title with a setter over the read-only FXH.Title.
 	/// </summary>
-	public interface GXH : FXH
+	public interface IEditableTitle : FXH
 	{
 		new string Title
 		{

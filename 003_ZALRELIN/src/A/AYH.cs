@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A titled grouping contract with a category, an OB value and a BYH kind.
 	/// </summary>
-	public interface AYH : IEditableTitle, FXH
+	public interface AYH : IEditableTitle, IRecordTitle
 	{
 		EYH Category
 		{

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A media group contract exposing its DDI item collection.
 	/// </summary>
-	public interface CDI : CYH, AYH, IObjectIdentifiable, FWH, GHK, IEditableTitle, FXH
+	public interface CDI : CYH, AYH, IObjectIdentifiable, FWH, GHK, IEditableTitle, IRecordTitle
 	{
 		DDI HBB
 		{

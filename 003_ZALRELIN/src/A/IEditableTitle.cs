@@ -1,9 +1,9 @@
 namespace A
 {
 	/// <summary>
-	/// Redeclares Title with a setter over the read-only FXH.Title.
+	/// Redeclares Title with a setter over the read-only IRecordTitle.Title.
 	/// </summary>
-	public interface IEditableTitle : FXH
+	public interface IEditableTitle : IRecordTitle
 	{
 		new string Title
 		{

@@ -160,7 +160,7 @@ namespace A
 		A.GAI I(System.Int32 I, System.DateTime Z);
 	}
 
-	public interface YCI : A.MXH, A.LXH, A.OXH, A.IObjectIdentifiable, A.JXH, A.IMediaTypeAndSize, A.FWH, A.GHK, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.FXH {
+	public interface YCI : A.MXH, A.LXH, A.OXH, A.IObjectIdentifiable, A.JXH, A.IMediaTypeAndSize, A.FWH, A.GHK, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
 		A.ZCI UI { get; }
 	}
 
@@ -264,7 +264,7 @@ namespace A
 
 	public delegate void ZWH(A.CBI connection);
 
-	public interface ZXH : A.FXH, A.IIntIdentifiable {
+	public interface ZXH : A.IRecordTitle, A.IIntIdentifiable {
 		ZALRELIN.Device.MediaCategoryType BL { get; }
 	}
 

@@ -5,7 +5,7 @@ namespace A
 /// <summary>
 /// Favorite folder wrapping a stored record with its own item list.
 /// </summary>
-internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, FXH, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
+internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
   {
     private XCB owner;
     private FavoriteItemEntryList items;
@@ -45,7 +45,7 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle,
     QXH AYH.OB { get{ return OB; } }
     BYH AYH.Kind { get{ return VI; } }
     string IEditableTitle.Title { get { return MI; } set { MI = value; } }
-    string FXH.Title { get{ return MI; } }
+    string IRecordTitle.Title { get{ return MI; } }
     AGK GHK.AB(SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
   }
 }

@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -434,7 +434,7 @@ namespace A
 			}
 		}
 
-		string FXH.Title
+		string IRecordTitle.Title
 		{
 			get
 			{

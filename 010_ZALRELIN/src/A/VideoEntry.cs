@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -175,7 +175,7 @@ namespace A
             }
         }
 
-        System.String FXH.Title
+        System.String IRecordTitle.Title
         {
             get
             {

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>照片/视频文件夹</summary>
-    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, FXH, IObjectIdentifiable, FWH, GHK
+    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, FWH, GHK
     {
         private VideoStore library;
         
@@ -143,7 +143,7 @@ namespace A
             }
         }
 
-        System.String FXH.Title
+        System.String IRecordTitle.Title
         {
             get
             {

@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,FXH,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -436,7 +436,7 @@ namespace A
 			}
 		}
 
-		string FXH.Title
+		string IRecordTitle.Title
 		{
 			get
 			{

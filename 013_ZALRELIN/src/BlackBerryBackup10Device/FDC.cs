@@ -7,7 +7,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Immutable id and title pair; the long id demanded by UBI is not supported, only the int TB.
     /// </summary>
-    internal class FDC : KDI, FXH, UBI
+    internal class FDC : KDI, IRecordTitle, UBI
     {
         private int id;
         private String title;

@@ -1273,7 +1273,7 @@ namespace A
 
 	}
 
-	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, FXH, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
+	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
 	{
 		private FavoriteFolders owner;
 		private FavoriteItems items;

@@ -357,7 +357,7 @@ namespace A
     /// An album with its media items; it is marked modified from construction until ClearModified
     /// clears that flag.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, FXH, IObjectIdentifiable, FWH, GHK, ECI, IThumbnailSource
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, FWH, GHK, ECI, IThumbnailSource
     {
         public class FolderRecord : HTB
         {
@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
     {
         public class PhotoRecord : HTB
         {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         public double PM
         {

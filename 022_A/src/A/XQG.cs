@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// Playlist reference holding only an Id and a title, both fixed at construction.
     /// </summary>
-    internal class XQG : KDI, FXH, UBI
+    internal class XQG : KDI, IRecordTitle, UBI
     {
         private long id;
         private string title;

@@ -326,7 +326,7 @@ namespace A
         }
     }
 
-    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, IEditableTitle, FXH, ITimestampedItem, IObjectIdentifiable, FWH, GHK
+    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, FWH, GHK
     {
         private QXH state;
         private iPodPlaylists owner;
@@ -1173,7 +1173,7 @@ namespace A
         }
     }
 
-    internal class FQG : GTB<FQG.DQG>, CDI, CYH, AYH, IEditableTitle, FXH, IObjectIdentifiable, FWH, GHK
+    internal class FQG : GTB<FQG.DQG>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, FWH, GHK
     {
         private KQG owner;
         private LQG items;

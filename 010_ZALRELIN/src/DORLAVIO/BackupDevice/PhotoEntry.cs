@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, FXH, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>
@@ -218,7 +218,7 @@ namespace DORLAVIO.BackupDevice
 
         #region Playlists
         /// <summary>
-        /// IEditableTitle and FXH share the MI field, so the playlist title and the read-only title always
+        /// IEditableTitle and IRecordTitle share the MI field, so the playlist title and the read-only title always
         /// match.
         /// </summary>
         string IEditableTitle.Title
@@ -226,7 +226,7 @@ namespace DORLAVIO.BackupDevice
             get { return MI; }
             set { MI = value; }
         }
-        string FXH.Title
+        string IRecordTitle.Title
         {
             get { return MI; }
         }

@@ -131,7 +131,7 @@ namespace Mono.iPod.ipoddevice {
 	/// <summary>
 	/// Category entry whose values are fixed at construction.
 	/// </summary>
-	internal class QPG : ZXH, FXH, IIntIdentifiable {
+	internal class QPG : ZXH, IRecordTitle, IIntIdentifiable {
 		private int id;
 		private string title;
 		private ZALRELIN.Device.MediaCategoryType mediaCategoryType;

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A read-only title.
 	/// </summary>
-	public interface FXH
+	public interface IRecordTitle
 	{
 		string Title
 		{

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Adds a settable string BE to EAI.
 	/// </summary>
-	public interface FAI : EAI, ICloneable, IIntIdentifiable, FWH
+	public interface FAI : EAI, ICloneable, IIntIdentifiable, IDeviceItem
 	{
 		string BE
 		{

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Adds a settable DateTime WH to FAI.
 	/// </summary>
-	public interface GAI : FAI, EAI, ICloneable, IIntIdentifiable, FWH
+	public interface GAI : FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 	{
 		DateTime WH
 		{

@@ -5,14 +5,14 @@ namespace A
 	/// </summary>
 	public interface GWH
 	{
-		void ListRemove(FWH item);
+		void ListRemove(IDeviceItem item);
 
-		void OZ(FWH I, JWH Z);
+		void OZ(IDeviceItem I, JWH Z);
 
-		void PZ(FWH I, JWH Z);
+		void PZ(IDeviceItem I, JWH Z);
 
-		void QZ(FWH I, IWH Z);
+		void QZ(IDeviceItem I, IWH Z);
 
-		void RZ(FWH I, IWH Z);
+		void RZ(IDeviceItem I, IWH Z);
 	}
 }

@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Adds a settable int and a read-only string to EAI.
 	/// </summary>
-	public interface HAI : EAI, ICloneable, IIntIdentifiable, FWH
+	public interface HAI : EAI, ICloneable, IIntIdentifiable, IDeviceItem
 	{
 		int VH
 		{

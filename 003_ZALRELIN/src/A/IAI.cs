@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// Adds a settable string and int to FAI.
 	/// </summary>
-	public interface IAI : FAI, EAI, ICloneable, IIntIdentifiable, FWH
+	public interface IAI : FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 	{
 		string WH
 		{

@@ -1,7 +1,7 @@
 namespace A
 {
     /// <summary>
-    /// The state of an FWH item against its stored copy (the obfuscated form of
+    /// The state of an IDeviceItem item against its stored copy (the obfuscated form of
     /// ZALRELIN.Device.DataItemState), with the names its users read.
     /// </summary>
     [System.Flags]

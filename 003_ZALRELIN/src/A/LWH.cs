@@ -7,7 +7,7 @@ namespace A
 	/// </summary>
 	public class LWH : EventArgs
 	{
-		private FWH item;
+		private IDeviceItem item;
 
 		private IWH owner;
 
@@ -19,7 +19,7 @@ namespace A
 			}
 		}
 
-		public FWH Item
+		public IDeviceItem Item
 		{
 			get
 			{
@@ -27,7 +27,7 @@ namespace A
 			}
 		}
 
-		public LWH(FWH item, IWH owner)
+		public LWH(IDeviceItem item, IWH owner)
 		{
 			this.item = item;
 			this.owner = owner;

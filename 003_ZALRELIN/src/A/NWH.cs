@@ -9,7 +9,7 @@ namespace A
 	{
 		private JWH change;
 
-		private FWH item;
+		private IDeviceItem item;
 
 		public JWH Change
 		{
@@ -19,7 +19,7 @@ namespace A
 			}
 		}
 
-		public FWH Item
+		public IDeviceItem Item
 		{
 			get
 			{
@@ -27,7 +27,7 @@ namespace A
 			}
 		}
 
-		public NWH(FWH item, JWH change)
+		public NWH(IDeviceItem item, JWH change)
 		{
 			this.item = item;
 			this.change = change;

@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// 联系人组
     /// </summary>
-    class ContactEntry:DeviceObject<NEB>,PZH,QZH,FWH,IIntIdentifiable,GZH,GHK
+    class ContactEntry:DeviceObject<NEB>,PZH,QZH,IDeviceItem,IIntIdentifiable,GZH,GHK
     {
         ContactStore app;
         #region 关联集合
@@ -687,7 +687,7 @@ namespace A
         }
 		#region 子项
 
-		internal class Property<TRecord> : GTB<TRecord>, EAI, ICloneable ,IIntIdentifiable,FWH where TRecord : NEB.EEB, new()
+		internal class Property<TRecord> : GTB<TRecord>, EAI, ICloneable ,IIntIdentifiable,IDeviceItem where TRecord : NEB.EEB, new()
 		{
             public int TB
             {
@@ -720,7 +720,7 @@ namespace A
 
 		}
 
-		internal class NamedProperty<TRecord> : Property<TRecord>,FAI, EAI, ICloneable, IIntIdentifiable, FWH where TRecord : NEB.HEB, new()
+		internal class NamedProperty<TRecord> : Property<TRecord>,FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem where TRecord : NEB.HEB, new()
 		{
 			public string BE
 			{
@@ -1137,7 +1137,7 @@ namespace A
 		}
 
         
-		internal class PropertyList<TItem,TInterface> : ZALRELIN.Device.DataItemList<TItem,TInterface>, RZH<TInterface> where TItem : class,TInterface,FWH,new() where TInterface:class,EAI
+		internal class PropertyList<TItem,TInterface> : ZALRELIN.Device.DataItemList<TItem,TInterface>, RZH<TInterface> where TItem : class,TInterface,IDeviceItem,new() where TInterface:class,EAI
         {
             protected ContactEntry Contact;
             public PropertyList() : base() { }

@@ -4,7 +4,7 @@ namespace A
 /// Wraps one stored contact-group record; name, note, id and account fields read and write straight
 /// through to the record in BT.
 /// </summary>
-internal class  ContactGroupEntry :DeviceObject<PEB>, BAI, FWH, IIntIdentifiable, GZH, GHK
+internal class  ContactGroupEntry :DeviceObject<PEB>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
   {
     private  ContactStore owner;
     private  int position;

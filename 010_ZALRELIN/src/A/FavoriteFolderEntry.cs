@@ -5,7 +5,7 @@ namespace A
 /// <summary>
 /// Favorite folder wrapping a stored record with its own item list.
 /// </summary>
-internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
+internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, GHK, IThumbnailSource
   {
     private XCB owner;
     private FavoriteItemEntryList items;

@@ -3,7 +3,7 @@ namespace A {
     /// Wraps one NFB record so a list can hold it; TB, HV and KL cast their value straight to long,
     /// so setting any other boxed type throws InvalidCastException.
     /// </summary>
-    internal class FavoriteItemEntry : DeviceObject<NFB>, JCI, IObjectIdentifiable, FWH, GHK {
+    internal class FavoriteItemEntry : DeviceObject<NFB>, JCI, IObjectIdentifiable, IDeviceItem, GHK {
         private FavoriteFolderEntry owner;
         public FavoriteItemEntry(FavoriteFolderEntry owner) {
             this.owner = owner;

@@ -1,5 +1,5 @@
 namespace A {
-    internal class ObjectKeyDataItemList<I, Z> : ZALRELIN.Device.DataItemList<I, Z> where I : class, FWH, Z where Z : class, IObjectIdentifiable {
+    internal class ObjectKeyDataItemList<I, Z> : ZALRELIN.Device.DataItemList<I, Z> where I : class, IDeviceItem, Z where Z : class, IObjectIdentifiable {
         public ObjectKeyDataItemList() {
         }
 

@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,FWH,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>

@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;

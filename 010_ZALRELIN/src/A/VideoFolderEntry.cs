@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>照片/视频文件夹</summary>
-    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, FWH, GHK
+    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK
     {
         private VideoStore library;
         

@@ -213,18 +213,18 @@ namespace A {
 	public class ZTB : ITK {
 		private JHK itemKind;
 
-		private FWH item;
+		private IDeviceItem item;
 
 		private ZALRELIN.Device.SyncItemCompletedHandler itemCompleted;
 
-		public ZTB(USK proc, object argument, ZALRELIN.Device.SyncCompletedHandler completed, object userState, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, JHK kind, FWH item) : base(proc, argument, completed, userState) {
+		public ZTB(USK proc, object argument, ZALRELIN.Device.SyncCompletedHandler completed, object userState, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, JHK kind, IDeviceItem item) : base(proc, argument, completed, userState) {
 			this.itemCompleted = itemCompleted;
 			this.itemKind = kind;
 			this.item = item;
 			base.VF = item;
 		}
 
-		public ZTB(USK proc, object argument, ZALRELIN.Device.SyncCompletedHandler completed, object userState, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, FWH item) : base(proc, argument, completed, userState) {
+		public ZTB(USK proc, object argument, ZALRELIN.Device.SyncCompletedHandler completed, object userState, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, IDeviceItem item) : base(proc, argument, completed, userState) {
 			this.item = item;
 			this.itemCompleted = itemCompleted;
 			base.VF = item;
@@ -268,7 +268,7 @@ namespace A {
 			}
 		}
 
-		public FWH Item {
+		public IDeviceItem Item {
 			get {
 				return this.item;
 			}
@@ -832,7 +832,7 @@ namespace A {
 		public int eo;
 	}
 
-	public abstract class BasePlayableMedia<TData> : BaseMedia<TData>, TBI, FWH where TData : BasePlayableMediaRecord, new() {
+	public abstract class BasePlayableMedia<TData> : BaseMedia<TData>, TBI, IDeviceItem where TData : BasePlayableMediaRecord, new() {
 		public BasePlayableMedia() {
 		}
 
@@ -1166,7 +1166,7 @@ namespace A {
 		}
 	}
 
-	internal abstract class OUB<TItem, TBase> : ZALRELIN.Device.DataItemList<TItem, TBase>, VGK, OEI where TItem : class, FWH, TBase {
+	internal abstract class OUB<TItem, TBase> : ZALRELIN.Device.DataItemList<TItem, TBase>, VGK, OEI where TItem : class, IDeviceItem, TBase {
 		protected ZGK I;
 
 		protected StatItem eu;

@@ -82,7 +82,7 @@ namespace A
             return (int)this._database.I();
         }
 
-        internal int EB(string sql, FWH item, object current)
+        internal int EB(string sql, IDeviceItem item, object current)
         {
             return this.EB(sql, item, (object)null, current);
         }
@@ -91,7 +91,7 @@ namespace A
         /// The row id is read back only for an added item and only when at least one row was
         /// written; modified and deleted items keep their id.
         /// </summary>
-        internal int EB(string sql, FWH item, object original, object current)
+        internal int EB(string sql, IDeviceItem item, object original, object current)
         {
             int num = SqliteHelperHelper.I(this._database, sql, item.FAB, original, current);
             if (num > 0)

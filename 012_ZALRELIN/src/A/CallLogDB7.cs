@@ -175,26 +175,26 @@ namespace A
         public int BB(AZH call, string countryCode)
         {
             int num = 0;
-            IWH fab = ((FWH)call).FAB;
+            IWH fab = ((IDeviceItem)call).FAB;
             if (fab == IWH.Deleted)
             {
                 return this.DeleteCall(call);
             }
             if (fab == IWH.Modified)
             {
-                CallRow original = new CallRow(call, RXB.I(((FWH)call).JGB), countryCode);
-                CallRow current = new CallRow(call, RXB.I(((FWH)call).BT), countryCode);
-                num = this.EB("INSERT OR REPLACE INTO call VALUES(@ROWID,@address,@date,@duration,@flags,@id,@name,@country_code,@network_code,@read,@assisted,@face_time_data,@originalAddress,@answered);", (FWH)call, original, current);
+                CallRow original = new CallRow(call, RXB.I(((IDeviceItem)call).JGB), countryCode);
+                CallRow current = new CallRow(call, RXB.I(((IDeviceItem)call).BT), countryCode);
+                num = this.EB("INSERT OR REPLACE INTO call VALUES(@ROWID,@address,@date,@duration,@flags,@id,@name,@country_code,@network_code,@read,@assisted,@face_time_data,@originalAddress,@answered);", (IDeviceItem)call, original, current);
             }
             else if (fab == IWH.Added)
             {
-                CallRow row = new CallRow(call, RXB.I(((FWH)call).BT), countryCode);
+                CallRow row = new CallRow(call, RXB.I(((IDeviceItem)call).BT), countryCode);
                 // New id is one more than the largest row id at this moment. Example: largest
                 // ROWID 41 gives id 42. Two writers between read and insert would get the same
                 // number.
                 row.id = this.GetMaxRowId() + 1;
                 row.ROWID = row.id;
-                num = this.EB("INSERT OR REPLACE INTO call VALUES(@ROWID,@address,@date,@duration,@flags,@id,@name,@country_code,@network_code,@read,@assisted,@face_time_data,@originalAddress,@answered);", (FWH)call, row);
+                num = this.EB("INSERT OR REPLACE INTO call VALUES(@ROWID,@address,@date,@duration,@flags,@id,@name,@country_code,@network_code,@read,@assisted,@face_time_data,@originalAddress,@answered);", (IDeviceItem)call, row);
                 ((IWritableIntIdentifiable)call).TB = row.ROWID;
                 if (num > 0)
                 {

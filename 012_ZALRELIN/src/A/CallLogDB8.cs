@@ -250,27 +250,27 @@ namespace A
         public int BB(AZH call, string countryCode)
         {
             int num = 0;
-            IWH fab = ((FWH)call).FAB;
+            IWH fab = ((IDeviceItem)call).FAB;
             CallRow original;
             CallRow current;
             switch (fab)
             {
                 case IWH.Modified:
-                    original = new CallRow(call, RXB.I(((FWH)call).JGB), countryCode);
-                    current = new CallRow(call, RXB.I(((FWH)call).BT), countryCode);
+                    original = new CallRow(call, RXB.I(((IDeviceItem)call).JGB), countryCode);
+                    current = new CallRow(call, RXB.I(((IDeviceItem)call).BT), countryCode);
                     // The column list omits Z_PK, so a modified call is written as a new row with
                     // a fresh ZUNIQUE_ID, not matched to the old row by key.
-                    num = this.EB("INSERT OR REPLACE INTO ZCALL(Z_ENT,Z_OPT,ZANSWERED,ZCALLTYPE,ZDISCONNECTED_CAUSE,ZFACE_TIME_DATA,ZNUMBER_AVAILABILITY,ZORIGINATED,ZREAD,ZDATE,ZDURATION,ZADDRESS,ZDEVICE_ID,ZISO_COUNTRY_CODE,ZLOCATION,ZNAME,ZUNIQUE_ID,ZCALL_CATEGORY,ZHANDLE_TYPE,ZSERVICE_PROVIDER) VALUES(@Z_ENT,@Z_OPT,@ZANSWERED,@ZCALLTYPE,@ZDISCONNECTED_CAUSE,@ZFACE_TIME_DATA,@ZNUMBER_AVAILABILITY,@ZORIGINATED,@ZREAD,@ZDATE,@ZDURATION,@ZADDRESS,@ZDEVICE_ID,@ZISO_COUNTRY_CODE,@ZLOCATION,@ZNAME,@ZUNIQUE_ID,@ZCALL_CATEGORY,@ZHANDLE_TYPE,@ZSERVICE_PROVIDER)", (FWH)call, original, current);
+                    num = this.EB("INSERT OR REPLACE INTO ZCALL(Z_ENT,Z_OPT,ZANSWERED,ZCALLTYPE,ZDISCONNECTED_CAUSE,ZFACE_TIME_DATA,ZNUMBER_AVAILABILITY,ZORIGINATED,ZREAD,ZDATE,ZDURATION,ZADDRESS,ZDEVICE_ID,ZISO_COUNTRY_CODE,ZLOCATION,ZNAME,ZUNIQUE_ID,ZCALL_CATEGORY,ZHANDLE_TYPE,ZSERVICE_PROVIDER) VALUES(@Z_ENT,@Z_OPT,@ZANSWERED,@ZCALLTYPE,@ZDISCONNECTED_CAUSE,@ZFACE_TIME_DATA,@ZNUMBER_AVAILABILITY,@ZORIGINATED,@ZREAD,@ZDATE,@ZDURATION,@ZADDRESS,@ZDEVICE_ID,@ZISO_COUNTRY_CODE,@ZLOCATION,@ZNAME,@ZUNIQUE_ID,@ZCALL_CATEGORY,@ZHANDLE_TYPE,@ZSERVICE_PROVIDER)", (IDeviceItem)call, original, current);
                     break;
                 case IWH.Deleted:
                     return this.DeleteCall(call);
                 case IWH.Added:
-                    current = new CallRow(call, RXB.I(((FWH)call).BT), countryCode);
+                    current = new CallRow(call, RXB.I(((IDeviceItem)call).BT), countryCode);
                     // Next key is one more than the largest Z_PK. Example: largest 120 gives 121.
                     current.Z_PK = this.GetMaxPk() + 1;
                     // Z_PK is not in the column list, so SQLite assigns the key; EB then sets the
                     // item's id from the last insert row id when a row is written.
-                    num = this.EB("INSERT OR REPLACE INTO ZCALL(Z_ENT,Z_OPT,ZANSWERED,ZCALLTYPE,ZDISCONNECTED_CAUSE,ZFACE_TIME_DATA,ZNUMBER_AVAILABILITY,ZORIGINATED,ZREAD,ZDATE,ZDURATION,ZADDRESS,ZDEVICE_ID,ZISO_COUNTRY_CODE,ZLOCATION,ZNAME,ZUNIQUE_ID,ZCALL_CATEGORY,ZHANDLE_TYPE,ZSERVICE_PROVIDER) VALUES(@Z_ENT,@Z_OPT,@ZANSWERED,@ZCALLTYPE,@ZDISCONNECTED_CAUSE,@ZFACE_TIME_DATA,@ZNUMBER_AVAILABILITY,@ZORIGINATED,@ZREAD,@ZDATE,@ZDURATION,@ZADDRESS,@ZDEVICE_ID,@ZISO_COUNTRY_CODE,@ZLOCATION,@ZNAME,@ZUNIQUE_ID,@ZCALL_CATEGORY,@ZHANDLE_TYPE,@ZSERVICE_PROVIDER)", (FWH)call, current);
+                    num = this.EB("INSERT OR REPLACE INTO ZCALL(Z_ENT,Z_OPT,ZANSWERED,ZCALLTYPE,ZDISCONNECTED_CAUSE,ZFACE_TIME_DATA,ZNUMBER_AVAILABILITY,ZORIGINATED,ZREAD,ZDATE,ZDURATION,ZADDRESS,ZDEVICE_ID,ZISO_COUNTRY_CODE,ZLOCATION,ZNAME,ZUNIQUE_ID,ZCALL_CATEGORY,ZHANDLE_TYPE,ZSERVICE_PROVIDER) VALUES(@Z_ENT,@Z_OPT,@ZANSWERED,@ZCALLTYPE,@ZDISCONNECTED_CAUSE,@ZFACE_TIME_DATA,@ZNUMBER_AVAILABILITY,@ZORIGINATED,@ZREAD,@ZDATE,@ZDURATION,@ZADDRESS,@ZDEVICE_ID,@ZISO_COUNTRY_CODE,@ZLOCATION,@ZNAME,@ZUNIQUE_ID,@ZCALL_CATEGORY,@ZHANDLE_TYPE,@ZSERVICE_PROVIDER)", (IDeviceItem)call, current);
                     ((IWritableIntIdentifiable)call).TB = current.Z_PK;
                     if (num > 0)
                     {

@@ -30,25 +30,25 @@ namespace A
 			return Interlocked.Increment(ref SyncVersionField);
 		}
 
-		public void OZ(FWH I, JWH Z)
+		public void OZ(IDeviceItem I, JWH Z)
 		{
 			NWH args = new NWH(I, Z);
 			SZ(args);
 		}
 
-		public void PZ(FWH I, JWH Z)
+		public void PZ(IDeviceItem I, JWH Z)
 		{
 			NWH args = new NWH(I, Z);
 			OL(args);
 		}
 
-		public void QZ(FWH I, IWH Z)
+		public void QZ(IDeviceItem I, IWH Z)
 		{
 			LWH args = new LWH(I, Z);
 			TZ(args);
 		}
 
-		public void RZ(FWH I, IWH Z)
+		public void RZ(IDeviceItem I, IWH Z)
 		{
 			LWH args = new LWH(I, Z);
 			EN(args);
@@ -76,6 +76,6 @@ namespace A
 			NHB();
 		}
 
-		public abstract void ListRemove(FWH item);
+		public abstract void ListRemove(IDeviceItem item);
 	}
 }

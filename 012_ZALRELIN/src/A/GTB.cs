@@ -6,7 +6,7 @@ namespace A
 	/// Tracks an old, current and pending value; a state is read from which of the old and current
 	/// references are null and whether they are the same reference.
 	/// </summary>
-	public abstract class GTB<T0> : FWH where T0 : class, ICloneable, new()
+	public abstract class GTB<T0> : IDeviceItem where T0 : class, ICloneable, new()
 	{
 		protected GWH Container;
 
@@ -49,9 +49,9 @@ namespace A
 			}
 		}
 
-		object FWH.BT => BT;
+		object IDeviceItem.BT => BT;
 
-		object FWH.JGB => JGB;
+		object IDeviceItem.JGB => JGB;
 
 		public T0 JGB
 		{

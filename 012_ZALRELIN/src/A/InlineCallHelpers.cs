@@ -312,9 +312,9 @@ namespace A
 	}
 	internal sealed class WXB
 	{
-		internal static FWH I(object I)
+		internal static IDeviceItem I(object I)
 		{
-			return (FWH)I;
+			return (IDeviceItem)I;
 		}
 	}
 	/// <summary>

@@ -1025,7 +1025,7 @@ namespace A
 
         public int FB(DCI folder)
         {
-            switch (((FWH)folder).FAB)
+            switch (((IDeviceItem)folder).FAB)
             {
                 case IWH.Delete:
                     this.DeleteFolder(folder);

@@ -46,7 +46,7 @@ namespace A
 	/// Typed property facade over a BaseReminderRecord; every property reads or writes the backing object BT
 	/// directly, so the two always agree.
 	/// </summary>
-	public abstract class BaseReminder<I> : GTB<I>, SCI, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, IIntIdentifiable, GHK where I : BaseReminderRecord, new()
+	public abstract class BaseReminder<I> : GTB<I>, SCI, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, GHK where I : BaseReminderRecord, new()
 	{
 		public BaseReminder()
 		{
@@ -558,7 +558,7 @@ namespace A
 		public int BB(SCI I)
 		{
 			int result = 0;
-			switch (((FWH)I).FAB)
+			switch (((IDeviceItem)I).FAB)
 			{
 			case IWH.Deleted:
 				return this.EB(I);
@@ -587,7 +587,7 @@ namespace A
 		{
 			return (int)this.gq.I();
 		}
-		internal int EB(string I, FWH Z, object AB)
+		internal int EB(string I, IDeviceItem Z, object AB)
 		{
 			return this.EB(I, Z, null, AB);
 		}
@@ -595,7 +595,7 @@ namespace A
 		/// After a successful insert, the new row id is written back to the item so later deletes
 		/// can target it.
 		/// </summary>
-		internal int EB(string I, FWH Z, object AB, object BB)
+		internal int EB(string I, IDeviceItem Z, object AB, object BB)
 		{
 			int num = SqliteHelperHelper.I(this.gq, I, Z.FAB, AB, BB);
 			if (num > 0 && Z.FAB == IWH.Added)

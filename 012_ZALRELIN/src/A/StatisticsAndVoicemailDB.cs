@@ -600,13 +600,13 @@ namespace A
 		public int BB(EFI I)
 		{
 			int result = 0;
-			switch (((FWH)I).FAB)
+			switch (((IDeviceItem)I).FAB)
 			{
 			case IWH.Added:
 			{
-				VoicemailDB.JWB parameter = new VoicemailDB.JWB(I, AZB.I(((FWH)I).BT));
+				VoicemailDB.JWB parameter = new VoicemailDB.JWB(I, AZB.I(((IDeviceItem)I).BT));
 				parameter.ROWID = this.EB() + 1L;
-				result = this.EB(TWB.I(71605), (FWH)I, parameter);
+				result = this.EB(TWB.I(71605), (IDeviceItem)I, parameter);
 				if (result > 0)
 				{
 					this.lastRowId = parameter.ROWID;
@@ -617,9 +617,9 @@ namespace A
 				return this.EB(I);
 			case IWH.Modified:
 			{
-				VoicemailDB.JWB parameter = new VoicemailDB.JWB(I, AZB.I(((FWH)I).JGB));
-				VoicemailDB.JWB parameter2 = new VoicemailDB.JWB(I, AZB.I(((FWH)I).BT));
-				result = this.EB(TWB.I(71605), (FWH)I, parameter, parameter2);
+				VoicemailDB.JWB parameter = new VoicemailDB.JWB(I, AZB.I(((IDeviceItem)I).JGB));
+				VoicemailDB.JWB parameter2 = new VoicemailDB.JWB(I, AZB.I(((IDeviceItem)I).BT));
+				result = this.EB(TWB.I(71605), (IDeviceItem)I, parameter, parameter2);
 				break;
 			}
 			}
@@ -643,11 +643,11 @@ namespace A
 		{
 			return this.il.I();
 		}
-		internal int EB(string I, FWH Z, object AB)
+		internal int EB(string I, IDeviceItem Z, object AB)
 		{
 			return this.EB(I, Z, null, AB);
 		}
-		internal int EB(string I, FWH Z, object AB, object BB)
+		internal int EB(string I, IDeviceItem Z, object AB, object BB)
 		{
 			// As in the reminder store, a successful add writes the new row id back to the item.
 			int num = SqliteHelperHelper.I(this.il, I, Z.FAB, AB, BB);

@@ -357,7 +357,7 @@ namespace A
         }
     }
 
-    internal class GFC : GTB<GFC.FFC>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, FWH, GHK
+    internal class GFC : GTB<GFC.FFC>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK
     {
         private DFC owner;
         private HFC items;

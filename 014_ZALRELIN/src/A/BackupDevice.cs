@@ -691,7 +691,7 @@ namespace A
 		#endregion
 	}
 
-	internal class AKC : DeviceObject<CalllogRecord>, AZH, FWH, IWritableIntIdentifiable, GHK
+	internal class AKC : DeviceObject<CalllogRecord>, AZH, IDeviceItem, IWritableIntIdentifiable, GHK
 	{
 		private CalllogManager folder;
 
@@ -1273,7 +1273,7 @@ namespace A
 
 	}
 
-	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, FWH, GHK, IThumbnailSource
+	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, GHK, IThumbnailSource
 	{
 		private FavoriteFolders owner;
 		private FavoriteItems items;

@@ -9,7 +9,7 @@ namespace A
 	/// One contact held in memory over a ContactRecord. Each kind of sub-record is kept in its own
 	/// list, and edits to those lists mark the contact as changed.
 	/// </summary>
-	internal class Contact : DeviceObject<ContactRecord>, PZH, FWH, IIntIdentifiable, GZH, GHK
+	internal class Contact : DeviceObject<ContactRecord>, PZH, IDeviceItem, IIntIdentifiable, GZH, GHK
 	{
 		#region NestedType
 
@@ -17,7 +17,7 @@ namespace A
 		/// <summary>
 		/// Wraps one sub-record held in BT. TB is the record's own Id, not the contact's Id.
 		/// </summary>
-		internal class Property<I> : GTB<I>, FWH, IIntIdentifiable, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
+		internal class Property<I> : GTB<I>, IDeviceItem, IIntIdentifiable, EAI, ICloneable where I : ContactRecord.PropertyRecord, new()
 		{
 			public Property()
 			{
@@ -56,7 +56,7 @@ namespace A
 			}
 		}
 
-		internal class NamedProperty<Z> : Property<Z>, FWH, IIntIdentifiable, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
+		internal class NamedProperty<Z> : Property<Z>, IDeviceItem, IIntIdentifiable, EAI, FAI where Z : ContactRecord.NamedPropertyRecord, new()
 		{
 
 
@@ -77,7 +77,7 @@ namespace A
 			}
 		}
 
-		internal class NormalProperty<AB> : NamedProperty<AB>, FWH, IIntIdentifiable, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
+		internal class NormalProperty<AB> : NamedProperty<AB>, IDeviceItem, IIntIdentifiable, EAI, FAI, IAI where AB : ContactRecord.NormalPropertyRecord, new()
 		{
 
 			public NormalProperty()
@@ -136,7 +136,7 @@ namespace A
 		/// Group membership. Only the group id is stored here, and the name is looked up each time
 		/// through the owning contact.
 		/// </summary>
-		internal class GroupProperty : Property<ContactRecord.GroupPropertyRecord>, FWH, IIntIdentifiable, EAI, HAI
+		internal class GroupProperty : Property<ContactRecord.GroupPropertyRecord>, IDeviceItem, IIntIdentifiable, EAI, HAI
 		{
 			internal Contact I;
 
@@ -185,7 +185,7 @@ namespace A
 			}
 		}
 
-		internal class StringProperty : Property<ContactRecord.StringPropertyRecord>, FWH, IIntIdentifiable, EAI, KAI
+		internal class StringProperty : Property<ContactRecord.StringPropertyRecord>, IDeviceItem, IIntIdentifiable, EAI, KAI
 		{
 
 			public StringProperty()
@@ -214,7 +214,7 @@ namespace A
 		/// Postal address. BI and II are not backed by the record: they always read empty, and
 		/// anything written to them is discarded.
 		/// </summary>
-		internal class AddressProperty : NamedProperty<ContactRecord.AddressPropertyRecord>, FWH, IIntIdentifiable, EAI, FAI, LAI
+		internal class AddressProperty : NamedProperty<ContactRecord.AddressPropertyRecord>, IDeviceItem, IIntIdentifiable, EAI, FAI, LAI
 		{
 			public AddressProperty()
 			{
@@ -345,7 +345,7 @@ namespace A
 			}
 		}
 
-		internal class OrganizationProperty : NamedProperty<ContactRecord.OrganizationPropertyRecord>, FWH, IIntIdentifiable, EAI, FAI, MAI
+		internal class OrganizationProperty : NamedProperty<ContactRecord.OrganizationPropertyRecord>, IDeviceItem, IIntIdentifiable, EAI, FAI, MAI
 		{
 			public OrganizationProperty()
 			{
@@ -447,7 +447,7 @@ namespace A
 		/// Date entry. The stored Value is converted to and from DateTime through RJC on every
 		/// access.
 		/// </summary>
-		internal class DateProperty : NamedProperty<ContactRecord.DatePropertyRecord>, FWH, IIntIdentifiable, EAI, FAI, GAI
+		internal class DateProperty : NamedProperty<ContactRecord.DatePropertyRecord>, IDeviceItem, IIntIdentifiable, EAI, FAI, GAI
 		{
 			public DateProperty()
 			{
@@ -478,7 +478,7 @@ namespace A
 		/// Base list for the sub-record wrappers. Contact is set only by the constructor that takes
 		/// a Contact.
 		/// </summary>
-		internal class PropertyList<BB, CB> : DataItemList<BB, CB>, RZH<CB> where BB : class, CB, FWH, new() where CB : class, EAI
+		internal class PropertyList<BB, CB> : DataItemList<BB, CB>, RZH<CB> where BB : class, CB, IDeviceItem, new() where CB : class, EAI
 		{
 			protected Contact Contact;
 
@@ -1223,7 +1223,7 @@ namespace A
 
 		#endregion
 
-		#region FWH 成员
+		#region IDeviceItem 成员
 
 		public int TB
 		{

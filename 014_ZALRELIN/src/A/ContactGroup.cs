@@ -7,7 +7,7 @@ namespace A
     /// Contact group backed by a ContactGroupRecord; most properties read and write straight
     /// through to BT.
     /// </summary>
-    internal class ContactGroup : DeviceObject<ContactGroupRecord>, BAI, FWH, IIntIdentifiable, GZH, GHK
+    internal class ContactGroup : DeviceObject<ContactGroupRecord>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
     {
         #region Private Variable
         private ALC owner;

@@ -7,7 +7,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log item
    /// </summary>
-   internal class WinPhoneCallItem : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, FWH, IWritableIntIdentifiable, GHK
+   internal class WinPhoneCallItem : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, IDeviceItem, IWritableIntIdentifiable, GHK
    {
       private WinPhoneCalllogManager owner;
 

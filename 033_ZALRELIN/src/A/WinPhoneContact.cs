@@ -10,7 +10,7 @@ namespace A
 	/// WinPhone联系人数据项类。<br/>
 	/// </summary>
 	internal class WinPhoneContact : KML<ContactRecord>,
-		PZH, FWH, IIntIdentifiable, GZH, GHK
+		PZH, IDeviceItem, IIntIdentifiable, GZH, GHK
 	{
 		/// <summary>
 		/// Used only by GroupProperty.BE, through the owner field, to turn a group id into a group name.
@@ -645,7 +645,7 @@ namespace A
 		/// 表示一个联系人属性项数据基类。<br/>
 		/// </summary>
 		/// <typeparam name="TRecord">任何一个联系人属性项数据类型。</typeparam>
-		internal class Property<TRecord> : GTB<TRecord>, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class Property<TRecord> : GTB<TRecord>, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 			where TRecord : ContactRecord.PropertyRecord, new()
 		{
 			/// <summary>
@@ -1141,7 +1141,7 @@ namespace A
 		}
 
 		internal class PropertyList<TItem, TModel> : DataItemList<TItem, TModel>, RZH<TModel>
-			where TItem : class, FWH, TModel, new()
+			where TItem : class, IDeviceItem, TModel, new()
 			where TModel : class, EAI
 		{
 			protected WinPhoneContact owner;

@@ -7,7 +7,7 @@ namespace A
 	/// Wraps one contact-group record. Name, note, id and account fields read and write the record
 	/// directly.
 	/// </summary>
-	internal class WinPhoneContactGroup : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, FWH, IIntIdentifiable, GZH, GHK
+	internal class WinPhoneContactGroup : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
 	{
 		private WinPhoneContactManager owner;
 		private int memberCount;

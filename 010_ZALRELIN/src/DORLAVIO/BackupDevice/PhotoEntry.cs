@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, GHK, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>

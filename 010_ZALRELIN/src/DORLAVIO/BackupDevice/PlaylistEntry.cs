@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object from playlist database
 	/// </summary>
-	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, FWH, GHK
+	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, GHK
 	{
 		#region Fields
 

@@ -11,7 +11,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for playlist item
 	/// </summary>
-	class PlaylistItemEntry : DeviceObject<RFB>, OCI, IObjectIdentifiable, FWH, GHK
+	class PlaylistItemEntry : DeviceObject<RFB>, OCI, IObjectIdentifiable, IDeviceItem, GHK
 	{
 		#region Fields
 

@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// object for Reminder
 	/// </summary>
-	class ReminderEntry : DeviceObject<TFB>, SCI, HHK, IEditableTitle, IRecordTitle, ITimestampedItem, FWH, IIntIdentifiable, GHK
+	class ReminderEntry : DeviceObject<TFB>, SCI, HHK, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, GHK
 	{
 		#region Fields
 		private ReminderStore _tasks;

@@ -8,7 +8,7 @@ using Backup10;
 
 namespace BlackBerryBackup10.Device
 {
-	internal partial class Contact: GTB<WBC>, PZH, FWH, IIntIdentifiable, GZH, GHK
+	internal partial class Contact: GTB<WBC>, PZH, IDeviceItem, IIntIdentifiable, GZH, GHK
 	{
 		#region Объявление членов
 
@@ -27,7 +27,7 @@ namespace BlackBerryBackup10.Device
 
 		#region Классы
 
-		internal partial class PropertyList<T0,Z>: ZALRELIN.Device.DataItemList<T0, Z>, RZH<Z> where T0:class, FWH, Z, new() where Z:class, EAI
+		internal partial class PropertyList<T0,Z>: ZALRELIN.Device.DataItemList<T0, Z>, RZH<Z> where T0:class, IDeviceItem, Z, new() where Z:class, EAI
 		{
 			protected Contact owner;
 
@@ -375,7 +375,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class GroupProperty: GTB<YBC>, HAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class GroupProperty: GTB<YBC>, HAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			private Contact owner;
 
@@ -441,7 +441,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class NormalProperty: GTB<BCC>, IAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class NormalProperty: GTB<BCC>, IAI, FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			public NormalProperty()
 			{
@@ -511,7 +511,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class IMAddressProperty: GTB<CCC>, JAI, IAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class IMAddressProperty: GTB<CCC>, JAI, IAI, FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			public IMAddressProperty()
 			{
@@ -592,7 +592,7 @@ namespace BlackBerryBackup10.Device
 		       }
 		}
 
-		internal class StringProperty: GTB<ZBC>, KAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class StringProperty: GTB<ZBC>, KAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			public StringProperty()
 			{
@@ -636,7 +636,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class AddressProperty: GTB<DCC>, LAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class AddressProperty: GTB<DCC>, LAI, FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			public AddressProperty()
 			{
@@ -802,7 +802,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class OrganizationProperty: GTB<ECC>, MAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class OrganizationProperty: GTB<ECC>, MAI, FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			public OrganizationProperty()
 			{
@@ -933,7 +933,7 @@ namespace BlackBerryBackup10.Device
 			}
 		}
 
-		internal class DateProperty: GTB<FCC>, GAI, FAI, EAI, ICloneable, IIntIdentifiable, FWH
+		internal class DateProperty: GTB<FCC>, GAI, FAI, EAI, ICloneable, IIntIdentifiable, IDeviceItem
 		{
 			public DateProperty()
 			{

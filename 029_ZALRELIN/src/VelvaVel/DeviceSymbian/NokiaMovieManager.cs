@@ -130,7 +130,7 @@ namespace VelvaVel.DeviceSymbian
                         Trace.WriteLine(NDK.I(@"Symbian", file.Z));
 
                         IDI syid = items.NHB(file, store);
-                        ((FWH)syid).AU();
+                        ((IDeviceItem)syid).AU();
                     }
                 }
 

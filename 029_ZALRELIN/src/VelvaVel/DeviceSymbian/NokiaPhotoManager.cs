@@ -145,15 +145,15 @@ namespace VelvaVel.DeviceSymbian
                             Trace.WriteLine(NDK.I(@"Symbian", file.Z));
 
                             MDI syfile = ((NokiaPhotoFolder)folder).HBB.NHB(file, store);
-                            ((FWH)syfile).AU();
+                            ((IDeviceItem)syfile).AU();
                         }
                     }
 
                     // A folder that got no files is passed to AAB, not AU.
                     if (((System.Collections.ICollection)folder.HBB).Count > 0)
-                        ((FWH)folder).AU();
+                        ((IDeviceItem)folder).AU();
                     else
-                        ((FWH)folder).AAB();
+                        ((IDeviceItem)folder).AAB();
                 
                     // Recurse through subdirectories
                     this.NHB(dir.Z, device);

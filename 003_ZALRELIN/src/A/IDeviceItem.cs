@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// The base item contract: its owner, two object values, a flag and lifecycle calls.
 	/// </summary>
-	public interface FWH
+	public interface IDeviceItem
 	{
 		IWH FAB
 		{

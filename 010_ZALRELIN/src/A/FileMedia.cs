@@ -32,7 +32,7 @@ namespace A {
         /// </summary>
         public override void ND(object source) {
             base.ND(source);
-            JXH info;
+            IMediaCache info;
             info = TKB.I(source);
             if (info != null) {
                 ((SEB)this.BT).Size = info.QB;

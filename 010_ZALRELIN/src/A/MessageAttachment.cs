@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : FileMedia<DFB> , HEI, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class MessageAttachment : FileMedia<DFB> , HEI, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
     {
         
         private ThreadMessage message;
@@ -102,7 +102,7 @@ namespace A
             }
         }
 
-        System.String JXH.KB
+        System.String IMediaCache.KB
         {
             get
             {
@@ -110,7 +110,7 @@ namespace A
             }
         }
 
-        System.String JXH.LB
+        System.String IMediaCache.LB
         {
             get
             {
@@ -118,7 +118,7 @@ namespace A
             }
         }
 
-        System.String JXH.MB
+        System.String IMediaCache.MB
         {
             get
             {
@@ -126,7 +126,7 @@ namespace A
             }
         }
 
-        System.String JXH.NB
+        System.String IMediaCache.NB
         {
             get
             {
@@ -134,7 +134,7 @@ namespace A
             }
         }
 
-        PXH JXH.JB
+        PXH IMediaCache.JB
         {
             get
             {
@@ -142,7 +142,7 @@ namespace A
             }
         }
 
-        QXH JXH.OB
+        QXH IMediaCache.OB
         {
             get
             {
@@ -150,14 +150,14 @@ namespace A
             }
         }
 
-        System.IO.Stream JXH.EB(
+        System.IO.Stream IMediaCache.EB(
                     ZIL I, 
                     System.IO.FileOptions Z)
         {
             return EB(I, Z);
         }
 
-        AGK JXH.FB(
+        AGK IMediaCache.FB(
                     IDataTarget I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
@@ -165,7 +165,7 @@ namespace A
             return FB(I, Z, AB);
         }
 
-        AGK JXH.GB(
+        AGK IMediaCache.GB(
                     IDataSource I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)

@@ -1,5 +1,5 @@
 namespace A {
-    internal class ObjectKeyMediaList<I, Z> : ObjectKeyDataItemList<I, Z> where I : class, IDeviceItem, Z where Z : class, IObjectIdentifiable, JXH {
+    internal class ObjectKeyMediaList<I, Z> : ObjectKeyDataItemList<I, Z> where I : class, IDeviceItem, Z where Z : class, IObjectIdentifiable, IMediaCache {
         public ObjectKeyMediaList() {
         }
 

@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -303,7 +303,7 @@ namespace A{
 
 		}
 
-		string JXH.KB
+		string IMediaCache.KB
 		{
 			get
 			{
@@ -312,7 +312,7 @@ namespace A{
 
 		}
 
-		string JXH.LB
+		string IMediaCache.LB
 		{
 			get
 			{
@@ -321,7 +321,7 @@ namespace A{
 
 		}
 
-		string JXH.MB
+		string IMediaCache.MB
 		{
 			get
 			{
@@ -330,7 +330,7 @@ namespace A{
 
 		}
 
-		string JXH.NB
+		string IMediaCache.NB
 		{
 			get
 			{
@@ -339,7 +339,7 @@ namespace A{
 
 		}
 
-		PXH JXH.JB
+		PXH IMediaCache.JB
 		{
 			get
 			{
@@ -348,7 +348,7 @@ namespace A{
 
 		}
 
-		QXH JXH.OB
+		QXH IMediaCache.OB
 		{
 			get
 			{
@@ -357,17 +357,17 @@ namespace A{
 
 		}
 
-		Stream JXH.EB(ZIL state,FileOptions options)
+		Stream IMediaCache.EB(ZIL state,FileOptions options)
 		{
 			return base.EB(state,options);
 		}
 
-		AGK JXH.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
+		AGK IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
 
-		AGK JXH.GB(IDataSource target,SyncCompletedHandler handler,object args)
+		AGK IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.GB(target,handler,args);
 		}

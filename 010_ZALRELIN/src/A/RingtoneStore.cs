@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -335,7 +335,7 @@ namespace A
 
 		}
 
-		string JXH.KB
+		string IMediaCache.KB
 		{
 			get
 			{
@@ -344,7 +344,7 @@ namespace A
 
 		}
 
-		string JXH.LB
+		string IMediaCache.LB
 		{
 			get
 			{
@@ -353,7 +353,7 @@ namespace A
 
 		}
 
-		string JXH.MB
+		string IMediaCache.MB
 		{
 			get
 			{
@@ -362,7 +362,7 @@ namespace A
 
 		}
 
-		string JXH.NB
+		string IMediaCache.NB
 		{
 			get
 			{
@@ -371,7 +371,7 @@ namespace A
 
 		}
 
-		PXH JXH.JB
+		PXH IMediaCache.JB
 		{
 			get
 			{
@@ -380,7 +380,7 @@ namespace A
 
 		}
 
-		QXH JXH.OB
+		QXH IMediaCache.OB
 		{
 			get
 			{
@@ -389,17 +389,17 @@ namespace A
 
 		}
 
-		Stream JXH.EB(ZIL state,FileOptions options)
+		Stream IMediaCache.EB(ZIL state,FileOptions options)
 		{
 			return base.EB(state,options);
 		}
 
-		AGK JXH.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
+		AGK IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
 
-		AGK JXH.GB(IDataSource target,SyncCompletedHandler handler,object args)
+		AGK IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.GB(target,handler,args);
 		}

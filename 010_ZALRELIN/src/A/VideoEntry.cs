@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -76,7 +76,7 @@ namespace A
             }
         }
 
-        System.String JXH.KB
+        System.String IMediaCache.KB
         {
             get
             {
@@ -84,7 +84,7 @@ namespace A
             }
         }
 
-        System.String JXH.LB
+        System.String IMediaCache.LB
         {
             get
             {
@@ -92,7 +92,7 @@ namespace A
             }
         }
 
-        System.String JXH.MB
+        System.String IMediaCache.MB
         {
             get
             {
@@ -100,7 +100,7 @@ namespace A
             }
         }
 
-        System.String JXH.NB
+        System.String IMediaCache.NB
         {
             get
             {
@@ -108,7 +108,7 @@ namespace A
             }
         }
 
-        PXH JXH.JB
+        PXH IMediaCache.JB
         {
             get
             {
@@ -116,7 +116,7 @@ namespace A
             }
         }
 
-        QXH JXH.OB
+        QXH IMediaCache.OB
         {
             get
             {
@@ -124,14 +124,14 @@ namespace A
             }
         }
 
-        System.IO.Stream JXH.EB(
+        System.IO.Stream IMediaCache.EB(
                     ZIL I, 
                     System.IO.FileOptions Z)
         {
             return EB(I, Z);
         }
 
-        AGK JXH.FB(
+        AGK IMediaCache.FB(
                     IDataTarget I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
@@ -139,7 +139,7 @@ namespace A
             return FB(I, Z, AB);
         }
 
-        AGK JXH.GB(
+        AGK IMediaCache.GB(
                     IDataSource I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)

@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,JXH,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -337,7 +337,7 @@ namespace A
 
 		}
 
-		string JXH.KB
+		string IMediaCache.KB
 		{
 			get
 			{
@@ -346,7 +346,7 @@ namespace A
 
 		}
 
-		string JXH.LB
+		string IMediaCache.LB
 		{
 			get
 			{
@@ -355,7 +355,7 @@ namespace A
 
 		}
 
-		string JXH.MB
+		string IMediaCache.MB
 		{
 			get
 			{
@@ -364,7 +364,7 @@ namespace A
 
 		}
 
-		string JXH.NB
+		string IMediaCache.NB
 		{
 			get
 			{
@@ -373,7 +373,7 @@ namespace A
 
 		}
 
-		PXH JXH.JB
+		PXH IMediaCache.JB
 		{
 			get
 			{
@@ -382,7 +382,7 @@ namespace A
 
 		}
 
-		QXH JXH.OB
+		QXH IMediaCache.OB
 		{
 			get
 			{
@@ -391,17 +391,17 @@ namespace A
 
 		}
 
-		Stream JXH.EB(ZIL state,FileOptions options)
+		Stream IMediaCache.EB(ZIL state,FileOptions options)
 		{
 			return base.EB(state,options);
 		}
 
-		AGK JXH.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
+		AGK IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
 
-		AGK JXH.GB(IDataSource target,SyncCompletedHandler handler,object args)
+		AGK IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.GB(target,handler,args);
 		}

@@ -660,7 +660,7 @@ namespace A {
 		}
 
 		public virtual void ND(object source) {
-			JXH info = NYB.I(source);
+			IMediaCache info = NYB.I(source);
 			if (info != null) {
 				BaseObjectRecord data = (BaseObjectRecord)this.BT;
 				data.ej = info.QB;

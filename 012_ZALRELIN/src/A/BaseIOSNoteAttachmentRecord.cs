@@ -18,19 +18,19 @@ namespace A {
 		/// </summary>
 		public BaseIOSNoteAttachmentRecord(BCI source, string path, int id) {
 			base.I = id;
-			this.Z = ((JXH)source).KB;
+			this.Z = ((IMediaCache)source).KB;
 			this.I = path;
 			this.BB = path;
-			if (!string.IsNullOrEmpty(((JXH)source).KB)) {
-				base.AB = RPK.EB(TWB.I(22408), this.I, ((JXH)source).KB);
-				((BaseFileMediaRecord)this).I = ((JXH)source).KB;
-				base.Z = RPK.CB(((JXH)source).KB);
-				base.BB = HQK.Z(((JXH)source).MB);
+			if (!string.IsNullOrEmpty(((IMediaCache)source).KB)) {
+				base.AB = RPK.EB(TWB.I(22408), this.I, ((IMediaCache)source).KB);
+				((BaseFileMediaRecord)this).I = ((IMediaCache)source).KB;
+				base.Z = RPK.CB(((IMediaCache)source).KB);
+				base.BB = HQK.Z(((IMediaCache)source).MB);
 			}
 
 			((BaseObjectRecord)this).I = ((IEditableTitle)source).Title;
-			this.AB = HQK.CB(((JXH)source).MB);
-			this.ei = GQK.Z(((JXH)source).NB);
+			this.AB = HQK.CB(((IMediaCache)source).MB);
+			this.ei = GQK.Z(((IMediaCache)source).NB);
 		}
 	}
 }

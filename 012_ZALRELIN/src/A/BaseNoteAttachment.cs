@@ -6,7 +6,7 @@ namespace A {
 	/// Record wrapper over a BaseNoteAttachmentRecord payload. The explicit interface members forward to the same-named
 	/// members; both Title views share MI.
 	/// </summary>
-	public abstract class BaseNoteAttachment<I>: BaseFileMedia<I>, BCI, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IIntIdentifiable where I: BaseNoteAttachmentRecord, new() {
+	public abstract class BaseNoteAttachment<I>: BaseFileMedia<I>, BCI, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IIntIdentifiable where I: BaseNoteAttachmentRecord, new() {
 		/// <summary>
 		/// TB reads and writes the id in the payload, so it needs BT to be set.
 		/// </summary>
@@ -19,37 +19,37 @@ namespace A {
 			}
 		}
 
-		string JXH.KB {
+		string IMediaCache.KB {
 			get {
 				return this.KB;
 			}
 		}
 
-		string JXH.LB {
+		string IMediaCache.LB {
 			get {
 				return this.LB;
 			}
 		}
 
-		string JXH.MB {
+		string IMediaCache.MB {
 			get {
 				return this.MB;
 			}
 		}
 
-		string JXH.NB {
+		string IMediaCache.NB {
 			get {
 				return this.NB;
 			}
 		}
 
-		PXH JXH.JB {
+		PXH IMediaCache.JB {
 			get {
 				return this.JB;
 			}
 		}
 
-		QXH JXH.OB {
+		QXH IMediaCache.OB {
 			get {
 				return this.OB;
 			}

@@ -9,9 +9,9 @@ namespace A
 	/// </summary>
 	public class DeviceFileConsumer : IJL, OJL, PJL, KJL, QJL, MJL, HJL, JJL, LJL, IDataSource, IDataTarget
 	{
-		private JXH source;
+		private IMediaCache source;
 
-		public DeviceFileConsumer(JXH I)
+		public DeviceFileConsumer(IMediaCache I)
 		{
 			source = I;
 		}

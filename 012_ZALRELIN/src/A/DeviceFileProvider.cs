@@ -15,13 +15,13 @@ namespace A
 
 		private ProgressChangedEventHandler progressChanged;
 
-		private JXH source;
+		private IMediaCache source;
 
 		private readonly bool useCache;
 
 		private QSK cachedStream;
 
-		public DeviceFileProvider(JXH I, bool Z = false)
+		public DeviceFileProvider(IMediaCache I, bool Z = false)
 		{
 			source = I;
 			useCache = Z;

@@ -179,9 +179,9 @@ namespace A
 	}
 	internal sealed class NYB
 	{
-		internal static JXH I(object I)
+		internal static IMediaCache I(object I)
 		{
-			return I as JXH;
+			return I as IMediaCache;
 		}
 	}
 	internal sealed class OXB

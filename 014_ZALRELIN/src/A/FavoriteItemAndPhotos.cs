@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
     {
         public class PhotoRecord : HTB
         {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
     {
         public double PM
         {

@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, JXH, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, MDI, NXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>
@@ -144,19 +144,19 @@ namespace DORLAVIO.BackupDevice
             get { return RM; }
         }
 
-        string JXH.KB
+        string IMediaCache.KB
         {
             get { return KB; }
         }
-        string JXH.LB
+        string IMediaCache.LB
         {
             get { return LB; }
         }
-        string JXH.MB
+        string IMediaCache.MB
         {
             get { return MB; }
         }
-        string JXH.NB
+        string IMediaCache.NB
         {
             get { return NB; }
         }
@@ -164,7 +164,7 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Additional device properties
         /// </summary>
-        PXH JXH.JB
+        PXH IMediaCache.JB
         {
             get { return JB; }
         }
@@ -172,7 +172,7 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Item format
         /// </summary>
-        QXH JXH.OB
+        QXH IMediaCache.OB
         {
             get { return OB; }
         }
@@ -180,17 +180,17 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// open stream
         /// </summary>
-        System.IO.Stream JXH.EB(ZIL file, System.IO.FileOptions opts)
+        System.IO.Stream IMediaCache.EB(ZIL file, System.IO.FileOptions opts)
         {
             return base.EB(file, opts);
         }
 
-        AGK JXH.FB(IDataTarget file, SyncCompletedHandler complite, object parameters)
+        AGK IMediaCache.FB(IDataTarget file, SyncCompletedHandler complite, object parameters)
         {
             return base.FB(file, complite, parameters);
         }
 
-        AGK JXH.GB(IDataSource xpath, SyncCompletedHandler complite, object parameters)
+        AGK IMediaCache.GB(IDataSource xpath, SyncCompletedHandler complite, object parameters)
         {
             return base.GB(xpath, complite, parameters);
         }

@@ -5,7 +5,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface JXH
+    public interface IMediaCache
     {
         string KB { get; }
         string LB { get; }

@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -444,7 +444,7 @@ namespace A{
 			return base.IB(target,handler,args);
 		}
 
-		string OXH.SM
+		string IMusicTags.SM
 		{
 			get
 			{
@@ -456,7 +456,7 @@ namespace A{
 			}
 		}
 
-		string OXH.TM
+		string IMusicTags.TM
 		{
 			get
 			{
@@ -468,7 +468,7 @@ namespace A{
 			}
 		}
 
-		string OXH.UM
+		string IMusicTags.UM
 		{
 			get
 			{
@@ -480,7 +480,7 @@ namespace A{
 			}
 		}
 
-		int OXH.WM
+		int IMusicTags.WM
 		{
 			get
 			{

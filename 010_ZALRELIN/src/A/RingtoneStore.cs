@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -476,7 +476,7 @@ namespace A
 			return base.IB(target,handler,args);
 		}
 
-		string OXH.SM
+		string IMusicTags.SM
 		{
 			get
 			{
@@ -488,7 +488,7 @@ namespace A
 			}
 		}
 
-		string OXH.TM
+		string IMusicTags.TM
 		{
 			get
 			{
@@ -500,7 +500,7 @@ namespace A
 			}
 		}
 
-		string OXH.UM
+		string IMusicTags.UM
 		{
 			get
 			{
@@ -512,7 +512,7 @@ namespace A
 			}
 		}
 
-		int OXH.WM
+		int IMusicTags.WM
 		{
 			get
 			{

@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -214,7 +214,7 @@ namespace A
             return IB(I, Z, AB);
         }
 
-        System.String OXH.SM
+        System.String IMusicTags.SM
         {
             get
             {
@@ -226,7 +226,7 @@ namespace A
             }
         }
 
-        System.String OXH.TM
+        System.String IMusicTags.TM
         {
             get
             {
@@ -238,7 +238,7 @@ namespace A
             }
         }
 
-        System.String OXH.UM
+        System.String IMusicTags.UM
         {
             get
             {
@@ -250,7 +250,7 @@ namespace A
             }
         }
 
-        System.Int32 OXH.WM
+        System.Int32 IMusicTags.WM
         {
             get
             {

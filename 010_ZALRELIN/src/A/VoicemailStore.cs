@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,OXH,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -478,7 +478,7 @@ namespace A
 			return base.IB(target,handler,args);
 		}
 
-		string OXH.SM
+		string IMusicTags.SM
 		{
 			get
 			{
@@ -490,7 +490,7 @@ namespace A
 			}
 		}
 
-		string OXH.TM
+		string IMusicTags.TM
 		{
 			get
 			{
@@ -502,7 +502,7 @@ namespace A
 			}
 		}
 
-		string OXH.UM
+		string IMusicTags.UM
 		{
 			get
 			{
@@ -514,7 +514,7 @@ namespace A
 			}
 		}
 
-		int OXH.WM
+		int IMusicTags.WM
 		{
 			get
 			{

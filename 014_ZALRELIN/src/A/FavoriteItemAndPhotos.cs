@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, OXH, IObjectIdentifiable, NXH
+    internal class CamPhoto : Photo, BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         public double PM
         {

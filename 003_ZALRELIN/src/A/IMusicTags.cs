@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface OXH
+    public interface IMusicTags
     {
         string SM { get; set; }
         string TM { get; set; }

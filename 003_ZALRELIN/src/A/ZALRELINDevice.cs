@@ -160,7 +160,7 @@ namespace A
 		A.GAI I(System.Int32 I, System.DateTime Z);
 	}
 
-	public interface YCI : A.MXH, A.LXH, A.IMusicTags, A.IObjectIdentifiable, A.IMediaCache, A.IMediaTypeAndSize, A.IDeviceItem, A.GHK, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
+	public interface YCI : A.MXH, A.ICategorizedMedia, A.IMusicTags, A.IObjectIdentifiable, A.IMediaCache, A.IMediaTypeAndSize, A.IDeviceItem, A.GHK, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
 		A.ZCI UI { get; }
 	}
 

@@ -58,9 +58,9 @@ namespace A {
             }
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private LXH media;
+        private ICategorizedMedia media;
 
-        public LXH Media {
+        public ICategorizedMedia Media {
             get {
                 return media;
             }

@@ -10,11 +10,11 @@ namespace A {
         }
 
         /// <summary>
-        /// Also copies the category when source provides LXH media data.
+        /// Also copies the category when source provides ICategorizedMedia media data.
         /// </summary>
         public override void ND(object source) {
             base.ND(source);
-            LXH media = UKB.I(source);
+            ICategorizedMedia media = UKB.I(source);
             if (media != null) {
                 ((UEB)this.BT).Category = media.RM;
             }

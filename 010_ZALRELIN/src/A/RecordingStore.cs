@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -294,7 +294,7 @@ namespace A{
 
 		}
 
-		MediaCategoryType LXH.RM
+		MediaCategoryType ICategorizedMedia.RM
 		{
 			get
 			{

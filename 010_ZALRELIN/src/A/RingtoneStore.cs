@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -326,7 +326,7 @@ namespace A
 
 		}
 
-		MediaCategoryType LXH.RM
+		MediaCategoryType ICategorizedMedia.RM
 		{
 			get
 			{

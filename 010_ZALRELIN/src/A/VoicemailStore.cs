@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,LXH,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -328,7 +328,7 @@ namespace A
 
 		}
 
-		MediaCategoryType LXH.RM
+		MediaCategoryType ICategorizedMedia.RM
 		{
 			get
 			{

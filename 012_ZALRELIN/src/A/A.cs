@@ -777,7 +777,7 @@ namespace A {
 
 		public override void ND(object source) {
 			base.ND(source);
-			LXH category = PYB.I(source);
+			ICategorizedMedia category = PYB.I(source);
 			if (category != null) {
 				((BaseMediaRecord)this.BT).I = category.RM;
 			}

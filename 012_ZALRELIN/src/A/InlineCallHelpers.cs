@@ -207,9 +207,9 @@ namespace A
 	}
 	internal sealed class PYB
 	{
-		internal static LXH I(object I)
+		internal static ICategorizedMedia I(object I)
 		{
-			return I as LXH;
+			return I as ICategorizedMedia;
 		}
 	}
 	internal sealed class QXB

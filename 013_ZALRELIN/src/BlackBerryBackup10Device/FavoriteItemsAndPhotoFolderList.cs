@@ -146,7 +146,7 @@ namespace BlackBerryBackup10Device
         private FavoriteFolder mPackage;
 
         private CYH mFolder;
-        private LXH mMedia;
+        private ICategorizedMedia mMedia;
 
         private bool mIsSavedOnDevice;
 
@@ -206,7 +206,7 @@ namespace BlackBerryBackup10Device
             set { BT.Order = value; }
         }
 
-        public LXH Media
+        public ICategorizedMedia Media
         {
             get { return mMedia; }
             set { mMedia = value; }

@@ -263,7 +263,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable, MXH, IMusicTags
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable, MXH, IMusicTags
     {
         private PhotoFolder mAlbum;
         private QXH mState;

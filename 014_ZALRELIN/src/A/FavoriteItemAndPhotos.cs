@@ -74,7 +74,7 @@ namespace A
             }
         }
 
-        private LXH media;
+        private ICategorizedMedia media;
 
         private CYH folder;
 
@@ -143,7 +143,7 @@ namespace A
             }
         }
 
-        public LXH Media
+        public ICategorizedMedia Media
         {
             get
             {
@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
     {
         public class PhotoRecord : HTB
         {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+    internal class CamPhoto : Photo, BDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         public double PM
         {

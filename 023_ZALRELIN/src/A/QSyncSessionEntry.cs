@@ -9,7 +9,7 @@ namespace A
     {
         private QSyncSessionItem m_sessionItem;
         private CYH m_folder;
-        private LXH m_media;
+        private ICategorizedMedia m_media;
         private bool m_isNew;
 
         public QSyncSessionEntry(QSyncSessionItem sessionItem, Guid folderId, QSyncSessionEntry.QSyncSessionEntryInfo info)
@@ -107,7 +107,7 @@ namespace A
         /// <summary>
         /// Not filled in by any constructor; stays null until the setter is called.
         /// </summary>
-        public LXH Media
+        public ICategorizedMedia Media
         {
             get
             {

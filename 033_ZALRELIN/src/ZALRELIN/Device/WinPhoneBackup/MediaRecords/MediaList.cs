@@ -507,7 +507,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a record in the media list of WinPhone80 device.
     /// </summary>
-    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, LXH, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
     {
         private WinPhoneMediaFolder mediaFolder;
 

@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface LXH
+    public interface ICategorizedMedia
     {
         MediaCategoryType RM { get; }
     }

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A bookmark or folder item. The UI property holds its BWH kind and WS its CWH list.
 	/// </summary>
-	public interface AWH : IEditableTitle, IDeviceItem, IIntIdentifiable, GHK, IThumbnailSource, IRecordTitle
+	public interface AWH : IEditableTitle, IDeviceItem, IIntIdentifiable, ISyncItem, IThumbnailSource, IRecordTitle
 	{
 		string US
 		{

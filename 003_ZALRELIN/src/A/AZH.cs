@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// A call-log entry with a direction or result (BZH) and a duration.
 	/// </summary>
-	public interface AZH : IDeviceItem, IWritableIntIdentifiable, GHK
+	public interface AZH : IDeviceItem, IWritableIntIdentifiable, ISyncItem
 	{
 		string JP
 		{

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// An editable entry that holds a PZH array plus two more strings from GZH.
 	/// </summary>
-	public interface BAI : IDeviceItem, IIntIdentifiable, GZH, GHK
+	public interface BAI : IDeviceItem, IIntIdentifiable, GZH, ISyncItem
 	{
 		string BE
 		{

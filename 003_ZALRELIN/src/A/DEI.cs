@@ -5,7 +5,7 @@ namespace A
 	/// <summary>
 	/// An editable message contract. SP is read-only while the other members can be set.
 	/// </summary>
-	public interface DEI : IDeviceItem, IIntIdentifiable, GHK
+	public interface DEI : IDeviceItem, IIntIdentifiable, ISyncItem
 	{
 		string JP
 		{

@@ -89,7 +89,7 @@ namespace A
 	/// <summary>
 	/// Each sync method returns an AGK and also takes a completion handler plus an object argument.
 	/// </summary>
-	public interface XAI : A.VAI, A.IJL, A.IDeviceItem, A.PJL, A.GHK, A.JJL, A.LJL, A.OJL, A.HJL, A.KJL, A.IDataSource, A.IDataTarget, A.MJL, A.QJL {
+	public interface XAI : A.VAI, A.IJL, A.IDeviceItem, A.PJL, A.ISyncItem, A.JJL, A.LJL, A.OJL, A.HJL, A.KJL, A.IDataSource, A.IDataTarget, A.MJL, A.QJL {
 		A.AGK FB(A.IDataTarget I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
 		A.AGK GB(A.IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
 		A.AGK PF(System.String I, bool Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
@@ -160,7 +160,7 @@ namespace A
 		A.GAI I(System.Int32 I, System.DateTime Z);
 	}
 
-	public interface YCI : A.MXH, A.ICategorizedMedia, A.IMusicTags, A.IObjectIdentifiable, A.IMediaCache, A.IMediaTypeAndSize, A.IDeviceItem, A.GHK, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
+	public interface YCI : A.MXH, A.ICategorizedMedia, A.IMusicTags, A.IObjectIdentifiable, A.IMediaCache, A.IMediaTypeAndSize, A.IDeviceItem, A.ISyncItem, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
 		A.ZCI UI { get; }
 	}
 

@@ -4,7 +4,7 @@ using WUL.Zip;
 
 namespace A
 {
-	internal class CallEntry : DeviceObject<ZDB>, AZH, HHK, GHK
+	internal class CallEntry : DeviceObject<ZDB>, AZH, HHK, ISyncItem
 	{
 		private CallLogStore device;
 
@@ -138,7 +138,7 @@ namespace A
 			}
 		}
 
-		AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+		AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
 		{
 			return AB( handler, state);
 		}

@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// 联系人组
     /// </summary>
-    class ContactEntry:DeviceObject<NEB>,PZH,QZH,IDeviceItem,IIntIdentifiable,GZH,GHK
+    class ContactEntry:DeviceObject<NEB>,PZH,QZH,IDeviceItem,IIntIdentifiable,GZH,ISyncItem
     {
         ContactStore app;
         #region 关联集合
@@ -681,7 +681,7 @@ namespace A
         /// The explicit interface call forwards to the inherited implementation with the same
         /// handler and state.
         /// </summary>
-        AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
         {
             return AB(handler, state);
         }

@@ -4,7 +4,7 @@ namespace A
 /// Wraps one stored contact-group record; name, note, id and account fields read and write straight
 /// through to the record in BT.
 /// </summary>
-internal class  ContactGroupEntry :DeviceObject<PEB>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
+internal class  ContactGroupEntry :DeviceObject<PEB>, BAI, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
   {
     private  ContactStore owner;
     private  int position;
@@ -39,6 +39,6 @@ internal class  ContactGroupEntry :DeviceObject<PEB>, BAI, IDeviceItem, IIntIden
     public  int TB { get{ return BT.Id; } set{ BT.Id=value; } }
     public  string MG { get{ return BT.AccountName; } set{ BT.AccountName=value; } }
     public  string NG { get{ return BT.AccountType; } set{ BT.AccountType=value; } }
-    AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
+    AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
   }
 }

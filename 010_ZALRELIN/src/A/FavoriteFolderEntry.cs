@@ -5,7 +5,7 @@ namespace A
 /// <summary>
 /// Favorite folder wrapping a stored record with its own item list.
 /// </summary>
-internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, GHK, IThumbnailSource
+internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
   {
     private XCB owner;
     private FavoriteItemEntryList items;
@@ -46,6 +46,6 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle,
     BYH AYH.Kind { get{ return VI; } }
     string IEditableTitle.Title { get { return MI; } set { MI = value; } }
     string IRecordTitle.Title { get{ return MI; } }
-    AGK GHK.AB(SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
+    AGK ISyncItem.AB(SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
   }
 }

@@ -3,7 +3,7 @@ namespace A {
     /// Wraps one NFB record so a list can hold it; TB, HV and KL cast their value straight to long,
     /// so setting any other boxed type throws InvalidCastException.
     /// </summary>
-    internal class FavoriteItemEntry : DeviceObject<NFB>, JCI, IObjectIdentifiable, IDeviceItem, GHK {
+    internal class FavoriteItemEntry : DeviceObject<NFB>, JCI, IObjectIdentifiable, IDeviceItem, ISyncItem {
         private FavoriteFolderEntry owner;
         public FavoriteItemEntry(FavoriteFolderEntry owner) {
             this.owner = owner;
@@ -83,10 +83,10 @@ namespace A {
         }
 
         /// <summary>
-        /// Explicit GHK member that only forwards to the inherited AB, so both interfaces start the
+        /// Explicit ISyncItem member that only forwards to the inherited AB, so both interfaces start the
         /// same sync task.
         /// </summary>
-        AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler callback, object state) {
+        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler callback, object state) {
             return AB(callback, state);
         }
     }

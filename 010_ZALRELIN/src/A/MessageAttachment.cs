@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// An attachment of a message, stored under the SMS attachments folder of the backup.
     /// </summary>
-    internal class MessageAttachment : FileMedia<DFB> , HEI, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class MessageAttachment : FileMedia<DFB> , HEI, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
     {
         
         private ThreadMessage message;
@@ -225,7 +225,7 @@ namespace A
             }
         }
 
-        AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
         {
             return AB(I, Z);
         }

@@ -4,7 +4,7 @@ namespace A
     /// A conversation in the backup device, holding its record in BT and its messages in a ThreadMessageList that
     /// is created with this conversation as owner.
     /// </summary>
-    internal class MessageThread : GTB<AFB> , BEI, HHK, IDeviceItem, IIntIdentifiable, GHK
+    internal class MessageThread : GTB<AFB> , BEI, HHK, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         
         private MessageStore device;

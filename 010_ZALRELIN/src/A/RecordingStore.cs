@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -429,7 +429,7 @@ namespace A{
 
 		}
 
-		AGK GHK.AB(SyncItemCompletedHandler itemCompleted,object args)
+		AGK ISyncItem.AB(SyncItemCompletedHandler itemCompleted,object args)
 		{
 			return base.AB(itemCompleted,args);
 		}

@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         
         private VideoFolderEntry folder;
@@ -199,7 +199,7 @@ namespace A
             }
         }
 
-        AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
         {
             return AB(I, Z);
         }

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>照片/视频文件夹</summary>
-    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK
+    internal class VideoFolderEntry : MediaFolder<XFB> , CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private VideoStore library;
         
@@ -151,7 +151,7 @@ namespace A
             }
         }
 
-        AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
         {
             return AB(I, Z);
         }

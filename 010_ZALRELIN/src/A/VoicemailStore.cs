@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,GHK,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -463,7 +463,7 @@ namespace A
 
 		}
 
-		AGK GHK.AB(SyncItemCompletedHandler itemCompleted,object args)
+		AGK ISyncItem.AB(SyncItemCompletedHandler itemCompleted,object args)
 		{
 			return base.AB(itemCompleted,args);
 		}

@@ -9,7 +9,7 @@ namespace A
     /// Note or folder entry backed by the FileSystemInfoRecord state object; the constructor sets name, path,
     /// timestamps and attributes from one path.
     /// </summary>
-    public abstract class BaseDeviceFileSystemInfo : GTB<BaseDeviceFileSystemInfo.FileSystemInfoRecord>, VAI, IDeviceItem, PJL, JJL, LJL, OJL, GHK
+    public abstract class BaseDeviceFileSystemInfo : GTB<BaseDeviceFileSystemInfo.FileSystemInfoRecord>, VAI, IDeviceItem, PJL, JJL, LJL, OJL, ISyncItem
     {
         public BaseDeviceFileSystemInfo(string path)
         {

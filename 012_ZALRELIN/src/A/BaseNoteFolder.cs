@@ -3,7 +3,7 @@ namespace A {
 	/// Category wrapper. Most properties read and write the BaseNoteFolderRecord payload in BT, while OB and the HBB
 	/// value are held on the wrapper itself.
 	/// </summary>
-	public abstract class BaseNoteFolder<T0>: GTB<T0>, DCI, HHK, AYH, IEditableTitle, IRecordTitle, IIntIdentifiable, IDeviceItem, GHK where T0: BaseNoteFolderRecord, new() {
+	public abstract class BaseNoteFolder<T0>: GTB<T0>, DCI, HHK, AYH, IEditableTitle, IRecordTitle, IIntIdentifiable, IDeviceItem, ISyncItem where T0: BaseNoteFolderRecord, new() {
 		protected YBI I;
 		protected QXH ey;
 		public BaseNoteFolder() {

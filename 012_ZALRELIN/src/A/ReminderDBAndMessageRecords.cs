@@ -46,7 +46,7 @@ namespace A
 	/// Typed property facade over a BaseReminderRecord; every property reads or writes the backing object BT
 	/// directly, so the two always agree.
 	/// </summary>
-	public abstract class BaseReminder<I> : GTB<I>, SCI, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, GHK where I : BaseReminderRecord, new()
+	public abstract class BaseReminder<I> : GTB<I>, SCI, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, ISyncItem where I : BaseReminderRecord, new()
 	{
 		public BaseReminder()
 		{

@@ -7,7 +7,7 @@ namespace A
     /// Call entry whose properties all read and write the shared state object BT, so every property
     /// here stays in step with the stored state and nothing is cached.
     /// </summary>
-    public abstract class SSB<I> : GTB<I>, AZH, IDeviceItem, IWritableIntIdentifiable, GHK where I : RSB, new()
+    public abstract class SSB<I> : GTB<I>, AZH, IDeviceItem, IWritableIntIdentifiable, ISyncItem where I : RSB, new()
     {
         public SSB()
         {

@@ -4,7 +4,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallItem : SSB<RSB>, AZH, IDeviceItem, IWritableIntIdentifiable, GHK
+    internal class CallItem : SSB<RSB>, AZH, IDeviceItem, IWritableIntIdentifiable, ISyncItem
     {
         private CallManager owner;
 

@@ -357,7 +357,7 @@ namespace A
         }
     }
 
-    internal class GFC : GTB<GFC.FFC>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK
+    internal class GFC : GTB<GFC.FFC>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private DFC owner;
         private HFC items;

@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device. 
     /// </summary>
-    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, GHK, IThumbnailSource
+    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
     {
         private PhotoManager mPackage;
 

@@ -141,7 +141,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// A link between one media item and one album, with a position given by Order.
     /// </summary>
-    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, IObjectIdentifiable, IDeviceItem, GHK
+    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private FavoriteFolder mPackage;
 

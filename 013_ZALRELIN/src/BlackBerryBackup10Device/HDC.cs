@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// Picture album with an int id and title; most device properties are unsupported and throw
     /// when read.
     /// </summary>
-    internal class HDC : GTB<HDC.GDC>, LCI, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, GHK
+    internal class HDC : GTB<HDC.GDC>, LCI, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         /// <summary>
         /// Never assigned in the shown constructors, so HBB stays null unless set elsewhere.

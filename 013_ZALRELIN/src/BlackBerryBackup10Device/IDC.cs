@@ -9,7 +9,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Entry linking an album to an item id; the entry's own TB is a random int, not the item id.
     /// </summary>
-    internal class JDC : GTB<JDC.IDC>, OCI, IObjectIdentifiable, IDeviceItem, GHK
+    internal class JDC : GTB<JDC.IDC>, OCI, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private MXH file;
 

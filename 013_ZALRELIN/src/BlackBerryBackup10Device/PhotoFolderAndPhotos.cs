@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK, ECI, IThumbnailSource
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem, ECI, IThumbnailSource
     {
         private PhotoManager mPackage;
 
@@ -263,7 +263,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable, MXH, IMusicTags
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable, MXH, IMusicTags
     {
         private PhotoFolder mAlbum;
         private QXH mState;

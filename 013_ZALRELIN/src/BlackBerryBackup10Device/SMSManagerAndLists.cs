@@ -287,7 +287,7 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItem : GTB<SmsRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, GHK
+    internal class SmsItem : GTB<SmsRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private SmsThread mMessage;
         private GEC mFiles;

@@ -10,7 +10,7 @@ namespace BlackBerryBackup10Device
     /// Contact group tied to the device's contact list; the group's fields live in its HCC record,
     /// and only the display position is kept outside it.
     /// </summary>
-    internal class ContactGroup : GTB<HCC>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
+    internal class ContactGroup : GTB<HCC>, BAI, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
     {
         private VAC owner;
 

@@ -691,7 +691,7 @@ namespace A
 		#endregion
 	}
 
-	internal class AKC : DeviceObject<CalllogRecord>, AZH, IDeviceItem, IWritableIntIdentifiable, GHK
+	internal class AKC : DeviceObject<CalllogRecord>, AZH, IDeviceItem, IWritableIntIdentifiable, ISyncItem
 	{
 		private CalllogManager folder;
 
@@ -795,7 +795,7 @@ namespace A
 			}
         }
 
-		AGK GHK.AB(SyncItemCompletedHandler itemCompleted, object state)
+		AGK ISyncItem.AB(SyncItemCompletedHandler itemCompleted, object state)
 		{
 			return AB(itemCompleted, state);
 		}
@@ -1273,7 +1273,7 @@ namespace A
 
 	}
 
-	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, GHK, IThumbnailSource
+	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
 	{
 		private FavoriteFolders owner;
 		private FavoriteItems items;

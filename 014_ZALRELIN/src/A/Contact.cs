@@ -9,7 +9,7 @@ namespace A
 	/// One contact held in memory over a ContactRecord. Each kind of sub-record is kept in its own
 	/// list, and edits to those lists mark the contact as changed.
 	/// </summary>
-	internal class Contact : DeviceObject<ContactRecord>, PZH, IDeviceItem, IIntIdentifiable, GZH, GHK
+	internal class Contact : DeviceObject<ContactRecord>, PZH, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
 	{
 		#region NestedType
 
@@ -1279,9 +1279,9 @@ namespace A
 
 		#endregion
 
-		#region GHK 成员
+		#region ISyncItem 成员
 
-		AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler I, object Z)
+		AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, object Z)
 		{
 			return this.AB(I, Z);
 		}

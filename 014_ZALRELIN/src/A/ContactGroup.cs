@@ -7,7 +7,7 @@ namespace A
     /// Contact group backed by a ContactGroupRecord; most properties read and write straight
     /// through to BT.
     /// </summary>
-    internal class ContactGroup : DeviceObject<ContactGroupRecord>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
+    internal class ContactGroup : DeviceObject<ContactGroupRecord>, BAI, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
     {
         #region Private Variable
         private ALC owner;
@@ -108,7 +108,7 @@ namespace A
         /// Explicit interface forwarding to the inherited AB, so both entry points share one code
         /// path.
         /// </summary>
-        AGK GHK.AB( ZALRELIN.Device.SyncItemCompletedHandler handler, object state )
+        AGK ISyncItem.AB( ZALRELIN.Device.SyncItemCompletedHandler handler, object state )
         {
             return this.AB( handler, state );
         }

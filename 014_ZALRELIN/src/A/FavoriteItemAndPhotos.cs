@@ -8,7 +8,7 @@ namespace A
     /// Links one media entry to one folder and keeps the pair as a composite key; the entry's data
     /// is held in BT.
     /// </summary>
-    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, IObjectIdentifiable, IDeviceItem, GHK
+    internal class FavoriteItem : GTB<FavoriteItem.ItemRecord>, JCI, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         public class ItemRecord : HTB
         {
@@ -357,7 +357,7 @@ namespace A
     /// An album with its media items; it is marked modified from construction until ClearModified
     /// clears that flag.
     /// </summary>
-    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK, ECI, IThumbnailSource
+    internal class PhotoFolder : GTB<PhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem, ECI, IThumbnailSource
     {
         public class FolderRecord : HTB
         {
@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
     {
         public class PhotoRecord : HTB
         {
@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+    internal class CamPhoto : Photo, BDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         public double PM
         {

@@ -481,7 +481,7 @@ namespace A
     /// One message, stored directly in a backup message record; its properties read and write that
     /// record.
     /// </summary>
-    internal class SmsItem : GTB<MsgItemRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, GHK
+    internal class SmsItem : GTB<MsgItemRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private SmsThread thread;
 

@@ -6,7 +6,7 @@ namespace A
     using System.Drawing;
     using ZALRELIN.Device;
 
-    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.ItemRecord>, OCI, IObjectIdentifiable, IDeviceItem, GHK
+    internal class iPodPlaylistItem : GTB<iPodPlaylistItem.ItemRecord>, OCI, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private iPodPlaylist playlist;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -326,7 +326,7 @@ namespace A
         }
     }
 
-    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, GHK
+    internal class iPodPlaylist : GTB<iPodPlaylist.PlaylistRecord>, LCI, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private QXH state;
         private iPodPlaylists owner;
@@ -1173,7 +1173,7 @@ namespace A
         }
     }
 
-    internal class FQG : GTB<FQG.DQG>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK
+    internal class FQG : GTB<FQG.DQG>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private KQG owner;
         private LQG items;

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// An information item (album) of a backup and its media.
     /// </summary>
-    internal class QInformationItem : GTB<QInformationItem.QInformationInfo>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK, ECI, IThumbnailSource
+    internal class QInformationItem : GTB<QInformationItem.QInformationInfo>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem, ECI, IThumbnailSource
     {
         private iTunesBackupDevice m_backupDevice;
         private QInformationMediaManager m_mediaList;

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// An entry of a sync session that refers to a media of an information item.
     /// </summary>
-    internal class QSyncSessionEntry : GTB<QSyncSessionEntry.QSyncSessionEntryInfo>, JCI, IObjectIdentifiable, IDeviceItem, GHK
+    internal class QSyncSessionEntry : GTB<QSyncSessionEntry.QSyncSessionEntryInfo>, JCI, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private QSyncSessionItem m_sessionItem;
         private CYH m_folder;

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// A sync session (playlist) of a backup and its entries.
     /// </summary>
-    internal class QSyncSessionItem : GTB<QSyncSessionItem.QSyncSessionInfo>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, GHK, IThumbnailSource
+    internal class QSyncSessionItem : GTB<QSyncSessionItem.QSyncSessionInfo>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
     {
         private iTunesBackupDevice m_backupDevice;
         private QSyncSessionEntryManager m_entries;

@@ -7,7 +7,7 @@ namespace Symbian
     /// <summary>
     /// One calendar-type entry whose fields live in BT, the calendarData record.
     /// </summary>
-    internal class CalendarItem : GTB<CalendarItem.calendarData>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
+    internal class CalendarItem : GTB<CalendarItem.calendarData>, BAI, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
     {
         private PhoneDevice device;
         private int syncVersion;

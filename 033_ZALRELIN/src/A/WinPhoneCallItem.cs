@@ -7,7 +7,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log item
    /// </summary>
-   internal class WinPhoneCallItem : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, IDeviceItem, IWritableIntIdentifiable, GHK
+   internal class WinPhoneCallItem : KML<ZALRELIN.Device.WinPhone.Serialization.CalllogRecord>, AZH, IDeviceItem, IWritableIntIdentifiable, ISyncItem
    {
       private WinPhoneCalllogManager owner;
 
@@ -127,7 +127,7 @@ namespace A
          }
       }
 
-      AGK GHK.AB(SyncItemCompletedHandler callback, object state)
+      AGK ISyncItem.AB(SyncItemCompletedHandler callback, object state)
       {
          return AB(callback, state);
       }

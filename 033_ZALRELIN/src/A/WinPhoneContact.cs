@@ -10,7 +10,7 @@ namespace A
 	/// WinPhone联系人数据项类。<br/>
 	/// </summary>
 	internal class WinPhoneContact : KML<ContactRecord>,
-		PZH, IDeviceItem, IIntIdentifiable, GZH, GHK
+		PZH, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
 	{
 		/// <summary>
 		/// Used only by GroupProperty.BE, through the owner field, to turn a group id into a group name.
@@ -636,7 +636,7 @@ namespace A
 		/// <summary>
 		/// This explicit interface member only forwards to the inherited AB.
 		/// </summary>
-		AGK GHK.AB(SyncItemCompletedHandler callback, object state)
+		AGK ISyncItem.AB(SyncItemCompletedHandler callback, object state)
 		{
 			return AB(callback, state);
 		}

@@ -7,7 +7,7 @@ namespace A
 	/// Wraps one contact-group record. Name, note, id and account fields read and write the record
 	/// directly.
 	/// </summary>
-	internal class WinPhoneContactGroup : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, IDeviceItem, IIntIdentifiable, GZH, GHK
+	internal class WinPhoneContactGroup : KML<ZALRELIN.Device.WinPhone.Serialization.ContactGroupRecord>, BAI, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
 	{
 		private WinPhoneContactManager owner;
 		private int memberCount;
@@ -149,7 +149,7 @@ namespace A
 			}
 		}
 
-		AGK GHK.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+		AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
 		{
 			return AB(handler, state);
 		}

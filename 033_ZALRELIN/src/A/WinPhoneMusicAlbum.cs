@@ -15,7 +15,7 @@ namespace A
     /// <summary>
     /// One album, identified by its folder path. The title is the last segment of that path.
     /// </summary>
-    internal class WinPhoneMusicAlbum : GTB<WinPhoneMusicAlbum.AlbumRecord>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK
+    internal class WinPhoneMusicAlbum : GTB<WinPhoneMusicAlbum.AlbumRecord>, CDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
         private WinPhoneMusicManager owner;
         private WinPhoneMusicList items;

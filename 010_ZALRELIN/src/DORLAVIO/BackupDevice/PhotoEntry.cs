@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, GHK, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>
@@ -246,7 +246,7 @@ namespace DORLAVIO.BackupDevice
         }
         #endregion
 
-        AGK GHK.AB(SyncItemCompletedHandler complite, object parametr)
+        AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
         {
             return AB(complite, parametr);
         }

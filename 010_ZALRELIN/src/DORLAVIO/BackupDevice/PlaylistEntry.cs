@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object from playlist database
 	/// </summary>
-	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, GHK
+	class PlaylistEntry : DeviceObject<QFB>, LCI, HHK, AYH, IEditableTitle, IRecordTitle, ITimestampedItem, IObjectIdentifiable, IDeviceItem, ISyncItem
 	{
 		#region Fields
 
@@ -259,7 +259,7 @@ namespace DORLAVIO.BackupDevice
 		}
 		#endregion
 
-		AGK GHK.AB(SyncItemCompletedHandler complite, object parametr)
+		AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
 		{
 			return AB(complite, parametr);
 		}

@@ -11,7 +11,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for playlist item
 	/// </summary>
-	class PlaylistItemEntry : DeviceObject<RFB>, OCI, IObjectIdentifiable, IDeviceItem, GHK
+	class PlaylistItemEntry : DeviceObject<RFB>, OCI, IObjectIdentifiable, IDeviceItem, ISyncItem
 	{
 		#region Fields
 
@@ -132,7 +132,7 @@ namespace DORLAVIO.BackupDevice
 			}
 		}
 
-		AGK GHK.AB(SyncItemCompletedHandler complite, object parametr)
+		AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
 		{
 			return AB(complite, parametr);
 		}

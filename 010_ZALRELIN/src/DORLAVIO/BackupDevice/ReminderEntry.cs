@@ -10,7 +10,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// object for Reminder
 	/// </summary>
-	class ReminderEntry : DeviceObject<TFB>, SCI, HHK, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, GHK
+	class ReminderEntry : DeviceObject<TFB>, SCI, HHK, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, ISyncItem
 	{
 		#region Fields
 		private ReminderStore _tasks;
@@ -293,7 +293,7 @@ namespace DORLAVIO.BackupDevice
 		}
 		#endregion
 
-		AGK GHK.AB(SyncItemCompletedHandler complite, object parametr)
+		AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
 		{
 			return AB(complite, parametr);
 		}

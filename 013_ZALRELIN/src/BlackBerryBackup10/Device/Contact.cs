@@ -8,7 +8,7 @@ using Backup10;
 
 namespace BlackBerryBackup10.Device
 {
-	internal partial class Contact: GTB<WBC>, PZH, IDeviceItem, IIntIdentifiable, GZH, GHK
+	internal partial class Contact: GTB<WBC>, PZH, IDeviceItem, IIntIdentifiable, GZH, ISyncItem
 	{
 		#region Объявление членов
 

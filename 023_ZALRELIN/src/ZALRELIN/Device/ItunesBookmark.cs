@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A bookmark of a device backup.
     /// </summary>
-    class ItunesBookmark : YRB<ZRB>, AWH, HHK, IEditableTitle, IRecordTitle, IDeviceItem, IIntIdentifiable, GHK, IThumbnailSource
+    class ItunesBookmark : YRB<ZRB>, AWH, HHK, IEditableTitle, IRecordTitle, IDeviceItem, IIntIdentifiable, ISyncItem, IThumbnailSource
     {
         ItunesBookmarks _ItunesBookmarks;
 

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// An event of a device backup.
     /// </summary>
-    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, IEditableTitle, IRecordTitle, IDeviceItem, IIntIdentifiable, GHK
+    class ItunesEvent : GSB<ISB>, NYH, HHK, OYH, IEditableTitle, IRecordTitle, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         ItunesEvents _ItunesEvents;
 

@@ -8,7 +8,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A folder on the device together with its list of files.
     /// </summary>
-    internal class NokiaPhotoFolder : GTB<NokiaPhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, GHK, ECI, IThumbnailSource
+    internal class NokiaPhotoFolder : GTB<NokiaPhotoFolder.FolderRecord>, QDI, CYH, AYH, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem, ECI, IThumbnailSource
     {
         NokiaPhotoList mediaFiles;
         EYH category;

@@ -277,7 +277,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// MediaRecord file definition of note for WP80.
     /// </summary>
     /// 
-    internal class WinPhoneSmsItem : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, GHK
+    internal class WinPhoneSmsItem : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private WinPhoneSmsThread thread;
 

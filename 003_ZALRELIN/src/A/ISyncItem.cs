@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface GHK
+    public interface ISyncItem
     {
         AGK AB(SyncItemCompletedHandler I, object Z);
     }

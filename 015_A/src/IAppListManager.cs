@@ -11,9 +11,9 @@ namespace A
 		/// <summary>
 		/// The two icon callbacks let icons be shown quickly first and refined later.
 		/// </summary>
-		AGK I(int count, UpdateAppIconCallback fastUpdateAppIconCallback, UpdateAppIconCallback updateAppIconCallback, SyncCompletedHandler callback, object state);
+		IDeviceTask I(int count, UpdateAppIconCallback fastUpdateAppIconCallback, UpdateAppIconCallback updateAppIconCallback, SyncCompletedHandler callback, object state);
 
-		AGK Z(List<IAppItem> appList, UpdateAppIconCallback fastUpdateAppIconCallback, UninstallAppCallback unInstallAppCallback, SyncCompletedHandler callback, object state);
+		IDeviceTask Z(List<IAppItem> appList, UpdateAppIconCallback fastUpdateAppIconCallback, UninstallAppCallback unInstallAppCallback, SyncCompletedHandler callback, object state);
 
 		List<IAppItem> AB
 		{

@@ -8,19 +8,19 @@ namespace A
 	/// </summary>
 	public interface IJunkCleaner
 	{
-		AGK I(SyncCompletedHandler callback, object userdata);
+		IDeviceTask I(SyncCompletedHandler callback, object userdata);
 
-		AGK Z(SyncCompletedHandler callback, object userdata);
+		IDeviceTask Z(SyncCompletedHandler callback, object userdata);
 
-		AGK AB(SyncCompletedHandler callback, object userdata);
+		IDeviceTask AB(SyncCompletedHandler callback, object userdata);
 
-		AGK BB(SyncCompletedHandler callback, object userdata);
+		IDeviceTask BB(SyncCompletedHandler callback, object userdata);
 
-		AGK CB(SyncCompletedHandler callback, object userdata);
+		IDeviceTask CB(SyncCompletedHandler callback, object userdata);
 
-		AGK DB(SyncCompletedHandler callback, object userdata);
+		IDeviceTask DB(SyncCompletedHandler callback, object userdata);
 
-		AGK EB(SyncCompletedHandler callback, object userdata);
+		IDeviceTask EB(SyncCompletedHandler callback, object userdata);
 
 		/// <summary>
 		/// Combines an original directory and a download directory into a single path string.

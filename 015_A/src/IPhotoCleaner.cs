@@ -8,14 +8,14 @@ namespace A
 	/// </summary>
 	public interface IPhotoCleaner
 	{
-		AGK I(ProgressInfoCallback dcb, object userdata);
+		IDeviceTask I(ProgressInfoCallback dcb, object userdata);
 
-		AGK Z(PhotoFoundCallback scb, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+		IDeviceTask Z(PhotoFoundCallback scb, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
 		/// <summary>
 		/// The size argument of PhotoProgressCallback reports how much each deleted photo frees.
 		/// </summary>
-		AGK AB(IList<MDI> deletedPhotos, string userName, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+		IDeviceTask AB(IList<MDI> deletedPhotos, string userName, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
 		void BB(MDI img, CompressOneCallback compressOneCallback);
 

@@ -7,9 +7,9 @@ namespace A
 	/// </summary>
 	public interface IRubbishFileScanner
 	{
-		AGK I(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
+		IDeviceTask I(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
 
-		AGK Z(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
+		IDeviceTask Z(RubbishFileType inRubbishFileType, AppScanInfoCallback appScanInfoCallback, FileFoundCallback fileFoundCallback, SyncCompletedHandler callback, object state);
 
 		ZGK AB(RubbishFileType inRubbishFileType);
 

@@ -9,14 +9,14 @@ namespace A
 	/// </summary>
 	public interface IScanManager
 	{
-		AGK BackupData(SyncCompletedHandler callback);
+		IDeviceTask BackupData(SyncCompletedHandler callback);
 
 		/// <summary>
 		/// The fileType dictionary maps each data category to an integer value.
 		/// </summary>
-		AGK ScanPrivacyData(IList addApps, Dictionary<RecoverDataType, int> fileType, IList removeApps, string path, SyncCompletedHandler callback);
+		IDeviceTask ScanPrivacyData(IList addApps, Dictionary<RecoverDataType, int> fileType, IList removeApps, string path, SyncCompletedHandler callback);
 
-		AGK ScanAppsData(SyncCompletedHandler callback);
+		IDeviceTask ScanAppsData(SyncCompletedHandler callback);
 
 		string DeviceBackupPath
 		{
@@ -28,7 +28,7 @@ namespace A
 			get;
 		}
 
-		AGK GetApps(SyncCompletedHandler callback);
+		IDeviceTask GetApps(SyncCompletedHandler callback);
 
 		IList<IAppItem> Apps
 		{

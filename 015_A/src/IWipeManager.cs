@@ -7,9 +7,9 @@ namespace A
 	/// </summary>
 	public interface IWipeManager
 	{
-		AGK FullWipe(WipeLevel wipeLevel, WipeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
+		IDeviceTask FullWipe(WipeLevel wipeLevel, WipeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
 
-		AGK PartWipe(WipeLevel wipeLevel, WipeSomeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
+		IDeviceTask PartWipe(WipeLevel wipeLevel, WipeSomeCategory wipeCategory, SyncCompletedHandler callback, WipeStepChangedEventHandler handler, object userdata);
 
 		/// <summary>
 		/// Removes a backup's encryption, as the readable twin's DeEncryBackup does; true on success.

@@ -351,12 +351,12 @@ namespace A
 		{
 		}
 
-		private static AGK Launch(System.Diagnostics.ProcessStartInfo startInfo)
+		private static IDeviceTask Launch(System.Diagnostics.ProcessStartInfo startInfo)
 		{
 			return StartHelper(startInfo);
 		}
 
-		private static AGK StartHelper(System.Diagnostics.ProcessStartInfo startInfo)
+		private static IDeviceTask StartHelper(System.Diagnostics.ProcessStartInfo startInfo)
 		{
 			// SOK.Z is read twice, so elevate is true only if its value changes between the two
 			// reads; when both reads agree, elevate is false and no Verb is set.
@@ -377,19 +377,19 @@ namespace A
 			// stays even when no Verb was set.
 			startInfo.UseShellExecute = true;
 			// The helper is wrapped in a ProcessRunTask with no sync-completed handler, so the caller
-			// gets an AGK back at once and does not wait for the helper process here.
+			// gets an IDeviceTask back at once and does not wait for the helper process here.
 			ProcessRunTask task = new ProcessRunTask(startInfo, (ZALRELIN.Device.SyncCompletedHandler)null, DefaultObject.Value);
 			return task;
 		}
 
-		public static AGK ChangeDeviceNodeState(System.String deviceId, DeviceNodeStateChange action)
+		public static IDeviceTask ChangeDeviceNodeState(System.String deviceId, DeviceNodeStateChange action)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6371), action.ToString(), deviceId);
 			return Launch(startInfo);
 		}
 
-		public static AGK InstallInfDriver(System.IntPtr ownerHandle, System.String target, System.String[] values, System.Boolean extended)
+		public static IDeviceTask InstallInfDriver(System.IntPtr ownerHandle, System.String target, System.String[] values, System.Boolean extended)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -405,7 +405,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK I(System.IntPtr ownerHandle, System.String target, System.Guid classId)
+		public static IDeviceTask I(System.IntPtr ownerHandle, System.String target, System.Guid classId)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -422,7 +422,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK I(System.IntPtr ownerHandle, System.String path, System.String arguments)
+		public static IDeviceTask I(System.IntPtr ownerHandle, System.String path, System.String arguments)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -433,7 +433,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK InstallExeDriver(System.IntPtr ownerHandle, System.String path, System.String arguments)
+		public static IDeviceTask InstallExeDriver(System.IntPtr ownerHandle, System.String path, System.String arguments)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(path, arguments);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -443,7 +443,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK PreInstallInfDriver(System.IntPtr ownerHandle, System.String target)
+		public static IDeviceTask PreInstallInfDriver(System.IntPtr ownerHandle, System.String target)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.ErrorDialogParentHandle = ownerHandle;
@@ -454,7 +454,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK InstallCert(System.String target)
+		public static IDeviceTask InstallCert(System.String target)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6616), target);
@@ -466,7 +466,7 @@ namespace A
 		/// then it waits up to 30 seconds. changed is true only when an action was asked for. Any
 		/// exception is logged and the result is null.
 		/// </summary>
-		public static AGK StartService(System.String serviceName, out System.Boolean changed)
+		public static IDeviceTask StartService(System.String serviceName, out System.Boolean changed)
 		{
 			changed = false;
 			try
@@ -530,7 +530,7 @@ namespace A
 		/// then waited on for up to 30 seconds. A service already stopped returns success with
 		/// changed left false.
 		/// </summary>
-		public static AGK StopService(System.String serviceName, out System.Boolean changed)
+		public static IDeviceTask StopService(System.String serviceName, out System.Boolean changed)
 		{
 			changed = false;
 			try
@@ -578,7 +578,7 @@ namespace A
 			return null;
 		}
 
-		private static AGK RequestServiceChange(System.ServiceProcess.ServiceController controller, ServiceAction action)
+		private static IDeviceTask RequestServiceChange(System.ServiceProcess.ServiceController controller, ServiceAction action)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			startInfo.Arguments = System.String.Format(NCE.I(6678), controller.ServiceName, action);
@@ -589,7 +589,7 @@ namespace A
 		/// Launches the helper only when SOK.Z is true; otherwise it returns a finished false
 		/// result without starting anything.
 		/// </summary>
-		public static AGK kj()
+		public static IDeviceTask kj()
 		{
 			if (SOK.Z)
 			{
@@ -600,7 +600,7 @@ namespace A
 			return new TTK(false, (ZALRELIN.Device.SyncCompletedHandler)null, DefaultObject.Value);
 		}
 
-		public static AGK Z(System.String target)
+		public static IDeviceTask Z(System.String target)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			if (!System.String.IsNullOrEmpty(target))
@@ -618,7 +618,7 @@ namespace A
 		/// When no elevation is needed, the drivers are rescanned in process on an ITK
 		/// task instead of launching the helper.
 		/// </summary>
-		public static AGK RescanDrivers(System.String deviceId)
+		public static IDeviceTask RescanDrivers(System.String deviceId)
 		{
 			System.Boolean elevate;
 			if (SOK.Z)
@@ -645,7 +645,7 @@ namespace A
 		/// <summary>
 		/// An empty or null target returns null and starts nothing.
 		/// </summary>
-		public static AGK BB(System.String target)
+		public static IDeviceTask BB(System.String target)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ZALRELIN.Configuration.BaseConfig.Instance.Drivers.DriverHelperPath);
 			if (!System.String.IsNullOrEmpty(target))
@@ -659,7 +659,7 @@ namespace A
 			return Launch(startInfo);
 		}
 
-		public static AGK CB(System.String target)
+		public static IDeviceTask CB(System.String target)
 		{
 			return BB(target);
 		}
@@ -668,7 +668,7 @@ namespace A
 		/// Empty or null arguments return null; the window is hidden only when there are arguments
 		/// to run.
 		/// </summary>
-		public static AGK CreateIpodConfig(System.String arguments, System.String fileName)
+		public static IDeviceTask CreateIpodConfig(System.String arguments, System.String fileName)
 		{
 			System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(fileName);
 			if (!System.String.IsNullOrEmpty(arguments))
@@ -730,12 +730,12 @@ namespace A
 	[TNK]
 	public static class ServiceHelper
 	{
-		public static AGK StartService(System.String serviceName, out System.Boolean changed)
+		public static IDeviceTask StartService(System.String serviceName, out System.Boolean changed)
 		{
 			return DriverInstallerUtils.StartService(serviceName, out changed);
 		}
 
-		public static AGK StopService(System.String serviceName, out System.Boolean changed)
+		public static IDeviceTask StopService(System.String serviceName, out System.Boolean changed)
 		{
 			return DriverInstallerUtils.StopService(serviceName, out changed);
 		}

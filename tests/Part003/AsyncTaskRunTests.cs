@@ -34,7 +34,7 @@ namespace Tests.Part003
                 while (!t.IsCancelled) Thread.Sleep(5);
                 return false;
             }, null);
-            A.AGK handle = task;
+            A.IDeviceTask handle = task;
 
             task.Start();
             Assert.True(started.WaitOne(5000));

@@ -55,12 +55,12 @@ namespace A
 			get;
 		}
 
-		AGK Z(Device.SyncCompletedHandler I, object Z);
+		IDeviceTask Z(Device.SyncCompletedHandler I, object Z);
 
 		/// <summary>
 		/// Creates a message of the given GEI type and starts a sync. The sync handle is returned
 		/// through CB.
 		/// </summary>
-		EEI LO(string I, string Z, GEI AB, Device.SyncCompletedHandler BB, out AGK CB);
+		EEI LO(string I, string Z, GEI AB, Device.SyncCompletedHandler BB, out IDeviceTask CB);
 	}
 }

@@ -6,7 +6,7 @@ namespace A
 {
 	/// <summary>
 	/// A syncable area with two strings, two flags and a change event. Each operation returns an
-	/// AGK handle and reports completion through the handler.
+	/// IDeviceTask handle and reports completion through the handler.
 	/// </summary>
 	public interface EWH : VGK
 	{
@@ -35,14 +35,14 @@ namespace A
 		/// </summary>
 		event EventHandler JJ;
 
-		AGK GJ(Device.SyncCompletedHandler I, object Z);
+		IDeviceTask GJ(Device.SyncCompletedHandler I, object Z);
 
-		AGK HJ(Device.SyncCompletedHandler I, object Z);
+		IDeviceTask HJ(Device.SyncCompletedHandler I, object Z);
 
-		AGK CJ(IDataSource I, KYH Z, Device.SyncCompletedHandler AB, object BB);
+		IDeviceTask CJ(IDataSource I, KYH Z, Device.SyncCompletedHandler AB, object BB);
 
-		AGK DJ(LYH I, Device.SyncCompletedHandler Z, object AB);
+		IDeviceTask DJ(LYH I, Device.SyncCompletedHandler Z, object AB);
 
-		AGK EJ(Device.SyncCompletedHandler I, object Z);
+		IDeviceTask EJ(Device.SyncCompletedHandler I, object Z);
 	}
 }

@@ -19,10 +19,10 @@ namespace A
 		bool CB(bool I);
 
 		/// <summary>
-		/// The asynchronous setter returns an AGK handle and reports completion through the
+		/// The asynchronous setter returns an IDeviceTask handle and reports completion through the
 		/// handler.
 		/// </summary>
-		AGK DB(bool I, Device.SyncCompletedHandler Z, object AB);
+		IDeviceTask DB(bool I, Device.SyncCompletedHandler Z, object AB);
 
 		event EventHandler EB;
 

@@ -18,7 +18,7 @@ namespace A
 
 		bool AB(bool I);
 
-		AGK BB(bool I, Device.SyncCompletedHandler Z, object AB);
+		IDeviceTask BB(bool I, Device.SyncCompletedHandler Z, object AB);
 
 		event EventHandler CB;
 

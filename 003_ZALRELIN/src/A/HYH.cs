@@ -78,9 +78,9 @@ namespace A
 		event EventHandler KD;
 
 		/// <summary>
-		/// Starts an operation and returns an AGK handle. Completion is reported through BB with CB
+		/// Starts an operation and returns an IDeviceTask handle. Completion is reported through BB with CB
 		/// as state.
 		/// </summary>
-		AGK GB(IDataSource I, JYH Z, KYH AB, Device.SyncCompletedHandler BB, object CB);
+		IDeviceTask GB(IDataSource I, JYH Z, KYH AB, Device.SyncCompletedHandler BB, object CB);
 	}
 }

@@ -14,15 +14,15 @@ namespace A
         PXH JB { get; }
         QXH OB { get; }
         Stream EB(ZIL state,FileOptions options);
-        AGK FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args);
-        AGK GB(IDataSource target,SyncCompletedHandler handler,object args);
+        IDeviceTask FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args);
+        IDeviceTask GB(IDataSource target,SyncCompletedHandler handler,object args);
         long QB { get; }
         MediaType PB { get; }
         string Title { get; }
         DateTime RB { get; }
         DateTime SB { get; }
-        AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state);
-        AGK IB(IDataSource target, SyncCompletedHandler handler, object state);
-        AGK AB(SyncItemCompletedHandler completed, object state);
+        IDeviceTask HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state);
+        IDeviceTask IB(IDataSource target, SyncCompletedHandler handler, object state);
+        IDeviceTask AB(SyncItemCompletedHandler completed, object state);
     }
 }

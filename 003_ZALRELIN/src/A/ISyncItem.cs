@@ -4,6 +4,6 @@ namespace A
 {
     public interface ISyncItem
     {
-        AGK AB(SyncItemCompletedHandler I, object Z);
+        IDeviceTask AB(SyncItemCompletedHandler I, object Z);
     }
 }

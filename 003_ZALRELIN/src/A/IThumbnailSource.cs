@@ -5,7 +5,7 @@ namespace A
 {
     public interface IThumbnailSource
     {
-        AGK HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB);
-        AGK IB(IDataSource target,SyncCompletedHandler handler,object args);
+        IDeviceTask HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB);
+        IDeviceTask IB(IDataSource target,SyncCompletedHandler handler,object args);
     }
 }

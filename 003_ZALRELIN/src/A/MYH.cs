@@ -4,6 +4,6 @@ namespace A
 {
     public interface MYH
     {
-        AGK AB(SyncCompletedHandler handler, object state);
+        IDeviceTask AB(SyncCompletedHandler handler, object state);
     }
 }

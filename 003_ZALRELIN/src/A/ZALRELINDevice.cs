@@ -87,13 +87,13 @@ namespace A
 	}
 
 	/// <summary>
-	/// Each sync method returns an AGK and also takes a completion handler plus an object argument.
+	/// Each sync method returns an IDeviceTask and also takes a completion handler plus an object argument.
 	/// </summary>
 	public interface XAI : A.VAI, A.IJL, A.IDeviceItem, A.PJL, A.ISyncItem, A.JJL, A.LJL, A.OJL, A.HJL, A.KJL, A.IDataSource, A.IDataTarget, A.MJL, A.QJL {
-		A.AGK FB(A.IDataTarget I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
-		A.AGK GB(A.IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
-		A.AGK PF(System.String I, bool Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
-		A.AGK HB(A.IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
+		A.IDeviceTask FB(A.IDataTarget I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
+		A.IDeviceTask GB(A.IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB);
+		A.IDeviceTask PF(System.String I, bool Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
+		A.IDeviceTask HB(A.IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
 	}
 
 	public interface XBI : A.DBI, A.CHK, A.VGK, A.BHK {
@@ -136,7 +136,7 @@ namespace A
 
 	public interface XYH : A.DBI {
 		A.ZYH GE { get; }
-		A.AGK HE(ZALRELIN.Device.SyncCompletedHandler I);
+		A.IDeviceTask HE(ZALRELIN.Device.SyncCompletedHandler I);
 		event A.CZH IE;
 		A.YYH IC { get; }
 	}

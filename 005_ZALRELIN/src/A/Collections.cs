@@ -9,7 +9,7 @@ namespace A
     /// A single background job with start, started and completed notices. Subclasses put the work
     /// in WC and react to completion in XC.
     /// </summary>
-    public class PMJ : KTK, OMJ, System.IDisposable, AGK, INJ, LMJ, System.IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, KMJ
+    public class PMJ : KTK, OMJ, System.IDisposable, IDeviceTask, INJ, LMJ, System.IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, KMJ
     {
         public int VF
         {
@@ -284,7 +284,7 @@ namespace A
     /// <summary>
     /// Runs its tasks side by side and completes when all of them have finished.
     /// </summary>
-    internal class QMJ : KTK, OMJ, AGK, INJ, LMJ, System.IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, System.IDisposable, KMJ
+    internal class QMJ : KTK, OMJ, IDeviceTask, INJ, LMJ, System.IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, System.IDisposable, KMJ
     {
         public bool PC
         {
@@ -581,7 +581,7 @@ namespace A
     /// <summary>
     /// Runs its tasks one after another, stopping at the first task that does not end Completed.
     /// </summary>
-    internal class RMJ : KTK, OMJ, AGK, INJ, LMJ, System.IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, System.IDisposable, KMJ
+    internal class RMJ : KTK, OMJ, IDeviceTask, INJ, LMJ, System.IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, System.IDisposable, KMJ
     {
         private OMJ CurrentTask
         {
@@ -906,12 +906,12 @@ namespace A
         {
             if (this.activeTask != null)
             {
-                ((AGK)this.activeTask).AB();
+                ((IDeviceTask)this.activeTask).AB();
             }
             for (int i = this.currentIndex + 1; i < this.tasks.Count; i++)
             {
                 OMJ current = this.tasks[i];
-                ((AGK)current).AB();
+                ((IDeviceTask)current).AB();
             }
             base.AB();
         }

@@ -21,7 +21,7 @@ namespace A
         /// The backup path is taken from the task before it starts, so DeviceBackupPath holds it even while the
         /// task is still running.
         /// </summary>
-        public AGK BackupData(ZALRELIN.Device.SyncCompletedHandler handler)
+        public IDeviceTask BackupData(ZALRELIN.Device.SyncCompletedHandler handler)
         {
             GKJ task = new GKJ(this.device, handler);
             this.backupPath = task.I;
@@ -29,21 +29,21 @@ namespace A
             return task;
         }
 
-        public AGK ScanPrivacyData(System.Collections.IList categories, Dictionary<RecoverDataType, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
+        public IDeviceTask ScanPrivacyData(System.Collections.IList categories, Dictionary<RecoverDataType, int> itemCounts, System.Collections.IList options, string path, ZALRELIN.Device.SyncCompletedHandler handler)
         {
             this.eraseTask = new SKJ(this.device, categories, itemCounts, options, path, handler);
             this.eraseTask.IB();
             return this.eraseTask;
         }
 
-        public AGK ScanAppsData(ZALRELIN.Device.SyncCompletedHandler handler)
+        public IDeviceTask ScanAppsData(ZALRELIN.Device.SyncCompletedHandler handler)
         {
             this.countTask = new NKJ(this.device, handler);
             this.countTask.IB();
             return this.countTask;
         }
 
-        public AGK GetApps(ZALRELIN.Device.SyncCompletedHandler handler)
+        public IDeviceTask GetApps(ZALRELIN.Device.SyncCompletedHandler handler)
         {
             EntryScanTask task = new EntryScanTask(this, this.device, handler);
             ThreadPool.QueueUserWorkItem(state => task.GD());

@@ -25,7 +25,7 @@ namespace A
 		/// Wipes by WipeCategory flags only; the WipeSome category argument is passed as its
 		/// default, so only the category bits count steps.
 		/// </summary>
-		public AGK FullWipe(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
+		public IDeviceTask FullWipe(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeCategory category, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
 		{
 			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeAll, level, category, default(ZALRELIN.Device.WipeSomeCategory), completed, stepChanged, state);
 			wipe.IB();
@@ -36,14 +36,14 @@ namespace A
 		/// Wipes by WipeSomeCategory flags only; the WipeCategory argument is passed as its default
 		/// value.
 		/// </summary>
-		public AGK PartWipe(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
+		public IDeviceTask PartWipe(ZALRELIN.Device.WipeLevel level, ZALRELIN.Device.WipeSomeCategory categories, ZALRELIN.Device.SyncCompletedHandler completed, WipeStepChangedEventHandler stepChanged, object state)
 		{
 			WipeTask wipe = new WipeTask(device, ZALRELIN.Device.BELVORIA.WipeType.WipeSome, level, default(ZALRELIN.Device.WipeCategory), categories, completed, stepChanged, state);
 			wipe.IB();
 			return wipe;
 		}
 
-		public AGK BB(ZALRELIN.Device.SyncCompletedHandler completed, KMJ options)
+		public IDeviceTask BB(ZALRELIN.Device.SyncCompletedHandler completed, KMJ options)
 		{
 			ScanTask scan = new ScanTask(connection, completed, options);
 			scan.IB();

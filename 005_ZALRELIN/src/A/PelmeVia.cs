@@ -961,7 +961,7 @@ namespace A
     /// Combines several contracts into one task object type that has completion, cancel and
     /// progress-style members plus three events.
     /// </summary>
-    internal interface OMJ : AGK, INJ, LMJ, IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, IDisposable, KMJ
+    internal interface OMJ : IDeviceTask, INJ, LMJ, IAsyncResult, ZALRELIN.Device.IAsyncTaskEvents, BGK, IDisposable, KMJ
     {
         event EventHandler GC;
 

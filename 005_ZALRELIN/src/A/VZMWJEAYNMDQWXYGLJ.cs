@@ -352,7 +352,7 @@ namespace A {
             bool ret = true;
             try {
                 progressReceiver = progressRec;
-                AGK fileCloner = LZE.I(param.Z, src, dest, (SyncCompletedHandler)null, RPJ.I);
+                IDeviceTask fileCloner = LZE.I(param.Z, src, dest, (SyncCompletedHandler)null, RPJ.I);
                 ((BGK)fileCloner).EE += new ProgressChangedEventHandler(OnProgressChanged);
                 ret = fileCloner.BE();
             }
@@ -390,7 +390,7 @@ namespace A {
                 String savePath = path + WOJ.I(8490) + param.HB;
                 LNJ.Z(savePath);
 
-                AGK fileCloner = LZE.I(param.Z, path, (SyncCompletedHandler)null, RPJ.I);
+                IDeviceTask fileCloner = LZE.I(param.Z, path, (SyncCompletedHandler)null, RPJ.I);
                 ((BGK)fileCloner).EE += new ProgressChangedEventHandler(OnProgressChanged);
                 ret = fileCloner.BE();
 

@@ -169,7 +169,7 @@ public  class  BackgroundTaskQueue : System.IDisposable
     private  TaskQueue queue;
     private  Thread worker=null;
     private  AutoResetEvent signal=null;
-    private  AGK current=null;
+    private  IDeviceTask current=null;
     private  bool stopping=false;
     #endregion
     #region Constructors
@@ -292,7 +292,7 @@ public  class  BackgroundTaskQueue : System.IDisposable
     /// Copies current first because the worker may clear it at any time.
     /// </summary>
     public  bool kg()
-    { AGK running=current;
+    { IDeviceTask running=current;
       if(running!=null)
       {
 	running.AB();

@@ -38,7 +38,7 @@ namespace A
         /// <summary>同步状态(或者重新载入状态)</summary>
         /// <param name="I">同步状态</param>
         /// <param name="Z">同步状态回调</param>
-        public AGK Z(
+        public IDeviceTask Z(
                     ZALRELIN.Device.SyncCompletedHandler I, 
                     Object Z)
         {
@@ -84,7 +84,7 @@ namespace A
         
         /// <summary>保存数据其它无关属性到设备中</summary>
         /// <param name="I">保存状态完成回调</param>
-        public AGK AB(
+        public IDeviceTask AB(
                     ZALRELIN.Device.SyncCompletedHandler I, 
                     Object Z)
         {

@@ -21,7 +21,7 @@ namespace A {
             ((WEB)this.BT).Category = category;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler itemCallback, object state) {
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler itemCallback, object state) {
             ZTB task = new ZTB(new USK(this.TU), null, new ZALRELIN.Device.SyncCompletedHandler(this.OnSyncCompleted), state, itemCallback, this);
             bool started = task.IB();
             return task;

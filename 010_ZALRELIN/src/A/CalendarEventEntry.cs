@@ -424,7 +424,7 @@ namespace A
 			}
 		}
 
-		A.AGK A.ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+		A.IDeviceTask A.ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
 		{
 			return AB(handler, state);
 		}

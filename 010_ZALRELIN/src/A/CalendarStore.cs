@@ -20,7 +20,7 @@ namespace A
 			events = new A.CalendarEventEntryList(this);
 		}
 
-		public A.AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			syncState = A.ZGK.BZ;
 			A.RUK task = new A.RUK(new ZALRELIN.Device.SyncCompletedHandler(this.OnSyncCompleted), handler, null, state);
@@ -66,7 +66,7 @@ namespace A
 			}
 		}
 
-		public A.AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			((ZALRELIN.Device.DataItemList<A.CalendarEntry, A.NYH>)calendars).ListClear();
 			((A.OUB<A.CalendarEntry, A.NYH>)calendars).SyncState = A.ZGK.CB;
@@ -80,7 +80,7 @@ namespace A
 			return new A.TTK(true, handler, state);
 		}
 
-		public A.AGK YB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask YB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			switch (mode)
 			{
@@ -96,7 +96,7 @@ namespace A
 			}
 		}
 
-		public A.AGK ZB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask ZB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			return null;
 		}
@@ -125,7 +125,7 @@ namespace A
 			}
 		}
 
-		public A.AGK AB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			A.RUK task = new A.RUK(handler, state);
 			task.VF(calendars.AB(null, A.LHB.I));
@@ -142,7 +142,7 @@ namespace A
 			}
 		}
 
-		public A.AGK XO(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask XO(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			return ((A.OUB<A.CalendarEventEntry, A.SYH>)events).XO(handler, state);
 		}

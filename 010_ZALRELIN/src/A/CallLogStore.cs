@@ -17,7 +17,7 @@ namespace A
 			items = new A.CallEntryList(this);
 		}
 
-		public A.AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			A.ITK task = new A.ITK(new A.USK(this.ResetItems), null, handler, state);
 			return task;
@@ -31,7 +31,7 @@ namespace A
 			return true;
 		}
 
-		public A.AGK YB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask YB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			switch (mode)
 			{
@@ -47,7 +47,7 @@ namespace A
 			}
 		}
 
-		public A.AGK ZB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public A.IDeviceTask ZB(A.OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			return null;
 		}
@@ -68,7 +68,7 @@ namespace A
 			}
 		}
 
-		public A.AGK HE(ZALRELIN.Device.SyncCompletedHandler handler)
+		public A.IDeviceTask HE(ZALRELIN.Device.SyncCompletedHandler handler)
 		{
 			throw new System.NotSupportedException();
 		}

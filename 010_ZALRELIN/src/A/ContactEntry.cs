@@ -681,7 +681,7 @@ namespace A
         /// The explicit interface call forwards to the inherited implementation with the same
         /// handler and state.
         /// </summary>
-        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+        IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
         {
             return AB(handler, state);
         }

@@ -39,6 +39,6 @@ internal class  ContactGroupEntry :DeviceObject<PEB>, BAI, IDeviceItem, IIntIden
     public  int TB { get{ return BT.Id; } set{ BT.Id=value; } }
     public  string MG { get{ return BT.AccountName; } set{ BT.AccountName=value; } }
     public  string NG { get{ return BT.AccountType; } set{ BT.AccountType=value; } }
-    AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
+    IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
   }
 }

@@ -42,15 +42,15 @@ namespace A
 		/// All four lists are queued on one composite sync. OnSyncCompleted records the overall
 		/// result as syncState.
 		/// </summary>
-		public AGK Z( SyncCompletedHandler handler, object state)
+		public IDeviceTask Z( SyncCompletedHandler handler, object state)
 		{
 			RUK sync =
 				new RUK( new SyncCompletedHandler( OnSyncCompleted)
 				, handler, null, state);
-			sync.VF( (AGK)recordList.NHB( null, LHB.I));
-			sync.VF( (AGK)entryList.NHB( null, LHB.I));
-			sync.VF( (AGK)groupList.NHB( null, LHB.I));
-			sync.VF( (AGK)itemList.NHB( null, LHB.I));
+			sync.VF( (IDeviceTask)recordList.NHB( null, LHB.I));
+			sync.VF( (IDeviceTask)entryList.NHB( null, LHB.I));
+			sync.VF( (IDeviceTask)groupList.NHB( null, LHB.I));
+			sync.VF( (IDeviceTask)itemList.NHB( null, LHB.I));
 			bool started = sync.IB();
 			return sync;
 		}
@@ -70,7 +70,7 @@ namespace A
 		 /// <summary>
 		 /// Clears every list locally and reports success at once without contacting the device.
 		 /// </summary>
-		 public AGK XB( SyncCompletedHandler handler, object state)
+		 public IDeviceTask XB( SyncCompletedHandler handler, object state)
 		{
 			recordList.Clear();
 			itemList.ListClear();
@@ -80,7 +80,7 @@ namespace A
 			return new TTK( true, handler, state);
 		}
 
-		 public AGK YB( OBI mode, SyncCompletedHandler handler, object state)
+		 public IDeviceTask YB( OBI mode, SyncCompletedHandler handler, object state)
 		{
 			switch ( mode)
 			{
@@ -98,7 +98,7 @@ namespace A
 			throw new System.ArgumentOutOfRangeException( KHB.I( 67));
 		}
 
-		 public AGK ZB( OBI mode, SyncCompletedHandler handler, object state)
+		 public IDeviceTask ZB( OBI mode, SyncCompletedHandler handler, object state)
 		{
 			return null;
 		}
@@ -139,7 +139,7 @@ namespace A
 			}
 		}
 
-		 public AGK XO( SyncCompletedHandler handler, object state)
+		 public IDeviceTask XO( SyncCompletedHandler handler, object state)
 		{
 			return itemList.XO( handler, state);
 		}

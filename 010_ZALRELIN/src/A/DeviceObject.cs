@@ -10,7 +10,7 @@ namespace A {
         /// Starts the sync task straight away; the item runs AU once the task finishes with
         /// Success.
         /// </summary>
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler itemCallback, object state) {
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler itemCallback, object state) {
             ZTB task = new ZTB(new USK(this.TU), null, new ZALRELIN.Device.SyncCompletedHandler(this.OnSyncCompleted), state, itemCallback, this);
             bool started = task.IB();
             return task;

@@ -25,10 +25,10 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle,
     /// <summary>
     /// Thumbnail and media requests finish at once without doing work.
     /// </summary>
-    public  AGK HB(IDataTarget media,System.Drawing.Size size,SyncCompletedHandler handler,object state)
+    public  IDeviceTask HB(IDataTarget media,System.Drawing.Size size,SyncCompletedHandler handler,object state)
     { return new TTK(false,handler,state);
     }
-    public  AGK IB(IDataSource media,SyncCompletedHandler handler,object state)
+    public  IDeviceTask IB(IDataSource media,SyncCompletedHandler handler,object state)
     { return new TTK(false,handler,state);
     }
     protected override bool TU(ITK task,object state) { return true; }
@@ -46,6 +46,6 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle,
     BYH AYH.Kind { get{ return VI; } }
     string IEditableTitle.Title { get { return MI; } set { MI = value; } }
     string IRecordTitle.Title { get{ return MI; } }
-    AGK ISyncItem.AB(SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
+    IDeviceTask ISyncItem.AB(SyncItemCompletedHandler handler,object state) { return AB(handler,state); }
   }
 }

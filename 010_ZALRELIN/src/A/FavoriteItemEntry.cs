@@ -86,7 +86,7 @@ namespace A {
         /// Explicit ISyncItem member that only forwards to the inherited AB, so both interfaces start the
         /// same sync task.
         /// </summary>
-        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler callback, object state) {
+        IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler callback, object state) {
             return AB(callback, state);
         }
     }

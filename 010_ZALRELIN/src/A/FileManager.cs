@@ -145,7 +145,7 @@ namespace A {
         /// Copying in is queued rather than run here; the returned task reports progress and
         /// completion through callback.
         /// </summary>
-        public AGK WJ(string path, IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask WJ(string path, IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             ITK task = ITK.VF<string, IDataSource>(KHB.I(1067), new IUK<string, IDataSource>(this.CopyToStorage), path, source, callback, state);
             bool queued = this.Queue.DB(task);
             return task;
@@ -230,7 +230,7 @@ namespace A {
         /// <summary>
         /// Queues a copy from the archive out to target; this is the opposite of WJ.
         /// </summary>
-        public AGK IF(string path, IDataTarget target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask IF(string path, IDataTarget target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             ITK task = ITK.VF<string, IDataTarget>(KHB.I(1082), new IUK<string, IDataTarget>(this.CopyFromStorage), path, target, callback, state);
             bool queued = this.Queue.DB(task);
             return task;
@@ -285,7 +285,7 @@ namespace A {
         /// <summary>
         /// Convenience form that wraps a plain target path in a VMK.
         /// </summary>
-        public AGK IF(string path, string targetPath, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask IF(string path, string targetPath, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             return this.IF(path, (IDataTarget)new VMK(targetPath), callback, state);
         }
 
@@ -330,7 +330,7 @@ namespace A {
             throw new System.NotSupportedException();
         }
 
-        public AGK CK(string source, string target, bool overwrite, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask CK(string source, string target, bool overwrite, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             throw new System.NotSupportedException();
         }
 
@@ -445,11 +445,11 @@ namespace A {
             throw new System.NotSupportedException();
         }
 
-        public AGK HB(IDataTarget source, string path, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask HB(IDataTarget source, string path, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             throw new System.NotSupportedException();
         }
 
-        public AGK AK(string source, string target, ZALRELIN.Device.SyncCompletedHandler callback, LBI progress, object state) {
+        public IDeviceTask AK(string source, string target, ZALRELIN.Device.SyncCompletedHandler callback, LBI progress, object state) {
             throw new System.NotSupportedException();
         }
 

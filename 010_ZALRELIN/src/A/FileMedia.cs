@@ -64,7 +64,7 @@ namespace A {
             return this.ZQ.EB(this.NHB, mode, options);
         }
 
-        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             return this.ZQ.IF(this.NHB, target, callback, state);
         }
 
@@ -72,7 +72,7 @@ namespace A {
         /// Size comes from the source before copying, and NS sets it again from the real archive
         /// file once the copy completes.
         /// </summary>
-        public AGK GB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask GB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             ((SEB)this.BT).Size = source.GAB;
             HJL info = QKB.I(source);
             System.DateTime time;

@@ -157,7 +157,7 @@ namespace A
             return EB(I, Z);
         }
 
-        AGK IMediaCache.FB(
+        IDeviceTask IMediaCache.FB(
                     IDataTarget I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
@@ -165,7 +165,7 @@ namespace A
             return FB(I, Z, AB);
         }
 
-        AGK IMediaCache.GB(
+        IDeviceTask IMediaCache.GB(
                     IDataSource I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
@@ -225,17 +225,17 @@ namespace A
             }
         }
 
-        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
         {
             return AB(I, Z);
         }
 
-        AGK IThumbnailSource.HB(IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        IDeviceTask IThumbnailSource.HB(IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
         {
             return HB(I, Z, AB, BB);
         }
 
-        AGK IThumbnailSource.IB(IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
+        IDeviceTask IThumbnailSource.IB(IDataSource I, ZALRELIN.Device.SyncCompletedHandler Z, System.Object AB)
         {
             return IB(I, Z, AB);
         }

@@ -18,7 +18,7 @@ namespace A
 			this.threadList.NHB();
 		}
  
-		public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out AGK result) { throw new NotSupportedException(); }
+		public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out IDeviceTask result) { throw new NotSupportedException(); }
  
 		/// <summary>
 		/// Copies the delegate into a local first, so a handler removed on another thread between
@@ -35,12 +35,12 @@ namespace A
 		/// A full sync only empties the list in memory and reports completion at once; it does not
 		/// reload here.
 		/// </summary>
-		public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			threadList.ListClear();
 			return new TTK(true, handler, state);
 		}
  
-		public AGK YB(OBI selection, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public IDeviceTask YB(OBI selection, ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
 			switch (selection)
 			{
@@ -59,7 +59,7 @@ namespace A
 			}
 		}
  
-		public AGK ZB(OBI selection, ZALRELIN.Device.SyncCompletedHandler handler, object state) { return null; }
+		public IDeviceTask ZB(OBI selection, ZALRELIN.Device.SyncCompletedHandler handler, object state) { return null; }
  
 		public int PO {
 			get {
@@ -478,7 +478,7 @@ namespace A
         }
         #endregion
  
-		public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state) {
 			// Single-item sync is a no-op that reports completion with false.
 			return new TTK(false, handler, state);
 		}

@@ -115,7 +115,7 @@ namespace A
         /// <summary>同步会话</summary>
         /// <param name="I">同步完成时回调函数</param>
         /// <param name="Z">用户状态</param>
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler I, System.Object Z)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler I, System.Object Z)
         {
             // Returns a task created with false and the caller's handler and state; no load work
             // is queued here.
@@ -125,7 +125,7 @@ namespace A
         /// <summary>同步会话</summary>
         /// <param name="I">同步完成时回调函数</param>
         /// <param name="Z">用户状态</param>
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
         {
             return new TTK(false, I, Z);
         }
@@ -139,7 +139,7 @@ namespace A
                     System.String Z, 
                     GEI AB, 
                     ZALRELIN.Device.SyncCompletedHandler BB, 
-                    out AGK CB)
+                    out IDeviceTask CB)
         {
             // Sending is not supported on this device: the out task and the result are always
             // null.

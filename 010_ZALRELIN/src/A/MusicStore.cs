@@ -34,7 +34,7 @@ namespace A {
         /// Records whether the sync was cancelled before it starts; BX runs after the caller's
         /// callback.
         /// </summary>
-        public AGK XO(ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask XO(ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             if (this.SyncState == ZGK.Cancel) {
                 this.status.I = ZGK.Cancel;
             } else {
@@ -141,15 +141,15 @@ namespace A {
             }
         }
 
-        AGK NBI.XB(ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        IDeviceTask NBI.XB(ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             return base.XB(callback, state);
         }
 
-        AGK NBI.YB(OBI item, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        IDeviceTask NBI.YB(OBI item, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             return base.YB(item, callback, state);
         }
 
-        AGK NBI.ZB(OBI item, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        IDeviceTask NBI.ZB(OBI item, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             return base.ZB(item, callback, state);
         }
     }

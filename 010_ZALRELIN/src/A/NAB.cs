@@ -74,7 +74,7 @@ namespace A
 					bool started = task.XE( KHB.I( 710), NHK.Z);
 					// The null handler means completion is taken from the value returned by UE
 					// rather than from a callback.
-					bool synced = task.UE((AGK)device.SC.NHB((SyncCompletedHandler)null, LHB.I));
+					bool synced = task.UE((IDeviceTask)device.SC.NHB((SyncCompletedHandler)null, LHB.I));
 					if ( synced)
 					{
 						bool finished = task.XE( KHB.I( 727), NHK.AB);

@@ -31,7 +31,7 @@ namespace A
 		/// WO reflects that result while the new pass runs. BX is chained after the caller's
 		/// handler.
 		/// </summary>
-		public AGK XO(ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		public IDeviceTask XO(ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			if(this.SyncState==ZGK.SUCCESS)
 			{
@@ -151,17 +151,17 @@ namespace A
 			}
 		}
 
-		AGK NBI.XB(ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		IDeviceTask NBI.XB(ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			return base.XB(handler,args);
 		}
 
-		AGK NBI.YB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		IDeviceTask NBI.YB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			return base.YB(type,handler,args);
 		}
 
-		AGK NBI.ZB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		IDeviceTask NBI.ZB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			return base.ZB(type,handler,args);
 		}
@@ -394,12 +394,12 @@ namespace A
 			return base.EB(state,options);
 		}
 
-		AGK IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
+		IDeviceTask IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
 
-		AGK IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
+		IDeviceTask IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.GB(target,handler,args);
 		}
@@ -461,17 +461,17 @@ namespace A
 
 		}
 
-		AGK ISyncItem.AB(SyncItemCompletedHandler itemCompleted,object args)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler itemCompleted,object args)
 		{
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK IThumbnailSource.HB(IDataTarget itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
+		IDeviceTask IThumbnailSource.HB(IDataTarget itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler syncCompletedHandler,object args)
 		{
 			return base.HB(itemHandler,screenSize,syncCompletedHandler,args);
 		}
 
-		AGK IThumbnailSource.IB(IDataSource target,SyncCompletedHandler handler,object args)
+		IDeviceTask IThumbnailSource.IB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.IB(target,handler,args);
 		}

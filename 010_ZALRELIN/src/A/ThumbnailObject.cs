@@ -15,7 +15,7 @@ namespace A {
         public ThumbnailObject(T0 record) : base(record) {
         }
 
-        public AGK HB(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask HB(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             ITK task = ITK.VF<IDataTarget, System.Drawing.Size>(string.Empty, new IUK<IDataTarget, System.Drawing.Size>(this.WriteThumbnail), target, size, callback, state);
             bool started = task.IB();
             return task;
@@ -37,7 +37,7 @@ namespace A {
             return result;
         }
 
-        public AGK IB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
+        public IDeviceTask IB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler callback, object state) {
             // A new path is made only once, so later calls overwrite the same file. The subfolder
             // is the first two characters of the new file name, which spreads thumbnails across
             // folders.

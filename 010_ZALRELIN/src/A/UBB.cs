@@ -73,7 +73,7 @@ internal class  UBB :YEB, OWH, HHK, BHK, PWH, QWH, VGK
     /// ToString(2) keeps only major and minor, so 10.0.19041 is stored as 10.0.
     /// </summary>
     public  System.Version IU { get{ return new System.Version(OSVersionCode); } set{ OSVersionCode=value.ToString(2); } }
-    public AGK Z(SyncCompletedHandler handler,object state) { ITK task=NHB(handler,state); task.IB(); return task; }
+    public IDeviceTask Z(SyncCompletedHandler handler,object state) { ITK task=NHB(handler,state); task.IB(); return task; }
     public  ITK NHB(SyncCompletedHandler handler,object state) { ITK task=new ITK(NHB,null,handler,state); return task; }
     /// <summary>
     /// A missing file marks sync as failed but still raises the completed event before returning.
@@ -115,7 +115,7 @@ return success;
       if(handler!=null)
 	handler(this,args);
     }
-    public AGK AB(SyncCompletedHandler handler,object state) { ITK task=new ITK(TU,null,handler,state); task.IB(); return task; }
+    public IDeviceTask AB(SyncCompletedHandler handler,object state) { ITK task=new ITK(TU,null,handler,state); task.IB(); return task; }
     /// <summary>
     /// Stamps the write time before saving; an exception is traced and reported as a failed save.
     /// </summary>

@@ -93,7 +93,7 @@ namespace A
         /// <summary>
         /// Thumbnails are not produced here: it returns a task created with false and no work.
         /// </summary>
-        public AGK HB(IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
+        public IDeviceTask HB(IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB)
         {
             return new TTK(false, AB, BB);
         }
@@ -151,7 +151,7 @@ namespace A
             }
         }
 
-        AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
+        IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, System.Object Z)
         {
             return AB(I, Z);
         }

@@ -35,7 +35,7 @@ namespace A
         /// <summary>同步视频库</summary>
         /// <param name="I">同步完成回调</param>
         /// <param name="Z">用户状态</param>
-        public AGK XO(ZALRELIN.Device.SyncCompletedHandler I, System.Object Z)
+        public IDeviceTask XO(ZALRELIN.Device.SyncCompletedHandler I, System.Object Z)
         {
             // An already loaded library reports completion at once and loads nothing.
             if ((SyncState == ZGK.Synced))
@@ -195,14 +195,14 @@ namespace A
             }
         }
 
-        AGK NBI.XB(
+        IDeviceTask NBI.XB(
                     ZALRELIN.Device.SyncCompletedHandler I, 
                     System.Object Z)
         {
             return base.XB(I, Z);
         }
 
-        AGK NBI.YB(
+        IDeviceTask NBI.YB(
                     OBI I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)
@@ -210,7 +210,7 @@ namespace A
             return base.YB(I, Z, AB);
         }
 
-        AGK NBI.ZB(
+        IDeviceTask NBI.ZB(
                     OBI I, 
                     ZALRELIN.Device.SyncCompletedHandler Z, 
                     System.Object AB)

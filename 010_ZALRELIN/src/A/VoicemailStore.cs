@@ -27,7 +27,7 @@ namespace A
 		/// Returns a task that clears the list and runs recordList.NHB when executed. It does not
 		/// load from storage directly.
 		/// </summary>
-		public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			ITK task=new ITK(new USK(this.ReloadRecords),null,handler,args);
 			return task;
@@ -50,7 +50,7 @@ namespace A
 		/// UPDATE_DEVICE always completes immediately. SYNC_MODIFIED reloads only if no successful
 		/// sync has happened. SYNC_ALL always reloads. Any other value throws.
 		/// </summary>
-		public AGK YB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		public IDeviceTask YB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			switch(type)
 			{
@@ -73,7 +73,7 @@ namespace A
 		/// <summary>
 		/// Always returns null, so callers must handle having no task.
 		/// </summary>
-		public AGK ZB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
+		public IDeviceTask ZB(OBI type,ZALRELIN.Device.SyncCompletedHandler handler,object args)
 		{
 			return null;
 		}
@@ -396,12 +396,12 @@ namespace A
 			return base.EB(state,options);
 		}
 
-		AGK IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
+		IDeviceTask IMediaCache.FB(IDataTarget itemHandler,SyncCompletedHandler handler,object args)
 		{
 			return base.FB(itemHandler,handler,args);
 		}
 
-		AGK IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
+		IDeviceTask IMediaCache.GB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.GB(target,handler,args);
 		}
@@ -463,17 +463,17 @@ namespace A
 
 		}
 
-		AGK ISyncItem.AB(SyncItemCompletedHandler itemCompleted,object args)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler itemCompleted,object args)
 		{
 			return base.AB(itemCompleted,args);
 		}
 
-		AGK IThumbnailSource.HB(IDataTarget itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler handler,object args)
+		IDeviceTask IThumbnailSource.HB(IDataTarget itemHandler,System.Drawing.Size screenSize,SyncCompletedHandler handler,object args)
 		{
 			return base.HB(itemHandler,screenSize,handler,args);
 		}
 
-		AGK IThumbnailSource.IB(IDataSource target,SyncCompletedHandler handler,object args)
+		IDeviceTask IThumbnailSource.IB(IDataSource target,SyncCompletedHandler handler,object args)
 		{
 			return base.IB(target,handler,args);
 		}

@@ -263,7 +263,7 @@ namespace A {
         /// <summary>
         /// Requests data from the device to work-out what kind of device this is
         /// </summary>
-        public AGK WX( ZALRELIN.Device.SyncCompletedHandler completed, object state ) {
+        public IDeviceTask WX( ZALRELIN.Device.SyncCompletedHandler completed, object state ) {
             // While a detection is still running, another caller joins it rather than starting a
             // second request.
             ITK current = this.detection;

@@ -145,7 +145,7 @@ namespace A {
             this.NC.AB();
         }
 
-        public AGK Z( GVD property ) {
+        public IDeviceTask Z( GVD property ) {
             if (SOK.BB) {
                 return DriverInstallerUtils.ChangeDeviceNodeState( this.id, property );
             }

@@ -11,13 +11,13 @@ namespace A {
 		[System.Obsolete()]
 		public static bool I(QVD I)
 		{
-			AGK task = I.VB(BWD.CB, System.IntPtr.Zero, 0, null, OOB.I);
+			IDeviceTask task = I.VB(BWD.CB, System.IntPtr.Zero, 0, null, OOB.I);
 			// A null task counts as failure.
 			return task != null && task.BE();
 		}
 		
 		[NNB()]
-		public static AGK I(QVD I, ZALRELIN.Device.SyncCompletedHandler Z, object AB)
+		public static IDeviceTask I(QVD I, ZALRELIN.Device.SyncCompletedHandler Z, object AB)
 		{
 			return I.VB(BWD.CB, System.IntPtr.Zero, 0, Z, AB);
 		}
@@ -26,7 +26,7 @@ namespace A {
 		[System.Obsolete()]
 		public static bool Z(QVD I)
 		{
-			AGK task = I.YB(null, OOB.I);
+			IDeviceTask task = I.YB(null, OOB.I);
 			return task != null && task.BE();
 		}
 		
@@ -34,7 +34,7 @@ namespace A {
 		[System.Obsolete()]
 		public static bool AB(QVD I)
 		{
-			AGK task = I.AC(FWD.Z, null, OOB.I);
+			IDeviceTask task = I.AC(FWD.Z, null, OOB.I);
 			return task != null && task.BE();
 		}
 	}

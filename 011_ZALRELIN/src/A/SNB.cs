@@ -9,7 +9,7 @@ namespace A {
 	/// </summary>
 	public abstract class SNB : CNB, VVD
 	{
-		private AGK activeTask;
+		private IDeviceTask activeTask;
 		
 		public SNB(GNB I): 
 				base(
@@ -18,7 +18,7 @@ namespace A {
 		{
 		}
 		
-		public AGK AE(bool I)
+		public IDeviceTask AE(bool I)
 		{
 			// Returns the task right after starting it, without waiting for it to finish.
 			ITK task = this.GE(I);
@@ -73,7 +73,7 @@ namespace A {
 			// A null task means the loop only ends on timeout. It keeps polling only while the
 			// probe returns OXD.AB; any other result ends it, and connected is true only for
 			// OXD.I.
-			while (Environment.TickCount - start < Z && (I == null || !((AGK)I).RB))
+			while (Environment.TickCount - start < Z && (I == null || !((IDeviceTask)I).RB))
 			{
 				RXD.OXD result = RXD.I(this.DE.TB, 20);
 				connected = result == RXD.OXD.I;
@@ -85,12 +85,12 @@ namespace A {
 			return connected;
 		}
 		
-		protected virtual void BE(AGK I)
+		protected virtual void BE(IDeviceTask I)
 		{
 			this.activeTask = I;
 		}
 		
-		protected virtual void CE(AGK I)
+		protected virtual void CE(IDeviceTask I)
 		{
 			this.activeTask = WPB.I;
 		}
@@ -98,7 +98,7 @@ namespace A {
 		public bool HE(KGK I, int Z)
 		{
 			bool finished = true;
-			AGK task = this.activeTask;
+			IDeviceTask task = this.activeTask;
 			if (task != null)
 			{
 				if (I != null)

@@ -12,18 +12,18 @@ namespace A {
 		private static Dictionary<OEI, IMobileStatisticsHelper.PendingSync> pending = new Dictionary<OEI, IMobileStatisticsHelper.PendingSync>();
 
 		[TNK]
-		public static AGK I(OEI list) {
+		public static IDeviceTask I(OEI list) {
 			return IMobileStatisticsHelper.I(list, (YGK)1, null, YWB.I);
 		}
 
 		[TNK]
-		public static AGK I(OEI list, YGK mode) {
+		public static IDeviceTask I(OEI list, YGK mode) {
 			return IMobileStatisticsHelper.I(list, mode, null, YWB.I);
 		}
 
 		[TNK]
-		public static AGK I(OEI list, YGK mode, SyncCompletedHandler completed, object userState) {
-			AGK task = WWB.I;
+		public static IDeviceTask I(OEI list, YGK mode, SyncCompletedHandler completed, object userState) {
+			IDeviceTask task = WWB.I;
 			if (list != null) {
 				// A sync already running for this list is reused, so concurrent callers share one
 				// task instead of starting a second sync.
@@ -41,7 +41,7 @@ namespace A {
 			return task;
 		}
 
-		private static AGK Register(OEI list, SyncCompletedHandler completed, object userState) {
+		private static IDeviceTask Register(OEI list, SyncCompletedHandler completed, object userState) {
 			IMobileStatisticsHelper.PendingSync sync = new IMobileStatisticsHelper.PendingSync(list);
 			object lockObject = IMobileStatisticsHelper.syncRoot;
 			// The dictionary is only touched under syncRoot because syncs complete on other
@@ -57,7 +57,7 @@ namespace A {
 			return sync.Start(completed, userState);
 		}
 
-		private static AGK FindPending(OEI list) {
+		private static IDeviceTask FindPending(OEI list) {
 			object lockObject = IMobileStatisticsHelper.syncRoot;
 			Monitor.Enter(lockObject);
 			try {
@@ -86,13 +86,13 @@ namespace A {
 		private class PendingSync {
 			private OEI list;
 
-			public AGK Result;
+			public IDeviceTask Result;
 
 			public PendingSync(OEI list) {
 				this.list = list;
 			}
 
-			public AGK Start(SyncCompletedHandler completed, object userState) {
+			public IDeviceTask Start(SyncCompletedHandler completed, object userState) {
 				// OnCompleted is combined ahead of the caller's handler, so the entry is removed
 				// from the pending table before the caller is notified.
 				this.Result = this.list.XO(XWB.I(System.Delegate.Combine(new SyncCompletedHandler(this.OnCompleted), completed)), userState);
@@ -312,19 +312,19 @@ namespace A {
 			}
 		}
 
-		public AGK I(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask I(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			ITK task = XRK.I(new OSK(this.file.FullName), target, completed, userState);
 			task.IB();
 			return task;
 		}
 
-		public AGK I(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask I(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			ITK task = XRK.I(source, new VMK(this.file), completed, userState);
 			task.IB();
 			return task;
 		}
 
-		public AGK I(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask I(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			FileMediaHelper.ThumbnailJob job = new FileMediaHelper.ThumbnailJob();
 			job.Target = target;
 			job.Size = size;
@@ -969,7 +969,7 @@ namespace A {
 		/// </summary>
 		public bool CB(bool wait) {
 			bool result = false;
-			AGK task = this.DB(true, null, YWB.I);
+			IDeviceTask task = this.DB(true, null, YWB.I);
 			if (task != null) {
 				if (wait) {
 					result = task.BE();
@@ -987,14 +987,14 @@ namespace A {
 		/// Each call decrements the count; only the release that brings it to zero schedules the
 		/// release work and raises the released event.
 		/// </summary>
-		public AGK DB(bool value, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask DB(bool value, ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			int count;
 			lock (this.syncRoot) {
 				count = --this.ep;
 			}
 			// Releases that leave the count above zero return the default task without scheduling
 			// anything.
-			AGK result = WWB.I;
+			IDeviceTask result = WWB.I;
 			if (count == 0) {
 				result = ITK.VF<bool>(TWB.I(22370), new HUK<bool>(this.I), value, completed, userState);
 				this.OnReleased(EventArgs.Empty);
@@ -1082,7 +1082,7 @@ namespace A {
 			return success;
 		}
 
-		public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			this.I = (ZGK) 1 ;
 			ITK task = this.NHB(completed, userState);
 			task.IB();
@@ -1114,13 +1114,13 @@ namespace A {
 		protected NUB() {
 		}
 
-		public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object userState) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object userState) {
 			ITK task = this.AF(completed, itemCompleted, userState);
 			task.IB();
 			return task;
 		}
 
-		public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			return this.AB(completed, null, userState);
 		}
 
@@ -1201,14 +1201,14 @@ namespace A {
 			return result;
 		}
 
-		public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			this.I = (ZGK) 1 ;
 			ITK task = this.NHB(completed, userState);
 			task.IB();
 			return task;
 		}
 
-		public AGK XO(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
+		public IDeviceTask XO(ZALRELIN.Device.SyncCompletedHandler completed, object userState) {
 			// An already synced list is not read again; the cache bookkeeping is refreshed and a
 			// completed task is returned.
 			if (this.SyncState == (ZGK) 2 ) {

@@ -10,7 +10,7 @@ namespace A
 		/// Wraps the stream in an XMK before handing it to HB.
 		/// </summary>
 		[TNK]
-		public static AGK I(IThumbnailSource I, Stream Z, Size AB, ZALRELIN.Device.SyncCompletedHandler BB, object CB)
+		public static IDeviceTask I(IThumbnailSource I, Stream Z, Size AB, ZALRELIN.Device.SyncCompletedHandler BB, object CB)
 		{
             return I.HB(new XMK(Z), AB, BB, CB);
 		}

@@ -11,7 +11,7 @@ namespace A
 		/// AB is not used.
 		/// </summary>
 		[TNK]
-        public static HYH I(GYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB, out AGK FB)
+        public static HYH I(GYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB, out IDeviceTask FB)
 		{
             OSK file = new OSK(Z);
 			KYH flags = KYH.I;
@@ -26,7 +26,7 @@ namespace A
 		}
 
 		[TNK]
-		public static AGK I(HYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB)
+		public static IDeviceTask I(HYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB)
 		{
 			KYH flags = KYH.I;
 			if (CB)

@@ -11,7 +11,7 @@ namespace A
 	public static class IFileMediaHelper
 	{
 		[TNK]
-		public static AGK I(IMediaCache I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+		public static IDeviceTask I(IMediaCache I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
 		{
 			// Path overloads wrap Z as VMK for FB and OSK for GB; the stream forms use XMK and QSK
 			// instead.
@@ -20,33 +20,33 @@ namespace A
 
 		[TNK]
 		[Obsolete("Use Get instead.")]
-        public static AGK I(IMediaCache I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+        public static IDeviceTask I(IMediaCache I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
 		{
             return I.FB(new XMK(Z), AB, BB);
 		}
 
 		[TNK]
-        public static AGK Z(IMediaCache I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+        public static IDeviceTask Z(IMediaCache I, string Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
 		{
             return I.GB(new OSK(Z), AB, BB);
 		}
 
 		[TNK]
 		[Obsolete("Use Put instead.")]
-        public static AGK Z(IMediaCache I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+        public static IDeviceTask Z(IMediaCache I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
 		{
             return I.GB(new QSK(Z), AB, BB);
 		}
 
 		[TNK]
 		[Obsolete("Use IStreamStorage instead.")]
-        public static AGK I(IMediaCache I, Stream Z, Size AB, ZALRELIN.Device.SyncCompletedHandler BB, object CB)
+        public static IDeviceTask I(IMediaCache I, Stream Z, Size AB, ZALRELIN.Device.SyncCompletedHandler BB, object CB)
 		{
             return I.HB(new XMK(Z), AB, BB, CB);
 		}
 
 		[TNK]
-        public static AGK AB(IMediaCache I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
+        public static IDeviceTask AB(IMediaCache I, Stream Z, ZALRELIN.Device.SyncCompletedHandler AB, object BB)
 		{
             return I.IB(new QSK(Z), AB, BB);
 		}

@@ -17,7 +17,7 @@ namespace A
 
 		[Obsolete]
 		[TNK]
-		public static AGK I(CBI I, ZALRELIN.Device.SyncCompletedHandler Z, object AB)
+		public static IDeviceTask I(CBI I, ZALRELIN.Device.SyncCompletedHandler Z, object AB)
 		{
 			return PNB.I(I.FC, Z, AB);
 		}

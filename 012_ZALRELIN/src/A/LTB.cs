@@ -165,7 +165,7 @@ namespace A
 			}
 		}
 
-		public virtual AGK Z(ZALRELIN.Device.SyncCompletedHandler I, object Z)
+		public virtual IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler I, object Z)
 		{
 			return null;
 		}

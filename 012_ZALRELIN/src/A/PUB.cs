@@ -24,13 +24,13 @@ namespace A {
 		/// <summary>
 		/// Builds the sync task and starts it right away. The returned task is the caller's handle.
 		/// </summary>
-		public AGK AB(ZALRELIN.Device.SyncCompletedHandler handler, ZALRELIN.Device.SyncItemCompletedHandler itemHandler, object state) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler handler, ZALRELIN.Device.SyncItemCompletedHandler itemHandler, object state) {
 			ITK task = AF(handler, itemHandler, state);
 			bool started = task.IB();
 			return task;
 		}
 
-		public AGK AB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			return AB(handler, null, state);
 		}
 

@@ -42,7 +42,7 @@ namespace A {
 		/// The state is set to Syncing before the task starts, so readers never see a stale
 		/// Complete while it runs.
 		/// </summary>
-		public AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			this.I = ZGK.Syncing;
 			ITK task = NHB(handler, state);
 			bool started = task.IB();

@@ -20,13 +20,13 @@ namespace A {
 			return task.SE();
 		}
 
-		public AGK AB(ZALRELIN.Device.SyncCompletedHandler handler, ZALRELIN.Device.SyncItemCompletedHandler itemHandler, object state) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler handler, ZALRELIN.Device.SyncItemCompletedHandler itemHandler, object state) {
 			ITK task = AF(handler, itemHandler, state);
 			task.IB();
 			return task;
 		}
 
-		public AGK AB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			return AB(handler, null, state);
 		}
 
@@ -43,7 +43,7 @@ namespace A {
 			return IR(task, state);
 		}
 
-		public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			ITK task = new ITK(RunRefresh, null, handler, state);
 			task.IB();
 			return task;
@@ -72,7 +72,7 @@ namespace A {
 		/// Skip and an already Complete IfNeeded return a finished TTK without doing any work.
 		/// Refresh builds and starts the refresh task. Any other mode throws.
 		/// </summary>
-		public AGK YB(OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask YB(OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			switch (mode) {
 			case OBI.Skip:
 				return new TTK(true, handler, state);
@@ -89,7 +89,7 @@ namespace A {
 			}
 		}
 
-		public AGK ZB(OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state) {
+		public IDeviceTask ZB(OBI mode, ZALRELIN.Device.SyncCompletedHandler handler, object state) {
 			return null;
 		}
 

@@ -131,6 +131,6 @@ namespace A
         /// Each concrete call type supplies its own sync operation and reports completion through
         /// the handler with the given state.
         /// </summary>
-        public abstract AGK AB(SyncItemCompletedHandler handler, object state);
+        public abstract IDeviceTask AB(SyncItemCompletedHandler handler, object state);
     }
 }

@@ -100,7 +100,7 @@ namespace A
 			this.UB.FB();
 			this.VB.FB();
 		}
-		public AGK Z(SyncCompletedHandler I, object Z)
+		public IDeviceTask Z(SyncCompletedHandler I, object Z)
 		{
 			return new TTK(false, I, Z);
 		}

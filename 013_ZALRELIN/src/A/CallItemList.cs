@@ -28,7 +28,7 @@ namespace A
         /// Without a known device type the sync is skipped and an empty result is returned;
         /// otherwise the load starts straight away.
         /// </summary>
-        public AGK Z(SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(SyncCompletedHandler handler, object state)
         {
             if (owner.PS.VC != default(VersionKind))
             {

@@ -26,27 +26,27 @@ namespace A
 		/// Of the sync operations, only FB is supported. AB, GB, HB and IB always throw
 		/// NotSupportedException.
 		/// </summary>
-		public AGK AB(SyncItemCompletedHandler handler, object state)
+		public IDeviceTask AB(SyncItemCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
 
-		public AGK GB(IDataSource target, SyncCompletedHandler handler, object state)
+		public IDeviceTask GB(IDataSource target, SyncCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
 
-		public AGK HB(IDataTarget context, Size size, SyncCompletedHandler handler, object state)
+		public IDeviceTask HB(IDataTarget context, Size size, SyncCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
 
-		public AGK IB(IDataSource target, SyncCompletedHandler handler, object state)
+		public IDeviceTask IB(IDataSource target, SyncCompletedHandler handler, object state)
 		{
 			throw new NotSupportedException();
 		}
 
-		public AGK FB(IDataTarget context, SyncCompletedHandler handler, object state)
+		public IDeviceTask FB(IDataTarget context, SyncCompletedHandler handler, object state)
 		{
 			// The task reads from the file at LB. It is started before being returned, so callers
 			// get a running task and should not start it again.

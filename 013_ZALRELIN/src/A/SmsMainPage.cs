@@ -174,7 +174,7 @@ namespace A
             }
         }
 
-        public AGK YB(OBI I, SyncCompletedHandler Z, object AB)
+        public IDeviceTask YB(OBI I, SyncCompletedHandler Z, object AB)
         {
             throw new NotSupportedException();
         }
@@ -187,7 +187,7 @@ namespace A
             }
         }
 
-        public AGK AB(SyncCompletedHandler I, SyncItemCompletedHandler Z, object AB)
+        public IDeviceTask AB(SyncCompletedHandler I, SyncItemCompletedHandler Z, object AB)
         {
             throw new NotSupportedException();
         }
@@ -200,12 +200,12 @@ namespace A
             }
         }
 
-        public AGK AB(SyncCompletedHandler I, object Z)
+        public IDeviceTask AB(SyncCompletedHandler I, object Z)
         {
             throw new NotSupportedException();
         }
 
-        public AGK XB(SyncCompletedHandler I, object Z)
+        public IDeviceTask XB(SyncCompletedHandler I, object Z)
         {
             throw new NotSupportedException();
         }
@@ -424,7 +424,7 @@ namespace A
             }
         }
      
-        public AGK HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB)
+        public IDeviceTask HB(IDataTarget I, Size Z, SyncCompletedHandler AB, object BB)
         {
             return null;
         }
@@ -481,7 +481,7 @@ namespace A
             }
         }
 
-        public AGK AB(SyncItemCompletedHandler I, object Z)
+        public IDeviceTask AB(SyncItemCompletedHandler I, object Z)
         {
             throw new System.NotSupportedException();
         }

@@ -191,7 +191,7 @@ namespace A
             }
         }
         
-        public AGK Z(SyncCompletedHandler I, object Z)
+        public IDeviceTask Z(SyncCompletedHandler I, object Z)
         {
             throw new NotSupportedException();
         }

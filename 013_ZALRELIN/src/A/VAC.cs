@@ -18,7 +18,7 @@ namespace A
 
         private ZGK syncState;
 
-        private AGK pendingSync;
+        private IDeviceTask pendingSync;
 
         private string backupPath;
 
@@ -32,12 +32,12 @@ namespace A
             this.extraItems = new ContactPropertyLabelList();
         }
 
-        public AGK Z(SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(SyncCompletedHandler handler, object state)
         {
             return this.Z(100, null, handler, state);
         }
 
-        public AGK Z(int progressRange, LBI progress, SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(int progressRange, LBI progress, SyncCompletedHandler handler, object state)
         {
             // A default device type means the device is unidentified, so nothing is synced.
             if (this.device.VC != default(VersionKind))
@@ -56,7 +56,7 @@ namespace A
         public bool NHB()
         {
             bool result = false;
-            AGK aGK = this.pendingSync;
+            IDeviceTask aGK = this.pendingSync;
             if (this.syncState == ZGK.NHB)
             {
                 if (aGK != null)
@@ -70,7 +70,7 @@ namespace A
             }
             if (this.syncState != ZGK.AB)
             {
-                AGK aGK2 = this.Z(null, null);
+                IDeviceTask aGK2 = this.Z(null, null);
                 return aGK2.BE();
             }
             return result;

@@ -32,18 +32,18 @@ namespace A
         {
             if (this.syncState != ZGK.AB)
             {
-                AGK aGK = this.Z(null, null);
+                IDeviceTask aGK = this.Z(null, null);
                 return aGK.BE(-1);
             }
             return true;
         }
 
-        public AGK Z(SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(SyncCompletedHandler handler, object state)
         {
             return this.Z(100, null, handler, state);
         }
 
-        public AGK Z(int progressRange, LBI progress, SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(int progressRange, LBI progress, SyncCompletedHandler handler, object state)
         {
             return null;
         }

@@ -23,7 +23,7 @@ namespace A
             this.device = source.PS;
         }
 
-        public AGK Z(SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(SyncCompletedHandler handler, object state)
         {
             return null;
         }

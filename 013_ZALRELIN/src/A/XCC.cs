@@ -111,7 +111,7 @@ namespace A
         {
         }
 
-        public AGK Z(SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(SyncCompletedHandler handler, object state)
         {
             ITK iTK = NHB(handler, state);
             // The task is started here and then returned. Whether it started is not checked.

@@ -14,7 +14,7 @@ internal static class HIC { public static System.Collections.Specialized.NameVal
 internal static class HJC { public static ZALRELIN.Device.BlackBerry.SmsRecord I; }
 internal static class IHC { public static System.Collections.Generic.List<ZALRELIN.Device.BlackBerry.CalllogItem> I; }
 internal static class JHC { public static object I; }
-internal static class KHC { public static AGK I; }
+internal static class KHC { public static IDeviceTask I; }
 internal static class KIC { public static System.IO.BinaryWriter I; }
 internal static class LIC { public static System.IO.BinaryReader I; }
 internal static class LJC { public static System.IO.FileInfo I; }

@@ -23,22 +23,22 @@ namespace BlackBerryBackup10Device
             this.BT = new CDC(path, id);
         }
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler completed, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK GB(IDataSource item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask GB(IDataSource item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK IB(IDataSource item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask IB(IDataSource item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
@@ -47,7 +47,7 @@ namespace BlackBerryBackup10Device
         /// Reading the file back is done by an async task built over the file's own path; the task
         /// is started here before being returned to the caller.
         /// </summary>
-        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             ITK task = XRK.I(new OSK(this.LB), target, completed, state);
             task.IB();

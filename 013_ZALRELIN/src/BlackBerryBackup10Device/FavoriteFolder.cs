@@ -114,7 +114,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Per-item sync is not implemented here, so callers receive null rather than an operation.
         /// </summary>
-        public AGK AB(SyncItemCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncItemCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
@@ -124,7 +124,7 @@ namespace BlackBerryBackup10Device
         /// If there is no cover, a TTK built with false is returned, so the caller still gets an
         /// operation it can wait on.
         /// </summary>
-        public AGK HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
             Photo cover = IGB.OD(OHB);
             if (cover != null)
@@ -137,7 +137,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK IB(IDataSource aFolder, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask IB(IDataSource aFolder, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }

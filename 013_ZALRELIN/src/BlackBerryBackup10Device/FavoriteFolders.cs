@@ -23,7 +23,7 @@ namespace BlackBerryBackup10Device
             this.owner = owner;
         }
 
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             return null;
         }
@@ -38,12 +38,12 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             return null;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
         {
             return null;
         }

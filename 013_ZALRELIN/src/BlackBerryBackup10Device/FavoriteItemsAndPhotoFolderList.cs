@@ -180,7 +180,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK AB(SyncItemCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncItemCompletedHandler aComplete, object aUserState)
         {
             return null;
         }

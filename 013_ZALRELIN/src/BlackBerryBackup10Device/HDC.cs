@@ -61,12 +61,12 @@ namespace BlackBerryBackup10Device
 
         public KDC HBB => this.items;
 
-        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler completed, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }

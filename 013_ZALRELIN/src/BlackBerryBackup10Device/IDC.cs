@@ -45,7 +45,7 @@ namespace BlackBerryBackup10Device
             set => this.file = value;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler completed, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }

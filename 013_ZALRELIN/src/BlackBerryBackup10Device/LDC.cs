@@ -43,12 +43,12 @@ namespace BlackBerryBackup10Device
             throw new NotSupportedException();
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }

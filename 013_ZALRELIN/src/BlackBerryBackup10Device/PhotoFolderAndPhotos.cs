@@ -106,21 +106,21 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK AB(SyncItemCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncItemCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }
         /// <summary>
         /// Unsupported.
         /// </summary>
-        public AGK IB(IDataSource aFolder, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask IB(IDataSource aFolder, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }
@@ -348,22 +348,22 @@ namespace BlackBerryBackup10Device
             }
         }
 
-        public AGK AB(SyncItemCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncItemCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
 
-        public AGK GB(IDataSource aSyncSize, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask GB(IDataSource aSyncSize, SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
 
-        public AGK HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask HB(IDataTarget aThumbnailSize, Size aResizeSize, SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
 
-        public AGK IB(IDataSource aSyncSize, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask IB(IDataSource aSyncSize, SyncCompletedHandler aComplete, object aUserState)
         {
             throw new NotSupportedException();
         }
@@ -372,7 +372,7 @@ namespace BlackBerryBackup10Device
         /// Starts the operation right away on the file at FilePath and returns it, whatever IB
         /// returned.
         /// </summary>
-        public AGK FB(IDataTarget aFlags, SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask FB(IDataTarget aFlags, SyncCompletedHandler aComplete, object aUserState)
         {
             ITK op = XRK.I((IDataSource)new OSK(LB), aFlags, aComplete, aUserState);
 

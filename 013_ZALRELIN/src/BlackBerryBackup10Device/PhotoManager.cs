@@ -73,12 +73,12 @@ namespace BlackBerryBackup10Device
         {
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             return null;
         }
 
-        public AGK XB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             return null;
         }
@@ -250,12 +250,12 @@ namespace BlackBerryBackup10Device
             }
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, Object state)
         {
             return null;
         }
 
-        public AGK YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
+        public IDeviceTask YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, Object state)
         {
             throw new NotSupportedException();
         }

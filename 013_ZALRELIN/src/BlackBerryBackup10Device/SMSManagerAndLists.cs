@@ -33,13 +33,13 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Sending is not implemented: the method returns null and sets the operation to null.
         /// </summary>
-        public EEI LO(string aPhoneNumber, string aContent, GEI aMessageType, ZALRELIN.Device.SyncCompletedHandler aCallback, out AGK oSyncOperation)
+        public EEI LO(string aPhoneNumber, string aContent, GEI aMessageType, ZALRELIN.Device.SyncCompletedHandler aCallback, out IDeviceTask oSyncOperation)
         {
             oSyncOperation = null;
             return null;
         }
 
-        public AGK XB(SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask XB(SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
@@ -138,7 +138,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public AGK AB(SyncCompletedHandler aComplete, ZALRELIN.Device.SyncItemCompletedHandler aItemComplete, object aUserState)
+        public IDeviceTask AB(SyncCompletedHandler aComplete, ZALRELIN.Device.SyncItemCompletedHandler aItemComplete, object aUserState)
         {
             return null;
         }
@@ -147,7 +147,7 @@ namespace BlackBerryBackup10Device
         /// Syncs only when the package reports VC. Otherwise an empty ITK is returned, so the
         /// caller always gets an operation.
         /// </summary>
-        public AGK Z(SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask Z(SyncCompletedHandler aComplete, object aUserState)
         {
             if (mMsgDB.PS.VC)
             {
@@ -161,7 +161,7 @@ namespace BlackBerryBackup10Device
             }
         }
 
-        public AGK AB(SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
@@ -241,12 +241,12 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public AGK Z(SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask Z(SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
 
-        public AGK AB(SyncCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncCompletedHandler aComplete, object aUserState)
         {
             return null;
         }
@@ -324,7 +324,7 @@ namespace BlackBerryBackup10Device
             mFiles.SyncState = ZGK.Synced;
         }
 
-        public AGK AB(SyncItemCompletedHandler aComplete, object aUserState)
+        public IDeviceTask AB(SyncItemCompletedHandler aComplete, object aUserState)
         {
             return null;
         }

@@ -245,7 +245,7 @@ namespace A
 
 		public bool VC()
 		{
-			AGK result = ((CNB)this.file).VB(BWD.E, IntPtr.Zero, MWD.I, null, ANC.I);
+			IDeviceTask result = ((CNB)this.file).VB(BWD.E, IntPtr.Zero, MWD.I, null, ANC.I);
 			return result.BE();
 		}
 
@@ -534,7 +534,7 @@ namespace A
 			this.callLogs = new ZJC(this);
 		}
 
-		public AGK XB(SyncCompletedHandler completed, object state)
+		public IDeviceTask XB(SyncCompletedHandler completed, object state)
 		{
 			ITK task = new ITK(Load, null, completed, state);
 			return task;
@@ -551,7 +551,7 @@ namespace A
 			return true;
 		}
 
-		public AGK YB(OBI options, SyncCompletedHandler completed, object state)
+		public IDeviceTask YB(OBI options, SyncCompletedHandler completed, object state)
 		{
 			throw new NotImplementedException();
 		}
@@ -572,7 +572,7 @@ namespace A
 			}
 		}
 
-		public AGK HE(SyncCompletedHandler completed)
+		public IDeviceTask HE(SyncCompletedHandler completed)
 		{
 			throw new NotSupportedException();
 		}
@@ -646,7 +646,7 @@ namespace A
 			return found;
 		}
 
-		public AGK AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
+		public IDeviceTask AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
 		{
 			throw new NotImplementedException();
 		}
@@ -656,7 +656,7 @@ namespace A
 			get { return DHK.I; }
 		}
 
-		public AGK AB(SyncCompletedHandler completed, object state)
+		public IDeviceTask AB(SyncCompletedHandler completed, object state)
 		{
 			throw new NotImplementedException();
 		}
@@ -795,7 +795,7 @@ namespace A
 			}
         }
 
-		AGK ISyncItem.AB(SyncItemCompletedHandler itemCompleted, object state)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler itemCompleted, object state)
 		{
 			return AB(itemCompleted, state);
 		}
@@ -894,7 +894,7 @@ namespace A
 			}
 		}
 
-		public AGK AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
+		public IDeviceTask AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
 		{
 			throw new NotSupportedException();
 		}
@@ -904,7 +904,7 @@ namespace A
 			get { return DHK.I; }
 		}
 
-		public AGK AB(SyncCompletedHandler completed, object state)
+		public IDeviceTask AB(SyncCompletedHandler completed, object state)
 		{
 			throw new NotSupportedException();
 		}
@@ -917,12 +917,12 @@ namespace A
 			}
 		}
 
-		public AGK XB(SyncCompletedHandler completed, object state)
+		public IDeviceTask XB(SyncCompletedHandler completed, object state)
 		{
 			throw new NotSupportedException();
 		}
 
-		public AGK YB(OBI options, SyncCompletedHandler completed, object state)
+		public IDeviceTask YB(OBI options, SyncCompletedHandler completed, object state)
 		{
 			throw new NotImplementedException();
 
@@ -1054,12 +1054,12 @@ namespace A
 			this.owner = owner;
 		}
 
-		public AGK AB(SyncCompletedHandler completed, object state)
+		public IDeviceTask AB(SyncCompletedHandler completed, object state)
 		{
 			return null;
 		}
 
-		public AGK AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
+		public IDeviceTask AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
 		{
 			return null;
 		}
@@ -1451,17 +1451,17 @@ namespace A
 
         #region FCI Members
 
-        public AGK AB(SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler itemCompleted, object state)
         {
             throw new NotImplementedException();
         }
 
-        public AGK HB(IDataTarget options, System.Drawing.Size size, SyncCompletedHandler completed, object state)
+        public IDeviceTask HB(IDataTarget options, System.Drawing.Size size, SyncCompletedHandler completed, object state)
         {
             throw new NotImplementedException();
         }
 
-        public AGK IB(IDataSource options, SyncCompletedHandler completed, object state)
+        public IDeviceTask IB(IDataSource options, SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

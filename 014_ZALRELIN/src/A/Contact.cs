@@ -1281,7 +1281,7 @@ namespace A
 
 		#region ISyncItem 成员
 
-		AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, object Z)
+		IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler I, object Z)
 		{
 			return this.AB(I, Z);
 		}

@@ -108,7 +108,7 @@ namespace A
         /// Explicit interface forwarding to the inherited AB, so both entry points share one code
         /// path.
         /// </summary>
-        AGK ISyncItem.AB( ZALRELIN.Device.SyncItemCompletedHandler handler, object state )
+        IDeviceTask ISyncItem.AB( ZALRELIN.Device.SyncItemCompletedHandler handler, object state )
         {
             return this.AB( handler, state );
         }

@@ -75,7 +75,7 @@ namespace A
   /// <summary>
   /// Creates the sync task and starts it at once, returning it so the caller can track completion.
   /// </summary>
-  public AGK Z(SyncCompletedHandler handler, object state)
+  public IDeviceTask Z(SyncCompletedHandler handler, object state)
   {
    ITK iTK = NHB(handler, state);
    iTK.IB();

@@ -12,7 +12,7 @@ namespace A
   /// <summary>
   /// Returns a task built with a false flag; no item sync work is started here.
   /// </summary>
-  public AGK AB(SyncItemCompletedHandler handler, object state)
+  public IDeviceTask AB(SyncItemCompletedHandler handler, object state)
   {
    return new TTK(false, handler, state);
   }

@@ -510,7 +510,7 @@ namespace A
             this.flags = flags | QXH.CB;
         }
 
-        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public IDeviceTask IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             throw new System.NotSupportedException();
         }
@@ -910,7 +910,7 @@ namespace A
         /// Relies on the album, its source and PS all being set; the transfer reads from the full
         /// path in LB.
         /// </summary>
-        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public IDeviceTask FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             return this.album.NHB.PS.RC.IF(this.LB, target, handler, state);
         }
@@ -924,7 +924,7 @@ namespace A
             return File.OpenRead(this.LB);
         }
 
-        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public IDeviceTask IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             throw new System.NotSupportedException();
         }

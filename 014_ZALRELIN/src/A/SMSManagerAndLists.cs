@@ -127,7 +127,7 @@ namespace A
         /// <summary>
         /// Sending is not carried out; it always returns null and sets task to null.
         /// </summary>
-        public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out AGK task)
+        public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out IDeviceTask task)
         {
             task = null;
             return null;
@@ -150,7 +150,7 @@ namespace A
         /// Empties the threads in memory only, and reports completion with a TTK constructed with
         /// true.
         /// </summary>
-        public AGK XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             this.threads.ListClear();
             return new TTK(true, handler, state);
@@ -485,7 +485,7 @@ namespace A
     {
         private SmsThread thread;
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
         {
             return new TTK(false, handler, state);
         }

@@ -57,17 +57,17 @@ namespace A
                 System.Threading.Thread.Sleep(1000);
             }
         }
-        public static AGK DetectDevices(ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
+        public static IDeviceTask DetectDevices(ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
         {
             ITK task = ITK.VF(string.Empty, new USK(ScanDevices), (object)null, syncCompletedHandler, asyncState);
             task.IB();
             return task;
         }
-        public static AGK Redetect(ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
+        public static IDeviceTask Redetect(ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
         {
             return RefreshDevices(false, syncCompletedHandler, asyncState);
         }
-        public static AGK RefreshDevices(bool enableThreadSafe, ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
+        public static IDeviceTask RefreshDevices(bool enableThreadSafe, ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
         {
             ITK task = CreateRefreshTask(enableThreadSafe, syncCompletedHandler, asyncState);
             task.IB();
@@ -591,7 +591,7 @@ namespace A
             YQL device = new YQL(data);
             return device;
         }
-        public static AGK Connect(TUD deviceType, string portName, string id, ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
+        public static IDeviceTask Connect(TUD deviceType, string portName, string id, ZALRELIN.Device.SyncCompletedHandler syncCompletedHandler, object asyncState)
         {
             ITK task = ITK.VF<TUD, string, string>(string.Empty, new JUK<TUD, string, string>(ConnectDevice), deviceType, portName, id, syncCompletedHandler, asyncState);
             task.IB();

@@ -844,7 +844,7 @@ namespace A
 #endregion
 
 #region UpdateEx
-		public AGK DB(string sLocalFile, string sRemoteFile, bool bSkipCheck, SyncCompletedHandler pCallback, object pContext)
+		public IDeviceTask DB(string sLocalFile, string sRemoteFile, bool bSkipCheck, SyncCompletedHandler pCallback, object pContext)
 		{
 			UpdateTask pJob = new UpdateTask(this, sRemoteFile, sLocalFile, bSkipCheck, pCallback, pContext);
 			bool bAdded = m_pSyncQueue.I(pJob);

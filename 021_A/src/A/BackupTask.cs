@@ -82,7 +82,7 @@ namespace A {
             bool result = false;
             MZE progressSource = new MZE(hk, null, JFF.I);
             // Nothing runs unless progress reporting starts.
-            if (base.UE((AGK)progressSource, 0d)) {
+            if (base.UE((IDeviceTask)progressSource, 0d)) {
                 base.XE(base.XD, NHK.None);
                 using (BackupServiceSession session = new BackupServiceSession(hk)) {
                     // The session is stored in a field so other members can reach it while the

@@ -596,7 +596,7 @@ namespace A
                 // Full readiness requires every flag from BB.
                 _isContainsMDServiceExe = (BB() & ConnectResultAll) == ConnectResultAll;
 
-                if (!((AGK)device).RB && _isContainsMDServiceExe)
+                if (!((IDeviceTask)device).RB && _isContainsMDServiceExe)
                 {
                     // Initialisation runs on a first connect, or when the service route reported
                     // the secondary interface. _isInit records that it succeeded.
@@ -604,7 +604,7 @@ namespace A
                     {
                         JCF.I();
 
-                        if (device.UE((AGK)base.GE(true), 0d))
+                        if (device.UE((IDeviceTask)base.GE(true), 0d))
                         {
                             _isInit = true;
                         }
@@ -625,21 +625,21 @@ namespace A
         /// </summary>
         protected override bool DB(KGK device, AWD logParser, MWD trace)
         {
-            if (((AGK)device).RB)
+            if (((IDeviceTask)device).RB)
             {
                 return false;
             }
 
             base.HE(device, -1);
 
-            if (((AGK)device).RB)
+            if (((IDeviceTask)device).RB)
             {
                 return false;
             }
 
             QueryServiceStatus(device, false);
 
-            if (((AGK)device).RB)
+            if (((IDeviceTask)device).RB)
             {
                 return false;
             }
@@ -668,17 +668,17 @@ namespace A
                 }
             }
 
-            using (AGK serviceTask = JCF.I(_acm.I, (ZALRELIN.Device.SyncCompletedHandler)null, JFF.I))
+            using (IDeviceTask serviceTask = JCF.I(_acm.I, (ZALRELIN.Device.SyncCompletedHandler)null, JFF.I))
             {
                 // Retries until the service task completes or the device task is cancelled. Each
                 // failed round re-queries the services and passes canWait as the first-connect
                 // flag.
-                while (!((AGK)device).RB && !(bQueryResult = device.VE(serviceTask, timeout, 0d)))
+                while (!((IDeviceTask)device).RB && !(bQueryResult = device.VE(serviceTask, timeout, 0d)))
                 {
                     // Initialisation is retried only when the node status is OK, both services
                     // were found, it has not already succeeded, and the connection was not
                     // cancelled.
-                    bool canWait = !((AGK)device).RB
+                    bool canWait = !((IDeviceTask)device).RB
                         && !_isInit
                         && appleMobileDevice != null
                         && appleMobileDevice.GC == NodeStatusOk
@@ -694,7 +694,7 @@ namespace A
             {
                 CYE openTask = new CYE(this, logParser, trace);
 
-                bQueryResult = device.UE((AGK)openTask);
+                bQueryResult = device.UE((IDeviceTask)openTask);
             }
 
             return bQueryResult;
@@ -706,7 +706,7 @@ namespace A
         /// </summary>
         public void GE(KGK device)
         {
-            if (device == null || ((AGK)device).AE)
+            if (device == null || ((IDeviceTask)device).AE)
             {
                 YYE iosConnect = _acm.I;
 
@@ -821,7 +821,7 @@ namespace A
             {
                 YXE handleIfRedirectInterfaceEventTask = new YXE(this, eventType);
 
-                return device.UE((AGK)handleIfRedirectInterfaceEventTask, 1d);
+                return device.UE((IDeviceTask)handleIfRedirectInterfaceEventTask, 1d);
             }
 
             return false;

@@ -78,7 +78,7 @@ namespace A
         {
             Database.Z();
         }
-        public AGK VE(int value, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask VE(int value, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return Connection.Z(value, completed, state);
         }

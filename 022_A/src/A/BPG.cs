@@ -42,7 +42,7 @@ namespace A
             }
             return PMG.Z;
         }
-        public AGK EGB(ZALRELIN.Device.SyncCompletedHandler completed)
+        public IDeviceTask EGB(ZALRELIN.Device.SyncCompletedHandler completed)
         {
             throw new NotSupportedException();
         }

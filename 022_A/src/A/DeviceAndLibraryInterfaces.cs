@@ -261,7 +261,7 @@ namespace A
 
     internal interface ISyncSource
     {
-        AGK StartSync(ZALRELIN.Device.SyncCompletedHandler completed);
+        IDeviceTask StartSync(ZALRELIN.Device.SyncCompletedHandler completed);
 
         CMG SyncInfo { get; }
     }

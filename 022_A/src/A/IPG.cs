@@ -132,7 +132,7 @@ namespace A
                 return I;
             }
         }
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             // Marked before the load is queued; LoadTask sets the final state when it runs.
             syncState = ZGK.Z;
@@ -146,11 +146,11 @@ namespace A
         {
             return new LoadTask(this, completed, state);
         }
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return AB(completed, null, state);
         }
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
         {
             RUK batch = CreateChangesTask(completed, itemCompleted, state);
             ps.VC.AB(batch);
@@ -178,7 +178,7 @@ namespace A
         /// When the library is already loaded (state AB) only the save is queued; otherwise a load
         /// runs before the save in the same batch, so the save sees current data.
         /// </summary>
-        public AGK XB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK saveTask;
             if (syncState == ZGK.AB)
@@ -198,7 +198,7 @@ namespace A
             SaveTask task = new SaveTask(this, completed, state);
             return task;
         }
-        public AGK YB(OBI mode, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask YB(OBI mode, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             switch (mode)
             {
@@ -216,11 +216,11 @@ namespace A
                     throw new ArgumentOutOfRangeException(MRG.I(81241));
             }
         }
-        public AGK ZB(OBI mode, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask ZB(OBI mode, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return null;
         }
-        public AGK EGB(ZALRELIN.Device.SyncCompletedHandler completed)
+        public IDeviceTask EGB(ZALRELIN.Device.SyncCompletedHandler completed)
         {
             CapacityTask task = new CapacityTask(this, completed);
             ps.VC.I(task);

@@ -152,7 +152,7 @@ namespace A
             BT.I = id;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler completed, object userState)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler completed, object userState)
         {
             ITK task = AF(completed, userState);
             ((APG)NHB).NHB.AB(task);
@@ -177,7 +177,7 @@ namespace A
         /// <summary>
         /// Only one add may run at a time; a second call while Adding is set returns null.
         /// </summary>
-        public AGK GB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public IDeviceTask GB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             if (((this.state & QXH.Adding) == QXH.Adding))
             {
@@ -194,7 +194,7 @@ namespace A
         /// <summary>
         /// size is not used; UQG always asks for the largest artwork.
         /// </summary>
-        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public IDeviceTask HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             VQG.UQG uQG = new VQG.UQG(this, target, completed, userState);
             bool queued = ((APG)NHB).NHB.I(uQG);
@@ -202,12 +202,12 @@ namespace A
             return uQG;
         }
 
-        public AGK IB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public IDeviceTask IB(IDataSource source, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }
 
-        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public IDeviceTask FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             return BNG.IF(NHB.PS.VC.TB, this.LB, target, completed, userState);
         }
@@ -394,7 +394,7 @@ namespace A
         }
         #endregion
 
-        AGK IObjectIdentifiable.NHB(string path, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        IDeviceTask IObjectIdentifiable.NHB(string path, ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }

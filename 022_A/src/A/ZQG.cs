@@ -31,7 +31,7 @@ namespace A
         /// <summary>
         /// Task is queued and then started immediately.
         /// </summary>
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, object userState)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, object userState)
         {
             YQG yQG = new YQG(this, completed, userState);
             taskQueue.I(yQG);

@@ -26,7 +26,7 @@ namespace A
         {
         }
 
-        public AGK AB(SyncItemCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask AB(SyncItemCompletedHandler completedHandler, object asyncState)
         {
             ITK tk = AF(completedHandler, asyncState);
             this.playlist.NHB.AB(tk);
@@ -351,7 +351,7 @@ namespace A
             base.BT = new PlaylistRecord(record);
         }
 
-        public AGK AB(SyncItemCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask AB(SyncItemCompletedHandler completedHandler, object asyncState)
         {
             ITK tk = AF(completedHandler, asyncState);
             this.owner.NHB.AB(tk);
@@ -377,7 +377,7 @@ namespace A
             return new PlaylistSyncOperation(this, completedHandler, asyncState);
         }
 
-        public AGK HB(IDataTarget source, Size size, SyncCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask HB(IDataTarget source, Size size, SyncCompletedHandler completedHandler, object asyncState)
         {
             return null;
         }
@@ -749,7 +749,7 @@ namespace A
             }
         }
 
-        public AGK Z(SyncCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask Z(SyncCompletedHandler completedHandler, object asyncState)
         {
             this.syncState = ZGK.Synchronizing;
             LoadOperation operation = this.CreateLoadOperation(completedHandler, asyncState);
@@ -763,12 +763,12 @@ namespace A
             return new LoadOperation(this, completedHandler, asyncState);
         }
 
-        public AGK AB(SyncCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask AB(SyncCompletedHandler completedHandler, object asyncState)
         {
             return this.AB(completedHandler, null, asyncState);
         }
 
-        public AGK AB(SyncCompletedHandler completedHandler, SyncItemCompletedHandler itemCompletedHandler, object asyncState)
+        public IDeviceTask AB(SyncCompletedHandler completedHandler, SyncItemCompletedHandler itemCompletedHandler, object asyncState)
         {
             ITK tk = AF(completedHandler, itemCompletedHandler, asyncState);
             ((APG) this).NHB.AB(tk);
@@ -791,7 +791,7 @@ namespace A
             return ruk;
         }
 
-        public AGK XB(SyncCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask XB(SyncCompletedHandler completedHandler, object asyncState)
         {
             // Once upgraded, only a refresh is needed. Otherwise a load and then a refresh are
             // chained into one batch, each with no completion handler of its own.
@@ -813,7 +813,7 @@ namespace A
             return new RefreshOperation(this, completedHandler, asyncState);
         }
 
-        public AGK YB(OBI content, SyncCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask YB(OBI content, SyncCompletedHandler completedHandler, object asyncState)
         {
             switch (content)
             {
@@ -834,7 +834,7 @@ namespace A
             throw new ArgumentOutOfRangeException(MRG.I(81241));
         }
 
-        public AGK ZB(OBI content, SyncCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask ZB(OBI content, SyncCompletedHandler completedHandler, object asyncState)
         {
             return null;
         }
@@ -1238,7 +1238,7 @@ namespace A
             }
         }
 
-        public AGK AB(SyncItemCompletedHandler completedHandler, object asyncState)
+        public IDeviceTask AB(SyncItemCompletedHandler completedHandler, object asyncState)
         {
             ITK tk = this.AF(completedHandler, asyncState);
             ((APG) this.NHB).NHB.AB(tk);

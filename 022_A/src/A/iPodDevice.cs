@@ -176,7 +176,7 @@ namespace A
         /// Each call queues and starts a new usage sync. Unlike device info, there is no throttling
         /// here.
         /// </summary>
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             UsageStatistics.UsageSyncOperation operation = new UsageStatistics.UsageSyncOperation(this, handler, state);
             operationQueue.I(operation);
@@ -740,7 +740,7 @@ namespace A
             {
                 // Cancellation is checked only at the top of each attempt. A cancel during the 5
                 // second sleep takes effect on the next pass.
-                if (((AGK)progress).RB)
+                if (((IDeviceTask)progress).RB)
                 {
                     break;
                 }
@@ -763,7 +763,7 @@ namespace A
                     }
                     // Connected is reported only when not cancelled. Otherwise the loop keeps
                     // retrying, or ends, even though a working session is already stored.
-                    if (!((AGK)progress).RB)
+                    if (!((IDeviceTask)progress).RB)
                     {
                         SC.CustomName = connection.HB;
                         progress.XE(MRG.I(5503), NHK.Notice);
@@ -1230,7 +1230,7 @@ namespace A
         /// at once with the last result when that sync has already finished, and the current
         /// operation is returned. That is null if nothing has started yet.
         /// </summary>
-        public override AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public override IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             // TickCount is in milliseconds. For example, a call 300 ms after the last start reuses
             // the current operation even if it has already finished.

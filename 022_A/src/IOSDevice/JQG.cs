@@ -55,7 +55,7 @@ namespace IOSDevice
             flags &= ~QXH.New;
         }
 
-        public AGK AB(SyncItemCompletedHandler syncItemCompletedHandler, object userState)
+        public IDeviceTask AB(SyncItemCompletedHandler syncItemCompletedHandler, object userState)
         {
             ITK command = AF(syncItemCompletedHandler, userState);
             if ((object)command != artworkCommand)
@@ -89,7 +89,7 @@ namespace IOSDevice
         /// Returns null instead of queuing when a sync is already running for this track; callers
         /// must handle a null result.
         /// </summary>
-        public AGK GB(IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask GB(IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             if ((flags & QXH.Syncing) == QXH.Syncing)
             {
@@ -108,7 +108,7 @@ namespace IOSDevice
         /// <summary>
         /// The size argument is not used; the copy is queued and then started at once through IB.
         /// </summary>
-        public AGK HB(IDataTarget file, Size size, SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask HB(IDataTarget file, Size size, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             IQG iqg = new IQG(this, file, syncCompletedHandler, userState);
             bool queued = ((APG)NHB).NHB.I((GGK)iqg);
@@ -116,12 +116,12 @@ namespace IOSDevice
             return iqg;
         }
 
-        public AGK IB(IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask IB(IDataSource bitmapImage, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             throw new NotSupportedException();
         }
 
-        public AGK FB(IDataTarget file, SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask FB(IDataTarget file, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             return BNG.IF(NHB.PS.VC.TB, LB, file, syncCompletedHandler, userState);
         }

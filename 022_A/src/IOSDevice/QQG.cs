@@ -50,7 +50,7 @@ namespace IOSDevice
         /// The state becomes Refreshing before the command is queued, so callers see it at once;
         /// OQG sets it again when it runs.
         /// </summary>
-        public AGK Z(SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask Z(SyncCompletedHandler syncCompletedHandler, object userState)
         {
             syncState = ZGK.Refreshing;
 
@@ -63,12 +63,12 @@ namespace IOSDevice
         {
             return new OQG(this, syncCompletedHandler, userState);
         }
-        public AGK AB(SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask AB(SyncCompletedHandler syncCompletedHandler, object userState)
         {
             return AB(syncCompletedHandler, null, userState);
         }
 
-        public AGK AB(SyncCompletedHandler syncCompletedHandler, SyncItemCompletedHandler syncItemCompletedHandler, object userState)
+        public IDeviceTask AB(SyncCompletedHandler syncCompletedHandler, SyncItemCompletedHandler syncItemCompletedHandler, object userState)
         {
             ITK command = CreateSync(syncCompletedHandler, syncItemCompletedHandler, userState);
             ((APG)this).NHB.AB(command);
@@ -86,7 +86,7 @@ namespace IOSDevice
             for (int i = 0; i < changes.Length; i++)
             {
                 item = changes[i];
-                aggregate.VF((AGK)item.AF(siCompleted, userState));
+                aggregate.VF((IDeviceTask)item.AF(siCompleted, userState));
             }
             return aggregate;
         }
@@ -95,7 +95,7 @@ namespace IOSDevice
         /// A restore needs loaded data, so when not Ready a refresh is queued first in the same
         /// aggregate, ahead of the restore.
         /// </summary>
-        public AGK XB(SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask XB(SyncCompletedHandler syncCompletedHandler, object userState)
         {
             if (syncState == ZGK.Ready)
             {
@@ -106,8 +106,8 @@ namespace IOSDevice
             else
             {
                 RUK aggregate = new RUK(syncCompletedHandler, userState);
-                aggregate.VF((AGK)NewRefresh(null, BUG.I));
-                aggregate.VF((AGK)za(null, BUG.I));
+                aggregate.VF((IDeviceTask)NewRefresh(null, BUG.I));
+                aggregate.VF((IDeviceTask)za(null, BUG.I));
                 ((APG)this).NHB.AB((ITK)aggregate);
                 return aggregate;
             }
@@ -122,7 +122,7 @@ namespace IOSDevice
         /// Refresh and Reload return an already-completed result when the data is Ready, and reload
         /// from the device only otherwise.
         /// </summary>
-        public AGK YB(OBI mode, SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask YB(OBI mode, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             switch (mode)
             {
@@ -144,7 +144,7 @@ namespace IOSDevice
          
         }
 
-        public AGK ZB(OBI mode, SyncCompletedHandler syncCompletedHandler, object userState)
+        public IDeviceTask ZB(OBI mode, SyncCompletedHandler syncCompletedHandler, object userState)
         {
             return null;
         }

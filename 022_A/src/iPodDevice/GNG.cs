@@ -531,7 +531,7 @@ namespace iPodDevice
                             // The key is built from mMountedDrive, not from the driveName
                             // parameter; the two are the same at the only call site.
                             string key = string.Format(Resources_iPodDevice.driveKeyForMac, mMountedDrive);
-                            AGK pipesObj = DriverInstallerUtils.GetPipe(key, cmdLine);
+                            IDeviceTask pipesObj = DriverInstallerUtils.GetPipe(key, cmdLine);
                             bool hasCompleted = pipesObj.WaitForExit(5000);
 
                             if (System.IO.File.Exists(iPodControlPath))

@@ -63,7 +63,7 @@ namespace A
             this.BT.Id = id;
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncItemCompletedHandler callbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncItemCompletedHandler callbackMethod, object context)
         {
             return null;
         }
@@ -71,7 +71,7 @@ namespace A
         /// <summary>
         /// Thumbnail of the cover media, or of the first media when there is no cover.
         /// </summary>
-        public AGK HB(IDataTarget thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask HB(IDataTarget thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             // A missing or unmatched cover id falls back to the first media, except in the
             // library, which then gets no thumbnail.
@@ -95,7 +95,7 @@ namespace A
             return new TTK(false, callbackMethod, context);
         }
 
-        public AGK IB(IDataSource exportInfo, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask IB(IDataSource exportInfo, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             throw new NotSupportedException();
         }

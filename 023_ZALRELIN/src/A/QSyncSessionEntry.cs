@@ -39,7 +39,7 @@ namespace A
         {
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncItemCompletedHandler callbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncItemCompletedHandler callbackMethod, object context)
         {
             return null;
         }

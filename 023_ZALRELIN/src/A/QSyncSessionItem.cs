@@ -56,7 +56,7 @@ namespace A
             this.m_entries = new QSyncSessionEntryManager(this);
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncItemCompletedHandler callbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncItemCompletedHandler callbackMethod, object context)
         {
             return null;
         }
@@ -64,7 +64,7 @@ namespace A
         /// <summary>
         /// Thumbnail of the cover media.
         /// </summary>
-        public AGK HB(IDataTarget thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask HB(IDataTarget thumbnailType, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             // The cover is looked up across every item of the device, because a playlist's cover
             // can come from any album.
@@ -78,7 +78,7 @@ namespace A
             return new TTK(false, callbackMethod, context);
         }
 
-        public AGK IB(IDataSource exportInfo, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask IB(IDataSource exportInfo, ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             throw new NotSupportedException();
         }

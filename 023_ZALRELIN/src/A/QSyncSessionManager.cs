@@ -18,7 +18,7 @@ namespace A
             this.parentBackupDevice = parentDevice;
         }
 
-        public AGK StartSync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask StartSync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             ITK syncContext = this.BuildSyncContext(callbackMethod, context);
             syncContext.IB();
@@ -138,12 +138,12 @@ namespace A
             }
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             return this.Sync(callbackMethod, (ZALRELIN.Device.SyncItemCompletedHandler)null, context);
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, ZALRELIN.Device.SyncItemCompletedHandler itemCallbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, ZALRELIN.Device.SyncItemCompletedHandler itemCallbackMethod, object context)
         {
             return null;
         }

@@ -93,11 +93,11 @@ namespace A
             //
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             return null;
         }
-        public AGK SyncEx(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
+        public IDeviceTask SyncEx(ZALRELIN.Device.SyncCompletedHandler callbackMethod, object context)
         {
             return null;
         }
@@ -508,7 +508,7 @@ namespace A
             return false;
         }
 
-        public AGK Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, ZALRELIN.Device.SyncItemCompletedHandler itemCallbackMethod, object context)
+        public IDeviceTask Sync(ZALRELIN.Device.SyncCompletedHandler callbackMethod, ZALRELIN.Device.SyncItemCompletedHandler itemCallbackMethod, object context)
         {
             return null;
         }

@@ -75,7 +75,7 @@ namespace A
                     if (device.GE.AB(mFileIO.TB, mFileIO.XX))
                     {
                         operation.IC(80, 0.1);
-                        AGK task = mFileIO.Z(null, KEK.I);
+                        IDeviceTask task = mFileIO.Z(null, KEK.I);
                         if (operation.UE(task, HDK.I(2851), NHK.FileSystemReady, 0.2))
                         {
                             // Setting the event result to connected and returning ends the retries

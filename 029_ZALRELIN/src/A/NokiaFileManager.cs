@@ -170,7 +170,7 @@ namespace A
         }
 
        
-        public AGK CK(string sourcePath, string destinationPath, bool copy, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
+        public IDeviceTask CK(string sourcePath, string destinationPath, bool copy, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
         {
             bool res = this.NHB(sourcePath,destinationPath,copy);
             return new TTK(res, callback, pvUserParameter);
@@ -506,7 +506,7 @@ namespace A
             return qFile.IsFolder && this.FJ(path);
         }
 
-        public AGK WJ(string absSourcePath, IDataSource destFileSystem, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
+        public IDeviceTask WJ(string absSourcePath, IDataSource destFileSystem, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
         {
             throw new System.NotSupportedException();
         }
@@ -514,7 +514,7 @@ namespace A
         /// <summary>
         /// Starts reading a file from the device
         /// </summary>
-        public AGK IF(string absSourcePath, IDataTarget fileType, ZALRELIN.Device.SyncCompletedHandler iaSyncCallback, object pvUserParameter)
+        public IDeviceTask IF(string absSourcePath, IDataTarget fileType, ZALRELIN.Device.SyncCompletedHandler iaSyncCallback, object pvUserParameter)
         {
             NokiaFileManager.SymbianFileReader copyOperation = new NokiaFileManager.SymbianFileReader(this.connection.SC.XX, absSourcePath, fileType, iaSyncCallback, pvUserParameter);
             bool ret = copyOperation.IB();
@@ -569,12 +569,12 @@ namespace A
             return stream;
         }
 
-        public AGK AK(string absSourcePath, string destinationPath, ZALRELIN.Device.SyncCompletedHandler callback, LBI adviseCallback, object pvUserParameter)
+        public IDeviceTask AK(string absSourcePath, string destinationPath, ZALRELIN.Device.SyncCompletedHandler callback, LBI adviseCallback, object pvUserParameter)
         {
             throw new System.NotSupportedException();
         }
 
-        public AGK HB(IDataTarget filetype, string destinationPath, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
+        public IDeviceTask HB(IDataTarget filetype, string destinationPath, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler callback, object pvUserParameter)
         {
             throw new System.NotSupportedException();
         }

@@ -44,7 +44,7 @@ namespace A
             SyncState = ZGK.I;
         }
         //---------------------------------------------------------------------
-        public override AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+        public override IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
         {
             // The state becomes Z before the operation starts, because its constructor may begin
             // the sync right away.

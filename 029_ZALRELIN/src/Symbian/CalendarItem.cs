@@ -40,7 +40,7 @@ namespace Symbian
         /// <summary>
         /// Returns null, so no per-item sync task is started.
         /// </summary>
-        public AGK AB(SyncItemCompletedHandler callBack, object userData)
+        public IDeviceTask AB(SyncItemCompletedHandler callBack, object userData)
         {
             return null;
         }

@@ -20,7 +20,7 @@ namespace Symbian
             link = device.Link;
         }
 
-        public AGK Z(SyncCompletedHandler handler, object userData)
+        public IDeviceTask Z(SyncCompletedHandler handler, object userData)
         {
             return null;
         }
@@ -84,12 +84,12 @@ namespace Symbian
             return null;
         }
 
-        public AGK AB(SyncCompletedHandler handler, object userData)
+        public IDeviceTask AB(SyncCompletedHandler handler, object userData)
         {
             return AB(handler, null, userData);
         }
 
-        public AGK AB(SyncCompletedHandler handler, SyncItemCompletedHandler itemHandler, object userData)
+        public IDeviceTask AB(SyncCompletedHandler handler, SyncItemCompletedHandler itemHandler, object userData)
         {
             return null;
         }

@@ -82,7 +82,7 @@ namespace Symbian
             return null;
         }
 
-        public AGK Z(SyncCompletedHandler handler, object userData)
+        public IDeviceTask Z(SyncCompletedHandler handler, object userData)
         {
             syncState = (ZGK)1;
             ITK task = CreateReadTask(handler, userData);
@@ -150,7 +150,7 @@ namespace Symbian
                     NEK.I(entry).GF();
                 }
 
-                AGK commit = AB(null, KEK.I);
+                IDeviceTask commit = AB(null, KEK.I);
                 // Blocks until the commit finishes, so the list is not cleared while items are
                 // still being written.
                 commit.BE();
@@ -184,7 +184,7 @@ namespace Symbian
             return syncState == (ZGK)2;
         }
 
-        public AGK AB(SyncCompletedHandler handler, object userData)
+        public IDeviceTask AB(SyncCompletedHandler handler, object userData)
         {
             return AB(handler, null, userData);
         }
@@ -193,7 +193,7 @@ namespace Symbian
         /// Only changed items are committed, and all their tasks run in one batch. State stays 3
         /// until OnChangesCommitted.
         /// </summary>
-        public AGK AB(SyncCompletedHandler handler, SyncItemCompletedHandler itemHandler, object userData)
+        public IDeviceTask AB(SyncCompletedHandler handler, SyncItemCompletedHandler itemHandler, object userData)
         {
             syncState = (ZGK)3;
             RUK batch = new RUK(new SyncCompletedHandler(OnChangesCommitted), handler, itemHandler, userData);

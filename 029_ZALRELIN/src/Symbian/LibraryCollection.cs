@@ -20,7 +20,7 @@ namespace Symbian
             syncVersion = 0;
         }
 
-        public AGK Z(SyncCompletedHandler handler, object userData)
+        public IDeviceTask Z(SyncCompletedHandler handler, object userData)
         {
             return null;
         }

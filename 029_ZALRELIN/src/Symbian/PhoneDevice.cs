@@ -57,7 +57,7 @@ namespace Symbian
         /// Starts a read-modify-commit pass over the contacts. Completion bumps the device sync
         /// version.
         /// </summary>
-        public AGK XB(SyncCompletedHandler handler, object userData)
+        public IDeviceTask XB(SyncCompletedHandler handler, object userData)
         {
             syncState = (ZGK)1;
             ITK task = contacts.CreateUpdateTask(handler, userData);
@@ -75,7 +75,7 @@ namespace Symbian
         /// Mode 1 completes at once. Mode 2 reads unless already in state 2. Mode 3 runs the update
         /// pass. Any other mode throws.
         /// </summary>
-        public AGK YB(OBI mode, SyncCompletedHandler handler, object userData)
+        public IDeviceTask YB(OBI mode, SyncCompletedHandler handler, object userData)
         {
             switch (mode)
             {
@@ -94,12 +94,12 @@ namespace Symbian
             }
         }
 
-        public AGK ZB(OBI mode, SyncCompletedHandler handler, object userData)
+        public IDeviceTask ZB(OBI mode, SyncCompletedHandler handler, object userData)
         {
             return null;
         }
 
-        public AGK Z(SyncCompletedHandler handler, object userData)
+        public IDeviceTask Z(SyncCompletedHandler handler, object userData)
         {
             syncState = (ZGK)1;
             ITK task = contacts.CreateReadTask(handler, userData);
@@ -176,7 +176,7 @@ namespace Symbian
             }
         }
 
-        public AGK VE()
+        public IDeviceTask VE()
         {
             return VE(-1, null, KEK.I);
         }
@@ -184,7 +184,7 @@ namespace Symbian
         /// <summary>
         /// The session is not cleared after closing, so it is reused on the next connect.
         /// </summary>
-        public AGK VE(int timeout, SyncCompletedHandler handler, object userData)
+        public IDeviceTask VE(int timeout, SyncCompletedHandler handler, object userData)
         {
             lock (this)
             {

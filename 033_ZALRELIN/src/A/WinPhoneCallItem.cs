@@ -127,7 +127,7 @@ namespace A
          }
       }
 
-      AGK ISyncItem.AB(SyncItemCompletedHandler callback, object state)
+      IDeviceTask ISyncItem.AB(SyncItemCompletedHandler callback, object state)
       {
          return AB(callback, state);
       }

@@ -25,7 +25,7 @@ namespace A
       /// <summary>
       /// Load the call logs.
       /// </summary>
-      public AGK XB(SyncCompletedHandler callback, object state)
+      public IDeviceTask XB(SyncCompletedHandler callback, object state)
       {
          // The load runs as a task; the callback receives its result.
          ITK task = new ITK(new USK(LoadCallLogs), null, callback, state);
@@ -66,7 +66,7 @@ namespace A
       /// <summary>
       /// Writing the call log back is not supported.
       /// </summary>
-      public AGK HE(SyncCompletedHandler callback)
+      public IDeviceTask HE(SyncCompletedHandler callback)
       {
          throw new NotSupportedException();
       }

@@ -636,7 +636,7 @@ namespace A
 		/// <summary>
 		/// This explicit interface member only forwards to the inherited AB.
 		/// </summary>
-		AGK ISyncItem.AB(SyncItemCompletedHandler callback, object state)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler callback, object state)
 		{
 			return AB(callback, state);
 		}

@@ -149,7 +149,7 @@ namespace A
 			}
 		}
 
-		AGK ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
+		IDeviceTask ISyncItem.AB(ZALRELIN.Device.SyncItemCompletedHandler handler, object state)
 		{
 			return AB(handler, state);
 		}

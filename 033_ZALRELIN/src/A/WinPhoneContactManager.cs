@@ -78,7 +78,7 @@ namespace A
          }
       }
 
-      public AGK Z(SyncCompletedHandler callback, object state)
+      public IDeviceTask Z(SyncCompletedHandler callback, object state)
       {
          // OnSyncCompleted records the outcome before the caller's callback is used.
          RUK task = new RUK(new SyncCompletedHandler(OnSyncCompleted), callback, null, state);
@@ -107,7 +107,7 @@ namespace A
       /// Only clears local state and reports immediate success without contacting the device. Each
       /// call raises SyncVersion by one.
       /// </summary>
-      public AGK XB(SyncCompletedHandler callback, object state)
+      public IDeviceTask XB(SyncCompletedHandler callback, object state)
       {
          itemCollection.Clear();
          dataList.ListClear();

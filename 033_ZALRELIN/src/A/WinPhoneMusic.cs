@@ -83,7 +83,7 @@ namespace A
             }
         }
 
-        public AGK AB(SyncItemCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler completed, object state)
         {
             ZTB task = new ZTB(TU, null, OnSyncCompleted, state, completed, this);
 
@@ -99,7 +99,7 @@ namespace A
         /// <summary>
         /// The upload runs inside this call before the task is returned.
         /// </summary>
-        public AGK GB(IDataSource source, SyncCompletedHandler completed, object state)
+        public IDeviceTask GB(IDataSource source, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(Upload, source, completed, state);
 
@@ -160,19 +160,19 @@ namespace A
         /// <summary>
         /// Creates and starts the task. The size argument is not used.
         /// </summary>
-        public AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state)
+        public IDeviceTask HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(WriteThumbnail, target, completed, state);
             bool started = task.IB();
             return task;
         }
 
-        public AGK IB(IDataSource source, SyncCompletedHandler completed, object state)
+        public IDeviceTask IB(IDataSource source, SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK FB(IDataTarget target, SyncCompletedHandler completed, object state)
+        public IDeviceTask FB(IDataTarget target, SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(WriteFile, target, completed, state);
 

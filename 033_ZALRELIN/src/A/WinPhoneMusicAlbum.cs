@@ -98,7 +98,7 @@ namespace A
         /// <summary>
         /// Album thumbnails are not produced. This returns null.
         /// </summary>
-        public AGK HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state)
+        public IDeviceTask HB(IDataTarget target, Size size, SyncCompletedHandler completed, object state)
         {
             return null;
         }
@@ -162,7 +162,7 @@ namespace A
         /// The task starts inside this call, and OnSyncCompleted accepts changes again when the
         /// result is GE.
         /// </summary>
-        public AGK AB(SyncItemCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler completed, object state)
         {
             ZTB task = new ZTB(TU, null, OnSyncCompleted, state, completed, this);
 

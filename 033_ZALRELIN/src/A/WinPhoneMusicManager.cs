@@ -105,7 +105,7 @@ namespace A
             get { return device; }
         }
 
-        public AGK XB(SyncCompletedHandler completed, object state)
+        public IDeviceTask XB(SyncCompletedHandler completed, object state)
         {
             return null;
         }
@@ -114,7 +114,7 @@ namespace A
         /// FD and GD reuse an already synced state, returning a completed task instead of
         /// reloading. HD goes to XB, which returns null. Any other type throws.
         /// </summary>
-        public AGK YB(OBI type, SyncCompletedHandler completed, object state)
+        public IDeviceTask YB(OBI type, SyncCompletedHandler completed, object state)
         {
             switch (type)
             {
@@ -134,12 +134,12 @@ namespace A
         }
 
 
-        public AGK ZB(OBI type, SyncCompletedHandler completed, object state)
+        public IDeviceTask ZB(OBI type, SyncCompletedHandler completed, object state)
         {
             return null;
         }
 
-        public AGK AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(SyncCompletedHandler completed, SyncItemCompletedHandler itemCompleted, object state)
         {
             throw new NotImplementedException();
         }
@@ -149,7 +149,7 @@ namespace A
             get { return DHK.AD; }
         }
 
-        public AGK AB(SyncCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncCompletedHandler completed, object state)
         {
             throw new NotImplementedException();
         }
@@ -268,7 +268,7 @@ namespace A
         /// <summary>
         /// The task runs immediately inside this call, so the returned task has already finished.
         /// </summary>
-        public AGK Z(SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(NHB, null, completed, state);
 

@@ -113,13 +113,13 @@ namespace A
         /// <summary>
         /// Returns a task built with false, without contacting the device.
         /// </summary>
-        public AGK Z(SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(SyncCompletedHandler completed, object state)
         {
             return new TTK(false, completed, state);
         }
 
 
-        public AGK AB(SyncItemCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler completed, object state)
         {
             return new TTK(false, completed, state);
         }
@@ -131,7 +131,7 @@ namespace A
         /// <summary>
         /// Not supported for threads: result is set to null and null is returned.
         /// </summary>
-        public EEI LO(string name, string number, GEI info, SyncCompletedHandler completed, out AGK result)
+        public EEI LO(string name, string number, GEI info, SyncCompletedHandler completed, out IDeviceTask result)
         {
             result = null;
 

@@ -158,7 +158,7 @@ namespace A
         /// <summary>
         /// Only creates the task. The space is read when the caller runs it.
         /// </summary>
-        public AGK Z(SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(SyncCompletedHandler completed, object state)
         {
             ITK task = new ITK(LoadSpace, null, completed, state);
 

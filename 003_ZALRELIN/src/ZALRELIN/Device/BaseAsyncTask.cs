@@ -30,7 +30,7 @@ namespace ZALRELIN.Device
 	/// <summary>
 	/// 异步操作基类
 	/// </summary>
-	public class BaseAsyncTask : AsyncResult, IAsyncTask2, A.AGK
+	public class BaseAsyncTask : AsyncResult, IAsyncTask2, A.IDeviceTask
 	{
 		#region fields
 
@@ -516,12 +516,12 @@ namespace ZALRELIN.Device
 			}
 		}
 
-		bool A.AGK.RB { get { return this.IsCancelled; } }
+		bool A.IDeviceTask.RB { get { return this.IsCancelled; } }
 
-		void A.AGK.AB() { this.Cancel(); }
+		void A.IDeviceTask.AB() { this.Cancel(); }
 
-		bool A.AGK.BE() { return this.WaitDone(); }
+		bool A.IDeviceTask.BE() { return this.WaitDone(); }
 
-		bool A.AGK.BE(int millisecondsTimeout) { return this.WaitDone(millisecondsTimeout); }
+		bool A.IDeviceTask.BE(int millisecondsTimeout) { return this.WaitDone(millisecondsTimeout); }
 	}
 }

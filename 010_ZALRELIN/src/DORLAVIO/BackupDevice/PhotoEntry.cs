@@ -185,12 +185,12 @@ namespace DORLAVIO.BackupDevice
             return base.EB(file, opts);
         }
 
-        AGK IMediaCache.FB(IDataTarget file, SyncCompletedHandler complite, object parameters)
+        IDeviceTask IMediaCache.FB(IDataTarget file, SyncCompletedHandler complite, object parameters)
         {
             return base.FB(file, complite, parameters);
         }
 
-        AGK IMediaCache.GB(IDataSource xpath, SyncCompletedHandler complite, object parameters)
+        IDeviceTask IMediaCache.GB(IDataSource xpath, SyncCompletedHandler complite, object parameters)
         {
             return base.GB(xpath, complite, parameters);
         }
@@ -246,17 +246,17 @@ namespace DORLAVIO.BackupDevice
         }
         #endregion
 
-        AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
+        IDeviceTask ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
         {
             return AB(complite, parametr);
         }
 
         #region Appointments
-        AGK IThumbnailSource.HB(IDataTarget file, Size min, SyncCompletedHandler complete, object parameters)
+        IDeviceTask IThumbnailSource.HB(IDataTarget file, Size min, SyncCompletedHandler complete, object parameters)
         {
             return HB(file, min, complete, parameters);
         }
-        AGK IThumbnailSource.IB(IDataSource file, SyncCompletedHandler complite, object parameters)
+        IDeviceTask IThumbnailSource.IB(IDataSource file, SyncCompletedHandler complite, object parameters)
         {
             return IB(file, complite, parameters);
         }

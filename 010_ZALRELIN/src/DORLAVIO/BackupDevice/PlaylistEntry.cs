@@ -114,7 +114,7 @@ namespace DORLAVIO.BackupDevice
 			_inPlaylist.AcceptChanges();
 		}
 
-		public AGK HB(IDataTarget file, Size min, SyncCompletedHandler complete, object parameters)
+		public IDeviceTask HB(IDataTarget file, Size min, SyncCompletedHandler complete, object parameters)
 		{
 			return null;
 		}
@@ -259,7 +259,7 @@ namespace DORLAVIO.BackupDevice
 		}
 		#endregion
 
-		AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
 		{
 			return AB(complite, parametr);
 		}

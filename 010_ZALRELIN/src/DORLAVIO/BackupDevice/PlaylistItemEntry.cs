@@ -132,7 +132,7 @@ namespace DORLAVIO.BackupDevice
 			}
 		}
 
-		AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
 		{
 			return AB(complite, parametr);
 		}

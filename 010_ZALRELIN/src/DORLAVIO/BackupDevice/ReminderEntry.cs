@@ -293,7 +293,7 @@ namespace DORLAVIO.BackupDevice
 		}
 		#endregion
 
-		AGK ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
+		IDeviceTask ISyncItem.AB(SyncItemCompletedHandler complite, object parametr)
 		{
 			return AB(complite, parametr);
 		}

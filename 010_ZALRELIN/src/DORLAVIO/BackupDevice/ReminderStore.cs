@@ -32,7 +32,7 @@ namespace DORLAVIO.BackupDevice
         /// Starts an asynchronous load of the reminders. The state is set to Synchronizing first
         /// and is set to the result when the load completes.
         /// </summary>
-        public AGK Z(SyncCompletedHandler complite, object parameter)
+        public IDeviceTask Z(SyncCompletedHandler complite, object parameter)
         {
             _syncState = ZGK.Synchronizing;
 
@@ -41,7 +41,7 @@ namespace DORLAVIO.BackupDevice
                 complite,
                 null,
                 parameter);
-            result.VF((AGK)_reminders.NHB(null, LHB.I));
+            result.VF((IDeviceTask)_reminders.NHB(null, LHB.I));
             ((ITK)result).IB();
 
             return result;
@@ -89,7 +89,7 @@ namespace DORLAVIO.BackupDevice
         /// Full sync: the reminders are cleared and marked synchronized, NHB is called on them, and
         /// the call completes at once with success.
         /// </summary>
-        public AGK XB(SyncCompletedHandler complite, object parameter)
+        public IDeviceTask XB(SyncCompletedHandler complite, object parameter)
         {
             _reminders.ListClear();
             _reminders.SyncState = ZGK.Synchronized;
@@ -105,7 +105,7 @@ namespace DORLAVIO.BackupDevice
         /// Device to computer does nothing. Computer to device loads only when not yet
         /// synchronized. Any other value throws.
         /// </summary>
-        public AGK YB(OBI syncDir, SyncCompletedHandler complite, object parameter)
+        public IDeviceTask YB(OBI syncDir, SyncCompletedHandler complite, object parameter)
         {
 
             switch (syncDir)
@@ -128,7 +128,7 @@ namespace DORLAVIO.BackupDevice
             }
         }
 
-        public AGK ZB(OBI syncDir, SyncCompletedHandler complite, object parameter)
+        public IDeviceTask ZB(OBI syncDir, SyncCompletedHandler complite, object parameter)
         {
             return null;
         }
@@ -152,7 +152,7 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Runs AB on the reminders as one asynchronous operation, with no state tracking.
         /// </summary>
-        public AGK AB(SyncCompletedHandler complite, object parameter)
+        public IDeviceTask AB(SyncCompletedHandler complite, object parameter)
         {
             RUK result = new RUK(
                 complite,
@@ -171,7 +171,7 @@ namespace DORLAVIO.BackupDevice
             }
         }
 
-        public AGK XO(SyncCompletedHandler complite, object parameter)
+        public IDeviceTask XO(SyncCompletedHandler complite, object parameter)
         {
             return _reminders.XO(complite, parameter);
         }

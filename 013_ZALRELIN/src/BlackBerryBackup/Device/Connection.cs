@@ -229,7 +229,7 @@ namespace BlackBerryBackup.Device
         /// <param name="T4">An event to Subscribe to get notified when the Task is completed</param>
         /// <param name="objUserData">Whatever object you want to get back in your completed event handler</param>
         /// <returns></returns>
-        public AGK Refresh(ZALRELIN.Device.SyncCompletedHandler T4, object objUserData)
+        public IDeviceTask Refresh(ZALRELIN.Device.SyncCompletedHandler T4, object objUserData)
         {
             // _instance is this object, because the private constructor is only called from
             // Instance. The task starts before it is returned.
@@ -238,7 +238,7 @@ namespace BlackBerryBackup.Device
             bool bOK = task.IB();
             return task;
         }
-        public AGK Modify(string BackupPath, IBBBackupFileInfo backup, EventHandler readState, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
+        public IDeviceTask Modify(string BackupPath, IBBBackupFileInfo backup, EventHandler readState, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
         {
             DoStuff task = new DoStuff(backup, BackupPath, readState, completed, userData);
             task.IB();
@@ -252,7 +252,7 @@ namespace BlackBerryBackup.Device
         /// <param name="completed">SyncCompletedHandler</param>
         /// <param name="userData">Whatever Object Will be returned to the completion handler</param>
         /// <returns></returns>
-        public AGK Open(IBBBackupFileInfo backup, string folder, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
+        public IDeviceTask Open(IBBBackupFileInfo backup, string folder, ZALRELIN.Device.SyncCompletedHandler completed, object userData)
         {
             OpenBack task = new OpenBack(backup, folder, completed, userData);
             bool bOK = task.IB();

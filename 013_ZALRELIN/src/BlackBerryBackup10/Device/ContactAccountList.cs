@@ -31,7 +31,7 @@ namespace BlackBerryBackup10.Device
 
 		#endregion
 
-		public AGK Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
+		public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler handler, object state)
 		{
             return null;
 		}

@@ -36,7 +36,7 @@ namespace ZALRELIN.Device
         /// Reused by CopyDevice to wait on a sync that is already running instead of starting
         /// another.
         /// </summary>
-        private static AGK s_device_task = ZDH.I;
+        private static IDeviceTask s_device_task = ZDH.I;
 
         #endregion
 

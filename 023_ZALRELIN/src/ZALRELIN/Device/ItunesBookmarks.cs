@@ -101,7 +101,7 @@ namespace ZALRELIN.Device
         /// <summary>
         /// Starts the sync task and returns it without waiting for it to finish.
         /// </summary>
-        public AGK Z(SyncCompletedHandler once, object when)
+        public IDeviceTask Z(SyncCompletedHandler once, object when)
         {
             ITK _t = NHB(true, once, when);
             bool _b = _t.IB();
@@ -149,12 +149,12 @@ namespace ZALRELIN.Device
         /// Export, write and the other directions are not supported and return no task. That
         /// matches BB returning None.
         /// </summary>
-        public AGK XB(SyncCompletedHandler once, object when)
+        public IDeviceTask XB(SyncCompletedHandler once, object when)
         {
             return null;
         }
 
-        public AGK YB(OBI items, SyncCompletedHandler whenDone, object doneArgs)
+        public IDeviceTask YB(OBI items, SyncCompletedHandler whenDone, object doneArgs)
         {
             return null;
         }
@@ -170,7 +170,7 @@ namespace ZALRELIN.Device
             }
         }
 
-        public AGK AB(SyncCompletedHandler once, object when)
+        public IDeviceTask AB(SyncCompletedHandler once, object when)
         {
             return null;
         }

@@ -31,23 +31,23 @@ namespace VelvaVel.DeviceSymbian
 
         #region IMedia Members
 
-        public AGK GB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask GB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return this.store.WJ(LB, target, completed, state);
         }
 
-        public AGK FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask FB(IDataTarget target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return this.store.IF(LB, target, completed, state);
         }
 
-        public AGK HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask HB(IDataTarget target, Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             // Thumbnails are not produced; the task completes at once with false.
             return new TTK(false, completed, state);
         }
 
-        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
@@ -171,12 +171,12 @@ namespace VelvaVel.DeviceSymbian
 
         #region IVXI Members
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK NHB(string name, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask NHB(string name, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -47,13 +47,13 @@ namespace VelvaVel.DeviceSymbian
             this.store = OFK.I(connection);
         }
 
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             // The default count is 50; this scan does not use count or options.
             return this.Z(50, null, completed, state);
         }
 
-        public AGK Z(int count, LBI options, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(int count, LBI options, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             // The state reads Refreshing until Scan finishes on the task.
             syncState = ZGK.Refreshing;
@@ -158,12 +158,12 @@ namespace VelvaVel.DeviceSymbian
 
         #region IBackupService Members
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
         {
             return null;
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return null;
         }
@@ -236,7 +236,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IClearService Members
 
-        public AGK XB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return null;
         }
@@ -245,7 +245,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IStorageService Members
 
-        public AGK YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -138,7 +138,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IWXI Members
 
-        public AGK AB(ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
         {
             return null;
         }
@@ -147,12 +147,12 @@ namespace VelvaVel.DeviceSymbian
 
         #region IMediaPhoto Members
 
-        public AGK HB(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask HB(IDataTarget target, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask IB(IDataSource target, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -45,12 +45,12 @@ namespace VelvaVel.DeviceSymbian
             syncState = ZGK.Normal;
         }
 
-        public AGK Z(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             return this.Z(50, null, completed, state);
         }
 
-        public AGK Z(int count, LBI options, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask Z(int count, LBI options, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             syncState = ZGK.Refreshing;
             ITK tsk = new ITK(new USK(Scan), null, completed, state);
@@ -300,7 +300,7 @@ namespace VelvaVel.DeviceSymbian
             get { return null; }
         }
 
-        public AGK XB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask XB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
@@ -309,19 +309,19 @@ namespace VelvaVel.DeviceSymbian
 
         #region IStorageService Members
 
-        public AGK YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask YB(OBI item, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
 
         #endregion
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, ZALRELIN.Device.SyncItemCompletedHandler itemCompleted, object state)
         {
             throw new NotSupportedException();
         }
 
-        public AGK AB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask AB(ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }

@@ -56,7 +56,7 @@ namespace Mono.iPod.ipoddevice {
 		/// Queues the operation only when AF returns one. While a sync of this item is still
 		/// running, this returns null and nothing is queued.
 		/// </summary>
-		public AGK AB (ZALRELIN.Device.SyncItemCompletedHandler completedHandler, object asyncState)
+		public IDeviceTask AB (ZALRELIN.Device.SyncItemCompletedHandler completedHandler, object asyncState)
 		{
 			ITK asyncObj = this.AF (completedHandler, asyncState);
 			if (asyncObj != null && !object.ReferenceEquals (asyncObj, this.pendingReplace))
@@ -93,7 +93,7 @@ namespace Mono.iPod.ipoddevice {
 		/// Only one replace can be pending at a time; a second call returns null. QB is set from
 		/// the transfer info before the operation is queued, so the database sees the new value.
 		/// </summary>
-		public AGK GB (IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public IDeviceTask GB (IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			if ((this.syncStatus & QXH.SYNCREPLACE) == QXH.SYNCREPLACE)
 				return null;
@@ -108,7 +108,7 @@ namespace Mono.iPod.ipoddevice {
 		/// <summary>
 		/// The cover art operation is queued first, then IB is called on it.
 		/// </summary>
-		public AGK HB (IDataTarget coverart, Size maxSize, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public IDeviceTask HB (IDataTarget coverart, Size maxSize, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			NPG asyncObj = new NPG (this, coverart, completedHandler, asyncArg);
 			((APG) this.NHB).NHB.I (asyncObj);
@@ -116,12 +116,12 @@ namespace Mono.iPod.ipoddevice {
 			return asyncObj;
 		}
 		
-		public AGK IB (IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public IDeviceTask IB (IDataSource fileTransferInfo, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			throw new NotSupportedException ();
 		}
 		
-		public AGK FB (IDataTarget ExistingCoverArtFile, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public IDeviceTask FB (IDataTarget ExistingCoverArtFile, ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			return BNG.IF (this.NHB.PS.VC.TB, this.LB, ExistingCoverArtFile, completedHandler, asyncArg);
 		}

@@ -35,7 +35,7 @@ namespace Mono.iPod.ipoddevice {
 		/// Reloads the list from the database. The state stays Syncing until the RPG operation sets
 		/// the result.
 		/// </summary>
-		public AGK Z (ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public IDeviceTask Z (ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			this.syncState = ZGK.Syncing;
 			RPG asyncObj = new RPG (this, completedHandler, asyncArg);
@@ -45,7 +45,7 @@ namespace Mono.iPod.ipoddevice {
 			return asyncObj;
 		}
 		
-		public AGK AB (ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
+		public IDeviceTask AB (ZALRELIN.Device.SyncCompletedHandler completedHandler, object asyncArg)
 		{
 			return this.AB (completedHandler, (ZALRELIN.Device.SyncItemCompletedHandler) null, asyncArg);
 		}
@@ -53,7 +53,7 @@ namespace Mono.iPod.ipoddevice {
 		/// <summary>
 		/// Skips replaced and MANUAL tracks; those are queued through their own calls on the item.
 		/// </summary>
-		public AGK AB (ZALRELIN.Device.SyncCompletedHandler completedHandler, ZALRELIN.Device.SyncItemCompletedHandler handler, object asyncArg)
+		public IDeviceTask AB (ZALRELIN.Device.SyncCompletedHandler completedHandler, ZALRELIN.Device.SyncItemCompletedHandler handler, object asyncArg)
 		{
 			RUK asyncObj = new RUK (completedHandler, asyncArg);
 			

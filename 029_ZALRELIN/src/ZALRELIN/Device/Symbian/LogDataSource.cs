@@ -34,9 +34,9 @@ namespace ZALRELIN.Device.Symbian
         /// <summary>
         /// Same as LogEntry.LO, except the new item goes into the root log.
         /// </summary>
-        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out AGK operation)
+        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out IDeviceTask operation)
         {
-            AGK _operation = null;
+            IDeviceTask _operation = null;
             operation = null;
             if (!string.IsNullOrEmpty(itemsId))
             {
@@ -51,19 +51,19 @@ namespace ZALRELIN.Device.Symbian
             return null;
         }
 
-        public AGK XB(SyncCompletedHandler completedHandler, object state) // BeginSynchronize
+        public IDeviceTask XB(SyncCompletedHandler completedHandler, object state) // BeginSynchronize
         {
             return null;
         }
         #endregion
 
         #region IDataAssociationBasedDataSource Members
-        public AGK YB(ZALRELIN.Device.Symbian.OBI association, SyncCompletedHandler completedHandler, object state) // BeginAssociate
+        public IDeviceTask YB(ZALRELIN.Device.Symbian.OBI association, SyncCompletedHandler completedHandler, object state) // BeginAssociate
         {
             return null;
         }
 
-        public AGK ZB(ZALRELIN.Device.Symbian.OBI association, SyncCompletedHandler completedHandler, object state) // BeginDisassociate()
+        public IDeviceTask ZB(ZALRELIN.Device.Symbian.OBI association, SyncCompletedHandler completedHandler, object state) // BeginDisassociate()
         {
             return null;
         }

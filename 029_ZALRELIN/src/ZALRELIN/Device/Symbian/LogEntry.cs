@@ -37,9 +37,9 @@ namespace ZALRELIN.Device.Symbian
         /// Adds a new item to this log and starts loading its details. Returns null when either id
         /// is empty.
         /// </summary>
-        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out AGK operation) // GetAssociatedLog
+        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out IDeviceTask operation) // GetAssociatedLog
         {
-            AGK _operation = null;
+            IDeviceTask _operation = null;
             operation = null;
             if (!string.IsNullOrEmpty(itemsId))
             {
@@ -58,14 +58,14 @@ namespace ZALRELIN.Device.Symbian
 
         #region ILogEntry Members
 
-        public AGK AB(SyncItemCompletedHandler completedHandler, object state) // BeginGetAssociatedItem
+        public IDeviceTask AB(SyncItemCompletedHandler completedHandler, object state) // BeginGetAssociatedItem
         {
             return null;
         }
 
         #endregion
 
-        public AGK Z(SyncCompletedHandler completedHandler, object state) // Refresh
+        public IDeviceTask Z(SyncCompletedHandler completedHandler, object state) // Refresh
         {
             return null;
         }

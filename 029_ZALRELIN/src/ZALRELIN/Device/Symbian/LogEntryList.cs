@@ -61,7 +61,7 @@ namespace ZALRELIN.Device.Symbian
         /// Marks the set Active before starting, so readers see that a refresh is running until NHB
         /// sets Complete or Error.
         /// </summary>
-        public AGK Z(SyncCompletedHandler completedHandler, object state) // BeginPopulate
+        public IDeviceTask Z(SyncCompletedHandler completedHandler, object state) // BeginPopulate
         {
             dataSetState = ZGK.Active;
             ITK operation = new ITK(new USK(NHB), null, completedHandler, state);

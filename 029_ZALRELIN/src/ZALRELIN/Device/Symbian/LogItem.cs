@@ -97,7 +97,7 @@ namespace ZALRELIN.Device.Symbian
             }
         }
 
-        internal AGK NHB(SyncCompletedHandler completedHandler, object state)
+        internal IDeviceTask NHB(SyncCompletedHandler completedHandler, object state)
         {
             ITK operation = new ITK(new USK(NHB), null, completedHandler, state);
             operation.IB();

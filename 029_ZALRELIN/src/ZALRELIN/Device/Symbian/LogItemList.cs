@@ -87,7 +87,7 @@ namespace ZALRELIN.Device.Symbian
             return OD(id);
         }
 
-        public AGK Z(SyncCompletedHandler completedHandler, object state) // BeginPopulate
+        public IDeviceTask Z(SyncCompletedHandler completedHandler, object state) // BeginPopulate
         {
             dataSetState = ZGK.Active;
             ITK operation = new ITK(new USK(NHB), null, completedHandler, state);
@@ -217,12 +217,12 @@ namespace ZALRELIN.Device.Symbian
             return dataSetState == ZGK.Complete;
         }
 
-        public AGK AB(SyncCompletedHandler completedHandler, object state) // BeginSave
+        public IDeviceTask AB(SyncCompletedHandler completedHandler, object state) // BeginSave
         {
             return null;
         }
 
-        public AGK AB(SyncCompletedHandler completedHandler, SyncItemCompletedHandler itemCompletedHandler, object state) // BeginSaveAndNotify
+        public IDeviceTask AB(SyncCompletedHandler completedHandler, SyncItemCompletedHandler itemCompletedHandler, object state) // BeginSaveAndNotify
         {
             return null;
         }

@@ -71,7 +71,7 @@ namespace ZALRELIN.Device.Symbian
 
         #region Internal Methods
 
-        public AGK Z(SyncCompletedHandler completedHandler, object state) // Refresh
+        public IDeviceTask Z(SyncCompletedHandler completedHandler, object state) // Refresh
         {
             dataSetState = ZGK.Active;
             ITK operation = new ITK(new USK(Populate), null, completedHandler, state);
@@ -402,7 +402,7 @@ namespace ZALRELIN.Device.Symbian
             this.storeSpace = new MessageStorageSpaceInfo(PXH.Mms, string.Empty, XEI.All);
         }
 
-        public AGK Z(SyncCompletedHandler completedHandler, object state) // Refresh
+        public IDeviceTask Z(SyncCompletedHandler completedHandler, object state) // Refresh
         {
             this.dataSetState = ZGK.Active;
             ITK operation = new ITK(new USK(NHB), null, completedHandler, state);

@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             cllNotes = new WinPhoneSmsThreadList(this);
         }
 
-        public EEI LO(string name, string number, GEI type, SyncCompletedHandler completed, out AGK command)
+        public EEI LO(string name, string number, GEI type, SyncCompletedHandler completed, out IDeviceTask command)
         {
             command = null;
 
@@ -28,7 +28,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             if (handler != null) handler(this, record);
         }
 
-        public AGK XB(SyncCompletedHandler completed, object state)
+        public IDeviceTask XB(SyncCompletedHandler completed, object state)
         {
             cllNotes.ListClear();
 

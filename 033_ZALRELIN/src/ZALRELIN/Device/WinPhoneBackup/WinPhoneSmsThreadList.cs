@@ -302,7 +302,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             BT = record;
         }
 
-        public AGK AB(SyncItemCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler completed, object state)
         {
             return new TTK(false, completed, state);
         }

@@ -334,7 +334,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK AB(SyncItemCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler completed, object state)
         {
             ZTB command = new ZTB(new USK(RecoverRecord), null, new ZALRELIN.Device.SyncCompletedHandler(OnSyncCompleted), state, completed, this);
 
@@ -597,7 +597,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK GB(IDataSource input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask GB(IDataSource input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ImportFile), input, completed, state);
             bool done = command.IB();
@@ -656,7 +656,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK FB(IDataTarget output, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask FB(IDataTarget output, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ExportFile), output, completed, state);
             bool done = command.IB();
@@ -712,7 +712,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK HB(IDataTarget output, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask HB(IDataTarget output, System.Drawing.Size size, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             ITK command = new ITK(new USK(ExportThumbnail), output, completed, state);
             bool done = command.IB();
@@ -720,7 +720,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK IB(IDataSource input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
+        public IDeviceTask IB(IDataSource input, ZALRELIN.Device.SyncCompletedHandler completed, object state)
         {
             throw new NotSupportedException();
         }
@@ -765,7 +765,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
         }
 
         /// <exclude />
-        public AGK AB(SyncItemCompletedHandler completed, object state)
+        public IDeviceTask AB(SyncItemCompletedHandler completed, object state)
         {
             ZTB command = new ZTB(new USK(RecoverRecord), null, new ZALRELIN.Device.SyncCompletedHandler(OnSyncCompleted), state, completed, this);
             bool respond = command.IB();

@@ -4,7 +4,7 @@ namespace A
     /// The handle of an asynchronous task as the obfuscated interfaces hand it out: the same
     /// task as ZALRELIN.Device.IAsyncTask, under the short names its callers use.
     /// </summary>
-    public interface AGK : ZALRELIN.Device.IAsyncTask2
+    public interface IDeviceTask : ZALRELIN.Device.IAsyncTask2
     {
         /// <summary>True when a cancel was requested.</summary>
         bool RB { get; }

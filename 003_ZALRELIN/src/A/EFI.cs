@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A file-like item with two settable strings and an FFI kind.
 	/// </summary>
-	public interface EFI : MXH, ISyncItem, ICategorizedMedia, IMusicTags, IObjectIdentifiable, IMediaCache, IMediaTypeAndSize, IDeviceItem, IThumbnailSource, IEditableTitle, ITimestampedItem, IRecordTitle
+	public interface EFI : IPlayableMediaInfo, ISyncItem, ICategorizedMedia, IMusicTags, IObjectIdentifiable, IMediaCache, IMediaTypeAndSize, IDeviceItem, IThumbnailSource, IEditableTitle, ITimestampedItem, IRecordTitle
 	{
 		string JP
 		{

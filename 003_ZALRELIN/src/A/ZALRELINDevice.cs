@@ -117,15 +117,15 @@ namespace A
 	public delegate void XDI(System.Object sender, A.YDI e);
 
 	public interface XXH : System.Collections.ICollection, A.HWH, System.Collections.IEnumerable {
-		A.MXH I(System.String I, ZALRELIN.Device.MediaCategoryType Z);
-		A.MXH OD(System.String I);
-		A.MXH OD(System.Object I);
-		bool QN(A.MXH I);
+		A.IPlayableMediaInfo I(System.String I, ZALRELIN.Device.MediaCategoryType Z);
+		A.IPlayableMediaInfo OD(System.String I);
+		A.IPlayableMediaInfo OD(System.Object I);
+		bool QN(A.IPlayableMediaInfo I);
 		void Clear();
-		bool RN(A.MXH I);
+		bool RN(A.IPlayableMediaInfo I);
 		void RemoveAt(int index);
 		[System.Runtime.CompilerServices.IndexerName("SN")]
-		A.MXH this[System.Int32 I] { get; }
+		A.IPlayableMediaInfo this[System.Int32 I] { get; }
 	}
 
 	public interface XVH : A.LJL, A.OJL, A.JJL, A.KJL, A.MJL {
@@ -160,7 +160,7 @@ namespace A
 		A.GAI I(System.Int32 I, System.DateTime Z);
 	}
 
-	public interface YCI : A.MXH, A.ICategorizedMedia, A.IMusicTags, A.IObjectIdentifiable, A.IMediaCache, A.IMediaTypeAndSize, A.IDeviceItem, A.ISyncItem, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
+	public interface YCI : A.IPlayableMediaInfo, A.ICategorizedMedia, A.IMusicTags, A.IObjectIdentifiable, A.IMediaCache, A.IMediaTypeAndSize, A.IDeviceItem, A.ISyncItem, A.IThumbnailSource, A.IEditableTitle, A.ITimestampedItem, A.IRecordTitle {
 		A.ZCI UI { get; }
 	}
 

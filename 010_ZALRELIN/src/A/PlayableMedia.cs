@@ -11,12 +11,12 @@ namespace A {
         }
 
         /// <summary>
-        /// Adds audio tags from source when it provides MXH data; these always overwrite the stored
+        /// Adds audio tags from source when it provides IPlayableMediaInfo data; these always overwrite the stored
         /// values.
         /// </summary>
         public override void ND(object source) {
             base.ND(source);
-            MXH media = VKB.I(source);
+            IPlayableMediaInfo media = VKB.I(source);
             if (media != null) {
                 ((VEB)this.BT).Duration = media.PM;
                 ((VEB)this.BT).Artist = media.SM;

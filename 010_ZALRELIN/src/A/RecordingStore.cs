@@ -250,7 +250,7 @@ namespace A{
 		}
 	}
 
-	internal class RecordingEntry:PlayableMedia<CGB>,BFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class RecordingEntry:PlayableMedia<CGB>,BFI,IPlayableMediaInfo,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RecordingStore zza;
 		/// <summary>
@@ -285,7 +285,7 @@ namespace A{
 			}
 		}
 
-		double MXH.PM
+		double IPlayableMediaInfo.PM
 		{
 			get
 			{

@@ -257,7 +257,7 @@ namespace A
 		}
 	}
 
-	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class RingtoneEntry:PlayableMedia<AGB>,YCI,IPlayableMediaInfo,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly RingtoneStore zza;
 		/// <summary>
@@ -317,7 +317,7 @@ namespace A
 			}
 		}
 
-		double MXH.PM
+		double IPlayableMediaInfo.PM
 		{
 			get
 			{

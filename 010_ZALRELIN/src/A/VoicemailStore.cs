@@ -248,7 +248,7 @@ namespace A
 
 	}
 
-	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,MXH,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
+	internal class VoicemailEntry:PlayableMedia<EGB>,EFI,IPlayableMediaInfo,ICategorizedMedia,IMediaCache,IMediaTypeAndSize,IEditableTitle,IRecordTitle,ITimestampedItem,IDeviceItem,ISyncItem,IThumbnailSource,IMusicTags,IObjectIdentifiable
 	{
 		readonly VoicemailStore zza;
 		public VoicemailEntry(VoicemailStore zza,EGB memo):base()
@@ -319,7 +319,7 @@ namespace A
 			}
 		}
 
-		double MXH.PM
+		double IPlayableMediaInfo.PM
 		{
 			get
 			{

@@ -845,7 +845,7 @@ namespace A {
 
 		public override void ND(object source) {
 			base.ND(source);
-			MXH details = QYB.I(source);
+			IPlayableMediaInfo details = QYB.I(source);
 			if (details != null) {
 				((BasePlayableMediaRecord)this.BT).em = details.PM;
 				((BasePlayableMediaRecord)this.BT).en = details.SM;

@@ -221,9 +221,9 @@ namespace A
 	}
 	internal sealed class QYB
 	{
-		internal static MXH I(object I)
+		internal static IPlayableMediaInfo I(object I)
 		{
-			return I as MXH;
+			return I as IPlayableMediaInfo;
 		}
 	}
 	internal sealed class RXB

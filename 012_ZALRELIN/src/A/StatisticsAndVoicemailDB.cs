@@ -525,7 +525,7 @@ namespace A
 				this.remote_uid = Z.I;
 				this.sender = I.BE;
 				this.callback_num = I.JP;
-				this.duration = (int)((MXH)I).PM;
+				this.duration = (int)((IPlayableMediaInfo)I).PM;
 				this.flags = (int)I.UX;
 				// When an item has no token, a fixed default token is written.
 				if (string.IsNullOrEmpty(Z.ii))

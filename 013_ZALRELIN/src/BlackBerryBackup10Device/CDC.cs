@@ -13,7 +13,7 @@ namespace BlackBerryBackup10Device
     /// Wraps one backed-up file on disk as a device media item; its fields live in the nested CDC
     /// state object held in BT.
     /// </summary>
-    internal class DDC : GTB<DDC.CDC>, IDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable
+    internal class DDC : GTB<DDC.CDC>, IDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable
     {
         private QXH origin;
         private BDC parent;

@@ -11,7 +11,7 @@ namespace BlackBerryBackup10Device
     /// </summary>
     internal class JDC : GTB<JDC.IDC>, OCI, IObjectIdentifiable, IDeviceItem, ISyncItem
     {
-        private MXH file;
+        private IPlayableMediaInfo file;
 
         public JDC(int itemId)
         {
@@ -39,7 +39,7 @@ namespace BlackBerryBackup10Device
             set => this.BT.I = value;
         }
 
-        public MXH NL
+        public IPlayableMediaInfo NL
         {
             get => this.file;
             set => this.file = value;

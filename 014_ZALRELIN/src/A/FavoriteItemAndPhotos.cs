@@ -978,7 +978,7 @@ namespace A
         }
     }
 
-    internal class CamPhoto : Photo, BDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+    internal class CamPhoto : Photo, BDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         public double PM
         {

@@ -14,21 +14,21 @@ namespace A
     /// <summary>
     /// Track list for the device; lookups scan linearly.
     /// </summary>
-    internal class PlayableMediaList : DataItemList<PlayableMedia, MXH>, XXH, ICollection, IEnumerable, HWH
+    internal class PlayableMediaList : DataItemList<PlayableMedia, IPlayableMediaInfo>, XXH, ICollection, IEnumerable, HWH
     {
         private IPG owner;
         public PlayableMediaList(IPG owner)
         {
             this.owner = owner;
         }
-        MXH XXH.OD(object id)
+        IPlayableMediaInfo XXH.OD(object id)
         {
             return OD((long)id);
         }
-        public MXH OD(long id)
+        public IPlayableMediaInfo OD(long id)
         {
             PlayableMedia track;
-            using (IEnumerator<MXH> enumerator = ((IEnumerable<MXH>)this).GetEnumerator())
+            using (IEnumerator<IPlayableMediaInfo> enumerator = ((IEnumerable<IPlayableMediaInfo>)this).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -41,10 +41,10 @@ namespace A
             }
             return null;
         }
-        public MXH OD(string name)
+        public IPlayableMediaInfo OD(string name)
         {
             PlayableMedia track;
-            using (IEnumerator<MXH> enumerator = ((IEnumerable<MXH>)this).GetEnumerator())
+            using (IEnumerator<IPlayableMediaInfo> enumerator = ((IEnumerable<IPlayableMediaInfo>)this).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -61,7 +61,7 @@ namespace A
         /// <summary>
         /// The id comes from the database for the category's kind before the track is added.
         /// </summary>
-        public MXH I(string name, MediaCategoryType category)
+        public IPlayableMediaInfo I(string name, MediaCategoryType category)
         {
             PlayableMedia track = new PlayableMedia(name, category);
             long id;
@@ -87,7 +87,7 @@ namespace A
                 return owner;
             }
         }
-        bool XXH.QN(MXH item)
+        bool XXH.QN(IPlayableMediaInfo item)
         {
             return base.Contains(item);
         }
@@ -95,7 +95,7 @@ namespace A
         {
             base.Clear();
         }
-        bool XXH.RN(MXH item)
+        bool XXH.RN(IPlayableMediaInfo item)
         {
             return base.Remove(item);
         }
@@ -103,7 +103,7 @@ namespace A
         {
             base.RemoveAt(index);
         }
-        MXH XXH.get_SN(int index)
+        IPlayableMediaInfo XXH.get_SN(int index)
         {
             return base[index];
         }

@@ -13,7 +13,7 @@ namespace A
     /// parent supplies the database through NHB.
     /// </summary>
     internal class VQG : GTB<VQG.SQG>, IDI,
-        MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable
+        IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable
     {
         #region SQG
         /// <summary>

@@ -11,7 +11,7 @@ namespace A
         private iPodPlaylist playlist;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool isChecked;
-        private MXH itemStatus;
+        private IPlayableMediaInfo itemStatus;
         private QXH state;
 
         public iPodPlaylistItem(iPodPlaylist vpg, long songReferenceID, int playOrder)
@@ -83,7 +83,7 @@ namespace A
             set { this.isChecked = value; }
         }
 
-        public MXH NL
+        public IPlayableMediaInfo NL
         {
             get { return this.itemStatus; }
             set { this.itemStatus = value; }

@@ -10,7 +10,7 @@ namespace IOSDevice
     /// set for items created locally and cleared once the device record is loaded.
     /// </summary>
     internal class JQG : GTB<JQG.GQG>, BDI, 
-        MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+        IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
     {
         FQG host;
         HQG artworkCommand;

@@ -19,7 +19,7 @@ namespace DORLAVIO.BackupDevice
 		/// The playlist that owns this entry.
 		/// </summary>
 		private PlaylistEntry _playlist;
-		private MXH _type;
+		private IPlayableMediaInfo _type;
 		/// <summary>
 		/// Static, so one counter is shared by all entries in every playlist. New entry ids are
 		/// unique across playlists while the process runs.
@@ -120,7 +120,7 @@ namespace DORLAVIO.BackupDevice
 			}
 		}
 
-		public MXH NL
+		public IPlayableMediaInfo NL
 		{
 			get
 			{

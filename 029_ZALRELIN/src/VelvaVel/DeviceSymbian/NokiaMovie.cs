@@ -9,7 +9,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// An item for one file on the device; every file in a whole-device scan is shown as Video.
     /// </summary>
-    internal class NokiaMovie : GTB<NokiaMovie.MovieRecord>, IDI, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable
+    internal class NokiaMovie : GTB<NokiaMovie.MovieRecord>, IDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable
     {
         /// <summary>
         /// Parent store.

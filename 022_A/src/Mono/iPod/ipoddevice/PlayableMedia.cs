@@ -7,7 +7,7 @@ namespace Mono.iPod.ipoddevice {
 	/// Media item on the device. Numeric metadata lives in BT.I, tag strings in RDB, and syncStatus
 	/// holds the queued add, replace or removal flags that the sync operations read and clear.
 	/// </summary>
-	internal class PlayableMedia : GTB<PlayableMedia.MediaRecord>, ORF, MXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, PRF {
+	internal class PlayableMedia : GTB<PlayableMedia.MediaRecord>, ORF, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, PRF {
 		private QXH syncStatus;
 		private PlayableMediaList owner;
 		private MPG pendingReplace;

@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface MXH
+    public interface IPlayableMediaInfo
     {
         double PM { get; }
         string SM { get; }

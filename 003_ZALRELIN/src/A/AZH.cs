@@ -3,7 +3,7 @@ using System;
 namespace A
 {
 	/// <summary>
-	/// A call-log entry with a direction or result (BZH) and a duration.
+	/// A call-log entry with a direction or result (CallKind) and a duration.
 	/// </summary>
 	public interface AZH : IDeviceItem, IWritableIntIdentifiable, ISyncItem
 	{
@@ -22,7 +22,7 @@ namespace A
 			get;
 		}
 
-		BZH WT
+		CallKind WT
 		{
 			get;
 		}

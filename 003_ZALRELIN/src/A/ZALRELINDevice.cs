@@ -269,7 +269,7 @@ namespace A
 	}
 
 	public interface ZYH : System.Collections.ICollection, A.EHK, A.HWH, System.Collections.IEnumerable, A.CHK, A.VGK, A.BHK {
-		A.AZH I(System.String I, System.DateTime Z, System.TimeSpan AB, A.BZH BB);
+		A.AZH I(System.String I, System.DateTime Z, System.TimeSpan AB, A.CallKind BB);
 		A.AZH OD(System.Int32 I);
 		bool QN(A.AZH I);
 		void Clear();

@@ -18,7 +18,7 @@ namespace A
 		/// Fills the wrapped record field by field, so BT must already exist before this
 		/// constructor body runs.
 		/// </summary>
-		public CallEntry( CallLogStore device, string number, System.DateTime time, System.TimeSpan duration, BZH callType)
+		public CallEntry( CallLogStore device, string number, System.DateTime time, System.TimeSpan duration, CallKind callType)
 		{
 			this.device = device;
 			BT.Number = number;
@@ -80,7 +80,7 @@ namespace A
 			}
 		}
 
-		public BZH WT
+		public CallKind WT
 		{
 			get {
 				return BT.CallType;

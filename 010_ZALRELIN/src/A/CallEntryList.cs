@@ -47,28 +47,28 @@ namespace A
 						{
 							switch ( record.CallType)
 							{
-							case BZH.Z:
-								record.CallType = BZH.MB;
+							case CallKind.Z:
+								record.CallType = CallKind.MB;
 								break;
-							case BZH.AB:
-								// A nonzero duration turns this type into BZH.Z; a zero duration
+							case CallKind.AB:
+								// A nonzero duration turns this type into CallKind.Z; a zero duration
 								// keeps it.
 								if ( record.Duration > 0)
-									record.CallType = BZH.Z;
+									record.CallType = CallKind.Z;
 								else
-									record.CallType = BZH.AB;
+									record.CallType = CallKind.AB;
 								break;
-							case BZH.MB:
+							case CallKind.MB:
 								if ( record.Duration > 0)
-									record.CallType = BZH.DB;
+									record.CallType = CallKind.DB;
 								else
-									record.CallType = BZH.MB;
+									record.CallType = CallKind.MB;
 								break;
-							case BZH.DB:
-								record.CallType = BZH.DB;
+							case CallKind.DB:
+								record.CallType = CallKind.DB;
 								break;
-							case BZH.EB:
-								record.CallType = BZH.EB;
+							case CallKind.EB:
+								record.CallType = CallKind.EB;
 								break;
 							}
 						}
@@ -87,7 +87,7 @@ namespace A
 			return true;
 		}
 
-		public AZH I(string number, System.DateTime time, System.TimeSpan duration, BZH callType)
+		public AZH I(string number, System.DateTime time, System.TimeSpan duration, CallKind callType)
 		{
 			CallEntry item =
 				  new CallEntry( device, number, time, duration, callType);

@@ -1113,7 +1113,7 @@ namespace A
 
         public System.TimeSpan br;
 
-        public BZH bs;
+        public CallKind bs;
 
         public int Z;
 

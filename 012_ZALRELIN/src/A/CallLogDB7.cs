@@ -113,22 +113,22 @@ namespace A
 
                         foreach (CallLogDB.CallLogDBItem entry in list2)
                         {
-                            BZH callType;
+                            CallKind callType;
                             // Bit 0 of flags marks an outgoing call; a zero duration marks an
                             // outgoing call that did not connect or an incoming call that was
                             // missed. Example: flags 5 with duration 0 reads as outgoing, not
                             // connected.
                             if ((entry.flags & 1) == 1)
                             {
-                                callType = (entry.duration != 0L) ? BZH.OutGoing : BZH.OutGoingIvalidCall;
+                                callType = (entry.duration != 0L) ? CallKind.OutGoing : CallKind.OutGoingIvalidCall;
                             }
                             else if ((entry.flags & 1) == 0)
                             {
-                                callType = (entry.duration != 0L) ? BZH.InComming : BZH.InCommingLostedCall;
+                                callType = (entry.duration != 0L) ? CallKind.InComming : CallKind.InCommingLostedCall;
                             }
                             else
                             {
-                                callType = default(BZH);
+                                callType = default(CallKind);
                             }
                             RSB item = new RSB {
                                 I = entry.id,
@@ -243,7 +243,7 @@ namespace A
             {
                 // Answered only when there is a duration and the type is a completed incoming or
                 // outgoing call.
-                this.answered = ((info.br.TotalMilliseconds > 0.0) && ((info.bs == BZH.InComming) || (info.bs == BZH.OutGoing))) ? 1 : 0;
+                this.answered = ((info.br.TotalMilliseconds > 0.0) && ((info.bs == CallKind.InComming) || (info.bs == CallKind.OutGoing))) ? 1 : 0;
                 this.date = (long) YNK.FB(call.OP);
                 this.address = info.bp;
                 this.name = string.Empty;
@@ -257,19 +257,19 @@ namespace A
                 // leaves flags at 0, which reads back as incoming.
                 switch (call.WT)
                 {
-                    case BZH.OutGoingIvalidCall:
+                    case CallKind.OutGoingIvalidCall:
                         this.flags = 5;
                         return;
 
-                    case BZH.OutGoing:
+                    case CallKind.OutGoing:
                         this.flags = 1;
                         return;
 
-                    case BZH.InComming:
+                    case CallKind.InComming:
                         this.flags = 0;
                         return;
 
-                    case BZH.InCommingLostedCall:
+                    case CallKind.InCommingLostedCall:
                         this.flags = 2;
                         return;
                 }

@@ -169,16 +169,16 @@ namespace A
                     {
                         foreach (CallLogDB.CallLogDBItem entry in list2)
                         {
-                            BZH callType;
+                            CallKind callType;
                             // ZORIGINATED 1 means outgoing; duration 0 splits connected from not
                             // connected calls as in the older layout.
                             if (entry.originated == 1)
                             {
-                                callType = (entry.duration != 0L) ? BZH.OutGoing : BZH.OutGoingIvalidCall;
+                                callType = (entry.duration != 0L) ? CallKind.OutGoing : CallKind.OutGoingIvalidCall;
                             }
                             else
                             {
-                                callType = (entry.duration != 0L) ? BZH.InComming : BZH.InCommingLostedCall;
+                                callType = (entry.duration != 0L) ? CallKind.InComming : CallKind.InCommingLostedCall;
                             }
                             RSB item = new RSB {
                                 I = entry.id,
@@ -312,7 +312,7 @@ namespace A
 
             public CallRow(AZH call, RSB info, string countryCode)
             {
-                this.ZANSWERED = ((info.br.TotalMilliseconds > 0.0) && ((info.bs == BZH.InComming) || (info.bs == BZH.OutGoing))) ? 1 : 0;
+                this.ZANSWERED = ((info.br.TotalMilliseconds > 0.0) && ((info.bs == CallKind.InComming) || (info.bs == CallKind.OutGoing))) ? 1 : 0;
                 this.ZCALLTYPE = 1;
                 // Date is built as UTC seconds after 1970-01-01 from YNK.HB; AB reads it back
                 // through YNK.CB.
@@ -326,8 +326,8 @@ namespace A
                 this.ZREAD = !call.UP ? 0 : 1;
                 // Overwrites the value set above: only InComming counts as answered here, so an
                 // outgoing call with duration is stored as unanswered.
-                this.ZANSWERED = (call.WT != BZH.InComming) ? 0 : 1;
-                this.ZORIGINATED = ((call.WT != BZH.OutGoing) && (call.WT != BZH.OutGoingIvalidCall)) ? 0 : 1;
+                this.ZANSWERED = (call.WT != CallKind.InComming) ? 0 : 1;
+                this.ZORIGINATED = ((call.WT != CallKind.OutGoing) && (call.WT != CallKind.OutGoingIvalidCall)) ? 0 : 1;
                 this.Z_ENT = 2;
                 this.Z_OPT = 1;
                 this.ZCALL_CATEGORY = 1;

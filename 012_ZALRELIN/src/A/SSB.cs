@@ -67,7 +67,7 @@ namespace A
             }
         }
 
-        public BZH WT
+        public CallKind WT
         {
             get
             {

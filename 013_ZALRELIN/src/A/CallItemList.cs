@@ -72,7 +72,7 @@ namespace A
         /// Adds the new item to this list before returning it, so callers must not add it a second
         /// time.
         /// </summary>
-        public AZH I(string subject, DateTime start, TimeSpan duration, BZH repeat)
+        public AZH I(string subject, DateTime start, TimeSpan duration, CallKind repeat)
         {
             var item = new CallItem(owner, subject, start, duration, repeat);
             this.Add(item);

@@ -622,7 +622,7 @@ namespace A
 			return true;
 		}
 
-		public AZH I(string number, DateTime time, TimeSpan duration, BZH callType)
+		public AZH I(string number, DateTime time, TimeSpan duration, CallKind callType)
 		{
 			AKC item = new AKC(this.folder, number, time, duration, callType);
 			// New ids continue from a counter that starts at 0 for each instance and is raised past
@@ -705,7 +705,7 @@ namespace A
         /// Times are stored in UTC and read back in local time. Duration is stored in whole and
         /// fractional seconds.
         /// </summary>
-        public AKC(CalllogManager folder, string number, DateTime time, TimeSpan duration, BZH callType)
+        public AKC(CalllogManager folder, string number, DateTime time, TimeSpan duration, CallKind callType)
 		{
 			this.folder = folder;
             this.BT.Number = number;
@@ -739,7 +739,7 @@ namespace A
 			}
 		}
 
-		public BZH WT
+		public CallKind WT
 		{
 			get
 			{

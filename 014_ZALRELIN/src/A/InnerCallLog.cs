@@ -10,7 +10,7 @@ namespace A
     internal class InnerCallLog : CalllogRecord
     {
         private ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord record;
-        public InnerCallLog( BZH callType, string number, int duration, DateTime time, string contactName )
+        public InnerCallLog( CallKind callType, string number, int duration, DateTime time, string contactName )
         {
             this.record = new ZALRELIN.Device.BlackBerry.Serialization.CalllogRecord();
             this.record.Time = time;

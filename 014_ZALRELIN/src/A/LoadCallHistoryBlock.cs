@@ -32,7 +32,7 @@ namespace A
                 string number = string.Empty;
                 string name = string.Empty;
                 int duration = 0;
-                BZH callType = BZH.Unknown;
+                CallKind callType = CallKind.Unknown;
                 DateTime time = new DateTime( 1970, 1, 1, 0, 0, 0 );
                 while ( read > 0 )
                 {
@@ -52,13 +52,13 @@ namespace A
                                     switch ( data[ offset ] )
                                     {
                                         case 0:
-                                            callType = BZH.Incoming;
+                                            callType = CallKind.Incoming;
                                             break;
                                         case 1:
-                                            callType = BZH.Outgoing;
+                                            callType = CallKind.Outgoing;
                                             break;
                                         case 2:
-                                            callType = BZH.Missed;
+                                            callType = CallKind.Missed;
                                             break;
                                     }
                                     break;

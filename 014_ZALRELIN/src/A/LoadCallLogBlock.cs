@@ -35,7 +35,7 @@ namespace A
                 string number = string.Empty;
                 string name = string.Empty;
                 int duration = 0;
-                BZH callType = BZH.Unknown;
+                CallKind callType = CallKind.Unknown;
                 // Stamps are milliseconds since the Unix epoch, converted to local time below.
                 DateTime time = new DateTime( 1970, 1, 1, 0, 0, 0 );
                 while ( read > 0 )
@@ -60,17 +60,17 @@ namespace A
                                         switch ( data[ offset ] )
                                         {
                                             case 0:
-                                                callType = BZH.Incoming;
+                                                callType = CallKind.Incoming;
                                                 break;
                                             case 1:
-                                                callType = BZH.Outgoing;
+                                                callType = CallKind.Outgoing;
                                                 break;
                                             // Codes 1 and 2 both map to Outgoing.
                                             case 2:
-                                                callType = BZH.Outgoing;
+                                                callType = CallKind.Outgoing;
                                                 break;
                                             case 3:
-                                                callType = BZH.Missed;
+                                                callType = CallKind.Missed;
                                                 break;
                                         }
                                     }

@@ -24,7 +24,7 @@ namespace A
       /// <summary>
       /// Create a Windows Phone call log item.
       /// </summary>
-      public WinPhoneCallItem(WinPhoneCalllogManager owner, string number, DateTime time, TimeSpan duration, BZH callType)
+      public WinPhoneCallItem(WinPhoneCalllogManager owner, string number, DateTime time, TimeSpan duration, CallKind callType)
       {
          this.owner = owner;
          BT.Number = number;
@@ -65,7 +65,7 @@ namespace A
          }
       }
 
-      public BZH WT
+      public CallKind WT
       {
          get
          {

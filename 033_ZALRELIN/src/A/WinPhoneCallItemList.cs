@@ -53,7 +53,7 @@ namespace A
       /// <summary>
       /// Add a new call log item.
       /// </summary>
-      public AZH I(string number, DateTime time, TimeSpan duration, BZH callType)
+      public AZH I(string number, DateTime time, TimeSpan duration, CallKind callType)
       {
          WinPhoneCallItem item = new WinPhoneCallItem(owner, number, time, duration, callType);
          // lastId is updated before the item is added, so a failed Add still uses up the id.

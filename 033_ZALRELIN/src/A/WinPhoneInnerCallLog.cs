@@ -8,7 +8,7 @@ namespace A
 	{
 		private ZALRELIN.Device.WinPhone.Serialization.CalllogRecord record;
 
-		public WinPhoneInnerCallLog(BZH callType, string number, int duration, System.DateTime time, string contactName)
+		public WinPhoneInnerCallLog(CallKind callType, string number, int duration, System.DateTime time, string contactName)
 		{
 			this.record = new ZALRELIN.Device.WinPhone.Serialization.CalllogRecord();
 			this.record.Time = time;

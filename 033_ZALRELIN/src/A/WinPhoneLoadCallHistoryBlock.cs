@@ -27,7 +27,7 @@ namespace A
 				string number = string.Empty;
 				string contactName = string.Empty;
 				int duration = 0;
-				BZH callType = (BZH)1;
+				CallKind callType = (CallKind)1;
 				DateTime time = new DateTime(1970, 1, 1, 0, 0, 0);
 				while (consumed > 0)
 				{
@@ -46,13 +46,13 @@ namespace A
 								switch (data[offset])
 								{
 								case 0:
-									callType = (BZH)3;
+									callType = (CallKind)3;
 									break;
 								case 1:
-									callType = (BZH)2;
+									callType = (CallKind)2;
 									break;
 								case 2:
-									callType = (BZH)4;
+									callType = (CallKind)4;
 									break;
 								}
 								break;

@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
         public string Number;
         public DateTime Time;
         public double Duration;
-        public BZH CallType;
+        public CallKind CallType;
         public int ContactId;
         public string ContactName;
         public string Location;

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// Call directions and results. Unknown is 0 and is what an unset value reads as.
 	/// </summary>
-	public enum BZH
+	public enum CallKind
 	{
 		Unknown = 0,
 		OutAccept = 1,

@@ -123,7 +123,7 @@ namespace A {
             }
         }
 
-        public AXH HC {
+        public IEncodeParameters HC {
             get {
                 return RQI.AB(this.context.SC.ScreenSize, ZALRELIN.Device.MediaType.Audio, TUD.Title | TUD.Artist | TUD.Album | TUD.Genre | TUD.Duration | TUD.AlbumArt);
             }

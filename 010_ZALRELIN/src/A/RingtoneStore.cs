@@ -125,7 +125,7 @@ namespace A
 			}
 		}
 
-		public AXH HC
+		public IEncodeParameters HC
 		{
 			get
 			{

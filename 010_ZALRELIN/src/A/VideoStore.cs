@@ -162,7 +162,7 @@ namespace A
         }
         
         /// <summary>屏幕截图尺寸</summary>
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

@@ -102,7 +102,7 @@ namespace A
 			}
 		}
 
-		public AXH HC
+		public IEncodeParameters HC
 		{
 			get
 			{

@@ -120,7 +120,7 @@ namespace A
             }
         }
 
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

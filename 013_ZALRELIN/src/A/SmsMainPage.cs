@@ -218,7 +218,7 @@ namespace A
             }
         }
         
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

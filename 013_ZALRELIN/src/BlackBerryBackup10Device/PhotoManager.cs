@@ -194,7 +194,7 @@ namespace BlackBerryBackup10Device
 
         public String[] GC => PhotoManager.extensions;
 
-        public AXH HC => null;
+        public IEncodeParameters HC => null;
 
         public WXH IC => WXH.Default;
 

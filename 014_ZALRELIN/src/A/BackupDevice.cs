@@ -936,7 +936,7 @@ namespace A
 			}
 		}
 
-		public AXH HC
+		public IEncodeParameters HC
 		{
 			get
 			{

@@ -92,7 +92,7 @@ namespace A
         /// Profile defaults to video; music and audiobooks always use the music profile, podcasts
         /// and iTunes U only when the item itself is music.
         /// </summary>
-        public AXH RK(MediaType mediaType, MediaCategoryType category)
+        public IEncodeParameters RK(MediaType mediaType, MediaCategoryType category)
         {
             MediaType profileType = MediaType.Video; 
             switch (category)
@@ -111,7 +111,7 @@ namespace A
             }
             return RQI.AB(ps.SC.ScreenSize, profileType, TUD.AB);
         }
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

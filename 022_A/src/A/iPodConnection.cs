@@ -887,7 +887,7 @@ namespace A
             get { return SupportedFormats; }
         }
 
-        public AXH HC
+        public IEncodeParameters HC
         {
             get { return RQI.AB(base.ps.SC.ScreenSize, ZALRELIN.Device.MediaType.Audio, TUD.Default); }
         }

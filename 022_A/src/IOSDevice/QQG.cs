@@ -197,7 +197,7 @@ namespace IOSDevice
             }
         }
 
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

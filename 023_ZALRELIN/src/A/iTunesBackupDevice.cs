@@ -327,7 +327,7 @@ namespace A
             }
         }
 
-        public AXH ItemActionList
+        public IEncodeParameters ItemActionList
         {
             get
             {

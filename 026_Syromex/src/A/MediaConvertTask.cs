@@ -44,7 +44,7 @@ namespace A
         {
             this.sources = new IDataSource[] { new OSK(sourcePath) };
             this.settings = settings;
-            AXH encodeParams = settings.EncodeParams;
+            IEncodeParameters encodeParams = settings.EncodeParams;
             if (!settings.Merge)
             {
                 this.outputPath = this.BuildOutputPath(settings.OutputLocation, Path.GetFileName(sourcePath), encodeParams.FormatExt);
@@ -60,7 +60,7 @@ namespace A
         {
             this.sources = new IDataSource[] { source };
             this.settings = settings;
-            AXH encodeParams = settings.EncodeParams;
+            IEncodeParameters encodeParams = settings.EncodeParams;
             if (!settings.Merge)
             {
                 // An explicit output name takes precedence; without one, the name comes from the
@@ -86,7 +86,7 @@ namespace A
         {
             this.sources = new IDataSource[] { source };
             this.settings = settings;
-            AXH encodeParams = settings.EncodeParams;
+            IEncodeParameters encodeParams = settings.EncodeParams;
             if (!settings.Merge)
             {
                 // Here the caller-supplied output file decides the path, so OutputLocation in the
@@ -203,7 +203,7 @@ namespace A
         /// A job needs a container FourCC and at least one encoder. Each encoder that is present
         /// must have nonzero rate and bitrate settings, and audio also needs a channel count.
         /// </summary>
-        private bool IsValid(AXH encodeParams)
+        private bool IsValid(IEncodeParameters encodeParams)
         {
             if (encodeParams.FileFourCC == 0u)
             {
@@ -256,7 +256,7 @@ namespace A
             return empty;
         }
 
-        private void ApplyEncodeParams(IMediaEncodeParams outputParams, AXH encodeParams)
+        private void ApplyEncodeParams(IMediaEncodeParams outputParams, IEncodeParameters encodeParams)
         {
             outputParams.FileFourCC = encodeParams.FileFourCC;
             outputParams.UseTwoPass = false;
@@ -272,7 +272,7 @@ namespace A
                 // The largest clip size is read here, which only works if the sources have already
                 // been added to the encoder, so InitializeEncoder must run first.
                 Size size = this.GetLargestVideoSize(this.encoder);
-                if (encodeParams.I && size.Width > 0 && size.Height > 0)
+                if (encodeParams.KeepOriginalResolution && size.Width > 0 && size.Height > 0)
                 {
                     videoParams.Width = size.Width;
                     videoParams.Height = size.Height;

@@ -308,10 +308,10 @@ namespace A {
                 }
         }
         internal sealed class AXHCast {
-                internal static AXH From(object value) {
+                internal static IEncodeParameters From(object value) {
                         // Throws InvalidCastException on a wrong type; null passes through as
                         // null.
-                        return ((AXH) (value));
+                        return ((IEncodeParameters) (value));
                 }
         }
         internal sealed class TimeSpanReset {
@@ -398,7 +398,7 @@ namespace A {
         /// clip and fade lengths, and post-processing steps.
         /// </summary>
         public interface PQI {
-                AXH EncodeParams {
+                IEncodeParameters EncodeParams {
                         get;
                 }
                 string OutputLocation {

@@ -174,7 +174,7 @@ namespace A
             get { return AHK.AD; }
         }
 
-        public AXH HC
+        public IEncodeParameters HC
         {
             get { return RQI.AB(device.SC.ScreenSize, MediaType.Audio, TUD.ID); }
         }

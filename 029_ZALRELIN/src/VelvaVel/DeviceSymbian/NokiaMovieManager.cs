@@ -216,7 +216,7 @@ namespace VelvaVel.DeviceSymbian
             }
         }
 
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

@@ -275,7 +275,7 @@ namespace VelvaVel.DeviceSymbian
             }
         }
 
-        public AXH HC
+        public IEncodeParameters HC
         {
             get
             {

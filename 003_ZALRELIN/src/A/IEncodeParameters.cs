@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// Media conversion settings. They can be cloned and loaded from an XML element through Z.
 	/// </summary>
-	public interface AXH : ICloneable
+	public interface IEncodeParameters : ICloneable
 	{
 		string FormatExt
 		{
@@ -91,7 +91,7 @@ namespace A
 			set;
 		}
 
-		bool I
+		bool KeepOriginalResolution
 		{
 			get;
 			set;
@@ -142,6 +142,6 @@ namespace A
 		/// <summary>
 		/// Fills these settings from the given XML element.
 		/// </summary>
-		void Z(XmlElement I);
+		void SaveToXml(XmlElement I);
 	}
 }

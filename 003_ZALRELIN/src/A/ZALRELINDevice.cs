@@ -114,7 +114,7 @@ namespace A
 		A.YCI this[System.Int32 I] { get; }
 	}
 
-	public delegate void XDI(System.Object sender, A.YDI e);
+	public delegate void XDI(System.Object sender, A.MessageEventArgs e);
 
 	public interface XXH : System.Collections.ICollection, A.HWH, System.Collections.IEnumerable {
 		A.IPlayableMediaInfo I(System.String I, ZALRELIN.Device.MediaCategoryType Z);

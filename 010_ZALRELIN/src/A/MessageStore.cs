@@ -24,7 +24,7 @@ namespace A
 		/// Copies the delegate into a local first, so a handler removed on another thread between
 		/// the check and the call cannot cause a null call.
 		/// </summary>
-		internal void NHB(YDI args) {
+		internal void NHB(MessageEventArgs args) {
 			XDI handler = this.eventHandlers;
 			if (handler != null) {
 				handler(this, args);

@@ -137,7 +137,7 @@ namespace A
         /// Copies the handler to a local first so that a concurrent unsubscribe cannot leave it
         /// null between the check and the call.
         /// </summary>
-        internal void NHB(YDI args)
+        internal void NHB(MessageEventArgs args)
         {
             XDI handler = this.notificationHandler;
             if (handler != null)

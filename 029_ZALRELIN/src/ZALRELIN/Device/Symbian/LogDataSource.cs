@@ -70,7 +70,7 @@ namespace ZALRELIN.Device.Symbian
         #endregion
 
         #region Internal Methods
-        private void NHB(YDI args)
+        private void NHB(MessageEventArgs args)
         {
             XDI handler = this.changed;
             if ((XDI)null != handler)

@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
 
         /// <exclude />
-        internal void NHB(YDI record)
+        internal void NHB(MessageEventArgs record)
         {
             XDI handler = TO;
             if (handler != null) handler(this, record);

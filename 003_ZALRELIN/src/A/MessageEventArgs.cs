@@ -6,7 +6,7 @@ namespace A
 	/// Event data for a message event. It ties together the conversation, the message, the address,
 	/// text, detail and extra info.
 	/// </summary>
-	public class YDI : EventArgs
+	public class MessageEventArgs : EventArgs
 	{
 		private BEI conversation;
 
@@ -72,7 +72,7 @@ namespace A
 		/// Any argument may be null, because the constructor stores every value without checking
 		/// it.
 		/// </summary>
-		public YDI(BEI conversation, EEI message, string address, string text, string detail, MEI info)
+		public MessageEventArgs(BEI conversation, EEI message, string address, string text, string detail, MEI info)
 		{
 			this.conversation = conversation;
 			this.message = message;

@@ -4,28 +4,28 @@ using System.Runtime.CompilerServices;
 namespace A
 {
 	/// <summary>
-	/// A collection of HYH entries with add, lookup, remove and a IDataSource check.
+	/// A collection of IInstalledApplication entries with add, lookup, remove and a IDataSource check.
 	/// </summary>
 	public interface GYH : ICollection, EHK, HWH, IEnumerable, CHK, VGK, BHK
 	{
 		[IndexerName("SN")]
-		HYH this[int I]
+		IInstalledApplication this[int I]
 		{
 			get;
 		}
 
-		HYH I(string I);
+		IInstalledApplication I(string I);
 
 		/// <summary>
 		/// Reports through a bool whether the IDataSource argument applies.
 		/// </summary>
 		bool JC(IDataSource I);
 
-		HYH OD(string I);
+		IInstalledApplication OD(string I);
 
 		void Clear();
 
-		bool RN(HYH I);
+		bool RN(IInstalledApplication I);
 
 		void RemoveAt(int index);
 	}

@@ -11,7 +11,7 @@ namespace A
 		/// AB is not used.
 		/// </summary>
 		[TNK]
-        public static HYH I(GYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB, out IDeviceTask FB)
+        public static IInstalledApplication I(GYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB, out IDeviceTask FB)
 		{
             OSK file = new OSK(Z);
 			KYH flags = KYH.I;
@@ -20,13 +20,13 @@ namespace A
 			{
 				flags |= KYH.Z;
 			}
-			HYH target = I.I(file.BE);
+			IInstalledApplication target = I.I(file.BE);
             FB = target.GB(file, BB, flags, DB, EB);
 			return target;
 		}
 
 		[TNK]
-		public static IDeviceTask I(HYH I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB)
+		public static IDeviceTask I(IInstalledApplication I, string Z, string AB, JYH BB, bool CB, ZALRELIN.Device.SyncCompletedHandler DB, object EB)
 		{
 			KYH flags = KYH.I;
 			if (CB)

@@ -8,7 +8,7 @@ namespace A
 	/// <summary>
 	/// A storage entry with three long sizes, flags and properties.
 	/// </summary>
-	public interface HYH : IMediaCache, IDeviceItem, IIntIdentifiable, ISyncItem, IMediaTypeAndSize, IThumbnailSource, IEditableTitle, ITimestampedItem, IRecordTitle
+	public interface IInstalledApplication : IMediaCache, IDeviceItem, IIntIdentifiable, ISyncItem, IMediaTypeAndSize, IThumbnailSource, IEditableTitle, ITimestampedItem, IRecordTitle
 	{
 		string WC
 		{

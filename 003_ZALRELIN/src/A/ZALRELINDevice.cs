@@ -203,7 +203,7 @@ namespace A
 		A.ACI this[System.Int32 I] { get; }
 	}
 
-	public interface YEI : A.DBI, A.EHK, A.VXH, A.CHK, A.VGK, A.BHK {
+	public interface YEI : A.DBI, A.EHK, A.IFormatSupport, A.CHK, A.VGK, A.BHK {
 		A.AFI LX { get; }
 	}
 

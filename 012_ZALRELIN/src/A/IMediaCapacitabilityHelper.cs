@@ -12,7 +12,7 @@ namespace A
 		/// same key through CVK.Z make Add throw.
 		/// </summary>
 		[TNK]
-		public static IDictionary<string, bool> I(VXH I)
+		public static IDictionary<string, bool> I(IFormatSupport I)
 		{
 			Dictionary<string, bool> result = new Dictionary<string, bool>();
 			string[] entries = I.GC;
@@ -30,7 +30,7 @@ namespace A
 		}
 
 		[TNK]
-		public static ICollection<string> I(VXH I, ICollection<string> Z)
+		public static ICollection<string> I(IFormatSupport I, ICollection<string> Z)
 		{
 			List<string> list = new List<string>();
 			IDictionary<string, bool> dictionary = IMediaCapacitabilityHelper.I(I);
@@ -55,7 +55,7 @@ namespace A
 		}
 
 		[TNK]
-		public static bool I(VXH I, string Z)
+		public static bool I(IFormatSupport I, string Z)
 		{
 			IDictionary<string, bool> dictionary = IMediaCapacitabilityHelper.I(I);
 			if (!dictionary.ContainsKey(TWB.I(22237)))
@@ -66,7 +66,7 @@ namespace A
 		}
 
 		[TNK]
-		public static string Z(VXH I, string Z)
+		public static string Z(IFormatSupport I, string Z)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append(Z);
@@ -89,7 +89,7 @@ namespace A
 		}
 
 		[TNK]
-		public static bool jh(VXH I)
+		public static bool jh(IFormatSupport I)
 		{
 			// True when bit 8 of IC is set.
 			return ((int)I.IC & 8) == 8;

@@ -801,7 +801,7 @@ namespace A
 		}
 	}
 
-	internal class PhotoManager : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, VXH
+	internal class PhotoManager : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, IFormatSupport
 	{
 		private static string[] supportedExtensions;
 		private BlackBerryDevice owner;

@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface VXH
+    public interface IFormatSupport
     {
         string[] GC { get; }
         WXH IC { get; }

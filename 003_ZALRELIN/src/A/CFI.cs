@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A container exposing a DFI item collection.
 	/// </summary>
-	public interface CFI : DBI, IFormatSupport
+	public interface CFI : IDeviceModule, IFormatSupport
 	{
 		DFI RX
 		{

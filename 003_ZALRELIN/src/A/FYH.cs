@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A container exposing a GYH collection and a flag.
 	/// </summary>
-	public interface FYH : DBI, IFormatSupport
+	public interface FYH : IDeviceModule, IFormatSupport
 	{
 		GYH MS
 		{

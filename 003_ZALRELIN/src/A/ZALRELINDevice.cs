@@ -96,7 +96,7 @@ namespace A
 		A.IDeviceTask HB(A.IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
 	}
 
-	public interface XBI : A.DBI, A.CHK, A.VGK, A.BHK {
+	public interface XBI : A.IDeviceModule, A.CHK, A.VGK, A.BHK {
 		A.INoteFolderCollection MW { get; }
 	}
 
@@ -134,7 +134,7 @@ namespace A
 		bool QS { get; }
 	}
 
-	public interface XYH : A.DBI {
+	public interface XYH : A.IDeviceModule {
 		A.ZYH GE { get; }
 		A.IDeviceTask HE(ZALRELIN.Device.SyncCompletedHandler I);
 		event A.CZH IE;
@@ -203,11 +203,11 @@ namespace A
 		A.ACI this[System.Int32 I] { get; }
 	}
 
-	public interface YEI : A.DBI, A.EHK, A.IFormatSupport, A.CHK, A.VGK, A.BHK {
+	public interface YEI : A.IDeviceModule, A.EHK, A.IFormatSupport, A.CHK, A.VGK, A.BHK {
 		A.AFI LX { get; }
 	}
 
-	public interface YVH : A.DBI, A.CHK, A.VGK, A.BHK {
+	public interface YVH : A.IDeviceModule, A.CHK, A.VGK, A.BHK {
 		A.ZVH SS { get; }
 	}
 

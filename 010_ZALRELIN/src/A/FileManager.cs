@@ -3,7 +3,7 @@ namespace A {
     /// Archive-backed storage: serialised lists, file copies and folder listings all lock the
     /// queue's MB object, so queued copies and direct calls never touch the archive at once.
     /// </summary>
-    internal class FileManager : RAI, DBI {
+    internal class FileManager : RAI, IDeviceModule {
         /// <summary>
         /// Copies into the archive use the 256 KiB buffer and copies out use the 128 KiB one.
         /// </summary>

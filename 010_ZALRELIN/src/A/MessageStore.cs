@@ -7,7 +7,7 @@ namespace A
     /// Live message store for a device. It owns the thread list and forwards change events to
     /// subscribers.
     /// </summary>
-    internal class MessageStore : WDI, NBI, DBI
+    internal class MessageStore : WDI, NBI, IDeviceModule
     {
 		public MessageStore(XZ device) {
 			this.device = device;

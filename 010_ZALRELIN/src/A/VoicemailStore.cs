@@ -6,7 +6,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-	internal class VoicemailStore:CFI,NBI,DBI,IFormatSupport
+	internal class VoicemailStore:CFI,NBI,IDeviceModule,IFormatSupport
 	{
 
 		private static String[] capacityNames=new string[]{KHB.I(1),KHB.I(1240),KHB.I(1247),KHB.I(1254),

@@ -4,7 +4,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallManager : XYH, DBI
+    internal class CallManager : XYH, IDeviceModule
     {
         private TZB device;
 

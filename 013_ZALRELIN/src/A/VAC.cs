@@ -4,7 +4,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class VAC : FZH, KBI, DBI, VGK
+    internal class VAC : FZH, KBI, IDeviceModule, VGK
     {
         private TZB device;
 

@@ -16,7 +16,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Message store with two lists: stored messages in mMessages and text messages in mSMSs.
     /// </summary>
-    internal class SMSManager : WDI, DBI
+    internal class SMSManager : WDI, IDeviceModule
     {
         private TZB mPackage;
 

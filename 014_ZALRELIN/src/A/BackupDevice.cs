@@ -523,7 +523,7 @@ namespace A
 		}
 	}
 
-	internal class CalllogManager : XYH, DBI
+	internal class CalllogManager : XYH, IDeviceModule
 	{
 		private BlackBerryDevice owner;
 		private ZJC callLogs;
@@ -801,7 +801,7 @@ namespace A
 		}
 	}
 
-	internal class PhotoManager : QUB, LDI, DBI, EHK, CHK, VGK, BHK, TXH, IFormatSupport
+	internal class PhotoManager : QUB, LDI, IDeviceModule, EHK, CHK, VGK, BHK, TXH, IFormatSupport
 	{
 		private static string[] supportedExtensions;
 		private BlackBerryDevice owner;

@@ -10,7 +10,7 @@ namespace A
     /// Text message store for a backup; threads and their messages are loaded into memory from
     /// backup records.
     /// </summary>
-    internal class SMSManager : WDI, DBI
+    internal class SMSManager : WDI, IDeviceModule
     {
         private BlackBerryDevice connection;
 

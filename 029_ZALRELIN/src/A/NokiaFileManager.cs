@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace A
 {
-	partial class NokiaFileManager : RAI, IDisposable, DBI
+	partial class NokiaFileManager : RAI, IDisposable, IDeviceModule
     {
         private NokiaDevice connection;
         private bool useInternalStorage;

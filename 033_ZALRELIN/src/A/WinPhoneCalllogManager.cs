@@ -7,7 +7,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log manager
    /// </summary>
-   internal class WinPhoneCalllogManager : XYH, DBI
+   internal class WinPhoneCalllogManager : XYH, IDeviceModule
    {
       private WinPhoneDevice device;
 

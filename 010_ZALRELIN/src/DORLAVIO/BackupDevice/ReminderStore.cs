@@ -8,7 +8,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Task service
 	/// </summary>
-    class ReminderStore : QCI, NBI, OEI, DBI
+    class ReminderStore : QCI, NBI, OEI, IDeviceModule
     {
         #region Fields
         /// <summary>

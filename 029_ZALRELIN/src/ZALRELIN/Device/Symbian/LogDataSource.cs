@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// Message data source for a device. It owns the per-contact log set and a root log, with id 0
     /// and an empty name, that holds every message.
     /// </summary>
-    internal class LogDataSource : WDI, DBI
+    internal class LogDataSource : WDI, IDeviceModule
     {
         #region Private Fields
         private NokiaDevice device;

@@ -1,6 +1,6 @@
 namespace ZALRELIN.Device.WinPhoneBackup
 {
-    internal class WinPhoneSMSManager : WDI, DBI
+    internal class WinPhoneSMSManager : WDI, IDeviceModule
     {
         private WinPhoneDevice device;
 

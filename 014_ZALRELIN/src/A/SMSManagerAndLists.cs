@@ -157,7 +157,7 @@ namespace A
         }
     }
 
-    internal class SmsThreadList : OUB<SmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class SmsThreadList : OUB<SmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, VGK, BHK, HWH
     {
         private SMSManager owner;
 
@@ -320,7 +320,7 @@ namespace A
         }
     }
 
-    internal class SmsItemList : PUB<SmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, CHK, VGK, BHK, HWH
+    internal class SmsItemList : PUB<SmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, VGK, BHK, HWH
     {
         private SmsThread thread;
 

@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// A collection of IInstalledApplication entries with add, lookup, remove and a IDataSource check.
 	/// </summary>
-	public interface GYH : ICollection, EHK, HWH, IEnumerable, IEditable, VGK, BHK
+	public interface GYH : ICollection, EHK, HWH, IEnumerable, IEditable, VGK, ICommittable
 	{
 		[IndexerName("SN")]
 		IInstalledApplication this[int I]

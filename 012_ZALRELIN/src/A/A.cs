@@ -1108,7 +1108,7 @@ namespace A {
 		}
 	}
 
-	internal abstract class NUB<T> : MUB<T>, BHK, EHK, IEditable, VGK where T : class {
+	internal abstract class NUB<T> : MUB<T>, ICommittable, EHK, IEditable, VGK where T : class {
 		protected abstract bool IR(ITK task, object argument);
 
 		protected NUB() {

@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, EHK, IEditable, VGK, BHK, HWH
+    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
     {
         private CallManager owner;
 

@@ -8,7 +8,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, IEditable, VGK, BHK, HWH
+    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
     {
         private VAC source;
 

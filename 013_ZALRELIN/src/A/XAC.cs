@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, IEditable, VGK, BHK, HWH
+    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
     {
         private VAC source;
 

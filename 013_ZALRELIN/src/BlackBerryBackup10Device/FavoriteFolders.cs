@@ -13,7 +13,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Read-only folder list keyed by Guid; the sync calls return null.
     /// </summary>
-    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, FCI>, HCI, ICollection, IEnumerable, EHK, IEditable, VGK, BHK, HWH
+    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, FCI>, HCI, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
     {
         private PhotoManager owner;
         private ZGK syncState;

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Bookmarks of a device backup and their sync state
     /// </summary>
-    class ItunesBookmarks : YVH, IDeviceModule, IEditable, VGK, BHK
+    class ItunesBookmarks : YVH, IDeviceModule, IEditable, VGK, ICommittable
     {
 
         #region synchronization

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, VGK, BHK, HWH
+    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
     {
         public class LogItemComparer : IComparer<LogItem>
         {

@@ -8,7 +8,7 @@ namespace A
 	/// A syncable area with two strings, two flags and a change event. Each operation returns an
 	/// IDeviceTask handle and reports completion through the handler.
 	/// </summary>
-	public interface EWH : VGK
+	public interface EWH : ISyncVersioned
 	{
 		string WC
 		{

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A container exposing five sub-collections.
 	/// </summary>
-	public interface FZH : IDeviceModule, VGK
+	public interface FZH : IDeviceModule, ISyncVersioned
 	{
 		LZH KQ
 		{

@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// A collection of DCI entries, addressable by index or by string.
 	/// </summary>
-	public interface INoteFolderCollection : ICollection, HWH, EHK, IEnumerable<DCI>, IEnumerable, IEditable, VGK, ICommittable
+	public interface INoteFolderCollection : ICollection, HWH, EHK, IEnumerable<DCI>, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		DCI this[int I]

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>短信状态管理器</summary>
-    internal class BackupStatistics : PEI, QEI, ICommittable, HHK, VGK
+    internal class BackupStatistics : PEI, QEI, ICommittable, HHK, ISyncVersioned
     {
         
         private const System.String StatisticsFile = 

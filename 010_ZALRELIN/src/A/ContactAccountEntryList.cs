@@ -3,7 +3,7 @@ namespace A
 /// <summary>
 /// Account collection persisted as one list record in backup storage.
 /// </summary>
-internal class  ContactAccountEntryList :NUB<CAI>, NZH, IEditable, System.Collections.Generic.ICollection<CAI>, System.Collections.Generic.IEnumerable<CAI>, System.Collections.IEnumerable, VGK, ICommittable
+internal class  ContactAccountEntryList :NUB<CAI>, NZH, IEditable, System.Collections.Generic.ICollection<CAI>, System.Collections.Generic.IEnumerable<CAI>, System.Collections.IEnumerable, ISyncVersioned, ICommittable
   {
     private const string AccountsFile="Accounts.list";
     private  ContactStore owner;

@@ -3,7 +3,7 @@ namespace A
 /// <summary>
 /// Label collection loaded from and saved to backup storage as one list record.
 /// </summary>
-internal class  ContactLabelEntryList :NUB<IZH>, HZH, VGK, IEditable, System.Collections.ICollection, System.Collections.IEnumerable, ICommittable
+internal class  ContactLabelEntryList :NUB<IZH>, HZH, ISyncVersioned, IEditable, System.Collections.ICollection, System.Collections.IEnumerable, ICommittable
   {
     private const string LabelsFile="Labels.list";
     private  ContactStore owner;

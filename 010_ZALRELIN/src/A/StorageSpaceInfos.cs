@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>存储空间管理接口</summary>
-    internal class StorageSpaceInfos : QUB, VEI, VGK
+    internal class StorageSpaceInfos : QUB, VEI, ISyncVersioned
     {
         
         private XZ device;

@@ -6,7 +6,7 @@ namespace A
 /// Device details record backed by a stored file; timestamps fall back to the storage entry until
 /// changed.
 /// </summary>
-internal class  UBB :YEB, OWH, HHK, ICommittable, PWH, QWH, VGK
+internal class  UBB :YEB, OWH, HHK, ICommittable, PWH, QWH, ISyncVersioned
   {
     private const string DeviceInfoFile="DeviceInfo.list";
     protected  MTB properties=new MTB();

@@ -1055,7 +1055,7 @@ namespace A {
 		}
 	}
 
-	internal abstract class MUB<T> : System.Collections.Generic.List<T>, VGK {
+	internal abstract class MUB<T> : System.Collections.Generic.List<T>, ISyncVersioned {
 		protected ZGK I;
 
 		protected int et;
@@ -1108,7 +1108,7 @@ namespace A {
 		}
 	}
 
-	internal abstract class NUB<T> : MUB<T>, ICommittable, EHK, IEditable, VGK where T : class {
+	internal abstract class NUB<T> : MUB<T>, ICommittable, EHK, IEditable, ISyncVersioned where T : class {
 		protected abstract bool IR(ITK task, object argument);
 
 		protected NUB() {
@@ -1166,7 +1166,7 @@ namespace A {
 		}
 	}
 
-	internal abstract class OUB<TItem, TBase> : ZALRELIN.Device.DataItemList<TItem, TBase>, VGK, OEI where TItem : class, IDeviceItem, TBase {
+	internal abstract class OUB<TItem, TBase> : ZALRELIN.Device.DataItemList<TItem, TBase>, ISyncVersioned, OEI where TItem : class, IDeviceItem, TBase {
 		protected ZGK I;
 
 		protected StatItem eu;

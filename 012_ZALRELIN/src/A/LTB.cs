@@ -11,7 +11,7 @@ namespace A
 	/// Phone record whose details live as string-keyed values in dl; when an SUD source is given,
 	/// setters for manufacturer, brand, model and custom name also write back to it.
 	/// </summary>
-	public class LTB : OWH, VGK
+	public class LTB : OWH, ISyncVersioned
 	{
 		#region Member Variables
 

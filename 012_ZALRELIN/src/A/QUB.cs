@@ -1,5 +1,5 @@
 namespace A {
-	internal abstract class QUB: VGK {
+	internal abstract class QUB: ISyncVersioned {
 		protected ZGK I;
 		protected int ev;
 		protected QUB() {

@@ -12,7 +12,7 @@ namespace A
 	/// Holds one anchor per sync category. NHB starts a new sync pass by bumping the version and
 	/// clearing every anchor.
 	/// </summary>
-	internal class Statistics : PEI, VGK
+	internal class Statistics : PEI, ISyncVersioned
 	{
 		private CBI owner;
 		private ZGK syncState;
@@ -216,7 +216,7 @@ namespace A
 				return this.JB;
 			}
 		}
-		SEI VGK.NHB
+		SEI ISyncVersioned.NHB
 		{
 			get
 			{

@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
+    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private CallManager owner;
 
@@ -124,7 +124,7 @@ namespace A
             return base[index];
         }
 
-		int VGK.SyncVersion
+		int ISyncVersioned.SyncVersion
 		{
 			get
 			{

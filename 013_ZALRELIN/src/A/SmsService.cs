@@ -106,7 +106,7 @@ namespace A
     /// Provides fixed storage figures for text, attachment and MMS messages. Its sync state always
     /// reports Succeed, and starting a sync is not supported.
     /// </summary>
-    internal class ZEC : VEI, VGK
+    internal class ZEC : VEI, ISyncVersioned
     { 
         private TZB context;
         private BFC textInfo;

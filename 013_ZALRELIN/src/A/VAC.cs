@@ -4,7 +4,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class VAC : FZH, KBI, IDeviceModule, VGK
+    internal class VAC : FZH, KBI, IDeviceModule, ISyncVersioned
     {
         private TZB device;
 

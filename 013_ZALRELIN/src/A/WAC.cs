@@ -8,7 +8,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
+    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private VAC source;
 
@@ -169,7 +169,7 @@ namespace A
 			return base[index];
 		}
 
-		int VGK.SyncVersion
+		int ISyncVersioned.SyncVersion
 		{
 			get
 			{

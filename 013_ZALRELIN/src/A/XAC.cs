@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
+    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private VAC source;
 
@@ -131,7 +131,7 @@ namespace A
 			return base[index];
 		}
 
-		int VGK.SyncVersion
+		int ISyncVersioned.SyncVersion
 		{
 			get
 			{

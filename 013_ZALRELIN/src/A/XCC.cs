@@ -12,7 +12,7 @@ namespace A
     /// Presents a restored backup as a read-only BlackBerry 10 device. Sync only fills in fixed
     /// identity values and the display name.
     /// </summary>
-    internal class XCC : ZALRELIN.Device.BlackBerry.DeviceInfoField, OWH, VGK
+    internal class XCC : ZALRELIN.Device.BlackBerry.DeviceInfoField, OWH, ISyncVersioned
     {
 
         #region Delegates and Events(3)

@@ -89,7 +89,7 @@ namespace BlackBerryBackup10Device
 
         public event XDI TO;
     }
-    internal class SmsThreadList : DataItemList<SmsThread, BEI>, AEI, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
+    internal class SmsThreadList : DataItemList<SmsThread, BEI>, AEI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
 
@@ -197,12 +197,12 @@ namespace BlackBerryBackup10Device
             get { return base[index]; }
         }
 
-        int VGK.SyncVersion
+        int ISyncVersioned.SyncVersion
         {
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItemList : DataItemList<SmsItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
+    internal class SmsItemList : DataItemList<SmsItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
         private SmsThread mMess;
@@ -282,7 +282,7 @@ namespace BlackBerryBackup10Device
             get { return base[index]; }
         }
 
-        int VGK.SyncVersion
+        int ISyncVersioned.SyncVersion
         {
             get { return base.SyncVersion; }
         }

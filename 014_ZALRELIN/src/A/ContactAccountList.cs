@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Account list; the walker hooks add nothing, so entries come only from I.
     /// </summary>
-    internal class ContactAccountList : NUB<CAI>, NZH, IEditable, ICollection<CAI>, IEnumerable<CAI>, IEnumerable, VGK, ICommittable
+    internal class ContactAccountList : NUB<CAI>, NZH, IEditable, ICollection<CAI>, IEnumerable<CAI>, IEnumerable, ISyncVersioned, ICommittable
     {
         #region Private Variables
         private const string ListFileName = "Accounts.list";

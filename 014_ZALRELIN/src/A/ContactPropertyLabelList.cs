@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// File-label list; entries are added only through I, and the walker hooks add nothing.
     /// </summary>
-    internal class ContactPropertyLabelList : NUB<IZH>, HZH, VGK, IEditable, ICollection, IEnumerable, ICommittable
+    internal class ContactPropertyLabelList : NUB<IZH>, HZH, ISyncVersioned, IEditable, ICollection, IEnumerable, ICommittable
     {
         #region Private Variables
         private const string ListFileName = "Labels.list";

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace A
 {
-    internal class DeviceInfo : DeviceInfoField, OWH, VGK
+    internal class DeviceInfo : DeviceInfoField, OWH, ISyncVersioned
  {
   private BlackBerryDevice backup;
 

@@ -6,7 +6,7 @@ namespace BlackBerryBackupDevice
 	/// Holds the three storage figures for photos, music and recordings of one device and raises a
 	/// change event to subscribers.
 	/// </summary>
-	class UMC : VEI, VGK
+	class UMC : VEI, ISyncVersioned
 	{
 		BlackBerryDevice device;
 		VMC photos;

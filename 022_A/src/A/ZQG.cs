@@ -9,7 +9,7 @@ namespace A
     /// Holds device storage figures; each refresh replaces the ARG objects rather than changing
     /// them, so readers never see a half-updated value.
     /// </summary>
-    internal class ZQG : VEI, VGK
+    internal class ZQG : VEI, ISyncVersioned
     {
         private DMG statManager;
         private ARG statisticalInfo = new ARG(0, 0, 0, string.Empty, PXH.Statistical, XEI.I);

@@ -114,7 +114,7 @@ namespace A
             return false;
         }
     }
-    internal class UsageStatistics : PEI, VGK
+    internal class UsageStatistics : PEI, ISyncVersioned
     {
         private iPodDevice owner;
         private UsageEntry usage1;

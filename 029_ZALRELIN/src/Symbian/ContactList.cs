@@ -12,7 +12,7 @@ namespace Symbian
     /// Contacts read from the phone through the device session. Tracks its own sync state and
     /// version.
     /// </summary>
-    internal class ContactList : DataItemList<TAK, PZH>, LZH, EHK, IEditable, VGK, ICommittable, HWH
+    internal class ContactList : DataItemList<TAK, PZH>, LZH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private PhoneDevice device;
         private NokiaDevice link;
@@ -262,7 +262,7 @@ namespace Symbian
             }
         }
 
-        int VGK.SyncVersion
+        int ISyncVersioned.SyncVersion
         {
             get
             {

@@ -8,7 +8,7 @@ namespace Symbian
     /// <summary>
     /// Read-only library list. Items cannot be created through the interface.
     /// </summary>
-    internal class LibraryCollection : List<CAI>, NZH, VGK
+    internal class LibraryCollection : List<CAI>, NZH, ISyncVersioned
     {
         private NokiaDevice link;
         private ZGK syncState;

@@ -8,7 +8,7 @@ namespace Symbian
     /// Root object for one connected phone. It owns the session and the contact, calendar, library
     /// and data-source collections.
     /// </summary>
-    internal class PhoneDevice : FZH, FHK, IDisposable, NBI, IDeviceModule, VGK
+    internal class PhoneDevice : FZH, FHK, IDisposable, NBI, IDeviceModule, ISyncVersioned
     {
         private NokiaDevice link;
         private LibraryCollection libraries;

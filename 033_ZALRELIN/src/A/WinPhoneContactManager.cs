@@ -13,7 +13,7 @@ namespace A
    /// <summary>
    /// The provider owns four lists that are reset together. syncVersion counts resets.
    /// </summary>
-   internal class WinPhoneContactManager : FZH, IDeviceModule, VGK
+   internal class WinPhoneContactManager : FZH, IDeviceModule, ISyncVersioned
    {
       private WinPhoneDevice device;
 

@@ -14,7 +14,7 @@ namespace A
     /// Reports free and total space for the device storages: index 0 is the phone and index 1 the
     /// card.
     /// </summary>
-    internal class WinPhoneStorageSpaceInfos : VEI, VGK
+    internal class WinPhoneStorageSpaceInfos : VEI, ISyncVersioned
     {
         protected ZGK er;
 

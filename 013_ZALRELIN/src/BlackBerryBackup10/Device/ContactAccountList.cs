@@ -12,7 +12,7 @@ namespace BlackBerryBackup10.Device
 	/// Sync collection whose async sync call returns null and whose creation methods always throw
 	/// NotSupportedException, so items only enter through the inherited List methods.
 	/// </summary>
-	internal class ContactAccountList: List<CAI>, NZH, ICollection<CAI>, IEnumerable<CAI>, System.Collections.IEnumerable, VGK
+	internal class ContactAccountList: List<CAI>, NZH, ICollection<CAI>, IEnumerable<CAI>, System.Collections.IEnumerable, ISyncVersioned
 	{
 		#region Объявление членов
 

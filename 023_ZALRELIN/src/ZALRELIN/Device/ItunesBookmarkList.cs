@@ -12,7 +12,7 @@ namespace ZALRELIN.Device
     /// <summary>
     ///  A list of bookmarks of a device backup
     /// </summary>
-    class ItunesBookmarkList : DataItemList<ItunesBookmark, AWH>, ZVH, EHK, IEditable, VGK, ICommittable, HWH
+    class ItunesBookmarkList : DataItemList<ItunesBookmark, AWH>, ZVH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
 
         ItunesBookmarks _Parent;
@@ -111,7 +111,7 @@ namespace ZALRELIN.Device
             return this[I];
         }
 
-        int VGK.SyncVersion
+        int ISyncVersioned.SyncVersion
         {
             get { return base.SyncVersion; }
         }

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Bookmarks of a device backup and their sync state
     /// </summary>
-    class ItunesBookmarks : YVH, IDeviceModule, IEditable, VGK, ICommittable
+    class ItunesBookmarks : YVH, IDeviceModule, IEditable, ISyncVersioned, ICommittable
     {
 
         #region synchronization

@@ -12,7 +12,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A DataItemList of the calendars of a device backup.
     /// </summary>
-    class ItunesCalendarList : DataItemList<ItunesEvent, NYH>, PYH, EHK, IEditable, VGK, ICommittable, HWH
+    class ItunesCalendarList : DataItemList<ItunesEvent, NYH>, PYH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         ItunesEvents _Parent;
         ZGK _State;
@@ -98,7 +98,7 @@ namespace ZALRELIN.Device
             return this[I];
         }
 
-        int VGK.SyncVersion
+        int ISyncVersioned.SyncVersion
         {
             get { return base.SyncVersion; }
         }

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Events and calendars of a device backup and their sync state
     /// </summary>
-    class ItunesEvents : MYH, IDeviceModule, IEditable, VGK, ICommittable
+    class ItunesEvents : MYH, IDeviceModule, IEditable, ISyncVersioned, ICommittable
     {
 
         #region synchronization

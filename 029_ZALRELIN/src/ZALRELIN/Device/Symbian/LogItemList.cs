@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, VGK, ICommittable, HWH
+    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogItemComparer : IComparer<LogItem>
         {
@@ -268,8 +268,8 @@ namespace ZALRELIN.Device.Symbian
         }
         #endregion
 
-        #region VGK Members
-        int VGK.SyncVersion
+        #region ISyncVersioned Members
+        int ISyncVersioned.SyncVersion
         {
             get { return base.SyncVersion; }
         }

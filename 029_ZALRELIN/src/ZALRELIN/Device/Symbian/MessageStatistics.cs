@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// Counts messages by type and size from the device. Counts that are never set stay at -1,
     /// meaning unknown.
     /// </summary>
-    internal class MessageStatistics : PEI, VGK
+    internal class MessageStatistics : PEI, ISyncVersioned
     {
         private NokiaDevice device;
         private NokiaFileManager platform;
@@ -381,7 +381,7 @@ namespace ZALRELIN.Device.Symbian
         }
     }
 
-    internal partial class MessageStorageSpaceInfos : VEI, VGK
+    internal partial class MessageStorageSpaceInfos : VEI, ISyncVersioned
     {
         #region Private Fields
         private NokiaDevice device;

@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface VGK
+    public interface ISyncVersioned
     {
         int SyncVersion { get; }
     }

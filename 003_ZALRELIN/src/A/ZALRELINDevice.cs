@@ -194,13 +194,13 @@ namespace A
 		A.VAI this[System.Int32 I] { get; }
 	}
 
-	public interface YBI : System.Collections.ICollection, A.HWH, System.Collections.Generic.IEnumerable<A.ACI>, System.Collections.IEnumerable {
-		A.ACI I(System.String I, System.String Z);
+	public interface YBI : System.Collections.ICollection, A.HWH, System.Collections.Generic.IEnumerable<A.INote>, System.Collections.IEnumerable {
+		A.INote I(System.String I, System.String Z);
 		void RemoveAt(int index);
 		void Clear();
-		A.ACI OD(System.Int32 I);
+		A.INote OD(System.Int32 I);
 		[System.Runtime.CompilerServices.IndexerName("SN")]
-		A.ACI this[System.Int32 I] { get; }
+		A.INote this[System.Int32 I] { get; }
 	}
 
 	public interface YEI : A.IDeviceModule, A.EHK, A.IFormatSupport, A.IEditable, A.ISyncVersioned, A.ICommittable {

@@ -5,7 +5,7 @@ namespace A {
 	/// Memo wrapper. Every property reads and writes the BaseNoteRecord payload in BT, so BT must be set
 	/// first.
 	/// </summary>
-	public abstract class BaseNoteItem<I>: GTB<I>, ACI, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, ISyncItem where I: BaseNoteRecord, new() {
+	public abstract class BaseNoteItem<I>: GTB<I>, INote, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, ISyncItem where I: BaseNoteRecord, new() {
 		public BaseNoteItem() {
 		}
 

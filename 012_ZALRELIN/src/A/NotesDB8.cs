@@ -102,7 +102,7 @@ namespace A {
 			return list;
 		}
 
-		public IList<BaseIOSNoteAttachmentRecord> AB(ACI item) {
+		public IList<BaseIOSNoteAttachmentRecord> AB(INote item) {
 			return null;
 		}
 
@@ -110,7 +110,7 @@ namespace A {
 		/// Deletes the memo row and then its body row with the same id parameter. Returns the sum
 		/// of both affected-row counts.
 		/// </summary>
-		public int JB(ACI record) {
+		public int JB(INote record) {
 			int num = 0;
 			SQLiteParameter[] array = BXB.I(1);
 			array[0] = new SQLiteParameter(TWB.I(204), ((IIntIdentifiable)record).TB);
@@ -139,7 +139,7 @@ namespace A {
 			return 0;
 		}
 
-		public int EB(ACI item) {
+		public int EB(INote item) {
 			return 0;
 		}
 

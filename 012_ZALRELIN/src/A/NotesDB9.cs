@@ -654,7 +654,7 @@ namespace A
             return this.fn.Z(TWB.I(30426), BXB.I(0));
         }
 
-        public IList<BaseIOSNoteAttachmentRecord> AB(ACI note)
+        public IList<BaseIOSNoteAttachmentRecord> AB(INote note)
         {
             List<BaseIOSNoteAttachmentRecord> list = new List<BaseIOSNoteAttachmentRecord>();
             if (base.IB)
@@ -765,7 +765,7 @@ namespace A
             return list;
         }
 
-        public int EB(ACI note)
+        public int EB(INote note)
         {
             return 0;
         }
@@ -820,7 +820,7 @@ namespace A
             string deleteNoteBody = TWB.I(30864);
             // Attachments are removed first, then each note's object, link and body rows, then the
             // folder itself. This keeps notes from being left pointing at deleted rows.
-            foreach (ACI note in folder.HBB)
+            foreach (INote note in folder.HBB)
             {
                 foreach (BCI attachment in note.FBB)
                 {
@@ -906,14 +906,14 @@ namespace A
                     new SQLiteParameter(TWB.I(31172), ((IEditableTitle)folder).Title)
                 });
             }
-            foreach (ACI note in folder.HBB)
+            foreach (INote note in folder.HBB)
             {
                 this.AddNote(ref linkKey, ref objectKey, ref bodyKey, folderKey, now, note);
             }
             return 0;
         }
 
-        private void AddNote(ref int linkKey, ref int objectKey, ref int bodyKey, int folderKey, double now, ACI note)
+        private void AddNote(ref int linkKey, ref int objectKey, ref int bodyKey, int folderKey, double now, INote note)
         {
             // Every note takes a new link, object and body key. Each attachment then takes a
             // further link and object key, so for a note with two attachments the object key rises

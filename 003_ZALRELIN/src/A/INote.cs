@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// An editable item contract that adds three settable strings to the shared item interfaces.
 	/// </summary>
-	public interface ACI : IEditableTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, ISyncItem, IRecordTitle
+	public interface INote : IEditableTitle, ITimestampedItem, IDeviceItem, IIntIdentifiable, ISyncItem, IRecordTitle
 	{
 		string DW
 		{

@@ -5,20 +5,20 @@ using System.Runtime.CompilerServices;
 namespace A
 {
 	/// <summary>
-	/// A collection of DCI entries, addressable by index or by string.
+	/// A collection of INoteFolder entries, addressable by index or by string.
 	/// </summary>
-	public interface INoteFolderCollection : ICollection, HWH, EHK, IEnumerable<DCI>, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface INoteFolderCollection : ICollection, HWH, EHK, IEnumerable<INoteFolder>, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
-		DCI this[int I]
+		INoteFolder this[int I]
 		{
 			get;
 		}
 
-		DCI I(string I);
+		INoteFolder I(string I);
 
 		void RemoveAt(int index);
 
-		DCI OD(int I);
+		INoteFolder OD(int I);
 	}
 }

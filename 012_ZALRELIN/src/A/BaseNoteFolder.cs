@@ -3,7 +3,7 @@ namespace A {
 	/// Category wrapper. Most properties read and write the BaseNoteFolderRecord payload in BT, while OB and the HBB
 	/// value are held on the wrapper itself.
 	/// </summary>
-	public abstract class BaseNoteFolder<T0>: GTB<T0>, DCI, HHK, AYH, IEditableTitle, IRecordTitle, IIntIdentifiable, IDeviceItem, ISyncItem where T0: BaseNoteFolderRecord, new() {
+	public abstract class BaseNoteFolder<T0>: GTB<T0>, INoteFolder, HHK, AYH, IEditableTitle, IRecordTitle, IIntIdentifiable, IDeviceItem, ISyncItem where T0: BaseNoteFolderRecord, new() {
 		protected YBI I;
 		protected QXH ey;
 		public BaseNoteFolder() {
@@ -13,10 +13,10 @@ namespace A {
 		}
 
 		/// <summary>
-		/// Copies title, category and kind only when SYB.I yields a DCI. Otherwise nothing changes.
+		/// Copies title, category and kind only when SYB.I yields a INoteFolder. Otherwise nothing changes.
 		/// </summary>
 		public void ND(object source) {
-			DCI item = SYB.I(source);
+			INoteFolder item = SYB.I(source);
 			if (item != null) {
 				this.Title = ((IEditableTitle)item).Title;
 				this.Category = ((AYH)item).Category;
@@ -78,7 +78,7 @@ namespace A {
 			}
 		}
 
-		YBI DCI.HBB {
+		YBI INoteFolder.HBB {
 			get {
 				return this.I;
 			}

@@ -249,9 +249,9 @@ namespace A
 	}
 	internal sealed class SYB
 	{
-		internal static DCI I(object I)
+		internal static INoteFolder I(object I)
 		{
-			return I as DCI;
+			return I as INoteFolder;
 		}
 	}
 	internal sealed class TXB

@@ -82,7 +82,7 @@ namespace A {
 		/// When IB is false, or the query returns null or no rows, the result is an empty list and
 		/// never null.
 		/// </summary>
-		public IList<BaseNoteRecord> Z(DCI parent) {
+		public IList<BaseNoteRecord> Z(INoteFolder parent) {
 			List<BaseNoteRecord> list = new List<BaseNoteRecord>();
 			if (IB) {
 				List<NotesDB8.MemoRow> list2 = fn.I<NotesDB8.MemoRow>(NotesDB8.Queries.SelectMemos);
@@ -143,7 +143,7 @@ namespace A {
 			return 0;
 		}
 
-		public int FB(DCI item) {
+		public int FB(INoteFolder item) {
 			return 0;
 		}
 

@@ -673,7 +673,7 @@ namespace A
             return list;
         }
 
-        public IList<BaseNoteRecord> Z(DCI folder)
+        public IList<BaseNoteRecord> Z(INoteFolder folder)
         {
             List<BaseNoteRecord> list = new List<BaseNoteRecord>();
             string select = NotesDB9.Sql.NotesSelect;
@@ -770,7 +770,7 @@ namespace A
             return 0;
         }
 
-        private bool FolderExists(DCI folder)
+        private bool FolderExists(INoteFolder folder)
         {
             bool result = false;
             IList<IOSNoteFolderRecord> folders = this.I();
@@ -794,7 +794,7 @@ namespace A
         /// Returns the key of the stored folder that FolderExists would match, preferring an id
         /// match over a title match; the folder's own key when none matches.
         /// </summary>
-        private int ExistingFolderKey(DCI folder)
+        private int ExistingFolderKey(INoteFolder folder)
         {
             int key = ((IIntIdentifiable)folder).TB;
             bool titleFound = false;
@@ -813,7 +813,7 @@ namespace A
             return key;
         }
 
-        private int DeleteFolder(DCI folder)
+        private int DeleteFolder(INoteFolder folder)
         {
             string deleteObject = TWB.I(30644);
             string deleteLink = TWB.I(30747);
@@ -868,7 +868,7 @@ namespace A
             return 0;
         }
 
-        private int AddFolder(DCI folder)
+        private int AddFolder(INoteFolder folder)
         {
             this.LoadEntityIds();
             string storeId = this.fn.I(NotesDB9.Sql.StoreId);
@@ -1023,7 +1023,7 @@ namespace A
             });
         }
 
-        public int FB(DCI folder)
+        public int FB(INoteFolder folder)
         {
             switch (((IDeviceItem)folder).FAB)
             {

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A grouping entry with an integer TS and a YBI payload.
 	/// </summary>
-	public interface DCI : AYH, IIntIdentifiable, IDeviceItem, ISyncItem, IEditableTitle, IRecordTitle
+	public interface INoteFolder : AYH, IIntIdentifiable, IDeviceItem, ISyncItem, IEditableTitle, IRecordTitle
 	{
 		int TS
 		{

@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// A grouping entry with an integer TS and a YBI payload.
+	/// A grouping entry with an integer TS and a INoteCollection payload.
 	/// </summary>
 	public interface INoteFolder : AYH, IIntIdentifiable, IDeviceItem, ISyncItem, IEditableTitle, IRecordTitle
 	{
@@ -10,7 +10,7 @@ namespace A
 			get;
 		}
 
-		YBI HBB
+		INoteCollection HBB
 		{
 			get;
 		}

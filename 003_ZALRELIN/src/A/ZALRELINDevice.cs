@@ -194,7 +194,7 @@ namespace A
 		A.VAI this[System.Int32 I] { get; }
 	}
 
-	public interface YBI : System.Collections.ICollection, A.HWH, System.Collections.Generic.IEnumerable<A.INote>, System.Collections.IEnumerable {
+	public interface INoteCollection : System.Collections.ICollection, A.HWH, System.Collections.Generic.IEnumerable<A.INote>, System.Collections.IEnumerable {
 		A.INote I(System.String I, System.String Z);
 		void RemoveAt(int index);
 		void Clear();

@@ -4,7 +4,7 @@ namespace A {
 	/// value are held on the wrapper itself.
 	/// </summary>
 	public abstract class BaseNoteFolder<T0>: GTB<T0>, INoteFolder, HHK, AYH, IEditableTitle, IRecordTitle, IIntIdentifiable, IDeviceItem, ISyncItem where T0: BaseNoteFolderRecord, new() {
-		protected YBI I;
+		protected INoteCollection I;
 		protected QXH ey;
 		public BaseNoteFolder() {
 		}
@@ -78,7 +78,7 @@ namespace A {
 			}
 		}
 
-		YBI INoteFolder.HBB {
+		INoteCollection INoteFolder.HBB {
 			get {
 				return this.I;
 			}

@@ -107,7 +107,7 @@ namespace A
 			get;
 		}
 
-		XBI TB
+		INotesModule TB
 		{
 			get;
 		}

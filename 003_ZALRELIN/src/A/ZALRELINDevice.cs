@@ -96,7 +96,7 @@ namespace A
 		A.IDeviceTask HB(A.IDataTarget I, System.Drawing.Size Z, ZALRELIN.Device.SyncCompletedHandler AB, System.Object BB);
 	}
 
-	public interface XBI : A.IDeviceModule, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface INotesModule : A.IDeviceModule, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.INoteFolderCollection MW { get; }
 	}
 

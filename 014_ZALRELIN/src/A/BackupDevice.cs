@@ -482,7 +482,7 @@ namespace A
 			}
 		}
 
-		public XBI TB
+		public INotesModule TB
 		{
 			get
 			{

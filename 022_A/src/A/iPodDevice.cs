@@ -1069,7 +1069,7 @@ namespace A
                 throw new System.NotSupportedException();
             }
         }
-        public XBI TB
+        public INotesModule TB
         {
             get
             {

@@ -307,7 +307,7 @@ namespace A
 			}
 		}
 
-		public XBI TB
+		public INotesModule TB
 		{
 			get
 			{

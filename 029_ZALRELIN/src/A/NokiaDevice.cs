@@ -286,7 +286,7 @@ namespace A
             }
         }
 
-        public XBI TB
+        public INotesModule TB
         {
             get
             {

@@ -92,7 +92,7 @@ namespace A
 			get;
 		}
 
-		XYH QB
+		ICallLogModule QB
 		{
 			get;
 		}

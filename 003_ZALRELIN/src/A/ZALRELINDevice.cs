@@ -134,7 +134,7 @@ namespace A
 		bool QS { get; }
 	}
 
-	public interface XYH : A.IDeviceModule {
+	public interface ICallLogModule : A.IDeviceModule {
 		A.ZYH GE { get; }
 		A.IDeviceTask HE(ZALRELIN.Device.SyncCompletedHandler I);
 		event A.CZH IE;

@@ -6,7 +6,7 @@ namespace A
 #if ED_AS_PUBLIC
 	public
 #endif
-	class CallLogStore:A.XYH, A.NBI
+	class CallLogStore:A.ICallLogModule, A.NBI
 	{
 		readonly A.XZ device;
 		A.CallEntryList items;

@@ -4,7 +4,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallManager : XYH, IDeviceModule
+    internal class CallManager : ICallLogModule, IDeviceModule
     {
         private TZB device;
 
@@ -35,7 +35,7 @@ namespace A
 			}
 		}
 
-		ZYH XYH.GE
+		ZYH ICallLogModule.GE
 		{
 			get
 			{

@@ -310,7 +310,7 @@ namespace A
 			}
 		}
 
-		public XYH QB
+		public ICallLogModule QB
 		{
 			get
 			{
@@ -523,7 +523,7 @@ namespace A
 		}
 	}
 
-	internal class CalllogManager : XYH, IDeviceModule
+	internal class CalllogManager : ICallLogModule, IDeviceModule
 	{
 		private BlackBerryDevice owner;
 		private ZJC callLogs;

@@ -1041,7 +1041,7 @@ namespace A
                 return true;
             }
         }
-        public XYH QB
+        public ICallLogModule QB
         {
             get
             {

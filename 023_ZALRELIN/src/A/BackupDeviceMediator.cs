@@ -275,7 +275,7 @@ namespace A
 			}
 		}
 
-		public XYH QB
+		public ICallLogModule QB
 		{
 			get
 			{

@@ -105,7 +105,7 @@ namespace A
             }
         }
 
-        public XYH QB
+        public ICallLogModule QB
         {
             get
             {

@@ -7,7 +7,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log manager
    /// </summary>
-   internal class WinPhoneCalllogManager : XYH, IDeviceModule
+   internal class WinPhoneCalllogManager : ICallLogModule, IDeviceModule
    {
       private WinPhoneDevice device;
 

@@ -216,12 +216,12 @@ namespace A
 		System.Char Z { get; }
 	}
 
-	public interface INoteAttachmentCollection : System.Collections.Generic.ICollection<A.BCI>, A.HWH, System.Collections.Generic.IEnumerable<A.BCI>, System.Collections.IEnumerable {
-		A.BCI I(System.String I);
+	public interface INoteAttachmentCollection : System.Collections.Generic.ICollection<A.INoteAttachmentItem>, A.HWH, System.Collections.Generic.IEnumerable<A.INoteAttachmentItem>, System.Collections.IEnumerable {
+		A.INoteAttachmentItem I(System.String I);
 		void RemoveAt(int index);
-		A.BCI OD(System.Int32 I);
+		A.INoteAttachmentItem OD(System.Int32 I);
 		[System.Runtime.CompilerServices.IndexerName("SN")]
-		A.BCI this[System.Int32 I] { get; }
+		A.INoteAttachmentItem this[System.Int32 I] { get; }
 	}
 
 	public interface YZH : A.TZH<A.MAI>, A.RZH<A.MAI>, System.Collections.Generic.IList<A.MAI>, System.Collections.Generic.ICollection<A.MAI>, System.Collections.Generic.IEnumerable<A.MAI>, System.Collections.IEnumerable {

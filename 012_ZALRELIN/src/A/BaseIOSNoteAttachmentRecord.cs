@@ -16,7 +16,7 @@ namespace A {
 		/// <summary>
 		/// Name-derived fields are set only when KB is non-empty. Title, AB and ei are always set.
 		/// </summary>
-		public BaseIOSNoteAttachmentRecord(BCI source, string path, int id) {
+		public BaseIOSNoteAttachmentRecord(INoteAttachmentItem source, string path, int id) {
 			base.I = id;
 			this.Z = ((IMediaCache)source).KB;
 			this.I = path;

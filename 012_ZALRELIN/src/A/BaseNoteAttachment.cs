@@ -6,7 +6,7 @@ namespace A {
 	/// Record wrapper over a BaseNoteAttachmentRecord payload. The explicit interface members forward to the same-named
 	/// members; both Title views share MI.
 	/// </summary>
-	public abstract class BaseNoteAttachment<I>: BaseFileMedia<I>, BCI, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IIntIdentifiable where I: BaseNoteAttachmentRecord, new() {
+	public abstract class BaseNoteAttachment<I>: BaseFileMedia<I>, INoteAttachmentItem, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IIntIdentifiable where I: BaseNoteAttachmentRecord, new() {
 		/// <summary>
 		/// TB reads and writes the id in the payload, so it needs BT to be set.
 		/// </summary>

@@ -135,7 +135,7 @@ namespace A {
 			return 0;
 		}
 
-		public int DB(BCI item) {
+		public int DB(INoteAttachmentItem item) {
 			return 0;
 		}
 

@@ -822,7 +822,7 @@ namespace A
             // folder itself. This keeps notes from being left pointing at deleted rows.
             foreach (INote note in folder.HBB)
             {
-                foreach (BCI attachment in note.FBB)
+                foreach (INoteAttachmentItem attachment in note.FBB)
                 {
                     this.fn.I(deleteObject, new SQLiteParameter[]
                     {
@@ -949,7 +949,7 @@ namespace A
                 new SQLiteParameter(TWB.I(31092), now)
             });
             List<BaseIOSNoteAttachmentRecord> attachments = new List<BaseIOSNoteAttachmentRecord>();
-            foreach (BCI item in note.FBB)
+            foreach (INoteAttachmentItem item in note.FBB)
             {
                 linkKey++;
                 objectKey++;
@@ -1039,7 +1039,7 @@ namespace A
             return 0;
         }
 
-        public int DB(BCI attachment)
+        public int DB(INoteAttachmentItem attachment)
         {
             return 0;
         }

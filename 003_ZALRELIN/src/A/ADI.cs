@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A container contract exposing an EDI collection and an integer count-like value.
 	/// </summary>
-	public interface ADI : IDeviceModule, EHK, IFormatSupport, IEditable, ISyncVersioned, ICommittable
+	public interface ADI : IDeviceModule, ILoadable, IFormatSupport, IEditable, ISyncVersioned, ICommittable
 	{
 		EDI MW
 		{

@@ -8,7 +8,7 @@ namespace A
 	/// A list of BEI conversations, addressable by index and able to look up, create and remove
 	/// entries.
 	/// </summary>
-	public interface AEI : ICollection, EHK, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface AEI : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		BEI this[int I]

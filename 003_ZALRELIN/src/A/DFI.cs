@@ -9,7 +9,7 @@ namespace A
 	/// A collection of EFI entries. New entries are added from two strings, a timestamp, a double
 	/// and an FFI.
 	/// </summary>
-	public interface DFI : ICollection, EHK, HWH, IEnumerable<EFI>, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface DFI : ICollection, ILoadable, HWH, IEnumerable<EFI>, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		EFI this[int I]

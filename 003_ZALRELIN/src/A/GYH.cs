@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// A collection of IInstalledApplication entries with add, lookup, remove and a IDataSource check.
 	/// </summary>
-	public interface GYH : ICollection, EHK, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface GYH : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		IInstalledApplication this[int I]

@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// A collection of FCI albums. Creation takes a key and a title, with an optional GCI kind.
 	/// </summary>
-	public interface HCI : ICollection, EHK, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface HCI : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		FCI this[int I]

@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// A collection of INoteFolder entries, addressable by index or by string.
 	/// </summary>
-	public interface INoteFolderCollection : ICollection, HWH, EHK, IEnumerable<INoteFolder>, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface INoteFolderCollection : ICollection, HWH, ILoadable, IEnumerable<INoteFolder>, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		INoteFolder this[int I]

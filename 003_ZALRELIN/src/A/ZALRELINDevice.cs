@@ -182,7 +182,7 @@ namespace A
 		event A.BVD EB;
 	}
 
-	public interface YAI : System.Collections.ICollection, A.HWH, A.EHK, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface YAI : System.Collections.ICollection, A.HWH, A.ILoadable, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.XAI VF(System.String I);
 		A.WAI WF(System.String I);
 		A.VAI OD(System.String I);
@@ -203,7 +203,7 @@ namespace A
 		A.INote this[System.Int32 I] { get; }
 	}
 
-	public interface YEI : A.IDeviceModule, A.EHK, A.IFormatSupport, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface YEI : A.IDeviceModule, A.ILoadable, A.IFormatSupport, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.AFI LX { get; }
 	}
 
@@ -229,7 +229,7 @@ namespace A
 		A.MAI I(System.Int32 I, System.String Z, System.String AB);
 	}
 
-	public interface ZDI : System.Collections.ICollection, A.EHK, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface ZDI : System.Collections.ICollection, A.ILoadable, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.EEI I(A.GEI I, System.String Z, System.String AB);
 		A.EEI OD(System.Int32 I);
 		void Clear();
@@ -253,7 +253,7 @@ namespace A
 		A.BFI this[System.Int32 I] { get; }
 	}
 
-	public interface ZVH : System.Collections.ICollection, A.EHK, A.HWH, System.Collections.Generic.IEnumerable<A.AWH>, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface ZVH : System.Collections.ICollection, A.ILoadable, A.HWH, System.Collections.Generic.IEnumerable<A.AWH>, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.AWH I(System.String I, System.String Z, System.Int32 AB, A.BWH BB);
 		void RemoveAt(int index);
 		void Clear();
@@ -268,7 +268,7 @@ namespace A
 		ZALRELIN.Device.MediaCategoryType BL { get; }
 	}
 
-	public interface ZYH : System.Collections.ICollection, A.EHK, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface ZYH : System.Collections.ICollection, A.ILoadable, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.AZH I(System.String I, System.DateTime Z, System.TimeSpan AB, A.CallKind BB);
 		A.AZH OD(System.Int32 I);
 		bool QN(A.AZH I);

@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// 联系人集合
     /// </summary>
-    class ContactEntryList : PUB<ContactEntry, PZH>,LZH, IEditable, EHK, ISyncVersioned, ICommittable, HWH
+    class ContactEntryList : PUB<ContactEntry, PZH>,LZH, IEditable, ILoadable, ISyncVersioned, ICommittable, HWH
     {
         const string MQFilename = "Contacts.list";
         ContactStore app;

@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// 组集合
     /// </summary>
-    class ContactGroupEntryList : PUB<ContactGroupEntry, BAI>, MZH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    class ContactGroupEntryList : PUB<ContactGroupEntry, BAI>, MZH, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         const string MQFilename = "Groups.list";
         ContactStore app;               

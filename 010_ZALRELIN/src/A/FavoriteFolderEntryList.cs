@@ -3,7 +3,7 @@ namespace A
 /// <summary>
 /// Favorite folders and their items are saved together as one list record.
 /// </summary>
-internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
   {
     private const string FavoritesFile="Favorites.list";
     private XCB owner;

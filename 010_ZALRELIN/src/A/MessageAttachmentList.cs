@@ -6,7 +6,7 @@ namespace A
     
     
     /// <summary>附件列表类</summary>
-    internal class MessageAttachmentList : PUB<MessageAttachment, HEI> , IEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class MessageAttachmentList : PUB<MessageAttachment, HEI> , IEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         
         private ThreadMessage message;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using ZALRELIN.Device;
 
 namespace A{
-	internal partial class RecordingStore:ReadWriteSync,YEI,NBI,OEI,IDeviceModule,EHK,IEditable,ISyncVersioned,ICommittable,IFormatSupport
+	internal partial class RecordingStore:ReadWriteSync,YEI,NBI,OEI,IDeviceModule,ILoadable,IEditable,ISyncVersioned,ICommittable,IFormatSupport
 	{
 
 		private static String[] capacityNames=new string[]{KHB.I(1),KHB.I(1240),KHB.I(1247),

@@ -4,7 +4,7 @@ namespace A
     
     
     /// <summary>视频库</summary>
-    internal partial class VideoStore : ReadWriteSync, ADI, NBI, OEI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, IFormatSupport
+    internal partial class VideoStore : ReadWriteSync, ADI, NBI, OEI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IFormatSupport
     {
         
         private static System.String[] builtInAlbums = new System.String[6] {

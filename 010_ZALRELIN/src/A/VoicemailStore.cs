@@ -119,7 +119,7 @@ namespace A
 		}
 	}
 
-	internal class VoicemailEntryList:PUB<VoicemailEntry,EFI>,DFI,System.Collections.ICollection,System.Collections.IEnumerable,EHK,IEditable,ISyncVersioned,ICommittable,HWH,IEnumerable<EFI>
+	internal class VoicemailEntryList:PUB<VoicemailEntry,EFI>,DFI,System.Collections.ICollection,System.Collections.IEnumerable,ILoadable,IEditable,ISyncVersioned,ICommittable,HWH,IEnumerable<EFI>
 	{
 		private const string listName="Voicemails.list";
 		private VoicemailStore zza;

@@ -1108,7 +1108,7 @@ namespace A {
 		}
 	}
 
-	internal abstract class NUB<T> : MUB<T>, ICommittable, EHK, IEditable, ISyncVersioned where T : class {
+	internal abstract class NUB<T> : MUB<T>, ICommittable, ILoadable, IEditable, ISyncVersioned where T : class {
 		protected abstract bool IR(ITK task, object argument);
 
 		protected NUB() {

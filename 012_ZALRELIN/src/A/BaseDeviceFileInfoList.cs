@@ -11,7 +11,7 @@ namespace A
     /// List of note entries for one owner and device; PJL overloads wrap the item through TXB.I
     /// before handing it to the base list.
     /// </summary>
-    public class BaseDeviceFileInfoList : ZALRELIN.Device.DataItemList<BaseDeviceFileSystemInfo, VAI>, YAI, System.Collections.ICollection, System.Collections.IEnumerable, HWH, EHK, IEditable, ISyncVersioned, ICommittable
+    public class BaseDeviceFileInfoList : ZALRELIN.Device.DataItemList<BaseDeviceFileSystemInfo, VAI>, YAI, System.Collections.ICollection, System.Collections.IEnumerable, HWH, ILoadable, IEditable, ISyncVersioned, ICommittable
     {
         private AHK _owner;
         private DHK _device;

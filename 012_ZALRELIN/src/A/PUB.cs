@@ -6,7 +6,7 @@ namespace A {
 	/// Base for syncable collections whose entries are cast to I. Adds per-item completion
 	/// reporting on top of the OUB sync.
 	/// </summary>
-	internal abstract class PUB<I, Z>: OUB<I, Z>, ICommittable, EHK, IEditable, ISyncVersioned where I: class, IDeviceItem, Z {
+	internal abstract class PUB<I, Z>: OUB<I, Z>, ICommittable, ILoadable, IEditable, ISyncVersioned where I: class, IDeviceItem, Z {
 		protected PUB() {
 		}
 

@@ -4,7 +4,7 @@ namespace A {
 	/// <summary>
 	/// Sync unit with item-level handlers, a refresh path and mode-driven sync through YB.
 	/// </summary>
-	internal abstract class ReadWriteSync: QUB, ICommittable, EHK, IEditable, ISyncVersioned {
+	internal abstract class ReadWriteSync: QUB, ICommittable, ILoadable, IEditable, ISyncVersioned {
 		protected ReadWriteSync() {
 		}
 

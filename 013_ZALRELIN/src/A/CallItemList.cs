@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class CallItemList : DataItemList<CallItem, AZH>, ZYH, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private CallManager owner;
 

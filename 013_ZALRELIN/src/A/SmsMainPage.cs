@@ -119,7 +119,7 @@ namespace A
     }
 
 
-    internal class DFC : QUB, ADI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, IFormatSupport
+    internal class DFC : QUB, ADI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IFormatSupport
     {
         private TZB context;
         private EFC folders;

@@ -8,7 +8,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WAC : DataItemList<Contact, PZH>, LZH, ICollection<PZH>, IEnumerable<PZH>, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private VAC source;
 

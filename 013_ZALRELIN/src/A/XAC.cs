@@ -7,7 +7,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class XAC : DataItemList<ContactGroup, BAI>, MZH, ICollection<BAI>, IEnumerable<BAI>, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private VAC source;
 

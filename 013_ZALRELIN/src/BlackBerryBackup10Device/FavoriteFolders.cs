@@ -13,7 +13,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Read-only folder list keyed by Guid; the sync calls return null.
     /// </summary>
-    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, FCI>, HCI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, FCI>, HCI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private PhotoManager owner;
         private ZGK syncState;

@@ -10,7 +10,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Album collection; albums can be looked up by id but not created here.
     /// </summary>
-    internal class LDC : OUB<HDC, LCI>, KCI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LDC : OUB<HDC, LCI>, KCI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private ADC owner;
 

@@ -17,7 +17,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Picture library for the backup device, keeping albums, folders and running id counters.
     /// </summary>
-    internal class PhotoManager : QUB, LDI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
+    internal class PhotoManager : QUB, LDI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
     {
         private static String[] extensions;
         private TZB device;

@@ -89,7 +89,7 @@ namespace BlackBerryBackup10Device
 
         public event XDI TO;
     }
-    internal class SmsThreadList : DataItemList<SmsThread, BEI>, AEI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsThreadList : DataItemList<SmsThread, BEI>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
 
@@ -202,7 +202,7 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItemList : DataItemList<SmsItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsItemList : DataItemList<SmsItem, EEI>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
         private SmsThread mMess;

@@ -589,7 +589,7 @@ namespace A
 		}
 	}
 
-	internal class ZJC : OUB<AKC, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+	internal class ZJC : OUB<AKC, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
 	{
 		private const string CallLogFileName = "Calllogs.list";
 		private CalllogManager folder;
@@ -801,7 +801,7 @@ namespace A
 		}
 	}
 
-	internal class PhotoManager : QUB, LDI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
+	internal class PhotoManager : QUB, LDI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
 	{
 		private static string[] supportedExtensions;
 		private BlackBerryDevice owner;
@@ -1045,7 +1045,7 @@ namespace A
 		}
 	}
 
-	internal class FavoriteFolders : OUB<Favorite, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+	internal class FavoriteFolders : OUB<Favorite, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
 	{
 		internal PhotoManager owner;
 

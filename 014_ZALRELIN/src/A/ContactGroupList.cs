@@ -8,7 +8,7 @@ namespace A
     /// Contact-group list: seeds itself from the owner's contact-group records and hands out new
     /// ids from a running counter.
     /// </summary>
-    internal class ContactGroupList : PUB< ContactGroup, BAI >, MZH, ICollection< BAI >, IEnumerable< BAI >, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class ContactGroupList : PUB< ContactGroup, BAI >, MZH, ICollection< BAI >, IEnumerable< BAI >, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         #region Private Variables
         private ALC owner;

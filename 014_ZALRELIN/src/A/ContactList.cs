@@ -7,7 +7,7 @@ namespace A
 	/// <summary>
 	/// All contacts of the backup, together with their groups and category.
 	/// </summary>
-	internal sealed class ContactList : PUB<Contact, PZH>, LZH, HWH, EHK, IEditable, ISyncVersioned, ICommittable
+	internal sealed class ContactList : PUB<Contact, PZH>, LZH, HWH, ILoadable, IEditable, ISyncVersioned, ICommittable
 	{
 		#region Field
 		private const string cp = "Contacts.list";

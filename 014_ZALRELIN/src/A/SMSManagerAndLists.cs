@@ -157,7 +157,7 @@ namespace A
         }
     }
 
-    internal class SmsThreadList : OUB<SmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsThreadList : OUB<SmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager owner;
 
@@ -320,7 +320,7 @@ namespace A
         }
     }
 
-    internal class SmsItemList : PUB<SmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsItemList : PUB<SmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SmsThread thread;
 

@@ -715,7 +715,7 @@ namespace A
         }
     }
 
-    internal class CQG : BPG, ADI, NBI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, IFormatSupport
+    internal class CQG : BPG, ADI, NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IFormatSupport
     {
         private KQG categories;
         internal static string[] SupportedFormats;

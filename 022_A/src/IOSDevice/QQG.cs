@@ -9,7 +9,7 @@ namespace IOSDevice
     /// and restore commands against the device.
     /// </summary>
     internal class QQG : BPG, FDI , 
-        NBI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, SXH, RXH, IFormatSupport
+        NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, SXH, RXH, IFormatSupport
     {
         #region Fields
         internal static string[] I = new string[] { MRG.I(3391), MRG.I(81291), MRG.I(81326), MRG.I(81319), MRG.I(81298), MRG.I(81305), MRG.I(81312) };

@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Collection of the sync sessions (playlists) of a backup.
     /// </summary>
-    internal class QSyncSessionManager : ZALRELIN.Device.DataItemList<QSyncSessionItem, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class QSyncSessionManager : ZALRELIN.Device.DataItemList<QSyncSessionItem, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private iTunesBackupDevice parentBackupDevice;
         private ZGK synchroState;

@@ -9,7 +9,7 @@ namespace A
     /// <summary>
     /// A Backup device derived from iTunes.
     /// </summary>
-    internal class iTunesBackupDevice : QUB, LDI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
+    internal class iTunesBackupDevice : QUB, LDI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
     {
         /// <summary>
         /// Phase names are read from the string table by index; the array is shared by every

@@ -8,7 +8,7 @@ namespace Symbian
     /// In-memory list of calendar entries. Sync and commit calls return null, so nothing is read
     /// from or written to the phone here.
     /// </summary>
-    internal class CalendarItemList : DataItemList<CalendarItem, BAI>, MZH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class CalendarItemList : DataItemList<CalendarItem, BAI>, MZH, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private PhoneDevice device;
         private NokiaDevice link;

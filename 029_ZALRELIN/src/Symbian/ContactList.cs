@@ -12,7 +12,7 @@ namespace Symbian
     /// Contacts read from the phone through the device session. Tracks its own sync state and
     /// version.
     /// </summary>
-    internal class ContactList : DataItemList<TAK, PZH>, LZH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class ContactList : DataItemList<TAK, PZH>, LZH, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private PhoneDevice device;
         private NokiaDevice link;

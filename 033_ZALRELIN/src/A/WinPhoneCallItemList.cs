@@ -10,7 +10,7 @@ namespace A
    /// <summary>
    /// Windows Phone call log list
    /// </summary>
-   internal class WinPhoneCallItemList : OUB<WinPhoneCallItem, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+   internal class WinPhoneCallItemList : OUB<WinPhoneCallItem, AZH>, ZYH, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
    {
       private const string ListFileName = "Calllogs.list";
 

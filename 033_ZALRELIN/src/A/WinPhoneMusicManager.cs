@@ -17,7 +17,7 @@ namespace A
     /// Music source. It rebuilds albums from the audio files on the device, grouping them by
     /// folder.
     /// </summary>
-    internal class WinPhoneMusicManager : ADI, NBI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, IFormatSupport
+    internal class WinPhoneMusicManager : ADI, NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IFormatSupport
     {
         private WinPhoneDevice device;
         private WinPhoneMusicAlbumList albums;

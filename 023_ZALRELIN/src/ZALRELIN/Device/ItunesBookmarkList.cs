@@ -12,7 +12,7 @@ namespace ZALRELIN.Device
     /// <summary>
     ///  A list of bookmarks of a device backup
     /// </summary>
-    class ItunesBookmarkList : DataItemList<ItunesBookmark, AWH>, ZVH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    class ItunesBookmarkList : DataItemList<ItunesBookmark, AWH>, ZVH, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
 
         ItunesBookmarks _Parent;

@@ -12,7 +12,7 @@ namespace ZALRELIN.Device
     /// <summary>
     /// A DataItemList of the calendars of a device backup.
     /// </summary>
-    class ItunesCalendarList : DataItemList<ItunesEvent, NYH>, PYH, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    class ItunesCalendarList : DataItemList<ItunesEvent, NYH>, PYH, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         ItunesEvents _Parent;
         ZGK _State;

@@ -11,7 +11,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// Scans the device for camera and photo folders and lists backup files by folder.
     /// </summary>
-    internal class NokiaPhotoManager : LDI, KBI, IDeviceModule, EHK, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
+    internal class NokiaPhotoManager : LDI, KBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, TXH, IFormatSupport
     {
         /// <summary>
         /// A file counts as a match when its lower-case extension fits one of these entries through

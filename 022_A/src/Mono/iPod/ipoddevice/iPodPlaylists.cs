@@ -7,7 +7,7 @@ namespace Mono.iPod.ipoddevice {
 	/// Track list of one device, kept in step with the device database through the reload and sync
 	/// operations below.
 	/// </summary>
-	internal class iPodPlaylists : ZALRELIN.Device.DataItemList <iPodPlaylist, LCI>, KCI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH {
+	internal class iPodPlaylists : ZALRELIN.Device.DataItemList <iPodPlaylist, LCI>, KCI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH {
 		private APG parentDevice;
 		private ZGK syncState;
 		private DHK listType = DHK.Tracks;

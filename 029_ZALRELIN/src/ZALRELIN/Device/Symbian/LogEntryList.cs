@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Symbian
     /// Holds one conversation log per contact, built by the populate operation from the message
     /// list and kept sorted newest first.
     /// </summary>
-    internal class LogEntryList : DataItemList<LogEntry, BEI>, AEI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LogEntryList : DataItemList<LogEntry, BEI>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogEntryComparer : IComparer<LogEntry>
         {

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogItemComparer : IComparer<LogItem>
         {

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// <summary>
     /// Represents a collection of notethreads in wp80 device.
     /// </summary>
-    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private WinPhoneSMSManager device;
         private int sourceObjectId;
@@ -132,7 +132,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
     }
 
-    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, EHK, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private WinPhoneSmsThread thread;
 

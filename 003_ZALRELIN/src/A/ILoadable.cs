@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface EHK
+    public interface ILoadable
     {
 
     }

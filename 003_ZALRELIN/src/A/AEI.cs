@@ -5,31 +5,31 @@ using System.Runtime.CompilerServices;
 namespace A
 {
 	/// <summary>
-	/// A list of BEI conversations, addressable by index and able to look up, create and remove
+	/// A list of IMessageThread conversations, addressable by index and able to look up, create and remove
 	/// entries.
 	/// </summary>
 	public interface AEI : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
-		BEI this[int I]
+		IMessageThread this[int I]
 		{
 			get;
 		}
 
-		BEI I(int I);
+		IMessageThread I(int I);
 
 		/// <summary>
-		/// Takes an int, a string array and a timestamp, and returns a BEI.
+		/// Takes an int, a string array and a timestamp, and returns a IMessageThread.
 		/// </summary>
-		BEI I(int I, string[] Z, DateTime AB);
+		IMessageThread I(int I, string[] Z, DateTime AB);
 
-		BEI OD(int I);
+		IMessageThread OD(int I);
 
-		BEI OD(string[] I);
+		IMessageThread OD(string[] I);
 
 		void Clear();
 
-		bool RN(BEI I);
+		bool RN(IMessageThread I);
 
 		void RemoveAt(int index);
 	}

@@ -8,7 +8,7 @@ namespace A
 	/// </summary>
 	public class MessageEventArgs : EventArgs
 	{
-		private BEI conversation;
+		private IMessageThread conversation;
 
 		private EEI message;
 
@@ -20,7 +20,7 @@ namespace A
 
 		private MEI info;
 
-		public BEI Conversation
+		public IMessageThread Conversation
 		{
 			get
 			{
@@ -72,7 +72,7 @@ namespace A
 		/// Any argument may be null, because the constructor stores every value without checking
 		/// it.
 		/// </summary>
-		public MessageEventArgs(BEI conversation, EEI message, string address, string text, string detail, MEI info)
+		public MessageEventArgs(IMessageThread conversation, EEI message, string address, string text, string detail, MEI info)
 		{
 			this.conversation = conversation;
 			this.message = message;

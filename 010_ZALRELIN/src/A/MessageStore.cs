@@ -66,7 +66,7 @@ namespace A
 				int cnt = 0;
 				// Without change tracking the count comes from WO.Z instead of walking every
 				// thread.
-				if (((OUB<MessageThread, BEI>)threadList).NHB == ZGK.NotSupported)
+				if (((OUB<MessageThread, IMessageThread>)threadList).NHB == ZGK.NotSupported)
 				{
 					cnt = threadList.WO.Z;
 				}
@@ -139,7 +139,7 @@ namespace A
     /// <summary>
     /// All threads of the device, loaded from and saved to the backup store under one key.
     /// </summary>
-    internal class MessageThreadList : PUB<MessageThread, BEI>, AEI
+    internal class MessageThreadList : PUB<MessageThread, IMessageThread>, AEI
     {
         internal MessageThreadList(MessageStore owner)
 		{
@@ -215,7 +215,7 @@ namespace A
             return succeeded;
         }
  
-		BEI AEI.OD(int id)
+		IMessageThread AEI.OD(int id)
 		{
 			return OD(id);
 		}
@@ -230,7 +230,7 @@ namespace A
             return null;
         }
  
-		BEI AEI.OD(string[] numbers)
+		IMessageThread AEI.OD(string[] numbers)
 		{
 			return OD(numbers);
 		}
@@ -245,7 +245,7 @@ namespace A
             return null;
         }
  
-		BEI AEI.I(int kind, string[] numbers, DateTime time)
+		IMessageThread AEI.I(int kind, string[] numbers, DateTime time)
         {
             MessageThread folder = new MessageThread(owner, kind, numbers, time);
             // New ids come from a counter that is raised past every loaded id, so they do not
@@ -255,7 +255,7 @@ namespace A
             return folder;
         }
  
-		BEI AEI.I(int kind)
+		IMessageThread AEI.I(int kind)
 		{
 			return this.I(kind, string.Empty, 0, string.Empty, string.Empty, DateTime.Now);
 		}
@@ -278,7 +278,7 @@ namespace A
 			base.Clear();
 		}
  
-		bool AEI.RN(BEI item) {
+		bool AEI.RN(IMessageThread item) {
 			return base.Remove(item);
 		}
  
@@ -287,7 +287,7 @@ namespace A
 			base.RemoveAt(index);
 		}
  
-		BEI AEI.get_SN(int index)
+		IMessageThread AEI.get_SN(int index)
 		{
 			return base[index];
 		}

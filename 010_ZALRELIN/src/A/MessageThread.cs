@@ -4,7 +4,7 @@ namespace A
     /// A conversation in the backup device, holding its record in BT and its messages in a ThreadMessageList that
     /// is created with this conversation as owner.
     /// </summary>
-    internal class MessageThread : GTB<AFB> , BEI, HHK, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal class MessageThread : GTB<AFB> , IMessageThread, HHK, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         
         private MessageStore device;
@@ -99,7 +99,7 @@ namespace A
             // Copies the participants, snippet, time, display name, read flag and both counters
             // from another conversation; a source that DMB.I cannot convert leaves this one
             // untouched.
-            BEI source = DMB.I(I);
+            IMessageThread source = DMB.I(I);
             if ((!(source == null)))
             {
                 BQ = source.BQ;
@@ -270,7 +270,7 @@ namespace A
         }
         
         /// <summary>回话中的消息集合</summary>
-        ZDI BEI.HBB
+        ZDI IMessageThread.HBB
         {
             get
             {

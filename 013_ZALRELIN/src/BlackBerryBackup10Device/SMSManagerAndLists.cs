@@ -60,7 +60,7 @@ namespace BlackBerryBackup10Device
                     //iterate through all the messages and add up all the recipients
                     int count = 0;
                     SmsThread message;
-                    foreach (BEI item in mMessages)
+                    foreach (IMessageThread item in mMessages)
                     {
                         message = (SmsThread)item;
                         count += ((ICollection)message.HBB).Count;
@@ -89,7 +89,7 @@ namespace BlackBerryBackup10Device
 
         public event XDI TO;
     }
-    internal class SmsThreadList : DataItemList<SmsThread, BEI>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsThreadList : DataItemList<SmsThread, IMessageThread>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
 
@@ -100,19 +100,19 @@ namespace BlackBerryBackup10Device
             mMsgDB = aMsgDB;
         }
 
-        public BEI I(int aMessageId)
+        public IMessageThread I(int aMessageId)
         {
             return null;
         }
 
-        public BEI I(int aMessageId, string[] aRecipients, DateTime aSentTime)
+        public IMessageThread I(int aMessageId, string[] aRecipients, DateTime aSentTime)
         {
             return null;
         }
 
-        public BEI OD(int aMessageId)
+        public IMessageThread OD(int aMessageId)
         {
-            foreach (BEI message in this)
+            foreach (IMessageThread message in this)
             {
                 if (((IIntIdentifiable)message).TB == aMessageId)
                 {
@@ -126,9 +126,9 @@ namespace BlackBerryBackup10Device
         /// Compares the recipient arrays by their contents, so an array with equal contents will
         /// match.
         /// </summary>
-        public BEI OD(string[] aRecipients)
+        public IMessageThread OD(string[] aRecipients)
         {
-            foreach (BEI message in this)
+            foreach (IMessageThread message in this)
             {
                 if (StringUtils.StringArrayEquals(message.BQ, aRecipients))
                 {
@@ -182,7 +182,7 @@ namespace BlackBerryBackup10Device
             base.Clear();
         }
 
-        bool AEI.RN(BEI aItem)
+        bool AEI.RN(IMessageThread aItem)
         {
             return base.Remove(aItem);
         }
@@ -192,7 +192,7 @@ namespace BlackBerryBackup10Device
             base.RemoveAt(index);
         }
 
-        BEI AEI.this[int index]
+        IMessageThread AEI.this[int index]
         {
             get { return base[index]; }
         }

@@ -36,7 +36,7 @@ namespace A
             get
             {
                 int count = 0;
-                System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this.threads).GetEnumerator();
+                System.Collections.Generic.IEnumerator<IMessageThread> enumerator = ((System.Collections.Generic.IEnumerable<IMessageThread>)this.threads).GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
@@ -157,7 +157,7 @@ namespace A
         }
     }
 
-    internal class SmsThreadList : OUB<SmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsThreadList : OUB<SmsThread, IMessageThread>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager owner;
 
@@ -201,14 +201,14 @@ namespace A
             return true;
         }
 
-        BEI AEI.OD(int id)
+        IMessageThread AEI.OD(int id)
         {
             return this.OD(id);
         }
 
         public SmsThread OD(int id)
         {
-            System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this).GetEnumerator();
+            System.Collections.Generic.IEnumerator<IMessageThread> enumerator = ((System.Collections.Generic.IEnumerable<IMessageThread>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -231,7 +231,7 @@ namespace A
             return null;
         }
 
-        BEI AEI.OD(string[] addresses)
+        IMessageThread AEI.OD(string[] addresses)
         {
             return this.OD(addresses);
         }
@@ -241,7 +241,7 @@ namespace A
         /// </summary>
         public SmsThread OD(string[] addresses)
         {
-            System.Collections.Generic.IEnumerator<BEI> enumerator = ((System.Collections.Generic.IEnumerable<BEI>)this).GetEnumerator();
+            System.Collections.Generic.IEnumerator<IMessageThread> enumerator = ((System.Collections.Generic.IEnumerable<IMessageThread>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -267,7 +267,7 @@ namespace A
         /// <summary>
         /// The given id is overwritten by the next counter value, so callers cannot choose the id.
         /// </summary>
-        BEI AEI.I(int id, string[] addresses, System.DateTime date)
+        IMessageThread AEI.I(int id, string[] addresses, System.DateTime date)
         {
             SmsThread thread = new SmsThread(this.owner, id, addresses, date);
             thread.TB = this.lastId = this.lastId + 1;
@@ -275,7 +275,7 @@ namespace A
             return thread;
         }
 
-        BEI AEI.I(int id)
+        IMessageThread AEI.I(int id)
         {
             return this.I(id, System.String.Empty, 0, System.String.Empty, System.String.Empty, System.DateTime.Now);
         }
@@ -304,7 +304,7 @@ namespace A
             base.Clear();
         }
 
-        bool AEI.RN(BEI item)
+        bool AEI.RN(IMessageThread item)
         {
             return base.Remove(item);
         }
@@ -314,7 +314,7 @@ namespace A
             base.RemoveAt(index);
         }
 
-        BEI AEI.get_SN(int index)
+        IMessageThread AEI.get_SN(int index)
         {
             return base[index];
         }

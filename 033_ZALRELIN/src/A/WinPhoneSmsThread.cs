@@ -15,7 +15,7 @@ namespace A
     /// Wraps one message thread record. The record is exposed through BT and its messages through
     /// HBB, which is created per instance and never shared.
     /// </summary>
-    internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, BEI, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal class WinPhoneSmsThread : GTB<MsgThreadRecord>, IMessageThread, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private WinPhoneSMSManager owner;
         private WinPhoneSmsItemList messages;
@@ -203,7 +203,7 @@ namespace A
             get { return messages; }
         }
 
-        ZDI BEI.HBB
+        ZDI IMessageThread.HBB
         {
             get { return messages; }
         }

@@ -3,7 +3,7 @@ using ZALRELIN.Device;
 
 namespace ZALRELIN.Device.Symbian
 {
-    internal partial class LogEntry : GTB<LogEntry.LogEntryRecord>, BEI, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal partial class LogEntry : GTB<LogEntry.LogEntryRecord>, IMessageThread, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         #region Internal Methods
         public class LogEntryRecord : HTB // data

@@ -126,7 +126,7 @@ namespace ZALRELIN.Device.Symbian
             internal set { BT.I = value; }
         }
 
-        ZDI BEI.HBB // Items
+        ZDI IMessageThread.HBB // Items
         {
             get { return items; }
         }

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Symbian
     /// Holds one conversation log per contact, built by the populate operation from the message
     /// list and kept sorted newest first.
     /// </summary>
-    internal class LogEntryList : DataItemList<LogEntry, BEI>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LogEntryList : DataItemList<LogEntry, IMessageThread>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogEntryComparer : IComparer<LogEntry>
         {
@@ -39,7 +39,7 @@ namespace ZALRELIN.Device.Symbian
         /// Adds a log that has several names and a creation time, and returns it through the
         /// interface type.
         /// </summary>
-        public BEI I(int type, string[] logName, DateTime creationTime) // AddLogEntry
+        public IMessageThread I(int type, string[] logName, DateTime creationTime) // AddLogEntry
         {
             LogEntry newEntry = new LogEntry(parentProvider, type, logName, creationTime);
             base.Add(newEntry);
@@ -188,12 +188,12 @@ namespace ZALRELIN.Device.Symbian
         #endregion
 
         #region AEI Members
-        BEI AEI.OD(int id) // GetLogById
+        IMessageThread AEI.OD(int id) // GetLogById
         {
             return OD(id);
         }
 
-        BEI AEI.I(int type) // GetLogByType
+        IMessageThread AEI.I(int type) // GetLogByType
         {
             return I(type, string.Empty);
         }
@@ -212,7 +212,7 @@ namespace ZALRELIN.Device.Symbian
             return null;
         }
 
-        BEI AEI.OD(string[] logName) // GetLogByName
+        IMessageThread AEI.OD(string[] logName) // GetLogByName
         {
             return OD(logName);
         }
@@ -255,7 +255,7 @@ namespace ZALRELIN.Device.Symbian
             base.Clear();
         }
 
-        bool AEI.RN(BEI item) // Remove
+        bool AEI.RN(IMessageThread item) // Remove
         {
             return base.Remove(item);
         }
@@ -265,7 +265,7 @@ namespace ZALRELIN.Device.Symbian
             base.RemoveAt(index);
         }
 
-        BEI AEI.get_SN(int index) // get_Item
+        IMessageThread AEI.get_SN(int index) // get_Item
         {
             return base[index];
         }

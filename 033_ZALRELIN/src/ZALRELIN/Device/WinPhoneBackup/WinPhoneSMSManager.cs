@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
                 int count = 0;
 
                 WinPhoneSmsThread note;
-                foreach (BEI thread in cllNotes)
+                foreach (IMessageThread thread in cllNotes)
                 {
                     note = (WinPhoneSmsThread)thread;
 

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// <summary>
     /// Represents a collection of notethreads in wp80 device.
     /// </summary>
-    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, BEI>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, IMessageThread>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private WinPhoneSMSManager device;
         private int sourceObjectId;
@@ -46,7 +46,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return true;
         }
 
-        BEI AEI.OD(int id)
+        IMessageThread AEI.OD(int id)
         {
             return OD(id);
         }
@@ -64,7 +64,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return null;
         }
 
-        BEI AEI.OD(string[] data)
+        IMessageThread AEI.OD(string[] data)
         {
             return OD(data);
         }
@@ -82,7 +82,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return null;
         }
 
-        BEI AEI.I(int type, string[] data, System.DateTime time)
+        IMessageThread AEI.I(int type, string[] data, System.DateTime time)
         {
             WinPhoneSmsThread thread = new WinPhoneSmsThread(this.device, type, data, time);
             thread.TB = this.sourceObjectId = this.sourceObjectId + 1;
@@ -91,7 +91,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return thread;
         }
 
-        BEI AEI.I(int type)
+        IMessageThread AEI.I(int type)
         {
             return this.I(type, string.Empty, 0, string.Empty, string.Empty, System.DateTime.Now);
         }
@@ -116,7 +116,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             base.Clear();
         }
 
-        bool AEI.RN(BEI item)
+        bool AEI.RN(IMessageThread item)
         {
             return base.Remove(item);
         }
@@ -126,7 +126,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             base.RemoveAt(index);
         }
 
-        BEI AEI.get_SN(int index)
+        IMessageThread AEI.get_SN(int index)
         {
             return base[index];
         }

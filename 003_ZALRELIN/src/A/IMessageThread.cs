@@ -8,7 +8,7 @@ namespace A
 	/// <summary>
 	/// A message conversation with its members, messages and sync operations.
 	/// </summary>
-	public interface BEI : IDeviceItem, IIntIdentifiable, ISyncItem
+	public interface IMessageThread : IDeviceItem, IIntIdentifiable, ISyncItem
 	{
 		int WP
 		{

@@ -4,7 +4,7 @@ namespace A
 {
     public interface WDI
     {
-        AEI DBB { get; }
+        IMessageThreadCollection DBB { get; }
         ZDI EBB { get; }
     }
 }

@@ -83,7 +83,7 @@ namespace A
 			get { return device; }
 		}
  
-		AEI WDI.DBB {
+		IMessageThreadCollection WDI.DBB {
 			get { return this.threadList; }
 		}
  
@@ -139,7 +139,7 @@ namespace A
     /// <summary>
     /// All threads of the device, loaded from and saved to the backup store under one key.
     /// </summary>
-    internal class MessageThreadList : PUB<MessageThread, IMessageThread>, AEI
+    internal class MessageThreadList : PUB<MessageThread, IMessageThread>, IMessageThreadCollection
     {
         internal MessageThreadList(MessageStore owner)
 		{
@@ -215,7 +215,7 @@ namespace A
             return succeeded;
         }
  
-		IMessageThread AEI.OD(int id)
+		IMessageThread IMessageThreadCollection.OD(int id)
 		{
 			return OD(id);
 		}
@@ -230,7 +230,7 @@ namespace A
             return null;
         }
  
-		IMessageThread AEI.OD(string[] numbers)
+		IMessageThread IMessageThreadCollection.OD(string[] numbers)
 		{
 			return OD(numbers);
 		}
@@ -245,7 +245,7 @@ namespace A
             return null;
         }
  
-		IMessageThread AEI.I(int kind, string[] numbers, DateTime time)
+		IMessageThread IMessageThreadCollection.I(int kind, string[] numbers, DateTime time)
         {
             MessageThread folder = new MessageThread(owner, kind, numbers, time);
             // New ids come from a counter that is raised past every loaded id, so they do not
@@ -255,7 +255,7 @@ namespace A
             return folder;
         }
  
-		IMessageThread AEI.I(int kind)
+		IMessageThread IMessageThreadCollection.I(int kind)
 		{
 			return this.I(kind, string.Empty, 0, string.Empty, string.Empty, DateTime.Now);
 		}
@@ -273,21 +273,21 @@ namespace A
             return folder;
         }
  
-		void AEI.Clear()
+		void IMessageThreadCollection.Clear()
 		{
 			base.Clear();
 		}
  
-		bool AEI.RN(IMessageThread item) {
+		bool IMessageThreadCollection.RN(IMessageThread item) {
 			return base.Remove(item);
 		}
  
-		void AEI.RemoveAt(int index)
+		void IMessageThreadCollection.RemoveAt(int index)
 		{
 			base.RemoveAt(index);
 		}
  
-		IMessageThread AEI.get_SN(int index)
+		IMessageThread IMessageThreadCollection.get_SN(int index)
 		{
 			return base[index];
 		}

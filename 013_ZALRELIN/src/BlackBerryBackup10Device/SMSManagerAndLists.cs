@@ -78,7 +78,7 @@ namespace BlackBerryBackup10Device
             }
         }
 
-        public AEI DBB { get { return mMessages; } }
+        public IMessageThreadCollection DBB { get { return mMessages; } }
         public ZDI EBB { get { return mSMSs; } }
 
 
@@ -89,7 +89,7 @@ namespace BlackBerryBackup10Device
 
         public event XDI TO;
     }
-    internal class SmsThreadList : DataItemList<SmsThread, IMessageThread>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsThreadList : DataItemList<SmsThread, IMessageThread>, IMessageThreadCollection, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
 
@@ -177,22 +177,22 @@ namespace BlackBerryBackup10Device
 
         public AHK CB { get { return AHK.Messages; } }
 
-        void AEI.Clear()
+        void IMessageThreadCollection.Clear()
         {
             base.Clear();
         }
 
-        bool AEI.RN(IMessageThread aItem)
+        bool IMessageThreadCollection.RN(IMessageThread aItem)
         {
             return base.Remove(aItem);
         }
 
-        void AEI.RemoveAt(int index)
+        void IMessageThreadCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IMessageThread AEI.this[int index]
+        IMessageThread IMessageThreadCollection.this[int index]
         {
             get { return base[index]; }
         }

@@ -56,7 +56,7 @@ namespace A
             }
         }
 
-        AEI WDI.DBB
+        IMessageThreadCollection WDI.DBB
         {
             get
             {
@@ -157,7 +157,7 @@ namespace A
         }
     }
 
-    internal class SmsThreadList : OUB<SmsThread, IMessageThread>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsThreadList : OUB<SmsThread, IMessageThread>, IMessageThreadCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager owner;
 
@@ -201,7 +201,7 @@ namespace A
             return true;
         }
 
-        IMessageThread AEI.OD(int id)
+        IMessageThread IMessageThreadCollection.OD(int id)
         {
             return this.OD(id);
         }
@@ -231,7 +231,7 @@ namespace A
             return null;
         }
 
-        IMessageThread AEI.OD(string[] addresses)
+        IMessageThread IMessageThreadCollection.OD(string[] addresses)
         {
             return this.OD(addresses);
         }
@@ -267,7 +267,7 @@ namespace A
         /// <summary>
         /// The given id is overwritten by the next counter value, so callers cannot choose the id.
         /// </summary>
-        IMessageThread AEI.I(int id, string[] addresses, System.DateTime date)
+        IMessageThread IMessageThreadCollection.I(int id, string[] addresses, System.DateTime date)
         {
             SmsThread thread = new SmsThread(this.owner, id, addresses, date);
             thread.TB = this.lastId = this.lastId + 1;
@@ -275,7 +275,7 @@ namespace A
             return thread;
         }
 
-        IMessageThread AEI.I(int id)
+        IMessageThread IMessageThreadCollection.I(int id)
         {
             return this.I(id, System.String.Empty, 0, System.String.Empty, System.String.Empty, System.DateTime.Now);
         }
@@ -299,22 +299,22 @@ namespace A
             }
         }
 
-        void AEI.Clear()
+        void IMessageThreadCollection.Clear()
         {
             base.Clear();
         }
 
-        bool AEI.RN(IMessageThread item)
+        bool IMessageThreadCollection.RN(IMessageThread item)
         {
             return base.Remove(item);
         }
 
-        void AEI.RemoveAt(int index)
+        void IMessageThreadCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IMessageThread AEI.get_SN(int index)
+        IMessageThread IMessageThreadCollection.get_SN(int index)
         {
             return base[index];
         }

@@ -105,7 +105,7 @@ namespace ZALRELIN.Device.Symbian
             get { return this.device; }
         }
 
-        public AEI DBB
+        public IMessageThreadCollection DBB
         {
             get
             {
@@ -113,7 +113,7 @@ namespace ZALRELIN.Device.Symbian
             }
         }
 
-        AEI WDI.DBB
+        IMessageThreadCollection WDI.DBB
         {
             get { return this.logSet; }
         }

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Symbian
     /// Holds one conversation log per contact, built by the populate operation from the message
     /// list and kept sorted newest first.
     /// </summary>
-    internal class LogEntryList : DataItemList<LogEntry, IMessageThread>, AEI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LogEntryList : DataItemList<LogEntry, IMessageThread>, IMessageThreadCollection, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogEntryComparer : IComparer<LogEntry>
         {
@@ -187,13 +187,13 @@ namespace ZALRELIN.Device.Symbian
         }
         #endregion
 
-        #region AEI Members
-        IMessageThread AEI.OD(int id) // GetLogById
+        #region IMessageThreadCollection Members
+        IMessageThread IMessageThreadCollection.OD(int id) // GetLogById
         {
             return OD(id);
         }
 
-        IMessageThread AEI.I(int type) // GetLogByType
+        IMessageThread IMessageThreadCollection.I(int type) // GetLogByType
         {
             return I(type, string.Empty);
         }
@@ -212,7 +212,7 @@ namespace ZALRELIN.Device.Symbian
             return null;
         }
 
-        IMessageThread AEI.OD(string[] logName) // GetLogByName
+        IMessageThread IMessageThreadCollection.OD(string[] logName) // GetLogByName
         {
             return OD(logName);
         }
@@ -249,23 +249,23 @@ namespace ZALRELIN.Device.Symbian
         }
         #endregion
 
-        #region AEI Members
-        void AEI.Clear() // Clear()
+        #region IMessageThreadCollection Members
+        void IMessageThreadCollection.Clear() // Clear()
         {
             base.Clear();
         }
 
-        bool AEI.RN(IMessageThread item) // Remove
+        bool IMessageThreadCollection.RN(IMessageThread item) // Remove
         {
             return base.Remove(item);
         }
 
-        void AEI.RemoveAt(int index) // RemoveAt
+        void IMessageThreadCollection.RemoveAt(int index) // RemoveAt
         {
             base.RemoveAt(index);
         }
 
-        IMessageThread AEI.get_SN(int index) // get_Item
+        IMessageThread IMessageThreadCollection.get_SN(int index) // get_Item
         {
             return base[index];
         }

@@ -58,7 +58,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             get { return device; }
         }
 
-        AEI WDI.DBB
+        IMessageThreadCollection WDI.DBB
         {
             get { return cllNotes; }
         }

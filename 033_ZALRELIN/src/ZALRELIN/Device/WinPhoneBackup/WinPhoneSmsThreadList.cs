@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// <summary>
     /// Represents a collection of notethreads in wp80 device.
     /// </summary>
-    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, IMessageThread>, AEI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WinPhoneSmsThreadList : OUB<WinPhoneSmsThread, IMessageThread>, IMessageThreadCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private WinPhoneSMSManager device;
         private int sourceObjectId;
@@ -46,7 +46,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return true;
         }
 
-        IMessageThread AEI.OD(int id)
+        IMessageThread IMessageThreadCollection.OD(int id)
         {
             return OD(id);
         }
@@ -64,7 +64,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return null;
         }
 
-        IMessageThread AEI.OD(string[] data)
+        IMessageThread IMessageThreadCollection.OD(string[] data)
         {
             return OD(data);
         }
@@ -82,7 +82,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return null;
         }
 
-        IMessageThread AEI.I(int type, string[] data, System.DateTime time)
+        IMessageThread IMessageThreadCollection.I(int type, string[] data, System.DateTime time)
         {
             WinPhoneSmsThread thread = new WinPhoneSmsThread(this.device, type, data, time);
             thread.TB = this.sourceObjectId = this.sourceObjectId + 1;
@@ -91,7 +91,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return thread;
         }
 
-        IMessageThread AEI.I(int type)
+        IMessageThread IMessageThreadCollection.I(int type)
         {
             return this.I(type, string.Empty, 0, string.Empty, string.Empty, System.DateTime.Now);
         }
@@ -111,22 +111,22 @@ namespace ZALRELIN.Device.WinPhoneBackup
             get { return DHK.Async; }
         }
 
-        void AEI.Clear()
+        void IMessageThreadCollection.Clear()
         {
             base.Clear();
         }
 
-        bool AEI.RN(IMessageThread item)
+        bool IMessageThreadCollection.RN(IMessageThread item)
         {
             return base.Remove(item);
         }
 
-        void AEI.RemoveAt(int index)
+        void IMessageThreadCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IMessageThread AEI.get_SN(int index)
+        IMessageThread IMessageThreadCollection.get_SN(int index)
         {
             return base[index];
         }

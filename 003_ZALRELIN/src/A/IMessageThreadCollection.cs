@@ -8,7 +8,7 @@ namespace A
 	/// A list of IMessageThread conversations, addressable by index and able to look up, create and remove
 	/// entries.
 	/// </summary>
-	public interface AEI : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface IMessageThreadCollection : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		IMessageThread this[int I]

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A message that adds a string and a raw byte payload.
 	/// </summary>
-	public interface FEI : EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
+	public interface FEI : IThreadMessage, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
 	{
 		string NB
 		{

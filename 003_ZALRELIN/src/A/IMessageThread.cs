@@ -61,6 +61,6 @@ namespace A
 		/// Creates a message of the given GEI type and starts a sync. The sync handle is returned
 		/// through CB.
 		/// </summary>
-		EEI LO(string I, string Z, GEI AB, Device.SyncCompletedHandler BB, out IDeviceTask CB);
+		IThreadMessage LO(string I, string Z, GEI AB, Device.SyncCompletedHandler BB, out IDeviceTask CB);
 	}
 }

@@ -10,7 +10,7 @@ namespace A
 	{
 		private IMessageThread conversation;
 
-		private EEI message;
+		private IThreadMessage message;
 
 		private string address;
 
@@ -28,7 +28,7 @@ namespace A
 			}
 		}
 
-		public EEI Message
+		public IThreadMessage Message
 		{
 			get
 			{
@@ -72,7 +72,7 @@ namespace A
 		/// Any argument may be null, because the constructor stores every value without checking
 		/// it.
 		/// </summary>
-		public MessageEventArgs(IMessageThread conversation, EEI message, string address, string text, string detail, MEI info)
+		public MessageEventArgs(IMessageThread conversation, IThreadMessage message, string address, string text, string detail, MEI info)
 		{
 			this.conversation = conversation;
 			this.message = message;

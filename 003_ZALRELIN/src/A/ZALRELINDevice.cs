@@ -230,13 +230,13 @@ namespace A
 	}
 
 	public interface ZDI : System.Collections.ICollection, A.ILoadable, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
-		A.EEI I(A.GEI I, System.String Z, System.String AB);
-		A.EEI OD(System.Int32 I);
+		A.IThreadMessage I(A.GEI I, System.String Z, System.String AB);
+		A.IThreadMessage OD(System.Int32 I);
 		void Clear();
-		bool RN(A.EEI I);
+		bool RN(A.IThreadMessage I);
 		void RemoveAt(int index);
 		[System.Runtime.CompilerServices.IndexerName("SN")]
-		A.EEI this[System.Int32 I] { get; }
+		A.IThreadMessage this[System.Int32 I] { get; }
 	}
 
 	/// <summary>

@@ -18,7 +18,7 @@ namespace A
 			this.threadList.NHB();
 		}
  
-		public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out IDeviceTask result) { throw new NotSupportedException(); }
+		public IThreadMessage LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out IDeviceTask result) { throw new NotSupportedException(); }
  
 		/// <summary>
 		/// Copies the delegate into a local first, so a handler removed on another thread between
@@ -299,7 +299,7 @@ namespace A
  
  
  
-	internal class ThreadMessageList : PUB<ThreadMessage, EEI>, ZDI
+	internal class ThreadMessageList : PUB<ThreadMessage, IThreadMessage>, ZDI
 	{
 		internal ThreadMessageList(MessageThread thread)
 		{
@@ -335,7 +335,7 @@ namespace A
 			return true;
 		}
  
-		EEI ZDI.OD(int id)
+		IThreadMessage ZDI.OD(int id)
 		{
 			return OD(id);
 		}
@@ -372,7 +372,7 @@ namespace A
 			entry.PP = KEI.Sent;
 			return entry;
 		}
-		EEI ZDI.I(GEI type, string number, string content)
+		IThreadMessage ZDI.I(GEI type, string number, string content)
 		{
 			return this.I(type, number, content);
 		}
@@ -383,7 +383,7 @@ namespace A
 		public int NHB {
 			get {
 				int cnt = 0;
-				foreach (EEI entry in this) {
+				foreach (IThreadMessage entry in this) {
 					if (!entry.UP)
 						cnt++;
 				}
@@ -396,7 +396,7 @@ namespace A
 			base.Clear();
 		}
  
-		bool ZDI.RN(EEI item) {
+		bool ZDI.RN(IThreadMessage item) {
 			return this.Remove(item);
 		}
 		
@@ -405,7 +405,7 @@ namespace A
 			base.RemoveAt(index);
 		}
  
-		EEI ZDI.get_SN(int index)
+		IThreadMessage ZDI.get_SN(int index)
 		{
 			return base[index];
 		}
@@ -418,7 +418,7 @@ namespace A
     /// <summary>
     /// Live wrapper around one saved message record BT, with its attachment list.
     /// </summary>
-    internal class ThreadMessage : GTB<BFB>, EEI, FEI, IIntIdentifiable
+    internal class ThreadMessage : GTB<BFB>, IThreadMessage, FEI, IIntIdentifiable
     {
         internal ThreadMessage(MessageThread thread)
         {
@@ -455,11 +455,11 @@ namespace A
  
         #region Implementation of FEI
         /// <summary>
-        /// Copies the common message fields from any EEI, and MIME type and payload only when the
+        /// Copies the common message fields from any IThreadMessage, and MIME type and payload only when the
         /// source is also FEI; any other source leaves this message unchanged.
         /// </summary>
         public void ND(object source) { // transfer extended message properties 
-            EEI oMessage = source as EEI;
+            IThreadMessage oMessage = source as IThreadMessage;
             if(oMessage!=null) {
                 this.JP = oMessage.JP;
                 this.MP = oMessage.MP;
@@ -541,7 +541,7 @@ namespace A
             set { BT.Read = value; }
 		}
  
-		IEI EEI.FBB {
+		IEI IThreadMessage.FBB {
 			get { return this.attachments; }
 		}
  

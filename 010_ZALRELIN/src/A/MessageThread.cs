@@ -89,7 +89,7 @@ namespace A
             // The base commits first, then the message list accepts its changes, so loading leaves
             // both the conversation and its messages unmodified.
             base.AU();
-            ((ZALRELIN.Device.DataItemList<ThreadMessage, EEI>)(HBB)).AcceptChanges();
+            ((ZALRELIN.Device.DataItemList<ThreadMessage, IThreadMessage>)(HBB)).AcceptChanges();
         }
 
         /// <summary>更新会话</summary>
@@ -134,7 +134,7 @@ namespace A
         /// <param name="I">消息相关的文本信息</param>
         /// <param name="Z">消息缩略图</param>
         /// <param name="AB">附件</param>
-        public EEI LO(
+        public IThreadMessage LO(
                     System.String I, 
                     System.String Z, 
                     GEI AB, 

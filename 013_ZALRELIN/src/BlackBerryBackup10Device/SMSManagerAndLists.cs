@@ -33,7 +33,7 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Sending is not implemented: the method returns null and sets the operation to null.
         /// </summary>
-        public EEI LO(string aPhoneNumber, string aContent, GEI aMessageType, ZALRELIN.Device.SyncCompletedHandler aCallback, out IDeviceTask oSyncOperation)
+        public IThreadMessage LO(string aPhoneNumber, string aContent, GEI aMessageType, ZALRELIN.Device.SyncCompletedHandler aCallback, out IDeviceTask oSyncOperation)
         {
             oSyncOperation = null;
             return null;
@@ -202,7 +202,7 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItemList : DataItemList<SmsItem, EEI>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsItemList : DataItemList<SmsItem, IThreadMessage>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
         private SmsThread mMess;
@@ -224,14 +224,14 @@ namespace BlackBerryBackup10Device
             mMsgDB = aMsgDB;
         }
 
-        public EEI I(GEI smsType, string number, string text)
+        public IThreadMessage I(GEI smsType, string number, string text)
         {
             return null;
         }
 
-        public EEI OD(int aMessageId)
+        public IThreadMessage OD(int aMessageId)
         {
-            foreach (EEI message in this)
+            foreach (IThreadMessage message in this)
             {
                 if (((IIntIdentifiable)message).TB == aMessageId)
                 {
@@ -267,7 +267,7 @@ namespace BlackBerryBackup10Device
             base.Clear();
         }
 
-        bool ZDI.RN(EEI aItem)
+        bool ZDI.RN(IThreadMessage aItem)
         {
             return base.Remove(aItem);
         }
@@ -277,7 +277,7 @@ namespace BlackBerryBackup10Device
             base.RemoveAt(index);
         }
 
-        EEI ZDI.this[int index]
+        IThreadMessage ZDI.this[int index]
         {
             get { return base[index]; }
         }
@@ -287,7 +287,7 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItem : GTB<SmsRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal class SmsItem : GTB<SmsRecord>, IThreadMessage, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private SmsThread mMessage;
         private GEC mFiles;

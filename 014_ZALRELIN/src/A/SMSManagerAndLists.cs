@@ -127,7 +127,7 @@ namespace A
         /// <summary>
         /// Sending is not carried out; it always returns null and sets task to null.
         /// </summary>
-        public EEI LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out IDeviceTask task)
+        public IThreadMessage LO(string number, string content, GEI type, ZALRELIN.Device.SyncCompletedHandler handler, out IDeviceTask task)
         {
             task = null;
             return null;
@@ -320,7 +320,7 @@ namespace A
         }
     }
 
-    internal class SmsItemList : PUB<SmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsItemList : PUB<SmsItem, IThreadMessage>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SmsThread thread;
 
@@ -360,14 +360,14 @@ namespace A
             return true;
         }
 
-        EEI ZDI.OD(int id)
+        IThreadMessage ZDI.OD(int id)
         {
             return this.OD(id);
         }
 
         public SmsItem OD(int id)
         {
-            System.Collections.Generic.IEnumerator<EEI> enumerator = ((System.Collections.Generic.IEnumerable<EEI>)this).GetEnumerator();
+            System.Collections.Generic.IEnumerator<IThreadMessage> enumerator = ((System.Collections.Generic.IEnumerable<IThreadMessage>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -397,7 +397,7 @@ namespace A
         public SmsItem I()
         {
             SmsItem message = new SmsItem(this.thread);
-            foreach (EEI existing in (System.Collections.Generic.IEnumerable<EEI>)this)
+            foreach (IThreadMessage existing in (System.Collections.Generic.IEnumerable<IThreadMessage>)this)
             {
                 this.lastId = System.Math.Max(this.lastId, XNC.I(existing).TB);
             }
@@ -420,7 +420,7 @@ namespace A
             return message;
         }
 
-        EEI ZDI.I(GEI type, string number, string content)
+        IThreadMessage ZDI.I(GEI type, string number, string content)
         {
             return this.I(type, number, content);
         }
@@ -433,12 +433,12 @@ namespace A
             get
             {
                 int count = 0;
-                System.Collections.Generic.IEnumerator<EEI> enumerator = ((System.Collections.Generic.IEnumerable<EEI>)this).GetEnumerator();
+                System.Collections.Generic.IEnumerator<IThreadMessage> enumerator = ((System.Collections.Generic.IEnumerable<IThreadMessage>)this).GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        EEI current = enumerator.Current;
+                        IThreadMessage current = enumerator.Current;
                         if (!current.UP)
                         {
                             count++;
@@ -461,7 +461,7 @@ namespace A
             base.Clear();
         }
 
-        bool ZDI.RN(EEI item)
+        bool ZDI.RN(IThreadMessage item)
         {
             return base.Remove(item);
         }
@@ -471,7 +471,7 @@ namespace A
             base.RemoveAt(index);
         }
 
-        EEI ZDI.get_SN(int index)
+        IThreadMessage ZDI.get_SN(int index)
         {
             return base[index];
         }
@@ -481,7 +481,7 @@ namespace A
     /// One message, stored directly in a backup message record; its properties read and write that
     /// record.
     /// </summary>
-    internal class SmsItem : GTB<MsgItemRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal class SmsItem : GTB<MsgItemRecord>, IThreadMessage, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private SmsThread thread;
 

@@ -131,7 +131,7 @@ namespace A
         /// <summary>
         /// Not supported for threads: result is set to null and null is returned.
         /// </summary>
-        public EEI LO(string name, string number, GEI info, SyncCompletedHandler completed, out IDeviceTask result)
+        public IThreadMessage LO(string name, string number, GEI info, SyncCompletedHandler completed, out IDeviceTask result)
         {
             result = null;
 

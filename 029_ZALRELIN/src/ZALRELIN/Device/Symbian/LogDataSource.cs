@@ -34,7 +34,7 @@ namespace ZALRELIN.Device.Symbian
         /// <summary>
         /// Same as LogEntry.LO, except the new item goes into the root log.
         /// </summary>
-        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out IDeviceTask operation)
+        public IThreadMessage LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out IDeviceTask operation)
         {
             IDeviceTask _operation = null;
             operation = null;

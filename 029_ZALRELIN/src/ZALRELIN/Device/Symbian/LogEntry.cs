@@ -37,7 +37,7 @@ namespace ZALRELIN.Device.Symbian
         /// Adds a new item to this log and starts loading its details. Returns null when either id
         /// is empty.
         /// </summary>
-        public EEI LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out IDeviceTask operation) // GetAssociatedLog
+        public IThreadMessage LO(string itemsId, string newParentID, GEI logType, SyncCompletedHandler completedHandler, out IDeviceTask operation) // GetAssociatedLog
         {
             IDeviceTask _operation = null;
             operation = null;

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Symbian
     /// One stored message: its fields live in LogItemRecord, and it belongs to the log it was constructed
     /// with.
     /// </summary>
-    internal class LogItem : GTB<LogItem.LogItemRecord>, EEI, KBK, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal class LogItem : GTB<LogItem.LogItemRecord>, IThreadMessage, KBK, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         #region Internal Methods
         public class LogItemRecord : HTB // data

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class LogItemList : DataItemList<LogItem, EEI>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LogItemList : DataItemList<LogItem, IThreadMessage>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogItemComparer : IComparer<LogItem>
         {
@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.Symbian
         }
 
         #region Internal Methods
-        EEI ZDI.I(GEI logType, string remoteKey, string parentId)
+        IThreadMessage ZDI.I(GEI logType, string remoteKey, string parentId)
         {
             return I(logType, remoteKey, parentId);
         }
@@ -71,7 +71,7 @@ namespace ZALRELIN.Device.Symbian
             base.ListSort(new LogItemComparer());
         }
 
-        public EEI OD(int id) // GetItemById
+        public IThreadMessage OD(int id) // GetItemById
         {
             foreach (var x in this)
             {
@@ -82,7 +82,7 @@ namespace ZALRELIN.Device.Symbian
             return null;
         }
 
-        EEI ZDI.OD(int id)
+        IThreadMessage ZDI.OD(int id)
         {
             return OD(id);
         }
@@ -252,7 +252,7 @@ namespace ZALRELIN.Device.Symbian
             base.Clear();
         }
 
-        bool ZDI.RN(EEI item) // Remove
+        bool ZDI.RN(IThreadMessage item) // Remove
         {
             return base.Remove(item);
         }
@@ -262,7 +262,7 @@ namespace ZALRELIN.Device.Symbian
             base.RemoveAt(index);
         }
 
-        EEI ZDI.get_SN(int index) // get_Item
+        IThreadMessage ZDI.get_SN(int index) // get_Item
         {
             return base[index];
         }

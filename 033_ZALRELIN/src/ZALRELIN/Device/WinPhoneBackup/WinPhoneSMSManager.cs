@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             cllNotes = new WinPhoneSmsThreadList(this);
         }
 
-        public EEI LO(string name, string number, GEI type, SyncCompletedHandler completed, out IDeviceTask command)
+        public IThreadMessage LO(string name, string number, GEI type, SyncCompletedHandler completed, out IDeviceTask command)
         {
             command = null;
 

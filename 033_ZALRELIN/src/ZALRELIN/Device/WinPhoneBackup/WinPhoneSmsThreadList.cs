@@ -132,7 +132,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
     }
 
-    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, EEI>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, IThreadMessage>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private WinPhoneSmsThread thread;
 
@@ -183,7 +183,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
         #endregion Commands.
 
-        EEI ZDI.OD(int id)
+        IThreadMessage ZDI.OD(int id)
         {
             return OD(id);
         }
@@ -225,7 +225,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return note;
         }
 
-        EEI ZDI.I(GEI type, string number, string content)
+        IThreadMessage ZDI.I(GEI type, string number, string content)
         {
             return this.I(type, number, content);
         }
@@ -257,7 +257,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             base.Clear();
         }
 
-        bool ZDI.RN(EEI item)
+        bool ZDI.RN(IThreadMessage item)
         {
             return base.Remove(item);
         }
@@ -267,7 +267,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             base.RemoveAt(index);
         }
 
-        EEI ZDI.get_SN(int index)
+        IThreadMessage ZDI.get_SN(int index)
         {
             return base[index];
         }
@@ -277,7 +277,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
     /// MediaRecord file definition of note for WP80.
     /// </summary>
     /// 
-    internal class WinPhoneSmsItem : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, EEI, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
+    internal class WinPhoneSmsItem : GTB<ZALRELIN.Device.WinPhone.Serialization.MsgItemRecord>, IThreadMessage, DEI, IDeviceItem, IIntIdentifiable, ISyncItem
     {
         private WinPhoneSmsThread thread;
 

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A message contract that adds an IEI payload.
 	/// </summary>
-	public interface EEI : DEI, IDeviceItem, IIntIdentifiable, ISyncItem
+	public interface IThreadMessage : DEI, IDeviceItem, IIntIdentifiable, ISyncItem
 	{
 		IEI FBB
 		{

@@ -50,7 +50,7 @@ namespace A
 			get;
 		}
 
-		ZDI HBB
+		IThreadMessageCollection HBB
 		{
 			get;
 		}

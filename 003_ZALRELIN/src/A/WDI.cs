@@ -5,6 +5,6 @@ namespace A
     public interface WDI
     {
         IMessageThreadCollection DBB { get; }
-        ZDI EBB { get; }
+        IThreadMessageCollection EBB { get; }
     }
 }

@@ -229,7 +229,7 @@ namespace A
 		A.MAI I(System.Int32 I, System.String Z, System.String AB);
 	}
 
-	public interface ZDI : System.Collections.ICollection, A.ILoadable, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
+	public interface IThreadMessageCollection : System.Collections.ICollection, A.ILoadable, A.HWH, System.Collections.IEnumerable, A.IEditable, A.ISyncVersioned, A.ICommittable {
 		A.IThreadMessage I(A.GEI I, System.String Z, System.String AB);
 		A.IThreadMessage OD(System.Int32 I);
 		void Clear();

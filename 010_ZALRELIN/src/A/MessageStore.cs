@@ -91,7 +91,7 @@ namespace A
 			get { return this.threadList; }
 		}
  
-		ZDI WDI.EBB {
+		IThreadMessageCollection WDI.EBB {
 			get { return null; }
 		}
  
@@ -299,7 +299,7 @@ namespace A
  
  
  
-	internal class ThreadMessageList : PUB<ThreadMessage, IThreadMessage>, ZDI
+	internal class ThreadMessageList : PUB<ThreadMessage, IThreadMessage>, IThreadMessageCollection
 	{
 		internal ThreadMessageList(MessageThread thread)
 		{
@@ -335,7 +335,7 @@ namespace A
 			return true;
 		}
  
-		IThreadMessage ZDI.OD(int id)
+		IThreadMessage IThreadMessageCollection.OD(int id)
 		{
 			return OD(id);
 		}
@@ -372,7 +372,7 @@ namespace A
 			entry.PP = KEI.Sent;
 			return entry;
 		}
-		IThreadMessage ZDI.I(GEI type, string number, string content)
+		IThreadMessage IThreadMessageCollection.I(GEI type, string number, string content)
 		{
 			return this.I(type, number, content);
 		}
@@ -391,21 +391,21 @@ namespace A
 			}
 		}
  
-		void ZDI.Clear()
+		void IThreadMessageCollection.Clear()
 		{
 			base.Clear();
 		}
  
-		bool ZDI.RN(IThreadMessage item) {
+		bool IThreadMessageCollection.RN(IThreadMessage item) {
 			return this.Remove(item);
 		}
 		
-		void ZDI.RemoveAt(int index)
+		void IThreadMessageCollection.RemoveAt(int index)
 		{
 			base.RemoveAt(index);
 		}
  
-		IThreadMessage ZDI.get_SN(int index)
+		IThreadMessage IThreadMessageCollection.get_SN(int index)
 		{
 			return base[index];
 		}

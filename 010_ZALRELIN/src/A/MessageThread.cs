@@ -270,7 +270,7 @@ namespace A
         }
         
         /// <summary>回话中的消息集合</summary>
-        ZDI IMessageThread.HBB
+        IThreadMessageCollection IMessageThread.HBB
         {
             get
             {

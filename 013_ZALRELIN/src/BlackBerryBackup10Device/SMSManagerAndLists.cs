@@ -79,7 +79,7 @@ namespace BlackBerryBackup10Device
         }
 
         public IMessageThreadCollection DBB { get { return mMessages; } }
-        public ZDI EBB { get { return mSMSs; } }
+        public IThreadMessageCollection EBB { get { return mSMSs; } }
 
 
         public CEI IC
@@ -202,7 +202,7 @@ namespace BlackBerryBackup10Device
             get { return base.SyncVersion; }
         }
     }
-    internal class SmsItemList : DataItemList<SmsItem, IThreadMessage>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsItemList : DataItemList<SmsItem, IThreadMessage>, IThreadMessageCollection, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SMSManager mMsgDB;
         private SmsThread mMess;
@@ -262,22 +262,22 @@ namespace BlackBerryBackup10Device
 
         public AHK CB { get { return AHK.Messages; } }
 
-        void ZDI.Clear()
+        void IThreadMessageCollection.Clear()
         {
             base.Clear();
         }
 
-        bool ZDI.RN(IThreadMessage aItem)
+        bool IThreadMessageCollection.RN(IThreadMessage aItem)
         {
             return base.Remove(aItem);
         }
 
-        void ZDI.RemoveAt(int index)
+        void IThreadMessageCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IThreadMessage ZDI.this[int index]
+        IThreadMessage IThreadMessageCollection.this[int index]
         {
             get { return base[index]; }
         }

@@ -72,7 +72,7 @@ namespace A
             }
         }
 
-        ZDI WDI.EBB
+        IThreadMessageCollection WDI.EBB
         {
             get
             {
@@ -320,7 +320,7 @@ namespace A
         }
     }
 
-    internal class SmsItemList : PUB<SmsItem, IThreadMessage>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class SmsItemList : PUB<SmsItem, IThreadMessage>, IThreadMessageCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private SmsThread thread;
 
@@ -360,7 +360,7 @@ namespace A
             return true;
         }
 
-        IThreadMessage ZDI.OD(int id)
+        IThreadMessage IThreadMessageCollection.OD(int id)
         {
             return this.OD(id);
         }
@@ -420,7 +420,7 @@ namespace A
             return message;
         }
 
-        IThreadMessage ZDI.I(GEI type, string number, string content)
+        IThreadMessage IThreadMessageCollection.I(GEI type, string number, string content)
         {
             return this.I(type, number, content);
         }
@@ -456,22 +456,22 @@ namespace A
             }
         }
 
-        void ZDI.Clear()
+        void IThreadMessageCollection.Clear()
         {
             base.Clear();
         }
 
-        bool ZDI.RN(IThreadMessage item)
+        bool IThreadMessageCollection.RN(IThreadMessage item)
         {
             return base.Remove(item);
         }
 
-        void ZDI.RemoveAt(int index)
+        void IThreadMessageCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IThreadMessage ZDI.get_SN(int index)
+        IThreadMessage IThreadMessageCollection.get_SN(int index)
         {
             return base[index];
         }

@@ -203,7 +203,7 @@ namespace A
             get { return messages; }
         }
 
-        ZDI IMessageThread.HBB
+        IThreadMessageCollection IMessageThread.HBB
         {
             get { return messages; }
         }

@@ -118,7 +118,7 @@ namespace ZALRELIN.Device.Symbian
             get { return this.logSet; }
         }
 
-        ZDI WDI.EBB
+        IThreadMessageCollection WDI.EBB
         {
             get { return this.rootLog.HBB; }
         }

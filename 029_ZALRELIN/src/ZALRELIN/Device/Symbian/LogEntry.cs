@@ -126,7 +126,7 @@ namespace ZALRELIN.Device.Symbian
             internal set { BT.I = value; }
         }
 
-        ZDI IMessageThread.HBB // Items
+        IThreadMessageCollection IMessageThread.HBB // Items
         {
             get { return items; }
         }

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Symbian
     /// <summary>
     /// Holds the messages of one log, or of the root log when the parent is the root data set.
     /// </summary>
-    internal class LogItemList : DataItemList<LogItem, IThreadMessage>, ZDI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class LogItemList : DataItemList<LogItem, IThreadMessage>, IThreadMessageCollection, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         public class LogItemComparer : IComparer<LogItem>
         {
@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.Symbian
         }
 
         #region Internal Methods
-        IThreadMessage ZDI.I(GEI logType, string remoteKey, string parentId)
+        IThreadMessage IThreadMessageCollection.I(GEI logType, string remoteKey, string parentId)
         {
             return I(logType, remoteKey, parentId);
         }
@@ -82,7 +82,7 @@ namespace ZALRELIN.Device.Symbian
             return null;
         }
 
-        IThreadMessage ZDI.OD(int id)
+        IThreadMessage IThreadMessageCollection.OD(int id)
         {
             return OD(id);
         }
@@ -246,23 +246,23 @@ namespace ZALRELIN.Device.Symbian
         }
         #endregion
 
-        #region ZDI Members
-        void ZDI.Clear()
+        #region IThreadMessageCollection Members
+        void IThreadMessageCollection.Clear()
         {
             base.Clear();
         }
 
-        bool ZDI.RN(IThreadMessage item) // Remove
+        bool IThreadMessageCollection.RN(IThreadMessage item) // Remove
         {
             return base.Remove(item);
         }
 
-        void ZDI.RemoveAt(int index)
+        void IThreadMessageCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IThreadMessage ZDI.get_SN(int index) // get_Item
+        IThreadMessage IThreadMessageCollection.get_SN(int index) // get_Item
         {
             return base[index];
         }

@@ -68,7 +68,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             get { return cllNotes; }
         }
 
-        ZDI WDI.EBB
+        IThreadMessageCollection WDI.EBB
         {
             get { return null; }
         }

@@ -132,7 +132,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
         }
     }
 
-    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, IThreadMessage>, ZDI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class WinPhoneSmsItemList : PUB<WinPhoneSmsItem, IThreadMessage>, IThreadMessageCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private WinPhoneSmsThread thread;
 
@@ -183,7 +183,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
 
         #endregion Commands.
 
-        IThreadMessage ZDI.OD(int id)
+        IThreadMessage IThreadMessageCollection.OD(int id)
         {
             return OD(id);
         }
@@ -225,7 +225,7 @@ namespace ZALRELIN.Device.WinPhoneBackup
             return note;
         }
 
-        IThreadMessage ZDI.I(GEI type, string number, string content)
+        IThreadMessage IThreadMessageCollection.I(GEI type, string number, string content)
         {
             return this.I(type, number, content);
         }
@@ -252,22 +252,22 @@ namespace ZALRELIN.Device.WinPhoneBackup
             }
         }
 
-        void ZDI.Clear()
+        void IThreadMessageCollection.Clear()
         {
             base.Clear();
         }
 
-        bool ZDI.RN(IThreadMessage item)
+        bool IThreadMessageCollection.RN(IThreadMessage item)
         {
             return base.Remove(item);
         }
 
-        void ZDI.RemoveAt(int index)
+        void IThreadMessageCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IThreadMessage ZDI.get_SN(int index)
+        IThreadMessage IThreadMessageCollection.get_SN(int index)
         {
             return base[index];
         }

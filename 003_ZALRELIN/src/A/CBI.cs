@@ -72,7 +72,7 @@ namespace A
 			get;
 		}
 
-		FDI MB
+		IMediaModule MB
 		{
 			get;
 		}

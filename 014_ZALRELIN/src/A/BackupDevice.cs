@@ -398,7 +398,7 @@ namespace A
 			}
 		}
 
-		public FDI MB
+		public IMediaModule MB
 		{
 			get
 			{

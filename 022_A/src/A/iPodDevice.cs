@@ -969,7 +969,7 @@ namespace A
                 return mediaManager;
             }
         }
-        FDI CBI.MB
+        IMediaModule CBI.MB
         {
             get
             {

@@ -8,7 +8,7 @@ namespace IOSDevice
     /// Device medium that owns the track, playlist, artist, album and genre lists and runs refresh
     /// and restore commands against the device.
     /// </summary>
-    internal class QQG : BPG, FDI , 
+    internal class QQG : BPG, IMediaModule , 
         NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, SXH, RXH, IFormatSupport
     {
         #region Fields
@@ -223,7 +223,7 @@ namespace IOSDevice
             }
         }
 
-        HDI FDI.JN
+        HDI IMediaModule.JN
         {
             get
             {

@@ -241,7 +241,7 @@ namespace A
 			}
 		}
 
-		public FDI MB
+		public IMediaModule MB
 		{
 			get
 			{

@@ -194,7 +194,7 @@ namespace A
             }
         }
 
-        public FDI MB
+        public IMediaModule MB
         {
             get
             {

@@ -9,7 +9,7 @@ namespace IOSDevice
     /// and restore commands against the device.
     /// </summary>
     internal class QQG : BPG, IMediaModule , 
-        NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, SXH, RXH, IFormatSupport
+        NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, RXH, IFormatSupport
     {
         #region Fields
         internal static string[] I = new string[] { MRG.I(3391), MRG.I(81291), MRG.I(81326), MRG.I(81319), MRG.I(81298), MRG.I(81305), MRG.I(81312) };
@@ -280,7 +280,7 @@ namespace IOSDevice
                 return playlists;
             }
         }
-        KCI SXH.SK
+        KCI IPlaylistProvider.SK
         {
             get
             {

@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// A container exposing an HDI item collection.
 	/// </summary>
-	public interface IMediaModule : IDeviceModule, ILoadable, IPlaylistProvider, RXH, IFormatSupport, IEditable, ISyncVersioned, ICommittable
+	public interface IMediaModule : IDeviceModule, ILoadable, IPlaylistProvider, IMediaGroupProvider, IFormatSupport, IEditable, ISyncVersioned, ICommittable
 	{
 		HDI JN
 		{

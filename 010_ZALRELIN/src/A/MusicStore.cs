@@ -3,7 +3,7 @@ namespace A {
     /// Music store that keeps its whole music list in one compressed serialised file in the
     /// archive.
     /// </summary>
-    internal class MusicStore : ReadWriteSync, IMediaModule, NBI, OEI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, RXH, IFormatSupport {
+    internal class MusicStore : ReadWriteSync, IMediaModule, NBI, OEI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, IMediaGroupProvider, IFormatSupport {
         private static string[] fileTypes;
         private const string MusicListFile = "Music.list";
         private XZ context;

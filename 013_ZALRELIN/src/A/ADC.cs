@@ -9,7 +9,7 @@ namespace A
     /// The media view of a restored backup. Only files with known media extensions are listed, and
     /// the device is read-only.
     /// </summary>
-    internal class ADC : QUB, IMediaModule, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, RXH, IFormatSupport
+    internal class ADC : QUB, IMediaModule, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, IMediaGroupProvider, IFormatSupport
     {
         #region fields(4)
 

@@ -15,7 +15,7 @@ namespace A
     /// Device library: tracks, playlists, artist, album and genre lists, file types, conversion
     /// profiles, capacity, and the load, save and photo-import tasks.
     /// </summary>
-    internal class IPG : APG, UXH, FHK, ZLG, NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, RXH, IFormatSupport
+    internal class IPG : APG, UXH, FHK, ZLG, NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, IMediaGroupProvider, IFormatSupport
     {
         internal static string[] I;
         private PPG categories;

@@ -9,7 +9,7 @@ namespace IOSDevice
     /// and restore commands against the device.
     /// </summary>
     internal class QQG : BPG, IMediaModule , 
-        NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, RXH, IFormatSupport
+        NBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, IMediaGroupProvider, IFormatSupport
     {
         #region Fields
         internal static string[] I = new string[] { MRG.I(3391), MRG.I(81291), MRG.I(81326), MRG.I(81319), MRG.I(81298), MRG.I(81305), MRG.I(81312) };
@@ -238,7 +238,7 @@ namespace IOSDevice
                 return artists;
             }
         }
-        JDI RXH.TK
+        JDI IMediaGroupProvider.TK
         {
                 get
                 {
@@ -252,7 +252,7 @@ namespace IOSDevice
                 return albums;
             }
         }
-        JDI RXH.UK
+        JDI IMediaGroupProvider.UK
         {
             get
             {
@@ -266,7 +266,7 @@ namespace IOSDevice
                 return genres;
             }
         }
-        JDI RXH.VK
+        JDI IMediaGroupProvider.VK
         {
             get
             {

@@ -9,7 +9,7 @@ namespace VelvaVel.DeviceSymbian
 	/// <summary>
 	/// Scans the whole device from the root for files named in BackupFiles and lists them as items.
 	/// </summary>
-	internal class NokiaMovieManager : IMediaModule, KBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, RXH, IFormatSupport
+	internal class NokiaMovieManager : IMediaModule, KBI, IDeviceModule, ILoadable, IEditable, ISyncVersioned, ICommittable, IPlaylistProvider, IMediaGroupProvider, IFormatSupport
     {
 		NokiaFileManager store;
 		ZGK syncState;

@@ -2,7 +2,7 @@ using ZALRELIN.Device;
 
 namespace A
 {
-    public interface RXH
+    public interface IMediaGroupProvider
     {
     }
 }

@@ -5,7 +5,7 @@ namespace A
 /// <summary>
 /// Favorite folder wrapping a stored record with its own item list.
 /// </summary>
-internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
+internal class  FavoriteFolderEntry : BaseFolder<MFB>, IFavoriteAlbum, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
   {
     private XCB owner;
     private FavoriteItemEntryList items;
@@ -21,7 +21,7 @@ internal class  FavoriteFolderEntry : BaseFolder<MFB>, FCI, AYH, IEditableTitle,
     public  GCI QU { get{ return BT.SubClass; } set{ BT.SubClass=value; } }
     public  object RU { get{ return BT.CoverMediaId; } set{ BT.CoverMediaId=(long)value; } }
     public FavoriteItemEntryList HBB { get{ return items; } }
-    ICI FCI.HBB { get{ return items; } }
+    ICI IFavoriteAlbum.HBB { get{ return items; } }
     /// <summary>
     /// Thumbnail and media requests finish at once without doing work.
     /// </summary>

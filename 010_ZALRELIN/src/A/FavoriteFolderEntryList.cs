@@ -3,21 +3,21 @@ namespace A
 /// <summary>
 /// Favorite folders and their items are saved together as one list record.
 /// </summary>
-internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,IFavoriteAlbum>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
   {
     private const string FavoritesFile="Favorites.list";
     private XCB owner;
     private long lastId;
     public  FavoriteFolderEntryList(XCB owner) { this.owner=owner; }
-    #region C# : FCI I(object I,string Z)
-    public  FCI I(object folderId,string title) { return this.I(folderId,GCI.Normal,title); }
+    #region C# : IFavoriteAlbum I(object I,string Z)
+    public  IFavoriteAlbum I(object folderId,string title) { return this.I(folderId,GCI.Normal,title); }
     #endregion
-    #region C# : FCI I(object I,GCI Z,string AB)
+    #region C# : IFavoriteAlbum I(object I,GCI Z,string AB)
     /// <summary>
     /// Ids come from a counter that is raised past every loaded id, so new ids do not match
     /// loaded ones.
     /// </summary>
-    public  FCI I(object folderId,GCI subClass,string title)
+    public  IFavoriteAlbum I(object folderId,GCI subClass,string title)
     { FavoriteFolderEntry folder=new FavoriteFolderEntry(owner);
       folder.PU=folderId;
       folder.MI=title;
@@ -27,10 +27,10 @@ internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, Syst
       return folder;
     }
     #endregion
-    #region C# : FCI OD(object I)
-    public  FCI OD(object id)
+    #region C# : IFavoriteAlbum OD(object I)
+    public  IFavoriteAlbum OD(object id)
     {
-      foreach(FCI folder in this)
+      foreach(IFavoriteAlbum folder in this)
       {
         if(((IObjectIdentifiable)folder).TB.Equals(id))
           return folder;
@@ -76,7 +76,7 @@ internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, Syst
     protected override bool IR(ITK task,object state)
     { LFB list=new LFB();
       list.Folders=GetRecords<MFB>();
-      foreach(FCI entry in this)
+      foreach(IFavoriteAlbum entry in this)
       { FavoriteFolderEntry folder=entry as FavoriteFolderEntry;
         MFB record=folder.BT;
         record.Items=folder.HBB.GetRecords<NFB>();
@@ -87,10 +87,10 @@ internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,FCI>, HCI, Syst
       if(saved) AcceptChanges();
       return saved;
     }
-    bool HCI.QN(FCI folder) { return Contains(folder); }
+    bool HCI.QN(IFavoriteAlbum folder) { return Contains(folder); }
     void HCI.Clear() { Clear(); }
-    bool HCI.RN(FCI folder) { return Remove(folder); }
+    bool HCI.RN(IFavoriteAlbum folder) { return Remove(folder); }
     void HCI.RemoveAt(int index) { RemoveAt(index); }
-    FCI HCI.get_SN(int index) { return this[index]; }
+    IFavoriteAlbum HCI.get_SN(int index) { return this[index]; }
   }
 }

@@ -15,7 +15,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Represents an album on the BlackBerry device. 
     /// </summary>
-    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
+    internal class FavoriteFolder : GTB<FavoriteFolder.FolderRecord>, IFavoriteAlbum, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
     {
         private PhotoManager mPackage;
 
@@ -151,11 +151,11 @@ namespace BlackBerryBackup10Device
 
         public Guid NHB { get { return BT.UniqueId; } }
 
-        object FCI.PU { get { return BT.Id; } }
+        object IFavoriteAlbum.PU { get { return BT.Id; } }
 
         public Guid PU { get { return BT.Id; } }
 
-        object FCI.RU
+        object IFavoriteAlbum.RU
         {
             get { return OHB; }
             set { OHB = (Guid)value; }
@@ -179,7 +179,7 @@ namespace BlackBerryBackup10Device
 
         public GCI QU { get { return BT.Type; } }
 
-        ICI FCI.HBB { get { return mJoins; } }
+        ICI IFavoriteAlbum.HBB { get { return mJoins; } }
         public FavoriteItems HBB { get { return mJoins; } }
 
         public QXH OB { get { return mState; } }

@@ -13,7 +13,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Read-only folder list keyed by Guid; the sync calls return null.
     /// </summary>
-    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, FCI>, HCI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, IFavoriteAlbum>, HCI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private PhotoManager owner;
         private ZGK syncState;
@@ -48,7 +48,7 @@ namespace BlackBerryBackup10Device
             return null;
         }
 
-        public FCI I(Object id, String title)
+        public IFavoriteAlbum I(Object id, String title)
         {
             return this.I(id, GCI.Normal, title);
         }
@@ -56,16 +56,16 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// The id must be a boxed Guid or the cast throws; duplicate ids are not checked.
         /// </summary>
-        public FCI I(Object id, GCI kind, String title)
+        public IFavoriteAlbum I(Object id, GCI kind, String title)
         {
             FavoriteFolder folder = new FavoriteFolder(this.owner, (Guid)id, kind, title);
             this.Add(folder);
             return folder;
         }
 
-        FCI HCI.OD(Object id) => this.OD((Guid)id);
+        IFavoriteAlbum HCI.OD(Object id) => this.OD((Guid)id);
 
-        public FCI OD(Guid id)
+        public IFavoriteAlbum OD(Guid id)
         {
             foreach (FavoriteFolder folder in this)
             {
@@ -84,14 +84,14 @@ namespace BlackBerryBackup10Device
         public AHK CB => AHK.Both;
 
         /// <summary>
-        /// Enumerates typed FCI items through the generic enumerator.
+        /// Enumerates typed IFavoriteAlbum items through the generic enumerator.
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return ((IEnumerable<FCI>)this).GetEnumerator();
+            return ((IEnumerable<IFavoriteAlbum>)this).GetEnumerator();
         }
 
-        bool HCI.QN(FCI item)
+        bool HCI.QN(IFavoriteAlbum item)
         {
             return base.Contains(item);
         }
@@ -101,7 +101,7 @@ namespace BlackBerryBackup10Device
             base.Clear();
         }
 
-        bool HCI.RN(FCI item)
+        bool HCI.RN(IFavoriteAlbum item)
         {
             return base.Remove(item);
         }
@@ -111,7 +111,7 @@ namespace BlackBerryBackup10Device
             base.RemoveAt(index);
         }
 
-        FCI HCI.this[int index] => base[index];
+        IFavoriteAlbum HCI.this[int index] => base[index];
 
         int ISyncVersioned.SyncVersion => base.SyncVersion;
     }

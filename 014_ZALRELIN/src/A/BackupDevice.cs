@@ -1045,7 +1045,7 @@ namespace A
 		}
 	}
 
-	internal class FavoriteFolders : OUB<Favorite, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+	internal class FavoriteFolders : OUB<Favorite, IFavoriteAlbum>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
 	{
 		internal PhotoManager owner;
 
@@ -1067,7 +1067,7 @@ namespace A
 		/// <summary>
 		/// The id must be an int, or the cast throws.
 		/// </summary>
-		public FCI I(object id, string title)
+		public IFavoriteAlbum I(object id, string title)
 		{
 			Favorite folder = new Favorite(this, (int)id, title);
 			base.Add(folder);
@@ -1077,14 +1077,14 @@ namespace A
 		/// <summary>
 		/// The id may box an int or a long; it is converted to a long.
 		/// </summary>
-		FCI HCI.OD(object id)
+		IFavoriteAlbum HCI.OD(object id)
 		{
 			return OD(Convert.ToInt64(id));
 		}
 
-		public FCI OD(long id)
+		public IFavoriteAlbum OD(long id)
 		{
-			foreach (FCI item in (IEnumerable<FCI>)this)
+			foreach (IFavoriteAlbum item in (IEnumerable<IFavoriteAlbum>)this)
 			{
 				Favorite folder = (Favorite)item;
 				if (folder.TB == id)
@@ -1104,14 +1104,14 @@ namespace A
 			return true;
 		}
 
-		public FCI I(object id, GCI kind, string title)
+		public IFavoriteAlbum I(object id, GCI kind, string title)
 		{
 			throw new NotImplementedException();
 		}
 
 		#region HCI Members
 
-		bool HCI.QN(FCI item)
+		bool HCI.QN(IFavoriteAlbum item)
 		{
 			return base.Contains(item);
 		}
@@ -1121,7 +1121,7 @@ namespace A
 			Clear();
 		}
 
-		bool HCI.RN(FCI item)
+		bool HCI.RN(IFavoriteAlbum item)
 		{
 			return base.Remove(item);
 		}
@@ -1131,7 +1131,7 @@ namespace A
 			this.RemoveAt(index);
 		}
 
-		FCI HCI.this[int index]
+		IFavoriteAlbum HCI.this[int index]
 		{
 			get { return base[index]; }
 		}
@@ -1273,7 +1273,7 @@ namespace A
 
 	}
 
-	internal class Favorite : GTB<Favorite.ItemRecord>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
+	internal class Favorite : GTB<Favorite.ItemRecord>, IFavoriteAlbum, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
 	{
 		private FavoriteFolders owner;
 		private FavoriteItems items;
@@ -1349,7 +1349,7 @@ namespace A
 		/// <summary>
 		/// This returns the reference Id.
 		/// </summary>
-		object FCI.PU
+		object IFavoriteAlbum.PU
 		{
 			get
 			{
@@ -1408,7 +1408,7 @@ namespace A
         /// <summary>
         /// This returns items in collection.
         /// </summary>
-        ICI FCI.HBB
+        ICI IFavoriteAlbum.HBB
         {
             get
             {
@@ -1449,7 +1449,7 @@ namespace A
             }
         }
 
-        #region FCI Members
+        #region IFavoriteAlbum Members
 
         public IDeviceTask AB(SyncItemCompletedHandler itemCompleted, object state)
         {

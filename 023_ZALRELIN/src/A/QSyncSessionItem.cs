@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// A sync session (playlist) of a backup and its entries.
     /// </summary>
-    internal class QSyncSessionItem : GTB<QSyncSessionItem.QSyncSessionInfo>, FCI, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
+    internal class QSyncSessionItem : GTB<QSyncSessionItem.QSyncSessionInfo>, IFavoriteAlbum, AYH, IEditableTitle, IRecordTitle, ECI, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
     {
         private iTunesBackupDevice m_backupDevice;
         private QSyncSessionEntryManager m_entries;
@@ -107,7 +107,7 @@ namespace A
             }
         }
 
-        object FCI.PU
+        object IFavoriteAlbum.PU
         {
             get
             {
@@ -123,7 +123,7 @@ namespace A
             }
         }
 
-        object FCI.RU
+        object IFavoriteAlbum.RU
         {
             get
             {
@@ -184,7 +184,7 @@ namespace A
             }
         }
 
-        ICI FCI.HBB
+        ICI IFavoriteAlbum.HBB
         {
             get
             {

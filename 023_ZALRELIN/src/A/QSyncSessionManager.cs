@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Collection of the sync sessions (playlists) of a backup.
     /// </summary>
-    internal class QSyncSessionManager : ZALRELIN.Device.DataItemList<QSyncSessionItem, FCI>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class QSyncSessionManager : ZALRELIN.Device.DataItemList<QSyncSessionItem, IFavoriteAlbum>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private iTunesBackupDevice parentBackupDevice;
         private ZGK synchroState;
@@ -148,12 +148,12 @@ namespace A
             return null;
         }
 
-        public FCI AddNew(object parentId, string title)
+        public IFavoriteAlbum AddNew(object parentId, string title)
         {
             return this.AddNew(parentId, GCI.Normal, title);
         }
 
-        public FCI AddNew(object parentId, GCI sessionType, string title)
+        public IFavoriteAlbum AddNew(object parentId, GCI sessionType, string title)
         {
             // parentId must be a boxed Guid; any other type makes the cast throw.
             QSyncSessionItem session = new QSyncSessionItem(this.parentBackupDevice, (Guid)parentId, sessionType, title);
@@ -161,15 +161,15 @@ namespace A
             return session;
         }
 
-        FCI HCI.OD(object key)
+        IFavoriteAlbum HCI.OD(object key)
         {
             // The key must be a Guid; any other type makes the cast throw.
             return this.Find((Guid)key);
         }
 
-        public FCI Find(Guid key)
+        public IFavoriteAlbum Find(Guid key)
         {
-            foreach (FCI item in (IEnumerable<FCI>)this)
+            foreach (IFavoriteAlbum item in (IEnumerable<IFavoriteAlbum>)this)
             {
                 QSyncSessionItem session = (QSyncSessionItem)item;
                 if (session.UniqueId == key)
@@ -204,7 +204,7 @@ namespace A
             }
         }
 
-        bool HCI.QN(FCI item)
+        bool HCI.QN(IFavoriteAlbum item)
         {
             return base.Contains(item);
         }
@@ -214,7 +214,7 @@ namespace A
             base.Clear();
         }
 
-        bool HCI.RN(FCI item)
+        bool HCI.RN(IFavoriteAlbum item)
         {
             return base.Remove(item);
         }
@@ -224,7 +224,7 @@ namespace A
             base.RemoveAt(index);
         }
 
-        FCI HCI.this[int index]
+        IFavoriteAlbum HCI.this[int index]
         {
             get
             {

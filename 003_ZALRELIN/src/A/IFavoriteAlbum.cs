@@ -3,7 +3,7 @@ namespace A
 	/// <summary>
 	/// An album contract with two identifiers and an ICI item collection.
 	/// </summary>
-	public interface FCI : AYH, ECI, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
+	public interface IFavoriteAlbum : AYH, ECI, IEditableTitle, IRecordTitle, IObjectIdentifiable, IDeviceItem, ISyncItem, IThumbnailSource
 	{
 		object PU
 		{

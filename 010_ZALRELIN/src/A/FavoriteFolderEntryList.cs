@@ -3,7 +3,7 @@ namespace A
 /// <summary>
 /// Favorite folders and their items are saved together as one list record.
 /// </summary>
-internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,IFavoriteAlbum>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,IFavoriteAlbum>, IFavoriteAlbumCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
   {
     private const string FavoritesFile="Favorites.list";
     private XCB owner;
@@ -87,10 +87,10 @@ internal class  FavoriteFolderEntryList :PUB<FavoriteFolderEntry,IFavoriteAlbum>
       if(saved) AcceptChanges();
       return saved;
     }
-    bool HCI.QN(IFavoriteAlbum folder) { return Contains(folder); }
-    void HCI.Clear() { Clear(); }
-    bool HCI.RN(IFavoriteAlbum folder) { return Remove(folder); }
-    void HCI.RemoveAt(int index) { RemoveAt(index); }
-    IFavoriteAlbum HCI.get_SN(int index) { return this[index]; }
+    bool IFavoriteAlbumCollection.QN(IFavoriteAlbum folder) { return Contains(folder); }
+    void IFavoriteAlbumCollection.Clear() { Clear(); }
+    bool IFavoriteAlbumCollection.RN(IFavoriteAlbum folder) { return Remove(folder); }
+    void IFavoriteAlbumCollection.RemoveAt(int index) { RemoveAt(index); }
+    IFavoriteAlbum IFavoriteAlbumCollection.get_SN(int index) { return this[index]; }
   }
 }

@@ -144,7 +144,7 @@ namespace A
         }
         
         /// <summary>相簿改组</summary>
-        public HCI TN
+        public IFavoriteAlbumCollection TN
         {
             get
             {

@@ -13,7 +13,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// Read-only folder list keyed by Guid; the sync calls return null.
     /// </summary>
-    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, IFavoriteAlbum>, HCI, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class FavoriteFolders : ZALRELIN.Device.DataItemList<FavoriteFolder, IFavoriteAlbum>, IFavoriteAlbumCollection, ICollection, IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private PhotoManager owner;
         private ZGK syncState;
@@ -63,7 +63,7 @@ namespace BlackBerryBackup10Device
             return folder;
         }
 
-        IFavoriteAlbum HCI.OD(Object id) => this.OD((Guid)id);
+        IFavoriteAlbum IFavoriteAlbumCollection.OD(Object id) => this.OD((Guid)id);
 
         public IFavoriteAlbum OD(Guid id)
         {
@@ -91,27 +91,27 @@ namespace BlackBerryBackup10Device
             return ((IEnumerable<IFavoriteAlbum>)this).GetEnumerator();
         }
 
-        bool HCI.QN(IFavoriteAlbum item)
+        bool IFavoriteAlbumCollection.QN(IFavoriteAlbum item)
         {
             return base.Contains(item);
         }
 
-        void HCI.Clear()
+        void IFavoriteAlbumCollection.Clear()
         {
             base.Clear();
         }
 
-        bool HCI.RN(IFavoriteAlbum item)
+        bool IFavoriteAlbumCollection.RN(IFavoriteAlbum item)
         {
             return base.Remove(item);
         }
 
-        void HCI.RemoveAt(int index)
+        void IFavoriteAlbumCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IFavoriteAlbum HCI.this[int index] => base[index];
+        IFavoriteAlbum IFavoriteAlbumCollection.this[int index] => base[index];
 
         int ISyncVersioned.SyncVersion => base.SyncVersion;
     }

@@ -159,7 +159,7 @@ namespace BlackBerryBackup10Device
 
         RDI LDI.MW => this.albums;
 
-        HCI TXH.TN => this.folders;
+        IFavoriteAlbumCollection TXH.TN => this.folders;
 
         public FavoriteFolders Folders => this.folders;
 

@@ -851,7 +851,7 @@ namespace A
 			}
 		}
 
-		HCI TXH.TN
+		IFavoriteAlbumCollection TXH.TN
 		{
 			get
 			{
@@ -909,7 +909,7 @@ namespace A
 			throw new NotSupportedException();
 		}
 
-		public HCI TN
+		public IFavoriteAlbumCollection TN
 		{
 			get
 			{
@@ -1045,7 +1045,7 @@ namespace A
 		}
 	}
 
-	internal class FavoriteFolders : OUB<Favorite, IFavoriteAlbum>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+	internal class FavoriteFolders : OUB<Favorite, IFavoriteAlbum>, IFavoriteAlbumCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
 	{
 		internal PhotoManager owner;
 
@@ -1077,7 +1077,7 @@ namespace A
 		/// <summary>
 		/// The id may box an int or a long; it is converted to a long.
 		/// </summary>
-		IFavoriteAlbum HCI.OD(object id)
+		IFavoriteAlbum IFavoriteAlbumCollection.OD(object id)
 		{
 			return OD(Convert.ToInt64(id));
 		}
@@ -1109,29 +1109,29 @@ namespace A
 			throw new NotImplementedException();
 		}
 
-		#region HCI Members
+		#region IFavoriteAlbumCollection Members
 
-		bool HCI.QN(IFavoriteAlbum item)
+		bool IFavoriteAlbumCollection.QN(IFavoriteAlbum item)
 		{
 			return base.Contains(item);
 		}
 
-		void HCI.Clear()
+		void IFavoriteAlbumCollection.Clear()
 		{
 			Clear();
 		}
 
-		bool HCI.RN(IFavoriteAlbum item)
+		bool IFavoriteAlbumCollection.RN(IFavoriteAlbum item)
 		{
 			return base.Remove(item);
 		}
 
-		void HCI.RemoveAt(int index)
+		void IFavoriteAlbumCollection.RemoveAt(int index)
 		{
 			this.RemoveAt(index);
 		}
 
-		IFavoriteAlbum HCI.this[int index]
+		IFavoriteAlbum IFavoriteAlbumCollection.this[int index]
 		{
 			get { return base[index]; }
 		}

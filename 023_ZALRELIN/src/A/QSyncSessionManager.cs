@@ -8,7 +8,7 @@ namespace A
     /// <summary>
     /// Collection of the sync sessions (playlists) of a backup.
     /// </summary>
-    internal class QSyncSessionManager : ZALRELIN.Device.DataItemList<QSyncSessionItem, IFavoriteAlbum>, HCI, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
+    internal class QSyncSessionManager : ZALRELIN.Device.DataItemList<QSyncSessionItem, IFavoriteAlbum>, IFavoriteAlbumCollection, System.Collections.ICollection, System.Collections.IEnumerable, ILoadable, IEditable, ISyncVersioned, ICommittable, HWH
     {
         private iTunesBackupDevice parentBackupDevice;
         private ZGK synchroState;
@@ -161,7 +161,7 @@ namespace A
             return session;
         }
 
-        IFavoriteAlbum HCI.OD(object key)
+        IFavoriteAlbum IFavoriteAlbumCollection.OD(object key)
         {
             // The key must be a Guid; any other type makes the cast throw.
             return this.Find((Guid)key);
@@ -204,27 +204,27 @@ namespace A
             }
         }
 
-        bool HCI.QN(IFavoriteAlbum item)
+        bool IFavoriteAlbumCollection.QN(IFavoriteAlbum item)
         {
             return base.Contains(item);
         }
 
-        void HCI.Clear()
+        void IFavoriteAlbumCollection.Clear()
         {
             base.Clear();
         }
 
-        bool HCI.RN(IFavoriteAlbum item)
+        bool IFavoriteAlbumCollection.RN(IFavoriteAlbum item)
         {
             return base.Remove(item);
         }
 
-        void HCI.RemoveAt(int index)
+        void IFavoriteAlbumCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IFavoriteAlbum HCI.this[int index]
+        IFavoriteAlbum IFavoriteAlbumCollection.this[int index]
         {
             get
             {

@@ -254,7 +254,7 @@ namespace A
             }
         }
 
-        HCI TXH.TN
+        IFavoriteAlbumCollection TXH.TN
         {
             get
             {

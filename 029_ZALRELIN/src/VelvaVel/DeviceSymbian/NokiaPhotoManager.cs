@@ -295,7 +295,7 @@ namespace VelvaVel.DeviceSymbian
 
         #region IClearService Members
 
-        public HCI TN
+        public IFavoriteAlbumCollection TN
         {
             get { return null; }
         }

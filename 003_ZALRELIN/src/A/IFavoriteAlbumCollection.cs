@@ -6,7 +6,7 @@ namespace A
 	/// <summary>
 	/// A collection of IFavoriteAlbum albums. Creation takes a key and a title, with an optional GCI kind.
 	/// </summary>
-	public interface HCI : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
+	public interface IFavoriteAlbumCollection : ICollection, ILoadable, HWH, IEnumerable, IEditable, ISyncVersioned, ICommittable
 	{
 		[IndexerName("SN")]
 		IFavoriteAlbum this[int I]

@@ -15,9 +15,9 @@ namespace A
 		/// <summary>
 		/// The size argument of PhotoProgressCallback reports how much each deleted photo frees.
 		/// </summary>
-		IDeviceTask AB(IList<MDI> deletedPhotos, string userName, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
+		IDeviceTask AB(IList<IAlbumPhoto> deletedPhotos, string userName, PhotoProgressCallback pcb, SyncCompletedHandler syncCompletedHandler, object userdata);
 
-		void BB(MDI img, CompressOneCallback compressOneCallback);
+		void BB(IAlbumPhoto img, CompressOneCallback compressOneCallback);
 
 		SDI CB
 		{

@@ -5,5 +5,5 @@ namespace A
 	/// <summary>
 	/// Reports a photo together with a size in bytes.
 	/// </summary>
-	public delegate void PhotoProgressCallback(long size, MDI photo);
+	public delegate void PhotoProgressCallback(long size, IAlbumPhoto photo);
 }

@@ -7,15 +7,15 @@ namespace A
     /// </summary>
     public interface SDI
     {
-        MDI OD(object id);
+        IAlbumPhoto OD(object id);
 
         void Clear();
 
-        bool RN(MDI item);
+        bool RN(IAlbumPhoto item);
 
         void RemoveAt(int index);
 
         [IndexerName("SN")]
-        MDI this[int index] { get; }
+        IAlbumPhoto this[int index] { get; }
     }
 }

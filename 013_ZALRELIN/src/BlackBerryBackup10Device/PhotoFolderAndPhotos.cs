@@ -191,7 +191,7 @@ namespace BlackBerryBackup10Device
     /// The media files in one device album. Each change to the list also calls NHB on the package's
     /// MW list.
     /// </summary>
-    internal class PhotoList : DataItemList<Photo, MDI>, SDI, ICollection, IEnumerable, HWH
+    internal class PhotoList : DataItemList<Photo, IAlbumPhoto>, SDI, ICollection, IEnumerable, HWH
     {
         private PhotoFolder mParent;
 
@@ -206,14 +206,14 @@ namespace BlackBerryBackup10Device
             ((FTB)mParent.IGB.MW).NHB();
         }
 
-        MDI SDI.OD(object aId)
+        IAlbumPhoto SDI.OD(object aId)
         {
             return OD((Guid)aId);
         }
         public Photo OD(Guid aId)
         {
             Photo item;
-            foreach (MDI media in this)
+            foreach (IAlbumPhoto media in this)
             {
                 item = (Photo)media;
                 if (item.NHB == aId)
@@ -227,13 +227,13 @@ namespace BlackBerryBackup10Device
         /// <summary>
         /// Treats the file as an image and uses the current time for both dates.
         /// </summary>
-        public MDI I(string aPath)
+        public IAlbumPhoto I(string aPath)
         {
             var now = DateTime.Now;
             return I(aPath, MediaType.Image, now, now);
         }
 
-        public MDI I(string aPath, MediaType aType, DateTime aCreationTime, DateTime aModificationTime)
+        public IAlbumPhoto I(string aPath, MediaType aType, DateTime aCreationTime, DateTime aModificationTime)
         {
             Photo item = new Photo(mParent, aPath, aType, aCreationTime, aModificationTime);
             Add(item);
@@ -245,7 +245,7 @@ namespace BlackBerryBackup10Device
             base.Clear();
         }
 
-        bool SDI.RN(MDI aItem)
+        bool SDI.RN(IAlbumPhoto aItem)
         {
             return base.Remove(aItem);
         }
@@ -255,7 +255,7 @@ namespace BlackBerryBackup10Device
             base.RemoveAt(index);
         }
 
-        MDI SDI.this[int index]
+        IAlbumPhoto SDI.this[int index]
         {
             get { return base[index]; }
         }
@@ -263,7 +263,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, BDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable, IPlayableMediaInfo, IMusicTags
+    internal class Photo : GTB<Photo.PhotoRecord>, IAlbumPhoto, BDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable, IPlayableMediaInfo, IMusicTags
     {
         private PhotoFolder mAlbum;
         private QXH mState;

@@ -565,7 +565,7 @@ namespace A
     /// Media items of a single album. Adding by path is not supported; items are only added
     /// directly.
     /// </summary>
-    internal class PhotoList : ZALRELIN.Device.DataItemList<Photo, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class PhotoList : ZALRELIN.Device.DataItemList<Photo, IAlbumPhoto>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private PhotoFolder album;
 
@@ -577,9 +577,9 @@ namespace A
         /// <summary>
         /// The id must be a boxed int. Any other type throws InvalidCastException at the cast.
         /// </summary>
-        public MDI OD(object id)
+        public IAlbumPhoto OD(object id)
         {
-            System.Collections.Generic.IEnumerator<MDI> enumerator = ((System.Collections.Generic.IEnumerable<MDI>)this).GetEnumerator();
+            System.Collections.Generic.IEnumerator<IAlbumPhoto> enumerator = ((System.Collections.Generic.IEnumerable<IAlbumPhoto>)this).GetEnumerator();
             try
             {
                 while (enumerator.MoveNext())
@@ -587,7 +587,7 @@ namespace A
                     Photo item = MNC.I(enumerator.Current);
                     if (item.TB == (int)id)
                     {
-                        MDI result = item;
+                        IAlbumPhoto result = item;
                         return result;
                     }
                 }
@@ -602,12 +602,12 @@ namespace A
             return null;
         }
 
-        public MDI I(string path)
+        public IAlbumPhoto I(string path)
         {
             throw new System.NotSupportedException();
         }
 
-        public MDI I(string path, MediaType type, System.DateTime created, System.DateTime modified)
+        public IAlbumPhoto I(string path, MediaType type, System.DateTime created, System.DateTime modified)
         {
             throw new System.NotSupportedException();
         }
@@ -617,7 +617,7 @@ namespace A
             base.Clear();
         }
 
-        bool SDI.RN(MDI item)
+        bool SDI.RN(IAlbumPhoto item)
         {
             return base.Remove(item);
         }
@@ -627,7 +627,7 @@ namespace A
             base.RemoveAt(index);
         }
 
-        MDI SDI.get_SN(int index)
+        IAlbumPhoto SDI.get_SN(int index)
         {
             return base[index];
         }
@@ -637,7 +637,7 @@ namespace A
     /// One photo or video entry inside an album, built either from explicit values or from a backup
     /// record.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
+    internal class Photo : GTB<Photo.PhotoRecord>, IAlbumPhoto, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
     {
         public class PhotoRecord : HTB
         {

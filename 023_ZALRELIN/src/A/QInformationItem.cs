@@ -75,7 +75,7 @@ namespace A
         {
             // A missing or unmatched cover id falls back to the first media, except in the
             // library, which then gets no thumbnail.
-            MDI coverMedia = this.MediaList.Find(this.CoverId);
+            IAlbumPhoto coverMedia = this.MediaList.Find(this.CoverId);
             if (coverMedia == null)
             {
                 if (this.Category != EYH.Library)

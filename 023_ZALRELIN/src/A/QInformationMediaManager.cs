@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Media of an information item.
     /// </summary>
-    internal class QInformationMediaManager : ZALRELIN.Device.DataItemList<NAH, MDI>, SDI, ICollection, IEnumerable, HWH
+    internal class QInformationMediaManager : ZALRELIN.Device.DataItemList<NAH, IAlbumPhoto>, SDI, ICollection, IEnumerable, HWH
     {
         private QInformationItem m_informationItem;
 
@@ -24,7 +24,7 @@ namespace A
             ((FTB)this.m_informationItem.BackupDevice.InformationItemManager).NHB();
         }
 
-        MDI SDI.OD(object key)
+        IAlbumPhoto SDI.OD(object key)
         {
             // The key must be a Guid; any other type makes the cast throw.
             return this.Find((Guid)key);
@@ -32,7 +32,7 @@ namespace A
 
         public NAH Find(Guid key)
         {
-            foreach (MDI item in (IEnumerable<MDI>)this)
+            foreach (IAlbumPhoto item in (IEnumerable<IAlbumPhoto>)this)
             {
                 NAH media = (NAH)item;
                 if (media.NHB == key)
@@ -43,7 +43,7 @@ namespace A
             return null;
         }
 
-        public MDI AddMedia(string path)
+        public IAlbumPhoto AddMedia(string path)
         {
             DateTime now = DateTime.Now;
             // The default type is 4, the same type that loading builds as a plain media, and the
@@ -51,7 +51,7 @@ namespace A
             return this.AddMedia(path, (ZALRELIN.Device.MediaType)4, now, now);
         }
 
-        public MDI AddMedia(string path, ZALRELIN.Device.MediaType mediaType, DateTime createdDate, DateTime modifiedDate)
+        public IAlbumPhoto AddMedia(string path, ZALRELIN.Device.MediaType mediaType, DateTime createdDate, DateTime modifiedDate)
         {
             NAH media = new NAH(this.m_informationItem, path, mediaType, createdDate, modifiedDate);
             // Uses Add, not ListAdd, so unlike loading this goes through the list's change
@@ -65,7 +65,7 @@ namespace A
             base.Clear();
         }
 
-        bool SDI.RN(MDI item)
+        bool SDI.RN(IAlbumPhoto item)
         {
             return base.Remove(item);
         }
@@ -75,7 +75,7 @@ namespace A
             base.RemoveAt(index);
         }
 
-        MDI SDI.this[int index]
+        IAlbumPhoto SDI.this[int index]
         {
             get
             {

@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, IAlbumPhoto, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>
@@ -68,7 +68,7 @@ namespace DORLAVIO.BackupDevice
         public override void ND(object value)
         {
             base.ND(value);
-            MDI item = KLB.I(value);
+            IAlbumPhoto item = KLB.I(value);
             if (item != null)
             {
                 BT.Orientation = item.XN;

@@ -12,7 +12,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Media item collection
 	/// </summary>
-	class PhotoEntryList : ObjectKeyMediaList<PhotoEntry, MDI>, SDI
+	class PhotoEntryList : ObjectKeyMediaList<PhotoEntry, IAlbumPhoto>, SDI
 	{
 		#region Fields
 		private ZCB _backup;
@@ -25,7 +25,7 @@ namespace DORLAVIO.BackupDevice
 		} 
 		#endregion
 
-		MDI SDI.OD(object id)
+		IAlbumPhoto SDI.OD(object id)
 		{
 			return base.OD(id);
 		}
@@ -35,7 +35,7 @@ namespace DORLAVIO.BackupDevice
 			base.Clear();
 		}
 
-		bool SDI.RN(MDI value)
+		bool SDI.RN(IAlbumPhoto value)
 		{
 			return base.Remove(value);
 		}
@@ -45,7 +45,7 @@ namespace DORLAVIO.BackupDevice
 			base.RemoveAt(index);
 		}
 
-		MDI SDI.get_SN(int index)
+		IAlbumPhoto SDI.get_SN(int index)
 		{
 			return base[index];
 		}
@@ -54,7 +54,7 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Adds an image item stamped with the current time as both its added and modified time.
         /// </summary>
-        public MDI I(string xpath)
+        public IAlbumPhoto I(string xpath)
         {
             // One timestamp is read once so the added and modified times are exactly equal.
             DateTime lastTime = DateTime.Now;
@@ -64,7 +64,7 @@ namespace DORLAVIO.BackupDevice
         /// <summary>
         /// Creates a media item for the path, registers it in this collection and returns it.
         /// </summary>
-        public MDI I(string xpath, MediaType type, DateTime addedTime, DateTime modifiedTime)
+        public IAlbumPhoto I(string xpath, MediaType type, DateTime addedTime, DateTime modifiedTime)
         {
             // The stored path is built from the backup's root path combined with a value derived
             // from the given path.

@@ -6,7 +6,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A folder's files; each file gets an id unique within that folder.
     /// </summary>
-    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<NokiaPhoto, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<NokiaPhoto, IAlbumPhoto>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private NokiaPhotoFolder folder;
         private int lastId;
@@ -16,17 +16,17 @@ namespace VelvaVel.DeviceSymbian
             this.folder = folder;
         }
 
-        public MDI OD(object id)
+        public IAlbumPhoto OD(object id)
         {
             // Equals here compares values, so a boxed int equal in value to an id
             // matches.
-            foreach (MDI media in this)
+            foreach (IAlbumPhoto media in this)
                 if (object.Equals(((IObjectIdentifiable)media).TB, id))
                     return media;
             return null;
         }
 
-        public MDI NHB(ABI info, NokiaFileManager store)
+        public IAlbumPhoto NHB(ABI info, NokiaFileManager store)
         {
             NokiaPhoto media = new NokiaPhoto(this.folder, store, info);
             // Ids begin at 1 and go up; they are never given out again, even after a removal.
@@ -35,12 +35,12 @@ namespace VelvaVel.DeviceSymbian
             return media;
         }
 
-        public MDI I(string name)
+        public IAlbumPhoto I(string name)
         {
             throw new NotSupportedException();
         }
 
-        public MDI I(string name, ZALRELIN.Device.MediaType type, DateTime created, DateTime modified)
+        public IAlbumPhoto I(string name, ZALRELIN.Device.MediaType type, DateTime created, DateTime modified)
         {
             throw new NotSupportedException();
         }
@@ -50,7 +50,7 @@ namespace VelvaVel.DeviceSymbian
             this.Clear();
         }
 
-        bool SDI.RN(MDI item)
+        bool SDI.RN(IAlbumPhoto item)
         {
             return this.Remove(item);
         }
@@ -60,7 +60,7 @@ namespace VelvaVel.DeviceSymbian
             this.RemoveAt(index);
         }
 
-        MDI SDI.this[int index]
+        IAlbumPhoto SDI.this[int index]
         {
             get { return this[index]; }
         }

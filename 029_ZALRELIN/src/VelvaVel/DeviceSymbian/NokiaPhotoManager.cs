@@ -144,7 +144,7 @@ namespace VelvaVel.DeviceSymbian
                         {
                             Trace.WriteLine(NDK.I(@"Symbian", file.Z));
 
-                            MDI syfile = ((NokiaPhotoFolder)folder).HBB.NHB(file, store);
+                            IAlbumPhoto syfile = ((NokiaPhotoFolder)folder).HBB.NHB(file, store);
                             ((IDeviceItem)syfile).AU();
                         }
                     }

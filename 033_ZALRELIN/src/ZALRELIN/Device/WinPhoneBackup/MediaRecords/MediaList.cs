@@ -374,7 +374,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a collection of media in a folder of WinPhone80 device.
     /// </summary>
-    internal class WinPhoneMediaItemList : DataItemList<WinPhoneMediaItem, MDI>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class WinPhoneMediaItemList : DataItemList<WinPhoneMediaItem, IAlbumPhoto>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private WinPhoneMediaFolder mediaFolder;
 
@@ -383,7 +383,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             this.mediaFolder = mediaFolder;
         }
 
-        public MDI OD(object key)
+        public IAlbumPhoto OD(object key)
         {
             foreach (WinPhoneMediaItem mediaRecord in this)
             {
@@ -434,7 +434,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             return folderFullPath;
         }
 
-        public MDI I(string location)
+        public IAlbumPhoto I(string location)
         {
             string fileName = Path.GetFileName(location);
             fileName = WinPhoneDevice.VC(fileName, '_');
@@ -456,7 +456,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             return mediaRecord;
         }
 
-        public MDI I(AZD record, JNL flag)
+        public IAlbumPhoto I(AZD record, JNL flag)
         {
             WinPhoneMediaItem mediaRecord = new WinPhoneMediaItem(this.mediaFolder, record, flag);
 
@@ -465,7 +465,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             return mediaRecord;
         }
 
-        public MDI I(string location, MediaType type, DateTime creationTime, DateTime modificationTime)
+        public IAlbumPhoto I(string location, MediaType type, DateTime creationTime, DateTime modificationTime)
         {
             string fileName = Path.GetFileName(location);
             fileName = WinPhoneDevice.VC(fileName, '_');
@@ -489,7 +489,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             base.Clear();
         }
 
-        bool SDI.RN(MDI item)
+        bool SDI.RN(IAlbumPhoto item)
         {
             return base.Remove(item);
         }
@@ -499,7 +499,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             base.RemoveAt(index);
         }
 
-        MDI SDI.this[int index]
+        IAlbumPhoto SDI.this[int index]
         {
             get { return base[index]; }
         }
@@ -507,7 +507,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a record in the media list of WinPhone80 device.
     /// </summary>
-    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, MDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
+    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, IAlbumPhoto, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
     {
         private WinPhoneMediaFolder mediaFolder;
 

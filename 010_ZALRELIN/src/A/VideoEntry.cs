@@ -3,7 +3,7 @@ namespace A
     using System;
     
     
-    internal class VideoEntry : PlayableMedia<YFB> , BDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+    internal class VideoEntry : PlayableMedia<YFB> , BDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, IPictureDimensions
     {
         
         private VideoFolderEntry folder;
@@ -43,7 +43,7 @@ namespace A
             base.ND(I);
             BDI source = LMB.I(I);
             if ((source != null)) {
-                BT.Resolution = ((NXH)(source)).QM;
+                BT.Resolution = ((IPictureDimensions)(source)).QM;
             }
         }
 

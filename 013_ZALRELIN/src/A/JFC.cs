@@ -11,7 +11,7 @@ namespace A
 	/// Presents one file on disk as a media item. All per-item data sits in the IFC record held in
 	/// BT, and the properties below only forward to its fields.
 	/// </summary>
-	internal class JFC : GTB<JFC.IFC>, BDI, IObjectIdentifiable, NXH, IEditableTitle, IRecordTitle, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IPlayableMediaInfo, ICategorizedMedia, IMediaTypeAndSize, IMediaCache, ITimestampedItem
+	internal class JFC : GTB<JFC.IFC>, BDI, IObjectIdentifiable, IPictureDimensions, IEditableTitle, IRecordTitle, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IPlayableMediaInfo, ICategorizedMedia, IMediaTypeAndSize, IMediaCache, ITimestampedItem
 	{
 		/// <summary>
 		/// The int id is widened to long and becomes the item key returned by TB and IObjectIdentifiable.TB.

@@ -263,7 +263,7 @@ namespace BlackBerryBackup10Device
     /// <summary>
     /// One media file in a device album, backed by a file path on disk.
     /// </summary>
-    internal class Photo : GTB<Photo.PhotoRecord>, IAlbumPhoto, BDI, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable, IPlayableMediaInfo, IMusicTags
+    internal class Photo : GTB<Photo.PhotoRecord>, IAlbumPhoto, BDI, IPictureDimensions, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable, IPlayableMediaInfo, IMusicTags
     {
         private PhotoFolder mAlbum;
         private QXH mState;

@@ -10,7 +10,7 @@ namespace IOSDevice
     /// set for items created locally and cleared once the device record is loaded.
     /// </summary>
     internal class JQG : GTB<JQG.GQG>, BDI, 
-        IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+        IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, IPictureDimensions
     {
         FQG host;
         HQG artworkCommand;

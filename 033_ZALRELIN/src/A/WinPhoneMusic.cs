@@ -17,7 +17,7 @@ namespace A
     /// <summary>
     /// One track. It is backed by a device file when one is known, and by record fields otherwise.
     /// </summary>
-    internal class WinPhoneMusic : GTB<WinPhoneMusic.MusicRecord>, BDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, NXH
+    internal class WinPhoneMusic : GTB<WinPhoneMusic.MusicRecord>, BDI, IPlayableMediaInfo, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IMusicTags, IObjectIdentifiable, IPictureDimensions
     {
         private WinPhoneMusicAlbum album;
         private QXH syncStatus;

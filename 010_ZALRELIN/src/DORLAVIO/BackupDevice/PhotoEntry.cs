@@ -13,7 +13,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Object for Backup
 	/// </summary>
-	class PhotoEntry : Media<KFB>, IAlbumPhoto, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
+	class PhotoEntry : Media<KFB>, IAlbumPhoto, IPictureDimensions, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
 	{
 		#region Fields
 		/// <summary>

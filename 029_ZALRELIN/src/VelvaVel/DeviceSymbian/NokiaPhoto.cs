@@ -7,7 +7,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A picture file in a folder; it keeps a link back to the folder and the store.
     /// </summary>
-    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, IAlbumPhoto, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
+    internal class NokiaPhoto : GTB<NokiaPhoto.PhotoRecord>, IAlbumPhoto, IPictureDimensions, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
     {
         /// <summary>
         /// Parent folder.

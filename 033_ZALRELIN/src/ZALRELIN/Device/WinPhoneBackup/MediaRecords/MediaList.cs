@@ -507,7 +507,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a record in the media list of WinPhone80 device.
     /// </summary>
-    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, IAlbumPhoto, NXH, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
+    internal class WinPhoneMediaItem : GTB<WinPhoneMediaItem.MediaItemRecord>, IAlbumPhoto, IPictureDimensions, ICategorizedMedia, IMediaCache, IMediaTypeAndSize, IEditableTitle, IRecordTitle, ITimestampedItem, IDeviceItem, ISyncItem, IThumbnailSource, IObjectIdentifiable
     {
         private WinPhoneMediaFolder mediaFolder;
 

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// A picture's size in pixels.
     /// </summary>
-    public interface NXH
+    public interface IPictureDimensions
     {
         Size QM { get; }
     }

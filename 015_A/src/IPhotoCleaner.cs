@@ -19,7 +19,7 @@ namespace A
 
 		void BB(IAlbumPhoto img, CompressOneCallback compressOneCallback);
 
-		SDI CB
+		IAlbumPhotoCollection CB
 		{
 			get;
 		}

@@ -144,7 +144,7 @@ namespace BlackBerryBackup10Device
         public bool LZ { get { return BT.IsCameraRoll; } }
 
         public PhotoList HBB { get { return mJoins; } }
-        SDI QDI.HBB { get { return mJoins; } }
+        IAlbumPhotoCollection QDI.HBB { get { return mJoins; } }
 
         object IObjectIdentifiable.TB { get { return BT.UniqueId; } }
         public int Cookie { get { return BT.Cookie; } }
@@ -191,7 +191,7 @@ namespace BlackBerryBackup10Device
     /// The media files in one device album. Each change to the list also calls NHB on the package's
     /// MW list.
     /// </summary>
-    internal class PhotoList : DataItemList<Photo, IAlbumPhoto>, SDI, ICollection, IEnumerable, HWH
+    internal class PhotoList : DataItemList<Photo, IAlbumPhoto>, IAlbumPhotoCollection, ICollection, IEnumerable, HWH
     {
         private PhotoFolder mParent;
 
@@ -206,7 +206,7 @@ namespace BlackBerryBackup10Device
             ((FTB)mParent.IGB.MW).NHB();
         }
 
-        IAlbumPhoto SDI.OD(object aId)
+        IAlbumPhoto IAlbumPhotoCollection.OD(object aId)
         {
             return OD((Guid)aId);
         }
@@ -240,22 +240,22 @@ namespace BlackBerryBackup10Device
             return item;
         }
 
-        void SDI.Clear()
+        void IAlbumPhotoCollection.Clear()
         {
             base.Clear();
         }
 
-        bool SDI.RN(IAlbumPhoto aItem)
+        bool IAlbumPhotoCollection.RN(IAlbumPhoto aItem)
         {
             return base.Remove(aItem);
         }
 
-        void SDI.RemoveAt(int index)
+        void IAlbumPhotoCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IAlbumPhoto SDI.this[int index]
+        IAlbumPhoto IAlbumPhotoCollection.this[int index]
         {
             get { return base[index]; }
         }

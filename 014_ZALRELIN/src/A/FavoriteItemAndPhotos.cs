@@ -433,7 +433,7 @@ namespace A
             }
         }
 
-        SDI QDI.HBB
+        IAlbumPhotoCollection QDI.HBB
         {
             get
             {
@@ -565,7 +565,7 @@ namespace A
     /// Media items of a single album. Adding by path is not supported; items are only added
     /// directly.
     /// </summary>
-    internal class PhotoList : ZALRELIN.Device.DataItemList<Photo, IAlbumPhoto>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class PhotoList : ZALRELIN.Device.DataItemList<Photo, IAlbumPhoto>, IAlbumPhotoCollection, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private PhotoFolder album;
 
@@ -612,22 +612,22 @@ namespace A
             throw new System.NotSupportedException();
         }
 
-        void SDI.Clear()
+        void IAlbumPhotoCollection.Clear()
         {
             base.Clear();
         }
 
-        bool SDI.RN(IAlbumPhoto item)
+        bool IAlbumPhotoCollection.RN(IAlbumPhoto item)
         {
             return base.Remove(item);
         }
 
-        void SDI.RemoveAt(int index)
+        void IAlbumPhotoCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IAlbumPhoto SDI.get_SN(int index)
+        IAlbumPhoto IAlbumPhotoCollection.get_SN(int index)
         {
             return base[index];
         }

@@ -154,7 +154,7 @@ namespace A
             }
         }
 
-        SDI QDI.HBB
+        IAlbumPhotoCollection QDI.HBB
         {
             get
             {

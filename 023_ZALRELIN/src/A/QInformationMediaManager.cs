@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Media of an information item.
     /// </summary>
-    internal class QInformationMediaManager : ZALRELIN.Device.DataItemList<NAH, IAlbumPhoto>, SDI, ICollection, IEnumerable, HWH
+    internal class QInformationMediaManager : ZALRELIN.Device.DataItemList<NAH, IAlbumPhoto>, IAlbumPhotoCollection, ICollection, IEnumerable, HWH
     {
         private QInformationItem m_informationItem;
 
@@ -24,7 +24,7 @@ namespace A
             ((FTB)this.m_informationItem.BackupDevice.InformationItemManager).NHB();
         }
 
-        IAlbumPhoto SDI.OD(object key)
+        IAlbumPhoto IAlbumPhotoCollection.OD(object key)
         {
             // The key must be a Guid; any other type makes the cast throw.
             return this.Find((Guid)key);
@@ -60,22 +60,22 @@ namespace A
             return media;
         }
 
-        void SDI.Clear()
+        void IAlbumPhotoCollection.Clear()
         {
             base.Clear();
         }
 
-        bool SDI.RN(IAlbumPhoto item)
+        bool IAlbumPhotoCollection.RN(IAlbumPhoto item)
         {
             return base.Remove(item);
         }
 
-        void SDI.RemoveAt(int index)
+        void IAlbumPhotoCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IAlbumPhoto SDI.this[int index]
+        IAlbumPhoto IAlbumPhotoCollection.this[int index]
         {
             get
             {

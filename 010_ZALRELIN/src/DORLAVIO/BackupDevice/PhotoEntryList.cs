@@ -12,7 +12,7 @@ namespace DORLAVIO.BackupDevice
 	/// <summary>
 	/// Media item collection
 	/// </summary>
-	class PhotoEntryList : ObjectKeyMediaList<PhotoEntry, IAlbumPhoto>, SDI
+	class PhotoEntryList : ObjectKeyMediaList<PhotoEntry, IAlbumPhoto>, IAlbumPhotoCollection
 	{
 		#region Fields
 		private ZCB _backup;
@@ -25,27 +25,27 @@ namespace DORLAVIO.BackupDevice
 		} 
 		#endregion
 
-		IAlbumPhoto SDI.OD(object id)
+		IAlbumPhoto IAlbumPhotoCollection.OD(object id)
 		{
 			return base.OD(id);
 		}
 
-		void SDI.Clear()
+		void IAlbumPhotoCollection.Clear()
 		{
 			base.Clear();
 		}
 
-		bool SDI.RN(IAlbumPhoto value)
+		bool IAlbumPhotoCollection.RN(IAlbumPhoto value)
 		{
 			return base.Remove(value);
 		}
 
-		void SDI.RemoveAt(int index)
+		void IAlbumPhotoCollection.RemoveAt(int index)
 		{
 			base.RemoveAt(index);
 		}
 
-		IAlbumPhoto SDI.get_SN(int index)
+		IAlbumPhoto IAlbumPhotoCollection.get_SN(int index)
 		{
 			return base[index];
 		}

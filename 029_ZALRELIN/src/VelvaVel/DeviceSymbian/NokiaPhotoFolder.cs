@@ -59,7 +59,7 @@ namespace VelvaVel.DeviceSymbian
             }
         }
 
-        SDI QDI.HBB
+        IAlbumPhotoCollection QDI.HBB
         {
             get
             {

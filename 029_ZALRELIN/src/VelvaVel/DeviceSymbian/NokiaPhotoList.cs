@@ -6,7 +6,7 @@ namespace VelvaVel.DeviceSymbian
     /// <summary>
     /// A folder's files; each file gets an id unique within that folder.
     /// </summary>
-    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<NokiaPhoto, IAlbumPhoto>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class NokiaPhotoList : ZALRELIN.Device.DataItemList<NokiaPhoto, IAlbumPhoto>, IAlbumPhotoCollection, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private NokiaPhotoFolder folder;
         private int lastId;
@@ -45,22 +45,22 @@ namespace VelvaVel.DeviceSymbian
             throw new NotSupportedException();
         }
 
-        void SDI.Clear()
+        void IAlbumPhotoCollection.Clear()
         {
             this.Clear();
         }
 
-        bool SDI.RN(IAlbumPhoto item)
+        bool IAlbumPhotoCollection.RN(IAlbumPhoto item)
         {
             return this.Remove(item);
         }
 
-        void SDI.RemoveAt(int index)
+        void IAlbumPhotoCollection.RemoveAt(int index)
         {
             this.RemoveAt(index);
         }
 
-        IAlbumPhoto SDI.this[int index]
+        IAlbumPhoto IAlbumPhotoCollection.this[int index]
         {
             get { return this[index]; }
         }

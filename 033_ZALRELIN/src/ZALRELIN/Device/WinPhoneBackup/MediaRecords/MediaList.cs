@@ -261,7 +261,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             get { return items; }
         }
 
-        SDI QDI.HBB
+        IAlbumPhotoCollection QDI.HBB
         {
             get { return this.items; }
         }
@@ -374,7 +374,7 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
     /// <summary>
     /// Represents a collection of media in a folder of WinPhone80 device.
     /// </summary>
-    internal class WinPhoneMediaItemList : DataItemList<WinPhoneMediaItem, IAlbumPhoto>, SDI, System.Collections.ICollection, System.Collections.IEnumerable, HWH
+    internal class WinPhoneMediaItemList : DataItemList<WinPhoneMediaItem, IAlbumPhoto>, IAlbumPhotoCollection, System.Collections.ICollection, System.Collections.IEnumerable, HWH
     {
         private WinPhoneMediaFolder mediaFolder;
 
@@ -484,22 +484,22 @@ namespace ZALRELIN.Device.WinPhoneBackup.MediaRecords
             return mediaRecord;
         }
 
-        void SDI.Clear()
+        void IAlbumPhotoCollection.Clear()
         {
             base.Clear();
         }
 
-        bool SDI.RN(IAlbumPhoto item)
+        bool IAlbumPhotoCollection.RN(IAlbumPhoto item)
         {
             return base.Remove(item);
         }
 
-        void SDI.RemoveAt(int index)
+        void IAlbumPhotoCollection.RemoveAt(int index)
         {
             base.RemoveAt(index);
         }
 
-        IAlbumPhoto SDI.this[int index]
+        IAlbumPhoto IAlbumPhotoCollection.this[int index]
         {
             get { return base[index]; }
         }

@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// The photos of an album: found by id, removed one by one or all at once.
     /// </summary>
-    public interface SDI
+    public interface IAlbumPhotoCollection
     {
         IAlbumPhoto OD(object id);
 

@@ -328,7 +328,7 @@ namespace A
 								{
 									if(PinyinHelper.codeTable[k] <= chrCode) 
 									{
-										strRet = strRet + PinyinHelper.spellTable[k];
+										strRet = strRet + (k < PinyinHelper.spellTable.Length ? PinyinHelper.spellTable[k] : list[j].ToString());
 										break;
 									}
 								}

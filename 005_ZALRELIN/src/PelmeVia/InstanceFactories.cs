@@ -184,14 +184,14 @@ namespace PelmeVia
         }
 
         /// <summary>
-        /// Returns 0 unless the call throws, in which case it returns -1.
+        /// Returns the native result unchanged, or -1 if the call threw.
         /// </summary>
         public static int Send(ConnectedDevice device, IDeviceSession session, string command)
         {
             int result = 0;
             try
             {
-                int sendResult = session.Send(command, device);
+                result = session.Send(command, device);
             }
             catch (Exception ex)
             {

@@ -45,7 +45,7 @@ namespace PelmeVia
 		{
 			if (!string.IsNullOrEmpty(value))
 			{
-				if (value.Contains("/) - Apple - John's iPhone 7 Plus (12345678123456781234567812345678)"))
+				if (value.Contains("/) - "))
 				{
 					return true;
 				}

@@ -131,5 +131,25 @@ namespace Tests.Part010
             restore.DisConnect();
             restore.Dispose();
         }
+
+        [Fact]
+        public void AFolderAddedToALoadedBackupTakesAnIdNoLoadedFolderHolds()
+        {
+            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
+            device.PhotoManager.Folders.Add("DCIM/100APPLE", MediaFolderCategory.CameraRoll);
+            Assert.True((device.PhotoManager as IMobileListSync).Save(null).WaitDone());
+            device.DisConnect();
+            device.Dispose();
+
+            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
+            Assert.True(restore.Connect());
+            Assert.True(((IMobileReadSync)restore.PhotoManager).Load(null, null).WaitDone());
+            IPhotoFolder added = restore.PhotoManager.Folders.Add("DCIM/101APPLE", MediaFolderCategory.CameraRoll);
+            Assert.NotEqual(restore.PhotoManager.Folders[0].Id, added.Id);
+            restore.DisConnect();
+            restore.Dispose();
+        }
     }
 }

@@ -7,12 +7,12 @@ using ZALRELIN.Device.Backup.Serialization;
 
 namespace ZALRELIN.Device.Backup {
     /// <summary>
-    /// Photo folders of the backup. maxId starts at 0 on each instance and is not reset from loaded
-    /// ids.
+    /// Photo folders of the backup. maxId starts at 0 on each instance and loading raises it to the
+    /// highest loaded id.
     /// </summary>
     internal class PhotoFolderList : DataItemList<PhotoFolder, IPhotoFolder>, IPhotoFolderList {
         private PhotoManager owner;
-        private long maxId;
+        internal long maxId;
 
         public PhotoFolderList(PhotoManager owner) {
             this.owner = owner;

@@ -82,6 +82,7 @@ namespace ZALRELIN.Device.Backup {
                 foreach (PhotoFolderRecord folderRecord in plist.Folders) {
                     PhotoFolder folder = new PhotoFolder(this, folderRecord);
                     this.folders.ListAdd(folder);
+                    this.folders.maxId = System.Math.Max(this.folders.maxId, folderRecord.Id);
                     // The folder is accepted before its photos are added. Folder.AcceptChanges
                     // also accepts its photo list, so each photo is accepted on its own after it
                     // is added.

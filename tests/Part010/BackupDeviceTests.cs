@@ -151,5 +151,25 @@ namespace Tests.Part010
             restore.DisConnect();
             restore.Dispose();
         }
+
+        [Fact]
+        public void AVideoAddedToALoadedFolderTakesAnIdNoLoadedVideoHolds()
+        {
+            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
+            device.VideoManager.Folders.Add("Movies", MediaFolderCategory.Library).Items.Add("c.mp4", MediaCategoryType.Video);
+            Assert.True(device.VideoManager.Save(null, null, null).WaitDone());
+            device.DisConnect();
+            device.Dispose();
+
+            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
+            Assert.True(restore.Connect());
+            Assert.True(restore.VideoManager.Load(null, null).WaitDone());
+            IVideoFolder folder = restore.VideoManager.Folders[0];
+            Assert.NotEqual(folder.Items[0].Id, folder.Items.Add("d.mp4", MediaCategoryType.Video).Id);
+            restore.DisConnect();
+            restore.Dispose();
+        }
     }
 }

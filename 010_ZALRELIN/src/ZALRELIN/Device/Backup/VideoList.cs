@@ -31,8 +31,9 @@ namespace ZALRELIN.Device.Backup
             // characters replaced.
             string fullName = UnixPath.Combine(folder.Path, PathUtils.ReplaceFileNameInvalidChars(destFileName));
 
-            // Ids count up from 1 per list; lists built from loaded records start at 0 here.
-            Video item = new Video(folder, ++maxId, fullName, category);
+            // Ids count up from 1 per list and skip ids already held by loaded videos.
+            do { ++maxId; } while (Find((object)maxId) != null);
+            Video item = new Video(folder, maxId, fullName, category);
 
             // A video inherits its folder's storage slot instead of looking up its own path.
             item.StoreMedium = folder.StoreMedium;

@@ -171,5 +171,24 @@ namespace Tests.Part010
             restore.DisConnect();
             restore.Dispose();
         }
+
+        [Fact]
+        public void AVideoFolderAddedToALoadedBackupTakesAnIdNoLoadedFolderHolds()
+        {
+            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
+            device.VideoManager.Folders.Add("Movies", MediaFolderCategory.Library);
+            Assert.True(device.VideoManager.Save(null, null, null).WaitDone());
+            device.DisConnect();
+            device.Dispose();
+
+            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
+            Assert.True(restore.Connect());
+            Assert.True(restore.VideoManager.Load(null, null).WaitDone());
+            Assert.NotEqual(((VideoFolder)restore.VideoManager.Folders[0]).Id, ((VideoFolder)restore.VideoManager.Folders.Add("Clips", MediaFolderCategory.Library)).Id);
+            restore.DisConnect();
+            restore.Dispose();
+        }
     }
 }

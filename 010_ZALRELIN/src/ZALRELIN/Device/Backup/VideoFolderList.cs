@@ -7,12 +7,13 @@ using ZALRELIN.Device.Backup.Serialization;
 namespace ZALRELIN.Device.Backup
 {
     /// <summary>
-    /// Video folders of one manager; ids count up from 1 and are never reused within this instance.
+    /// Video folders of one manager; ids count up from 1, past the loaded folders' ids, and are
+    /// never reused within this instance.
     /// </summary>
     internal class VideoFolderList : DataItemList<VideoFolder, IVideoFolder>, IVideoFolderList
     {
         private VideoManager owner;
-        private long maxId = 0;
+        internal long maxId = 0;
 
         public VideoFolderList(VideoManager owner)
         {

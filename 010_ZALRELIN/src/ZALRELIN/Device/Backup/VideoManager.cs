@@ -132,6 +132,7 @@ namespace ZALRELIN.Device.Backup
                     // anything modified or new.
                     this.folders.ListAdd(folder);
                     folder.AcceptChanges();
+                    this.folders.maxId = System.Math.Max(this.folders.maxId, folderRecord.Id);
 
                     foreach (VideoRecord record in folderRecord.Items)
                     {

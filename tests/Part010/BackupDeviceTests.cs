@@ -190,5 +190,25 @@ namespace Tests.Part010
             restore.DisConnect();
             restore.Dispose();
         }
+
+        [Fact]
+        public void APhotoAddedToALoadedBackupTakesAnIdNoLoadedPhotoHolds()
+        {
+            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
+            Assert.True(device.Connect());
+            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
+            device.PhotoManager.Folders.Add("DCIM/100APPLE", MediaFolderCategory.CameraRoll).Items.Add("a.jpg", MediaType.Image, DateTime.Now, DateTime.Now);
+            Assert.True((device.PhotoManager as IMobileListSync).Save(null).WaitDone());
+            device.DisConnect();
+            device.Dispose();
+
+            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
+            Assert.True(restore.Connect());
+            Assert.True(((IMobileReadSync)restore.PhotoManager).Load(null, null).WaitDone());
+            IPhotoList items = restore.PhotoManager.Folders[0].Items;
+            Assert.NotEqual(items[0].Id, items.Add("b.jpg", MediaType.Image, DateTime.Now, DateTime.Now).Id);
+            restore.DisConnect();
+            restore.Dispose();
+        }
     }
 }

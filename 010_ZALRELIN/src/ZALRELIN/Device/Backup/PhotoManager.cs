@@ -28,8 +28,8 @@ namespace ZALRELIN.Device.Backup {
         private StatItem statItem = new StatItem();
 
         /// <summary>
-        /// Photo ids are counted here, not per folder, so ids stay unique across all folders that
-        /// PhotoList.Add creates.
+        /// Photo ids are counted here, not per folder, and loading raises the count past the loaded
+        /// photos' ids, so ids stay unique across all folders.
         /// </summary>
         internal long maxId;
 
@@ -91,6 +91,7 @@ namespace ZALRELIN.Device.Backup {
                         Photo photo = new Photo(folder, photoRecord);
                         folder.Items.ListAdd(photo);
                         photo.AcceptChanges();
+                        this.maxId = System.Math.Max(this.maxId, photoRecord.Id);
                     }
                 }
             }

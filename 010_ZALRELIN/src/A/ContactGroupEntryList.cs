@@ -25,8 +25,9 @@ namespace A
 
         protected override bool XQ(ITK task, object state)
         {
-            // Unlike contacts, loading does not clear the list first, so calling it twice adds the
-            // groups again; a missing file still counts as success.
+            // As with contacts, the list is cleared first so a reload does not duplicate groups; a
+            // missing file still counts as success.
+            base.ListClear();
             BEB Root = app.PS.RC.NHB<BEB>(KHB.I(816));
             if (Root != null)
             {

@@ -36,6 +36,7 @@ namespace A
                     ContactGroupEntry Group = new ContactGroupEntry(app, Dictionary);
                     base.ListAdd(Group);
                     Group.AU();
+                    id = Math.Max(id, Group.TB);
 
                 }
                 return true;
@@ -68,8 +69,8 @@ namespace A
         public BAI I()
         {
             ContactGroupEntry Group = new ContactGroupEntry(app);
-            // Ids come from a counter that starts at 0 and ignores loaded groups, so the first new
-            // group gets 1 even if a loaded group already has it.
+            // Ids come from a counter that loading raises to the highest loaded id, so a new group
+            // never takes an id a loaded group already has.
             Group.TB = ++id;
 
             base.Add(Group);

@@ -54,8 +54,9 @@ namespace Tests.Part012
                 Assert.Equal(3, db.GetBookmarksCount());
 
                 var folder = new Bookmark(items.Single(r => r.id == 2));
-                Assert.Equal(3, db.DeleteCallItem(folder));
+                Assert.Equal(4, db.DeleteCallItem(folder));
                 var left = db.GetItems().Select(r => r.id).ToList();
+                Assert.DoesNotContain(2, left);
                 Assert.DoesNotContain(3, left);
                 Assert.DoesNotContain(5, left);
                 Assert.Contains(6, left);

@@ -63,6 +63,7 @@ namespace ZALRELIN.Device.Base {
 			int rowsAffected = 0;
 			if (bookmarkItem.Type == BookmarkType.Folder) {
 				var ids = GetAllChilrenIds(bookmarkItem.Id);
+				ids.Add(bookmarkItem.Id);
 				foreach (var id in ids) {
 					var pars = new SQLiteParameter[] { new SQLiteParameter("@id", id) };
 					rowsAffected += helper.ExecuteNonQuery(BookmarkSql.DeleteBookmars, pars);

@@ -69,7 +69,7 @@ namespace A {
 		}
 
 		/// <summary>
-		/// Lengths of 128 or less take one byte. Larger lengths take two bytes, low byte with its
+		/// Lengths below 128 take one byte. Larger lengths take two bytes, low byte with its
 		/// top bit set first.
 		/// </summary>
 		private byte[] I(int length) {
@@ -78,7 +78,7 @@ namespace A {
 			byte item = 0;
 			byte[] bytes = BitConverter.GetBytes(length);
 			// For example, 300 gives 172 and then 2, and 301 gives 173 and then 2.
-			if (length > 128) {
+			if (length >= 128) {
 				byte b = bytes[0];
 				if (b < 128) {
 					b += 128;

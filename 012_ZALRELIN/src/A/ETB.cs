@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 
 namespace A
@@ -129,13 +130,13 @@ namespace A
 			suffix = (DB ?? string.Empty);
 		}
 
-		private static void AppendPart(StringBuilder builder, string part, bool compact, bool previousEmpty, bool currentEmpty)
+		private static void AppendPart(StringBuilder builder, string part, bool compact, bool previousCJK, bool currentCJK)
 		{
 			if (!string.IsNullOrEmpty(part))
 			{
 				// A space is added only between two non-whitespace characters; in compact mode it
-				// is also left out when this part or the one before it is empty.
-				if (builder.Length > 0 && !char.IsWhiteSpace(builder[builder.Length - 1]) && !char.IsWhiteSpace(part[0]) && (!compact || (!currentEmpty && !previousEmpty)))
+				// is also left out when this part or the one before it holds CJK text.
+				if (builder.Length > 0 && !char.IsWhiteSpace(builder[builder.Length - 1]) && !char.IsWhiteSpace(part[0]) && (!compact || (!currentCJK && !previousCJK)))
 				{
 					builder.Append(' ');
 				}
@@ -144,25 +145,25 @@ namespace A
 		}
 
 		/// <summary>
-		/// Family-first order is also used whenever any part is empty, whatever the requested
-		/// ordering. For example, first "Ann" and last "Lee" with no prefix gives "Lee Ann".
+		/// Family-first order is also used whenever any part holds CJK text, whatever the requested
+		/// ordering.
 		/// </summary>
 		public static string FormatName(string I, string Z, string AB, string BB, string CB, bool DB, NAI EB)
 		{
-			bool lastEmpty = string.IsNullOrEmpty(AB);
-			bool firstEmpty = string.IsNullOrEmpty(I);
-			bool middleEmpty = string.IsNullOrEmpty(Z);
-			bool prefixEmpty = string.IsNullOrEmpty(BB);
-			bool suffixEmpty = string.IsNullOrEmpty(CB);
-			bool anyEmpty = lastEmpty || firstEmpty || middleEmpty || prefixEmpty || suffixEmpty;
+			bool lastCJK = AB.ContainsCJK();
+			bool firstCJK = I.ContainsCJK();
+			bool middleCJK = Z.ContainsCJK();
+			bool prefixCJK = BB.ContainsCJK();
+			bool suffixCJK = CB.ContainsCJK();
+			bool anyCJK = lastCJK || firstCJK || middleCJK || prefixCJK || suffixCJK;
 			StringBuilder stringBuilder = new StringBuilder();
-			if (anyEmpty || EB == NAI.FamilyNameFirst || (EB == NAI.Default && CVK.Z()))
+			if (anyCJK || EB == NAI.FamilyNameFirst || (EB == NAI.Default && CVK.Z()))
 			{
-				AppendPart(stringBuilder, BB, false, false, prefixEmpty);
-				AppendPart(stringBuilder, AB, DB, prefixEmpty, lastEmpty);
-				AppendPart(stringBuilder, I, DB, lastEmpty, firstEmpty);
-				AppendPart(stringBuilder, Z, DB, firstEmpty, middleEmpty);
-				AppendPart(stringBuilder, CB, DB, middleEmpty, suffixEmpty);
+				AppendPart(stringBuilder, BB, false, false, prefixCJK);
+				AppendPart(stringBuilder, AB, DB, prefixCJK, lastCJK);
+				AppendPart(stringBuilder, I, DB, lastCJK, firstCJK);
+				AppendPart(stringBuilder, Z, DB, firstCJK, middleCJK);
+				AppendPart(stringBuilder, CB, DB, middleCJK, suffixCJK);
 			}
 			else
 			{
@@ -181,7 +182,6 @@ namespace A
 			{
 				return I;
 			}
-			// This overload has no prefix or suffix, so it always takes the family-first path.
 			return FormatName(Z, AB, BB, string.Empty, string.Empty, CB, DB);
 		}
 

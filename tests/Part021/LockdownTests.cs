@@ -53,6 +53,16 @@ namespace Tests.Part021
         }
 
         [Fact]
+        public void SslFailsWithACertificateTheRecordDidNotSign()
+        {
+            peer.Lockdown = r => r.TryGetString("Request") == "StartSession" ? IPhonePeer.Dict("SessionID", "S1", "EnableSessionSSL", true) : null;
+            PairRecordData other = new PairRecordData { HostID = "HOST-1", SystemBUID = "BUID-1" };
+            other.Generate(peer.DevicePublicKey);
+            using (LockdownClient client = new LockdownClient(device))
+                Assert.Equal(LockdownErrorCode.SslFailed, client.StartSession(other, true));
+        }
+
+        [Fact]
         public void PairingSavesTheRecordWithTheEscrowBag()
         {
             NSDictionary pair = null;

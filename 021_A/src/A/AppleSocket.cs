@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Security;
 
 namespace A
 {
@@ -113,7 +114,7 @@ namespace A
                         if (!started)
                         {
                             X509Certificate2Collection clientCertificates = credentials.I;
-                            SslStream secure = new SslStream(networkStream, true, ValidateServerCertificate, SelectLocalCertificate);
+                            SslStream secure = new SslStream(networkStream, true, (sender, certificate, chain, errors) => ValidateServerCertificate(certificate, clientCertificates[0]), SelectLocalCertificate);
                             secure.AuthenticateAsClient((endPoint ?? socket.RemoteEndPoint).ToString(), clientCertificates, SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Default, false);
                             sslStream = secure;
                             started = true;
@@ -141,9 +142,18 @@ namespace A
             }
         }
 
-        private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        // The phone's certificate must be signed with the pairing record's root key
+        private bool ValidateServerCertificate(X509Certificate certificate, X509Certificate root)
         {
-            return true;
+            try
+            {
+                DotNetUtilities.FromX509Certificate(certificate).Verify(DotNetUtilities.FromX509Certificate(root).GetPublicKey());
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private X509Certificate SelectLocalCertificate(object sender, string targetHost, X509CertificateCollection localCertificates, X509Certificate remoteCertificate, string[] acceptableIssuers)

@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using ZALRELIN.Common;
 using ZALRELIN.Serialization;
 using System.Runtime.InteropServices;
+using Org.BouncyCastle.Security;
 
 namespace ZALRELIN.Device.IOS.Protocols
 {
@@ -136,7 +137,7 @@ namespace ZALRELIN.Device.IOS.Protocols
 
                             SslStream sslStream = new SslStream(stream,
                                 //Leave the inner stream open
-                                true, OnCertificateValidation, OnCertificateSelection);
+                                true, (sender, certificate, chain, errors) => OnCertificateValidation(certificate, cc[0]), OnCertificateSelection);
 
                             sslStream.AuthenticateAsClient(address != null ? address.ToString() : String.Empty, cc, System.Security.Authentication.SslProtocols.Tls | System.Security.Authentication.SslProtocols.Ssl3, false);
                             //Important: client and server use the same ssl protocol
@@ -175,10 +176,18 @@ namespace ZALRELIN.Device.IOS.Protocols
             }
         }
 
-        //WARN: Not comfirm validate
-        private bool OnCertificateValidation(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        //The phone's certificate must be signed with the pairing record's root key
+        private bool OnCertificateValidation(X509Certificate certificate, X509Certificate root)
         {
-            return true;
+            try
+            {
+                DotNetUtilities.FromX509Certificate(certificate).Verify(DotNetUtilities.FromX509Certificate(root).GetPublicKey());
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         //WARN: Not comfirm validate

@@ -96,14 +96,14 @@ namespace A
 					if (s_pFileTypes == null)
 					{
 						s_pFileTypes = new Dictionary<string, int>(8);
-						s_pFileTypes.Add("S_IFLNK", 0);
-						s_pFileTypes.Add("S_IFDIR", 1);
-						s_pFileTypes.Add("S_IFREG", 2);
-						s_pFileTypes.Add("S_IFSOCK", 3);
+						s_pFileTypes.Add("S_IFLNK", 5);
+						s_pFileTypes.Add("S_IFDIR", 0);
+						s_pFileTypes.Add("S_IFREG", 1);
+						s_pFileTypes.Add("S_IFSOCK", 7);
 						s_pFileTypes.Add("S_IFIFO", 4);
-						s_pFileTypes.Add("S_IFBLK", 5);
-						s_pFileTypes.Add("S_IFCHR", 6);
-						s_pFileTypes.Add("S_IFWHT", 7);
+						s_pFileTypes.Add("S_IFBLK", 2);
+						s_pFileTypes.Add("S_IFCHR", 3);
+						s_pFileTypes.Add("S_IFWHT", 6);
 					}
 
 					int nType;

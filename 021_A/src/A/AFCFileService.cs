@@ -373,7 +373,7 @@ namespace A
 				string sType = pInfo.GB("st_ifmt", string.Empty);
 				if (!string.IsNullOrEmpty(sType))
 				{
-					if (sType == "S_IFLNK")
+					if (sType == "S_IFDIR")
 					{
 						pFile = new FYE(this, sPath);
 					}

@@ -770,14 +770,14 @@ namespace A
 #region Cancel
 		public void DB(ITK pTask)
 		{
-			bool bCanceled = m_pTransferQueue.I(pTask);
+			pTask.AB();
 		}
 #endregion
 
 #region CancelStream
 		public void EB(ITK pTask)
 		{
-			m_pTransferQueue.I(pTask);
+			pTask.AB();
 		}
 #endregion
 

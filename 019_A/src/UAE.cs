@@ -17,10 +17,10 @@ namespace A
         int Z(int I);
 
         /// <summary>
-        /// Passing null for the nullable Guid marshals a null pointer rather than an empty
+        /// I points to the identifier; IntPtr.Zero passes a null pointer rather than an empty
         /// identifier.
         /// </summary>
-        int AB([MarshalAs(UnmanagedType.LPStruct)] Guid? I, out OAE Z);
+        int AB(IntPtr I, out OAE Z);
 
         UAE BB(int I, [MarshalAs(UnmanagedType.BStr)] string Z);
 

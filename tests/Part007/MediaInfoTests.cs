@@ -58,6 +58,22 @@ namespace Tests.Part007
         public string GetLanguageDesc() { return "eng"; }
     }
 
+    class DemuxedSubtitle : OSP.Media.Demux.IDemuxStreams, A.IDemuxedStream
+    {
+        public int GetCount() { return 1; }
+        public A.IDemuxedStream GetStream(int index) { return this; }
+        public A.MediaStreamType GetStreamType() { return A.MediaStreamType.DB; }
+        public int GetId() { return 3; }
+        public uint GetFourCC() { return 0; }
+        public string GetCodecName() { return "codec"; }
+        public string GetCodecDescription() { return "codec description"; }
+        public double GetLength() { return 0; }
+        public long GetBitrate() { return 0; }
+        public IntPtr GetAudioFormat() { return IntPtr.Zero; }
+        public IntPtr GetVideoFormat() { return IntPtr.Zero; }
+        public string GetLanguage() { return "eng"; }
+    }
+
     public class MediaInfoTests
     {
         static Probe VideoWithSound()
@@ -126,6 +142,12 @@ namespace Tests.Part007
             DecParam video = null, audio = null;
             info.GetDecodeParam(ref video, ref audio);
             Assert.Equal(3, video.SubTrack);
+        }
+
+        [Fact]
+        public void Subtitle_without_a_subtitle_description_takes_the_codec_name()
+        {
+            Assert.Equal("codec", new A.SubtitleStreamInfoCollection(new DemuxedSubtitle())[0].CodecName);
         }
     }
 }

@@ -42,9 +42,7 @@ namespace A
         {
             this.Id = stream.GetId();
             this.FourCC = stream.GetFourCC();
-            // CodecName is taken from GetCodecDescription(), which StreamInfo uses for the description rather than
-            // the name.
-            this.CodecName = stream.GetCodecDescription();
+            this.CodecName = stream.GetCodecName();
             this.Bitrate = 0;
             this.Length = 0.0;
             this.Language = stream.GetLanguage();

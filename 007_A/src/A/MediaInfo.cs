@@ -84,6 +84,7 @@ namespace A
 						pictureInfo = new JBN();
 						string name;
 						picture = fs.GetBinary("IPIC", out name);
+						pictureInfo.Data = picture;
 					}
 				}
 			}

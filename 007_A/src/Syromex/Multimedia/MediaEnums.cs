@@ -30,10 +30,11 @@ namespace Syromex.Multimedia
 	}
 
 	/// <summary>
-	/// Attached picture of a file's tags; the picture bytes themselves are kept beside it.
+	/// Attached picture of a file's tags: its bytes.
 	/// </summary>
 	public class ImageData
 	{
+		public byte[] Data;
 	}
 }
 

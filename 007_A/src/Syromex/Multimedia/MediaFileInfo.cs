@@ -65,6 +65,7 @@ namespace Syromex.Multimedia
                         string MIMEtype;
                         // The MIME type is read only to satisfy the out parameter and is not kept.
                         attachdata = wmMetaDataReader.GetBinaryFieldName("WM/Picture", out MIMEtype);
+                        attachImage.Data = attachdata;
 					}
 				}
 			}

@@ -30,23 +30,25 @@ namespace BaseConnection
         /// </summary>
         protected override bool DoWork(object sender)
         {
-            // The map is loaded from disk only once and then shared by all instances through the
-            // static field.
-            if (s_ptdb == null)
-            {
-                s_ptdb = PortMapTDB;
-            }
-
             bool Result = false;
             
             lock (m_syncRoot4)
             {
+                // The map is loaded from disk only once and then shared by all instances through the
+                // static field.
+                if (s_ptdb == null)
+                {
+                    s_ptdb = PortMapTDB;
+                }
+
                 // A device already in the map was handled before, so no tasks start and the call
-                // reports false.
+                // reports false; a new one is recorded at once, so that another instance for the
+                // same device stops here. Only the key matters; the value is always empty.
                 if (s_ptdb.ContainsKey(m_usbId))
                 {
                     return false;
                 }
+                s_ptdb.Set(m_usbId, string.Empty);
             }
 
             Dictionary<string, string> urbDict = USBSniffer.GetComDetailsFromUSBId(m_usbId);
@@ -66,17 +68,10 @@ namespace BaseConnection
                 Result = base.Execute(fw);
             }
 
-            // Checked again under the lock because another task may have recorded the same device
-            // while the ports were being processed.
             lock (m_syncRoot4)
             {
-                if (!s_ptdb.ContainsKey(m_usbId))
-                {
-                    // Only the key matters; the value is always empty, and the whole map is
-                    // rewritten on each new device.
-                    s_ptdb.Set(m_usbId, string.Empty);
-                    s_ptdb.Save(PortMapFile, TDBSaveMode.Overwrite);
-                }
+                // The whole map is rewritten on each new device.
+                s_ptdb.Save(PortMapFile, TDBSaveMode.Overwrite);
             }
             // Returns true once the device is recorded, whatever the individual port tasks
             // returned.

@@ -43,12 +43,12 @@ namespace ZALRELIN.Device.BlackBerry
         }
 
         /// <summary>
-        /// With no type given the file is treated as a video, with both times set to now.
+        /// With no type given the file is treated as an image, with both times set to now.
         /// </summary>
         public IPhoto Add(string destFileName)
         {
             DateTime dt = DateTime.Now;
-            return Add(destFileName, MediaType.Video, dt, dt);
+            return Add(destFileName, MediaType.Image, dt, dt);
         }
 
         public IPhoto Add(string destFileName, MediaType mediaType, DateTime createTime, DateTime modifiedTime)

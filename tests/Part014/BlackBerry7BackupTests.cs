@@ -178,6 +178,14 @@ namespace Tests.Part014
         }
 
         [Fact]
+        public void ABackupWhoseDeviceWasNeverOpenedIsDeleted()
+        {
+            string path = Bbb.Write(dir, false, Databases);
+            new BackupFileInfo(path).Delete();
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
         public void AnEncryptedBackupIsReportedAndGivesNoData()
         {
             var file = new BackupFileInfo(Bbb.Write(dir, true, Databases, Bbb.Contact(0, "Ann", "555")));

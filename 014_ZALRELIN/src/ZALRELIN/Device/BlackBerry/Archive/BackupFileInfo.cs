@@ -31,9 +31,8 @@ namespace ZALRELIN.Device.BlackBerry.Archive
             get { return fileInfo.CreationTime; }
         }
         /// <summary>
-        /// Nothing is deleted unless Device has been read first. The device is closed and disposed
-        /// before the file is removed, so the file manager no longer holds it open; 3 is passed as
-        /// the retry argument.
+        /// A device that Device has created is closed and disposed before the file is removed, so
+        /// the file manager no longer holds it open; 3 is passed as the retry argument.
         /// </summary>
         public void Delete()
         {
@@ -42,8 +41,8 @@ namespace ZALRELIN.Device.BlackBerry.Archive
                 device.DisConnect();
                 device.Dispose();
                 device = null;
-                ZALRELIN.Common.FileUtils.SafeDeleteFile(fileInfo.FullName, 3);
             }
+            ZALRELIN.Common.FileUtils.SafeDeleteFile(fileInfo.FullName, 3);
         }
         /// <summary>
         /// Created lazily and cached until Delete releases it.

@@ -133,31 +133,13 @@ namespace Tests.Part010
         }
 
         [Fact]
-        public void AFolderAddedToALoadedBackupTakesAnIdNoLoadedFolderHolds()
+        public void FoldersPhotosAndVideosAddedToALoadedBackupTakeIdsNoLoadedItemHolds()
         {
             var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
             Assert.True(device.Connect());
             Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
-            device.PhotoManager.Folders.Add("DCIM/100APPLE", MediaFolderCategory.CameraRoll);
+            device.PhotoManager.Folders.Add("DCIM/100APPLE", MediaFolderCategory.CameraRoll).Items.Add("a.jpg", MediaType.Image, DateTime.Now, DateTime.Now);
             Assert.True((device.PhotoManager as IMobileListSync).Save(null).WaitDone());
-            device.DisConnect();
-            device.Dispose();
-
-            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
-            Assert.True(restore.Connect());
-            Assert.True(((IMobileReadSync)restore.PhotoManager).Load(null, null).WaitDone());
-            IPhotoFolder added = restore.PhotoManager.Folders.Add("DCIM/101APPLE", MediaFolderCategory.CameraRoll);
-            Assert.NotEqual(restore.PhotoManager.Folders[0].Id, added.Id);
-            restore.DisConnect();
-            restore.Dispose();
-        }
-
-        [Fact]
-        public void AVideoAddedToALoadedFolderTakesAnIdNoLoadedVideoHolds()
-        {
-            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
-            Assert.True(device.Connect());
-            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
             device.VideoManager.Folders.Add("Movies", MediaFolderCategory.Library).Items.Add("c.mp4", MediaCategoryType.Video);
             Assert.True(device.VideoManager.Save(null, null, null).WaitDone());
             device.DisConnect();
@@ -165,48 +147,14 @@ namespace Tests.Part010
 
             var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
             Assert.True(restore.Connect());
-            Assert.True(restore.VideoManager.Load(null, null).WaitDone());
-            IVideoFolder folder = restore.VideoManager.Folders[0];
-            Assert.NotEqual(folder.Items[0].Id, folder.Items.Add("d.mp4", MediaCategoryType.Video).Id);
-            restore.DisConnect();
-            restore.Dispose();
-        }
-
-        [Fact]
-        public void AVideoFolderAddedToALoadedBackupTakesAnIdNoLoadedFolderHolds()
-        {
-            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
-            Assert.True(device.Connect());
-            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
-            device.VideoManager.Folders.Add("Movies", MediaFolderCategory.Library);
-            Assert.True(device.VideoManager.Save(null, null, null).WaitDone());
-            device.DisConnect();
-            device.Dispose();
-
-            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
-            Assert.True(restore.Connect());
-            Assert.True(restore.VideoManager.Load(null, null).WaitDone());
-            Assert.NotEqual(((VideoFolder)restore.VideoManager.Folders[0]).Id, ((VideoFolder)restore.VideoManager.Folders.Add("Clips", MediaFolderCategory.Library)).Id);
-            restore.DisConnect();
-            restore.Dispose();
-        }
-
-        [Fact]
-        public void APhotoAddedToALoadedBackupTakesAnIdNoLoadedPhotoHolds()
-        {
-            var device = (BackupDevice)BackupFileManager.CreateDevice(Path.Combine(dir, "Phone_20240101_093000.bak"), "", BackupRestoreMode.Backup);
-            Assert.True(device.Connect());
-            Assert.True(((IMobileWriteSync)device.DeviceInfo).Save(null, null).WaitDone());
-            device.PhotoManager.Folders.Add("DCIM/100APPLE", MediaFolderCategory.CameraRoll).Items.Add("a.jpg", MediaType.Image, DateTime.Now, DateTime.Now);
-            Assert.True((device.PhotoManager as IMobileListSync).Save(null).WaitDone());
-            device.DisConnect();
-            device.Dispose();
-
-            var restore = (BackupDevice)BackupFileManager.GetFiles(dir, "")[0].Device;
-            Assert.True(restore.Connect());
             Assert.True(((IMobileReadSync)restore.PhotoManager).Load(null, null).WaitDone());
-            IPhotoList items = restore.PhotoManager.Folders[0].Items;
-            Assert.NotEqual(items[0].Id, items.Add("b.jpg", MediaType.Image, DateTime.Now, DateTime.Now).Id);
+            Assert.True(restore.VideoManager.Load(null, null).WaitDone());
+            IPhotoFolder photos = restore.PhotoManager.Folders[0];
+            Assert.NotEqual(photos.Id, restore.PhotoManager.Folders.Add("DCIM/101APPLE", MediaFolderCategory.CameraRoll).Id);
+            Assert.NotEqual(photos.Items[0].Id, photos.Items.Add("b.jpg", MediaType.Image, DateTime.Now, DateTime.Now).Id);
+            IVideoFolder videos = restore.VideoManager.Folders[0];
+            Assert.NotEqual(((VideoFolder)videos).Id, ((VideoFolder)restore.VideoManager.Folders.Add("Clips", MediaFolderCategory.Library)).Id);
+            Assert.NotEqual(videos.Items[0].Id, videos.Items.Add("d.mp4", MediaCategoryType.Video).Id);
             restore.DisConnect();
             restore.Dispose();
         }

@@ -554,7 +554,7 @@ namespace A
 			case EYH.Category_Playlist:
 				return this.database.I<PhotoDatabaseReader.AssetRow>(TDH.I(12473), new SQLiteParameter[]
 				{
-					new SQLiteParameter(TDH.I(13729), DbType.AnsiString)
+					new SQLiteParameter(TDH.I(13729), (object)0)
 				});
 			case EYH.Category_Photo:
 				return this.GetAllPhotos();

@@ -574,7 +574,7 @@ ML.GetText("INF_PhotoCameraRoll", "Camera Roll"), MediaFolderCategory.Camera, Al
                     // AssetType.PhotoLib.
                     return connection.ExecuteDataList<PhotoInfo>(selectAlbumPhotosSql, new SQLiteParameter("@savedassettype", 256));
                 case MediaFolderCategory.None:
-                    return connection.ExecuteDataList<PhotoInfo>(selectAlbumPhotosSql, new SQLiteParameter("@savedassettype", DbType.AnsiString));
+                    return connection.ExecuteDataList<PhotoInfo>(selectAlbumPhotosSql, new SQLiteParameter("@savedassettype", (object)0));
                 case MediaFolderCategory.Camera:
                     return QueryCameraPhotos();
                 default:

@@ -188,6 +188,7 @@ namespace Device.iTunesBackup
             g_relatedstring.Add(LabelKind.Child, Localization.L.Default.Base1752);
             g_relatedstring.Add(LabelKind.Father, Localization.L.Default.Base1718);
             g_relatedstring.Add(LabelKind.Friend, Localization.L.Default.Base1962);
+            g_relatedstring.Add(LabelKind.Husband, Localization.L.Default.Base1988);
             g_relatedstring.Add(LabelKind.Manager, Localization.L.Default.Acols11584);
             g_relatedstring.Add(LabelKind.Mother, Localization.L.Default.Acols12233);
             g_relatedstring.Add(LabelKind.Parent, Localization.L.Base.Misc16026);

@@ -672,12 +672,13 @@ namespace ZALRELIN.Device.iTunesBackup
         /// <summary>
         /// Adds or removes the region's dialling prefix. The number is returned unchanged when it
         /// is null or empty, when the region is not in the table, or when it contains anything but
-        /// digits. The region code is upper-cased, so "us" and "US" match.
+        /// digits after an optional leading "+". The region code is upper-cased, so "us" and "US"
+        /// match.
         /// </summary>
         public static string ActionCultureNum(string cultrue, string number, bool needShortNum)
         {
             var result = number;
-            if (string.IsNullOrEmpty(result) || !cultrueDic.ContainsKey(cultrue.ToUpper()) || !Regex.IsMatch(result, "^[0-9]*$"))
+            if (string.IsNullOrEmpty(result) || !cultrueDic.ContainsKey(cultrue.ToUpper()) || !Regex.IsMatch(result, "^\\+?[0-9]*$"))
             {
                 return result;
             }
@@ -686,7 +687,7 @@ namespace ZALRELIN.Device.iTunesBackup
 
             if (needShortNum)
             {
-                if (!result.StartsWith(prefix))
+                if (!result.StartsWith("+"))
                 {
                     // For example, region "US", number "5551234" and needShortNum true give
                     // "+15551234".

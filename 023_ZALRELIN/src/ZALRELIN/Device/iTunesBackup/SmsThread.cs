@@ -68,7 +68,7 @@ namespace ZALRELIN.Device.iTunesBackup
 
         #region 内部方法
 
-        private void LoadNames()
+        internal void LoadNames()
         {
             List<SmsContactName> lName = new List<SmsContactName>();
             if (this.Record.numbers != null)

@@ -144,6 +144,7 @@ namespace ZALRELIN.Device.iTunesBackup
 
             if (numbers != null)
                 t.Record.numbers = (string[])numbers.Clone();
+            t.LoadNames();
 
             t.Time = lastTime;
             base.ListAdd(t);

@@ -116,15 +116,15 @@ namespace ZALRELIN.Device.iTunesBackup
         }
 
         /// <summary>
-        /// Music mode reports only Media. Otherwise the flags are Storage, Contact, Photo, Note and
-        /// Music.
+        /// Music mode reports only Media. Otherwise the flags are Storage, Contact, Photo and Note:
+        /// MusicManager is null outside music mode.
         /// </summary>
         public DeviceCapacitabilities Capacitabilities
         {
             get
             {
                 if (!IsMusicMode)
-                    return DeviceCapacitabilities.None | DeviceCapacitabilities.Storage | DeviceCapacitabilities.Contact | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Note | DeviceCapacitabilities.Music;
+                    return DeviceCapacitabilities.None | DeviceCapacitabilities.Storage | DeviceCapacitabilities.Contact | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Note;
                 return DeviceCapacitabilities.Media;
             }
         }

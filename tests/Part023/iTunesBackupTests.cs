@@ -294,6 +294,30 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void NumberOrEmailChangedOnALoadedContactMarksItModifiedOnce()
+        {
+            WriteBackup();
+            var info = new BackupDiretoryInfo(dir);
+            Assert.True(info.ParseBackupInfo());
+            IMobileDevice device = info.Device;
+            Assert.True(device.Connect());
+            Assert.True(((IMobileReadSync)device.ContactManager).Load(null, null).WaitDone());
+            IContact ann = device.ContactManager.Contacts[0];
+            IDataItem item = (IDataItem)ann;
+            Assert.Equal(DataItemState.Unchanged, item.ItemState);
+
+            ((IDataItem)ann.PhoneNumbers[0]).SetModified();
+            Assert.Equal(DataItemState.Modified, item.ItemState);
+
+            item.AcceptChanges();
+            ann.Emails.Add("Home", "ann@example.com");
+            Assert.Equal(DataItemState.Modified, item.ItemState);
+            // A further edit leaves the contact modified.
+            ann.PhoneNumbers.Add("Work", "555-010-2346");
+            Assert.Equal(DataItemState.Modified, item.ItemState);
+        }
+
+        [Fact]
         public void CallsOfTheIOS8CallDatabaseKeepTheirDirection()
         {
             WriteBackup();

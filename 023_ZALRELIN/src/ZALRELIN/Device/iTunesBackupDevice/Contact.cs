@@ -1576,11 +1576,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		{
 			switch (e.Action)
 			{
-				case DataItemAction.Added: case DataItemAction.Removed: case DataItemAction.Item_Changed:
-					// A list change calls SetModified only while the contact is already in the
-					// Modified state. In any other state the contact's state is left as it is.
-					// Actions other than Added, Removed and Item_Changed are ignored.
-					if (ItemState == DataItemState.Modified)
+				case DataItemAction.Added: case DataItemAction.Delete: case DataItemAction.Change:
+					// A list change marks the contact modified only from the Unchanged state; an
+					// added or already modified contact keeps its state. Commits and rollbacks
+					// are ignored.
+					if (ItemState == DataItemState.Unchanged)
 						this.SetModified();
 					break;
 			}

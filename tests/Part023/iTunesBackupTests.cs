@@ -200,6 +200,19 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void BackupFileCopyThatFailsToWriteCompletesAsAnError()
+        {
+            string file = Path.Combine(dir, "p.jpg");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            SyncCompletedEventArgs done = null;
+            var task = new ReadStreamFileAsyncTask(file, new MemoryStream(new byte[3], false), (sender, e) => done = e, null, null);
+            task.Execute();
+            Assert.False(task.WaitDone());
+            Assert.Equal(SyncResult.SyncError, done.Result);
+            Assert.Equal("Read Stream or Write Error", done.ErrorText);
+        }
+
+        [Fact]
         public void MessageTimesAndAddressesFollowTheirRules()
         {
             Assert.Equal(DateTime.MinValue, SMSDB.GetEmailDateTime(0, OriginType.SMS));

@@ -40,12 +40,10 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     // fire completion, because this task fires it once at the end.
                     StreamProcessCopyer coper = new StreamProcessCopyer(srcStream, this.destStream, 
                         this,null,64 * 1024,false);
+                    // The copier sets SyncResult itself: Success, or its error or UserAbort,
+                    // which it records without throwing.
                     coper.Excute();
                 }
-
-                // The copier records its own errors and UserAbort in SyncResult without throwing.
-                // Setting Success here overwrites that result.
-                this.syncResult = SyncResult.Success;       
             }
             catch
             {

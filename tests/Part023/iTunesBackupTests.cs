@@ -213,6 +213,13 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void AlbumMadeByTitleIsMarkedAdded()
+        {
+            var folder = new PhotoFolder("Trip", MediaFolderCategory.General, MediaAttributes.Readable);
+            Assert.Equal(MediaAttributes.Readable | MediaAttributes.Added, folder.Attributes);
+        }
+
+        [Fact]
         public void MessageTimesAndAddressesFollowTheirRules()
         {
             Assert.Equal(DateTime.MinValue, SMSDB.GetEmailDateTime(0, OriginType.SMS));

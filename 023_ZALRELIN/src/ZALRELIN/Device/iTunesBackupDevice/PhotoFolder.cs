@@ -19,14 +19,12 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         internal PhotoFolder(int id, string title, MediaFolderCategory category, MediaAttributes attributes)
         {
-            // This runs before Record is replaced below, so the Added flag it sets does not reach
-            // the new record.
-            Record.attributes |= MediaAttributes.Added;
             this.photos = new PhotoList(this);
             this.photos.ItemChanged += this.photos_ItemChanged;
             // Folders built this way always carry album type Library, whatever category is passed
             // in.
             this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.Library);
+            Record.attributes |= MediaAttributes.Added;
         }
 
         internal PhotoFolder(IAlbumInfo albumInfo)

@@ -62,6 +62,32 @@ namespace Tests.Part021
         }
 
         [Fact]
+        public void DeviceSideCopyAndMoveCarryTheDataAndTime()
+        {
+            peer.Files["/Music/a.mp3"] = Encoding.ASCII.GetBytes("song");
+            peer.ModTimes["/Music/a.mp3"] = 1577934245000000000;
+            try
+            {
+                AFCFileService files = device.FileService;
+                Assert.True(files.MoveFile("/Music/a.mp3", "/Music/b.mp3", true, null, null).WaitDone());
+                Assert.Equal("song", Encoding.ASCII.GetString(peer.Files["/Music/b.mp3"]));
+                Assert.Equal(1577934245000000000, peer.ModTimes["/Music/b.mp3"]);
+
+                Assert.True(files.MoveFile("/Music/b.mp3", "/Music/c.mp3", false, null, null).WaitDone());
+                Assert.False(peer.Files.ContainsKey("/Music/b.mp3"));
+                Assert.Equal("song", Encoding.ASCII.GetString(peer.Files["/Music/c.mp3"]));
+            }
+            finally
+            {
+                foreach (string name in new[] { "a", "b", "c" })
+                {
+                    peer.Files.Remove("/Music/" + name + ".mp3");
+                    peer.ModTimes.Remove("/Music/" + name + ".mp3");
+                }
+            }
+        }
+
+        [Fact]
         public void RefusedServiceGivesTheDevicesError()
         {
             peer.Lockdown = r => r.TryGetString("Request") == "StartService" ? IPhonePeer.Dict("Error", "ServiceProhibited") : null;

@@ -227,13 +227,13 @@ namespace ZALRELIN.Device.IOS.Protocols
         }
 
         /// <summary>
-        /// Runs a device-to-device move or copy through the send path. The null provider means
-        /// base.OnWork relies on the overridden behaviour of the source.
+        /// Runs a device-to-device move or copy through the send path, with the device file as
+        /// the source.
         /// </summary>
         private class CopyItem : SendItem
         {
             public CopyItem(AFCFileService owner, string destPath, string sourcePath, bool copy, SyncCompletedHandler completed, object userState)
-                : base(owner, destPath, null, completed, userState)
+                : base(owner, destPath, owner.GetFileInfo(sourcePath), completed, userState)
             {
                 this.sourcePath = sourcePath;
                 this.copy = copy;

@@ -166,11 +166,23 @@ namespace ZALRELIN.Device.IOS.Protocols
         }
     }
 
-    public class AFCFileInfo : AFCFileSystemInfo, IFileInfo
+    public class AFCFileInfo : AFCFileSystemInfo, IFileInfo, IFileProvider
     {
         public AFCFileInfo(AFCFileService service, string path)
             : base(service, path)
         {
+        }
+
+        public Stream OpenRead(FileOptions options)
+        {
+            return service.OpenRead(path);
+        }
+
+        public void CopyTo(IMutableFileInfo destFileInfo, bool overwrite)
+        {
+            using (Stream input = OpenRead(FileOptions.SequentialScan))
+            using (Stream output = destFileInfo.Create(FileOptions.None))
+                StreamHelper.CopyTo(input, output);
         }
     }
 

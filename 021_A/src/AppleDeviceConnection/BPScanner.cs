@@ -1120,7 +1120,6 @@ namespace AppleDeviceConnection
 						break;
 
 					case ZeroByteFileCallingCodes.Success:
-						fSuccess = true;
 						fDone = true;
 						break;
 

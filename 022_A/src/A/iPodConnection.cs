@@ -111,7 +111,7 @@ namespace A
             protected override void WC()
             {
                 VMG database = this.playlist.NHB;
-                IWH status = this.item.FAB == IWH.Deleted ? IWH.Deleted : this.playlist.FAB;
+                IWH status = this.item.FAB;
                 switch (status)
                 {
                     case IWH.Added:
@@ -128,8 +128,7 @@ namespace A
                         this.action = JHK.Modified;
                         this.MoveItem(database, this);
                         return;
-                    // For an unchanged playlist, the operation completes without any database
-                    // work.
+                    // For an unchanged item, the operation completes without any database work.
                     case IWH.Unchanged:
                         base.OC();
                         return;

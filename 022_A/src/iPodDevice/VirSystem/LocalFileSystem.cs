@@ -541,11 +541,11 @@ namespace iPodDevice.VirSystem
 
 		private void NormalizePath(string path, out string normalized)
 		{
-			// On platforms that use '/' as the separator, the path passes through unchanged,
-			// leading slash included.
+			// On platforms that use '/' as the separator, only a path already under rootPath,
+			// such as a full path that a listing returned, passes through unchanged.
 			normalized = path;
 			char directorySeparatorChar = System.IO.Path.DirectorySeparatorChar;
-			if (directorySeparatorChar != '/' && !string.IsNullOrEmpty(path))
+			if (!string.IsNullOrEmpty(path) && (directorySeparatorChar != '/' || !(path + '/').StartsWith(this.rootPath.TrimEnd('/') + '/')))
 			{
 				// The leading '/' is dropped so Path.Combine treats the path as relative. A rooted
 				// path would make Combine discard rootPath.

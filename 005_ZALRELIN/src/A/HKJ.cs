@@ -79,14 +79,16 @@ namespace A
             {
                 return false;
             }
-            // The file is deleted before being recreated with CreateNew; if the write then fails,
-            // the file is gone and only the log entry remains.
+            // The new bytes go to a file beside the original first; the original is deleted and
+            // replaced only once they are all written, so a failed write leaves it intact.
             try
             {
-                File.Delete(path);
-                FileStream stream = new FileStream(path, FileMode.CreateNew);
+                string temp = path + ".tmp";
+                FileStream stream = new FileStream(temp, FileMode.Create);
                 stream.Write(data, 0, (int)QPJ.I(data));
                 stream.Close();
+                File.Delete(path);
+                File.Move(temp, path);
             }
             catch (Exception exception)
             {

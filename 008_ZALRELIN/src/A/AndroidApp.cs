@@ -458,16 +458,17 @@ namespace A
         }
         
         /// <summary>
-        /// 安装程序。设备必需能支持应用的安装。
+        /// 卸载标为删除的程序。
         /// </summary>
         /// <param name="callback">异步回调对象</param>
         /// <param name="tag">异步操作状态对象</param>
         public WJ StartInstallTask(DKK callback,
             object tag)
         {
-            // Only an item in the Add state starts a task. An item still flagged Active only
-            // raises DataChanged. Every path other than a started task returns null.
-            if (SId == YVD.Add)
+            // Only an item in the Delete state starts a task, which removes the app from the
+            // phone. An item still flagged Active (added here, never on the phone) only raises
+            // DataChanged. Every path other than a started task returns null.
+            if (SId == YVD.Delete)
             {
                 if ((_Flags & DJH.Active) == DJH.Active)
                 {

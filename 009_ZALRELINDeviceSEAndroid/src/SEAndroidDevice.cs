@@ -62,12 +62,14 @@ namespace ZALRELIN.Device.SEAndroid {
             get {
                 return device;
             }
-            // Assigning a different device re-registers both services on that device's connection.
+            // Assigning a different device re-registers both services on that device's connection
+            // and drops the wipe manager bound to the old one.
             set {
                 if(value != device) {
                     ((IServiceContainer)this.device.Connection).RemoveService(typeof(IWipeDevice));
                     ((IServiceContainer)this.device.Connection).RemoveService(typeof(IWipeManager));
                     device = (AndroidDevice)value;
+                    wipeManager = null;
                     ((IServiceContainer)this.device.Connection).AddService(typeof(IWipeDevice), this);
                     ((IServiceContainer)this.device.Connection).AddService(typeof(IWipeManager), OnGetManager);
                 }
@@ -87,8 +89,7 @@ namespace ZALRELIN.Device.SEAndroid {
         }
 
         /// <summary>
-        /// Created on first use and then reused. It stays bound to the device that was current when
-        /// it was created.
+        /// Created on first use and then reused until the Device setter assigns another device.
         /// </summary>
         private WipeManager wipeManager;
         public IWipeManager WipeManager {

@@ -195,7 +195,11 @@ namespace A{
 			{
 				title_path=ZOK.AB(filename);
 			}
-			// Ids start at 1 and keep rising for the life of this list.
+			// Ids start at 1 and keep rising past the highest id already in this list.
+			foreach(BFI r in this)
+			{
+				tableIndex=Math.Max(tableIndex,Convert.ToInt64(((IObjectIdentifiable)r).TB));
+			}
 			RecordingEntry item=new RecordingEntry(zza,++tableIndex,title_path,MediaCategoryType.VOICE_MEMO);
 
 			this.Add(item);

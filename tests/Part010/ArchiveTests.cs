@@ -53,6 +53,7 @@ namespace Tests.Part010
                 Assert.Equal("a.jpg", photo.Name);
                 Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 10), photo.CreationTime);
                 Assert.Equal("DCIM", photo.DirectoryName);
+                Assert.Equal("a.jpg", photo.Directory.GetFiles(SearchOption.TopDirectoryOnly).Single().Name);
                 Assert.Equal(new[] { "Contacts.plist" }, archive.GetFiles(SearchOption.TopDirectoryOnly).Select(f => f.Name));
                 Assert.Equal(2, archive.GetFiles(SearchOption.AllDirectories).Length);
                 Assert.Equal("DCIM", archive.GetDirectories(SearchOption.TopDirectoryOnly).Single().Name);

@@ -126,7 +126,8 @@ namespace ZALRELIN.Device.Backup.Archive
 					return null;
 				}
 
-				return new ArchiveDirectoryInfo(this.archive, parent);
+				// A folder's archive path ends with "/", as zip folder entries do; the root's is "".
+				return new ArchiveDirectoryInfo(this.archive, parent.Length == 0 ? parent : parent + "/");
 			}
 		}
 

@@ -35,6 +35,22 @@ namespace Tests.Part011
             }
         }
 
+        // A device info that notes how its last release was asked for.
+        private class ReleasedInfo : DeviceBaseInfo
+        {
+            public static bool? Disposing;
+
+            public ReleasedInfo()
+                : base("usb-2", "PSN-2", string.Empty, "Maker", string.Empty, "Model", MobilePlatformID.Backup, string.Empty, string.Empty, false)
+            {
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Disposing = disposing;
+            }
+        }
+
         private static IAsyncTask Connect(TestConnection connection, SyncCompletedHandler completed = null)
         {
             return connection.BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, completed, null);
@@ -62,6 +78,22 @@ namespace Tests.Part011
             Assert.True(connection.IsOnline);
             // The work's step, then the end of the connect (-1).
             Assert.Equal(new[] { (int)ConnectionStep.DevicePrepared, -1 }, steps.ConvertAll(step => (int)step));
+        }
+
+        [Fact]
+        public void ADeviceInfoNeverDisposedIsFinalizedWithoutReleasingManagedObjects()
+        {
+            Thread thread = new Thread(() => new ReleasedInfo());
+            thread.Start();
+            thread.Join();
+
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                return ReleasedInfo.Disposing.HasValue;
+            }, 5000));
+            Assert.False(ReleasedInfo.Disposing);
         }
 
         [Fact]

@@ -63,9 +63,9 @@ namespace A {
         /// Finalizes an instance of the <see cref="DNB"/> class.
         /// </summary>
         ~DNB() {
-            // Runs even when Dispose was never called, so an override of RS must cope with managed
-            // objects the finalizer may already have collected.
-            RS( true );
+            // Runs only when Dispose was never called; false tells an override of RS to leave
+            // managed objects alone, as the finalizer may already have collected them.
+            RS( false );
         }
 
         #region Disposable
@@ -74,7 +74,7 @@ namespace A {
         /// Releases unmanaged and - optionally - managed resources
         /// </summary>
         public void Dispose() {
-            // Passes true just as the finalizer does, so RS gets the same argument on both paths.
+            // Passes true, so RS releases managed objects too; the finalizer passes false.
             RS( true );
             // After an explicit Dispose the finalizer would only repeat the release, so it is
             // skipped.

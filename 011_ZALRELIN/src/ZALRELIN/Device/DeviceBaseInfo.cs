@@ -118,9 +118,9 @@ namespace ZALRELIN.Device
         /// </summary>
         ~DeviceBaseInfo()
         {
-            // Both the finalizer and Dispose pass true, so an override cannot tell the two paths
-            // apart by the flag.
-            Dispose(true);
+            // The finalizer passes false and Dispose true, so an override leaves managed objects
+            // alone when they may already be finalized.
+            Dispose(false);
         }
 
         /// <summary>

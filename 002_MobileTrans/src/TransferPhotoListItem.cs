@@ -96,12 +96,9 @@ namespace MobileTrans
             {
                 foreach (var item in folder.Items)
                 {
-                    // Only destination items whose Category is Song are added to destReleasSpace.
-                    // This is the space that clearing the destination frees.
-                    if (item.Category == MediaCategoryType.Song)
-                    {
-                        destReleasSpace += item.Size;
-                    }
+                    // Every destination photo is added to destReleasSpace: the space that
+                    // clearing the destination frees.
+                    destReleasSpace += item.Size;
                 }
             }
         }

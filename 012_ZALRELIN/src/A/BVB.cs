@@ -70,7 +70,8 @@ namespace A {
 
 		/// <summary>
 		/// Lengths below 128 take one byte. Larger lengths take two bytes, low byte with its
-		/// top bit set first.
+		/// top bit set first, and lengths of 16384 or more a third byte, the second byte then
+		/// taking its top bit too, as the reader expects.
 		/// </summary>
 		private byte[] I(int length) {
 			List<byte> list = new List<byte>();
@@ -91,6 +92,11 @@ namespace A {
 				}
 
 				list.Add(b);
+				if (length >= 16384) {
+					list.Add((byte)(item | 128));
+					item = (byte)(length >> 14);
+				}
+
 				list.Add(item);
 			} else {
 				item = bytes[0];

@@ -35,6 +35,7 @@ namespace A
             string[] strArray2 = new string[] {
             "PRAGMA foreign_keys=OFF",
             "CREATE TABLE Meta(key TEXT primary key, value TEXT)",
+            "CREATE TABLE ZCALLDBPROPERTIES (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZTIMER_ALL FLOAT, ZTIMER_INCOMING FLOAT, ZTIMER_LAST FLOAT, ZTIMER_LIFETIME FLOAT, ZTIMER_OUTGOING FLOAT)",
             "CREATE TABLE ZCALL (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZANSWERED INTEGER, ZCALLTYPE INTEGER, ZDISCONNECTED_CAUSE INTEGER, ZFACE_TIME_DATA INTEGER, ZNUMBER_AVAILABILITY INTEGER, ZORIGINATED INTEGER, ZREAD INTEGER, ZDATE TIMESTAMP, ZDURATION FLOAT, ZADDRESS VARCHAR, ZDEVICE_ID VARCHAR, ZISO_COUNTRY_CODE VARCHAR, ZLOCATION VARCHAR, ZNAME VARCHAR, ZUNIQUE_ID VARCHAR, ZCALL_CATEGORY INTEGER, ZHANDLE_TYPE INTEGER, ZSERVICE_PROVIDER VARCHAR, UNIQUE (ZUNIQUE_ID))",
             "CREATE TABLE Z_1CALLS (Z_2CALLS INTEGER)",
             "CREATE TABLE Z_2CALLS (Z_1CALLS INTEGER)",
@@ -43,6 +44,7 @@ namespace A
             string[] strArray3 = new string[] {
             "PRAGMA foreign_keys=OFF",
             "CREATE TABLE Meta(key TEXT primary key, value TEXT)",
+            "CREATE TABLE ZCALLDBPROPERTIES (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZTIMER_ALL FLOAT, ZTIMER_INCOMING FLOAT, ZTIMER_LAST FLOAT, ZTIMER_LIFETIME FLOAT, ZTIMER_OUTGOING FLOAT)",
             "CREATE TABLE ZCALL (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZANSWERED INTEGER, ZCALLTYPE INTEGER, ZDISCONNECTED_CAUSE INTEGER, ZFACE_TIME_DATA INTEGER, ZNUMBER_AVAILABILITY INTEGER, ZORIGINATED INTEGER, ZREAD INTEGER, ZDATE TIMESTAMP, ZDURATION FLOAT, ZADDRESS VARCHAR, ZDEVICE_ID VARCHAR, ZISO_COUNTRY_CODE VARCHAR, ZLOCATION VARCHAR, ZNAME VARCHAR, ZUNIQUE_ID VARCHAR, ZHANDLE_TYPE INTEGER, ZSERVICE_PROVIDER VARCHAR, UNIQUE (ZUNIQUE_ID))",
             "CREATE TABLE Z_1CALLS (Z_2CALLS INTEGER)",
             "CREATE TABLE Z_2CALLS (Z_1CALLS INTEGER)",
@@ -214,8 +216,9 @@ namespace A
         }
 
         /// <summary>
-        /// Clears the link rows for the entity, then inserts a Z_PRIMARYKEY row with fixed timer
-        /// values only when the count of rows with that entity does not equal the entity id.
+        /// Clears the link rows for the entity, then inserts a ZCALLDBPROPERTIES row with fixed
+        /// timer values only when the count of Z_PRIMARYKEY rows with that entity does not equal
+        /// the entity id.
         /// </summary>
         private int ResetPrimaryKey(int entityId)
         {
@@ -233,7 +236,7 @@ namespace A
                     ZTIMER_OUTGOING = 7500f
                 };
                 // INSERT OR IGNORE keeps an existing row with the same Z_PK unchanged.
-                num = SqliteHelperHelper.I(this._database, "INSERT OR IGNORE INTO Z_PRIMARYKEY VALUES(@Z_PK,@Z_ENT,@Z_OPT,@ZTIMER_ALL,@ZTIMER_INCOMING,@ZTIMER_LAST,@ZTIMER_LIFETIME,@ZTIMER_OUTGOING)", IWH.Added, entity);
+                num = SqliteHelperHelper.I(this._database, "INSERT OR IGNORE INTO ZCALLDBPROPERTIES VALUES(@Z_PK,@Z_ENT,@Z_OPT,@ZTIMER_ALL,@ZTIMER_INCOMING,@ZTIMER_LAST,@ZTIMER_LIFETIME,@ZTIMER_OUTGOING)", IWH.Added, entity);
             }
             return num;
         }

@@ -75,6 +75,8 @@ namespace A
 						CFNative.CFRunLoopRemoveSource(listener, notifyHandle, NCE.I(6148));
 					}
 					MacNativeMethods.IONotificationPortDestroy(session);
+					// The port is gone: the wrapper must not release it again as an IOKit object.
+					session.SetHandleAsInvalid();
 					// session is reset so a second call finds no valid session and does nothing.
 					session = DefaultIOObjectHandle.Value;
 					CFNative.CFRunLoopStop(listener);

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Interop.Mac
 {
 	public class IOIteratorHandle : IOObjectHandle
 	{
-		private IOIteratorHandle() : base(IntPtr.Zero, false)
+		private IOIteratorHandle() : base(IntPtr.Zero, true)
 		{
 		}
 

@@ -8,9 +8,9 @@ namespace ZALRELIN.Device.Interop.Mac
 	{
 		/// <summary>
 		/// Parameterless constructor for the interop marshaller; the marshaller sets the handle
-		/// afterwards.
+		/// afterwards, and the wrapper owns the reference the native call returned.
 		/// </summary>
-		private IOObjectHandle() : base(false)
+		private IOObjectHandle() : base(true)
 		{
 		}
 

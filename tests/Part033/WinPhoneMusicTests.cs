@@ -1,6 +1,7 @@
 using System.Linq;
 using Xunit;
 using ZALRELIN.Device;
+using ZALRELIN.Device.MTP;
 using ZALRELIN.Device.WinPhone;
 
 namespace Tests.Part033
@@ -19,6 +20,19 @@ namespace Tests.Part033
             // The track has no MTP object on the phone: there is nothing to delete there.
             Assert.True(track.Save(null, null).WaitDone());
             Assert.Equal(new[] { "One.mp3" }, musics.Select(m => m.FileName));
+        }
+
+        [Fact]
+        public void A_renamed_phone_playlist_goes_by_its_new_name_and_waits_for_its_save()
+        {
+            WinPhoneBackupDevice device = WinPhoneDeviceTests.PhoneWith("/Phone/Music/One.mp3");
+            device.MTPDevice.AddCacheItem(new MtpPlayList(device.MTPDevice, null, "Road trip", "40"));
+            Assert.True(device.MusicManager.Load(null, null).WaitDone());
+            Playlist playlist = (Playlist)device.MusicManager.Playlists.Single();
+            playlist.Title = "Holiday";
+            // The save writes the new name to the phone; until then the list knows it by that name.
+            Assert.True(playlist.IsNeedSave);
+            Assert.Same(playlist, device.MusicManager.Playlists.Add("Holiday"));
         }
     }
 }

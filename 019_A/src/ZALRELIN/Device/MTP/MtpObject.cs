@@ -33,7 +33,7 @@ namespace ZALRELIN.Device.MTP
 
         public MtpObject Parent { get; private set; }
 
-        public string FullPath { get; private set; }
+        public string FullPath { get; internal set; }
 
         public string ObjectID { get; set; }
 

@@ -35,11 +35,12 @@ namespace ZALRELIN.Device.MTP
         }
 
         /// <summary>
-        /// Replaces the tracks of the playlist on the device with these.
+        /// Replaces the tracks of the playlist on the device with these, and renames it when a name
+        /// is given.
         /// </summary>
-        public bool updatePlayList(List<string> trackIds)
+        public bool updatePlayList(List<string> trackIds, string name = null)
         {
-            return PlatformAdapter.UpdatePlaylistFile(this, trackIds);
+            return PlatformAdapter.UpdatePlaylistFile(this, trackIds, name);
         }
     }
 }

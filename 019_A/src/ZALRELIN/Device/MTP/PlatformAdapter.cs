@@ -1089,10 +1089,11 @@ namespace ZALRELIN.Device.MTP
         }
 
         /// <summary>
-        /// Replaces the tracks of the device's playlist, which keeps its name and folder; a device
-        /// that gives the playlist a new id in doing so leaves that id in the object.
+        /// Replaces the tracks of the device's playlist, which keeps its folder, and its name unless
+        /// a new one is given (the object takes it once written); a device that gives the playlist
+        /// a new id in doing so leaves that id in the object.
         /// </summary>
-        public static bool UpdatePlaylistFile(MtpObject object_mtp, List<string> trackIds)
+        public static bool UpdatePlaylistFile(MtpObject object_mtp, List<string> trackIds, string name)
         {
             String strPnp = (String)object_mtp.MTPDevice.Device;
             if (!String.IsNullOrEmpty(strPnp) && mOpenRawDeviceMap.ContainsKey(strPnp))
@@ -1101,8 +1102,20 @@ namespace ZALRELIN.Device.MTP
                 if (IntPtr.Zero != retobj)
                 {
                     LIBMTP_playlist_struct playobj = (LIBMTP_playlist_struct)Marshal.PtrToStructure(retobj, typeof(LIBMTP_playlist_struct));
+                    if (name != null)
+                    {
+                        playobj.pname = Marshal.StringToHGlobalAnsi(name);
+                    }
                     bool updated = WritePlaylist(strPnp, ref playobj, trackIds, false);
                     object_mtp.ObjectID = ((int)playobj.playlist_id).ToString();
+                    if (name != null)
+                    {
+                        Marshal.FreeHGlobal(playobj.pname);
+                        if (updated)
+                        {
+                            object_mtp.FullPath = object_mtp.FullPath.Substring(0, object_mtp.FullPath.LastIndexOf('/') + 1) + name;
+                        }
+                    }
                     return updated;
                 }
                 return false;

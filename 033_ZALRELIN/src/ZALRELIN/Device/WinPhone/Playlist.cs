@@ -6,8 +6,8 @@ using ZALRELIN.Device.MTP;
 namespace ZALRELIN.Device.WinPhone
 {
     /// <summary>
-    /// One phone playlist. Id and Title come from the MTP object when one exists, and from the
-    /// local record otherwise.
+    /// One phone playlist. Id and Title come from the MTP object when one exists (Title but while a
+    /// save is pending), and from the local record otherwise.
     /// </summary>
     class Playlist : DataItem<Playlist.ListRecord>, IPlaylist
     {
@@ -16,7 +16,7 @@ namespace ZALRELIN.Device.WinPhone
         MtpPlayList wpdPlaylistObject;
         Playlists parent;
         /// <summary>
-        /// Set for playlists created by name and when items are added or removed through IPlaylistItems.
+        /// Set for playlists created by name or renamed, and when items are added or removed through IPlaylistItems.
         /// OnSaveWork writes only flagged playlists.
         /// </summary>
         private bool mBneedSave=false;
@@ -104,14 +104,15 @@ namespace ZALRELIN.Device.WinPhone
         }
      
         /// <summary>
-        /// The device object's name takes precedence over Record.name. Record.name is the name used
-        /// when the playlist is first created on the device.
+        /// The device object's name takes precedence over Record.name but while a save is pending,
+        /// when Record.name may hold a new name. Record.name is the name the next save writes to the
+        /// device.
         /// </summary>
         public string Title
         {
             get
             {
-                if (wpdPlaylistObject != null)
+                if (wpdPlaylistObject != null && !mBneedSave)
                     return wpdPlaylistObject.Name;
                 else
                     return Record.name;
@@ -120,6 +121,7 @@ namespace ZALRELIN.Device.WinPhone
             {
                 // 保存修改后的列表名
                 Record.name = value;
+                mBneedSave = true;
             }
         } 
 
@@ -182,7 +184,7 @@ namespace ZALRELIN.Device.WinPhone
                 mediaList.Add((string)item.MediaId);
             }
             // The first save creates the playlist under "/Music/Playlist" on the first storage.
-            // Later saves replace its whole contents with this list.
+            // Later saves replace its whole contents with this list, and write a changed name.
             if (wpdPlaylistObject == null)
             {
                 MtpStorage sorage = parent.MusicManager.Device.MTPDevice.StorageMtpObjects[0];
@@ -194,7 +196,7 @@ namespace ZALRELIN.Device.WinPhone
             }
             else
             {
-                wpdPlaylistObject.updatePlayList(mediaList);
+                wpdPlaylistObject.updatePlayList(mediaList, Record.name != wpdPlaylistObject.Name ? Record.name : null);
             }
         }
 

@@ -27,5 +27,29 @@ namespace Tests.Part012
                 Assert.Empty(db.GetItems());
             }
         }
+
+        // A note of a version 8 database is read with its body, as text without the HTML tags.
+        [Fact]
+        public void ANoteIsReadWithItsBody()
+        {
+            string path = Path.Combine(dir, "notes.sqlite");
+            using (NotesDB.GetDB(path, new Version(8, 4), true)) { }
+            using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + path))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "INSERT INTO ZNOTE (Z_PK, ZTITLE) VALUES (1, 'Shopping');"
+                        + "INSERT INTO ZNOTEBODY (Z_PK, ZOWNER, ZCONTENT) VALUES (1, 1, '<div>Shopping<br>milk &amp; bread</div>');";
+                    command.ExecuteNonQuery();
+                }
+            }
+            using (INotesDB db = NotesDB.GetDB(path, new Version(8, 4)))
+            {
+                BaseNoteRecord note = Assert.Single(db.GetItems());
+                Assert.Equal("Shopping", note.title);
+                Assert.Equal("Shopping\nmilk & bread", note.content);
+            }
+        }
     }
 }

@@ -167,8 +167,8 @@ namespace ZALRELIN.Device.Base
             public string content;
 
             /// <summary>
-            /// Copies id, dates, author, summary and title; encryption is always false for this
-            /// format.
+            /// Copies id, dates, author, summary, title and the body without its HTML tags (the
+            /// title when that leaves it empty); encryption is always false for this format.
             /// </summary>
             public void Fill(BaseNoteRecord item)
             {
@@ -180,13 +180,14 @@ namespace ZALRELIN.Device.Base
                 item.title = title;
                 item.encryption = false;
 
-                string textContent = string.Empty;
+                string textContent = content;
                 NoteHelper.CutHTMLLables(ref textContent);
                 if (string.IsNullOrEmpty(textContent) && 
                     !string.IsNullOrEmpty(item.title))
                 {
                     textContent = item.title;
                 }
+                item.content = textContent;
             }
         }
 

@@ -118,12 +118,12 @@ namespace A
 					    {
 						    calendarEvent.HasAlarm = false;
 					    }
-					    // For all-day events the local wall-clock time is relabelled as UTC and
-					    // converted again, which shifts it by the local offset once more.
+					    // Stored times are UTC; all-day and timed events alike are converted to
+					    // local time once.
 					    if (calendarEvent.AllDay)
 					    {
-						    calendarEvent.StartTime = DateTime.SpecifyKind(row.start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
-						    calendarEvent.EndTime = DateTime.SpecifyKind(row.end_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+						    calendarEvent.StartTime = DateTime.SpecifyKind(row.start_time, DateTimeKind.Utc).ToLocalTime();
+						    calendarEvent.EndTime = DateTime.SpecifyKind(row.end_time, DateTimeKind.Utc).ToLocalTime();
 					    }
 					    else
 					    {
@@ -137,7 +137,7 @@ namespace A
 					    // carry an original start time.
 					    if (row.parent_id != -1)
 					    {
-						    calendarEvent.parentDateTime = DateTime.SpecifyKind(row.original_start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+						    calendarEvent.parentDateTime = DateTime.SpecifyKind(row.original_start_time, DateTimeKind.Utc).ToLocalTime();
 					    }
 					    int busy_status = row.busy_status;
 					    // Status 0 maps to Busy without the busy flag; 1 is Free; 2 and 3 are both

@@ -109,13 +109,12 @@ namespace ZALRELIN.Device.BlackBerry
                         eventItem.HasAlarm = false;
                     }
                     
-                    // All-day times are first converted to local time and then treated as UTC and
-                    // converted again, so the local offset is applied twice; timed events are
-                    // converted once.
+                    // Stored times are UTC; all-day and timed events alike are converted to local
+                    // time once.
                     if (eventItem.AllDay)
                     {
-                        eventItem.StartTime = DateTime.SpecifyKind(eventDbItem.start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
-                        eventItem.EndTime = DateTime.SpecifyKind(eventDbItem.end_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+                        eventItem.StartTime = DateTime.SpecifyKind(eventDbItem.start_time, DateTimeKind.Utc).ToLocalTime();
+                        eventItem.EndTime = DateTime.SpecifyKind(eventDbItem.end_time, DateTimeKind.Utc).ToLocalTime();
                     }
                     else
                     {
@@ -128,7 +127,7 @@ namespace ZALRELIN.Device.BlackBerry
                     // Only exception instances (parent_id not -1) carry an original start time.
                     if (eventDbItem.parent_id != -1)
                     {
-                        eventItem.parentDateTime = DateTime.SpecifyKind(eventDbItem.original_start_time.ToLocalTime(), DateTimeKind.Utc).ToLocalTime();
+                        eventItem.parentDateTime = DateTime.SpecifyKind(eventDbItem.original_start_time, DateTimeKind.Utc).ToLocalTime();
                     }
 
                     // Maps the database busy code to the busy flag and status; values outside 0 to

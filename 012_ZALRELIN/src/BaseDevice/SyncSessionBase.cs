@@ -116,13 +116,20 @@ namespace BaseDevice
 			}
 			else
 			{
-				// Inner closers share one pending task that does not start on its own; it runs
-				// only when the final commit completes.
+				// Each inner closer gets a pending task, with its own handler and state, that does
+				// not start on its own; the final commit performs the newest, which performs the
+				// one before it, and so on.
 				lock (this.syncRoot)
 				{
 					if (this.pendingTask == null)
 					{
 						this.pendingTask = new SyncTask(handler, obj);
+						this.pendingTask.AutoStart = false;
+					}
+					else
+					{
+						SyncTask previous = this.pendingTask;
+						this.pendingTask = new SyncTask(new Device.SyncCompletedHandler(delegate { previous.Perform(true); }) + handler, obj);
 						this.pendingTask.AutoStart = false;
 					}
 					task = this.pendingTask;

@@ -85,11 +85,13 @@ namespace ZALRELIN.Device.Base {
 				}
 				OnLeavedBackupMode(EventArgs.Empty);
 			} else {
-				// Created once and shared by every inner leave; it keeps the first inner caller's
-				// handler and state.
+				// Created once and shared by every inner leave; each inner caller's handler is
+				// called with its own state.
 				if (waitTask == null) {
 					waitTask = new AsyncTask(completed, userState);
 					waitTask.AutoStart = false;
+				} else {
+					waitTask.AddCompleteEvent(completed, userState);
 				}
 				task = waitTask;
 			}

@@ -30,6 +30,8 @@ namespace A
         protected override bool XQ( ITK walker, object state )
         {
             ContactGroupRecord[] records = this.owner.PS.RC.PHB< ContactGroupRecord >();
+            if ( records == null )
+                return true;
             foreach ( ContactGroupRecord record in records )
             {
                 ContactGroup group = new ContactGroup( this.owner, record );

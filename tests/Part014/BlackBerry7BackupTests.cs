@@ -150,6 +150,17 @@ namespace Tests.Part014
         }
 
         [Fact]
+        public void LoadingTheContactsAgainKeepsEachGroupOnce()
+        {
+            var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
+                Bbb.Contact(0, Bbb.Field(32, Bbb.Text("Ann")), Bbb.Field(0x3b, Bbb.Text("Friends")))));
+            IContactManager manager = file.Device.ContactManager;
+            Assert.True(manager.Load(null, null).WaitDone());
+            Assert.True(manager.Load(null, null).WaitDone());
+            Assert.Equal("Friends", manager.Groups.Single().Name);
+        }
+
+        [Fact]
         public void TheBackupsOfTheFolderTheUserGaveAreListed()
         {
             string backup = Bbb.Write(dir, false, Databases);

@@ -44,6 +44,7 @@ namespace A
 			}
 
 			ContactGroupRecord[] GroupRecords = cq.PS.RC.PHB<ContactGroupRecord>();
+			((ContactGroupList)cq.EH).ListClear();
 			if (GroupRecords != null)
 			{
 				foreach (var ele in GroupRecords)

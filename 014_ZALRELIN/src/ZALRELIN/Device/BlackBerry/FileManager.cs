@@ -365,7 +365,7 @@ namespace ZALRELIN.Device.BlackBerry
                             }
 
                         }
-                        device.ContactManager.Groups.Clear();
+                        ((ContactGroupList)device.ContactManager.Groups).ListClear();
                          foreach (ContactGroupRecord each in contactGroups)
                             {
                                 ContactGroup group = new ContactGroup(device.ContactManager as ContactManager, each);
@@ -749,7 +749,7 @@ namespace ZALRELIN.Device.BlackBerry
             //Contact Group
             if (typeName.CompareTo("ContactRecord") == 0)
             {
-                device.ContactManager.Groups.Clear();
+                ((ContactGroupList)device.ContactManager.Groups).ListClear();
                 foreach (ContactGroupRecord each in contactGroups)
                 {
                     ContactGroup group = new ContactGroup(device.ContactManager as ContactManager, each);

@@ -631,7 +631,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
                 // far, and AcceptChanges marks them unmodified.
                 if (typeName.CompareTo("ContactRecord") == 0)
                 {
-                    device.ContactManager.Groups.Clear();
+                    ((ContactGroupList)device.ContactManager.Groups).ListClear();
                     foreach (var recordGroup in contactGroups)
                     {
                         ContactGroup group = new ContactGroup(device.ContactManager as ContactManager, recordGroup);

@@ -1009,14 +1009,14 @@ namespace A
 								ITK pJob = KSK.I(pOut, pIn, nBuffer); // direct copy
 
 								bSuccess = UE(pJob, 1d);
+							}
 
-								if (bSuccess) // modify timestamp
+							if (bSuccess) // modify timestamp, once the device file is closed
+							{
+								HJL pFileExt = DGF.I(m_pSource);
+								if (pFileExt != null)
 								{
-									HJL pFileExt = DGF.I(m_pSource);
-									if (pFileExt != null)
-									{
-										bool bSet = base.VF.DB(m_sTarget, pFileExt.IZ);
-									}
+									bool bSet = base.VF.DB(m_sTarget, pFileExt.IZ);
 								}
 							}
 						}

@@ -193,15 +193,17 @@ namespace ZALRELIN.Device.IOS.Protocols
                                 }
                                 AsyncTask asyncTask = StreamHelper.CopyToAsync(sourceStream, dest, bufferSize);
                                 bSuccess = ExecuteTask(asyncTask, 1);
-                                if (bSuccess)
+                            }
+                            // The write time is set once the device file is closed, so its close
+                            // cannot overwrite it.
+                            if (bSuccess)
+                            {
+                                IFileInfo fileInfo = source as IFileInfo;
+                                if (fileInfo != null)
                                 {
-                                    IFileInfo fileInfo = source as IFileInfo;
-                                    if (fileInfo != null)
-                                    {
-                                        // Only the write time is copied, because the service
-                                        // exposes no setter for the creation or access time.
-                                        FileService.SetFileModifyTime(destPath, fileInfo.LastWriteTime);
-                                    }
+                                    // Only the write time is copied, because the service
+                                    // exposes no setter for the creation or access time.
+                                    FileService.SetFileModifyTime(destPath, fileInfo.LastWriteTime);
                                 }
                             }
                         }

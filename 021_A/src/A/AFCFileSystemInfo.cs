@@ -144,7 +144,7 @@ namespace A
 
 				// Each time value is in nanoseconds and is converted to seconds before becoming a
 				// date; missing or non-numeric values leave the field unchanged.
-				string sWriteTime = pInfo.GB("st_mtimespec", string.Empty);
+				string sWriteTime = pInfo.GB("st_birthtime", string.Empty);
 
 				long nTimestamp;
 				double nTime;
@@ -154,7 +154,7 @@ namespace A
 					m_dtCreated = YNK.AB(nTime);
 				}
 
-				string sWriteTime1 = pInfo.GB("p_birthtimespec", string.Empty);
+				string sWriteTime1 = pInfo.GB("st_mtime", string.Empty);
 				if (Int64.TryParse(sWriteTime1, NumberStyles.Integer, CultureInfo.InvariantCulture, out nTimestamp))  // nanoseconds
 				{
 					nTime = nTimestamp / 1e9; // to seconds

@@ -84,7 +84,7 @@ namespace iPodDevice
                 GenreAlbum2 genreAlbum = GetGenreAlbum(i_track.GenreId);
                 int genreOrder = 0;
                 int albumInGenre = 0;
-                int chuid = 0;
+                long chuid = 0;
                 int albumCount = 0;
                 GetAlbumGenre(
                     ref genreOrder,
@@ -110,7 +110,7 @@ namespace iPodDevice
                 // existing map row.
                 int genreOrderTemp = 0;
                 int albumInGenreTemp = 0;
-                int chuidTemp = 0;
+                long chuidTemp = 0;
                 int albumCountTemp = 0;
                 GetAlbumGenre(
                     ref genreOrderTemp,
@@ -125,7 +125,7 @@ namespace iPodDevice
             /// <summary>
             /// 获取流派专辑索引信息
             /// </summary>
-            private void GetAlbumGenre(ref int genreOrder, ref int albumInGenre, ref int chuid, ref int albumCount, int genreId, bool withAlbumInfo)
+            private void GetAlbumGenre(ref int genreOrder, ref int albumInGenre, ref long chuid, ref int albumCount, int genreId, bool withAlbumInfo)
             {
                 SQLiteParameter[] parameters = SQLHelper.CreateNewSQLParameters(1);
                 parameters[0] = new SQLiteParameter(StringTable.Get(19541), genreId);
@@ -152,9 +152,7 @@ namespace iPodDevice
                     genreOrder = Convert.ToInt32(rows[0][StringTable.Get(20437)]);
                     albumInGenre = Convert.ToInt32(rows[0][StringTable.Get(20513)]);
                     albumCount = Convert.ToInt32(rows[0][StringTable.Get(20471)]);
-                    // Convert.ToInt32 throws OverflowException for CHUID values above
-                    // int.MaxValue, such as 0xffffffff.
-                    chuid = Convert.ToInt32(rows[0][StringTable.Get(20536)]);
+                    chuid = Convert.ToInt64(rows[0][StringTable.Get(20536)]);
                     return;
                 }
 
@@ -179,7 +177,7 @@ namespace iPodDevice
                 return null;
             }
 
-            private void UpdateGenreWPD(int genreOrder, int albumInGenre, int chuid, int genreId)
+            private void UpdateGenreWPD(int genreOrder, int albumInGenre, long chuid, int genreId)
             {
                 // Only a positive genre order is stored, as a 1/0 flag, in the first slot.
                 string sqlString = string.Format(

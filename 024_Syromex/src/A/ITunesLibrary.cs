@@ -1370,7 +1370,7 @@ namespace A
                 foreach (object item in this)
                 {
                     FJH fJH = PLH.I(item);
-                    if (string.Equals(fJH.AB, name))
+                    if (string.Equals(fJH.Z.en(HohmKind.ArtisName), name))
                     {
                         return fJH;
                     }

@@ -97,6 +97,18 @@ namespace Tests.Part011
         }
 
         [Fact]
+        public void DeviceInfosWithoutAnIdCountAsOneInAHashSet()
+        {
+            HashSet<DeviceBaseInfo> infos = new HashSet<DeviceBaseInfo>();
+            for (int i = 0; i < 2; i++)
+            {
+                infos.Add(new DeviceBaseInfo(string.Empty, "PSN", string.Empty, "Maker", string.Empty, "Model", MobilePlatformID.Backup, string.Empty, string.Empty, false));
+            }
+
+            Assert.Single(infos);
+        }
+
+        [Fact]
         public void ConnectAskedAgainWhileRunningGivesTheSameTaskAndAnEndedOneANewTask()
         {
             ManualResetEvent release = new ManualResetEvent(false);

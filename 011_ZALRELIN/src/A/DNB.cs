@@ -163,13 +163,13 @@ namespace A {
         /// </returns>
         /// <filterpriority>2</filterpriority>
         public override int GetHashCode() {
-            // Falls back to the object hash while the connection string is empty. Setting TB later
-            // changes the hash, so a node must not be changed while it sits in a hashed
-            // collection.
+            // Nodes with an empty connection string, which Equals counts equal, all hash to 0.
+            // Setting TB later changes the hash, so a node must not be changed while it sits in a
+            // hashed collection.
             if (!String.IsNullOrEmpty( this.connectionString )) {
                 return StringComparer.OrdinalIgnoreCase.GetHashCode( this.connectionString );
             }
-            return base.GetHashCode();
+            return 0;
         }
 
         /// <summary>

@@ -206,11 +206,11 @@ namespace ZALRELIN.Device
         public override int GetHashCode()
         {
             // The hash ignores case just as Equals does, so ids differing only in case land in
-            // the same hash bucket.
+            // the same hash bucket; infos without an id, which Equals counts equal, share hash 0.
             if (!string.IsNullOrEmpty(id))
                 return StringComparer.OrdinalIgnoreCase.GetHashCode(id);
 
-            return base.GetHashCode();
+            return 0;
         }
 
         /// <summary>

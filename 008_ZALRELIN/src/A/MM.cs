@@ -147,10 +147,11 @@ namespace A
                     {
                         GB(ex.Message, VL.I);
                     }
-
-                    client.Close();
-                    stream = null;
                 }
+
+                // Closed even after the peer dropped the connection, so the handle is released.
+                client.Close();
+                stream = null;
 
                 OUK.I(UN.I(7626), NUK.Debug);
             }

@@ -383,13 +383,13 @@ namespace A
                         pendingMedia.Add(informationItem.UniqueId, changedMedia);
                     }
                 }
-                // The list is cleared before the lock is taken; readers that do not take the lock
-                // can see an empty list until the reload ends.
-                this.m_quickInformationItemManager.ListClear();
                 monitor.ZF();
                 this.EnterSyncLock();
                 try
                 {
+                    // The list is cleared under the lock, so readers that hold it never see it
+                    // vanish mid-iteration.
+                    this.m_quickInformationItemManager.ListClear();
                     using (PhotoDatabaseReader reader = new PhotoDatabaseReader(this.mediator.VC, this.mediator.VC.ZHB))
                     {
                         IList<QInformationItem.QInformationInfo> itemInfos = reader.AB();

@@ -338,6 +338,24 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void CloneOfALoadedContactKeepsItsRelatedContactsAndSocialMedias()
+        {
+            WriteBackup();
+            var info = new BackupDiretoryInfo(dir);
+            Assert.True(info.ParseBackupInfo());
+            IMobileDevice device = info.Device;
+            Assert.True(device.Connect());
+            Assert.True(((IMobileReadSync)device.ContactManager).Load(null, null).WaitDone());
+            var ann = (Contact)device.ContactManager.Contacts[0];
+            ann.RelatedContacts.Add("Sister", "Beth Lee");
+            ann.SocialMedias.Add("Twitter", "annlee");
+
+            var copy = (Contact)ann.Clone();
+            Assert.Equal("Beth Lee", copy.RelatedContacts[0].Value);
+            Assert.Equal("annlee", copy.SocialMedias[0].Value);
+        }
+
+        [Fact]
         public void CallsOfTheIOS8CallDatabaseKeepTheirDirection()
         {
             WriteBackup();

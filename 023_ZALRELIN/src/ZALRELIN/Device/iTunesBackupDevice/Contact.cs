@@ -1606,6 +1606,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			cloneItem.notes = new ContactStringPropertyList(this.notes);
 			cloneItem.dates = new ContactDatePropertyList(this.dates);
 			cloneItem.sip = new ContactNormalPropertyList(this.sip);
+			cloneItem.relatedContacts = new ContactNormalPropertyList(this.relatedContacts);
+			cloneItem.socialMedias = new ContactIMPropertyList(this.socialMedias);
 			
 			// The constructor hooked the lists it built, but those lists have just been replaced.
 			// The new lists must be hooked here, or changes to them would never reach

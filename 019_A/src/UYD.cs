@@ -790,7 +790,7 @@ namespace A
         /// </summary>
         public static AZD Z(YYD I, string Z)
         {
-            string directoryName = Path.GetDirectoryName(Z);
+            string directoryName = Path.GetDirectoryName(Z).Replace('\\', '/');
             string fileName = Path.GetFileName(Z);
             BZD folder = jn(I, directoryName);
             string sn = StringCast.From(I.I);

@@ -777,10 +777,9 @@ namespace ZALRELIN.Device.MTP
 
         public static MtpFileObject CreateFolder(MtpDevice device, string fullPath)
         {
-            // Path.GetDirectoryName normalises "/" to "\" on Windows, so a parent path written
-            // with forward slashes may not match any cached FullPath. In that case parentobj is
-            // null.
-            string dir = Path.GetDirectoryName(fullPath);
+            // Path.GetDirectoryName normalises "/" to "\" on Windows; the slashes are turned back
+            // so that the parent path matches the cached FullPath, which uses "/".
+            string dir = Path.GetDirectoryName(fullPath).Replace('\\', '/');
             string foldername = Path.GetFileName(fullPath);
             MtpObject parentobj = GetMtpFolderByPath(device, dir);
             String strPnp = (String)device.Device;

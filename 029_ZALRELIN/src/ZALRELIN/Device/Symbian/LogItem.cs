@@ -76,16 +76,17 @@ namespace ZALRELIN.Device.Symbian
         }
 
         /// <summary>
-        /// Turns a raw device status into a sync state. Read and unread both map to UnRead, and any
-        /// value not listed also gives UnRead.
+        /// Turns a raw device status into a sync state. Unread maps to UnRead and read to Received;
+        /// any value not listed gives UnRead.
         /// </summary>
         internal static KEI GetMessageStatus(int status)
         {
             switch (status)
             {
                 case 1: //EMFMessageStatusUnread
-                case 4: //EMFMessageStatusRead
                     return KEI.UnRead;
+                case 4: //EMFMessageStatusRead
+                    return KEI.Received;
                 case 2: //EMFMessageStatusPending
                     return KEI.Sending;
                 case 3: //EMFMessageStatusSending

@@ -211,11 +211,12 @@ namespace ZALRELIN.Device.WinPhone
         protected virtual bool OnSaveWork(AsyncTask task, object userState)
         {
             // Unflagged playlists finish at once with success, so a batch save only writes new or
-            // edited playlists.
+            // edited playlists. The flag is cleared once the write is done, so a write that throws
+            // leaves the playlist for the next save.
             if (mBneedSave)
             {
-                mBneedSave = false;
                 AddPlayList();
+                mBneedSave = false;
                 AcceptChanges();
             }
             return true;
@@ -251,7 +252,7 @@ namespace ZALRELIN.Device.WinPhone
                 callback,
                 this
             );
-
+            task.Start();
             return task;
         }
 

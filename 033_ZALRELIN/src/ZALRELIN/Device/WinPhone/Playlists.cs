@@ -138,6 +138,7 @@ namespace ZALRELIN.Device.WinPhone
                 completed,
                 userState
                 );
+            task.Start();
             return task;
         }
         /// <summary>

@@ -138,13 +138,20 @@ namespace Tests.Part014
             Assert.Equal(CallType.Outgoing, calls.Single().CallType);
         }
 
-        [Fact]
-        public void ANewGroupGetsAnIdAboveTheGroupsOfTheLoadedContacts()
+        /// <summary>The contact manager of a backup whose one contact is in the group Friends, loaded.</summary>
+        private IContactManager LoadedContactsInAGroup()
         {
             var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
                 Bbb.Contact(0, Bbb.Field(32, Bbb.Text("Ann")), Bbb.Field(0x3b, Bbb.Text("Friends")))));
             IContactManager manager = file.Device.ContactManager;
             Assert.True(manager.Load(null, null).WaitDone());
+            return manager;
+        }
+
+        [Fact]
+        public void ANewGroupGetsAnIdAboveTheGroupsOfTheLoadedContacts()
+        {
+            IContactManager manager = LoadedContactsInAGroup();
             IContactGroup added = manager.Groups.Add("New");
             Assert.Same(added, manager.Groups.Find(added.Id));
         }
@@ -152,10 +159,7 @@ namespace Tests.Part014
         [Fact]
         public void LoadingTheContactsAgainKeepsEachGroupOnce()
         {
-            var file = new BackupFileInfo(Bbb.Write(dir, false, Databases,
-                Bbb.Contact(0, Bbb.Field(32, Bbb.Text("Ann")), Bbb.Field(0x3b, Bbb.Text("Friends")))));
-            IContactManager manager = file.Device.ContactManager;
-            Assert.True(manager.Load(null, null).WaitDone());
+            IContactManager manager = LoadedContactsInAGroup();
             Assert.True(manager.Load(null, null).WaitDone());
             Assert.Equal("Friends", manager.Groups.Single().Name);
         }

@@ -313,8 +313,8 @@ namespace Tests.Part023
             Assert.Equal(2, threads[0].Items.Count);
         }
 
-        [Fact]
-        public void NumberOrEmailChangedOnALoadedContactMarksItModifiedOnce()
+        /// <summary>The one contact of the written backup, loaded through its device.</summary>
+        private IContact LoadedContact()
         {
             WriteBackup();
             var info = new BackupDiretoryInfo(dir);
@@ -322,7 +322,13 @@ namespace Tests.Part023
             IMobileDevice device = info.Device;
             Assert.True(device.Connect());
             Assert.True(((IMobileReadSync)device.ContactManager).Load(null, null).WaitDone());
-            IContact ann = device.ContactManager.Contacts[0];
+            return device.ContactManager.Contacts[0];
+        }
+
+        [Fact]
+        public void NumberOrEmailChangedOnALoadedContactMarksItModifiedOnce()
+        {
+            IContact ann = LoadedContact();
             IDataItem item = (IDataItem)ann;
             Assert.Equal(DataItemState.Unchanged, item.ItemState);
 
@@ -340,13 +346,7 @@ namespace Tests.Part023
         [Fact]
         public void CloneOfALoadedContactKeepsItsRelatedContactsAndSocialMedias()
         {
-            WriteBackup();
-            var info = new BackupDiretoryInfo(dir);
-            Assert.True(info.ParseBackupInfo());
-            IMobileDevice device = info.Device;
-            Assert.True(device.Connect());
-            Assert.True(((IMobileReadSync)device.ContactManager).Load(null, null).WaitDone());
-            var ann = (Contact)device.ContactManager.Contacts[0];
+            var ann = (Contact)LoadedContact();
             ann.RelatedContacts.Add("Sister", "Beth Lee");
             ann.SocialMedias.Add("Twitter", "annlee");
 

@@ -39,10 +39,10 @@ namespace A
                 // never truncates the database.
                 if (QPJ.I(destinationArray) > 0)
                 {
-                    this.WriteFile(this.filePath, destinationArray);
+                    flag = this.WriteFile(this.filePath, destinationArray);
                 }
             }
-            return flag;
+            return flag && cleaned;
         }
 
         private int FreePageCount()

@@ -61,9 +61,9 @@ namespace A {
 						// XNB.Z; the loop's step++ then moves past it.
 						if (step == XNB.I)
 						{
-							if (download.VF != null)
+							if (download.Package != null)
 							{
-								if (download.VF.Source == WNB.Z)
+								if (download.Package.Source == WNB.Z)
 								{
 									step = XNB.Z;
 								}
@@ -86,12 +86,12 @@ namespace A {
 							ANB.I(this.connection, ZALRELIN.Device.Connection.ConnectionDataCollectorKeys.Step_General_InstallDriver, 0, NOB.I(10754));
 							JNB install = new JNB(
 								this.connection, 
-								download.VF, 
+								download.Package, 
 								this.handle, 
 								null, 
 								OOB.I);
 							bool queued = installHelper.I(install);
-							installed = base.UE(install, NOB.I(828), NHK.DB, download.VF.Name, 0.4);
+							installed = base.UE(install, NOB.I(828), NHK.DB, download.Package.Name, 0.4);
 							if (!installed)
 							{
 								int errorCode = QUK.I(install, 0);

@@ -93,5 +93,17 @@ namespace Tests.Part012
                 Assert.Equal(9, rows[0].duration);
             }
         }
+
+        [Fact]
+        public void AFailedWriteIsReportedAndNotRetriedByTheNext()
+        {
+            using (var helper = new SqliteHelper(Path.Combine(dir, "d.db")))
+            {
+                helper.ExecuteNonQuery("create table call (ROWID integer primary key autoincrement, address text unique, duration int)");
+                Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Added, new CallRow { address = "123" }));
+                Assert.Equal(-1, helper.UpdateTableByDataItem("call", DataItemState.Added, new CallRow { address = "123" }));
+                Assert.Equal(1, helper.UpdateTableByDataItem("call", DataItemState.Added, new CallRow { address = "456" }));
+            }
+        }
     }
 }

@@ -57,14 +57,17 @@ namespace ZALRELIN.Common.Data
 			try
 			{
 				// Returns the number of rows the adapter wrote. An error is logged and reported as
-				// 0 rows, so callers cannot tell a failure from a no-op.
+				// -1; the rows left unwritten are dropped and the connection closed (the failed
+				// statement is not reset, and reopening prepares it anew), so the next update runs.
 				return dts.dataAdapter.Update(dts.table);
 			}
 			catch (Exception exp)
 			{
 				Loger.Write("UpdateTableByDataItem error:", exp);
+				dts.table.RejectChanges();
+				This.Close();
 			}
-			return 0;
+			return -1;
 		}
 
 		/// <summary>

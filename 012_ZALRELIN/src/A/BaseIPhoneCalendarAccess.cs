@@ -778,7 +778,7 @@ namespace A
             {
                 SQLiteParameter title = new SQLiteParameter("@summary", calanderItem.Title);
                 SQLiteParameter item_owner_id = new SQLiteParameter("@item_owner_id", calanderItem.CT);
-                SQLiteParameter url = new SQLiteParameter("@url", YNK.HB(calanderItem.FT));
+                SQLiteParameter url = new SQLiteParameter("@url", calanderItem.MH);
                 SQLiteParameter end_date = new SQLiteParameter("@end_date", YNK.HB(calanderItem.FT));
                 SQLiteParameter description = new SQLiteParameter("@description", DBNull.Value);
                 string allDayName = "@all_day";

@@ -281,10 +281,13 @@ namespace BlackBerryBackup.Device
             else if (nType == 2)
                 currentBackup = new BackupFileInfo(fileName);
             // There is no duplicate check, so loading one path twice lists it twice. _backups is
-            // created only by the refresh task, so adding before the first refresh throws
-            // NullReferenceException.
+            // created here if no refresh has run yet.
             if (currentBackup != null)
+            {
+                if (_backups == null)
+                    _backups = new List<IBBBackupFileInfo>();
                 _backups.Add(currentBackup);
+            }
             return currentBackup;
 
         }

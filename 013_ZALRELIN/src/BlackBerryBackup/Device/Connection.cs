@@ -439,11 +439,11 @@ namespace BlackBerryBackup.Device
             }
             if(!string.IsNullOrEmpty(path))
             {
+                // Cleaning happens before the existence check, so that check sees the cleaned
+                // value.
+                path = CleanPath(path);
                 if (Directory.Exists(path))
                 {
-                    // Cleaning happens after the existence check, so that check sees the raw
-                    // value.
-                    path = CleanPath(path);
                     ScanFolder(path);
                 }
             }
@@ -452,7 +452,7 @@ namespace BlackBerryBackup.Device
                 if (!string.IsNullOrEmpty(GMK.Z.AB.DB))
                 {
                     // The default folder is scanned only when TFC.I(path, ...) holds. path may
-                    // still be empty here, or it may be the cleaned value.
+                    // still be empty here; otherwise it is the cleaned value.
                     if (TFC.I(path, GMK.Z.AB.DB))
                     {
                         string defaultPath = GMK.Z.AB.DB;

@@ -261,10 +261,13 @@ namespace ZALRELIN.Device.BlackBerry
                     bakPath = key.GetValue("FilePath", string.Empty).ToString();
                 }
             }
-            // The existence check runs on the raw value, before invisible characters are stripped.
-            if (!string.IsNullOrEmpty(bakPath) && Directory.Exists(bakPath))
+            // Invisible characters are stripped before the existence check.
+            if (!string.IsNullOrEmpty(bakPath))
             {
                 bakPath = DeleteUnVisibleChar(bakPath);
+            }
+            if (!string.IsNullOrEmpty(bakPath) && Directory.Exists(bakPath))
+            {
                 FilterBBPacket(bakPath);
             }
             //从配置文件中查看

@@ -114,7 +114,7 @@ namespace ZALRELIN.Device.BlackBerry
         {
             get
             {
-                // Unlike FolderId, this tolerates a missing parent and returns null.
+                // Like FolderId, this tolerates a missing parent: it returns null.
                 return this.folder == null ? null : this.folder.PhotoManager;
             }
         }
@@ -174,13 +174,13 @@ namespace ZALRELIN.Device.BlackBerry
         public PhotoType PhotoType { get { return this.Record.photoType; } }
 
         /// <summary>
-        /// Requires Parent to be set.
+        /// 0 when Parent is not set, as with CamPhoto; folder ids start at 1.
         /// </summary>
         public int FolderId
         {
             get
             {
-                return Parent.Id;
+                return Parent == null ? 0 : Parent.Id;
             }
         }
 

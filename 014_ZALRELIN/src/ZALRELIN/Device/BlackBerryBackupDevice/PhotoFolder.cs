@@ -427,8 +427,8 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
 
         public int FolderId
         {
-            // Throws NullReferenceException when the photo has no parent folder, as with CamPhoto.
-            get { return Parent.Id; }
+            // 0 when the photo has no parent folder, as with CamPhoto; folder ids start at 1.
+            get { return Parent == null ? 0 : Parent.Id; }
         }
 
         public StoreMedium StoreMedium
@@ -568,7 +568,7 @@ namespace ZALRELIN.Device.BlackBerryBackupDevice
     class CamPhoto : Photo, IVideo
     {
         /// <summary>
-        /// No parent folder is set, so FolderId throws and PhotoManager returns null for these
+        /// No parent folder is set, so FolderId is 0 and PhotoManager returns null for these
         /// items.
         /// </summary>
         public CamPhoto(IPhotoInfo photoInfo) : base(photoInfo,null)

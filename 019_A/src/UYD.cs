@@ -307,11 +307,13 @@ namespace A
             {
                 if (devDict.ContainsKey(sn))
                 {
-                    // devDict[sn].I.AB points to a JYD block that is read here without checking it
-                    // for null. Callers that can run before a refresh should use I(YYD, ref bool)
-                    // or jf first to fill it.
-                    JYD jmtDevInfoType = (JYD)Marshal.PtrToStructure(devDict[sn].I.AB, typeof(JYD));
-                    subExFolderItems.Add(new DZD(I.I, I, NCE.I(2677), ((int)jmtDevInfoType.I).ToString()));
+                    // devDict[sn].I.AB points to a JYD block; while it is null (a locked screen)
+                    // nothing is listed. I(YYD, ref bool) or jf asks for it again.
+                    if (IntPtr.Zero != devDict[sn].I.AB)
+                    {
+                        JYD jmtDevInfoType = (JYD)Marshal.PtrToStructure(devDict[sn].I.AB, typeof(JYD));
+                        subExFolderItems.Add(new DZD(I.I, I, NCE.I(2677), ((int)jmtDevInfoType.I).ToString()));
+                    }
                 }
                 else
                 {

@@ -60,6 +60,28 @@ namespace Tests.Part019
             Assert.Equal(MTP_File_Type.MTP_folder, list[2].FileType);
         }
 
+        // A locked phone's storage pointer is zero: no storage is listed, and it is asked for again.
+        [Fact]
+        public void LockedPhone_ListsNoStorage()
+        {
+            var map = (Dictionary<string, LibMtpdevice>)typeof(PlatformAdapter).GetField("mOpenRawDeviceMap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            map["8:8:8:8"] = new LibMtpdevice(new LIBMTP_mtpdevice_struct());
+            IntPtr storage = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(LIBMTP_devicestorage_struct)));
+            try
+            {
+                var device = new MtpDevice("8:8:8:8", "8:8:8:8", "", "", "", "", "");
+                Assert.Empty(device.StorageMtpObjects);
+                Marshal.StructureToPtr(new LIBMTP_devicestorage_struct { id = 65537 }, storage, false);
+                map["8:8:8:8"].mtpdevice.pStorage = storage;
+                Assert.Equal("65537", device.StorageMtpObjects[0].ObjectID);
+            }
+            finally
+            {
+                map.Remove("8:8:8:8");
+                Marshal.FreeHGlobal(storage);
+            }
+        }
+
         [Fact]
         public void FileTypes_ComeFromTheExtension()
         {

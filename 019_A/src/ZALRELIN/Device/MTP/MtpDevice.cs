@@ -4,8 +4,8 @@ namespace ZALRELIN.Device.MTP
 {
     /// <summary>
     /// A device opened through PlatformAdapter. Device is the key PlatformAdapter.GetDevice gave
-    /// back; the storages and the cache of the device's folders and files are read on first use,
-    /// so that a locked phone can be unlocked in between.
+    /// back; the storages and the cache of the device's folders and files are read on first use
+    /// (the storages again while none is listed), so that a locked phone can be unlocked in between.
     /// </summary>
     public class MtpDevice
     {
@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.MTP
         {
             get
             {
-                if (storages == null)
+                if (storages == null || storages.Count == 0)
                 {
                     storages = PlatformAdapter.GetStorageMtpObjects(PlatformAdapter.GetRootMtpObject(this));
                 }

@@ -300,8 +300,12 @@ namespace ZALRELIN.Device.MTP
                 {
                     // Only the first storage pointed to by pStorage is reported. Its numeric
                     // storage id becomes the ObjectID that GetAllMtpItems converts back to a uint.
-                    LIBMTP_devicestorage_struct mtpstorage = (LIBMTP_devicestorage_struct)Marshal.PtrToStructure(mOpenRawDeviceMap[strPnp].mtpdevice.pStorage, typeof(LIBMTP_devicestorage_struct));
-                    retList.Add(new MtpStorage(rootObjct.MTPDevice, rootObjct, "/MobilePhone", ((int)mtpstorage.id).ToString()));
+                    // A locked screen leaves pStorage zero, and then no storage is listed.
+                    if (IntPtr.Zero != mOpenRawDeviceMap[strPnp].mtpdevice.pStorage)
+                    {
+                        LIBMTP_devicestorage_struct mtpstorage = (LIBMTP_devicestorage_struct)Marshal.PtrToStructure(mOpenRawDeviceMap[strPnp].mtpdevice.pStorage, typeof(LIBMTP_devicestorage_struct));
+                        retList.Add(new MtpStorage(rootObjct.MTPDevice, rootObjct, "/MobilePhone", ((int)mtpstorage.id).ToString()));
+                    }
                 }
                 else
                 {

@@ -161,7 +161,7 @@ namespace A
 					m_dtModified = YNK.AB(nTime);
 				}
 
-				string sWriteTime2 = pInfo.GB("sb_blocks", string.Empty);
+				string sWriteTime2 = pInfo.GB("st_atime", string.Empty);
 				if (Int64.TryParse(sWriteTime2, NumberStyles.Integer, CultureInfo.InvariantCulture, out nTimestamp))  // nanoseconds
 				{
 					nTime = nTimestamp / 1e9; // to seconds

@@ -1406,7 +1406,7 @@ namespace A
                         }
                         else
                         {
-                            base.VF = IHK.Error;
+                            base.SC = IHK.Error;
                             base.VF = MRG.I(82440);
                             base.OC();
                         }
@@ -1429,11 +1429,11 @@ namespace A
                         // error.
                         if (string.Equals(this.owner.JGB.ry, this.owner.Title))
                         {
-                            base.VF = IHK.Success;
+                            base.SC = IHK.Success;
                         }
                         else
                         {
-                            base.VF = IHK.Error;
+                            base.SC = IHK.Error;
                             base.VF = MRG.I(82489);
                         }
                         base.OC();
@@ -1443,13 +1443,13 @@ namespace A
 
             protected override void TC(EventArgs e)
             {
-                if (base.VF == IHK.Success)
+                if (base.SC == IHK.Success)
                 {
                     this.owner.AU();
                 }
                 if (this.completedHandler != null)
                 {
-                    this.completedHandler(this.owner, new SyncItemCompletedEventArgs(base.AsyncState, this.owner, base.VF, 0, base.VF, this.action));
+                    this.completedHandler(this.owner, new SyncItemCompletedEventArgs(base.AsyncState, this.owner, base.SC, 0, base.VF, this.action));
                 }
                 base.TC(e);
             }

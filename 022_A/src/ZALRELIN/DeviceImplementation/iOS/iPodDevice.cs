@@ -613,8 +613,7 @@ namespace ZALRELIN.DeviceImplementation.iOS
 						}
 
 						// Callbacks are completed only after the device writes above succeed. An
-						// exception skips them and leaves the lists uncleared, because the catch
-						// block swallows it.
+						// exception skips them; the catch block then completes them as failed.
 						foreach (UOG added in _dbHandler.AddedEntries)
 						{
 							if (added.I != null)
@@ -649,8 +648,21 @@ namespace ZALRELIN.DeviceImplementation.iOS
 						_dbHandler.DB.Clear();
 						_dbHandler.PendingEntries.Clear();
 					}
-					catch (System.Exception)
+					catch (System.Exception e)
 					{
+						foreach (UOG added in _dbHandler.AddedEntries)
+						{
+							if (added.I != null)
+								added.I.Dispose();
+							ReportFailure(((TOG)added).I, e.Message, 0);
+						}
+						foreach (VOG removed in _dbHandler.RemovedEntries)
+							ReportFailure(((TOG)removed).I, e.Message, 0);
+						foreach (TOG pending in _dbHandler.PendingEntries)
+							ReportFailure(pending.I, e.Message, 0);
+						_dbHandler.AddedEntries.Clear();
+						_dbHandler.RemovedEntries.Clear();
+						_dbHandler.PendingEntries.Clear();
 					}
 					finally
 					{

@@ -1933,6 +1933,11 @@ namespace A
                     // The timestamp is renewed on a skipped refresh too, so repeated calls keep
                     // pushing the next real refresh 5000 ms further out.
                     lastRefreshTick = Environment.TickCount;
+                    if (Z != null)
+                    {
+                        Z.SC = IHK.Succeeded;
+                        Z.OC();
+                    }
                     return true;
                 }
 

@@ -135,9 +135,9 @@ namespace A
 
             deviceSmartDbPath = Path.Combine(I.QB, Z_DB_Name_itdb);
 
-            // This match is on the lowercase name with its spaces kept. The smart database is
-            // created on the device only when it is absent.
-            if (modelName.ToLower().Contains("nano34g"))
+            // This match is on the same normalised name. The smart database is created on the
+            // device only when it is absent.
+            if (temp_device_name.Contains("nano34g"))
             {
                 if (!File.Exists(deviceSmartDbPath))
                 {
@@ -196,7 +196,7 @@ namespace A
                 File.Delete(localDbPath);
             }
 
-            string temp_match_name = modelName.ToLower();
+            string temp_match_name = modelName.Trim().ToLower().Replace(" ", String.Empty);
             if (temp_match_name.Contains("nano34g"))
             {
                 hasSmartDatabase = true;

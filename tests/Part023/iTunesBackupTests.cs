@@ -356,6 +356,16 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void CloneOfALoadedContactKeepsItsAccount()
+        {
+            var ann = (Contact)LoadedContact();
+            var copy = (Contact)ann.Clone();
+            Assert.Equal(1, copy.AccountId);
+            Assert.NotNull(copy.AccountType);
+            Assert.Equal(ann.AccountType, copy.AccountType);
+        }
+
+        [Fact]
         public void CallsOfTheIOS8CallDatabaseKeepTheirDirection()
         {
             WriteBackup();

@@ -1588,7 +1588,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
 		/// <summary>
 		/// Builds a new contact on the same manager, then replaces its record and lists with ones
-		/// built from this contact's.
+		/// built from this contact's, and copies its account id and type.
 		/// </summary>
 		public virtual object Clone()
 		{
@@ -1608,6 +1608,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			cloneItem.sip = new ContactNormalPropertyList(this.sip);
 			cloneItem.relatedContacts = new ContactNormalPropertyList(this.relatedContacts);
 			cloneItem.socialMedias = new ContactIMPropertyList(this.socialMedias);
+			cloneItem.accountId = this.accountId;
+			cloneItem.accountType = this.accountType;
 			
 			// The constructor hooked the lists it built, but those lists have just been replaced.
 			// The new lists must be hooked here, or changes to them would never reach

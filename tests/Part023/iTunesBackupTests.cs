@@ -366,6 +366,15 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void DeletingABackupWhoseDeviceWasNeverOpenedRemovesItsFolder()
+        {
+            string backup = Path.Combine(dir, "b");
+            Directory.CreateDirectory(backup);
+            new BackupDiretoryInfo(backup).Delete();
+            Assert.False(Directory.Exists(backup));
+        }
+
+        [Fact]
         public void CallsOfTheIOS8CallDatabaseKeepTheirDirection()
         {
             WriteBackup();

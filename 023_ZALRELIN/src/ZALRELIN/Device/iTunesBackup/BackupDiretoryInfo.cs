@@ -371,7 +371,7 @@ namespace ZALRELIN.Device.iTunesBackup
 		public bool IsEncryption { get => isEncryption; }
 		
 		/// <summary>
-		/// The folder is removed only if Device was accessed before. Otherwise nothing is deleted.
+		/// Disposes the device if Device was accessed before, then removes the folder.
 		/// </summary>
 		public void Delete()
 		{
@@ -379,8 +379,8 @@ namespace ZALRELIN.Device.iTunesBackup
 			{
 				device.Dispose();
 				device = null;
-				Directory.Delete(FilePath, true);
 			}
+			Directory.Delete(FilePath, true);
 		}
 		
 		/// <summary>

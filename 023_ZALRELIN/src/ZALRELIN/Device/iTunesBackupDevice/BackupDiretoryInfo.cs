@@ -352,8 +352,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         #region 删除
 
         /// <summary>
-        /// The folder is deleted only when a device was created through Device; otherwise nothing
-        /// happens.
+        /// A device created through Device is disconnected and disposed first; the folder is
+        /// deleted either way.
         /// </summary>
         public void Delete()
         {
@@ -362,8 +362,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 device.DisConnect();
                 device.Dispose();
                 device = null;
-                System.IO.Directory.Delete(FilePath, true);
             }
+            System.IO.Directory.Delete(FilePath, true);
         }
         #endregion
         /// <summary>

@@ -465,7 +465,18 @@ namespace ZALRELIN.Device.iTunesBackup.Contacts
 
                     default:
                         string email = string.Empty;
-                        account.Type = GetAccountType(CutIdentifierStr(exIdentify, out email));
+                        AccountType parsedType;
+                        try
+                        {
+                            parsedType = CutIdentifierStr(exIdentify, out email);
+                        }
+                        catch (ArgumentException)
+                        {
+                            // A 5.x identifier whose user part has no encoded '@' is recorded as Other.
+                            email = string.Empty;
+                            parsedType = AccountType.Other;
+                        }
+                        account.Type = GetAccountType(parsedType);
                         if (!string.IsNullOrEmpty(accountDesc))
                         {
                             account.Name = accountDesc;

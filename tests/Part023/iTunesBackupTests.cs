@@ -152,6 +152,29 @@ namespace Tests.Part023
         }
 
         [Fact]
+        public void OneThreadOfAnOlderLayoutIsReadByItsGroupOrHandle()
+        {
+            string path = Path.Combine(dir, SmsKey);
+            using (var db = new SqliteHelper(path))
+            {
+                db.ExecuteNonQuery(new[] {
+                    "create table msg_group (ROWID integer primary key)",
+                    "create table group_member (group_id int, address text)",
+                    "create table madrid_chat (chat_identifier text, room_name text, participants blob, properties blob)",
+                    "create table message (ROWID integer primary key, text text, date int, flags int, group_id int, madrid_handle text, madrid_roomname text, madrid_flags int)",
+                    "insert into msg_group values (1)",
+                    "insert into madrid_chat values ('ann@example.com', null, null, null)",
+                    "insert into message values (1, 'Hello', 400000000, 2, 1, null, null, 0)",
+                    "insert into message values (2, 'Hi', 400000060, 0, 0, 'ann@example.com', null, 12289)",
+                });
+            }
+            var sms = new SMSDB(path, new Version(5, 1), new object(), "udid");
+            Assert.Equal(1, sms.GetThread(1, null, SmsDBServiceType.SMS).messageCount);
+            SmsDBThread thread = sms.GetThread(-1, "ann@example.com", SmsDBServiceType.IMeassage);
+            Assert.Equal("Hi", thread.snippet);
+        }
+
+        [Fact]
         public void PicturePlaceholderTakesTheAttachmentFileOfTheBackup()
         {
             var sms = new SMSDB(WriteSmsDB(), new Version(6, 1), new object(), "udid");

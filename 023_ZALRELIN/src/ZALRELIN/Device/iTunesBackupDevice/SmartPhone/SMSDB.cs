@@ -1016,7 +1016,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 "    (SELECT madrid_roomname,madrid_handle, count(CASE WHEN madrid_flags == 4097 THEN 1 ELSE NULL END) as unreadCount FROM message WHERE madrid_handle in " +
                 "    (SELECT chat_identifier FROM madrid_chat WHERE room_name is null) AND madrid_roomname is null GROUP by madrid_handle)c " +
                 "    ,(SELECT chat_identifier,participants FROM madrid_chat WHERE room_name is null) d ON b.madrid_handle = a.madrid_handle " +
-                "    AND a.madrid_handle = c.madrid_handle And c.madrid_handle = d.chat_identifier UNION " +
+                "    AND a.madrid_handle = c.madrid_handle And c.madrid_handle = d.chat_identifier where a.madrid_handle = @roomName UNION " +
                 "    SELECT b.madrid_handle,a.total as msg_count, b.date as lastTime,b.flags as flags, b. text as snippet, " +
                 "    c.madrid_roomname as roomname,c.unReadCount as unReadCount,d.participants as participants FROM " +
                 "    (SELECT COUNT(*) as total, madrid_roomname FROM message WHERE madrid_roomname in (SELECT chat_identifier FROM madrid_chat" +
@@ -1027,7 +1027,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 "    (SELECT madrid_roomname, count(CASE WHEN madrid_flags == 4097 THEN 1 ELSE NULL END) as unreadCount FROM message WHERE madrid_roomname in" +
                 "    (SELECT chat_identifier FROM madrid_chat WHERE room_name is not null) GROUP by madrid_roomname)c, " +
                 "    (SELECT chat_identifier,participants FROM madrid_chat WHERE room_name is not null) d ON b.madrid_roomname = a.madrid_roomname" +
-                "    AND a.madrid_roomname = c.madrid_roomname And c.madrid_roomname = d.chat_identifier where statistics.[id] = @id";
+                "    AND a.madrid_roomname = c.madrid_roomname And c.madrid_roomname = d.chat_identifier where a.madrid_roomname = @roomName";
             public const string SMSThreadQuerySql = "SELECT a.aid as id,a. unReadCount as unread_count,b.count as msg_count,c.text as snippet," +
             "  c.date as time,c.flags as flags FROM  (SELECT COUNT(*) as count,group_id as bid FROM message WHERE group_id in (SELECT ROWID FROM msg_group)" +
             "   Group BY group_id) b LEFT JOIN  (SELECT group_id as aid,count(CASE WHEN madrid_flags == 4097 THEN 1 ELSE NULL END) as unreadCount " +
@@ -1035,7 +1035,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             "   GROUP BY group_id) a, (SELECT date,flags,text,group_id as cid FROM message WHERE date in (SELECT " +
             "   Max(cast(date as INTEGER)) FROM message WHERE group_id in " +
             "   (SELECT ROWID FROM msg_group) GROUP BY group_id) AND group_id in (SELECT ROWID FROM msg_group)" +
-            "   GROUP BY group_id) c ON a.aid = b.bid AND a.aid = c.cid  where groupRecord.[ROWID] = @id";
+            "   GROUP BY group_id) c ON a.aid = b.bid AND a.aid = c.cid  where a.aid = @id";
             private const string SMSItemMsgPieces = "select [ROWID] as [ROWID] ,[data] as [data],[content_loc] as [contentLoc] ,[content_type] as [mimeType] from [msg_pieces] where [message_id]=@messageId";
             private const string SMSItemMsgPiecesData = "select [data] as [data] from [msg_pieces] where [ROWID]=@ROWID";
             public const string SMSItemsFilesQuerySql = "Select [message].[ROWID] as id, [message].madrid_error as madridError, [message].[madrid_account] as madridAccount,[message].[text] as text, [message].[address] as address,[message].[madrid_handle] as madrid_handle,[message].[subject] as subject,[message].[date] as date, [message].[read] as read,[message].[madrid_attributedBody] as [attributedBody],   [message].[recipients] as [recipients],[message].[madrid_attachmentInfo] as [madrid_attachmentInfo],[message].[flags] as [flags]  from [message]";
@@ -1291,7 +1291,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 record.service = SmsDBServiceType.IMeassage;
                 return record;
             }
-            public SmsDBThread GetThread(int id, SmsDBServiceType threadType)
+            public SmsDBThread GetThread(int id, SmsDBServiceType threadType, string roomName)
             {
                 SqliteHelper smsSqlite = null;
                 List<SmsDBThread> threads = new List<SmsDBThread>();
@@ -1299,7 +1299,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 {
                     Monitor.Enter(syncRoot);
                     smsSqlite = GetSMSSqliteHelper();
-                    return GetThread(id, threadType, smsSqlite);
+                    return GetThread(id, threadType, smsSqlite, roomName);
                 }
                 finally
                 {
@@ -1310,7 +1310,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     Monitor.Exit(syncRoot);
                 }
             }
-            public SmsDBThread GetThread(int id, SmsDBServiceType threadType, SqliteHelper msgSqlite)
+            public SmsDBThread GetThread(int id, SmsDBServiceType threadType, SqliteHelper msgSqlite, string roomName)
             {
                 DataTable dataTable = null;
                 if (threadType == SmsDBServiceType.SMS)
@@ -1321,7 +1321,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 else
                 {
                     dataTable = msgSqlite.ExecuteDataTable(IMSGThreadQuerySql,
-                    new SqliteParameter("@id", id));
+                    new SqliteParameter("@roomName", roomName));
                 }
                 if (dataTable != null && dataTable.Rows.Count > 0)
                 {
@@ -2056,11 +2056,12 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             #endregion
 
             /// <summary>
-            /// The room name is ignored, and lookup goes by id and service only.
+            /// An SMS thread is found by its id, an iMessage thread (id -1) by its room name or
+            /// handle.
             /// </summary>
             public SmsDBThread GetThread(int id, string roomname, SmsDBServiceType service)
             {
-                return GetThread(id, service);
+                return GetThread(id, service, roomname);
             }
         }
 

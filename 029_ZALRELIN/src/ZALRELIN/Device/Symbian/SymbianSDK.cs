@@ -1120,6 +1120,8 @@ namespace ZALRELIN.Device.Symbian
 			{
 				iSize = Marshal.SizeOf(typeof(CA_MMS_DATA))
 			};
+			// The nested date structure needs its own size set before the read.
+			itemData.messageDate.iSize = Marshal.SizeOf(itemData.messageDate);
 
 			int nRet = DAContentAccess.CAReadItem(hOperHandle, ref UID, 0, 1, ref itemData);
 			bool result = nRet >= 0;

@@ -730,10 +730,11 @@ namespace ZALRELIN.Device.Symbian
 
             protected override void Dispose(bool disposing)
             {
-                // Cancel comes first so that a running read is stopped by its next callback before
-                // its handle is closed.
+                // Cancel stops a running read at its next callback; the running work then closes
+                // its own handle, so the handle is closed here only when no work runs.
                 this.Cancel();
-                CloseHandle();
+                if (this.State != AsyncTaskState.Working)
+                    CloseHandle();
 
                 base.Dispose(disposing);
             }

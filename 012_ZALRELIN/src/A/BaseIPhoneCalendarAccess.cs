@@ -780,7 +780,7 @@ namespace A
                 SQLiteParameter item_owner_id = new SQLiteParameter("@item_owner_id", calanderItem.CT);
                 SQLiteParameter url = new SQLiteParameter("@url", calanderItem.MH);
                 SQLiteParameter end_date = new SQLiteParameter("@end_date", YNK.HB(calanderItem.FT));
-                SQLiteParameter description = new SQLiteParameter("@description", DBNull.Value);
+                SQLiteParameter description = new SQLiteParameter("@description", calanderItem.CT);
                 string allDayName = "@all_day";
                 int num;
                 if (calanderItem.QT)
